@@ -31,21 +31,21 @@ namespace IBizQB.Tests {
 			string[] names = { "Ada Lovelace", "Alan Turing" };
 			for (int i = 0; i < 2; i++) {
 				ibq42gw add = Engine(company);
-				add.ae(ibq42d.a(names[i]));
-				add.g(ibq42d.a("555-010" + i));
+				add.SetCustomerName(ibq42d.a(names[i]));
+				add.SetPhone(ibq42d.a("555-010" + i));
 				add.dn();
-				ids[i] = ibq42d.a(add.e());
+				ids[i] = ibq42d.a(add.GetRefId());
 				Assert.NotEqual("", ids[i]);
 			}
 			for (int i = 0; i < 2; i++) {
 				ibq42gw get = Engine(company);
 				get.cv(ibq42d.a(ids[i]));
-				Assert.Equal(names[i], ibq42d.a(get.i()));
-				Assert.Equal("555-010" + i, ibq42d.a(get.w()));
+				Assert.Equal(names[i], ibq42d.a(get.GetCustomerName()));
+				Assert.Equal("555-010" + i, ibq42d.a(get.GetPhone()));
 			}
 			ibq42gw byName = Engine(company);
 			byName.cw(ibq42d.a("Alan Turing"));
-			Assert.Equal(ids[1], ibq42d.a(byName.e()));
+			Assert.Equal(ids[1], ibq42d.a(byName.GetRefId()));
 		}
 
 		[Fact]

@@ -9,7 +9,7 @@ namespace IBizQB.Tests {
 		public void AddsAnInvoiceForOneCustomerAndReadsItsTotals() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Grace Hopper"));
+			customer.SetCustomerName(ibq42d.a("Grace Hopper"));
 			customer.dn();
 
 			CustomerTests.Sink sink = new CustomerTests.Sink();
@@ -30,7 +30,7 @@ namespace IBizQB.Tests {
 			ibq42es get = new ibq42es(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
 			get.cv(ibq42d.a(id));
-			Assert.Equal(ibq42d.a(customer.e()), ibq42d.a(get.@as()));
+			Assert.Equal(ibq42d.a(customer.GetRefId()), ibq42d.a(get.@as()));
 			Assert.Equal("INV-1", ibq42d.a(get.l()));
 			Assert.Equal(2, get.ax());
 			Assert.Equal(37650, get.ao(0));

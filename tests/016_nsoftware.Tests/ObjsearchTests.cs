@@ -13,7 +13,7 @@ namespace IBizQB.Tests {
 			string company = CustomerTests.Company();
 			foreach (string name in new[] { "Grace Hopper", "Edsger Dijkstra" }) {
 				ibq42gw add = CustomerTests.Engine(company);
-				add.ae(ibq42d.a(name));
+				add.SetCustomerName(ibq42d.a(name));
 				add.dn();
 			}
 			Sink sink = new Sink();
@@ -26,8 +26,8 @@ namespace IBizQB.Tests {
 			Assert.Equal(2, search.t());
 			ibq42gw loaded = CustomerTests.Engine(company);
 			loaded.cx(search.d(1));
-			Assert.Equal("Edsger Dijkstra", ibq42d.a(loaded.i()));
-			Assert.Equal(ibq42d.a(search.c(1)), ibq42d.a(loaded.e()));
+			Assert.Equal("Edsger Dijkstra", ibq42d.a(loaded.GetCustomerName()));
+			Assert.Equal(ibq42d.a(search.c(1)), ibq42d.a(loaded.GetRefId()));
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace IBizQB.Tests {
 		public void UpdatesASalesOrderKeepingItsLines() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Edsger Dijkstra"));
+			customer.SetCustomerName(ibq42d.a("Edsger Dijkstra"));
 			customer.dn();
 
 			CustomerTests.Sink sink = new CustomerTests.Sink();
@@ -37,7 +37,7 @@ namespace IBizQB.Tests {
 		public void UpdatesUnderALaterRequestVersion() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Edsger Dijkstra"));
+			customer.SetCustomerName(ibq42d.a("Edsger Dijkstra"));
 			customer.dn();
 
 			CustomerTests.Sink sink = new CustomerTests.Sink();

@@ -29,7 +29,7 @@ namespace IBizQB.Tests {
 		public void AddsAPaidReceiptWithCardInfoAndGetsItBack() {
 			string company = CustomerTests.Company();
 			nsoftware.core.ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(nsoftware.core.j2cs.ibq42d.a("Grace Hopper"));
+			customer.SetCustomerName(nsoftware.core.j2cs.ibq42d.a("Grace Hopper"));
 			customer.dn();
 			Sink sink = new Sink();
 			SalesreceiptImpl add = Engine(sink, company);

@@ -12,7 +12,7 @@ namespace IBizQB.Tests {
 		public void BillableTimeNeedsACustomerThenIsRecorded() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Ada Lovelace"));
+			customer.SetCustomerName(ibq42d.a("Ada Lovelace"));
 			customer.dn();
 
 			Sink sink = new Sink();

@@ -156,42 +156,42 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         // so the designer will not serialise untouched fields.
         try {
             obj = new ibq42gw(this, this);
-            obj.d(j2cs.ibq42d.a(""));
-            obj.h(j2cs.ibq42d.a(""));
-            obj.s(j2cs.ibq42d.a(""));
-            obj.y(j2cs.ibq42d.a(""));
-            obj.l(j2cs.ibq42d.a(""));
-            obj.m(j2cs.ibq42d.a(""));
-            obj.r(j2cs.ibq42d.a(""));
-            obj.b(0);
-            obj.a(0);
-            obj.u(j2cs.ibq42d.a(""));
-            obj.q(j2cs.ibq42d.a(""));
-            obj.c(0);
-            obj.ae(j2cs.ibq42d.a(""));
-            obj.o(j2cs.ibq42d.a(""));
-            obj.b(j2cs.ibq42d.a(""));
-            obj.z(j2cs.ibq42d.a(""));
-            obj.ab(j2cs.ibq42d.a(""));
-            obj.a(true);
-            obj.n(j2cs.ibq42d.a(""));
-            obj.c(j2cs.ibq42d.a(""));
-            obj.p(j2cs.ibq42d.a(""));
-            obj.t(j2cs.ibq42d.a(""));
-            obj.g(j2cs.ibq42d.a(""));
+            obj.SetAccountNumber(j2cs.ibq42d.a(""));
+            obj.SetAltContactName(j2cs.ibq42d.a(""));
+            obj.SetAltPhone(j2cs.ibq42d.a(""));
+            obj.SetBillingAddress(j2cs.ibq42d.a(""));
+            obj.SetCompanyName(j2cs.ibq42d.a(""));
+            obj.SetContactName(j2cs.ibq42d.a(""));
+            obj.SetCreditCardAddress(j2cs.ibq42d.a(""));
+            obj.SetCreditCardExpMonth(0);
+            obj.SetCreditCardExpYear(0);
+            obj.SetCreditCardNumber(j2cs.ibq42d.a(""));
+            obj.SetCreditCardPostalCode(j2cs.ibq42d.a(""));
+            obj.SetCreditLimit(0);
+            obj.SetCustomerName(j2cs.ibq42d.a(""));
+            obj.SetCustomerTypeId(j2cs.ibq42d.a(""));
+            obj.SetCustomerTypeName(j2cs.ibq42d.a(""));
+            obj.SetEmail(j2cs.ibq42d.a(""));
+            obj.SetFax(j2cs.ibq42d.a(""));
+            obj.SetIsActive(true);
+            obj.SetNameOnCard(j2cs.ibq42d.a(""));
+            obj.SetNotes(j2cs.ibq42d.a(""));
+            obj.SetParentId(j2cs.ibq42d.a(""));
+            obj.SetParentName(j2cs.ibq42d.a(""));
+            obj.SetPhone(j2cs.ibq42d.a(""));
             obj.cx(j2cs.ibq42d.a(""));
             obj.aw(j2cs.ibq42d.a(""));
             obj.ar(0);
-            obj.k(j2cs.ibq42d.a(""));
-            obj.f(j2cs.ibq42d.a(""));
-            obj.a(j2cs.ibq42d.a(""));
-            obj.x(j2cs.ibq42d.a(""));
-            obj.af(j2cs.ibq42d.a(""));
-            obj.i(j2cs.ibq42d.a(""));
-            obj.v(j2cs.ibq42d.a(""));
-            obj.ac(j2cs.ibq42d.a(""));
-            obj.aa(j2cs.ibq42d.a(""));
-            obj.j(j2cs.ibq42d.a(""));
+            obj.SetResaleNumber(j2cs.ibq42d.a(""));
+            obj.SetSalesRepName(j2cs.ibq42d.a(""));
+            obj.SetSalesRepId(j2cs.ibq42d.a(""));
+            obj.SetShippingAddress(j2cs.ibq42d.a(""));
+            obj.SetTaxCodeId(j2cs.ibq42d.a(""));
+            obj.SetTaxCodeName(j2cs.ibq42d.a(""));
+            obj.SetTaxItemName(j2cs.ibq42d.a(""));
+            obj.SetTaxItemId(j2cs.ibq42d.a(""));
+            obj.SetTermsName(j2cs.ibq42d.a(""));
+            obj.SetTermsId(j2cs.ibq42d.a(""));
         
         } catch (ibq42ez) {
         }
@@ -407,7 +407,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string AccountNumber {
             get {
-                string accountNumber = j2cs.ibq42d.a(obj.ab());
+                string accountNumber = j2cs.ibq42d.a(obj.GetAccountNumber());
                 return accountNumber;
             }
 
@@ -416,7 +416,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
                     // Every setter has the same shape: the value is converted to the internal
                     // string type, and any failure in obj, such as a length limit, comes back as
                     // IBizQBCustomerException.
-                    obj.d(j2cs.ibq42d.a(value));
+                    obj.SetAccountNumber(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -434,13 +434,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string AltContactName {
             get {
-                string altContactName = j2cs.ibq42d.a(obj.k());
+                string altContactName = j2cs.ibq42d.a(obj.GetAltContactName());
                 return altContactName;
             }
 
             set {
                 try {
-                    obj.h(j2cs.ibq42d.a(value));
+                    obj.SetAltContactName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -458,13 +458,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string AltPhone {
             get {
-                string altPhone = j2cs.ibq42d.a(obj.d());
+                string altPhone = j2cs.ibq42d.a(obj.GetAltPhone());
                 return altPhone;
             }
 
             set {
                 try {
-                    obj.s(j2cs.ibq42d.a(value));
+                    obj.SetAltPhone(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -484,7 +484,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
             get {
                 // Balance is read-only and hidden from designer serialisation, because the value
                 // comes from the loaded record rather than from anything the caller sets.
-                int balance = obj.o();
+                int balance = obj.GetBalance();
                 return balance;
             }
         }
@@ -499,13 +499,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string BillingAddress {
             get {
-                string billingAddress = j2cs.ibq42d.a(obj.g());
+                string billingAddress = j2cs.ibq42d.a(obj.GetBillingAddress());
                 return billingAddress;
             }
 
             set {
                 try {
-                    obj.y(j2cs.ibq42d.a(value));
+                    obj.SetBillingAddress(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -523,13 +523,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CompanyName {
             get {
-                string companyName = j2cs.ibq42d.a(obj.ay());
+                string companyName = j2cs.ibq42d.a(obj.GetCompanyName());
                 return companyName;
             }
 
             set {
                 try {
-                    obj.l(j2cs.ibq42d.a(value));
+                    obj.SetCompanyName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -547,13 +547,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string ContactName {
             get {
-                string contactName = j2cs.ibq42d.a(obj.f());
+                string contactName = j2cs.ibq42d.a(obj.GetContactName());
                 return contactName;
             }
 
             set {
                 try {
-                    obj.m(j2cs.ibq42d.a(value));
+                    obj.SetContactName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -571,13 +571,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CreditCardAddress {
             get {
-                string creditCardAddress = j2cs.ibq42d.a(obj.n());
+                string creditCardAddress = j2cs.ibq42d.a(obj.GetCreditCardAddress());
                 return creditCardAddress;
             }
 
             set {
                 try {
-                    obj.r(j2cs.ibq42d.a(value));
+                    obj.SetCreditCardAddress(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -596,7 +596,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public int CreditCardExpMonth {
             get {
-                int creditCardExpMonth = obj.ar();
+                int creditCardExpMonth = obj.GetCreditCardExpMonth();
                 return creditCardExpMonth;
             }
 
@@ -604,7 +604,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
                 try {
                     // The value goes to obj unchanged; the 1 to 12 range in the summary is not
                     // checked in this wrapper.
-                    obj.b(value);
+                    obj.SetCreditCardExpMonth(value);
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -623,14 +623,14 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public int CreditCardExpYear {
             get {
-                int creditCardExpYear = obj.m();
+                int creditCardExpYear = obj.GetCreditCardExpYear();
                 return creditCardExpYear;
             }
 
             set {
                 try {
                     // The 1900 to 2100 range in the summary is not checked in this wrapper.
-                    obj.a(value);
+                    obj.SetCreditCardExpYear(value);
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -648,13 +648,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CreditCardNumber {
             get {
-                string creditCardNumber = j2cs.ibq42d.a(obj.ax());
+                string creditCardNumber = j2cs.ibq42d.a(obj.GetCreditCardNumber());
                 return creditCardNumber;
             }
 
             set {
                 try {
-                    obj.u(j2cs.ibq42d.a(value));
+                    obj.SetCreditCardNumber(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -672,13 +672,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CreditCardPostalCode {
             get {
-                string creditCardPostalCode = j2cs.ibq42d.a(obj.s());
+                string creditCardPostalCode = j2cs.ibq42d.a(obj.GetCreditCardPostalCode());
                 return creditCardPostalCode;
             }
 
             set {
                 try {
-                    obj.q(j2cs.ibq42d.a(value));
+                    obj.SetCreditCardPostalCode(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -695,13 +695,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public int CreditLimit {
             get {
-                int creditLimit = obj.l();
+                int creditLimit = obj.GetCreditLimit();
                 return creditLimit;
             }
 
             set {
                 try {
-                    obj.c(value);
+                    obj.SetCreditLimit(value);
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -719,13 +719,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CustomerName {
             get {
-                string customerName = j2cs.ibq42d.a(obj.i());
+                string customerName = j2cs.ibq42d.a(obj.GetCustomerName());
                 return customerName;
             }
 
             set {
                 try {
-                    obj.ae(j2cs.ibq42d.a(value));
+                    obj.SetCustomerName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -742,13 +742,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CustomerTypeId {
             get {
-                string customerTypeId = j2cs.ibq42d.a(obj.@as());
+                string customerTypeId = j2cs.ibq42d.a(obj.GetCustomerTypeId());
                 return customerTypeId;
             }
 
             set {
                 try {
-                    obj.o(j2cs.ibq42d.a(value));
+                    obj.SetCustomerTypeId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -766,13 +766,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string CustomerTypeName {
             get {
-                string customerTypeName = j2cs.ibq42d.a(obj.q());
+                string customerTypeName = j2cs.ibq42d.a(obj.GetCustomerTypeName());
                 return customerTypeName;
             }
 
             set {
                 try {
-                    obj.b(j2cs.ibq42d.a(value));
+                    obj.SetCustomerTypeName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -790,13 +790,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string Email {
             get {
-                string email = j2cs.ibq42d.a(obj.a1());
+                string email = j2cs.ibq42d.a(obj.GetEmail());
                 return email;
             }
 
             set {
                 try {
-                    obj.z(j2cs.ibq42d.a(value));
+                    obj.SetEmail(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -814,13 +814,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string Fax {
             get {
-                string fax = j2cs.ibq42d.a(obj.z());
+                string fax = j2cs.ibq42d.a(obj.GetFax());
                 return fax;
             }
 
             set {
                 try {
-                    obj.ab(j2cs.ibq42d.a(value));
+                    obj.SetFax(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -837,7 +837,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public bool IsActive {
             get {
-                bool isActive = obj.j();
+                bool isActive = obj.GetIsActive();
                 return isActive;
             }
 
@@ -845,7 +845,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
                 try {
                     // This overload takes a bool, which keeps it apart from the int setters on obj
                     // that share the same method name.
-                    obj.a(value);
+                    obj.SetIsActive(value);
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -863,13 +863,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string NameOnCard {
             get {
-                string nameOnCard = j2cs.ibq42d.a(obj.b());
+                string nameOnCard = j2cs.ibq42d.a(obj.GetNameOnCard());
                 return nameOnCard;
             }
 
             set {
                 try {
-                    obj.n(j2cs.ibq42d.a(value));
+                    obj.SetNameOnCard(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -887,13 +887,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string Notes {
             get {
-                string notes = j2cs.ibq42d.a(obj.ad());
+                string notes = j2cs.ibq42d.a(obj.GetNotes());
                 return notes;
             }
 
             set {
                 try {
-                    obj.c(j2cs.ibq42d.a(value));
+                    obj.SetNotes(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -910,13 +910,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string ParentId {
             get {
-                string parentId = j2cs.ibq42d.a(obj.ap());
+                string parentId = j2cs.ibq42d.a(obj.GetParentId());
                 return parentId;
             }
 
             set {
                 try {
-                    obj.p(j2cs.ibq42d.a(value));
+                    obj.SetParentId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -934,13 +934,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string ParentName {
             get {
-                string parentName = j2cs.ibq42d.a(obj.ai());
+                string parentName = j2cs.ibq42d.a(obj.GetParentName());
                 return parentName;
             }
 
             set {
                 try {
-                    obj.t(j2cs.ibq42d.a(value));
+                    obj.SetParentName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -958,13 +958,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string Phone {
             get {
-                string phone = j2cs.ibq42d.a(obj.w());
+                string phone = j2cs.ibq42d.a(obj.GetPhone());
                 return phone;
             }
 
             set {
                 try {
-                    obj.g(j2cs.ibq42d.a(value));
+                    obj.SetPhone(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1160,7 +1160,7 @@ public class Customer : System.Web.UI.Control, ibq42gg {
                             public string RefId {
             get {
                 // RefId has no setter here; it is filled by a successful Get, GetByName or Add.
-                string refId = j2cs.ibq42d.a(obj.e());
+                string refId = j2cs.ibq42d.a(obj.GetRefId());
                 return refId;
             }
         }
@@ -1175,13 +1175,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string ResaleNumber {
             get {
-                string resaleNumber = j2cs.ibq42d.a(obj.r());
+                string resaleNumber = j2cs.ibq42d.a(obj.GetResaleNumber());
                 return resaleNumber;
             }
 
             set {
                 try {
-                    obj.k(j2cs.ibq42d.a(value));
+                    obj.SetResaleNumber(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1199,13 +1199,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string SalesRepName {
             get {
-                string salesRepName = j2cs.ibq42d.a(obj.t());
+                string salesRepName = j2cs.ibq42d.a(obj.GetSalesRepName());
                 return salesRepName;
             }
 
             set {
                 try {
-                    obj.f(j2cs.ibq42d.a(value));
+                    obj.SetSalesRepName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1222,13 +1222,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string SalesRepId {
             get {
-                string salesRepId = j2cs.ibq42d.a(obj.az());
+                string salesRepId = j2cs.ibq42d.a(obj.GetSalesRepId());
                 return salesRepId;
             }
 
             set {
                 try {
-                    obj.a(j2cs.ibq42d.a(value));
+                    obj.SetSalesRepId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1246,13 +1246,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string ShippingAddress {
             get {
-                string shippingAddress = j2cs.ibq42d.a(obj.p());
+                string shippingAddress = j2cs.ibq42d.a(obj.GetShippingAddress());
                 return shippingAddress;
             }
 
             set {
                 try {
-                    obj.x(j2cs.ibq42d.a(value));
+                    obj.SetShippingAddress(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1269,13 +1269,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TaxCodeId {
             get {
-                string taxCodeId = j2cs.ibq42d.a(obj.c());
+                string taxCodeId = j2cs.ibq42d.a(obj.GetTaxCodeId());
                 return taxCodeId;
             }
 
             set {
                 try {
-                    obj.af(j2cs.ibq42d.a(value));
+                    obj.SetTaxCodeId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1293,13 +1293,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TaxCodeName {
             get {
-                string taxCodeName = j2cs.ibq42d.a(obj.h());
+                string taxCodeName = j2cs.ibq42d.a(obj.GetTaxCodeName());
                 return taxCodeName;
             }
 
             set {
                 try {
-                    obj.i(j2cs.ibq42d.a(value));
+                    obj.SetTaxCodeName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1317,13 +1317,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TaxItemName {
             get {
-                string taxItemName = j2cs.ibq42d.a(obj.av());
+                string taxItemName = j2cs.ibq42d.a(obj.GetTaxItemName());
                 return taxItemName;
             }
 
             set {
                 try {
-                    obj.v(j2cs.ibq42d.a(value));
+                    obj.SetTaxItemName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1340,13 +1340,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TaxItemId {
             get {
-                string taxItemId = j2cs.ibq42d.a(obj.aj());
+                string taxItemId = j2cs.ibq42d.a(obj.GetTaxItemId());
                 return taxItemId;
             }
 
             set {
                 try {
-                    obj.ac(j2cs.ibq42d.a(value));
+                    obj.SetTaxItemId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1364,13 +1364,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TermsName {
             get {
-                string termsName = j2cs.ibq42d.a(obj.aq());
+                string termsName = j2cs.ibq42d.a(obj.GetTermsName());
                 return termsName;
             }
 
             set {
                 try {
-                    obj.aa(j2cs.ibq42d.a(value));
+                    obj.SetTermsName(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);
@@ -1387,13 +1387,13 @@ public class Customer : System.Web.UI.Control, ibq42gg {
         [Category("Customer")]
                             public string TermsId {
             get {
-                string termsId = j2cs.ibq42d.a(obj.ag());
+                string termsId = j2cs.ibq42d.a(obj.GetTermsId());
                 return termsId;
             }
 
             set {
                 try {
-                    obj.j(j2cs.ibq42d.a(value));
+                    obj.SetTermsId(j2cs.ibq42d.a(value));
                 }
                 catch (ibq42ez e) {
                     throw new IBizQBCustomerException(e);

@@ -319,336 +319,336 @@ namespace nsoftware.core
 			d0();
 		}
 
-		public nsoftware.core.j2cs.ibq42d e()
+		public nsoftware.core.j2cs.ibq42d GetRefId()
 		{
 			
 			ibq42d result = listId.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d i()
+		public nsoftware.core.j2cs.ibq42d GetCustomerName()
 		{
 			
 			ibq42d result = customerName.a();
 			return result;
 		}
 
-		public bool j()
+		public bool GetIsActive()
 		{
 			
 			bool result = isActive.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ai()
+		public nsoftware.core.j2cs.ibq42d GetParentName()
 		{
 			
 			ibq42d result = parent.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ap()
+		public nsoftware.core.j2cs.ibq42d GetParentId()
 		{
 			
 			ibq42d result = parent.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ay()
+		public nsoftware.core.j2cs.ibq42d GetCompanyName()
 		{
 			
 			ibq42d result = companyName.a();
 			return result;
 		}
 
-		public void ad(nsoftware.core.j2cs.ibq42d value)
+		public void SetRefId(nsoftware.core.j2cs.ibq42d value)
 		{
 			// Setters here call either bp or b on the field; listId, notes, editSequence and the
 			// card parts use bp, while most of the others use b.
 			listId.bp(value);
 		}
 
-		public void ae(nsoftware.core.j2cs.ibq42d value)
+		public void SetCustomerName(nsoftware.core.j2cs.ibq42d value)
 		{
 			customerName.b(value);
 		}
 
-		public void a(bool value)
+		public void SetIsActive(bool value)
 		{
 			isActive.a(value);
 		}
 
-		public void t(nsoftware.core.j2cs.ibq42d value)
+		public void SetParentName(nsoftware.core.j2cs.ibq42d value)
 		{
 			parent.a(value);
 		}
 
-		public void p(nsoftware.core.j2cs.ibq42d value)
+		public void SetParentId(nsoftware.core.j2cs.ibq42d value)
 		{
 			parent.b(value);
 		}
 
-		public void l(nsoftware.core.j2cs.ibq42d value)
+		public void SetCompanyName(nsoftware.core.j2cs.ibq42d value)
 		{
 			companyName.b(value);
 		}
 
-		public nsoftware.core.j2cs.ibq42d f()
+		public nsoftware.core.j2cs.ibq42d GetContactName()
 		{
 			
 			ibq42d result = contactName.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d k()
+		public nsoftware.core.j2cs.ibq42d GetAltContactName()
 		{
 			
 			ibq42d result = altContact.a();
 			return result;
 		}
 
-		public void m(nsoftware.core.j2cs.ibq42d value)
+		public void SetContactName(nsoftware.core.j2cs.ibq42d value)
 		{
 			// Setting the contact name goes through the composite, not one underlying part.
 			contactName.a(value);
 		}
 
-		public void h(nsoftware.core.j2cs.ibq42d value)
+		public void SetAltContactName(nsoftware.core.j2cs.ibq42d value)
 		{
 			altContact.b(value);
 		}
 
-		public nsoftware.core.j2cs.ibq42d g()
+		public nsoftware.core.j2cs.ibq42d GetBillingAddress()
 		{
 			
 			ibq42d result = billingAddress.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d p()
+		public nsoftware.core.j2cs.ibq42d GetShippingAddress()
 		{
 			
 			ibq42d result = shippingAddress.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d w()
+		public nsoftware.core.j2cs.ibq42d GetPhone()
 		{
 			
 			ibq42d result = phone.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d d()
+		public nsoftware.core.j2cs.ibq42d GetAltPhone()
 		{
 			
 			ibq42d result = altPhone.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d z()
+		public nsoftware.core.j2cs.ibq42d GetFax()
 		{
 			
 			ibq42d result = fax.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d a1()
+		public nsoftware.core.j2cs.ibq42d GetEmail()
 		{
 			
 			ibq42d result = email.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d h()
+		public nsoftware.core.j2cs.ibq42d GetTaxCodeName()
 		{
 			
 			ibq42d result = taxCode.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d c()
+		public nsoftware.core.j2cs.ibq42d GetTaxCodeId()
 		{
 			
 			ibq42d result = taxCode.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d av()
+		public nsoftware.core.j2cs.ibq42d GetTaxItemName()
 		{
 			
 			ibq42d result = taxItem.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d aj()
+		public nsoftware.core.j2cs.ibq42d GetTaxItemId()
 		{
 			
 			ibq42d result = taxItem.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d r()
+		public nsoftware.core.j2cs.ibq42d GetResaleNumber()
 		{
 			
 			ibq42d result = resaleNumber.a();
 			return result;
 		}
 
-		public int o()
+		public int GetBalance()
 		{
 			
 			int result = balance.a();
 			return result;
 		}
 
-		public int l()
+		public int GetCreditLimit()
 		{
 			
 			int result = creditLimit.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ab()
+		public nsoftware.core.j2cs.ibq42d GetAccountNumber()
 		{
 			
 			ibq42d result = accountNumber.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d q()
+		public nsoftware.core.j2cs.ibq42d GetCustomerTypeName()
 		{
 			
 			ibq42d result = customerType.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d @as()
+		public nsoftware.core.j2cs.ibq42d GetCustomerTypeId()
 		{
 			
 			ibq42d result = customerType.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d aq()
+		public nsoftware.core.j2cs.ibq42d GetTermsName()
 		{
 			
 			ibq42d result = terms.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ag()
+		public nsoftware.core.j2cs.ibq42d GetTermsId()
 		{
 			
 			ibq42d result = terms.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d t()
+		public nsoftware.core.j2cs.ibq42d GetSalesRepName()
 		{
 			
 			ibq42d result = salesRep.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d az()
+		public nsoftware.core.j2cs.ibq42d GetSalesRepId()
 		{
 			
 			ibq42d result = salesRep.c();
 			return result;
 		}
 
-		public void y(nsoftware.core.j2cs.ibq42d value)
+		public void SetBillingAddress(nsoftware.core.j2cs.ibq42d value)
 		{
 			billingAddress.j(value);
 		}
 
-		public void x(nsoftware.core.j2cs.ibq42d value)
+		public void SetShippingAddress(nsoftware.core.j2cs.ibq42d value)
 		{
 			shippingAddress.j(value);
 		}
 
-		public void g(nsoftware.core.j2cs.ibq42d value)
+		public void SetPhone(nsoftware.core.j2cs.ibq42d value)
 		{
 			phone.b(value);
 		}
 
-		public void s(nsoftware.core.j2cs.ibq42d value)
+		public void SetAltPhone(nsoftware.core.j2cs.ibq42d value)
 		{
 			altPhone.b(value);
 		}
 
-		public void ab(nsoftware.core.j2cs.ibq42d value)
+		public void SetFax(nsoftware.core.j2cs.ibq42d value)
 		{
 			fax.b(value);
 		}
 
-		public void z(nsoftware.core.j2cs.ibq42d value)
+		public void SetEmail(nsoftware.core.j2cs.ibq42d value)
 		{
 			email.b(value);
 		}
 
-		public void i(nsoftware.core.j2cs.ibq42d value)
+		public void SetTaxCodeName(nsoftware.core.j2cs.ibq42d value)
 		{
 			taxCode.a(value);
 		}
 
-		public void af(nsoftware.core.j2cs.ibq42d value)
+		public void SetTaxCodeId(nsoftware.core.j2cs.ibq42d value)
 		{
 			taxCode.b(value);
 		}
 
-		public void v(nsoftware.core.j2cs.ibq42d value)
+		public void SetTaxItemName(nsoftware.core.j2cs.ibq42d value)
 		{
 			taxItem.a(value);
 		}
 
-		public void ac(nsoftware.core.j2cs.ibq42d value)
+		public void SetTaxItemId(nsoftware.core.j2cs.ibq42d value)
 		{
 			taxItem.b(value);
 		}
 
-		public void k(nsoftware.core.j2cs.ibq42d value)
+		public void SetResaleNumber(nsoftware.core.j2cs.ibq42d value)
 		{
 			resaleNumber.b(value);
 		}
 
-		public void c(int value)
+		public void SetCreditLimit(int value)
 		{
 			creditLimit.a(value);
 		}
 
-		public void d(nsoftware.core.j2cs.ibq42d value)
+		public void SetAccountNumber(nsoftware.core.j2cs.ibq42d value)
 		{
 			accountNumber.b(value);
 		}
 
-		public void b(nsoftware.core.j2cs.ibq42d value)
+		public void SetCustomerTypeName(nsoftware.core.j2cs.ibq42d value)
 		{
 			customerType.a(value);
 		}
 
-		public void o(nsoftware.core.j2cs.ibq42d value)
+		public void SetCustomerTypeId(nsoftware.core.j2cs.ibq42d value)
 		{
 			customerType.b(value);
 		}
 
-		public void aa(nsoftware.core.j2cs.ibq42d value)
+		public void SetTermsName(nsoftware.core.j2cs.ibq42d value)
 		{
 			terms.a(value);
 		}
 
-		public void j(nsoftware.core.j2cs.ibq42d value)
+		public void SetTermsId(nsoftware.core.j2cs.ibq42d value)
 		{
 			terms.b(value);
 		}
 
-		public void f(nsoftware.core.j2cs.ibq42d value)
+		public void SetSalesRepName(nsoftware.core.j2cs.ibq42d value)
 		{
 			salesRep.a(value);
 		}
 
-		public void a(nsoftware.core.j2cs.ibq42d value)
+		public void SetSalesRepId(nsoftware.core.j2cs.ibq42d value)
 		{
 			salesRep.b(value);
 		}
@@ -692,14 +692,14 @@ namespace nsoftware.core
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ad()
+		public nsoftware.core.j2cs.ibq42d GetNotes()
 		{
 			
 			ibq42d result = notes.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d ax()
+		public nsoftware.core.j2cs.ibq42d GetCreditCardNumber()
 		{
 			
 			// Card data is read from the parts a to f of creditCardInfo; c and b are integers, the
@@ -708,84 +708,84 @@ namespace nsoftware.core
 			return result;
 		}
 
-		public int m()
+		public int GetCreditCardExpYear()
 		{
 			
 			int result = creditCardInfo.c.b();
 			return result;
 		}
 
-		public int ar()
+		public int GetCreditCardExpMonth()
 		{
 			
 			int result = creditCardInfo.b.b();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d n()
+		public nsoftware.core.j2cs.ibq42d GetCreditCardAddress()
 		{
 			
 			ibq42d result = creditCardInfo.e.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d s()
+		public nsoftware.core.j2cs.ibq42d GetCreditCardPostalCode()
 		{
 			
 			ibq42d result = creditCardInfo.f.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d b()
+		public nsoftware.core.j2cs.ibq42d GetNameOnCard()
 		{
 			
 			ibq42d result = creditCardInfo.d.a();
 			return result;
 		}
 
-		public void c(nsoftware.core.j2cs.ibq42d value)
+		public void SetNotes(nsoftware.core.j2cs.ibq42d value)
 		{
 			notes.bp(value);
 		}
 
-		public void u(nsoftware.core.j2cs.ibq42d value)
+		public void SetCreditCardNumber(nsoftware.core.j2cs.ibq42d value)
 		{
 			creditCardInfo.a.bp(value);
 		}
 
-		public void a(int value)
+		public void SetCreditCardExpYear(int value)
 		{
 			creditCardInfo.c.a(value);
 		}
 
-		public void b(int value)
+		public void SetCreditCardExpMonth(int value)
 		{
 			creditCardInfo.b.a(value);
 		}
 
-		public void r(nsoftware.core.j2cs.ibq42d value)
+		public void SetCreditCardAddress(nsoftware.core.j2cs.ibq42d value)
 		{
 			creditCardInfo.e.bp(value);
 		}
 
-		public void q(nsoftware.core.j2cs.ibq42d value)
+		public void SetCreditCardPostalCode(nsoftware.core.j2cs.ibq42d value)
 		{
 			creditCardInfo.f.bp(value);
 		}
 
-		public void n(nsoftware.core.j2cs.ibq42d value)
+		public void SetNameOnCard(nsoftware.core.j2cs.ibq42d value)
 		{
 			creditCardInfo.d.bp(value);
 		}
 
-		public nsoftware.core.j2cs.ibq42d al()
+		public nsoftware.core.j2cs.ibq42d GetEditSequence()
 		{
 			
 			ibq42d result = editSequence.a();
 			return result;
 		}
 
-		public void ag(nsoftware.core.j2cs.ibq42d value)
+		public void SetEditSequence(nsoftware.core.j2cs.ibq42d value)
 		{
 			editSequence.bp(value);
 		}
