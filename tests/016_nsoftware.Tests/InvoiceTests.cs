@@ -36,8 +36,8 @@ namespace IBizQB.Tests {
 			Assert.Equal(37650, get.ao(0));
 			Assert.Equal("Travel", ibq42d.a(get.x(1)));
 			Assert.Equal(41650, get.m());
-			Assert.Equal(41650, get.b());
-			Assert.False(get.c());
+			Assert.Equal(41650, get.GetBalanceRemaining());
+			Assert.False(get.GetIsPaid());
 		}
 	}
 }

@@ -361,7 +361,7 @@ namespace nsoftware.IBizQB {
             // the caller unwrapped, unlike the setters and methods, which convert it to
             // IBizQBInvoiceException.
             get {
-                int retval = obj.e();
+                int retval = obj.GetAppliedAmount();
 				return retval;
             }
         }
@@ -596,7 +596,7 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public int BalanceRemaining {
             get {
-                int retval = obj.b();
+                int retval = obj.GetBalanceRemaining();
 				return retval;
             }
         }
@@ -737,7 +737,7 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public bool IsFinanceCharge {
             get {
-                bool retval = obj.d();
+                bool retval = obj.GetIsFinanceCharge();
 				return retval;
             }
         }
@@ -752,7 +752,7 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public bool IsPaid {
             get {
-                bool retval = obj.c();
+                bool retval = obj.GetIsPaid();
 				return retval;
             }
         }

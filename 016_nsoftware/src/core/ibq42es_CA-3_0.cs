@@ -165,31 +165,31 @@ namespace nsoftware.core
       }
     }
 
-    public int e()
+    public int GetAppliedAmount()
     {
       int result = @as.a();
       return result;
     }
 
-    public int b()
+    public int GetBalanceRemaining()
     {
       int result = at.a();
       return result;
     }
 
-    public bool d()
+    public bool GetIsFinanceCharge()
     {
       bool result = au.a();
       return result;
     }
 
-    public bool c()
+    public bool GetIsPaid()
     {
       bool result = ax.a();
       return result;
     }
 
-    public void a(bool value)
+    public void SetIsFinanceCharge(bool value)
     {
       au.b(value);
     }
