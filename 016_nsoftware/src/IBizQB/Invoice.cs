@@ -148,19 +148,19 @@ namespace nsoftware.IBizQB {
 				// This is what gives those properties the values named in their DefaultValue
 				// attributes. DefaultValue itself only guides the designer and never assigns
 				// anything.
-				obj.a(ibq42d.a(""));
-				obj.d(ibq42d.a(""));
+				obj.SetARAccountName(ibq42d.a(""));
+				obj.SetARAccountId(ibq42d.a(""));
 				obj.q(ibq42d.a(""));
 				obj.j(ibq42d.a(""));
 				obj.n(ibq42d.a(""));
 				obj.l(ibq42d.a(""));
 				obj.v(ibq42d.a(""));
 				obj.z(ibq42d.a(""));
-				obj.b(false);
+				obj.SetIsPending(false);
 				((ibq42a5)obj).c(false);
 				((ibq42b)obj).d(false);
 				obj.r(ibq42d.a(""));
-				obj.b(ibq42d.a(""));
+				obj.SetPONumber(ibq42d.a(""));
 				obj.cx(ibq42d.a(""));
 				obj.aw(ibq42d.a(""));
 				// Same call the QBConnectionMode setter makes, with the enum's numeric value 0.
@@ -174,8 +174,8 @@ namespace nsoftware.IBizQB {
 				obj.m(ibq42d.a(""));
 				obj.o(ibq42d.a(""));
 				obj.i(ibq42d.a(""));
-				obj.c(ibq42d.a(""));
-				obj.f(ibq42d.a(""));
+				obj.SetTermsName(ibq42d.a(""));
+				obj.SetTermsId(ibq42d.a(""));
 				obj.u(ibq42d.a(""));
 			} catch (ibq42ez) {
 			}
@@ -375,7 +375,7 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public string ARAccountName {
             get {
-                string retval = ibq42d.a(obj.i());
+                string retval = ibq42d.a(obj.GetARAccountName());
 				return retval;
             }
             // Each property setter in this class passes the value to obj and converts an ibq42ez
@@ -383,7 +383,7 @@ namespace nsoftware.IBizQB {
             // that type.
             set {
 				try {
-					obj.a(ibq42d.a(value));
+					obj.SetARAccountName(ibq42d.a(value));
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}
@@ -399,12 +399,12 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public string ARAccountId {
             get {
-                string retval = ibq42d.a(obj.k());
+                string retval = ibq42d.a(obj.GetARAccountId());
 				return retval;
             }
             set {
 				try {
-					obj.d(ibq42d.a(value));
+					obj.SetARAccountId(ibq42d.a(value));
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}
@@ -766,12 +766,12 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public bool IsPending {
             get {
-                bool retval = obj.j();
+                bool retval = obj.GetIsPending();
 				return retval;
             }
             set {
 				try {
-					obj.b(value);
+					obj.SetIsPending(value);
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}
@@ -921,12 +921,12 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public string PONumber {
             get {
-                string retval = ibq42d.a(obj.f());
+                string retval = ibq42d.a(obj.GetPONumber());
 				return retval;
             }
             set {
 				try {
-					obj.b(ibq42d.a(value));
+					obj.SetPONumber(ibq42d.a(value));
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}
@@ -1333,12 +1333,12 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public string TermsName {
             get {
-                string retval = ibq42d.a(obj.g());
+                string retval = ibq42d.a(obj.GetTermsName());
 				return retval;
             }
             set {
 				try {
-					obj.c(ibq42d.a(value));
+					obj.SetTermsName(ibq42d.a(value));
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}
@@ -1354,12 +1354,12 @@ namespace nsoftware.IBizQB {
 		[Browsable(true)]
         public string TermsId {
             get {
-                string retval = ibq42d.a(obj.h());
+                string retval = ibq42d.a(obj.GetTermsId());
 				return retval;
             }
             set {
 				try {
-					obj.f(ibq42d.a(value));
+					obj.SetTermsId(ibq42d.a(value));
 				} catch (ibq42ez e) {
 					throw new IBizQBInvoiceException(e);
 				}

@@ -23,50 +23,50 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>ARAccountName.</summary>
-		public ibq42d i() {
+		public ibq42d GetARAccountName() {
 			return aes.b();
 		}
-		public void a(ibq42d value) {
+		public void SetARAccountName(ibq42d value) {
 			aes.a(value);
 		}
 
 		/// <summary>ARAccountId.</summary>
-		public ibq42d k() {
+		public ibq42d GetARAccountId() {
 			return aes.c();
 		}
-		public void d(ibq42d value) {
+		public void SetARAccountId(ibq42d value) {
 			aes.b(value);
 		}
 
 		/// <summary>PONumber.</summary>
-		public ibq42d f() {
+		public ibq42d GetPONumber() {
 			return aet.a();
 		}
-		public void b(ibq42d value) {
+		public void SetPONumber(ibq42d value) {
 			aet.b(value);
 		}
 
 		/// <summary>TermsName.</summary>
-		public ibq42d g() {
+		public ibq42d GetTermsName() {
 			return aeu.b();
 		}
-		public void c(ibq42d value) {
+		public void SetTermsName(ibq42d value) {
 			aeu.a(value);
 		}
 
 		/// <summary>TermsId.</summary>
-		public ibq42d h() {
+		public ibq42d GetTermsId() {
 			return aeu.c();
 		}
-		public void f(ibq42d value) {
+		public void SetTermsId(ibq42d value) {
 			aeu.b(value);
 		}
 
 		/// <summary>IsPending.</summary>
-		public bool j() {
+		public bool GetIsPending() {
 			return aev.a();
 		}
-		public void b(bool value) {
+		public void SetIsPending(bool value) {
 			aev.a(value);
 		}
 	}
