@@ -255,11 +255,11 @@ namespace nsoftware.IBizQB {
         obj.z(core.j2cs.ibq42d.a(""));
         // A core.ibq42ez from obj creation or from any of these calls is caught below. The
         // remaining calls are then skipped, and construction still continues to the licence check.
-        obj.a(false);
+        obj.SetIsManuallyClosed(false);
         ((core.ibq42a5)obj).c(false);
         obj.d(false);
         obj.r(core.j2cs.ibq42d.a(""));
-        obj.b(core.j2cs.ibq42d.a(""));
+        obj.SetPONumber(core.j2cs.ibq42d.a(""));
         obj.cx(core.j2cs.ibq42d.a(""));
         obj.aw(core.j2cs.ibq42d.a(""));
         obj.ar(0);
@@ -272,8 +272,8 @@ namespace nsoftware.IBizQB {
         obj.m(core.j2cs.ibq42d.a(""));
         obj.o(core.j2cs.ibq42d.a(""));
         obj.i(core.j2cs.ibq42d.a(""));
-        obj.c(core.j2cs.ibq42d.a(""));
-        obj.a(core.j2cs.ibq42d.a(""));
+        obj.SetTermsName(core.j2cs.ibq42d.a(""));
+        obj.SetTermsId(core.j2cs.ibq42d.a(""));
         obj.u(core.j2cs.ibq42d.a(""));
       }
       catch (core.ibq42ez) {
@@ -1048,7 +1048,7 @@ namespace nsoftware.IBizQB {
       // Amount, SalesTaxTotal and Subtotal have no setter. They can be read, but not set, through
       // this component.
       get {
-        int retval = obj.c();
+        int retval = obj.GetAmount();
         return retval;
       }
     }
@@ -1178,7 +1178,7 @@ namespace nsoftware.IBizQB {
     [Browsable(true),Description("Whether the sales order is fully invoiced."),Category("SalesOrder"),DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden),DefaultValue(false)]
     public bool IsFullyInvoiced {
       get {
-        bool retval = obj.d();
+        bool retval = obj.GetIsFullyInvoiced();
         return retval;
       }
     }
@@ -1189,12 +1189,12 @@ namespace nsoftware.IBizQB {
     [Browsable(true),Description("Whether the sales order is manually closed."),Category("SalesOrder"),DefaultValue(false)]
     public bool IsManuallyClosed {
       get {
-        bool retval = obj.g();
+        bool retval = obj.GetIsManuallyClosed();
         return retval;
       }
       set {
         try {
-          obj.a(value);
+          obj.SetIsManuallyClosed(value);
         }
         catch (core.ibq42ez e) {
           throw new IBizQBSalesorderException(e);
@@ -1500,12 +1500,12 @@ namespace nsoftware.IBizQB {
     [Browsable(true),Description("P.O. number."),Category("SalesOrder"),DefaultValue("")]
     public string PONumber {
       get {
-        string retval = core.j2cs.ibq42d.a(obj.b());
+        string retval = core.j2cs.ibq42d.a(obj.GetPONumber());
         return retval;
       }
       set {
         try {
-          obj.b(core.j2cs.ibq42d.a(value));
+          obj.SetPONumber(core.j2cs.ibq42d.a(value));
         }
         catch (core.ibq42ez e) {
           throw new IBizQBSalesorderException(e);
@@ -1855,12 +1855,12 @@ namespace nsoftware.IBizQB {
     [Browsable(true),Description("Reference to terms of payment."),Category("SalesOrder"),DefaultValue("")]
     public string TermsName {
       get {
-        string retval = core.j2cs.ibq42d.a(obj.f());
+        string retval = core.j2cs.ibq42d.a(obj.GetTermsName());
         return retval;
       }
       set {
         try {
-          obj.c(core.j2cs.ibq42d.a(value));
+          obj.SetTermsName(core.j2cs.ibq42d.a(value));
         }
         catch (core.ibq42ez e) {
           throw new IBizQBSalesorderException(e);
@@ -1874,12 +1874,12 @@ namespace nsoftware.IBizQB {
     [Browsable(true),Description("Reference to terms of payment."),Category("SalesOrder"),DefaultValue("")]
     public string TermsId {
       get {
-        string retval = core.j2cs.ibq42d.a(obj.e());
+        string retval = core.j2cs.ibq42d.a(obj.GetTermsId());
         return retval;
       }
       set {
         try {
-          obj.a(core.j2cs.ibq42d.a(value));
+          obj.SetTermsId(core.j2cs.ibq42d.a(value));
         }
         catch (core.ibq42ez e) {
           throw new IBizQBSalesorderException(e);

@@ -194,36 +194,36 @@ namespace nsoftware.core {
 			base.cu(version);
 		}
 
-		public void b(nsoftware.core.j2cs.ibq42d value) {
+		public void SetPONumber(nsoftware.core.j2cs.ibq42d value) {
 			am.b(value);
 		}
 
 		/// <summary>
-		/// a sets the Terms reference through an.b, and c sets it through an.a.
+		/// SetTermsId sets the Terms reference through an.b, and SetTermsName sets it through an.a.
 		/// </summary>
-		public void a(nsoftware.core.j2cs.ibq42d value) {
+		public void SetTermsId(nsoftware.core.j2cs.ibq42d value) {
 			an.b(value);
 		}
 
-		public void c(nsoftware.core.j2cs.ibq42d value) {
+		public void SetTermsName(nsoftware.core.j2cs.ibq42d value) {
 			an.a(value);
 		}
 
-		public void a(bool value) {
+		public void SetIsManuallyClosed(bool value) {
 			ak.b(value);
 		}
 
-		public nsoftware.core.j2cs.ibq42d b() {
+		public nsoftware.core.j2cs.ibq42d GetPONumber() {
 			nsoftware.core.j2cs.ibq42d result = am.a();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d e() {
+		public nsoftware.core.j2cs.ibq42d GetTermsId() {
 			nsoftware.core.j2cs.ibq42d result = an.c();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d f() {
+		public nsoftware.core.j2cs.ibq42d GetTermsName() {
 			nsoftware.core.j2cs.ibq42d result = an.b();
 			return result;
 		}
@@ -231,17 +231,17 @@ namespace nsoftware.core {
 		/// <summary>
 		/// TotalAmount as stored by the amount field, in an int.
 		/// </summary>
-		public int c() {
+		public int GetAmount() {
 			int result = ao.a();
 			return result;
 		}
 
-		public bool d() {
+		public bool GetIsFullyInvoiced() {
 			bool result = al.a();
 			return result;
 		}
 
-		public bool g() {
+		public bool GetIsManuallyClosed() {
 			bool result = ak.a();
 			return result;
 		}
