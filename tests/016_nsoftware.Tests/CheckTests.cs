@@ -25,23 +25,23 @@ namespace IBizQB.Tests {
 			Connect(check, company);
 			check.d(ibq42d.a("Paper Mill"));
 			check.b(ibq42d.a("Checking"));
-			check.m(ibq42d.a("2026-12-01"));
-			check.i(2);
-			check.h(0, ibq42d.a("Office Supplies"));
-			check.a(0, 1250);
-			check.f(0, ibq42d.a("paper"));
-			check.h(1, ibq42d.a("Postage"));
-			check.a(1, 500);
+			check.SetTransactionDate(ibq42d.a("2026-12-01"));
+			check.SetExpenseCount(2);
+			check.SetExpenseAccountName(0, ibq42d.a("Office Supplies"));
+			check.SetExpenseAmount(0, 1250);
+			check.SetExpenseMemo(0, ibq42d.a("paper"));
+			check.SetExpenseAccountName(1, ibq42d.a("Postage"));
+			check.SetExpenseAmount(1, 500);
 			check.dn();
 
 			ibq42b8 get = new ibq42b8(sink, sink);
 			Connect(get, company);
-			get.cv(check.o());
+			get.cv(check.GetRefId());
 			Assert.Equal(ibq42d.a(vendor.GetRefId()), ibq42d.a(get.e()));
-			Assert.Equal(2, get.m());
-			Assert.Equal("paper", ibq42d.a(get.e(0)));
-			Assert.Equal("Postage", ibq42d.a(get.c(1)));
-			Assert.Equal(500, get.g(1));
+			Assert.Equal(2, get.GetExpenseCount());
+			Assert.Equal("paper", ibq42d.a(get.GetExpenseMemo(0)));
+			Assert.Equal("Postage", ibq42d.a(get.GetExpenseAccountName(1)));
+			Assert.Equal(500, get.GetExpenseAmount(1));
 		}
 	}
 }

@@ -271,14 +271,14 @@ namespace nsoftware.IBizQB
 				obj.b(ibq42d.a(""));
 				obj.f(ibq42d.a(""));
 				obj.a(false);
-				obj.k(ibq42d.a(""));
+				obj.SetMemo(ibq42d.a(""));
 				obj.c(ibq42d.a(""));
 				obj.d(ibq42d.a(""));
 				obj.cx(ibq42d.a(""));
 				obj.aw(ibq42d.a(""));
 				obj.ar(0);
-				obj.i(ibq42d.a(""));
-				obj.m(ibq42d.a(""));
+				obj.SetRefNumber(ibq42d.a(""));
+				obj.SetTransactionDate(ibq42d.a(""));
 			}
 			catch (ibq42ez) { }
 
@@ -563,7 +563,7 @@ namespace nsoftware.IBizQB
 			// Read-only. Nothing in this class sets it directly.
 			get
 			{
-				int s = obj.l();
+				int s = obj.GetAmount();
 				return s;
 			}
 		}
@@ -590,14 +590,14 @@ namespace nsoftware.IBizQB
 				// The getter is not wrapped, so anything obj.m() throws reaches the caller
 				// unchanged. Every property getter follows this pattern; only setters, indexers
 				// and methods wrap.
-				int s = obj.m();
+				int s = obj.GetExpenseCount();
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.i(value);
+					obj.SetExpenseCount(value);
 				}
 				catch (ibq42ez e)
 				{
@@ -646,14 +646,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.j());
+				string s = ibq42d.a(obj.GetMemo());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.k(ibq42d.a(value));
+					obj.SetMemo(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -875,7 +875,7 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.o());
+				string s = ibq42d.a(obj.GetRefId());
 				// Read-only. There is no setter to supply this value.
 				return s;
 			}
@@ -889,14 +889,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.k());
+				string s = ibq42d.a(obj.GetRefNumber());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.i(ibq42d.a(value));
+					obj.SetRefNumber(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -964,14 +964,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.p());
+				string s = ibq42d.a(obj.GetTransactionDate());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.m(ibq42d.a(value));
+					obj.SetTransactionDate(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -1003,7 +1003,7 @@ namespace nsoftware.IBizQB
 					try {
 						// The cast selects the c(int) member as declared on ibq42di. Other getters
 						// cast to ibq42di or ibq42r in the same way.
-						return ibq42d.a(((ibq42di)obj).c(index));
+						return ibq42d.a(((ibq42di)obj).GetExpenseAccountName(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1015,7 +1015,7 @@ namespace nsoftware.IBizQB
 						// Index bounds are not checked here. Whatever obj does with an
 						// out-of-range index surfaces as IBizQBCheckException when it throws
 						// ibq42ez.
-						obj.h(index, ibq42d.a(value));
+						obj.SetExpenseAccountName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1038,7 +1038,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(((ibq42di)obj).a(index));
+						return ibq42d.a(((ibq42di)obj).GetExpenseAccountId(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1047,7 +1047,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.b(index, ibq42d.a(value));
+						obj.SetExpenseAccountId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1071,7 +1071,7 @@ namespace nsoftware.IBizQB
 				{
 					try {
 						// Amounts cross this boundary as int, with no conversion in this class.
-						return obj.g(index);
+						return obj.GetExpenseAmount(index);
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1080,7 +1080,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.a(index, value);
+						obj.SetExpenseAmount(index, value);
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1103,7 +1103,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(obj.j(index));
+						return ibq42d.a(obj.GetExpenseClassName(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1112,7 +1112,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.c(index, ibq42d.a(value));
+						obj.SetExpenseClassName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1135,7 +1135,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(((ibq42di)obj).d(index));
+						return ibq42d.a(((ibq42di)obj).GetExpenseClassId(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1144,7 +1144,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.a(index, ibq42d.a(value));
+						obj.SetExpenseClassId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1167,7 +1167,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(((ibq42di)obj).f(index));
+						return ibq42d.a(((ibq42di)obj).GetExpenseCustomerName(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1176,7 +1176,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.g(index, ibq42d.a(value));
+						obj.SetExpenseCustomerName(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1199,7 +1199,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(((ibq42di)obj).b(index));
+						return ibq42d.a(((ibq42di)obj).GetExpenseCustomerId(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1208,7 +1208,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.d(index, ibq42d.a(value));
+						obj.SetExpenseCustomerId(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1231,7 +1231,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(obj.e(index));
+						return ibq42d.a(obj.GetExpenseMemo(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1240,7 +1240,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.f(index, ibq42d.a(value));
+						obj.SetExpenseMemo(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1263,7 +1263,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						return ibq42d.a(obj.h(index));
+						return ibq42d.a(obj.GetExpenseBillableStatus(index));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);
@@ -1272,7 +1272,7 @@ namespace nsoftware.IBizQB
 				set
 				{
 					try {
-						obj.e(index, ibq42d.a(value));
+						obj.SetExpenseBillableStatus(index, ibq42d.a(value));
 					}
 					catch (ibq42ez e) {
 						throw new IBizQBCheckException(e);

@@ -37,7 +37,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the edit sequence.
 		/// </summary>
-		public ibq42d n()  {
+		public ibq42d GetEditSequence()  {
 			ibq42d cy = acl.a();
 			return cy;
 		}
@@ -45,7 +45,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the identifier.
 		/// </summary>
-		public ibq42d o()  {
+		public ibq42d GetRefId()  {
 			ibq42d cy = ach.a();
 			return cy;
 		}
@@ -53,7 +53,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the transaction date.
 		/// </summary>
-		public ibq42d p()  {
+		public ibq42d GetTransactionDate()  {
 			ibq42d cy = acm.a();
 			return cy;
 		}
@@ -61,7 +61,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the memo.
 		/// </summary>
-		public ibq42d j()  {
+		public ibq42d GetMemo()  {
 			ibq42d cy = acn.a();
 			return cy;
 		}
@@ -69,7 +69,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the reference number.
 		/// </summary>
-		public ibq42d k()  {
+		public ibq42d GetRefNumber()  {
 			ibq42d cy = acp.a();
 			return cy;
 		}
@@ -77,7 +77,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the amount.
 		/// </summary>
-		public int l()  {
+		public int GetAmount()  {
 			int cy = aco.a();
 			return cy;
 		}
@@ -86,7 +86,7 @@ namespace nsoftware.core {
 		/// Gets the count.
 		/// </summary>
 		/// <returns>The count.</returns>
-		public int m() {
+		public int GetExpenseCount() {
 			int cy = acq.p();
 			return cy;
 		}
@@ -94,7 +94,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the account reference.
 		/// </summary>
-		public ibq42d c(int A_0)  {
+		public ibq42d GetExpenseAccountName(int A_0)  {
 			ibq42d cy = acq.h(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
@@ -102,7 +102,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the amount.
 		/// </summary>
-		public int g(int A_0)  {
+		public int GetExpenseAmount(int A_0)  {
 			int cy = acq.d(A_0, ibq42d.a("Amount"));
 			return cy;
 		}
@@ -110,7 +110,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the memo.
 		/// </summary>
-		public ibq42d e(int A_0)  {
+		public ibq42d GetExpenseMemo(int A_0)  {
 			ibq42d cy = acq.e(A_0, ibq42d.a("Memo"));
 			return cy;
 		}
@@ -118,7 +118,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the customer reference.
 		/// </summary>
-		public ibq42d f(int A_0)  {
+		public ibq42d GetExpenseCustomerName(int A_0)  {
 			ibq42d cy = acq.h(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
@@ -128,7 +128,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
-		public ibq42d j(int A_0) {
+		public ibq42d GetExpenseClassName(int A_0) {
 			ibq42d cy = acq.h(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
@@ -136,7 +136,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the old account reference.
 		/// </summary>
-		public ibq42d a(int A_0)  {
+		public ibq42d GetExpenseAccountId(int A_0)  {
 			ibq42d cy = acq.b(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
@@ -144,7 +144,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the old customer reference.
 		/// </summary>
-		public ibq42d b(int A_0)  {
+		public ibq42d GetExpenseCustomerId(int A_0)  {
 			ibq42d cy = acq.b(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
@@ -154,7 +154,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
-		public ibq42d d(int A_0) {
+		public ibq42d GetExpenseClassId(int A_0) {
 			ibq42d cy = acq.b(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
@@ -164,7 +164,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index of the line.</param>
 		/// <returns>The billable status.</returns>
-		public ibq42d h(int A_0) {
+		public ibq42d GetExpenseBillableStatus(int A_0) {
 			ibq42d cy = acq.e(A_0, ibq42d.a("BillableStatus"));
 			return cy;
 		}
@@ -172,67 +172,67 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  the identifier.
 		/// </summary>
-		public void j(ibq42d A_0)  {
+		public void SetRefId(ibq42d A_0)  {
 			ach.bp(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the edit sequence.
 		/// </summary>
-		public void l(ibq42d A_0)  {
+		public void SetEditSequence(ibq42d A_0)  {
 			acl.bp(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the transaction date.
 		/// </summary>
-		public void m(ibq42d A_0)  {
+		public void SetTransactionDate(ibq42d A_0)  {
 			acm.b(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
-		public void k(ibq42d A_0)  {
+		public void SetMemo(ibq42d A_0)  {
 			acn.b(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the reference number.
 		/// </summary>
-		public void i(ibq42d A_0)  {
+		public void SetRefNumber(ibq42d A_0)  {
 			acp.b(A_0);
 		}
 
-		public void i(int A_0)  {
+		public void SetExpenseCount(int A_0)  {
 			acq.a(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
-		public void h(int A_0, ibq42d A_1)  {
+		public void SetExpenseAccountName(int A_0, ibq42d A_1)  {
 			acq.d(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the amount.
 		/// </summary>
-		public void a(int A_0, int A_1)  {
+		public void SetExpenseAmount(int A_0, int A_1)  {
 			acq.b(A_0, ibq42d.a("Amount"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
-		public void f(int A_0, ibq42d A_1)  {
+		public void SetExpenseMemo(int A_0, ibq42d A_1)  {
 			acq.a(A_0, ibq42d.a("Memo"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the customer reference.
 		/// </summary>
-		public void g(int A_0, ibq42d A_1)  {
+		public void SetExpenseCustomerName(int A_0, ibq42d A_1)  {
 			acq.d(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
@@ -241,21 +241,21 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
-		public void c(int A_0, ibq42d A_1) {
+		public void SetExpenseClassName(int A_0, ibq42d A_1) {
 			acq.d(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old account reference.
 		/// </summary>
-		public void b(int A_0, ibq42d A_1)  {
+		public void SetExpenseAccountId(int A_0, ibq42d A_1)  {
 			acq.f(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old customer reference.
 		/// </summary>
-		public void d(int A_0, ibq42d A_1)  {
+		public void SetExpenseCustomerId(int A_0, ibq42d A_1)  {
 			acq.f(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
@@ -264,7 +264,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
-		public void a(int A_0, ibq42d A_1) {
+		public void SetExpenseClassId(int A_0, ibq42d A_1) {
 			acq.f(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
@@ -273,7 +273,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index of the line.</param>
 		/// <param name="A_1">The billable status.</param>
-		public void e(int A_0, ibq42d A_1) {
+		public void SetExpenseBillableStatus(int A_0, ibq42d A_1) {
 			acq.a(A_0, ibq42d.a("BillableStatus"), A_1);
 		}
 

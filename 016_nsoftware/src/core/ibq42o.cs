@@ -59,7 +59,7 @@ namespace nsoftware.core
         override protected internal nsoftware.core.j2cs.ibq42d dm(int A_0)
         {
             nsoftware.core.j2cs.ibq42d s;
-            if (this.ax() == 0 && this.m() == 0)
+            if (this.ax() == 0 && this.GetExpenseCount() == 0)
             {
                 throw new ibq42cx(999, nsoftware.core.j2cs.ibq42d.a("You must include Items or Expenses in a Vendor Credit."));
             }
