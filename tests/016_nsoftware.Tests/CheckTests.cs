@@ -23,8 +23,8 @@ namespace IBizQB.Tests {
 
 			ibq42b8 check = new ibq42b8(sink, sink);
 			Connect(check, company);
-			check.d(ibq42d.a("Paper Mill"));
-			check.b(ibq42d.a("Checking"));
+			check.SetPayeeName(ibq42d.a("Paper Mill"));
+			check.SetAccountName(ibq42d.a("Checking"));
 			check.SetTransactionDate(ibq42d.a("2026-12-01"));
 			check.SetExpenseCount(2);
 			check.SetExpenseAccountName(0, ibq42d.a("Office Supplies"));
@@ -37,7 +37,7 @@ namespace IBizQB.Tests {
 			ibq42b8 get = new ibq42b8(sink, sink);
 			Connect(get, company);
 			get.cv(check.GetRefId());
-			Assert.Equal(ibq42d.a(vendor.GetRefId()), ibq42d.a(get.e()));
+			Assert.Equal(ibq42d.a(vendor.GetRefId()), ibq42d.a(get.GetPayeeId()));
 			Assert.Equal(2, get.GetExpenseCount());
 			Assert.Equal("paper", ibq42d.a(get.GetExpenseMemo(0)));
 			Assert.Equal("Postage", ibq42d.a(get.GetExpenseAccountName(1)));

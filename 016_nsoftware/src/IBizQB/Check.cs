@@ -262,18 +262,18 @@ namespace nsoftware.IBizQB
 				ItemBillableStatus = new ItemBillableStatusIndexer(obj);
 				
 				// initialize property defaults
-				obj.a(ibq42d.a(""));
+				obj.SetAccountId(ibq42d.a(""));
 				// Together with the call above, these are the same members the property setters
 				// use. They put AccountId, AccountName, Address, IsToBePrinted, Memo, PayeeId,
 				// PayeeName, QBResponseAggregate, QBConnectionString, QBConnectionMode, RefNumber
 				// and TransactionDate at the values in their DefaultValue attributes. QBRequestId
 				// and QBXMLVersion are not set here.
-				obj.b(ibq42d.a(""));
-				obj.f(ibq42d.a(""));
-				obj.a(false);
+				obj.SetAccountName(ibq42d.a(""));
+				obj.SetAddress(ibq42d.a(""));
+				obj.SetIsToBePrinted(false);
 				obj.SetMemo(ibq42d.a(""));
-				obj.c(ibq42d.a(""));
-				obj.d(ibq42d.a(""));
+				obj.SetPayeeId(ibq42d.a(""));
+				obj.SetPayeeName(ibq42d.a(""));
 				obj.cx(ibq42d.a(""));
 				obj.aw(ibq42d.a(""));
 				obj.ar(0);
@@ -487,7 +487,7 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.c());
+				string s = ibq42d.a(obj.GetAccountId());
 				return s;
 			}
 			set
@@ -496,7 +496,7 @@ namespace nsoftware.IBizQB
 				// indexer and method below wraps errors the same way.
 				try
 				{
-					obj.a(ibq42d.a(value));
+					obj.SetAccountId(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -513,14 +513,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.f());
+				string s = ibq42d.a(obj.GetAccountName());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.b(ibq42d.a(value));
+					obj.SetAccountName(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -537,14 +537,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.b());
+				string s = ibq42d.a(obj.GetAddress());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.f(ibq42d.a(value));
+					obj.SetAddress(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -622,14 +622,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				bool s = obj.g();
+				bool s = obj.GetIsToBePrinted();
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.a(value);
+					obj.SetIsToBePrinted(value);
 				}
 				catch (ibq42ez e)
 				{
@@ -670,14 +670,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.e());
+				string s = ibq42d.a(obj.GetPayeeId());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.c(ibq42d.a(value));
+					obj.SetPayeeId(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{
@@ -694,14 +694,14 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				string s = ibq42d.a(obj.d());
+				string s = ibq42d.a(obj.GetPayeeName());
 				return s;
 			}
 			set
 			{
 				try
 				{
-					obj.d(ibq42d.a(value));
+					obj.SetPayeeName(ibq42d.a(value));
 				}
 				catch (ibq42ez e)
 				{

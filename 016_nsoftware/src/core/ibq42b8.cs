@@ -83,7 +83,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the entity reference.
 		/// </summary>
-		public ibq42d d()  {
+		public ibq42d GetPayeeName()  {
 			ibq42d cy = s.b();
 			return cy;
 		}
@@ -91,14 +91,14 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  the entity reference.
 		/// </summary>
-		public void d(ibq42d A_0)  {
+		public void SetPayeeName(ibq42d A_0)  {
 			s.a(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the entity full name.
 		/// </summary>
-		public ibq42d e()  {
+		public ibq42d GetPayeeId()  {
 			ibq42d cy = s.c();
 			return cy;
 		}
@@ -106,14 +106,14 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  the entity full name.
 		/// </summary>
-		public void c(ibq42d A_0)  {
+		public void SetPayeeId(ibq42d A_0)  {
 			s.b(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account reference.
 		/// </summary>
-		public ibq42d f()  {
+		public ibq42d GetAccountName()  {
 			ibq42d cy = t.b();
 			return cy;
 		}
@@ -121,14 +121,14 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
-		public void b(ibq42d A_0)  {
+		public void SetAccountName(ibq42d A_0)  {
 			t.a(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account full name.
 		/// </summary>
-		public ibq42d c()  {
+		public ibq42d GetAccountId()  {
 			ibq42d cy = t.c();
 			return cy;
 		}
@@ -136,14 +136,14 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  the account full name.
 		/// </summary>
-		public void a(ibq42d A_0)  {
+		public void SetAccountId(ibq42d A_0)  {
 			t.b(A_0);
 		}
 
 		/// <summary>
 		/// Gets  address.
 		/// </summary>
-		public ibq42d b()  {
+		public ibq42d GetAddress()  {
 			ibq42d cy = u.c();
 			return cy;
 		}
@@ -151,14 +151,14 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  address.
 		/// </summary>
-		public void f(ibq42d A_0)  {
+		public void SetAddress(ibq42d A_0)  {
 			u.b(A_0);
 		}
 
 		/// <summary>
 		/// Gets  is to be printed.
 		/// </summary>
-		public bool g()  {
+		public bool GetIsToBePrinted()  {
 			bool cy = v.a();
 			return cy;
 		}
@@ -166,7 +166,7 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Sets  is to be printed.
 		/// </summary>
-		public void a(bool A_0)  {
+		public void SetIsToBePrinted(bool A_0)  {
 			v.b(A_0);
 		}
 	}
