@@ -19,15 +19,15 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42e8 search = new ibq42e8(sink, sink);
 			search.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
-			Assert.Equal(201, Assert.ThrowsAny<ibq42ez>(() => search.av()).a4());
+			Assert.Equal(201, Assert.ThrowsAny<ibq42ez>(() => search.Search()).a4());
 
-			search.h(12);
-			search.av();
-			Assert.Equal(2, search.t());
+			search.SetQueryType(12);
+			search.Search();
+			Assert.Equal(2, search.GetResultCount());
 			ibq42gw loaded = CustomerTests.Engine(company);
-			loaded.cx(search.d(1));
+			loaded.cx(search.GetResultAggregate(1));
 			Assert.Equal("Edsger Dijkstra", ibq42d.a(loaded.GetCustomerName()));
-			Assert.Equal(ibq42d.a(search.c(1)), ibq42d.a(loaded.GetRefId()));
+			Assert.Equal(ibq42d.a(search.GetResultId(1)), ibq42d.a(loaded.GetRefId()));
 		}
 	}
 }

@@ -109,35 +109,35 @@ namespace nsoftware.IBizQB {
               // strings, zero for the enums and balances, true for IncludeLineItems and false for
               // IncludeLinkedTxns. Keep the two in step, or the designer will serialise values it
               // thinks are non-default.
-              obj.g(ibq42d.a(""));
-              obj.g(0);
-              obj.h(ibq42d.a(""));
-              obj.b(true);
-              obj.a(false);
-              obj.f(0);
-              obj.e(0);
-              obj.o(ibq42d.a(""));
-              obj.t(ibq42d.a(""));
-              obj.f(ibq42d.a(""));
-              obj.n(ibq42d.a(""));
-              obj.i(ibq42d.a(""));
-              obj.l(ibq42d.a(""));
-              obj.d(ibq42d.a(""));
-              obj.k(0);
+              obj.SetAccountName(ibq42d.a(""));
+              obj.SetActiveStatus(0);
+              obj.SetEntityName(ibq42d.a(""));
+              obj.SetIncludeLineItems(true);
+              obj.SetIncludeLinkedTxns(false);
+              obj.SetItemType(0);
+              obj.SetMaxResults(0);
+              obj.SetModifiedDateEnd(ibq42d.a(""));
+              obj.SetModifiedDateStart(ibq42d.a(""));
+              obj.SetNameContains(ibq42d.a(""));
+              obj.SetNameEndsWith(ibq42d.a(""));
+              obj.SetNameRangeEnd(ibq42d.a(""));
+              obj.SetNameRangeStart(ibq42d.a(""));
+              obj.SetNameStartsWith(ibq42d.a(""));
+              obj.SetPaidStatus(0);
               obj.aw(ibq42d.a(""));
               obj.ar(0);
-              obj.h(0);
-              obj.m(ibq42d.a(""));
-              obj.p(ibq42d.a(""));
-              obj.u(ibq42d.a(""));
-              obj.v(ibq42d.a(""));
-              obj.x(ibq42d.a(""));
-              obj.r(ibq42d.a(""));
-              obj.k(ibq42d.a(""));
-              obj.i(0);
-              obj.b(0);
-              obj.c(ibq42d.a(""));
-              obj.j(ibq42d.a(""));
+              obj.SetQueryType(0);
+              obj.SetRefNumber(ibq42d.a(""));
+              obj.SetRefNumberContains(ibq42d.a(""));
+              obj.SetRefNumberEndsWith(ibq42d.a(""));
+              obj.SetRefNumberRangeEnd(ibq42d.a(""));
+              obj.SetRefNumberRangeStart(ibq42d.a(""));
+              obj.SetRefNumberStartsWith(ibq42d.a(""));
+              obj.SetSpecialQueryType(ibq42d.a(""));
+              obj.SetTotalBalanceMaximum(0);
+              obj.SetTotalBalanceMinimum(0);
+              obj.SetTransactionDateEnd(ibq42d.a(""));
+              obj.SetTransactionDateStart(ibq42d.a(""));
           } catch (ibq42ez) { }
           // The branches run in a fixed order of precedence: Mono first, then an explicit init
           // string, then a local request, then a web request at run time, and otherwise
@@ -253,13 +253,13 @@ namespace nsoftware.IBizQB {
                 // Every string crosses into the engine through ibq42d.a conversions in both
                 // directions. Setters wrap the engine's ibq42ez in IBizQBObjsearchException, so
                 // callers only ever see the public exception type.
-                string val = ibq42d.a(obj.ad()); 
+                string val = ibq42d.a(obj.GetAccountName()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.g(ibq42d.a(value));
+                    obj.SetAccountName(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -275,7 +275,7 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public ObjsearchActiveStatus ActiveStatus {
             get {
-                ObjsearchActiveStatus val = (ObjsearchActiveStatus)obj.ba();
+                ObjsearchActiveStatus val = (ObjsearchActiveStatus)obj.GetActiveStatus();
                 return val;
             }
             set {
@@ -283,7 +283,7 @@ namespace nsoftware.IBizQB {
                     // The enum is passed as its raw int. Values outside ObjsearchActiveStatus
                     // reach the engine unchecked, and any rejection shows up as
                     // IBizQBObjsearchException.
-                    obj.g((int)value);
+                    obj.SetActiveStatus((int)value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -302,13 +302,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string EntityName {
             get {
-                string val = ibq42d.a(obj.a4()); 
+                string val = ibq42d.a(obj.GetEntityName()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.h(ibq42d.a(value));
+                    obj.SetEntityName(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -324,12 +324,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public bool IncludeLineItems {
             get {
-                bool val = obj.n();
+                bool val = obj.GetIncludeLineItems();
                 return val;
             }
             set {
                 try {
-                    obj.b(value);
+                    obj.SetIncludeLineItems(value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -345,12 +345,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public bool IncludeLinkedTxns {
             get {
-                bool val = obj.ai();
+                bool val = obj.GetIncludeLinkedTxns();
                 return val;
             }
             set {
                 try {
-                    obj.a(value);
+                    obj.SetIncludeLinkedTxns(value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -366,12 +366,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public ObjsearchItemTypes ItemType {
             get {
-                ObjsearchItemTypes val = (ObjsearchItemTypes)obj.bc();
+                ObjsearchItemTypes val = (ObjsearchItemTypes)obj.GetItemType();
                 return val;
             }
             set {
                 try {
-                    obj.f((int)value);
+                    obj.SetItemType((int)value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -389,12 +389,12 @@ namespace nsoftware.IBizQB {
             // The default of zero matches the constructor's obj.e(0). The meaning of zero is
             // decided by the engine.
             get {
-                int val = obj.al();
+                int val = obj.GetMaxResults();
                 return val;
             }
             set {
                 try {
-                    obj.e(value);
+                    obj.SetMaxResults(value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -413,13 +413,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string ModifiedDateEnd {
             get {
-                string val = ibq42d.a(obj.a2()); 
+                string val = ibq42d.a(obj.GetModifiedDateEnd()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.o(ibq42d.a(value));
+                    obj.SetModifiedDateEnd(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -438,13 +438,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string ModifiedDateStart {
             get {
-                string val = ibq42d.a(obj.bf()); 
+                string val = ibq42d.a(obj.GetModifiedDateStart()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.t(ibq42d.a(value));
+                    obj.SetModifiedDateStart(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -463,13 +463,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string NameContains {
             get {
-                string val = ibq42d.a(obj.bg()); 
+                string val = ibq42d.a(obj.GetNameContains()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.f(ibq42d.a(value));
+                    obj.SetNameContains(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -488,13 +488,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string NameEndsWith {
             get {
-                string val = ibq42d.a(obj.k()); 
+                string val = ibq42d.a(obj.GetNameEndsWith()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.n(ibq42d.a(value));
+                    obj.SetNameEndsWith(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -513,13 +513,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string NameRangeEnd {
             get {
-                string val = ibq42d.a(obj.be()); 
+                string val = ibq42d.a(obj.GetNameRangeEnd()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.i(ibq42d.a(value));
+                    obj.SetNameRangeEnd(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -538,13 +538,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string NameRangeStart {
             get {
-                string val = ibq42d.a(obj.bi()); 
+                string val = ibq42d.a(obj.GetNameRangeStart()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.l(ibq42d.a(value));
+                    obj.SetNameRangeStart(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -563,13 +563,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string NameStartsWith {
             get {
-                string val = ibq42d.a(obj.bb()); 
+                string val = ibq42d.a(obj.GetNameStartsWith()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.d(ibq42d.a(value));
+                    obj.SetNameStartsWith(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -585,12 +585,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public ObjsearchPaidStatus PaidStatus {
             get {
-                ObjsearchPaidStatus val = (ObjsearchPaidStatus)obj.o();
+                ObjsearchPaidStatus val = (ObjsearchPaidStatus)obj.GetPaidStatus();
                 return val;
             }
             set {
                 try {
-                    obj.k((int)value);
+                    obj.SetPaidStatus((int)value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -728,12 +728,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public ObjsearchQueryTypes QueryType {
             get {
-                ObjsearchQueryTypes val = (ObjsearchQueryTypes)obj.w();
+                ObjsearchQueryTypes val = (ObjsearchQueryTypes)obj.GetQueryType();
                 return val;
             }
             set {
                 try {
-                    obj.h((int)value);
+                    obj.SetQueryType((int)value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -752,13 +752,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumber {
             get {
-                string val = ibq42d.a(obj.aj()); 
+                string val = ibq42d.a(obj.GetRefNumber()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.m(ibq42d.a(value));
+                    obj.SetRefNumber(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -777,13 +777,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumberContains {
             get {
-                string val = ibq42d.a(obj.p()); 
+                string val = ibq42d.a(obj.GetRefNumberContains()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.p(ibq42d.a(value));
+                    obj.SetRefNumberContains(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -802,13 +802,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumberEndsWith {
             get {
-                string val = ibq42d.a(obj.@as()); 
+                string val = ibq42d.a(obj.GetRefNumberEndsWith()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.u(ibq42d.a(value));
+                    obj.SetRefNumberEndsWith(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -827,13 +827,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumberRangeEnd {
             get {
-                string val = ibq42d.a(obj.s()); 
+                string val = ibq42d.a(obj.GetRefNumberRangeEnd()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.v(ibq42d.a(value));
+                    obj.SetRefNumberRangeEnd(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -852,13 +852,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumberRangeStart {
             get {
-                string val = ibq42d.a(obj.a1()); 
+                string val = ibq42d.a(obj.GetRefNumberRangeStart()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.x(ibq42d.a(value));
+                    obj.SetRefNumberRangeStart(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -877,13 +877,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string RefNumberStartsWith {
             get {
-                string val = ibq42d.a(obj.ab()); 
+                string val = ibq42d.a(obj.GetRefNumberStartsWith()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.r(ibq42d.a(value));
+                    obj.SetRefNumberStartsWith(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -905,7 +905,7 @@ namespace nsoftware.IBizQB {
             // This property is read-only and is updated by the engine as Search and GetNextResults
             // run.
             get {
-                int val = obj.a8();
+                int val = obj.GetRemainingResults();
                 return val;
             }
         }
@@ -939,7 +939,7 @@ namespace nsoftware.IBizQB {
             // example, after a search returning 3 results, indexes 0 to 2 apply. Bounds are
             // checked by the engine.
             get {
-                int val = obj.t();
+                int val = obj.GetResultCount();
                 return val;
             }
         }
@@ -969,13 +969,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string SpecialQueryType {
             get {
-                string val = ibq42d.a(obj.ag()); 
+                string val = ibq42d.a(obj.GetSpecialQueryType()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.k(ibq42d.a(value));
+                    obj.SetSpecialQueryType(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -996,12 +996,12 @@ namespace nsoftware.IBizQB {
             // Balances are whole ints here, so fractional amounts cannot be expressed through this
             // property.
             get {
-                int val = obj.m();
+                int val = obj.GetTotalBalanceMaximum();
                 return val;
             }
             set {
                 try {
-                    obj.i(value);
+                    obj.SetTotalBalanceMaximum(value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -1020,12 +1020,12 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public int TotalBalanceMinimum {
             get {
-                int val = obj.ap();
+                int val = obj.GetTotalBalanceMinimum();
                 return val;
             }
             set {
                 try {
-                    obj.b(value);
+                    obj.SetTotalBalanceMinimum(value);
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -1044,13 +1044,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string TransactionDateEnd {
             get {
-                string val = ibq42d.a(obj.l()); 
+                string val = ibq42d.a(obj.GetTransactionDateEnd()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.c(ibq42d.a(value));
+                    obj.SetTransactionDateEnd(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -1069,13 +1069,13 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         public string TransactionDateStart {
             get {
-                string val = ibq42d.a(obj.q()); 
+                string val = ibq42d.a(obj.GetTransactionDateStart()); 
                 return val;
             }
 
             set {
                 try {
-                    obj.j(ibq42d.a(value));
+                    obj.SetTransactionDateStart(ibq42d.a(value));
                 } catch (ibq42ez e) {
                     throw new IBizQBObjsearchException(e);
                 }
@@ -1108,7 +1108,7 @@ namespace nsoftware.IBizQB {
         /// </summary>
         public void GetNextResults() {
             try {
-                obj.r();
+                obj.GetNextResults();
             } catch (ibq42ez e) {
                 throw new IBizQBObjsearchException(e);
             }
@@ -1144,7 +1144,7 @@ namespace nsoftware.IBizQB {
         /// </summary>
         public void Search() {
             try {
-                obj.av();
+                obj.Search();
             } catch (ibq42ez e) {
                 throw new IBizQBObjsearchException(e);
             }
@@ -1247,7 +1247,7 @@ namespace nsoftware.IBizQB {
             public string this[int index] {
                 get {
                     try {
-                        return ibq42d.a(this.obj.d(index));
+                        return ibq42d.a(this.obj.GetResultAggregate(index));
                     } catch (ibq42ez e) {
                         throw new IBizQBObjsearchException(e);
                     }
@@ -1274,7 +1274,7 @@ namespace nsoftware.IBizQB {
             public string this[int index] {
                 get {
                     try {
-                        return ibq42d.a(this.obj.c(index));
+                        return ibq42d.a(this.obj.GetResultId(index));
                     } catch (ibq42ez e) {
                         throw new IBizQBObjsearchException(e);
                     }

@@ -144,42 +144,42 @@ namespace nsoftware.core {
 	}
 
 	//methods
-	public void m(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumber(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumber = A_0;
 	}
 
-	public void a(bool A_0) {
+	public void SetIncludeLinkedTxns(bool A_0) {
 		includeLinkedTxns = A_0;
 	}
 
-	public void b(bool A_0) {
+	public void SetIncludeLineItems(bool A_0) {
 		includeLineItems = A_0;
 	}
 
-	public nsoftware.core.j2cs.ibq42d aj() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumber() {
 		nsoftware.core.j2cs.ibq42d result = refNumber;
 		return result;
 	}
 
-	public bool ai() {
+	public bool GetIncludeLinkedTxns() {
 		bool result = includeLinkedTxns;
 		return result;
 	}
 
-	public bool n() {
+	public bool GetIncludeLineItems() {
 		bool result = includeLineItems;
 		return result;
 	}
 
-	public void h(int A_0) {
+	public void SetQueryType(int A_0) {
 		ant = A_0;
 	}
 
-	public void e(int A_0) {
+	public void SetMaxResults(int A_0) {
 		maxResults = A_0;
 	}
 
-	public void t(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetModifiedDateStart(nsoftware.core.j2cs.ibq42d A_0) {
 		if ((((A_0.b() == 19) && (A_0.b(10) == 'T')))) {
 			modifiedDateStart = A_0;
 		}
@@ -188,7 +188,7 @@ namespace nsoftware.core {
 		}
 	}
 
-	public void o(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetModifiedDateEnd(nsoftware.core.j2cs.ibq42d A_0) {
 		if ((((A_0.b() == 19) && (A_0.b(10) == 'T')))) {
 			modifiedDateEnd = A_0;
 		}
@@ -197,15 +197,15 @@ namespace nsoftware.core {
 		}
 	}
 
-	public void c(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetTransactionDateEnd(nsoftware.core.j2cs.ibq42d A_0) {
 		txnDateEnd = formatDate(A_0);
 	}
 
-	public void j(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetTransactionDateStart(nsoftware.core.j2cs.ibq42d A_0) {
 		txnDateStart = formatDate(A_0);
 	}
 
-	public void g(int A_0) {
+	public void SetActiveStatus(int A_0) {
 		if ((((A_0 < 0) || (A_0 > 3)))) {
 			throw new ibq42cx(104,nsoftware.core.j2cs.ibq42d.a("Illegal value for ActiveStatus"));
 		}
@@ -213,69 +213,69 @@ namespace nsoftware.core {
 		activeStatus = A_0;
 	}
 
-	public void l(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetNameRangeStart(nsoftware.core.j2cs.ibq42d A_0) {
 		nameRangeStart = A_0;
 	}
 
-	public void i(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetNameRangeEnd(nsoftware.core.j2cs.ibq42d A_0) {
 		nameRangeEnd = A_0;
 	}
 
-	public void f(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetNameContains(nsoftware.core.j2cs.ibq42d A_0) {
 		nameContains = A_0;
 	}
 
-	public void d(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetNameStartsWith(nsoftware.core.j2cs.ibq42d A_0) {
 		nameStartsWith = A_0;
 	}
 
-	public void n(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetNameEndsWith(nsoftware.core.j2cs.ibq42d A_0) {
 		nameEndsWith = A_0;
 	}
 
-	public void b(int A_0) {
+	public void SetTotalBalanceMinimum(int A_0) {
 		totalBalanceMin = A_0;
 	}
 
-	public void i(int A_0) {
+	public void SetTotalBalanceMaximum(int A_0) {
 		totalBalanceMax = A_0;
 	}
 
-	public void x(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumberRangeStart(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumberRangeStart = A_0;
 	}
 
-	public void v(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumberRangeEnd(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumberRangeEnd = A_0;
 	}
 
-	public void p(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumberContains(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumberContains = A_0;
 	}
 
-	public void r(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumberStartsWith(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumberStartsWith = A_0;
 	}
 
-	public void u(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetRefNumberEndsWith(nsoftware.core.j2cs.ibq42d A_0) {
 		refNumberEndsWith = A_0;
 	}
 
-	public void h(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetEntityName(nsoftware.core.j2cs.ibq42d A_0) {
 		entityId = nsoftware.core.j2cs.ibq42d.a("");
 		entityName = A_0;
 	}
 
-	public void s(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetEntityId(nsoftware.core.j2cs.ibq42d A_0) {
 		entityName = nsoftware.core.j2cs.ibq42d.a("");
 		entityId = A_0;
 	}
 
-	public void g(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetAccountName(nsoftware.core.j2cs.ibq42d A_0) {
 		accountName = A_0;
 	}
 
-	public void k(int A_0) {
+	public void SetPaidStatus(int A_0) {
 		if ((((A_0 < 0) || (A_0 > 3)))) {
 			throw new ibq42cx(104,nsoftware.core.j2cs.ibq42d.a("Illegal value for PaidStatus"));
 		}
@@ -283,11 +283,11 @@ namespace nsoftware.core {
 		paidStatus = A_0;
 	}
 
-	public void k(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetSpecialQueryType(nsoftware.core.j2cs.ibq42d A_0) {
 		otherQuery = A_0;
 	}
 
-	public void f(int A_0) {
+	public void SetItemType(int A_0) {
 		if ((((A_0 < 0) || (A_0 >= au)))) {
 			throw new ibq42cx(104,nsoftware.core.j2cs.ibq42d.a("Illegal value for ItemType."));
 		}
@@ -295,137 +295,137 @@ namespace nsoftware.core {
 		itemType = A_0;
 	}
 
-	public int w() {
+	public int GetQueryType() {
 		int result = ant;
 		return result;
 	}
 
-	public int al() {
+	public int GetMaxResults() {
 		int result = maxResults;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d bf() {
+	public nsoftware.core.j2cs.ibq42d GetModifiedDateStart() {
 		nsoftware.core.j2cs.ibq42d result = modifiedDateStart;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d a2() {
+	public nsoftware.core.j2cs.ibq42d GetModifiedDateEnd() {
 		nsoftware.core.j2cs.ibq42d result = modifiedDateEnd;
 		return result;
 	}
 
-	public int ba() {
+	public int GetActiveStatus() {
 		int result = activeStatus;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d bi() {
+	public nsoftware.core.j2cs.ibq42d GetNameRangeStart() {
 		nsoftware.core.j2cs.ibq42d result = nameRangeStart;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d be() {
+	public nsoftware.core.j2cs.ibq42d GetNameRangeEnd() {
 		nsoftware.core.j2cs.ibq42d result = nameRangeEnd;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d bg() {
+	public nsoftware.core.j2cs.ibq42d GetNameContains() {
 		nsoftware.core.j2cs.ibq42d result = nameContains;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d bb() {
+	public nsoftware.core.j2cs.ibq42d GetNameStartsWith() {
 		nsoftware.core.j2cs.ibq42d result = nameStartsWith;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d k() {
+	public nsoftware.core.j2cs.ibq42d GetNameEndsWith() {
 		nsoftware.core.j2cs.ibq42d result = nameEndsWith;
 		return result;
 	}
 
-	public int ap() {
+	public int GetTotalBalanceMinimum() {
 		int result = totalBalanceMin;
 		return result;
 	}
 
-	public int m() {
+	public int GetTotalBalanceMaximum() {
 		int result = totalBalanceMax;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d q() {
+	public nsoftware.core.j2cs.ibq42d GetTransactionDateStart() {
 		nsoftware.core.j2cs.ibq42d result = txnDateStart;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d l() {
+	public nsoftware.core.j2cs.ibq42d GetTransactionDateEnd() {
 		nsoftware.core.j2cs.ibq42d result = txnDateEnd;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d a1() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumberRangeStart() {
 		nsoftware.core.j2cs.ibq42d result = refNumberRangeStart;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d s() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumberRangeEnd() {
 		nsoftware.core.j2cs.ibq42d result = refNumberRangeEnd;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d p() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumberContains() {
 		nsoftware.core.j2cs.ibq42d result = refNumberContains;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d ab() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumberStartsWith() {
 		nsoftware.core.j2cs.ibq42d result = refNumberStartsWith;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d @as() {
+	public nsoftware.core.j2cs.ibq42d GetRefNumberEndsWith() {
 		nsoftware.core.j2cs.ibq42d result = refNumberEndsWith;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d a4() {
+	public nsoftware.core.j2cs.ibq42d GetEntityName() {
 		nsoftware.core.j2cs.ibq42d result = entityName;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d z() {
+	public nsoftware.core.j2cs.ibq42d GetEntityId() {
 		nsoftware.core.j2cs.ibq42d result = entityId;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d ad() {
+	public nsoftware.core.j2cs.ibq42d GetAccountName() {
 		nsoftware.core.j2cs.ibq42d result = accountName;
 		return result;
 	}
 
-	public int o() {
+	public int GetPaidStatus() {
 		int result = paidStatus;
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d ag() {
+	public nsoftware.core.j2cs.ibq42d GetSpecialQueryType() {
 		nsoftware.core.j2cs.ibq42d result = otherQuery;
 		return result;
 	}
 
-	public int bc() {
+	public int GetItemType() {
 		int result = itemType;
 		return result;
 	}
 
-	public int t() {
+	public int GetResultCount() {
 		int result = br == null?0:br.d();
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d c(int index) {
+	public nsoftware.core.j2cs.ibq42d GetResultId(int index) {
 		if ((br == null)) {
 			throw new ibq42cx(302,nsoftware.core.j2cs.ibq42d.a("Array index out of bounds."));
 		}
@@ -438,7 +438,7 @@ namespace nsoftware.core {
 		return result;
 	}
 
-	public nsoftware.core.j2cs.ibq42d d(int index) {
+	public nsoftware.core.j2cs.ibq42d GetResultAggregate(int index) {
 		if ((br == null)) {
 			throw new ibq42cx(302,nsoftware.core.j2cs.ibq42d.a("Array index out of bounds."));
 		}
@@ -534,7 +534,7 @@ namespace nsoftware.core {
 		remainingCount = 0;
 		nsoftware.core.j2cs.ibq42d result = bs();
 		result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("<"),getRequestElementName()));
-		if ((((ar(nsoftware.core.j2cs.ibq42d.a("5.0"))) && (iterateResults) && (al() > 0)))) {
+		if ((((ar(nsoftware.core.j2cs.ibq42d.a("5.0"))) && (iterateResults) && (GetMaxResults() > 0)))) {
 			result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a(" iterator=\"Start\""));
 		}
 
@@ -558,7 +558,7 @@ namespace nsoftware.core {
 		return result;
 	}
 
-	public void av() {
+	public void Search() {
 		nsoftware.core.j2cs.ibq42d vXml = bh();
 		nsoftware.core.j2cs.ibq42d vResponse = ax(vXml);
 		@as(nsoftware.core.j2cs.ibq42d.a("Parsing XML Response."));
@@ -885,7 +885,7 @@ namespace nsoftware.core {
 			result = nsoftware.core.j2cs.ibq42d.a(result, ibq42i.b(refNumber));
 			result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a(((refNumberCaseSensitive)?"</RefNumberCaseSensitive>":"</RefNumber>")));
 			if ((!bx())) {
-				result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>" + ((n())?"true":"false") + "</IncludeLineItems>"));
+				result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>" + ((GetIncludeLineItems())?"true":"false") + "</IncludeLineItems>"));
 			}
 
 			if ((includeLinkedTxns)) {
@@ -960,7 +960,7 @@ namespace nsoftware.core {
 			}
 
 			if ((!bx())) {
-				result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>" + ((n())?"true":"false") + "</IncludeLineItems>"));
+				result = nsoftware.core.j2cs.ibq42d.a(result, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>" + ((GetIncludeLineItems())?"true":"false") + "</IncludeLineItems>"));
 			}
 
 			if ((includeLinkedTxns)) {
@@ -984,8 +984,8 @@ namespace nsoftware.core {
         
         bq = qbParser.e;
         br = qbParser.d;        
-        q(qbParser.n);
-        j(qbParser.o);
+        SetIteratorId(qbParser.n);
+        SetRemainingResults(qbParser.o);
 	}
 
 	protected internal override nsoftware.core.j2cs.ibq42d dw(ibq42bg A_0) {
@@ -1006,10 +1006,10 @@ namespace nsoftware.core {
 		}
 		else if ((A_0.a(nsoftware.core.j2cs.ibq42d.a("EntityID")))) {
 			if ((!A_0.a())) {
-				s(A_0.b());
+				SetEntityId(A_0.b());
 			}
 			else {
-				return z();
+				return GetEntityId();
 			}
 
 		}
@@ -1024,10 +1024,10 @@ namespace nsoftware.core {
 		}
 		else if ((A_0.a(nsoftware.core.j2cs.ibq42d.a("IteratorId")))) {
 			if ((!A_0.a())) {
-				q(A_0.b());
+				SetIteratorId(A_0.b());
 			}
 			else {
-				return az();
+				return GetIteratorId();
 			}
 
 		}
@@ -1045,30 +1045,30 @@ namespace nsoftware.core {
 		return nsoftware.core.j2cs.ibq42d.a("");
 	}
 
-	public void q(nsoftware.core.j2cs.ibq42d A_0) {
+	public void SetIteratorId(nsoftware.core.j2cs.ibq42d A_0) {
 		iteratorId = A_0;
 	}
 
-	public void j(int A_0) {
+	public void SetRemainingResults(int A_0) {
 		remainingCount = A_0;
 	}
 
-	public nsoftware.core.j2cs.ibq42d az() {
+	public nsoftware.core.j2cs.ibq42d GetIteratorId() {
 		nsoftware.core.j2cs.ibq42d result = iteratorId;
 		return result;
 	}
 
-	public int a8() {
+	public int GetRemainingResults() {
 		int result = remainingCount;
 		return result;
 	}
 
-	public void r() {
+	public void GetNextResults() {
 		if ((cb.l().c("")) && (zu.c(""))) {
 			throw new ibq42cx(999,nsoftware.core.j2cs.ibq42d.a("You must open a persistant connection before calling this method."));
 		}
 
-		if ((a8() <= 0)) {
+		if ((GetRemainingResults() <= 0)) {
 			throw new ibq42cx(201,nsoftware.core.j2cs.ibq42d.a("No results left to retrieve."));
 		}
 
@@ -1091,14 +1091,14 @@ namespace nsoftware.core {
 		nsoftware.core.j2cs.ibq42d vReq = bs();
 		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("<"),getRequestElementName()));
 		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(" iterator=\"Continue\" iteratorID=\""));
-		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(az(),nsoftware.core.j2cs.ibq42d.a("\">")));
-		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(("<MaxReturned>" + al()) + ("</MaxReturned>")));
+		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(GetIteratorId(),nsoftware.core.j2cs.ibq42d.a("\">")));
+		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(("<MaxReturned>" + GetMaxResults()) + ("</MaxReturned>")));
 		if ((bd())) {
-			if ((!bx()) && (n())) {
+			if ((!bx()) && (GetIncludeLineItems())) {
 				vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>true</IncludeLineItems>"));
 			}
 
-			if ((ai())) {
+			if ((GetIncludeLinkedTxns())) {
 				vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a("<IncludeLinkedTxns>true</IncludeLinkedTxns>"));
 			}
 		}
