@@ -81,8 +81,8 @@ namespace nsoftware.IBizQB {
                 ResultObjName = new ResultObjNameIndexer(obj);
                 // The inner object is seeded with empty strings and a zero mode before any
                 // property is read. This keeps the getters from returning unset values.
-                obj.g(j2cs.ibq42d.a(""));
-                obj.c(j2cs.ibq42d.a(""));
+                obj.SetObjectName(j2cs.ibq42d.a(""));
+                obj.SetObjectType(j2cs.ibq42d.a(""));
                 obj.cx(j2cs.ibq42d.a(""));
                 obj.aw(j2cs.ibq42d.a(""));
                 obj.ar(0);
@@ -236,9 +236,9 @@ namespace nsoftware.IBizQB {
         [DefaultValueAttribute("")]
         [BrowsableAttribute(true)]
         public string ObjectName {
-            get { return j2cs.ibq42d.a(obj.e()); }
+            get { return j2cs.ibq42d.a(obj.GetObjectName()); }
             set {
-                try { obj.g(j2cs.ibq42d.a(value)); }
+                try { obj.SetObjectName(j2cs.ibq42d.a(value)); }
                 catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
             }
         }
@@ -249,9 +249,9 @@ namespace nsoftware.IBizQB {
         [DefaultValueAttribute("")]
         [BrowsableAttribute(true)]
         public string ObjectType {
-            get { return j2cs.ibq42d.a(obj.b()); }
+            get { return j2cs.ibq42d.a(obj.GetObjectType()); }
             set {
-                try { obj.c(j2cs.ibq42d.a(value)); }
+                try { obj.SetObjectType(j2cs.ibq42d.a(value)); }
                 catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
             }
         }
@@ -371,7 +371,7 @@ namespace nsoftware.IBizQB {
             /// IBizQBQbobjectException.
             /// </summary>
             public string this[int index] {
-                get { try { return j2cs.ibq42d.a(obj.a(index)); }
+                get { try { return j2cs.ibq42d.a(obj.GetResultAggregate(index)); }
                     catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }}
             }
         }
@@ -383,7 +383,7 @@ namespace nsoftware.IBizQB {
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [BrowsableAttribute(false)]
         public int ResultCount {
-            get { return obj.d(); }
+            get { return obj.GetResultCount(); }
         }
 
         private ResultObjNameIndexer _ResultObjName;
@@ -401,7 +401,7 @@ namespace nsoftware.IBizQB {
             /// Same as ResultAggregate, but reads obj.b. Valid indexes follow ResultCount.
             /// </summary>
             public string this[int index] {
-                get { try { return j2cs.ibq42d.a(obj.b(index)); }
+                get { try { return j2cs.ibq42d.a(obj.GetResultObjName(index)); }
                     catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }}
             }
         }
@@ -464,7 +464,7 @@ namespace nsoftware.IBizQB {
         }
 
         public void AddProperty(string propertyName, string propertyValue) {
-            try { obj.a(j2cs.ibq42d.a(propertyName), j2cs.ibq42d.a(propertyValue));}
+            try { obj.AddProperty(j2cs.ibq42d.a(propertyName), j2cs.ibq42d.a(propertyValue));}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
@@ -484,17 +484,17 @@ namespace nsoftware.IBizQB {
         }
 
         public void GetByName(string fullName) {
-            try { obj.h(j2cs.ibq42d.a(fullName));}
+            try { obj.GetByName(j2cs.ibq42d.a(fullName));}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
         public string GetProperty(string propertyName) {
-            try { return j2cs.ibq42d.a(obj.f(j2cs.ibq42d.a(propertyName)));}
+            try { return j2cs.ibq42d.a(obj.GetProperty(j2cs.ibq42d.a(propertyName)));}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
         public void ProcessQueue() {
-            try { obj.i();}
+            try { obj.ProcessQueue();}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
@@ -512,7 +512,7 @@ namespace nsoftware.IBizQB {
 
         /// <summary>Append the specified aggregate to the request queue within the given element.</summary>
         public void Queue(string aggregate) {
-            try { obj.d(j2cs.ibq42d.a(aggregate));}
+            try { obj.Queue(j2cs.ibq42d.a(aggregate));}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
@@ -523,12 +523,12 @@ namespace nsoftware.IBizQB {
 
         /// <summary>Clear the request queue.</summary>
         public void ResetQueue() {
-            try { obj.c();}
+            try { obj.ResetQueue();}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 
         public string SendRawXML(string XMLString) {
-            try { return j2cs.ibq42d.a(obj.b(j2cs.ibq42d.a(XMLString)));}
+            try { return j2cs.ibq42d.a(obj.SendRawXML(j2cs.ibq42d.a(XMLString)));}
             catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
         }
 

@@ -17,12 +17,12 @@ internal class ibq42ag : ibq42a7 {
         return result;
     }
 
-    internal nsoftware.core.j2cs.ibq42d h() {
+    internal nsoftware.core.j2cs.ibq42d FullNameQueryStart() {
         nsoftware.core.j2cs.ibq42d result = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("<"), objectName), nsoftware.core.j2cs.ibq42d.a("QueryRq><FullName>"));
         return result;
     }
 
-    internal nsoftware.core.j2cs.ibq42d f() {
+    internal nsoftware.core.j2cs.ibq42d FullNameQueryEnd() {
         nsoftware.core.j2cs.ibq42d result = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a("</FullName></"), objectName), nsoftware.core.j2cs.ibq42d.a("QueryRq>"));
         return result;
     }
@@ -47,21 +47,21 @@ internal class ibq42ag : ibq42a7 {
         d0();
     }
 
-    public nsoftware.core.j2cs.ibq42d e() {
+    public nsoftware.core.j2cs.ibq42d GetObjectName() {
         nsoftware.core.j2cs.ibq42d result = objectName;
         return result;
     }
 
-    public void g(nsoftware.core.j2cs.ibq42d value) {
+    public void SetObjectName(nsoftware.core.j2cs.ibq42d value) {
         objectName = value;
     }
 
-    public nsoftware.core.j2cs.ibq42d b() {
+    public nsoftware.core.j2cs.ibq42d GetObjectType() {
         nsoftware.core.j2cs.ibq42d result = objectType;
         return result;
     }
 
-    public void c(nsoftware.core.j2cs.ibq42d value) {
+    public void SetObjectType(nsoftware.core.j2cs.ibq42d value) {
         objectType = value;
     }
 
@@ -79,12 +79,12 @@ internal class ibq42ag : ibq42a7 {
         fieldValues = new nsoftware.core.j2cs.ibq42v();
     }
 
-    public void a(nsoftware.core.j2cs.ibq42d name, nsoftware.core.j2cs.ibq42d value) {
+    public void AddProperty(nsoftware.core.j2cs.ibq42d name, nsoftware.core.j2cs.ibq42d value) {
         fieldNames.f(name);
         fieldValues.f(value);
     }
 
-    public nsoftware.core.j2cs.ibq42d f(nsoftware.core.j2cs.ibq42d name) {
+    public nsoftware.core.j2cs.ibq42d GetProperty(nsoftware.core.j2cs.ibq42d name) {
         int position = fieldNames.b((object)name);
         nsoftware.core.j2cs.ibq42d result;
         if (position == -1) {
@@ -145,7 +145,7 @@ internal class ibq42ag : ibq42a7 {
         return result;
     }
 
-    public void h(nsoftware.core.j2cs.ibq42d fullName) {
+    public void GetByName(nsoftware.core.j2cs.ibq42d fullName) {
         if (!objectType.c("List")) {
             throw new ibq42cx(451, nsoftware.core.j2cs.ibq42d.a("This method is only supported if objectType = List."));
         }
@@ -153,11 +153,11 @@ internal class ibq42ag : ibq42a7 {
         if (fullName.c("")) {
             throw new ibq42cx(110, nsoftware.core.j2cs.ibq42d.a("A full name must be specified to GetByName."));
         }
-        nsoftware.core.j2cs.ibq42d request = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(bs(), h()), fullName), f()), by());
+        nsoftware.core.j2cs.ibq42d request = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(bs(), FullNameQueryStart()), fullName), FullNameQueryEnd()), by());
         base.a(request, 3);
     }
 
-    public nsoftware.core.j2cs.ibq42d b(nsoftware.core.j2cs.ibq42d value) {
+    public nsoftware.core.j2cs.ibq42d SendRawXML(nsoftware.core.j2cs.ibq42d value) {
         aaa.aj();
         aaa.h(true);
         aab = nsoftware.core.j2cs.ibq42d.a("");
@@ -173,23 +173,23 @@ internal class ibq42ag : ibq42a7 {
         base.a();
     }
 
-    public void c() {
+    public void ResetQueue() {
         asb = new nsoftware.core.j2cs.ibq42m();
     }
 
-    public void d(nsoftware.core.j2cs.ibq42d aggregate) {
+    public void Queue(nsoftware.core.j2cs.ibq42d aggregate) {
         asb.a(nsoftware.core.j2cs.ibq42d.a(aggregate));
     }
 
-    public void i() {
+    public void ProcessQueue() {
         aab = nsoftware.core.j2cs.ibq42d.a("");
-        nsoftware.core.j2cs.ibq42d request = j();
+        nsoftware.core.j2cs.ibq42d request = QueuedRequest();
         nsoftware.core.j2cs.ibq42d response = ax(request);
         a(response);
-        c();
+        ResetQueue();
     }
 
-    internal nsoftware.core.j2cs.ibq42d j() {
+    internal nsoftware.core.j2cs.ibq42d QueuedRequest() {
         nsoftware.core.j2cs.ibq42d result = nsoftware.core.j2cs.ibq42d.a(nsoftware.core.j2cs.ibq42d.a(bs(), asb.b()), by());
         return result;
     }
@@ -222,7 +222,7 @@ internal class ibq42ag : ibq42a7 {
         }
     }
 
-    public nsoftware.core.j2cs.ibq42d a(int index) {
+    public nsoftware.core.j2cs.ibq42d GetResultAggregate(int index) {
         nsoftware.core.j2cs.ibq42d path = nsoftware.core.j2cs.ibq42d.a("/QBXML/QBXMLMsgsRs/[" + (index + 1) + "]");
         try {
             aaa.j(path);
@@ -253,7 +253,7 @@ internal class ibq42ag : ibq42a7 {
         }
     }
 
-    public nsoftware.core.j2cs.ibq42d b(int index) {
+    public nsoftware.core.j2cs.ibq42d GetResultObjName(int index) {
         nsoftware.core.j2cs.ibq42d path = nsoftware.core.j2cs.ibq42d.a("/QBXML/QBXMLMsgsRs/[" + (index + 1) + "]");
         try {
             aaa.j(path);
@@ -287,7 +287,7 @@ internal class ibq42ag : ibq42a7 {
         return result;
     }
 
-    public int d() {
+    public int GetResultCount() {
         try {
             aaa.j(nsoftware.core.j2cs.ibq42d.a(""));
         }
@@ -311,7 +311,7 @@ internal class ibq42ag : ibq42a7 {
     protected internal override nsoftware.core.j2cs.ibq42d dw(ibq42bg property) {
         nsoftware.core.j2cs.ibq42d result;
         if (property.a(nsoftware.core.j2cs.ibq42d.a("QueueAggregate")) && property.a()) {
-            result = j();
+            result = QueuedRequest();
         }
         else {
             result = base.dw(property);
