@@ -40,19 +40,19 @@ namespace IBizQB.Tests {
 				ibq42gt card = new nsoftware.IBizQB.Qbmsauthorize().obj;
 				card.by(ibq42d.a("URL=http://127.0.0.1:" + port + "/"));
 				card.ky = 10;
-				card.f(ibq42d.a("4111111111111111"));
-				card.o(ibq42d.a("12"));
-				card.t(ibq42d.a("2030"));
-				card.ah(ibq42d.a("25.00"));
-				card.bc();
-				Assert.Equal("A1", ibq42d.a(card.ap()));
-				Assert.StartsWith("T", ibq42d.a(card.bf()));
-				Assert.Contains("<CreditCardNumber>4111111111111111</CreditCardNumber>", ibq42d.a(card.ax()));
+				card.SetCardNumber(ibq42d.a("4111111111111111"));
+				card.SetCardExpMonth(ibq42d.a("12"));
+				card.SetCardExpYear(ibq42d.a("2030"));
+				card.SetTransactionAmount(ibq42d.a("25.00"));
+				card.AuthorizeCard();
+				Assert.Equal("A1", ibq42d.a(card.GetResponseAuthCode()));
+				Assert.StartsWith("T", ibq42d.a(card.GetResponseTransactionId()));
+				Assert.Contains("<CreditCardNumber>4111111111111111</CreditCardNumber>", ibq42d.a(card.GetXMLAggregate()));
 
-				card.ah(ibq42d.a("250.00"));
-				ibq42ez declined = Assert.ThrowsAny<ibq42ez>(() => card.bc());
+				card.SetTransactionAmount(ibq42d.a("250.00"));
+				ibq42ez declined = Assert.ThrowsAny<ibq42ez>(() => card.AuthorizeCard());
 				Assert.Equal(10401, declined.a4());
-				Assert.Equal("Declined", ibq42d.a(card.n()));
+				Assert.Equal("Declined", ibq42d.a(card.GetResponseMessage()));
 			}
 			finally {
 				gateway.Close();

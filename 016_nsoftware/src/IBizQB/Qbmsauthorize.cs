@@ -98,7 +98,7 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ApplicationId {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ar());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetApplicationId());
 				return retVal;
 			}
 			// Setters wrap core failures in IBizQBQbmsauthorizeException; getters do not catch, so
@@ -106,7 +106,7 @@ namespace nsoftware.IBizQB {
 			// pattern.
 			set {
 				try {
-					obj.j(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetApplicationId(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -126,12 +126,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ApplicationLogin {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.s());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetApplicationLogin());
 				return retVal;
 			}
 			set {
 				try {
-					obj.x(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetApplicationLogin(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -150,12 +150,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("1.0")]
 		public string ApplicationVersion {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.a1());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetApplicationVersion());
 				return retVal;
 			}
 			set {
 				try {
-					obj.u(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetApplicationVersion(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -174,12 +174,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("01")]
 		public string CardExpMonth {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.t());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetCardExpMonth());
 				return retVal;
 			}
 			set {
 				try {
-					obj.o(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetCardExpMonth(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -198,12 +198,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string CardExpYear {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.q());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetCardExpYear());
 				return retVal;
 			}
 			set {
 				try {
-					obj.t(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetCardExpYear(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -222,14 +222,14 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string CardNumber {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.r());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetCardNumber());
 				return retVal;
 			}
 			set {
 				try {
 					// Digits only, with no spaces or separators, as the remarks state. Null and
 					// empty are passed through to the core unchanged here.
-					obj.f(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetCardNumber(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -245,12 +245,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string CardSecurityCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.a2());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetCardSecurityCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.s(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetCardSecurityCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -266,12 +266,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string CommercialCardCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.aq());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetCommercialCardCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ab(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetCommercialCardCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -290,12 +290,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ConnectionTicket {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.be());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetConnectionTicket());
 				return retVal;
 			}
 			set {
 				try {
-					obj.p(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetConnectionTicket(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -315,12 +315,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute(true)]
 		public bool ECommerce {
 			get {
-				bool retVal = obj.@as();
+				bool retVal = obj.GetECommerce();
 				return retVal;
 			}
 			set {
 				try {
-					obj.c(value);
+					obj.SetECommerce(value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -339,12 +339,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string InstallationId {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.k());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetInstallationId());
 				return retVal;
 			}
 			set {
 				try {
-					obj.v(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetInstallationId(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -360,12 +360,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string NameOnCard {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.j());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetNameOnCard());
 				return retVal;
 			}
 			set {
 				try {
-					obj.k(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetNameOnCard(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -381,12 +381,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string PostalCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ad());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetPostalCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.i(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetPostalCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -402,12 +402,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute(false)]
 		public bool Recurring {
 			get {
-				bool retVal = obj.aj();
+				bool retVal = obj.GetRecurring();
 				return retVal;
 			}
 			set {
 				try {
-					obj.a(value);
+					obj.SetRecurring(value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -423,12 +423,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseAuthCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ap());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseAuthCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ae(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseAuthCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -444,12 +444,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseAuthStamp {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.l());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseAuthStamp());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ak(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseAuthStamp(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -465,12 +465,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseAuthTime {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.az());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseAuthTime());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ad(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseAuthTime(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -486,12 +486,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseAVSStreet {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bi());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseAVSStreet());
 				return retVal;
 			}
 			set {
 				try {
-					obj.n(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseAVSStreet(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -507,12 +507,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseAVSZip {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bj());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseAVSZip());
 				return retVal;
 			}
 			set {
 				try {
-					obj.l(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseAVSZip(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -528,12 +528,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseBatchId {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ba());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseBatchId());
 				return retVal;
 			}
 			set {
 				try {
-					obj.d(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseBatchId(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -549,12 +549,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ag());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ao(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -570,12 +570,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseCSCMatch {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.a4());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseCSCMatch());
 				return retVal;
 			}
 			set {
 				try {
-					obj.h(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseCSCMatch(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -591,12 +591,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseGroupingCode {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.ab());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseGroupingCode());
 				return retVal;
 			}
 			set {
 				try {
-					obj.aa(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseGroupingCode(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -612,12 +612,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseMerchantAccount {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.al());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseMerchantAccount());
 				return retVal;
 			}
 			set {
 				try {
-					obj.am(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseMerchantAccount(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -636,12 +636,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseMessage {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.n());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseMessage());
 				return retVal;
 			}
 			set {
 				try {
-					obj.aj(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseMessage(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -657,12 +657,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponsePaymentStatus {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.z());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponsePaymentStatus());
 				return retVal;
 			}
 			set {
 				try {
-					obj.g(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponsePaymentStatus(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -678,12 +678,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string ResponseTransactionId {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bf());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetResponseTransactionId());
 				return retVal;
 			}
 			set {
 				try {
-					obj.af(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetResponseTransactionId(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -699,12 +699,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string SalesTaxAmount {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bb());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetSalesTaxAmount());
 				return retVal;
 			}
 			set {
 				try {
-					obj.an(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetSalesTaxAmount(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -723,12 +723,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string SessionTicket {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bd());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetSessionTicket());
 				return retVal;
 			}
 			set {
 				try {
-					obj.ac(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetSessionTicket(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -747,14 +747,14 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string TransactionAmount {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.p());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetTransactionAmount());
 				return retVal;
 			}
 			set {
 				try {
 					// The amount is kept as text, for example "219.99" or "220", with either no
 					// decimals or exactly two, and no currency symbol.
-					obj.ah(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetTransactionAmount(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -773,12 +773,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string StreetAddress {
 			get {
-				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.bh());
+				string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetStreetAddress());
 				return retVal;
 			}
 			set {
 				try {
-					obj.z(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetStreetAddress(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -811,7 +811,7 @@ namespace nsoftware.IBizQB {
 			try {
 				// Reads the card, address and amount properties as they stand when called. Set
 				// them beforehand; the Response* properties carry the result afterwards.
-				obj.bc();
+				obj.AuthorizeCard();
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -827,7 +827,7 @@ namespace nsoftware.IBizQB {
 			try {
 				// Both arguments are strings. The amount uses the same format as
 				// TransactionAmount.
-				obj.a(nsoftware.core.j2cs.ibq42d.a(transactionId), nsoftware.core.j2cs.ibq42d.a(amount));
+				obj.CaptureTransaction(nsoftware.core.j2cs.ibq42d.a(transactionId), nsoftware.core.j2cs.ibq42d.a(amount));
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -841,7 +841,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public void ChargeCard() {
 			try {
-				obj.w();
+				obj.ChargeCard();
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -855,7 +855,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public string GetXMLAggregate() {
 			try {
-				return nsoftware.core.j2cs.ibq42d.a(obj.ax());
+				return nsoftware.core.j2cs.ibq42d.a(obj.GetXMLAggregate());
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -869,7 +869,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public void Interrupt() {
 			try {
-				obj.cj();
+				obj.Interrupt();
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -883,7 +883,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public void RefundTransaction() {
 			try {
-				obj.a8();
+				obj.RefundTransaction();
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -897,7 +897,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public void VoiceAuthorization(string voiceAuthCode) {
 			try {
-				obj.q(nsoftware.core.j2cs.ibq42d.a(voiceAuthCode));
+				obj.VoiceAuthorization(nsoftware.core.j2cs.ibq42d.a(voiceAuthCode));
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -911,7 +911,7 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		public void VoidTransaction(string transactionId) {
 			try {
-				obj.m(nsoftware.core.j2cs.ibq42d.a(transactionId));
+				obj.VoidTransaction(nsoftware.core.j2cs.ibq42d.a(transactionId));
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -941,43 +941,43 @@ namespace nsoftware.IBizQB {
 				// the designer sees unchanged values as defaults. Examples are ApplicationVersion
 				// "1.0", CardExpMonth "01", ECommerce true and Recurring false. Keep the two in
 				// step when changing either.
-				obj.j(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.x(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.u(nsoftware.core.j2cs.ibq42d.a("1.0"));
-				obj.o(nsoftware.core.j2cs.ibq42d.a("01"));
-				obj.t(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.f(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.s(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ab(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.p(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetApplicationId(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetApplicationLogin(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetApplicationVersion(nsoftware.core.j2cs.ibq42d.a("1.0"));
+				obj.SetCardExpMonth(nsoftware.core.j2cs.ibq42d.a("01"));
+				obj.SetCardExpYear(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetCardNumber(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetCardSecurityCode(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetCommercialCardCode(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetConnectionTicket(nsoftware.core.j2cs.ibq42d.a(""));
 				// ECommerce starts true; set it false for mail or telephone orders.
-				obj.c(true);
-				obj.v(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.k(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.i(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetECommerce(true);
+				obj.SetInstallationId(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetNameOnCard(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetPostalCode(nsoftware.core.j2cs.ibq42d.a(""));
 				// Recurring starts false.
-				obj.a(false);
-				obj.ae(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ak(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ad(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.n(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.l(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.d(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ao(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.h(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.aa(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.am(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.aj(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.g(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.af(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.an(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ac(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetRecurring(false);
+				obj.SetResponseAuthCode(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseAuthStamp(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseAuthTime(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseAVSStreet(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseAVSZip(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseBatchId(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseCode(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseCSCMatch(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseGroupingCode(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseMerchantAccount(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseMessage(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponsePaymentStatus(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetResponseTransactionId(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetSalesTaxAmount(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetSessionTicket(nsoftware.core.j2cs.ibq42d.a(""));
 				((nsoftware.core.ibq42aw) obj).aj(nsoftware.core.ibq42bt.c(nsoftware.core.j2cs.ibq42d.a("MY")));
 				obj.bt(nsoftware.core.j2cs.ibq42d.a(""));
 				((nsoftware.core.ibq42aw) obj).v(0);
 				obj.al(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.z(nsoftware.core.j2cs.ibq42d.a(""));
-				obj.ah(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetStreetAddress(nsoftware.core.j2cs.ibq42d.a(""));
+				obj.SetTransactionAmount(nsoftware.core.j2cs.ibq42d.a(""));
 			}catch(nsoftware.core.ibq42ez) { }
 
 			// Under the Mono runtime every license branch below is skipped.

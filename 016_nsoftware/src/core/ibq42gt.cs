@@ -82,71 +82,71 @@ namespace nsoftware.core {
 			}
 		}
 
-		public void j(ibq42d v) { applicationId = v; }
-		public ibq42d ar() { return applicationId; }
-		public void x(ibq42d v) { applicationLogin = v; }
-		public ibq42d s() { return applicationLogin; }
-		public void u(ibq42d v) { applicationVersion = v; }
-		public ibq42d a1() { return applicationVersion; }
-		public void o(ibq42d v) { expMonth = v; }
-		public ibq42d t() { return expMonth; }
-		public void t(ibq42d v) { expYear = v; }
-		public ibq42d q() { return expYear; }
-		public void f(ibq42d v) { cardNumber = v; }
-		public ibq42d r() { return cardNumber; }
-		public void s(ibq42d v) { securityCode = v; }
-		public ibq42d a2() { return securityCode; }
-		public void ab(ibq42d v) { commercialCode = v; }
-		public ibq42d aq() { return commercialCode; }
-		public void p(ibq42d v) { connectionTicket = v; }
-		public ibq42d be() { return connectionTicket; }
-		public void c(bool v) { eCommerce = v; }
-		public bool @as() { return eCommerce; }
-		public void v(ibq42d v) { installationId = v; }
-		public ibq42d k() { return installationId; }
-		public void k(ibq42d v) { nameOnCard = v; }
-		public ibq42d j() { return nameOnCard; }
-		public void i(ibq42d v) { postalCode = v; }
-		public ibq42d ad() { return postalCode; }
-		public void a(bool v) { recurring = v; }
-		public bool aj() { return recurring; }
-		public void ae(ibq42d v) { authCode = v; }
-		public ibq42d ap() { return authCode; }
-		public void ak(ibq42d v) { authStamp = v; }
-		public ibq42d l() { return authStamp; }
-		public void ad(ibq42d v) { authTime = v; }
-		public ibq42d az() { return authTime; }
-		public void n(ibq42d v) { avsStreet = v; }
-		public ibq42d bi() { return avsStreet; }
-		public void l(ibq42d v) { avsZip = v; }
-		public ibq42d bj() { return avsZip; }
-		public void d(ibq42d v) { batchId = v; }
-		public ibq42d ba() { return batchId; }
-		public void h(ibq42d v) { cscMatch = v; }
-		public ibq42d a4() { return cscMatch; }
-		public void ao(ibq42d v) { responseCode = v; }
-		public ibq42d ag() { return responseCode; }
-		public void aa(ibq42d v) { groupingCode = v; }
-		public ibq42d ab() { return groupingCode; }
-		public void am(ibq42d v) { merchantAccount = v; }
-		public ibq42d al() { return merchantAccount; }
-		public void aj(ibq42d v) { responseMessage = v; }
-		public ibq42d n() { return responseMessage; }
-		public void g(ibq42d v) { paymentStatus = v; }
-		public ibq42d z() { return paymentStatus; }
-		public void af(ibq42d v) { transactionId = v; }
-		public ibq42d bf() { return transactionId; }
-		public void an(ibq42d v) { salesTax = v; }
-		public ibq42d bb() { return salesTax; }
-		public void ac(ibq42d v) { sessionTicket = v; }
-		public ibq42d bd() { return sessionTicket; }
-		public void ah(ibq42d v) { amount = v; }
-		public ibq42d p() { return amount; }
-		public void z(ibq42d v) { streetAddress = v; }
-		public ibq42d bh() { return streetAddress; }
+		public void SetApplicationId(ibq42d v) { applicationId = v; }
+		public ibq42d GetApplicationId() { return applicationId; }
+		public void SetApplicationLogin(ibq42d v) { applicationLogin = v; }
+		public ibq42d GetApplicationLogin() { return applicationLogin; }
+		public void SetApplicationVersion(ibq42d v) { applicationVersion = v; }
+		public ibq42d GetApplicationVersion() { return applicationVersion; }
+		public void SetCardExpMonth(ibq42d v) { expMonth = v; }
+		public ibq42d GetCardExpMonth() { return expMonth; }
+		public void SetCardExpYear(ibq42d v) { expYear = v; }
+		public ibq42d GetCardExpYear() { return expYear; }
+		public void SetCardNumber(ibq42d v) { cardNumber = v; }
+		public ibq42d GetCardNumber() { return cardNumber; }
+		public void SetCardSecurityCode(ibq42d v) { securityCode = v; }
+		public ibq42d GetCardSecurityCode() { return securityCode; }
+		public void SetCommercialCardCode(ibq42d v) { commercialCode = v; }
+		public ibq42d GetCommercialCardCode() { return commercialCode; }
+		public void SetConnectionTicket(ibq42d v) { connectionTicket = v; }
+		public ibq42d GetConnectionTicket() { return connectionTicket; }
+		public void SetECommerce(bool v) { eCommerce = v; }
+		public bool GetECommerce() { return eCommerce; }
+		public void SetInstallationId(ibq42d v) { installationId = v; }
+		public ibq42d GetInstallationId() { return installationId; }
+		public void SetNameOnCard(ibq42d v) { nameOnCard = v; }
+		public ibq42d GetNameOnCard() { return nameOnCard; }
+		public void SetPostalCode(ibq42d v) { postalCode = v; }
+		public ibq42d GetPostalCode() { return postalCode; }
+		public void SetRecurring(bool v) { recurring = v; }
+		public bool GetRecurring() { return recurring; }
+		public void SetResponseAuthCode(ibq42d v) { authCode = v; }
+		public ibq42d GetResponseAuthCode() { return authCode; }
+		public void SetResponseAuthStamp(ibq42d v) { authStamp = v; }
+		public ibq42d GetResponseAuthStamp() { return authStamp; }
+		public void SetResponseAuthTime(ibq42d v) { authTime = v; }
+		public ibq42d GetResponseAuthTime() { return authTime; }
+		public void SetResponseAVSStreet(ibq42d v) { avsStreet = v; }
+		public ibq42d GetResponseAVSStreet() { return avsStreet; }
+		public void SetResponseAVSZip(ibq42d v) { avsZip = v; }
+		public ibq42d GetResponseAVSZip() { return avsZip; }
+		public void SetResponseBatchId(ibq42d v) { batchId = v; }
+		public ibq42d GetResponseBatchId() { return batchId; }
+		public void SetResponseCSCMatch(ibq42d v) { cscMatch = v; }
+		public ibq42d GetResponseCSCMatch() { return cscMatch; }
+		public void SetResponseCode(ibq42d v) { responseCode = v; }
+		public ibq42d GetResponseCode() { return responseCode; }
+		public void SetResponseGroupingCode(ibq42d v) { groupingCode = v; }
+		public ibq42d GetResponseGroupingCode() { return groupingCode; }
+		public void SetResponseMerchantAccount(ibq42d v) { merchantAccount = v; }
+		public ibq42d GetResponseMerchantAccount() { return merchantAccount; }
+		public void SetResponseMessage(ibq42d v) { responseMessage = v; }
+		public ibq42d GetResponseMessage() { return responseMessage; }
+		public void SetResponsePaymentStatus(ibq42d v) { paymentStatus = v; }
+		public ibq42d GetResponsePaymentStatus() { return paymentStatus; }
+		public void SetResponseTransactionId(ibq42d v) { transactionId = v; }
+		public ibq42d GetResponseTransactionId() { return transactionId; }
+		public void SetSalesTaxAmount(ibq42d v) { salesTax = v; }
+		public ibq42d GetSalesTaxAmount() { return salesTax; }
+		public void SetSessionTicket(ibq42d v) { sessionTicket = v; }
+		public ibq42d GetSessionTicket() { return sessionTicket; }
+		public void SetTransactionAmount(ibq42d v) { amount = v; }
+		public ibq42d GetTransactionAmount() { return amount; }
+		public void SetStreetAddress(ibq42d v) { streetAddress = v; }
+		public ibq42d GetStreetAddress() { return streetAddress; }
 
 		/// <summary>GetXMLAggregate: the last request sent.</summary>
-		public ibq42d ax() { return lastRequest; }
+		public ibq42d GetXMLAggregate() { return lastRequest; }
 
 		protected internal override ibq42d dw(ibq42bg setting) {
 			if (setting.a(ibq42d.a("URL"))) {
@@ -172,31 +172,31 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>AuthorizeCard.</summary>
-		public void bc() { Send("CustomerCreditCardAuth", Card()); }
+		public void AuthorizeCard() { Send("CustomerCreditCardAuth", Card()); }
 
 		/// <summary>ChargeCard.</summary>
-		public void w() { Send("CustomerCreditCardCharge", Card()); }
+		public void ChargeCard() { Send("CustomerCreditCardCharge", Card()); }
 
 		/// <summary>RefundTransaction.</summary>
-		public void a8() { Send("CustomerCreditCardRefund", Card()); }
+		public void RefundTransaction() { Send("CustomerCreditCardRefund", Card()); }
 
 		/// <summary>CaptureTransaction.</summary>
-		public void a(ibq42d id, ibq42d captureAmount) {
+		public void CaptureTransaction(ibq42d id, ibq42d captureAmount) {
 			Send("CustomerCreditCardCapture", E("CreditCardTransID", id) + E("Amount", captureAmount));
 		}
 
 		/// <summary>VoiceAuthorization.</summary>
-		public void q(ibq42d voiceAuthCode) {
+		public void VoiceAuthorization(ibq42d voiceAuthCode) {
 			Send("CustomerCreditCardVoiceAuth", Card() + E("AuthorizationCode", voiceAuthCode));
 		}
 
 		/// <summary>VoidTransaction.</summary>
-		public void m(ibq42d id) {
+		public void VoidTransaction(ibq42d id) {
 			Send("CustomerCreditCardTxnVoid", E("CreditCardTransID", id));
 		}
 
 		/// <summary>Interrupt: aborts the request in progress.</summary>
-		public void cj() {
+		public void Interrupt() {
 			HttpWebRequest request = pending;
 			if (request != null) {
 				request.Abort();
@@ -204,7 +204,7 @@ namespace nsoftware.core {
 		}
 
 		public void Dispose() {
-			cj();
+			Interrupt();
 		}
 
 		private void Send(string operation, string body) {
