@@ -972,10 +972,10 @@ namespace nsoftware.IBizQB {
 				obj.SetResponseTransactionId(nsoftware.core.j2cs.ibq42d.a(""));
 				obj.SetSalesTaxAmount(nsoftware.core.j2cs.ibq42d.a(""));
 				obj.SetSessionTicket(nsoftware.core.j2cs.ibq42d.a(""));
-				((nsoftware.core.ibq42aw) obj).aj(nsoftware.core.ibq42bt.c(nsoftware.core.j2cs.ibq42d.a("MY")));
-				obj.bt(nsoftware.core.j2cs.ibq42d.a(""));
-				((nsoftware.core.ibq42aw) obj).v(0);
-				obj.al(nsoftware.core.j2cs.ibq42d.a(""));
+				((nsoftware.core.ibq42aw) obj).SetSSLCertStore(nsoftware.core.ibq42bt.c(nsoftware.core.j2cs.ibq42d.a("MY")));
+				obj.SetSSLCertStorePassword(nsoftware.core.j2cs.ibq42d.a(""));
+				((nsoftware.core.ibq42aw) obj).SetSSLCertStoreType(0);
+				obj.SetSSLCertSubject(nsoftware.core.j2cs.ibq42d.a(""));
 				obj.SetStreetAddress(nsoftware.core.j2cs.ibq42d.a(""));
 				obj.SetTransactionAmount(nsoftware.core.j2cs.ibq42d.a(""));
 			}catch(nsoftware.core.ibq42ez) { }
@@ -1245,12 +1245,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.CategoryAttribute("SSL")]
 		[System.ComponentModel.DescriptionAttribute("The SSL certificate (PEM/base64 encoded).")]
-		public byte[] SSLCertEncodedB { get { byte[] retVal = obj.c2(); return retVal;}
+		public byte[] SSLCertEncodedB { get { byte[] retVal = obj.GetSSLCertEncoded(); return retVal;}
 			// Shares storage with SSLCertEncoded: the byte and string forms read and write the
 			// same certificate value through obj.c2 and f.
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).f(value);
+					((nsoftware.core.ibq42aw) obj).SetSSLCertEncoded(value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1268,12 +1268,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(false)]
 		[System.ComponentModel.DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.DescriptionAttribute("The SSL certificate (PEM/base64 encoded).")]
-		public string SSLCertEncoded { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.c2()); return retVal;}
+		public string SSLCertEncoded { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.GetSSLCertEncoded()); return retVal;}
 			// The string form is converted to bytes before storing, so reading SSLCertEncodedB
 			// afterwards returns those bytes.
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).f(nsoftware.core.j2cs.ibq42p.a(value));
+					((nsoftware.core.ibq42aw) obj).SetSSLCertEncoded(nsoftware.core.j2cs.ibq42p.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1285,7 +1285,7 @@ namespace nsoftware.IBizQB {
 		/// </summary>
 		public void SetSSLCertEncoded(byte[] value, int offset, int length) {
 			try {
-				obj.c(value, offset, length);
+				obj.SetSSLCertEncoded(value, offset, length);
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -1300,11 +1300,11 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(false)]
 		[System.ComponentModel.CategoryAttribute("SSL")]
 		[System.ComponentModel.DescriptionAttribute("The name of the certificate store for the client certificate.")]
-		public byte[] SSLCertStoreB { get { byte[] retVal = obj.ak(); return retVal;}
+		public byte[] SSLCertStoreB { get { byte[] retVal = obj.GetSSLCertStore(); return retVal;}
 			// Shares storage with SSLCertStore and with the constructor's "MY" default.
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).aj(value);
+					((nsoftware.core.ibq42aw) obj).SetSSLCertStore(value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1319,10 +1319,10 @@ namespace nsoftware.IBizQB {
 		/// </remarks>
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DescriptionAttribute("The name of the certificate store for the client certificate.")]
-		public string SSLCertStore { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.ak()); return retVal;}
+		public string SSLCertStore { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.GetSSLCertStore()); return retVal;}
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).aj(nsoftware.core.j2cs.ibq42p.a(value));
+					((nsoftware.core.ibq42aw) obj).SetSSLCertStore(nsoftware.core.j2cs.ibq42p.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1334,7 +1334,7 @@ namespace nsoftware.IBizQB {
 		/// </summary>
 		public void SetSSLCertStore(byte[] value, int offset, int length) {
 			try {
-				obj.d(value, offset, length);
+				obj.SetSSLCertStore(value, offset, length);
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}
@@ -1354,12 +1354,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DescriptionAttribute("The password for the certificate store (if any).")]
 		[System.ComponentModel.CategoryAttribute("SSL")]
-		public string SSLCertStorePassword { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.au()); return retVal;}
+		public string SSLCertStorePassword { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetSSLCertStorePassword()); return retVal;}
 			set {
 				try {
 					// Needed when SSLCertEncoded holds a PFX with store type 2. An empty password
 					// there ends in error 187, per the remarks.
-					obj.bt(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetSSLCertStorePassword(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1416,12 +1416,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DescriptionAttribute("The type of certificate store for the client certificate.")]
 		[System.ComponentModel.CategoryAttribute("QBMSAuthorize")]
-		public QbmsauthorizeSSLCertStoreTypes SSLCertStoreType { get { QbmsauthorizeSSLCertStoreTypes retVal = (QbmsauthorizeSSLCertStoreTypes) obj.at(); return retVal;}
+		public QbmsauthorizeSSLCertStoreTypes SSLCertStoreType { get { QbmsauthorizeSSLCertStoreTypes retVal = (QbmsauthorizeSSLCertStoreTypes) obj.GetSSLCertStoreType(); return retVal;}
 			// The enum is stored as a plain int, so an undefined enum value is passed through here
 			// unchecked.
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).v((int) value);
+					((nsoftware.core.ibq42aw) obj).SetSSLCertStoreType((int) value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1445,10 +1445,10 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DefaultValueAttribute("")]
 		[System.ComponentModel.DescriptionAttribute("The subject of the certificate used for client authentication.")]
-		public string SSLCertSubject { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.am()); return retVal;}
+		public string SSLCertSubject { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetSSLCertSubject()); return retVal;}
 			set {
 				try {
-					obj.al(nsoftware.core.j2cs.ibq42d.a(value));
+					obj.SetSSLCertSubject(nsoftware.core.j2cs.ibq42d.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1465,7 +1465,7 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(false)]
 		[System.ComponentModel.CategoryAttribute("QBMSAuthorize")]
 		[System.ComponentModel.DescriptionAttribute("The server certificate for the last established connection.")]
-		public byte[] SSLServerCertB { get { byte[] retVal = obj.dh(); return retVal;}
+		public byte[] SSLServerCertB { get { byte[] retVal = obj.GetSSLServerCert(); return retVal;}
 		}
 
 		/// <summary>
@@ -1477,7 +1477,7 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DescriptionAttribute("The server certificate for the last established connection.")]
-		public string SSLServerCert { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.dh()); return retVal;}
+		public string SSLServerCert { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.GetSSLServerCert()); return retVal;}
 		}
 
 		/// <summary>
@@ -1507,7 +1507,7 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.DefaultValueAttribute("")]
 		[System.ComponentModel.DescriptionAttribute("The verification status of the server certificate for the last established connection.")]
 		[System.ComponentModel.CategoryAttribute("QBMSAuthorize")]
-		public string SSLServerCertStatus { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.c3()); return retVal;}
+		public string SSLServerCertStatus { get { string retVal = nsoftware.core.j2cs.ibq42d.a(obj.GetSSLServerCertStatus()); return retVal;}
 		}
 
 		/// <summary>
@@ -1523,12 +1523,12 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.CategoryAttribute("SSL")]
 		[System.ComponentModel.DescriptionAttribute("Instructs the component to unconditionally accept the server certificate that matches th" +
 			"e supplied certificate.")]
-		public byte[] SSLAcceptServerCertB { get { byte[] retVal = obj.dg(); return retVal;}
+		public byte[] SSLAcceptServerCertB { get { byte[] retVal = obj.GetSSLAcceptServerCert(); return retVal;}
 			// Shares storage with SSLAcceptServerCert: the byte and string forms read and write
 			// the same value through obj.dg and j.
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).j(value);
+					((nsoftware.core.ibq42aw) obj).SetSSLAcceptServerCert(value);
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1547,10 +1547,10 @@ namespace nsoftware.IBizQB {
 		[System.ComponentModel.BrowsableAttribute(true)]
 		[System.ComponentModel.DescriptionAttribute("Instructs the component to unconditionally accept the server certificate that matches th" +
 			"e supplied certificate.")]
-		public string SSLAcceptServerCert { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.dg()); return retVal;}
+		public string SSLAcceptServerCert { get { string retVal = nsoftware.core.j2cs.ibq42p.a(obj.GetSSLAcceptServerCert()); return retVal;}
 			set {
 				try {
-					((nsoftware.core.ibq42aw) obj).j(nsoftware.core.j2cs.ibq42p.a(value));
+					((nsoftware.core.ibq42aw) obj).SetSSLAcceptServerCert(nsoftware.core.j2cs.ibq42p.a(value));
 				}catch(nsoftware.core.ibq42ez ex) {
 					throw new IBizQBQbmsauthorizeException(ex);
 				}
@@ -1562,7 +1562,7 @@ namespace nsoftware.IBizQB {
 		/// </summary>
 		public void SetSSLAcceptServerCert(byte[] value, int offset, int length) {
 			try {
-				obj.h(value, offset, length);
+				obj.SetSSLAcceptServerCert(value, offset, length);
 			}catch(nsoftware.core.ibq42ez ex) {
 				throw new IBizQBQbmsauthorizeException(ex);
 			}

@@ -19,23 +19,23 @@ namespace nsoftware.core {
 			sslSink = owner as ibq42ao;
 		}
 
-		public void v(int type) { certStoreType = type; }
-		public int at() { return certStoreType; }
-		public void f(byte[] value) { certEncoded = value ?? new byte[0]; }
-		public byte[] c2() { return certEncoded; }
-		public void c(byte[] value, int offset, int length) { f(Slice(value, offset, length)); }
-		public void aj(byte[] value) { certStore = value ?? new byte[0]; }
-		public byte[] ak() { return certStore; }
-		public void d(byte[] value, int offset, int length) { aj(Slice(value, offset, length)); }
-		public void j(byte[] value) { acceptCert = value ?? new byte[0]; }
-		public byte[] dg() { return acceptCert; }
-		public void h(byte[] value, int offset, int length) { j(Slice(value, offset, length)); }
-		public void bt(ibq42d value) { certStorePassword = value; }
-		public ibq42d au() { return certStorePassword; }
-		public void al(ibq42d value) { certSubject = value; }
-		public ibq42d am() { return certSubject; }
-		public byte[] dh() { return serverCert; }
-		public ibq42d c3() { return serverCertStatus; }
+		public void SetSSLCertStoreType(int type) { certStoreType = type; }
+		public int GetSSLCertStoreType() { return certStoreType; }
+		public void SetSSLCertEncoded(byte[] value) { certEncoded = value ?? new byte[0]; }
+		public byte[] GetSSLCertEncoded() { return certEncoded; }
+		public void SetSSLCertEncoded(byte[] value, int offset, int length) { SetSSLCertEncoded(Slice(value, offset, length)); }
+		public void SetSSLCertStore(byte[] value) { certStore = value ?? new byte[0]; }
+		public byte[] GetSSLCertStore() { return certStore; }
+		public void SetSSLCertStore(byte[] value, int offset, int length) { SetSSLCertStore(Slice(value, offset, length)); }
+		public void SetSSLAcceptServerCert(byte[] value) { acceptCert = value ?? new byte[0]; }
+		public byte[] GetSSLAcceptServerCert() { return acceptCert; }
+		public void SetSSLAcceptServerCert(byte[] value, int offset, int length) { SetSSLAcceptServerCert(Slice(value, offset, length)); }
+		public void SetSSLCertStorePassword(ibq42d value) { certStorePassword = value; }
+		public ibq42d GetSSLCertStorePassword() { return certStorePassword; }
+		public void SetSSLCertSubject(ibq42d value) { certSubject = value; }
+		public ibq42d GetSSLCertSubject() { return certSubject; }
+		public byte[] GetSSLServerCert() { return serverCert; }
+		public ibq42d GetSSLServerCertStatus() { return serverCertStatus; }
 
 		private static byte[] Slice(byte[] value, int offset, int length) {
 			byte[] part = new byte[length];
