@@ -77,15 +77,15 @@ namespace nsoftware.IBizQB {
         // Every field starts as an empty string. An ibq42ez thrown here is swallowed, so
         // construction continues to the licence step.
         obj = new ibq42er(this, this);
-        obj.d(ibq42d.a(""));
-        obj.k(ibq42d.a(""));
-        obj.l(ibq42d.a(""));
-        obj.m(ibq42d.a(""));
-        obj.h(ibq42d.a(""));
-        obj.i(ibq42d.a(""));
-        obj.g(ibq42d.a(""));
-        obj.f(ibq42d.a(""));
-        obj.e(ibq42d.a(""));
+        obj.SetAggregate(ibq42d.a(""));
+        obj.SetCity(ibq42d.a(""));
+        obj.SetCountry(ibq42d.a(""));
+        obj.SetLine1(ibq42d.a(""));
+        obj.SetLine2(ibq42d.a(""));
+        obj.SetLine3(ibq42d.a(""));
+        obj.SetLine4(ibq42d.a(""));
+        obj.SetPostalCode(ibq42d.a(""));
+        obj.SetState(ibq42d.a(""));
       }
       catch (ibq42ez) { }
       // Under Mono the constructor stops here, after the fields are initialised, and no licence
@@ -194,13 +194,12 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Aggregate {
-      // Each property stores its value through a getter and setter pair on obj with differing
-      // letters; keep each pair matched when editing. ibq42ez from a setter is rethrown as
-      // IBizQBAddressException.
-      get { return ibq42d.a(obj.h()); }
+      // Each property stores its value through a getter and setter pair on obj. ibq42ez from a
+      // setter is rethrown as IBizQBAddressException.
+      get { return ibq42d.a(obj.GetAggregate()); }
       set {
         try { 
-          obj.d(ibq42d.a(value)); 
+          obj.SetAggregate(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -215,10 +214,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string City {
-      get { return ibq42d.a(obj.o()); }
+      get { return ibq42d.a(obj.GetCity()); }
       set {
         try { 
-          obj.k(ibq42d.a(value)); 
+          obj.SetCity(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -233,10 +232,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Country {
-      get { return ibq42d.a(obj.i()); }
+      get { return ibq42d.a(obj.GetCountry()); }
       set {
         try { 
-          obj.l(ibq42d.a(value)); 
+          obj.SetCountry(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -251,10 +250,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Line1 {
-      get { return ibq42d.a(obj.n()); }
+      get { return ibq42d.a(obj.GetLine1()); }
       set {
         try { 
-          obj.m(ibq42d.a(value)); 
+          obj.SetLine1(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -269,10 +268,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Line2 {
-      get { return ibq42d.a(obj.l()); }
+      get { return ibq42d.a(obj.GetLine2()); }
       set {
         try { 
-          obj.h(ibq42d.a(value)); 
+          obj.SetLine2(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -287,10 +286,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Line3 {
-      get { return ibq42d.a(obj.m()); }
+      get { return ibq42d.a(obj.GetLine3()); }
       set {
         try { 
-          obj.i(ibq42d.a(value)); 
+          obj.SetLine3(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -305,10 +304,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string Line4 {
-      get { return ibq42d.a(obj.p()); }
+      get { return ibq42d.a(obj.GetLine4()); }
       set {
         try { 
-          obj.g(ibq42d.a(value)); 
+          obj.SetLine4(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -323,10 +322,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string PostalCode {
-      get { return ibq42d.a(obj.f()); }
+      get { return ibq42d.a(obj.GetPostalCode()); }
       set {
         try { 
-          obj.f(ibq42d.a(value)); 
+          obj.SetPostalCode(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -341,10 +340,10 @@ namespace nsoftware.IBizQB {
     [Browsable(true)]
     [DefaultValue("")]
     public string State {
-      get { return ibq42d.a(obj.j()); }
+      get { return ibq42d.a(obj.GetState()); }
       set {
         try { 
-          obj.e(ibq42d.a(value)); 
+          obj.SetState(ibq42d.a(value)); 
         } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
       }
     }
@@ -356,7 +355,7 @@ namespace nsoftware.IBizQB {
     /// </summary>
     public string Config(string configurationString) {
       try {
-        return ibq42d.a(obj.c(ibq42d.a(configurationString)));
+        return ibq42d.a(obj.Config(ibq42d.a(configurationString)));
       } catch (ibq42ez e) { throw new IBizQBAddressException(e); }
     }
   

@@ -26,7 +26,7 @@ namespace nsoftware.IBizQB {
 		}
 
 		/// <summary>The aggregate: each part given, as its element, in qbXML order.</summary>
-		internal ibq42d h() {
+		internal ibq42d GetAggregate() {
 			ibq42d body = ibq42d.a("");
 			for (int i = 0; i < tags.Length; i++) {
 				if (!parts[i].c("")) body = ibq42d.a(body, ibq42d.a("<" + tags[i] + ">" + ibq42d.a(ibq42i.b(parts[i])) + "</" + tags[i] + ">"));
@@ -34,29 +34,29 @@ namespace nsoftware.IBizQB {
 			return body;
 		}
 
-		internal void d(ibq42d aggregate) {
+		internal void SetAggregate(ibq42d aggregate) {
 			System.Xml.XmlElement address = ibq42a8.Parse(ibq42d.a("Address"), aggregate);
 			for (int i = 0; i < tags.Length; i++) parts[i] = ibq42d.a(address[tags[i]] == null ? "" : address[tags[i]].InnerText);
 		}
 
-		internal ibq42d n() { return parts[0]; }
-		internal void m(ibq42d v) { parts[0] = v; }
-		internal ibq42d l() { return parts[1]; }
-		internal void h(ibq42d v) { parts[1] = v; }
-		internal ibq42d m() { return parts[2]; }
-		internal void i(ibq42d v) { parts[2] = v; }
-		internal ibq42d p() { return parts[3]; }
-		internal void g(ibq42d v) { parts[3] = v; }
-		internal ibq42d o() { return parts[4]; }
-		internal void k(ibq42d v) { parts[4] = v; }
-		internal ibq42d j() { return parts[5]; }
-		internal void e(ibq42d v) { parts[5] = v; }
-		internal ibq42d f() { return parts[6]; }
-		internal void f(ibq42d v) { parts[6] = v; }
-		internal ibq42d i() { return parts[7]; }
-		internal void l(ibq42d v) { parts[7] = v; }
+		internal ibq42d GetLine1() { return parts[0]; }
+		internal void SetLine1(ibq42d v) { parts[0] = v; }
+		internal ibq42d GetLine2() { return parts[1]; }
+		internal void SetLine2(ibq42d v) { parts[1] = v; }
+		internal ibq42d GetLine3() { return parts[2]; }
+		internal void SetLine3(ibq42d v) { parts[2] = v; }
+		internal ibq42d GetLine4() { return parts[3]; }
+		internal void SetLine4(ibq42d v) { parts[3] = v; }
+		internal ibq42d GetCity() { return parts[4]; }
+		internal void SetCity(ibq42d v) { parts[4] = v; }
+		internal ibq42d GetState() { return parts[5]; }
+		internal void SetState(ibq42d v) { parts[5] = v; }
+		internal ibq42d GetPostalCode() { return parts[6]; }
+		internal void SetPostalCode(ibq42d v) { parts[6] = v; }
+		internal ibq42d GetCountry() { return parts[7]; }
+		internal void SetCountry(ibq42d v) { parts[7] = v; }
 
-		internal ibq42d c(ibq42d configuration) {
+		internal ibq42d Config(ibq42d configuration) {
 			return by(configuration);
 		}
 
