@@ -212,11 +212,11 @@ namespace nsoftware.core {
             return result;
         }
         public ibq42d GetDepositToAccountName() {
-            ibq42d result = depositToAccountField.b();
+            ibq42d result = depositToAccountField.GetFullName();
             return result;
         }
         public ibq42d GetDepositToAccountId() {
-            ibq42d result = depositToAccountField.c();
+            ibq42d result = depositToAccountField.GetListId();
             return result;
         }
         public ibq42d GetCashBackId() {
@@ -361,10 +361,10 @@ namespace nsoftware.core {
             memoField.b(A_0);
         }
         public void SetDepositToAccountName(ibq42d A_0) {
-            depositToAccountField.a(A_0);
+            depositToAccountField.SetFullName(A_0);
         }
         public void SetDepositToAccountId(ibq42d A_0) {
-            depositToAccountField.b(A_0);
+            depositToAccountField.SetListId(A_0);
         }
         public void SetCashBackAccountName(ibq42d A_0) {
             EnsureCashBackLine();

@@ -51,7 +51,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetARAccountListId(nsoftware.core.j2cs.ibq42d A_0) {
-			arAccountRef.a(A_0);
+			arAccountRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the ARAccountRef element.
@@ -59,7 +59,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetARAccountListId() {
-			nsoftware.core.j2cs.ibq42d cy = arAccountRef.b();
+			nsoftware.core.j2cs.ibq42d cy = arAccountRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -68,7 +68,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetARAccountFullName() {
-			nsoftware.core.j2cs.ibq42d cy = arAccountRef.c();
+			nsoftware.core.j2cs.ibq42d cy = arAccountRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -76,7 +76,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetARAccountFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			arAccountRef.b(A_0);
+			arAccountRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method assigns a value to the PONumber element.
@@ -98,14 +98,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetTermsFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			termsRef.b(A_0);
+			termsRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method adds a sub-element to the TermsRef element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetTermsListId(nsoftware.core.j2cs.ibq42d A_0) {
-			termsRef.a(A_0);
+			termsRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the FullName subelement of the TermsRef element.
@@ -113,7 +113,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTermsFullName() {
-			nsoftware.core.j2cs.ibq42d cy = termsRef.c();
+			nsoftware.core.j2cs.ibq42d cy = termsRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -122,7 +122,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTermsListId() {
-			nsoftware.core.j2cs.ibq42d cy = termsRef.b();
+			nsoftware.core.j2cs.ibq42d cy = termsRef.GetFullName();
 			return cy;
 		}
 		/// <summary>

@@ -206,7 +206,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerListId(nsoftware.core.j2cs.ibq42d A_0) {
-			customerRef.a(A_0);
+			customerRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the CustomerRef element.
@@ -214,7 +214,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerListId() {
-			nsoftware.core.j2cs.ibq42d cy = customerRef.b();
+			nsoftware.core.j2cs.ibq42d cy = customerRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -223,7 +223,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerFullName() {
-			nsoftware.core.j2cs.ibq42d cy = customerRef.c();
+			nsoftware.core.j2cs.ibq42d cy = customerRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -231,7 +231,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			customerRef.b(A_0);
+			customerRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the RefNumber element.
@@ -283,7 +283,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipMethodListId(nsoftware.core.j2cs.ibq42d A_0) {
-			shipMethodRef.a(A_0);
+			shipMethodRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the ShipMethodRef element.
@@ -291,7 +291,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipMethodListId() {
-			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.b();
+			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -300,7 +300,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipMethodFullName() {
-			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.c();
+			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -308,7 +308,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipMethodFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			shipMethodRef.b(A_0);
+			shipMethodRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method assigns a value to the DueDate element.
@@ -390,7 +390,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetItemSalesTaxListId(nsoftware.core.j2cs.ibq42d A_0) {
-			itemSalesTaxRef.a(A_0);
+			itemSalesTaxRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the ItemSalesTaxRef element.
@@ -398,7 +398,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetItemSalesTaxListId() {
-			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.b();
+			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -407,7 +407,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetItemSalesTaxFullName() {
-			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.c();
+			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -415,7 +415,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetItemSalesTaxFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			itemSalesTaxRef.b(A_0);
+			itemSalesTaxRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method assigns a value to the Memo element.
@@ -437,14 +437,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerMsgListId(nsoftware.core.j2cs.ibq42d A_0) {
-			customerMsgRef.a(A_0);
+			customerMsgRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// This method adds a sub-element to the CustomerMsgRef element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerMsgFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			customerMsgRef.b(A_0);
+			customerMsgRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the CustomerMsgRef element.
@@ -452,7 +452,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerMsgListId() {
-			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.b();
+			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -461,7 +461,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerMsgFullName() {
-			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.c();
+			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -484,7 +484,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetSalesRepListId(nsoftware.core.j2cs.ibq42d A_0) {
-			salesRepRef.a(A_0);
+			salesRepRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the SalesRepRef element.
@@ -492,7 +492,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetSalesRepListId() {
-			nsoftware.core.j2cs.ibq42d cy = salesRepRef.b();
+			nsoftware.core.j2cs.ibq42d cy = salesRepRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -501,7 +501,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetSalesRepFullName() {
-			nsoftware.core.j2cs.ibq42d cy = salesRepRef.c();
+			nsoftware.core.j2cs.ibq42d cy = salesRepRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -509,7 +509,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetSalesRepFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			salesRepRef.b(A_0);
+			salesRepRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the EditSequence element.

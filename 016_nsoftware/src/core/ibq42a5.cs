@@ -84,18 +84,18 @@ namespace nsoftware.core {
 
 		/// <summary>CustomerName.</summary>
 		public ibq42d ap() {
-			return f.b();
+			return f.GetFullName();
 		}
 		public void j(ibq42d value) {
-			f.a(value);
+			f.SetFullName(value);
 		}
 
 		/// <summary>CustomerId.</summary>
 		public ibq42d @as() {
-			return f.c();
+			return f.GetListId();
 		}
 		public void n(ibq42d value) {
-			f.b(value);
+			f.SetListId(value);
 		}
 
 		/// <summary>TransactionDate.</summary>
@@ -140,18 +140,18 @@ namespace nsoftware.core {
 
 		/// <summary>ShipMethodName.</summary>
 		public ibq42d p() {
-			return aeg.b();
+			return aeg.GetFullName();
 		}
 		public void k(ibq42d value) {
-			aeg.a(value);
+			aeg.SetFullName(value);
 		}
 
 		/// <summary>ShipMethodId.</summary>
 		public ibq42d aq() {
-			return aeg.c();
+			return aeg.GetListId();
 		}
 		public void y(ibq42d value) {
-			aeg.b(value);
+			aeg.SetListId(value);
 		}
 
 		/// <summary>Subtotal.</summary>
@@ -166,18 +166,18 @@ namespace nsoftware.core {
 
 		/// <summary>TaxItemName.</summary>
 		public ibq42d al() {
-			return aei.b();
+			return aei.GetFullName();
 		}
 		public void o(ibq42d value) {
-			aei.a(value);
+			aei.SetFullName(value);
 		}
 
 		/// <summary>TaxItemId.</summary>
 		public ibq42d ar() {
-			return aei.c();
+			return aei.GetListId();
 		}
 		public void i(ibq42d value) {
-			aei.b(value);
+			aei.SetListId(value);
 		}
 
 		/// <summary>Memo.</summary>
@@ -190,18 +190,18 @@ namespace nsoftware.core {
 
 		/// <summary>CustomerMessageName.</summary>
 		public ibq42d ab() {
-			return ael.b();
+			return ael.GetFullName();
 		}
 		public void l(ibq42d value) {
-			ael.a(value);
+			ael.SetFullName(value);
 		}
 
 		/// <summary>CustomerMessageId.</summary>
 		public ibq42d ad() {
-			return ael.c();
+			return ael.GetListId();
 		}
 		public void v(ibq42d value) {
-			ael.b(value);
+			ael.SetListId(value);
 		}
 
 		/// <summary>IsToBePrinted.</summary>
@@ -214,18 +214,18 @@ namespace nsoftware.core {
 
 		/// <summary>SalesRepName.</summary>
 		public ibq42d ag() {
-			return aen.b();
+			return aen.GetFullName();
 		}
 		public void aa(ibq42d value) {
-			aen.a(value);
+			aen.SetFullName(value);
 		}
 
 		/// <summary>SalesRepId.</summary>
 		public ibq42d ai() {
-			return aen.c();
+			return aen.GetListId();
 		}
 		public void s(ibq42d value) {
-			aen.b(value);
+			aen.SetListId(value);
 		}
 	}
 }

@@ -290,21 +290,21 @@ namespace nsoftware.core {
 		}
 
 		public ibq42d k() {
-			ibq42d result = au.b();
+			ibq42d result = au.GetFullName();
 			return result;
 		}
 
 		public void c(ibq42d value) {
-			au.a(value);
+			au.SetFullName(value);
 		}
 
 		public ibq42d n() {
-			ibq42d result = au.c();
+			ibq42d result = au.GetListId();
 			return result;
 		}
 
 		public void g(ibq42d value) {
-			au.b(value);
+			au.SetListId(value);
 		}
 
 		public ibq42d m() {

@@ -202,11 +202,11 @@ namespace nsoftware.core {
 		/// SetTermsId sets the Terms reference through an.b, and SetTermsName sets it through an.a.
 		/// </summary>
 		public void SetTermsId(nsoftware.core.j2cs.ibq42d value) {
-			an.b(value);
+			an.SetListId(value);
 		}
 
 		public void SetTermsName(nsoftware.core.j2cs.ibq42d value) {
-			an.a(value);
+			an.SetFullName(value);
 		}
 
 		public void SetIsManuallyClosed(bool value) {
@@ -219,12 +219,12 @@ namespace nsoftware.core {
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTermsId() {
-			nsoftware.core.j2cs.ibq42d result = an.c();
+			nsoftware.core.j2cs.ibq42d result = an.GetListId();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTermsName() {
-			nsoftware.core.j2cs.ibq42d result = an.b();
+			nsoftware.core.j2cs.ibq42d result = an.GetFullName();
 			return result;
 		}
 

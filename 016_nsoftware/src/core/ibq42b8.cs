@@ -84,7 +84,7 @@ namespace nsoftware.core {
 		/// Gets  the entity reference.
 		/// </summary>
 		public ibq42d GetPayeeName()  {
-			ibq42d cy = s.b();
+			ibq42d cy = s.GetFullName();
 			return cy;
 		}
 
@@ -92,14 +92,14 @@ namespace nsoftware.core {
 		/// Sets  the entity reference.
 		/// </summary>
 		public void SetPayeeName(ibq42d A_0)  {
-			s.a(A_0);
+			s.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the entity full name.
 		/// </summary>
 		public ibq42d GetPayeeId()  {
-			ibq42d cy = s.c();
+			ibq42d cy = s.GetListId();
 			return cy;
 		}
 
@@ -107,14 +107,14 @@ namespace nsoftware.core {
 		/// Sets  the entity full name.
 		/// </summary>
 		public void SetPayeeId(ibq42d A_0)  {
-			s.b(A_0);
+			s.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account reference.
 		/// </summary>
 		public ibq42d GetAccountName()  {
-			ibq42d cy = t.b();
+			ibq42d cy = t.GetFullName();
 			return cy;
 		}
 
@@ -122,14 +122,14 @@ namespace nsoftware.core {
 		/// Sets  the account reference.
 		/// </summary>
 		public void SetAccountName(ibq42d A_0)  {
-			t.a(A_0);
+			t.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account full name.
 		/// </summary>
 		public ibq42d GetAccountId()  {
-			ibq42d cy = t.c();
+			ibq42d cy = t.GetListId();
 			return cy;
 		}
 
@@ -137,7 +137,7 @@ namespace nsoftware.core {
 		/// Sets  the account full name.
 		/// </summary>
 		public void SetAccountId(ibq42d A_0)  {
-			t.b(A_0);
+			t.SetListId(A_0);
 		}
 
 		/// <summary>

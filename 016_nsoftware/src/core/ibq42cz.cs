@@ -173,12 +173,12 @@ namespace nsoftware.core {
 		}
 
 		public nsoftware.core.j2cs.ibq42d e() {
-			nsoftware.core.j2cs.ibq42d result = al.b();
+			nsoftware.core.j2cs.ibq42d result = al.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d h() {
-			nsoftware.core.j2cs.ibq42d result = al.c();
+			nsoftware.core.j2cs.ibq42d result = al.GetListId();
 			return result;
 		}
 
@@ -188,12 +188,12 @@ namespace nsoftware.core {
 		}
 
 		public nsoftware.core.j2cs.ibq42d i() {
-			nsoftware.core.j2cs.ibq42d result = an.b();
+			nsoftware.core.j2cs.ibq42d result = an.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d f() {
-			nsoftware.core.j2cs.ibq42d result = an.c();
+			nsoftware.core.j2cs.ibq42d result = an.GetListId();
 			return result;
 		}
 
@@ -208,11 +208,11 @@ namespace nsoftware.core {
 		}
 
 		public void a(nsoftware.core.j2cs.ibq42d value) {
-			al.a(value);
+			al.SetFullName(value);
 		}
 
 		public void d(nsoftware.core.j2cs.ibq42d value) {
-			al.b(value);
+			al.SetListId(value);
 		}
 
 		public void b(nsoftware.core.j2cs.ibq42d value) {
@@ -220,11 +220,11 @@ namespace nsoftware.core {
 		}
 
 		public void g(nsoftware.core.j2cs.ibq42d value) {
-			an.a(value);
+			an.SetFullName(value);
 		}
 
 		public void f(nsoftware.core.j2cs.ibq42d value) {
-			an.b(value);
+			an.SetListId(value);
 		}
 
 		public void a(bool value) {

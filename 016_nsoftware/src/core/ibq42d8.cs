@@ -78,35 +78,35 @@ namespace nsoftware.core
         }
         public void SetEmployeeName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.u.a(A_0);
+            this.u.SetFullName(A_0);
         }
         public void SetEmployeeId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.u.b(A_0);
+            this.u.SetListId(A_0);
         }
         public void SetCustomerName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.v.a(A_0);
+            this.v.SetFullName(A_0);
         }
         public void SetCustomerId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.v.b(A_0);
+            this.v.SetListId(A_0);
         }
         public void SetServiceItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.w.a(A_0);
+            this.w.SetFullName(A_0);
         }
         public void SetServiceItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.w.b(A_0);
+            this.w.SetListId(A_0);
         }
         public void SetPayrollWageItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.z.a(A_0);
+            this.z.SetFullName(A_0);
         }
         public void SetPayrollWageItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.z.b(A_0);
+            this.z.SetListId(A_0);
         }
         public void SetDuration(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -135,49 +135,49 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetEmployeeName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.u.b();
+            s = this.u.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetEmployeeId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.u.c();
+            s = this.u.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetCustomerName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.v.b();
+            s = this.v.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetServiceItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.w.b();
+            s = this.w.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetServiceItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.w.c();
+            s = this.w.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetPayrollWageItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.z.b();
+            s = this.z.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetPayrollWageItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.z.c();
+            s = this.z.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetCustomerId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.v.c();
+            s = this.v.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetDuration()

@@ -71,22 +71,22 @@ namespace nsoftware.core
     			return txnId.a();
     		}
     		public ibq42d GetAccountName(){
-    			return account.b();
+    			return account.GetFullName();
     		}
     		public ibq42d GetAccountId(){
-    			return account.c();
+    			return account.GetListId();
     		}
     		public ibq42d GetClassId(){
-    			return classRef.c();
+    			return classRef.GetListId();
     		}
     		public ibq42d GetClassName(){
-    			return classRef.b();
+    			return classRef.GetFullName();
     		}
     		public ibq42d GetCustomerName(){
-    			return customer.b();
+    			return customer.GetFullName();
     		}
     		public ibq42d GetCustomerId(){
-    			return customer.c();
+    			return customer.GetListId();
     		}
     		public ibq42d GetMemo(){
     			return memo.a();
@@ -98,22 +98,22 @@ namespace nsoftware.core
     			return txnDate.a();
     		}
     		public void SetAccountName(ibq42d value){
-    			account.a(value);
+    			account.SetFullName(value);
     		}
     		public void SetAccountId(ibq42d value){
-    			account.b(value);
+    			account.SetListId(value);
     		}
     		public void SetClassId(ibq42d value){
-    			classRef.b(value);
+    			classRef.SetListId(value);
     		}
     		public void SetClassName(ibq42d value){
-    			classRef.a(value);
+    			classRef.SetFullName(value);
     		}
     		public void SetCustomerName(ibq42d value){
-    			customer.a(value);
+    			customer.SetFullName(value);
     		}
     		public void SetCustomerId(ibq42d value){
-    			customer.b(value);
+    			customer.SetListId(value);
     		}
     		public void SetRefNumber(ibq42d value){
     			refNumber.b(value);

@@ -67,7 +67,7 @@ namespace nsoftware.core {
 		/// Gets  the entity reference.
 		/// </summary>
 		public ibq42d e()  {
-			ibq42d cy = q.b();
+			ibq42d cy = q.GetFullName();
 			return cy;
 		}
 
@@ -75,7 +75,7 @@ namespace nsoftware.core {
 		/// Gets  the entity full name.
 		/// </summary>
 		public ibq42d d()  {
-			ibq42d cy = q.c();
+			ibq42d cy = q.GetListId();
 			return cy;
 		}
 
@@ -83,7 +83,7 @@ namespace nsoftware.core {
 		/// Gets  the account reference.
 		/// </summary>
 		public ibq42d c()  {
-			ibq42d cy = r.b();
+			ibq42d cy = r.GetFullName();
 			return cy;
 		}
 
@@ -91,7 +91,7 @@ namespace nsoftware.core {
 		/// Gets  the account full name.
 		/// </summary>
 		public ibq42d b()  {
-			ibq42d cy = r.c();
+			ibq42d cy = r.GetListId();
 			return cy;
 		}
 
@@ -99,28 +99,28 @@ namespace nsoftware.core {
 		/// Sets  the entity reference.
 		/// </summary>
 		public void d(ibq42d A_0)  {
-			q.a(A_0);
+			q.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the entity full name.
 		/// </summary>
 		public void a(ibq42d A_0)  {
-			q.b(A_0);
+			q.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
 		public void b(ibq42d A_0)  {
-			r.a(A_0);
+			r.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the account full name.
 		/// </summary>
 		public void c(ibq42d A_0)  {
-			r.b(A_0);
+			r.SetListId(A_0);
 		}
 	}
 }

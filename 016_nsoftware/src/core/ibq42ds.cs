@@ -201,25 +201,25 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetVendorTypeName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.a0.b();
+            s = this.a0.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetVendorTypeId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.a0.c();
+            s = this.a0.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetTermsName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.a1.b();
+            s = this.a1.GetFullName();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetTermsId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.a1.c();
+            s = this.a1.GetListId();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetNotes()
@@ -298,19 +298,19 @@ namespace nsoftware.core
         }
         public void SetVendorTypeName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.a0.a(A_0);
+            this.a0.SetFullName(A_0);
         }
         public void SetVendorTypeId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.a0.b(A_0);
+            this.a0.SetListId(A_0);
         }
         public void SetTermsName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.a1.a(A_0);
+            this.a1.SetFullName(A_0);
         }
         public void SetTermsId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.a1.b(A_0);
+            this.a1.SetListId(A_0);
         }
         public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {

@@ -200,13 +200,13 @@ namespace nsoftware.core
 
     public ibq42d z()
     {
-      ibq42d result = ak.b();
+      ibq42d result = ak.GetFullName();
       return result;
     }
 
     public ibq42d s()
     {
-      ibq42d result = ak.c();
+      ibq42d result = ak.GetListId();
       return result;
     }
 
@@ -242,13 +242,13 @@ namespace nsoftware.core
 
     public ibq42d w()
     {
-      ibq42d result = aq.b();
+      ibq42d result = aq.GetFullName();
       return result;
     }
 
     public ibq42d c()
     {
-      ibq42d result = aq.c();
+      ibq42d result = aq.GetListId();
       return result;
     }
 
@@ -266,25 +266,25 @@ namespace nsoftware.core
 
     public ibq42d t()
     {
-      ibq42d result = at.b();
+      ibq42d result = at.GetFullName();
       return result;
     }
 
     public ibq42d q()
     {
-      ibq42d result = at.c();
+      ibq42d result = at.GetListId();
       return result;
     }
 
     public ibq42d h()
     {
-      ibq42d result = au.b();
+      ibq42d result = au.GetFullName();
       return result;
     }
 
     public ibq42d l()
     {
-      ibq42d result = au.c();
+      ibq42d result = au.GetListId();
       return result;
     }
 
@@ -296,13 +296,13 @@ namespace nsoftware.core
 
     public ibq42d i()
     {
-      ibq42d result = a0.c();
+      ibq42d result = a0.GetListId();
       return result;
     }
 
     public ibq42d o()
     {
-      ibq42d result = a0.b();
+      ibq42d result = a0.GetFullName();
       return result;
     }
 
@@ -324,12 +324,12 @@ namespace nsoftware.core
 
     public void q(ibq42d value)
     {
-      ak.a(value);
+      ak.SetFullName(value);
     }
 
     public void f(ibq42d value)
     {
-      ak.b(value);
+      ak.SetListId(value);
     }
 
     public void b(ibq42d value)
@@ -359,12 +359,12 @@ namespace nsoftware.core
 
     public void j(ibq42d value)
     {
-      aq.a(value);
+      aq.SetFullName(value);
     }
 
     public void m(ibq42d value)
     {
-      aq.b(value);
+      aq.SetListId(value);
     }
 
     public void b(int value)
@@ -379,22 +379,22 @@ namespace nsoftware.core
 
     public void i(ibq42d value)
     {
-      at.a(value);
+      at.SetFullName(value);
     }
 
     public void p(ibq42d value)
     {
-      at.b(value);
+      at.SetListId(value);
     }
 
     public void c(ibq42d value)
     {
-      au.a(value);
+      au.SetFullName(value);
     }
 
     public void a(ibq42d value)
     {
-      au.b(value);
+      au.SetListId(value);
     }
 
     public void g(ibq42d value)
@@ -404,12 +404,12 @@ namespace nsoftware.core
 
     public void d(ibq42d value)
     {
-      a0.b(value);
+      a0.SetListId(value);
     }
 
     public void l(ibq42d value)
     {
-      a0.a(value);
+      a0.SetFullName(value);
     }
 
     protected internal override ibq42d dw(ibq42bg query)

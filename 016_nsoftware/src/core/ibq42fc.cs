@@ -20,7 +20,7 @@ namespace nsoftware.core {
 		/// Gets  the accounts payable account reference.
 		/// </summary>
 		public ibq42d f()  {
-			ibq42d cy = b.b();
+			ibq42d cy = b.GetFullName();
 			return cy;
 		}
 
@@ -28,7 +28,7 @@ namespace nsoftware.core {
 		/// Gets  the accounts payable account full name.
 		/// </summary>
 		public ibq42d i()  {
-			ibq42d cy = b.c();
+			ibq42d cy = b.GetListId();
 			return cy;
 		}
 
@@ -36,7 +36,7 @@ namespace nsoftware.core {
 		/// Gets  the entity reference.
 		/// </summary>
 		public ibq42d h()  {
-			ibq42d cy = a.b();
+			ibq42d cy = a.GetFullName();
 			return cy;
 		}
 
@@ -44,7 +44,7 @@ namespace nsoftware.core {
 		/// Gets  the entity full name.
 		/// </summary>
 		public ibq42d g()  {
-			ibq42d cy = a.c();
+			ibq42d cy = a.GetListId();
 			return cy;
 		}
 
@@ -52,28 +52,28 @@ namespace nsoftware.core {
 		/// Sets  the accounts payable account reference.
 		/// </summary>
 		public void h(ibq42d A_0)  {
-			b.a(A_0);
+			b.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the accounts payable account full name.
 		/// </summary>
 		public void f(ibq42d A_0)  {
-			b.b(A_0);
+			b.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the entity reference.
 		/// </summary>
 		public void d(ibq42d A_0)  {
-			a.a(A_0);
+			a.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the entity full name.
 		/// </summary>
 		public void g(ibq42d A_0)  {
-			a.b(A_0);
+			a.SetListId(A_0);
 		}
 	}
 }

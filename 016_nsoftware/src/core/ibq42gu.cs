@@ -24,18 +24,18 @@ namespace nsoftware.core {
 
 		/// <summary>ARAccountName.</summary>
 		public ibq42d GetARAccountName() {
-			return aes.b();
+			return aes.GetFullName();
 		}
 		public void SetARAccountName(ibq42d value) {
-			aes.a(value);
+			aes.SetFullName(value);
 		}
 
 		/// <summary>ARAccountId.</summary>
 		public ibq42d GetARAccountId() {
-			return aes.c();
+			return aes.GetListId();
 		}
 		public void SetARAccountId(ibq42d value) {
-			aes.b(value);
+			aes.SetListId(value);
 		}
 
 		/// <summary>PONumber.</summary>
@@ -48,18 +48,18 @@ namespace nsoftware.core {
 
 		/// <summary>TermsName.</summary>
 		public ibq42d GetTermsName() {
-			return aeu.b();
+			return aeu.GetFullName();
 		}
 		public void SetTermsName(ibq42d value) {
-			aeu.a(value);
+			aeu.SetFullName(value);
 		}
 
 		/// <summary>TermsId.</summary>
 		public ibq42d GetTermsId() {
-			return aeu.c();
+			return aeu.GetListId();
 		}
 		public void SetTermsId(ibq42d value) {
-			aeu.b(value);
+			aeu.SetListId(value);
 		}
 
 		/// <summary>IsPending.</summary>

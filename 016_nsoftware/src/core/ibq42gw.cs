@@ -343,14 +343,14 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetParentName()
 		{
 			
-			ibq42d result = parent.b();
+			ibq42d result = parent.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetParentId()
 		{
 			
-			ibq42d result = parent.c();
+			ibq42d result = parent.GetListId();
 			return result;
 		}
 
@@ -380,12 +380,12 @@ namespace nsoftware.core
 
 		public void SetParentName(nsoftware.core.j2cs.ibq42d value)
 		{
-			parent.a(value);
+			parent.SetFullName(value);
 		}
 
 		public void SetParentId(nsoftware.core.j2cs.ibq42d value)
 		{
-			parent.b(value);
+			parent.SetListId(value);
 		}
 
 		public void SetCompanyName(nsoftware.core.j2cs.ibq42d value)
@@ -463,28 +463,28 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetTaxCodeName()
 		{
 			
-			ibq42d result = taxCode.b();
+			ibq42d result = taxCode.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTaxCodeId()
 		{
 			
-			ibq42d result = taxCode.c();
+			ibq42d result = taxCode.GetListId();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTaxItemName()
 		{
 			
-			ibq42d result = taxItem.b();
+			ibq42d result = taxItem.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTaxItemId()
 		{
 			
-			ibq42d result = taxItem.c();
+			ibq42d result = taxItem.GetListId();
 			return result;
 		}
 
@@ -519,42 +519,42 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetCustomerTypeName()
 		{
 			
-			ibq42d result = customerType.b();
+			ibq42d result = customerType.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetCustomerTypeId()
 		{
 			
-			ibq42d result = customerType.c();
+			ibq42d result = customerType.GetListId();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTermsName()
 		{
 			
-			ibq42d result = terms.b();
+			ibq42d result = terms.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetTermsId()
 		{
 			
-			ibq42d result = terms.c();
+			ibq42d result = terms.GetListId();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetSalesRepName()
 		{
 			
-			ibq42d result = salesRep.b();
+			ibq42d result = salesRep.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetSalesRepId()
 		{
 			
-			ibq42d result = salesRep.c();
+			ibq42d result = salesRep.GetListId();
 			return result;
 		}
 
@@ -590,22 +590,22 @@ namespace nsoftware.core
 
 		public void SetTaxCodeName(nsoftware.core.j2cs.ibq42d value)
 		{
-			taxCode.a(value);
+			taxCode.SetFullName(value);
 		}
 
 		public void SetTaxCodeId(nsoftware.core.j2cs.ibq42d value)
 		{
-			taxCode.b(value);
+			taxCode.SetListId(value);
 		}
 
 		public void SetTaxItemName(nsoftware.core.j2cs.ibq42d value)
 		{
-			taxItem.a(value);
+			taxItem.SetFullName(value);
 		}
 
 		public void SetTaxItemId(nsoftware.core.j2cs.ibq42d value)
 		{
-			taxItem.b(value);
+			taxItem.SetListId(value);
 		}
 
 		public void SetResaleNumber(nsoftware.core.j2cs.ibq42d value)
@@ -625,32 +625,32 @@ namespace nsoftware.core
 
 		public void SetCustomerTypeName(nsoftware.core.j2cs.ibq42d value)
 		{
-			customerType.a(value);
+			customerType.SetFullName(value);
 		}
 
 		public void SetCustomerTypeId(nsoftware.core.j2cs.ibq42d value)
 		{
-			customerType.b(value);
+			customerType.SetListId(value);
 		}
 
 		public void SetTermsName(nsoftware.core.j2cs.ibq42d value)
 		{
-			terms.a(value);
+			terms.SetFullName(value);
 		}
 
 		public void SetTermsId(nsoftware.core.j2cs.ibq42d value)
 		{
-			terms.b(value);
+			terms.SetListId(value);
 		}
 
 		public void SetSalesRepName(nsoftware.core.j2cs.ibq42d value)
 		{
-			salesRep.a(value);
+			salesRep.SetFullName(value);
 		}
 
 		public void SetSalesRepId(nsoftware.core.j2cs.ibq42d value)
 		{
-			salesRep.b(value);
+			salesRep.SetListId(value);
 		}
 
 		/// <summary>

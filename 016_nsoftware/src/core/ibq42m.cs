@@ -113,7 +113,7 @@ namespace nsoftware.core {
 		/// Gets  the terms full name.
 		/// </summary>
 		public ibq42d d()  {
-			ibq42d cy = w.c();
+			ibq42d cy = w.GetListId();
 			return cy;
 		}
 
@@ -121,14 +121,14 @@ namespace nsoftware.core {
 		/// Sets  the terms full name.
 		/// </summary>
 		public void b(ibq42d A_0)  {
-			w.b(A_0);
+			w.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the terms reference.
 		/// </summary>
 		public ibq42d c()  {
-			ibq42d cy = w.b();
+			ibq42d cy = w.GetFullName();
 			return cy;
 		}
 
@@ -136,7 +136,7 @@ namespace nsoftware.core {
 		/// Sets  the terms reference.
 		/// </summary>
 		public void a(ibq42d A_0)  {
-			w.a(A_0);
+			w.SetFullName(A_0);
 		}
 
 		/// <summary>

@@ -77,22 +77,22 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Sets the referenced full name.</summary>
-		internal void a(ibq42d value) {
+		internal void SetFullName(ibq42d value) {
 			d(true);
 			name = value;
 		}
 
 		/// <summary>Sets the referenced list id.</summary>
-		internal void b(ibq42d value) {
+		internal void SetListId(ibq42d value) {
 			d(true);
 			id = value;
 		}
 
-		internal ibq42d b() {
+		internal ibq42d GetFullName() {
 			return name;
 		}
 
-		internal ibq42d c() {
+		internal ibq42d GetListId() {
 			return id;
 		}
 
