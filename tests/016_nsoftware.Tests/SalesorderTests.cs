@@ -23,7 +23,7 @@ namespace IBizQB.Tests {
 			order.dn();
 			order.r(ibq42d.a("Rush"));
 			order.@do();
-			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.a()));
+			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.GetText()));
 
 			ibq42ai get = new ibq42ai(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
@@ -50,7 +50,7 @@ namespace IBizQB.Tests {
 			order.dn();
 			order.r(ibq42d.a("Rush"));
 			order.@do();
-			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.a()));
+			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.GetText()));
 		}
 	}
 }

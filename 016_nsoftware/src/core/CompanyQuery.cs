@@ -129,7 +129,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCompanyName() {
-			nsoftware.core.j2cs.ibq42d cy = companyName.a();
+			nsoftware.core.j2cs.ibq42d cy = companyName.GetText();
 			return cy;
 		}
 		
@@ -138,7 +138,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetLegalCompanyName() {
-			nsoftware.core.j2cs.ibq42d cy = legalCompanyName.a();
+			nsoftware.core.j2cs.ibq42d cy = legalCompanyName.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -170,7 +170,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetPhone() {
-			nsoftware.core.j2cs.ibq42d cy = phone.a();
+			nsoftware.core.j2cs.ibq42d cy = phone.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -178,7 +178,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetFax() {
-			nsoftware.core.j2cs.ibq42d cy = fax.a();
+			nsoftware.core.j2cs.ibq42d cy = fax.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -186,7 +186,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetEmail() {
-			nsoftware.core.j2cs.ibq42d cy = email.a();
+			nsoftware.core.j2cs.ibq42d cy = email.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -194,7 +194,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetWebsite() {
-			nsoftware.core.j2cs.ibq42d cy = website.a();
+			nsoftware.core.j2cs.ibq42d cy = website.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -202,7 +202,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetFirstMonthFiscalYear() {
-			nsoftware.core.j2cs.ibq42d cy = firstMonthFiscalYear.a();
+			nsoftware.core.j2cs.ibq42d cy = firstMonthFiscalYear.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -210,7 +210,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetFirstMonthIncomeTaxYear() {
-			nsoftware.core.j2cs.ibq42d cy = firstMonthIncomeTaxYear.a();
+			nsoftware.core.j2cs.ibq42d cy = firstMonthIncomeTaxYear.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -218,7 +218,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCompanyType() {
-			nsoftware.core.j2cs.ibq42d cy = companyType.a();
+			nsoftware.core.j2cs.ibq42d cy = companyType.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -226,7 +226,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetEin() {
-			nsoftware.core.j2cs.ibq42d cy = ein.a();
+			nsoftware.core.j2cs.ibq42d cy = ein.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -234,7 +234,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetSsn() {
-			nsoftware.core.j2cs.ibq42d cy = ssn.a();
+			nsoftware.core.j2cs.ibq42d cy = ssn.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -242,7 +242,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTaxForm() {
-			nsoftware.core.j2cs.ibq42d cy = taxForm.a();
+			nsoftware.core.j2cs.ibq42d cy = taxForm.GetText();
 			return cy;
 		}
 	}

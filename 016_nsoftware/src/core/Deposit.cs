@@ -196,15 +196,15 @@ namespace nsoftware.core {
             base.cu(A_0);
         }
         public ibq42d GetRefId() {
-            ibq42d result = idField.a();
+            ibq42d result = idField.GetText();
             return result;
         }
         public ibq42d GetMemo() {
-            ibq42d result = memoField.a();
+            ibq42d result = memoField.GetText();
             return result;
         }
         public ibq42d GetTransactionDate() {
-            ibq42d result = txnDateField.a();
+            ibq42d result = txnDateField.GetText();
             return result;
         }
         public int GetTotalDeposit() {
@@ -355,10 +355,10 @@ namespace nsoftware.core {
             }
         }
         public void SetTransactionDate(ibq42d A_0) {
-            txnDateField.b(A_0);
+            txnDateField.SetText(A_0);
         }
         public void SetMemo(ibq42d A_0) {
-            memoField.b(A_0);
+            memoField.SetText(A_0);
         }
         public void SetDepositToAccountName(ibq42d A_0) {
             depositToAccountField.SetFullName(A_0);

@@ -83,14 +83,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetPONumber(nsoftware.core.j2cs.ibq42d A_0) {
-			poNumber.b(A_0);
+			poNumber.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the PONumber element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetPONumber() {
-			nsoftware.core.j2cs.ibq42d cy = poNumber.a();
+			nsoftware.core.j2cs.ibq42d cy = poNumber.GetText();
 			return cy;
 		}
 		/// <summary>

@@ -198,7 +198,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTxnId() {
-			nsoftware.core.j2cs.ibq42d cy = txnId.a();
+			nsoftware.core.j2cs.ibq42d cy = txnId.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -238,7 +238,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetRefNumber() {
-			nsoftware.core.j2cs.ibq42d cy = refNumber.a();
+			nsoftware.core.j2cs.ibq42d cy = refNumber.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -246,14 +246,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetRefNumber(nsoftware.core.j2cs.ibq42d A_0) {
-			refNumber.b(A_0);
+			refNumber.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the TxnDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTxnDate() {
-			nsoftware.core.j2cs.ibq42d cy = txnDate.a();
+			nsoftware.core.j2cs.ibq42d cy = txnDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -261,14 +261,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetTxnDate(nsoftware.core.j2cs.ibq42d A_0) {
-			txnDate.b(A_0);
+			txnDate.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the ShipDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipDate() {
-			nsoftware.core.j2cs.ibq42d cy = shipDate.a();
+			nsoftware.core.j2cs.ibq42d cy = shipDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -276,7 +276,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetShipDate(nsoftware.core.j2cs.ibq42d A_0) {
-			shipDate.b(A_0);
+			shipDate.SetText(A_0);
 		}
 		/// <summary>
 		/// This method adds a sub-element to the ShipMethodRef element.
@@ -315,14 +315,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetDueDate(nsoftware.core.j2cs.ibq42d A_0) {
-			dueDate.b(A_0);
+			dueDate.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the DueDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetDueDate() {
-			nsoftware.core.j2cs.ibq42d cy = dueDate.a();
+			nsoftware.core.j2cs.ibq42d cy = dueDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -422,14 +422,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetMemo(nsoftware.core.j2cs.ibq42d A_0) {
-			memo.b(A_0);
+			memo.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the Memo element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetMemo() {
-			nsoftware.core.j2cs.ibq42d cy = memo.a();
+			nsoftware.core.j2cs.ibq42d cy = memo.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -516,7 +516,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetEditSequence() {
-			nsoftware.core.j2cs.ibq42d cy = editSequence.a();
+			nsoftware.core.j2cs.ibq42d cy = editSequence.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -524,14 +524,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String with the value to be assigned to the element.</param>
 		public void SetEditSequence(nsoftware.core.j2cs.ibq42d A_0) {
-			editSequence.bp(A_0);
+			editSequence.SetTextUnmarked(A_0);
 		}
 		/// <summary>
 		/// Assigns a value to the Id element.
 		/// </summary>
 		/// <param name="A_0">A String with the value to be assigned to the element.</param>
 		public void SetTxnId(nsoftware.core.j2cs.ibq42d A_0) {
-			txnId.bp(A_0);
+			txnId.SetTextUnmarked(A_0);
 		}
 	}
 }

@@ -71,15 +71,15 @@ namespace nsoftware.core {
 
 		/// <summary>RefId.</summary>
 		public ibq42d aj() {
-			return ady.a();
+			return ady.GetText();
 		}
 
 		/// <summary>RefNumber.</summary>
 		public ibq42d l() {
-			return g.a();
+			return g.GetText();
 		}
 		public void p(ibq42d value) {
-			g.b(value);
+			g.SetText(value);
 		}
 
 		/// <summary>CustomerName.</summary>
@@ -100,26 +100,26 @@ namespace nsoftware.core {
 
 		/// <summary>TransactionDate.</summary>
 		public ibq42d w() {
-			return aeb.a();
+			return aeb.GetText();
 		}
 		public void u(ibq42d value) {
-			aeb.b(value);
+			aeb.SetText(value);
 		}
 
 		/// <summary>ShipDate.</summary>
 		public ibq42d q() {
-			return aec.a();
+			return aec.GetText();
 		}
 		public void x(ibq42d value) {
-			aec.b(value);
+			aec.SetText(value);
 		}
 
 		/// <summary>DueDate.</summary>
 		public ibq42d r() {
-			return aed.a();
+			return aed.GetText();
 		}
 		public void z(ibq42d value) {
-			aed.b(value);
+			aed.SetText(value);
 		}
 
 		/// <summary>ShippingAddress.</summary>
@@ -182,10 +182,10 @@ namespace nsoftware.core {
 
 		/// <summary>Memo.</summary>
 		public ibq42d z() {
-			return aek.a();
+			return aek.GetText();
 		}
 		public void r(ibq42d value) {
-			aek.b(value);
+			aek.SetText(value);
 		}
 
 		/// <summary>CustomerMessageName.</summary>

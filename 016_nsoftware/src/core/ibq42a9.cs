@@ -267,16 +267,16 @@ namespace nsoftware.core {
 		}
 
 		public ibq42d e() {
-			ibq42d result = aq.a();
+			ibq42d result = aq.GetText();
 			return result;
 		}
 
 		public void h(ibq42d value) {
-			aq.bp(value);
+			aq.SetTextUnmarked(value);
 		}
 
 		public ibq42d l() {
-			ibq42d result = an.a();
+			ibq42d result = an.GetText();
 			return result;
 		}
 
@@ -308,30 +308,30 @@ namespace nsoftware.core {
 		}
 
 		public ibq42d m() {
-			ibq42d result = ar.a();
+			ibq42d result = ar.GetText();
 			return result;
 		}
 
 		public void b(ibq42d value) {
-			ar.b(value);
+			ar.SetText(value);
 		}
 
 		public ibq42d g() {
-			ibq42d result = ay.a();
+			ibq42d result = ay.GetText();
 			return result;
 		}
 
 		public void a(ibq42d value) {
-			ay.b(value);
+			ay.SetText(value);
 		}
 
 		public ibq42d b() {
-			ibq42d result = az.a();
+			ibq42d result = az.GetText();
 			return result;
 		}
 
 		public void i(ibq42d value) {
-			az.b(value);
+			az.SetText(value);
 		}
 
 		public int f() {
@@ -349,21 +349,21 @@ namespace nsoftware.core {
 		}
 
 		public ibq42d d() {
-			ibq42d result = a6.a();
+			ibq42d result = a6.GetText();
 			return result;
 		}
 
 		public void f(ibq42d value) {
-			a6.b(value);
+			a6.SetText(value);
 		}
 
 		public ibq42d j() {
-			ibq42d result = a0.a();
+			ibq42d result = a0.GetText();
 			return result;
 		}
 
 		public void d(ibq42d value) {
-			a0.b(value);
+			a0.SetText(value);
 		}
 
 		public int h() {

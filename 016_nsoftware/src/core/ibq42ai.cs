@@ -195,7 +195,7 @@ namespace nsoftware.core {
 		}
 
 		public void SetPONumber(nsoftware.core.j2cs.ibq42d value) {
-			am.b(value);
+			am.SetText(value);
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace nsoftware.core {
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetPONumber() {
-			nsoftware.core.j2cs.ibq42d result = am.a();
+			nsoftware.core.j2cs.ibq42d result = am.GetText();
 			return result;
 		}
 

@@ -187,7 +187,7 @@ namespace nsoftware.core {
 
 		public ibq42d GetRefId()
 		{
-			ibq42d result = this.aiw.a();
+			ibq42d result = this.aiw.GetText();
 			return result;
 		}
 
@@ -204,7 +204,7 @@ namespace nsoftware.core {
 
 		public ibq42d GetNotes()
 		{
-			ibq42d result = this.bc.a();
+			ibq42d result = this.bc.GetText();
 			return result;
 		}
 
@@ -223,25 +223,25 @@ namespace nsoftware.core {
 
 		public ibq42d GetPhone()
 		{
-			ibq42d result = this.aix.a();
+			ibq42d result = this.aix.GetText();
 			return result;
 		}
 
 		public ibq42d GetAltPhone()
 		{
-			ibq42d result = this.at.a();
+			ibq42d result = this.at.GetText();
 			return result;
 		}
 
 		public ibq42d GetSSN()
 		{
-			ibq42d result = this.aw.a();
+			ibq42d result = this.aw.GetText();
 			return result;
 		}
 
 		public ibq42d GetEmail()
 		{
-			ibq42d result = this.ajb.a();
+			ibq42d result = this.ajb.GetText();
 			return result;
 		}
 
@@ -259,25 +259,25 @@ namespace nsoftware.core {
 
 		public ibq42d GetHiredDate()
 		{
-			ibq42d result = this.az.a();
+			ibq42d result = this.az.GetText();
 			return result;
 		}
 
 		public ibq42d GetReleasedDate()
 		{
-			ibq42d result = this.a0.a();
+			ibq42d result = this.a0.GetText();
 			return result;
 		}
 
 		public ibq42d GetAccountNumber()
 		{
-			ibq42d result = this.a2.a();
+			ibq42d result = this.a2.GetText();
 			return result;
 		}
 
 		public void SetNotes(ibq42d value)
 		{
-			this.bc.bp(value);
+			this.bc.SetTextUnmarked(value);
 		}
 
 		public void SetEmployeeName(ibq42d value)
@@ -293,22 +293,22 @@ namespace nsoftware.core {
 
 		public void SetPhone(ibq42d value)
 		{
-			this.aix.b(value);
+			this.aix.SetText(value);
 		}
 
 		public void SetAltPhone(ibq42d value)
 		{
-			this.at.b(value);
+			this.at.SetText(value);
 		}
 
 		public void SetSSN(ibq42d value)
 		{
-			this.aw.b(value);
+			this.aw.SetText(value);
 		}
 
 		public void SetEmail(ibq42d value)
 		{
-			this.ajb.b(value);
+			this.ajb.SetText(value);
 		}
 
 		public void SetEmployeeType(int value)
@@ -323,17 +323,17 @@ namespace nsoftware.core {
 
 		public void SetHiredDate(ibq42d value)
 		{
-			this.az.b(value);
+			this.az.SetText(value);
 		}
 
 		public void SetReleasedDate(ibq42d value)
 		{
-			this.a0.b(value);
+			this.a0.SetText(value);
 		}
 
 		public void SetAccountNumber(ibq42d value)
 		{
-			this.a2.b(value);
+			this.a2.SetText(value);
 		}
 
 		/// <summary>
@@ -396,7 +396,7 @@ namespace nsoftware.core {
 
 		public ibq42d GetEditSequence()
 		{
-			ibq42d result = this.a5.a();
+			ibq42d result = this.a5.GetText();
 			return result;
 		}
 
@@ -510,12 +510,12 @@ namespace nsoftware.core {
 
 		public void SetRefId(ibq42d value)
 		{
-			this.aiw.bp(value);
+			this.aiw.SetTextUnmarked(value);
 		}
 
 		public void SetEditSequence(ibq42d value)
 		{
-			this.a5.b(value);
+			this.a5.SetText(value);
 		}
 
 		public void SetPayPeriod(int value)

@@ -183,7 +183,7 @@ namespace nsoftware.core {
 		}
 
 		public nsoftware.core.j2cs.ibq42d c() {
-			nsoftware.core.j2cs.ibq42d result = am.a();
+			nsoftware.core.j2cs.ibq42d result = am.GetText();
 			return result;
 		}
 
@@ -216,7 +216,7 @@ namespace nsoftware.core {
 		}
 
 		public void b(nsoftware.core.j2cs.ibq42d value) {
-			am.b(value);
+			am.SetText(value);
 		}
 
 		public void g(nsoftware.core.j2cs.ibq42d value) {

@@ -74,7 +74,7 @@ namespace nsoftware.core
         }
         public void SetTransactionDate(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.t.bp(A_0);
+            this.t.SetTextUnmarked(A_0);
         }
         public void SetEmployeeName(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -114,7 +114,7 @@ namespace nsoftware.core
         }
         public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.aa.bp(A_0);
+            this.aa.SetTextUnmarked(A_0);
         }
         public void SetIsBillable(bool A_0)
         {
@@ -123,13 +123,13 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetRefId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.p.a();
+            s = this.p.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetTransactionDate()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.t.a();
+            s = this.t.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetEmployeeName()
@@ -183,13 +183,13 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetDuration()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.x.a();
+            s = this.x.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetNotes()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.aa.a();
+            s = this.aa.GetText();
             return s;
         }
         public bool GetIsBillable()

@@ -38,7 +38,7 @@ namespace nsoftware.core {
 		/// Gets  the edit sequence.
 		/// </summary>
 		public ibq42d GetEditSequence()  {
-			ibq42d cy = acl.a();
+			ibq42d cy = acl.GetText();
 			return cy;
 		}
 
@@ -46,7 +46,7 @@ namespace nsoftware.core {
 		/// Gets  the identifier.
 		/// </summary>
 		public ibq42d GetRefId()  {
-			ibq42d cy = ach.a();
+			ibq42d cy = ach.GetText();
 			return cy;
 		}
 
@@ -54,7 +54,7 @@ namespace nsoftware.core {
 		/// Gets  the transaction date.
 		/// </summary>
 		public ibq42d GetTransactionDate()  {
-			ibq42d cy = acm.a();
+			ibq42d cy = acm.GetText();
 			return cy;
 		}
 
@@ -62,7 +62,7 @@ namespace nsoftware.core {
 		/// Gets  the memo.
 		/// </summary>
 		public ibq42d GetMemo()  {
-			ibq42d cy = acn.a();
+			ibq42d cy = acn.GetText();
 			return cy;
 		}
 
@@ -70,7 +70,7 @@ namespace nsoftware.core {
 		/// Gets  the reference number.
 		/// </summary>
 		public ibq42d GetRefNumber()  {
-			ibq42d cy = acp.a();
+			ibq42d cy = acp.GetText();
 			return cy;
 		}
 
@@ -173,35 +173,35 @@ namespace nsoftware.core {
 		/// Sets  the identifier.
 		/// </summary>
 		public void SetRefId(ibq42d A_0)  {
-			ach.bp(A_0);
+			ach.SetTextUnmarked(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the edit sequence.
 		/// </summary>
 		public void SetEditSequence(ibq42d A_0)  {
-			acl.bp(A_0);
+			acl.SetTextUnmarked(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the transaction date.
 		/// </summary>
 		public void SetTransactionDate(ibq42d A_0)  {
-			acm.b(A_0);
+			acm.SetText(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
 		public void SetMemo(ibq42d A_0)  {
-			acn.b(A_0);
+			acn.SetText(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the reference number.
 		/// </summary>
 		public void SetRefNumber(ibq42d A_0)  {
-			acp.b(A_0);
+			acp.SetText(A_0);
 		}
 
 		public void SetExpenseCount(int A_0)  {

@@ -68,7 +68,7 @@ namespace nsoftware.core
  		}
 
     		public ibq42d GetRefId(){
-    			return txnId.a();
+    			return txnId.GetText();
     		}
     		public ibq42d GetAccountName(){
     			return account.GetFullName();
@@ -89,13 +89,13 @@ namespace nsoftware.core
     			return customer.GetListId();
     		}
     		public ibq42d GetMemo(){
-    			return memo.a();
+    			return memo.GetText();
     		}
     		public ibq42d GetRefNumber(){
-    			return refNumber.a();
+    			return refNumber.GetText();
     		}
     		public ibq42d GetTransactionDate(){
-    			return txnDate.a();
+    			return txnDate.GetText();
     		}
     		public void SetAccountName(ibq42d value){
     			account.SetFullName(value);
@@ -116,13 +116,13 @@ namespace nsoftware.core
     			customer.SetListId(value);
     		}
     		public void SetRefNumber(ibq42d value){
-    			refNumber.b(value);
+    			refNumber.SetText(value);
     		}
     		public void SetTransactionDate(ibq42d value){
-    			txnDate.b(value);
+    			txnDate.SetText(value);
     		}
     		public void SetMemo(ibq42d value){
-    			memo.b(value);
+    			memo.SetText(value);
     		}
 
 		public void SetAdjustmentCount(int count){

@@ -93,19 +93,19 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetEditSequence()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.ai.a();
+            s = this.ai.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetRefId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.af.a();
+            s = this.af.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetVendorName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.aj.a();
+            s = this.aj.GetText();
             return s;
         }
         public bool GetIsActive()
@@ -117,7 +117,7 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetCompanyName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.al.a();
+            s = this.al.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetContactName()
@@ -129,13 +129,13 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetAltContactName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.aw.a();
+            s = this.aw.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetNameOnCheck()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.ax.a();
+            s = this.ax.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetAddress()
@@ -147,25 +147,25 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetPhone()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.ar.a();
+            s = this.ar.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetAltPhone()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.@as.a();
+            s = this.@as.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetFax()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.at.a();
+            s = this.at.GetText();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetEmail()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.au.a();
+            s = this.au.GetText();
             return s;
         }
         public int GetBalance()
@@ -177,7 +177,7 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetTaxIdentity()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.a3.a();
+            s = this.a3.GetText();
             return s;
         }
         public bool GetEligibleFor1099()
@@ -189,7 +189,7 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetAccountNumber()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.ay.a();
+            s = this.ay.GetText();
             return s;
         }
         public int GetCreditLimit()
@@ -225,20 +225,20 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetNotes()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.az.a();
+            s = this.az.GetText();
             return s;
         }
         public void SetRefId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.af.bp(A_0);
+            this.af.SetTextUnmarked(A_0);
         }
         public void SetEditSequence(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.ai.bp(A_0);
+            this.ai.SetTextUnmarked(A_0);
         }
         public void SetVendorName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.aj.b(A_0);
+            this.aj.SetText(A_0);
         }
         public void SetIsActive(bool A_0)
         {
@@ -246,7 +246,7 @@ namespace nsoftware.core
         }
         public void SetCompanyName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.al.b(A_0);
+            this.al.SetText(A_0);
         }
         public void SetContactName(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -254,11 +254,11 @@ namespace nsoftware.core
         }
         public void SetAltContactName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.aw.b(A_0);
+            this.aw.SetText(A_0);
         }
         public void SetNameOnCheck(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.ax.b(A_0);
+            this.ax.SetText(A_0);
         }
         public void SetAddress(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -266,23 +266,23 @@ namespace nsoftware.core
         }
         public void SetPhone(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.ar.b(A_0);
+            this.ar.SetText(A_0);
         }
         public void SetAltPhone(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.@as.b(A_0);
+            this.@as.SetText(A_0);
         }
         public void SetFax(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.at.b(A_0);
+            this.at.SetText(A_0);
         }
         public void SetEmail(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.au.b(A_0);
+            this.au.SetText(A_0);
         }
         public void SetTaxIdentity(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.a3.b(A_0);
+            this.a3.SetText(A_0);
         }
         public void SetEligibleFor1099(bool A_0)
         {
@@ -290,7 +290,7 @@ namespace nsoftware.core
         }
         public void SetAccountNumber(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.ay.b(A_0);
+            this.ay.SetText(A_0);
         }
         public void SetCreditLimit(int A_0)
         {
@@ -314,7 +314,7 @@ namespace nsoftware.core
         }
         public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.az.bp(A_0);
+            this.az.SetTextUnmarked(A_0);
         }
         override protected internal void bq(int A_0)
         {

@@ -460,7 +460,7 @@ namespace nsoftware.core {
         ibq42co qbDate = new ibq42co();
         qbDate.dq(A_0);
         
-        nsoftware.core.j2cs.ibq42d result = qbDate.a();
+        nsoftware.core.j2cs.ibq42d result = qbDate.GetText();
 		return result;
 	}
 

@@ -188,13 +188,13 @@ namespace nsoftware.core
 
     public ibq42d d()
     {
-      ibq42d result = aj.a();
+      ibq42d result = aj.GetText();
       return result;
     }
 
     public ibq42d e()
     {
-      ibq42d result = af.a();
+      ibq42d result = af.GetText();
       return result;
     }
 
@@ -212,19 +212,19 @@ namespace nsoftware.core
 
     public ibq42d n()
     {
-      ibq42d result = al.a();
+      ibq42d result = al.GetText();
       return result;
     }
 
     public ibq42d f()
     {
-      ibq42d result = am.a();
+      ibq42d result = am.GetText();
       return result;
     }
 
     public ibq42d b()
     {
-      ibq42d result = an.a();
+      ibq42d result = an.GetText();
       return result;
     }
 
@@ -260,7 +260,7 @@ namespace nsoftware.core
 
     public ibq42d r()
     {
-      ibq42d result = @as.a();
+      ibq42d result = @as.GetText();
       return result;
     }
 
@@ -290,7 +290,7 @@ namespace nsoftware.core
 
     public ibq42d j()
     {
-      ibq42d result = az.a();
+      ibq42d result = az.GetText();
       return result;
     }
 
@@ -314,12 +314,12 @@ namespace nsoftware.core
 
     public void o(ibq42d value)
     {
-      af.bp(value);
+      af.SetTextUnmarked(value);
     }
 
     public void r(ibq42d value)
     {
-      aj.bp(value);
+      aj.SetTextUnmarked(value);
     }
 
     public void q(ibq42d value)
@@ -334,17 +334,17 @@ namespace nsoftware.core
 
     public void b(ibq42d value)
     {
-      al.b(value);
+      al.SetText(value);
     }
 
     public void s(ibq42d value)
     {
-      am.b(value);
+      am.SetText(value);
     }
 
     public void h(ibq42d value)
     {
-      an.b(value);
+      an.SetText(value);
     }
 
     public void k(ibq42d value)
@@ -374,7 +374,7 @@ namespace nsoftware.core
 
     public void n(ibq42d value)
     {
-      @as.b(value);
+      @as.SetText(value);
     }
 
     public void i(ibq42d value)
@@ -399,7 +399,7 @@ namespace nsoftware.core
 
     public void g(ibq42d value)
     {
-      az.b(value);
+      az.SetText(value);
     }
 
     public void d(ibq42d value)

@@ -96,13 +96,13 @@ internal class ibq42ee : ibq42fa
 
   public j2cs.ibq42d GetEditSequence()
   {
-    j2cs.ibq42d result = editSequenceField.a();
+    j2cs.ibq42d result = editSequenceField.GetText();
     return result;
   }
 
   public j2cs.ibq42d GetRefId()
   {
-    j2cs.ibq42d result = idField.a();
+    j2cs.ibq42d result = idField.GetText();
     return result;
   }
 
@@ -120,19 +120,19 @@ internal class ibq42ee : ibq42fa
 
   public j2cs.ibq42d GetFixedPercentage()
   {
-    j2cs.ibq42d result = fixedPercentageField.a();
+    j2cs.ibq42d result = fixedPercentageField.GetText();
     return result;
   }
 
   public j2cs.ibq42d GetPriceLevelName()
   {
-    j2cs.ibq42d result = nameField.a();
+    j2cs.ibq42d result = nameField.GetText();
     return result;
   }
 
   public void SetRefId(j2cs.ibq42d value)
   {
-    idField.bp(value);
+    idField.SetTextUnmarked(value);
   }
 
   public void SetIsActive(bool value)
@@ -152,12 +152,12 @@ internal class ibq42ee : ibq42fa
   public void SetFixedPercentage(j2cs.ibq42d value )
   {
     perItemArray.a(0);
-    fixedPercentageField.bp(value);
+    fixedPercentageField.SetTextUnmarked(value);
   }
 
   public void SetPriceLevelName(j2cs.ibq42d value )
   {
-    nameField.bp(value);
+    nameField.SetTextUnmarked(value);
   }
 
   public int GetItemCount()
@@ -264,7 +264,7 @@ internal class ibq42ee : ibq42fa
 
   public void SetEditSequence(j2cs.ibq42d value )
   {
-    editSequenceField.bp(value);
+    editSequenceField.SetTextUnmarked(value);
   }
 
   /// <summary>
@@ -273,7 +273,7 @@ internal class ibq42ee : ibq42fa
   /// </summary>
   public void SetItemCount(int count )
   {
-    fixedPercentageField.bp(j2cs.ibq42d.a(""));
+    fixedPercentageField.SetTextUnmarked(j2cs.ibq42d.a(""));
     perItemArray.a(count);
   }
 

@@ -30,27 +30,27 @@ namespace nsoftware.core
 			ibq42d result;
 			// A non-empty avw wins; otherwise parts are joined with single spaces, e.g. "A", "",
 			// "B", "C" gives "A B C".
-			if (!avw.a().c(""))
+			if (!avw.GetText().c(""))
 			{
-				result = avw.a();
+				result = avw.GetText();
 			}
 			else
 			{
 				ibq42d vResult = ibq42d.a("");
-				if (!e.a().c(""))
+				if (!e.GetText().c(""))
 				{
-					vResult = ibq42d.a(vResult, ibq42d.a(e.a(), ibq42d.a(" ")));
+					vResult = ibq42d.a(vResult, ibq42d.a(e.GetText(), ibq42d.a(" ")));
 				}
-				if (!avx.a().c(""))
+				if (!avx.GetText().c(""))
 				{
-					vResult = ibq42d.a(vResult, ibq42d.a(avx.a(), ibq42d.a(" ")));
+					vResult = ibq42d.a(vResult, ibq42d.a(avx.GetText(), ibq42d.a(" ")));
 				}
-				if (!c.a().c(""))
+				if (!c.GetText().c(""))
 				{
-					vResult = ibq42d.a(vResult, ibq42d.a(c.a(), ibq42d.a(" ")));
+					vResult = ibq42d.a(vResult, ibq42d.a(c.GetText(), ibq42d.a(" ")));
 				}
 				// The last part is added with no trailing space and even when empty.
-				vResult = ibq42d.a(vResult, d.a());
+				vResult = ibq42d.a(vResult, d.GetText());
 				result = vResult;
 			}
 			return result;
@@ -62,11 +62,11 @@ namespace nsoftware.core
 			
 			bool vParsed = vNameParser.b(A_0);
 			
-			avw.bp(vNameParser.d());
-			e.bp(vNameParser.a());
-			avx.bp(vNameParser.e());
-			c.bp(vNameParser.c());
-			d.bp(vNameParser.b());
+			avw.SetTextUnmarked(vNameParser.d());
+			e.SetTextUnmarked(vNameParser.a());
+			avx.SetTextUnmarked(vNameParser.e());
+			c.SetTextUnmarked(vNameParser.c());
+			d.SetTextUnmarked(vNameParser.b());
 			// After parsing, the parts get mode 2 when avw is in use and avx is non-empty, and
 			// mode 1 when avw is unused; otherwise modes stay.
 			if (avw.ds() && (avx.ai() != 0))

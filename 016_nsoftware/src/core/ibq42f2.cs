@@ -79,11 +79,11 @@ namespace nsoftware.core {
 			return lastFieldIndex;
 		}
 
-		public ibq42d GetRefId() { return idField.a(); }
-		public ibq42d GetTransactionDate() { return txnDateField.a(); }
-		public void SetTransactionDate(ibq42d A_0) { txnDateField.b(A_0); }
-		public ibq42d GetRefNumber() { return refNumberField.a(); }
-		public void SetRefNumber(ibq42d A_0) { refNumberField.b(A_0); }
+		public ibq42d GetRefId() { return idField.GetText(); }
+		public ibq42d GetTransactionDate() { return txnDateField.GetText(); }
+		public void SetTransactionDate(ibq42d A_0) { txnDateField.SetText(A_0); }
+		public ibq42d GetRefNumber() { return refNumberField.GetText(); }
+		public void SetRefNumber(ibq42d A_0) { refNumberField.SetText(A_0); }
 
 		// Credit lines.
 		public int GetCreditLineCount() { return creditLines.p(); }

@@ -9,7 +9,7 @@ namespace nsoftware.core {
 		}
 
 		internal void a(ibq42d text) {
-			b(text);
+			SetText(text);
 		}
 	}
 }

@@ -40,10 +40,10 @@ namespace nsoftware.core {
 
 		/// <summary>PONumber.</summary>
 		public ibq42d GetPONumber() {
-			return aet.a();
+			return aet.GetText();
 		}
 		public void SetPONumber(ibq42d value) {
-			aet.b(value);
+			aet.SetText(value);
 		}
 
 		/// <summary>TermsName.</summary>

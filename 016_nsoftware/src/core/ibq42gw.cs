@@ -322,14 +322,14 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetRefId()
 		{
 			
-			ibq42d result = listId.a();
+			ibq42d result = listId.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetCustomerName()
 		{
 			
-			ibq42d result = customerName.a();
+			ibq42d result = customerName.GetText();
 			return result;
 		}
 
@@ -357,7 +357,7 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetCompanyName()
 		{
 			
-			ibq42d result = companyName.a();
+			ibq42d result = companyName.GetText();
 			return result;
 		}
 
@@ -365,12 +365,12 @@ namespace nsoftware.core
 		{
 			// Setters here call either bp or b on the field; listId, notes, editSequence and the
 			// card parts use bp, while most of the others use b.
-			listId.bp(value);
+			listId.SetTextUnmarked(value);
 		}
 
 		public void SetCustomerName(nsoftware.core.j2cs.ibq42d value)
 		{
-			customerName.b(value);
+			customerName.SetText(value);
 		}
 
 		public void SetIsActive(bool value)
@@ -390,7 +390,7 @@ namespace nsoftware.core
 
 		public void SetCompanyName(nsoftware.core.j2cs.ibq42d value)
 		{
-			companyName.b(value);
+			companyName.SetText(value);
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetContactName()
@@ -403,7 +403,7 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetAltContactName()
 		{
 			
-			ibq42d result = altContact.a();
+			ibq42d result = altContact.GetText();
 			return result;
 		}
 
@@ -415,7 +415,7 @@ namespace nsoftware.core
 
 		public void SetAltContactName(nsoftware.core.j2cs.ibq42d value)
 		{
-			altContact.b(value);
+			altContact.SetText(value);
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetBillingAddress()
@@ -435,28 +435,28 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetPhone()
 		{
 			
-			ibq42d result = phone.a();
+			ibq42d result = phone.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetAltPhone()
 		{
 			
-			ibq42d result = altPhone.a();
+			ibq42d result = altPhone.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetFax()
 		{
 			
-			ibq42d result = fax.a();
+			ibq42d result = fax.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetEmail()
 		{
 			
-			ibq42d result = email.a();
+			ibq42d result = email.GetText();
 			return result;
 		}
 
@@ -491,7 +491,7 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetResaleNumber()
 		{
 			
-			ibq42d result = resaleNumber.a();
+			ibq42d result = resaleNumber.GetText();
 			return result;
 		}
 
@@ -512,7 +512,7 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetAccountNumber()
 		{
 			
-			ibq42d result = accountNumber.a();
+			ibq42d result = accountNumber.GetText();
 			return result;
 		}
 
@@ -570,22 +570,22 @@ namespace nsoftware.core
 
 		public void SetPhone(nsoftware.core.j2cs.ibq42d value)
 		{
-			phone.b(value);
+			phone.SetText(value);
 		}
 
 		public void SetAltPhone(nsoftware.core.j2cs.ibq42d value)
 		{
-			altPhone.b(value);
+			altPhone.SetText(value);
 		}
 
 		public void SetFax(nsoftware.core.j2cs.ibq42d value)
 		{
-			fax.b(value);
+			fax.SetText(value);
 		}
 
 		public void SetEmail(nsoftware.core.j2cs.ibq42d value)
 		{
-			email.b(value);
+			email.SetText(value);
 		}
 
 		public void SetTaxCodeName(nsoftware.core.j2cs.ibq42d value)
@@ -610,7 +610,7 @@ namespace nsoftware.core
 
 		public void SetResaleNumber(nsoftware.core.j2cs.ibq42d value)
 		{
-			resaleNumber.b(value);
+			resaleNumber.SetText(value);
 		}
 
 		public void SetCreditLimit(int value)
@@ -620,7 +620,7 @@ namespace nsoftware.core
 
 		public void SetAccountNumber(nsoftware.core.j2cs.ibq42d value)
 		{
-			accountNumber.b(value);
+			accountNumber.SetText(value);
 		}
 
 		public void SetCustomerTypeName(nsoftware.core.j2cs.ibq42d value)
@@ -695,7 +695,7 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetNotes()
 		{
 			
-			ibq42d result = notes.a();
+			ibq42d result = notes.GetText();
 			return result;
 		}
 
@@ -704,7 +704,7 @@ namespace nsoftware.core
 			
 			// Card data is read from the parts a to f of creditCardInfo; c and b are integers, the
 			// others are strings.
-			ibq42d result = creditCardInfo.a.a();
+			ibq42d result = creditCardInfo.a.GetText();
 			return result;
 		}
 
@@ -725,32 +725,32 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetCreditCardAddress()
 		{
 			
-			ibq42d result = creditCardInfo.e.a();
+			ibq42d result = creditCardInfo.e.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetCreditCardPostalCode()
 		{
 			
-			ibq42d result = creditCardInfo.f.a();
+			ibq42d result = creditCardInfo.f.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetNameOnCard()
 		{
 			
-			ibq42d result = creditCardInfo.d.a();
+			ibq42d result = creditCardInfo.d.GetText();
 			return result;
 		}
 
 		public void SetNotes(nsoftware.core.j2cs.ibq42d value)
 		{
-			notes.bp(value);
+			notes.SetTextUnmarked(value);
 		}
 
 		public void SetCreditCardNumber(nsoftware.core.j2cs.ibq42d value)
 		{
-			creditCardInfo.a.bp(value);
+			creditCardInfo.a.SetTextUnmarked(value);
 		}
 
 		public void SetCreditCardExpYear(int value)
@@ -765,29 +765,29 @@ namespace nsoftware.core
 
 		public void SetCreditCardAddress(nsoftware.core.j2cs.ibq42d value)
 		{
-			creditCardInfo.e.bp(value);
+			creditCardInfo.e.SetTextUnmarked(value);
 		}
 
 		public void SetCreditCardPostalCode(nsoftware.core.j2cs.ibq42d value)
 		{
-			creditCardInfo.f.bp(value);
+			creditCardInfo.f.SetTextUnmarked(value);
 		}
 
 		public void SetNameOnCard(nsoftware.core.j2cs.ibq42d value)
 		{
-			creditCardInfo.d.bp(value);
+			creditCardInfo.d.SetTextUnmarked(value);
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetEditSequence()
 		{
 			
-			ibq42d result = editSequence.a();
+			ibq42d result = editSequence.GetText();
 			return result;
 		}
 
 		public void SetEditSequence(nsoftware.core.j2cs.ibq42d value)
 		{
-			editSequence.bp(value);
+			editSequence.SetTextUnmarked(value);
 		}
 	}
 }

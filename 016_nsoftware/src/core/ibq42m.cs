@@ -98,7 +98,7 @@ namespace nsoftware.core {
 		/// Gets  the due date.
 		/// </summary>
 		public ibq42d b()  {
-			ibq42d cy = v.a();
+			ibq42d cy = v.GetText();
 			return cy;
 		}
 
@@ -106,7 +106,7 @@ namespace nsoftware.core {
 		/// Sets  the due date.
 		/// </summary>
 		public void c(ibq42d A_0)  {
-			v.b(A_0);
+			v.SetText(A_0);
 		}
 
 		/// <summary>

@@ -22,12 +22,12 @@ namespace nsoftware.core {
 			this.maxLength = maxLength;
 		}
 
-		internal ibq42d a() {
+		internal ibq42d GetText() {
 			return value;
 		}
 
 		/// <summary>Sets the value as the caller gives it; too long a value is refused when lengths are enforced.</summary>
-		internal void b(ibq42d text) {
+		internal void SetText(ibq42d text) {
 			if (maxLength > 0 && aa() && text.b() > maxLength) {
 				throw new ibq42cx(101, ibq42d.a(ibq42d.a(ibq42d.a("String too long: "), aj()), ibq42d.a(" allows " + maxLength + " characters.")));
 			}
@@ -35,7 +35,7 @@ namespace nsoftware.core {
 			value = text;
 		}
 
-		internal void bp(ibq42d text) {
+		internal void SetTextUnmarked(ibq42d text) {
 			value = text;
 		}
 
