@@ -129,7 +129,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>The element value.</returns>
 		public int GetTotalAmount() {
-			int cy = totalAmount.a();
+			int cy = totalAmount.GetCents();
 			return cy;
 		}
 	}

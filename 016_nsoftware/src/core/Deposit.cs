@@ -208,7 +208,7 @@ namespace nsoftware.core {
             return result;
         }
         public int GetTotalDeposit() {
-            int result = depositTotalField.a();
+            int result = depositTotalField.GetCents();
             return result;
         }
         public ibq42d GetDepositToAccountName() {

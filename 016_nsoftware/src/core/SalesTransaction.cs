@@ -360,14 +360,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The value to assign.</param>
 		public void SetSubtotal(int A_0) {
-			subtotal.a(A_0);
+			subtotal.SetCents(A_0);
 		}
 		/// <summary>
 		/// Returns the Subtotal element.
 		/// </summary>
 		/// <returns>The element value.</returns>
 		public int GetSubtotal() {
-			int cy = subtotal.a();
+			int cy = subtotal.GetCents();
 			return cy;
 		}
 		/// <summary>
@@ -375,14 +375,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The value to assign.</param>
 		public void SetSalesTaxTotal(int A_0) {
-			salesTaxTotal.a(A_0);
+			salesTaxTotal.SetCents(A_0);
 		}
 		/// <summary>
 		/// Returns the SalesTaxTotal element.
 		/// </summary>
 		/// <returns>The element value.</returns>
 		public int GetSalesTaxTotal() {
-			int cy = salesTaxTotal.a();
+			int cy = salesTaxTotal.GetCents();
 			return cy;
 		}
 		/// <summary>

@@ -156,12 +156,12 @@ namespace nsoftware.core {
 
 		/// <summary>Subtotal.</summary>
 		public int m() {
-			return aeh.a();
+			return aeh.GetCents();
 		}
 
 		/// <summary>SalesTaxTotal.</summary>
 		public int t() {
-			return aej.a();
+			return aej.GetCents();
 		}
 
 		/// <summary>TaxItemName.</summary>

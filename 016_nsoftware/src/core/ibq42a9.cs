@@ -335,17 +335,17 @@ namespace nsoftware.core {
 		}
 
 		public int f() {
-			int result = a2.a();
+			int result = a2.GetCents();
 			return result;
 		}
 
 		public int c() {
-			int result = a5.a();
+			int result = a5.GetCents();
 			return result;
 		}
 
 		public void b(int value) {
-			a5.a(value);
+			a5.SetCents(value);
 		}
 
 		public ibq42d d() {

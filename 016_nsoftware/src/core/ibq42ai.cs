@@ -232,7 +232,7 @@ namespace nsoftware.core {
 		/// TotalAmount as stored by the amount field, in an int.
 		/// </summary>
 		public int GetAmount() {
-			int result = ao.a();
+			int result = ao.GetCents();
 			return result;
 		}
 

@@ -168,7 +168,7 @@ namespace nsoftware.core {
 		}
 
 		public int g() {
-			int result = ak.a();
+			int result = ak.GetCents();
 			return result;
 		}
 

@@ -78,7 +78,7 @@ namespace nsoftware.core {
 		/// Gets  the amount.
 		/// </summary>
 		public int GetAmount()  {
-			int cy = aco.a();
+			int cy = aco.GetCents();
 			return cy;
 		}
 

@@ -171,7 +171,7 @@ namespace nsoftware.core
         public int GetBalance()
         {
             int s;
-            s = this.a5.a();
+            s = this.a5.GetCents();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetTaxIdentity()
@@ -195,7 +195,7 @@ namespace nsoftware.core
         public int GetCreditLimit()
         {
             int s;
-            s = this.a2.a();
+            s = this.a2.GetCents();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetVendorTypeName()
@@ -294,7 +294,7 @@ namespace nsoftware.core
         }
         public void SetCreditLimit(int A_0)
         {
-            this.a2.a(A_0);
+            this.a2.SetCents(A_0);
         }
         public void SetVendorTypeName(nsoftware.core.j2cs.ibq42d A_0)
         {

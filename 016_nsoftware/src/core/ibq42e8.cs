@@ -747,7 +747,7 @@ namespace nsoftware.core {
 	private nsoftware.core.j2cs.ibq42d formatAmount(int A_0) {
 		
         ibq42gl amount = new ibq42gl();
-        amount.b(A_0);
+        amount.SetCentsUnmarked(A_0);
         
 		nsoftware.core.j2cs.ibq42d result = amount.dr();
 		return result;

@@ -236,7 +236,7 @@ namespace nsoftware.core
 
     public int m()
     {
-      int result = ap.a();
+      int result = ap.GetCents();
       return result;
     }
 
@@ -254,7 +254,7 @@ namespace nsoftware.core
 
     public int g()
     {
-      int result = ar.a();
+      int result = ar.GetCents();
       return result;
     }
 
@@ -308,7 +308,7 @@ namespace nsoftware.core
 
     public int p()
     {
-      int result = a1.a();
+      int result = a1.GetCents();
       return result;
     }
 
@@ -354,7 +354,7 @@ namespace nsoftware.core
 
     public void a(int value)
     {
-      ap.a(value);
+      ap.SetCents(value);
     }
 
     public void j(ibq42d value)
@@ -369,7 +369,7 @@ namespace nsoftware.core
 
     public void b(int value)
     {
-      ar.a(value);
+      ar.SetCents(value);
     }
 
     public void n(ibq42d value)

@@ -167,13 +167,13 @@ namespace nsoftware.core
 
     public int GetAppliedAmount()
     {
-      int result = @as.a();
+      int result = @as.GetCents();
       return result;
     }
 
     public int GetBalanceRemaining()
     {
-      int result = at.a();
+      int result = at.GetCents();
       return result;
     }
 

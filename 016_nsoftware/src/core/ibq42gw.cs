@@ -498,14 +498,14 @@ namespace nsoftware.core
 		public int GetBalance()
 		{
 			
-			int result = balance.a();
+			int result = balance.GetCents();
 			return result;
 		}
 
 		public int GetCreditLimit()
 		{
 			
-			int result = creditLimit.a();
+			int result = creditLimit.GetCents();
 			return result;
 		}
 
@@ -615,7 +615,7 @@ namespace nsoftware.core
 
 		public void SetCreditLimit(int value)
 		{
-			creditLimit.a(value);
+			creditLimit.SetCents(value);
 		}
 
 		public void SetAccountNumber(nsoftware.core.j2cs.ibq42d value)

@@ -134,11 +134,11 @@ namespace nsoftware.core {
 			cents = initial;
 		}
 
-		internal int a() {
+		internal int GetCents() {
 			return cents;
 		}
 
-		internal void a(int value) {
+		internal void SetCents(int value) {
 			d(true);
 			cents = value;
 		}
@@ -148,7 +148,7 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Sets the amount in cents without marking the field changed.</summary>
-		internal void b(int value) {
+		internal void SetCentsUnmarked(int value) {
 			cents = value;
 		}
 
