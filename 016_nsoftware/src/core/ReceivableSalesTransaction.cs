@@ -130,14 +130,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The true or false value.</param>
 		public void SetIsPending(bool A_0) {
-			isPending.a(A_0);
+			isPending.SetFlag(A_0);
 		}
 		/// <summary>
 		/// Returns the IsPending element.
 		/// </summary>
 		/// <returns>A boolean value.</returns>
 		public bool GetIsPending() {
-			bool cy = isPending.a();
+			bool cy = isPending.GetFlag();
 			return cy;
 		}
 	}

@@ -469,14 +469,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The true or false value.</param>
 		public void SetIsToBePrinted(bool A_0) {
-			isToBePrinted.a(A_0);
+			isToBePrinted.SetFlag(A_0);
 		}
 		/// <summary>
 		/// Returns the IsToBePrinted element.
 		/// </summary>
 		/// <returns>A boolean value.</returns>
 		public bool GetIsToBePrinted() {
-			bool cy = isToBePrinted.a();
+			bool cy = isToBePrinted.GetFlag();
 			return cy;
 		}
 		/// <summary>

@@ -206,10 +206,10 @@ namespace nsoftware.core {
 
 		/// <summary>IsToBePrinted.</summary>
 		public bool n() {
-			return aem.a();
+			return aem.GetFlag();
 		}
 		public void c(bool value) {
-			aem.a(value);
+			aem.SetFlag(value);
 		}
 
 		/// <summary>SalesRepName.</summary>

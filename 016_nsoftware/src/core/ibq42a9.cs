@@ -281,12 +281,12 @@ namespace nsoftware.core {
 		}
 
 		public bool i() {
-			bool result = at.a();
+			bool result = at.GetFlag();
 			return result;
 		}
 
 		public void a(bool value) {
-			at.a(value);
+			at.SetFlag(value);
 		}
 
 		public ibq42d k() {

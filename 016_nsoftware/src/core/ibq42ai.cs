@@ -237,12 +237,12 @@ namespace nsoftware.core {
 		}
 
 		public bool GetIsFullyInvoiced() {
-			bool result = al.a();
+			bool result = al.GetFlag();
 			return result;
 		}
 
 		public bool GetIsManuallyClosed() {
-			bool result = ak.a();
+			bool result = ak.GetFlag();
 			return result;
 		}
 	}

@@ -193,13 +193,13 @@ namespace nsoftware.core {
 
 		public new bool h()
 		{
-			bool result = this.am.a();
+			bool result = this.am.GetFlag();
 			return result;
 		}
 
 		public new void c(bool value)
 		{
-			this.am.a(value);
+			this.am.SetFlag(value);
 		}
 
 		public ibq42d GetNotes()

@@ -159,7 +159,7 @@ namespace nsoftware.core {
 		/// Gets  is to be printed.
 		/// </summary>
 		public bool GetIsToBePrinted()  {
-			bool cy = v.a();
+			bool cy = v.GetFlag();
 			return cy;
 		}
 

@@ -198,7 +198,7 @@ namespace nsoftware.core {
 		}
 
 		public bool d() {
-			bool result = ao.a();
+			bool result = ao.GetFlag();
 			return result;
 		}
 
@@ -228,7 +228,7 @@ namespace nsoftware.core {
 		}
 
 		public void a(bool value) {
-			ao.a(value);
+			ao.SetFlag(value);
 		}
 
 		public void c(nsoftware.core.j2cs.ibq42d value) {

@@ -195,13 +195,13 @@ namespace nsoftware.core
         public bool GetIsBillable()
         {
             bool s;
-            s = this.ab.a();
+            s = this.ab.GetFlag();
             return s;
         }
         public bool GetIsBilled()
         {
             bool s;
-            s = this.ac.a();
+            s = this.ac.GetFlag();
             return s;
         }
         override protected internal int df(int A_0, int A_1)
@@ -210,10 +210,10 @@ namespace nsoftware.core
             switch (A_0)
             {
                 case 6:
-                    s = this.ab.a() ? 0 : 1;
+                    s = this.ab.GetFlag() ? 0 : 1;
                     break;
                 case 7:
-                    s = this.ab.a() ? 0 : 1;
+                    s = this.ab.GetFlag() ? 0 : 1;
                     break;
                 default:
                     throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));

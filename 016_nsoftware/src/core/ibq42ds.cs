@@ -111,7 +111,7 @@ namespace nsoftware.core
         public bool GetIsActive()
         {
             bool s;
-            s = this.ak.a();
+            s = this.ak.GetFlag();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetCompanyName()
@@ -183,7 +183,7 @@ namespace nsoftware.core
         public bool GetEligibleFor1099()
         {
             bool s;
-            s = this.a4.a();
+            s = this.a4.GetFlag();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetAccountNumber()
@@ -242,7 +242,7 @@ namespace nsoftware.core
         }
         public void SetIsActive(bool A_0)
         {
-            this.ak.a(A_0);
+            this.ak.SetFlag(A_0);
         }
         public void SetCompanyName(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -286,7 +286,7 @@ namespace nsoftware.core
         }
         public void SetEligibleFor1099(bool A_0)
         {
-            this.a4.a(A_0);
+            this.a4.SetFlag(A_0);
         }
         public void SetAccountNumber(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -318,7 +318,7 @@ namespace nsoftware.core
         }
         override protected internal void bq(int A_0)
         {
-            if (this.a4.a() && !this.aq.k())
+            if (this.a4.GetFlag() && !this.aq.k())
             {
                 throw new ibq42cx(109);
             }
@@ -329,10 +329,10 @@ namespace nsoftware.core
             switch (A_0)
             {
                 case 11:
-                    s = this.a4.a() ? 0 : 1;
+                    s = this.a4.GetFlag() ? 0 : 1;
                     break;
                 case 24:
-                    s = this.a4.a() && this.bp() ? 0 : 1;
+                    s = this.a4.GetFlag() && this.bp() ? 0 : 1;
                     break;
                 default:
                     throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));

@@ -108,7 +108,7 @@ internal class ibq42ee : ibq42fa
 
   public bool GetIsActive()
   {
-    bool result = isActiveField.a();
+    bool result = isActiveField.GetFlag();
     return result;
   }
 

@@ -179,13 +179,13 @@ namespace nsoftware.core
 
     public bool GetIsFinanceCharge()
     {
-      bool result = au.a();
+      bool result = au.GetFlag();
       return result;
     }
 
     public bool GetIsPaid()
     {
-      bool result = ax.a();
+      bool result = ax.GetFlag();
       return result;
     }
 

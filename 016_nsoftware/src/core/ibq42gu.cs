@@ -64,10 +64,10 @@ namespace nsoftware.core {
 
 		/// <summary>IsPending.</summary>
 		public bool GetIsPending() {
-			return aev.a();
+			return aev.GetFlag();
 		}
 		public void SetIsPending(bool value) {
-			aev.a(value);
+			aev.SetFlag(value);
 		}
 	}
 }

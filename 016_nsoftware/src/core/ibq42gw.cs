@@ -336,7 +336,7 @@ namespace nsoftware.core
 		public bool GetIsActive()
 		{
 			
-			bool result = isActive.a();
+			bool result = isActive.GetFlag();
 			return result;
 		}
 
@@ -375,7 +375,7 @@ namespace nsoftware.core
 
 		public void SetIsActive(bool value)
 		{
-			isActive.a(value);
+			isActive.SetFlag(value);
 		}
 
 		public void SetParentName(nsoftware.core.j2cs.ibq42d value)

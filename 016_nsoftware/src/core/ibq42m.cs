@@ -143,7 +143,7 @@ namespace nsoftware.core {
 		/// Gets  is paid
 		/// </summary>
 		public bool e()  {
-			bool cy = y.a();
+			bool cy = y.GetFlag();
 			return cy;
 		}
 	}

@@ -184,17 +184,17 @@ namespace nsoftware.core {
 			value = initial;
 		}
 
-		internal bool a() {
+		internal bool GetFlag() {
 			return value;
 		}
 
-		internal void a(bool newValue) {
+		internal void SetFlag(bool newValue) {
 			d(true);
 			value = newValue;
 		}
 
 		internal void b(bool newValue) {
-			a(newValue);
+			SetFlag(newValue);
 		}
 
 		internal override void dq(ibq42d text) {
