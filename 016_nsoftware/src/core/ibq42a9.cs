@@ -367,7 +367,7 @@ namespace nsoftware.core {
 		}
 
 		public int h() {
-			int result = aw.b();
+			int result = aw.GetNumber();
 			return result;
 		}
 

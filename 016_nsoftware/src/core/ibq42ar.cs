@@ -247,13 +247,13 @@ namespace nsoftware.core {
 
 		public int GetEmployeeType()
 		{
-			int result = this.ajc.b();
+			int result = this.ajc.GetNumber();
 			return result;
 		}
 
 		public int GetGender()
 		{
-			int result = this.ajd.b();
+			int result = this.ajd.GetNumber();
 			return result;
 		}
 

@@ -114,7 +114,7 @@ internal class ibq42ee : ibq42fa
 
   public int GetPriceLevelType()
   {
-    int result = priceLevelTypeField.b();
+    int result = priceLevelTypeField.GetNumber();
     return result;
   }
 
@@ -142,7 +142,7 @@ internal class ibq42ee : ibq42fa
 
   public void SetPriceLevelType(int value )
   {
-    priceLevelTypeField.a(value);
+    priceLevelTypeField.SetNumber(value);
   }
 
   /// <summary>

@@ -711,14 +711,14 @@ namespace nsoftware.core
 		public int GetCreditCardExpYear()
 		{
 			
-			int result = creditCardInfo.c.b();
+			int result = creditCardInfo.c.GetNumber();
 			return result;
 		}
 
 		public int GetCreditCardExpMonth()
 		{
 			
-			int result = creditCardInfo.b.b();
+			int result = creditCardInfo.b.GetNumber();
 			return result;
 		}
 
@@ -755,12 +755,12 @@ namespace nsoftware.core
 
 		public void SetCreditCardExpYear(int value)
 		{
-			creditCardInfo.c.a(value);
+			creditCardInfo.c.SetNumber(value);
 		}
 
 		public void SetCreditCardExpMonth(int value)
 		{
-			creditCardInfo.b.a(value);
+			creditCardInfo.b.SetNumber(value);
 		}
 
 		public void SetCreditCardAddress(nsoftware.core.j2cs.ibq42d value)

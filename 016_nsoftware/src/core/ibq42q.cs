@@ -233,11 +233,11 @@ namespace nsoftware.core {
 			value = initial;
 		}
 
-		internal int b() {
+		internal int GetNumber() {
 			return value;
 		}
 
-		internal void a(int newValue) {
+		internal void SetNumber(int newValue) {
 			d(true);
 			value = newValue;
 		}
@@ -271,7 +271,7 @@ namespace nsoftware.core {
 		}
 
 		internal void cb(int number) {
-			a(number);
+			SetNumber(number);
 		}
 
 		/// <summary>Names the value an enumerated number stands for.</summary>
