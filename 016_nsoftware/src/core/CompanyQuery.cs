@@ -146,7 +146,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetAddress() {
-			nsoftware.core.j2cs.ibq42d cy = address.c();
+			nsoftware.core.j2cs.ibq42d cy = address.GetAggregate();
 			return cy;
 		}
 		/// <summary>
@@ -154,7 +154,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetLegalAddress() {
-			nsoftware.core.j2cs.ibq42d cy = legalAddress.c();
+			nsoftware.core.j2cs.ibq42d cy = legalAddress.GetAggregate();
 			return cy;
 		}
 		/// <summary>
@@ -162,7 +162,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns> A String with the element value. Empty if no value is present.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCompanyAddressForCustomer() {
-			nsoftware.core.j2cs.ibq42d cy = companyAddressForCustomer.c();
+			nsoftware.core.j2cs.ibq42d cy = companyAddressForCustomer.GetAggregate();
 			return cy;
 		}
 		/// <summary>

@@ -330,14 +330,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipAddress(nsoftware.core.j2cs.ibq42d A_0) {
-			shipAddress.j(A_0);
+			shipAddress.SetAggregate(A_0);
 		}
 		/// <summary>
 		/// Returns the value of the ShipAddress compound element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipAddress() {
-			nsoftware.core.j2cs.ibq42d cy = shipAddress.c();
+			nsoftware.core.j2cs.ibq42d cy = shipAddress.GetAggregate();
 			return cy;
 		}
 		/// <summary>
@@ -345,14 +345,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetBillAddress(nsoftware.core.j2cs.ibq42d A_0) {
-			billAddress.j(A_0);
+			billAddress.SetAggregate(A_0);
 		}
 		/// <summary>
 		/// Returns the value of the BillAddress compound element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetBillAddress() {
-			nsoftware.core.j2cs.ibq42d cy = billAddress.c();
+			nsoftware.core.j2cs.ibq42d cy = billAddress.GetAggregate();
 			return cy;
 		}
 		/// <summary>

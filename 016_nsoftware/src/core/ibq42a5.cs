@@ -124,18 +124,18 @@ namespace nsoftware.core {
 
 		/// <summary>ShippingAddress.</summary>
 		public ibq42d av() {
-			return aee.c();
+			return aee.GetAggregate();
 		}
 		public void m(ibq42d value) {
-			aee.j(value);
+			aee.SetAggregate(value);
 		}
 
 		/// <summary>BillingAddress.</summary>
 		public ibq42d s() {
-			return aef.c();
+			return aef.GetAggregate();
 		}
 		public void q(ibq42d value) {
-			aef.j(value);
+			aef.SetAggregate(value);
 		}
 
 		/// <summary>ShipMethodName.</summary>

@@ -120,8 +120,8 @@ namespace nsoftware.core {
 			// These version strings are set on single fields after creation, so each applies only
 			// to the field it is called on.
 			this.am.s(ibq42d.a("3.0"));
-			this.ao.c(true);
-			this.ao.a(true);
+			this.ao.SetRestricted(true);
+			this.ao.SetLine3Allowed(true);
 			this.aiy.r(ibq42d.a("2.1"));
 			this.aiz.r(ibq42d.a("2.1"));
 			this.aja.r(ibq42d.a("2.1"));
@@ -217,7 +217,7 @@ namespace nsoftware.core {
 
 		public ibq42d GetAddress()
 		{
-			ibq42d result = this.ao.c();
+			ibq42d result = this.ao.GetAggregate();
 			return result;
 		}
 
@@ -288,7 +288,7 @@ namespace nsoftware.core {
 
 		public void SetAddress(ibq42d value)
 		{
-			this.ao.j(value);
+			this.ao.SetAggregate(value);
 		}
 
 		public void SetPhone(ibq42d value)
@@ -685,9 +685,9 @@ namespace nsoftware.core {
 		protected internal override ibq42d f(int index, ibq42d name, ibq42d value)
 		{
 			if (this.bx()) {
-				this.ao.a(false);
+				this.ao.SetLine3Allowed(false);
 			} else {
-				this.ao.a(true);
+				this.ao.SetLine3Allowed(true);
 			}
 			ibq42d result = base.f(index, name, value);
 			return result;

@@ -144,7 +144,7 @@ namespace nsoftware.core {
 		/// Gets  address.
 		/// </summary>
 		public ibq42d GetAddress()  {
-			ibq42d cy = u.c();
+			ibq42d cy = u.GetAggregate();
 			return cy;
 		}
 

@@ -141,7 +141,7 @@ namespace nsoftware.core
         public nsoftware.core.j2cs.ibq42d GetAddress()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.aq.c();
+            s = this.aq.GetAggregate();
             return s;
         }
         public nsoftware.core.j2cs.ibq42d GetPhone()
@@ -262,7 +262,7 @@ namespace nsoftware.core
         }
         public void SetAddress(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.aq.j(A_0);
+            this.aq.SetAggregate(A_0);
         }
         public void SetPhone(nsoftware.core.j2cs.ibq42d A_0)
         {
@@ -318,7 +318,7 @@ namespace nsoftware.core
         }
         override protected internal void bq(int A_0)
         {
-            if (this.a4.GetFlag() && !this.aq.k())
+            if (this.a4.GetFlag() && !this.aq.HasCityStateAndPostalCode())
             {
                 throw new ibq42cx(109);
             }

@@ -230,7 +230,7 @@ namespace nsoftware.core
 
     public ibq42d k()
     {
-      ibq42d result = ao.c();
+      ibq42d result = ao.GetAggregate();
       return result;
     }
 
@@ -349,7 +349,7 @@ namespace nsoftware.core
 
     public void k(ibq42d value)
     {
-      ao.j(value);
+      ao.SetAggregate(value);
     }
 
     public void a(int value)

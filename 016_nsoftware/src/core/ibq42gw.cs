@@ -421,14 +421,14 @@ namespace nsoftware.core
 		public nsoftware.core.j2cs.ibq42d GetBillingAddress()
 		{
 			
-			ibq42d result = billingAddress.c();
+			ibq42d result = billingAddress.GetAggregate();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d GetShippingAddress()
 		{
 			
-			ibq42d result = shippingAddress.c();
+			ibq42d result = shippingAddress.GetAggregate();
 			return result;
 		}
 
@@ -560,12 +560,12 @@ namespace nsoftware.core
 
 		public void SetBillingAddress(nsoftware.core.j2cs.ibq42d value)
 		{
-			billingAddress.j(value);
+			billingAddress.SetAggregate(value);
 		}
 
 		public void SetShippingAddress(nsoftware.core.j2cs.ibq42d value)
 		{
-			shippingAddress.j(value);
+			shippingAddress.SetAggregate(value);
 		}
 
 		public void SetPhone(nsoftware.core.j2cs.ibq42d value)

@@ -303,21 +303,21 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>The address as its aggregate of elements (Addr1 ... Country).</summary>
-		internal ibq42d c() {
+		internal ibq42d GetAggregate() {
 			return aggregate;
 		}
 
-		internal void j(ibq42d value) {
+		internal void SetAggregate(ibq42d value) {
 			d(true);
 			aggregate = value;
 		}
 
 		internal void b(ibq42d value) {
-			j(value);
+			SetAggregate(value);
 		}
 
 		/// <summary>A full US address: City, State and PostalCode all given.</summary>
-		internal bool k() {
+		internal bool HasCityStateAndPostalCode() {
 			XmlElement address = ibq42a8.Parse(ac(), aggregate);
 			foreach (string part in new string[] { "City", "State", "PostalCode" }) {
 				if (address[part] == null || address[part].InnerText.Trim().Length == 0) {
@@ -340,11 +340,11 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>A restricted address (an employee's) has no Country or Note; without line 3 allowed it also has no Addr3 to Addr5.</summary>
-		internal void c(bool value) {
+		internal void SetRestricted(bool value) {
 			restricted = value;
 		}
 
-		internal void a(bool value) {
+		internal void SetLine3Allowed(bool value) {
 			line3Allowed = value;
 		}
 
