@@ -88,24 +88,24 @@ namespace nsoftware.core {
         internal ibq42f7(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
             abm = ibq42d.a("DepositLine");
             abn = ibq42d.a("Error: not initialized");
-            a(ibq42br.aa,ibq42d.a("TransactionType"),ibq42d.a("TxnType"),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("TransactionId"),ibq42d.a(""),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("PaymentTxnId"),ibq42d.a("PaymentTxnID"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Entity"),ibq42d.a("EntityRef"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("CheckNumber"),ibq42d.a("CheckNumber"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("PaymentMethod"),ibq42d.a("PaymentMethodRef"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Class"),ibq42d.a("ClassRef"),1,2,2,0);
-            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("TransactionType"),ibq42d.a("TxnType"),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("TransactionId"),ibq42d.a(""),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("PaymentTxnId"),ibq42d.a("PaymentTxnID"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Entity"),ibq42d.a("EntityRef"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("CheckNumber"),ibq42d.a("CheckNumber"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("PaymentMethod"),ibq42d.a("PaymentMethodRef"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Class"),ibq42d.a("ClassRef"),1,2,2,0);
+            AddColumn(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
         }
         internal override bool ds() {
             bool result;
             if (abo.b() > 0) {
                 result = true;
             } else {
-                result = p() > 0;
+                result = GetRowCount() > 0;
             }
             return result;
         }
@@ -117,16 +117,16 @@ namespace nsoftware.core {
         internal ibq42bq(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
             abm = ibq42d.a("CashBackInfo");
             abn = ibq42d.a("Error: not initialized");
-            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
-            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
-            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            AddColumn(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            AddColumn(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
         }
         internal override bool ds() {
             bool result;
             if (abo.b() > 0) {
                 result = true;
-            } else if (p() > 0 && k(0,ibq42d.a("AccountRef"))) {
+            } else if (GetRowCount() > 0 && HasValue(0,ibq42d.a("AccountRef"))) {
                 result = true;
             } else {
                 result = false;
@@ -221,137 +221,137 @@ namespace nsoftware.core {
         }
         public ibq42d GetCashBackId() {
             try {
-                return cashBack.e(0,ibq42d.a("TxnLineID"));
+                return cashBack.GetText(0,ibq42d.a("TxnLineID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetCashBackAccountName() {
             try {
-                return cashBack.h(0,ibq42d.a("AccountRef"));
+                return cashBack.GetFullName(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetCashBackAccountId() {
             try {
-                return cashBack.b(0,ibq42d.a("AccountRef"));
+                return cashBack.GetListId(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetCashBackMemo() {
             try {
-                return cashBack.e(0,ibq42d.a("Memo"));
+                return cashBack.GetText(0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public int GetCashBackAmount() {
             try {
-                return cashBack.d(0,ibq42d.a("Amount"));
+                return cashBack.GetCents(0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
                 return 0x0;
             }
         }
         public int GetDepositLineCount() {
-            int result = depositLines.p();
+            int result = depositLines.GetRowCount();
             return result;
         }
         public ibq42d GetDepositLinePaymentId(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("PaymentTxnID"));
+                return depositLines.GetText(A_0,ibq42d.a("PaymentTxnID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineId(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a(""));
+                return depositLines.GetText(A_0,ibq42d.a(""));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineEntityName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("EntityRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineEntityId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("EntityRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineAccountName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("AccountRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineAccountId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("AccountRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineMemo(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("Memo"));
+                return depositLines.GetText(A_0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineCheckNumber(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("CheckNumber"));
+                return depositLines.GetText(A_0,ibq42d.a("CheckNumber"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLinePaymentMethodName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("PaymentMethodRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLinePaymentMethodId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("PaymentMethodRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineClassName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("ClassRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public ibq42d GetDepositLineClassId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("ClassRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
         public int GetDepositLineAmount(int A_0) {
             try {
-                return depositLines.d(A_0,ibq42d.a("Amount"));
+                return depositLines.GetCents(A_0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
                 return 0x0;
             }
         }
         private void EnsureCashBackLine() {
-            if (cashBack.p() == 0) {
-                ((ibq42bo)cashBack).a(1);
+            if (cashBack.GetRowCount() == 0) {
+                ((ibq42bo)cashBack).SetRowCount(1);
             }
         }
         public void SetTransactionDate(ibq42d A_0) {
@@ -368,80 +368,80 @@ namespace nsoftware.core {
         }
         public void SetCashBackAccountName(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.d(0,ibq42d.a("AccountRef"),A_0);
+            cashBack.SetFullName(0,ibq42d.a("AccountRef"),A_0);
         }
         public void SetCashBackAccountId(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.f(0,ibq42d.a("AccountRef"),A_0);
+            cashBack.SetListId(0,ibq42d.a("AccountRef"),A_0);
         }
         public void SetCashBackMemo(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.a(0,ibq42d.a("Memo"),A_0);
+            cashBack.SetText(0,ibq42d.a("Memo"),A_0);
         }
         public void SetCashBackAmount(int A_0) {
             EnsureCashBackLine();
-            cashBack.b(0,ibq42d.a("Amount"),A_0);
+            cashBack.SetCents(0,ibq42d.a("Amount"),A_0);
         }
         public void SetDepositLineCount(int A_0) {
-            ((ibq42bo)depositLines).a(A_0);
+            ((ibq42bo)depositLines).SetRowCount(A_0);
         }
         public void SetDepositLinePaymentId(int A_0, ibq42d A_1) {
-            depositLines.d(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Memo"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("CheckNumber"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Amount"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),A_1);
+            depositLines.SetFullName(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Memo"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("CheckNumber"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Amount"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),A_1);
         }
         public void SetDepositLineEntityName(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("EntityRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("EntityRef"),A_1);
         }
         public void SetDepositLineEntityId(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("EntityRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("EntityRef"),A_1);
         }
         public void SetDepositLineAccountName(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("AccountRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("AccountRef"),A_1);
         }
         public void SetDepositLineAccountId(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("AccountRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("AccountRef"),A_1);
         }
         public void SetDepositLineMemo(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Memo"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Memo"),A_1);
         }
         public void SetDepositLineCheckNumber(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("CheckNumber"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("CheckNumber"),A_1);
         }
         public void SetDepositLinePaymentMethodName(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
         public void SetDepositLinePaymentMethodId(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
         public void SetDepositLineClassName(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("ClassRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("ClassRef"),A_1);
         }
         public void SetDepositLineClassId(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("ClassRef"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("ClassRef"),A_1);
         }
         public void SetDepositLineAmount(int A_0, int A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.b(A_0,ibq42d.a("Amount"),A_1);
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetCents(A_0,ibq42d.a("Amount"),A_1);
         }
         internal override int dc() {
             int result = -0x1;

@@ -12,11 +12,11 @@ internal class ibq42aq : ibq42bo
   {
 	// The order of these registrations sets the column indexes the owning price level declares (0
 	// item through 4 relative-to).
-	a(ibq42br.y,j2cs.ibq42d.a("Item"),j2cs.ibq42d.a("ItemRef"),0,0,2,0);
-	a(ibq42br.z,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a("CustomPrice"),1,1,2,0);
-	a(ibq42br.aa,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a("CustomPricePercent"),1,1,2,0);
-	a(ibq42br.aa,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a("AdjustPercentage"),2,1,1,0);
-	a(ibq42br.aa,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a("AdjustRelativeTo"),2,1,1,0);
+	AddColumn(ibq42br.y,j2cs.ibq42d.a("Item"),j2cs.ibq42d.a("ItemRef"),0,0,2,0);
+	AddColumn(ibq42br.z,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a("CustomPrice"),1,1,2,0);
+	AddColumn(ibq42br.aa,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a("CustomPricePercent"),1,1,2,0);
+	AddColumn(ibq42br.aa,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a("AdjustPercentage"),2,1,1,0);
+	AddColumn(ibq42br.aa,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a("AdjustRelativeTo"),2,1,1,0);
   }
 
 override internal j2cs.ibq42d c3()
@@ -57,7 +57,7 @@ override internal j2cs.ibq42d c8(int index,int mode)
   {
   // A row must carry a custom price or a custom percentage before it can be written; a row with
   // neither fails with code 201.
-  if ( e(index,j2cs.ibq42d.a("CustomPrice")).c("") && e(index,j2cs.ibq42d.a("CustomPricePercent")).c("") )
+  if ( GetText(index,j2cs.ibq42d.a("CustomPrice")).c("") && GetText(index,j2cs.ibq42d.a("CustomPricePercent")).c("") )
     throw new ibq42cx(201,  j2cs.ibq42d.a("You must set either ItemCustomPrice or ItemCustomPricePercent for the item at index " + index + "."));
 
     j2cs.ibq42d xml = base.c8(index,mode);

@@ -16,22 +16,22 @@ namespace nsoftware.core
 		{
 			abm = ibq42d.a("Error: not initialized");
 			abn = ibq42d.a("Error: not initialized");
-			a(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 0, 0, 0);
-			a(ibq42br.y, ibq42d.a("Item"), ibq42d.a("ItemRef"), 1, 1, 2, 0);
-			a(ibq42br.y, ibq42d.a("ItemGroup"), ibq42d.a("ItemGroupRef"), 1, 1, 2, 0);
-			a(ibq42br.aa, ibq42d.a("Description"), ibq42d.a("Desc"), 1, 1, 2, 4095);
-			a(ibq42br.ab, ibq42d.a("Quantity"), ibq42d.a("Quantity"), 1, 1, 2, 1);
-			a(ibq42br.ac, ibq42d.a("Rate"), ibq42d.a("Rate"), 1, 1, 2, 0);
-			a(ibq42br.ab, ibq42d.a("RatePercent"), ibq42d.a("RatePercent"), 1, 1, 2, 0);
-			a(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
-			a(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
-			a(ibq42br.y, ibq42d.a("SalesTax"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
-			q().b(ibq42d.a("TaxCodeRef"));
-			a(ibq42br.ac, ibq42d.a("MarkupRate"), ibq42d.a("MarkupRate"), 1, 1, 2, 0);
-			a(ibq42br.ab, ibq42d.a("MarkupRatePercent"), ibq42d.a("MarkupRatePercent"), 1, 1, 2, 0);
-			a(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 0, 0, 0);
+			AddColumn(ibq42br.y, ibq42d.a("Item"), ibq42d.a("ItemRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.y, ibq42d.a("ItemGroup"), ibq42d.a("ItemGroupRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("Description"), ibq42d.a("Desc"), 1, 1, 2, 4095);
+			AddColumn(ibq42br.ab, ibq42d.a("Quantity"), ibq42d.a("Quantity"), 1, 1, 2, 1);
+			AddColumn(ibq42br.ac, ibq42d.a("Rate"), ibq42d.a("Rate"), 1, 1, 2, 0);
+			AddColumn(ibq42br.ab, ibq42d.a("RatePercent"), ibq42d.a("RatePercent"), 1, 1, 2, 0);
+			AddColumn(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
+			AddColumn(ibq42br.y, ibq42d.a("SalesTax"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
+			LastColumn().b(ibq42d.a("TaxCodeRef"));
+			AddColumn(ibq42br.ac, ibq42d.a("MarkupRate"), ibq42d.a("MarkupRate"), 1, 1, 2, 0);
+			AddColumn(ibq42br.ab, ibq42d.a("MarkupRatePercent"), ibq42d.a("MarkupRatePercent"), 1, 1, 2, 0);
+			AddColumn(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
 			// Sets "2.0" on the override account field, the last one added.
-			q().c(ibq42d.a("2.0"));
+			LastColumn().c(ibq42d.a("2.0"));
 		}
 	}
 }

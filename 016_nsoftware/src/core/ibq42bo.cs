@@ -35,11 +35,11 @@ namespace nsoftware.core {
 			: base(owner, name, tag, addRule, defaultRule, option) {
 		}
 
-		internal void a(int type, ibq42d name, ibq42d tag, int addRule, int modRule, int option, int size) {
+		internal void AddColumn(int type, ibq42d name, ibq42d tag, int addRule, int modRule, int option, int size) {
 			columns.Add(new Column { type = type, name = name, tag = tag, add = addRule, mod = modRule, size = size });
 		}
 
-		internal Column q() {
+		internal Column LastColumn() {
 			return columns[columns.Count - 1];
 		}
 
@@ -97,12 +97,12 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Number of rows.</summary>
-		internal int p() {
+		internal int GetRowCount() {
 			return rows.Count;
 		}
 
 		/// <summary>Sets the number of rows.</summary>
-		internal void a(int count) {
+		internal void SetRowCount(int count) {
 			while (rows.Count > count) {
 				rows.RemoveAt(rows.Count - 1);
 			}
@@ -112,21 +112,21 @@ namespace nsoftware.core {
 			d(true);
 		}
 
-		internal ibq42d e(int index, ibq42d tag) {
+		internal ibq42d GetText(int index, ibq42d tag) {
 			return ibq42d.a(Get(index, tag, ""));
 		}
 
 		/// <summary>A reference's full name.</summary>
-		internal ibq42d h(int index, ibq42d tag) {
+		internal ibq42d GetFullName(int index, ibq42d tag) {
 			return ibq42d.a(Get(index, tag, "/FullName"));
 		}
 
 		/// <summary>A reference's list id (the value itself for other columns).</summary>
-		internal ibq42d b(int index, ibq42d tag) {
+		internal ibq42d GetListId(int index, ibq42d tag) {
 			return ibq42d.a(Get(index, tag, Find(tag, false).type == ibq42br.y ? "/ListID" : ""));
 		}
 
-		internal int i(int index, ibq42d tag) {
+		internal int GetNumber(int index, ibq42d tag) {
 			int number;
 			int.TryParse(Get(index, tag, ""), NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
 			return number;
@@ -136,20 +136,20 @@ namespace nsoftware.core {
 			return Cents(Get(index, tag, ""));
 		}
 
-		internal int d(int index, ibq42d tag) {
+		internal int GetCents(int index, ibq42d tag) {
 			return Cents(Get(index, tag, ""));
 		}
 
-		internal bool g(int index, ibq42d tag) {
+		internal bool GetFlag(int index, ibq42d tag) {
 			return Get(index, tag, "") == "true";
 		}
 
 		/// <summary>Whether the row holds a value for the column.</summary>
-		internal bool k(int index, ibq42d tag) {
+		internal bool HasValue(int index, ibq42d tag) {
 			return Get(index, tag, "") != "" || Get(index, tag, "/ListID") != "" || Get(index, tag, "/FullName") != "";
 		}
 
-		internal void a(int index, ibq42d tag, ibq42d value) {
+		internal void SetText(int index, ibq42d tag, ibq42d value) {
 			Column column = Find(tag, false);
 			if (column.size > 1 && aa() && value.b() > column.size) {
 				throw new ibq42cx(101, ibq42d.a(ibq42d.a(ibq42d.a("String too long: "), column.name), ibq42d.a(" allows " + column.size + " characters.")));
@@ -157,7 +157,7 @@ namespace nsoftware.core {
 			Set(index, tag, "", ibq42d.a(value));
 		}
 
-		internal void a(int index, ibq42d tag, int value) {
+		internal void SetNumber(int index, ibq42d tag, int value) {
 			Set(index, tag, "", value.ToString(CultureInfo.InvariantCulture));
 		}
 
@@ -165,43 +165,43 @@ namespace nsoftware.core {
 			Set(index, tag, "", Money(value));
 		}
 
-		internal void b(int index, ibq42d tag, int value) {
+		internal void SetCents(int index, ibq42d tag, int value) {
 			Set(index, tag, "", Money(value));
 		}
 
-		internal void a(int index, ibq42d tag, bool value) {
+		internal void SetFlag(int index, ibq42d tag, bool value) {
 			Set(index, tag, "", value ? "true" : "false");
 		}
 
-		internal void d(int index, ibq42d tag, ibq42d value) {
+		internal void SetFullName(int index, ibq42d tag, ibq42d value) {
 			Set(index, tag, "/FullName", ibq42d.a(value));
 		}
 
-		internal void f(int index, ibq42d tag, ibq42d value) {
+		internal void SetListId(int index, ibq42d tag, ibq42d value) {
 			Set(index, tag, "/ListID", ibq42d.a(value));
 		}
 
-		internal void b(int index, ibq42d tag, ibq42d value) {
+		internal void SetListIdOrText(int index, ibq42d tag, ibq42d value) {
 			Column column = Lookup(tag, false);
 			Set(index, tag, column != null && column.type == ibq42br.y ? "/ListID" : "", ibq42d.a(value));
 		}
 
 		/// <summary>Config read by field name.</summary>
-		internal ibq42d a(int index, ibq42d name) {
+		internal ibq42d ReadConfigByName(int index, ibq42d name) {
 			Column column = Find(name, true);
-			return column.type == ibq42br.y ? (b(index, column.tag).b() > 0 ? b(index, column.tag) : h(index, column.tag)) : e(index, column.tag);
+			return column.type == ibq42br.y ? (GetListId(index, column.tag).b() > 0 ? GetListId(index, column.tag) : GetFullName(index, column.tag)) : GetText(index, column.tag);
 		}
 
 		/// <summary>Config read by tag.</summary>
-		internal ibq42d c(int index, ibq42d tag) {
-			return a(index, Find(tag, false).name);
+		internal ibq42d ReadConfigByTag(int index, ibq42d tag) {
+			return ReadConfigByName(index, Find(tag, false).name);
 		}
 
 		/// <summary>Config write by field name or tag.</summary>
-		internal void e(int index, ibq42d name, ibq42d value) {
+		internal void WriteConfig(int index, ibq42d name, ibq42d value) {
 			Column column = Find(name, true);
 			if (column.type == ibq42br.y) {
-				d(index, column.tag, value);
+				SetFullName(index, column.tag, value);
 			}
 			else {
 				Set(index, column.tag, "", ibq42d.a(value));
@@ -250,7 +250,7 @@ namespace nsoftware.core {
 				if (rule == 2 || column.tag.c("") || !Known(column)) {
 					continue;
 				}
-				if (!k(index, column.tag)) {
+				if (!HasValue(index, column.tag)) {
 					if (rule == 0) {
 						throw new ibq42cx(201, ibq42d.a(ibq42d.a(ibq42d.a("Required field "), column.name), ibq42d.a(" not specified.")));
 					}
@@ -259,11 +259,11 @@ namespace nsoftware.core {
 				ibq42d tag = ad() && !column.other.c("") ? column.other : column.tag;
 				ibq42d value;
 				if (column.type == ibq42br.y) {
-					value = b(index, column.tag).b() > 0 ? ibq42d.a(ibq42d.a("<ListID>"), ibq42d.a(ibq42i.b(b(index, column.tag)), ibq42d.a("</ListID>")))
-						: ibq42d.a(ibq42d.a("<FullName>"), ibq42d.a(ibq42i.b(h(index, column.tag)), ibq42d.a("</FullName>")));
+					value = GetListId(index, column.tag).b() > 0 ? ibq42d.a(ibq42d.a("<ListID>"), ibq42d.a(ibq42i.b(GetListId(index, column.tag)), ibq42d.a("</ListID>")))
+						: ibq42d.a(ibq42d.a("<FullName>"), ibq42d.a(ibq42i.b(GetFullName(index, column.tag)), ibq42d.a("</FullName>")));
 				}
 				else {
-					value = ibq42i.b(e(index, column.tag));
+					value = ibq42i.b(GetText(index, column.tag));
 				}
 				body = ibq42d.a(body, ibq42d.a(ibq42d.a(ibq42d.a(ibq42d.a("<"), tag), ibq42d.a(">")),
 					ibq42d.a(value, ibq42d.a(ibq42d.a("</"), ibq42d.a(tag, ibq42d.a(">"))))));
@@ -360,7 +360,7 @@ namespace nsoftware.core {
 
 		private bool Group(int index) {
 			try {
-				return k(index, ibq42d.a("ItemGroupRef"));
+				return HasValue(index, ibq42d.a("ItemGroupRef"));
 			}
 			catch (ibq42cx) {
 				return false;
@@ -386,12 +386,12 @@ namespace nsoftware.core {
 	internal class ibq42cv : ibq42bo {
 		internal ibq42cv(object owner, ibq42d name, ibq42d tag, int addRule, int defaultRule, int option)
 			: base(owner, name, tag, addRule, defaultRule, option) {
-			a(ibq42br.aa, ibq42d.a(""), ibq42d.a("TxnID"), 2, 2, 0, 0);
-			a(ibq42br.aa, ibq42d.a("TxnType"), ibq42d.a("TxnType"), 2, 2, 0, 0);
-			a(ibq42br.ad, ibq42d.a("TxnDate"), ibq42d.a("TxnDate"), 2, 2, 0, 0);
-			a(ibq42br.aa, ibq42d.a("RefNumber"), ibq42d.a("RefNumber"), 2, 2, 0, 0);
-			a(ibq42br.aa, ibq42d.a("LinkType"), ibq42d.a("LinkType"), 2, 2, 0, 0);
-			a(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 2, 2, 0, 0);
+			AddColumn(ibq42br.aa, ibq42d.a(""), ibq42d.a("TxnID"), 2, 2, 0, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("TxnType"), ibq42d.a("TxnType"), 2, 2, 0, 0);
+			AddColumn(ibq42br.ad, ibq42d.a("TxnDate"), ibq42d.a("TxnDate"), 2, 2, 0, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("RefNumber"), ibq42d.a("RefNumber"), 2, 2, 0, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("LinkType"), ibq42d.a("LinkType"), 2, 2, 0, 0);
+			AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 2, 2, 0, 0);
 		}
 	}
 }

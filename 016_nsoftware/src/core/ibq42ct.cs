@@ -18,22 +18,22 @@ namespace nsoftware.core
 		{
 			abm = ibq42d.a("Error: not initialized");
 			abn = ibq42d.a("Error: not initialized");
-			base.a(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 0, 0, 0);
-			base.a(ibq42br.y, ibq42d.a("Item"), ibq42d.a("ItemRef"), 1, 1, 2, 0);
-			base.a(ibq42br.y, ibq42d.a("ItemGroup"), ibq42d.a("ItemGroupRef"), 1, 1, 2, 0);
-			base.a(ibq42br.aa, ibq42d.a("Description"), ibq42d.a("Desc"), 1, 1, 2, 4095);
-			base.a(ibq42br.ab, ibq42d.a("Quantity"), ibq42d.a("Quantity"), 1, 1, 2, 1);
-			base.a(ibq42br.ac, ibq42d.a("Rate"), ibq42d.a("Rate"), 1, 1, 2, 0);
-			base.a(ibq42br.ab, ibq42d.a("RatePercent"), ibq42d.a("RatePercent"), 1, 1, 2, 0);
-			base.a(ibq42br.y, ibq42d.a("PriceLevel"), ibq42d.a("PriceLevelRef"), 1, 1, 2, 0);
-			q().c(ibq42d.a("4.0"));
-			base.a(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
-			base.a(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
-			base.a(ibq42br.ad, ibq42d.a("ServiceDate"), ibq42d.a("ServiceDate"), 1, 1, 2, 0);
-			base.a(ibq42br.y, ibq42d.a("TaxCode"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
-			q().b(ibq42d.a("TaxCodeRef"));
-			base.a(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
-			q().c(ibq42d.a("2.0"));
+			base.AddColumn(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 0, 0, 0);
+			base.AddColumn(ibq42br.y, ibq42d.a("Item"), ibq42d.a("ItemRef"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.y, ibq42d.a("ItemGroup"), ibq42d.a("ItemGroupRef"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.aa, ibq42d.a("Description"), ibq42d.a("Desc"), 1, 1, 2, 4095);
+			base.AddColumn(ibq42br.ab, ibq42d.a("Quantity"), ibq42d.a("Quantity"), 1, 1, 2, 1);
+			base.AddColumn(ibq42br.ac, ibq42d.a("Rate"), ibq42d.a("Rate"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.ab, ibq42d.a("RatePercent"), ibq42d.a("RatePercent"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.y, ibq42d.a("PriceLevel"), ibq42d.a("PriceLevelRef"), 1, 1, 2, 0);
+			LastColumn().c(ibq42d.a("4.0"));
+			base.AddColumn(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.ad, ibq42d.a("ServiceDate"), ibq42d.a("ServiceDate"), 1, 1, 2, 0);
+			base.AddColumn(ibq42br.y, ibq42d.a("TaxCode"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
+			LastColumn().b(ibq42d.a("TaxCodeRef"));
+			base.AddColumn(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
+			LastColumn().c(ibq42d.a("2.0"));
 			a = false;
 		}
 		
@@ -50,7 +50,7 @@ namespace nsoftware.core
 			{
 				if (a)
 				{
-					vResult = (p() > 0);
+					vResult = (GetRowCount() > 0);
 				} // if
 				else
 				{
@@ -73,7 +73,7 @@ namespace nsoftware.core
 				{
 					bool vFieldCount = false;
 					//rate
-					ibq42d vTestStr = e(A_0, ibq42d.a("Rate"));
+					ibq42d vTestStr = GetText(A_0, ibq42d.a("Rate"));
 					if (vTestStr.b() > 0)
 					{
 						// Each later test overwrites the earlier one, so a zero RatePercent can
@@ -81,17 +81,17 @@ namespace nsoftware.core
 						vFieldCount = !(vTestStr.c("0.00"));
 					}
 					//rate percent
-					vTestStr = e(A_0, ibq42d.a("RatePercent"));
+					vTestStr = GetText(A_0, ibq42d.a("RatePercent"));
 					if (vTestStr.b() > 0)
 					{
 						vFieldCount = !(vTestStr.c("0"));
 					}
 					//price level
-					if (b(A_0, ibq42d.a("PriceLevelRef")).b() > 0)
+					if (GetListId(A_0, ibq42d.a("PriceLevelRef")).b() > 0)
 					{
 						vFieldCount = true;
 					} // if
-					if (h(A_0, ibq42d.a("PriceLevelRef")).b() > 0)
+					if (GetFullName(A_0, ibq42d.a("PriceLevelRef")).b() > 0)
 					{
 						vFieldCount = true;
 					} // if
@@ -101,17 +101,17 @@ namespace nsoftware.core
 					{
 						// Amount is cleared when a rate or price level is present, so the two are
 						// not written together.
-						b(A_0, ibq42d.a("Amount"), ibq42d.a("")); //clear the amount
+						SetListIdOrText(A_0, ibq42d.a("Amount"), ibq42d.a("")); //clear the amount
 					} // if
 					else
 					{
 						//clear the fields so that the treatment of field loading is consistent in all contexts
-						b(A_0, ibq42d.a("Rate"), ibq42d.a(""));
-						b(A_0, ibq42d.a("RatePercent"), ibq42d.a(""));
+						SetListIdOrText(A_0, ibq42d.a("Rate"), ibq42d.a(""));
+						SetListIdOrText(A_0, ibq42d.a("RatePercent"), ibq42d.a(""));
 					}
 					
 					// Lines whose item ref matches "subtotal" produce no XML at all.
-					if (h(A_0, ibq42d.a("ItemRef")).e("subtotal"))
+					if (GetFullName(A_0, ibq42d.a("ItemRef")).e("subtotal"))
 					{
 						vResult = ibq42d.a(""); //do not write subtotals
 						return vResult;

@@ -87,7 +87,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>The count.</returns>
 		public int GetExpenseCount() {
-			int cy = acq.p();
+			int cy = acq.GetRowCount();
 			return cy;
 		}
 
@@ -95,7 +95,7 @@ namespace nsoftware.core {
 		/// Gets  the account reference.
 		/// </summary>
 		public ibq42d GetExpenseAccountName(int A_0)  {
-			ibq42d cy = acq.h(A_0, ibq42d.a("AccountRef"));
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
 
@@ -103,7 +103,7 @@ namespace nsoftware.core {
 		/// Gets  the amount.
 		/// </summary>
 		public int GetExpenseAmount(int A_0)  {
-			int cy = acq.d(A_0, ibq42d.a("Amount"));
+			int cy = acq.GetCents(A_0, ibq42d.a("Amount"));
 			return cy;
 		}
 
@@ -111,7 +111,7 @@ namespace nsoftware.core {
 		/// Gets  the memo.
 		/// </summary>
 		public ibq42d GetExpenseMemo(int A_0)  {
-			ibq42d cy = acq.e(A_0, ibq42d.a("Memo"));
+			ibq42d cy = acq.GetText(A_0, ibq42d.a("Memo"));
 			return cy;
 		}
 
@@ -119,7 +119,7 @@ namespace nsoftware.core {
 		/// Gets  the customer reference.
 		/// </summary>
 		public ibq42d GetExpenseCustomerName(int A_0)  {
-			ibq42d cy = acq.h(A_0, ibq42d.a("CustomerRef"));
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
 
@@ -129,7 +129,7 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
 		public ibq42d GetExpenseClassName(int A_0) {
-			ibq42d cy = acq.h(A_0, ibq42d.a("ClassRef"));
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
 
@@ -137,7 +137,7 @@ namespace nsoftware.core {
 		/// Gets  the old account reference.
 		/// </summary>
 		public ibq42d GetExpenseAccountId(int A_0)  {
-			ibq42d cy = acq.b(A_0, ibq42d.a("AccountRef"));
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
 
@@ -145,7 +145,7 @@ namespace nsoftware.core {
 		/// Gets  the old customer reference.
 		/// </summary>
 		public ibq42d GetExpenseCustomerId(int A_0)  {
-			ibq42d cy = acq.b(A_0, ibq42d.a("CustomerRef"));
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
 
@@ -155,7 +155,7 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
 		public ibq42d GetExpenseClassId(int A_0) {
-			ibq42d cy = acq.b(A_0, ibq42d.a("ClassRef"));
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
 
@@ -165,7 +165,7 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index of the line.</param>
 		/// <returns>The billable status.</returns>
 		public ibq42d GetExpenseBillableStatus(int A_0) {
-			ibq42d cy = acq.e(A_0, ibq42d.a("BillableStatus"));
+			ibq42d cy = acq.GetText(A_0, ibq42d.a("BillableStatus"));
 			return cy;
 		}
 
@@ -205,35 +205,35 @@ namespace nsoftware.core {
 		}
 
 		public void SetExpenseCount(int A_0)  {
-			acq.a(A_0);
+			acq.SetRowCount(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
 		public void SetExpenseAccountName(int A_0, ibq42d A_1)  {
-			acq.d(A_0, ibq42d.a("AccountRef"), A_1);
+			acq.SetFullName(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the amount.
 		/// </summary>
 		public void SetExpenseAmount(int A_0, int A_1)  {
-			acq.b(A_0, ibq42d.a("Amount"), A_1);
+			acq.SetCents(A_0, ibq42d.a("Amount"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
 		public void SetExpenseMemo(int A_0, ibq42d A_1)  {
-			acq.a(A_0, ibq42d.a("Memo"), A_1);
+			acq.SetText(A_0, ibq42d.a("Memo"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the customer reference.
 		/// </summary>
 		public void SetExpenseCustomerName(int A_0, ibq42d A_1)  {
-			acq.d(A_0, ibq42d.a("CustomerRef"), A_1);
+			acq.SetFullName(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
 		/// <summary>
@@ -242,21 +242,21 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
 		public void SetExpenseClassName(int A_0, ibq42d A_1) {
-			acq.d(A_0, ibq42d.a("ClassRef"), A_1);
+			acq.SetFullName(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old account reference.
 		/// </summary>
 		public void SetExpenseAccountId(int A_0, ibq42d A_1)  {
-			acq.f(A_0, ibq42d.a("AccountRef"), A_1);
+			acq.SetListId(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old customer reference.
 		/// </summary>
 		public void SetExpenseCustomerId(int A_0, ibq42d A_1)  {
-			acq.f(A_0, ibq42d.a("CustomerRef"), A_1);
+			acq.SetListId(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
 		/// <summary>
@@ -265,7 +265,7 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
 		public void SetExpenseClassId(int A_0, ibq42d A_1) {
-			acq.f(A_0, ibq42d.a("ClassRef"), A_1);
+			acq.SetListId(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
 		/// <summary>
@@ -274,13 +274,13 @@ namespace nsoftware.core {
 		/// <param name="A_0">The index of the line.</param>
 		/// <param name="A_1">The billable status.</param>
 		public void SetExpenseBillableStatus(int A_0, ibq42d A_1) {
-			acq.a(A_0, ibq42d.a("BillableStatus"), A_1);
+			acq.SetText(A_0, ibq42d.a("BillableStatus"), A_1);
 		}
 
 		// Sets the value of the field A_1 in the list named by A_0
 		internal override void dg(ibq42d A_0, ibq42d A_1, ibq42d A_2, int A_3)  {
 			if (A_0.c("Expenses"))  {
-				acq.e(A_3, A_1, A_2);
+				acq.WriteConfig(A_3, A_1, A_2);
 			}
 			else  {
 				base.dg(A_0, A_1, A_2, A_3);
@@ -292,10 +292,10 @@ namespace nsoftware.core {
 			ibq42d result;
 			if (A_0.c("Expenses"))  {
 				try  {
-					result = acq.a(A_2, A_1);
+					result = acq.ReadConfigByName(A_2, A_1);
 				}
 				catch (ibq42cx)  {
-					result = acq.c(A_2, A_1);
+					result = acq.ReadConfigByTag(A_2, A_1);
 				}
 			}
 			else  {

@@ -126,66 +126,66 @@ namespace nsoftware.core
     		}
 
 		public void SetAdjustmentCount(int count){
-			adjustments.a(count);
+			adjustments.SetRowCount(count);
 		}
 		public void SetAdjustmentItemId(int index, ibq42d value){
-			adjustments.f(index, ibq42d.a("ItemRef"), value);
+			adjustments.SetListId(index, ibq42d.a("ItemRef"), value);
 		}
 		public void SetAdjustmentItemName(int index, ibq42d value){
-			adjustments.d(index, ibq42d.a("ItemRef"), value);
+			adjustments.SetFullName(index, ibq42d.a("ItemRef"), value);
 		}
 		public int GetAdjustmentCount(){
-			return adjustments.p();
+			return adjustments.GetRowCount();
 		}
 		public ibq42d GetAdjustmentItemId(int index){
-			return adjustments.b(index, ibq42d.a("ItemRef"));
+			return adjustments.GetListId(index, ibq42d.a("ItemRef"));
 		}
 		public ibq42d GetAdjustmentItemName(int index){
-			return adjustments.h(index, ibq42d.a("ItemRef"));
+			return adjustments.GetFullName(index, ibq42d.a("ItemRef"));
 		}
 		public int GetAdjustmentQuantityDifference(int index){
-			return adjustments.i(index, ibq42d.a("QuantityDifference"));
+			return adjustments.GetNumber(index, ibq42d.a("QuantityDifference"));
 		}
 		public int GetAdjustmentValueDifference(int index){
-			return adjustments.d(index, ibq42d.a("ValueDifference"));
+			return adjustments.GetCents(index, ibq42d.a("ValueDifference"));
 		}
 		public int GetAdjustmentNewQuantity(int index){
-			if(adjustments.e(index, ibq42d.a("NewQuantity")).b()==0){
+			if(adjustments.GetText(index, ibq42d.a("NewQuantity")).b()==0){
 				return -1;
 			} else {
-				return adjustments.i(index, ibq42d.a("NewQuantity"));
+				return adjustments.GetNumber(index, ibq42d.a("NewQuantity"));
 			}
 		}
 		public int GetAdjustmentNewValue(int index){
-			if(adjustments.e(index, ibq42d.a("NewValue")).b()==0){
+			if(adjustments.GetText(index, ibq42d.a("NewValue")).b()==0){
 				return -1;
 			} else {
-				return adjustments.d(index, ibq42d.a("NewValue"));
+				return adjustments.GetCents(index, ibq42d.a("NewValue"));
 			}
 		}
 		public void SetAdjustmentNewQuantity(int index, int value){
-			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+			adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
-				adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
 			} else {
-				adjustments.a(index, ibq42d.a("NewQuantity"), value);
+				adjustments.SetNumber(index, ibq42d.a("NewQuantity"), value);
 			}
 		}
 		public void SetAdjustmentNewValue(int index, int value){
-			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+			adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
-				adjustments.a(index, ibq42d.a("NewValue"),ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("NewValue"),ibq42d.a(""));
 			} else {
-				adjustments.b(index, ibq42d.a("NewValue"), value);
+				adjustments.SetCents(index, ibq42d.a("NewValue"), value);
 			}
 		}
 		public void SetAdjustmentQuantityDifference(int index, int value){
-			adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
-			adjustments.a(index, ibq42d.a("NewValue"), ibq42d.a(""));
+			adjustments.SetText(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
+			adjustments.SetText(index, ibq42d.a("NewValue"), ibq42d.a(""));
 			if(value==0){
-				adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			} else {
-				adjustments.a(index, ibq42d.a("QuantityDifference"), value);
+				adjustments.SetNumber(index, ibq42d.a("QuantityDifference"), value);
 			}
 		}
 
@@ -209,15 +209,15 @@ namespace nsoftware.core
 				}
 			} else if(property.a(ibq42d.a("Adjustments.QuantityDifference"))){
 				if(property.a()){
-					return adjustments.c(property.e(),ibq42d.a("QuantityDifference"));
+					return adjustments.ReadConfigByTag(property.e(),ibq42d.a("QuantityDifference"));
 				} else {
-					adjustments.b(property.e(), ibq42d.a("QuantityDifference"), property.b());
+					adjustments.SetListIdOrText(property.e(), ibq42d.a("QuantityDifference"), property.b());
 				}
 			} else if(property.a(ibq42d.a("Adjustments.NewQuantity"))){
 				if(property.a()){
-					return adjustments.c(property.e(),ibq42d.a("NewQuantity"));
+					return adjustments.ReadConfigByTag(property.e(),ibq42d.a("NewQuantity"));
 				} else {
-					adjustments.b(property.e(), ibq42d.a("NewQuantity"), property.b());
+					adjustments.SetListIdOrText(property.e(), ibq42d.a("NewQuantity"), property.b());
 				}
 			} else{
 				return base.dw(property);

@@ -151,7 +151,7 @@ internal class ibq42ee : ibq42fa
   /// </summary>
   public void SetFixedPercentage(j2cs.ibq42d value )
   {
-    perItemArray.a(0);
+    perItemArray.SetRowCount(0);
     fixedPercentageField.SetTextUnmarked(value);
   }
 
@@ -162,7 +162,7 @@ internal class ibq42ee : ibq42fa
 
   public int GetItemCount()
   {
-    int result = perItemArray.p();
+    int result = perItemArray.GetRowCount();
     return result;
   }
 
@@ -174,7 +174,7 @@ internal class ibq42ee : ibq42fa
   {
     try
     {
-      return perItemArray.h(index,j2cs.ibq42d.a("ItemRef"));
+      return perItemArray.GetFullName(index,j2cs.ibq42d.a("ItemRef"));
     }
     catch ( ibq42ez )
     {
@@ -186,7 +186,7 @@ internal class ibq42ee : ibq42fa
   {
     try
     {
-      return perItemArray.b(index,j2cs.ibq42d.a("ItemRef"));
+      return perItemArray.GetListId(index,j2cs.ibq42d.a("ItemRef"));
     }
     catch ( ibq42ez )
     {
@@ -201,10 +201,10 @@ internal class ibq42ee : ibq42fa
   {
     try
     {
-      if ( perItemArray.e(index,j2cs.ibq42d.a("CustomPrice")).c(""))
+      if ( perItemArray.GetText(index,j2cs.ibq42d.a("CustomPrice")).c(""))
         return -1;
 
-      return perItemArray.d(index,j2cs.ibq42d.a("CustomPrice"));
+      return perItemArray.GetCents(index,j2cs.ibq42d.a("CustomPrice"));
     }
     catch ( ibq42ez )
     {
@@ -216,7 +216,7 @@ internal class ibq42ee : ibq42fa
   {
     try
     {
-      return perItemArray.e(index,j2cs.ibq42d.a("CustomPricePercent"));
+      return perItemArray.GetText(index,j2cs.ibq42d.a("CustomPricePercent"));
     }
     catch ( ibq42ez )
     {
@@ -228,7 +228,7 @@ internal class ibq42ee : ibq42fa
   {
     try
     {
-      return perItemArray.e(index,j2cs.ibq42d.a("AdjustPercentage"));
+      return perItemArray.GetText(index,j2cs.ibq42d.a("AdjustPercentage"));
     }
     catch ( ibq42ez )
     {
@@ -247,7 +247,7 @@ internal class ibq42ee : ibq42fa
 
     try
     {
-      relativeTo = perItemArray.e(index,j2cs.ibq42d.a("AdjustRelativeTo"));
+      relativeTo = perItemArray.GetText(index,j2cs.ibq42d.a("AdjustRelativeTo"));
       for ( option = 0; option < 4; option++ )
 	  {
 	    if(relativeTo.c(j2cs.ibq42d.a(AdjustRelativeToText(option))) )
@@ -274,16 +274,16 @@ internal class ibq42ee : ibq42fa
   public void SetItemCount(int count )
   {
     fixedPercentageField.SetTextUnmarked(j2cs.ibq42d.a(""));
-    perItemArray.a(count);
+    perItemArray.SetRowCount(count);
   }
 
   public void SetItemName(int index, j2cs.ibq42d value ) {
-   	perItemArray.d(index, j2cs.ibq42d.a("ItemRef"), value);
+   	perItemArray.SetFullName(index, j2cs.ibq42d.a("ItemRef"), value);
   }
 
   public void SetItemId(int index, j2cs.ibq42d value )
   {
-    perItemArray.f(index,j2cs.ibq42d.a("ItemRef"),value);
+    perItemArray.SetListId(index,j2cs.ibq42d.a("ItemRef"),value);
   }
 
   /// <summary>
@@ -293,18 +293,18 @@ internal class ibq42ee : ibq42fa
   public void SetItemCustomPrice(int index, int price )
   {
     if ( price == -1 ) {
-      perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
+      perItemArray.SetText(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
     }
     else {
-      perItemArray.a(index,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a(""));
-      perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a(""));
-      perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
+      perItemArray.SetText(index,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a(""));
+      perItemArray.SetText(index,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a(""));
+      perItemArray.SetText(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
 
       if ( price == 0 ) {
-		perItemArray.a(index, j2cs.ibq42d.a("CustomPrice"), j2cs.ibq42d.a("0.00"));
+		perItemArray.SetText(index, j2cs.ibq42d.a("CustomPrice"), j2cs.ibq42d.a("0.00"));
       }
       else {
-		perItemArray.b(index, j2cs.ibq42d.a("CustomPrice"), price);
+		perItemArray.SetCents(index, j2cs.ibq42d.a("CustomPrice"), price);
       }
     }
   }
@@ -314,17 +314,17 @@ internal class ibq42ee : ibq42fa
   /// </summary>
   public void SetItemCustomPricePercent(int index, j2cs.ibq42d value )
   {
-    perItemArray.a(index,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a(""));
-    perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a(""));
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),value);
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("AdjustPercentage"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("AdjustRelativeTo"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPricePercent"),value);
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
 
   public void SetItemAdjustPercentage(int index, j2cs.ibq42d value )
   {
-    perItemArray.a(index,j2cs.ibq42d.a("AdjustPercentage"),value);
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("AdjustPercentage"),value);
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
 
   public void SetItemAdjustRelativeTo(int index, int relativeTo )
@@ -333,9 +333,9 @@ internal class ibq42ee : ibq42fa
     if(relativeTo<0 || relativeTo>=4 )
       throw new ibq42cx(104,j2cs.ibq42d.a("Illegal value for ItemAdjustrelativeTo"));
 
-    perItemArray.a(index,j2cs.ibq42d.a("AdjustRelativeTo"),AdjustRelativeToText(relativeTo));
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
-    perItemArray.a(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("AdjustRelativeTo"),AdjustRelativeToText(relativeTo));
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPricePercent"),j2cs.ibq42d.a(""));
+    perItemArray.SetText(index,j2cs.ibq42d.a("CustomPrice"),j2cs.ibq42d.a(""));
   }
 
   /// <summary>

@@ -233,7 +233,7 @@ namespace nsoftware.core
 
     internal override bool ds()
     {
-      bool result = p() > 0;
+      bool result = GetRowCount() > 0;
       return result;
     }
   }
@@ -242,8 +242,8 @@ namespace nsoftware.core
   {
     internal ibq42d0(object parent, ibq42d name, ibq42d tagName, int option1, int option2, int option3) : base(parent, name, tagName, option1, option2, option3)
     {
-      a(ibq42br.aa, ibq42d.a("FullName"), ibq42d.a("FullName"), 1, 1, 2, 0);
-      a(ibq42br.aa, ibq42d.a("Id"), ibq42d.a("ListID"), 1, 1, 2, 0);
+      AddColumn(ibq42br.aa, ibq42d.a("FullName"), ibq42d.a("FullName"), 1, 1, 2, 0);
+      AddColumn(ibq42br.aa, ibq42d.a("Id"), ibq42d.a("ListID"), 1, 1, 2, 0);
     }
 
     protected internal override ibq42d c4()
@@ -278,7 +278,7 @@ namespace nsoftware.core
 
     internal override bool ds()
     {
-      bool result = p() > 0 && (k(0, ibq42d.a("FullName")) || k(0, ibq42d.a("ListID")));
+      bool result = GetRowCount() > 0 && (HasValue(0, ibq42d.a("FullName")) || HasValue(0, ibq42d.a("ListID")));
       return result;
     }
   }

@@ -9,13 +9,13 @@ namespace nsoftware.core {
 		internal ibq42f3(object owner, ibq42d name, int addRule, int defaultRule, int option)
 			: base(owner, name, name, addRule, defaultRule, option) {
 			abm = name;
-			a(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 2, 0, 0);
-			a(ibq42br.y, ibq42d.a("Account"), ibq42d.a("AccountRef"), 1, 1, 2, 0);
-			a(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
-			a(ibq42br.aa, ibq42d.a("Memo"), ibq42d.a("Memo"), 1, 1, 2, 4095);
-			a(ibq42br.y, ibq42d.a("Entity"), ibq42d.a("EntityRef"), 1, 1, 2, 0);
-			a(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
-			a(ibq42br.aa, ibq42d.a("BillableStatus"), ibq42d.a("BillableStatus"), 1, 1, 2, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("LineId"), ibq42d.a("TxnLineID"), 2, 2, 0, 0);
+			AddColumn(ibq42br.y, ibq42d.a("Account"), ibq42d.a("AccountRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("Memo"), ibq42d.a("Memo"), 1, 1, 2, 4095);
+			AddColumn(ibq42br.y, ibq42d.a("Entity"), ibq42d.a("EntityRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
+			AddColumn(ibq42br.aa, ibq42d.a("BillableStatus"), ibq42d.a("BillableStatus"), 1, 1, 2, 0);
 		}
 
 		internal override ibq42d c8(int index, int mode) {
@@ -86,47 +86,47 @@ namespace nsoftware.core {
 		public void SetRefNumber(ibq42d A_0) { refNumberField.SetText(A_0); }
 
 		// Credit lines.
-		public int GetCreditLineCount() { return creditLines.p(); }
-		public void SetCreditLineCount(int A_0) { creditLines.a(A_0); }
-		public ibq42d GetCreditLineAccountId(int A_0) { return creditLines.b(A_0, ibq42d.a("AccountRef")); }
-		public void SetCreditLineAccountId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
-		public ibq42d GetCreditLineAccountName(int A_0) { return creditLines.h(A_0, ibq42d.a("AccountRef")); }
-		public void SetCreditLineAccountName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
-		public int GetCreditLineAmount(int A_0) { return creditLines.d(A_0, ibq42d.a("Amount")); }
-		public void SetCreditLineAmount(int A_0, int A_1) { creditLines.b(A_0, ibq42d.a("Amount"), A_1); }
-		public ibq42d GetCreditLineBillableStatus(int A_0) { return creditLines.e(A_0, ibq42d.a("BillableStatus")); }
-		public void SetCreditLineBillableStatus(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
-		public ibq42d GetCreditLineClassName(int A_0) { return creditLines.h(A_0, ibq42d.a("ClassRef")); }
-		public void SetCreditLineClassName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d GetCreditLineClassId(int A_0) { return creditLines.b(A_0, ibq42d.a("ClassRef")); }
-		public void SetCreditLineClassId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d GetCreditLineEntityName(int A_0) { return creditLines.h(A_0, ibq42d.a("EntityRef")); }
-		public void SetCreditLineEntityName(int A_0, ibq42d A_1) { creditLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d GetCreditLineEntityId(int A_0) { return creditLines.b(A_0, ibq42d.a("EntityRef")); }
-		public void SetCreditLineEntityId(int A_0, ibq42d A_1) { creditLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d GetCreditLineMemo(int A_0) { return creditLines.e(A_0, ibq42d.a("Memo")); }
-		public void SetCreditLineMemo(int A_0, ibq42d A_1) { creditLines.a(A_0, ibq42d.a("Memo"), A_1); }
+		public int GetCreditLineCount() { return creditLines.GetRowCount(); }
+		public void SetCreditLineCount(int A_0) { creditLines.SetRowCount(A_0); }
+		public ibq42d GetCreditLineAccountId(int A_0) { return creditLines.GetListId(A_0, ibq42d.a("AccountRef")); }
+		public void SetCreditLineAccountId(int A_0, ibq42d A_1) { creditLines.SetListId(A_0, ibq42d.a("AccountRef"), A_1); }
+		public ibq42d GetCreditLineAccountName(int A_0) { return creditLines.GetFullName(A_0, ibq42d.a("AccountRef")); }
+		public void SetCreditLineAccountName(int A_0, ibq42d A_1) { creditLines.SetFullName(A_0, ibq42d.a("AccountRef"), A_1); }
+		public int GetCreditLineAmount(int A_0) { return creditLines.GetCents(A_0, ibq42d.a("Amount")); }
+		public void SetCreditLineAmount(int A_0, int A_1) { creditLines.SetCents(A_0, ibq42d.a("Amount"), A_1); }
+		public ibq42d GetCreditLineBillableStatus(int A_0) { return creditLines.GetText(A_0, ibq42d.a("BillableStatus")); }
+		public void SetCreditLineBillableStatus(int A_0, ibq42d A_1) { creditLines.SetText(A_0, ibq42d.a("BillableStatus"), A_1); }
+		public ibq42d GetCreditLineClassName(int A_0) { return creditLines.GetFullName(A_0, ibq42d.a("ClassRef")); }
+		public void SetCreditLineClassName(int A_0, ibq42d A_1) { creditLines.SetFullName(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetCreditLineClassId(int A_0) { return creditLines.GetListId(A_0, ibq42d.a("ClassRef")); }
+		public void SetCreditLineClassId(int A_0, ibq42d A_1) { creditLines.SetListId(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetCreditLineEntityName(int A_0) { return creditLines.GetFullName(A_0, ibq42d.a("EntityRef")); }
+		public void SetCreditLineEntityName(int A_0, ibq42d A_1) { creditLines.SetFullName(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetCreditLineEntityId(int A_0) { return creditLines.GetListId(A_0, ibq42d.a("EntityRef")); }
+		public void SetCreditLineEntityId(int A_0, ibq42d A_1) { creditLines.SetListId(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetCreditLineMemo(int A_0) { return creditLines.GetText(A_0, ibq42d.a("Memo")); }
+		public void SetCreditLineMemo(int A_0, ibq42d A_1) { creditLines.SetText(A_0, ibq42d.a("Memo"), A_1); }
 
 		// Debit lines.
-		public int GetDebitLineCount() { return debitLines.p(); }
-		public void SetDebitLineCount(int A_0) { debitLines.a(A_0); }
-		public ibq42d GetDebitLineAccountId(int A_0) { return debitLines.b(A_0, ibq42d.a("AccountRef")); }
-		public void SetDebitLineAccountId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("AccountRef"), A_1); }
-		public ibq42d GetDebitLineAccountName(int A_0) { return debitLines.h(A_0, ibq42d.a("AccountRef")); }
-		public void SetDebitLineAccountName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("AccountRef"), A_1); }
-		public int GetDebitLineAmount(int A_0) { return debitLines.d(A_0, ibq42d.a("Amount")); }
-		public void SetDebitLineAmount(int A_0, int A_1) { debitLines.b(A_0, ibq42d.a("Amount"), A_1); }
-		public ibq42d GetDebitLineBillableStatus(int A_0) { return debitLines.e(A_0, ibq42d.a("BillableStatus")); }
-		public void SetDebitLineBillableStatus(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("BillableStatus"), A_1); }
-		public ibq42d GetDebitLineClassName(int A_0) { return debitLines.h(A_0, ibq42d.a("ClassRef")); }
-		public void SetDebitLineClassName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d GetDebitLineClassId(int A_0) { return debitLines.b(A_0, ibq42d.a("ClassRef")); }
-		public void SetDebitLineClassId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("ClassRef"), A_1); }
-		public ibq42d GetDebitLineEntityName(int A_0) { return debitLines.h(A_0, ibq42d.a("EntityRef")); }
-		public void SetDebitLineEntityName(int A_0, ibq42d A_1) { debitLines.d(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d GetDebitLineEntityId(int A_0) { return debitLines.b(A_0, ibq42d.a("EntityRef")); }
-		public void SetDebitLineEntityId(int A_0, ibq42d A_1) { debitLines.f(A_0, ibq42d.a("EntityRef"), A_1); }
-		public ibq42d GetDebitLineMemo(int A_0) { return debitLines.e(A_0, ibq42d.a("Memo")); }
-		public void SetDebitLineMemo(int A_0, ibq42d A_1) { debitLines.a(A_0, ibq42d.a("Memo"), A_1); }
+		public int GetDebitLineCount() { return debitLines.GetRowCount(); }
+		public void SetDebitLineCount(int A_0) { debitLines.SetRowCount(A_0); }
+		public ibq42d GetDebitLineAccountId(int A_0) { return debitLines.GetListId(A_0, ibq42d.a("AccountRef")); }
+		public void SetDebitLineAccountId(int A_0, ibq42d A_1) { debitLines.SetListId(A_0, ibq42d.a("AccountRef"), A_1); }
+		public ibq42d GetDebitLineAccountName(int A_0) { return debitLines.GetFullName(A_0, ibq42d.a("AccountRef")); }
+		public void SetDebitLineAccountName(int A_0, ibq42d A_1) { debitLines.SetFullName(A_0, ibq42d.a("AccountRef"), A_1); }
+		public int GetDebitLineAmount(int A_0) { return debitLines.GetCents(A_0, ibq42d.a("Amount")); }
+		public void SetDebitLineAmount(int A_0, int A_1) { debitLines.SetCents(A_0, ibq42d.a("Amount"), A_1); }
+		public ibq42d GetDebitLineBillableStatus(int A_0) { return debitLines.GetText(A_0, ibq42d.a("BillableStatus")); }
+		public void SetDebitLineBillableStatus(int A_0, ibq42d A_1) { debitLines.SetText(A_0, ibq42d.a("BillableStatus"), A_1); }
+		public ibq42d GetDebitLineClassName(int A_0) { return debitLines.GetFullName(A_0, ibq42d.a("ClassRef")); }
+		public void SetDebitLineClassName(int A_0, ibq42d A_1) { debitLines.SetFullName(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetDebitLineClassId(int A_0) { return debitLines.GetListId(A_0, ibq42d.a("ClassRef")); }
+		public void SetDebitLineClassId(int A_0, ibq42d A_1) { debitLines.SetListId(A_0, ibq42d.a("ClassRef"), A_1); }
+		public ibq42d GetDebitLineEntityName(int A_0) { return debitLines.GetFullName(A_0, ibq42d.a("EntityRef")); }
+		public void SetDebitLineEntityName(int A_0, ibq42d A_1) { debitLines.SetFullName(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetDebitLineEntityId(int A_0) { return debitLines.GetListId(A_0, ibq42d.a("EntityRef")); }
+		public void SetDebitLineEntityId(int A_0, ibq42d A_1) { debitLines.SetListId(A_0, ibq42d.a("EntityRef"), A_1); }
+		public ibq42d GetDebitLineMemo(int A_0) { return debitLines.GetText(A_0, ibq42d.a("Memo")); }
+		public void SetDebitLineMemo(int A_0, ibq42d A_1) { debitLines.SetText(A_0, ibq42d.a("Memo"), A_1); }
 	}
 }

@@ -10,179 +10,179 @@ namespace nsoftware.core
 		}
 
 		public int ax(){
-			return ace.p();
+			return ace.GetRowCount();
 		}
 		public ibq42d x(int index){
-			return ace.h(index,ibq42d.a("ItemRef"));
+			return ace.GetFullName(index,ibq42d.a("ItemRef"));
 		}
 		public ibq42d l(int index){
-			return ace.h(index,ibq42d.a("ItemGroupRef"));
+			return ace.GetFullName(index,ibq42d.a("ItemGroupRef"));
 		}
 		public ibq42d aq(int index){
-			return ace.e(index,ibq42d.a("Desc"));
+			return ace.GetText(index,ibq42d.a("Desc"));
 		}
 		public int ap(int index){
-			return ace.i(index,ibq42d.a("Quantity"));
+			return ace.GetNumber(index,ibq42d.a("Quantity"));
 		}
 		public int ag(int index){
 			return ace.j(index,ibq42d.a("Cost"));
 		}
 		public int ao(int index){
-			return ace.d(index,ibq42d.a("Amount"));
+			return ace.GetCents(index,ibq42d.a("Amount"));
 		}
 		public ibq42d al(int index){
-			return ace.h(index,ibq42d.a("CustomerRef"));
+			return ace.GetFullName(index,ibq42d.a("CustomerRef"));
 		}
 		public ibq42d aa(int index){
-			return ace.h(index,ibq42d.a("ClassRef"));
+			return ace.GetFullName(index,ibq42d.a("ClassRef"));
 		}
 		public ibq42d af(int index){
-			return ace.e(index,ibq42d.a("BillableStatus"));
+			return ace.GetText(index,ibq42d.a("BillableStatus"));
 		}
 
 
 		public void n(int count){
-			ace.a(count);
+			ace.SetRowCount(count);
 		}
 		public void t(int index, ibq42d value){
-			ace.d(index, ibq42d.a("ItemRef"), value);
+			ace.SetFullName(index, ibq42d.a("ItemRef"), value);
 		}
 		public void w(int index, ibq42d value){
-			ace.d(index, ibq42d.a("ItemGroupRef"), value);
+			ace.SetFullName(index, ibq42d.a("ItemGroupRef"), value);
 		}
 		public void j(int index, ibq42d value){
-			ace.a(index, ibq42d.a("Desc"), value);
+			ace.SetText(index, ibq42d.a("Desc"), value);
 		}
 		public void b(int index, int value){
-			ace.a(index, ibq42d.a("Quantity"), value);
+			ace.SetNumber(index, ibq42d.a("Quantity"), value);
 		}
 		public void g(int index, int value){
 			ace.c(index, ibq42d.a("Cost"), value);
 		}
 		public void e(int index, int value){
-			ace.b(index, ibq42d.a("Amount"), value);
+			ace.SetCents(index, ibq42d.a("Amount"), value);
 		}
 		public void m(int index, ibq42d value){
-			ace.d(index, ibq42d.a("CustomerRef"), value);
+			ace.SetFullName(index, ibq42d.a("CustomerRef"), value);
 		}
 		public void k(int index, ibq42d value){
-			ace.d(index, ibq42d.a("ClassRef"), value);
+			ace.SetFullName(index, ibq42d.a("ClassRef"), value);
 		}
 		public void q(int index, ibq42d value){
-			ace.d(index, ibq42d.a("SalesTaxCodeRef"), value);
+			ace.SetFullName(index, ibq42d.a("SalesTaxCodeRef"), value);
 		}
 		public void r(int index, ibq42d value){
-			ace.a(index, ibq42d.a("BillableStatus"), value);
+			ace.SetText(index, ibq42d.a("BillableStatus"), value);
 		}
 		public ibq42d y(int index){
-			return ace.h(index,ibq42d.a("SalesTaxCodeRef"));
+			return ace.GetFullName(index,ibq42d.a("SalesTaxCodeRef"));
 		}
 		public ibq42d r(int index){
-			return ace.b(index,ibq42d.a("ItemRef"));
+			return ace.GetListId(index,ibq42d.a("ItemRef"));
 		}
 		public ibq42d u(int index){
-			return ace.b(index,ibq42d.a("ItemGroupRef"));
+			return ace.GetListId(index,ibq42d.a("ItemGroupRef"));
 		}
 		public ibq42d q(int index){
-			return ace.b(index,ibq42d.a("CustomerRef"));
+			return ace.GetListId(index,ibq42d.a("CustomerRef"));
 		}
 		public ibq42d ak(int index){
-			return ace.b(index,ibq42d.a("ClassRef"));
+			return ace.GetListId(index,ibq42d.a("ClassRef"));
 		}
 		public ibq42d am(int index){
-			return ace.b(index,ibq42d.a("SalesTaxCodeRef"));
+			return ace.GetListId(index,ibq42d.a("SalesTaxCodeRef"));
 		}
 		public void l(int index, ibq42d value){
-			ace.f(index, ibq42d.a("ItemRef"), value);
+			ace.SetListId(index, ibq42d.a("ItemRef"), value);
 		}
 		public void o(int index, ibq42d value){
-			ace.f(index, ibq42d.a("ItemGroupRef"), value);
+			ace.SetListId(index, ibq42d.a("ItemGroupRef"), value);
 		}
 		public void u(int index, ibq42d value){
-			ace.f(index, ibq42d.a("CustomerRef"), value);
+			ace.SetListId(index, ibq42d.a("CustomerRef"), value);
 		}
 		public void n(int index, ibq42d value){
-			ace.f(index, ibq42d.a("ClassRef"), value);
+			ace.SetListId(index, ibq42d.a("ClassRef"), value);
 		}
 		public void v(int index, ibq42d value){
-			ace.f(index, ibq42d.a("SalesTaxCodeRef"), value);
+			ace.SetListId(index, ibq42d.a("SalesTaxCodeRef"), value);
 		}
 		public void c(int index, int value){
 			ace.c(index,ibq42d.a("Rate"),value);
-			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
-			ace.f(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
-			ace.d(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.SetListIdOrText(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.SetListId(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.SetFullName(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
 		}
 		public void f(int index, int value){
-			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
-			ace.a(index,ibq42d.a("RatePercent"),value);
-			ace.f(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
-			ace.d(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.SetListIdOrText(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.SetNumber(index,ibq42d.a("RatePercent"),value);
+			ace.SetListId(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
+			ace.SetFullName(index, ibq42d.a("PriceLevelRef"), ibq42d.a(""));
 		}
 		public void i(int index, ibq42d value){
 			if(!ar(ibq42d.a("4.0"))){
 				throw new ibq42cx(752, ibq42d.a("QBXMLVersion must be 4.0 or higher to use Price Levels."));
 			}
-			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
-			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
-			ace.f(index, ibq42d.a("PriceLevelRef"), value);
+			ace.SetListIdOrText(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.SetListIdOrText(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.SetListId(index, ibq42d.a("PriceLevelRef"), value);
 		}
 		public void p(int index, ibq42d value){
 			if(!ar(ibq42d.a("4.0"))){
 				throw new ibq42cx(752, ibq42d.a("QBXMLVersion must be 4.0 or higher to use Price Levels."));
 			}
-			ace.b(index,ibq42d.a("Rate"),ibq42d.a(""));
-			ace.b(index,ibq42d.a("RatePercent"),ibq42d.a(""));
-			ace.d(index, ibq42d.a("PriceLevelRef"), value);
+			ace.SetListIdOrText(index,ibq42d.a("Rate"),ibq42d.a(""));
+			ace.SetListIdOrText(index,ibq42d.a("RatePercent"),ibq42d.a(""));
+			ace.SetFullName(index, ibq42d.a("PriceLevelRef"), value);
 		}
 		public int an(int index){
 			return ace.j(index,ibq42d.a("Rate"));
 		}
 		public int m(int index){
-			return ace.i(index,ibq42d.a("RatePercent"));
+			return ace.GetNumber(index,ibq42d.a("RatePercent"));
 		}
 		public ibq42d ad(int index){
-			return ace.b(index,ibq42d.a("PriceLevelRef"));
+			return ace.GetListId(index,ibq42d.a("PriceLevelRef"));
 		}
 		public ibq42d ah(int index){
-			return ace.h(index,ibq42d.a("PriceLevelRef"));
+			return ace.GetFullName(index,ibq42d.a("PriceLevelRef"));
 		}
 		public void s(int index, ibq42d value){
-			ace.a(index, ibq42d.a("ServiceDate"), value);
+			ace.SetText(index, ibq42d.a("ServiceDate"), value);
 		}
 		public ibq42d ab(int index){
-			return ace.e(index,ibq42d.a("ServiceDate"));
+			return ace.GetText(index,ibq42d.a("ServiceDate"));
 		}
 
 		public void d(int index, int value){
 			ace.c(index,ibq42d.a("MarkupRate"),value);
-			ace.b(index,ibq42d.a("MarkupRatePercent"),ibq42d.a(""));
+			ace.SetListIdOrText(index,ibq42d.a("MarkupRatePercent"),ibq42d.a(""));
 		}
 		public int s(int index){
 			return ace.j(index,ibq42d.a("MarkupRate"));
 		}
 		public void h(int index, int value){
-			ace.b(index,ibq42d.a("MarkupRate"),ibq42d.a(""));
-			ace.a(index,ibq42d.a("MarkupRatePercent"),value);
+			ace.SetListIdOrText(index,ibq42d.a("MarkupRate"),ibq42d.a(""));
+			ace.SetNumber(index,ibq42d.a("MarkupRatePercent"),value);
 		}
 		public int w(int index){
-			return ace.i(index,ibq42d.a("MarkupRatePercent"));
+			return ace.GetNumber(index,ibq42d.a("MarkupRatePercent"));
 		}
 		public void a(int index, bool value){
-			ace.a(index, ibq42d.a("IsManuallyClosed"), value);
+			ace.SetFlag(index, ibq42d.a("IsManuallyClosed"), value);
 		}
 		public bool ac(int index){
-			return ace.g(index,ibq42d.a("IsManuallyClosed"));
+			return ace.GetFlag(index,ibq42d.a("IsManuallyClosed"));
 		}
 		public int k(int index){
-			return ace.i(index, ibq42d.a("Invoiced"));
+			return ace.GetNumber(index, ibq42d.a("Invoiced"));
 		}
 
 
 		internal override void dg(ibq42d section, ibq42d name, ibq42d value, int index)
 		{
 			if(section.c("Items")){
-				ace.e(index, name, value);
+				ace.WriteConfig(index, name, value);
 			}else{
 				base.dg(section, name, value, index);
 			}
@@ -192,9 +192,9 @@ namespace nsoftware.core
 		{
 			if(section.c("Items")){
 				try{
-					return ace.a(index, name);
+					return ace.ReadConfigByName(index, name);
 				}catch(ibq42cx){
-					return ace.c(index, name);
+					return ace.ReadConfigByTag(index, name);
 				}
 			}else{
 				return base.dh(section, name, index);
@@ -212,25 +212,25 @@ namespace nsoftware.core
 		}
 
 		public int ay(){
-			return acf.p();
+			return acf.GetRowCount();
 		}
 		public ibq42d ai(int index){
-			return acf.e(index,ibq42d.a(""));
+			return acf.GetText(index,ibq42d.a(""));
 		}
 		public ibq42d aj(int index){
-			return acf.e(index,ibq42d.a("TxnType"));
+			return acf.GetText(index,ibq42d.a("TxnType"));
 		}
 		public ibq42d ae(int index){
-			return acf.e(index,ibq42d.a("TxnDate"));
+			return acf.GetText(index,ibq42d.a("TxnDate"));
 		}
 		public ibq42d p(int index){
-			return acf.e(index,ibq42d.a("RefNumber"));
+			return acf.GetText(index,ibq42d.a("RefNumber"));
 		}
 		public ibq42d o(int index){
-			return acf.e(index,ibq42d.a("LinkType"));
+			return acf.GetText(index,ibq42d.a("LinkType"));
 		}
 		public ibq42d v(int index){
-			return acf.e(index,ibq42d.a("Amount"));
+			return acf.GetText(index,ibq42d.a("Amount"));
 		}
 
 		protected internal override ibq42d dw(ibq42bg property)
