@@ -76,8 +76,8 @@ namespace nsoftware.core {
 			acf = new ibq42cv((object) this, nsoftware.core.j2cs.ibq42d.a("LinkedTxnList"), nsoftware.core.j2cs.ibq42d.a("LinkedTxn"), 2, 2, 0);
 			acg = new ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Template"), nsoftware.core.j2cs.ibq42d.a("TemplateRef"), 1, 1, 2);
 			acg.r(nsoftware.core.j2cs.ibq42d.a("3.0"));
-			((ibq42ct) ace).c(nsoftware.core.j2cs.ibq42d.a("CreditMemoLine"));
-			((ibq42ct) ace).d(nsoftware.core.j2cs.ibq42d.a("CreditMemoLineGroup"));
+			((ibq42ct) ace).SetLineElementName(nsoftware.core.j2cs.ibq42d.a("CreditMemoLine"));
+			((ibq42ct) ace).SetGroupLineElementName(nsoftware.core.j2cs.ibq42d.a("CreditMemoLineGroup"));
 			((ibq42a7) this).k[IdIndex] = txnId;
 			((ibq42a7) this).k[TimeCreatedIndex] = timeCreated;
 			((ibq42a7) this).k[TimeModifiedIndex] = timeModified;

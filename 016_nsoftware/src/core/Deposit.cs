@@ -452,20 +452,20 @@ namespace nsoftware.core {
             return result;
         }
         protected internal override void de(ibq42d A_0) {
-            cashBack.a(A_0);
+            cashBack.LoadLines(A_0);
             base.de(A_0);
         }
         protected internal override ibq42d dw(ibq42bg A_0) {
             if (A_0.a(ibq42d.a("ItemsAggregate"))) {
                 if (A_0.a()) {
-                    return depositLines.g();
+                    return depositLines.GetItemsAggregate();
                 }
-                depositLines.b(A_0.b());
+                depositLines.SetItemsAggregate(A_0.b());
             } else if (A_0.a(ibq42d.a("CashBackItemsAggregate"))) {
                 if (A_0.a()) {
-                    return cashBack.g();
+                    return cashBack.GetItemsAggregate();
                 }
-                cashBack.b(A_0.b());
+                cashBack.SetItemsAggregate(A_0.b());
             } else {
                 return base.dw(A_0);
             }

@@ -115,8 +115,8 @@ namespace nsoftware.core {
 			acg = new ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Template"),
 				 nsoftware.core.j2cs.ibq42d.a("TemplateRef"), 1, 1, 2);
 			// Line items are written as SalesOrderLine and grouped lines as SalesOrderLineGroup.
-			ace.c(nsoftware.core.j2cs.ibq42d.a("SalesOrderLine"));
-			ace.d(nsoftware.core.j2cs.ibq42d.a("SalesOrderLineGroup"));
+			ace.SetLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesOrderLine"));
+			ace.SetGroupLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesOrderLineGroup"));
 			// TemplateRef is tagged with version 3.0.
 			acg.r(nsoftware.core.j2cs.ibq42d.a("3.0"));
 			((ibq42a7)this).k[ManuallyClosedIndex] = ak;

@@ -334,27 +334,27 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>The line element name.</summary>
-		internal void c(ibq42d name) {
+		internal void SetLineElementName(ibq42d name) {
 			abm = name;
 		}
 
 		/// <summary>The group line element name.</summary>
-		internal void d(ibq42d name) {
+		internal void SetGroupLineElementName(ibq42d name) {
 			abn = name;
 		}
 
 		/// <summary>ItemsAggregate: the lines as written in a request.</summary>
-		internal ibq42d g() {
+		internal ibq42d GetItemsAggregate() {
 			return abo.b() > 0 ? abo : du();
 		}
 
 		/// <summary>Reads the lines from a returned object.</summary>
-		internal void a(ibq42d aggregate) {
+		internal void LoadLines(ibq42d aggregate) {
 			dq(aggregate);
 		}
 
 		/// <summary>ItemsAggregate set: the lines are sent as given.</summary>
-		internal void b(ibq42d aggregate) {
+		internal void SetItemsAggregate(ibq42d aggregate) {
 			abo = aggregate;
 		}
 

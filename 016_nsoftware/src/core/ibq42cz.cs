@@ -117,8 +117,8 @@ namespace nsoftware.core {
 			ap.af();
 			ap.q(nsoftware.core.j2cs.ibq42d.a("EXCLUDE"));
 			acg.r(nsoftware.core.j2cs.ibq42d.a("3.0"));
-			((ibq42ct)(object)ace).c(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLine"));
-			((ibq42ct)(object)ace).d(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLineGroup"));
+			((ibq42ct)(object)ace).SetLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLine"));
+			((ibq42ct)(object)ace).SetGroupLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLineGroup"));
 			((ibq42ct)(object)ace).a = true;
 			((ibq42a7)this).k[0] = ady;
 			((ibq42a7)this).k[1] = aea;

@@ -203,9 +203,9 @@ namespace nsoftware.core
 		{
 			if(property.a(ibq42d.a("ItemsAggregate"))){
 				if(property.a()){
-					return adjustments.g();
+					return adjustments.GetItemsAggregate();
 				} else {
-					adjustments.b(property.b());
+					adjustments.SetItemsAggregate(property.b());
 				}
 			} else if(property.a(ibq42d.a("Adjustments.QuantityDifference"))){
 				if(property.a()){

@@ -134,8 +134,8 @@ namespace nsoftware.core
       av.q(ibq42d.a("CustomerTaxCodeRef"));
       aw = new ibq42bf(this, 0, ibq42d.a("SalesTaxPercentage"), ibq42d.a("SalesTaxPercentage"), 2, 2, 2);
       aw.q(ibq42d.a("EXCLUDE"));
-      ((ibq42b0)ace).c(ibq42d.a("EstimateLine"));
-      ((ibq42b0)ace).d(ibq42d.a("EstimateLineGroup"));
+      ((ibq42b0)ace).SetLineElementName(ibq42d.a("EstimateLine"));
+      ((ibq42b0)ace).SetGroupLineElementName(ibq42d.a("EstimateLineGroup"));
       ((ibq42a7)this).k[IdIndex] = af;
       ((ibq42a7)this).k[TimeCreatedIndex] = ah;
       ((ibq42a7)this).k[TimeModifiedIndex] = ai;

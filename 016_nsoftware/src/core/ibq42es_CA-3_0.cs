@@ -102,8 +102,8 @@ namespace nsoftware.core
       ((ibq42a7)this).k[OtherIndex] = az;
       ((ibq42a7)this).k[IsToBeEmailedIndex] = a0;
       acg.r(ibq42d.a("3.0"));
-      ((ibq42ct)ace).c(ibq42d.a("InvoiceLine"));
-      ((ibq42ct)ace).d(ibq42d.a("InvoiceLineGroup"));
+      ((ibq42ct)ace).SetLineElementName(ibq42d.a("InvoiceLine"));
+      ((ibq42ct)ace).SetGroupLineElementName(ibq42d.a("InvoiceLineGroup"));
       ((ibq42ct)ace).a = true;
       ((ibq42a7)this).k[Field0Index] = ady;
       ((ibq42a7)this).k[Field1Index] = aea;

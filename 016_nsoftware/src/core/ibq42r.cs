@@ -237,9 +237,9 @@ namespace nsoftware.core
 		{
 			if(property.a(ibq42d.a("ItemsAggregate"))){
 				if(property.a()){
-					return ace.g();
+					return ace.GetItemsAggregate();
 				} else {
-					ace.b(property.b());
+					ace.SetItemsAggregate(property.b());
 				}
  			} else {
  				return base.dw(property);
