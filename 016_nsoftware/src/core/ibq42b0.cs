@@ -26,12 +26,12 @@ namespace nsoftware.core
 			AddColumn(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
 			AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
 			AddColumn(ibq42br.y, ibq42d.a("SalesTax"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
-			LastColumn().b(ibq42d.a("TaxCodeRef"));
+			LastColumn().SetNonUSTag(ibq42d.a("TaxCodeRef"));
 			AddColumn(ibq42br.ac, ibq42d.a("MarkupRate"), ibq42d.a("MarkupRate"), 1, 1, 2, 0);
 			AddColumn(ibq42br.ab, ibq42d.a("MarkupRatePercent"), ibq42d.a("MarkupRatePercent"), 1, 1, 2, 0);
 			AddColumn(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
 			// Sets "2.0" on the override account field, the last one added.
-			LastColumn().c(ibq42d.a("2.0"));
+			LastColumn().SetMinVersion(ibq42d.a("2.0"));
 		}
 	}
 }

@@ -15,12 +15,12 @@ namespace nsoftware.core {
 			internal ibq42d name, tag, other = ibq42d.a(""), version = ibq42d.a("");
 
 			/// <summary>The tag used by non-US editions.</summary>
-			internal void b(ibq42d tag) {
+			internal void SetNonUSTag(ibq42d tag) {
 				other = tag;
 			}
 
 			/// <summary>The lowest qbXML version that knows the column.</summary>
-			internal void c(ibq42d minVersion) {
+			internal void SetMinVersion(ibq42d minVersion) {
 				version = minVersion;
 			}
 		}

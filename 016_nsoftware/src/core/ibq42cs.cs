@@ -27,7 +27,7 @@ namespace nsoftware.core
 			AddColumn(ibq42br.ad, ibq42d.a("ServiceDate"), ibq42d.a("ServiceDate"), 1, 1, 2, 0);
 			AddColumn(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
 			// Applies "2.0" only to the override account field just added.
-			LastColumn().c(ibq42d.a("2.0"));
+			LastColumn().SetMinVersion(ibq42d.a("2.0"));
 		}
 	}
 }

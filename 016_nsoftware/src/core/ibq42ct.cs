@@ -26,14 +26,14 @@ namespace nsoftware.core
 			base.AddColumn(ibq42br.ac, ibq42d.a("Rate"), ibq42d.a("Rate"), 1, 1, 2, 0);
 			base.AddColumn(ibq42br.ab, ibq42d.a("RatePercent"), ibq42d.a("RatePercent"), 1, 1, 2, 0);
 			base.AddColumn(ibq42br.y, ibq42d.a("PriceLevel"), ibq42d.a("PriceLevelRef"), 1, 1, 2, 0);
-			LastColumn().c(ibq42d.a("4.0"));
+			LastColumn().SetMinVersion(ibq42d.a("4.0"));
 			base.AddColumn(ibq42br.y, ibq42d.a("Class"), ibq42d.a("ClassRef"), 1, 1, 2, 0);
 			base.AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
 			base.AddColumn(ibq42br.ad, ibq42d.a("ServiceDate"), ibq42d.a("ServiceDate"), 1, 1, 2, 0);
 			base.AddColumn(ibq42br.y, ibq42d.a("TaxCode"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
-			LastColumn().b(ibq42d.a("TaxCodeRef"));
+			LastColumn().SetNonUSTag(ibq42d.a("TaxCodeRef"));
 			base.AddColumn(ibq42br.y, ibq42d.a("OverrideItemAccount"), ibq42d.a("OverrideItemAccountRef"), 1, 1, 2, 0);
-			LastColumn().c(ibq42d.a("2.0"));
+			LastColumn().SetMinVersion(ibq42d.a("2.0"));
 			a = false;
 		}
 		

@@ -27,7 +27,7 @@ namespace nsoftware.core
 			AddColumn(ibq42br.z, ibq42d.a("Amount"), ibq42d.a("Amount"), 1, 1, 2, 0);
 			// The TaxCodeRef alias allows this field under either element name.
 			AddColumn(ibq42br.y, ibq42d.a("SalesTax"), ibq42d.a("SalesTaxCodeRef"), 1, 1, 2, 0);
-			LastColumn().b(ibq42d.a("TaxCodeRef"));
+			LastColumn().SetNonUSTag(ibq42d.a("TaxCodeRef"));
 			AddColumn(ibq42br.ae, ibq42d.a("IsManuallyClosed"), ibq42d.a("IsManuallyClosed"), 1, 1, 2, 0);
 		}
 	}
