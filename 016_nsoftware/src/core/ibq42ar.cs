@@ -341,57 +341,57 @@ namespace nsoftware.core {
 		/// </summary>
 		public int GetEarningsCount()
 		{
-			int result = this.bd.a();
+			int result = this.bd.GetEarningsCount();
 			return result;
 		}
 
 		public ibq42d GetEarningsWageId(int index)
 		{
-			ibq42d result = this.bd.b(index);
+			ibq42d result = this.bd.GetEarningsWageId(index);
 			return result;
 		}
 
 		public ibq42d GetEarningsWageName(int index)
 		{
-			ibq42d result = this.bd.h(index);
+			ibq42d result = this.bd.GetEarningsWageName(index);
 			return result;
 		}
 
 		public int GetEarningsRate(int index)
 		{
-			int result = this.bd.c(index);
+			int result = this.bd.GetEarningsRate(index);
 			return result;
 		}
 
 		public int GetEarningsRatePercent(int index)
 		{
-			int result = this.bd.a(index);
+			int result = this.bd.GetEarningsRatePercent(index);
 			return result;
 		}
 
 		public void SetEarningsCount(int value)
 		{
-			this.bd.d(value);
+			this.bd.SetEarningsCount(value);
 		}
 
 		public void SetEarningsWageId(int index, ibq42d value)
 		{
-			this.bd.a(index, value);
+			this.bd.SetEarningsWageId(index, value);
 		}
 
 		public void SetEarningsWageName(int index, ibq42d value)
 		{
-			this.bd.b(index, value);
+			this.bd.SetEarningsWageName(index, value);
 		}
 
 		public void SetEarningsRate(int index, int value)
 		{
-			this.bd.b(index, value);
+			this.bd.SetEarningsRate(index, value);
 		}
 
 		public void SetEarningsRatePercent(int index, int value)
 		{
-			this.bd.a(index, value);
+			this.bd.SetEarningsRatePercent(index, value);
 		}
 
 		public ibq42d GetEditSequence()
@@ -402,109 +402,109 @@ namespace nsoftware.core {
 
 		public int GetPayPeriod()
 		{
-			int result = this.bd.m();
+			int result = this.bd.GetPayPeriod();
 			return result;
 		}
 
 		public ibq42d GetPayrollClassId()
 		{
-			ibq42d result = this.bd.n();
+			ibq42d result = this.bd.GetPayrollClassId();
 			return result;
 		}
 
 		public ibq42d GetPayrollClassName()
 		{
-			ibq42d result = this.bd.l();
+			ibq42d result = this.bd.GetPayrollClassName();
 			return result;
 		}
 
 		public int GetUseTimeDataToCreatePaychecks()
 		{
-			int result = this.bd.d();
+			int result = this.bd.GetUseTimeDataToCreatePaychecks();
 			return result;
 		}
 
 		public ibq42d GetSickTimeAvailable()
 		{
-			ibq42d result = this.bd.q();
+			ibq42d result = this.bd.GetSickTimeAvailable();
 			return result;
 		}
 
 		public int GetSickTimeAccrualPeriod()
 		{
-			int result = this.bd.k();
+			int result = this.bd.GetSickTimeAccrualPeriod();
 			return result;
 		}
 
 		public ibq42d GetSickTimeAccrued()
 		{
-			ibq42d result = this.bd.e();
+			ibq42d result = this.bd.GetSickTimeAccrued();
 			return result;
 		}
 
 		public ibq42d GetSickMaximumTime()
 		{
-			ibq42d result = this.bd.o();
+			ibq42d result = this.bd.GetSickMaximumTime();
 			return result;
 		}
 
 		public bool GetSickTimeResetsEachYear()
 		{
-			bool result = this.bd.c();
+			bool result = this.bd.GetSickTimeResetsEachYear();
 			return result;
 		}
 
 		public ibq42d GetSickTimeUsed()
 		{
-			ibq42d result = this.bd.p();
+			ibq42d result = this.bd.GetSickTimeUsed();
 			return result;
 		}
 
 		public ibq42d GetSickAccrualStartDate()
 		{
-			ibq42d result = this.bd.g();
+			ibq42d result = this.bd.GetSickAccrualStartDate();
 			return result;
 		}
 
 		public ibq42d GetVacationTimeAvailable()
 		{
-			ibq42d result = this.bd.h();
+			ibq42d result = this.bd.GetVacationTimeAvailable();
 			return result;
 		}
 
 		public int GetVacationTimeAccrualPeriod()
 		{
-			int result = this.bd.j();
+			int result = this.bd.GetVacationTimeAccrualPeriod();
 			return result;
 		}
 
 		public ibq42d GetVacationTimeAccrued()
 		{
-			ibq42d result = this.bd.i();
+			ibq42d result = this.bd.GetVacationTimeAccrued();
 			return result;
 		}
 
 		public ibq42d GetVacationMaximumTime()
 		{
-			ibq42d result = this.bd.s();
+			ibq42d result = this.bd.GetVacationMaximumTime();
 			return result;
 		}
 
 		public bool GetVacationTimeResetsEachYear()
 		{
-			bool result = this.bd.b();
+			bool result = this.bd.GetVacationTimeResetsEachYear();
 			return result;
 		}
 
 		public ibq42d GetVacationTimeUsed()
 		{
-			ibq42d result = this.bd.t();
+			ibq42d result = this.bd.GetVacationTimeUsed();
 			return result;
 		}
 
 		public ibq42d GetVacationAccrualStartDate()
 		{
-			ibq42d result = this.bd.r();
+			ibq42d result = this.bd.GetVacationAccrualStartDate();
 			return result;
 		}
 
@@ -520,92 +520,92 @@ namespace nsoftware.core {
 
 		public void SetPayPeriod(int value)
 		{
-			this.bd.g(value);
+			this.bd.SetPayPeriod(value);
 		}
 
 		public void SetPayrollClassId(ibq42d value)
 		{
-			this.bd.d(value);
+			this.bd.SetPayrollClassId(value);
 		}
 
 		public void SetPayrollClassName(ibq42d value)
 		{
-			this.bd.i(value);
+			this.bd.SetPayrollClassName(value);
 		}
 
 		public void SetUseTimeDataToCreatePaychecks(int value)
 		{
-			this.bd.e(value);
+			this.bd.SetUseTimeDataToCreatePaychecks(value);
 		}
 
 		public void SetSickTimeAvailable(ibq42d value)
 		{
-			this.bd.h(value);
+			this.bd.SetSickTimeAvailable(value);
 		}
 
 		public void SetSickTimeAccrualPeriod(int value)
 		{
-			this.bd.f(value);
+			this.bd.SetSickTimeAccrualPeriod(value);
 		}
 
 		public void SetSickTimeAccrued(ibq42d value)
 		{
-			this.bd.g(value);
+			this.bd.SetSickTimeAccrued(value);
 		}
 
 		public void SetSickMaximumTime(ibq42d value)
 		{
-			this.bd.f(value);
+			this.bd.SetSickMaximumTime(value);
 		}
 
 		public void SetSickTimeResetsEachYear(bool value)
 		{
-			this.bd.b(value);
+			this.bd.SetSickTimeResetsEachYear(value);
 		}
 
 		public void SetSickTimeUsed(ibq42d value)
 		{
-			this.bd.e(value);
+			this.bd.SetSickTimeUsed(value);
 		}
 
 		public void SetSickAccrualStartDate(ibq42d value)
 		{
-			this.bd.l(value);
+			this.bd.SetSickAccrualStartDate(value);
 		}
 
 		public void SetVacationTimeAvailable(ibq42d value)
 		{
-			this.bd.k(value);
+			this.bd.SetVacationTimeAvailable(value);
 		}
 
 		public void SetVacationTimeAccrualPeriod(int value)
 		{
-			this.bd.i(value);
+			this.bd.SetVacationTimeAccrualPeriod(value);
 		}
 
 		public void SetVacationTimeAccrued(ibq42d value)
 		{
-			this.bd.a(value);
+			this.bd.SetVacationTimeAccrued(value);
 		}
 
 		public void SetVacationMaximumTime(ibq42d value)
 		{
-			this.bd.j(value);
+			this.bd.SetVacationMaximumTime(value);
 		}
 
 		public void SetVacationTimeResetsEachYear(bool value)
 		{
-			this.bd.c(value);
+			this.bd.SetVacationTimeResetsEachYear(value);
 		}
 
 		public void SetVacationTimeUsed(ibq42d value)
 		{
-			this.bd.b(value);
+			this.bd.SetVacationTimeUsed(value);
 		}
 
 		public void SetVacationAccrualStartDate(ibq42d value)
 		{
-			this.bd.c(value);
+			this.bd.SetVacationAccrualStartDate(value);
 		}
 
 		/// <summary>
@@ -618,9 +618,9 @@ namespace nsoftware.core {
 			ibq42d result;
 			if (setting.a(ibq42d.a("ClearEarningsFlag"))) {
 				if (setting.a()) {
-					result = ibq42d.a(this.bd.f() ? "True": "False");
+					result = ibq42d.a(this.bd.GetClearEarningsFlag() ? "True": "False");
 				} else {
-					this.bd.a(setting.g());
+					this.bd.SetClearEarningsFlag(setting.g());
 					result = ibq42d.a("");
 				}
 			} else {

@@ -63,61 +63,61 @@ namespace nsoftware.core {
 		}
 
 		// Earnings: count, wage id/name, rate and rate percent (both in hundredths).
-		internal int a() { return earnings.Count; }
-		internal void d(int count) {
+		internal int GetEarningsCount() { return earnings.Count; }
+		internal void SetEarningsCount(int count) {
 			d(true);
 			while (earnings.Count > count) earnings.RemoveAt(earnings.Count - 1);
 			while (earnings.Count < count) earnings.Add(new string[] { "", "", "", "" });
 		}
-		internal ibq42d b(int index) { return ibq42d.a(Earning(index)[0]); }
-		internal void a(int index, ibq42d value) { d(true); Earning(index)[0] = ibq42d.a(value); }
-		internal ibq42d h(int index) { return ibq42d.a(Earning(index)[1]); }
-		internal void b(int index, ibq42d value) { d(true); Earning(index)[1] = ibq42d.a(value); }
-		internal int c(int index) { return Cents(Earning(index)[2]); }
-		internal void b(int index, int value) { d(true); Earning(index)[2] = Money(value); Earning(index)[3] = ""; }
-		internal int a(int index) { return Cents(Earning(index)[3]); }
-		internal void a(int index, int value) { d(true); Earning(index)[3] = Money(value); Earning(index)[2] = ""; }
-		internal bool f() { return clearEarnings; }
-		internal void a(bool value) { d(true); clearEarnings = value; }
+		internal ibq42d GetEarningsWageId(int index) { return ibq42d.a(Earning(index)[0]); }
+		internal void SetEarningsWageId(int index, ibq42d value) { d(true); Earning(index)[0] = ibq42d.a(value); }
+		internal ibq42d GetEarningsWageName(int index) { return ibq42d.a(Earning(index)[1]); }
+		internal void SetEarningsWageName(int index, ibq42d value) { d(true); Earning(index)[1] = ibq42d.a(value); }
+		internal int GetEarningsRate(int index) { return Cents(Earning(index)[2]); }
+		internal void SetEarningsRate(int index, int value) { d(true); Earning(index)[2] = Money(value); Earning(index)[3] = ""; }
+		internal int GetEarningsRatePercent(int index) { return Cents(Earning(index)[3]); }
+		internal void SetEarningsRatePercent(int index, int value) { d(true); Earning(index)[3] = Money(value); Earning(index)[2] = ""; }
+		internal bool GetClearEarningsFlag() { return clearEarnings; }
+		internal void SetClearEarningsFlag(bool value) { d(true); clearEarnings = value; }
 
-		internal int m() { return Index("PayPeriod", PayPeriods); }
-		internal void g(int value) { Set("PayPeriod", Name(value, PayPeriods)); }
-		internal ibq42d n() { return Get("ClassRef/ListID"); }
-		internal void d(ibq42d value) { Set("ClassRef/ListID", ibq42d.a(value)); }
-		internal ibq42d l() { return Get("ClassRef/FullName"); }
-		internal void i(ibq42d value) { Set("ClassRef/FullName", ibq42d.a(value)); }
-		internal int d() { return Index("UseTimeDataToCreatePaychecks", TimeData); }
-		internal void e(int value) { Set("UseTimeDataToCreatePaychecks", Name(value, TimeData)); }
+		internal int GetPayPeriod() { return Index("PayPeriod", PayPeriods); }
+		internal void SetPayPeriod(int value) { Set("PayPeriod", Name(value, PayPeriods)); }
+		internal ibq42d GetPayrollClassId() { return Get("ClassRef/ListID"); }
+		internal void SetPayrollClassId(ibq42d value) { Set("ClassRef/ListID", ibq42d.a(value)); }
+		internal ibq42d GetPayrollClassName() { return Get("ClassRef/FullName"); }
+		internal void SetPayrollClassName(ibq42d value) { Set("ClassRef/FullName", ibq42d.a(value)); }
+		internal int GetUseTimeDataToCreatePaychecks() { return Index("UseTimeDataToCreatePaychecks", TimeData); }
+		internal void SetUseTimeDataToCreatePaychecks(int value) { Set("UseTimeDataToCreatePaychecks", Name(value, TimeData)); }
 
-		internal ibq42d q() { return Get("SickHours/HoursAvailable"); }
-		internal void h(ibq42d value) { Set("SickHours/HoursAvailable", ibq42d.a(value)); }
-		internal int k() { return Index("SickHours/AccrualPeriod", AccrualPeriods); }
-		internal void f(int value) { Set("SickHours/AccrualPeriod", Name(value, AccrualPeriods)); }
-		internal ibq42d e() { return Get("SickHours/HoursAccrued"); }
-		internal void g(ibq42d value) { Set("SickHours/HoursAccrued", ibq42d.a(value)); }
-		internal ibq42d o() { return Get("SickHours/MaximumHours"); }
-		internal void f(ibq42d value) { Set("SickHours/MaximumHours", ibq42d.a(value)); }
-		internal bool c() { return Get("SickHours/IsResettingHoursEachNewYear").c("true"); }
-		internal void b(bool value) { Set("SickHours/IsResettingHoursEachNewYear", value ? "true" : "false"); }
-		internal ibq42d p() { return Get("SickHours/HoursUsed"); }
-		internal void e(ibq42d value) { Set("SickHours/HoursUsed", ibq42d.a(value)); }
-		internal ibq42d g() { return Get("SickHours/AccrualStartDate"); }
-		internal void l(ibq42d value) { Set("SickHours/AccrualStartDate", ibq42d.a(value)); }
+		internal ibq42d GetSickTimeAvailable() { return Get("SickHours/HoursAvailable"); }
+		internal void SetSickTimeAvailable(ibq42d value) { Set("SickHours/HoursAvailable", ibq42d.a(value)); }
+		internal int GetSickTimeAccrualPeriod() { return Index("SickHours/AccrualPeriod", AccrualPeriods); }
+		internal void SetSickTimeAccrualPeriod(int value) { Set("SickHours/AccrualPeriod", Name(value, AccrualPeriods)); }
+		internal ibq42d GetSickTimeAccrued() { return Get("SickHours/HoursAccrued"); }
+		internal void SetSickTimeAccrued(ibq42d value) { Set("SickHours/HoursAccrued", ibq42d.a(value)); }
+		internal ibq42d GetSickMaximumTime() { return Get("SickHours/MaximumHours"); }
+		internal void SetSickMaximumTime(ibq42d value) { Set("SickHours/MaximumHours", ibq42d.a(value)); }
+		internal bool GetSickTimeResetsEachYear() { return Get("SickHours/IsResettingHoursEachNewYear").c("true"); }
+		internal void SetSickTimeResetsEachYear(bool value) { Set("SickHours/IsResettingHoursEachNewYear", value ? "true" : "false"); }
+		internal ibq42d GetSickTimeUsed() { return Get("SickHours/HoursUsed"); }
+		internal void SetSickTimeUsed(ibq42d value) { Set("SickHours/HoursUsed", ibq42d.a(value)); }
+		internal ibq42d GetSickAccrualStartDate() { return Get("SickHours/AccrualStartDate"); }
+		internal void SetSickAccrualStartDate(ibq42d value) { Set("SickHours/AccrualStartDate", ibq42d.a(value)); }
 
-		internal ibq42d h() { return Get("VacationHours/HoursAvailable"); }
-		internal void k(ibq42d value) { Set("VacationHours/HoursAvailable", ibq42d.a(value)); }
-		internal int j() { return Index("VacationHours/AccrualPeriod", AccrualPeriods); }
-		internal void i(int value) { Set("VacationHours/AccrualPeriod", Name(value, AccrualPeriods)); }
-		internal ibq42d i() { return Get("VacationHours/HoursAccrued"); }
-		internal void a(ibq42d value) { Set("VacationHours/HoursAccrued", ibq42d.a(value)); }
-		internal ibq42d s() { return Get("VacationHours/MaximumHours"); }
-		internal void j(ibq42d value) { Set("VacationHours/MaximumHours", ibq42d.a(value)); }
-		internal bool b() { return Get("VacationHours/IsResettingHoursEachNewYear").c("true"); }
-		internal void c(bool value) { Set("VacationHours/IsResettingHoursEachNewYear", value ? "true" : "false"); }
-		internal ibq42d t() { return Get("VacationHours/HoursUsed"); }
-		internal void b(ibq42d value) { Set("VacationHours/HoursUsed", ibq42d.a(value)); }
-		internal ibq42d r() { return Get("VacationHours/AccrualStartDate"); }
-		internal void c(ibq42d value) { Set("VacationHours/AccrualStartDate", ibq42d.a(value)); }
+		internal ibq42d GetVacationTimeAvailable() { return Get("VacationHours/HoursAvailable"); }
+		internal void SetVacationTimeAvailable(ibq42d value) { Set("VacationHours/HoursAvailable", ibq42d.a(value)); }
+		internal int GetVacationTimeAccrualPeriod() { return Index("VacationHours/AccrualPeriod", AccrualPeriods); }
+		internal void SetVacationTimeAccrualPeriod(int value) { Set("VacationHours/AccrualPeriod", Name(value, AccrualPeriods)); }
+		internal ibq42d GetVacationTimeAccrued() { return Get("VacationHours/HoursAccrued"); }
+		internal void SetVacationTimeAccrued(ibq42d value) { Set("VacationHours/HoursAccrued", ibq42d.a(value)); }
+		internal ibq42d GetVacationMaximumTime() { return Get("VacationHours/MaximumHours"); }
+		internal void SetVacationMaximumTime(ibq42d value) { Set("VacationHours/MaximumHours", ibq42d.a(value)); }
+		internal bool GetVacationTimeResetsEachYear() { return Get("VacationHours/IsResettingHoursEachNewYear").c("true"); }
+		internal void SetVacationTimeResetsEachYear(bool value) { Set("VacationHours/IsResettingHoursEachNewYear", value ? "true" : "false"); }
+		internal ibq42d GetVacationTimeUsed() { return Get("VacationHours/HoursUsed"); }
+		internal void SetVacationTimeUsed(ibq42d value) { Set("VacationHours/HoursUsed", ibq42d.a(value)); }
+		internal ibq42d GetVacationAccrualStartDate() { return Get("VacationHours/AccrualStartDate"); }
+		internal void SetVacationAccrualStartDate(ibq42d value) { Set("VacationHours/AccrualStartDate", ibq42d.a(value)); }
 
 		private static void Element(StringBuilder xml, string name, string value) {
 			if (value.Length > 0) {
