@@ -86,7 +86,7 @@ namespace nsoftware.IBizQB {
                 obj.cx(j2cs.ibq42d.a(""));
                 obj.aw(j2cs.ibq42d.a(""));
                 obj.ar(0);
-                obj.aj(j2cs.ibq42d.a(""));
+                obj.SetXPath(j2cs.ibq42d.a(""));
             }
             catch(ibq42ez) { }
 
@@ -413,7 +413,7 @@ namespace nsoftware.IBizQB {
         [DefaultValueAttribute(0)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int XChildren {
-            get { return obj.bb(); }
+            get { return obj.GetXChildren(); }
         }
 
         /// <summary>The name of the current element.</summary>
@@ -423,7 +423,7 @@ namespace nsoftware.IBizQB {
         [DefaultValueAttribute("")]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string XElement {
-            get { return j2cs.ibq42d.a(obj.bc()); }
+            get { return j2cs.ibq42d.a(obj.GetXElement()); }
         }
 
         /// <summary>Provides a way to point to a specific element in the document.</summary>
@@ -432,9 +432,9 @@ namespace nsoftware.IBizQB {
         [BrowsableAttribute(true)]
         [DefaultValueAttribute("")]
         public string XPath {
-            get { return j2cs.ibq42d.a(obj.bf()); }
+            get { return j2cs.ibq42d.a(obj.GetXPath()); }
             set {
-                try { obj.aj(j2cs.ibq42d.a(value)); }
+                try { obj.SetXPath(j2cs.ibq42d.a(value)); }
                 catch(ibq42ez rtex) { throw new IBizQBQbobjectException(rtex); }
             }
         }
@@ -446,7 +446,7 @@ namespace nsoftware.IBizQB {
         [DefaultValueAttribute("")]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string XText {
-            get { return j2cs.ibq42d.a(obj.bg()); }
+            get { return j2cs.ibq42d.a(obj.GetXText()); }
         }
 
         /// <summary>

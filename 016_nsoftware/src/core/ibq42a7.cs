@@ -16,24 +16,24 @@ namespace nsoftware.core {
 		private ibq42d xpath = ibq42d.a("");
 
 		/// <summary>XPath, XElement, XText, XChildren: a cursor over the last response read (aaa).</summary>
-		public void aj(ibq42d path) {
+		public void SetXPath(ibq42d path) {
 			aaa.j(path);
 			xpath = path;
 		}
 
-		public ibq42d bf() {
+		public ibq42d GetXPath() {
 			return xpath;
 		}
 
-		public ibq42d bc() {
+		public ibq42d GetXElement() {
 			return aaa.a4();
 		}
 
-		public ibq42d bg() {
+		public ibq42d GetXText() {
 			return aaa.s();
 		}
 
-		public int bb() {
+		public int GetXChildren() {
 			return aaa.ap();
 		}
 
@@ -84,7 +84,7 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Non-US editions (CA, UK, OZ, AU versions) use the fields' edition names.</summary>
-		public bool bp() {
+		public bool IsNonUSEdition() {
 			ibq42d version = bz();
 			return version.g("CA") || version.g("UK") || version.g("OZ") || version.g("AU");
 		}
@@ -93,11 +93,11 @@ namespace nsoftware.core {
 			return bx();
 		}
 
-		public bool bd() {
+		public bool IsCanadianEdition() {
 			return bz().g("CA");
 		}
 
-		public bool be() {
+		public bool IsUKEdition() {
 			return bz().g("UK");
 		}
 

@@ -261,7 +261,7 @@ internal class ibq42ag : ibq42a7 {
         catch (ibq42ez) {
             return nsoftware.core.j2cs.ibq42d.a("");
         }
-        nsoftware.core.j2cs.ibq42d elementName = bc();
+        nsoftware.core.j2cs.ibq42d elementName = GetXElement();
         nsoftware.core.j2cs.ibq42d result;
         if (elementName.g("Item")) {
             result = nsoftware.core.j2cs.ibq42d.a("Item");

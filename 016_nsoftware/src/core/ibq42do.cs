@@ -122,7 +122,7 @@ namespace nsoftware.core {
 				result = false;
 			}
 			else {
-				result = owner.bp();
+				result = owner.IsNonUSEdition();
 			}
 
 			return result;
@@ -134,7 +134,7 @@ namespace nsoftware.core {
 				result = false;
 			}
 			else {
-				result = owner.bd();
+				result = owner.IsCanadianEdition();
 			}
 
 			return result;
@@ -146,7 +146,7 @@ namespace nsoftware.core {
 				result = false;
 			}
 			else {
-				result = owner.be();
+				result = owner.IsUKEdition();
 			}
 
 			return result;

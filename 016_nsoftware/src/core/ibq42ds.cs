@@ -332,7 +332,7 @@ namespace nsoftware.core
                     s = this.a4.GetFlag() ? 0 : 1;
                     break;
                 case 24:
-                    s = this.a4.GetFlag() && this.bp() ? 0 : 1;
+                    s = this.a4.GetFlag() && this.IsNonUSEdition() ? 0 : 1;
                     break;
                 default:
                     throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));
