@@ -587,7 +587,7 @@ namespace nsoftware.IBizQB
 		{
 			get
 			{
-				// The getter is not wrapped, so anything obj.m() throws reaches the caller
+				// The getter is not wrapped, so anything obj.GetExpenseCount() throws reaches the caller
 				// unchanged. Every property getter follows this pattern; only setters, indexers
 				// and methods wrap.
 				int s = obj.GetExpenseCount();
@@ -1001,7 +1001,7 @@ namespace nsoftware.IBizQB
 				get
 				{
 					try {
-						// The cast selects the c(int) member as declared on ibq42di. Other getters
+						// The cast selects the GetExpenseAccountName(int) member as declared on ibq42di. Other getters
 						// cast to ibq42di or ibq42r in the same way.
 						return ibq42d.a(((ibq42di)obj).GetExpenseAccountName(index));
 					}

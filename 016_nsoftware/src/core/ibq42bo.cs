@@ -1,5 +1,5 @@
 // Absent runtime classes, written from their callers: the repeated-aggregate field ibq42bo (a table
-// of rows whose columns a subclass registers with a(type, name, tag, addRule, modRule, option, size)),
+// of rows whose columns a subclass registers with AddColumn(type, name, tag, addRule, modRule, option, size)),
 // the transaction line list ibq42fx (rows written as <abm>Add/Mod and read from <abm>Ret) and the
 // linked-transaction list ibq42cv. Column types follow ibq42br: y reference, z amount, aa text,
 // ab integer, ac price, ad date, ae boolean. Amounts and prices are kept in cents.

@@ -3,7 +3,7 @@ namespace nsoftware.core
 	using nsoftware.core.j2cs;
 	
 	/// <summary>
-	/// Invoice-style line with price level and override account; the flag makes usage depend on p()
+	/// Invoice-style line with price level and override account; the flag makes usage depend on GetRowCount()
 	/// instead of the base check.
 	/// </summary>
 	internal class ibq42ct:ibq42fx
