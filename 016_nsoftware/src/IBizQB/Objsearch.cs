@@ -1133,7 +1133,7 @@ namespace nsoftware.IBizQB {
         /// </summary>
         public void Reset() {
             try {
-                obj.ar();
+                obj.Reset();
             } catch (ibq42ez e) {
                 throw new IBizQBObjsearchException(e);
             }

@@ -88,7 +88,7 @@ namespace nsoftware.core {
 	private int paidStatus;
 	protected internal nsoftware.core.j2cs.ibq42v bq;
 	protected internal nsoftware.core.j2cs.ibq42v br;
-	internal void ay() {
+	internal void ResetCriteria() {
 		iterateResults = true;
 		iteratorId = nsoftware.core.j2cs.ibq42d.a("");
 		remainingCount = 0;
@@ -140,7 +140,7 @@ namespace nsoftware.core {
 			base.bo = (ibq42de)A_0;
 		}
 
-		ay();
+		ResetCriteria();
 	}
 
 	//methods
@@ -452,7 +452,7 @@ namespace nsoftware.core {
 	}
 
 	public void aq() {
-		ay();
+		ResetCriteria();
 	}
 
 	private nsoftware.core.j2cs.ibq42d formatDate(nsoftware.core.j2cs.ibq42d A_0) {
@@ -528,7 +528,7 @@ namespace nsoftware.core {
 		}
 	}
 
-	public nsoftware.core.j2cs.ibq42d bh() {
+	public nsoftware.core.j2cs.ibq42d SearchRequest() {
 		validateQueryType();
 		iteratorId = nsoftware.core.j2cs.ibq42d.a("");
 		remainingCount = 0;
@@ -542,10 +542,10 @@ namespace nsoftware.core {
 		if (ant == 15) {
 			result = nsoftware.core.j2cs.ibq42d.a(result, buildTimeTrackingFilter());
 		}
-		else if (ax()) {
+		else if (IsListQuery()) {
 			result = nsoftware.core.j2cs.ibq42d.a(result, buildListFilter());
 		}
-		else if (bd()) {
+		else if (IsTransactionQuery()) {
 			result = nsoftware.core.j2cs.ibq42d.a(result, buildTransactionFilter());
 		}
 
@@ -559,14 +559,14 @@ namespace nsoftware.core {
 	}
 
 	public void Search() {
-		nsoftware.core.j2cs.ibq42d vXml = bh();
+		nsoftware.core.j2cs.ibq42d vXml = SearchRequest();
 		nsoftware.core.j2cs.ibq42d vResponse = ax(vXml);
 		@as(nsoftware.core.j2cs.ibq42d.a("Parsing XML Response."));
 		parseResponse(vResponse);
 	}
 
-	public void ar() {
-		ay();
+	public void Reset() {
+		ResetCriteria();
 	}
 
 	private nsoftware.core.j2cs.ibq42d getObjectName() {
@@ -734,12 +734,12 @@ namespace nsoftware.core {
 		return result;
 	}
 
-	internal bool ax() {
+	internal bool IsListQuery() {
 		bool result = (ant == au) || (ant == 1) || (ant == 2) || (ant == ah) || (ant == 18) || (ant == 22) || (ant == 18) || (ant == 22) || (ant == 23) || (ant == y) || (ant == 25) || (ant == aa) || (ant == 27) || (ant == ac) || (ant == 29) || (ant == ae) || (ant == af) || (ant == 19);
 		return result;
 	}
 
-	internal bool bd() {
+	internal bool IsTransactionQuery() {
 		bool result = (((ant > 2) && (ant < au)) || (ant == 100) || (ant == 20) || (ant == 21) || ((ant >= 13) && (ant <= 17))) && (ant != 15);
 		return result;
 	}
@@ -991,7 +991,7 @@ namespace nsoftware.core {
 	protected internal override nsoftware.core.j2cs.ibq42d dw(ibq42bg A_0) {
 		if ((A_0.a(nsoftware.core.j2cs.ibq42d.a("SearchAggregate")))) {
 			if ((A_0.a())) {
-				return bh();
+				return SearchRequest();
 			}
 
 		}
@@ -1093,7 +1093,7 @@ namespace nsoftware.core {
 		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(" iterator=\"Continue\" iteratorID=\""));
 		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(GetIteratorId(),nsoftware.core.j2cs.ibq42d.a("\">")));
 		vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a(("<MaxReturned>" + GetMaxResults()) + ("</MaxReturned>")));
-		if ((bd())) {
+		if ((IsTransactionQuery())) {
 			if ((!bx()) && (GetIncludeLineItems())) {
 				vReq = nsoftware.core.j2cs.ibq42d.a(vReq, nsoftware.core.j2cs.ibq42d.a("<IncludeLineItems>true</IncludeLineItems>"));
 			}
