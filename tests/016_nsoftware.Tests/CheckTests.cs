@@ -18,30 +18,30 @@ namespace IBizQB.Tests {
 			Sink sink = new Sink();
 			ibq42ds vendor = new ibq42ds(sink, sink);
 			Connect(vendor, company);
-			vendor.a(ibq42d.a("Paper Mill"));
+			vendor.SetVendorName(ibq42d.a("Paper Mill"));
 			vendor.dn();
 
 			ibq42b8 check = new ibq42b8(sink, sink);
 			Connect(check, company);
-			check.d(ibq42d.a("Paper Mill"));
-			check.b(ibq42d.a("Checking"));
-			check.m(ibq42d.a("2026-12-01"));
-			check.i(2);
-			check.h(0, ibq42d.a("Office Supplies"));
-			check.a(0, 1250);
-			check.f(0, ibq42d.a("paper"));
-			check.h(1, ibq42d.a("Postage"));
-			check.a(1, 500);
+			check.SetPayeeName(ibq42d.a("Paper Mill"));
+			check.SetAccountName(ibq42d.a("Checking"));
+			check.SetTransactionDate(ibq42d.a("2026-12-01"));
+			check.SetExpenseCount(2);
+			check.SetExpenseAccountName(0, ibq42d.a("Office Supplies"));
+			check.SetExpenseAmount(0, 1250);
+			check.SetExpenseMemo(0, ibq42d.a("paper"));
+			check.SetExpenseAccountName(1, ibq42d.a("Postage"));
+			check.SetExpenseAmount(1, 500);
 			check.dn();
 
 			ibq42b8 get = new ibq42b8(sink, sink);
 			Connect(get, company);
-			get.cv(check.o());
-			Assert.Equal(ibq42d.a(vendor.ad()), ibq42d.a(get.e()));
-			Assert.Equal(2, get.m());
-			Assert.Equal("paper", ibq42d.a(get.e(0)));
-			Assert.Equal("Postage", ibq42d.a(get.c(1)));
-			Assert.Equal(500, get.g(1));
+			get.cv(check.GetRefId());
+			Assert.Equal(ibq42d.a(vendor.GetRefId()), ibq42d.a(get.GetPayeeId()));
+			Assert.Equal(2, get.GetExpenseCount());
+			Assert.Equal("paper", ibq42d.a(get.GetExpenseMemo(0)));
+			Assert.Equal("Postage", ibq42d.a(get.GetExpenseAccountName(1)));
+			Assert.Equal(500, get.GetExpenseAmount(1));
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace IBizQB.Tests {
 		public void UpdatesASalesOrderKeepingItsLines() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Edsger Dijkstra"));
+			customer.SetCustomerName(ibq42d.a("Edsger Dijkstra"));
 			customer.dn();
 
 			CustomerTests.Sink sink = new CustomerTests.Sink();
@@ -23,7 +23,7 @@ namespace IBizQB.Tests {
 			order.dn();
 			order.r(ibq42d.a("Rush"));
 			order.@do();
-			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.a()));
+			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.GetText()));
 
 			ibq42ai get = new ibq42ai(sink, sink);
 			get.aw(ibq42d.a("ApplicationName='Tests' CompanyFile='" + company + "'"));
@@ -37,7 +37,7 @@ namespace IBizQB.Tests {
 		public void UpdatesUnderALaterRequestVersion() {
 			string company = CustomerTests.Company();
 			ibq42gw customer = CustomerTests.Engine(company);
-			customer.ae(ibq42d.a("Edsger Dijkstra"));
+			customer.SetCustomerName(ibq42d.a("Edsger Dijkstra"));
 			customer.dn();
 
 			CustomerTests.Sink sink = new CustomerTests.Sink();
@@ -50,7 +50,7 @@ namespace IBizQB.Tests {
 			order.dn();
 			order.r(ibq42d.a("Rush"));
 			order.@do();
-			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.a()));
+			Assert.Equal("2", ibq42d.a(((ibq42a5)order).e.GetText()));
 		}
 	}
 }

@@ -8,19 +8,19 @@ namespace nsoftware.core {
         internal ibq42d objectType = ibq42d.a(""), objectId = ibq42d.a("");
         internal ibq42gm(object A_0):base(A_0){
         }
-        public void c(ibq42d A_0) {
+        public void SetFieldName(ibq42d A_0) {
             fieldName = A_0;
         }
-        public void a(ibq42d A_0) {
+        public void SetFieldValue(ibq42d A_0) {
             fieldValue = A_0;
         }
-        public void a(int A_0) {
+        public void SetExtType(int A_0) {
             extType = A_0;
         }
-        public void b(ibq42d A_0) {
+        public void SetObjectType(ibq42d A_0) {
             objectType = A_0;
         }
-        public void d(ibq42d A_0) {
+        public void SetObjectId(ibq42d A_0) {
             objectId = A_0;
         }
         internal override ibq42d di() {
@@ -88,24 +88,24 @@ namespace nsoftware.core {
         internal ibq42f7(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
             abm = ibq42d.a("DepositLine");
             abn = ibq42d.a("Error: not initialized");
-            a(ibq42br.aa,ibq42d.a("TransactionType"),ibq42d.a("TxnType"),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("TransactionId"),ibq42d.a(""),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
-            a(ibq42br.aa,ibq42d.a("PaymentTxnId"),ibq42d.a("PaymentTxnID"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Entity"),ibq42d.a("EntityRef"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("CheckNumber"),ibq42d.a("CheckNumber"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("PaymentMethod"),ibq42d.a("PaymentMethodRef"),1,2,2,0);
-            a(ibq42br.y,ibq42d.a("Class"),ibq42d.a("ClassRef"),1,2,2,0);
-            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("TransactionType"),ibq42d.a("TxnType"),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("TransactionId"),ibq42d.a(""),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            AddColumn(ibq42br.aa,ibq42d.a("PaymentTxnId"),ibq42d.a("PaymentTxnID"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Entity"),ibq42d.a("EntityRef"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("CheckNumber"),ibq42d.a("CheckNumber"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("PaymentMethod"),ibq42d.a("PaymentMethodRef"),1,2,2,0);
+            AddColumn(ibq42br.y,ibq42d.a("Class"),ibq42d.a("ClassRef"),1,2,2,0);
+            AddColumn(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
         }
         internal override bool ds() {
             bool result;
             if (abo.b() > 0) {
                 result = true;
             } else {
-                result = p() > 0;
+                result = GetRowCount() > 0;
             }
             return result;
         }
@@ -117,16 +117,16 @@ namespace nsoftware.core {
         internal ibq42bq(object A_0,ibq42d A_1,ibq42d A_2,int A_3,int A_4,int A_5):base(A_0,A_1,A_2,A_3,A_4,A_5){
             abm = ibq42d.a("CashBackInfo");
             abn = ibq42d.a("Error: not initialized");
-            a(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
-            a(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
-            a(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
-            a(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("LineId"),ibq42d.a("TxnLineID"),2,2,0,0);
+            AddColumn(ibq42br.y,ibq42d.a("Account"),ibq42d.a("AccountRef"),1,2,2,0);
+            AddColumn(ibq42br.aa,ibq42d.a("Memo"),ibq42d.a("Memo"),1,2,2,0);
+            AddColumn(ibq42br.z,ibq42d.a("Amount"),ibq42d.a("Amount"),1,2,2,0);
         }
         internal override bool ds() {
             bool result;
             if (abo.b() > 0) {
                 result = true;
-            } else if (p() > 0 && k(0,ibq42d.a("AccountRef"))) {
+            } else if (GetRowCount() > 0 && HasValue(0,ibq42d.a("AccountRef"))) {
                 result = true;
             } else {
                 result = false;
@@ -195,253 +195,253 @@ namespace nsoftware.core {
             }
             base.cu(A_0);
         }
-        public ibq42d n() {
-            ibq42d result = idField.a();
+        public ibq42d GetRefId() {
+            ibq42d result = idField.GetText();
             return result;
         }
-        public ibq42d f() {
-            ibq42d result = memoField.a();
+        public ibq42d GetMemo() {
+            ibq42d result = memoField.GetText();
             return result;
         }
-        public ibq42d e() {
-            ibq42d result = txnDateField.a();
+        public ibq42d GetTransactionDate() {
+            ibq42d result = txnDateField.GetText();
             return result;
         }
-        public int c() {
-            int result = depositTotalField.a();
+        public int GetTotalDeposit() {
+            int result = depositTotalField.GetCents();
             return result;
         }
-        public ibq42d h() {
-            ibq42d result = depositToAccountField.b();
+        public ibq42d GetDepositToAccountName() {
+            ibq42d result = depositToAccountField.GetFullName();
             return result;
         }
-        public ibq42d d() {
-            ibq42d result = depositToAccountField.c();
+        public ibq42d GetDepositToAccountId() {
+            ibq42d result = depositToAccountField.GetListId();
             return result;
         }
-        public ibq42d k() {
+        public ibq42d GetCashBackId() {
             try {
-                return cashBack.e(0,ibq42d.a("TxnLineID"));
+                return cashBack.GetText(0,ibq42d.a("TxnLineID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d l() {
+        public ibq42d GetCashBackAccountName() {
             try {
-                return cashBack.h(0,ibq42d.a("AccountRef"));
+                return cashBack.GetFullName(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d g() {
+        public ibq42d GetCashBackAccountId() {
             try {
-                return cashBack.b(0,ibq42d.a("AccountRef"));
+                return cashBack.GetListId(0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d m() {
+        public ibq42d GetCashBackMemo() {
             try {
-                return cashBack.e(0,ibq42d.a("Memo"));
+                return cashBack.GetText(0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public int i() {
+        public int GetCashBackAmount() {
             try {
-                return cashBack.d(0,ibq42d.a("Amount"));
+                return cashBack.GetCents(0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
                 return 0x0;
             }
         }
-        public int j() {
-            int result = depositLines.p();
+        public int GetDepositLineCount() {
+            int result = depositLines.GetRowCount();
             return result;
         }
-        public ibq42d e(int A_0) {
+        public ibq42d GetDepositLinePaymentId(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("PaymentTxnID"));
+                return depositLines.GetText(A_0,ibq42d.a("PaymentTxnID"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d g(int A_0) {
+        public ibq42d GetDepositLineId(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a(""));
+                return depositLines.GetText(A_0,ibq42d.a(""));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d h(int A_0) {
+        public ibq42d GetDepositLineEntityName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("EntityRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d f(int A_0) {
+        public ibq42d GetDepositLineEntityId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("EntityRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("EntityRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d m(int A_0) {
+        public ibq42d GetDepositLineAccountName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("AccountRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d k(int A_0) {
+        public ibq42d GetDepositLineAccountId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("AccountRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("AccountRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d l(int A_0) {
+        public ibq42d GetDepositLineMemo(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("Memo"));
+                return depositLines.GetText(A_0,ibq42d.a("Memo"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d c(int A_0) {
+        public ibq42d GetDepositLineCheckNumber(int A_0) {
             try {
-                return depositLines.e(A_0,ibq42d.a("CheckNumber"));
+                return depositLines.GetText(A_0,ibq42d.a("CheckNumber"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d b(int A_0) {
+        public ibq42d GetDepositLinePaymentMethodName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("PaymentMethodRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d d(int A_0) {
+        public ibq42d GetDepositLinePaymentMethodId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("PaymentMethodRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("PaymentMethodRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d n(int A_0) {
+        public ibq42d GetDepositLineClassName(int A_0) {
             try {
-                return depositLines.h(A_0,ibq42d.a("ClassRef"));
+                return depositLines.GetFullName(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public ibq42d a(int A_0) {
+        public ibq42d GetDepositLineClassId(int A_0) {
             try {
-                return depositLines.b(A_0,ibq42d.a("ClassRef"));
+                return depositLines.GetListId(A_0,ibq42d.a("ClassRef"));
             } catch (ibq42ez) {
                 return ibq42d.a("");
             }
         }
-        public int o(int A_0) {
+        public int GetDepositLineAmount(int A_0) {
             try {
-                return depositLines.d(A_0,ibq42d.a("Amount"));
+                return depositLines.GetCents(A_0,ibq42d.a("Amount"));
             } catch (ibq42ez) {
                 return 0x0;
             }
         }
         private void EnsureCashBackLine() {
-            if (cashBack.p() == 0) {
-                ((ibq42bo)cashBack).a(1);
+            if (cashBack.GetRowCount() == 0) {
+                ((ibq42bo)cashBack).SetRowCount(1);
             }
         }
-        public void g(ibq42d A_0) {
-            txnDateField.b(A_0);
+        public void SetTransactionDate(ibq42d A_0) {
+            txnDateField.SetText(A_0);
         }
-        public void c(ibq42d A_0) {
-            memoField.b(A_0);
+        public void SetMemo(ibq42d A_0) {
+            memoField.SetText(A_0);
         }
-        public void h(ibq42d A_0) {
-            depositToAccountField.a(A_0);
+        public void SetDepositToAccountName(ibq42d A_0) {
+            depositToAccountField.SetFullName(A_0);
         }
-        public void a(ibq42d A_0) {
-            depositToAccountField.b(A_0);
+        public void SetDepositToAccountId(ibq42d A_0) {
+            depositToAccountField.SetListId(A_0);
         }
-        public void b(ibq42d A_0) {
+        public void SetCashBackAccountName(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.d(0,ibq42d.a("AccountRef"),A_0);
+            cashBack.SetFullName(0,ibq42d.a("AccountRef"),A_0);
         }
-        public void f(ibq42d A_0) {
+        public void SetCashBackAccountId(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.f(0,ibq42d.a("AccountRef"),A_0);
+            cashBack.SetListId(0,ibq42d.a("AccountRef"),A_0);
         }
-        public void d(ibq42d A_0) {
+        public void SetCashBackMemo(ibq42d A_0) {
             EnsureCashBackLine();
-            cashBack.a(0,ibq42d.a("Memo"),A_0);
+            cashBack.SetText(0,ibq42d.a("Memo"),A_0);
         }
-        public void i(int A_0) {
+        public void SetCashBackAmount(int A_0) {
             EnsureCashBackLine();
-            cashBack.b(0,ibq42d.a("Amount"),A_0);
+            cashBack.SetCents(0,ibq42d.a("Amount"),A_0);
         }
-        public void j(int A_0) {
-            ((ibq42bo)depositLines).a(A_0);
+        public void SetDepositLineCount(int A_0) {
+            ((ibq42bo)depositLines).SetRowCount(A_0);
         }
-        public void e(int A_0, ibq42d A_1) {
-            depositLines.d(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Memo"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("CheckNumber"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Amount"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),A_1);
+        public void SetDepositLinePaymentId(int A_0, ibq42d A_1) {
+            depositLines.SetFullName(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("EntityRef"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("AccountRef"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Memo"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("CheckNumber"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("PaymentMethodRef"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("ClassRef"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Amount"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),A_1);
         }
-        public void h(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("EntityRef"),A_1);
+        public void SetDepositLineEntityName(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("EntityRef"),A_1);
         }
-        public void c(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("EntityRef"),A_1);
+        public void SetDepositLineEntityId(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("EntityRef"),A_1);
         }
-        public void b(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("AccountRef"),A_1);
+        public void SetDepositLineAccountName(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("AccountRef"),A_1);
         }
-        public void i(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("AccountRef"),A_1);
+        public void SetDepositLineAccountId(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("AccountRef"),A_1);
         }
-        public void j(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("Memo"),A_1);
+        public void SetDepositLineMemo(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("Memo"),A_1);
         }
-        public void g(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.a(A_0,ibq42d.a("CheckNumber"),A_1);
+        public void SetDepositLineCheckNumber(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetText(A_0,ibq42d.a("CheckNumber"),A_1);
         }
-        public void a(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+        public void SetDepositLinePaymentMethodName(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
-        public void f(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("PaymentMethodRef"),A_1);
+        public void SetDepositLinePaymentMethodId(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("PaymentMethodRef"),A_1);
         }
-        public void d(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.d(A_0,ibq42d.a("ClassRef"),A_1);
+        public void SetDepositLineClassName(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetFullName(A_0,ibq42d.a("ClassRef"),A_1);
         }
-        public void k(int A_0, ibq42d A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.f(A_0,ibq42d.a("ClassRef"),A_1);
+        public void SetDepositLineClassId(int A_0, ibq42d A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetListId(A_0,ibq42d.a("ClassRef"),A_1);
         }
-        public void a(int A_0, int A_1) {
-            depositLines.a(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
-            depositLines.b(A_0,ibq42d.a("Amount"),A_1);
+        public void SetDepositLineAmount(int A_0, int A_1) {
+            depositLines.SetText(A_0,ibq42d.a("PaymentTxnID"),ibq42d.a(""));
+            depositLines.SetCents(A_0,ibq42d.a("Amount"),A_1);
         }
         internal override int dc() {
             int result = -0x1;
@@ -452,20 +452,20 @@ namespace nsoftware.core {
             return result;
         }
         protected internal override void de(ibq42d A_0) {
-            cashBack.a(A_0);
+            cashBack.LoadLines(A_0);
             base.de(A_0);
         }
         protected internal override ibq42d dw(ibq42bg A_0) {
             if (A_0.a(ibq42d.a("ItemsAggregate"))) {
                 if (A_0.a()) {
-                    return depositLines.g();
+                    return depositLines.GetItemsAggregate();
                 }
-                depositLines.b(A_0.b());
+                depositLines.SetItemsAggregate(A_0.b());
             } else if (A_0.a(ibq42d.a("CashBackItemsAggregate"))) {
                 if (A_0.a()) {
-                    return cashBack.g();
+                    return cashBack.GetItemsAggregate();
                 }
-                cashBack.b(A_0.b());
+                cashBack.SetItemsAggregate(A_0.b());
             } else {
                 return base.dw(A_0);
             }

@@ -198,7 +198,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTxnId() {
-			nsoftware.core.j2cs.ibq42d cy = txnId.a();
+			nsoftware.core.j2cs.ibq42d cy = txnId.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -206,7 +206,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerListId(nsoftware.core.j2cs.ibq42d A_0) {
-			customerRef.a(A_0);
+			customerRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the CustomerRef element.
@@ -214,7 +214,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerListId() {
-			nsoftware.core.j2cs.ibq42d cy = customerRef.b();
+			nsoftware.core.j2cs.ibq42d cy = customerRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -223,7 +223,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerFullName() {
-			nsoftware.core.j2cs.ibq42d cy = customerRef.c();
+			nsoftware.core.j2cs.ibq42d cy = customerRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -231,14 +231,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			customerRef.b(A_0);
+			customerRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the RefNumber element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetRefNumber() {
-			nsoftware.core.j2cs.ibq42d cy = refNumber.a();
+			nsoftware.core.j2cs.ibq42d cy = refNumber.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -246,14 +246,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetRefNumber(nsoftware.core.j2cs.ibq42d A_0) {
-			refNumber.b(A_0);
+			refNumber.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the TxnDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetTxnDate() {
-			nsoftware.core.j2cs.ibq42d cy = txnDate.a();
+			nsoftware.core.j2cs.ibq42d cy = txnDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -261,14 +261,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetTxnDate(nsoftware.core.j2cs.ibq42d A_0) {
-			txnDate.b(A_0);
+			txnDate.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the ShipDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipDate() {
-			nsoftware.core.j2cs.ibq42d cy = shipDate.a();
+			nsoftware.core.j2cs.ibq42d cy = shipDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -276,14 +276,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetShipDate(nsoftware.core.j2cs.ibq42d A_0) {
-			shipDate.b(A_0);
+			shipDate.SetText(A_0);
 		}
 		/// <summary>
 		/// This method adds a sub-element to the ShipMethodRef element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipMethodListId(nsoftware.core.j2cs.ibq42d A_0) {
-			shipMethodRef.a(A_0);
+			shipMethodRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the ShipMethodRef element.
@@ -291,7 +291,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipMethodListId() {
-			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.b();
+			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -300,7 +300,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipMethodFullName() {
-			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.c();
+			nsoftware.core.j2cs.ibq42d cy = shipMethodRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -308,21 +308,21 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipMethodFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			shipMethodRef.b(A_0);
+			shipMethodRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method assigns a value to the DueDate element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetDueDate(nsoftware.core.j2cs.ibq42d A_0) {
-			dueDate.b(A_0);
+			dueDate.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the DueDate element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetDueDate() {
-			nsoftware.core.j2cs.ibq42d cy = dueDate.a();
+			nsoftware.core.j2cs.ibq42d cy = dueDate.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -330,14 +330,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetShipAddress(nsoftware.core.j2cs.ibq42d A_0) {
-			shipAddress.j(A_0);
+			shipAddress.SetAggregate(A_0);
 		}
 		/// <summary>
 		/// Returns the value of the ShipAddress compound element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetShipAddress() {
-			nsoftware.core.j2cs.ibq42d cy = shipAddress.c();
+			nsoftware.core.j2cs.ibq42d cy = shipAddress.GetAggregate();
 			return cy;
 		}
 		/// <summary>
@@ -345,14 +345,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetBillAddress(nsoftware.core.j2cs.ibq42d A_0) {
-			billAddress.j(A_0);
+			billAddress.SetAggregate(A_0);
 		}
 		/// <summary>
 		/// Returns the value of the BillAddress compound element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetBillAddress() {
-			nsoftware.core.j2cs.ibq42d cy = billAddress.c();
+			nsoftware.core.j2cs.ibq42d cy = billAddress.GetAggregate();
 			return cy;
 		}
 		/// <summary>
@@ -360,14 +360,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The value to assign.</param>
 		public void SetSubtotal(int A_0) {
-			subtotal.a(A_0);
+			subtotal.SetCents(A_0);
 		}
 		/// <summary>
 		/// Returns the Subtotal element.
 		/// </summary>
 		/// <returns>The element value.</returns>
 		public int GetSubtotal() {
-			int cy = subtotal.a();
+			int cy = subtotal.GetCents();
 			return cy;
 		}
 		/// <summary>
@@ -375,14 +375,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The value to assign.</param>
 		public void SetSalesTaxTotal(int A_0) {
-			salesTaxTotal.a(A_0);
+			salesTaxTotal.SetCents(A_0);
 		}
 		/// <summary>
 		/// Returns the SalesTaxTotal element.
 		/// </summary>
 		/// <returns>The element value.</returns>
 		public int GetSalesTaxTotal() {
-			int cy = salesTaxTotal.a();
+			int cy = salesTaxTotal.GetCents();
 			return cy;
 		}
 		/// <summary>
@@ -390,7 +390,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetItemSalesTaxListId(nsoftware.core.j2cs.ibq42d A_0) {
-			itemSalesTaxRef.a(A_0);
+			itemSalesTaxRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the ItemSalesTaxRef element.
@@ -398,7 +398,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetItemSalesTaxListId() {
-			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.b();
+			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -407,7 +407,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetItemSalesTaxFullName() {
-			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.c();
+			nsoftware.core.j2cs.ibq42d cy = itemSalesTaxRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -415,21 +415,21 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetItemSalesTaxFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			itemSalesTaxRef.b(A_0);
+			itemSalesTaxRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// This method assigns a value to the Memo element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data.</param>
 		public void SetMemo(nsoftware.core.j2cs.ibq42d A_0) {
-			memo.b(A_0);
+			memo.SetText(A_0);
 		}
 		/// <summary>
 		/// Returns the Memo element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetMemo() {
-			nsoftware.core.j2cs.ibq42d cy = memo.a();
+			nsoftware.core.j2cs.ibq42d cy = memo.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -437,14 +437,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerMsgListId(nsoftware.core.j2cs.ibq42d A_0) {
-			customerMsgRef.a(A_0);
+			customerMsgRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// This method adds a sub-element to the CustomerMsgRef element.
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetCustomerMsgFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			customerMsgRef.b(A_0);
+			customerMsgRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the CustomerMsgRef element.
@@ -452,7 +452,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerMsgListId() {
-			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.b();
+			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -461,7 +461,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetCustomerMsgFullName() {
-			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.c();
+			nsoftware.core.j2cs.ibq42d cy = customerMsgRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -469,14 +469,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The true or false value.</param>
 		public void SetIsToBePrinted(bool A_0) {
-			isToBePrinted.a(A_0);
+			isToBePrinted.SetFlag(A_0);
 		}
 		/// <summary>
 		/// Returns the IsToBePrinted element.
 		/// </summary>
 		/// <returns>A boolean value.</returns>
 		public bool GetIsToBePrinted() {
-			bool cy = isToBePrinted.a();
+			bool cy = isToBePrinted.GetFlag();
 			return cy;
 		}
 		/// <summary>
@@ -484,7 +484,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetSalesRepListId(nsoftware.core.j2cs.ibq42d A_0) {
-			salesRepRef.a(A_0);
+			salesRepRef.SetFullName(A_0);
 		}
 		/// <summary>
 		/// Returns the ListID subelement of the SalesRepRef element.
@@ -492,7 +492,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetSalesRepListId() {
-			nsoftware.core.j2cs.ibq42d cy = salesRepRef.b();
+			nsoftware.core.j2cs.ibq42d cy = salesRepRef.GetFullName();
 			return cy;
 		}
 		/// <summary>
@@ -501,7 +501,7 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <returns>A String naming the selected element, or blank if no element was selected.</returns>
 		public nsoftware.core.j2cs.ibq42d GetSalesRepFullName() {
-			nsoftware.core.j2cs.ibq42d cy = salesRepRef.c();
+			nsoftware.core.j2cs.ibq42d cy = salesRepRef.GetListId();
 			return cy;
 		}
 		/// <summary>
@@ -509,14 +509,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String that contains the XML-safe representation of the data to assign to the sub-element.</param>
 		public void SetSalesRepFullName(nsoftware.core.j2cs.ibq42d A_0) {
-			salesRepRef.b(A_0);
+			salesRepRef.SetListId(A_0);
 		}
 		/// <summary>
 		/// Returns the EditSequence element.
 		/// </summary>
 		/// <returns>A String with the element value.</returns>
 		public nsoftware.core.j2cs.ibq42d GetEditSequence() {
-			nsoftware.core.j2cs.ibq42d cy = editSequence.a();
+			nsoftware.core.j2cs.ibq42d cy = editSequence.GetText();
 			return cy;
 		}
 		/// <summary>
@@ -524,14 +524,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">A String with the value to be assigned to the element.</param>
 		public void SetEditSequence(nsoftware.core.j2cs.ibq42d A_0) {
-			editSequence.bp(A_0);
+			editSequence.SetTextUnmarked(A_0);
 		}
 		/// <summary>
 		/// Assigns a value to the Id element.
 		/// </summary>
 		/// <param name="A_0">A String with the value to be assigned to the element.</param>
 		public void SetTxnId(nsoftware.core.j2cs.ibq42d A_0) {
-			txnId.bp(A_0);
+			txnId.SetTextUnmarked(A_0);
 		}
 	}
 }

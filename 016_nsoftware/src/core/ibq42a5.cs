@@ -71,161 +71,161 @@ namespace nsoftware.core {
 
 		/// <summary>RefId.</summary>
 		public ibq42d aj() {
-			return ady.a();
+			return ady.GetText();
 		}
 
 		/// <summary>RefNumber.</summary>
 		public ibq42d l() {
-			return g.a();
+			return g.GetText();
 		}
 		public void p(ibq42d value) {
-			g.b(value);
+			g.SetText(value);
 		}
 
 		/// <summary>CustomerName.</summary>
 		public ibq42d ap() {
-			return f.b();
+			return f.GetFullName();
 		}
 		public void j(ibq42d value) {
-			f.a(value);
+			f.SetFullName(value);
 		}
 
 		/// <summary>CustomerId.</summary>
 		public ibq42d @as() {
-			return f.c();
+			return f.GetListId();
 		}
 		public void n(ibq42d value) {
-			f.b(value);
+			f.SetListId(value);
 		}
 
 		/// <summary>TransactionDate.</summary>
 		public ibq42d w() {
-			return aeb.a();
+			return aeb.GetText();
 		}
 		public void u(ibq42d value) {
-			aeb.b(value);
+			aeb.SetText(value);
 		}
 
 		/// <summary>ShipDate.</summary>
 		public ibq42d q() {
-			return aec.a();
+			return aec.GetText();
 		}
 		public void x(ibq42d value) {
-			aec.b(value);
+			aec.SetText(value);
 		}
 
 		/// <summary>DueDate.</summary>
 		public ibq42d r() {
-			return aed.a();
+			return aed.GetText();
 		}
 		public void z(ibq42d value) {
-			aed.b(value);
+			aed.SetText(value);
 		}
 
 		/// <summary>ShippingAddress.</summary>
 		public ibq42d av() {
-			return aee.c();
+			return aee.GetAggregate();
 		}
 		public void m(ibq42d value) {
-			aee.j(value);
+			aee.SetAggregate(value);
 		}
 
 		/// <summary>BillingAddress.</summary>
 		public ibq42d s() {
-			return aef.c();
+			return aef.GetAggregate();
 		}
 		public void q(ibq42d value) {
-			aef.j(value);
+			aef.SetAggregate(value);
 		}
 
 		/// <summary>ShipMethodName.</summary>
 		public ibq42d p() {
-			return aeg.b();
+			return aeg.GetFullName();
 		}
 		public void k(ibq42d value) {
-			aeg.a(value);
+			aeg.SetFullName(value);
 		}
 
 		/// <summary>ShipMethodId.</summary>
 		public ibq42d aq() {
-			return aeg.c();
+			return aeg.GetListId();
 		}
 		public void y(ibq42d value) {
-			aeg.b(value);
+			aeg.SetListId(value);
 		}
 
 		/// <summary>Subtotal.</summary>
 		public int m() {
-			return aeh.a();
+			return aeh.GetCents();
 		}
 
 		/// <summary>SalesTaxTotal.</summary>
 		public int t() {
-			return aej.a();
+			return aej.GetCents();
 		}
 
 		/// <summary>TaxItemName.</summary>
 		public ibq42d al() {
-			return aei.b();
+			return aei.GetFullName();
 		}
 		public void o(ibq42d value) {
-			aei.a(value);
+			aei.SetFullName(value);
 		}
 
 		/// <summary>TaxItemId.</summary>
 		public ibq42d ar() {
-			return aei.c();
+			return aei.GetListId();
 		}
 		public void i(ibq42d value) {
-			aei.b(value);
+			aei.SetListId(value);
 		}
 
 		/// <summary>Memo.</summary>
 		public ibq42d z() {
-			return aek.a();
+			return aek.GetText();
 		}
 		public void r(ibq42d value) {
-			aek.b(value);
+			aek.SetText(value);
 		}
 
 		/// <summary>CustomerMessageName.</summary>
 		public ibq42d ab() {
-			return ael.b();
+			return ael.GetFullName();
 		}
 		public void l(ibq42d value) {
-			ael.a(value);
+			ael.SetFullName(value);
 		}
 
 		/// <summary>CustomerMessageId.</summary>
 		public ibq42d ad() {
-			return ael.c();
+			return ael.GetListId();
 		}
 		public void v(ibq42d value) {
-			ael.b(value);
+			ael.SetListId(value);
 		}
 
 		/// <summary>IsToBePrinted.</summary>
 		public bool n() {
-			return aem.a();
+			return aem.GetFlag();
 		}
 		public void c(bool value) {
-			aem.a(value);
+			aem.SetFlag(value);
 		}
 
 		/// <summary>SalesRepName.</summary>
 		public ibq42d ag() {
-			return aen.b();
+			return aen.GetFullName();
 		}
 		public void aa(ibq42d value) {
-			aen.a(value);
+			aen.SetFullName(value);
 		}
 
 		/// <summary>SalesRepId.</summary>
 		public ibq42d ai() {
-			return aen.c();
+			return aen.GetListId();
 		}
 		public void s(ibq42d value) {
-			aen.b(value);
+			aen.SetListId(value);
 		}
 	}
 }

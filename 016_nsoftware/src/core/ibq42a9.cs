@@ -267,107 +267,107 @@ namespace nsoftware.core {
 		}
 
 		public ibq42d e() {
-			ibq42d result = aq.a();
+			ibq42d result = aq.GetText();
 			return result;
 		}
 
 		public void h(ibq42d value) {
-			aq.bp(value);
+			aq.SetTextUnmarked(value);
 		}
 
 		public ibq42d l() {
-			ibq42d result = an.a();
+			ibq42d result = an.GetText();
 			return result;
 		}
 
 		public bool i() {
-			bool result = at.a();
+			bool result = at.GetFlag();
 			return result;
 		}
 
 		public void a(bool value) {
-			at.a(value);
+			at.SetFlag(value);
 		}
 
 		public ibq42d k() {
-			ibq42d result = au.b();
+			ibq42d result = au.GetFullName();
 			return result;
 		}
 
 		public void c(ibq42d value) {
-			au.a(value);
+			au.SetFullName(value);
 		}
 
 		public ibq42d n() {
-			ibq42d result = au.c();
+			ibq42d result = au.GetListId();
 			return result;
 		}
 
 		public void g(ibq42d value) {
-			au.b(value);
+			au.SetListId(value);
 		}
 
 		public ibq42d m() {
-			ibq42d result = ar.a();
+			ibq42d result = ar.GetText();
 			return result;
 		}
 
 		public void b(ibq42d value) {
-			ar.b(value);
+			ar.SetText(value);
 		}
 
 		public ibq42d g() {
-			ibq42d result = ay.a();
+			ibq42d result = ay.GetText();
 			return result;
 		}
 
 		public void a(ibq42d value) {
-			ay.b(value);
+			ay.SetText(value);
 		}
 
 		public ibq42d b() {
-			ibq42d result = az.a();
+			ibq42d result = az.GetText();
 			return result;
 		}
 
 		public void i(ibq42d value) {
-			az.b(value);
+			az.SetText(value);
 		}
 
 		public int f() {
-			int result = a2.a();
+			int result = a2.GetCents();
 			return result;
 		}
 
 		public int c() {
-			int result = a5.a();
+			int result = a5.GetCents();
 			return result;
 		}
 
 		public void b(int value) {
-			a5.a(value);
+			a5.SetCents(value);
 		}
 
 		public ibq42d d() {
-			ibq42d result = a6.a();
+			ibq42d result = a6.GetText();
 			return result;
 		}
 
 		public void f(ibq42d value) {
-			a6.b(value);
+			a6.SetText(value);
 		}
 
 		public ibq42d j() {
-			ibq42d result = a0.a();
+			ibq42d result = a0.GetText();
 			return result;
 		}
 
 		public void d(ibq42d value) {
-			a0.b(value);
+			a0.SetText(value);
 		}
 
 		public int h() {
-			int result = aw.b();
+			int result = aw.GetNumber();
 			return result;
 		}
 

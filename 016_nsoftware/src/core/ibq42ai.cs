@@ -115,8 +115,8 @@ namespace nsoftware.core {
 			acg = new ibq42a8(this, nsoftware.core.j2cs.ibq42d.a(""), nsoftware.core.j2cs.ibq42d.a("Template"),
 				 nsoftware.core.j2cs.ibq42d.a("TemplateRef"), 1, 1, 2);
 			// Line items are written as SalesOrderLine and grouped lines as SalesOrderLineGroup.
-			ace.c(nsoftware.core.j2cs.ibq42d.a("SalesOrderLine"));
-			ace.d(nsoftware.core.j2cs.ibq42d.a("SalesOrderLineGroup"));
+			ace.SetLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesOrderLine"));
+			ace.SetGroupLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesOrderLineGroup"));
 			// TemplateRef is tagged with version 3.0.
 			acg.r(nsoftware.core.j2cs.ibq42d.a("3.0"));
 			((ibq42a7)this).k[ManuallyClosedIndex] = ak;
@@ -194,55 +194,55 @@ namespace nsoftware.core {
 			base.cu(version);
 		}
 
-		public void b(nsoftware.core.j2cs.ibq42d value) {
-			am.b(value);
+		public void SetPONumber(nsoftware.core.j2cs.ibq42d value) {
+			am.SetText(value);
 		}
 
 		/// <summary>
-		/// a sets the Terms reference through an.b, and c sets it through an.a.
+		/// SetTermsId sets the Terms reference through an.b, and SetTermsName sets it through an.a.
 		/// </summary>
-		public void a(nsoftware.core.j2cs.ibq42d value) {
-			an.b(value);
+		public void SetTermsId(nsoftware.core.j2cs.ibq42d value) {
+			an.SetListId(value);
 		}
 
-		public void c(nsoftware.core.j2cs.ibq42d value) {
-			an.a(value);
+		public void SetTermsName(nsoftware.core.j2cs.ibq42d value) {
+			an.SetFullName(value);
 		}
 
-		public void a(bool value) {
+		public void SetIsManuallyClosed(bool value) {
 			ak.b(value);
 		}
 
-		public nsoftware.core.j2cs.ibq42d b() {
-			nsoftware.core.j2cs.ibq42d result = am.a();
+		public nsoftware.core.j2cs.ibq42d GetPONumber() {
+			nsoftware.core.j2cs.ibq42d result = am.GetText();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d e() {
-			nsoftware.core.j2cs.ibq42d result = an.c();
+		public nsoftware.core.j2cs.ibq42d GetTermsId() {
+			nsoftware.core.j2cs.ibq42d result = an.GetListId();
 			return result;
 		}
 
-		public nsoftware.core.j2cs.ibq42d f() {
-			nsoftware.core.j2cs.ibq42d result = an.b();
+		public nsoftware.core.j2cs.ibq42d GetTermsName() {
+			nsoftware.core.j2cs.ibq42d result = an.GetFullName();
 			return result;
 		}
 
 		/// <summary>
 		/// TotalAmount as stored by the amount field, in an int.
 		/// </summary>
-		public int c() {
-			int result = ao.a();
+		public int GetAmount() {
+			int result = ao.GetCents();
 			return result;
 		}
 
-		public bool d() {
-			bool result = al.a();
+		public bool GetIsFullyInvoiced() {
+			bool result = al.GetFlag();
 			return result;
 		}
 
-		public bool g() {
-			bool result = ak.a();
+		public bool GetIsManuallyClosed() {
+			bool result = ak.GetFlag();
 			return result;
 		}
 	}

@@ -120,8 +120,8 @@ namespace nsoftware.core {
 			// These version strings are set on single fields after creation, so each applies only
 			// to the field it is called on.
 			this.am.s(ibq42d.a("3.0"));
-			this.ao.c(true);
-			this.ao.a(true);
+			this.ao.SetRestricted(true);
+			this.ao.SetLine3Allowed(true);
 			this.aiy.r(ibq42d.a("2.1"));
 			this.aiz.r(ibq42d.a("2.1"));
 			this.aja.r(ibq42d.a("2.1"));
@@ -185,427 +185,427 @@ namespace nsoftware.core {
 			this.d0();
 		}
 
-		public ibq42d e()
+		public ibq42d GetRefId()
 		{
-			ibq42d result = this.aiw.a();
+			ibq42d result = this.aiw.GetText();
 			return result;
 		}
 
 		public new bool h()
 		{
-			bool result = this.am.a();
+			bool result = this.am.GetFlag();
 			return result;
 		}
 
 		public new void c(bool value)
 		{
-			this.am.a(value);
+			this.am.SetFlag(value);
 		}
 
-		public ibq42d p()
+		public ibq42d GetNotes()
 		{
-			ibq42d result = this.bc.a();
+			ibq42d result = this.bc.GetText();
 			return result;
 		}
 
-		public ibq42d j()
+		public ibq42d GetEmployeeName()
 		{
 			// Reads the combined name from the name group rather than from one field.
 			ibq42d result = this.an.a();
 			return result;
 		}
 
-		public ibq42d t()
+		public ibq42d GetAddress()
 		{
-			ibq42d result = this.ao.c();
+			ibq42d result = this.ao.GetAggregate();
 			return result;
 		}
 
-		public ibq42d n()
+		public ibq42d GetPhone()
 		{
-			ibq42d result = this.aix.a();
+			ibq42d result = this.aix.GetText();
 			return result;
 		}
 
-		public ibq42d c()
+		public ibq42d GetAltPhone()
 		{
-			ibq42d result = this.at.a();
+			ibq42d result = this.at.GetText();
 			return result;
 		}
 
-		public ibq42d ar()
+		public ibq42d GetSSN()
 		{
-			ibq42d result = this.aw.a();
+			ibq42d result = this.aw.GetText();
 			return result;
 		}
 
-		public ibq42d ay()
+		public ibq42d GetEmail()
 		{
-			ibq42d result = this.ajb.a();
+			ibq42d result = this.ajb.GetText();
 			return result;
 		}
 
-		public int z()
+		public int GetEmployeeType()
 		{
-			int result = this.ajc.b();
+			int result = this.ajc.GetNumber();
 			return result;
 		}
 
-		public int @as()
+		public int GetGender()
 		{
-			int result = this.ajd.b();
+			int result = this.ajd.GetNumber();
 			return result;
 		}
 
-		public ibq42d r()
+		public ibq42d GetHiredDate()
 		{
-			ibq42d result = this.az.a();
+			ibq42d result = this.az.GetText();
 			return result;
 		}
 
-		public ibq42d ab()
+		public ibq42d GetReleasedDate()
 		{
-			ibq42d result = this.a0.a();
+			ibq42d result = this.a0.GetText();
 			return result;
 		}
 
-		public ibq42d o()
+		public ibq42d GetAccountNumber()
 		{
-			ibq42d result = this.a2.a();
+			ibq42d result = this.a2.GetText();
 			return result;
 		}
 
-		public void a(ibq42d value)
+		public void SetNotes(ibq42d value)
 		{
-			this.bc.bp(value);
+			this.bc.SetTextUnmarked(value);
 		}
 
-		public void i(ibq42d value)
+		public void SetEmployeeName(ibq42d value)
 		{
 			// Writes through the name group, which holds the EmployeeName and name-part fields.
 			this.an.a(value);
 		}
 
-		public void c(ibq42d value)
+		public void SetAddress(ibq42d value)
 		{
-			this.ao.j(value);
+			this.ao.SetAggregate(value);
 		}
 
-		public void f(ibq42d value)
+		public void SetPhone(ibq42d value)
 		{
-			this.aix.b(value);
+			this.aix.SetText(value);
 		}
 
-		public void y(ibq42d value)
+		public void SetAltPhone(ibq42d value)
 		{
-			this.at.b(value);
+			this.at.SetText(value);
 		}
 
-		public void t(ibq42d value)
+		public void SetSSN(ibq42d value)
 		{
-			this.aw.b(value);
+			this.aw.SetText(value);
 		}
 
-		public void o(ibq42d value)
+		public void SetEmail(ibq42d value)
 		{
-			this.ajb.b(value);
+			this.ajb.SetText(value);
 		}
 
-		public void i(int value)
+		public void SetEmployeeType(int value)
 		{
 			this.ajc.cb(value);
 		}
 
-		public void f(int value)
+		public void SetGender(int value)
 		{
 			this.ajd.cb(value);
 		}
 
-		public void m(ibq42d value)
+		public void SetHiredDate(ibq42d value)
 		{
-			this.az.b(value);
+			this.az.SetText(value);
 		}
 
-		public void h(ibq42d value)
+		public void SetReleasedDate(ibq42d value)
 		{
-			this.a0.b(value);
+			this.a0.SetText(value);
 		}
 
-		public void b(ibq42d value)
+		public void SetAccountNumber(ibq42d value)
 		{
-			this.a2.b(value);
+			this.a2.SetText(value);
 		}
 
 		/// <summary>
 		/// The members from here on pass payroll reads and writes straight to bd.
 		/// </summary>
-		public int aj()
+		public int GetEarningsCount()
 		{
-			int result = this.bd.a();
+			int result = this.bd.GetEarningsCount();
 			return result;
 		}
 
-		public ibq42d b(int index)
+		public ibq42d GetEarningsWageId(int index)
 		{
-			ibq42d result = this.bd.b(index);
+			ibq42d result = this.bd.GetEarningsWageId(index);
 			return result;
 		}
 
-		public ibq42d j(int index)
+		public ibq42d GetEarningsWageName(int index)
 		{
-			ibq42d result = this.bd.h(index);
+			ibq42d result = this.bd.GetEarningsWageName(index);
 			return result;
 		}
 
-		public int c(int index)
+		public int GetEarningsRate(int index)
 		{
-			int result = this.bd.c(index);
+			int result = this.bd.GetEarningsRate(index);
 			return result;
 		}
 
-		public int a(int index)
+		public int GetEarningsRatePercent(int index)
 		{
-			int result = this.bd.a(index);
+			int result = this.bd.GetEarningsRatePercent(index);
 			return result;
 		}
 
-		public void d(int value)
+		public void SetEarningsCount(int value)
 		{
-			this.bd.d(value);
+			this.bd.SetEarningsCount(value);
 		}
 
-		public void a(int index, ibq42d value)
+		public void SetEarningsWageId(int index, ibq42d value)
 		{
-			this.bd.a(index, value);
+			this.bd.SetEarningsWageId(index, value);
 		}
 
-		public void b(int index, ibq42d value)
+		public void SetEarningsWageName(int index, ibq42d value)
 		{
-			this.bd.b(index, value);
+			this.bd.SetEarningsWageName(index, value);
 		}
 
-		public void b(int index, int value)
+		public void SetEarningsRate(int index, int value)
 		{
-			this.bd.b(index, value);
+			this.bd.SetEarningsRate(index, value);
 		}
 
-		public void a(int index, int value)
+		public void SetEarningsRatePercent(int index, int value)
 		{
-			this.bd.a(index, value);
+			this.bd.SetEarningsRatePercent(index, value);
 		}
 
-		public ibq42d q()
+		public ibq42d GetEditSequence()
 		{
-			ibq42d result = this.a5.a();
+			ibq42d result = this.a5.GetText();
 			return result;
 		}
 
-		public int ap()
+		public int GetPayPeriod()
 		{
-			int result = this.bd.m();
+			int result = this.bd.GetPayPeriod();
 			return result;
 		}
 
-		public ibq42d aq()
+		public ibq42d GetPayrollClassId()
 		{
-			ibq42d result = this.bd.n();
+			ibq42d result = this.bd.GetPayrollClassId();
 			return result;
 		}
 
-		public ibq42d f()
+		public ibq42d GetPayrollClassName()
 		{
-			ibq42d result = this.bd.l();
+			ibq42d result = this.bd.GetPayrollClassName();
 			return result;
 		}
 
-		public int ai()
+		public int GetUseTimeDataToCreatePaychecks()
 		{
-			int result = this.bd.d();
+			int result = this.bd.GetUseTimeDataToCreatePaychecks();
 			return result;
 		}
 
-		public ibq42d i()
+		public ibq42d GetSickTimeAvailable()
 		{
-			ibq42d result = this.bd.q();
+			ibq42d result = this.bd.GetSickTimeAvailable();
 			return result;
 		}
 
-		public int w()
+		public int GetSickTimeAccrualPeriod()
 		{
-			int result = this.bd.k();
+			int result = this.bd.GetSickTimeAccrualPeriod();
 			return result;
 		}
 
-		public ibq42d av()
+		public ibq42d GetSickTimeAccrued()
 		{
-			ibq42d result = this.bd.e();
+			ibq42d result = this.bd.GetSickTimeAccrued();
 			return result;
 		}
 
-		public ibq42d k()
+		public ibq42d GetSickMaximumTime()
 		{
-			ibq42d result = this.bd.o();
+			ibq42d result = this.bd.GetSickMaximumTime();
 			return result;
 		}
 
-		public bool g()
+		public bool GetSickTimeResetsEachYear()
 		{
-			bool result = this.bd.c();
+			bool result = this.bd.GetSickTimeResetsEachYear();
 			return result;
 		}
 
-		public ibq42d d()
+		public ibq42d GetSickTimeUsed()
 		{
-			ibq42d result = this.bd.p();
+			ibq42d result = this.bd.GetSickTimeUsed();
 			return result;
 		}
 
-		public ibq42d al()
+		public ibq42d GetSickAccrualStartDate()
 		{
-			ibq42d result = this.bd.g();
+			ibq42d result = this.bd.GetSickAccrualStartDate();
 			return result;
 		}
 
-		public ibq42d ag()
+		public ibq42d GetVacationTimeAvailable()
 		{
-			ibq42d result = this.bd.h();
+			ibq42d result = this.bd.GetVacationTimeAvailable();
 			return result;
 		}
 
-		public int l()
+		public int GetVacationTimeAccrualPeriod()
 		{
-			int result = this.bd.j();
+			int result = this.bd.GetVacationTimeAccrualPeriod();
 			return result;
 		}
 
-		public ibq42d s()
+		public ibq42d GetVacationTimeAccrued()
 		{
-			ibq42d result = this.bd.i();
+			ibq42d result = this.bd.GetVacationTimeAccrued();
 			return result;
 		}
 
-		public ibq42d ad()
+		public ibq42d GetVacationMaximumTime()
 		{
-			ibq42d result = this.bd.s();
+			ibq42d result = this.bd.GetVacationMaximumTime();
 			return result;
 		}
 
-		public bool ax()
+		public bool GetVacationTimeResetsEachYear()
 		{
-			bool result = this.bd.b();
+			bool result = this.bd.GetVacationTimeResetsEachYear();
 			return result;
 		}
 
-		public ibq42d b()
+		public ibq42d GetVacationTimeUsed()
 		{
-			ibq42d result = this.bd.t();
+			ibq42d result = this.bd.GetVacationTimeUsed();
 			return result;
 		}
 
-		public ibq42d m()
+		public ibq42d GetVacationAccrualStartDate()
 		{
-			ibq42d result = this.bd.r();
+			ibq42d result = this.bd.GetVacationAccrualStartDate();
 			return result;
 		}
 
-		public void v(ibq42d value)
+		public void SetRefId(ibq42d value)
 		{
-			this.aiw.bp(value);
+			this.aiw.SetTextUnmarked(value);
 		}
 
-		public void l(ibq42d value)
+		public void SetEditSequence(ibq42d value)
 		{
-			this.a5.b(value);
+			this.a5.SetText(value);
 		}
 
-		public void h(int value)
+		public void SetPayPeriod(int value)
 		{
-			this.bd.g(value);
+			this.bd.SetPayPeriod(value);
 		}
 
-		public void u(ibq42d value)
+		public void SetPayrollClassId(ibq42d value)
 		{
-			this.bd.d(value);
+			this.bd.SetPayrollClassId(value);
 		}
 
-		public void z(ibq42d value)
+		public void SetPayrollClassName(ibq42d value)
 		{
-			this.bd.i(value);
+			this.bd.SetPayrollClassName(value);
 		}
 
-		public void e(int value)
+		public void SetUseTimeDataToCreatePaychecks(int value)
 		{
-			this.bd.e(value);
+			this.bd.SetUseTimeDataToCreatePaychecks(value);
 		}
 
-		public void r(ibq42d value)
+		public void SetSickTimeAvailable(ibq42d value)
 		{
-			this.bd.h(value);
+			this.bd.SetSickTimeAvailable(value);
 		}
 
-		public void g(int value)
+		public void SetSickTimeAccrualPeriod(int value)
 		{
-			this.bd.f(value);
+			this.bd.SetSickTimeAccrualPeriod(value);
 		}
 
-		public void n(ibq42d value)
+		public void SetSickTimeAccrued(ibq42d value)
 		{
-			this.bd.g(value);
+			this.bd.SetSickTimeAccrued(value);
 		}
 
-		public void s(ibq42d value)
+		public void SetSickMaximumTime(ibq42d value)
 		{
-			this.bd.f(value);
+			this.bd.SetSickMaximumTime(value);
 		}
 
-		public void a(bool value)
+		public void SetSickTimeResetsEachYear(bool value)
 		{
-			this.bd.b(value);
+			this.bd.SetSickTimeResetsEachYear(value);
 		}
 
-		public void g(ibq42d value)
+		public void SetSickTimeUsed(ibq42d value)
 		{
-			this.bd.e(value);
+			this.bd.SetSickTimeUsed(value);
 		}
 
-		public void d(ibq42d value)
+		public void SetSickAccrualStartDate(ibq42d value)
 		{
-			this.bd.l(value);
+			this.bd.SetSickAccrualStartDate(value);
 		}
 
-		public void q(ibq42d value)
+		public void SetVacationTimeAvailable(ibq42d value)
 		{
-			this.bd.k(value);
+			this.bd.SetVacationTimeAvailable(value);
 		}
 
-		public void k(int value)
+		public void SetVacationTimeAccrualPeriod(int value)
 		{
-			this.bd.i(value);
+			this.bd.SetVacationTimeAccrualPeriod(value);
 		}
 
-		public void k(ibq42d value)
+		public void SetVacationTimeAccrued(ibq42d value)
 		{
-			this.bd.a(value);
+			this.bd.SetVacationTimeAccrued(value);
 		}
 
-		public void j(ibq42d value)
+		public void SetVacationMaximumTime(ibq42d value)
 		{
-			this.bd.j(value);
+			this.bd.SetVacationMaximumTime(value);
 		}
 
-		public void b(bool value)
+		public void SetVacationTimeResetsEachYear(bool value)
 		{
-			this.bd.c(value);
+			this.bd.SetVacationTimeResetsEachYear(value);
 		}
 
-		public void x(ibq42d value)
+		public void SetVacationTimeUsed(ibq42d value)
 		{
-			this.bd.b(value);
+			this.bd.SetVacationTimeUsed(value);
 		}
 
-		public void p(ibq42d value)
+		public void SetVacationAccrualStartDate(ibq42d value)
 		{
-			this.bd.c(value);
+			this.bd.SetVacationAccrualStartDate(value);
 		}
 
 		/// <summary>
@@ -618,9 +618,9 @@ namespace nsoftware.core {
 			ibq42d result;
 			if (setting.a(ibq42d.a("ClearEarningsFlag"))) {
 				if (setting.a()) {
-					result = ibq42d.a(this.bd.f() ? "True": "False");
+					result = ibq42d.a(this.bd.GetClearEarningsFlag() ? "True": "False");
 				} else {
-					this.bd.a(setting.g());
+					this.bd.SetClearEarningsFlag(setting.g());
 					result = ibq42d.a("");
 				}
 			} else {
@@ -685,9 +685,9 @@ namespace nsoftware.core {
 		protected internal override ibq42d f(int index, ibq42d name, ibq42d value)
 		{
 			if (this.bx()) {
-				this.ao.a(false);
+				this.ao.SetLine3Allowed(false);
 			} else {
-				this.ao.a(true);
+				this.ao.SetLine3Allowed(true);
 			}
 			ibq42d result = base.f(index, name, value);
 			return result;

@@ -83,90 +83,90 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the entity reference.
 		/// </summary>
-		public ibq42d d()  {
-			ibq42d cy = s.b();
+		public ibq42d GetPayeeName()  {
+			ibq42d cy = s.GetFullName();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  the entity reference.
 		/// </summary>
-		public void d(ibq42d A_0)  {
-			s.a(A_0);
+		public void SetPayeeName(ibq42d A_0)  {
+			s.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the entity full name.
 		/// </summary>
-		public ibq42d e()  {
-			ibq42d cy = s.c();
+		public ibq42d GetPayeeId()  {
+			ibq42d cy = s.GetListId();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  the entity full name.
 		/// </summary>
-		public void c(ibq42d A_0)  {
-			s.b(A_0);
+		public void SetPayeeId(ibq42d A_0)  {
+			s.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account reference.
 		/// </summary>
-		public ibq42d f()  {
-			ibq42d cy = t.b();
+		public ibq42d GetAccountName()  {
+			ibq42d cy = t.GetFullName();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
-		public void b(ibq42d A_0)  {
-			t.a(A_0);
+		public void SetAccountName(ibq42d A_0)  {
+			t.SetFullName(A_0);
 		}
 
 		/// <summary>
 		/// Gets  the account full name.
 		/// </summary>
-		public ibq42d c()  {
-			ibq42d cy = t.c();
+		public ibq42d GetAccountId()  {
+			ibq42d cy = t.GetListId();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  the account full name.
 		/// </summary>
-		public void a(ibq42d A_0)  {
-			t.b(A_0);
+		public void SetAccountId(ibq42d A_0)  {
+			t.SetListId(A_0);
 		}
 
 		/// <summary>
 		/// Gets  address.
 		/// </summary>
-		public ibq42d b()  {
-			ibq42d cy = u.c();
+		public ibq42d GetAddress()  {
+			ibq42d cy = u.GetAggregate();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  address.
 		/// </summary>
-		public void f(ibq42d A_0)  {
+		public void SetAddress(ibq42d A_0)  {
 			u.b(A_0);
 		}
 
 		/// <summary>
 		/// Gets  is to be printed.
 		/// </summary>
-		public bool g()  {
-			bool cy = v.a();
+		public bool GetIsToBePrinted()  {
+			bool cy = v.GetFlag();
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  is to be printed.
 		/// </summary>
-		public void a(bool A_0)  {
+		public void SetIsToBePrinted(bool A_0)  {
 			v.b(A_0);
 		}
 	}

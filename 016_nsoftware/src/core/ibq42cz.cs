@@ -117,8 +117,8 @@ namespace nsoftware.core {
 			ap.af();
 			ap.q(nsoftware.core.j2cs.ibq42d.a("EXCLUDE"));
 			acg.r(nsoftware.core.j2cs.ibq42d.a("3.0"));
-			((ibq42ct)(object)ace).c(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLine"));
-			((ibq42ct)(object)ace).d(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLineGroup"));
+			((ibq42ct)(object)ace).SetLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLine"));
+			((ibq42ct)(object)ace).SetGroupLineElementName(nsoftware.core.j2cs.ibq42d.a("SalesReceiptLineGroup"));
 			((ibq42ct)(object)ace).a = true;
 			((ibq42a7)this).k[0] = ady;
 			((ibq42a7)this).k[1] = aea;
@@ -168,37 +168,37 @@ namespace nsoftware.core {
 		}
 
 		public int g() {
-			int result = ak.a();
+			int result = ak.GetCents();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d e() {
-			nsoftware.core.j2cs.ibq42d result = al.b();
+			nsoftware.core.j2cs.ibq42d result = al.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d h() {
-			nsoftware.core.j2cs.ibq42d result = al.c();
+			nsoftware.core.j2cs.ibq42d result = al.GetListId();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d c() {
-			nsoftware.core.j2cs.ibq42d result = am.a();
+			nsoftware.core.j2cs.ibq42d result = am.GetText();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d i() {
-			nsoftware.core.j2cs.ibq42d result = an.b();
+			nsoftware.core.j2cs.ibq42d result = an.GetFullName();
 			return result;
 		}
 
 		public nsoftware.core.j2cs.ibq42d f() {
-			nsoftware.core.j2cs.ibq42d result = an.c();
+			nsoftware.core.j2cs.ibq42d result = an.GetListId();
 			return result;
 		}
 
 		public bool d() {
-			bool result = ao.a();
+			bool result = ao.GetFlag();
 			return result;
 		}
 
@@ -208,27 +208,27 @@ namespace nsoftware.core {
 		}
 
 		public void a(nsoftware.core.j2cs.ibq42d value) {
-			al.a(value);
+			al.SetFullName(value);
 		}
 
 		public void d(nsoftware.core.j2cs.ibq42d value) {
-			al.b(value);
+			al.SetListId(value);
 		}
 
 		public void b(nsoftware.core.j2cs.ibq42d value) {
-			am.b(value);
+			am.SetText(value);
 		}
 
 		public void g(nsoftware.core.j2cs.ibq42d value) {
-			an.a(value);
+			an.SetFullName(value);
 		}
 
 		public void f(nsoftware.core.j2cs.ibq42d value) {
-			an.b(value);
+			an.SetListId(value);
 		}
 
 		public void a(bool value) {
-			ao.a(value);
+			ao.SetFlag(value);
 		}
 
 		public void c(nsoftware.core.j2cs.ibq42d value) {

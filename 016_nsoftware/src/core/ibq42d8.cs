@@ -72,136 +72,136 @@ namespace nsoftware.core
                 this.bo = (nsoftware.core.ibq42u)A_0;
             }
         }
-        public void i(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetTransactionDate(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.t.bp(A_0);
+            this.t.SetTextUnmarked(A_0);
         }
-        public void a(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEmployeeName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.u.a(A_0);
+            this.u.SetFullName(A_0);
         }
-        public void j(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetEmployeeId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.u.b(A_0);
+            this.u.SetListId(A_0);
         }
-        public void l(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetCustomerName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.v.a(A_0);
+            this.v.SetFullName(A_0);
         }
-        public void f(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetCustomerId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.v.b(A_0);
+            this.v.SetListId(A_0);
         }
-        public void k(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetServiceItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.w.a(A_0);
+            this.w.SetFullName(A_0);
         }
-        public void b(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetServiceItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.w.b(A_0);
+            this.w.SetListId(A_0);
         }
-        public void c(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetPayrollWageItemName(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.z.a(A_0);
+            this.z.SetFullName(A_0);
         }
-        public void d(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetPayrollWageItemId(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.z.b(A_0);
+            this.z.SetListId(A_0);
         }
-        public void g(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetDuration(nsoftware.core.j2cs.ibq42d A_0)
         {
             this.x.a(A_0);
         }
-        public void h(nsoftware.core.j2cs.ibq42d A_0)
+        public void SetNotes(nsoftware.core.j2cs.ibq42d A_0)
         {
-            this.aa.bp(A_0);
+            this.aa.SetTextUnmarked(A_0);
         }
-        public void a(bool A_0)
+        public void SetIsBillable(bool A_0)
         {
             this.ab.b(A_0);
         }
-        public nsoftware.core.j2cs.ibq42d d()
+        public nsoftware.core.j2cs.ibq42d GetRefId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.p.a();
+            s = this.p.GetText();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d e()
+        public nsoftware.core.j2cs.ibq42d GetTransactionDate()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.t.a();
+            s = this.t.GetText();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d b()
+        public nsoftware.core.j2cs.ibq42d GetEmployeeName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.u.b();
+            s = this.u.GetFullName();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d o()
+        public nsoftware.core.j2cs.ibq42d GetEmployeeId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.u.c();
+            s = this.u.GetListId();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d n()
+        public nsoftware.core.j2cs.ibq42d GetCustomerName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.v.b();
+            s = this.v.GetFullName();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d c()
+        public nsoftware.core.j2cs.ibq42d GetServiceItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.w.b();
+            s = this.w.GetFullName();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d g()
+        public nsoftware.core.j2cs.ibq42d GetServiceItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.w.c();
+            s = this.w.GetListId();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d j()
+        public nsoftware.core.j2cs.ibq42d GetPayrollWageItemName()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.z.b();
+            s = this.z.GetFullName();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d h()
+        public nsoftware.core.j2cs.ibq42d GetPayrollWageItemId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.z.c();
+            s = this.z.GetListId();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d k()
+        public nsoftware.core.j2cs.ibq42d GetCustomerId()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.v.c();
+            s = this.v.GetListId();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d m()
+        public nsoftware.core.j2cs.ibq42d GetDuration()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.x.a();
+            s = this.x.GetText();
             return s;
         }
-        public nsoftware.core.j2cs.ibq42d f()
+        public nsoftware.core.j2cs.ibq42d GetNotes()
         {
             nsoftware.core.j2cs.ibq42d s;
-            s = this.aa.a();
+            s = this.aa.GetText();
             return s;
         }
-        public bool i()
+        public bool GetIsBillable()
         {
             bool s;
-            s = this.ab.a();
+            s = this.ab.GetFlag();
             return s;
         }
-        public bool l()
+        public bool GetIsBilled()
         {
             bool s;
-            s = this.ac.a();
+            s = this.ac.GetFlag();
             return s;
         }
         override protected internal int df(int A_0, int A_1)
@@ -210,10 +210,10 @@ namespace nsoftware.core
             switch (A_0)
             {
                 case 6:
-                    s = this.ab.a() ? 0 : 1;
+                    s = this.ab.GetFlag() ? 0 : 1;
                     break;
                 case 7:
-                    s = this.ab.a() ? 0 : 1;
+                    s = this.ab.GetFlag() ? 0 : 1;
                     break;
                 default:
                     throw new ibq42cx(904, nsoftware.core.j2cs.ibq42d.a(new System.Text.StringBuilder("Internal error: Unknown usage for field ").Append(A_0).ToString()));

@@ -37,48 +37,48 @@ namespace nsoftware.core {
 		/// <summary>
 		/// Gets  the edit sequence.
 		/// </summary>
-		public ibq42d n()  {
-			ibq42d cy = acl.a();
+		public ibq42d GetEditSequence()  {
+			ibq42d cy = acl.GetText();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the identifier.
 		/// </summary>
-		public ibq42d o()  {
-			ibq42d cy = ach.a();
+		public ibq42d GetRefId()  {
+			ibq42d cy = ach.GetText();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the transaction date.
 		/// </summary>
-		public ibq42d p()  {
-			ibq42d cy = acm.a();
+		public ibq42d GetTransactionDate()  {
+			ibq42d cy = acm.GetText();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the memo.
 		/// </summary>
-		public ibq42d j()  {
-			ibq42d cy = acn.a();
+		public ibq42d GetMemo()  {
+			ibq42d cy = acn.GetText();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the reference number.
 		/// </summary>
-		public ibq42d k()  {
-			ibq42d cy = acp.a();
+		public ibq42d GetRefNumber()  {
+			ibq42d cy = acp.GetText();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the amount.
 		/// </summary>
-		public int l()  {
-			int cy = aco.a();
+		public int GetAmount()  {
+			int cy = aco.GetCents();
 			return cy;
 		}
 
@@ -86,40 +86,40 @@ namespace nsoftware.core {
 		/// Gets the count.
 		/// </summary>
 		/// <returns>The count.</returns>
-		public int m() {
-			int cy = acq.p();
+		public int GetExpenseCount() {
+			int cy = acq.GetRowCount();
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the account reference.
 		/// </summary>
-		public ibq42d c(int A_0)  {
-			ibq42d cy = acq.h(A_0, ibq42d.a("AccountRef"));
+		public ibq42d GetExpenseAccountName(int A_0)  {
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the amount.
 		/// </summary>
-		public int g(int A_0)  {
-			int cy = acq.d(A_0, ibq42d.a("Amount"));
+		public int GetExpenseAmount(int A_0)  {
+			int cy = acq.GetCents(A_0, ibq42d.a("Amount"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the memo.
 		/// </summary>
-		public ibq42d e(int A_0)  {
-			ibq42d cy = acq.e(A_0, ibq42d.a("Memo"));
+		public ibq42d GetExpenseMemo(int A_0)  {
+			ibq42d cy = acq.GetText(A_0, ibq42d.a("Memo"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the customer reference.
 		/// </summary>
-		public ibq42d f(int A_0)  {
-			ibq42d cy = acq.h(A_0, ibq42d.a("CustomerRef"));
+		public ibq42d GetExpenseCustomerName(int A_0)  {
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
 
@@ -128,24 +128,24 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
-		public ibq42d j(int A_0) {
-			ibq42d cy = acq.h(A_0, ibq42d.a("ClassRef"));
+		public ibq42d GetExpenseClassName(int A_0) {
+			ibq42d cy = acq.GetFullName(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the old account reference.
 		/// </summary>
-		public ibq42d a(int A_0)  {
-			ibq42d cy = acq.b(A_0, ibq42d.a("AccountRef"));
+		public ibq42d GetExpenseAccountId(int A_0)  {
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("AccountRef"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Gets  the old customer reference.
 		/// </summary>
-		public ibq42d b(int A_0)  {
-			ibq42d cy = acq.b(A_0, ibq42d.a("CustomerRef"));
+		public ibq42d GetExpenseCustomerId(int A_0)  {
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("CustomerRef"));
 			return cy;
 		}
 
@@ -154,8 +154,8 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <returns>The class reference.</returns>
-		public ibq42d d(int A_0) {
-			ibq42d cy = acq.b(A_0, ibq42d.a("ClassRef"));
+		public ibq42d GetExpenseClassId(int A_0) {
+			ibq42d cy = acq.GetListId(A_0, ibq42d.a("ClassRef"));
 			return cy;
 		}
 
@@ -164,76 +164,76 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index of the line.</param>
 		/// <returns>The billable status.</returns>
-		public ibq42d h(int A_0) {
-			ibq42d cy = acq.e(A_0, ibq42d.a("BillableStatus"));
+		public ibq42d GetExpenseBillableStatus(int A_0) {
+			ibq42d cy = acq.GetText(A_0, ibq42d.a("BillableStatus"));
 			return cy;
 		}
 
 		/// <summary>
 		/// Sets  the identifier.
 		/// </summary>
-		public void j(ibq42d A_0)  {
-			ach.bp(A_0);
+		public void SetRefId(ibq42d A_0)  {
+			ach.SetTextUnmarked(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the edit sequence.
 		/// </summary>
-		public void l(ibq42d A_0)  {
-			acl.bp(A_0);
+		public void SetEditSequence(ibq42d A_0)  {
+			acl.SetTextUnmarked(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the transaction date.
 		/// </summary>
-		public void m(ibq42d A_0)  {
-			acm.b(A_0);
+		public void SetTransactionDate(ibq42d A_0)  {
+			acm.SetText(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
-		public void k(ibq42d A_0)  {
-			acn.b(A_0);
+		public void SetMemo(ibq42d A_0)  {
+			acn.SetText(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the reference number.
 		/// </summary>
-		public void i(ibq42d A_0)  {
-			acp.b(A_0);
+		public void SetRefNumber(ibq42d A_0)  {
+			acp.SetText(A_0);
 		}
 
-		public void i(int A_0)  {
-			acq.a(A_0);
+		public void SetExpenseCount(int A_0)  {
+			acq.SetRowCount(A_0);
 		}
 
 		/// <summary>
 		/// Sets  the account reference.
 		/// </summary>
-		public void h(int A_0, ibq42d A_1)  {
-			acq.d(A_0, ibq42d.a("AccountRef"), A_1);
+		public void SetExpenseAccountName(int A_0, ibq42d A_1)  {
+			acq.SetFullName(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the amount.
 		/// </summary>
-		public void a(int A_0, int A_1)  {
-			acq.b(A_0, ibq42d.a("Amount"), A_1);
+		public void SetExpenseAmount(int A_0, int A_1)  {
+			acq.SetCents(A_0, ibq42d.a("Amount"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the memo.
 		/// </summary>
-		public void f(int A_0, ibq42d A_1)  {
-			acq.a(A_0, ibq42d.a("Memo"), A_1);
+		public void SetExpenseMemo(int A_0, ibq42d A_1)  {
+			acq.SetText(A_0, ibq42d.a("Memo"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the customer reference.
 		/// </summary>
-		public void g(int A_0, ibq42d A_1)  {
-			acq.d(A_0, ibq42d.a("CustomerRef"), A_1);
+		public void SetExpenseCustomerName(int A_0, ibq42d A_1)  {
+			acq.SetFullName(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
 		/// <summary>
@@ -241,22 +241,22 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
-		public void c(int A_0, ibq42d A_1) {
-			acq.d(A_0, ibq42d.a("ClassRef"), A_1);
+		public void SetExpenseClassName(int A_0, ibq42d A_1) {
+			acq.SetFullName(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old account reference.
 		/// </summary>
-		public void b(int A_0, ibq42d A_1)  {
-			acq.f(A_0, ibq42d.a("AccountRef"), A_1);
+		public void SetExpenseAccountId(int A_0, ibq42d A_1)  {
+			acq.SetListId(A_0, ibq42d.a("AccountRef"), A_1);
 		}
 
 		/// <summary>
 		/// Sets  the old customer reference.
 		/// </summary>
-		public void d(int A_0, ibq42d A_1)  {
-			acq.f(A_0, ibq42d.a("CustomerRef"), A_1);
+		public void SetExpenseCustomerId(int A_0, ibq42d A_1)  {
+			acq.SetListId(A_0, ibq42d.a("CustomerRef"), A_1);
 		}
 
 		/// <summary>
@@ -264,8 +264,8 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index.</param>
 		/// <param name="A_1">The value.</param>
-		public void a(int A_0, ibq42d A_1) {
-			acq.f(A_0, ibq42d.a("ClassRef"), A_1);
+		public void SetExpenseClassId(int A_0, ibq42d A_1) {
+			acq.SetListId(A_0, ibq42d.a("ClassRef"), A_1);
 		}
 
 		/// <summary>
@@ -273,14 +273,14 @@ namespace nsoftware.core {
 		/// </summary>
 		/// <param name="A_0">The index of the line.</param>
 		/// <param name="A_1">The billable status.</param>
-		public void e(int A_0, ibq42d A_1) {
-			acq.a(A_0, ibq42d.a("BillableStatus"), A_1);
+		public void SetExpenseBillableStatus(int A_0, ibq42d A_1) {
+			acq.SetText(A_0, ibq42d.a("BillableStatus"), A_1);
 		}
 
 		// Sets the value of the field A_1 in the list named by A_0
 		internal override void dg(ibq42d A_0, ibq42d A_1, ibq42d A_2, int A_3)  {
 			if (A_0.c("Expenses"))  {
-				acq.e(A_3, A_1, A_2);
+				acq.WriteConfig(A_3, A_1, A_2);
 			}
 			else  {
 				base.dg(A_0, A_1, A_2, A_3);
@@ -292,10 +292,10 @@ namespace nsoftware.core {
 			ibq42d result;
 			if (A_0.c("Expenses"))  {
 				try  {
-					result = acq.a(A_2, A_1);
+					result = acq.ReadConfigByName(A_2, A_1);
 				}
 				catch (ibq42cx)  {
-					result = acq.c(A_2, A_1);
+					result = acq.ReadConfigByTag(A_2, A_1);
 				}
 			}
 			else  {

@@ -67,125 +67,125 @@ namespace nsoftware.core
  			base.cu(version);
  		}
 
-    		public ibq42d c(){
-    			return txnId.a();
+    		public ibq42d GetRefId(){
+    			return txnId.GetText();
     		}
-    		public ibq42d l(){
-    			return account.b();
+    		public ibq42d GetAccountName(){
+    			return account.GetFullName();
     		}
-    		public ibq42d g(){
-    			return account.c();
+    		public ibq42d GetAccountId(){
+    			return account.GetListId();
     		}
-    		public ibq42d b(){
-    			return classRef.c();
+    		public ibq42d GetClassId(){
+    			return classRef.GetListId();
     		}
-    		public ibq42d i(){
-    			return classRef.b();
+    		public ibq42d GetClassName(){
+    			return classRef.GetFullName();
     		}
-    		public ibq42d k(){
-    			return customer.b();
+    		public ibq42d GetCustomerName(){
+    			return customer.GetFullName();
     		}
-    		public ibq42d h(){
-    			return customer.c();
+    		public ibq42d GetCustomerId(){
+    			return customer.GetListId();
     		}
-    		public ibq42d j(){
-    			return memo.a();
+    		public ibq42d GetMemo(){
+    			return memo.GetText();
     		}
-    		public ibq42d f(){
-    			return refNumber.a();
+    		public ibq42d GetRefNumber(){
+    			return refNumber.GetText();
     		}
-    		public ibq42d e(){
-    			return txnDate.a();
+    		public ibq42d GetTransactionDate(){
+    			return txnDate.GetText();
     		}
-    		public void a(ibq42d value){
-    			account.a(value);
+    		public void SetAccountName(ibq42d value){
+    			account.SetFullName(value);
     		}
-    		public void i(ibq42d value){
-    			account.b(value);
+    		public void SetAccountId(ibq42d value){
+    			account.SetListId(value);
     		}
-    		public void f(ibq42d value){
-    			classRef.b(value);
+    		public void SetClassId(ibq42d value){
+    			classRef.SetListId(value);
     		}
-    		public void g(ibq42d value){
-    			classRef.a(value);
+    		public void SetClassName(ibq42d value){
+    			classRef.SetFullName(value);
     		}
-    		public void j(ibq42d value){
-    			customer.a(value);
+    		public void SetCustomerName(ibq42d value){
+    			customer.SetFullName(value);
     		}
-    		public void c(ibq42d value){
-    			customer.b(value);
+    		public void SetCustomerId(ibq42d value){
+    			customer.SetListId(value);
     		}
-    		public void d(ibq42d value){
-    			refNumber.b(value);
+    		public void SetRefNumber(ibq42d value){
+    			refNumber.SetText(value);
     		}
-    		public void h(ibq42d value){
-    			txnDate.b(value);
+    		public void SetTransactionDate(ibq42d value){
+    			txnDate.SetText(value);
     		}
-    		public void b(ibq42d value){
-    			memo.b(value);
+    		public void SetMemo(ibq42d value){
+    			memo.SetText(value);
     		}
 
-		public void f(int count){
-			adjustments.a(count);
+		public void SetAdjustmentCount(int count){
+			adjustments.SetRowCount(count);
 		}
-		public void b(int index, ibq42d value){
-			adjustments.f(index, ibq42d.a("ItemRef"), value);
+		public void SetAdjustmentItemId(int index, ibq42d value){
+			adjustments.SetListId(index, ibq42d.a("ItemRef"), value);
 		}
-		public void a(int index, ibq42d value){
-			adjustments.d(index, ibq42d.a("ItemRef"), value);
+		public void SetAdjustmentItemName(int index, ibq42d value){
+			adjustments.SetFullName(index, ibq42d.a("ItemRef"), value);
 		}
-		public int d(){
-			return adjustments.p();
+		public int GetAdjustmentCount(){
+			return adjustments.GetRowCount();
 		}
-		public ibq42d a(int index){
-			return adjustments.b(index, ibq42d.a("ItemRef"));
+		public ibq42d GetAdjustmentItemId(int index){
+			return adjustments.GetListId(index, ibq42d.a("ItemRef"));
 		}
-		public ibq42d b(int index){
-			return adjustments.h(index, ibq42d.a("ItemRef"));
+		public ibq42d GetAdjustmentItemName(int index){
+			return adjustments.GetFullName(index, ibq42d.a("ItemRef"));
 		}
-		public int g(int index){
-			return adjustments.i(index, ibq42d.a("QuantityDifference"));
+		public int GetAdjustmentQuantityDifference(int index){
+			return adjustments.GetNumber(index, ibq42d.a("QuantityDifference"));
 		}
-		public int d(int index){
-			return adjustments.d(index, ibq42d.a("ValueDifference"));
+		public int GetAdjustmentValueDifference(int index){
+			return adjustments.GetCents(index, ibq42d.a("ValueDifference"));
 		}
-		public int e(int index){
-			if(adjustments.e(index, ibq42d.a("NewQuantity")).b()==0){
+		public int GetAdjustmentNewQuantity(int index){
+			if(adjustments.GetText(index, ibq42d.a("NewQuantity")).b()==0){
 				return -1;
 			} else {
-				return adjustments.i(index, ibq42d.a("NewQuantity"));
+				return adjustments.GetNumber(index, ibq42d.a("NewQuantity"));
 			}
 		}
-		public int c(int index){
-			if(adjustments.e(index, ibq42d.a("NewValue")).b()==0){
+		public int GetAdjustmentNewValue(int index){
+			if(adjustments.GetText(index, ibq42d.a("NewValue")).b()==0){
 				return -1;
 			} else {
-				return adjustments.d(index, ibq42d.a("NewValue"));
+				return adjustments.GetCents(index, ibq42d.a("NewValue"));
 			}
 		}
-		public void a(int index, int value){
-			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+		public void SetAdjustmentNewQuantity(int index, int value){
+			adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
-				adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
 			} else {
-				adjustments.a(index, ibq42d.a("NewQuantity"), value);
+				adjustments.SetNumber(index, ibq42d.a("NewQuantity"), value);
 			}
 		}
-		public void c(int index, int value){
-			adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+		public void SetAdjustmentNewValue(int index, int value){
+			adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			if(value==-1){
-				adjustments.a(index, ibq42d.a("NewValue"),ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("NewValue"),ibq42d.a(""));
 			} else {
-				adjustments.b(index, ibq42d.a("NewValue"), value);
+				adjustments.SetCents(index, ibq42d.a("NewValue"), value);
 			}
 		}
-		public void b(int index, int value){
-			adjustments.a(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
-			adjustments.a(index, ibq42d.a("NewValue"), ibq42d.a(""));
+		public void SetAdjustmentQuantityDifference(int index, int value){
+			adjustments.SetText(index, ibq42d.a("NewQuantity"), ibq42d.a(""));
+			adjustments.SetText(index, ibq42d.a("NewValue"), ibq42d.a(""));
 			if(value==0){
-				adjustments.a(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
+				adjustments.SetText(index, ibq42d.a("QuantityDifference"), ibq42d.a(""));
 			} else {
-				adjustments.a(index, ibq42d.a("QuantityDifference"), value);
+				adjustments.SetNumber(index, ibq42d.a("QuantityDifference"), value);
 			}
 		}
 
@@ -203,21 +203,21 @@ namespace nsoftware.core
 		{
 			if(property.a(ibq42d.a("ItemsAggregate"))){
 				if(property.a()){
-					return adjustments.g();
+					return adjustments.GetItemsAggregate();
 				} else {
-					adjustments.b(property.b());
+					adjustments.SetItemsAggregate(property.b());
 				}
 			} else if(property.a(ibq42d.a("Adjustments.QuantityDifference"))){
 				if(property.a()){
-					return adjustments.c(property.e(),ibq42d.a("QuantityDifference"));
+					return adjustments.ReadConfigByTag(property.e(),ibq42d.a("QuantityDifference"));
 				} else {
-					adjustments.b(property.e(), ibq42d.a("QuantityDifference"), property.b());
+					adjustments.SetListIdOrText(property.e(), ibq42d.a("QuantityDifference"), property.b());
 				}
 			} else if(property.a(ibq42d.a("Adjustments.NewQuantity"))){
 				if(property.a()){
-					return adjustments.c(property.e(),ibq42d.a("NewQuantity"));
+					return adjustments.ReadConfigByTag(property.e(),ibq42d.a("NewQuantity"));
 				} else {
-					adjustments.b(property.e(), ibq42d.a("NewQuantity"), property.b());
+					adjustments.SetListIdOrText(property.e(), ibq42d.a("NewQuantity"), property.b());
 				}
 			} else{
 				return base.dw(property);

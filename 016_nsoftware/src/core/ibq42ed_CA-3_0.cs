@@ -134,8 +134,8 @@ namespace nsoftware.core
       av.q(ibq42d.a("CustomerTaxCodeRef"));
       aw = new ibq42bf(this, 0, ibq42d.a("SalesTaxPercentage"), ibq42d.a("SalesTaxPercentage"), 2, 2, 2);
       aw.q(ibq42d.a("EXCLUDE"));
-      ((ibq42b0)ace).c(ibq42d.a("EstimateLine"));
-      ((ibq42b0)ace).d(ibq42d.a("EstimateLineGroup"));
+      ((ibq42b0)ace).SetLineElementName(ibq42d.a("EstimateLine"));
+      ((ibq42b0)ace).SetGroupLineElementName(ibq42d.a("EstimateLineGroup"));
       ((ibq42a7)this).k[IdIndex] = af;
       ((ibq42a7)this).k[TimeCreatedIndex] = ah;
       ((ibq42a7)this).k[TimeModifiedIndex] = ai;
@@ -188,228 +188,228 @@ namespace nsoftware.core
 
     public ibq42d d()
     {
-      ibq42d result = aj.a();
+      ibq42d result = aj.GetText();
       return result;
     }
 
     public ibq42d e()
     {
-      ibq42d result = af.a();
+      ibq42d result = af.GetText();
       return result;
     }
 
     public ibq42d z()
     {
-      ibq42d result = ak.b();
+      ibq42d result = ak.GetFullName();
       return result;
     }
 
     public ibq42d s()
     {
-      ibq42d result = ak.c();
+      ibq42d result = ak.GetListId();
       return result;
     }
 
     public ibq42d n()
     {
-      ibq42d result = al.a();
+      ibq42d result = al.GetText();
       return result;
     }
 
     public ibq42d f()
     {
-      ibq42d result = am.a();
+      ibq42d result = am.GetText();
       return result;
     }
 
     public ibq42d b()
     {
-      ibq42d result = an.a();
+      ibq42d result = an.GetText();
       return result;
     }
 
     public ibq42d k()
     {
-      ibq42d result = ao.c();
+      ibq42d result = ao.GetAggregate();
       return result;
     }
 
     public int m()
     {
-      int result = ap.a();
+      int result = ap.GetCents();
       return result;
     }
 
     public ibq42d w()
     {
-      ibq42d result = aq.b();
+      ibq42d result = aq.GetFullName();
       return result;
     }
 
     public ibq42d c()
     {
-      ibq42d result = aq.c();
+      ibq42d result = aq.GetListId();
       return result;
     }
 
     public int g()
     {
-      int result = ar.a();
+      int result = ar.GetCents();
       return result;
     }
 
     public ibq42d r()
     {
-      ibq42d result = @as.a();
+      ibq42d result = @as.GetText();
       return result;
     }
 
     public ibq42d t()
     {
-      ibq42d result = at.b();
+      ibq42d result = at.GetFullName();
       return result;
     }
 
     public ibq42d q()
     {
-      ibq42d result = at.c();
+      ibq42d result = at.GetListId();
       return result;
     }
 
     public ibq42d h()
     {
-      ibq42d result = au.b();
+      ibq42d result = au.GetFullName();
       return result;
     }
 
     public ibq42d l()
     {
-      ibq42d result = au.c();
+      ibq42d result = au.GetListId();
       return result;
     }
 
     public ibq42d j()
     {
-      ibq42d result = az.a();
+      ibq42d result = az.GetText();
       return result;
     }
 
     public ibq42d i()
     {
-      ibq42d result = a0.c();
+      ibq42d result = a0.GetListId();
       return result;
     }
 
     public ibq42d o()
     {
-      ibq42d result = a0.b();
+      ibq42d result = a0.GetFullName();
       return result;
     }
 
     public int p()
     {
-      int result = a1.a();
+      int result = a1.GetCents();
       return result;
     }
 
     public void o(ibq42d value)
     {
-      af.bp(value);
+      af.SetTextUnmarked(value);
     }
 
     public void r(ibq42d value)
     {
-      aj.bp(value);
+      aj.SetTextUnmarked(value);
     }
 
     public void q(ibq42d value)
     {
-      ak.a(value);
+      ak.SetFullName(value);
     }
 
     public void f(ibq42d value)
     {
-      ak.b(value);
+      ak.SetListId(value);
     }
 
     public void b(ibq42d value)
     {
-      al.b(value);
+      al.SetText(value);
     }
 
     public void s(ibq42d value)
     {
-      am.b(value);
+      am.SetText(value);
     }
 
     public void h(ibq42d value)
     {
-      an.b(value);
+      an.SetText(value);
     }
 
     public void k(ibq42d value)
     {
-      ao.j(value);
+      ao.SetAggregate(value);
     }
 
     public void a(int value)
     {
-      ap.a(value);
+      ap.SetCents(value);
     }
 
     public void j(ibq42d value)
     {
-      aq.a(value);
+      aq.SetFullName(value);
     }
 
     public void m(ibq42d value)
     {
-      aq.b(value);
+      aq.SetListId(value);
     }
 
     public void b(int value)
     {
-      ar.a(value);
+      ar.SetCents(value);
     }
 
     public void n(ibq42d value)
     {
-      @as.b(value);
+      @as.SetText(value);
     }
 
     public void i(ibq42d value)
     {
-      at.a(value);
+      at.SetFullName(value);
     }
 
     public void p(ibq42d value)
     {
-      at.b(value);
+      at.SetListId(value);
     }
 
     public void c(ibq42d value)
     {
-      au.a(value);
+      au.SetFullName(value);
     }
 
     public void a(ibq42d value)
     {
-      au.b(value);
+      au.SetListId(value);
     }
 
     public void g(ibq42d value)
     {
-      az.b(value);
+      az.SetText(value);
     }
 
     public void d(ibq42d value)
     {
-      a0.b(value);
+      a0.SetListId(value);
     }
 
     public void l(ibq42d value)
     {
-      a0.a(value);
+      a0.SetFullName(value);
     }
 
     protected internal override ibq42d dw(ibq42bg query)

@@ -102,8 +102,8 @@ namespace nsoftware.core
       ((ibq42a7)this).k[OtherIndex] = az;
       ((ibq42a7)this).k[IsToBeEmailedIndex] = a0;
       acg.r(ibq42d.a("3.0"));
-      ((ibq42ct)ace).c(ibq42d.a("InvoiceLine"));
-      ((ibq42ct)ace).d(ibq42d.a("InvoiceLineGroup"));
+      ((ibq42ct)ace).SetLineElementName(ibq42d.a("InvoiceLine"));
+      ((ibq42ct)ace).SetGroupLineElementName(ibq42d.a("InvoiceLineGroup"));
       ((ibq42ct)ace).a = true;
       ((ibq42a7)this).k[Field0Index] = ady;
       ((ibq42a7)this).k[Field1Index] = aea;
@@ -165,31 +165,31 @@ namespace nsoftware.core
       }
     }
 
-    public int e()
+    public int GetAppliedAmount()
     {
-      int result = @as.a();
+      int result = @as.GetCents();
       return result;
     }
 
-    public int b()
+    public int GetBalanceRemaining()
     {
-      int result = at.a();
+      int result = at.GetCents();
       return result;
     }
 
-    public bool d()
+    public bool GetIsFinanceCharge()
     {
-      bool result = au.a();
+      bool result = au.GetFlag();
       return result;
     }
 
-    public bool c()
+    public bool GetIsPaid()
     {
-      bool result = ax.a();
+      bool result = ax.GetFlag();
       return result;
     }
 
-    public void a(bool value)
+    public void SetIsFinanceCharge(bool value)
     {
       au.b(value);
     }
@@ -233,7 +233,7 @@ namespace nsoftware.core
 
     internal override bool ds()
     {
-      bool result = p() > 0;
+      bool result = GetRowCount() > 0;
       return result;
     }
   }
@@ -242,8 +242,8 @@ namespace nsoftware.core
   {
     internal ibq42d0(object parent, ibq42d name, ibq42d tagName, int option1, int option2, int option3) : base(parent, name, tagName, option1, option2, option3)
     {
-      a(ibq42br.aa, ibq42d.a("FullName"), ibq42d.a("FullName"), 1, 1, 2, 0);
-      a(ibq42br.aa, ibq42d.a("Id"), ibq42d.a("ListID"), 1, 1, 2, 0);
+      AddColumn(ibq42br.aa, ibq42d.a("FullName"), ibq42d.a("FullName"), 1, 1, 2, 0);
+      AddColumn(ibq42br.aa, ibq42d.a("Id"), ibq42d.a("ListID"), 1, 1, 2, 0);
     }
 
     protected internal override ibq42d c4()
@@ -278,7 +278,7 @@ namespace nsoftware.core
 
     internal override bool ds()
     {
-      bool result = p() > 0 && (k(0, ibq42d.a("FullName")) || k(0, ibq42d.a("ListID")));
+      bool result = GetRowCount() > 0 && (HasValue(0, ibq42d.a("FullName")) || HasValue(0, ibq42d.a("ListID")));
       return result;
     }
   }

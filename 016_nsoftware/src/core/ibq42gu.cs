@@ -23,51 +23,51 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>ARAccountName.</summary>
-		public ibq42d i() {
-			return aes.b();
+		public ibq42d GetARAccountName() {
+			return aes.GetFullName();
 		}
-		public void a(ibq42d value) {
-			aes.a(value);
+		public void SetARAccountName(ibq42d value) {
+			aes.SetFullName(value);
 		}
 
 		/// <summary>ARAccountId.</summary>
-		public ibq42d k() {
-			return aes.c();
+		public ibq42d GetARAccountId() {
+			return aes.GetListId();
 		}
-		public void d(ibq42d value) {
-			aes.b(value);
+		public void SetARAccountId(ibq42d value) {
+			aes.SetListId(value);
 		}
 
 		/// <summary>PONumber.</summary>
-		public ibq42d f() {
-			return aet.a();
+		public ibq42d GetPONumber() {
+			return aet.GetText();
 		}
-		public void b(ibq42d value) {
-			aet.b(value);
+		public void SetPONumber(ibq42d value) {
+			aet.SetText(value);
 		}
 
 		/// <summary>TermsName.</summary>
-		public ibq42d g() {
-			return aeu.b();
+		public ibq42d GetTermsName() {
+			return aeu.GetFullName();
 		}
-		public void c(ibq42d value) {
-			aeu.a(value);
+		public void SetTermsName(ibq42d value) {
+			aeu.SetFullName(value);
 		}
 
 		/// <summary>TermsId.</summary>
-		public ibq42d h() {
-			return aeu.c();
+		public ibq42d GetTermsId() {
+			return aeu.GetListId();
 		}
-		public void f(ibq42d value) {
-			aeu.b(value);
+		public void SetTermsId(ibq42d value) {
+			aeu.SetListId(value);
 		}
 
 		/// <summary>IsPending.</summary>
-		public bool j() {
-			return aev.a();
+		public bool GetIsPending() {
+			return aev.GetFlag();
 		}
-		public void b(bool value) {
-			aev.a(value);
+		public void SetIsPending(bool value) {
+			aev.SetFlag(value);
 		}
 	}
 }

@@ -22,12 +22,12 @@ namespace nsoftware.core {
 			this.maxLength = maxLength;
 		}
 
-		internal ibq42d a() {
+		internal ibq42d GetText() {
 			return value;
 		}
 
 		/// <summary>Sets the value as the caller gives it; too long a value is refused when lengths are enforced.</summary>
-		internal void b(ibq42d text) {
+		internal void SetText(ibq42d text) {
 			if (maxLength > 0 && aa() && text.b() > maxLength) {
 				throw new ibq42cx(101, ibq42d.a(ibq42d.a(ibq42d.a("String too long: "), aj()), ibq42d.a(" allows " + maxLength + " characters.")));
 			}
@@ -35,7 +35,7 @@ namespace nsoftware.core {
 			value = text;
 		}
 
-		internal void bp(ibq42d text) {
+		internal void SetTextUnmarked(ibq42d text) {
 			value = text;
 		}
 
@@ -77,22 +77,22 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Sets the referenced full name.</summary>
-		internal void a(ibq42d value) {
+		internal void SetFullName(ibq42d value) {
 			d(true);
 			name = value;
 		}
 
 		/// <summary>Sets the referenced list id.</summary>
-		internal void b(ibq42d value) {
+		internal void SetListId(ibq42d value) {
 			d(true);
 			id = value;
 		}
 
-		internal ibq42d b() {
+		internal ibq42d GetFullName() {
 			return name;
 		}
 
-		internal ibq42d c() {
+		internal ibq42d GetListId() {
 			return id;
 		}
 
@@ -134,11 +134,11 @@ namespace nsoftware.core {
 			cents = initial;
 		}
 
-		internal int a() {
+		internal int GetCents() {
 			return cents;
 		}
 
-		internal void a(int value) {
+		internal void SetCents(int value) {
 			d(true);
 			cents = value;
 		}
@@ -148,7 +148,7 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>Sets the amount in cents without marking the field changed.</summary>
-		internal void b(int value) {
+		internal void SetCentsUnmarked(int value) {
 			cents = value;
 		}
 
@@ -184,17 +184,17 @@ namespace nsoftware.core {
 			value = initial;
 		}
 
-		internal bool a() {
+		internal bool GetFlag() {
 			return value;
 		}
 
-		internal void a(bool newValue) {
+		internal void SetFlag(bool newValue) {
 			d(true);
 			value = newValue;
 		}
 
 		internal void b(bool newValue) {
-			a(newValue);
+			SetFlag(newValue);
 		}
 
 		internal override void dq(ibq42d text) {
@@ -233,11 +233,11 @@ namespace nsoftware.core {
 			value = initial;
 		}
 
-		internal int b() {
+		internal int GetNumber() {
 			return value;
 		}
 
-		internal void a(int newValue) {
+		internal void SetNumber(int newValue) {
 			d(true);
 			value = newValue;
 		}
@@ -271,7 +271,7 @@ namespace nsoftware.core {
 		}
 
 		internal void cb(int number) {
-			a(number);
+			SetNumber(number);
 		}
 
 		/// <summary>Names the value an enumerated number stands for.</summary>
@@ -303,21 +303,21 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>The address as its aggregate of elements (Addr1 ... Country).</summary>
-		internal ibq42d c() {
+		internal ibq42d GetAggregate() {
 			return aggregate;
 		}
 
-		internal void j(ibq42d value) {
+		internal void SetAggregate(ibq42d value) {
 			d(true);
 			aggregate = value;
 		}
 
 		internal void b(ibq42d value) {
-			j(value);
+			SetAggregate(value);
 		}
 
 		/// <summary>A full US address: City, State and PostalCode all given.</summary>
-		internal bool k() {
+		internal bool HasCityStateAndPostalCode() {
 			XmlElement address = ibq42a8.Parse(ac(), aggregate);
 			foreach (string part in new string[] { "City", "State", "PostalCode" }) {
 				if (address[part] == null || address[part].InnerText.Trim().Length == 0) {
@@ -340,11 +340,11 @@ namespace nsoftware.core {
 		}
 
 		/// <summary>A restricted address (an employee's) has no Country or Note; without line 3 allowed it also has no Addr3 to Addr5.</summary>
-		internal void c(bool value) {
+		internal void SetRestricted(bool value) {
 			restricted = value;
 		}
 
-		internal void a(bool value) {
+		internal void SetLine3Allowed(bool value) {
 			line3Allowed = value;
 		}
 
