@@ -14,12 +14,12 @@ namespace NamedPipes {
     protected internal object SyncRoot;
     protected internal bool Disposed;
     // error recorded for the waiting call to throw
-    protected internal MailException _EgB;
+    protected internal MailException PendingError;
     // the timeout (Timeout property) and its unit in milliseconds
     protected internal int TimeoutValue;
     protected internal int TimeoutMultiplier = 1000;
     // options of a listening server: whether a pipe instance is armed, and the connection limit (0: none)
-    protected internal ListenOptions _N0b = new ListenOptions();
+    protected internal ListenOptions ListenSettings = new ListenOptions();
     private long startTicks;
     private CancellationToken cancellationToken = CancellationToken.None;
     private string charset = "";
@@ -30,9 +30,9 @@ namespace NamedPipes {
       SyncRoot = syncRoot ?? new object();
     }
 
-    protected internal object _LVb { get { return SyncRoot; } }
+    protected internal object SyncLock { get { return SyncRoot; } }
     protected internal bool IsDisposed { get { return Disposed; } }
-    protected internal bool _oMb { get { return Disposed; } }
+    protected internal bool AlreadyDisposed { get { return Disposed; } }
 
     public object GetSyncRoot() { return SyncRoot; }
     public void SetSyncRoot(object a) { SyncRoot = a; }
@@ -43,11 +43,11 @@ namespace NamedPipes {
 
     public int GetTimeout() { return TimeoutValue; }
     public void SetTimeout(int a) { TimeoutValue = a; }
-    public void _M2b(int a) { SetTimeout(a); }
+    public void SetTimeoutValue(int a) { SetTimeout(a); }
 
     public string GetCharset() { return charset; }
     public string GetCodePage() { return charset; }
-    public string _vdB() { return charset; }
+    public string GetTextCharset() { return charset; }
     protected internal Encoding TextEncoder { get { return StringHelper.GetEncoding(charset); } }
     public string GetCulture() { return culture; }
     public string GetUICulture() { return uiCulture; }
@@ -55,25 +55,25 @@ namespace NamedPipes {
     public string GetUICultureName() { return uiCulture; }
 
     // length of a string, 0 for null
-    public int _pLA(string a) { return a == null ? 0 : a.Length; }
+    public int LengthOf(string a) { return a == null ? 0 : a.Length; }
 
     public void SetCancellationToken(CancellationToken a) { cancellationToken = a; }
     // records an error (e.g. from an event handler) for the waiting call to throw
-    public void ReportError(MailException e) { _EgB = e; }
+    public void ReportError(MailException e) { PendingError = e; }
 
     // restarts the timeout of an operation and drops an old error
-    internal void _WZb() {
+    internal void RestartTimeout() {
       lock (SyncRoot) {
         startTicks = TimeoutValue == 0 ? 0L : DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
-        _EgB = null;
+        PendingError = null;
       }
     }
 
     // Throws the recorded error once, or the cancellation of the current call.
     private void ThrowPending() {
-      MailException e = _EgB;
+      MailException e = PendingError;
       if (e != null) {
-        _EgB = null;
+        PendingError = null;
         throw e;
       }
       if (cancellationToken.IsCancellationRequested) {
@@ -96,7 +96,7 @@ namespace NamedPipes {
     public Task DoEventsAsync() { return WaitAsync(50); }
 
     // Waits toward the deadline of the running operation (100 ms slices when none runs).
-    public Task _6kB() {
+    public Task WaitRemainingAsync() {
       long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
       return WaitAsync(startTicks == 0L ? 100 : (int)(startTicks + (long)TimeoutValue * TimeoutMultiplier - now));
     }
@@ -104,7 +104,7 @@ namespace NamedPipes {
     // Interrupt: a waiting call ends with error 114.
     private Task InterruptAsync() {
       lock (SyncRoot) {
-        _EgB = new MailException(114, "Interrupted.");
+        PendingError = new MailException(114, "Interrupted.");
       }
       return Task.CompletedTask;
     }
@@ -162,8 +162,8 @@ namespace NamedPipes {
   }
 
   internal class ListenOptions {
-    public bool _AlB = true;
-    public int _ej;
+    public bool ArmPipeInstance = true;
+    public int MaxConnections;
   }
 
   // Setting the server queries once it listens. Its text is not in the code, so it stays unset and no

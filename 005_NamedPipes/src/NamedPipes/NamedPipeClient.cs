@@ -20,7 +20,7 @@ namespace NamedPipes
       {
         _eventSink = (IErrorEvents)a;
       }
-      _M2b(60);
+      SetTimeoutValue(60);
       SetChannelCount(1);
     }
     /// <summary>
@@ -37,8 +37,8 @@ namespace NamedPipes
     }
     public override void Dispose(bool a)
     {
-      // The handle is closed only when disposing and _oMb is false.
-      if (a && !_oMb)
+      // The handle is closed only when disposing and AlreadyDisposed is false.
+      if (a && !AlreadyDisposed)
       {
         ClosePipeHandle();
       }
@@ -152,23 +152,23 @@ namespace NamedPipes
     }
     public override async Task OnDisconnectingAsync()
     {
-      await _6kB();
+      await WaitRemainingAsync();
       ResetChannels();
-      await _6kB();
+      await WaitRemainingAsync();
       OnDisconnected2();
     }
     public override async Task DisconnectAsync()
     {
-      await _6kB();
+      await WaitRemainingAsync();
       ResetChannels();
-      await _6kB();
+      await WaitRemainingAsync();
       OnDisconnected2();
       await base.DisconnectAsync();
     }
     public async Task ApplySettingsAsync(Packet a)
     {
       ReceiveSink = a;
-      await _6kB();
+      await WaitRemainingAsync();
     }
     public async Task SendSettingsAsync(Packet a)
     {
@@ -185,28 +185,28 @@ namespace NamedPipes
       _pendingLine = null;
       _lineBuilder.ResetBuffer();
       SetEnabled(true);
-      // Polls until a full line arrives; if the connection drops, the stored _EgB is thrown when
+      // Polls until a full line arrives; if the connection drops, the stored PendingError is thrown when
       // set, otherwise error 405.
       while (_pendingLine == null)
       {
         if (!IsConnected())
         {
-          if (_EgB == null)
+          if (PendingError == null)
           {
             throw new MailException(405, "Connection closed.");
           }
           else
           {
-            throw _EgB;
+            throw PendingError;
           }
         }
-        await _6kB();
+        await WaitRemainingAsync();
       }
       return _pendingLine;
     }
     public async Task SendTextAsync(string a)
     {
-      await SendAsync(ByteHelper._uAB(a, _vdB()));
+      await SendAsync(ByteHelper._uAB(a, GetTextCharset()));
     }
     public async Task SendBytesAsync(byte[] a)
     {
@@ -220,7 +220,7 @@ namespace NamedPipes
     {
       // Closing the handle and clearing Connected share one lock, and the event is raised after
       // the lock is released.
-      lock (_LVb)
+      lock (SyncLock)
       {
         ClosePipeHandle();
         Connected = false;
@@ -229,7 +229,7 @@ namespace NamedPipes
     }
     private void ClosePipeHandle()
     {
-      lock (_LVb)
+      lock (SyncLock)
       {
         NamedPipeChannel.CloseHandle(PipeHandle);
         PipeHandle = IntPtr.Zero;

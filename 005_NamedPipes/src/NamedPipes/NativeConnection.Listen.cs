@@ -101,7 +101,7 @@ namespace NamedPipes {
 
     // Lets the waits of the closing connection run out.
     private Task StopAsync() {
-      return _6kB();
+      return WaitRemainingAsync();
     }
   }
 }

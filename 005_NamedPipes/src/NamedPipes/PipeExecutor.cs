@@ -68,7 +68,7 @@ namespace NamedPipes
 		public override void Dispose(bool disposing)
 		{
 			// Close is started only on an explicit dispose, and only once.
-			if (disposing && !_oMb)
+			if (disposing && !AlreadyDisposed)
 			{
 				TaskTracker._wXb(CloseAsync());
 			}
@@ -213,7 +213,7 @@ namespace NamedPipes
 		//------------------------------------------------------------------------------------------
 		public async Task SendCommandAsync(string command)
 		{
-			await this.WriteBytesAsync(StringHelper._uAB(command, this._vdB()));
+			await this.WriteBytesAsync(StringHelper._uAB(command, this.GetTextCharset()));
 		}
 
 		//------------------------------------------------------------------------------------------
@@ -228,7 +228,7 @@ namespace NamedPipes
 			ProcessExitHandler exitHandler = new ProcessExitHandler();
 			exitHandler.owner = this;
 
-			this._WZb();
+			this.RestartTimeout();
 			// A buffer size of zero selects the default of 64 KB (65536 bytes) for each pipe.
 			int inBufferSize = this.GetInBufferSize() == 0 ? 64 * 1024 : this.GetInBufferSize();
 			int outBufferSize = this.GetOutBufferSize() == 0 ? 64 * 1024 : this.GetOutBufferSize();
@@ -307,15 +307,15 @@ namespace NamedPipes
 				string commandLine = _executable;
 
 				// Arguments are appended after a single space only when they are not empty.
-				if ((this._pLA(_arguments)) > 0)
+				if ((this.LengthOf(_arguments)) > 0)
 				{
 					commandLine += " " + _arguments;
 				}
 
 				// A blank executable yields a null application name, so CreateProcess takes the
 				// program from the command line instead.
-				string applicationName = (this._pLA(_executable)) == 0 ? null : _executable;
-				string currentDirectory = (this._pLA(_workingDirectory)) == 0 ? null : _workingDirectory;
+				string applicationName = (this.LengthOf(_executable)) == 0 ? null : _executable;
+				string currentDirectory = (this.LengthOf(_workingDirectory)) == 0 ? null : _workingDirectory;
 
 				// Handle inheritance is set to true so the child receives the pipe ends passed in
 				// startupInfo.
@@ -458,10 +458,10 @@ namespace NamedPipes
 				if (!this.IsConnected()) {
 					// A stored error, when there is one, is rethrown in place of the generic
 					// "Connection closed." error.
-					throw (_EgB == null ? new MailException(405, "Connection closed.") : _EgB);
+					throw (PendingError == null ? new MailException(405, "Connection closed.") : PendingError);
 				}
 
-				await this._6kB();
+				await this.WaitRemainingAsync();
 			}
 			
 			return _response;
@@ -471,7 +471,7 @@ namespace NamedPipes
 		public async Task CloseAsync()
 		{
 			this.ResetChannels();
-			await this._6kB();
+			await this.WaitRemainingAsync();
 			this._Sg();
 			this.OnDisconnected2();
 		}
@@ -481,7 +481,7 @@ namespace NamedPipes
 		{
 			// The channels are shut down and disconnected before the base run begins.
 			this.ResetChannels();
-			await this._6kB();
+			await this.WaitRemainingAsync();
 			this._Sg();
 			this.OnDisconnected2();
 			await this.BaseRunAsync();

@@ -65,7 +65,7 @@ namespace NamedPipes
 		{
 			if (a)
 			{
-				if (!_oMb)
+				if (!AlreadyDisposed)
 				{
 					global::Configuration.TaskTracker._wXb(this.DisconnectAllAsync());
 				}
@@ -183,7 +183,7 @@ namespace NamedPipes
 
 				this._ApA("GroupName");
 
-				lock (_LVb)
+				lock (SyncLock)
 				{
 					// Any previous pending connection is disposed before a new one is made, so at
 					// most one unconnected pipe instance exists at a time.
@@ -195,7 +195,7 @@ namespace NamedPipes
 
 					try
 					{
-						if (_N0b._AlB)
+						if (ListenSettings.ArmPipeInstance)
 						{
 							this.CreatePendingConnection();
 						}
@@ -241,7 +241,7 @@ namespace NamedPipes
 			}
 
 
-			lock (_LVb)
+			lock (SyncLock)
 			{
 				if (this._pendingConnection != null)
 				{
@@ -256,7 +256,7 @@ namespace NamedPipes
 				// A limit of zero means unlimited; otherwise a new pending connection is created
 				// only while fewer than the limit are connected, e.g. limit 3 with 2 connected
 				// allows one more.
-				if (this._listening && (_N0b._ej == 0 || _N0b._ej > 0 && _N0b._ej > this._connections.Count))
+				if (this._listening && (ListenSettings.MaxConnections == 0 || ListenSettings.MaxConnections > 0 && ListenSettings.MaxConnections > this._connections.Count))
 				{
 					this.CreatePendingConnection();
 				}
@@ -280,7 +280,7 @@ namespace NamedPipes
 				this._listening = false;
 				await this.DisconnectAllAsync();
 
-				lock (_LVb)
+				lock (SyncLock)
 				{
 					if (this._pendingConnection != null)
 					{
@@ -327,7 +327,7 @@ namespace NamedPipes
 
 		public async Task SendMessageAsync(string a, string b)
 		{
-			await this.SendEncodedAsync(a, StringHelper._uAB(b, this._vdB()));
+			await this.SendEncodedAsync(a, StringHelper._uAB(b, this.GetTextCharset()));
 			return;
 		} //SendMessageAsync
 
@@ -377,7 +377,7 @@ namespace NamedPipes
 						}
 					}
 				}
-				await this._6kB();
+				await this.WaitRemainingAsync();
 			}
 		} //DisconnectAllAsync
 
@@ -392,7 +392,7 @@ namespace NamedPipes
 		private NativeConnection FindConnection(String a, bool b)
 		{
 			Object c = null;
-			lock (_LVb)
+			lock (SyncLock)
 			{
 				c = ThreadWaiter._Idc(this._connections, a);
 			}
@@ -472,13 +472,13 @@ namespace NamedPipes
 			// The pending connection is read under the lock and checked for null, since stop or
 			// restart may already have cleared it when a connect event arrives.
 			NativeConnection tempPending;
-			lock (this._LVb)
+			lock (this.SyncLock)
 			{
 				tempPending = this._pendingConnection;
 			}
 			if (tempPending != null && tempPending.GetName().Equals(a))
 			{
-				lock (this._LVb)
+				lock (this.SyncLock)
 				{
 					if (this._pendingConnection != null)
 					{
@@ -504,7 +504,7 @@ namespace NamedPipes
 			// A fresh GUID gives each pipe instance a unique id, which later serves as its key in
 			// _connections.
 			String tempConnectionID = Guid.NewGuid().ToString();
-			lock (this._LVb)
+			lock (this.SyncLock)
 			{
 				this._pendingConnection = new NativeConnection(this, tempConnectionID);
 				try
