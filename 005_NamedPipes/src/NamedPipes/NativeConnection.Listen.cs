@@ -10,7 +10,7 @@ namespace NamedPipes {
 
     // Creates the pipe instance and waits for a client with an overlapped ConnectNamedPipe;
     // OnCompletion runs when one connects.
-    public void _UWB() {
+    public void Listen() {
       lock (SyncRoot) {
         PipeHandle = CreateNamedPipe(BuildPipePath(), PipeAccessDuplex | (uint)FileAttributes.Overlapped, NoFlags, UnlimitedInstances,
           (uint)GetOutBufferSize(), (uint)GetInBufferSize(), 0u, IntPtr.Zero);
@@ -83,7 +83,7 @@ namespace NamedPipes {
     }
 
     // Stops the instance while it still waits for a client.
-    public void _kMB() {
+    public void StopListening() {
       ReleasePipe();
     }
 

@@ -247,7 +247,7 @@ namespace NamedPipes
 				{
 					try
 					{
-						this._pendingConnection._kMB();
+						this._pendingConnection.StopListening();
 					}
 					catch (MailException) { }
 					this._pendingConnection = null;
@@ -286,7 +286,7 @@ namespace NamedPipes
 					{
 						try
 						{
-							this._pendingConnection._kMB();
+							this._pendingConnection.StopListening();
 						}
 						catch (MailException) { }
 						this._pendingConnection = null;
@@ -509,7 +509,7 @@ namespace NamedPipes
 				this._pendingConnection = new NativeConnection(this, tempConnectionID);
 				try
 				{
-					this._pendingConnection._UWB();
+					this._pendingConnection.Listen();
 				}
 				catch (MailException ex) {
 					// A connect failure is reported as an error event rather than thrown, leaving
