@@ -8,7 +8,7 @@ namespace NamedPipes {
 		}
 
 		// Closes the process handle and the child ends of the three pipes.
-		private void _Sg() {
+		private void CloseChildHandles() {
 			lock (SyncRoot) {
 				IntPtr[] handles = { _processInfo.ProcessHandle, _processInfo.ThreadHandle, _stdinRead, _stdoutWrite, _stderrWrite };
 				foreach (IntPtr h in handles) {

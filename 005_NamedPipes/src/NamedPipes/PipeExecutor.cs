@@ -335,7 +335,7 @@ namespace NamedPipes
 					}
 
 					exitHandler.formatter = new ExitMessageFormatter();
-					exitHandler.formatter._Xj("Process '%s' with Id '%d' has exited.", applicationName, _processInfo.ProcessId);
+					exitHandler.formatter.FormatArgs("Process '%s' with Id '%d' has exited.", applicationName, _processInfo.ProcessId);
 
 					exitHandler.process.Exited += new EventHandler(exitHandler.OnProcessExited);
 				} catch (Exception e) { }
@@ -363,7 +363,7 @@ namespace NamedPipes
 			{
 				// The exit code is reported through the error event, together with the message
 				// formatted at start-up.
-				owner.FireError(process.ExitCode, formatter._YmB());
+				owner.FireError(process.ExitCode, formatter.GetText());
 			}
 		}
 
@@ -472,7 +472,7 @@ namespace NamedPipes
 		{
 			this.ResetChannels();
 			await this.WaitRemainingAsync();
-			this._Sg();
+			this.CloseChildHandles();
 			this.OnDisconnected2();
 		}
 
@@ -482,7 +482,7 @@ namespace NamedPipes
 			// The channels are shut down and disconnected before the base run begins.
 			this.ResetChannels();
 			await this.WaitRemainingAsync();
-			this._Sg();
+			this.CloseChildHandles();
 			this.OnDisconnected2();
 			await this.BaseRunAsync();
 		}
