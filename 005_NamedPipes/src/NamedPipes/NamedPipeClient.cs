@@ -27,7 +27,7 @@ namespace NamedPipes
     /// Turning line mode on first calls SetEnabled(false); turning it off leaves that setting
     /// alone.
     /// </summary>
-    public void SetEnabled2(bool a)
+    public void SetSingleLineMode(bool a)
     {
       if (a)
       {
@@ -212,7 +212,7 @@ namespace NamedPipes
     {
       await SendAsync(a);
     }
-    public async Task SendRangeAsync2(byte[] a, int b, int c)
+    public async Task SendBytesAsync(byte[] a, int b, int c)
     {
       await SendBufferAsync(a, b, c);
     }

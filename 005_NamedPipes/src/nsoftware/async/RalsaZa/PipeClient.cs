@@ -389,7 +389,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 				localObj.SetCancellationToken(cancellationToken);
 			// The offset and lenData arguments go unchanged to the inner client, which is where
 			// the range is checked.
-			await localObj.SendRangeAsync2( data, offset, lenData);
+			await localObj.SendBytesAsync( data, offset, lenData);
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
@@ -1147,9 +1147,9 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			}
 			set {
 				try {
-					// The setter forwards to SetEnabled2 and the getter reads IsLineMode. Both go
+					// The setter forwards to SetSingleLineMode and the getter reads IsLineMode. Both go
 					// to the inner client, which keeps the line-mode flag.
-					this.obj.SetEnabled2(value);
+					this.obj.SetSingleLineMode(value);
 				}
 				catch(NamedPipes.MailException ex) {
 					throw new RalsaZaException(ex, "PipeClient");
