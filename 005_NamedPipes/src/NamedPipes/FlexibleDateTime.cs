@@ -156,7 +156,7 @@ internal class FlexibleDateTime
   public string ToAsn1Time(bool bUTC)
   {
     if (bUTC) {
-      return StringHelper._1Q( ToUtc().Format("yyyyMMddHHmmssZ"), 2);
+      return StringHelper.SubstringFrom( ToUtc().Format("yyyyMMddHHmmssZ"), 2);
     }
     else {
       return ToUtc().Format("yyyyMMddHHmmssZ");
@@ -303,7 +303,7 @@ internal class FlexibleDateTime
     // A parenthesised comment, such as a trailing zone name, is cut out only when the closing
     // bracket follows the opening one.
     if (nIdx > -1 && j > nIdx) {
-      sHTTPDate = StringHelper._OeA(sHTTPDate, 0, nIdx) + StringHelper._1Q(sHTTPDate, j + 1);
+      sHTTPDate = StringHelper.SubstringRange(sHTTPDate, 0, nIdx) + StringHelper.SubstringFrom(sHTTPDate, j + 1);
     }
 
     FlexibleDateTime oDate = new FlexibleDateTime(DateTime.Parse(sHTTPDate));
@@ -394,7 +394,7 @@ internal class FlexibleDateTime
     if (sFormatString.EndsWith("zzz", StringComparison.Ordinal)) {
       // "zzz" is rewritten to the library's own "-XXxx" marker so the offset is cut off and
       // handled by hand, not by ParseExact.
-      sFormatString = StringHelper._OeA(sFormatString, 0, sFormatString.Length - 3) + "-XXxx";
+      sFormatString = StringHelper.SubstringRange(sFormatString, 0, sFormatString.Length - 3) + "-XXxx";
     }
 
     // Fix up the timezones
@@ -475,21 +475,21 @@ internal class FlexibleDateTime
   private string FormatWithZone(String sFormatString) {
     // Fix up the timezones
     if (sFormatString.EndsWith("zzz", StringComparison.Ordinal))
-      sFormatString = StringHelper._OeA(sFormatString, 0, sFormatString.Length - 3) + "-XXxx";
+      sFormatString = StringHelper.SubstringRange(sFormatString, 0, sFormatString.Length - 3) + "-XXxx";
 
     try {
       // Fix up the timezones
       DateTime value = ToDateTime();
       string sTz = "";      // TimeZone value defining offset from UTC/GMT
       if (sFormatString.EndsWith("-XXxx", StringComparison.Ordinal)) {
-        sFormatString = StringHelper._OeA(sFormatString, 0, (sFormatString.Length - 5));
+        sFormatString = StringHelper.SubstringRange(sFormatString, 0, (sFormatString.Length - 5));
         // The offset comes from this object's zone, not from the format, and is appended after the
         // formatted text without its colon.
         sTz           = GetOffsetString().Replace(":", "");
         value         = dateValue;
       }
       else if (sFormatString.EndsWith("-XX:xx", StringComparison.Ordinal)) {
-        sFormatString = StringHelper._OeA(sFormatString, 0, (sFormatString.Length - 6));
+        sFormatString = StringHelper.SubstringRange(sFormatString, 0, (sFormatString.Length - 6));
         sTz           = GetOffsetString();
         value         = dateValue;
       }

@@ -206,7 +206,7 @@ namespace NamedPipes
     }
     public async Task SendTextAsync(string a)
     {
-      await SendAsync(ByteHelper._uAB(a, GetTextCharset()));
+      await SendAsync(ByteHelper.EncodeText(a, GetTextCharset()));
     }
     public async Task SendBytesAsync(byte[] a)
     {

@@ -213,7 +213,7 @@ namespace NamedPipes
 		//------------------------------------------------------------------------------------------
 		public async Task SendCommandAsync(string command)
 		{
-			await this.WriteBytesAsync(StringHelper._uAB(command, this.GetTextCharset()));
+			await this.WriteBytesAsync(StringHelper.EncodeText(command, this.GetTextCharset()));
 		}
 
 		//------------------------------------------------------------------------------------------

@@ -80,7 +80,7 @@ namespace NamedPipes
 
 		public void SetDefaultData(byte[] a)
 		{
-			_defaultData = StringHelper._9m(a);
+			_defaultData = StringHelper.Copy(a);
 		} //SetDefaultData
 
 		public int GetBufferSize()
@@ -327,7 +327,7 @@ namespace NamedPipes
 
 		public async Task SendMessageAsync(string a, string b)
 		{
-			await this.SendEncodedAsync(a, StringHelper._uAB(b, this.GetTextCharset()));
+			await this.SendEncodedAsync(a, StringHelper.EncodeText(b, this.GetTextCharset()));
 			return;
 		} //SendMessageAsync
 
@@ -358,11 +358,11 @@ namespace NamedPipes
 
 			// The outer loop repeats until the count reaches zero, because connections can be
 			// added or removed while the awaited disconnects run.
-			while (ThreadWaiter._ej(this._connections) > 0)
+			while (ThreadWaiter.GetCount(this._connections) > 0)
 			{
 				// A clone is enumerated so that removing entries during a disconnect does not
 				// invalidate the enumerator.
-				IEnumerator enumerator = ThreadWaiter._05A(this._connections.Clone() as Hashtable);
+				IEnumerator enumerator = ThreadWaiter.GetKeys(this._connections.Clone() as Hashtable);
 				while (enumerator.MoveNext())
 				{
 					String connectionId = (String)enumerator.Current;
@@ -394,7 +394,7 @@ namespace NamedPipes
 			Object c = null;
 			lock (SyncLock)
 			{
-				c = ThreadWaiter._Idc(this._connections, a);
+				c = ThreadWaiter.GetItem(this._connections, a);
 			}
 			if (b && c == null)
 			{
@@ -407,7 +407,7 @@ namespace NamedPipes
 		{
 			// The snapshot taken here lets connections change while each stream wait is awaited.
 			Hashtable tempArr = (Hashtable)this._connections.Clone();
-			IEnumerator enumerator = ThreadWaiter._05A(tempArr);
+			IEnumerator enumerator = ThreadWaiter.GetKeys(tempArr);
 			while (enumerator.MoveNext())
 			{
 				String connectionId = (String)enumerator.Current;
@@ -482,7 +482,7 @@ namespace NamedPipes
 				{
 					if (this._pendingConnection != null)
 					{
-						ThreadWaiter._63b(this._connections, a, this._pendingConnection);
+						ThreadWaiter.SetItem(this._connections, a, this._pendingConnection);
 					}
 				}
 				// The same limit rule as in RestartAsync applies: zero is unlimited, else a

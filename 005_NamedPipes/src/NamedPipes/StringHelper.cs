@@ -11,7 +11,7 @@ namespace NamedPipes {
     public static Encoding GetEncoding(string charset) { return IsNullOrEmpty(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset); }
     public static byte[] EncodeDefault(string a) { return GetDefaultEncoding().GetBytes(a); }
     public static byte[] EncodeString(string a, string charset) { return GetEncoding(charset).GetBytes(a); }
-    public static byte[] _uAB(string a, string charset) { return EncodeString(a, charset); }
+    public static byte[] EncodeText(string a, string charset) { return EncodeString(a, charset); }
     public static string DecodeDefaultRange(byte[] b, int off, int len) { return GetDefaultEncoding().GetString(b, off, len); }
     public static string DecodeStringRange(byte[] b, int off, int len, string charset) { return GetEncoding(charset).GetString(b, off, len); }
     public static byte[] CopyRange(byte[] a, int off, int len) {
@@ -21,11 +21,11 @@ namespace NamedPipes {
     }
     public static byte[] SubArray(byte[] a, int off, int len) { return CopyRange(a, off, len); }
     public static byte[] Slice(byte[] a, int off, int len) { return CopyRange(a, off, len); }
-    public static byte[] _9m(byte[] a) { return a == null ? null : (byte[])a.Clone(); }
+    public static byte[] Copy(byte[] a) { return a == null ? null : (byte[])a.Clone(); }
     // substring from start to end (exclusive)
     public static string Slice(string a, int start, int end) { return a.Substring(start, end - start); }
-    public static string _OeA(string a, int start, int end) { return Slice(a, start, end); }
-    public static string _1Q(string a, int start) { return a.Substring(start); }
+    public static string SubstringRange(string a, int start, int end) { return Slice(a, start, end); }
+    public static string SubstringFrom(string a, int start) { return a.Substring(start); }
     // big-endian bytes of an integer
     public static byte[] IntToBytes(long a, int size) {
       byte[] r = new byte[size];
@@ -39,9 +39,9 @@ namespace NamedPipes {
   // Monitor waits and the Hashtable steps of the server's connection table.
   internal class ThreadWaiter {
     public static void Wait(object a, int ms) { Monitor.Wait(a, ms); }
-    public static int _ej(Hashtable a) { return a.Count; }
-    public static IEnumerator _05A(Hashtable a) { return a.Keys.GetEnumerator(); }
-    public static object _Idc(Hashtable a, object key) { return a[key]; }
-    public static void _63b(Hashtable a, object key, object value) { a[key] = value; }
+    public static int GetCount(Hashtable a) { return a.Count; }
+    public static IEnumerator GetKeys(Hashtable a) { return a.Keys.GetEnumerator(); }
+    public static object GetItem(Hashtable a, object key) { return a[key]; }
+    public static void SetItem(Hashtable a, object key, object value) { a[key] = value; }
   }
 }

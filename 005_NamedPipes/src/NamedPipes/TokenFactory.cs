@@ -33,9 +33,9 @@ namespace NamedPipes
         if (i > 0) {
           int j = sFrom.IndexOf(">", i, StringComparison.Ordinal);
           if (j > i)
-            sFrom = StringHelper._OeA(sFrom, i, j);
+            sFrom = StringHelper.SubstringRange(sFrom, i, j);
           else
-            sFrom = StringHelper._1Q( sFrom, i);
+            sFrom = StringHelper.SubstringFrom( sFrom, i);
         }
       }
 
@@ -44,7 +44,7 @@ namespace NamedPipes
       if (sMessageId.IndexOf("@", StringComparison.Ordinal) < 0) {
       	i = sFrom.IndexOf("@", StringComparison.Ordinal);
       	if (i >= 0) {
-      		sFrom = StringHelper._1Q(sFrom, i);
+      		sFrom = StringHelper.SubstringFrom(sFrom, i);
       	}
       	else {
       	  // A sender with no "@" is used whole as the domain.
