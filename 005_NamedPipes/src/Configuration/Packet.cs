@@ -49,6 +49,6 @@ namespace Configuration {
     public static void Track(Task t) {
       if (t != null) t.ContinueWith(done => { var ignored = done.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
     }
-    public static void _wXb(Task t) { Track(t); }
+    public static void TrackTask(Task t) { Track(t); }
   }
 }

@@ -239,25 +239,25 @@ namespace NamedPipes
     protected internal override async Task<string> GetConfigAsync(PipeCommand a)
     {
       int b;
-      if (a._3aB("MaxLineLength"))
+      if (a.HasName("MaxLineLength"))
       {
-        // With _KuA true the value is returned as text; otherwise the new value from _ODB is
+        // With IsLookup true the value is returned as text; otherwise the new value from GetIntValue is
         // applied and an empty string returned.
-        if (a._KuA())
+        if (a.IsLookup())
         {
           b = GetMaxLineLength();
           return b.ToString() ?? "";
         }
-        SetMaxLineLength(a._ODB());
+        SetMaxLineLength(a.GetIntValue());
         return "";
       }
-      if (a._3aB("PipeDirection"))
+      if (a.HasName("PipeDirection"))
       {
-        if (a._KuA())
+        if (a.IsLookup())
         {
           return ReadMode.ToString() ?? "";
         }
-        ReadMode = a._ODB();
+        ReadMode = a.GetIntValue();
         return "";
       }
       return await base.GetConfigAsync(a);

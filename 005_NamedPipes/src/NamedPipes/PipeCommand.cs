@@ -16,12 +16,12 @@ namespace NamedPipes {
 
     public string GetName() { return name; }
     public bool IsName(string a) { return string.Equals(name, a, StringComparison.OrdinalIgnoreCase); }
-    public bool _3aB(string a) { return IsName(a); }
+    public bool HasName(string a) { return IsName(a); }
     public bool IsQuery() { return value == null; }
-    public bool _KuA() { return IsQuery(); }
+    public bool IsLookup() { return IsQuery(); }
     public string GetValue() { return value ?? ""; }
     public int GetInt() { return int.Parse(GetValue()); }
-    public int _ODB() { return GetInt(); }
+    public int GetIntValue() { return GetInt(); }
     public bool GetBool() { string v = GetValue().ToLowerInvariant(); return v == "true" || v == "1" || v == "on"; }
   }
 }

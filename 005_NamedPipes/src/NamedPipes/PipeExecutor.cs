@@ -70,7 +70,7 @@ namespace NamedPipes
 			// Close is started only on an explicit dispose, and only once.
 			if (disposing && !AlreadyDisposed)
 			{
-				TaskTracker._wXb(CloseAsync());
+				TaskTracker.TrackTask(CloseAsync());
 			}
 
 			base.Dispose(disposing);

@@ -54,7 +54,7 @@ namespace NamedPipes
 			}
 			// Listening starts from the constructor without being awaited; the task is only handed
 			// to TaskTracker, so its failures do not surface here.
-			global::Configuration.TaskTracker._wXb(this.ListenAsync(false));
+			global::Configuration.TaskTracker.TrackTask(this.ListenAsync(false));
 		}
 
 		#endregion
@@ -67,7 +67,7 @@ namespace NamedPipes
 			{
 				if (!AlreadyDisposed)
 				{
-					global::Configuration.TaskTracker._wXb(this.DisconnectAllAsync());
+					global::Configuration.TaskTracker.TrackTask(this.DisconnectAllAsync());
 				}
 			}
 			base.Dispose(a);
@@ -426,9 +426,9 @@ namespace NamedPipes
 
 		protected internal override async Task<string> GetConfigAsync(PipeCommand a)
 		{
-			if (a._3aB("MaxConnections"))
+			if (a.HasName("MaxConnections"))
 			{
-				if (a._KuA())
+				if (a.IsLookup())
 				{
 					// In read mode the current limit is returned as text; otherwise the limit is
 					// set from the command and an empty string is returned.
@@ -436,7 +436,7 @@ namespace NamedPipes
 				}
 				else
 				{
-					this._maxConnections = a._ODB();
+					this._maxConnections = a.GetIntValue();
 					return "";
 				}
 			}
