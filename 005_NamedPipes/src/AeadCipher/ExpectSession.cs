@@ -146,59 +146,59 @@ namespace AeadCipher
 		/// </summary>
 		protected internal override string ApplySetting(PropertyReader a)
 		{
-			if (a._Wcb("AbsoluteTimeout"))
+			if (a.HasName("AbsoluteTimeout"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetAbsoluteTimeout().ToString();
 				}
-				SetAbsoluteTimeout(a._y6());
+				SetAbsoluteTimeout(a.GetBoolValue());
 			}
-			else if (a._Wcb("UseMasterThread"))
+			else if (a.HasName("UseMasterThread"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetUseMasterThread().ToString();
 				}
-				SetUseMasterThread(a._y6());
+				SetUseMasterThread(a.GetBoolValue());
 			}
-			else if (a._Wcb("SynchronizeEvents"))
+			else if (a.HasName("SynchronizeEvents"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetSynchronizeEvents().ToString();
 				}
-				SetSynchronizeEvents(a._y6());
+				SetSynchronizeEvents(a.GetBoolValue());
 			}
-			else if (a._Wcb("TimeoutInMilliseconds"))
+			else if (a.HasName("TimeoutInMilliseconds"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return (TimeoutUnit == 1).ToString();
 				}
 				// TimeoutUnit is the number of milliseconds per timeout unit: 1 when the values
 				// are milliseconds, 1000 when they are seconds.
-				TimeoutUnit = a._y6() ? 1 : 1000;
+				TimeoutUnit = a.GetBoolValue() ? 1 : 1000;
 			}
-			else if (a._Wcb("GuiAvailable"))
+			else if (a.HasName("GuiAvailable"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetGuiAvailable().ToString();
 				}
-				SetGuiAvailable(a._y6());
+				SetGuiAvailable(a.GetBoolValue());
 			}
-			else if (a._Wcb("RecordToFile"))
+			else if (a.HasName("RecordToFile"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetRecordFile();
 				}
-				SetRecordFile(a._l6A());
+				SetRecordFile(a.GetValueText());
 			}
-			else if (a._Wcb("RecordToString"))
+			else if (a.HasName("RecordToString"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					if (Recorder != null)
 					{
@@ -208,7 +208,7 @@ namespace AeadCipher
 				}
 				// Only the value "on" creates a fresh recorder, which discards previously recorded
 				// text. Any other value turns recording to string off.
-				if (BufferHelper._9uA(a._S8B(), "on"))
+				if (BufferHelper._9uA(a.GetStringValue(), "on"))
 				{
 					Recorder = new LineBuffer();
 				}
@@ -217,45 +217,45 @@ namespace AeadCipher
 					Recorder = null;
 				}
 			}
-			else if (a._Wcb("UseCustomAWTEventQueue"))
+			else if (a.HasName("UseCustomAWTEventQueue"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetUseCustomEventQueue().ToString();
 				}
-				SetUseCustomEventQueue(a._y6());
+				SetUseCustomEventQueue(a.GetBoolValue());
 			}
-			else if (a._Wcb("ThreadCulture"))
+			else if (a.HasName("ThreadCulture"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetThreadCulture();
 				}
-				SetThreadCulture(a._l6A());
+				SetThreadCulture(a.GetValueText());
 			}
-			else if (a._Wcb("ThreadUICulture"))
+			else if (a.HasName("ThreadUICulture"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetThreadUICulture();
 				}
-				SetThreadUICulture(a._l6A());
+				SetThreadUICulture(a.GetValueText());
 			}
-			else if (a._Wcb("UseDaemonThreads"))
+			else if (a.HasName("UseDaemonThreads"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return UseDaemonThreads.ToString();
 				}
-				UseDaemonThreads = a._y6();
+				UseDaemonThreads = a.GetBoolValue();
 			}
-			else if (a._Wcb("LogLevel"))
+			else if (a.HasName("LogLevel"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetLogLevel().ToString();
 				}
-				SetLogLevel(a._LhB());
+				SetLogLevel(a.GetIntValue());
 			}
 			else
 			{
@@ -283,7 +283,7 @@ namespace AeadCipher
 
 		public virtual void SetRetryCount(int a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				// The cap keeps RetryCount * TimeoutUnit within int range: 2147483 * 1000 =
 				// 2147483000, which is below 2147483647.
@@ -293,7 +293,7 @@ namespace AeadCipher
 				}
 				RetryCount = a;
 				// Waiters are woken so they recompute their deadline with the new value.
-				PlatformHelper.PulseAllWaiters(_y5B);
+				PlatformHelper.PulseAllWaiters(SyncLock);
 			}
 		}
 		public virtual int GetRetryCount()
@@ -323,7 +323,7 @@ namespace AeadCipher
 		}
 		internal virtual void Restart()
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				// When events are synchronized, the calling thread becomes the master thread
 				// before the timing restarts.
@@ -332,7 +332,7 @@ namespace AeadCipher
 					UseCurrentThread();
 				}
 				UpdateStartTicks();
-				_tv = null;
+				PendingError = null;
 			}
 		}
 		internal virtual void UpdateStartTicks()
@@ -340,12 +340,12 @@ namespace AeadCipher
 			UpdateReadTicks();
 			// StartTicks of 0 means no overall timeout is running. Zero RetryCount therefore
 			// disables the deadline.
-			StartTicks = (RetryCount == 0 ? 0L : Clock._Ii());
+			StartTicks = (RetryCount == 0 ? 0L : Clock.NowMilliseconds());
 		}
 		internal virtual void UpdateReadTicks()
 		{
 			// ReadStartTicks of 0 means no per-read timing, which happens when BufferSize is zero.
-			ReadStartTicks = (BufferSize == 0 ? 0L : Clock._Ii());
+			ReadStartTicks = (BufferSize == 0 ? 0L : Clock.NowMilliseconds());
 		}
 		public virtual void Interrupt()
 		{
@@ -353,10 +353,10 @@ namespace AeadCipher
 		}
 		internal virtual void InterruptWaiters()
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
-				_fvB(new ServiceException(ErrorInterrupted, "Interrupted."));
-				PlatformHelper.PulseAllWaiters(_y5B);
+				RecordError(new ServiceException(ErrorInterrupted, "Interrupted."));
+				PlatformHelper.PulseAllWaiters(SyncLock);
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace AeadCipher
 		}
 		public override void OnInterruptRequest(bool a)
 		{
-			if (a && !_K5A)
+			if (a && !AlreadyDisposed)
 			{
 				InterruptWaiters();
 			}
@@ -397,7 +397,7 @@ namespace AeadCipher
 		// OptionGuiAvailable
 		public override void SetGuiAvailable(bool a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				guiAvailable = a;
 				if (a)
@@ -433,12 +433,12 @@ namespace AeadCipher
 			// StartTicks + RetryCount * TimeoutUnit. For example, RetryCount 5 in seconds gives a
 			// deadline 5000 ms after the start. A passed deadline goes negative and WaitFor
 			// throws.
-			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + RetryCount * TimeoutUnit - Clock._Ii());
+			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + RetryCount * TimeoutUnit - Clock.NowMilliseconds());
 			WaitFor(a);
 		}
 		internal virtual void WaitFor(int a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				// A negative wait means the deadline has passed, so this reports the timeout
 				// instead of sleeping.
@@ -446,18 +446,18 @@ namespace AeadCipher
 				{
 					throw new ServiceException(201, "Timeout.");
 				}
-				_1r();
-				if (guiAvailable && GuiHelper._KE)
+				ThrowPending();
+				if (guiAvailable && GuiHelper.HasMessagePump)
 				{
-					GuiHelper._mCb();
+					GuiHelper.PumpMessages();
 				}
 				if (a > 0)
 				{
 					// A single wait never blocks longer than 20 ms, so callers loop and the
 					// pending state is checked again before and after each slice.
-					PlatformHelper.WaitTimed(_y5B, a > 20 ? 20 : a);
+					PlatformHelper.WaitTimed(SyncLock, a > 20 ? 20 : a);
 				}
-				_1r();
+				ThrowPending();
 			}
 		}
 		// OptionRecordToFile
@@ -942,7 +942,7 @@ namespace AeadCipher
 				// When the DST state of the parsed date differs from that of now, the result is
 				// moved by one hour. This step is skipped if the registry reports daylight time
 				// disabled, and any failure leaves the date unchanged.
-				if (c && PlatformSupport._mWA())
+				if (c && PlatformSupport.IsWindows())
 				{
 					try
 					{

@@ -25,14 +25,14 @@ namespace AeadCipher {
       SyncRoot = a ?? new object();
     }
 
-    protected internal object _y5B { get { return SyncRoot; } }
-    protected internal bool _K5A { get { return IsDisposed; } }
-    protected internal ServiceException _tv { get { return PendingException; } set { PendingException = value; } }
+    protected internal object SyncLock { get { return SyncRoot; } }
+    protected internal bool AlreadyDisposed { get { return IsDisposed; } }
+    protected internal ServiceException PendingError { get { return PendingException; } set { PendingException = value; } }
 
     // Named pipes are reached through the kernel32 calls of PipeTransport.
     public static bool IsSupported() { return true; }
     // Registry and Windows time-zone data are at hand.
-    public static bool _mWA() { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
+    public static bool IsWindows() { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
     public static bool UsesNativeSocketErrors() { return Type.GetType("Mono.Runtime") != null; }
     public static int GetLength(string a) { return a == null ? 0 : a.Length; }
 
@@ -45,11 +45,11 @@ namespace AeadCipher {
     protected internal Encoding TextEncoder { get { return GetEncoding(); } }
 
     // records an error for the waiting call to throw
-    protected internal void _fvB(ServiceException e) { PendingException = e; }
-    public void ReportError(ServiceException e) { _fvB(e); }
-    public void RaiseError(ServiceException e) { _fvB(e); }
+    protected internal void RecordError(ServiceException e) { PendingException = e; }
+    public void ReportError(ServiceException e) { RecordError(e); }
+    public void RaiseError(ServiceException e) { RecordError(e); }
     // throws the recorded error once
-    protected internal void _1r() {
+    protected internal void ThrowPending() {
       ServiceException e = PendingException;
       if (e != null) {
         PendingException = null;
@@ -93,27 +93,27 @@ namespace AeadCipher {
     }
     public bool NameIs(string a) { return string.Equals(Name, a, StringComparison.OrdinalIgnoreCase); }
     public bool Matches(string a) { return NameIs(a); }
-    public bool _Wcb(string a) { return NameIs(a); }
+    public bool HasName(string a) { return NameIs(a); }
     public bool IsQuery() { return value == null; }
     public bool IsGet() { return IsQuery(); }
-    public bool _G6() { return IsQuery(); }
+    public bool IsLookup() { return IsQuery(); }
     public string GetValue() { return value ?? ""; }
-    public string _l6A() { return GetValue(); }
-    public string _S8B() { return GetValue(); }
+    public string GetValueText() { return GetValue(); }
+    public string GetStringValue() { return GetValue(); }
     public int GetInt() { return int.Parse(GetValue()); }
-    public int _LhB() { return GetInt(); }
+    public int GetIntValue() { return GetInt(); }
     public bool GetBool() { string v = GetValue().ToLowerInvariant(); return v == "true" || v == "1" || v == "on"; }
-    public bool _y6() { return GetBool(); }
+    public bool GetBoolValue() { return GetBool(); }
   }
 
   internal class Clock {
     // milliseconds
-    public static long _Ii() { return DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond; }
+    public static long NowMilliseconds() { return DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond; }
   }
 
   // Message pump for GUI threads; the engines here run without one.
   internal class GuiHelper {
-    public static bool _KE { get { return false; } }
-    public static void _mCb() { }
+    public static bool HasMessagePump { get { return false; } }
+    public static void PumpMessages() { }
   }
 }
