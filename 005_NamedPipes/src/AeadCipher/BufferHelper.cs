@@ -14,19 +14,19 @@ namespace AeadCipher {
       Array.Copy(a, offset, r, 0, count);
       return r;
     }
-    public static byte[] _hO(byte[] a, int offset, int count) { return CopyRange(a, offset, count); }
+    public static byte[] CopyBytes(byte[] a, int offset, int count) { return CopyRange(a, offset, count); }
     public static byte[] Slice(byte[] a, int offset, int count) { return CopyRange(a, offset, count); }
     public static string Slice(string a, int start, int end) { return SubstringRange(a, start, end); }
     public static string SubstringRange(string a, int start, int end) { return a.Substring(start, end - start); }
-    public static string _XCB(string a, int start, int end) { return SubstringRange(a, start, end); }
+    public static string TextRange(string a, int start, int end) { return SubstringRange(a, start, end); }
     public static string SubstringFrom(string a, int start) { return a.Substring(start); }
-    public static string _HpB(string a, int start) { return SubstringFrom(a, start); }
+    public static string TextFrom(string a, int start) { return SubstringFrom(a, start); }
     public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
-    public static bool _9uA(string a, string b) { return EqualsIgnoreCase(a, b); }
+    public static bool SameText(string a, string b) { return EqualsIgnoreCase(a, b); }
     public static byte[] ToAsciiBytes(string a) { return Encoding.GetEncoding(28591).GetBytes(a); }
-    public static byte[] _JU(string a) { return ToAsciiBytes(a); }
+    public static byte[] AsciiBytes(string a) { return ToAsciiBytes(a); }
     public static string ToAsciiString(byte[] a) { return Encoding.GetEncoding(28591).GetString(a); }
-    public static string _AR(byte[] a) { return ToAsciiString(a); }
+    public static string AsciiString(byte[] a) { return ToAsciiString(a); }
     public static byte[] ToBytes(string a, Encoding e) { return e.GetBytes(a); }
     public static Encoding GetDefaultEncoding() { return Encoding.Default; }
     public static string NormalizeCharset(string a) { return a.Trim().ToLowerInvariant(); }

@@ -202,13 +202,13 @@ namespace AeadCipher
 				{
 					if (Recorder != null)
 					{
-						return BufferHelper._AR(Recorder._l9b());
+						return BufferHelper.AsciiString(Recorder.GetBytes());
 					}
 					return "";
 				}
 				// Only the value "on" creates a fresh recorder, which discards previously recorded
 				// text. Any other value turns recording to string off.
-				if (BufferHelper._9uA(a.GetStringValue(), "on"))
+				if (BufferHelper.SameText(a.GetStringValue(), "on"))
 				{
 					Recorder = new LineBuffer();
 				}
@@ -483,7 +483,7 @@ namespace AeadCipher
 			if (Recorder != null)
 			{
 				// The string recorder is reset at the start of each recording.
-				Recorder._icc();
+				Recorder.Reset();
 			}
 		}
 
@@ -493,7 +493,7 @@ namespace AeadCipher
 			{
 				try
 				{
-					recordWriter._d3();
+					recordWriter.Close();
 				}
 				catch (IOException)
 				{
@@ -511,7 +511,7 @@ namespace AeadCipher
 			{
 				try
 				{
-					recordWriter._buA(a);
+					recordWriter.WriteAndFlush(a);
 				}
 				catch (IOException)
 				{
@@ -521,7 +521,7 @@ namespace AeadCipher
 			}
 			if (Recorder != null)
 			{
-				Recorder._Z4b(a);
+				Recorder.AppendBytes(a);
 			}
 		}
 		// Options.RecordToFile send/receive
@@ -542,7 +542,7 @@ namespace AeadCipher
 					// the CRLF check see exactly the chunk.
 					if (c != 0 || d != b.Length)
 					{
-						b = BufferHelper._hO(b, c, d);
+						b = BufferHelper.CopyBytes(b, c, d);
 					}
 					// The data counts as text only when every CR is directly followed by LF and
 					// there is no bare LF. For text, line breaks are written raw and the command
@@ -554,14 +554,14 @@ namespace AeadCipher
 						// Case 0 records incoming data as an expect line and case 1 records
 						// outgoing data as a send line. Any other value is ignored.
 						case 0:
-							WriteRecording(BufferHelper._JU("\r\nexpect -exact \""));
+							WriteRecording(BufferHelper.AsciiBytes("\r\nexpect -exact \""));
 							WriteEscapedBytes(b, e);
-							WriteRecording(BufferHelper._JU("\"\r\n"));
+							WriteRecording(BufferHelper.AsciiBytes("\"\r\n"));
 							break;
 						case 1:
-							WriteRecording(e ? BufferHelper._JU("\r\nsend -binary \"") : BufferHelper._JU("\r\nsend -nonewline \""));
+							WriteRecording(e ? BufferHelper.AsciiBytes("\r\nsend -binary \"") : BufferHelper.AsciiBytes("\r\nsend -nonewline \""));
 							WriteEscapedBytes(b, e);
-							WriteRecording(BufferHelper._JU("\"\r\n"));
+							WriteRecording(BufferHelper.AsciiBytes("\"\r\n"));
 							break;
 					}
 				}
@@ -590,7 +590,7 @@ namespace AeadCipher
 					// Each escaped byte becomes a backslash and three octal digits, high bits
 					// first. For example, 10 gives "\012" and 200 gives "\310".
 					string p = "\\" + ((o >> 6) & 7) + ((o >> 3) & 7) + (o & 7);
-					WriteRecording(BufferHelper._JU(p));
+					WriteRecording(BufferHelper.AsciiBytes(p));
 				}
 				else
 				{
@@ -598,7 +598,7 @@ namespace AeadCipher
 					// not read them as quotes, variables or command substitution.
 					if (e == '\\' || e == '$' || e == '"' || e == '{' || e == '}' || e == '[' || e == ']')
 					{
-						WriteRecording(BufferHelper._JU("\\"));
+						WriteRecording(BufferHelper.AsciiBytes("\\"));
 					}
 					fdb[0] = (byte)a[i];
 					WriteRecording(fdb);
@@ -744,7 +744,7 @@ namespace AeadCipher
 			string b = a;
 			if (b.EndsWith("Z", StringComparison.Ordinal))
 			{
-				b = BufferHelper._XCB(b, 0, b.Length - 1) + "'Z'";
+				b = BufferHelper.TextRange(b, 0, b.Length - 1) + "'Z'";
 			}
 			int c = b.IndexOf("T", StringComparison.Ordinal);
 			if (c >= 0 && c + 1 < b.Length && b[c + 1] != '\'')
@@ -753,7 +753,7 @@ namespace AeadCipher
 			}
 			if (b.EndsWith("GMT", StringComparison.Ordinal))
 			{
-				b = BufferHelper._XCB(b, 0, b.Length - 3) + "'GMT'";
+				b = BufferHelper.TextRange(b, 0, b.Length - 3) + "'GMT'";
 			}
 			b = b.Replace("ffff", "SSSS").Replace("fff", "SSS").Replace(".ff", ".SS").Replace(".f", ".S");
 			b = b.Replace("dddd", "EEEE").Replace("ddd", "EEE");
@@ -767,7 +767,7 @@ namespace AeadCipher
 			{
 				// A two-digit UTCTime year pivots at 50: "51" becomes 1951, while "50" becomes
 				// 2050.
-				if (int.Parse(BufferHelper._XCB(a, 0, 2)) > 50)
+				if (int.Parse(BufferHelper.TextRange(a, 0, 2)) > 50)
 				{
 					a = "19" + a;
 				}
@@ -873,7 +873,7 @@ namespace AeadCipher
 			{
 				// A UTCTime is produced by dropping the first two year digits of the four-digit
 				// UTC form.
-				return BufferHelper._HpB(ToUtc().FormatWithPattern("yyyyMMddHHmmssZ"), 2);
+				return BufferHelper.TextFrom(ToUtc().FormatWithPattern("yyyyMMddHHmmssZ"), 2);
 			}
 			else
 			{
@@ -994,7 +994,7 @@ namespace AeadCipher
 			int c = a.IndexOf(')');
 			if (b > -1 && c > b)
 			{
-				a = BufferHelper._XCB(a, 0, b) + BufferHelper._HpB(a, c + 1);
+				a = BufferHelper.TextRange(a, 0, b) + BufferHelper.TextFrom(a, c + 1);
 			}
 			Asn1Time d = new Asn1Time(DateTime.Parse(a));
 			return d.ToLocal().FormatLocal(UsFormat);
@@ -1088,7 +1088,7 @@ namespace AeadCipher
 			{
 				// "zzz" is rewritten to the "-XXxx" marker, so offsets are handled manually
 				// without a colon.
-				a = BufferHelper._XCB(a, 0, a.Length - 3) + "-XXxx";
+				a = BufferHelper.TextRange(a, 0, a.Length - 3) + "-XXxx";
 			}
 			string d = "";
 			bool e = false;
@@ -1178,7 +1178,7 @@ namespace AeadCipher
 		{
 			if (a.EndsWith("zzz", StringComparison.Ordinal))
 			{
-				a = BufferHelper._XCB(a, 0, a.Length - 3) + "-XXxx";
+				a = BufferHelper.TextRange(a, 0, a.Length - 3) + "-XXxx";
 			}
 			try
 			{
@@ -1186,13 +1186,13 @@ namespace AeadCipher
 				string c = "";
 				if (a.EndsWith("-XXxx", StringComparison.Ordinal))
 				{
-					a = BufferHelper._XCB(a, 0, a.Length - 5);
+					a = BufferHelper.TextRange(a, 0, a.Length - 5);
 					c = GetOffsetString().Replace(":", "");
 					b = value;
 				}
 				else if (a.EndsWith("-XX:xx", StringComparison.Ordinal))
 				{
-					a = BufferHelper._XCB(a, 0, a.Length - 6);
+					a = BufferHelper.TextRange(a, 0, a.Length - 6);
 					c = GetOffsetString();
 					b = value;
 				}

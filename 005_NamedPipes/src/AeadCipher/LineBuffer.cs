@@ -10,12 +10,12 @@ namespace AeadCipher {
     public int Count() { return (int)data.Length; }
     public int GetLength() { return (int)data.Length; }
     public byte[] ToArray() { return data.ToArray(); }
-    public byte[] _l9b() { return ToArray(); }
+    public byte[] GetBytes() { return ToArray(); }
     public void Clear() { data.SetLength(0); }
-    public void _icc() { Clear(); }
+    public void Reset() { Clear(); }
     public LineBuffer Append(byte[] b) { if (b != null) Write(b, 0, b.Length); return this; }
     public void AppendAll(byte[] b) { Append(b); }
-    public void _Z4b(byte[] b) { Append(b); }
+    public void AppendBytes(byte[] b) { Append(b); }
     public void AppendByte(byte b) { data.Seek(0, SeekOrigin.End); data.WriteByte(b); }
     public void AppendText(string s) { Append(Encoding.UTF8.GetBytes(s)); }
     public void Write(byte[] b, int off, int len) { data.Seek(0, SeekOrigin.End); data.Write(b, off, len); }

@@ -8,8 +8,8 @@ namespace Transport.Streams {
       file = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, share);
     }
     // write
-    public void _buA(byte[] a) { file.Write(a, 0, a.Length); file.Flush(); }
+    public void WriteAndFlush(byte[] a) { file.Write(a, 0, a.Length); file.Flush(); }
     // close
-    public void _d3() { file.Close(); }
+    public void Close() { file.Close(); }
   }
 }
