@@ -60,6 +60,6 @@ public class JavascriptTests
     public void EngineFileMustExist()
     {
         wL e = Assert.Throws<wL>(() => Host.SetEngineFileName("missing/NSILP_JavaScript.v8.dll"));
-        Assert.Equal("Could not find engine file missing/NSILP_JavaScript.v8.dll.", e.w());
+        Assert.Equal("Could not find engine file missing/NSILP_JavaScript.v8.dll.", e.GetDescription());
     }
 }

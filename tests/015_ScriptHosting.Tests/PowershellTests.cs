@@ -40,8 +40,8 @@ public class PowershellTests
     public void ThrowFailsTheCommand()
     {
         ComponentException e = Assert.Throws<wL>(() => Engine.RunCommand("'before'\nthrow 'boom'"));
-        Assert.Equal(1501, e.v());
-        Assert.Equal("System.Management.Automation.RuntimeException : boom", e.w());
+        Assert.Equal(1501, e.GetCode());
+        Assert.Equal("System.Management.Automation.RuntimeException : boom", e.GetDescription());
     }
 
     [Fact]
@@ -51,7 +51,7 @@ public class PowershellTests
         File.WriteAllText(path, "function greet { Write-Output \"hello $args\" }\ngreet 'file'");
         try { Assert.Equal("hello file" + NL, Engine.RunScriptFile(path)); }
         finally { File.Delete(path); }
-        Assert.Equal(1502, Assert.Throws<wL>(() => Engine.RunScriptFile(path)).v());
+        Assert.Equal(1502, Assert.Throws<wL>(() => Engine.RunScriptFile(path)).GetCode());
     }
 
     [Fact]
@@ -65,8 +65,8 @@ public class PowershellTests
     [Fact]
     public void ConfigWritesAndReadsRunProfiles()
     {
-        Assert.Equal("", Engine.b("RunProfiles=true"));
-        Assert.Equal("True", Engine.b("RunProfiles"));
+        Assert.Equal("", Engine.Config("RunProfiles=true"));
+        Assert.Equal("True", Engine.Config("RunProfiles"));
     }
 
     [Fact]

@@ -21,30 +21,30 @@ namespace ScriptHosting
             return false;
         }
 
-        internal object c()
+        internal object GetSyncRoot()
         {
             return this.syncRoot;
         }
 
-        internal void m(object value)
+        internal void SetSyncRoot(object value)
         {
             this.syncRoot = value;
         }
 
         /// <summary>The charset of the component's text, the one wd uses.</summary>
-        internal string H()
+        internal string GetCharset()
         {
             return wd.Charset.WebName;
         }
 
         /// <summary>Keeps an error raised by an event handler, which must not reach the script.</summary>
-        internal void Q(ComponentException e)
+        internal void RecordError(ComponentException e)
         {
             this.lastError = e;
         }
 
         /// <summary>Config("name") reads a setting, Config("name=value") writes it.</summary>
-        internal string b(string setting)
+        internal string Config(string setting)
         {
             return this.ReadSetting(new wg(setting));
         }
@@ -96,12 +96,12 @@ namespace ScriptHosting
             this.code = code;
         }
 
-        public int v()
+        public int GetCode()
         {
             return this.code;
         }
 
-        public string w()
+        public string GetDescription()
         {
             return this.Message;
         }

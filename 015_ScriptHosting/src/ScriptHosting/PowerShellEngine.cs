@@ -408,7 +408,7 @@ namespace ScriptHosting
                     this.AppendOutput(obj2);
                 }
                 // Called on every item read, so the loop does more work than just reading output.
-                this.m(0);
+                this.SetSyncRoot(0);
             }
             if (this.stopRequested)
             {
@@ -421,7 +421,7 @@ namespace ScriptHosting
                 {
                     this.ReportError(obj3);
                 }
-                this.m(0);
+                this.SetSyncRoot(0);
             }
             // A failed pipeline is turned into wL 1501 carrying the type name and message of its
             // reason.

@@ -11,7 +11,7 @@ namespace nsoftware.InScript {
         public InScriptException(string msg, Exception e) : base(msg, e) { }
         protected InScriptException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
             : base(info, context) { }
-        internal InScriptException(ScriptHosting.ComponentException e) : base(e.w(), e) { }
+        internal InScriptException(ScriptHosting.ComponentException e) : base(e.GetDescription(), e) { }
     }
 
     [Serializable]

@@ -218,23 +218,23 @@ namespace nsoftware.InScript {
         [Description("Gets or sets an object that can be used to synchronize access to this component.")]
         public object SyncRoot {
             get {
-                return obj.c();
+                return obj.GetSyncRoot();
             }
             set {
-                obj.m(value);
+                obj.SetSyncRoot(value);
             }
         }
 
         /// <summary>
         /// Does nothing without subscribers. A handler exception never reaches the caller. It is
         /// wrapped as ComponentException with code -1 and message "External application error: "
-        /// plus the original text, then passed to obj.Q.
+        /// plus the original text, then passed to obj.RecordError.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void FireError(int errorCode, string description) {
             if (OnError != null) {
                 JavascriptErrorEventArgs e = new JavascriptErrorEventArgs();
-                e.Charset = ((ScriptHosting.ComponentBase)obj).H();
+                e.Charset = ((ScriptHosting.ComponentBase)obj).GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 try {
@@ -257,7 +257,7 @@ namespace nsoftware.InScript {
                 catch (Exception ex)
                 {
                     ScriptHosting.ComponentException e1 = new ScriptHosting.ComponentException(ex, -1, "External application error: " + ex.Message);
-                    obj.Q(e1);
+                    obj.RecordError(e1);
                     return;
                 }
             }
@@ -272,7 +272,7 @@ namespace nsoftware.InScript {
         public void FireFunction(string name, string[] returnValue) {
             if (OnFunction != null) {
                 JavascriptFunctionEventArgs e = new JavascriptFunctionEventArgs();
-                e.Charset = ((ScriptHosting.ComponentBase)obj).H();
+                e.Charset = ((ScriptHosting.ComponentBase)obj).GetCharset();
                 e._Name = name;
                 // A null or empty array throws here, before any handler runs.
                 e._ReturnValue = returnValue[0];
@@ -299,11 +299,11 @@ namespace nsoftware.InScript {
                     if (OnError != null)
                     {
                         JavascriptErrorEventArgs e2 = new JavascriptErrorEventArgs();
-                        e2._ErrorCode = e1.v();
-                        e2._Description = e1.w();
+                        e2._ErrorCode = e1.GetCode();
+                        e2._Description = e1.GetDescription();
                         OnError(this, e2);
                     }
-                    obj.Q(e1);
+                    obj.RecordError(e1);
                 }
                 // Runs after a handler exception too, so a value the handler set before throwing
                 // is still returned.
@@ -441,7 +441,7 @@ namespace nsoftware.InScript {
                 return ScriptHosting.ConfigHelper.w();
             }
             try {
-                return ((ScriptHosting.ComponentBase)obj).b(configurationString);
+                return ((ScriptHosting.ComponentBase)obj).Config(configurationString);
             }
             catch (ComponentException e) {
                 throw new InScriptJavascriptException(e);

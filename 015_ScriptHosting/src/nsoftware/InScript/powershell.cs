@@ -211,23 +211,23 @@ namespace nsoftware.InScript {
         [Description("Gets or sets an object that can be used to synchronize access to this component.")]
         public object SyncRoot {
             get {
-                return obj.c();
+                return obj.GetSyncRoot();
             }
             set {
-                ((ScriptHosting.ComponentBase)obj).m(value);
+                ((ScriptHosting.ComponentBase)obj).SetSyncRoot(value);
             }
         }
 
         /// <summary>
         /// Does nothing without subscribers. A handler exception does not reach the caller. It is
-        /// passed to obj.Q as ComponentException code -1 with "External application error: " before
+        /// passed to obj.RecordError as ComponentException code -1 with "External application error: " before
         /// the original message.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void FireError(int errorCode, string description) {
             if (OnError != null) {
                 PowershellErrorEventArgs e = new PowershellErrorEventArgs();
-                e.Charset = obj.H();
+                e.Charset = obj.GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 try {
@@ -248,7 +248,7 @@ namespace nsoftware.InScript {
                 catch (Exception ex)
                 {
                     ScriptHosting.ComponentException e1 = new ScriptHosting.ComponentException(ex, -1, "External application error: " + ex.Message);
-                    obj.Q(e1);
+                    obj.RecordError(e1);
                     return;
                 }
             }
@@ -263,7 +263,7 @@ namespace nsoftware.InScript {
         public void FireFunction(string name, string[] returnValue) {
             if (OnFunction != null) {
                 PowershellFunctionEventArgs e = new PowershellFunctionEventArgs();
-                e.Charset = obj.H();
+                e.Charset = obj.GetCharset();
                 e._Name = name;
                 e._ReturnValue = returnValue[0];
                 try {
@@ -288,11 +288,11 @@ namespace nsoftware.InScript {
                     if (OnError != null)
                     {
                         PowershellErrorEventArgs e2 = new PowershellErrorEventArgs();
-                        e2._ErrorCode = e1.v();
-                        e2._Description = e1.w();
+                        e2._ErrorCode = e1.GetCode();
+                        e2._Description = e1.GetDescription();
                         OnError(this, e2);
                     }
-                    obj.Q(e1);
+                    obj.RecordError(e1);
                 }
                 returnValue[0] = e._ReturnValue;
             }
@@ -406,7 +406,7 @@ namespace nsoftware.InScript {
                 return ScriptHosting.ConfigHelper.w();
             }
             try {
-                return ((ScriptHosting.ComponentBase)obj).b(configurationString);
+                return ((ScriptHosting.ComponentBase)obj).Config(configurationString);
             }
             catch (ComponentException e) {
                 throw new InScriptPowershellException(e);
