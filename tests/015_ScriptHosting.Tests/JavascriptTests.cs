@@ -59,7 +59,7 @@ public class JavascriptTests
     [Fact]
     public void EngineFileMustExist()
     {
-        wL e = Assert.Throws<wL>(() => Host.SetEngineFileName("missing/NSILP_JavaScript.v8.dll"));
+        EngineException e = Assert.Throws<EngineException>(() => Host.SetEngineFileName("missing/NSILP_JavaScript.v8.dll"));
         Assert.Equal("Could not find engine file missing/NSILP_JavaScript.v8.dll.", e.GetDescription());
     }
 }

@@ -39,7 +39,7 @@ public class PowershellTests
     [Fact]
     public void ThrowFailsTheCommand()
     {
-        ComponentException e = Assert.Throws<wL>(() => Engine.RunCommand("'before'\nthrow 'boom'"));
+        ComponentException e = Assert.Throws<EngineException>(() => Engine.RunCommand("'before'\nthrow 'boom'"));
         Assert.Equal(1501, e.GetCode());
         Assert.Equal("System.Management.Automation.RuntimeException : boom", e.GetDescription());
     }
@@ -51,7 +51,7 @@ public class PowershellTests
         File.WriteAllText(path, "function greet { Write-Output \"hello $args\" }\ngreet 'file'");
         try { Assert.Equal("hello file" + NL, Engine.RunScriptFile(path)); }
         finally { File.Delete(path); }
-        Assert.Equal(1502, Assert.Throws<wL>(() => Engine.RunScriptFile(path)).GetCode());
+        Assert.Equal(1502, Assert.Throws<EngineException>(() => Engine.RunScriptFile(path)).GetCode());
     }
 
     [Fact]

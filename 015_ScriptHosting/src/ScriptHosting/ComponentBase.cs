@@ -31,10 +31,10 @@ namespace ScriptHosting
             this.syncRoot = value;
         }
 
-        /// <summary>The charset of the component's text, the one wd uses.</summary>
+        /// <summary>The charset of the component's text, the one CharsetCodec uses.</summary>
         internal string GetCharset()
         {
-            return wd.Charset.WebName;
+            return CharsetCodec.Charset.WebName;
         }
 
         /// <summary>Keeps an error raised by an event handler, which must not reach the script.</summary>
@@ -46,10 +46,10 @@ namespace ScriptHosting
         /// <summary>Config("name") reads a setting, Config("name=value") writes it.</summary>
         internal string Config(string setting)
         {
-            return this.ReadSetting(new wg(setting));
+            return this.ReadSetting(new SettingRequest(setting));
         }
 
-        protected internal virtual string ReadSetting(wg wg)
+        protected internal virtual string ReadSetting(SettingRequest request)
         {
             return string.Empty;
         }
@@ -58,9 +58,9 @@ namespace ScriptHosting
     /// <summary>
     /// The engine base: stopping, releasing and error reporting, overridden by each engine.
     /// </summary>
-    internal abstract class JA : ComponentBase, IDisposable
+    internal abstract class ScriptEngineBase : ComponentBase, IDisposable
     {
-        protected JA(object syncRoot) : base(syncRoot)
+        protected ScriptEngineBase(object syncRoot) : base(syncRoot)
         {
         }
 
@@ -108,9 +108,9 @@ namespace ScriptHosting
     }
 
     /// <summary>An engine error with its code.</summary>
-    internal sealed class wL : ComponentException
+    internal sealed class EngineException : ComponentException
     {
-        public wL(int code, string message) : base(code, message)
+        public EngineException(int code, string message) : base(code, message)
         {
         }
     }
@@ -118,35 +118,35 @@ namespace ScriptHosting
     /// <summary>
     /// One Config() string: "name" reads the setting, "name=value" writes it.
     /// </summary>
-    internal sealed class wg
+    internal sealed class SettingRequest
     {
         private readonly string name;
         private readonly string value;
 
-        public wg(string setting)
+        public SettingRequest(string setting)
         {
             int i = setting.IndexOf('=');
             this.name = (i < 0 ? setting : setting.Substring(0, i)).Trim();
             this.value = i < 0 ? null : setting.Substring(i + 1).Trim();
         }
 
-        public bool f(string key)
+        public bool IsName(string key)
         {
             return string.Equals(this.name, key, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>True for a read.</summary>
-        public bool s()
+        public bool IsQuery()
         {
             return this.value == null;
         }
 
-        public string v()
+        public string GetValue()
         {
             return this.value;
         }
 
-        public bool M()
+        public bool GetBool()
         {
             return this.value == "1" || string.Equals(this.value, "true", StringComparison.OrdinalIgnoreCase);
         }

@@ -68,7 +68,7 @@ namespace ScriptHosting
             CrLfBytes = new byte[] { 13, 10 };
             DoubleCrLfBytes = new byte[] { 13, 10, 13, 10 };
             NewLine = GetNewLine();
-            NewLineBytes = wd.L(NewLine);
+            NewLineBytes = CharsetCodec.GetBytes(NewLine);
             FrameworkTag = GetFrameworkTag();
             // Reads configuration once, early, and ignores any failure in doing so.
             try

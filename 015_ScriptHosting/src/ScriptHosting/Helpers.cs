@@ -11,7 +11,7 @@ namespace ScriptHosting
     internal static class ThreadHelper
     {
         /// <summary>Waits on the held lock, releasing it meanwhile so the other thread can go on.</summary>
-        public static void u(object syncObj, int milliseconds)
+        public static void Wait(object syncObj, int milliseconds)
         {
             Monitor.Wait(syncObj, milliseconds);
         }
@@ -31,60 +31,60 @@ namespace ScriptHosting
     }
 
     /// <summary>The NamedValue arguments of the function being called.</summary>
-    internal sealed class wN : RawList
+    internal sealed class FunctionArgumentList : RawList
     {
     }
 
-    internal delegate object wy(object o);
+    internal delegate object ObjectConverter(object o);
 
     /// <summary>Text to bytes and back in the components' charset.</summary>
-    internal static class wd
+    internal static class CharsetCodec
     {
         internal static readonly Encoding Charset = Encoding.UTF8;
 
-        public static byte[] L(string text)
+        public static byte[] GetBytes(string text)
         {
             return Charset.GetBytes(text);
         }
 
-        public static string v(byte[] bytes)
+        public static string GetString(byte[] bytes)
         {
             return Charset.GetString(bytes);
         }
     }
 
     /// <summary>A file opened for reading.</summary>
-    internal sealed class wA
+    internal sealed class FileReader
     {
         private readonly FileStream stream;
 
-        public wA(string path)
+        public FileReader(string path)
         {
             this.stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
-        public int S(byte[] buffer, int offset, int count)
+        public int Read(byte[] buffer, int offset, int count)
         {
             return this.stream.Read(buffer, offset, count);
         }
 
-        public void n()
+        public void Close()
         {
             this.stream.Close();
         }
     }
 
     /// <summary>A file's attributes.</summary>
-    internal sealed class wV
+    internal sealed class FileDetails
     {
         private readonly FileInfo info;
 
-        public wV(string path)
+        public FileDetails(string path)
         {
             this.info = new FileInfo(path);
         }
 
-        public long X()
+        public long GetLength()
         {
             return this.info.Length;
         }

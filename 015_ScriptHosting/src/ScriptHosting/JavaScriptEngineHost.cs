@@ -9,7 +9,7 @@ namespace ScriptHosting
 	/// Wraps a pluggable JavaScript engine loaded from a separate assembly, and is itself the sink
 	/// through which that engine raises callbacks and errors.
 	/// </summary>
-	internal sealed class JavaScriptEngineHost : JA, IJavaScriptEngineSink
+	internal sealed class JavaScriptEngineHost : ScriptEngineBase, IJavaScriptEngineSink
 	{
 		private IJavaScriptEngine mcejs = null;
 		/// <summary>
@@ -18,7 +18,7 @@ namespace ScriptHosting
 		/// </summary>
 		private string mSD = "NSILP_JavaScript.v8.dll";
 		private string global_id = "";
-		private wN mCDM = new wN();
+		private FunctionArgumentList mCDM = new FunctionArgumentList();
 		private IScriptEventHandler mCB = null;
 
 		// Public constructor.
@@ -44,7 +44,7 @@ namespace ScriptHosting
 				sfmt = Path.GetFullPath(mSD);
 
 			if (!File.Exists(sfmt))
-				throw new wL(1502, string.Concat("Could not find engine file ", mSD, "."));
+				throw new EngineException(1502, string.Concat("Could not find engine file ", mSD, "."));
 			Type[] types;
 			Type[] itypes;
 			Assembly asmb = null;
@@ -76,44 +76,44 @@ namespace ScriptHosting
 				// A constructor failure under Activator comes wrapped, so the inner message is the
 				// one reported when present.
 				if (ex.InnerException != null)
-					throw new wL(1502, ex.InnerException.Message);
+					throw new EngineException(1502, ex.InnerException.Message);
 				else
-					throw new wL(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+					throw new EngineException(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
 			}
 			// The sink must be set before any script runs, or engine callbacks and errors have
 			// nowhere to go.
 			if (mcejs != null)
 				mcejs.SetSink((IJavaScriptEngineSink)this);
 			else
-				throw new wL(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+				throw new EngineException(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
 		}
 
 		// Management of Config() runtime config calls.
-		protected internal override string ReadSetting(wg wg)
+		protected internal override string ReadSetting(SettingRequest request)
 		{
 			// Reading either engine setting forces the engine to load, so a missing engine file
 			// throws here rather than returning empty.
-			if (wg.f("EngineName"))
+			if (request.IsName("EngineName"))
 			{
 				if (mcejs == null)
 					makeEngineObject();
-				if (wg.s())
+				if (request.IsQuery())
 					return mcejs.Config("EngineName");
 				else
 					return "";
 			}
 			else
-				if (wg.f("EngineVersion"))
+				if (request.IsName("EngineVersion"))
 				{
 					if (mcejs == null)
 						makeEngineObject();
-					if (wg.s())
+					if (request.IsQuery())
 						return mcejs.Config("EngineVersion");
 					else
 						return "";
 				}
 				else
-					return base.ReadSetting(wg);
+					return base.ReadSetting(request);
 		}
 
 		public string GetSourceName()
@@ -144,7 +144,7 @@ namespace ScriptHosting
 			makeEngineObject();
 		}
 
-		public wN GetFunctionArguments()
+		public FunctionArgumentList GetFunctionArguments()
 		{
 			return mCDM;
 		}
@@ -188,7 +188,7 @@ namespace ScriptHosting
 				makeEngineObject();
 			// An empty source name is replaced by the file path, and that name then sticks for
 			// every later Eval.
-			string script = wd.v(ReadFileBytes(path));
+			string script = CharsetCodec.GetString(ReadFileBytes(path));
 			if (string.IsNullOrEmpty(global_id))
 				global_id = path;
 			// Goes through Eval, so script errors are raised through FireError and an empty string
@@ -290,39 +290,39 @@ namespace ScriptHosting
 
 		public static byte[] ReadFileBytes(string text)
 		{
-			wA bfd = null;
+			FileReader bfd = null;
 			try
 			{
-				bfd = new wA(text);
+				bfd = new FileReader(text);
 			}
 			catch (IOException)
 			{
 				string ms1 = "Could not open file (" + text + ").";
-				throw new wL(303, ms1);
+				throw new EngineException(303, ms1);
 			}
-			wV uf2 = new wV(text);
+			FileDetails uf2 = new FileDetails(text);
 			// The buffer is sized from the file length taken when the file is opened, so a file
 			// larger than 2 GB cannot be read this way.
-			byte[] buffer5 = new byte[(int)uf2.X()];
+			byte[] buffer5 = new byte[(int)uf2.GetLength()];
 			int count = 0;
 			int offset = 0;
 			try
 			{
 				// The loop repeats until the buffer is full or the read returns 0.
-				while ((count = bfd.S(buffer5, offset, buffer5.Length - offset)) > 0 && offset < buffer5.Length)
+				while ((count = bfd.Read(buffer5, offset, buffer5.Length - offset)) > 0 && offset < buffer5.Length)
 				{
 					offset += count;
 				}
 			}
 			catch (IOException)
 			{
-				throw new wL(305, "Could not read file contents (" + text + ").");
+				throw new EngineException(305, "Could not read file contents (" + text + ").");
 			}
 			finally
 			{
 				try
 				{
-					bfd.n();
+					bfd.Close();
 				}
 				catch (IOException)
 				{
@@ -333,7 +333,7 @@ namespace ScriptHosting
 			if (offset < buffer5.Length)
 			{
 				string ms2 = "Could not read file contents: reached unexpected EOF (" + text + ").";
-				throw new wL(305, ms2);
+				throw new EngineException(305, ms2);
 			}
 			return buffer5;
 		}

@@ -13,7 +13,7 @@ namespace ScriptHosting
     /// Runs PowerShell in an in-process runspace that is created lazily. Only one pipeline may run
     /// at a time.
     /// </summary>
-    internal sealed class PowerShellEngine : JA
+    internal sealed class PowerShellEngine : ScriptEngineBase
     {
         // Fields
         private IScriptEvents callback;
@@ -25,7 +25,7 @@ namespace ScriptHosting
         private CPowerShellSink sink;
         private string profileId = "Microsoft.PowerShell";
         private StringBuilder output = new StringBuilder();
-        private wN functionArguments = new wN();
+        private FunctionArgumentList functionArguments = new FunctionArgumentList();
 
         // Methods
         public PowerShellEngine(object obj1, object obj2) : base(obj2)
@@ -57,7 +57,7 @@ namespace ScriptHosting
             this.profileId = value;
         }
 
-        public wN GetFunctionArguments()
+        public FunctionArgumentList GetFunctionArguments()
         {
             return this.functionArguments;
         }
@@ -73,29 +73,29 @@ namespace ScriptHosting
             this.runspace.SessionStateProxy.SetVariable(name, value);
         }
 
-        protected internal override string ReadSetting(wg wg)
+        protected internal override string ReadSetting(SettingRequest request)
         {
-            if (wg.f("RunProfiles"))
+            if (request.IsName("RunProfiles"))
             {
                 // The same key both writes and reads. On a write, RunProfiles takes effect only
                 // the next time a runspace is created.
-                if (!wg.s())
+                if (!request.IsQuery())
                 {
-                    this.SetLoadProfile(wg.M());
+                    this.SetLoadProfile(request.GetBool());
                     return string.Empty;
                 }
                 return this.IsProfileLoaded().ToString();
             }
-            if (wg.f("ProfileId"))
+            if (request.IsName("ProfileId"))
             {
-                if (!wg.s())
+                if (!request.IsQuery())
                 {
-                    this.SetProfileId(wg.v());
+                    this.SetProfileId(request.GetValue());
                     return string.Empty;
                 }
                 return this.GetProfileId();
             }
-            return base.ReadSetting(wg);
+            return base.ReadSetting(request);
         }
 
         public string RunCommand(string Cmd)
@@ -111,7 +111,7 @@ namespace ScriptHosting
             string fullPath = Path.GetFullPath(str);
             if (!File.Exists(fullPath))
             {
-                throw new wL(1502, string.Format("Script file \"{0}\" does not exist.", fullPath));
+                throw new EngineException(1502, string.Format("Script file \"{0}\" does not exist.", fullPath));
             }
             // The call operator with a quoted literal runs a path that contains spaces or quotes.
             // For example, C:\a b\x.ps1 becomes & 'C:\a b\x.ps1'.
@@ -181,7 +181,7 @@ namespace ScriptHosting
             // Replacing the runspace under a running pipeline is refused.
             if ((this.runspace != null) && (this.currentPipeline != null))
             {
-                throw new wL(1501, "Cannot create new runspace while a command is executing.");
+                throw new EngineException(1501, "Cannot create new runspace while a command is executing.");
             }
             if ((this.runspace != null) && (this.runspace.RunspaceStateInfo.State == RunspaceState.Opened))
             {
@@ -327,11 +327,11 @@ namespace ScriptHosting
             }
             catch (Exception exception)
             {
-                if ((exception is wL))
+                if ((exception is EngineException))
                 {
                     throw;
                 }
-                throw new wL(1501, exception.GetType().FullName + " : " + exception.Message);
+                throw new EngineException(1501, exception.GetType().FullName + " : " + exception.Message);
             }
         }
 
@@ -384,11 +384,11 @@ namespace ScriptHosting
             }
             catch (Exception exception)
             {
-                if ((exception is wL))
+                if ((exception is EngineException))
                 {
                     throw;
                 }
-                throw new wL(1501, exception.GetType().FullName + " : " + exception.Message);
+                throw new EngineException(1501, exception.GetType().FullName + " : " + exception.Message);
             }
         }
 
@@ -427,7 +427,7 @@ namespace ScriptHosting
             // reason.
             if (this.currentPipeline.PipelineStateInfo.State == PipelineState.Failed)
             {
-                throw new wL(1501, this.currentPipeline.PipelineStateInfo.Reason.GetType().FullName + " : " + this.currentPipeline.PipelineStateInfo.Reason.Message);
+                throw new EngineException(1501, this.currentPipeline.PipelineStateInfo.Reason.GetType().FullName + " : " + this.currentPipeline.PipelineStateInfo.Reason.Message);
             }
         }
 

@@ -11,7 +11,7 @@ namespace ScriptHosting
 		/// <summary>
 		/// Applied lazily, each time Current is read, so every read calls the converter again.
 		/// </summary>
-		private wy converter;
+		private ObjectConverter converter;
 
 		private IEnumerator inner = null;
 
@@ -20,7 +20,7 @@ namespace ScriptHosting
 		/// the specified underlying enumerator that will enumerate objects
 		/// that need to be enumerated.
 		/// </summary>
-		internal TransformingEnumerator(IEnumerator enumerator, wy transform)
+		internal TransformingEnumerator(IEnumerator enumerator, ObjectConverter transform)
 		{
 			inner = enumerator;
 			converter = transform;

@@ -246,7 +246,7 @@ namespace nsoftware.InScript {
                             System.IAsyncResult ar = invoker.BeginInvoke(OnError, new object[] { this, e });
                             while (!ar.IsCompleted)
                             {
-                                ScriptHosting.ThreadHelper.u(syncObj, 10);
+                                ScriptHosting.ThreadHelper.Wait(syncObj, 10);
                             }
                             invoker.EndInvoke(ar);
                         }
@@ -283,7 +283,7 @@ namespace nsoftware.InScript {
                             System.IAsyncResult ar = invoker.BeginInvoke(OnFunction, new object[] { this, e });
                             while (!ar.IsCompleted)
                             {
-                                ScriptHosting.ThreadHelper.u(syncObj, 10);
+                                ScriptHosting.ThreadHelper.Wait(syncObj, 10);
                             }
                             invoker.EndInvoke(ar);
                         }

@@ -237,7 +237,7 @@ namespace nsoftware.InScript {
                             System.IAsyncResult ar = invoker.BeginInvoke(OnError, new object[] { this, e });
                             while (!ar.IsCompleted)
                             {
-                                ScriptHosting.ThreadHelper.u(syncObj, 10);
+                                ScriptHosting.ThreadHelper.Wait(syncObj, 10);
                             }
                             invoker.EndInvoke(ar);
                         }
@@ -273,7 +273,7 @@ namespace nsoftware.InScript {
                             System.IAsyncResult ar = invoker.BeginInvoke(OnFunction, new object[] { this, e });
                             while (!ar.IsCompleted)
                             {
-                                ScriptHosting.ThreadHelper.u(syncObj, 10);
+                                ScriptHosting.ThreadHelper.Wait(syncObj, 10);
                             }
                             invoker.EndInvoke(ar);
                         }
