@@ -11,20 +11,20 @@ namespace ScriptHosting
 	/// </summary>
 	internal sealed class JavaScriptEngineHost : ScriptEngineBase, IJavaScriptEngineSink
 	{
-		private IJavaScriptEngine mcejs = null;
+		private IJavaScriptEngine engine = null;
 		/// <summary>
 		/// A bare file name is resolved against this assembly's directory, while a name with a
 		/// directory part is resolved against the current directory.
 		/// </summary>
-		private string mSD = "NSILP_JavaScript.v8.dll";
+		private string engineFileName = "NSILP_JavaScript.v8.dll";
 		private string global_id = "";
-		private FunctionArgumentList mCDM = new FunctionArgumentList();
-		private IScriptEventHandler mCB = null;
+		private FunctionArgumentList functionArguments = new FunctionArgumentList();
+		private IScriptEventHandler eventHandler = null;
 
 		// Public constructor.
 		public JavaScriptEngineHost(IScriptEventHandler pmi, object obj) : base(obj)
 		{
-			mCB = pmi;
+			eventHandler = pmi;
 		}
 
 		/// <summary>
@@ -32,19 +32,19 @@ namespace ScriptHosting
 		/// </summary>
 		private void makeEngineObject()
 		{
-			if (mcejs != null)
+			if (engine != null)
 				return;
 			//check for engine file
 			string sfmt = null;
 			// No directory part means the file is looked up beside this assembly, not in the
 			// process working directory.
-			if (string.IsNullOrEmpty(Path.GetDirectoryName(mSD)))
-				sfmt = string.Concat(Path.GetDirectoryName(Assembly.GetAssembly(GetType()).Location), "\\", mSD);
+			if (string.IsNullOrEmpty(Path.GetDirectoryName(engineFileName)))
+				sfmt = string.Concat(Path.GetDirectoryName(Assembly.GetAssembly(GetType()).Location), "\\", engineFileName);
 			else
-				sfmt = Path.GetFullPath(mSD);
+				sfmt = Path.GetFullPath(engineFileName);
 
 			if (!File.Exists(sfmt))
-				throw new EngineException(1502, string.Concat("Could not find engine file ", mSD, "."));
+				throw new EngineException(1502, string.Concat("Could not find engine file ", engineFileName, "."));
 			Type[] types;
 			Type[] itypes;
 			Assembly asmb = null;
@@ -63,11 +63,11 @@ namespace ScriptHosting
 					{
 						if (itypes[j].Equals(typeof(IJavaScriptEngine)))
 						{
-							mcejs = Activator.CreateInstance(types[i]) as IJavaScriptEngine;
+							engine = Activator.CreateInstance(types[i]) as IJavaScriptEngine;
 							break;
 						}
 					}
-					if (mcejs != null)
+					if (engine != null)
 						break;
 				}
 			}
@@ -78,14 +78,14 @@ namespace ScriptHosting
 				if (ex.InnerException != null)
 					throw new EngineException(1502, ex.InnerException.Message);
 				else
-					throw new EngineException(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+					throw new EngineException(1502, string.Concat("Could not load engine file ", engineFileName, " or one of its dependencies."));
 			}
 			// The sink must be set before any script runs, or engine callbacks and errors have
 			// nowhere to go.
-			if (mcejs != null)
-				mcejs.SetSink((IJavaScriptEngineSink)this);
+			if (engine != null)
+				engine.SetSink((IJavaScriptEngineSink)this);
 			else
-				throw new EngineException(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+				throw new EngineException(1502, string.Concat("Could not load engine file ", engineFileName, " or one of its dependencies."));
 		}
 
 		// Management of Config() runtime config calls.
@@ -95,20 +95,20 @@ namespace ScriptHosting
 			// throws here rather than returning empty.
 			if (request.IsName("EngineName"))
 			{
-				if (mcejs == null)
+				if (engine == null)
 					makeEngineObject();
 				if (request.IsQuery())
-					return mcejs.Config("EngineName");
+					return engine.Config("EngineName");
 				else
 					return "";
 			}
 			else
 				if (request.IsName("EngineVersion"))
 				{
-					if (mcejs == null)
+					if (engine == null)
 						makeEngineObject();
 					if (request.IsQuery())
-						return mcejs.Config("EngineVersion");
+						return engine.Config("EngineVersion");
 					else
 						return "";
 				}
@@ -129,7 +129,7 @@ namespace ScriptHosting
 		// JavaScript property EnginePath.
 		public string GetEngineFileName()
 		{
-			return mSD;
+			return engineFileName;
 		}
 
 		// JavaScript property EnginePath.
@@ -138,45 +138,45 @@ namespace ScriptHosting
 			// Setting the same name again keeps the current engine and its script state. Any other
 			// name closes the old engine and loads the new file at once, so a bad path throws from
 			// the setter.
-			if (mSD.Equals(value)) { return; }
-			if (mcejs != null) { mcejs.Close(); mcejs = null; }
-			mSD = value;
+			if (engineFileName.Equals(value)) { return; }
+			if (engine != null) { engine.Close(); engine = null; }
+			engineFileName = value;
 			makeEngineObject();
 		}
 
 		public FunctionArgumentList GetFunctionArguments()
 		{
-			return mCDM;
+			return functionArguments;
 		}
 
 		// JavaScript method AddFunction.
 		public void AddFunction(string function)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			try
 			{
-				mcejs.AddFunction(function);
+				engine.AddFunction(function);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method Eval.
 		public string Eval(string js)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			string result = "";
 			try
 			{
-				result = mcejs.Eval(js, global_id);
+				result = engine.Eval(js, global_id);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 			return result;
 		}
@@ -184,7 +184,7 @@ namespace ScriptHosting
 		// JavaScript method EvalFile.
 		public string EvaluateFile(string path)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			// An empty source name is replaced by the file path, and that name then sticks for
 			// every later Eval.
@@ -201,63 +201,63 @@ namespace ScriptHosting
 		{
 			// Interrupt, CollectGarbage and CloseEngine do nothing before an engine exists, so
 			// they never trigger loading.
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				mcejs.Interrupt();
+				engine.Interrupt();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method GarbageCollect.
 		public void CollectGarbage()
 		{
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				mcejs.GarbageCollect();
+				engine.GarbageCollect();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method AddVariable.
 		public void AddVariable(string variable, string value)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			try
 			{
-				mcejs.AddVariable(variable, value);
+				engine.AddVariable(variable, value);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method CloseEngine.
 		public void CloseEngine()
 		{
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				// mcejs is cleared afterwards, so later calls load a new engine object.
-				mcejs.Close();
+				// engine is cleared afterwards, so later calls load a new engine object.
+				engine.Close();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
-			mcejs = null;
+			engine = null;
 		}
 
 		/// <summary>
@@ -267,25 +267,25 @@ namespace ScriptHosting
 		/// </summary>
 		string IJavaScriptEngineSink.FireFunction(string name, string[] paramsNames, string[] paramsValues)
 		{
-			if (mCB == null)
+			if (eventHandler == null)
 				return "";
 			int cnt = 0;
-			mCDM.Clear();
+			functionArguments.Clear();
 			for (cnt = 0; cnt < paramsNames.Length; cnt++)
 			{
-				mCDM.Add(new NamedValue(paramsNames[cnt], paramsValues[cnt]));
+				functionArguments.Add(new NamedValue(paramsNames[cnt], paramsValues[cnt]));
 			}
 			// A one-slot array acts as an out parameter, so the host's reply is read from slot 0.
 			// It stays null if the host sets nothing.
 			string[] sN = new string[1];
-			mCB.FireFunction(name, sN);
-			mCDM.Clear();
+			eventHandler.FireFunction(name, sN);
+			functionArguments.Clear();
 			return sN[0];
 		}
 
 		void IJavaScriptEngineSink.FireError(int ErrorCode, string msg)
 		{
-			mCB.FireError(ErrorCode, msg);
+			eventHandler.FireError(ErrorCode, msg);
 		}
 
 		public static byte[] ReadFileBytes(string text)
