@@ -126,13 +126,13 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
   // connect
   public void ConnectPipe() {
     if (IsConnected()) {
-      throw new ServiceException(ErrorCode415, "Named pipe is already connected.");
+      throw new ServiceException(ErrorAlreadyConnected, "Named pipe is already connected.");
     }
     string name = GetFullPipePath();
     // A zero timeout makes this a check that the pipe exists and does not wait for a free
     // instance.
     if (!PipeTransport.WaitNamedPipe(name, 0u)) {
-      throw CreateError(ErrorCode414, "Named pipe does not exist", PipeTransport.GetLastError());
+      throw CreateError(ErrorPipeNotFound, "Named pipe does not exist", PipeTransport.GetLastError());
     }
     PipeTransport.FileAccessRights access = PipeTransport.FileAccessRights.GenericRead | PipeTransport.FileAccessRights.GenericWrite;
     // ReadMode 1 opens write-only and 2 opens read-only. Any other value, including the default 0,
@@ -146,7 +146,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
       IntPtr.Zero, PipeTransport.CreationDisposition.OpenExisting, PipeTransport.FileAttributeFlags.Overlapped, IntPtr.Zero);
     // CreateFile reports failure as INVALID_HANDLE_VALUE (-1); zero is rejected too.
     if (ptr == IntPtr.Zero || ptr.ToInt64() == -1L) {
-      throw CreateError(ErrorCode416, "Failed to connect to the named pipe", PipeTransport.GetLastError());
+      throw CreateError(ErrorConnectFailed, "Failed to connect to the named pipe", PipeTransport.GetLastError());
     }
 
     PipeHandle = ptr;
@@ -202,7 +202,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
       if (!IsConnected()) {
         // A failure recorded by the transport is rethrown ahead of the generic closed error, so
         // the real cause comes through.
-        throw PendingException == null ? new ServiceException(ErrorCode405, "Connection closed.") : PendingException;
+        throw PendingException == null ? new ServiceException(ErrorConnectionClosed, "Connection closed.") : PendingException;
       }
       // Blocks with no timeout; only a completed line or a lost connection ends the loop.
       WaitRemaining();

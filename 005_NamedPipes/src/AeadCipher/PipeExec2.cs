@@ -200,7 +200,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
     try {
       // Revision 1 (SDDL_REVISION_1) is the only revision this conversion accepts.
       if (!PipeTransport.ConvertStringSecurityDescriptorToSecurityDescriptor(sddl, 1u, ref security.SecurityDescriptor, IntPtr.Zero)) {
-        throw CreateError(ErrorCode402, "Failed to create security descriptor", PipeTransport.GetLastError());
+        throw CreateError(ErrorSecurityDescriptor, "Failed to create security descriptor", PipeTransport.GetLastError());
       }
       uint err = 0u;
       // Direction 0 gives a pair where the parent writes and the child reads, for stdin.
@@ -211,7 +211,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode420, "Failed to create pipe for Stdin", err);
+        throw CreateError(ErrorCreatePipe, "Failed to create pipe for Stdin", err);
       }
       if (!PipeTransport.SetHandleInformation(mStdinWrite, PipeTransport.HandleFlagOptions.INHERIT, 0)) {
         // system error may not have been set
@@ -219,7 +219,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode421, "Failed to set handle information for Stdin", PipeTransport.GetLastError());
+        throw CreateError(ErrorSetHandleInformation, "Failed to set handle information for Stdin", PipeTransport.GetLastError());
       }
       // Direction 1 gives a pair where the child writes and the parent reads, for stdout and
       // stderr.
@@ -228,7 +228,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode420, "Failed to create pipe for Stdout", err);
+        throw CreateError(ErrorCreatePipe, "Failed to create pipe for Stdout", err);
       }
       if (!PipeTransport.SetHandleInformation(mStdoutChild, PipeTransport.HandleFlagOptions.INHERIT, PipeTransport.HandleFlagOptions.INHERIT)) {
         // system error may not have been set
@@ -236,14 +236,14 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode421, "Failed to set handle information for Stdout", PipeTransport.GetLastError());
+        throw CreateError(ErrorSetHandleInformation, "Failed to set handle information for Stdout", PipeTransport.GetLastError());
       }
       if (!CreatePipePair(out mStderrChild, out mStderrRead, 1, ref security, (uint)outBufferSize, out err)) {
         try {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode420, "Failed to create pipe for Stderr", err);
+        throw CreateError(ErrorCreatePipe, "Failed to create pipe for Stderr", err);
       }
       if (!PipeTransport.SetHandleInformation(mStderrChild, PipeTransport.HandleFlagOptions.INHERIT, PipeTransport.HandleFlagOptions.INHERIT)) {
         // system error may not have been set
@@ -251,7 +251,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
           OnReset();
         } catch (Exception) {}
 
-        throw CreateError(ErrorCode421, "Failed to set handle information for Stderr", PipeTransport.GetLastError());
+        throw CreateError(ErrorSetHandleInformation, "Failed to set handle information for Stderr", PipeTransport.GetLastError());
       }
 
       // Writes go to the child's stdin, and the two data channels read its stdout and stderr.
@@ -282,7 +282,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
       string workingDir = (GetLength(mWorkingDirectory) == 0) ? null : mWorkingDirectory;
 
       if (!PipeTransport.CreateProcess(execPath, commandLine, ref security, IntPtr.Zero, true, 0u, IntPtr.Zero, workingDir, ref si, out mProcessInfo)) {
-        throw CreateError(ErrorCode422, "Failed to create process", PipeTransport.GetLastError());
+        throw CreateError(ErrorCreateProcess, "Failed to create process", PipeTransport.GetLastError());
       }
       try {
         // The exit hook is best effort. Any failure here, including a null execPath, is swallowed
@@ -337,7 +337,7 @@ internal partial class PipeExec2 : PipeTransport, IProcessOutputEvents {
       // if the connection somehow closes while we are waiting
       // raise an exception
       if (!IsConnected()) {
-        throw PendingException == null ? new ServiceException(ErrorCode405, "Connection closed.") : PendingException;
+        throw PendingException == null ? new ServiceException(ErrorConnectionClosed, "Connection closed.") : PendingException;
       }
       WaitRemaining();
     }

@@ -214,7 +214,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
       conn = PlatformHelper.SynchronizedGet(connections, connectionId);
     }
     if (throwOnNotFound && conn == null) {
-      throw new ServiceException(ErrorCode424, "Invalid connectionID.");
+      throw new ServiceException(ErrorInvalidConnectionId, "Invalid connectionID.");
     }
 
     return (ServerConnection)conn;
