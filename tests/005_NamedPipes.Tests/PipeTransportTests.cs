@@ -52,9 +52,9 @@ public class PipeTransportTests {
     Server server = new Server();
     server.Engine = new PipeServer2(server, new object());
     server.Engine.SetPipeName(name);
-    server.Engine.SetDefaultResponse(new byte[0]);
+    server.Engine.SetDefaultEOL(new byte[0]);
     server.Engine.SetLineLength(2048);
-    server.Engine.SetBlocking(true);
+    server.Engine.SetDefaultSingleLineMode(true);
     server.Engine.StartListening();
     Client events = new Client();
     PipeClient2 client = new PipeClient2(events, new object());
@@ -80,9 +80,9 @@ public class PipeTransportTests {
     SplitServer server = new SplitServer();
     server.Engine = new PipeServer2(server, new object());
     server.Engine.SetPipeName(name);
-    server.Engine.SetDefaultResponse(new byte[0]);
+    server.Engine.SetDefaultEOL(new byte[0]);
     server.Engine.SetLineLength(2048);
-    server.Engine.SetBlocking(true);
+    server.Engine.SetDefaultSingleLineMode(true);
     server.Engine.StartListening();
     PipeClient2 client = new PipeClient2(new Client(), new object());
     client.SetPipeName(name);

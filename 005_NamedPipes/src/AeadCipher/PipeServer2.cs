@@ -9,9 +9,9 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
 
   // settings
   private bool repeat;
-  private byte[] mDefaultResponse;
+  private byte[] mDefaultEol;
   private int mLineLength;
-  private bool mBlocking;
+  private bool mDefaultSingleLineMode;
   private int mTimeout;
 
   // channel management
@@ -42,13 +42,13 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
   /**
    * Accessors
    */
-  public byte[] GetDefaultResponse() {
-    return mDefaultResponse;
+  public byte[] GetDefaultEOL() {
+    return mDefaultEol;
   }
 
-  public void SetDefaultResponse(byte[] value) {
+  public void SetDefaultEOL(byte[] value) {
     // A copy is stored so later changes to the caller's array do not reach connections.
-    mDefaultResponse = BufferHelper.Copy(value);
+    mDefaultEol = BufferHelper.Copy(value);
   }
 
   public int GetLineLength() {
@@ -59,12 +59,12 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     mLineLength = value;
   }
 
-  public bool IsBlocking() {
-    return mBlocking;
+  public bool IsDefaultSingleLineMode() {
+    return mDefaultSingleLineMode;
   }
 
-  public void SetBlocking(bool value) {
-    mBlocking = value;
+  public void SetDefaultSingleLineMode(bool value) {
+    mDefaultSingleLineMode = value;
   }
 
   public int GetTimeout() {

@@ -40,9 +40,9 @@ internal partial class ServerConnection : PipeTransport, ICloneable {
     // initialize properties
     SetRetryCount(connectionService.GetTimeout());
     SetMaxLineLength(connectionService.GetLineLength());
-    SetLineMode(connectionService.IsBlocking());
+    SetLineMode(connectionService.IsDefaultSingleLineMode());
     SetPipeName(connectionService.GetPipeName());
-    SetTerminator(connectionService.GetDefaultResponse());
+    SetTerminator(connectionService.GetDefaultEOL());
     SetIgnoreTimeout(connectionService.IsIgnoreTimeout());
     SetChannelCount(1);
     // Unmanaged OVERLAPPED memory must stay fixed while I/O is pending. It is freed only after the

@@ -73,9 +73,9 @@ public class PipeServer : Component, IConnectionNotifier {
       obj = new PipeServer2(this, syncObj);
       obj.SetProductName("RalsaZa");
       obj.SetBuildNumber("9716");
-      obj.SetDefaultResponse(new byte[0]);
+      obj.SetDefaultEOL(new byte[0]);
       obj.SetLineLength(2048);
-      obj.SetBlocking(false);
+      obj.SetDefaultSingleLineMode(false);
       obj.SetTimeout(0);
       obj.SetPipeName("");
     }
@@ -420,7 +420,7 @@ public class PipeServer : Component, IConnectionNotifier {
   public byte[] DefaultEOLB {
     get {
       try {
-        return obj.GetDefaultResponse();
+        return obj.GetDefaultEOL();
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -430,7 +430,7 @@ public class PipeServer : Component, IConnectionNotifier {
       try {
         // The array is cloned so that a caller mutating its own array later cannot change the
         // stored EOL. Null is passed through as is.
-        obj.SetDefaultResponse(value != null ? (byte[])value.Clone() : null);
+        obj.SetDefaultEOL(value != null ? (byte[])value.Clone() : null);
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -447,7 +447,7 @@ public class PipeServer : Component, IConnectionNotifier {
       try {
         // Decoded with the current charset, so changing the charset afterwards changes how the
         // same stored bytes read back.
-        return TextCodec.Decode(obj.GetDefaultResponse(), obj.GetCharset());
+        return TextCodec.Decode(obj.GetDefaultEOL(), obj.GetCharset());
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -455,7 +455,7 @@ public class PipeServer : Component, IConnectionNotifier {
     }
     set {
       try {
-        obj.SetDefaultResponse(TextCodec.Encode(value, obj.GetCharset()));
+        obj.SetDefaultEOL(TextCodec.Encode(value, obj.GetCharset()));
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -469,7 +469,7 @@ public class PipeServer : Component, IConnectionNotifier {
   /// </summary>
   public void SetDefaultEOL(byte[] value, int offset, int length) {
     try {
-      obj.SetDefaultResponse(BufferHelper.Slice(value, offset, length));
+      obj.SetDefaultEOL(BufferHelper.Slice(value, offset, length));
     }
     catch (ServiceException e) {
       throw new RalsaZaException(e, "PipeServer");
@@ -514,7 +514,7 @@ public class PipeServer : Component, IConnectionNotifier {
   public bool DefaultSingleLineMode {
     get {
       try {
-        return obj.IsBlocking();
+        return obj.IsDefaultSingleLineMode();
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -522,7 +522,7 @@ public class PipeServer : Component, IConnectionNotifier {
     }
     set {
       try {
-        obj.SetBlocking(value);
+        obj.SetDefaultSingleLineMode(value);
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
