@@ -38,8 +38,8 @@ public class AsyncEngineTests {
     string name = "a" + Guid.NewGuid().ToString("N");
     Server server = new Server();
     server.Engine = new PipeServer2(server, new object());
-    server.Engine.SetDefaultData(new byte[0]);
-    server.Engine.SetBufferSize(2048);
+    server.Engine.SetDefaultEOL(new byte[0]);
+    server.Engine.SetDefaultMaxLineLength(2048);
     server.Engine.SetPipeName(name);
     await server.Engine.ListenAsync(true);
 

@@ -31,10 +31,10 @@ namespace NamedPipes {
       remoteAddress = remotePeerAddress;
 
       this.SetTimeout(owner.GetTimeout());
-      this.SetMaxLineLength(owner.GetBufferSize());
-      this.SetLineMode(owner.IsVerbose());
+      this.SetMaxLineLength(owner.GetDefaultMaxLineLength());
+      this.SetLineMode(owner.IsDefaultSingleLineMode());
       this.SetPipeName(owner.GetPipeName());
-      this.SetTerminator(owner.GetDefaultData());
+      this.SetTerminator(owner.GetDefaultEOL());
       SetIgnoreTimeoutParam(owner.IsIgnoreTimeoutParam());
       SetChannelCount(1);
       // Unmanaged memory for the native overlapped structure. It is freed only in Dispose(true),

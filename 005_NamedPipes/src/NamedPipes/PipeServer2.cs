@@ -17,11 +17,11 @@ namespace NamedPipes
 
         private bool _listening;
 
-        private byte[] _defaultData;
+        private byte[] _defaultEol;
 
-        private int _bufferSize;
+        private int _defaultMaxLineLength;
 
-        private bool _verbose;
+        private bool _defaultSingleLineMode;
 
         private int _timeout;
 
@@ -73,35 +73,35 @@ namespace NamedPipes
 			base.Dispose(a);
 		} //Dispose
 
-		public byte[] GetDefaultData()
+		public byte[] GetDefaultEOL()
 		{
-			return _defaultData;
-		} //GetDefaultData
+			return _defaultEol;
+		} //GetDefaultEOL
 
-		public void SetDefaultData(byte[] a)
+		public void SetDefaultEOL(byte[] a)
 		{
-			_defaultData = StringHelper.Copy(a);
-		} //SetDefaultData
+			_defaultEol = StringHelper.Copy(a);
+		} //SetDefaultEOL
 
-		public int GetBufferSize()
+		public int GetDefaultMaxLineLength()
 		{
-			return _bufferSize;
-		} //GetBufferSize
+			return _defaultMaxLineLength;
+		} //GetDefaultMaxLineLength
 
-		public void SetBufferSize(int a)
+		public void SetDefaultMaxLineLength(int a)
 		{
-			_bufferSize = a;
-		} //SetBufferSize
+			_defaultMaxLineLength = a;
+		} //SetDefaultMaxLineLength
 
-		public bool IsVerbose()
+		public bool IsDefaultSingleLineMode()
 		{
-			return _verbose;
-		} //IsVerbose
+			return _defaultSingleLineMode;
+		} //IsDefaultSingleLineMode
 
-		public void SetVerbose(bool a)
+		public void SetDefaultSingleLineMode(bool a)
 		{
-			_verbose = a;
-		} //SetVerbose
+			_defaultSingleLineMode = a;
+		} //SetDefaultSingleLineMode
 
 		public int GetTimeout()
 		{

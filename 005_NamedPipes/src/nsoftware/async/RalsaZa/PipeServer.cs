@@ -77,9 +77,9 @@ namespace nsoftware.async.RalsaZa {
             obj = new PipeServer2(this, syncObj);
             obj.SetProduct("RalsaZa");
             obj.SetBuild("9716");
-            obj.SetDefaultData(new Byte[0]);
-            obj.SetBufferSize(2048);
-            obj.SetVerbose(false);
+            obj.SetDefaultEOL(new Byte[0]);
+            obj.SetDefaultMaxLineLength(2048);
+            obj.SetDefaultSingleLineMode(false);
             obj.SetTimeout(0);
             obj.SetPipeName("");
          }
@@ -384,7 +384,7 @@ namespace nsoftware.async.RalsaZa {
       public byte[] DefaultEOLB {
         get { 
              try {
-                return obj.GetDefaultData();
+                return obj.GetDefaultEOL();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -394,7 +394,7 @@ namespace nsoftware.async.RalsaZa {
              try {
 // Stores a clone so later changes to the caller's array do not alter the stored EOL. Null is
 // passed through as null.
-obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
+obj.SetDefaultEOL(value != null ? (byte[]) value.Clone() : null);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -409,7 +409,7 @@ obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
                 // DefaultEOL and DefaultEOLB share one byte store. This view decodes it with the
                 // current charset, so changing the charset changes the text returned for the same
                 // bytes.
-                return EncodingHelper.GetString(obj.GetDefaultData(), obj.GetCharset());
+                return EncodingHelper.GetString(obj.GetDefaultEOL(), obj.GetCharset());
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -417,7 +417,7 @@ obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
         }
         set { 
              try {
-obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
+obj.SetDefaultEOL(EncodingHelper.GetBytes(value, obj.GetCharset()));
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -430,7 +430,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
          try {
             // Only the length bytes starting at offset are copied and stored, for example offset 2
             // and length 2 keep bytes 2 and 3.
-            obj.SetDefaultData(StringHelper.CopyRange(value, offset, length));
+            obj.SetDefaultEOL(StringHelper.CopyRange(value, offset, length));
          }
          catch (MailException e) {
             throw new RalsaZaException(e, "PipeServer");
@@ -441,7 +441,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
       public int DefaultMaxLineLength {
         get { 
              try {
-                return obj.GetBufferSize();
+                return obj.GetDefaultMaxLineLength();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -449,7 +449,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
         }
         set { 
              try {
-                obj.SetBufferSize(value);
+                obj.SetDefaultMaxLineLength(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -461,7 +461,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
       public bool DefaultSingleLineMode {
         get { 
              try {
-                return obj.IsVerbose();
+                return obj.IsDefaultSingleLineMode();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -469,7 +469,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
         }
         set { 
              try {
-obj.SetVerbose(value);
+obj.SetDefaultSingleLineMode(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
