@@ -65,7 +65,7 @@ public class PipeTransportTests {
     string first = client.ReadResponse();
     client.SendText("two\n");
     string second = client.ReadResponse();
-    client.OnReadStopped();
+    client.Disconnect();
     WaitUntil(() => server.Log.Contains("disconnected"));
     server.Engine.CloseAll();
     Assert.Equal("echo one", first);
@@ -91,7 +91,7 @@ public class PipeTransportTests {
     client.SendText("go\n");
     System.Threading.Tasks.Task<string> response = System.Threading.Tasks.Task.Run(() => client.ReadResponse());
     bool done = response.Wait(10000);
-    client.OnReadStopped();
+    client.Disconnect();
     server.Engine.CloseAll();
     Assert.True(done);
     Assert.Equal("x", response.Result);

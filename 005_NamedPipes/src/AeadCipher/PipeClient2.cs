@@ -31,7 +31,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
     SetChannelCount(1);
   }
 
-  public void SetActive(bool active) {
+  public void SetSingleLineMode(bool active) {
     if (active) {
       // Turning line mode on also switches off reading, so chunks pass as events until
       // ReadResponse turns reading on again.
@@ -158,7 +158,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
   }
 
   // disconnect
-  public override void OnReadStopped() {
+  public override void Disconnect() {
     // Pending work is drained both before and after the flush, so queued writes reach the pipe
     // before the handle is closed in OnReset.
     WaitRemaining();
@@ -175,12 +175,12 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
     base.Interrupt();
   }
 
-  public void SetDataSource(ChunkStream stream) {
+  public void SetReceiveStream(ChunkStream stream) {
     OutputStream = stream;
     WaitRemaining();
   }
 
-  public void SendStream(ChunkStream stream) {
+  public void SetSendStream(ChunkStream stream) {
     AttachStream(stream, CloseStreamAfterTransfer);
   }
 

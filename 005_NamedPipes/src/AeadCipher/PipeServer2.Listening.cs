@@ -13,7 +13,7 @@ internal partial class PipeServer2 {
     ServerConnection pending = mCurrentConnection;
     mCurrentConnection = null;
     if (pending != null) {
-      pending.OnReadStopped();
+      pending.Disconnect();
     }
   }
 }

@@ -169,7 +169,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
 
   // Disconnect()
   public void ShutdownConnection(string connectionId) {
-    GetConnection(connectionId).OnReadStopped();
+    GetConnection(connectionId).Disconnect();
   }
 
   public void ReleaseConnection(string connectionId) {
@@ -181,7 +181,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     if (repeat) {
       SetListening(false);
     }
-    // The loop walks a snapshot because OnReadStopped can remove entries from the table. Each key
+    // The loop walks a snapshot because Disconnect can remove entries from the table. Each key
     // is checked again before use.
     IEnumerator keys = PlatformHelper.GetKeysEnumerator((Hashtable)connections.Clone());
     while (keys.MoveNext()) {
@@ -189,7 +189,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
       if (connections.ContainsKey(key)) {
         ServerConnection conn = GetConnection(key, false);
         if (conn != null) {
-          conn.OnReadStopped();
+          conn.Disconnect();
         }
       }
     }
@@ -253,7 +253,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
         // Runs under the same lock as the check, so the lookup cannot throw for a missing id.
         ServerConnection connection = GetConnection(connectionId);
         connections.Remove(connectionId);
-        connection.OnReadStopped();
+        connection.Disconnect();
         connection.Dispose();
       }
     }

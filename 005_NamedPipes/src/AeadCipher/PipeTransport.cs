@@ -304,9 +304,9 @@ namespace AeadCipher {
 		public void SetFrameSize(int size) {
 			FrameSize = size;
 		}
-		public void UpdateReadingState(bool active) {
+		public void SetConnected(bool active) {
 			if (IsConnected() && (!active)) {
-				OnReadStopped();
+				Disconnect();
 			}
 		}
 		public byte[] GetInputBytes() {
@@ -382,7 +382,7 @@ namespace AeadCipher {
 		public virtual void StartReading() {
 			SetReadingEnabled(true);
 		}
-		public virtual void OnReadStopped() { }
+		public virtual void Disconnect() { }
 		protected internal override string ApplySetting(PropertyReader setting) {
 			if (setting.NameIs("InBufferSize")) {
 				if (setting.IsQuery()) {

@@ -95,7 +95,7 @@ internal partial class ServerConnection : PipeTransport, ICloneable {
    * Method Implementation *
    ******************************/
 
-  public override void OnReadStopped() {
+  public override void Disconnect() {
     ReleaseChannel();
   }
 

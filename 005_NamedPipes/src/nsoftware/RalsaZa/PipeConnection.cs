@@ -51,11 +51,11 @@ namespace nsoftware.RalsaZa {
           throw new RalsaZaException(e);
         }
       }
-      // Setting Connected writes the reading state through UpdateReadingState, so it does not open
-      // or close the link itself.
+      // Setting Connected goes through SetConnected, so it does not open the link itself; false
+      // calls Disconnect on a connected pipe.
       set {
         try {
-          obj.UpdateReadingState(value);
+          obj.SetConnected(value);
         }catch (ServiceException e) {
           throw new RalsaZaException(e);
         }

@@ -458,7 +458,7 @@ namespace nsoftware.RalsaZa {
         // Only the setter checks the license. Reading the connection state does not.
         RTKCheck();
         try {
-          obj.UpdateReadingState(value);
+          obj.SetConnected(value);
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
       }
     }
@@ -582,9 +582,9 @@ namespace nsoftware.RalsaZa {
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
       } set {
         try {
-          // The value is forwarded to SetActive, not to a line-mode setter, so the getter and
+          // The value is forwarded to SetSingleLineMode, not straight to SetLineMode, so the getter and
           // setter reach different inner members.
-          obj.SetActive(value);
+          obj.SetSingleLineMode(value);
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
       }
     }
@@ -660,7 +660,7 @@ namespace nsoftware.RalsaZa {
 	  public void Disconnect() {
 	    RTKCheck();
 	    try {
-		 obj.OnReadStopped();
+		 obj.Disconnect();
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
 	  }
 
@@ -755,7 +755,7 @@ namespace nsoftware.RalsaZa {
 	    try {
 		 // The caller's stream is wrapped, not copied, so it must stay open while data is
 		 // received.
-		 obj.SetDataSource(ChunkStream.Wrap(receiveStream));
+		 obj.SetReceiveStream(ChunkStream.Wrap(receiveStream));
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
 	  }
 
@@ -765,7 +765,7 @@ namespace nsoftware.RalsaZa {
 	    try {
 		 // Wrapped like the receive stream, so the caller's stream must remain readable until
 		 // sending completes.
-		 obj.SendStream(ChunkStream.Wrap(sendStream));
+		 obj.SetSendStream(ChunkStream.Wrap(sendStream));
 		} catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
 	  }
    }
