@@ -143,11 +143,11 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     GetConnection(connectionId).WriteBytes(data);
   }
 
-  public void SendLineTo(string connectionId, string file) {
+  public void SendFileTo(string connectionId, string file) {
     GetConnection(connectionId).AttachFile(file);
   }
 
-  public void SendStringTo(string connectionId, string text) {
+  public void SendLineTo(string connectionId, string text) {
     GetConnection(connectionId).SendLine(text);
   }
 
@@ -172,7 +172,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     GetConnection(connectionId).Disconnect();
   }
 
-  public void ReleaseConnection(string connectionId) {
+  public void InterruptConnection(string connectionId) {
     GetConnection(connectionId).Interrupt();
   }
 

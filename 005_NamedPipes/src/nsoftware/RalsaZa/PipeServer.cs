@@ -672,7 +672,7 @@ public class PipeServer : Component, IConnectionNotifier {
   public void Interrupt(string connectionId) {
     RTKCheck();
     try {
-      obj.ReleaseConnection(connectionId);
+      obj.InterruptConnection(connectionId);
     } catch (ServiceException e) {
       throw new RalsaZaException(e, "PipeServer");
     }
@@ -713,7 +713,7 @@ public class PipeServer : Component, IConnectionNotifier {
     RTKCheck();
 
     try {
-      obj.SendLineTo(connectionId, fileName);
+      obj.SendFileTo(connectionId, fileName);
     } catch (ServiceException e) {
       throw new RalsaZaException(e, "PipeServer");
     }
@@ -723,7 +723,7 @@ public class PipeServer : Component, IConnectionNotifier {
     RTKCheck();
 
     try {
-      obj.SendStringTo(connectionId, text);
+      obj.SendLineTo(connectionId, text);
     } catch (ServiceException e) {
       throw new RalsaZaException(e, "PipeServer");
     }
