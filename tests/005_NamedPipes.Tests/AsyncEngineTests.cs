@@ -12,7 +12,7 @@ public class AsyncEngineTests {
     public readonly List<string> Log = new List<string>();
     public PipeServer2 Engine;
     public void FireConnected(string id) { lock (Log) Log.Add("connected"); }
-    public void FireDataIn(string id, byte[] text, bool EOL) { lock (Log) Log.Add("in:" + Encoding.ASCII.GetString(text)); Engine.SendMessageAsync(id, "pong").Wait(); }
+    public void FireDataIn(string id, byte[] text, bool EOL) { lock (Log) Log.Add("in:" + Encoding.ASCII.GetString(text)); Engine.SendTextAsync(id, "pong").Wait(); }
     public void FireDisconnected(string id) { lock (Log) Log.Add("disconnected"); }
     public void FireError(string id, int code, string description) { lock (Log) Log.Add("error:" + description); }
     public void FireReadyToSend(string id) { }

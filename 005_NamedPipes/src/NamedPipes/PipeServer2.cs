@@ -301,11 +301,11 @@ namespace NamedPipes
 			return;
 		} //SendAsync
 
-		public async Task SendTextAsync(string a, string b)
+		public async Task SendFileAsync(string a, string b)
 		{
 			await this.GetConnection(a).SendFileAsync(b);
 			return;
-		} //SendTextAsync
+		} //SendFileAsync
 
 		public async Task SendLineAsync(string a, string b)
 		{
@@ -313,11 +313,11 @@ namespace NamedPipes
 			return;
 		} //SendLineAsync
 
-		public async Task SendEncodedAsync(string a, byte[] b)
+		public async Task SendBytesAsync(string a, byte[] b)
 		{
 			await this.GetConnection(a).SendAllAsync(b);
 			return;
-		} //SendEncodedAsync
+		} //SendBytesAsync
 
 		public async Task SendRangeAsync(string a, byte[] b, int c, int d)
 		{
@@ -325,17 +325,17 @@ namespace NamedPipes
 			return;
 		} //SendRangeAsync
 
-		public async Task SendMessageAsync(string a, string b)
+		public async Task SendTextAsync(string a, string b)
 		{
-			await this.SendEncodedAsync(a, StringHelper.EncodeText(b, this.GetTextCharset()));
+			await this.SendBytesAsync(a, StringHelper.EncodeText(b, this.GetTextCharset()));
 			return;
-		} //SendMessageAsync
+		} //SendTextAsync
 
-		public async Task SendRequestAsync(string a, global::Configuration.Packet b)
+		public async Task SetUploadStreamAsync(string a, global::Configuration.Packet b)
 		{
 			await this.GetConnection(a).SendAsync(b);
 			return;
-		} //SendRequestAsync
+		} //SetUploadStreamAsync
 
 		public async Task DisconnectAsync(string a)
 		{

@@ -735,7 +735,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendEncodedAsync(connectionId, data);
+   await localObj.SendBytesAsync(connectionId, data);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -796,7 +796,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendTextAsync(connectionId, fileName);
+   await localObj.SendFileAsync(connectionId, fileName);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -854,7 +854,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendMessageAsync(connectionId, text);
+   await localObj.SendTextAsync(connectionId, text);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -884,7 +884,7 @@ finally {
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
    // The stream is wrapped in a Packet and handed to the inner send for this connection.
-   await localObj.SendRequestAsync(connectionId, Packet.FromStream(stream));
+   await localObj.SetUploadStreamAsync(connectionId, Packet.FromStream(stream));
 }
 catch(MailException e) {
    CheckCancelException(e);
