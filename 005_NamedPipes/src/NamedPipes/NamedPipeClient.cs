@@ -165,12 +165,12 @@ namespace NamedPipes
       OnDisconnected2();
       await base.DisconnectAsync();
     }
-    public async Task ApplySettingsAsync(Packet a)
+    public async Task SetReceiveStreamAsync(Packet a)
     {
       ReceiveSink = a;
       await WaitRemainingAsync();
     }
-    public async Task SendSettingsAsync(Packet a)
+    public async Task SetSendStreamAsync(Packet a)
     {
       await AttachStreamAsync(a, CloseStreamAfterTransfer);
     }

@@ -526,7 +526,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			if(entered)
 				localObj.SetCancellationToken(cancellationToken);
 			// The stream is wrapped as a packet source, and incoming data is written into it.
-			await localObj.ApplySettingsAsync(Configuration.Packet.FromStream(receiveStream));
+			await localObj.SetReceiveStreamAsync(Configuration.Packet.FromStream(receiveStream));
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
@@ -561,7 +561,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			if(entered)
 				localObj.SetCancellationToken(cancellationToken);
 			// The stream is wrapped as a packet source, and outgoing data is read from it.
-			await localObj.SendSettingsAsync(Configuration.Packet.FromStream(sendStream));
+			await localObj.SetSendStreamAsync(Configuration.Packet.FromStream(sendStream));
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
