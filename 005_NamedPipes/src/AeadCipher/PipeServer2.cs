@@ -12,7 +12,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
   private byte[] mDefaultEol;
   private int mLineLength;
   private bool mDefaultSingleLineMode;
-  private int mTimeout;
+  private int mDefaultTimeout;
 
   // channel management
   private ServerConnection mCurrentConnection;
@@ -67,12 +67,12 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     mDefaultSingleLineMode = value;
   }
 
-  public int GetTimeout() {
-    return mTimeout;
+  public int GetDefaultTimeout() {
+    return mDefaultTimeout;
   }
 
-  public void SetTimeout(int value) {
-    mTimeout = value;
+  public void SetDefaultTimeout(int value) {
+    mDefaultTimeout = value;
   }
 
   public void RaiseError(int errorCode, string description) {

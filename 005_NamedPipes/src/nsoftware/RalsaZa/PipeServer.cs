@@ -76,7 +76,7 @@ public class PipeServer : Component, IConnectionNotifier {
       obj.SetDefaultEOL(new byte[0]);
       obj.SetLineLength(2048);
       obj.SetDefaultSingleLineMode(false);
-      obj.SetTimeout(0);
+      obj.SetDefaultTimeout(0);
       obj.SetPipeName("");
     }
     catch (ServiceException) {
@@ -541,7 +541,7 @@ public class PipeServer : Component, IConnectionNotifier {
   public int DefaultTimeout {
     get {
       try {
-        return obj.GetTimeout();
+        return obj.GetDefaultTimeout();
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
@@ -549,7 +549,7 @@ public class PipeServer : Component, IConnectionNotifier {
     }
     set {
       try {
-        obj.SetTimeout(value);
+        obj.SetDefaultTimeout(value);
       }
       catch (ServiceException e) {
         throw new RalsaZaException(e, "PipeServer");
