@@ -281,24 +281,24 @@ namespace AeadCipher
 			return recordFile;
 		}
 
-		public virtual void SetRetryCount(int a)
+		public virtual void SetTimeout(int a)
 		{
 			lock (SyncLock)
 			{
-				// The cap keeps RetryCount * TimeoutUnit within int range: 2147483 * 1000 =
+				// The cap keeps TimeoutValue * TimeoutUnit within int range: 2147483 * 1000 =
 				// 2147483000, which is below 2147483647.
 				if (a > 2147483)
 				{
 					a = 2147483;
 				}
-				RetryCount = a;
+				TimeoutValue = a;
 				// Waiters are woken so they recompute their deadline with the new value.
 				PlatformHelper.PulseAllWaiters(SyncLock);
 			}
 		}
-		public virtual int GetRetryCount()
+		public virtual int GetTimeout()
 		{
-			return RetryCount;
+			return TimeoutValue;
 		}
 		public void SetBufferSize(int a)
 		{
@@ -338,9 +338,9 @@ namespace AeadCipher
 		internal virtual void UpdateStartTicks()
 		{
 			UpdateReadTicks();
-			// StartTicks of 0 means no overall timeout is running. Zero RetryCount therefore
+			// StartTicks of 0 means no overall timeout is running. Zero TimeoutValue therefore
 			// disables the deadline.
-			StartTicks = (RetryCount == 0 ? 0L : Clock.NowMilliseconds());
+			StartTicks = (TimeoutValue == 0 ? 0L : Clock.NowMilliseconds());
 		}
 		internal virtual void UpdateReadTicks()
 		{
@@ -430,10 +430,10 @@ namespace AeadCipher
 		public virtual void WaitRemaining()
 		{
 			// Without a running timeout, the wait is 100 ms. Otherwise it is the time left until
-			// StartTicks + RetryCount * TimeoutUnit. For example, RetryCount 5 in seconds gives a
+			// StartTicks + TimeoutValue * TimeoutUnit. For example, TimeoutValue 5 in seconds gives a
 			// deadline 5000 ms after the start. A passed deadline goes negative and WaitFor
 			// throws.
-			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + RetryCount * TimeoutUnit - Clock.NowMilliseconds());
+			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + TimeoutValue * TimeoutUnit - Clock.NowMilliseconds());
 			WaitFor(a);
 		}
 		internal virtual void WaitFor(int a)
@@ -632,7 +632,7 @@ namespace AeadCipher
 		internal static string[] LogChannelNames = { "CLIENT", "SERVER", "INFO" };
 		protected internal ProcessState Status; // timeout state
 
-		protected internal int RetryCount;
+		protected internal int TimeoutValue;
 
 		private ObjectList previousThreads = new ObjectList();
 		private bool useMasterThread = true; // use master mode for main thread events

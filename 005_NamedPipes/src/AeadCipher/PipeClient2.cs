@@ -27,7 +27,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
     }
 
     // initialize properties
-    SetRetryCount(60);
+    SetTimeout(60);
     SetChannelCount(1);
   }
 

@@ -60,7 +60,7 @@ namespace AeadCipher {
 						SetEvent(EventHandles[channel]);
 					}
 				}
-				uint timeout = (RetryCount > 0 ? (uint)(RetryCount * TimeoutUnit) : InfiniteWait);
+				uint timeout = (TimeoutValue > 0 ? (uint)(TimeoutValue * TimeoutUnit) : InfiniteWait);
 				if (!RegisterWaitForSingleObject(out WaitHandles[channel], EventHandles[channel], ReadCallback, (IntPtr)GcHandles[channel], timeout, WaitExecuteOnce)) {
 					throw CreateError(ErrorWaitRegister, "Error invoking function RegisterWaitForSingleObject", GetLastError());
 				}

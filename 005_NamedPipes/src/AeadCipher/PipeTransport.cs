@@ -316,7 +316,7 @@ namespace AeadCipher {
 			SendBytes(BufferHelper.CopyRange(data, offset, count));
 		}
 		public void SendBytes(byte[] data) {
-			QueueSend(data, (RetryCount != 0));
+			QueueSend(data, (TimeoutValue != 0));
 		}
 		public byte[] GetTerminator() {
 			return Terminator;
@@ -689,9 +689,9 @@ namespace AeadCipher {
 		}
 		private void SendBlocking(byte[] data, int length) {
 			lock (SyncRoot) {
-				// The deadline is RetryCount*TimeoutUnit milliseconds; with a RetryCount of 0 it
+				// The deadline is TimeoutValue*TimeoutUnit milliseconds; with a TimeoutValue of 0 it
 				// falls back to 10000 ms (10 s).
-				Asn1Time deadline = new Asn1Time().AddMilliseconds((RetryCount > 0 ? RetryCount * TimeoutUnit : 10000));
+				Asn1Time deadline = new Asn1Time().AddMilliseconds((TimeoutValue > 0 ? TimeoutValue * TimeoutUnit : 10000));
 				try {
 					WriteOverlapped(data, length);
 				} catch(ServiceException ex) {
@@ -919,7 +919,7 @@ namespace AeadCipher {
 			ReadPositions[channel] = 0;
 		}
 		/// <summary>
-		/// Needs a blocking mode (RetryCount != 0). The stream is read in chunks of OutBufferSize,
+		/// Needs a blocking mode (TimeoutValue != 0). The stream is read in chunks of OutBufferSize,
 		/// or 65536 if that is 0, and each chunk is sent blocking.
 		/// </summary>
 		private void SendInputStream() {
@@ -927,7 +927,7 @@ namespace AeadCipher {
 				return;
 			}
 			try {
-				if (GetRetryCount() == 0) {
+				if (GetTimeout() == 0) {
 					throw new ServiceException(ErrorNonBlocking, "This operation cannot be performed in a non-blocking manner.");
 				}
 				lock (SyncRoot) {

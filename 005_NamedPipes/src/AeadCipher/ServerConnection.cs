@@ -38,7 +38,7 @@ internal partial class ServerConnection : PipeTransport, ICloneable {
     ConnectionId = connectionId;
 
     // initialize properties
-    SetRetryCount(connectionService.GetDefaultTimeout());
+    SetTimeout(connectionService.GetDefaultTimeout());
     SetMaxLineLength(connectionService.GetLineLength());
     SetLineMode(connectionService.IsDefaultSingleLineMode());
     SetPipeName(connectionService.GetPipeName());

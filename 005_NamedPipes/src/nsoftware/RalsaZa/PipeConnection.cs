@@ -161,14 +161,14 @@ namespace nsoftware.RalsaZa {
     public int Timeout {
       get {
         try {
-          return obj.GetRetryCount();
+          return obj.GetTimeout();
         }catch (ServiceException e) {
           throw new RalsaZaException(e);
         }
       }
       set {
         try {
-          obj.SetRetryCount(value);
+          obj.SetTimeout(value);
         }catch (ServiceException e) {
           throw new RalsaZaException(e);
         }

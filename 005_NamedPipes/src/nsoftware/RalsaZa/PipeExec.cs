@@ -40,10 +40,10 @@ namespace nsoftware.RalsaZa{
 				obj = new AeadCipher.PipeExec2(this, syncObj);
 				obj.SetProductName("RalsaZa");
 				obj.SetBuildNumber("9716");
-				// The default terminator is an empty byte array, and the retry count, exposed as
+				// The default terminator is an empty byte array, and the timeout, exposed as
 				// Timeout, starts at 60.
 				obj.SetTerminator(new byte[0]);
-				obj.SetRetryCount(60);
+				obj.SetTimeout(60);
 			} catch (AeadCipher.ServiceException) {
 			}
 
@@ -336,14 +336,14 @@ namespace nsoftware.RalsaZa{
 		[DefaultValue(60)]
 		[Browsable(true),DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public int Timeout {
-		// The timeout is stored as the core retry count, so both share one value, 60 by default.
+		// The timeout is stored in the core timeout, so both share one value, 60 by default.
 		get {
 		try {
-		return obj.GetRetryCount();}
+		return obj.GetTimeout();}
 		catch(AeadCipher.ServiceException ex) {throw new RalsaZaException(ex, "PipeExec"); }
 		} 
 		set {
-		try {obj.SetRetryCount(value);}
+		try {obj.SetTimeout(value);}
 		catch(AeadCipher.ServiceException ex) {throw new RalsaZaException(ex, "PipeExec"); }
 		} 
 		}

@@ -81,9 +81,9 @@ namespace nsoftware.RalsaZa {
 		    // An empty terminator means incoming data is not split on any EOL sequence by default.
 		    obj.SetTerminator(new byte[0]);
 		    obj.SetPipeName("");
-			// The Timeout property reads and writes this same retry count, so 60 here is the
+			// The Timeout property reads and writes this same timeout, so 60 here is the
 			// default Timeout.
-			obj.SetRetryCount(60);
+			obj.SetTimeout(60);
 		}  catch (ServiceException) {}
         // An explicit key returns early, so lob stays null and MyDispose has no license to
         // release.
@@ -601,12 +601,12 @@ namespace nsoftware.RalsaZa {
       public int Timeout {
         get {
           try {
-            return obj.GetRetryCount();
+            return obj.GetTimeout();
           } catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
         }
         set {
           try {
-            obj.SetRetryCount(value);
+            obj.SetTimeout(value);
           } catch(ServiceException e) { throw new RalsaZaException(e, "PipeClient"); }
         }
       }
