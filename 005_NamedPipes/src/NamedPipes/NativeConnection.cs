@@ -30,7 +30,7 @@ namespace NamedPipes {
       server = owner;
       remoteAddress = remotePeerAddress;
 
-      this.SetTimeout(owner.GetTimeout());
+      this.SetTimeout(owner.GetDefaultTimeout());
       this.SetMaxLineLength(owner.GetDefaultMaxLineLength());
       this.SetLineMode(owner.IsDefaultSingleLineMode());
       this.SetPipeName(owner.GetPipeName());

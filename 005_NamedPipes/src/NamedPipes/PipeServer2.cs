@@ -23,7 +23,7 @@ namespace NamedPipes
 
         private bool _defaultSingleLineMode;
 
-        private int _timeout;
+        private int _defaultTimeout;
 
         private Hashtable _connections = new Hashtable();
 
@@ -103,15 +103,15 @@ namespace NamedPipes
 			_defaultSingleLineMode = a;
 		} //SetDefaultSingleLineMode
 
-		public int GetTimeout()
+		public int GetDefaultTimeout()
 		{
-			return _timeout;
-		} //GetTimeout
+			return _defaultTimeout;
+		} //GetDefaultTimeout
 
-		public void SetTimeout(int a)
+		public void SetDefaultTimeout(int a)
 		{
-			_timeout = a;
-		} //SetTimeout
+			_defaultTimeout = a;
+		} //SetDefaultTimeout
 
 		public void RaiseError(int a, String b)
 		{

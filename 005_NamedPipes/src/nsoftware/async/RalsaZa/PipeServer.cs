@@ -80,7 +80,7 @@ namespace nsoftware.async.RalsaZa {
             obj.SetDefaultEOL(new Byte[0]);
             obj.SetDefaultMaxLineLength(2048);
             obj.SetDefaultSingleLineMode(false);
-            obj.SetTimeout(0);
+            obj.SetDefaultTimeout(0);
             obj.SetPipeName("");
          }
          catch (MailException e) {
@@ -481,7 +481,7 @@ obj.SetDefaultSingleLineMode(value);
       public int DefaultTimeout {
         get { 
              try {
-                return obj.GetTimeout();
+                return obj.GetDefaultTimeout();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -489,7 +489,7 @@ obj.SetDefaultSingleLineMode(value);
         }
         set { 
              try {
-                obj.SetTimeout(value);
+                obj.SetDefaultTimeout(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
