@@ -12,7 +12,7 @@ public class AsyncEngineTests {
     public readonly List<string> Log = new List<string>();
     public PipeServer2 Engine;
     public void FireConnected(string id) { lock (Log) Log.Add("connected"); }
-    public void FireDataIn(string id, byte[] text, bool EOL) { lock (Log) Log.Add("in:" + Encoding.ASCII.GetString(text)); Engine.SendMessageAsync(id, "pong").Wait(); }
+    public void FireDataIn(string id, byte[] text, bool EOL) { lock (Log) Log.Add("in:" + Encoding.ASCII.GetString(text)); Engine.SendTextAsync(id, "pong").Wait(); }
     public void FireDisconnected(string id) { lock (Log) Log.Add("disconnected"); }
     public void FireError(string id, int code, string description) { lock (Log) Log.Add("error:" + description); }
     public void FireReadyToSend(string id) { }
@@ -38,8 +38,8 @@ public class AsyncEngineTests {
     string name = "a" + Guid.NewGuid().ToString("N");
     Server server = new Server();
     server.Engine = new PipeServer2(server, new object());
-    server.Engine.SetDefaultData(new byte[0]);
-    server.Engine.SetBufferSize(2048);
+    server.Engine.SetDefaultEOL(new byte[0]);
+    server.Engine.SetDefaultMaxLineLength(2048);
     server.Engine.SetPipeName(name);
     await server.Engine.ListenAsync(true);
 

@@ -52,9 +52,9 @@ public class PipeTransportTests {
     Server server = new Server();
     server.Engine = new PipeServer2(server, new object());
     server.Engine.SetPipeName(name);
-    server.Engine.SetDefaultResponse(new byte[0]);
+    server.Engine.SetDefaultEOL(new byte[0]);
     server.Engine.SetLineLength(2048);
-    server.Engine.SetBlocking(true);
+    server.Engine.SetDefaultSingleLineMode(true);
     server.Engine.StartListening();
     Client events = new Client();
     PipeClient2 client = new PipeClient2(events, new object());
@@ -65,7 +65,7 @@ public class PipeTransportTests {
     string first = client.ReadResponse();
     client.SendText("two\n");
     string second = client.ReadResponse();
-    client.OnReadStopped();
+    client.Disconnect();
     WaitUntil(() => server.Log.Contains("disconnected"));
     server.Engine.CloseAll();
     Assert.Equal("echo one", first);
@@ -80,9 +80,9 @@ public class PipeTransportTests {
     SplitServer server = new SplitServer();
     server.Engine = new PipeServer2(server, new object());
     server.Engine.SetPipeName(name);
-    server.Engine.SetDefaultResponse(new byte[0]);
+    server.Engine.SetDefaultEOL(new byte[0]);
     server.Engine.SetLineLength(2048);
-    server.Engine.SetBlocking(true);
+    server.Engine.SetDefaultSingleLineMode(true);
     server.Engine.StartListening();
     PipeClient2 client = new PipeClient2(new Client(), new object());
     client.SetPipeName(name);
@@ -91,7 +91,7 @@ public class PipeTransportTests {
     client.SendText("go\n");
     System.Threading.Tasks.Task<string> response = System.Threading.Tasks.Task.Run(() => client.ReadResponse());
     bool done = response.Wait(10000);
-    client.OnReadStopped();
+    client.Disconnect();
     server.Engine.CloseAll();
     Assert.True(done);
     Assert.Equal("x", response.Result);

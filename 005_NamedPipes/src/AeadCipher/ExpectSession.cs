@@ -146,69 +146,69 @@ namespace AeadCipher
 		/// </summary>
 		protected internal override string ApplySetting(PropertyReader a)
 		{
-			if (a._Wcb("AbsoluteTimeout"))
+			if (a.HasName("AbsoluteTimeout"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetAbsoluteTimeout().ToString();
 				}
-				SetAbsoluteTimeout(a._y6());
+				SetAbsoluteTimeout(a.GetBoolValue());
 			}
-			else if (a._Wcb("UseMasterThread"))
+			else if (a.HasName("UseMasterThread"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetUseMasterThread().ToString();
 				}
-				SetUseMasterThread(a._y6());
+				SetUseMasterThread(a.GetBoolValue());
 			}
-			else if (a._Wcb("SynchronizeEvents"))
+			else if (a.HasName("SynchronizeEvents"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetSynchronizeEvents().ToString();
 				}
-				SetSynchronizeEvents(a._y6());
+				SetSynchronizeEvents(a.GetBoolValue());
 			}
-			else if (a._Wcb("TimeoutInMilliseconds"))
+			else if (a.HasName("TimeoutInMilliseconds"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return (TimeoutUnit == 1).ToString();
 				}
 				// TimeoutUnit is the number of milliseconds per timeout unit: 1 when the values
 				// are milliseconds, 1000 when they are seconds.
-				TimeoutUnit = a._y6() ? 1 : 1000;
+				TimeoutUnit = a.GetBoolValue() ? 1 : 1000;
 			}
-			else if (a._Wcb("GuiAvailable"))
+			else if (a.HasName("GuiAvailable"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetGuiAvailable().ToString();
 				}
-				SetGuiAvailable(a._y6());
+				SetGuiAvailable(a.GetBoolValue());
 			}
-			else if (a._Wcb("RecordToFile"))
+			else if (a.HasName("RecordToFile"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetRecordFile();
 				}
-				SetRecordFile(a._l6A());
+				SetRecordFile(a.GetValueText());
 			}
-			else if (a._Wcb("RecordToString"))
+			else if (a.HasName("RecordToString"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					if (Recorder != null)
 					{
-						return BufferHelper._AR(Recorder._l9b());
+						return BufferHelper.AsciiString(Recorder.GetBytes());
 					}
 					return "";
 				}
 				// Only the value "on" creates a fresh recorder, which discards previously recorded
 				// text. Any other value turns recording to string off.
-				if (BufferHelper._9uA(a._S8B(), "on"))
+				if (BufferHelper.SameText(a.GetStringValue(), "on"))
 				{
 					Recorder = new LineBuffer();
 				}
@@ -217,45 +217,45 @@ namespace AeadCipher
 					Recorder = null;
 				}
 			}
-			else if (a._Wcb("UseCustomAWTEventQueue"))
+			else if (a.HasName("UseCustomAWTEventQueue"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetUseCustomEventQueue().ToString();
 				}
-				SetUseCustomEventQueue(a._y6());
+				SetUseCustomEventQueue(a.GetBoolValue());
 			}
-			else if (a._Wcb("ThreadCulture"))
+			else if (a.HasName("ThreadCulture"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetThreadCulture();
 				}
-				SetThreadCulture(a._l6A());
+				SetThreadCulture(a.GetValueText());
 			}
-			else if (a._Wcb("ThreadUICulture"))
+			else if (a.HasName("ThreadUICulture"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetThreadUICulture();
 				}
-				SetThreadUICulture(a._l6A());
+				SetThreadUICulture(a.GetValueText());
 			}
-			else if (a._Wcb("UseDaemonThreads"))
+			else if (a.HasName("UseDaemonThreads"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return UseDaemonThreads.ToString();
 				}
-				UseDaemonThreads = a._y6();
+				UseDaemonThreads = a.GetBoolValue();
 			}
-			else if (a._Wcb("LogLevel"))
+			else if (a.HasName("LogLevel"))
 			{
-				if (a._G6())
+				if (a.IsLookup())
 				{
 					return GetLogLevel().ToString();
 				}
-				SetLogLevel(a._LhB());
+				SetLogLevel(a.GetIntValue());
 			}
 			else
 			{
@@ -281,24 +281,24 @@ namespace AeadCipher
 			return recordFile;
 		}
 
-		public virtual void SetRetryCount(int a)
+		public virtual void SetTimeout(int a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
-				// The cap keeps RetryCount * TimeoutUnit within int range: 2147483 * 1000 =
+				// The cap keeps TimeoutValue * TimeoutUnit within int range: 2147483 * 1000 =
 				// 2147483000, which is below 2147483647.
 				if (a > 2147483)
 				{
 					a = 2147483;
 				}
-				RetryCount = a;
+				TimeoutValue = a;
 				// Waiters are woken so they recompute their deadline with the new value.
-				PlatformHelper.PulseAllWaiters(_y5B);
+				PlatformHelper.PulseAllWaiters(SyncLock);
 			}
 		}
-		public virtual int GetRetryCount()
+		public virtual int GetTimeout()
 		{
-			return RetryCount;
+			return TimeoutValue;
 		}
 		public void SetBufferSize(int a)
 		{
@@ -323,7 +323,7 @@ namespace AeadCipher
 		}
 		internal virtual void Restart()
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				// When events are synchronized, the calling thread becomes the master thread
 				// before the timing restarts.
@@ -332,20 +332,20 @@ namespace AeadCipher
 					UseCurrentThread();
 				}
 				UpdateStartTicks();
-				_tv = null;
+				PendingError = null;
 			}
 		}
 		internal virtual void UpdateStartTicks()
 		{
 			UpdateReadTicks();
-			// StartTicks of 0 means no overall timeout is running. Zero RetryCount therefore
+			// StartTicks of 0 means no overall timeout is running. Zero TimeoutValue therefore
 			// disables the deadline.
-			StartTicks = (RetryCount == 0 ? 0L : Clock._Ii());
+			StartTicks = (TimeoutValue == 0 ? 0L : Clock.NowMilliseconds());
 		}
 		internal virtual void UpdateReadTicks()
 		{
 			// ReadStartTicks of 0 means no per-read timing, which happens when BufferSize is zero.
-			ReadStartTicks = (BufferSize == 0 ? 0L : Clock._Ii());
+			ReadStartTicks = (BufferSize == 0 ? 0L : Clock.NowMilliseconds());
 		}
 		public virtual void Interrupt()
 		{
@@ -353,10 +353,10 @@ namespace AeadCipher
 		}
 		internal virtual void InterruptWaiters()
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
-				_fvB(new ServiceException(ErrorInterrupted, "Interrupted."));
-				PlatformHelper.PulseAllWaiters(_y5B);
+				RecordError(new ServiceException(ErrorInterrupted, "Interrupted."));
+				PlatformHelper.PulseAllWaiters(SyncLock);
 			}
 		}
 
@@ -388,7 +388,7 @@ namespace AeadCipher
 		}
 		public override void OnInterruptRequest(bool a)
 		{
-			if (a && !_K5A)
+			if (a && !AlreadyDisposed)
 			{
 				InterruptWaiters();
 			}
@@ -397,7 +397,7 @@ namespace AeadCipher
 		// OptionGuiAvailable
 		public override void SetGuiAvailable(bool a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				guiAvailable = a;
 				if (a)
@@ -430,15 +430,15 @@ namespace AeadCipher
 		public virtual void WaitRemaining()
 		{
 			// Without a running timeout, the wait is 100 ms. Otherwise it is the time left until
-			// StartTicks + RetryCount * TimeoutUnit. For example, RetryCount 5 in seconds gives a
+			// StartTicks + TimeoutValue * TimeoutUnit. For example, TimeoutValue 5 in seconds gives a
 			// deadline 5000 ms after the start. A passed deadline goes negative and WaitFor
 			// throws.
-			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + RetryCount * TimeoutUnit - Clock._Ii());
+			int a = (StartTicks == 0L) ? 100 : (int)(StartTicks + TimeoutValue * TimeoutUnit - Clock.NowMilliseconds());
 			WaitFor(a);
 		}
 		internal virtual void WaitFor(int a)
 		{
-			lock (_y5B)
+			lock (SyncLock)
 			{
 				// A negative wait means the deadline has passed, so this reports the timeout
 				// instead of sleeping.
@@ -446,18 +446,18 @@ namespace AeadCipher
 				{
 					throw new ServiceException(201, "Timeout.");
 				}
-				_1r();
-				if (guiAvailable && GuiHelper._KE)
+				ThrowPending();
+				if (guiAvailable && GuiHelper.HasMessagePump)
 				{
-					GuiHelper._mCb();
+					GuiHelper.PumpMessages();
 				}
 				if (a > 0)
 				{
 					// A single wait never blocks longer than 20 ms, so callers loop and the
 					// pending state is checked again before and after each slice.
-					PlatformHelper.WaitTimed(_y5B, a > 20 ? 20 : a);
+					PlatformHelper.WaitTimed(SyncLock, a > 20 ? 20 : a);
 				}
-				_1r();
+				ThrowPending();
 			}
 		}
 		// OptionRecordToFile
@@ -483,7 +483,7 @@ namespace AeadCipher
 			if (Recorder != null)
 			{
 				// The string recorder is reset at the start of each recording.
-				Recorder._icc();
+				Recorder.Reset();
 			}
 		}
 
@@ -493,7 +493,7 @@ namespace AeadCipher
 			{
 				try
 				{
-					recordWriter._d3();
+					recordWriter.Close();
 				}
 				catch (IOException)
 				{
@@ -511,7 +511,7 @@ namespace AeadCipher
 			{
 				try
 				{
-					recordWriter._buA(a);
+					recordWriter.WriteAndFlush(a);
 				}
 				catch (IOException)
 				{
@@ -521,7 +521,7 @@ namespace AeadCipher
 			}
 			if (Recorder != null)
 			{
-				Recorder._Z4b(a);
+				Recorder.AppendBytes(a);
 			}
 		}
 		// Options.RecordToFile send/receive
@@ -542,7 +542,7 @@ namespace AeadCipher
 					// the CRLF check see exactly the chunk.
 					if (c != 0 || d != b.Length)
 					{
-						b = BufferHelper._hO(b, c, d);
+						b = BufferHelper.CopyBytes(b, c, d);
 					}
 					// The data counts as text only when every CR is directly followed by LF and
 					// there is no bare LF. For text, line breaks are written raw and the command
@@ -554,14 +554,14 @@ namespace AeadCipher
 						// Case 0 records incoming data as an expect line and case 1 records
 						// outgoing data as a send line. Any other value is ignored.
 						case 0:
-							WriteRecording(BufferHelper._JU("\r\nexpect -exact \""));
+							WriteRecording(BufferHelper.AsciiBytes("\r\nexpect -exact \""));
 							WriteEscapedBytes(b, e);
-							WriteRecording(BufferHelper._JU("\"\r\n"));
+							WriteRecording(BufferHelper.AsciiBytes("\"\r\n"));
 							break;
 						case 1:
-							WriteRecording(e ? BufferHelper._JU("\r\nsend -binary \"") : BufferHelper._JU("\r\nsend -nonewline \""));
+							WriteRecording(e ? BufferHelper.AsciiBytes("\r\nsend -binary \"") : BufferHelper.AsciiBytes("\r\nsend -nonewline \""));
 							WriteEscapedBytes(b, e);
-							WriteRecording(BufferHelper._JU("\"\r\n"));
+							WriteRecording(BufferHelper.AsciiBytes("\"\r\n"));
 							break;
 					}
 				}
@@ -590,7 +590,7 @@ namespace AeadCipher
 					// Each escaped byte becomes a backslash and three octal digits, high bits
 					// first. For example, 10 gives "\012" and 200 gives "\310".
 					string p = "\\" + ((o >> 6) & 7) + ((o >> 3) & 7) + (o & 7);
-					WriteRecording(BufferHelper._JU(p));
+					WriteRecording(BufferHelper.AsciiBytes(p));
 				}
 				else
 				{
@@ -598,7 +598,7 @@ namespace AeadCipher
 					// not read them as quotes, variables or command substitution.
 					if (e == '\\' || e == '$' || e == '"' || e == '{' || e == '}' || e == '[' || e == ']')
 					{
-						WriteRecording(BufferHelper._JU("\\"));
+						WriteRecording(BufferHelper.AsciiBytes("\\"));
 					}
 					fdb[0] = (byte)a[i];
 					WriteRecording(fdb);
@@ -632,7 +632,7 @@ namespace AeadCipher
 		internal static string[] LogChannelNames = { "CLIENT", "SERVER", "INFO" };
 		protected internal ProcessState Status; // timeout state
 
-		protected internal int RetryCount;
+		protected internal int TimeoutValue;
 
 		private ObjectList previousThreads = new ObjectList();
 		private bool useMasterThread = true; // use master mode for main thread events
@@ -744,7 +744,7 @@ namespace AeadCipher
 			string b = a;
 			if (b.EndsWith("Z", StringComparison.Ordinal))
 			{
-				b = BufferHelper._XCB(b, 0, b.Length - 1) + "'Z'";
+				b = BufferHelper.TextRange(b, 0, b.Length - 1) + "'Z'";
 			}
 			int c = b.IndexOf("T", StringComparison.Ordinal);
 			if (c >= 0 && c + 1 < b.Length && b[c + 1] != '\'')
@@ -753,7 +753,7 @@ namespace AeadCipher
 			}
 			if (b.EndsWith("GMT", StringComparison.Ordinal))
 			{
-				b = BufferHelper._XCB(b, 0, b.Length - 3) + "'GMT'";
+				b = BufferHelper.TextRange(b, 0, b.Length - 3) + "'GMT'";
 			}
 			b = b.Replace("ffff", "SSSS").Replace("fff", "SSS").Replace(".ff", ".SS").Replace(".f", ".S");
 			b = b.Replace("dddd", "EEEE").Replace("ddd", "EEE");
@@ -767,7 +767,7 @@ namespace AeadCipher
 			{
 				// A two-digit UTCTime year pivots at 50: "51" becomes 1951, while "50" becomes
 				// 2050.
-				if (int.Parse(BufferHelper._XCB(a, 0, 2)) > 50)
+				if (int.Parse(BufferHelper.TextRange(a, 0, 2)) > 50)
 				{
 					a = "19" + a;
 				}
@@ -873,7 +873,7 @@ namespace AeadCipher
 			{
 				// A UTCTime is produced by dropping the first two year digits of the four-digit
 				// UTC form.
-				return BufferHelper._HpB(ToUtc().FormatWithPattern("yyyyMMddHHmmssZ"), 2);
+				return BufferHelper.TextFrom(ToUtc().FormatWithPattern("yyyyMMddHHmmssZ"), 2);
 			}
 			else
 			{
@@ -942,7 +942,7 @@ namespace AeadCipher
 				// When the DST state of the parsed date differs from that of now, the result is
 				// moved by one hour. This step is skipped if the registry reports daylight time
 				// disabled, and any failure leaves the date unchanged.
-				if (c && PlatformSupport._mWA())
+				if (c && PlatformSupport.IsWindows())
 				{
 					try
 					{
@@ -994,7 +994,7 @@ namespace AeadCipher
 			int c = a.IndexOf(')');
 			if (b > -1 && c > b)
 			{
-				a = BufferHelper._XCB(a, 0, b) + BufferHelper._HpB(a, c + 1);
+				a = BufferHelper.TextRange(a, 0, b) + BufferHelper.TextFrom(a, c + 1);
 			}
 			Asn1Time d = new Asn1Time(DateTime.Parse(a));
 			return d.ToLocal().FormatLocal(UsFormat);
@@ -1088,7 +1088,7 @@ namespace AeadCipher
 			{
 				// "zzz" is rewritten to the "-XXxx" marker, so offsets are handled manually
 				// without a colon.
-				a = BufferHelper._XCB(a, 0, a.Length - 3) + "-XXxx";
+				a = BufferHelper.TextRange(a, 0, a.Length - 3) + "-XXxx";
 			}
 			string d = "";
 			bool e = false;
@@ -1178,7 +1178,7 @@ namespace AeadCipher
 		{
 			if (a.EndsWith("zzz", StringComparison.Ordinal))
 			{
-				a = BufferHelper._XCB(a, 0, a.Length - 3) + "-XXxx";
+				a = BufferHelper.TextRange(a, 0, a.Length - 3) + "-XXxx";
 			}
 			try
 			{
@@ -1186,13 +1186,13 @@ namespace AeadCipher
 				string c = "";
 				if (a.EndsWith("-XXxx", StringComparison.Ordinal))
 				{
-					a = BufferHelper._XCB(a, 0, a.Length - 5);
+					a = BufferHelper.TextRange(a, 0, a.Length - 5);
 					c = GetOffsetString().Replace(":", "");
 					b = value;
 				}
 				else if (a.EndsWith("-XX:xx", StringComparison.Ordinal))
 				{
-					a = BufferHelper._XCB(a, 0, a.Length - 6);
+					a = BufferHelper.TextRange(a, 0, a.Length - 6);
 					c = GetOffsetString();
 					b = value;
 				}

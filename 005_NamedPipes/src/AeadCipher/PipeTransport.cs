@@ -13,10 +13,10 @@ namespace AeadCipher {
 		protected internal const int DefaultMaxLineLength = 2048;
 		protected internal const int DefaultOutBufferSize = 65536;
 		protected internal const int ErrorEventCreate = 401;
-		protected internal const int ErrorCode402 = 402;
+		protected internal const int ErrorSecurityDescriptor = 402;
 		protected internal const int ErrorCode403 = 403;
 		protected internal const int ErrorCode404 = 404;
-		protected internal const int ErrorCode405 = 405;
+		protected internal const int ErrorConnectionClosed = 405;
 		protected internal const int ErrorCode406 = 406;
 		protected internal const int ErrorCode407 = 407;
 		protected internal const int ErrorSending = 408;
@@ -25,17 +25,17 @@ namespace AeadCipher {
 		protected internal const int ErrorReading = 411;
 		protected internal const int ErrorWaitRegister = 412;
 		protected internal const int ErrorWouldBlock = 413;
-		protected internal const int ErrorCode414 = 414;
-		protected internal const int ErrorCode415 = 415;
-		protected internal const int ErrorCode416 = 416;
+		protected internal const int ErrorPipeNotFound = 414;
+		protected internal const int ErrorAlreadyConnected = 415;
+		protected internal const int ErrorConnectFailed = 416;
 		protected internal const int ErrorNotConnected = 417;
 		protected internal const int ErrorCode418 = 418;
 		protected internal const int ErrorNonBlocking = 419;
-		protected internal const int ErrorCode420 = 420;
-		protected internal const int ErrorCode421 = 421;
-		protected internal const int ErrorCode422 = 422;
+		protected internal const int ErrorCreatePipe = 420;
+		protected internal const int ErrorSetHandleInformation = 421;
+		protected internal const int ErrorCreateProcess = 422;
 		protected internal const int ErrorCode423 = 423;
-		protected internal const int ErrorCode424 = 424;
+		protected internal const int ErrorInvalidConnectionId = 424;
 		protected internal const int ModeOne = 1;
 		protected internal const int ModeTwo = 2;
 		protected internal const int ModeThree = 3;
@@ -304,9 +304,9 @@ namespace AeadCipher {
 		public void SetFrameSize(int size) {
 			FrameSize = size;
 		}
-		public void UpdateReadingState(bool active) {
+		public void SetConnected(bool active) {
 			if (IsConnected() && (!active)) {
-				OnReadStopped();
+				Disconnect();
 			}
 		}
 		public byte[] GetInputBytes() {
@@ -316,7 +316,7 @@ namespace AeadCipher {
 			SendBytes(BufferHelper.CopyRange(data, offset, count));
 		}
 		public void SendBytes(byte[] data) {
-			QueueSend(data, (RetryCount != 0));
+			QueueSend(data, (TimeoutValue != 0));
 		}
 		public byte[] GetTerminator() {
 			return Terminator;
@@ -382,7 +382,7 @@ namespace AeadCipher {
 		public virtual void StartReading() {
 			SetReadingEnabled(true);
 		}
-		public virtual void OnReadStopped() { }
+		public virtual void Disconnect() { }
 		protected internal override string ApplySetting(PropertyReader setting) {
 			if (setting.NameIs("InBufferSize")) {
 				if (setting.IsQuery()) {
@@ -689,9 +689,9 @@ namespace AeadCipher {
 		}
 		private void SendBlocking(byte[] data, int length) {
 			lock (SyncRoot) {
-				// The deadline is RetryCount*TimeoutUnit milliseconds; with a RetryCount of 0 it
+				// The deadline is TimeoutValue*TimeoutUnit milliseconds; with a TimeoutValue of 0 it
 				// falls back to 10000 ms (10 s).
-				Asn1Time deadline = new Asn1Time().AddMilliseconds((RetryCount > 0 ? RetryCount * TimeoutUnit : 10000));
+				Asn1Time deadline = new Asn1Time().AddMilliseconds((TimeoutValue > 0 ? TimeoutValue * TimeoutUnit : 10000));
 				try {
 					WriteOverlapped(data, length);
 				} catch(ServiceException ex) {
@@ -919,7 +919,7 @@ namespace AeadCipher {
 			ReadPositions[channel] = 0;
 		}
 		/// <summary>
-		/// Needs a blocking mode (RetryCount != 0). The stream is read in chunks of OutBufferSize,
+		/// Needs a blocking mode (TimeoutValue != 0). The stream is read in chunks of OutBufferSize,
 		/// or 65536 if that is 0, and each chunk is sent blocking.
 		/// </summary>
 		private void SendInputStream() {
@@ -927,7 +927,7 @@ namespace AeadCipher {
 				return;
 			}
 			try {
-				if (GetRetryCount() == 0) {
+				if (GetTimeout() == 0) {
 					throw new ServiceException(ErrorNonBlocking, "This operation cannot be performed in a non-blocking manner.");
 				}
 				lock (SyncRoot) {

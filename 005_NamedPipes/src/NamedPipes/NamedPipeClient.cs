@@ -20,14 +20,14 @@ namespace NamedPipes
       {
         _eventSink = (IErrorEvents)a;
       }
-      _M2b(60);
+      SetTimeoutValue(60);
       SetChannelCount(1);
     }
     /// <summary>
     /// Turning line mode on first calls SetEnabled(false); turning it off leaves that setting
     /// alone.
     /// </summary>
-    public void SetEnabled2(bool a)
+    public void SetSingleLineMode(bool a)
     {
       if (a)
       {
@@ -37,8 +37,8 @@ namespace NamedPipes
     }
     public override void Dispose(bool a)
     {
-      // The handle is closed only when disposing and _oMb is false.
-      if (a && !_oMb)
+      // The handle is closed only when disposing and AlreadyDisposed is false.
+      if (a && !AlreadyDisposed)
       {
         ClosePipeHandle();
       }
@@ -152,25 +152,25 @@ namespace NamedPipes
     }
     public override async Task OnDisconnectingAsync()
     {
-      await _6kB();
+      await WaitRemainingAsync();
       ResetChannels();
-      await _6kB();
+      await WaitRemainingAsync();
       OnDisconnected2();
     }
     public override async Task DisconnectAsync()
     {
-      await _6kB();
+      await WaitRemainingAsync();
       ResetChannels();
-      await _6kB();
+      await WaitRemainingAsync();
       OnDisconnected2();
       await base.DisconnectAsync();
     }
-    public async Task ApplySettingsAsync(Packet a)
+    public async Task SetReceiveStreamAsync(Packet a)
     {
       ReceiveSink = a;
-      await _6kB();
+      await WaitRemainingAsync();
     }
-    public async Task SendSettingsAsync(Packet a)
+    public async Task SetSendStreamAsync(Packet a)
     {
       await AttachStreamAsync(a, CloseStreamAfterTransfer);
     }
@@ -185,34 +185,34 @@ namespace NamedPipes
       _pendingLine = null;
       _lineBuilder.ResetBuffer();
       SetEnabled(true);
-      // Polls until a full line arrives; if the connection drops, the stored _EgB is thrown when
+      // Polls until a full line arrives; if the connection drops, the stored PendingError is thrown when
       // set, otherwise error 405.
       while (_pendingLine == null)
       {
         if (!IsConnected())
         {
-          if (_EgB == null)
+          if (PendingError == null)
           {
             throw new MailException(405, "Connection closed.");
           }
           else
           {
-            throw _EgB;
+            throw PendingError;
           }
         }
-        await _6kB();
+        await WaitRemainingAsync();
       }
       return _pendingLine;
     }
     public async Task SendTextAsync(string a)
     {
-      await SendAsync(ByteHelper._uAB(a, _vdB()));
+      await SendAsync(ByteHelper.EncodeText(a, GetTextCharset()));
     }
     public async Task SendBytesAsync(byte[] a)
     {
       await SendAsync(a);
     }
-    public async Task SendRangeAsync2(byte[] a, int b, int c)
+    public async Task SendBytesAsync(byte[] a, int b, int c)
     {
       await SendBufferAsync(a, b, c);
     }
@@ -220,7 +220,7 @@ namespace NamedPipes
     {
       // Closing the handle and clearing Connected share one lock, and the event is raised after
       // the lock is released.
-      lock (_LVb)
+      lock (SyncLock)
       {
         ClosePipeHandle();
         Connected = false;
@@ -229,7 +229,7 @@ namespace NamedPipes
     }
     private void ClosePipeHandle()
     {
-      lock (_LVb)
+      lock (SyncLock)
       {
         NamedPipeChannel.CloseHandle(PipeHandle);
         PipeHandle = IntPtr.Zero;
@@ -239,25 +239,25 @@ namespace NamedPipes
     protected internal override async Task<string> GetConfigAsync(PipeCommand a)
     {
       int b;
-      if (a._3aB("MaxLineLength"))
+      if (a.HasName("MaxLineLength"))
       {
-        // With _KuA true the value is returned as text; otherwise the new value from _ODB is
+        // With IsLookup true the value is returned as text; otherwise the new value from GetIntValue is
         // applied and an empty string returned.
-        if (a._KuA())
+        if (a.IsLookup())
         {
           b = GetMaxLineLength();
           return b.ToString() ?? "";
         }
-        SetMaxLineLength(a._ODB());
+        SetMaxLineLength(a.GetIntValue());
         return "";
       }
-      if (a._3aB("PipeDirection"))
+      if (a.HasName("PipeDirection"))
       {
-        if (a._KuA())
+        if (a.IsLookup())
         {
           return ReadMode.ToString() ?? "";
         }
-        ReadMode = a._ODB();
+        ReadMode = a.GetIntValue();
         return "";
       }
       return await base.GetConfigAsync(a);

@@ -30,11 +30,11 @@ namespace NamedPipes {
       server = owner;
       remoteAddress = remotePeerAddress;
 
-      this.SetTimeout(owner.GetTimeout());
-      this.SetMaxLineLength(owner.GetBufferSize());
-      this.SetLineMode(owner.IsVerbose());
+      this.SetTimeout(owner.GetDefaultTimeout());
+      this.SetMaxLineLength(owner.GetDefaultMaxLineLength());
+      this.SetLineMode(owner.IsDefaultSingleLineMode());
       this.SetPipeName(owner.GetPipeName());
-      this.SetTerminator(owner.GetDefaultData());
+      this.SetTerminator(owner.GetDefaultEOL());
       SetIgnoreTimeoutParam(owner.IsIgnoreTimeoutParam());
       SetChannelCount(1);
       // Unmanaged memory for the native overlapped structure. It is freed only in Dispose(true),

@@ -17,13 +17,13 @@ namespace NamedPipes
 
         private bool _listening;
 
-        private byte[] _defaultData;
+        private byte[] _defaultEol;
 
-        private int _bufferSize;
+        private int _defaultMaxLineLength;
 
-        private bool _verbose;
+        private bool _defaultSingleLineMode;
 
-        private int _timeout;
+        private int _defaultTimeout;
 
         private Hashtable _connections = new Hashtable();
 
@@ -54,7 +54,7 @@ namespace NamedPipes
 			}
 			// Listening starts from the constructor without being awaited; the task is only handed
 			// to TaskTracker, so its failures do not surface here.
-			global::Configuration.TaskTracker._wXb(this.ListenAsync(false));
+			global::Configuration.TaskTracker.TrackTask(this.ListenAsync(false));
 		}
 
 		#endregion
@@ -65,53 +65,53 @@ namespace NamedPipes
 		{
 			if (a)
 			{
-				if (!_oMb)
+				if (!AlreadyDisposed)
 				{
-					global::Configuration.TaskTracker._wXb(this.DisconnectAllAsync());
+					global::Configuration.TaskTracker.TrackTask(this.DisconnectAllAsync());
 				}
 			}
 			base.Dispose(a);
 		} //Dispose
 
-		public byte[] GetDefaultData()
+		public byte[] GetDefaultEOL()
 		{
-			return _defaultData;
-		} //GetDefaultData
+			return _defaultEol;
+		} //GetDefaultEOL
 
-		public void SetDefaultData(byte[] a)
+		public void SetDefaultEOL(byte[] a)
 		{
-			_defaultData = StringHelper._9m(a);
-		} //SetDefaultData
+			_defaultEol = StringHelper.Copy(a);
+		} //SetDefaultEOL
 
-		public int GetBufferSize()
+		public int GetDefaultMaxLineLength()
 		{
-			return _bufferSize;
-		} //GetBufferSize
+			return _defaultMaxLineLength;
+		} //GetDefaultMaxLineLength
 
-		public void SetBufferSize(int a)
+		public void SetDefaultMaxLineLength(int a)
 		{
-			_bufferSize = a;
-		} //SetBufferSize
+			_defaultMaxLineLength = a;
+		} //SetDefaultMaxLineLength
 
-		public bool IsVerbose()
+		public bool IsDefaultSingleLineMode()
 		{
-			return _verbose;
-		} //IsVerbose
+			return _defaultSingleLineMode;
+		} //IsDefaultSingleLineMode
 
-		public void SetVerbose(bool a)
+		public void SetDefaultSingleLineMode(bool a)
 		{
-			_verbose = a;
-		} //SetVerbose
+			_defaultSingleLineMode = a;
+		} //SetDefaultSingleLineMode
 
-		public int GetTimeout()
+		public int GetDefaultTimeout()
 		{
-			return _timeout;
-		} //GetTimeout
+			return _defaultTimeout;
+		} //GetDefaultTimeout
 
-		public void SetTimeout(int a)
+		public void SetDefaultTimeout(int a)
 		{
-			_timeout = a;
-		} //SetTimeout
+			_defaultTimeout = a;
+		} //SetDefaultTimeout
 
 		public void RaiseError(int a, String b)
 		{
@@ -183,7 +183,7 @@ namespace NamedPipes
 
 				this._ApA("GroupName");
 
-				lock (_LVb)
+				lock (SyncLock)
 				{
 					// Any previous pending connection is disposed before a new one is made, so at
 					// most one unconnected pipe instance exists at a time.
@@ -195,7 +195,7 @@ namespace NamedPipes
 
 					try
 					{
-						if (_N0b._AlB)
+						if (ListenSettings.ArmPipeInstance)
 						{
 							this.CreatePendingConnection();
 						}
@@ -241,13 +241,13 @@ namespace NamedPipes
 			}
 
 
-			lock (_LVb)
+			lock (SyncLock)
 			{
 				if (this._pendingConnection != null)
 				{
 					try
 					{
-						this._pendingConnection._kMB();
+						this._pendingConnection.StopListening();
 					}
 					catch (MailException) { }
 					this._pendingConnection = null;
@@ -256,7 +256,7 @@ namespace NamedPipes
 				// A limit of zero means unlimited; otherwise a new pending connection is created
 				// only while fewer than the limit are connected, e.g. limit 3 with 2 connected
 				// allows one more.
-				if (this._listening && (_N0b._ej == 0 || _N0b._ej > 0 && _N0b._ej > this._connections.Count))
+				if (this._listening && (ListenSettings.MaxConnections == 0 || ListenSettings.MaxConnections > 0 && ListenSettings.MaxConnections > this._connections.Count))
 				{
 					this.CreatePendingConnection();
 				}
@@ -280,13 +280,13 @@ namespace NamedPipes
 				this._listening = false;
 				await this.DisconnectAllAsync();
 
-				lock (_LVb)
+				lock (SyncLock)
 				{
 					if (this._pendingConnection != null)
 					{
 						try
 						{
-							this._pendingConnection._kMB();
+							this._pendingConnection.StopListening();
 						}
 						catch (MailException) { }
 						this._pendingConnection = null;
@@ -301,11 +301,11 @@ namespace NamedPipes
 			return;
 		} //SendAsync
 
-		public async Task SendTextAsync(string a, string b)
+		public async Task SendFileAsync(string a, string b)
 		{
 			await this.GetConnection(a).SendFileAsync(b);
 			return;
-		} //SendTextAsync
+		} //SendFileAsync
 
 		public async Task SendLineAsync(string a, string b)
 		{
@@ -313,11 +313,11 @@ namespace NamedPipes
 			return;
 		} //SendLineAsync
 
-		public async Task SendEncodedAsync(string a, byte[] b)
+		public async Task SendBytesAsync(string a, byte[] b)
 		{
 			await this.GetConnection(a).SendAllAsync(b);
 			return;
-		} //SendEncodedAsync
+		} //SendBytesAsync
 
 		public async Task SendRangeAsync(string a, byte[] b, int c, int d)
 		{
@@ -325,17 +325,17 @@ namespace NamedPipes
 			return;
 		} //SendRangeAsync
 
-		public async Task SendMessageAsync(string a, string b)
+		public async Task SendTextAsync(string a, string b)
 		{
-			await this.SendEncodedAsync(a, StringHelper._uAB(b, this._vdB()));
+			await this.SendBytesAsync(a, StringHelper.EncodeText(b, this.GetTextCharset()));
 			return;
-		} //SendMessageAsync
+		} //SendTextAsync
 
-		public async Task SendRequestAsync(string a, global::Configuration.Packet b)
+		public async Task SetUploadStreamAsync(string a, global::Configuration.Packet b)
 		{
 			await this.GetConnection(a).SendAsync(b);
 			return;
-		} //SendRequestAsync
+		} //SetUploadStreamAsync
 
 		public async Task DisconnectAsync(string a)
 		{
@@ -358,11 +358,11 @@ namespace NamedPipes
 
 			// The outer loop repeats until the count reaches zero, because connections can be
 			// added or removed while the awaited disconnects run.
-			while (ThreadWaiter._ej(this._connections) > 0)
+			while (ThreadWaiter.GetCount(this._connections) > 0)
 			{
 				// A clone is enumerated so that removing entries during a disconnect does not
 				// invalidate the enumerator.
-				IEnumerator enumerator = ThreadWaiter._05A(this._connections.Clone() as Hashtable);
+				IEnumerator enumerator = ThreadWaiter.GetKeys(this._connections.Clone() as Hashtable);
 				while (enumerator.MoveNext())
 				{
 					String connectionId = (String)enumerator.Current;
@@ -377,7 +377,7 @@ namespace NamedPipes
 						}
 					}
 				}
-				await this._6kB();
+				await this.WaitRemainingAsync();
 			}
 		} //DisconnectAllAsync
 
@@ -392,9 +392,9 @@ namespace NamedPipes
 		private NativeConnection FindConnection(String a, bool b)
 		{
 			Object c = null;
-			lock (_LVb)
+			lock (SyncLock)
 			{
-				c = ThreadWaiter._Idc(this._connections, a);
+				c = ThreadWaiter.GetItem(this._connections, a);
 			}
 			if (b && c == null)
 			{
@@ -407,7 +407,7 @@ namespace NamedPipes
 		{
 			// The snapshot taken here lets connections change while each stream wait is awaited.
 			Hashtable tempArr = (Hashtable)this._connections.Clone();
-			IEnumerator enumerator = ThreadWaiter._05A(tempArr);
+			IEnumerator enumerator = ThreadWaiter.GetKeys(tempArr);
 			while (enumerator.MoveNext())
 			{
 				String connectionId = (String)enumerator.Current;
@@ -426,9 +426,9 @@ namespace NamedPipes
 
 		protected internal override async Task<string> GetConfigAsync(PipeCommand a)
 		{
-			if (a._3aB("MaxConnections"))
+			if (a.HasName("MaxConnections"))
 			{
-				if (a._KuA())
+				if (a.IsLookup())
 				{
 					// In read mode the current limit is returned as text; otherwise the limit is
 					// set from the command and an empty string is returned.
@@ -436,7 +436,7 @@ namespace NamedPipes
 				}
 				else
 				{
-					this._maxConnections = a._ODB();
+					this._maxConnections = a.GetIntValue();
 					return "";
 				}
 			}
@@ -472,17 +472,17 @@ namespace NamedPipes
 			// The pending connection is read under the lock and checked for null, since stop or
 			// restart may already have cleared it when a connect event arrives.
 			NativeConnection tempPending;
-			lock (this._LVb)
+			lock (this.SyncLock)
 			{
 				tempPending = this._pendingConnection;
 			}
 			if (tempPending != null && tempPending.GetName().Equals(a))
 			{
-				lock (this._LVb)
+				lock (this.SyncLock)
 				{
 					if (this._pendingConnection != null)
 					{
-						ThreadWaiter._63b(this._connections, a, this._pendingConnection);
+						ThreadWaiter.SetItem(this._connections, a, this._pendingConnection);
 					}
 				}
 				// The same limit rule as in RestartAsync applies: zero is unlimited, else a
@@ -504,12 +504,12 @@ namespace NamedPipes
 			// A fresh GUID gives each pipe instance a unique id, which later serves as its key in
 			// _connections.
 			String tempConnectionID = Guid.NewGuid().ToString();
-			lock (this._LVb)
+			lock (this.SyncLock)
 			{
 				this._pendingConnection = new NativeConnection(this, tempConnectionID);
 				try
 				{
-					this._pendingConnection._UWB();
+					this._pendingConnection.Listen();
 				}
 				catch (MailException ex) {
 					// A connect failure is reported as an error event rather than thrown, leaving

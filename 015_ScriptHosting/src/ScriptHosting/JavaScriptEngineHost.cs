@@ -9,22 +9,22 @@ namespace ScriptHosting
 	/// Wraps a pluggable JavaScript engine loaded from a separate assembly, and is itself the sink
 	/// through which that engine raises callbacks and errors.
 	/// </summary>
-	internal sealed class JavaScriptEngineHost : JA, IJavaScriptEngineSink
+	internal sealed class JavaScriptEngineHost : ScriptEngineBase, IJavaScriptEngineSink
 	{
-		private IJavaScriptEngine mcejs = null;
+		private IJavaScriptEngine engine = null;
 		/// <summary>
 		/// A bare file name is resolved against this assembly's directory, while a name with a
 		/// directory part is resolved against the current directory.
 		/// </summary>
-		private string mSD = "NSILP_JavaScript.v8.dll";
+		private string engineFileName = "NSILP_JavaScript.v8.dll";
 		private string global_id = "";
-		private wN mCDM = new wN();
-		private IScriptEventHandler mCB = null;
+		private FunctionArgumentList functionArguments = new FunctionArgumentList();
+		private IScriptEventHandler eventHandler = null;
 
 		// Public constructor.
 		public JavaScriptEngineHost(IScriptEventHandler pmi, object obj) : base(obj)
 		{
-			mCB = pmi;
+			eventHandler = pmi;
 		}
 
 		/// <summary>
@@ -32,19 +32,19 @@ namespace ScriptHosting
 		/// </summary>
 		private void makeEngineObject()
 		{
-			if (mcejs != null)
+			if (engine != null)
 				return;
 			//check for engine file
 			string sfmt = null;
 			// No directory part means the file is looked up beside this assembly, not in the
 			// process working directory.
-			if (string.IsNullOrEmpty(Path.GetDirectoryName(mSD)))
-				sfmt = string.Concat(Path.GetDirectoryName(Assembly.GetAssembly(GetType()).Location), "\\", mSD);
+			if (string.IsNullOrEmpty(Path.GetDirectoryName(engineFileName)))
+				sfmt = string.Concat(Path.GetDirectoryName(Assembly.GetAssembly(GetType()).Location), "\\", engineFileName);
 			else
-				sfmt = Path.GetFullPath(mSD);
+				sfmt = Path.GetFullPath(engineFileName);
 
 			if (!File.Exists(sfmt))
-				throw new wL(1502, string.Concat("Could not find engine file ", mSD, "."));
+				throw new EngineException(1502, string.Concat("Could not find engine file ", engineFileName, "."));
 			Type[] types;
 			Type[] itypes;
 			Assembly asmb = null;
@@ -63,11 +63,11 @@ namespace ScriptHosting
 					{
 						if (itypes[j].Equals(typeof(IJavaScriptEngine)))
 						{
-							mcejs = Activator.CreateInstance(types[i]) as IJavaScriptEngine;
+							engine = Activator.CreateInstance(types[i]) as IJavaScriptEngine;
 							break;
 						}
 					}
-					if (mcejs != null)
+					if (engine != null)
 						break;
 				}
 			}
@@ -76,44 +76,44 @@ namespace ScriptHosting
 				// A constructor failure under Activator comes wrapped, so the inner message is the
 				// one reported when present.
 				if (ex.InnerException != null)
-					throw new wL(1502, ex.InnerException.Message);
+					throw new EngineException(1502, ex.InnerException.Message);
 				else
-					throw new wL(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+					throw new EngineException(1502, string.Concat("Could not load engine file ", engineFileName, " or one of its dependencies."));
 			}
 			// The sink must be set before any script runs, or engine callbacks and errors have
 			// nowhere to go.
-			if (mcejs != null)
-				mcejs.SetSink((IJavaScriptEngineSink)this);
+			if (engine != null)
+				engine.SetSink((IJavaScriptEngineSink)this);
 			else
-				throw new wL(1502, string.Concat("Could not load engine file ", mSD, " or one of its dependencies."));
+				throw new EngineException(1502, string.Concat("Could not load engine file ", engineFileName, " or one of its dependencies."));
 		}
 
 		// Management of Config() runtime config calls.
-		protected internal override string ReadSetting(wg wg)
+		protected internal override string ReadSetting(SettingRequest request)
 		{
 			// Reading either engine setting forces the engine to load, so a missing engine file
 			// throws here rather than returning empty.
-			if (wg.f("EngineName"))
+			if (request.IsName("EngineName"))
 			{
-				if (mcejs == null)
+				if (engine == null)
 					makeEngineObject();
-				if (wg.s())
-					return mcejs.Config("EngineName");
+				if (request.IsQuery())
+					return engine.Config("EngineName");
 				else
 					return "";
 			}
 			else
-				if (wg.f("EngineVersion"))
+				if (request.IsName("EngineVersion"))
 				{
-					if (mcejs == null)
+					if (engine == null)
 						makeEngineObject();
-					if (wg.s())
-						return mcejs.Config("EngineVersion");
+					if (request.IsQuery())
+						return engine.Config("EngineVersion");
 					else
 						return "";
 				}
 				else
-					return base.ReadSetting(wg);
+					return base.ReadSetting(request);
 		}
 
 		public string GetSourceName()
@@ -129,7 +129,7 @@ namespace ScriptHosting
 		// JavaScript property EnginePath.
 		public string GetEngineFileName()
 		{
-			return mSD;
+			return engineFileName;
 		}
 
 		// JavaScript property EnginePath.
@@ -138,45 +138,45 @@ namespace ScriptHosting
 			// Setting the same name again keeps the current engine and its script state. Any other
 			// name closes the old engine and loads the new file at once, so a bad path throws from
 			// the setter.
-			if (mSD.Equals(value)) { return; }
-			if (mcejs != null) { mcejs.Close(); mcejs = null; }
-			mSD = value;
+			if (engineFileName.Equals(value)) { return; }
+			if (engine != null) { engine.Close(); engine = null; }
+			engineFileName = value;
 			makeEngineObject();
 		}
 
-		public wN GetFunctionArguments()
+		public FunctionArgumentList GetFunctionArguments()
 		{
-			return mCDM;
+			return functionArguments;
 		}
 
 		// JavaScript method AddFunction.
 		public void AddFunction(string function)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			try
 			{
-				mcejs.AddFunction(function);
+				engine.AddFunction(function);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method Eval.
 		public string Eval(string js)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			string result = "";
 			try
 			{
-				result = mcejs.Eval(js, global_id);
+				result = engine.Eval(js, global_id);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 			return result;
 		}
@@ -184,11 +184,11 @@ namespace ScriptHosting
 		// JavaScript method EvalFile.
 		public string EvaluateFile(string path)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			// An empty source name is replaced by the file path, and that name then sticks for
 			// every later Eval.
-			string script = wd.v(ReadFileBytes(path));
+			string script = CharsetCodec.GetString(ReadFileBytes(path));
 			if (string.IsNullOrEmpty(global_id))
 				global_id = path;
 			// Goes through Eval, so script errors are raised through FireError and an empty string
@@ -201,63 +201,63 @@ namespace ScriptHosting
 		{
 			// Interrupt, CollectGarbage and CloseEngine do nothing before an engine exists, so
 			// they never trigger loading.
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				mcejs.Interrupt();
+				engine.Interrupt();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method GarbageCollect.
 		public void CollectGarbage()
 		{
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				mcejs.GarbageCollect();
+				engine.GarbageCollect();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method AddVariable.
 		public void AddVariable(string variable, string value)
 		{
-			if (mcejs == null)
+			if (engine == null)
 				makeEngineObject();
 			try
 			{
-				mcejs.AddVariable(variable, value);
+				engine.AddVariable(variable, value);
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
 		}
 
 		// JavaScript method CloseEngine.
 		public void CloseEngine()
 		{
-			if (mcejs == null)
+			if (engine == null)
 				return;
 			try
 			{
-				// mcejs is cleared afterwards, so later calls load a new engine object.
-				mcejs.Close();
+				// engine is cleared afterwards, so later calls load a new engine object.
+				engine.Close();
 			}
 			catch (Exception ex)
 			{
-				mCB.FireError(1501, ex.Message);
+				eventHandler.FireError(1501, ex.Message);
 			}
-			mcejs = null;
+			engine = null;
 		}
 
 		/// <summary>
@@ -267,62 +267,62 @@ namespace ScriptHosting
 		/// </summary>
 		string IJavaScriptEngineSink.FireFunction(string name, string[] paramsNames, string[] paramsValues)
 		{
-			if (mCB == null)
+			if (eventHandler == null)
 				return "";
 			int cnt = 0;
-			mCDM.Clear();
+			functionArguments.Clear();
 			for (cnt = 0; cnt < paramsNames.Length; cnt++)
 			{
-				mCDM.Add(new NamedValue(paramsNames[cnt], paramsValues[cnt]));
+				functionArguments.Add(new NamedValue(paramsNames[cnt], paramsValues[cnt]));
 			}
 			// A one-slot array acts as an out parameter, so the host's reply is read from slot 0.
 			// It stays null if the host sets nothing.
 			string[] sN = new string[1];
-			mCB.FireFunction(name, sN);
-			mCDM.Clear();
+			eventHandler.FireFunction(name, sN);
+			functionArguments.Clear();
 			return sN[0];
 		}
 
 		void IJavaScriptEngineSink.FireError(int ErrorCode, string msg)
 		{
-			mCB.FireError(ErrorCode, msg);
+			eventHandler.FireError(ErrorCode, msg);
 		}
 
 		public static byte[] ReadFileBytes(string text)
 		{
-			wA bfd = null;
+			FileReader bfd = null;
 			try
 			{
-				bfd = new wA(text);
+				bfd = new FileReader(text);
 			}
 			catch (IOException)
 			{
 				string ms1 = "Could not open file (" + text + ").";
-				throw new wL(303, ms1);
+				throw new EngineException(303, ms1);
 			}
-			wV uf2 = new wV(text);
+			FileDetails uf2 = new FileDetails(text);
 			// The buffer is sized from the file length taken when the file is opened, so a file
 			// larger than 2 GB cannot be read this way.
-			byte[] buffer5 = new byte[(int)uf2.X()];
+			byte[] buffer5 = new byte[(int)uf2.GetLength()];
 			int count = 0;
 			int offset = 0;
 			try
 			{
 				// The loop repeats until the buffer is full or the read returns 0.
-				while ((count = bfd.S(buffer5, offset, buffer5.Length - offset)) > 0 && offset < buffer5.Length)
+				while ((count = bfd.Read(buffer5, offset, buffer5.Length - offset)) > 0 && offset < buffer5.Length)
 				{
 					offset += count;
 				}
 			}
 			catch (IOException)
 			{
-				throw new wL(305, "Could not read file contents (" + text + ").");
+				throw new EngineException(305, "Could not read file contents (" + text + ").");
 			}
 			finally
 			{
 				try
 				{
-					bfd.n();
+					bfd.Close();
 				}
 				catch (IOException)
 				{
@@ -333,7 +333,7 @@ namespace ScriptHosting
 			if (offset < buffer5.Length)
 			{
 				string ms2 = "Could not read file contents: reached unexpected EOF (" + text + ").";
-				throw new wL(305, ms2);
+				throw new EngineException(305, ms2);
 			}
 			return buffer5;
 		}

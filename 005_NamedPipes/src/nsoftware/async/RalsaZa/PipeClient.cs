@@ -389,7 +389,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 				localObj.SetCancellationToken(cancellationToken);
 			// The offset and lenData arguments go unchanged to the inner client, which is where
 			// the range is checked.
-			await localObj.SendRangeAsync2( data, offset, lenData);
+			await localObj.SendBytesAsync( data, offset, lenData);
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
@@ -526,7 +526,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			if(entered)
 				localObj.SetCancellationToken(cancellationToken);
 			// The stream is wrapped as a packet source, and incoming data is written into it.
-			await localObj.ApplySettingsAsync(Configuration.Packet.FromStream(receiveStream));
+			await localObj.SetReceiveStreamAsync(Configuration.Packet.FromStream(receiveStream));
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
@@ -561,7 +561,7 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			if(entered)
 				localObj.SetCancellationToken(cancellationToken);
 			// The stream is wrapped as a packet source, and outgoing data is read from it.
-			await localObj.SendSettingsAsync(Configuration.Packet.FromStream(sendStream));
+			await localObj.SetSendStreamAsync(Configuration.Packet.FromStream(sendStream));
 			} catch(NamedPipes.MailException se) {
 				CheckCancelException(se);
 				throw new RalsaZaException(se, "PipeClient");
@@ -1147,9 +1147,9 @@ public class PipeClient : Component, NamedPipes.IErrorEvents {
 			}
 			set {
 				try {
-					// The setter forwards to SetEnabled2 and the getter reads IsLineMode. Both go
+					// The setter forwards to SetSingleLineMode and the getter reads IsLineMode. Both go
 					// to the inner client, which keeps the line-mode flag.
-					this.obj.SetEnabled2(value);
+					this.obj.SetSingleLineMode(value);
 				}
 				catch(NamedPipes.MailException ex) {
 					throw new RalsaZaException(ex, "PipeClient");

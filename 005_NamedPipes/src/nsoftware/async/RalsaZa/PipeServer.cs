@@ -77,10 +77,10 @@ namespace nsoftware.async.RalsaZa {
             obj = new PipeServer2(this, syncObj);
             obj.SetProduct("RalsaZa");
             obj.SetBuild("9716");
-            obj.SetDefaultData(new Byte[0]);
-            obj.SetBufferSize(2048);
-            obj.SetVerbose(false);
-            obj.SetTimeout(0);
+            obj.SetDefaultEOL(new Byte[0]);
+            obj.SetDefaultMaxLineLength(2048);
+            obj.SetDefaultSingleLineMode(false);
+            obj.SetDefaultTimeout(0);
             obj.SetPipeName("");
          }
          catch (MailException e) {
@@ -384,7 +384,7 @@ namespace nsoftware.async.RalsaZa {
       public byte[] DefaultEOLB {
         get { 
              try {
-                return obj.GetDefaultData();
+                return obj.GetDefaultEOL();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -394,7 +394,7 @@ namespace nsoftware.async.RalsaZa {
              try {
 // Stores a clone so later changes to the caller's array do not alter the stored EOL. Null is
 // passed through as null.
-obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
+obj.SetDefaultEOL(value != null ? (byte[]) value.Clone() : null);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -409,7 +409,7 @@ obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
                 // DefaultEOL and DefaultEOLB share one byte store. This view decodes it with the
                 // current charset, so changing the charset changes the text returned for the same
                 // bytes.
-                return EncodingHelper.GetString(obj.GetDefaultData(), obj.GetCharset());
+                return EncodingHelper.GetString(obj.GetDefaultEOL(), obj.GetCharset());
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -417,7 +417,7 @@ obj.SetDefaultData(value != null ? (byte[]) value.Clone() : null);
         }
         set { 
              try {
-obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
+obj.SetDefaultEOL(EncodingHelper.GetBytes(value, obj.GetCharset()));
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -430,7 +430,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
          try {
             // Only the length bytes starting at offset are copied and stored, for example offset 2
             // and length 2 keep bytes 2 and 3.
-            obj.SetDefaultData(StringHelper.CopyRange(value, offset, length));
+            obj.SetDefaultEOL(StringHelper.CopyRange(value, offset, length));
          }
          catch (MailException e) {
             throw new RalsaZaException(e, "PipeServer");
@@ -441,7 +441,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
       public int DefaultMaxLineLength {
         get { 
              try {
-                return obj.GetBufferSize();
+                return obj.GetDefaultMaxLineLength();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -449,7 +449,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
         }
         set { 
              try {
-                obj.SetBufferSize(value);
+                obj.SetDefaultMaxLineLength(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -461,7 +461,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
       public bool DefaultSingleLineMode {
         get { 
              try {
-                return obj.IsVerbose();
+                return obj.IsDefaultSingleLineMode();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -469,7 +469,7 @@ obj.SetDefaultData(EncodingHelper.GetBytes(value, obj.GetCharset()));
         }
         set { 
              try {
-obj.SetVerbose(value);
+obj.SetDefaultSingleLineMode(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -481,7 +481,7 @@ obj.SetVerbose(value);
       public int DefaultTimeout {
         get { 
              try {
-                return obj.GetTimeout();
+                return obj.GetDefaultTimeout();
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -489,7 +489,7 @@ obj.SetVerbose(value);
         }
         set { 
              try {
-                obj.SetTimeout(value);
+                obj.SetDefaultTimeout(value);
              }
              catch(MailException e) {
                 throw new RalsaZaException(e, "PipeServer");
@@ -735,7 +735,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendEncodedAsync(connectionId, data);
+   await localObj.SendBytesAsync(connectionId, data);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -796,7 +796,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendTextAsync(connectionId, fileName);
+   await localObj.SendFileAsync(connectionId, fileName);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -854,7 +854,7 @@ finally {
    RTKCheck();
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
-   await localObj.SendMessageAsync(connectionId, text);
+   await localObj.SendTextAsync(connectionId, text);
 }
 catch(MailException e) {
    CheckCancelException(e);
@@ -884,7 +884,7 @@ finally {
 try {
    if (entered) localObj.SetCancellationToken(cancellationToken);
    // The stream is wrapped in a Packet and handed to the inner send for this connection.
-   await localObj.SendRequestAsync(connectionId, Packet.FromStream(stream));
+   await localObj.SetUploadStreamAsync(connectionId, Packet.FromStream(stream));
 }
 catch(MailException e) {
    CheckCancelException(e);

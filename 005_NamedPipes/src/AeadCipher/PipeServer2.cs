@@ -9,10 +9,10 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
 
   // settings
   private bool repeat;
-  private byte[] mDefaultResponse;
+  private byte[] mDefaultEol;
   private int mLineLength;
-  private bool mBlocking;
-  private int mTimeout;
+  private bool mDefaultSingleLineMode;
+  private int mDefaultTimeout;
 
   // channel management
   private ServerConnection mCurrentConnection;
@@ -42,13 +42,13 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
   /**
    * Accessors
    */
-  public byte[] GetDefaultResponse() {
-    return mDefaultResponse;
+  public byte[] GetDefaultEOL() {
+    return mDefaultEol;
   }
 
-  public void SetDefaultResponse(byte[] value) {
+  public void SetDefaultEOL(byte[] value) {
     // A copy is stored so later changes to the caller's array do not reach connections.
-    mDefaultResponse = BufferHelper.Copy(value);
+    mDefaultEol = BufferHelper.Copy(value);
   }
 
   public int GetLineLength() {
@@ -59,20 +59,20 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     mLineLength = value;
   }
 
-  public bool IsBlocking() {
-    return mBlocking;
+  public bool IsDefaultSingleLineMode() {
+    return mDefaultSingleLineMode;
   }
 
-  public void SetBlocking(bool value) {
-    mBlocking = value;
+  public void SetDefaultSingleLineMode(bool value) {
+    mDefaultSingleLineMode = value;
   }
 
-  public int GetTimeout() {
-    return mTimeout;
+  public int GetDefaultTimeout() {
+    return mDefaultTimeout;
   }
 
-  public void SetTimeout(int value) {
-    mTimeout = value;
+  public void SetDefaultTimeout(int value) {
+    mDefaultTimeout = value;
   }
 
   public void RaiseError(int errorCode, string description) {
@@ -143,11 +143,11 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     GetConnection(connectionId).WriteBytes(data);
   }
 
-  public void SendLineTo(string connectionId, string file) {
+  public void SendFileTo(string connectionId, string file) {
     GetConnection(connectionId).AttachFile(file);
   }
 
-  public void SendStringTo(string connectionId, string text) {
+  public void SendLineTo(string connectionId, string text) {
     GetConnection(connectionId).SendLine(text);
   }
 
@@ -169,10 +169,10 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
 
   // Disconnect()
   public void ShutdownConnection(string connectionId) {
-    GetConnection(connectionId).OnReadStopped();
+    GetConnection(connectionId).Disconnect();
   }
 
-  public void ReleaseConnection(string connectionId) {
+  public void InterruptConnection(string connectionId) {
     GetConnection(connectionId).Interrupt();
   }
 
@@ -181,7 +181,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
     if (repeat) {
       SetListening(false);
     }
-    // The loop walks a snapshot because OnReadStopped can remove entries from the table. Each key
+    // The loop walks a snapshot because Disconnect can remove entries from the table. Each key
     // is checked again before use.
     IEnumerator keys = PlatformHelper.GetKeysEnumerator((Hashtable)connections.Clone());
     while (keys.MoveNext()) {
@@ -189,7 +189,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
       if (connections.ContainsKey(key)) {
         ServerConnection conn = GetConnection(key, false);
         if (conn != null) {
-          conn.OnReadStopped();
+          conn.Disconnect();
         }
       }
     }
@@ -214,7 +214,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
       conn = PlatformHelper.SynchronizedGet(connections, connectionId);
     }
     if (throwOnNotFound && conn == null) {
-      throw new ServiceException(ErrorCode424, "Invalid connectionID.");
+      throw new ServiceException(ErrorInvalidConnectionId, "Invalid connectionID.");
     }
 
     return (ServerConnection)conn;
@@ -253,7 +253,7 @@ internal partial class PipeServer2 : PipeTransport, IConnectionNotifier {
         // Runs under the same lock as the check, so the lookup cannot throw for a missing id.
         ServerConnection connection = GetConnection(connectionId);
         connections.Remove(connectionId);
-        connection.OnReadStopped();
+        connection.Disconnect();
         connection.Dispose();
       }
     }

@@ -27,11 +27,11 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
     }
 
     // initialize properties
-    SetRetryCount(60);
+    SetTimeout(60);
     SetChannelCount(1);
   }
 
-  public void SetActive(bool active) {
+  public void SetSingleLineMode(bool active) {
     if (active) {
       // Turning line mode on also switches off reading, so chunks pass as events until
       // ReadResponse turns reading on again.
@@ -126,13 +126,13 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
   // connect
   public void ConnectPipe() {
     if (IsConnected()) {
-      throw new ServiceException(ErrorCode415, "Named pipe is already connected.");
+      throw new ServiceException(ErrorAlreadyConnected, "Named pipe is already connected.");
     }
     string name = GetFullPipePath();
     // A zero timeout makes this a check that the pipe exists and does not wait for a free
     // instance.
     if (!PipeTransport.WaitNamedPipe(name, 0u)) {
-      throw CreateError(ErrorCode414, "Named pipe does not exist", PipeTransport.GetLastError());
+      throw CreateError(ErrorPipeNotFound, "Named pipe does not exist", PipeTransport.GetLastError());
     }
     PipeTransport.FileAccessRights access = PipeTransport.FileAccessRights.GenericRead | PipeTransport.FileAccessRights.GenericWrite;
     // ReadMode 1 opens write-only and 2 opens read-only. Any other value, including the default 0,
@@ -146,7 +146,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
       IntPtr.Zero, PipeTransport.CreationDisposition.OpenExisting, PipeTransport.FileAttributeFlags.Overlapped, IntPtr.Zero);
     // CreateFile reports failure as INVALID_HANDLE_VALUE (-1); zero is rejected too.
     if (ptr == IntPtr.Zero || ptr.ToInt64() == -1L) {
-      throw CreateError(ErrorCode416, "Failed to connect to the named pipe", PipeTransport.GetLastError());
+      throw CreateError(ErrorConnectFailed, "Failed to connect to the named pipe", PipeTransport.GetLastError());
     }
 
     PipeHandle = ptr;
@@ -158,7 +158,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
   }
 
   // disconnect
-  public override void OnReadStopped() {
+  public override void Disconnect() {
     // Pending work is drained both before and after the flush, so queued writes reach the pipe
     // before the handle is closed in OnReset.
     WaitRemaining();
@@ -175,12 +175,12 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
     base.Interrupt();
   }
 
-  public void SetDataSource(ChunkStream stream) {
+  public void SetReceiveStream(ChunkStream stream) {
     OutputStream = stream;
     WaitRemaining();
   }
 
-  public void SendStream(ChunkStream stream) {
+  public void SetSendStream(ChunkStream stream) {
     AttachStream(stream, CloseStreamAfterTransfer);
   }
 
@@ -202,7 +202,7 @@ internal class PipeClient2 : PipeTransport, IErrorNotifier {
       if (!IsConnected()) {
         // A failure recorded by the transport is rethrown ahead of the generic closed error, so
         // the real cause comes through.
-        throw PendingException == null ? new ServiceException(ErrorCode405, "Connection closed.") : PendingException;
+        throw PendingException == null ? new ServiceException(ErrorConnectionClosed, "Connection closed.") : PendingException;
       }
       // Blocks with no timeout; only a completed line or a lost connection ends the loop.
       WaitRemaining();

@@ -38,11 +38,11 @@ internal partial class ServerConnection : PipeTransport, ICloneable {
     ConnectionId = connectionId;
 
     // initialize properties
-    SetRetryCount(connectionService.GetTimeout());
+    SetTimeout(connectionService.GetDefaultTimeout());
     SetMaxLineLength(connectionService.GetLineLength());
-    SetLineMode(connectionService.IsBlocking());
+    SetLineMode(connectionService.IsDefaultSingleLineMode());
     SetPipeName(connectionService.GetPipeName());
-    SetTerminator(connectionService.GetDefaultResponse());
+    SetTerminator(connectionService.GetDefaultEOL());
     SetIgnoreTimeout(connectionService.IsIgnoreTimeout());
     SetChannelCount(1);
     // Unmanaged OVERLAPPED memory must stay fixed while I/O is pending. It is freed only after the
@@ -95,7 +95,7 @@ internal partial class ServerConnection : PipeTransport, ICloneable {
    * Method Implementation *
    ******************************/
 
-  public override void OnReadStopped() {
+  public override void Disconnect() {
     ReleaseChannel();
   }
 
