@@ -10,30 +10,30 @@ namespace PaymentGateway {
 
     public ValidatorCore(object owner, object syncRoot) : base(syncRoot) { this.owner = owner as IValidator; }
 
-    public int S() { return expMonth; }
-    public int P(int month) {
+    public int GetCardExpMonth() { return expMonth; }
+    public int SetCardExpMonth(int month) {
       if (month < 1 || month > 12) throw new GatewayException(-1, "Invalid expiration month.");
       expMonth = month; return 0;
     }
-    public int C() { return expYear; }
-    public int u(int year) { expYear = year; return 0; }
-    public string u() { return cardNumber; }
-    public int R(string number) { cardNumber = number ?? ""; return 0; }
-    public string v() { return trackData; }
-    public int q(string track) { trackData = track ?? ""; return 0; }
-    public int J() { return cardType; }
-    public int q() { return trackType; }
-    public bool G() { return dateOk; }
-    public new bool P() { return digitOk; }
-    public string T() { return ((nsoftware.InPay.CardvalidatorCardTypes)cardType).ToString().Substring(3); }
+    public int GetCardExpYear() { return expYear; }
+    public int SetCardExpYear(int year) { expYear = year; return 0; }
+    public string GetCardNumber() { return cardNumber; }
+    public int SetCardNumber(string number) { cardNumber = number ?? ""; return 0; }
+    public string GetTrackData() { return trackData; }
+    public int SetTrackData(string track) { trackData = track ?? ""; return 0; }
+    public int GetCardType() { return cardType; }
+    public int GetTrackType() { return trackType; }
+    public bool GetDateCheckPassed() { return dateOk; }
+    public bool GetDigitCheckPassed() { return digitOk; }
+    public string GetCardTypeDescription() { return ((nsoftware.InPay.CardvalidatorCardTypes)cardType).ToString().Substring(3); }
 
-    public void o() {
+    public void Reset() {
       expMonth = 1; expYear = 0; cardNumber = ""; trackData = "";
       cardType = trackType = 0; digitOk = dateOk = false;
     }
 
     /// <summary>Takes number and date from the track data when given, then runs the checks.</summary>
-    public void W() {
+    public void ValidateCard() {
       trackType = 0;
       string number = cardNumber, expiry = null;
       string track = trackData.Trim();

@@ -70,10 +70,10 @@ namespace nsoftware.InPay {
       try {
         syncObj = new object();
         this.obj = new PaymentGateway.ValidatorCore(this, syncObj);
-        obj.P(1);
-        obj.u(0);
-        obj.R("");
-        obj.q("");
+        obj.SetCardExpMonth(1);
+        obj.SetCardExpYear(0);
+        obj.SetCardNumber("");
+        obj.SetTrackData("");
       }
       catch (PaymentGateway.GatewayException) {}
 	  
@@ -275,8 +275,8 @@ namespace nsoftware.InPay {
     public int CardExpMonth {
       // Core exceptions are rewrapped so callers only see InPayCardvalidatorException; the same
       // pattern is used by every property below.
-      get {try { return obj.S(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
-      set {try { obj.P(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetCardExpMonth(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      set {try { obj.SetCardExpMonth(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -289,8 +289,8 @@ namespace nsoftware.InPay {
     /// </remarks>
     [Browsable(true)] [Category("CardValidator")] [Description("Expiration year of the credit card specified in CardNumber .")] [DefaultValue(0)] [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     public int CardExpYear {
-      get {try { return obj.C(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
-      set {try { obj.u(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetCardExpYear(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      set {try { obj.SetCardExpYear(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -303,8 +303,8 @@ namespace nsoftware.InPay {
     /// </remarks>
     [Browsable(true)] [Category("CardValidator")] [Description("Credit card number to be validated.")] [DefaultValue("")] [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     public string CardNumber {
-      get {try { return obj.u(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
-      set {try { obj.R(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetCardNumber(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      set {try { obj.SetCardNumber(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -315,7 +315,7 @@ namespace nsoftware.InPay {
     /// <exclude/>
     [Browsable(false)] [Category("CardValidator")] [Description("Indicates the results of the Luhn Digit Check algorithm.")] [DefaultValue(CardvalidatorCardTypes.vctUnknown)] [ReadOnly(true)] [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public CardvalidatorCardTypes CardType {
-      get {try { return (CardvalidatorCardTypes) obj.J(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return (CardvalidatorCardTypes) obj.GetCardType(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -324,7 +324,7 @@ namespace nsoftware.InPay {
     /// </summary>
     [Browsable(true)] [Category("CardValidator")] [Description("Human-readable description of the CardType .")] [DefaultValue("")] [ReadOnly(true)] [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public string CardTypeDescription {
-      get {try { return obj.T(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetCardTypeDescription(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -337,7 +337,7 @@ namespace nsoftware.InPay {
     [Browsable(true)] [Category("CardValidator")] [Description("Indicates whether the card is expired or not.")] [DefaultValue(false)] [ReadOnly(true)] [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public bool DateCheckPassed {
       // Meaningful only after ValidateCard; true means not expired.
-      get {try { return obj.G(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetDateCheckPassed(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -354,7 +354,7 @@ namespace nsoftware.InPay {
     public bool DigitCheckPassed {
       // Result of the Luhn check from the last ValidateCard. For example, 79927398713 passes:
       // doubling every second digit from the right gives digit sum 70, which is divisible by 10.
-      get {try { return obj.P(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetDigitCheckPassed(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -364,8 +364,8 @@ namespace nsoftware.InPay {
     /// </summary>
     [Browsable(true)] [Category("CardValidator")] [Description("Magnetic stripe data read off the credit card.")] [DefaultValue("")] [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
     public string TrackData {
-      get {try { return obj.v(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
-      set {try { obj.q(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return obj.GetTrackData(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      set {try { obj.SetTrackData(value);   } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -378,7 +378,7 @@ namespace nsoftware.InPay {
     [Browsable(false)] [Category("CardValidator")] [Description("Indicates the type of the specified TrackData .")] [DefaultValue(CardvalidatorTrackTypes.ttUnknown)] [ReadOnly(true)] [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public CardvalidatorTrackTypes TrackType {
       // Set by ValidateCard; before that it reflects the reset state.
-      get {try { return (CardvalidatorTrackTypes) obj.q(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
+      get {try { return (CardvalidatorTrackTypes) obj.GetTrackType(); } catch(PaymentGateway.GatewayException ex) {throw new InPayCardvalidatorException(ex); }}
     }
 
 
@@ -426,7 +426,7 @@ namespace nsoftware.InPay {
     public void Reset()
     {
       // Restores the initial property values and clears error state.
-      RTKCheck(); try { obj.o();
+      RTKCheck(); try { obj.Reset();
       }
 
       catch(PaymentGateway.GatewayException ex) {
@@ -447,7 +447,7 @@ namespace nsoftware.InPay {
     {
       // Runs both the digit and expiry checks; read the results from DigitCheckPassed,
       // DateCheckPassed, CardType and TrackType.
-      RTKCheck(); try { obj.W();
+      RTKCheck(); try { obj.ValidateCard();
       }
 
       catch(PaymentGateway.GatewayException ex) {
