@@ -18,19 +18,19 @@ namespace PaymentGateway.Tests {
     [Fact]
     public void ConvertsAchToXmlAndBack() {
       var core = Engines.Of<ConverterCore>(new Achconverter());
-      core.h(Ach);
-      core.aI();
-      string xml = core.K();
+      core.SetInputString(Ach);
+      core.ConvertACH();
+      string xml = core.GetOutputString();
       Assert.Contains("<IndividualName>JANE DOE</IndividualName>", xml);
-      Assert.Equal("10000", core.P());
-      Assert.Equal("2550", core.d());
-      Assert.Equal(3, core.q());
-      Assert.Equal("16200002", core.E());
+      Assert.Equal("10000", core.GetFileCreditTotal());
+      Assert.Equal("2550", core.GetFileDebitTotal());
+      Assert.Equal(3, core.GetFileEntryCount());
+      Assert.Equal("16200002", core.GetFileEntryHash());
 
-      core.h(xml);
+      core.SetInputString(xml);
       string file = Path.GetTempFileName();
-      core.m(file);
-      core.au();
+      core.SetOutputFile(file);
+      core.ConvertXML();
       string[] lines = File.ReadAllLines(file);
       File.Delete(file);
       Assert.Equal(10, lines.Length);
@@ -41,11 +41,11 @@ namespace PaymentGateway.Tests {
     [Fact]
     public void WrongControlTotalIsRejectedOrRecalculated() {
       var core = Engines.Of<ConverterCore>(new Achconverter());
-      core.h(Ach.Replace("000000002550000000010000", "000000002551000000010000"));
-      Assert.Throws<GatewayException>(() => core.aI());
-      core.E((int)AchconverterVerifyModes.vmCalculateTotals);
-      core.aI();
-      Assert.Contains("<TotalDebitAmount>2550</TotalDebitAmount>", core.K());
+      core.SetInputString(Ach.Replace("000000002550000000010000", "000000002551000000010000"));
+      Assert.Throws<GatewayException>(() => core.ConvertACH());
+      core.SetVerifyMode((int)AchconverterVerifyModes.vmCalculateTotals);
+      core.ConvertACH();
+      Assert.Contains("<TotalDebitAmount>2550</TotalDebitAmount>", core.GetOutputString());
     }
   }
 }

@@ -26,32 +26,32 @@ namespace PaymentGateway {
 
     public ConverterCore(object owner, object syncRoot) : base(syncRoot) { this.owner = owner as IAchConverter; }
 
-    public string C() { return inputFile; }
-    public int R(string value) { inputFile = value ?? ""; return 0; }
-    public string G() { return inputString; }
-    public int h(string value) { inputString = value ?? ""; return 0; }
-    public string o() { return outputFile; }
-    public new int m(string value) { outputFile = value ?? ""; return 0; }
-    public string K() { return outputString; }
-    public new int X() { return verifyMode; }
-    public int E(int value) { verifyMode = value; return 0; }
-    public long N() { return batchCount; }
-    public long F() { return blockCount; }
-    public new string P() { return creditTotal.ToString(); }
-    public string d() { return debitTotal.ToString(); }
-    public int q() { return entryCount; }
-    public string E() { return entryHash.ToString(); }
-    public void J(Stream s) { inputStream = s; }
-    public void P(Stream s) { outputStream = s; }
+    public string GetInputFile() { return inputFile; }
+    public int SetInputFile(string value) { inputFile = value ?? ""; return 0; }
+    public string GetInputString() { return inputString; }
+    public int SetInputString(string value) { inputString = value ?? ""; return 0; }
+    public string GetOutputFile() { return outputFile; }
+    public int SetOutputFile(string value) { outputFile = value ?? ""; return 0; }
+    public string GetOutputString() { return outputString; }
+    public int GetVerifyMode() { return verifyMode; }
+    public int SetVerifyMode(int value) { verifyMode = value; return 0; }
+    public long GetFileBatchCount() { return batchCount; }
+    public long GetFileBlockCount() { return blockCount; }
+    public string GetFileCreditTotal() { return creditTotal.ToString(); }
+    public string GetFileDebitTotal() { return debitTotal.ToString(); }
+    public int GetFileEntryCount() { return entryCount; }
+    public string GetFileEntryHash() { return entryHash.ToString(); }
+    public void SetInputStream(Stream s) { inputStream = s; }
+    public void SetOutputStream(Stream s) { outputStream = s; }
 
-    public void fs() {
+    public void Reset() {
       inputFile = inputString = outputFile = outputString = "";
       inputStream = outputStream = null; verifyMode = 0;
       batchCount = blockCount = creditTotal = debitTotal = entryHash = 0; entryCount = 0;
     }
 
     /// <summary>The XSD of the XML this engine writes, built from the record layouts.</summary>
-    public string T() {
+    public string GetSchema() {
       var sb = new StringBuilder("<?xml version=\"1.0\"?><xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">");
       foreach (string[] layout in Layouts.Values) {
         sb.Append("<xs:element name=\"").Append(layout[0]).Append("\"><xs:complexType><xs:sequence>");
@@ -77,7 +77,7 @@ namespace PaymentGateway {
     }
 
     /// <summary>ConvertACH: reads the ACH records and writes them as XML, batches grouped.</summary>
-    public void aI() {
+    public void ConvertACH() {
       List<string[]> records = new List<string[]>();
       foreach (string raw in ReadInput().Replace("\r", "").Split('\n')) {
         if (raw.Trim().Length == 0 || raw.Trim('9').Length == 0) continue; // blank or block filler
@@ -110,7 +110,7 @@ namespace PaymentGateway {
     }
 
     /// <summary>ConvertXML: reads the XML records in document order and writes fixed-width ACH records.</summary>
-    public void au() {
+    public void ConvertXML() {
       XmlDocument doc = new XmlDocument();
       try { doc.LoadXml(ReadInput()); }
       catch (XmlException ex) { throw new GatewayException(ex, -1, "Invalid XML input: " + ex.Message); }

@@ -70,10 +70,10 @@ namespace nsoftware.InPay {
                 {
                   // Reset the core's input file, input string, output file and verify mode to
                   // empty and zero at construction; a GatewayException here is ignored.
-                  obj.R("");
-                  obj.h("");
-                  obj.m("");
-                  obj.E(0);
+                  obj.SetInputFile("");
+                  obj.SetInputString("");
+                  obj.SetOutputFile("");
+                  obj.SetVerifyMode(0);
                 }
 
             }
@@ -335,7 +335,7 @@ public long FileBatchCount
 {
   get {
     try {
-        return obj.N();
+        return obj.GetFileBatchCount();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -353,7 +353,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.F();
+        return obj.GetFileBlockCount();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -371,7 +371,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.P();
+        return obj.GetFileCreditTotal();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -389,7 +389,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.d();
+        return obj.GetFileDebitTotal();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -407,7 +407,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.q();
+        return obj.GetFileEntryCount();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -425,7 +425,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.E();
+        return obj.GetFileEntryHash();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -442,7 +442,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.C();
+        return obj.GetInputFile();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -450,7 +450,7 @@ public long FileBatchCount
     }
     set {
       try {
-        obj.R(value);
+        obj.SetInputFile(value);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -467,7 +467,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.G();
+        return obj.GetInputString();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -475,7 +475,7 @@ public long FileBatchCount
     }
     set {
       try {
-        obj.h(value);
+        obj.SetInputString(value);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -492,7 +492,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.o();
+        return obj.GetOutputFile();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -500,7 +500,7 @@ public long FileBatchCount
     }
     set {
       try {
-        obj.m(value);
+        obj.SetOutputFile(value);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -518,7 +518,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.K();
+        return obj.GetOutputString();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -536,7 +536,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return obj.T();
+        return obj.GetSchema();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -553,7 +553,7 @@ public long FileBatchCount
     {
       get {
     try {
-        return (AchconverterVerifyModes) obj.X();
+        return (AchconverterVerifyModes) obj.GetVerifyMode();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -561,7 +561,7 @@ public long FileBatchCount
     }
     set {
       try {
-        obj.E((int) value);
+        obj.SetVerifyMode((int) value);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -600,7 +600,7 @@ public string Config(string configurationString) {
     {
       RTKCheck();
       try {
-        obj.aI();
+        obj.ConvertACH();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -611,7 +611,7 @@ public string Config(string configurationString) {
     {
       RTKCheck();
       try {
-        obj.au();
+        obj.ConvertXML();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -622,7 +622,7 @@ public string Config(string configurationString) {
     {
       RTKCheck();
       try {
-        obj.fs();
+        obj.Reset();
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -633,7 +633,7 @@ public string Config(string configurationString) {
     {
       RTKCheck();
       try {
-        obj.J(inputStream);
+        obj.SetInputStream(inputStream);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
@@ -644,7 +644,7 @@ public string Config(string configurationString) {
     {
       RTKCheck();
       try {
-        obj.P(outputStream);
+        obj.SetOutputStream(outputStream);
       }
       catch (GatewayException ex) {
         throw new InPayAchconverterException(ex);
