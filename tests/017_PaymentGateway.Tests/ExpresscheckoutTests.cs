@@ -16,14 +16,14 @@ namespace PaymentGateway.Tests {
       using (var gw = new StandInGateway()) {
         var component = new Expresscheckout();
         var core = Engine(component, gw, "40.00");
-        core.F();
+        core.SetCheckout();
         Assert.Equal("https://shop.example/ok", gw.LastRequest["RETURNURL"]);
         Assert.Equal("Sale", gw.LastRequest["PAYMENTACTION"]);
         component.Token = component.ResponseToken;
-        core.z();
+        core.GetCheckoutDetails();
         Assert.Equal("jane@example.com", component.Payer.Email);
         Assert.Equal("PAYER7", component.PayerId);
-        core.kL();
+        core.CheckoutPayment();
         Assert.Equal("PAYER7", gw.LastRequest["PAYERID"]);
         Assert.Equal("TX-EC-1", component.Payment.TransactionId);
         Assert.Equal("Completed", component.Payment.PaymentStatus);
@@ -36,10 +36,10 @@ namespace PaymentGateway.Tests {
         var component = new Expresscheckout();
         var core = Engine(component, gw, "400.00");
         component.Token = "EC-99";
-        Assert.Equal(10410, Assert.Throws<GatewayException>(() => core.z()).GetCode());
-        core.F();
+        Assert.Equal(10410, Assert.Throws<GatewayException>(() => core.GetCheckoutDetails()).GetCode());
+        core.SetCheckout();
         component.Token = component.ResponseToken; component.PayerId = "PAYER7";
-        Assert.Equal(10417, Assert.Throws<GatewayException>(() => core.kL()).GetCode());
+        Assert.Equal(10417, Assert.Throws<GatewayException>(() => core.CheckoutPayment()).GetCode());
         // The component itself refuses: no runtime licence.
         Assert.Contains("license", Assert.Throws<GatewayException>(() => component.CheckoutPayment()).Message);
       }

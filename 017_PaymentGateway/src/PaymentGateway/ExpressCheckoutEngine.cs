@@ -5,8 +5,8 @@ namespace PaymentGateway {
   }
 
   /// <summary>
-  /// Express checkout over the name-value-pair API: SetExpressCheckout (F) returns a token for the buyer's
-  /// approval, GetExpressCheckoutDetails (z) reads the buyer back, DoExpressCheckoutPayment (kL) takes the payment.
+  /// Express checkout over the name-value-pair API: SetExpressCheckout (SetCheckout) returns a token for the buyer's
+  /// approval, GetExpressCheckoutDetails (GetCheckoutDetails) reads the buyer back, DoExpressCheckoutPayment (CheckoutPayment) takes the payment.
   /// </summary>
   internal sealed class ExpressCheckoutEngine : TransactionRequest {
     private static readonly string[] Actions = { "Sale", "Authorization", "Order" };
@@ -24,28 +24,28 @@ namespace PaymentGateway {
       if (errorListener != null) errorListener.FireError(code, message);
     }
 
-    public new string L() { return buyerEmail; }
-    public void S(string value) { buyerEmail = value; }
-    public string h() { return cancelUrl; }
+    public string GetBuyerEmail() { return buyerEmail; }
+    public void SetBuyerEmail(string value) { buyerEmail = value; }
+    public string GetCancelURL() { return cancelUrl; }
     public void h(string note) { SetNote(note); }
-    public void F(string value) { cancelUrl = value; }
-    public string d() { return returnUrl; }
-    public void L(string value) { returnUrl = value; }
-    public string m() { return contactPhone; }
-    public string N() { return payerId; }
-    public void u(string value) { payerId = value; }
-    public new int B() { return paymentAction; }
-    public void E(int value) {
+    public void SetCancelURL(string value) { cancelUrl = value; }
+    public string GetReturnURL() { return returnUrl; }
+    public void SetReturnURL(string value) { returnUrl = value; }
+    public string GetContactPhone() { return contactPhone; }
+    public string GetPayerId() { return payerId; }
+    public void SetPayerId(string value) { payerId = value; }
+    public int GetPaymentAction() { return paymentAction; }
+    public void SetPaymentAction(int value) {
       if (value < 0 || value >= Actions.Length) throw new GatewayException(2201, "Invalid payment action.");
       paymentAction = value;
     }
-    public string a() { return token; }
-    public void B(string value) { token = value; }
-    public string y() { return responseToken; }
-    public PayerInfo W() { return payer; }
+    public string GetToken() { return token; }
+    public void SetToken(string value) { token = value; }
+    public string GetResponseToken() { return responseToken; }
+    public PayerInfo GetPayer() { return payer; }
 
     /// <summary>SetExpressCheckout: the order and the return/cancel URLs; the reply carries the token.</summary>
-    public void F() {
+    public void SetCheckout() {
       if (N(returnUrl) == 0 || N(cancelUrl) == 0) throw new GatewayException(2204, "ReturnURL and CancelURL are required.");
       if (N(GetAmount()) == 0) throw new GatewayException(2205, "OrderTotal is required.");
       TransactionKind = 7;
@@ -54,7 +54,7 @@ namespace PaymentGateway {
     }
 
     /// <summary>GetExpressCheckoutDetails: the buyer and the order for the token.</summary>
-    public void z() {
+    public void GetCheckoutDetails() {
       RequireToken();
       TransactionKind = 8;
       eW("GetExpressCheckoutDetails");
@@ -67,7 +67,7 @@ namespace PaymentGateway {
     }
 
     /// <summary>DoExpressCheckoutPayment: takes the payment the buyer approved.</summary>
-    public void kL() {
+    public void CheckoutPayment() {
       RequireToken();
       if (N(payerId) == 0) throw new GatewayException(2206, "PayerId is required.");
       TransactionKind = 9;

@@ -56,23 +56,23 @@ namespace nsoftware.InPay {
 			try {
 				syncObj = new object();
 				obj = new PaymentGateway.ExpressCheckoutEngine (this, syncObj);
-				obj.S("");
-				obj.F("");
+				obj.SetBuyerEmail("");
+				obj.SetCancelURL("");
 				obj.SetInvoiceNumber("");
 				obj.h("");
 				((PaymentGateway.TransactionRequest)obj).SetDescription("");
 				((PaymentGateway.TransactionRequest)obj).SetAmount("");
 				obj.ee("");
-				obj.u("");
-				obj.E(0);
-				obj.L("");
+				obj.SetPayerId("");
+				obj.SetPaymentAction(0);
+				obj.SetReturnURL("");
 				obj.SetShippingAmount("");
 				obj.y("");
 				obj.SetTaxAmount("");
 				// Keep this in step with the DefaultValue(30) on Timeout, so the designer does not
 				// serialize the default as a change.
 				obj.rn(30);
-				obj.B("");
+				obj.SetToken("");
 				// Must match the DefaultValue on URL for the same designer-serialization reason.
 				obj.Sw("https://api-3t.paypal.com/nvp");
 				obj.ec("");
@@ -341,14 +341,14 @@ namespace nsoftware.InPay {
 		public string BuyerEmail {
 			get {
 				try {
-					return obj.L();
+					return obj.GetBuyerEmail();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
 			}
 			set {
 				try {
-					obj.S(value);
+					obj.SetBuyerEmail(value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -358,14 +358,14 @@ namespace nsoftware.InPay {
 		public string CancelURL {
 			get {
 				try {
-					return obj.h();
+					return obj.GetCancelURL();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
 			}
 			set {
 				try {
-					obj.F(value);
+					obj.SetCancelURL(value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -375,7 +375,7 @@ namespace nsoftware.InPay {
 		public string ContactPhone {
 			get {
 				try {
-					return obj.m();
+					return obj.GetContactPhone();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -520,7 +520,7 @@ namespace nsoftware.InPay {
 		public ExpressCheckoutPayer Payer {
 			get {
 				try {
-					PaymentGateway.PayerInfo retVal = obj.W();
+					PaymentGateway.PayerInfo retVal = obj.GetPayer();
 					return retVal != null ? new ExpressCheckoutPayer(retVal) : null;
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
@@ -536,14 +536,14 @@ namespace nsoftware.InPay {
 		public string PayerId {
 			get {
 				try {
-					return obj.N();
+					return obj.GetPayerId();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
 			}
 			set {
 				try {
-					obj.u(value);
+					obj.SetPayerId(value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -571,7 +571,7 @@ namespace nsoftware.InPay {
 				try {
 					// The engine value is cast straight to the enum. A value with no matching
 					// member still casts without error.
-					return (ExpresscheckoutPaymentActions) obj.B();
+					return (ExpresscheckoutPaymentActions) obj.GetPaymentAction();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -579,7 +579,7 @@ namespace nsoftware.InPay {
 			set {
 				try {
 					// The enum is stored as its integer value, and the getter casts it back.
-					obj.E((int)value);
+					obj.SetPaymentAction((int)value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -611,7 +611,7 @@ namespace nsoftware.InPay {
 		public string ResponseToken {
 			get {
 				try {
-					return obj.y();
+					return obj.GetResponseToken();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -621,14 +621,14 @@ namespace nsoftware.InPay {
 		public string ReturnURL {
 			get {
 				try {
-					return obj.d();
+					return obj.GetReturnURL();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
 			}
 			set {
 				try {
-					obj.L(value);
+					obj.SetReturnURL(value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -766,14 +766,14 @@ namespace nsoftware.InPay {
 		public string Token {
 			get {
 				try {
-					return obj.a();
+					return obj.GetToken();
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
 			}
 			set {
 				try {
-					obj.B(value);
+					obj.SetToken(value);
 				} catch ( PaymentGateway.GatewayException e ) {
 					throw new InPayExpresscheckoutException(e);
 				}
@@ -847,7 +847,7 @@ namespace nsoftware.InPay {
 			try {
 				// This is the third step. It submits using Token and PayerId, and PaymentAction
 				// decides whether a sale or an authorization is requested.
-				obj.kL();
+				obj.CheckoutPayment();
 			} catch ( PaymentGateway.GatewayException e ) {
 				throw new InPayExpresscheckoutException(e);
 			}
@@ -889,7 +889,7 @@ namespace nsoftware.InPay {
 			try {
 				// This is the second step. It expects Token from a SetCheckout whose buyer has
 				// returned, and it fills Payer and related read-only properties.
-				obj.z();
+				obj.GetCheckoutDetails();
 			} catch ( PaymentGateway.GatewayException e ) {
 				throw new InPayExpresscheckoutException(e);
 			}
@@ -936,7 +936,7 @@ namespace nsoftware.InPay {
 			try {
 				// This is the first of the three steps. Its result fills Token and ResponseToken,
 				// which the later steps depend on.
-				obj.F();
+				obj.SetCheckout();
 			} catch ( PaymentGateway.GatewayException e ) {
 				throw new InPayExpresscheckoutException(e);
 			}
