@@ -81,16 +81,16 @@ namespace PaymentGateway.Tests {
         var t = new Threedsecure();
         var core = Engine(t, ds.Url, "1234");
         int ranges = 0; t.OnCardRange += (s, e) => ranges++;
-        core.ak();
+        core.RequestCardRanges();
         Assert.Equal(2, ranges);
         Assert.Equal("D", t.CardRanges[1].RangeAction);
         Assert.Equal("17", t.SerialNumber);
-        core.bj();
+        core.VerifyEnrollment();
         Assert.Equal("Y", t.CardEnrolled);
         Assert.Equal("https://acs.example/pa", t.ACSURL);
-        string pareq = core.u();
+        string pareq = core.GetAuthenticationPacket();
         Assert.Contains("<acctID>ACCT-1000</acctID><expiry>3012</expiry>", t.DataPacketOut);
-        core.ae(Pares(pareq, "Y", false));
+        core.CheckAuthenticationResponse(Pares(pareq, "Y", false));
         Assert.Equal("Y", t.AuthenticationStatus);
         Assert.Equal("AAABBBCCC=", t.AuthenticationCAVV);
         Assert.Equal("05", t.AuthenticationECI);
@@ -103,11 +103,11 @@ namespace PaymentGateway.Tests {
       using (var ds = new StandInDirectory()) {
         var t = new Threedsecure();
         var core = Engine(t, ds.Url, "999");
-        var e = Assert.Throws<ibp50gv>(() => core.bj());
+        var e = Assert.Throws<ibp50gv>(() => core.VerifyEnrollment());
         Assert.Equal(4, e.a());
         Assert.Equal("M1", t.VendorCode);
-        string pareq = core.u();
-        Assert.Equal(21, Assert.Throws<ibp50gv>(() => core.ae(Pares(pareq, "Y", true))).a());
+        string pareq = core.GetAuthenticationPacket();
+        Assert.Equal(21, Assert.Throws<ibp50gv>(() => core.CheckAuthenticationResponse(Pares(pareq, "Y", true))).a());
         Assert.Equal("", t.AuthenticationStatus);
         Assert.Equal(-1, Assert.Throws<ibp50gv>(() => t.VerifyEnrollment()).a());
       }

@@ -28,64 +28,64 @@ namespace nsoftware.core {
     private string acsUrl, cavv, cavvAlgorithm, eci, txStatus, txTime, enrolled, acctId, packetOut, errorPacket, response, vendorCode;
     private byte[] authCert;
 
-    public ibp50d6(ibp50ch events, ibp50fl ssl) : base(events) { this.events = events; this.ssl = ssl; bd(); }
+    public ibp50d6(ibp50ch events, ibp50fl ssl) : base(events) { this.events = events; this.ssl = ssl; Reset(); }
 
     // Settings (setter, getter).
-    public void u(string v) { authErrorUrl = v; }          public string ab() { return authErrorUrl; }
-    public void p(string v) { acceptHeader = v; }          public string a4() { return acceptHeader; }
-    public void x(string v) { deviceCategory = v; }        public string au() { return deviceCategory; }
-    public void ar(string v) { userAgent = v; }            public string a7() { return userAgent; }
-    public void aq(string v) { expMonth = v; }             public string av() { return expMonth; }
-    public void at(string v) { expYear = v; }              public string ao() { return expYear; }
-    public void ah(string v) { cardNumber = v; }           public string aw() { return cardNumber; }
-    public void aa(string v) { currency = v; }             public string ai() { return currency; }
-    public void al(string v) { exponent = v; }             public string ar() { return exponent; }
-    public void aj(string v) { dsUrl = v; }                public string bi() { return dsUrl; }
-    public void ao(string v) { enrollErrorUrl = v; }       public string at() { return enrollErrorUrl; }
-    public void r(string v) { extension = v; }             public string an() { return extension; }
-    public void q(string v) { bankId = v; }                public string a0() { return bankId; }
-    public void m(string v) { countryCode = v; }           public string ay() { return countryCode; }
-    public void ap(string v) { merchantName = v; }         public string y() { return merchantName; }
-    public void f(string v) { merchantNumber = v; }        public string aq() { return merchantNumber; }
-    public void an(string v) { merchantPassword = v; }     public string az() { return merchantPassword; }
-    public void n(string v) { merchantUrl = v; }           public string bf() { return merchantUrl; }
-    public void ad(string v) { messageId = v; }            public string ah() { return messageId; }
-    public void am(string v) { version = v; }              public string ae() { return version; }
-    public void y(string v) { recurEnd = v; }              public string aa() { return recurEnd; }
-    public void j(string v) { recurFrequency = v; }        public string ad() { return recurFrequency; }
-    public void ab(string v) { recurInstallments = v; }    public string am() { return recurInstallments; }
-    public void o(string v) { serial = v; }                public string bc() { return serial; }
-    public void v(string v) { amount = v; }                public string v() { return amount; }
-    public void i(string v) { date = v; }                  public string w() { return date; }
-    public void af(string v) { description = v; }          public string t() { return description; }
-    public void t(string v) { displayAmount = v; }         public string a5() { return displayAmount; }
-    public void ai(string v) { xid = v; }                  public string a6() { return xid; }
-    public void c(byte[] v) { rootCert = v; }              public byte[] al() { return rootCert; }
-    public void a(ibp50u v) { proxy = v; }                 public ibp50u br() { return proxy; }
-    public void a(ibp50jz v) { acceptServerCert = v; }     public ibp50jz dc() { return acceptServerCert; }
-    public void j(ibp50jz v) { sslCert = v; }              public ibp50jz i() { return sslCert; }
-    public ibp50jz cn() { return serverCert; }
-    public j2cs.ibp50s a9() { return cardRanges; }
+    public void SetAuthenticationErrorURL(string v) { authErrorUrl = v; }     public string GetAuthenticationErrorURL() { return authErrorUrl; }
+    public void SetBrowserAcceptHeader(string v) { acceptHeader = v; }        public string GetBrowserAcceptHeader() { return acceptHeader; }
+    public void SetBrowserDeviceCategory(string v) { deviceCategory = v; }    public string GetBrowserDeviceCategory() { return deviceCategory; }
+    public void SetBrowserUserAgentHeader(string v) { userAgent = v; }        public string GetBrowserUserAgentHeader() { return userAgent; }
+    public void SetCardExpMonth(string v) { expMonth = v; }                   public string GetCardExpMonth() { return expMonth; }
+    public void SetCardExpYear(string v) { expYear = v; }                     public string GetCardExpYear() { return expYear; }
+    public void SetCardNumber(string v) { cardNumber = v; }                   public string GetCardNumber() { return cardNumber; }
+    public void SetCurrencyCode(string v) { currency = v; }                   public string GetCurrencyCode() { return currency; }
+    public void SetCurrencyExponent(string v) { exponent = v; }               public string GetCurrencyExponent() { return exponent; }
+    public void SetDirectoryServerURL(string v) { dsUrl = v; }                public string GetDirectoryServerURL() { return dsUrl; }
+    public void SetEnrollmentErrorURL(string v) { enrollErrorUrl = v; }       public string GetEnrollmentErrorURL() { return enrollErrorUrl; }
+    public void SetExtension(string v) { extension = v; }                     public string GetExtension() { return extension; }
+    public void SetMerchantBankId(string v) { bankId = v; }                   public string GetMerchantBankId() { return bankId; }
+    public void SetMerchantCountryCode(string v) { countryCode = v; }         public string GetMerchantCountryCode() { return countryCode; }
+    public void SetMerchantName(string v) { merchantName = v; }               public string GetMerchantName() { return merchantName; }
+    public void SetMerchantNumber(string v) { merchantNumber = v; }           public string GetMerchantNumber() { return merchantNumber; }
+    public void SetMerchantPassword(string v) { merchantPassword = v; }       public string GetMerchantPassword() { return merchantPassword; }
+    public void SetMerchantURL(string v) { merchantUrl = v; }                 public string GetMerchantURL() { return merchantUrl; }
+    public void SetMessageId(string v) { messageId = v; }                     public string GetMessageId() { return messageId; }
+    public void SetProtocolVersion(string v) { version = v; }                 public string GetProtocolVersion() { return version; }
+    public void SetRecurEndDate(string v) { recurEnd = v; }                   public string GetRecurEndDate() { return recurEnd; }
+    public void SetRecurFrequency(string v) { recurFrequency = v; }           public string GetRecurFrequency() { return recurFrequency; }
+    public void SetRecurInstallments(string v) { recurInstallments = v; }     public string GetRecurInstallments() { return recurInstallments; }
+    public void SetSerialNumber(string v) { serial = v; }                     public string GetSerialNumber() { return serial; }
+    public void SetTransactionAmount(string v) { amount = v; }                public string GetTransactionAmount() { return amount; }
+    public void SetTransactionDate(string v) { date = v; }                    public string GetTransactionDate() { return date; }
+    public void SetTransactionDescription(string v) { description = v; }      public string GetTransactionDescription() { return description; }
+    public void SetTransactionDisplayAmount(string v) { displayAmount = v; }  public string GetTransactionDisplayAmount() { return displayAmount; }
+    public void SetTransactionId(string v) { xid = v; }                       public string GetTransactionId() { return xid; }
+    public void SetRootCertificate(byte[] v) { rootCert = v; }                public byte[] GetRootCertificate() { return rootCert; }
+    public void SetProxy(ibp50u v) { proxy = v; }                             public ibp50u GetProxy() { return proxy; }
+    public void SetSSLAcceptServerCert(ibp50jz v) { acceptServerCert = v; }   public ibp50jz GetSSLAcceptServerCert() { return acceptServerCert; }
+    public void SetSSLCert(ibp50jz v) { sslCert = v; }                        public ibp50jz GetSSLCert() { return sslCert; }
+    public ibp50jz GetSSLServerCert() { return serverCert; }
+    public j2cs.ibp50s GetCardRanges() { return cardRanges; }
 
     // Results.
-    public string be() { return acsUrl; }
-    public string bg() { return cavv; }
-    public string a2() { return cavvAlgorithm; }
-    public byte[] bh() { return authCert; }
-    public string ax() { return eci; }
-    public string ac() { return txStatus; }
-    public string a1() { return txTime; }
-    public string ap() { return enrolled; }
-    public string a3() { return packetOut; }
-    public string aj() { return errorPacket; }
-    public string ag() { return response; }
-    public string x() { return vendorCode; }
+    public string GetACSURL() { return acsUrl; }
+    public string GetAuthenticationCAVV() { return cavv; }
+    public string GetAuthenticationCAVVAlgorithm() { return cavvAlgorithm; }
+    public byte[] GetAuthenticationCertificate() { return authCert; }
+    public string GetAuthenticationECI() { return eci; }
+    public string GetAuthenticationStatus() { return txStatus; }
+    public string GetAuthenticationTime() { return txTime; }
+    public string GetCardEnrolled() { return enrolled; }
+    public string GetDataPacketOut() { return packetOut; }
+    public string GetErrorPacket() { return errorPacket; }
+    public string GetResponsePacket() { return response; }
+    public string GetVendorCode() { return vendorCode; }
 
     /// <summary>Config: the engine has no settings of its own.</summary>
-    public string bl(string setting) { throw new ibp50gv(1, "Unknown configuration setting: " + setting); }
+    public string Config(string setting) { throw new ibp50gv(1, "Unknown configuration setting: " + setting); }
 
     /// <summary>Reset: every setting to its default, every result cleared.</summary>
-    public void bd() {
+    public void Reset() {
       authErrorUrl = acceptHeader = deviceCategory = userAgent = cardNumber = dsUrl = enrollErrorUrl = extension = merchantName =
         merchantNumber = merchantPassword = merchantUrl = messageId = recurEnd = recurFrequency = recurInstallments = serial =
         amount = date = description = displayAmount = xid = "";
@@ -105,7 +105,7 @@ namespace nsoftware.core {
     }
 
     /// <summary>RequestCardRanges: CRReq to the Directory Server; each range of the CRRes is reported and kept.</summary>
-    public void ak() {
+    public void RequestCardRanges() {
       ClearResults(); cardRanges.Clear();
       XmlElement res = Exchange("CRReq", "<version>" + Esc(version) + "</version>" + Merchant(true)
         + (serial.Length > 0 ? "<serialNumber>" + Esc(serial) + "</serialNumber>" : ""), "CRRes", enrollErrorUrl);
@@ -119,7 +119,7 @@ namespace nsoftware.core {
     }
 
     /// <summary>VerifyEnrollment: VEReq to the Directory Server; the VERes gives CardEnrolled and the ACS URL.</summary>
-    public void bj() {
+    public void VerifyEnrollment() {
       ClearResults();
       XmlElement res = Exchange("VEReq", "<version>" + Esc(version) + "</version><pan>" + Esc(cardNumber) + "</pan>" + Merchant(true)
         + "<Browser><deviceCategory>" + Esc(deviceCategory.Length == 0 ? "0" : deviceCategory) + "</deviceCategory><accept>"
@@ -132,7 +132,7 @@ namespace nsoftware.core {
     }
 
     /// <summary>GetAuthenticationPacket: the PAReq message, deflated (zlib) and base64-encoded, for the PaReq form field.</summary>
-    public string u() {
+    public string GetAuthenticationPacket() {
       if (xid.Length == 0) { byte[] b = new byte[20]; new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(b); xid = Convert.ToBase64String(b); }
       if (date.Length == 0) date = DateTime.Now.ToString("yyyyMMdd HH:mm:ss");
       string recur = recurFrequency.Length > 0 ? "<Recur><frequency>" + Esc(recurFrequency) + "</frequency><endRecur>" + Esc(recurEnd) + "</endRecur></Recur>" : "";
@@ -150,7 +150,7 @@ namespace nsoftware.core {
 
     /// <summary>CheckAuthenticationResponse: inflates the PARes, checks its signature (and the signer against
     /// RootCertificate when set) and its transaction id, and reads the TX results.</summary>
-    public void ae(string responseData) {
+    public void CheckAuthenticationResponse(string responseData) {
       ClearResults();
       XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
       try {

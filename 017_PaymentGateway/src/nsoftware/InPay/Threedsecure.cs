@@ -70,35 +70,35 @@ namespace nsoftware.InPay {
 			// CurrencyCode and MerchantCountryCode start as "840", CurrencyExponent as "2",
 			// Timeout as 30.
 			try {obj = new ibp50d6(this, this);
-			obj.u("");
-			obj.p("");
-			obj.x("");
-			obj.ar("");
-			obj.aq("01");
-			obj.at("00");
-			obj.ah("");
-			obj.aa("840");
-			obj.al("2");
-			obj.aj("");
-			obj.ao("");
-			obj.r("");
-			obj.q("000000");
-			obj.m("840");
-			obj.ap("");
-			obj.f("");
-			obj.an("");
-			obj.n("");
-			obj.ad("");
-			obj.c(new byte[] {});
-			obj.o("");
+			obj.SetAuthenticationErrorURL("");
+			obj.SetBrowserAcceptHeader("");
+			obj.SetBrowserDeviceCategory("");
+			obj.SetBrowserUserAgentHeader("");
+			obj.SetCardExpMonth("01");
+			obj.SetCardExpYear("00");
+			obj.SetCardNumber("");
+			obj.SetCurrencyCode("840");
+			obj.SetCurrencyExponent("2");
+			obj.SetDirectoryServerURL("");
+			obj.SetEnrollmentErrorURL("");
+			obj.SetExtension("");
+			obj.SetMerchantBankId("000000");
+			obj.SetMerchantCountryCode("840");
+			obj.SetMerchantName("");
+			obj.SetMerchantNumber("");
+			obj.SetMerchantPassword("");
+			obj.SetMerchantURL("");
+			obj.SetMessageId("");
+			obj.SetRootCertificate(new byte[] {});
+			obj.SetSerialNumber("");
 			obj.d6(30);
-			obj.v("");
-			obj.i("");
-			obj.af("");
-			obj.t("");
+			obj.SetTransactionAmount("");
+			obj.SetTransactionDate("");
+			obj.SetTransactionDescription("");
+			obj.SetTransactionDisplayAmount("");
 			// An exception from the defaults is ignored so construction always goes on to the
 			// license check.
-			obj.ai("");} catch (ibp50gv) {}
+			obj.SetTransactionId("");} catch (ibp50gv) {}
 
 			// A key passed to the constructor is registered at once and marks the instance as
 			// checked, so the public methods skip their own check; otherwise rtk_pass stays false
@@ -492,7 +492,7 @@ namespace nsoftware.InPay {
 		public CardRangeList CardRanges {
 			get {
 				// Returns a new wrapper over the inner card range list on every call.
-				return new CardRangeList(obj.a9(), true);
+				return new CardRangeList(obj.GetCardRanges(), true);
 			}
 		}
 
@@ -505,13 +505,13 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public Proxy Proxy {
 			get {
-				ibp50u m = obj.br();
+				ibp50u m = obj.GetProxy();
 				return m == null ? null : new Proxy(m);
 			}
 			set {
 				// Proxy and SSLAcceptServerCert both call obj.a, told apart only by the type of
 				// the unwrapped argument; a null value is passed through as null.
-				try { obj.a(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+				try { obj.SetProxy(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -527,11 +527,11 @@ namespace nsoftware.InPay {
 		[Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public Certificate SSLAcceptServerCert {
 			get {
-				ibp50jz m = obj.dc();
+				ibp50jz m = obj.GetSSLAcceptServerCert();
 				return m == null ? null : new Certificate(m);
 			}
 			set {
-				try { obj.a(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+				try { obj.SetSSLAcceptServerCert(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -547,11 +547,11 @@ namespace nsoftware.InPay {
 		[Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public Certificate SSLCert {
 			get {
-				ibp50jz m = obj.i();
+				ibp50jz m = obj.GetSSLCert();
 				return m == null ? null : new Certificate(m);
 			}
 			set {
-				try { obj.j(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+				try { obj.SetSSLCert(value == null ? null : value.Unwrap()); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -567,7 +567,7 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public Certificate SSLServerCert {
 			get {
-				ibp50jz m = obj.cn();
+				ibp50jz m = obj.GetSSLServerCert();
 				return m == null ? null : new Certificate(m);
 			}
 		}
@@ -584,7 +584,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String ACSURL {
 			get {
-				return obj.be();
+				return obj.GetACSURL();
 			}
 		}
 
@@ -599,7 +599,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String AuthenticationCAVV {
 			get {
-				return obj.bg();
+				return obj.GetAuthenticationCAVV();
 			}
 		}
 
@@ -614,7 +614,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String AuthenticationCAVVAlgorithm {
 			get {
-				return obj.a2();
+				return obj.GetAuthenticationCAVVAlgorithm();
 			}
 		}
 
@@ -628,7 +628,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public byte[] AuthenticationCertificateB {
 			get {
-				return obj.bh();
+				return obj.GetAuthenticationCertificate();
 			}
 		}
 
@@ -644,7 +644,7 @@ namespace nsoftware.InPay {
 			// Text form of AuthenticationCertificateB, converted from the same bytes on every
 			// read.
 			get {
-				return ibp50h.a(obj.bh());
+				return ibp50h.a(obj.GetAuthenticationCertificate());
 			}
 		}
 
@@ -659,7 +659,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String AuthenticationECI {
 			get {
-				return obj.ax();
+				return obj.GetAuthenticationECI();
 			}
 		}
 
@@ -672,10 +672,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String AuthenticationErrorURL {
 			get {
-				return obj.ab();
+				return obj.GetAuthenticationErrorURL();
 			}
 			set {
-			try { obj.u(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetAuthenticationErrorURL(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -690,7 +690,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String AuthenticationStatus {
 			get {
-				return obj.ac();
+				return obj.GetAuthenticationStatus();
 			}
 		}
 
@@ -705,7 +705,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String AuthenticationTime {
 			get {
-				return obj.a1();
+				return obj.GetAuthenticationTime();
 			}
 		}
 
@@ -718,10 +718,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String BrowserAcceptHeader {
 			get {
-				return obj.a4();
+				return obj.GetBrowserAcceptHeader();
 			}
 			set {
-			try { obj.p(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetBrowserAcceptHeader(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -734,10 +734,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String BrowserDeviceCategory {
 			get {
-				return obj.au();
+				return obj.GetBrowserDeviceCategory();
 			}
 			set {
-			try { obj.x(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetBrowserDeviceCategory(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -750,10 +750,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String BrowserUserAgentHeader {
 			get {
-				return obj.a7();
+				return obj.GetBrowserUserAgentHeader();
 			}
 			set {
-			try { obj.ar(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetBrowserUserAgentHeader(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -768,7 +768,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String CardEnrolled {
 			get {
-				return obj.ap();
+				return obj.GetCardEnrolled();
 			}
 		}
 
@@ -781,10 +781,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String CardExpMonth {
 			get {
-				return obj.av();
+				return obj.GetCardExpMonth();
 			}
 			set {
-			try { obj.aq(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetCardExpMonth(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -797,10 +797,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String CardExpYear {
 			get {
-				return obj.ao();
+				return obj.GetCardExpYear();
 			}
 			set {
-			try { obj.at(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetCardExpYear(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -813,10 +813,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String CardNumber {
 			get {
-				return obj.aw();
+				return obj.GetCardNumber();
 			}
 			set {
-			try { obj.ah(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetCardNumber(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -829,10 +829,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String CurrencyCode {
 			get {
-				return obj.ai();
+				return obj.GetCurrencyCode();
 			}
 			set {
-			try { obj.aa(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetCurrencyCode(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -845,10 +845,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String CurrencyExponent {
 			get {
-				return obj.ar();
+				return obj.GetCurrencyExponent();
 			}
 			set {
-			try { obj.al(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetCurrencyExponent(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -863,7 +863,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String DataPacketOut {
 			get {
-				return obj.a3();
+				return obj.GetDataPacketOut();
 			}
 		}
 
@@ -876,10 +876,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String DirectoryServerURL {
 			get {
-				return obj.bi();
+				return obj.GetDirectoryServerURL();
 			}
 			set {
-			try { obj.aj(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetDirectoryServerURL(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -892,10 +892,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String EnrollmentErrorURL {
 			get {
-				return obj.at();
+				return obj.GetEnrollmentErrorURL();
 			}
 			set {
-			try { obj.ao(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetEnrollmentErrorURL(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -910,7 +910,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String ErrorPacket {
 			get {
-				return obj.aj();
+				return obj.GetErrorPacket();
 			}
 		}
 
@@ -923,10 +923,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String Extension {
 			get {
-				return obj.an();
+				return obj.GetExtension();
 			}
 			set {
-			try { obj.r(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetExtension(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -939,10 +939,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantBankId {
 			get {
-				return obj.a0();
+				return obj.GetMerchantBankId();
 			}
 			set {
-			try { obj.q(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantBankId(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -955,10 +955,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantCountryCode {
 			get {
-				return obj.ay();
+				return obj.GetMerchantCountryCode();
 			}
 			set {
-			try { obj.m(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantCountryCode(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -971,10 +971,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantName {
 			get {
-				return obj.y();
+				return obj.GetMerchantName();
 			}
 			set {
-			try { obj.ap(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantName(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -987,10 +987,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantNumber {
 			get {
-				return obj.aq();
+				return obj.GetMerchantNumber();
 			}
 			set {
-			try { obj.f(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantNumber(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1003,10 +1003,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantPassword {
 			get {
-				return obj.az();
+				return obj.GetMerchantPassword();
 			}
 			set {
-			try { obj.an(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantPassword(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1019,10 +1019,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MerchantURL {
 			get {
-				return obj.bf();
+				return obj.GetMerchantURL();
 			}
 			set {
-			try { obj.n(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMerchantURL(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1035,10 +1035,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String MessageId {
 			get {
-				return obj.ah();
+				return obj.GetMessageId();
 			}
 			set {
-			try { obj.ad(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetMessageId(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1052,10 +1052,10 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String ProtocolVersion {
 			get {
-				return obj.ae();
+				return obj.GetProtocolVersion();
 			}
 			set {
-			try { obj.am(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetProtocolVersion(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1069,10 +1069,10 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String RecurEndDate {
 			get {
-				return obj.aa();
+				return obj.GetRecurEndDate();
 			}
 			set {
-			try { obj.y(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetRecurEndDate(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1086,10 +1086,10 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String RecurFrequency {
 			get {
-				return obj.ad();
+				return obj.GetRecurFrequency();
 			}
 			set {
-			try { obj.j(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetRecurFrequency(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1103,10 +1103,10 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String RecurInstallments {
 			get {
-				return obj.am();
+				return obj.GetRecurInstallments();
 			}
 			set {
-			try { obj.ab(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetRecurInstallments(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1121,7 +1121,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String ResponsePacket {
 			get {
-				return obj.ag();
+				return obj.GetResponsePacket();
 			}
 		}
 
@@ -1134,12 +1134,12 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public byte[] RootCertificateB {
 			get {
-				return obj.al();
+				return obj.GetRootCertificate();
 			}
 			set {
 				// Stores a copy of the caller's array, so later changes to that array do not alter
 				// the stored certificate.
-				try { obj.c(value == null ? null : (byte[])value.Clone()); } catch (ibp50gv __ex) {throw new InPayThreedsecureException(__ex);}
+				try { obj.SetRootCertificate(value == null ? null : (byte[])value.Clone()); } catch (ibp50gv __ex) {throw new InPayThreedsecureException(__ex);}
 			}
 		}
 
@@ -1153,10 +1153,10 @@ namespace nsoftware.InPay {
 		public String RootCertificate {
 			get {
 				// Text view of RootCertificateB; both properties read and write the same value.
-				return ibp50h.a(obj.al());
+				return ibp50h.a(obj.GetRootCertificate());
 			}
 			set {
-			try { obj.c(ibp50h.a(value)); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetRootCertificate(ibp50h.a(value)); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 		/// <summary>
@@ -1164,7 +1164,7 @@ namespace nsoftware.InPay {
 		/// range must lie within value.
 		/// </summary>
 		public void SetRootCertificate(byte[] value, int offset, int length) {
-			try { obj.c(ibp50eb.i(value, offset, length)); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetRootCertificate(ibp50eb.i(value, offset, length)); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 		///<summary>
 		///Serial number indicating the state of the current card range cache.
@@ -1175,10 +1175,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String SerialNumber {
 			get {
-				return obj.bc();
+				return obj.GetSerialNumber();
 			}
 			set {
-			try { obj.o(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetSerialNumber(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1207,10 +1207,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String TransactionAmount {
 			get {
-				return obj.v();
+				return obj.GetTransactionAmount();
 			}
 			set {
-			try { obj.v(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTransactionAmount(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1223,10 +1223,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String TransactionDate {
 			get {
-				return obj.w();
+				return obj.GetTransactionDate();
 			}
 			set {
-			try { obj.i(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTransactionDate(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1239,10 +1239,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String TransactionDescription {
 			get {
-				return obj.t();
+				return obj.GetTransactionDescription();
 			}
 			set {
-			try { obj.af(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTransactionDescription(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1255,10 +1255,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String TransactionDisplayAmount {
 			get {
-				return obj.a5();
+				return obj.GetTransactionDisplayAmount();
 			}
 			set {
-			try { obj.t(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTransactionDisplayAmount(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1271,10 +1271,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public String TransactionId {
 			get {
-				return obj.a6();
+				return obj.GetTransactionId();
 			}
 			set {
-			try { obj.ai(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTransactionId(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1289,7 +1289,7 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		public String VendorCode {
 			get {
-				return obj.x();
+				return obj.GetVendorCode();
 			}
 		}
 
@@ -1305,7 +1305,7 @@ namespace nsoftware.InPay {
 			}
 			// Errors from the inner object reach callers as InPayThreedsecureException, here and
 			// in every setter.
-			try { obj.ae(responseData); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.CheckAuthenticationResponse(responseData); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 		/// <summary>
@@ -1321,7 +1321,7 @@ namespace nsoftware.InPay {
 			if (configurationString == "NodeID") {
 				return nsoftware.core.ibp50if.a();
 			}
-			try { return obj.bl(configurationString); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }			
+			try { return obj.Config(configurationString); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }			
 		}
 		/// <summary>
 		/// Returns the encoded authentication message as a string.
@@ -1331,7 +1331,7 @@ namespace nsoftware.InPay {
 				ibp50ml.a(26, typeof(Threedsecure), rtk);
 				rtk_pass = true;
 			}
-			try { return obj.u(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { return obj.GetAuthenticationPacket(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 		/// <summary>
@@ -1355,7 +1355,7 @@ namespace nsoftware.InPay {
 				ibp50ml.a(26, typeof(Threedsecure), rtk);
 				rtk_pass = true;
 			}
-			try { obj.ak(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.RequestCardRanges(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 		/// <summary>
@@ -1366,7 +1366,7 @@ namespace nsoftware.InPay {
 				ibp50ml.a(26, typeof(Threedsecure), rtk);
 				rtk_pass = true;
 			}
-			try { obj.bd(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.Reset(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 		/// <summary>
@@ -1377,7 +1377,7 @@ namespace nsoftware.InPay {
 				ibp50ml.a(26, typeof(Threedsecure), rtk);
 				rtk_pass = true;
 			}
-			try { obj.bj(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.VerifyEnrollment(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 	}
