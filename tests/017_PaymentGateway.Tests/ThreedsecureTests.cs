@@ -49,11 +49,11 @@ namespace PaymentGateway.Tests {
     static readonly X509Certificate2 Acs = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "acs.pfx"), "test");
 
     // The engine the component creates, set up through the component's properties.
-    static ibp50d6 Engine(Threedsecure t, string dsUrl, string merchant) {
+    static ThreeDSecureEngine Engine(Threedsecure t, string dsUrl, string merchant) {
       t.DirectoryServerURL = dsUrl; t.MerchantBankId = "411111"; t.MerchantNumber = merchant; t.MerchantPassword = "pw";
       t.CardNumber = "4000000000001000"; t.CardExpMonth = "12"; t.CardExpYear = "30"; t.TransactionAmount = "1999";
       t.TransactionDisplayAmount = "$19.99"; t.MerchantName = "Shop"; t.RootCertificateB = Acs.RawData; t.Timeout = 10;
-      return Engines.Of<ibp50d6>(t);
+      return Engines.Of<ThreeDSecureEngine>(t);
     }
 
     // What the ACS does with the PAReq: a PARes for its xid, signed with the ACS certificate, deflated and base64-encoded.

@@ -14,7 +14,7 @@ namespace nsoftware.core {
   /// (VEReq/VERes) requests to the Directory Server, the PAReq packet for the ACS, and the check of the signed
   /// PARes the cardholder's browser brings back.
   /// </summary>
-  internal class ibp50d6 : ibp50h5 {
+  internal class ThreeDSecureEngine : ibp50h5 {
     private readonly ibp50ch events;
     private readonly ibp50fl ssl;
     private readonly j2cs.ibp50s cardRanges = new j2cs.ibp50s();
@@ -28,7 +28,7 @@ namespace nsoftware.core {
     private string acsUrl, cavv, cavvAlgorithm, eci, txStatus, txTime, enrolled, acctId, packetOut, errorPacket, response, vendorCode;
     private byte[] authCert;
 
-    public ibp50d6(ibp50ch events, ibp50fl ssl) : base(events) { this.events = events; this.ssl = ssl; Reset(); }
+    public ThreeDSecureEngine(ibp50ch events, ibp50fl ssl) : base(events) { this.events = events; this.ssl = ssl; Reset(); }
 
     // Settings (setter, getter).
     public void SetAuthenticationErrorURL(string v) { authErrorUrl = v; }     public string GetAuthenticationErrorURL() { return authErrorUrl; }

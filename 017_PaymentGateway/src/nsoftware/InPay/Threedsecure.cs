@@ -30,7 +30,7 @@ namespace nsoftware.InPay {
 
 		#region Member Variables And Constructors
 
-		internal ibp50d6 obj;
+		internal ThreeDSecureEngine obj;
 		private string rtk = null;
 		private System.ComponentModel.License license;
 
@@ -69,7 +69,7 @@ namespace nsoftware.InPay {
 			// the properties, so a new instance and one shown in the designer agree. Example:
 			// CurrencyCode and MerchantCountryCode start as "840", CurrencyExponent as "2",
 			// Timeout as 30.
-			try {obj = new ibp50d6(this, this);
+			try {obj = new ThreeDSecureEngine(this, this);
 			obj.SetAuthenticationErrorURL("");
 			obj.SetBrowserAcceptHeader("");
 			obj.SetBrowserDeviceCategory("");
