@@ -64,7 +64,7 @@ namespace PaymentGateway {
             if ( component != null ) component.FireError( code, description );
         }
 
-        public string GetAccountToken() {
+        public string GetCheckNumber() {
             return checkNumber.K();
         }
 
@@ -84,7 +84,7 @@ namespace PaymentGateway {
             return invoiceNumber.K();
         }
 
-        public string GetVersion() {
+        public string GetDriversLicenseNumber() {
             return driversLicenseNumber.K();
         }
 
@@ -96,7 +96,7 @@ namespace PaymentGateway {
             return dateOfBirth.K();
         }
 
-        public int GetCurrencyCode() {
+        public int GetPaymentType() {
             return paymentType;
         }
 
@@ -104,11 +104,11 @@ namespace PaymentGateway {
             return ssn.K();
         }
 
-        public bool GetHashSecret() {
+        public bool GetTestMode() {
             return testMode;
         }
 
-        public string ResetFields() {
+        public string GetTransactionAmount() {
             return transactionAmount.K();
         }
 
@@ -120,11 +120,11 @@ namespace PaymentGateway {
             return transactionId.K();
         }
 
-        public string GetCurrencyExponent() {
+        public string GetAccountToken() {
             return accountToken.K();
         }
 
-        public string GetRespDelimiters() {
+        public string GetAuthCode() {
             return authCode.K();
         }
 
@@ -283,7 +283,7 @@ namespace PaymentGateway {
             return 0;
         }
 
-        public int SetResponseBody( string value ) {
+        public int SetSsn( string value ) {
             return ssn.P( value );
         }
 
@@ -492,12 +492,12 @@ namespace PaymentGateway {
 
         protected internal override string ProcessSetting( FieldRequest setting ) {
             if ( setting.P( "AccountToken" ) ) {
-                if ( setting.K() ) return GetCurrencyExponent();
+                if ( setting.K() ) return GetAccountToken();
 
                 SetAccountToken( setting.h() );
                 return "";
             } else if ( setting.P( "AuthCode" ) ) {
-                if ( setting.K() ) return GetRespDelimiters();
+                if ( setting.K() ) return GetAuthCode();
 
                 SetAuthCode( setting.h() );
                 return "";
@@ -771,7 +771,7 @@ namespace PaymentGateway {
                     }
                     else return "";
                 case 8:
-                    return GetVersion();
+                    return GetDriversLicenseNumber();
                 case 9:
                     return GetDriversLicenseState();
                 case 10:
@@ -816,7 +816,7 @@ namespace PaymentGateway {
 
                     return base.TransactionTypes.G( GetTransactionType() );
                 case 26:
-                    return ResetFields();
+                    return GetTransactionAmount();
                 case 27:
                     return GetRequest();
                 case 28:
@@ -828,17 +828,17 @@ namespace PaymentGateway {
                 case 31:
                     if ( base.EntryClasses.L() == 0 ) return "";
 
-                    if ( o( base.EntryClasses.G( GetCurrencyCode() ), "NULL" ) == 0 ) return "";
+                    if ( o( base.EntryClasses.G( GetPaymentType() ), "NULL" ) == 0 ) return "";
 
-                    return base.EntryClasses.G( GetCurrencyCode() );
+                    return base.EntryClasses.G( GetPaymentType() );
                 case 32:
-                    return GetAccountToken();
+                    return GetCheckNumber();
                 case 33:
                     if ( o( RequestFields.G( 33 ), "NULL" ) == 0 ) return "";
 
                     if ( BooleanValues.L() == 0 ) return "";
 
-                    return BooleanValues.G( GetHashSecret() ? 1 : 0 );
+                    return BooleanValues.G( GetTestMode() ? 1 : 0 );
                 default:
                     throw new GatewayException( 508, "Error Indexing FieldVals." );
             }
@@ -1031,11 +1031,11 @@ namespace PaymentGateway {
             if ( GetEscapeXml() == 0 ) throw new GatewayException( 510, "Must specify gateway" );
 
             TextBuffer savedAmount = new TextBuffer();
-            savedAmount.P( ResetFields() );
+            savedAmount.P( GetTransactionAmount() );
 
-            if ( GetAmountFormat() > 0 && N( ResetFields() ) > 0 ) {
+            if ( GetAmountFormat() > 0 && N( GetTransactionAmount() ) > 0 ) {
                 TextBuffer formatted = new TextBuffer();
-                formatted.P( ResetFields() );
+                formatted.P( GetTransactionAmount() );
                 FormatAmount( formatted, ConfirmationValues.G( 0 ) );
                 SetTransactionAmount( formatted.K() );
             }
@@ -1064,7 +1064,7 @@ namespace PaymentGateway {
             AF( defaults.K() );
             savedUrl.P( base.GetRequest() );
 
-            savedPaymentType = GetCurrencyCode();
+            savedPaymentType = GetPaymentType();
             if ( GetTransactionType() == 1 ) {
                 if ( account.GetAccountClass() == 1 ) SetPaymentType( 3 );
                 else SetPaymentType( 1 );
@@ -1384,7 +1384,7 @@ namespace PaymentGateway {
             switch ( GetTransactionType() ) {
                 case 0:
                     request.h( "    <ns1:paymentRequest>\r\n" );
-                    if ( N( ResetFields() ) > 0 ) {
+                    if ( N( GetTransactionAmount() ) > 0 ) {
                         request.h( "      <amount xmlns=\"http://payment.services.adyen.com\">\r\n" );
                         AppendNamespacedElement( request, "currency", N( base.GetCurrencyCode() ) > 0 ? base.GetCurrencyCode() : "USD", commonNamespace.K() );
                         AppendNamespacedElement( request, FieldName( 26 ), FieldValue( 26 ), commonNamespace.K() );
@@ -1411,7 +1411,7 @@ namespace PaymentGateway {
 
                     request.h( "<ns1:modificationRequest>\r\n" );
                     AppendNamespacedElement( request, "merchantAccount", GetTerminalId(), paymentNamespace.K() );
-                    if ( N( ResetFields() ) > 0 ) {
+                    if ( N( GetTransactionAmount() ) > 0 ) {
                         request.h( "<modificationAmount xmlns=\"" );
                         request.h( paymentNamespace.K() );
                         request.h( "\">\r\n" );
@@ -1562,7 +1562,7 @@ namespace PaymentGateway {
                 hash.P( base.GetHashSecret() );
                 hash.h( GetResponseBody() );
                 hash.h( submission.GetSignature() );
-                hash.h( ResetFields() );
+                hash.h( GetTransactionAmount() );
                 hash.GetLocalValue();
                 hash.GetHeaderValue();
 
@@ -1769,7 +1769,7 @@ namespace PaymentGateway {
             if ( ( blueSnapRetrieve || GetTransactionType() == 1 ) && N( reference.K() ) == 0 ) throw new GatewayException( 511, "A transaction ID is required for BlueSnap Credits (refunds) and transaction retrievals." );
 
             url.P( base.GetRequest() );
-            url.E( BooleanValues.G( GetHashSecret() ? 0 : 1 ), BooleanValues.G( GetHashSecret() ? 1 : 0 ) );
+            url.E( BooleanValues.G( GetTestMode() ? 0 : 1 ), BooleanValues.G( GetTestMode() ? 1 : 0 ) );
 
             if ( GetTransactionType() == 1 ) {
                 url.E( "alt-transactions", "transactions" );
@@ -1786,10 +1786,10 @@ namespace PaymentGateway {
 
             if ( GetTransactionType() == 1 ) {
                 query = new TextBuffer();
-                if ( N( ResetFields() ) > 0 ) {
+                if ( N( GetTransactionAmount() ) > 0 ) {
                     query.o( '&' );
                     query.h( "amount=" );
-                    query.VU( ResetFields() );
+                    query.VU( GetTransactionAmount() );
                 }
                 value.P( base.FindRequestValue( "reason" ) );
                 if ( value.o() > 0 ) {
@@ -1816,7 +1816,7 @@ namespace PaymentGateway {
 
                 request.F();
                 request.d( "authorizedByShopper", paymentType == 0 ? "true" : "false", 4 );
-                AddQueryItem( request, FieldName( 26 ), ResetFields(), 3 );
+                AddQueryItem( request, FieldName( 26 ), GetTransactionAmount(), 3 );
                 AddQueryItem( request, "currency", N( base.GetCurrencyCode() ) > 0 ? base.GetCurrencyCode() : "USD", 2 );
                 AddQueryItem( request, FieldName( 29 ), GetInvoiceNumber(), 2 );
                 AddQueryItem( request, FieldName( 28 ), FieldValue( 28 ), 2 );
@@ -2157,7 +2157,7 @@ namespace PaymentGateway {
             request.h( "      <Transaction>\n" );
             AppendTypedElement( request, FieldName( 29 ), FieldValue( 29 ), "String" );
             AppendTypedElement( request, FieldName( 25 ), FieldValue( 25 ), "String" );
-            if ( N( ResetFields() ) > 0 ) {
+            if ( N( GetTransactionAmount() ) > 0 ) {
                 request.h( "        <CurrentTotals>\n" );
                 request.h( "          <Totals>\n" );
                 AppendTypedElement( request, FieldName( 26 ), FieldValue( 26 ), "Money" );
@@ -2903,12 +2903,12 @@ namespace PaymentGateway {
             int key;
             TextBuffer headers;
 
-            if ( GetTransactionType() == 1 && ! ( GetCurrencyCode() == 1 || GetCurrencyCode() == 3 ) )
+            if ( GetTransactionType() == 1 && ! ( GetPaymentType() == 1 || GetPaymentType() == 3 ) )
                 throw new GatewayException( 593, "PaymentType must be set to \'CCD\' or \'PPD\' when performing a credit." );
 
-            if ( GetCurrencyCode() == 1 && account.GetAccountClass() != 0 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Personal\' when the \'PPD\' PaymentType is specified." );
+            if ( GetPaymentType() == 1 && account.GetAccountClass() != 0 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Personal\' when the \'PPD\' PaymentType is specified." );
 
-            if ( GetCurrencyCode() == 3 && account.GetAccountClass() != 1 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Business\' when the \'CCD\' PaymentType is specified." );
+            if ( GetPaymentType() == 3 && account.GetAccountClass() != 1 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Business\' when the \'CCD\' PaymentType is specified." );
 
             request = new TextBuffer();
             dateParts = new StringList();
@@ -3342,7 +3342,7 @@ namespace PaymentGateway {
 
             if ( N( FieldValue( 32 ) ) == 0 ) throw new GatewayException( 511, "Netbanx requires the CheckNumber property to be specified." );
 
-            if ( GetTransactionType() == 1 && GetCurrencyCode() == 0 ) SetPaymentType( 1 );
+            if ( GetTransactionType() == 1 && GetPaymentType() == 0 ) SetPaymentType( 1 );
             request = new TextBuffer();
             accountType = new TextBuffer();
             request.h( "txnMode=" );
@@ -3588,7 +3588,7 @@ namespace PaymentGateway {
             int result = 0;
 
             if ( payDirectConvenienceFee.o() == 0 && payDirectMerchantAmount.o() == 0 ) {
-                SetPayDirectMerchantAmount( ResetFields() );
+                SetPayDirectMerchantAmount( GetTransactionAmount() );
                 SetPayDirectConvenienceFee( "0.00" );
             }
             AddFields( false );
@@ -3811,12 +3811,12 @@ namespace PaymentGateway {
             FormDataPart part;
 
             if ( GetTransactionType() == 2 ) {
-                if ( N( GetRespDelimiters() ) == 0 ) throw new GatewayException( 593, "You must set AuthCode when performing a VoidTransaction." );
+                if ( N( GetAuthCode() ) == 0 ) throw new GatewayException( 593, "You must set AuthCode when performing a VoidTransaction." );
 
                 S( FieldName( 0 ), FieldValue( 0 ) );
                 S( FieldName( 1 ), FieldValue( 1 ) );
                 S( FieldName( 25 ), FieldValue( 25 ) );
-                S( "pg_original_authorization_code", GetRespDelimiters() );
+                S( "pg_original_authorization_code", GetAuthCode() );
                 S( FieldName( 30 ), FieldValue( 30 ) );
             }
             else {
@@ -4257,8 +4257,8 @@ namespace PaymentGateway {
                 AddQueryItem( request, FieldName( 28 ), FieldValue( 28 ), 2 );
                 AddQueryItem( request, FieldName( 32 ), FieldValue( 32 ), 2 );
                 WriteDeviceContext( request );
-                if ( N( GetCurrencyExponent() ) > 0 ) {
-                    AddQueryItem( request, "token", GetCurrencyExponent(), 2);
+                if ( N( GetAccountToken() ) > 0 ) {
+                    AddQueryItem( request, "token", GetAccountToken(), 2);
                 }
                 else {
                     WriteBankAccount( request );
@@ -4348,7 +4348,7 @@ namespace PaymentGateway {
             int result = 0;
 
             AddFields( false );
-            S( GetCurrencyCode() == 3 ? "C_ein" : "C_ssn", FieldValue( 11 ) );
+            S( GetPaymentType() == 3 ? "C_ein" : "C_ssn", FieldValue( 11 ) );
             SendTransactionRequest();
 
             if ( N( submission.GetPayload() ) == 0 ) throw new GatewayException( 513, "No response received from server." );

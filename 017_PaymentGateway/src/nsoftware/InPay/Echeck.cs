@@ -66,7 +66,7 @@ namespace nsoftware.InPay{
 				((GatewayTransaction2)obj).SetResponseBody("");
 				((GatewayTransaction2)obj).SetHeaders("");
 				obj.S(0);
-				obj.SetResponseBody("");
+				obj.SetSsn("");
 				obj.B(false);
 				obj.rn(30);
 				obj.C("");
@@ -353,7 +353,7 @@ namespace nsoftware.InPay{
         public String CheckNumber {
             get {
                 try {
-                    return obj.GetAccountToken();
+                    return obj.GetCheckNumber();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -514,7 +514,7 @@ namespace nsoftware.InPay{
         public String LicenseNumber {
             get {
                 try {
-                    return obj.GetVersion();
+                    return obj.GetDriversLicenseNumber();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -604,7 +604,7 @@ namespace nsoftware.InPay{
                 try {
                     // The value comes back as an int and is cast to EcheckPaymentTypes. The
                     // default, ptWEB, corresponds to the 0 written by the constructor.
-                    return (EcheckPaymentTypes)obj.GetCurrencyCode();
+                    return (EcheckPaymentTypes)obj.GetPaymentType();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -770,7 +770,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.SetResponseBody(value);
+                    obj.SetSsn(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -785,7 +785,7 @@ namespace nsoftware.InPay{
         public bool TestMode {
             get {
                 try {
-                    return obj.GetHashSecret();
+                    return obj.GetTestMode();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -833,7 +833,7 @@ namespace nsoftware.InPay{
                 try {
                     // TransactionAmount is a string, so its format is passed to the gateway
                     // unchanged and never parsed here.
-                    return obj.ResetFields();
+                    return obj.GetTransactionAmount();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
