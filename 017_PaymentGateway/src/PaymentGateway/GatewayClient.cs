@@ -76,7 +76,7 @@ namespace PaymentGateway {
             return referenceTransactionId.K();
         }
 
-        public int GetEscapeXml() {
+        public int GetGateway() {
             return base.GatewayId;
         }
 
@@ -542,7 +542,7 @@ namespace PaymentGateway {
                 SetBlueSnapEnterpriseUdfs( setting.h() );
                 return "";
             } else if ( setting.P( "BlueSnapRetrieveTransaction" ) ) {
-                if ( GetEscapeXml() != 104 ) throw new GatewayException( 593, "BlueSnapRetrieveTransaction is only available for the BlueSnap gateway." );
+                if ( GetGateway() != 104 ) throw new GatewayException( 593, "BlueSnapRetrieveTransaction is only available for the BlueSnap gateway." );
 
                 try {
                     blueSnapRetrieve = true;
@@ -641,7 +641,7 @@ namespace PaymentGateway {
                 SetPayDirectSettleMerchantCode( setting.h() );
                 return "";
             } else if ( setting.P( "PayFlowProInquiry" ) ) {
-                if ( GetEscapeXml() != 6 ) throw new GatewayException( 593, "The PayFlowProInquiry configuration setting is only available for the PayFlowPro gateway." );
+                if ( GetGateway() != 6 ) throw new GatewayException( 593, "The PayFlowProInquiry configuration setting is only available for the PayFlowPro gateway." );
 
                 try {
                     payFlowProInquiry = true;
@@ -1001,7 +1001,7 @@ namespace PaymentGateway {
         int ValidateRequest() {
             int result = 0;
 
-            if ( GetEscapeXml() == 104 && blueSnapRetrieve ) return result;
+            if ( GetGateway() == 104 && blueSnapRetrieve ) return result;
 
             ValidateTransactionType( GetTransactionType() );
 
@@ -1022,13 +1022,13 @@ namespace PaymentGateway {
         int ProcessTransaction() {
             int result = 0;
 
-            if ( N( GetReferenceTransactionId() ) > 0 && GetEscapeXml() > 0 ) {
+            if ( N( GetReferenceTransactionId() ) > 0 && GetGateway() > 0 ) {
                 if ( o( RequestFields.G( 30 ), RequestFields.G( 27 ) ) == 0 ) {
                     SetTransactionId( "" );
                 }
             }
 
-            if ( GetEscapeXml() == 0 ) throw new GatewayException( 510, "Must specify gateway" );
+            if ( GetGateway() == 0 ) throw new GatewayException( 510, "Must specify gateway" );
 
             TextBuffer savedAmount = new TextBuffer();
             savedAmount.P( GetTransactionAmount() );
@@ -1071,7 +1071,7 @@ namespace PaymentGateway {
             }
 
             try {
-                switch ( GetEscapeXml() ) {
+                switch ( GetGateway() ) {
                     case 86:
                         ProcessPaytypeCheck();
                         break;
@@ -4048,7 +4048,7 @@ namespace PaymentGateway {
             else {
                 if ( merchantCode.o() == 0 ) throw new GatewayException( 511, "This Gateway requires the MerchantCode configuration setting to be specified." );
 
-                if ( GetEscapeXml() == 98 ) {
+                if ( GetGateway() == 98 ) {
                     url.a();
                     url.P( "https://admin.repayonline.com/ws/recurring.asmx/ProcessCheck?" );
                 }

@@ -426,7 +426,7 @@ namespace nsoftware.InPay{
                 try {
                     // The client's integer is cast straight to EcheckGateways without a range
                     // check. The setter likewise sends the enum's underlying int.
-                    return (EcheckGateways)obj.GetEscapeXml();
+                    return (EcheckGateways)obj.GetGateway();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
