@@ -55,7 +55,7 @@ namespace PaymentGateway.Tests {
     public void SwipedSaleIsApproved() {
       using (var gw = new StandInCardPresentGateway()) {
         var retail = new Retail();
-        Engine(retail, gw.Url, "12.50").AuthorizeOnly();
+        Engine(retail, gw.Url, "12.50").Sale();
         Assert.Equal("AUTH_CAPTURE", gw.LastRequest["x_type"]);
         Assert.Equal("%B4111111111111111^DOE/JANE^3112101000000000?", gw.LastRequest["x_track1"]);
         Assert.Null(gw.LastRequest["x_card_num"]);
@@ -72,12 +72,12 @@ namespace PaymentGateway.Tests {
       using (var gw = new StandInCardPresentGateway()) {
         var retail = new Retail();
         var core = Engine(retail, gw.Url, "250.00");
-        core.AuthorizeOnly();
+        core.Sale();
         Assert.False(retail.Response.Approved);
         Assert.Equal("This transaction has been declined.", retail.Response.Text);
         Assert.Equal(593, Assert.Throws<InPayRetailException>(() => retail.Gateway = (RetailGateways)3).Code);
         retail.Gateway = RetailGateways.rgwNoGateway;
-        Assert.Equal(510, Assert.Throws<GatewayException>(() => core.AuthorizeOnly()).GetCode());
+        Assert.Equal(510, Assert.Throws<GatewayException>(() => core.Sale()).GetCode());
         Assert.Throws<GatewayException>(() => retail.Sale());
       }
     }

@@ -78,7 +78,7 @@ namespace PaymentGateway
             {
                 SetMetadata("");
             }
-            GetItemCount();
+            ResetSpecialFields();
 
             qslWork.Assign(GetPropertySafe("wallet/applePay/cardLastFourDigits"));
             if (qslWork.Length() == 0)

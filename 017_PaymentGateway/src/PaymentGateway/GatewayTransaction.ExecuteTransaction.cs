@@ -8,26 +8,26 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   /// <summary>
   /// Reuse the pair list, clearing it so earlier pairs are not sent again.
   /// </summary>
-  public int GetItemCount() {
+  public int ResetSpecialFields() {
     if (ParameterPairs == null) ParameterPairs = new LineItemList(); else ParameterPairs.Clear();
     return SetAmountFormat(GatewayId);
   }
 
-  public int Capture() {
+  public int AuthOnly() {
     int ret_code = 0;
     SetTransactionType(1);
     ExecuteTransaction();
     return ret_code;
   }
 
-  public int SubmitCredit() {
+  public int AVSOnly() {
     int ret_code = 0;
     SetTransactionType(7);
     ExecuteTransaction();
     return ret_code;
   }
 
-  public int Credit(string Code, string Msg) {
+  public int Capture(string Code, string Msg) {
     int ret_code = 0;
     SetTransactionType(2);
     T(Code);
@@ -36,7 +36,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     return ret_code;
   }
 
-  public int SubmitSale() {
+  public int Credit() {
     int ret_code = 0;
     SetTransactionType(4);
     ExecuteTransaction();
@@ -54,7 +54,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     return ret_code;
   }
 
-  public int Authorize(string TransactionId,string PaymentGroupingCode) {
+  public int Refund(string TransactionId,string PaymentGroupingCode) {
     int ret_code = 0;
     SetTransactionType(3);
     T(TransactionId);
@@ -63,7 +63,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     return ret_code;
   }
 
-  public int AuthorizeOnly() {
+  public int Sale() {
     int ret_code = 0;
     SetTransactionType(0);
     ExecuteTransaction();

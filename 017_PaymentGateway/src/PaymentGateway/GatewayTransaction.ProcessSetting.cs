@@ -1460,14 +1460,14 @@ namespace PaymentGateway
 					throw new GatewayException(593, "SagePayRepeat requires a previous TransactionID value to be specified.");
 				}
 				// The repeat runs with retry slot 3 set to "REPEAT". The finally block then always
-				// writes "REFUND" into that slot, whether Authorize succeeds or throws. The slot
+				// writes "REFUND" into that slot, whether Refund succeeds or throws. The slot
 				// is not restored to its earlier value, so after a repeat, BarclayPartialRefund
 				// reads "False" until it is set again.
 				Retries.d(3, "REPEAT");
 				try {
-					// The passed transaction ID goes to Authorize together with the currency
+					// The passed transaction ID goes to Refund together with the currency
 					// exponent, so the repeat uses the same exponent as ordinary authorizations.
-					Authorize(request.h(), GetCurrencyExponent());
+					Refund(request.h(), GetCurrencyExponent());
 				} finally {
 					Retries.d(3, "REFUND");
 				}

@@ -771,7 +771,7 @@ namespace nsoftware.InPay {
 		public void AuthOnly() { 
 			RTKCheck();
 			try {
-				obj.Capture();
+				obj.AuthOnly();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -780,7 +780,7 @@ namespace nsoftware.InPay {
 		public void AVSOnly() { 
 			RTKCheck();
 			try {
-				obj.SubmitCredit();
+				obj.AVSOnly();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -789,7 +789,7 @@ namespace nsoftware.InPay {
 		public void Capture(String transactionId, String captureAmount) { 
 			RTKCheck();
 			try {
-				obj.Credit(transactionId, captureAmount);
+				obj.Capture(transactionId, captureAmount);
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -813,7 +813,7 @@ namespace nsoftware.InPay {
 		public void Credit() { 
 			RTKCheck();
 			try {
-				obj.SubmitSale();
+				obj.Credit();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -858,7 +858,7 @@ namespace nsoftware.InPay {
 		public void Refund(String transactionId, String refundAmount) { 
 			RTKCheck();
 			try {
-				obj.Authorize(transactionId, refundAmount);
+				obj.Refund(transactionId, refundAmount);
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -876,7 +876,7 @@ namespace nsoftware.InPay {
 		public void ResetSpecialFields() { 
 			RTKCheck();
 			try {
-				obj.GetItemCount();
+				obj.ResetSpecialFields();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -885,7 +885,7 @@ namespace nsoftware.InPay {
 		public void Sale() { 
 			RTKCheck();
 			try {
-				obj.AuthorizeOnly();
+				obj.Sale();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
