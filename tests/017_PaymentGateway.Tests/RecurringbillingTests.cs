@@ -59,7 +59,7 @@ namespace PaymentGateway.Tests {
     public void SubscriptionIsCreated() {
       using (var gw = new StandInSubscriptionGateway()) {
         var rb = new Recurringbilling();
-        Engine(rb, gw.Url, "10.00").ProcessSale();
+        Engine(rb, gw.Url, "10.00").CreateSubscription();
         var ns = new XmlNamespaceManager(gw.LastRequest.NameTable); ns.AddNamespace("a", "AnetApi/xml/v1/schema/AnetApiSchema.xsd");
         Assert.Equal("ARBCreateSubscriptionRequest", gw.LastRequest.DocumentElement.LocalName);
         Assert.Equal("login-1", gw.LastRequest.SelectSingleNode("//a:merchantAuthentication/a:name", ns).InnerText);
@@ -77,11 +77,11 @@ namespace PaymentGateway.Tests {
       using (var gw = new StandInSubscriptionGateway()) {
         var rb = new Recurringbilling();
         var core = Engine(rb, gw.Url, "250.00");
-        core.ProcessSale();
+        core.CreateSubscription();
         Assert.False(rb.Response.Approved);
         Assert.Equal("Amount is too large.", rb.Response.Text);
         rb.Gateway = RecurringbillingGateways.rbgwNoGateway;
-        Assert.Equal(510, Assert.Throws<GatewayException>(() => core.ProcessSale()).GetCode());
+        Assert.Equal(510, Assert.Throws<GatewayException>(() => core.CreateSubscription()).GetCode());
         Assert.Throws<GatewayException>(() => rb.CreateSubscription());
       }
     }

@@ -12,10 +12,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return ConfigureGateway(GatewayId);
   }
   /// <summary>
-  /// Transaction type 2 is capture. Failures come back as GatewayException, so the returned value
+  /// Transaction type 2 cancels the subscription. Failures come back as GatewayException, so the returned value
   /// is always 0.
   /// </summary>
-  public int ProcessCapture(string transactionId) {
+  public int CancelSubscription(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(2);
     SetApiLoginId(transactionId);
@@ -23,19 +23,19 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return result;
   }
   /// <summary>
-  /// Transaction type 0 is sale. Failures come back as GatewayException, so the returned value is
+  /// Transaction type 0 creates a subscription. Failures come back as GatewayException, so the returned value is
   /// always 0.
   /// </summary>
-  public int ProcessSale() {
+  public int CreateSubscription() {
     int result = 0;
     SetGeneralTransactionType(0);
     Execute();
     return result;
   }
   /// <summary>
-  /// Transaction type 3 is credit, and it also fills the recurring result fields from the response.
+  /// Transaction type 3 gets the subscription status, and it also fills the recurring result fields from the response.
   /// </summary>
-  public int ProcessCredit(string transactionId) {
+  public int GetSubscriptionStatus(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(3);
     SetApiLoginId(transactionId);
@@ -43,9 +43,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return result;
   }
   /// <summary>
-  /// Sends transaction type 1 for the given transaction id.
+  /// Sends transaction type 1 (update) for the given subscription id.
   /// </summary>
-  public int SetCurrencyExponent(string transactionId) {
+  public int UpdateSubscription(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(1);
     SetApiLoginId(transactionId);

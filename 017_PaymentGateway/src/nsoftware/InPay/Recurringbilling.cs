@@ -1030,7 +1030,7 @@ obj.J(0);
     public void CancelSubscription(string subscriptionId) {
       RTKCheck();
       try {
-        obj.ProcessCapture(subscriptionId);
+        obj.CancelSubscription(subscriptionId);
       } catch (GatewayException ex) {
         throw new InPayRecurringbillingException(ex);
       }
@@ -1056,7 +1056,7 @@ obj.J(0);
     public void CreateSubscription() {
       RTKCheck();
       try {
-        obj.ProcessSale();
+        obj.CreateSubscription();
       } catch (GatewayException ex) {
         throw new InPayRecurringbillingException(ex);
       }
@@ -1080,7 +1080,7 @@ obj.J(0);
     public void GetSubscriptionStatus(string subscriptionId) {
       RTKCheck();
       try {
-        obj.ProcessCredit(subscriptionId);
+        obj.GetSubscriptionStatus(subscriptionId);
       } catch (GatewayException ex) {
         throw new InPayRecurringbillingException(ex);
       }
@@ -1104,7 +1104,7 @@ obj.J(0);
     public void UpdateSubscription(string subscriptionId) {
       RTKCheck();
       try {
-        obj.SetCurrencyExponent(subscriptionId);
+        obj.UpdateSubscription(subscriptionId);
       } catch (GatewayException ex) {
         throw new InPayRecurringbillingException(ex);
       }
