@@ -11,7 +11,7 @@ namespace PaymentGateway {
         private IpContext payerDetails = new IpContext();
         private MerchantCredentials avsCvvResult = new MerchantCredentials();
 
-        private TextBuffer apiMethod = new TextBuffer();
+        private TextBuffer merchantSessionId = new TextBuffer();
         private TextBuffer issueNumber = new TextBuffer();
         private TextBuffer startMonth = new TextBuffer();
         private TextBuffer startYear = new TextBuffer();
@@ -31,7 +31,7 @@ namespace PaymentGateway {
 			} catch (GatewayException) {}
         }
 
-        public CreditCard GetInvoiceNumber() {
+        public CreditCard GetCreditCard() {
             return creditCard;
         }
 
@@ -49,16 +49,16 @@ namespace PaymentGateway {
             return 0;
         }
 
-        public int SetApiMethod(string value) {
-            return apiMethod.P(value);
+        public int SetMerchantSessionId(string value) {
+            return merchantSessionId.P(value);
         }
 
         private int SetPaymentAction(string value) {
             return paymentAction.P(value);
         }
 
-        public string GetCurrencyCode() {
-            return apiMethod.K();
+        public string GetMerchantSessionId() {
+            return merchantSessionId.K();
         }
 
         protected internal override int ReadParameters() {
@@ -79,7 +79,7 @@ namespace PaymentGateway {
 
             payerDetails.ClearAll();
 
-            apiMethod.a();
+            merchantSessionId.a();
             SetPaymentAction("Sale");
 
             // Reset always points the endpoint back at the live service URL, so a custom endpoint

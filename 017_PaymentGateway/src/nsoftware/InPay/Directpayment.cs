@@ -144,7 +144,7 @@ namespace nsoftware.InPay{
                 obj = new CreditCardRequest(this, syncObj);
                 obj.SetInvoiceNumber("");
                 obj.SetItemAmount("");
-                obj.SetApiMethod("");
+                obj.SetMerchantSessionId("");
                 obj.SetNote("");
                 obj.SetDescription("");
                 obj.SetAmount("");
@@ -387,7 +387,7 @@ namespace nsoftware.InPay{
     {
       get {
             try {
-               CreditCard _ret_cs = obj.GetInvoiceNumber();
+               CreditCard _ret_cs = obj.GetCreditCard();
                // Each get wraps the current inner object in a new instance, so two reads return
                // different wrapper objects and reference comparison between them fails.
                return _ret_cs != null ? new PayPalCard(_ret_cs) : null;
@@ -538,14 +538,14 @@ namespace nsoftware.InPay{
     {
       get {
             try {
-               return obj.GetCurrencyCode();
+               return obj.GetMerchantSessionId();
             }
              catch(GatewayException _ex) {
                   throw new InPayDirectpaymentException(_ex);
              }}
        set {
             try {
-                obj.SetApiMethod(value);
+                obj.SetMerchantSessionId(value);
             }
             catch(GatewayException _ex) {
                   throw new InPayDirectpaymentException(_ex);
