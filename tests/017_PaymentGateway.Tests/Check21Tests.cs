@@ -16,7 +16,7 @@ namespace PaymentGateway.Tests {
       b.SetRecordType(2);
       b.SetFileHeader(new StringSlots("ORIGIN BANK", "111000025", "JANE DOE", "5551234567"));
       b.SetDestinationRouting("021000021"); b.SetDestinationName("DEST BANK");
-      b.SetCreationDate("20240115"); b.SetOriginatorId("CL000001"); b.SetTypeIndicator("G");
+      b.SetBusinessDate("20240115"); b.SetCashLetterId("CL000001"); b.SetDocumentationType("G");
       b.m("FileCreationDate=20240115"); b.m("FileCreationTime=0930");
       b.m("CashLetterCreationDate=20240116"); b.m("CashLetterCreationTime=0931");
       return b;
@@ -123,7 +123,7 @@ namespace PaymentGateway.Tests {
     public void CreditRecordKeepsItsLengthWithEmptyTypeIndicator() {
       var b = Builder();
       b.m("ASCIIOutput=true");
-      b.SetTypeIndicator("");
+      b.SetDocumentationType("");
       b.GetBundles().Add(Check("500", "1", 4));
       b.GetBundles().Add(Check("700", "2", 4));
       b.m("CheckIsCredit[0]=true");

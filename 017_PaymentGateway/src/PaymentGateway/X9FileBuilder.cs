@@ -19,17 +19,17 @@ namespace PaymentGateway {
 		private LineItemList bundles = new LineItemList();
 		private StringSlots fileHeader = new StringSlots();
 		private DeviceConfiguration fileOptions = new DeviceConfiguration();
-		private OutputWriter typeIndicator = new OutputWriter();
-		private OutputWriter creationDate = new OutputWriter();
+		private OutputWriter documentationType = new OutputWriter();
+		private OutputWriter businessDate = new OutputWriter();
 		private OutputWriter destinationName = new OutputWriter();
 		private OutputWriter destinationRouting = new OutputWriter();
 		private OutputWriter outputData = new OutputWriter();
 		private OutputWriter fileId = new OutputWriter();
 		private OutputWriter fileName = new OutputWriter();
 		private OutputWriter fileUserField = new OutputWriter();
-		private OutputWriter collectionDate = new OutputWriter();
+		private OutputWriter settlementDate = new OutputWriter();
 		private OutputWriter reservedField = new OutputWriter();
-		private OutputWriter originatorId = new OutputWriter();
+		private OutputWriter cashLetterId = new OutputWriter();
 		private OutputWriter fileCreationDate = new OutputWriter();
 		private OutputWriter fileCreationTime = new OutputWriter();
 		private OutputWriter countryCode = new OutputWriter();
@@ -126,10 +126,10 @@ namespace PaymentGateway {
 		public int GetBundleCount() {
 			return bundles.R();
 		}
-		public int SetCreationDate(string value) {
-			return creationDate.a(value);
+		public int SetBusinessDate(string value) {
+			return businessDate.a(value);
 		}
-		public int SetProcessCode(string value) {
+		public int SetCycleNumber(string value) {
 			ValidateCurrentBundle();
 			CurrentBundle().Central.a(value);
 			return 0;
@@ -143,20 +143,20 @@ namespace PaymentGateway {
 		public int SetFileName(string value) {
 			return fileName.a(value);
 		}
-		public int SetBundleNumber(string value) {
+		public int SetReturnRoutingNumber(string value) {
 			ValidateCurrentBundle();
 			CurrentBundle().Alternate.a(value);
 			return 0;
 		}
-		public int SetCollectionDate(string value) {
-			return collectionDate.a(value);
+		public int SetSettlementDate(string value) {
+			return settlementDate.a(value);
 		}
 		public int SetRecordType(int value) {
 			recordType = value;
 			return 0;
 		}
-		public int SetTypeIndicator(string value) {
-			return typeIndicator.a(value);
+		public int SetDocumentationType(string value) {
+			return documentationType.a(value);
 		}
 		/// <summary>
 		/// Only the collection types 1, 2, 3 and 20 are accepted.
@@ -173,13 +173,13 @@ namespace PaymentGateway {
 					throw new GatewayException(-1, "Invalid value for CollectionType.");
 			}
 		}
-		public int SetOriginatorId(string value) {
-			return originatorId.a(value);
+		public int SetCashLetterId(string value) {
+			return cashLetterId.a(value);
 		}
-		public string GetCreationDate() {
-			return creationDate.K();
+		public string GetBusinessDate() {
+			return businessDate.K();
 		}
-		public string GetProcessCode() {
+		public string GetCycleNumber() {
 			try {
 				ValidateCurrentBundle();
 			}
@@ -188,7 +188,7 @@ namespace PaymentGateway {
 			}
 			return CurrentBundle().Central.K();
 		}
-		public string GetBundleNumber() {
+		public string GetReturnRoutingNumber() {
 			try {
 				ValidateCurrentBundle();
 			}
@@ -206,20 +206,20 @@ namespace PaymentGateway {
 		public string GetFileName() {
 			return fileName.K();
 		}
-		public string GetCollectionDate() {
-			return collectionDate.K();
+		public string GetSettlementDate() {
+			return settlementDate.K();
 		}
 		public int GetRecordType() {
 			return recordType;
 		}
-		public string GetTypeIndicator() {
-			return typeIndicator.K();
+		public string GetDocumentationType() {
+			return documentationType.K();
 		}
 		public int GetCollectionType() {
 			return collectionType;
 		}
-		public string GetOriginatorId() {
-			return originatorId.K();
+		public string GetCashLetterId() {
+			return cashLetterId.K();
 		}
 		public string GetOriginName() {
 			return fileHeader.GetFirst();
@@ -262,14 +262,14 @@ namespace PaymentGateway {
 			overwriteRemoteFile = true;
 			recordType = 0;
 			collectionType = 0;
-			typeIndicator.J();
-			creationDate.J();
+			documentationType.J();
+			businessDate.J();
 			destinationName.J();
 			destinationRouting.J();
 			outputData.J();
 			fileName.J();
-			collectionDate.J();
-			originatorId.J();
+			settlementDate.J();
+			cashLetterId.J();
 			fileCreationDate.J();
 			fileCreationTime.J();
 			cashLetterCreationDate.J();
@@ -471,7 +471,7 @@ namespace PaymentGateway {
 			AppendNumber(record, GetCollectionType(), 2);
 			AppendText(record, GetDestinationRouting(), 9, ' ', 1);
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendDate(record, cashLetterCreationDate);
 			AppendTime(record, cashLetterCreationTime);
 			switch (GetRecordType()) {
@@ -491,8 +491,8 @@ namespace PaymentGateway {
 					result = record.J('N');
 					break;
 			}
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
-			AppendText(record, GetOriginatorId(), 8, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
+			AppendText(record, GetCashLetterId(), 8, ' ', 1);
 			AppendText(record, GetOriginReference(), 14, ' ', 1);
 			AppendText(record, GetOriginCompanyId(), 10, ' ', 1);
 			AppendText(record, fedWorkType.K(), 1, ' ', 1);
@@ -519,14 +519,14 @@ namespace PaymentGateway {
 			AppendNumber(record, GetCollectionType(), 2);
 			AppendText(record, GetDestinationRouting(), 9, ' ', 1);
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendDate(record, bundle.Outgoing);
 			// The bundle ID uses the explicit BundleId first. If that is empty, a lone bundle
-			// takes the originator ID, and otherwise the bundle's index is used.
+			// takes the cash letter ID, and otherwise the bundle's index is used.
 			if (bundle.Lagging.u() > 0)
 				result = AppendText(record, bundle.Lagging.K(), 10, ' ', 1);
 			else if (bundleNo == 0 && bundles.R() == 1)
-				result = AppendText(record, GetOriginatorId(), 10, ' ', 1);
+				result = AppendText(record, GetCashLetterId(), 10, ' ', 1);
 			else
 				result = AppendNumberField(record, bundleNo, 10, ' ', 1);
 			AppendNumber(record, bundleNo, 4);
@@ -548,7 +548,7 @@ namespace PaymentGateway {
 			AppendText(record, check.Ai(), 20, ' ', 2);
 			AppendText(record, check.E(), 10, '0', 2);
 			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			record.J(' ');
 			record.J('3');
 			record.J(' ');
@@ -568,7 +568,7 @@ namespace PaymentGateway {
 			AppendText(record, check.Ai(), 20, ' ', 2);
 			AppendText(record, check.E(), 10, '0', 2);
 			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			AppendText(record, returnAcceptance.K(), 1, ' ', 1);
 			record.J('1');
 			record.J(bofdIndicator);
@@ -591,7 +591,7 @@ namespace PaymentGateway {
 			// it is empty.
 			record.J(detailAddendumRecordNumber.u() > 0 ? detailAddendumRecordNumber.N(0) : '0');
 			AppendText(record, check.AA(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendText(record, check.AC(), 15, ' ', 1);
 			AppendText(record, check.y(), 18, ' ', 2);
 			AppendText(record, check.X(), 5, ' ', 1);
@@ -689,7 +689,7 @@ namespace PaymentGateway {
 			ImageCount++;
 			record.a("52");
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendText(record, cycleNumber, 2, ' ', 1);
 			AppendText(record, check.AC(), 15, ' ', 1);
 			record.m(16, ' ');
@@ -757,7 +757,7 @@ namespace PaymentGateway {
 			RecordFormatter.q(record, fileTotalAmount, 14);
 			AppendNumber(record, RecordCount, 9);
 			AppendText(record, GetOriginName(), 18, ' ', 1);
-			AppendDate(record, GetCollectionDate());
+			AppendDate(record, GetSettlementDate());
 			record.m(15, ' ');
 			WriteRecord(record);
 			return 0;

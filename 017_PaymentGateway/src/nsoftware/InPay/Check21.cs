@@ -141,27 +141,27 @@ using PaymentGateway;
 		// Seed values pushed into the builder. The DefaultValue attributes on the matching
 		// properties tell the designer what counts as unchanged, so a change here needs the
 		// attribute changed too.
-		obj.SetCreationDate("");
+		obj.SetBusinessDate("");
 
-		obj.SetOriginatorId("");
+		obj.SetCashLetterId("");
 
 		obj.SetCollectionType(1);
 
-		obj.SetProcessCode("");
+		obj.SetCycleNumber("");
 
 		obj.SetDestinationName("");
 
 		obj.SetDestinationRouting("");
 
-		obj.SetTypeIndicator("");
+		obj.SetDocumentationType("");
 
 		obj.SetFileName("");
 
 		obj.SetRecordType(0);
 
-		obj.SetBundleNumber("");
+		obj.SetReturnRoutingNumber("");
 
-		obj.SetCollectionDate("");
+		obj.SetSettlementDate("");
 
 		obj.SetSSLStartMode(3);
 
@@ -519,7 +519,7 @@ using PaymentGateway;
 		public string BusinessDate {
 			get {
 				try {
-					return obj.GetCreationDate();
+					return obj.GetBusinessDate();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -527,7 +527,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetCreationDate(value);
+					obj.SetBusinessDate(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -546,7 +546,7 @@ using PaymentGateway;
 		public string CashLetterId {
 			get {
 				try {
-					return obj.GetOriginatorId();
+					return obj.GetCashLetterId();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -554,7 +554,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetOriginatorId(value);
+					obj.SetCashLetterId(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -620,7 +620,7 @@ using PaymentGateway;
 		public string CycleNumber {
 			get {
 				try {
-					return obj.GetProcessCode();
+					return obj.GetCycleNumber();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -628,7 +628,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetProcessCode(value);
+					obj.SetCycleNumber(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -701,7 +701,7 @@ using PaymentGateway;
 		public string DocumentationType {
 			get {
 				try {
-					return obj.GetTypeIndicator();
+					return obj.GetDocumentationType();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -709,7 +709,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetTypeIndicator(value);
+					obj.SetDocumentationType(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -891,7 +891,7 @@ using PaymentGateway;
 		public string ReturnRoutingNumber {
 			get {
 				try {
-					return obj.GetBundleNumber();
+					return obj.GetReturnRoutingNumber();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -899,7 +899,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetBundleNumber(value);
+					obj.SetReturnRoutingNumber(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -918,7 +918,7 @@ using PaymentGateway;
 		public string SettlementDate {
 			get {
 				try {
-					return obj.GetCollectionDate();
+					return obj.GetSettlementDate();
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
@@ -926,7 +926,7 @@ using PaymentGateway;
 			}
 			set {
 				try {
-					obj.SetCollectionDate(value);
+					obj.SetSettlementDate(value);
 				}
 				catch(GatewayException ex) {
 					throw new InPayCheck21Exception(ex);
