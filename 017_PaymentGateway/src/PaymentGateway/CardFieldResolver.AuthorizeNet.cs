@@ -107,7 +107,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     SetTargetUrl(savedUrl.GetText());
     // The request is saved after this setup, and that saved request is what both exit paths
     // restore.
-    savedRequest.Set(this.GetRequest());
+    savedRequest.Set(this.GetGatewayURL());
 
     try
     {
@@ -232,7 +232,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     }
     catch (GatewayException)
     {
-      SetRequest(savedRequest.GetText());
+      SetGatewayURL(savedRequest.GetText());
       SetResponseBody(savedDescription.GetText());
       this.SetRespDelimiters(savedGateway.GetText());
       frequencyProvider.SetTag(savedTag.GetText());
@@ -242,7 +242,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
       throw;
     }
 
-    SetRequest(savedRequest.GetText());
+    SetGatewayURL(savedRequest.GetText());
     SetResponseBody(savedDescription.GetText());
     this.SetRespDelimiters(savedGateway.GetText());
     frequencyProvider.SetTag(savedTag.GetText());

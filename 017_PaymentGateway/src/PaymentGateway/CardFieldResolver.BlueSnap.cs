@@ -63,8 +63,8 @@ namespace PaymentGateway {
 				this.S("passCode", GetFieldValue(1));
 				this.S("Amount", GetFieldValue(46));
 				this.S("serviceVersion", "1.0");
-				flag = !(this.o(this.GetRequest(), "https://www.beanstream.com/scripts/process_transaction.asp") == 0);
-				if (!flag) SetRequest("https://www.beanstream.com/scripts/recurring_billing.asp");
+				flag = !(this.o(this.GetGatewayURL(), "https://www.beanstream.com/scripts/process_transaction.asp") == 0);
+				if (!flag) SetGatewayURL("https://www.beanstream.com/scripts/recurring_billing.asp");
 			}
 			else {
 				this.S("merchant_id", GetFieldValue(0));
@@ -113,7 +113,7 @@ namespace PaymentGateway {
 			if (!flag) throw new GatewayException(593, "Use either the GetSubscriptionStatus or the UpdateSubscription method when BlueSnapRequestType is 1, 2, or 3.");
 			flag = !(GeneralTransactionType() == 1 || GeneralTransactionType() == 3) || ((StringHelper)this).N(this.BankName()) != 0;
 			if (!flag) throw new GatewayException(511, "The BlueSnapVaultedShopperId configuration setting is required to retrieve or update a BlueSnap vaulted shopper profile.");
-			url.P(this.GetRequest());
+			url.P(this.GetGatewayURL());
 			url.E(base.ServerHosts.G(this.IsTestMode() ? 0 : 1), base.ServerHosts.G(this.IsTestMode() ? 1 : 0));
 			flag = GeneralTransactionType() != 1 && !(GeneralTransactionType() == 3);
 			if (!flag) {
@@ -294,9 +294,9 @@ namespace PaymentGateway {
 				headers.h(Currency());
 			}
 			Ac(headers.K());
-			Sy(GetResponseBody());
-			Sx(this.GetHeaders());
-			SetRequest(url.K());
+			Sy(GetMerchantLogin());
+			Sx(this.GetMerchantPassword());
+			SetGatewayURL(url.K());
 			AT(GeneralTransactionType() == 1 ? "PUT" : "");
 			try {
 				flag = !(GeneralTransactionType() == 3);
@@ -537,8 +537,8 @@ namespace PaymentGateway {
 			url.h(".bluesnap.com/services/2/vaulted-shoppers/");
 			url.h(this.BankName());
 			request.rZ();
-			request.Sy(GetResponseBody());
-			request.Sx(this.GetHeaders());
+			request.Sy(GetMerchantLogin());
+			request.Sx(this.GetMerchantPassword());
 			request.Su("application/json");
 			request.Ak("application/json");
 			try {

@@ -67,9 +67,9 @@ namespace PaymentGateway
       qj2.h("  <soap:Header>\n");
       qj2.h("    <wsse:Security mustUnderstand=\"1\" xmlns:wsse=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">\n");
       qj2.h("");
-      this.Encoder.E(qj2, "wsse:Username", this.GetResponseBody());
+      this.Encoder.E(qj2, "wsse:Username", this.GetMerchantLogin());
       qj2.h("        <wsse:Password Type=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText\">");
-      qj2.h(this.GetHeaders());
+      qj2.h(this.GetMerchantPassword());
       qj2.h("</wsse:Password>\n");
       qj2.h("      </wsse:UsernameToken>\n");
       qj2.h("    </wsse:Security>\n");
@@ -241,7 +241,7 @@ namespace PaymentGateway
         }
       }
       TextBuffer qj1 = new TextBuffer();
-      qj1.P(this.GetRequest());
+      qj1.P(this.GetGatewayURL());
       if (qj1.Vm("/"))
       {
         if (this.GeneralTransactionType() == 0)
@@ -249,7 +249,7 @@ namespace PaymentGateway
         else
           qj1.h("Recur.pl");
       }
-      this.SetRequest(qj1.K());
+      this.SetGatewayURL(qj1.K());
       this.ExecuteWithFallback();
       XmlResponseReader iSobj = new XmlResponseReader(null, new object());
       TextBuffer qj2 = new TextBuffer();
@@ -626,7 +626,7 @@ namespace PaymentGateway
       this.Su("application/url-encoded");
       this.SD(qj1.i());
       TextBuffer qj3 = new TextBuffer();
-      qj3.P(this.GetRequest());
+      qj3.P(this.GetGatewayURL());
       int srt1 = qj3.Vy("://");
       int srt2 = srt1 >= 0 ? srt1 + 3 : 0;
       int num4 = qj3.VJ(":");

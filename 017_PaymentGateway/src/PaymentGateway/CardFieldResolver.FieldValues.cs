@@ -241,9 +241,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     if (addressFields == null) addressFields = new Subscription();
     switch (fieldId) {
       case 0:
-        return GetResponseBody();
+        return GetMerchantLogin();
       case 1:
-        return GetHeaders();
+        return GetMerchantPassword();
       case 2:
         // Returns empty when the month is unset (-1), the card is not keyed, or there is no card
         // number.
@@ -714,7 +714,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   private int ExecuteSingleRequest() {
     int result = 0;
     try {
-      SetPostData(GetRequest());
+      SetPostData(GetGatewayURL());
       SendHttpRequest(1);
     } catch (GatewayException) {
       // The raw response is stored before rethrowing so it can still be read after a failed
@@ -732,7 +732,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       if (RawRequestData.Length() > 0) {
         SetRequestBody(RawRequestData.ToBytes());
       }
-      SetPostData(GetRequest());
+      SetPostData(GetGatewayURL());
       SendHttpRequest(2);
     } catch (GatewayException) {
       response.SetStreet2(GetRawResponse());
@@ -749,7 +749,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       if (RawRequestData.Length() > 0) {
         ExecuteWithRecurring();
       } else {
-        SetPostData(GetRequest());
+        SetPostData(GetGatewayURL());
         SendGetRequest();
       }
     } catch (GatewayException) {

@@ -908,7 +908,7 @@ namespace PaymentGateway {
             // value wins.
             if (this.RequestKeys.C("USER") < 0)
             {
-                this.S("USER", this.GetResponseBody());
+                this.S("USER", this.GetMerchantLogin());
             }
 
             body = new OutputWriter();

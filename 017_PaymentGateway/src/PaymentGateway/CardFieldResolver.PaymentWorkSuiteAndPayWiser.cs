@@ -607,7 +607,7 @@ namespace PaymentGateway
             TextBuffer schedule = new TextBuffer();
             TextBuffer pattern = new TextBuffer();
             TextBuffer scratch = new TextBuffer();
-            url.P(this.GetRequest());
+            url.P(this.GetGatewayURL());
             if (!url.Vm("/"))
             {
                 url.h("/");
@@ -842,9 +842,9 @@ namespace PaymentGateway
             json.h("}");
             Su("text/plain");
             SD(json.i());
-            Sy(GetResponseBody());
-            Sx(this.GetHeaders());
-            SetRequest(url.K());
+            Sy(GetMerchantLogin());
+            Sx(this.GetMerchantPassword());
+            SetGatewayURL(url.K());
             ExecuteWithRecurring();
             PostJson(response.GetStreet2());
             if (PayWiserRequestType() == 1)

@@ -18,7 +18,7 @@ namespace PaymentGateway
 			TextBuffer cStatus = new TextBuffer();
 			
 			// Build the URL
-			urlScratch.P(this.GetRequest());
+			urlScratch.P(this.GetGatewayURL());
 			if ( !urlScratch.Vm("/") ) 
 			{
 				urlScratch.h("/");
@@ -237,7 +237,7 @@ namespace PaymentGateway
 			}
 			
 			this.S("ExtData", extData.K());
-			this.SetRequest( urlScratch.K() );
+			this.SetGatewayURL( urlScratch.K() );
 			this.ExecuteWithFallback();
 			cStatus.P( this.response.GetStreet2() );
 			cStatus.P( ByteTransform.a(9, cStatus.K()) );
@@ -293,7 +293,7 @@ namespace PaymentGateway
 	
 			// Build request
 			request.h("<REQUEST KEY=\"");
-			request.h( this.GetResponseBody() );
+			request.h( this.GetMerchantLogin() );
 			request.h("\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n");
 			request.h("<TRANSACTION>\r\n");
 			request.h("<FIELDS>\r\n");
@@ -695,11 +695,11 @@ namespace PaymentGateway
 			int ReturnCode = 0;
 			
 			TextBuffer queryUrl = new TextBuffer();
-			queryUrl.P( this.GetRequest() );
+			queryUrl.P( this.GetGatewayURL() );
 			queryUrl.q();
 			if ( queryUrl.Vm("evolvcc.dll") ) 
 			{
-				queryUrl.P( this.GetRequest() );
+				queryUrl.P( this.GetGatewayURL() );
 				if ( this.GeneralTransactionType() == 1 )
 					queryUrl.h("?SJAPI_RecurringPaymentEdit");
 				else if ( this.GeneralTransactionType() == 2 )
@@ -710,7 +710,7 @@ namespace PaymentGateway
 					queryUrl.h("?SJAPI_RecurringPaymentAdd");
 			}
 			
-			this.SetRequest( queryUrl.K() );
+			this.SetGatewayURL( queryUrl.K() );
 			this.FillRequestFields(false);
 			if ( this.ShouldStop() && !this.cardDetails.v() ) 
 			{

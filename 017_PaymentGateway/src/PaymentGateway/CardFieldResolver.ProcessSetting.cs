@@ -359,10 +359,10 @@ namespace PaymentGateway {
 				// identical.
 				tokenUrl.Append ("https://" + (IsTestMode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
 				ApiRequest request = new ApiRequest (null, this);
-				// The authorization is taken from GetResponseBody() and the headers from
-				// GetHeaders(), so both must be in place before the token is requested.
-				request.SetAuthorization (GetResponseBody());
-				request.SetHeaders (this.GetHeaders());
+				// The user is taken from GetMerchantLogin() and the password from
+				// GetMerchantPassword(), so both must be in place before the token is requested.
+				request.SetAuthorization (GetMerchantLogin());
+				request.SetHeaders (this.GetMerchantPassword());
 				request.Post (tokenUrl.Value());
 				// The token comes back in the Location response header, not in the body; if the
 				// header is absent the result holds whatever HttpHeaders.GetValue returns for a

@@ -736,9 +736,9 @@ namespace PaymentGateway {
             if ( customer == null ) customer = new Customer();
             switch ( index ) {
                 case 0:
-                    return GetResponseBody();
+                    return GetMerchantLogin();
                 case 1:
-                    return GetHeaders();
+                    return GetMerchantPassword();
                 case 2:
                     return account.GetAccountNumber();
                 case 3:
@@ -916,7 +916,7 @@ namespace PaymentGateway {
         private int SendQuery() {
             int result = 0;
             try {
-                Sw( base.GetRequest() );
+                Sw( base.GetGatewayURL() );
                 SO( 1 );
             }
             catch ( GatewayException ex ) {
@@ -933,7 +933,7 @@ namespace PaymentGateway {
                 if ( base.RawRequestData.o() > 0 ) {
                     SD( base.RawRequestData.i() );
                 }
-                Sw( base.GetRequest() );
+                Sw( base.GetGatewayURL() );
                 SO( 2 );
             }
             catch ( GatewayException ex ) {
@@ -951,7 +951,7 @@ namespace PaymentGateway {
                     SendPost();
                 }
                 else {
-                    Sw( base.GetRequest() );
+                    Sw( base.GetGatewayURL() );
                     ( (GatewayBase)this ).C();
                 }
             }
@@ -1062,7 +1062,7 @@ namespace PaymentGateway {
             Ac( GetOtherHeaders() );
             C( 0 );
             AF( defaults.K() );
-            savedUrl.P( base.GetRequest() );
+            savedUrl.P( base.GetGatewayURL() );
 
             savedPaymentType = GetPaymentType();
             if ( GetTransactionType() == 1 ) {
@@ -1247,7 +1247,7 @@ namespace PaymentGateway {
                 }
             }
             catch ( GatewayException ex ) {
-                SetRequest( savedUrl.K() );
+                SetGatewayURL( savedUrl.K() );
                 SetReferenceTransactionId( "" );
                 SetPaymentType( savedPaymentType );
                 SetTransactionAmount( savedAmount.K() );
@@ -1255,7 +1255,7 @@ namespace PaymentGateway {
                 throw ex;
             }
 
-            SetRequest( savedUrl.K() );
+            SetGatewayURL( savedUrl.K() );
             SetReferenceTransactionId( "" );
             SetPaymentType( savedPaymentType );
             SetTransactionAmount( savedAmount.K() );
@@ -1298,7 +1298,7 @@ namespace PaymentGateway {
             }
 
             url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             if ( url.Vm("gateway.asmx") ) {
                 url.h( "/" );
@@ -1322,7 +1322,7 @@ namespace PaymentGateway {
                 }
             }
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             buffer.a();
             buffer.P( submission.GetPayload() );
@@ -1435,8 +1435,8 @@ namespace PaymentGateway {
             Su("application/soap+xml");
             SD( request.i() );
 
-            Sy( GetResponseBody() );
-            Sx( GetHeaders() );
+            Sy( GetMerchantLogin() );
+            Sx( GetMerchantPassword() );
 
             try {
                 SendPost();
@@ -1520,7 +1520,7 @@ namespace PaymentGateway {
             int result = 0;
             TextBuffer url = new TextBuffer();
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             AddFields( false );
 
@@ -1560,7 +1560,7 @@ namespace PaymentGateway {
                 TokenResolver hash = new TokenResolver();
 
                 hash.P( base.GetHashSecret() );
-                hash.h( GetResponseBody() );
+                hash.h( GetMerchantLogin() );
                 hash.h( submission.GetSignature() );
                 hash.h( GetTransactionAmount() );
                 hash.GetLocalValue();
@@ -1580,7 +1580,7 @@ namespace PaymentGateway {
             TextBuffer url = new TextBuffer();
             Encoder.y( true );
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             request.h( "<?xml version=\"1.0\" encoding=\"utf-8\"?>" );
             request.h( "<createTransactionRequest xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"AnetApi/xml/v1/schema/AnetApiSchema.xsd\">" );
@@ -1768,7 +1768,7 @@ namespace PaymentGateway {
 
             if ( ( blueSnapRetrieve || GetTransactionType() == 1 ) && N( reference.K() ) == 0 ) throw new GatewayException( 511, "A transaction ID is required for BlueSnap Credits (refunds) and transaction retrievals." );
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
             url.E( BooleanValues.G( GetTestMode() ? 0 : 1 ), BooleanValues.G( GetTestMode() ? 1 : 0 ) );
 
             if ( GetTransactionType() == 1 ) {
@@ -1918,10 +1918,10 @@ namespace PaymentGateway {
 
             Su( "application/json" );
             Ak( "application/json" );
-            Sy( GetResponseBody() );
-            Sx( GetHeaders() );
+            Sy( GetMerchantLogin() );
+            Sx( GetMerchantPassword() );
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
 
             if ( GetTransactionType() == 1 ) {
                 AT( "PUT" );
@@ -2259,9 +2259,9 @@ namespace PaymentGateway {
             request.h( "  <soap:Header>\n" );
             request.h( "    <wsse:Security mustUnderstand=\"1\" xmlns:wsse=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">\n" );
             request.h( "" );
-            Encoder.E( request, "wsse:Username", GetResponseBody() );
+            Encoder.E( request, "wsse:Username", GetMerchantLogin() );
             request.h( "        <wsse:Password Type=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText\">" );
-            request.h( GetHeaders() );
+            request.h( GetMerchantPassword() );
             request.h( "</wsse:Password>\n" );
             request.h( "      </wsse:UsernameToken>\n" );
             request.h( "    </wsse:Security>\n" );
@@ -2645,7 +2645,7 @@ namespace PaymentGateway {
             TextBuffer host = new TextBuffer();
             int hostStart = 0;
             int portStart = 0;
-            host.P( base.GetRequest() );
+            host.P( base.GetGatewayURL() );
             hostStart = host.Vy( "://" );
             hostStart = hostStart < 0 ? 0 : hostStart + 3;
             portStart = host.VJ( ":" );
@@ -3597,7 +3597,7 @@ namespace PaymentGateway {
             S( "MerchantAmount", GetPayDirectMerchantAmount() );
             {
                 TextBuffer url = new TextBuffer();
-                url.P( base.GetRequest() );
+                url.P( base.GetGatewayURL() );
                 if ( url.Vm( ".com" ) ) {
                     url.h( "/" );
                 }
@@ -3607,7 +3607,7 @@ namespace PaymentGateway {
                     }
                 }
                 TextBuffer response = new TextBuffer();
-                SetRequest( url.K() );
+                SetGatewayURL( url.K() );
                 SendTransactionRequest();
                 response.P( submission.GetPayload() );
                 Encoder.u( response );
@@ -3776,7 +3776,7 @@ namespace PaymentGateway {
                 AddFields( false );
             }
             if ( RequestKeys.C( "USER" ) < 0 ) {
-                S( "USER", GetResponseBody() );
+                S( "USER", GetMerchantLogin() );
             }
 
             OutputWriter body = new OutputWriter();
@@ -4001,7 +4001,7 @@ namespace PaymentGateway {
             TextBuffer url = new TextBuffer();
             TextBuffer response = new TextBuffer();
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             if ( ! url.Vm( "/" ) ) url.h( "/" );
 
@@ -4061,7 +4061,7 @@ namespace PaymentGateway {
                 S( FieldName( 29 ), FieldValue( 29 ) );
             }
             S( "ExtData", extData.K() );
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             response.P( submission.GetPayload() );
             response.P( ByteTransform.a( 9, response.K() ) );
@@ -4091,7 +4091,7 @@ namespace PaymentGateway {
             int result = 0;
             TextBuffer request = new TextBuffer();
             request.h( "<REQUEST KEY=\"" );
-            request.h( GetResponseBody() );
+            request.h( GetMerchantLogin() );
             request.h( "\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n" );
             request.h( "<TRANSACTION>\r\n" );
             request.h( "<FIELDS>\r\n" );
@@ -4169,8 +4169,8 @@ namespace PaymentGateway {
             request.h( "" );
             request.h( "<SignonMsgsRq>\r\n<SignonDesktopRq>\r\n" );
             Encoder.E( request, "ClientDateTime", timestamp.K() );
-            Encoder.E( request, "ApplicationLogin", GetResponseBody() );
-            Encoder.E( request, "ConnectionTicket", GetHeaders() );
+            Encoder.E( request, "ApplicationLogin", GetMerchantLogin() );
+            Encoder.E( request, "ConnectionTicket", GetMerchantPassword() );
             request.h( "" );
             request.h( "<" );
             request.h( base.TransactionTypes.G( GetTransactionType() ) );
@@ -4232,7 +4232,7 @@ namespace PaymentGateway {
 
             JsonWriter request = new JsonWriter(null, this);
             TextBuffer url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
             if ( ! url.Vm( "/" ) ) {
                 url.h( "/" );
             }
@@ -4277,7 +4277,7 @@ namespace PaymentGateway {
             request.d();
             SD(ByteTransform.ad(request.P()));
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
 
             try {
                 SendPost();
@@ -4512,7 +4512,7 @@ namespace PaymentGateway {
                 S( "ProcessDate", processDate.K() );
             }
             url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
             url.m();
             hostStart = url.Vy( "://" );
             if ( hostStart == -1 ) hostStart = 0;
@@ -4531,7 +4531,7 @@ namespace PaymentGateway {
                 else if ( GetTransactionType() == 1 ) url.h( "ACHVerifyCredit?" );
                 else url.h( "ACHVoidTransaction?" );
             }
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             ParseXmlText( submission.GetPayload() );
             return result;
@@ -4540,13 +4540,13 @@ namespace PaymentGateway {
         int ProcessTransFirst() {
             int result = 0;
             AddFields( false );
-            if ( o( "https://epaysecure.transfirst.com/eLink/checkPD.asp", base.GetRequest() ) == 0 ) {
+            if ( o( "https://epaysecure.transfirst.com/eLink/checkPD.asp", base.GetGatewayURL() ) == 0 ) {
                 switch ( GetTransactionType() ) {
                     case 0:
-                        SetRequest( "https://epaysecure.transfirst.com/eLink/checkPD.asp" );
+                        SetGatewayURL( "https://epaysecure.transfirst.com/eLink/checkPD.asp" );
                         break;
                     case 1:
-                        SetRequest( "https://epaysecure.transfirst.com/eLink/checkcreditpd.asp" );
+                        SetGatewayURL( "https://epaysecure.transfirst.com/eLink/checkcreditpd.asp" );
                         break;
                 }
             }

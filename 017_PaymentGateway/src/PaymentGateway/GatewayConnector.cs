@@ -21,7 +21,7 @@ case 0:
 break;
 case 1:
 case 96:
-SetRequest("https://api.authorize.net/xml/v1/request.api");
+SetGatewayURL("https://api.authorize.net/xml/v1/request.api");
 RequestFields.o("name"); RequestFields.o("transactionKey"); RequestFields.o("expirationDate"); RequestFields.o("NULL"); RequestFields.o("cardNumber"); RequestFields.o("cardCode");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("routingNumber"); RequestFields.o("accountNumber"); RequestFields.o("NULL"); RequestFields.o("accountType"); RequestFields.o("bankName"); RequestFields.o("nameOnAccount");
@@ -48,7 +48,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("CCD"); SecC
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("NULL"); FormatSettings.o("YYYY-MM"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyy-MM-dd");
 break;
 case 53:
-SetRequest("https://www.beanstream.com/scripts/process_transaction.asp");
+SetGatewayURL("https://www.beanstream.com/scripts/process_transaction.asp");
 RequestFields.o("FILLER"); RequestFields.o("FILLER"); RequestFields.o("trnExpMonth"); RequestFields.o("trnExpYear"); RequestFields.o("trnCardNumber"); RequestFields.o(""); RequestFields.o("NULL"); RequestFields.o("trnCardOwner");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -72,7 +72,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("Null"); FormatSettings.o("False"); FormatSettings.o("1/0"); FormatSettings.o("NULL"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MMddyyyy");
 break;
 case 37:
-SetRequest("https://ics2ws.ic3.com/commerce/1.x/transactionProcessor/");
+SetGatewayURL("https://ics2ws.ic3.com/commerce/1.x/transactionProcessor/");
 RequestFields.o("merchantID"); RequestFields.o("NULL"); RequestFields.o("card_expirationMonth"); RequestFields.o("card_expirationYear"); RequestFields.o("card_accountNumber"); RequestFields.o("card_cvNumber"); RequestFields.o("card_cvIndicator"); RequestFields.o("NULL"); RequestFields.o("card_cardType");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("check_bankTransitNumber"); RequestFields.o("check_accountNumber"); RequestFields.o("FILLER"); RequestFields.o("FILLER"); RequestFields.o("NULL"); RequestFields.o("check_fullName");
@@ -99,7 +99,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("true/false"); FormatSettings.o("YYYY"); FormatSettings.o("USD"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 2:
-SetRequest("https://www.eprocessingnetwork.com/cgi-bin/tdbe/");
+SetGatewayURL("https://www.eprocessingnetwork.com/cgi-bin/tdbe/");
 RequestFields.o("ePNAccount"); RequestFields.o("Password"); RequestFields.o("ExpMonth"); RequestFields.o("ExpYear"); RequestFields.o("CardNo"); RequestFields.o("CVV2"); RequestFields.o("CVV2Type"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("CardNo"); RequestFields.o("CardNo"); RequestFields.o("PINBlock"); RequestFields.o("KeySerial");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -121,7 +121,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); FormatSettings.o("NULL"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MM~dd~yyyy");
 break;
 case 38:
-SetRequest("https://www.eway.com.au/gateway/rebill/managerebill.asmx");
+SetGatewayURL("https://www.eway.com.au/gateway/rebill/managerebill.asmx");
 RequestFields.o("Username"); RequestFields.o("Password"); RequestFields.o("RebillCCExpMonth"); RequestFields.o("RebillCCExpYear"); RequestFields.o("RebillCCNumber"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("RebillCCName");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -148,7 +148,7 @@ case 24:
 case 33:
 case 34:
 case 41:
-SetRequest("secure.linkpt.net:1129");
+SetGatewayURL("secure.linkpt.net:1129");
 RequestFields.o("configfile"); RequestFields.o("NULL"); RequestFields.o("cardexpmonth"); RequestFields.o("cardexpyear"); RequestFields.o("cardnumber"); RequestFields.o("cvmvalue"); RequestFields.o("cvmindicator"); RequestFields.o("name"); RequestFields.o("NULL"); RequestFields.o("track"); RequestFields.o("track");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("userid"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("address1"); RequestFields.o("address2"); RequestFields.o("city"); RequestFields.o("state"); RequestFields.o("zip"); RequestFields.o("country"); RequestFields.o("email"); RequestFields.o("phone"); RequestFields.o("fax");
@@ -172,7 +172,7 @@ FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); For
 break;
 case 21:
 case 66:
-SetRequest((gatewayId == 66 ? "https://www.secure-epayments.apixml.hsbc.com" : "https://xmlic.payfuse.com:443"));
+SetGatewayURL((gatewayId == 66 ? "https://www.secure-epayments.apixml.hsbc.com" : "https://xmlic.payfuse.com:443"));
 RequestFields.o("Name"); RequestFields.o("Password"); RequestFields.o("Expires"); RequestFields.o("NULL"); RequestFields.o("Number"); RequestFields.o("Cvv2Val"); RequestFields.o("Cvv2Indicator"); RequestFields.o("NULL"); RequestFields.o("Type"); RequestFields.o("Track1"); RequestFields.o("Track2");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("RoutingNumber"); RequestFields.o("AccountNumber"); RequestFields.o("CheckType"); RequestFields.o("AccountType");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -197,7 +197,7 @@ FormatSettings.o("False"); FormatSettings.o("True"); FormatSettings.o("1/0"); Fo
 break;
 case 4:
 case 42:
-SetRequest("https://secure.itransact.com/cgi-bin/rc/ord.cgi");
+SetGatewayURL("https://secure.itransact.com/cgi-bin/rc/ord.cgi");
 RequestFields.o("vendor_id"); RequestFields.o("NULL"); RequestFields.o("ccmo"); RequestFields.o("ccyr"); RequestFields.o("ccnum"); RequestFields.o("cvv2_number"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ccswipe"); RequestFields.o("ccswipe");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("aba"); RequestFields.o("account"); RequestFields.o("account_type"); RequestFields.o("account_source");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -220,7 +220,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("CCD"); SecC
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("True/False"); FormatSettings.o("MMMYYYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("NULL");
 break;
 case 63:
-SetRequest("https://payments.litle.com/vap/communicator/online");
+SetGatewayURL("https://payments.litle.com/vap/communicator/online");
 RequestFields.o("user"); RequestFields.o("password"); RequestFields.o("expDate"); RequestFields.o("NULL"); RequestFields.o("number"); RequestFields.o("cardValidationNum"); RequestFields.o("NULL"); RequestFields.o("name"); RequestFields.o("type"); RequestFields.o("FILLER"); RequestFields.o("FILLER");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("customerId"); RequestFields.o("firstName"); RequestFields.o("lastName"); RequestFields.o("addressLine1"); RequestFields.o("addressLine2"); RequestFields.o("city"); RequestFields.o("state"); RequestFields.o("zip"); RequestFields.o("country"); RequestFields.o("email"); RequestFields.o("phone"); RequestFields.o("NULL");
@@ -245,7 +245,7 @@ FormatSettings.o("False"); FormatSettings.o("True"); FormatSettings.o("true/fals
 break;
 case 31:
 case 87:
-SetRequest((gatewayId == 87 ? "https://trans.worldpay.us/cgi-bin/ProcessXML.cgi" : "https://trans.merchantpartners.com/cgi-bin/ProcessXML.cgi"));
+SetGatewayURL((gatewayId == 87 ? "https://trans.worldpay.us/cgi-bin/ProcessXML.cgi" : "https://trans.merchantpartners.com/cgi-bin/ProcessXML.cgi"));
 RequestFields.o("acctid"); RequestFields.o("merchantpin"); RequestFields.o("expmon"); RequestFields.o("expyear"); RequestFields.o("ccnum"); RequestFields.o("cvv2"); RequestFields.o("NULL"); RequestFields.o("ccname"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("FILLER");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ckaba"); RequestFields.o("ckacct"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ckname"); RequestFields.o("dlnum"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ssnum");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -273,7 +273,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("NULL"); Sec
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("1/0"); FormatSettings.o("YYYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("NULL");
 break;
 case 25:
-SetRequest("https://www3.moneris.com/gateway2/servlet/MpgRequest");
+SetGatewayURL("https://www3.moneris.com/gateway2/servlet/MpgRequest");
 RequestFields.o("store_id"); RequestFields.o("api_token"); RequestFields.o("expdate"); RequestFields.o("NULL"); RequestFields.o("pan"); RequestFields.o("cvd_value"); RequestFields.o("cvd_indicator");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -296,7 +296,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("Y/N"); FormatSettings.o("YYMM"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyy/MM/dd");
 break;
 case 52:
-SetRequest("https://esplus.moneris.com/gateway_us/servlet/MpgRequest");
+SetGatewayURL("https://esplus.moneris.com/gateway_us/servlet/MpgRequest");
 RequestFields.o("ssl_merchant_id"); RequestFields.o("ssl_pin"); RequestFields.o("expdate"); RequestFields.o("NULL"); RequestFields.o("pan"); RequestFields.o("cvd_value"); RequestFields.o("cvd_indicator");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -320,7 +320,7 @@ FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("Y/N"); Fo
 break;
 case 49:
 case 93:
-SetRequest("https://www.myvirtualmerchant.com/VirtualMerchant/process.do");
+SetGatewayURL("https://www.myvirtualmerchant.com/VirtualMerchant/process.do");
 RequestFields.o("ssl_merchant_id"); RequestFields.o("ssl_pin"); RequestFields.o("ssl_exp_date"); RequestFields.o("NULL"); RequestFields.o("ssl_card_number"); RequestFields.o(""); RequestFields.o("");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -346,7 +346,7 @@ case 28:
 case 54:
 case 74:
 case 83:
-SetRequest((gatewayId == 54 ? "https://secure.verifi.com/gw/api/transact.php" : (gatewayId == 83 ? "https://secure.payscapegateway.com/api/transact.php" : (gatewayId == 74 ? "https://secure.tnbcigateway.com/api/transact.php" : "https://secure.networkmerchants.com/gw/api/transact.php"))));
+SetGatewayURL((gatewayId == 54 ? "https://secure.verifi.com/gw/api/transact.php" : (gatewayId == 83 ? "https://secure.payscapegateway.com/api/transact.php" : (gatewayId == 74 ? "https://secure.tnbcigateway.com/api/transact.php" : "https://secure.networkmerchants.com/gw/api/transact.php"))));
 RequestFields.o("username"); RequestFields.o("password"); RequestFields.o("ccexp"); RequestFields.o("NULL"); RequestFields.o("ccnumber"); RequestFields.o("cvv"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("track_1"); RequestFields.o("track_2");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -368,7 +368,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("NULL"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 23:
-SetRequest("https://orbital1.chasepaymentech.com/authorize");
+SetGatewayURL("https://orbital1.chasepaymentech.com/authorize");
 RequestFields.o("CustomerMerchantID"); RequestFields.o("CustomerBin"); RequestFields.o("CCExpireDate"); RequestFields.o("NULL"); RequestFields.o("CCAccountNum");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("ECPAccountRT"); RequestFields.o("ECPAccountDDA"); RequestFields.o("FILLER"); RequestFields.o("FILLER");
@@ -396,7 +396,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("False"); FormatSettings.o("False"); FormatSettings.o("Y/N"); FormatSettings.o("MMYY"); FormatSettings.o("840"); FormatSettings.o("True"); FormatSettings.o("MMddyyyy");
 break;
 case 6:
-SetRequest("https://payflowpro.paypal.com");
+SetGatewayURL("https://payflowpro.paypal.com");
 RequestFields.o("VENDOR"); RequestFields.o("PWD"); RequestFields.o("EXPDATE"); RequestFields.o("NULL"); RequestFields.o("ACCT");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -420,7 +420,7 @@ FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("NULL"); F
 break;
 case 35:
 case 36:
-SetRequest("https://www.paymentsgateway.net/cgi-bin/postauth.pl");
+SetGatewayURL("https://www.paymentsgateway.net/cgi-bin/postauth.pl");
 RequestFields.o("pg_merchant_id"); RequestFields.o("pg_password"); RequestFields.o("ecom_payment_card_expdate_month"); RequestFields.o("ecom_payment_card_expdate_year"); RequestFields.o("ecom_payment_card_number"); RequestFields.o("ecom_payment_card_verification");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ecom_payment_card_type"); RequestFields.o(""); RequestFields.o(""); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("ecom_payment_check_trn"); RequestFields.o("ecom_payment_check_account"); RequestFields.o("NULL"); RequestFields.o("ecom_payment_check_account_type"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -446,7 +446,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("CCD"); SecC
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("TRUE/FALSE"); FormatSettings.o("YYYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MM/dd/yyyy");
 break;
 case 9:
-SetRequest("");
+SetGatewayURL("");
 RequestFields.o("FILLER"); RequestFields.o("PIN"); RequestFields.o("EXPIRATION"); RequestFields.o("NULL"); RequestFields.o("ACCOUNT_NUMBER"); RequestFields.o("CVV"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("TRACK_DATA"); RequestFields.o("TRACK_DATA");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ROUTING_NUMBER"); RequestFields.o("ACCOUNT_NUMBER"); RequestFields.o("ACCOUNT_SUBTYPE"); RequestFields.o("ACCOUNT_TYPE");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); ResultFields.o("NULL");
@@ -471,7 +471,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); FormatSettings.o("MMYY"); FormatSettings.o("840"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 8:
-SetRequest("https://pay1.plugnpay.com/payment/pnpremote.cgi");
+SetGatewayURL("https://pay1.plugnpay.com/payment/pnpremote.cgi");
 RequestFields.o("publisher-name"); RequestFields.o("publisher-password"); RequestFields.o("card-exp"); RequestFields.o("NULL"); RequestFields.o("card-number"); RequestFields.o("card-cvv"); RequestFields.o("NULL"); RequestFields.o("card-name"); RequestFields.o("NULL"); RequestFields.o("magstripe"); RequestFields.o("magstripe");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("routingnum"); RequestFields.o("accountnum"); RequestFields.o(""); RequestFields.o("accttype"); RequestFields.o("NULL"); RequestFields.o("card-name");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -490,7 +490,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("CCD"); SecC
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("1/0"); FormatSettings.o("MM/YY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 61:
-SetRequest("https://merchantaccount.quickbooks.com/j/AppGateway");
+SetGatewayURL("https://merchantaccount.quickbooks.com/j/AppGateway");
 RequestFields.o("ApplicationLogin"); RequestFields.o("ConnectionTicket"); RequestFields.o("ExpirationMonth"); RequestFields.o("ExpirationYear"); RequestFields.o("CreditCardNumber"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NameOnCard");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("RoutingNumber"); RequestFields.o("AccountNumber"); RequestFields.o("NULL"); RequestFields.o("FILLER");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -511,7 +511,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("true/false"); FormatSettings.o("YYYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyy-MM-dd");
 break;
 case 16:
-SetRequest("https://www.skipjackic.com/scripts/evolvCC.dll");
+SetGatewayURL("https://www.skipjackic.com/scripts/evolvCC.dll");
 RequestFields.o("szSerialNumber"); RequestFields.o("NULL"); RequestFields.o("rtExpMonth"); RequestFields.o("rtExpYear"); RequestFields.o("rtAccountNumber"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("rtName"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("FILLER");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -534,7 +534,7 @@ break;
 case 15:
 case 30:
 case 44:
-SetRequest("https://webservices.primerchants.com");
+SetGatewayURL("https://webservices.primerchants.com");
 RequestFields.o("MerchantID"); RequestFields.o("RegKey"); RequestFields.o("ABAExpire"); RequestFields.o("NULL"); RequestFields.o("AccountNo"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("AccountName");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("ABAExpire"); RequestFields.o("AccountNo"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("NULL"); RequestFields.o("AccountName");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -559,7 +559,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("NULL"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MM/dd/yy");
 break;
 case 7:
-SetRequest("https://www.usaepay.com/gate.php");
+SetGatewayURL("https://www.usaepay.com/gate.php");
 RequestFields.o("UMkey"); RequestFields.o("NULL"); RequestFields.o("UMexpir"); RequestFields.o("NULL"); RequestFields.o("UMcard"); RequestFields.o(""); RequestFields.o(""); RequestFields.o("UMname"); RequestFields.o("NULL"); RequestFields.o("UMmagstripe"); RequestFields.o("UMmagstripe");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("UMrouting"); RequestFields.o("UMaccount"); RequestFields.o("NULL"); RequestFields.o("UMaccounttype"); RequestFields.o("NULL"); RequestFields.o("UMname"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("UMbillcompany"); RequestFields.o("UMcustnum"); RequestFields.o("UMbillfname"); RequestFields.o("UMbilllname"); RequestFields.o("UMstreet"); RequestFields.o(""); RequestFields.o("UMbillcity"); RequestFields.o("UMbillstate"); RequestFields.o("UMzip"); RequestFields.o("UMbillcountry");
@@ -583,7 +583,7 @@ ServerHosts.o(""); ServerHosts.o("1");
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 85:
-SetRequest("https://api.authorize.net/xml/v1/request.api");
+SetGatewayURL("https://api.authorize.net/xml/v1/request.api");
 RequestFields.o("name"); RequestFields.o("transactionKey"); RequestFields.o("expirationDate"); RequestFields.o("NULL"); RequestFields.o("cardNumber"); RequestFields.o("cardCode");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("routingNumber"); RequestFields.o("accountNumber"); RequestFields.o("NULL"); RequestFields.o("accountType"); RequestFields.o("bankName"); RequestFields.o("nameOnAccount"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -608,7 +608,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("CCD"); SecC
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("NULL"); FormatSettings.o("YYYY-MM"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyy-MM-dd");
 break;
 case 104:
-SetRequest("https://ws.bluesnap.com/services/2/vaulted-shoppers");
+SetGatewayURL("https://ws.bluesnap.com/services/2/vaulted-shoppers");
 RequestFields.o("FILLER"); RequestFields.o("FILLER"); RequestFields.o("expirationMonth"); RequestFields.o("expirationYear"); RequestFields.o("cardNumber"); RequestFields.o("securityCode"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("cardType");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("routingNumber"); RequestFields.o("accountNumber"); RequestFields.o("FILLER"); RequestFields.o("accountType");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -632,7 +632,7 @@ ServerHosts.o("ws.bluesnap.com"); ServerHosts.o("sandbox.bluesnap.com");
 FormatSettings.o("NULL"); FormatSettings.o("False"); FormatSettings.o("NULL"); FormatSettings.o("MMYYYY"); FormatSettings.o("USD"); FormatSettings.o("NULL"); FormatSettings.o("NULL");
 break;
 case 90:
-SetRequest("https://api.thepayplace.com/epay/epaywebservice.asmx");
+SetGatewayURL("https://api.thepayplace.com/epay/epaywebservice.asmx");
 RequestFields.o("ApplicationID"); RequestFields.o("SecurityKey"); RequestFields.o("ExpirationDate"); RequestFields.o("NULL"); RequestFields.o("CardNumber"); RequestFields.o("CVV2"); RequestFields.o("NULL"); RequestFields.o("NameFull"); RequestFields.o("CardType"); RequestFields.o("TrackData"); RequestFields.o("TrackData");
 RequestFields.o("PINData"); RequestFields.o("PINKeySerialNumber"); RequestFields.o("BankRoutingNumber"); RequestFields.o("BankAccountNumber"); RequestFields.o("FILLER"); RequestFields.o("AccountType"); RequestFields.o("BankName"); RequestFields.o("NULL");
 RequestFields.o("DriversLicenseNumber"); RequestFields.o("DriversLicenseState"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("BusinessName"); RequestFields.o("UserID");
@@ -661,7 +661,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("true/false"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MM/dd/yyyy");
 break;
 case 110:
-SetRequest("https://testpayments.globalone.me/merchant/xmlpayment");
+SetGatewayURL("https://testpayments.globalone.me/merchant/xmlpayment");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("FILLER"); RequestFields.o("CARDNUMBER"); RequestFields.o("CVV"); RequestFields.o("NULL"); RequestFields.o("CARDHOLDERNAME"); RequestFields.o("CARDTYPE");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -686,7 +686,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("NULL"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("NULL"); FormatSettings.o("NULL");
 break;
 case 73:
-SetRequest("https://secure.gotobilling.com/gateway/services/soap.php");
+SetGatewayURL("https://secure.gotobilling.com/gateway/services/soap.php");
 RequestFields.o("login"); RequestFields.o("pin"); RequestFields.o("expiration"); RequestFields.o("NULL"); RequestFields.o("account_number"); RequestFields.o("cvv"); RequestFields.o("NULL"); RequestFields.o("cc_name");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("routing_number"); RequestFields.o("account_number"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("bank_name"); RequestFields.o("account_name");
 RequestFields.o("dl_number"); RequestFields.o("dl_state"); RequestFields.o("NULL"); RequestFields.o("ssn"); RequestFields.o("company"); RequestFields.o("customer_id");
@@ -709,7 +709,7 @@ SecCodes.o("WEB"); SecCodes.o("PPD"); SecCodes.o("TEL"); SecCodes.o("NULL"); Sec
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); FormatSettings.o("MMYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("yyyyMMdd");
 break;
 case 88:
-SetRequest("https://services.paymentworksuite.com/CreditCardManagementService.svc");
+SetGatewayURL("https://services.paymentworksuite.com/CreditCardManagementService.svc");
 RequestFields.o("UserName"); RequestFields.o("Password"); RequestFields.o("ExpirationMonth"); RequestFields.o("ExpirationYear"); RequestFields.o("CardAccountNumber"); RequestFields.o("CardSecurityCode"); RequestFields.o("CardSecurityCodeIndicator"); RequestFields.o("FILLER"); RequestFields.o("CardType");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -734,7 +734,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("NULL"); FormatSettings.o("YYYY"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("NULL");
 break;
 case 70:
-SetRequest("https://payflowpro.paypal.com");
+SetGatewayURL("https://payflowpro.paypal.com");
 RequestFields.o("UN"); RequestFields.o("PSWD"); RequestFields.o(""); RequestFields.o("EXPYR"); RequestFields.o("CC"); RequestFields.o("CSC"); RequestFields.o("NULL"); RequestFields.o("BNAME"); RequestFields.o("NULL"); RequestFields.o("SWIPE"); RequestFields.o("SWIPE");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("TR"); RequestFields.o("DDA"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("BNAME");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("FILLER"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -759,7 +759,7 @@ ServerHosts.o(""); ServerHosts.o("Y");
 FormatSettings.o("True"); FormatSettings.o("True"); FormatSettings.o("Y/N"); FormatSettings.o("NULL"); FormatSettings.o("NULL"); FormatSettings.o("True"); FormatSettings.o("MM/dd/yyyy");
 break;
 case 100:
-SetRequest("https://gateway.paywiser.eu/PaymentGateway/PayWiserPG/");
+SetGatewayURL("https://gateway.paywiser.eu/PaymentGateway/PayWiserPG/");
 RequestFields.o("FILLER"); RequestFields.o("FILLER"); RequestFields.o("CardExpDate"); RequestFields.o("NULL"); RequestFields.o("CardNumber"); RequestFields.o("CardSecurityCode"); RequestFields.o("NULL"); RequestFields.o("CardHolderName");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
@@ -783,7 +783,7 @@ break;
 case 97:
 case 98:
 case 106:
-SetRequest((gatewayId == 97 ? "https://pmn.payment-gate.net/" : (gatewayId == 106 ? "https://basyspro.payment-gate.net/" : "https://admin.repayonline.com/")));
+SetGatewayURL((gatewayId == 97 ? "https://pmn.payment-gate.net/" : (gatewayId == 106 ? "https://basyspro.payment-gate.net/" : "https://admin.repayonline.com/")));
 RequestFields.o("UserName"); RequestFields.o("Password"); RequestFields.o("CcExpDate"); RequestFields.o("NULL"); RequestFields.o("CcAccountNum"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("CcNameOnCard");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("TransitNum"); RequestFields.o("AccountNum"); RequestFields.o("CheckType"); RequestFields.o("AccountType"); RequestFields.o("NULL"); RequestFields.o("NameOnCheck"); RequestFields.o("DL"); RequestFields.o("StateCode"); RequestFields.o("DOB"); RequestFields.o("SS");
@@ -807,7 +807,7 @@ SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); SecCodes.o("NULL"); 
 FormatSettings.o("True"); FormatSettings.o("False"); FormatSettings.o("True/False"); FormatSettings.o("MMYY"); FormatSettings.o(""); FormatSettings.o("True"); FormatSettings.o("MM/dd/yyyy");
 break;
 case 108:
-SetRequest("https://connect.squareup.com/v2/customers");
+SetGatewayURL("https://connect.squareup.com/v2/customers");
 RequestFields.o("FILLER"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("cardholder_name");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");
 RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL"); RequestFields.o("NULL");

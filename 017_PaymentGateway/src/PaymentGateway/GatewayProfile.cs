@@ -51,7 +51,7 @@ internal class GatewayProfile : GatewayTransaction2
 			case 0:
 				break;
 			case 86:
-				SetRequest("https://secure.5thdl.com/Payments/Services_api.aspx");
+				SetGatewayURL("https://secure.5thdl.com/Payments/Services_api.aspx");
 				RequestFields.o("mkey");
 				RequestFields.o("NULL");
 				RequestFields.o("routing");
@@ -127,25 +127,25 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 12);
 				
 				if (!isOther)
-					SetRequest("https://secure.quickcommerce.net/gateway/transact.dll");
+					SetGatewayURL("https://secure.quickcommerce.net/gateway/transact.dll");
 				
 				else
 				{
 					isOther = (gateway != 10);
 					
 					if (!isOther)
-						SetRequest("https://secure.merchantcommerce.net/gateway/transact.dll");
+						SetGatewayURL("https://secure.merchantcommerce.net/gateway/transact.dll");
 					
 					else
 					{
 						isOther = (gateway != 11);
 						
 						if (!isOther)
-							SetRequest("https://secure.rtware.net/gateway/transact.dll");
+							SetGatewayURL("https://secure.rtware.net/gateway/transact.dll");
 						
 						else
 						{
-							SetRequest("https://secure.authorize.net/gateway/transact.dll");
+							SetGatewayURL("https://secure.authorize.net/gateway/transact.dll");
 						}
 					}
 				}
@@ -233,7 +233,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("TRUE/FALSE");
 				break;
 			case 96:
-				SetRequest("https://api.authorize.net/xml/v1/request.api");
+				SetGatewayURL("https://api.authorize.net/xml/v1/request.api");
 				RequestFields.o("name");
 				RequestFields.o("transactionKey");
 				RequestFields.o("routingNumber");
@@ -302,7 +302,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("TRUE/FALSE");
 				break;
 			case 2:
-				SetRequest("https://www.eProcessingNetwork.Com/cgi-bin/tdbe/transact.pl");
+				SetGatewayURL("https://www.eProcessingNetwork.Com/cgi-bin/tdbe/transact.pl");
 				RequestFields.o("ePNAccount");
 				RequestFields.o("Password");
 				RequestFields.o("NCNRoutingNum");
@@ -371,7 +371,7 @@ internal class GatewayProfile : GatewayTransaction2
 				break;
 			case 4:
 			case 42:
-				SetRequest("https://secure.itransact.com/cgi-bin/rc/ord.cgi");
+				SetGatewayURL("https://secure.itransact.com/cgi-bin/rc/ord.cgi");
 				RequestFields.o("vendor_id");
 				RequestFields.o("NULL");
 				RequestFields.o("aba");
@@ -461,11 +461,11 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 27);
 				
 				if (!isOther)
-					SetRequest("https://secure.fasttransact.com:1402/gw/sas/direct3.2");
+					SetGatewayURL("https://secure.fasttransact.com:1402/gw/sas/direct3.2");
 				
 				else
 				{
-					SetRequest("https://secure.netbilling.com:1402/gw/sas/direct3.2");
+					SetGatewayURL("https://secure.netbilling.com:1402/gw/sas/direct3.2");
 				}
 				RequestFields.o("account_id");
 				RequestFields.o("assent_key");
@@ -534,7 +534,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("True/False");
 				break;
 			case 6:
-				SetRequest("https://payflowpro.paypal.com");
+				SetGatewayURL("https://payflowpro.paypal.com");
 				RequestFields.o("VENDOR");
 				RequestFields.o("PWD");
 				RequestFields.o("FILLER");
@@ -605,18 +605,18 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 97);
 				
 				if (!isOther)
-					SetRequest("https://pmn.payment-gate.net/");
+					SetGatewayURL("https://pmn.payment-gate.net/");
 				
 				else
 				{
 					isOther = (gateway != 106);
 					
 					if (!isOther)
-						SetRequest("https://basyspro.payment-gate.net/");
+						SetGatewayURL("https://basyspro.payment-gate.net/");
 					
 					else
 					{
-						SetRequest("https://api.repayonline.com/");
+						SetGatewayURL("https://api.repayonline.com/");
 					}
 				}
 				RequestFields.o("UserName");
@@ -686,7 +686,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("T/F");
 				break;
 			case 7:
-				SetRequest("https://www.usaepay.com/gate.php");
+				SetGatewayURL("https://www.usaepay.com/gate.php");
 				RequestFields.o("UMkey");
 				RequestFields.o("NULL");
 				RequestFields.o("UMrouting");
@@ -754,7 +754,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("Y/N");
 				break;
 			case 8:
-				SetRequest("https://pay1.plugnpay.com/payment/pnpremote.cgi");
+				SetGatewayURL("https://pay1.plugnpay.com/payment/pnpremote.cgi");
 				RequestFields.o("publisher-name");
 				RequestFields.o("publisher-password");
 				RequestFields.o("routingnum");
@@ -821,7 +821,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("1/0");
 				break;
 			case 9:
-				SetRequest("");
+				SetGatewayURL("");
 				RequestFields.o("FILLER");
 				RequestFields.o("PIN");
 				RequestFields.o("ROUTING_NUMBER");
@@ -887,7 +887,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("1/0");
 				break;
 			case 19:
-				SetRequest("https://vault.trustcommerce.com/trans/");
+				SetGatewayURL("https://vault.trustcommerce.com/trans/");
 				RequestFields.o("custid");
 				RequestFields.o("password");
 				RequestFields.o("routing");
@@ -962,11 +962,11 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 66);
 				
 				if (!isOther)
-					SetRequest("https://www.secure-epayments.apixml.hsbc.com");
+					SetGatewayURL("https://www.secure-epayments.apixml.hsbc.com");
 				
 				else
 				{
-					SetRequest("https://xmlic.payfuse.com:443");
+					SetGatewayURL("https://xmlic.payfuse.com:443");
 				}
 				RequestFields.o("Name");
 				RequestFields.o("Password");
@@ -1039,7 +1039,7 @@ internal class GatewayProfile : GatewayTransaction2
 				break;
 			case 22:
 			case 32:
-				SetRequest("https://payflowlink.paypal.com");
+				SetGatewayURL("https://payflowlink.paypal.com");
 				RequestFields.o("LOGIN");
 				RequestFields.o("PWD");
 				RequestFields.o("FILLER");
@@ -1117,7 +1117,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 23:
-				SetRequest("https://orbital1.chasepaymentech.com/authorize");
+				SetGatewayURL("https://orbital1.chasepaymentech.com/authorize");
 				RequestFields.o("MerchantID");
 				RequestFields.o("BIN");
 				RequestFields.o("BCRtNum");
@@ -1190,7 +1190,7 @@ internal class GatewayProfile : GatewayTransaction2
 			case 33:
 			case 34:
 			case 41:
-				SetRequest("secure.linkpt.net:1129");
+				SetGatewayURL("secure.linkpt.net:1129");
 				RequestFields.o("configfile");
 				RequestFields.o("NULL");
 				RequestFields.o("routing");
@@ -1266,25 +1266,25 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 54);
 				
 				if (!isOther)
-					SetRequest("https://secure.verifi.com/gw/api/transact.php");
+					SetGatewayURL("https://secure.verifi.com/gw/api/transact.php");
 				
 				else
 				{
 					isOther = (gateway != 83);
 					
 					if (!isOther)
-						SetRequest("https://secure.payscapegateway.com/api/transact.php");
+						SetGatewayURL("https://secure.payscapegateway.com/api/transact.php");
 					
 					else
 					{
 						isOther = (gateway != 74);
 						
 						if (!isOther)
-							SetRequest("https://secure.tnbcigateway.com/api/transact.php");
+							SetGatewayURL("https://secure.tnbcigateway.com/api/transact.php");
 						
 						else
 						{
-							SetRequest("https://secure.networkmerchants.com/gw/api/transact.php");
+							SetGatewayURL("https://secure.networkmerchants.com/gw/api/transact.php");
 						}
 					}
 				}
@@ -1357,11 +1357,11 @@ internal class GatewayProfile : GatewayTransaction2
 				isOther = (gateway != 87);
 				
 				if (!isOther)
-					SetRequest("https://trans.worldpay.us/cgi-bin/ProcessXML.cgi");
+					SetGatewayURL("https://trans.worldpay.us/cgi-bin/ProcessXML.cgi");
 				
 				else
 				{
-					SetRequest("https://trans.merchantpartners.com/cgi-bin/ProcessXML.cgi");
+					SetGatewayURL("https://trans.merchantpartners.com/cgi-bin/ProcessXML.cgi");
 				}
 				RequestFields.o("acctid");
 				RequestFields.o("merchantpin");
@@ -1429,7 +1429,7 @@ internal class GatewayProfile : GatewayTransaction2
 				break;
 			case 35:
 			case 36:
-				SetRequest("https://www.paymentsgateway.net/cgi-bin/postauth.pl");
+				SetGatewayURL("https://www.paymentsgateway.net/cgi-bin/postauth.pl");
 				RequestFields.o("pg_merchant_id");
 				RequestFields.o("pg_password");
 				RequestFields.o("ecom_payment_check_trn");
@@ -1497,7 +1497,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("TRUE/FALSE");
 				break;
 			case 37:
-				SetRequest("https://ics2ws.ic3.com/commerce/1.x/transactionProcessor/");
+				SetGatewayURL("https://ics2ws.ic3.com/commerce/1.x/transactionProcessor/");
 				RequestFields.o("merchantID");
 				RequestFields.o("NULL");
 				RequestFields.o("check_bankTransitNumber");
@@ -1563,7 +1563,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 39:
-				SetRequest("https://secure.goemerchant.com/secure/gateway/xmlgateway.aspx");
+				SetGatewayURL("https://secure.goemerchant.com/secure/gateway/xmlgateway.aspx");
 				RequestFields.o("merchant");
 				RequestFields.o("password");
 				RequestFields.o("aba");
@@ -1629,7 +1629,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 40:
-				SetRequest("https://epaysecure.transfirst.com/eLink/checkPD.asp");
+				SetGatewayURL("https://epaysecure.transfirst.com/eLink/checkPD.asp");
 				RequestFields.o("ePayAccountNum");
 				RequestFields.o("Password");
 				RequestFields.o("RoutingNumber");
@@ -1701,7 +1701,7 @@ internal class GatewayProfile : GatewayTransaction2
 			case 15:
 			case 30:
 			case 44:
-				SetRequest("https://webservices.primerchants.com");
+				SetGatewayURL("https://webservices.primerchants.com");
 				RequestFields.o("MerchantID");
 				RequestFields.o("RegKey");
 				RequestFields.o("TransRoute");
@@ -1768,7 +1768,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("Y/N");
 				break;
 			case 50:
-				SetRequest("https://gateway.sagepayments.net/cgi-bin/eftvirtualcheck.dll?transaction");
+				SetGatewayURL("https://gateway.sagepayments.net/cgi-bin/eftvirtualcheck.dll?transaction");
 				RequestFields.o("M_id");
 				RequestFields.o("M_key");
 				RequestFields.o("C_rte");
@@ -1834,7 +1834,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("1/0");
 				break;
 			case 61:
-				SetRequest("https://merchantaccount.quickbooks.com/j/AppGateway");
+				SetGatewayURL("https://merchantaccount.quickbooks.com/j/AppGateway");
 				RequestFields.o("ApplicationLogin");
 				RequestFields.o("ConnectionTicket");
 				RequestFields.o("RoutingNumber");
@@ -1902,7 +1902,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 113:
-				SetRequest("https://api.intuit.com");
+				SetGatewayURL("https://api.intuit.com");
 				RequestFields.o("FILLER");
 				RequestFields.o("NULL");
 				RequestFields.o("routingNumber");
@@ -1971,7 +1971,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 62:
-				SetRequest("http://www.transmodus.net/jcx/soa1/services/ACHWebService");
+				SetGatewayURL("http://www.transmodus.net/jcx/soa1/services/ACHWebService");
 				RequestFields.o("login");
 				RequestFields.o("password");
 				RequestFields.o("route");
@@ -2055,7 +2055,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 116:
-				SetRequest("https://posgateway.secureexchange.net/Hps.Exchange.PosGateway/PosGatewayService.asmx");
+				SetGatewayURL("https://posgateway.secureexchange.net/Hps.Exchange.PosGateway/PosGatewayService.asmx");
 				RequestFields.o("UserName");
 				RequestFields.o("Password");
 				RequestFields.o("RoutingNumber");
@@ -2123,7 +2123,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("Y/N");
 				break;
 			case 63:
-				SetRequest("https://payments.litle.com/vap/communicator/online");
+				SetGatewayURL("https://payments.litle.com/vap/communicator/online");
 				RequestFields.o("user");
 				RequestFields.o("password");
 				RequestFields.o("routingNum");
@@ -2193,7 +2193,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 64:
-				SetRequest("https://secure.braintreepaymentgateway.com/api/transact.php");
+				SetGatewayURL("https://secure.braintreepaymentgateway.com/api/transact.php");
 				RequestFields.o("username");
 				RequestFields.o("password");
 				RequestFields.o("checkaba");
@@ -2262,7 +2262,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("T/F");
 				break;
 			case 65:
-				SetRequest("https://gateway17.jetpay.com/jetpay");
+				SetGatewayURL("https://gateway17.jetpay.com/jetpay");
 				RequestFields.o("TerminalID");
 				RequestFields.o("Password");
 				RequestFields.o("ABA");
@@ -2328,7 +2328,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 45:
-				SetRequest("https://gateway.securenet.com/api/Gateway.svc/wsHttp");
+				SetGatewayURL("https://gateway.securenet.com/api/Gateway.svc/wsHttp");
 				RequestFields.o("SECURENETID");
 				RequestFields.o("SECUREKEY");
 				RequestFields.o("ABACODE");
@@ -2396,7 +2396,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 67:
-				SetRequest("https://secure.bluepay.com/interfaces/bp20post");
+				SetGatewayURL("https://secure.bluepay.com/interfaces/bp20post");
 				RequestFields.o("ACCOUNT_ID");
 				RequestFields.o("SECRET_KEY");
 				RequestFields.o("FILLER");
@@ -2466,7 +2466,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("1/0");
 				break;
 			case 104:
-				SetRequest("https://ws.bluesnap.com/services/2/alt-transactions");
+				SetGatewayURL("https://ws.bluesnap.com/services/2/alt-transactions");
 				RequestFields.o("FILLER");
 				RequestFields.o("FILLER");
 				RequestFields.o("routingNumber");
@@ -2536,7 +2536,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 68:
-				SetRequest("https://pal-live.adyen.com/pal/servlet/soap/Payment");
+				SetGatewayURL("https://pal-live.adyen.com/pal/servlet/soap/Payment");
 				RequestFields.o("FILLER");
 				RequestFields.o("FILLER");
 				RequestFields.o("bankLocationId");
@@ -2609,7 +2609,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 70:
-				SetRequest("https://paytrace.com/api/default.pay");
+				SetGatewayURL("https://paytrace.com/api/default.pay");
 				RequestFields.o("UN");
 				RequestFields.o("PSWD");
 				RequestFields.o("TR");
@@ -2705,7 +2705,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("Y/N");
 				break;
 			case 73:
-				SetRequest("https://secure.gotobilling.com/os/system/gateway/transact.php");
+				SetGatewayURL("https://secure.gotobilling.com/os/system/gateway/transact.php");
 				RequestFields.o("merchant_id");
 				RequestFields.o("merchant_pin");
 				RequestFields.o("x_ach_route");
@@ -2774,7 +2774,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 75:
-				SetRequest("https://webservices.optimalpayments.com/directdebitWS/DirectDebitServlet/v1");
+				SetGatewayURL("https://webservices.optimalpayments.com/directdebitWS/DirectDebitServlet/v1");
 				RequestFields.o("storeID");
 				RequestFields.o("storePwd");
 				RequestFields.o("routingNum");
@@ -2840,7 +2840,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("NULL");
 				break;
 			case 78:
-				SetRequest("https://api.achfederal.com/webservice/v2/gateway.asmx");
+				SetGatewayURL("https://api.achfederal.com/webservice/v2/gateway.asmx");
 				RequestFields.o("nachaid");
 				RequestFields.o("token");
 				RequestFields.o("routingnumber");
@@ -2907,7 +2907,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("True/False");
 				break;
 			case 82:
-				SetRequest("https://secure.payconex.net/api/qsapi/3.8");
+				SetGatewayURL("https://secure.payconex.net/api/qsapi/3.8");
 				RequestFields.o("account_id");
 				RequestFields.o("api_accesskey");
 				RequestFields.o("bank_routing_number");
@@ -2973,7 +2973,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("1/0");
 				break;
 			case 84:
-				SetRequest("https://paydirectapi.link2gov.com/ProcessTransactionEcheck");
+				SetGatewayURL("https://paydirectapi.link2gov.com/ProcessTransactionEcheck");
 				RequestFields.o("L2GMerchantCode");
 				RequestFields.o("Password");
 				RequestFields.o("RoutingNumber");
@@ -3028,7 +3028,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("True/False");
 				break;
 			case 90:
-				SetRequest("https://api.thepayplace.com/epay/epaywebservice.asmx");
+				SetGatewayURL("https://api.thepayplace.com/epay/epaywebservice.asmx");
 				RequestFields.o("ApplicationID");
 				RequestFields.o("SecurityKey");
 				RequestFields.o("BankRoutingNumber");

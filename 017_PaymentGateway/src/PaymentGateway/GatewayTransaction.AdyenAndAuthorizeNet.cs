@@ -70,7 +70,7 @@ namespace PaymentGateway
 				SetParameter("noCodeOnCard", "false");
 			}
 			TextBuffer url = new TextBuffer();
-			url.Set(GetRequest());
+			url.Set(GetGatewayURL());
 			if (url.EndsWith("gateway.asmx"))
 			{
 				url.Append("/");
@@ -79,7 +79,7 @@ namespace PaymentGateway
 			{
 				url.Append(Retries.Get(TransactionType()));
 			}
-			SetRequest(url.GetText());
+			SetGatewayURL(url.GetText());
 			SubmitRequestOrRetry();
 			TextBuffer body = new TextBuffer();
 			body.Set(response.GetPayload());
@@ -235,8 +235,8 @@ namespace PaymentGateway
 			request.Append("</soap:Envelope>\r\n");
 			SetContentType("application/soap+xml");
 			SetPostData(request.GetBytes());
-			SetUser(GetResponseBody());
-			SetPassword(base.GetHeaders());
+			SetUser(GetMerchantLogin());
+			SetPassword(base.GetMerchantPassword());
 			try
 			{
 				SubmitRequestWithSplit();
@@ -322,13 +322,13 @@ namespace PaymentGateway
 			{
 				TextBuffer originalUrl = new TextBuffer();
 				TextBuffer queryUrl = new TextBuffer();
-				originalUrl.Set(GetRequest());
-				queryUrl.Set(GetRequest());
+				originalUrl.Set(GetGatewayURL());
+				queryUrl.Set(GetGatewayURL());
 				queryUrl.Replace("transact.php", "query.php");
-				SetRequest(queryUrl.GetText());
+				SetGatewayURL(queryUrl.GetText());
 				SetParameter("report_type", "customer_vault");
-				SetParameter("username", GetResponseBody());
-				SetParameter("password", base.GetHeaders());
+				SetParameter("username", GetMerchantLogin());
+				SetParameter("password", base.GetMerchantPassword());
 				if (GetLength(billingInfo.GetCustomerId()) > 0)
 				{
 					SetParameter("customer_vault_id", billingInfo.GetCustomerId());
@@ -339,12 +339,12 @@ namespace PaymentGateway
 				}
 				catch (GatewayException)
 				{
-					if (originalUrl.Length() > 0) SetRequest(originalUrl.GetText());
+					if (originalUrl.Length() > 0) SetGatewayURL(originalUrl.GetText());
 					throw;
 				}
 				if (originalUrl.Length() > 0)
 				{
-					SetRequest(originalUrl.GetText());
+					SetGatewayURL(originalUrl.GetText());
 				}
 				AddSeparatedField(response.GetPayload());
 				LoadCustomerVaultResponse();
@@ -354,8 +354,8 @@ namespace PaymentGateway
 				if (apsRequestType == 3)
 				{
 					SetParameter("customer_vault", "delete_customer");
-					SetParameter("username", GetResponseBody());
-					SetParameter("password", base.GetHeaders());
+					SetParameter("username", GetMerchantLogin());
+					SetParameter("password", base.GetMerchantPassword());
 					if (GetLength(billingInfo.GetCustomerId()) > 0)
 					{
 						SetParameter("customer_vault_id", billingInfo.GetCustomerId());
@@ -371,8 +371,8 @@ namespace PaymentGateway
 					else
 					{
 						SetParameter("customer_vault", "update_customer");
-						SetParameter("username", GetResponseBody());
-						SetParameter("password", base.GetHeaders());
+						SetParameter("username", GetMerchantLogin());
+						SetParameter("password", base.GetMerchantPassword());
 						if (GetLength(cardInfo.GetNumber()) > 0 && GetLength(cardInfo.GetCvv()) > 0 && cardInfo.GetExpMonth() != -1 && cardInfo.GetExpYear() != -1)
 						{
 							SetParameter("ccnumber", cardInfo.GetNumber());
@@ -515,7 +515,7 @@ namespace PaymentGateway
 		protected internal int BuildAuthorizeNetForm()
 		{
 			TextBuffer url = new TextBuffer();
-			url.Set(GetRequest());
+			url.Set(GetGatewayURL());
 			if (TransactionType() == 5)
 			{
 				SetTransactionAmount("");
@@ -577,7 +577,7 @@ namespace PaymentGateway
 			{
 				TokenResolver hash = new TokenResolver();
 				hash.Set(base.GetHashSecret());
-				hash.Append(GetResponseBody());
+				hash.Append(GetMerchantLogin());
 				hash.Append(response.GetSignature());
 				hash.Append(GetCurrencyExponent());
 				hash.GetLocalValue();

@@ -948,10 +948,10 @@ namespace PaymentGateway
 			Su("application/json");
 			Ak("application/json");
 
-			Sy(GetResponseBody());
-			Sx(base.GetHeaders());
+			Sy(GetMerchantLogin());
+			Sx(base.GetMerchantPassword());
 
-			SetRequest(url.K());
+			SetGatewayURL(url.K());
 
 			// Capture (2), void (5) and refund (3) use PUT. All other calls keep the default
 			// method.

@@ -157,7 +157,7 @@ namespace PaymentGateway
 
 
             // Setup URL
-            authUrl.Assign(GetRequest());
+            authUrl.Assign(GetGatewayURL());
             apiParams.BeginObject();
 
             if (!authUrl.EndsWith("/"))
@@ -319,7 +319,7 @@ namespace PaymentGateway
             //httpTransmission setup
             apiParams.EndObject();	
             SetHttpMethod("PUT");			// Set method to PUT
-            SetRequest(authUrl.GetText());				// SetURL
+            SetGatewayURL(authUrl.GetText());				// SetURL
             SetContentType("application/json");
             SetAuthMode(0);
             SetUser(GetFieldValue(0));
@@ -747,9 +747,9 @@ namespace PaymentGateway
             soapRequest.Append("  <soap:Header>\n");
             soapRequest.Append("    <wsse:Security mustUnderstand=\"1\" xmlns:wsse=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">\n");
             soapRequest.Append("");
-            base.Encoder.AppendElement(soapRequest, "wsse:Username", GetResponseBody());
+            base.Encoder.AppendElement(soapRequest, "wsse:Username", GetMerchantLogin());
             soapRequest.Append("        <wsse:Password Type=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText\">");
-            soapRequest.Append(base.GetHeaders());
+            soapRequest.Append(base.GetMerchantPassword());
             soapRequest.Append("</wsse:Password>\n");
             soapRequest.Append("      </wsse:UsernameToken>\n");
             soapRequest.Append("    </wsse:Security>\n");

@@ -398,7 +398,7 @@ namespace PaymentGateway
 			}
 
 			AE.a();
-			AE.P(GetRequest());
+			AE.P(GetGatewayURL());
 			// The endpoint script is appended only when the configured URL ends in a directory or
 			// a known script name. A URL ending in anything else is used unchanged.
 			if (AE.Vm("/") || AE.Vm("prod") || AE.Vm("test") || AE.Vm("orderdirect.asp") || AE.Vm("maintenancedirect.asp"))
@@ -416,7 +416,7 @@ namespace PaymentGateway
 			}
 
 			Retries.d(TransactionType(), AG.K());
-			SetRequest(AE.K());
+			SetGatewayURL(AE.K());
 			SubmitRequestOrRetry();
 			XmlResponseReader CB2 = new XmlResponseReader(null, new object());
 			try
@@ -596,7 +596,7 @@ namespace PaymentGateway
 
 			// The default URL is chosen only when the request URL matches the stored default. A
 			// custom URL is kept as set.
-			if (o(GetRequest(), Options.K()) == 0)
+			if (o(GetGatewayURL(), Options.K()) == 0)
 			{
 				TextBuffer AG = new TextBuffer();
 				AG.P("https://www.eway.com.au/gateway");
@@ -617,7 +617,7 @@ namespace PaymentGateway
 				else
 					AG.h("/xmlpayment.asp");
 
-				SetRequest(AG.K());
+				SetGatewayURL(AG.K());
 			}
 			SD(AE.i());
 			SubmitRequestWithSplit();
@@ -644,7 +644,7 @@ namespace PaymentGateway
 			AE = new TextBuffer();
 			GatewayTransaction2.AppendUnixTime(AE);
 			AG = new OutputWriter();
-			AG.G(GetRequest());
+			AG.G(GetGatewayURL());
 			// A trailing slash is ensured so the method name is appended as a path segment.
 			if (!(AG.i("/")))
 				AG.G("/");
@@ -718,7 +718,7 @@ namespace PaymentGateway
 			ComputeHmacSha1(AJ.K(), ScratchBuffer);
 			S("hash", ScratchBuffer.K());
 
-			SetRequest(AG.K());
+			SetGatewayURL(AG.K());
 			SubmitRequestOrRetry();
 			AddJsonField(response.GetPayload());
 			// The reply is verified only when a response object exists. The hash is recomputed
@@ -863,7 +863,7 @@ namespace PaymentGateway
 				}
 				AE.h("</AuthorizeRequest>");
 			}
-			AG.P(GetRequest());
+			AG.P(GetGatewayURL());
 			// The operation name is appended only to the base service URL. A fully specified URL
 			// is left as is.
 			if (AG.Vm("PGServiceXML") || AG.Vm("PGServiceXML/"))
@@ -874,7 +874,7 @@ namespace PaymentGateway
 					AG.h("TransactionModification");
 				else
 					AG.h("Authorize");
-				SetRequest(AG.K());
+				SetGatewayURL(AG.K());
 			}
 			Su("application/xml");
 			SD(AE.i());

@@ -160,7 +160,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Encoder.B(sessionData, "ResultCode", response.GetCustomerCode(), true);
     Encoder.B(sessionData, "ResultMessage", response.GetStatus(), true);
     Encoder.B(sessionData, "CreditCardTransId", response.GetSignature(), true);
-    Encoder.B(sessionData, "MerchantAccountNumber", GetResponseBody(), true);
+    Encoder.B(sessionData, "MerchantAccountNumber", GetMerchantLogin(), true);
     Encoder.B(sessionData, "AuthorizationCode", response.GetSourceSystem(), true);
     Encoder.B(sessionData, "AVSStreet", AVSStreet.K(), true);
     Encoder.B(sessionData, "AVSZip", AVSZip.K(), true);
@@ -311,9 +311,9 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     if (shippingInfo == null) shippingInfo = new Subscription();        
     switch (FieldID) {
       case 0:
-        return GetResponseBody();
+        return GetMerchantLogin();
       case 1:
-        return base.GetHeaders();        
+        return base.GetMerchantPassword();        
       case 2:
         // Month and year use -1 for unset and are zero-padded to two digits, e.g. 3 becomes "03".
         // They are empty when the card check v() fails.
@@ -746,7 +746,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   private int SubmitRequest() {
     int ret_code = 0;
     try {
-      Sw(GetRequest());
+      Sw(GetGatewayURL());
       SO(1);
     }
     catch (GatewayException e) {
@@ -764,7 +764,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       if (RawRequestData.o() > 0) {
         SD(RawRequestData.i());
       }
-      Sw(GetRequest());
+      Sw(GetGatewayURL());
       SO(2);
     }
     catch (GatewayException e) {
@@ -781,7 +781,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       if (RawRequestData.o() > 0) {
         SubmitRequestWithSplit();
       } else {
-        Sw(GetRequest());
+        Sw(GetGatewayURL());
         ((GatewayBase)this).C();
       }
     }
@@ -898,7 +898,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Ac(LP());   
     C(0);
     AF(Saved.K());
-    SavedResp.P(GetRequest());
+    SavedResp.P(GetGatewayURL());
     try {
       switch (base.GetGatewayId()) {
       case 18:
@@ -1245,7 +1245,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       // Undo every per-call change before rethrowing. The saved request, the value behind G, the
       // value behind N and the value set through T are put back, and a force's auth code is
       // cleared. Without this, a failed call would leave its inputs set for the next transaction.
-      SetRequest(SavedResp.K());
+      SetGatewayURL(SavedResp.K());
       G(Resp.K());    
       N(GI.K());
       T("");
@@ -1254,7 +1254,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     }
     // This mirrors the catch block: a successful call also restores the saved state, so the
     // per-call values never outlive one ExecuteTransaction.
-    SetRequest(SavedResp.K());
+    SetGatewayURL(SavedResp.K());
     G(Resp.K());    
     N(GI.K());
     T("");

@@ -182,7 +182,7 @@ namespace PaymentGateway {
 		pos = 0;
 		upos = 0;
 
-		tst.P(GetRequest());
+		tst.P(GetGatewayURL());
 
 		pos = tst.Vy("://");	//point past protocol delimiter
 		pos = pos < 0 ? 0 : pos + 3;
@@ -488,7 +488,7 @@ namespace PaymentGateway {
 		timestamp.h(dateParts.G(5));
 		timestamp.h("Z");
 
-		pathBuffer.P(this.GetRequest());
+		pathBuffer.P(this.GetGatewayURL());
 		if (pathBuffer.Vy(".com") > 0) {
 			pathBuffer.R(pathBuffer.Vy(".com") + 4);
 		}

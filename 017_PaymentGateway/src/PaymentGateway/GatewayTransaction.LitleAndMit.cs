@@ -679,7 +679,7 @@ namespace PaymentGateway {
       } else {
         url.VU(body.K());
       }
-      SetRequest(url.K());
+      SetGatewayURL(url.K());
 
       SubmitRequestWithSplit();
 

@@ -2,9 +2,9 @@ namespace PaymentGateway {
   // GatewayTransaction2's members under the names the transaction engines call them.
   internal partial class GatewayTransaction2 {
     /// <summary>The gateway URL.</summary>
-    public string K() { return GetRequest(); }
+    public string K() { return GetGatewayURL(); }
     /// <summary>The merchant login.</summary>
-    public string i() { return GetResponseBody(); }
+    public string i() { return GetMerchantLogin(); }
     public int BB(string value) { return SetCurrencyCode(value); }
     /// <summary>CardToken (a stored card reference the gateways send instead of the number) and CardLast4Digits.</summary>
     public string m() { return GetReference(); }
@@ -12,7 +12,7 @@ namespace PaymentGateway {
     public int q(string value) { return SetReference(value); }
     public string o() { return GetVersion(); }
     public int Bt(string value) { return SetVersion(value); }
-    public int u(string value) { return SetRequest(value); }
+    public int u(string value) { return SetGatewayURL(value); }
     public int BX(string value) { return SetCurrencyExponent(value); }
   }
 

@@ -286,7 +286,7 @@ namespace PaymentGateway {
 							base.Encoder.E(xml, tn.G(j), to.G(j));
 						}
 
-						base.Encoder.E(xml, GetLevel3FieldName(8), this.o(base.GetHeaders(), "000001") == 0 ? GetLevel3FieldValue(n,8) : "");
+						base.Encoder.E(xml, GetLevel3FieldName(8), this.o(base.GetMerchantPassword(), "000001") == 0 ? GetLevel3FieldValue(n,8) : "");
 						xml.h("</PC3LineItem>");
 					}
 
@@ -326,7 +326,7 @@ namespace PaymentGateway {
 			this.S("MerchantAmount", Hr());
 			TextBuffer url;
 			url = new TextBuffer();
-			url.P(this.GetRequest());
+			url.P(this.GetGatewayURL());
 			tbool = !url.Vm(".com");
 			if (!tbool) url.h("/");
 			tbool = !url.Vm("/");
@@ -349,7 +349,7 @@ namespace PaymentGateway {
 			}
 
 			TextBuffer result = new TextBuffer();
-			SetRequest(url.K());
+			SetGatewayURL(url.K());
 			SubmitRequestOrRetry();
 			result.P(response.GetPayload());
 			base.Encoder.u(result);
@@ -591,7 +591,7 @@ namespace PaymentGateway {
 			
 			tbool = (RequestKeys.C("USER") >= 0);
 			if (!tbool) {
-				this.S("USER", GetResponseBody());
+				this.S("USER", GetMerchantLogin());
 			}
 			OutputWriter req = new OutputWriter();
 			FormDataPart part;

@@ -218,7 +218,7 @@ protected internal int SendKeyedFieldsRequest() {
 
         ae = new TextBuffer();
         ae.h( "<REQUEST KEY=\"");
-        ae.h( GetResponseBody());
+        ae.h( GetMerchantLogin());
         ae.h( "\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n");
         ae.h( "<TRANSACTION>\r\n");
         ae.h( "<FIELDS>\r\n");
@@ -451,7 +451,7 @@ protected internal int SendJsonRequest() {
         ae = new TextBuffer();
         ag = new TextBuffer();
 
-        ag.P( GetRequest());
+        ag.P( GetGatewayURL());
 
         if ( !ag.Vm( "/"))  ag.h( "/");
 
@@ -525,11 +525,11 @@ protected internal int SendJsonRequest() {
 
         SD(ae.i());
 
-        Sy(GetResponseBody());
+        Sy(GetMerchantLogin());
 
-        Sx(base.GetHeaders());
+        Sx(base.GetMerchantPassword());
 
-        SetRequest(ag.K());
+        SetGatewayURL(ag.K());
 
         SubmitRequestWithSplit();
 
@@ -564,7 +564,7 @@ protected internal int SendRepayRequest() {
         XmlResponseReader au ;
 
         ae = new TextBuffer();
-        ae.P( GetRequest());
+        ae.P( GetGatewayURL());
 
         ag = new TextBuffer();
         aj = new TextBuffer();
@@ -770,7 +770,7 @@ protected internal int SendRepayRequest() {
 
         this.S("ExtData", ag.K());
 
-        SetRequest(ae.K());
+        SetGatewayURL(ae.K());
 
         SubmitRequestOrRetry();
 
@@ -891,7 +891,7 @@ protected internal int SendPriorityPaymentRequest() {
         }
 
         ag = new TextBuffer();
-        ag.P(this.GetRequest());
+        ag.P(this.GetGatewayURL());
 
         if ( this.GetCurrencyCode() )
         {
@@ -1007,7 +1007,7 @@ protected internal int SendPriorityPaymentRequest() {
         Sz(0);
         Sy(GetFieldValue(0));
         Sx(GetFieldValue(1));
-        SetRequest(ag.K());
+        SetGatewayURL(ag.K());
 
         if ( TransactionType() == 3  || TransactionType() == 5  )
         {

@@ -405,7 +405,7 @@ namespace PaymentGateway
 					data.P("https://" + (GetCurrencyCode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
 					ApiRequest http = new ApiRequest(null, this);
 					http.Sy(i());
-					http.Sx(base.GetHeaders());
+					http.Sx(base.GetMerchantPassword());
 					http.pn(data.K());
 					// The result is the Location header of the response with the request URL
 					// stripped out. What remains is the part that follows the base URL.

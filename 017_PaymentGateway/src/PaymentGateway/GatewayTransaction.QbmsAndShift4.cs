@@ -311,7 +311,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     JsonWriter json = new JsonWriter(null, this);
     
     TextBuffer path = new TextBuffer();
-    path.P(this.GetRequest());
+    path.P(this.GetGatewayURL());
     if(!path.Vm("/")) path.h("/");
     
     TextBuffer reqID = new TextBuffer();
@@ -384,7 +384,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     }
     
     this.SD(ByteTransform.ad(json.P()));
-    this.SetRequest(path.K());
+    this.SetGatewayURL(path.K());
     
     try{this.SubmitRequestWithSplit();}catch(GatewayException){}
     
@@ -547,9 +547,9 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     CopyFieldsFromRequest(false);
     TextBuffer tempPath1 = new TextBuffer();
     TextBuffer tempPath2 = new TextBuffer();
-    tempPath2.P(this.GetRequest());
+    tempPath2.P(this.GetGatewayURL());
     if (tempPath2.Vm("/")) tempPath2.VP(tempPath2.o() - 1);
-    tempPath1.P(this.GetRequest());
+    tempPath1.P(this.GetGatewayURL());
     tempPath1.q();
     if (tempPath1.Vm("simulator"))
     {
@@ -626,7 +626,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       }
     }
    
-    this.SetRequest(tempPath2.K());
+    this.SetGatewayURL(tempPath2.K());
 
     if (((StringHelper)this).N(this.LL()) > 0)
     {
@@ -701,12 +701,12 @@ internal partial class GatewayTransaction :  GatewayConfigurator
   protected internal int BuildRestTokenRequest() {
     int ret = 0;
     TextBuffer tempPath1 = new TextBuffer();
-    tempPath1.P(this.GetRequest());
+    tempPath1.P(this.GetGatewayURL());
     if(!tempPath1.Vm("/")) tempPath1.h("/");
     
     TextBuffer xg = new TextBuffer();
     xg.h("CompanyName: ");
-    xg.h(this.GetResponseBody());
+    xg.h(this.GetMerchantLogin());
     xg.h("\r\nInterfaceName: ");
     xg.h(this.OE());
     xg.h("\r\nInterfaceVersion: ");
@@ -714,7 +714,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     if (accessMode != 1)
     {
       xg.h("\r\nAccessToken: ");
-      xg.h(base.GetHeaders());
+      xg.h(base.GetMerchantPassword());
     }
     if (TransactionType() == 5) {
        xg.h("\r\nInvoice: ");
@@ -818,7 +818,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     }
     this.SD(ByteTransform.ad(json.P()));
     this.Ac(xg.K());
-    this.SetRequest(tempPath1.K());
+    this.SetGatewayURL(tempPath1.K());
 
     // Check for exceptions BEFORE evaluating the result.
     try {this.SubmitRequestWithSplit();} catch(GatewayException) {}
@@ -841,7 +841,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       
       if (this.accessMode == 1)
       {
-        this.SetHeaders(this.GetPropertySafe("result/[1]/credential/accessToken"));
+        this.SetMerchantPassword(this.GetPropertySafe("result/[1]/credential/accessToken"));
       }
     }
     else

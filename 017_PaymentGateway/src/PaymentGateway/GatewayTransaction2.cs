@@ -11,17 +11,17 @@ protected internal int GatewayId;
 public int GetGatewayId() {
  return this.GatewayId;
 }
-private TextBuffer request = new TextBuffer();
-public string GetRequest() {
- return this.request.K();
+private TextBuffer gatewayUrl = new TextBuffer();
+public string GetGatewayURL() {
+ return this.gatewayUrl.K();
 }
-private TextBuffer responseBody = new TextBuffer();
-public string GetResponseBody() {
- return this.responseBody.K();
+private TextBuffer merchantLogin = new TextBuffer();
+public string GetMerchantLogin() {
+ return this.merchantLogin.K();
 }
-private TextBuffer headers = new TextBuffer();
-public string GetHeaders() {
- return this.headers.K();
+private TextBuffer merchantPassword = new TextBuffer();
+public string GetMerchantPassword() {
+ return this.merchantPassword.K();
 }
 protected internal StringList RequestKeys = new StringList();
 public int GetRequestKeyCount() {
@@ -164,14 +164,14 @@ this.GatewayId = val;
 return 0;
   }
 }
-public int SetRequest(string val) {
- return this.request.P(val);
+public int SetGatewayURL(string val) {
+ return this.gatewayUrl.P(val);
 }
-public int SetResponseBody(string val) {
- return this.responseBody.P(val);
+public int SetMerchantLogin(string val) {
+ return this.merchantLogin.P(val);
 }
-public int SetHeaders(string val) {
- return this.headers.P(val);
+public int SetMerchantPassword(string val) {
+ return this.merchantPassword.P(val);
 }
 public int SetRespDelimiters(string val) {
  return this.respDelimiters.P(val);

@@ -171,7 +171,7 @@ namespace PaymentGateway {
 			if (GeneralTransactionType() == 2 && SquareRequestType() == 1 && ((StringHelper) this).N(Locale()) == 0) // Card / delete, SquareCustomerCardId
 				throw new GatewayException(511, "The SquareCustomerCardId configuration setting is required to delete a Square customer card.");
 
-			nonceValue.P(this.GetRequest());
+			nonceValue.P(this.GetGatewayURL());
 			if (GeneralTransactionType() != 0 || SquareRequestType() == 1)
 			{
 				nonceValue.o('/');
@@ -275,7 +275,7 @@ namespace PaymentGateway {
 
 			Ak("application/json");
 
-			SetRequest(nonceValue.K());
+			SetGatewayURL(nonceValue.K());
 
 			if (GeneralTransactionType() == 2)
 				AT("DELETE");
@@ -325,7 +325,7 @@ namespace PaymentGateway {
 			XmlResponseReader x;
 			TextBuffer nodeValue;
 
-			origURL.P(this.GetRequest());
+			origURL.P(this.GetGatewayURL());
 			origURL.m();
 
 			if (GeneralTransactionType() == 3) // For SyncSquareBankAccounts.Bulk, the previous URL was the bank account search querystring
@@ -391,7 +391,7 @@ namespace PaymentGateway {
 				origURL.h(base.ActionNames.G(GeneralTransactionType()));
 			}
 
-			SetRequest(origURL.K());
+			SetGatewayURL(origURL.K());
 
 			ExecuteWithFallback();
 
@@ -628,7 +628,7 @@ namespace PaymentGateway {
 		{
 			int returnValue = 0;
 			((GatewayConfigurator)this).ResolveValue(pos, true);
-			this.SetRequest(Options.K());
+			this.SetGatewayURL(Options.K());
 
 			if (this.o(((GatewayConfigurator)this).Pointers.G(4), "NULL") != 0)
 				this.SetCurrencyCode(((GatewayConfigurator)this).Pointers.G(4));

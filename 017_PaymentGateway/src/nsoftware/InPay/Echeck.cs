@@ -58,13 +58,13 @@ namespace nsoftware.InPay{
 				obj.T("");
 				obj.L("");
 				obj.SetGatewayId(0);
-				obj.SetRequest("");
+				obj.SetGatewayURL("");
 				obj.SetHeaders("");
 				obj.o("");
 				obj.v("");
 				obj.h("");
-				((GatewayTransaction2)obj).SetResponseBody("");
-				((GatewayTransaction2)obj).SetHeaders("");
+				((GatewayTransaction2)obj).SetMerchantLogin("");
+				((GatewayTransaction2)obj).SetMerchantPassword("");
 				obj.S(0);
 				obj.SetSsn("");
 				obj.B(false);
@@ -448,14 +448,14 @@ namespace nsoftware.InPay{
         public String GatewayURL {
             get {
                 try {
-                    return ((GatewayTransaction2)obj).GetRequest();
+                    return ((GatewayTransaction2)obj).GetGatewayURL();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    obj.SetRequest(value);
+                    obj.SetGatewayURL(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -558,14 +558,14 @@ namespace nsoftware.InPay{
         public String MerchantLogin {
             get {
                 try {
-                    return obj.GetResponseBody();
+                    return obj.GetMerchantLogin();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    ((GatewayTransaction2)obj).SetResponseBody(value);
+                    ((GatewayTransaction2)obj).SetMerchantLogin(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -580,14 +580,14 @@ namespace nsoftware.InPay{
         public String MerchantPassword {
             get {
                 try {
-                    return obj.GetHeaders();
+                    return obj.GetMerchantPassword();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    ((GatewayTransaction2)obj).SetHeaders(value);
+                    ((GatewayTransaction2)obj).SetMerchantPassword(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }

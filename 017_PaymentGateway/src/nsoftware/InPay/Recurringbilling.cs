@@ -73,10 +73,10 @@ namespace nsoftware.InPay {
 // mode off and a 30 second timeout.
 obj.J(0);
       obj.SetGatewayId(0);
-      obj.SetRequest("");
+      obj.SetGatewayURL("");
       obj.SetReference("");
-      ((GatewayTransaction2)obj).SetResponseBody("");
-      obj.SetHeaders("");
+      ((GatewayTransaction2)obj).SetMerchantLogin("");
+      obj.SetMerchantPassword("");
       obj.SetMerchantId("");
       obj.SetPassword("");
       obj.C(false);
@@ -550,14 +550,14 @@ obj.J(0);
     public string GatewayURL {
       get {
         try {
-          return obj.GetRequest();
+          return obj.GetGatewayURL();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          obj.SetRequest(value);
+          obj.SetGatewayURL(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -598,14 +598,14 @@ obj.J(0);
     public string MerchantLogin {
       get {
         try {
-          return obj.GetResponseBody();
+          return obj.GetMerchantLogin();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          ((GatewayTransaction2)obj).SetResponseBody(value);
+          ((GatewayTransaction2)obj).SetMerchantLogin(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -622,14 +622,14 @@ obj.J(0);
     public string MerchantPassword {
       get {
         try {
-          return obj.GetHeaders();
+          return obj.GetMerchantPassword();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          obj.SetHeaders(value);
+          obj.SetMerchantPassword(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }

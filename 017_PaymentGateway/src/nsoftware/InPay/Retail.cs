@@ -49,12 +49,12 @@ namespace nsoftware.InPay {
 				// false and a Timeout of 30.
 				obj.FindRequestValue("");
 				obj.SetGatewayId(0);
-				obj.SetRequest("");
+				obj.SetGatewayURL("");
 				obj.SetInvoiceNumber("");
 				obj.SetLevel2Aggregate("");
 				obj.SetLevel3Aggregate("");
-				obj.SetResponseBody("");
-				obj.SetHeaders("");
+				obj.SetMerchantLogin("");
+				obj.SetMerchantPassword("");
 				obj.SetTestMode(false);
 				obj.SetTimeout(30);
 				obj.SetTransactionAmount("");
@@ -448,8 +448,8 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public string GatewayURL {
-			get { try { return obj.GetRequest();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetRequest(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetGatewayURL();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetGatewayURL(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category><label>Invoice Number</label>
@@ -496,8 +496,8 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		[DefaultValue("")]
 		public string MerchantLogin {
-			get { try { return obj.GetResponseBody();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetResponseBody(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetMerchantLogin();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetMerchantLogin(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category><label>Merchant Password</label>
@@ -508,8 +508,8 @@ namespace nsoftware.InPay {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Merchant's Gateway password.")]
 		public string MerchantPassword {
-			get { try { return ((GatewayTransaction2) obj).GetHeaders();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetHeaders(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return ((GatewayTransaction2) obj).GetMerchantPassword();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetMerchantPassword(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category>
