@@ -129,7 +129,7 @@ namespace PaymentGateway
 			if (type == 0 || type == 1)
 			{
 				request.Append("    <ns1:paymentRequest>\r\n");
-				if (GetLength(GetCurrencyExponent()) > 0)
+				if (GetLength(GetTransactionAmount()) > 0)
 				{
 					request.Append("      <amount xmlns=\"http://payment.services.adyen.com\">\r\n");
 					AppendXmlElement2(request, GetFieldName(37), GetFieldValue(37), commonNamespace.GetText());
@@ -212,7 +212,7 @@ namespace PaymentGateway
 				}
 				request.Append("<ns1:modificationRequest>\r\n");
 				AppendXmlElement2(request, "merchantAccount", GetTerminalId(), paymentNamespace.GetText());
-				if (GetLength(GetCurrencyExponent()) > 0)
+				if (GetLength(GetTransactionAmount()) > 0)
 				{
 					request.Append("<modificationAmount xmlns=\"");
 					request.Append(paymentNamespace.GetText());
@@ -579,7 +579,7 @@ namespace PaymentGateway
 				hash.Set(base.GetHashSecret());
 				hash.Append(GetMerchantLogin());
 				hash.Append(response.GetSignature());
-				hash.Append(GetCurrencyExponent());
+				hash.Append(GetTransactionAmount());
 				hash.GetLocalValue();
 				hash.GetHeaderValue();
 				if (CompareText(hash.GetText(), DelimitedValues.Get(37)) != 0) throw new GatewayException(542, "Hash data returned from server differs from computed hash. (Use Config method to add HASHVALUE).");
@@ -592,9 +592,9 @@ namespace PaymentGateway
 			TextBuffer request = new TextBuffer();
 			TextBuffer section = new TextBuffer();
 			CardFields.Clear();
-			if (GetLength(GetHashSecret()) > 0)
+			if (GetLength(GetLevel2Aggregate()) > 0)
 			{
-				CardFields.Load(GetHashSecret());
+				CardFields.Load(GetLevel2Aggregate());
 			}
 			request.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n");
 			request.Append("<createCustomerProfileTransactionRequest xmlns=\"AnetApi/xml/v1/schema/AnetApiSchema.xsd\">\n");

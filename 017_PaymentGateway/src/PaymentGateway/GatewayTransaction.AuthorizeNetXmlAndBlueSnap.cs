@@ -31,19 +31,19 @@ namespace PaymentGateway
 			if (TransactionType()==7 && IsCardPresent) throw new GatewayException(511, "This method does not apply to Retail (Card Present) transactions.");
 			// An AVS-only check (type 7) is rejected unless the amount is exactly "0.00". It is
 			// also refused for card-present requests.
-			if (TransactionType()==7 && R(GetCurrencyExponent(),"0.00") != 0) throw new GatewayException(511, "Transaction amount should be set to '0.00' when calling AVSOnly.");
+			if (TransactionType()==7 && R(GetTransactionAmount(),"0.00") != 0) throw new GatewayException(511, "Transaction amount should be set to '0.00' when calling AVSOnly.");
 			if (Tr() && ((StringHelper)this).N(GetFieldValue(13))==0 && ((StringHelper)this).N(GetFieldValue(22))==0) throw new GatewayException(511,"CustomerId or CustomerEmail are required when creating a CIM profile.");
 
 			// The hash secret is loaded into CardFields. From then on, the mapped tax, duty and
 			// shipping fields and the order fields read their values from it.
-			if (((StringHelper)this).N(GetHashSecret()) > 0)
+			if (((StringHelper)this).N(GetLevel2Aggregate()) > 0)
 			{
-				CardFields.L(GetHashSecret());
+				CardFields.L(GetLevel2Aggregate());
 			}
 
-			if (((StringHelper)this).N(ReleaseAll()) > 0)
+			if (((StringHelper)this).N(GetLevel3Aggregate()) > 0)
 			{
-				lineItems.LoadFromXml(ReleaseAll());
+				lineItems.LoadFromXml(GetLevel3Aggregate());
 			}
 
 			base.Encoder.y(true);
@@ -184,7 +184,7 @@ namespace PaymentGateway
 				** Line item accounting data
 				*/
 				if (TransactionType()!=6) {
-					if (((StringHelper)this).N(ReleaseAll())>0) {
+					if (((StringHelper)this).N(GetLevel3Aggregate())>0) {
 						request.h("<lineItems>");
 						/* Add each item */
 
@@ -234,7 +234,7 @@ namespace PaymentGateway
 					/*
 					** Tax, Duty, Shipping and Tip
 					*/
-					if (((StringHelper)this).N(GetHashSecret()) > 0)
+					if (((StringHelper)this).N(GetLevel2Aggregate()) > 0)
 					{
 						element.a();
 						base.Encoder.E(element, GetLevel2FieldName(1), GetLevel2FieldValue(1));
@@ -762,9 +762,9 @@ namespace PaymentGateway
 			if ((IsReferenceOnly || TransactionType()==2 || TransactionType()==5 || TransactionType()==3) && ((StringHelper)this).N(transactionId.K())==0) throw new GatewayException(511,"A transaction ID is required for BlueSnap Captures, Voids (Auth Reversal), Refunds, and transaction retrievals.");
 
 			url.P(K());
-			// The endpoint is chosen by GetCurrencyCode(), which swaps which of the first two
+			// The endpoint is chosen by GetTestMode(), which swaps which of the first two
 			// Results entries is substituted for the other.
-			url.E(Results.G(GetCurrencyCode() ? 0 : 1), Results.G(GetCurrencyCode() ? 1 : 0));
+			url.E(Results.G(GetTestMode() ? 0 : 1), Results.G(GetTestMode() ? 1 : 0));
 			/*
 			** Path for 'refund'
 			*/
@@ -783,10 +783,10 @@ namespace PaymentGateway
 			if (TransactionType()==3) {
 				query = new TextBuffer();
 
-				if (((StringHelper)this).N(GetCurrencyExponent())>0) {
+				if (((StringHelper)this).N(GetTransactionAmount())>0) {
 					query.o('&');
 					query.h("amount=");
-					query.VU(GetCurrencyExponent());
+					query.VU(GetTransactionAmount());
 				}
 				value.P(base.FindRequestValue("reason"));
 				if (value.o()>0) {
@@ -826,9 +826,9 @@ namespace PaymentGateway
 						sectionText = new TextBuffer();
 
 						body.d("recurringTransaction", "ECOMMERCE", 2);
-						AddQueryItem(body, GetFieldName(36), GetCurrencyExponent(), 3);
+						AddQueryItem(body, GetFieldName(36), GetTransactionAmount(), 3);
 						AddQueryItem(body, GetFieldName(37), base.GetCurrencyCode(), 2);
-						AddQueryItem(body, GetFieldName(40), GetGatewayId(), 2);
+						AddQueryItem(body, GetFieldName(40), GetInvoiceNumber(), 2);
 						AddQueryItem(body, GetFieldName(39), GetFieldValue(39), 2);
 						AddQueryItem(body, "vaultedShopperId",base.FindRequestValue("vaultedShopperId"),3);
 						AddQueryItem(body, "pfToken", base.FindRequestValue("pfToken"), 2);

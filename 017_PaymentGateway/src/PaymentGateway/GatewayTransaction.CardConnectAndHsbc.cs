@@ -199,8 +199,8 @@ namespace PaymentGateway
                     AddQueryItem(apiParams, GetFieldName(41), GetFieldValue(41), 2);
                     AddQueryItem(apiParams, "termid", GetTerminalId(), 2);
                     AddQueryItem(apiParams, "ecomind", "E", 2);
-                    if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0) {
-                        CardFields.Load(GetHashSecret());
+                    if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0) {
+                        CardFields.Load(GetLevel2Aggregate());
                         AddQueryItem(apiParams, GetLevel2FieldName(2), GetLevel2FieldValue(2), 2);
                         if (TransactionType() == 0)
                         {
@@ -214,8 +214,8 @@ namespace PaymentGateway
                             AddQueryItem(apiParams, "shiptocountry", CardFields.GetValue("shiptocountry"), 2);
                         }
                     }
-                    if (TransactionType() == 0 && ((StringHelper)(this)).LengthOf(ReleaseAll()) > 0) {
-                        lineItems.LoadFromXml(ReleaseAll());
+                    if (TransactionType() == 0 && ((StringHelper)(this)).LengthOf(GetLevel3Aggregate()) > 0) {
+                        lineItems.LoadFromXml(GetLevel3Aggregate());
                         apiParams.WritePropertyName("items");
                         apiParams.BeginArray();
                         TextBuffer itemValue = new TextBuffer();
@@ -257,9 +257,9 @@ namespace PaymentGateway
                     AddQueryItem(apiParams, GetFieldName(41), GetFieldValue(41), 2);
                     AddQueryItem(apiParams, GetFieldName(36), GetFieldValue(36), 2);
                     AddQueryItem(apiParams, "invoiceid", GetFieldValue(40), 2);
-                    if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0)
+                    if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0)
                     {
-                        CardFields.Load(GetHashSecret());
+                        CardFields.Load(GetLevel2Aggregate());
                         AddQueryItem(apiParams, GetLevel2FieldName(1), GetLevel2FieldValue(1), 2);
                         AddQueryItem(apiParams, GetLevel2FieldName(0), GetLevel2FieldValue(0), 2);
                         AddQueryItem(apiParams, GetLevel2FieldName(6), GetLevel2FieldValue(6), 2);
@@ -269,9 +269,9 @@ namespace PaymentGateway
                         AddQueryItem(apiParams, GetLevel2FieldName(3), GetLevel2FieldValue(3), 2);
                         AddQueryItem(apiParams, "shiptocountry", CardFields.GetValue("shiptocountry"), 2);
                     }
-                    if (((StringHelper)(this)).LengthOf(ReleaseAll()) > 0)
+                    if (((StringHelper)(this)).LengthOf(GetLevel3Aggregate()) > 0)
                     {
-                        lineItems.LoadFromXml(ReleaseAll());
+                        lineItems.LoadFromXml(GetLevel3Aggregate());
                         apiParams.WritePropertyName("items");
                         apiParams.BeginArray();
                         TextBuffer itemValue = new TextBuffer();
@@ -453,10 +453,10 @@ namespace PaymentGateway
                 }
                 inputMessage.Append("      </Consumer>\n");
             }
-            if (((StringHelper)(this)).LengthOf(ReleaseAll()) > 0)
+            if (((StringHelper)(this)).LengthOf(GetLevel3Aggregate()) > 0)
             {
                 inputMessage.Append("      <OrderItemList>\n");
-                lineItems.LoadFromXml(ReleaseAll());
+                lineItems.LoadFromXml(GetLevel3Aggregate());
                 for (int i = 0; i < lineItems.GetLineItemCount(); i++)
                 {
                     inputMessage.Append("        <OrderItem>\n");
@@ -497,14 +497,14 @@ namespace PaymentGateway
             {
                 AppendXmlElement(inputMessage, "CardholderPresentCode", GetCardholderPresentCode(), "S32");
             }
-            if (((StringHelper)(this)).LengthOf(GetCurrencyExponent()) > 0)
+            if (((StringHelper)(this)).LengthOf(GetTransactionAmount()) > 0)
             {
                 inputMessage.Append("        <CurrentTotals>\n");
                 inputMessage.Append("          <Totals>\n");
                 AppendXmlElement(inputMessage, GetFieldName(36), GetFieldValue(36), "Money");
-                if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0)
+                if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0)
                 {
-                    CardFields.Load(GetHashSecret());
+                    CardFields.Load(GetLevel2Aggregate());
                     AppendXmlElement(inputMessage, GetLevel2FieldName(5), GetLevel2FieldValue(5), "Money");
                     AppendXmlElement(inputMessage, GetLevel2FieldName(6), GetLevel2FieldValue(6), "Money");
                     AppendXmlElement(inputMessage, GetLevel2FieldName(1), GetLevel2FieldValue(1), "Money");
@@ -512,7 +512,7 @@ namespace PaymentGateway
                 inputMessage.Append("          </Totals>\n");
                 inputMessage.Append("        </CurrentTotals>\n");
             }
-            if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0)
+            if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0)
             {
                 AppendXmlElement(inputMessage, GetLevel2FieldName(0), GetLevel2FieldValue(0), "String");
                 AppendXmlElement(inputMessage, GetLevel2FieldName(2), ParseTrueFalse(GetLevel2FieldValue(2)), "S32");
@@ -700,10 +700,10 @@ namespace PaymentGateway
             }
             if (TransactionType() == 0 || TransactionType() == 1 || TransactionType() == 2 || TransactionType() == 4)
             {
-                if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0 && (TransactionType() == 2 || TransactionType() == 4))
+                if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0 && (TransactionType() == 2 || TransactionType() == 4))
                 {
                     FillLevel2Data(false);
-                    if (((StringHelper)(this)).LengthOf(GetHashSecret()) > 0)
+                    if (((StringHelper)(this)).LengthOf(GetLevel2Aggregate()) > 0)
                     {
                         switch (CardFields.GetTaxStatus())
                         {

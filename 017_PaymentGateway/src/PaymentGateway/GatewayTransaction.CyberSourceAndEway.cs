@@ -268,10 +268,10 @@ namespace PaymentGateway
 			}
 			// The line item block is built when either the hash secret value or the pending item
 			// XML is non-empty. Both sources are loaded even when one of them is empty.
-			if (!(((StringHelper)this).N(GetHashSecret()) <= 0 && ((StringHelper)this).N(this.ReleaseAll()) <= 0))
+			if (!(((StringHelper)this).N(GetLevel2Aggregate()) <= 0 && ((StringHelper)this).N(this.GetLevel3Aggregate()) <= 0))
 			{
-				CardFields.L(GetHashSecret());
-				lineItems.LoadFromXml(this.ReleaseAll());
+				CardFields.L(GetLevel2Aggregate());
+				lineItems.LoadFromXml(this.GetLevel3Aggregate());
 				AE.h("<LineItemDetail>");
 				Encoder.E(AE, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 				Encoder.E(AE, "transactionVATstatus", "1");
@@ -375,7 +375,7 @@ namespace PaymentGateway
 				}
 			}
 
-			if (((StringHelper)this).N(GetHashSecret()) > 0)
+			if (((StringHelper)this).N(GetLevel2Aggregate()) > 0)
 			{
 				StringList CB = new StringList();
 				TokenResolver CE = new TokenResolver();
@@ -388,7 +388,7 @@ namespace PaymentGateway
 				for (int AU = 0; AU < CB.L(); AU++)
 				{
 					CE.h(CB.G(AU));
-					CE.h(GetHashSecret());
+					CE.h(GetLevel2Aggregate());
 				}
 				CE.GetRemoteValue();
 				CE.GetHeaderValue();
@@ -604,7 +604,7 @@ namespace PaymentGateway
 				if (TransactionType() != 3 && TransactionType() != 2 && TransactionType() != 5 && ((StringHelper)this).N(GetFieldValue(5)) > 0)
 					AG.h("_cvn");
 
-				if (this.GetCurrencyCode())
+				if (this.GetTestMode())
 					AG.h("/xmltest/TestPage.asp");
 				else if (TransactionType() == 3)
 					AG.h("/xmlpaymentrefund.asp");
@@ -636,7 +636,7 @@ namespace PaymentGateway
 
 			// ExPay signs every request and checks reply hashes, so a hash secret is required up
 			// front.
-			if (((StringHelper)this).N(GetHashSecret()) == 0)
+			if (((StringHelper)this).N(GetLevel2Aggregate()) == 0)
 			{
 				throw new GatewayException(593, "You must set a HashSecret when using the ExPay gateway.");
 			}
@@ -753,7 +753,7 @@ namespace PaymentGateway
 			int AG = 0;
 
 			TokenResolver AJ = new TokenResolver();
-			byte[] AM = ByteTransform.aP(GetHashSecret());
+			byte[] AM = ByteTransform.aP(GetLevel2Aggregate());
 			byte[] AU = ByteTransform.aP(AC);
 			
 			try
@@ -791,7 +791,7 @@ namespace PaymentGateway
 				Encoder.E(AE, GetFieldName(0), GetFieldValue(0));
 				Encoder.E(AE, GetFieldName(40), GetFieldValue(40));
 				Encoder.E(AE, GetFieldName(36), AM.K());
-				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetCurrencyExponent()) == 0 ? "2" : GetCurrencyExponent());
+				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetTransactionAmount()) == 0 ? "2" : GetTransactionAmount());
 				AE.h("</TransactionModificationRequest>");
 			}
 			else
@@ -818,7 +818,7 @@ namespace PaymentGateway
 				Encoder.a(AE, "TransactionCode", AU);
 				Encoder.E(AE, GetFieldName(36), AM.K());
 				Encoder.E(AE, GetFieldName(37), GetFieldValue(37));
-				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetCurrencyExponent()) == 0 ? "2" : GetCurrencyExponent());
+				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetTransactionAmount()) == 0 ? "2" : GetTransactionAmount());
 				((TextBuffer)AJ).a();
 				AJ.h(GetFieldValue(1));
 				AJ.h(GetFieldValue(0));

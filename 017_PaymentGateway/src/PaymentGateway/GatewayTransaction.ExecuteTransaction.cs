@@ -49,7 +49,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     // code again afterwards.
     if (((StringHelper)this).N(AuthCode) == 0) throw new GatewayException(593,"Force transactions require an AuthCode.");
     SetTransactionType(6);
-    FindRequestValue(AuthCode);
+    SetAuthCode(AuthCode);
     ExecuteTransaction();
     return ret_code;
   }
@@ -434,7 +434,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
         if (o(Inputs.G(35), "NULL") == 0) return "";
         return Retries.G(TransactionType());
       case 36:
-        return GetCurrencyExponent();
+        return GetTransactionAmount();
       case 37:
         return base.GetCurrencyCode();
       case 38:
@@ -442,7 +442,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       case 39:
         return P();
       case 40:
-        return this.GetGatewayId();
+        return this.GetInvoiceNumber();
       case 41:
         return OrderType.K();
       case 42:
@@ -453,7 +453,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       case 44:
         if (o(Inputs.G(44), "NULL") == 0) return "";
         if (Results.L() == 0) return "";
-        return Results.G(this.GetCurrencyCode() ? 1 : 0);
+        return Results.G(this.GetTestMode() ? 1 : 0);
       case 45: 
         return qM();
       case 46:
@@ -691,8 +691,8 @@ internal partial class GatewayTransaction : GatewayConfigurator{
 
   private int FillLevel2Data(bool FormatOnly) {
     int retval = 0, i;
-    if (((StringHelper)this).N(GetHashSecret()) > 0 || FormatOnly) {
-      CardFields.L(GetHashSecret());
+    if (((StringHelper)this).N(GetLevel2Aggregate()) > 0 || FormatOnly) {
+      CardFields.L(GetLevel2Aggregate());
       for (i = 0; i < Outputs.L(); i++) {
         // When Level 2 field 4 has the same name as field 31, it is used only if field 31 is
         // empty, so one name is never filled twice.
@@ -865,13 +865,13 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     if (GatewayId == 0) throw new GatewayException(510, "Must specify gateway");
     TextBuffer GI = new TextBuffer();
     TextBuffer Dummy;
-    GI.P(GetCurrencyExponent());
+    GI.P(GetTransactionAmount());
     // The amount is reformatted only when an amount format is set and the value behind
-    // GetCurrencyExponent is non-empty. The original is kept in GI and written back through N when
+    // GetTransactionAmount is non-empty. The original is kept in GI and written back through N when
     // the call ends.
-    if (GetAmountFormat() > 0 && ((StringHelper)this).N(GetCurrencyExponent()) > 0) {
+    if (GetAmountFormat() > 0 && ((StringHelper)this).N(GetTransactionAmount()) > 0) {
       Dummy = new TextBuffer();
-      Dummy.P(GetCurrencyExponent());
+      Dummy.P(GetTransactionAmount());
       FormatAmount(Dummy, Pointers.G(0));
       N(Dummy.K());
     } 
@@ -1249,7 +1249,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       G(Resp.K());    
       N(GI.K());
       T("");
-      if (TransactionType() == 6) FindRequestValue("");
+      if (TransactionType() == 6) SetAuthCode("");
       throw e;
     }
     // This mirrors the catch block: a successful call also restores the saved state, so the
@@ -1258,7 +1258,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     G(Resp.K());    
     N(GI.K());
     T("");
-    if (TransactionType() == 6) FindRequestValue("");
+    if (TransactionType() == 6) SetAuthCode("");
     return ret_code;
   }
 

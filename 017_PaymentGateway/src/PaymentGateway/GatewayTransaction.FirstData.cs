@@ -20,10 +20,10 @@ namespace PaymentGateway {
 
 		if (TransactionType() == 3) cardInfo.Clear();
 
-		if (((StringHelper)this).N(GetRespDelimiters()) > 0 && !OrderType.Vn("NEW")) {
+		if (((StringHelper)this).N(GetAuthCode()) > 0 && !OrderType.Vn("NEW")) {
 			ptxid.P("NEW");
-			ptxid.h(GetRespDelimiters());
-			FindRequestValue(ptxid.K());
+			ptxid.h(GetAuthCode());
+			SetAuthCode(ptxid.K());
 		}
 
 		rxML.h("<order>" + "\n");
@@ -35,7 +35,7 @@ namespace PaymentGateway {
 		rxML.h("  <orderoptions>" + "\n");
 
 		base.t.B(rxML, GetFieldName(35), GetFieldValue(35), true);
-		if (this.GetCurrencyCode()) {
+		if (this.GetTestMode()) {
 			base.t.E(rxML, GetFieldName(44), GetFieldValue(44));
 		}
 
@@ -43,8 +43,8 @@ namespace PaymentGateway {
 
 		rxML.h("  <payment>" + "\n");
 		base.t.B(rxML, GetFieldName(36), GetFieldValue(36), true);
-		if( ((StringHelper)this).N(GetHashSecret()) > 0) {
-			CardFields.L(GetHashSecret());
+		if( ((StringHelper)this).N(GetLevel2Aggregate()) > 0) {
+			CardFields.L(GetLevel2Aggregate());
 			base.t.E(rxML, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 			base.t.E(rxML, GetLevel2FieldName(6), GetLevel2FieldValue(6));
 		}
@@ -130,8 +130,8 @@ namespace PaymentGateway {
 			base.t.E(rxML, "terminaltype", qg());
 		}
 
-		if(((StringHelper)this).N(GetHashSecret()) > 0) {
-			CardFields.L(GetHashSecret());
+		if(((StringHelper)this).N(GetLevel2Aggregate()) > 0) {
+			CardFields.L(GetLevel2Aggregate());
 
 			base.t.E(rxML, GetLevel2FieldName(2), GetLevel2FieldValue(2));
 			base.t.E(rxML, GetLevel2FieldName(0), GetLevel2FieldValue(0));
@@ -144,8 +144,8 @@ namespace PaymentGateway {
 
 		rxML.h("\n" + "  </transactiondetails>" + "\n");
 
-		if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-			lineItems.LoadFromXml(this.ReleaseAll());
+		if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+			lineItems.LoadFromXml(this.GetLevel3Aggregate());
 
 			rxML.h("<items>");
 
@@ -293,7 +293,7 @@ namespace PaymentGateway {
 		}
 		else
 		{
-			if (((StringHelper)this).N(GetRespDelimiters()) > 0) 
+			if (((StringHelper)this).N(GetAuthCode()) > 0) 
 			{
 				if (TransactionType() == 2)
 					base.t.E(rxML, GetFieldName(35), "32");
@@ -313,7 +313,7 @@ namespace PaymentGateway {
 		base.t.E(rxML, GetFieldName(36), GetFieldValue(36));
 		base.t.E(rxML, GetFieldName(37), GetFieldValue(37));
 
-		if (((StringHelper)this).N(GetRespDelimiters()) > 0 && (TransactionType() == 2 || TransactionType() == 5 || TransactionType() == 3))
+		if (((StringHelper)this).N(GetAuthCode()) > 0 && (TransactionType() == 2 || TransactionType() == 5 || TransactionType() == 3))
 		{
 			base.t.E(rxML, GetFieldName(41), GetFieldValue(41));
 			base.t.E(rxML, GetFieldName(42), GetFieldValue(42));
@@ -355,7 +355,7 @@ namespace PaymentGateway {
 			base.t.E(rxML, GetFieldName(42), GetFieldValue(42));
 			base.t.E(rxML, GetFieldName(13), GetFieldValue(13));
 			
-			if (((StringHelper)this).N(this.GetGatewayId()) > 0 && (TransactionType() == 0 || TransactionType() == 1)) {
+			if (((StringHelper)this).N(this.GetInvoiceNumber()) > 0 && (TransactionType() == 0 || TransactionType() == 1)) {
 				base.t.E(rxML, GetFieldName(40), GetFieldValue(40));
 			} 
 			
@@ -384,8 +384,8 @@ namespace PaymentGateway {
 				tpos++;
 			}
 
-			if (((StringHelper)this).N(GetHashSecret()) > 0) {
-				CardFields.L(GetHashSecret());
+			if (((StringHelper)this).N(GetLevel2Aggregate()) > 0) {
+				CardFields.L(GetLevel2Aggregate());
 
 				base.t.E(rxML, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 
@@ -396,8 +396,8 @@ namespace PaymentGateway {
 				}
 			}
 
-			if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-				lineItems.LoadFromXml(this.ReleaseAll());
+			if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+				lineItems.LoadFromXml(this.GetLevel3Aggregate());
 				if (lineItems.GetLineItemCount() ==0) throw new GatewayException(593, "You must specify at least 1 LineItem when specifying Level3 data.");
 
                 fieldNames = new StringList();
@@ -576,7 +576,7 @@ protected internal int BuildSoapRequest3()	{
 
 	switch(TransactionType()) {
 	case 0:
-		CardFields.L(GetHashSecret());
+		CardFields.L(GetLevel2Aggregate());
 		base.t.E(xml, GetFieldName(40), GetFieldValue(40));
 		base.t.E(xml, GetFieldName(13), GetFieldValue(13));
 		base.t.B(xml, "PaymentAmount", GetFieldValue(36), true);

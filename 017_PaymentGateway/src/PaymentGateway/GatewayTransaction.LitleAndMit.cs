@@ -163,9 +163,9 @@ namespace PaymentGateway {
             request.h("</pos>");
           }
 
-          if (((StringHelper)this).N(GetHashSecret()) > 0 || ((StringHelper)this).N(ReleaseAll()) > 0) {
+          if (((StringHelper)this).N(GetLevel2Aggregate()) > 0 || ((StringHelper)this).N(GetLevel3Aggregate()) > 0) {
             request.h("<enhancedData>");
-            CardFields.L(GetHashSecret());
+            CardFields.L(GetLevel2Aggregate());
             Encoder.E(request, GetLevel2FieldName(0), GetLevel2FieldValue(0));
             Encoder.E(request, GetLevel2FieldName(1), GetLevel2FieldValue(1));
             Encoder.E(request, GetLevel2FieldName(2), GetLevel2FieldValue(2));
@@ -178,7 +178,7 @@ namespace PaymentGateway {
               Encoder.E(request, CardFields.a(itemIndex), CardFields.y(itemIndex));
             }
 
-            lineItems.LoadFromXml(ReleaseAll());
+            lineItems.LoadFromXml(GetLevel3Aggregate());
 
             for (itemIndex = 0; itemIndex < lineItems.GetLineItemCount(); itemIndex++) {
               request.h("<lineItemData>");
@@ -450,7 +450,7 @@ namespace PaymentGateway {
           query.h(parameters.G(index));
         }
 
-        if (((StringHelper)this).N(GetHashSecret()) > 0) {
+        if (((StringHelper)this).N(GetLevel2Aggregate()) > 0) {
           hash = new TextBuffer();
           ComputeHmacSha256(((TextBuffer)query).K(), hash);
 
@@ -489,7 +489,7 @@ namespace PaymentGateway {
       TokenResolver hashBuffer = new TokenResolver();
       TextBuffer secret = new TextBuffer();
 
-      secret.P(GetHashSecret());
+      secret.P(GetLevel2Aggregate());
       secret.a(ByteTransform.L(8, secret.i()));
 
       byte[] key = ByteTransform.aP(data);
@@ -555,7 +555,7 @@ namespace PaymentGateway {
         throw new GatewayException(593, "CurrencyCode is required when using the MIT Gateway.");
       if (((StringHelper)this).N(LB()) == 0)
         throw new GatewayException(593, "MerchantCode is required when using the MIT Gateway.");
-      if (TransactionType() == 3 && ((StringHelper)this).N(GetRespDelimiters()) == 0)
+      if (TransactionType() == 3 && ((StringHelper)this).N(GetAuthCode()) == 0)
         throw new GatewayException(593, "AuthCode is required when performing a Refund transaction using the MIT Gateway.");
 
       url = new TextBuffer();

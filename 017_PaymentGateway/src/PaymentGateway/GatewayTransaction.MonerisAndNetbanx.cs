@@ -48,8 +48,8 @@ namespace PaymentGateway {
                 base.Encoder.E(co, GetFieldName(2), FormatExpirationDate(2));
             } else {
                 base.Encoder.E(co, GetFieldName(45), GetFieldValue(45));
-                if ((base.GetGatewayId() == 52) && (((StringHelper)this).N(GetHashSecret()) > 0)) {
-                    CardFields.L(GetHashSecret());
+                if ((base.GetGatewayId() == 52) && (((StringHelper)this).N(GetLevel2Aggregate()) > 0)) {
+                    CardFields.L(GetLevel2Aggregate());
                     base.Encoder.E(co, GetLevel2FieldName(0), GetLevel2FieldValue(0));
                     base.Encoder.E(co, GetLevel2FieldName(1), GetLevel2FieldValue(1));
                 }
@@ -84,8 +84,8 @@ namespace PaymentGateway {
             base.Encoder.B(co, GetFieldName(32), GetFieldValue(32), true);
             base.Encoder.B(co, GetFieldName(34), GetFieldValue(34), true);
             co.h("</shipping>");
-            if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-                lineItems.LoadFromXml(this.ReleaseAll());
+            if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+                lineItems.LoadFromXml(this.GetLevel3Aggregate());
                 for (int i = 0; i < lineItems.GetLineItemCount(); i++) {
                     co.h("<item>");
                     base.Encoder.B(co, GetLevel3FieldName(2), GetLevel3FieldValue(i, 2), true);
@@ -154,8 +154,8 @@ namespace PaymentGateway {
             int iu = 0;
             CopyFieldsFromRequest(false);
             FillLevel2Data(false);
-            if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-                lineItems.LoadFromXml(this.ReleaseAll());
+            if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+                lineItems.LoadFromXml(this.GetLevel3Aggregate());
                 for (int i = 0; i < lineItems.GetLineItemCount(); i++) {
                     for (int j = 0; j < base.Pending.L(); j++) {
                         if (((StringHelper)this).N(GetLevel3FieldValue(i, j)) != 0) {
@@ -216,7 +216,7 @@ namespace PaymentGateway {
             base.Encoder.E(m, GetFieldName(39), GetFieldValue(39));
             base.Encoder.E(m, GetFieldName(38), GetFieldValue(38));
             base.Encoder.E(m, GetFieldName(40), GetFieldValue(40));
-            CardFields.L(GetHashSecret());
+            CardFields.L(GetLevel2Aggregate());
             if (TransactionType() == 5) {
                 base.Encoder.E(m, GetFieldName(42), GetFieldValue(42));
             } else {
@@ -548,8 +548,8 @@ namespace PaymentGateway {
                         base.Encoder.E(ax, "customerid", customerid.K());
                     }
                 }
-                if ((((StringHelper)this).N(GetHashSecret()) > 0) && ((TransactionType() == 1) || (TransactionType() == 0))) {
-                    CardFields.L(GetHashSecret());
+                if ((((StringHelper)this).N(GetLevel2Aggregate()) > 0) && ((TransactionType() == 1) || (TransactionType() == 0))) {
+                    CardFields.L(GetLevel2Aggregate());
                     ax.h("<purchasecardlevel2>");
                     base.Encoder.E(ax, GetLevel2FieldName(0), GetLevel2FieldValue(0));
                     base.Encoder.E(ax, GetLevel2FieldName(1), GetLevel2FieldValue(1));

@@ -73,7 +73,7 @@ namespace PaymentGateway {
     public string GetProfile() { return base.FindRequestValue("profile"); }
     public int SetTransactionAmount(string value) { return SetAmount(value); }
     public int SetAmountValue(string value) { return SetAmount(value); }
-    public int SetApprovalCode(string value) { return FindRequestValue(value); }
+    public int SetApprovalCode(string value) { return SetAuthCode(value); }
     public int SetConfigValue(string name, string value) { return AddPair(name, value); }
     public int SetMetadata(string value) { return SetHandler040(value); }
     public int SetProfileToken(string value) { return SetReference(value); }
@@ -84,7 +84,7 @@ namespace PaymentGateway {
     private void ChunkString(string name, string value) { L(name, value); }
 
     // The members under the names the Retail component calls them.
-    public EpCardRecord GetCardReader() { return GetEscapeXml(); }
+    public EpCardRecord GetCardReader() { return GetCard(); }
     public int SetInvoiceNumber(string value) { return SetCurrentValue(value); }
     public int SetLevel2Aggregate(string value) { return SetRequestFields(value); }
     public int SetLevel3Aggregate(string value) { return SetItemData(value); }

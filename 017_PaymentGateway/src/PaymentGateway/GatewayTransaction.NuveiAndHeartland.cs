@@ -68,7 +68,7 @@ namespace PaymentGateway {
         TextBuffer shippingAddress = new TextBuffer();
         TextBuffer fullName = new TextBuffer();
 		
-        CardFields.L(GetHashSecret());
+        CardFields.L(GetLevel2Aggregate());
         Encoder.E(level2Data, GetLevel2FieldName(1), GetLevel2FieldValue(1));
         
         fullName.P(GetFieldValue(25));
@@ -306,7 +306,7 @@ namespace PaymentGateway {
         if (((StringHelper)this).N(GetFieldValue(14)) == 0) {
         S("x_company", "Company");
         }
-        if (TransactionType() == 5 && ((StringHelper)this).N(GetCurrencyExponent()) == 0) {
+        if (TransactionType() == 5 && ((StringHelper)this).N(GetTransactionAmount()) == 0) {
         S("x_amount", "0");
         }
         
@@ -349,18 +349,18 @@ namespace PaymentGateway {
         soap.h("</Header>\r\n");
         soap.h("<Transaction>\r\n");
         soap.h("<");
-        if (TransactionType() == 5 && (((StringHelper)this).N(GetCurrencyExponent()) > 0)) soap.h("CreditReversal"); 
+        if (TransactionType() == 5 && (((StringHelper)this).N(GetTransactionAmount()) > 0)) soap.h("CreditReversal"); 
         else soap.h(Retries.G(TransactionType()));
         soap.h(">\r\n");
-        if (TransactionType() == 5 && (((StringHelper)this).N(GetCurrencyExponent()) > 0)) { //Reversal, Only check amount.
+        if (TransactionType() == 5 && (((StringHelper)this).N(GetTransactionAmount()) > 0)) { //Reversal, Only check amount.
           soap.h("    <Block1>\r\n");
           Encoder.E(soap, GetFieldName(42), GetFieldValue(42));
-          Encoder.E(soap, "Amt", GetCurrencyExponent());
+          Encoder.E(soap, "Amt", GetTransactionAmount());
           Encoder.E(soap, "AuthAmt", SE());
           soap.h("\r\n    </Block1>\r\n");
         }else if (TransactionType() == 2 || TransactionType() == 5) { //Settlement and paypal credit reversal
           Encoder.E(soap, GetFieldName(42), GetFieldValue(42));
-          Encoder.E(soap, "Amt", GetCurrencyExponent()); //Overall dollar amount of settlement file.
+          Encoder.E(soap, "Amt", GetTransactionAmount()); //Overall dollar amount of settlement file.
         }else{ //Non-Specialty Transactions
           soap.h("    <Block1>\r\n");
           if (TransactionType() == 3) { //Non-Gift Credit vs Gift Credit
@@ -403,10 +403,10 @@ namespace PaymentGateway {
           soap.h("      </CardData>\r\n");
           } //End !GiftCredit
           if (TransactionType() != 7) {
-            Encoder.E(soap, "Amt", GetCurrencyExponent());
+            Encoder.E(soap, "Amt", GetTransactionAmount());
           }
           if (TransactionType() == 6) {
-            Encoder.E(soap, "OfflineAuthCode", GetRespDelimiters());
+            Encoder.E(soap, "OfflineAuthCode", GetAuthCode());
           }else{
           buffer.a();
           Encoder.E(buffer, GetFieldName(14), GetFieldValue(14));
@@ -447,7 +447,7 @@ namespace PaymentGateway {
           soap.h("\r\n    </Block1>\r\n");
         }
         soap.h("</");
-        if (TransactionType() == 5 && (((StringHelper)this).N(GetCurrencyExponent()) > 0)) soap.h("CreditReversal"); 
+        if (TransactionType() == 5 && (((StringHelper)this).N(GetTransactionAmount()) > 0)) soap.h("CreditReversal"); 
         else soap.h(Retries.G(TransactionType()));
         soap.h(">\r\n");
         soap.h("</Transaction>\r\n");
@@ -501,11 +501,11 @@ namespace PaymentGateway {
     protected internal int SubmitAuthorization() {
         int result = 0;
         if (TransactionType() == 2 || TransactionType() == 6 || TransactionType() == 3 || TransactionType() == 5) { //Settlement
-          if (RequestKeys.C("authamount") < 0) S("authamount", GetCurrencyExponent()); //don't override previously set value
+          if (RequestKeys.C("authamount") < 0) S("authamount", GetTransactionAmount()); //don't override previously set value
         } //AuthAmount for Settle
         CopyFieldsFromRequest(false); //Keep up the actual HTTP transfer.
         FillLevel2Data(false);
-        if (((StringHelper)this).N(GetHashSecret()) > 0) { //set the tax_exempt string value if applicable.
+        if (((StringHelper)this).N(GetLevel2Aggregate()) > 0) { //set the tax_exempt string value if applicable.
           switch (CardFields.N()) { //get values from the boolean property.
             case 1: //true
               S("tax_exempt_ind", "exempt");
@@ -585,7 +585,7 @@ namespace PaymentGateway {
         int result = 0;
         if ((TransactionType() == 1 || TransactionType() == 0 || TransactionType() == 6 || TransactionType() == 4) && ((StringHelper)this).N(u()) == 0) throw new GatewayException(593, "The TransactionId property is required for this gateway.");
         if (((StringHelper)this).N(GetFieldValue(0)) == 0) throw new GatewayException(593, "You must set the MerchantLogin property (JetPay 'TerminalId') for the JetPay gateway.");
-        if (TransactionType() == 5 && ((StringHelper)this).N(GetRespDelimiters()) == 0) throw new GatewayException(511, "You must set an AuthCode for JetPay void transactions.");
+        if (TransactionType() == 5 && ((StringHelper)this).N(GetAuthCode()) == 0) throw new GatewayException(511, "You must set an AuthCode for JetPay void transactions.");
         
         TextBuffer xml = new TextBuffer();
         xml.h("<JetPay>"); //Not yet supporting PaymentCfg and other related Processor-Specific things
@@ -618,7 +618,7 @@ namespace PaymentGateway {
           Encoder.E(xml, "Ksn", GetFieldValue(12));
           xml.h("</Debit>");
         }
-        CardFields.L(GetHashSecret());
+        CardFields.L(GetLevel2Aggregate());
         Encoder.E(xml, GetLevel2FieldName(1), GetLevel2FieldValue(1));
         
         TextBuffer shippingInfo = new TextBuffer();

@@ -214,7 +214,7 @@ namespace PaymentGateway {
 			int retVal = 0;
 			bool tbool = RequestFields.o() > 0;
 			if (tbool) {
-				CardFields.L(GetHashSecret());
+				CardFields.L(GetLevel2Aggregate());
 				TextBuffer indicator = new TextBuffer();
 				switch(CardFields.N()) {
 					case 1: indicator.P("2"); break;
@@ -240,7 +240,7 @@ namespace PaymentGateway {
 			int retVal = 0; int i; StringList tn; StringList to; int j; TextBuffer val; int n;
 			bool tbool = RequestFields.o() > 0;
 			if (tbool) {
-				CardFields.L(GetHashSecret());
+				CardFields.L(GetLevel2Aggregate());
 				base.Encoder.E(xml, GetLevel2FieldName(0), GetLevel2FieldValue(0));
 				base.Encoder.E(xml, GetLevel2FieldName(4), GetLevel2FieldValue(4));
 				for (i = 0; i < CardFields.es(); ++i) {
@@ -251,7 +251,7 @@ namespace PaymentGateway {
 			}
 			tbool = ItemData.o() > 0;
 			if (tbool) {
-				lineItems.LoadFromXml(this.ReleaseAll());
+				lineItems.LoadFromXml(this.GetLevel3Aggregate());
 				tn = new StringList(); to = new StringList();
 				lineItems.SplitSpecialFields(-1, tn, to);
 				for (j = 0; j < tn.L(); ++j) {
@@ -300,21 +300,21 @@ namespace PaymentGateway {
 			int retVal = 0;
 			bool tbool = (TransactionType() == 3);
 			if (tbool) {
-				this.S("RefundAmount", GetCurrencyExponent());
+				this.S("RefundAmount", GetTransactionAmount());
 				this.N("");
 				ms("");
 				sO("");
 			} else {
 				tbool = (TransactionType() == 2);
 				if (tbool) {
-					this.S("SettleAmount", GetCurrencyExponent());
+					this.S("SettleAmount", GetTransactionAmount());
 					this.N("");
 					ms("");
 					sO("");
 				} else {
 					tbool = (FirstAmount.o() == 0 && SecondAmount.o() == 0);
 					if (tbool) {
-						ms(GetCurrencyExponent());
+						ms(GetTransactionAmount());
 						sO("0.00");
 					}
 				}
@@ -667,7 +667,7 @@ namespace PaymentGateway {
 			base.Encoder.E(inv, GetFieldName(13), GetFieldValue(13));
 			base.Encoder.E(inv, GetFieldName(6), GetFieldValue(6));
 			base.Encoder.E(inv, GetFieldName(12), GetFieldValue(12));
-			CardFields.L(GetHashSecret());
+			CardFields.L(GetLevel2Aggregate());
 			base.Encoder.E(inv, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 			base.Encoder.E(inv, GetLevel2FieldName(0), GetLevel2FieldValue(0));
 			base.Encoder.E(inv, "Invoice", billTo.K());

@@ -161,7 +161,7 @@ namespace PaymentGateway
       TextBuffer transactionNs = new TextBuffer();
       definitionsNs.Assign("http://schemas.datacontract.org/2004/07/ThreeDelta.Web.Services.ECLinx.Definitions");
       transactionNs.Assign("http://schemas.datacontract.org/2004/07/ThreeDelta.Web.Services.ECLinx.Definitions.CreditCardTransactionDefinitions");
-      CardFields.Load(GetHashSecret());
+      CardFields.Load(GetLevel2Aggregate());
       buffer.Append("<CreditCardTransaction xmlns=\"http://schemas.datacontract.org/2004/07/ThreeDelta.Web.Services.ECLinx.Parameters.CreditCardTransactionParameters\">");
       inner.Clear();
       base.Encoder.AppendElement(inner, GetLevel2FieldName(5), GetLevel2FieldValue(5));
@@ -173,9 +173,9 @@ namespace PaymentGateway
       AppendNamespacedElement(buffer, GetLevel2FieldName(0), GetLevel2FieldValue(0), transactionNs.GetText());
       AppendNamespacedElement(buffer, GetFieldName(40), GetFieldValue(40), transactionNs.GetText());
       AppendNamespacedElement(buffer, "InvoiceDate", base.FindRequestValue("InvoiceDate"), transactionNs.GetText());
-      if (((StringHelper)this).GetLength(this.ReleaseAll()) > 0)
+      if (((StringHelper)this).GetLength(this.GetLevel3Aggregate()) > 0)
       {
-        lineItems.LoadFromXml(this.ReleaseAll());
+        lineItems.LoadFromXml(this.GetLevel3Aggregate());
         inner.Clear();
         int item = 0;
         while (item < lineItems.GetLineItemCount())
@@ -428,9 +428,9 @@ namespace PaymentGateway
         group.Append(this.GetStartYear());
         AppendXmlRpcParam(body, group.GetText());
         group.Clear();
-        if (((StringHelper)this).GetLength(this.ReleaseAll()) > 0)
+        if (((StringHelper)this).GetLength(this.GetLevel3Aggregate()) > 0)
         {
-          lineItems.LoadFromXml(this.ReleaseAll());
+          lineItems.LoadFromXml(this.GetLevel3Aggregate());
           int item = 0;
           while (item < lineItems.GetLineItemCount())
           {
@@ -546,9 +546,9 @@ namespace PaymentGateway
         AppendTildeField(parameters, GetFieldName(40), GetFieldValue(40));
         AppendTildeField(parameters, GetFieldName(31), GetFieldValue(31));
         AppendTildeField(parameters, GetFieldName(32), GetFieldValue(32));
-        if (((StringHelper)this).GetLength(GetHashSecret()) > 0)
+        if (((StringHelper)this).GetLength(GetLevel2Aggregate()) > 0)
         {
-          CardFields.Load(GetHashSecret());
+          CardFields.Load(GetLevel2Aggregate());
           AppendTildeField(parameters, GetLevel2FieldName(0), GetLevel2FieldValue(0));
           AppendTildeField(parameters, GetLevel2FieldName(1), GetLevel2FieldValue(1));
           AppendTildeField(parameters, GetLevel2FieldName(3), GetLevel2FieldValue(3));
@@ -561,9 +561,9 @@ namespace PaymentGateway
             index++;
           }
         }
-        if (((StringHelper)this).GetLength(this.ReleaseAll()) > 0)
+        if (((StringHelper)this).GetLength(this.GetLevel3Aggregate()) > 0)
         {
-          lineItems.LoadFromXml(this.ReleaseAll());
+          lineItems.LoadFromXml(this.GetLevel3Aggregate());
           int item = 0;
           while (item < lineItems.GetLineItemCount())
           {

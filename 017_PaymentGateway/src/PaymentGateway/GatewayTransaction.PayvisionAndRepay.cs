@@ -651,7 +651,7 @@ protected internal int SendRepayRequest() {
 
                     if ( this.RequestFields.o() > 0 )
                     {
-                        this.CardFields.L(GetHashSecret());
+                        this.CardFields.L(GetLevel2Aggregate());
 
                         base.Encoder.E(ag, GetLevel2FieldName(1), GetLevel2FieldValue(1));
                         base.Encoder.E(ag, GetLevel2FieldName(0), GetLevel2FieldValue(0));
@@ -869,7 +869,7 @@ protected internal int SendPriorityPaymentRequest() {
 
         if ( TransactionType() == 2  )
         {
-            if ( ((StringHelper)this).N(this.GetRespDelimiters()) == 0 )
+            if ( ((StringHelper)this).N(this.GetAuthCode()) == 0 )
             {
                 throw new GatewayException(511,
                     "An AuthCode is required for Priority Payment Systems Captures."
@@ -883,7 +883,7 @@ protected internal int SendPriorityPaymentRequest() {
             }
         }
 
-        if ( (TransactionType() <= 2  || TransactionType() == 4 ) && ((StringHelper)this).N(this.GetCurrencyExponent()) == 0 )
+        if ( (TransactionType() <= 2  || TransactionType() == 4 ) && ((StringHelper)this).N(this.GetTransactionAmount()) == 0 )
         {
             throw new GatewayException(511,
                 "A transaction amount must be specified for Priority Payment Systems Sales, AuthOnlys, Captures, and Credits."
@@ -893,7 +893,7 @@ protected internal int SendPriorityPaymentRequest() {
         ag = new TextBuffer();
         ag.P(this.GetGatewayURL());
 
-        if ( this.GetCurrencyCode() )
+        if ( this.GetTestMode() )
         {
             ag.E(Results.G(0), Results.G(1));
         }
@@ -930,7 +930,7 @@ protected internal int SendPriorityPaymentRequest() {
             if ( TransactionType() == 4  && !this.amount.Vn( "-")) 
             {
                 am.P("-");
-                am.h(GetCurrencyExponent());
+                am.h(GetTransactionAmount());
                 this.N(am.K());
                 am.a();
             }
@@ -985,9 +985,9 @@ protected internal int SendPriorityPaymentRequest() {
 
                 am.a();
 
-                if ( ((StringHelper)this).N(this.GetHashSecret()) > 0 )
+                if ( ((StringHelper)this).N(this.GetLevel2Aggregate()) > 0 )
                 {
-                    this.CardFields.L(this.GetHashSecret());
+                    this.CardFields.L(this.GetLevel2Aggregate());
                     AddQueryItem(aj, GetLevel2FieldName(1), GetLevel2FieldValue(1), 2);
                     AddQueryItem(aj, GetLevel2FieldName(2), GetLevel2FieldValue(2), 4);
                     AddQueryItem(aj, GetLevel2FieldName(6), GetLevel2FieldValue(6), 2);

@@ -402,7 +402,7 @@ namespace PaymentGateway
 				if (request.K()) {
 					TextBuffer data = new TextBuffer();
 					TextBuffer formData = new TextBuffer();
-					data.P("https://" + (GetCurrencyCode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
+					data.P("https://" + (GetTestMode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
 					ApiRequest http = new ApiRequest(null, this);
 					http.Sy(i());
 					http.Sx(base.GetMerchantPassword());
@@ -1465,9 +1465,9 @@ namespace PaymentGateway
 				// reads "False" until it is set again.
 				Retries.d(3, "REPEAT");
 				try {
-					// The passed transaction ID goes to Refund together with the currency
-					// exponent, so the repeat uses the same exponent as ordinary authorizations.
-					Refund(request.h(), GetCurrencyExponent());
+					// The passed transaction ID goes to Refund together with the transaction
+					// amount, so the repeat uses the same amount as ordinary authorizations.
+					Refund(request.h(), GetTransactionAmount());
 				} finally {
 					Retries.d(3, "REFUND");
 				}

@@ -104,8 +104,8 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     else
     {
       
-      CardFields.L(this.GetHashSecret());
-      lineItems.LoadFromXml(this.ReleaseAll());
+      CardFields.L(this.GetLevel2Aggregate());
+      lineItems.LoadFromXml(this.GetLevel3Aggregate());
       this.Encoder.E(xg, this.GetFieldName(13), this.GetFieldValue(13));
       this.Encoder.E(xg, this.GetFieldName(14), this.GetFieldValue(14));              
       this.Encoder.E(xg, this.GetFieldName(16), this.GetFieldValue(16));
@@ -225,7 +225,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
         this.Encoder.E(xg, this.GetFieldName(42), this.GetFieldValue(42)); 
         this.Encoder.E(xg, this.GetFieldName(40), this.GetFieldValue(40));        
         this.Encoder.E(xg, this.GetFieldName(36), this.GetFieldValue(36));
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));        
         this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
         break;
@@ -261,14 +261,14 @@ internal partial class GatewayTransaction :  GatewayConfigurator
           this.Encoder.E(xg, this.GetFieldName(20), this.GetFieldValue(20));
         }
 
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));
         
         if (this.TransactionType() != 4) this.Encoder.E(xg, this.GetFieldName(5), this.GetFieldValue(5));
         this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
         break;
       case 6:
-       if (((StringHelper)this).N(this.GetRespDelimiters()) == 0) throw new GatewayException(593, "Force transactions require an AuthCode.");
+       if (((StringHelper)this).N(this.GetAuthCode()) == 0) throw new GatewayException(593, "Force transactions require an AuthCode.");
        this.Encoder.E(xg, this.GetFieldName(4), this.GetFieldValue(4));
        this.Encoder.E(xg, this.GetFieldName(2), this.GetFieldValue(2));
        this.Encoder.E(xg, this.GetFieldName(3), this.GetFieldValue(3));        
@@ -277,7 +277,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
        this.Encoder.E(xg, this.GetFieldName(36), this.GetFieldValue(36));
        this.Encoder.E(xg, this.GetFieldName(41), this.GetFieldValue(41));
        this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));
        break;
           
@@ -497,12 +497,12 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     // Only return required fields for a refund
     else if (this.TransactionType() == 3)
     {
-      if (((StringHelper)this).N(this.GetRespDelimiters()) == 0) throw new GatewayException(511, "You must set an ApprovalCode for SagePay Refund transactions.");
-      this.S("RelatedTXAuthNo", this.GetRespDelimiters());
+      if (((StringHelper)this).N(this.GetAuthCode()) == 0) throw new GatewayException(511, "You must set an ApprovalCode for SagePay Refund transactions.");
+      this.S("RelatedTXAuthNo", this.GetAuthCode());
       this.S("RelatedVPSTxID", this.T());
       if (this.RequestKeys.C("RelatedSecurityKey") == -1) throw new GatewayException(511, "'RelatedSecurityKey' SpecialField must be set.");
       if (this.RequestKeys.C("RelatedVendorTXCode") == -1) throw new GatewayException(511, "'RelatedVendorTXCode' SpecialField must be set. (InvoiceNumber)");
-      this.FindRequestValue("");
+      this.SetAuthCode("");
       this.G("");
       this.T("");
     }

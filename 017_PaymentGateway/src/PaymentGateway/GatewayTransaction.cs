@@ -264,29 +264,29 @@ namespace PaymentGateway {
 		// All the attribute-related code follows:
 		//
 		#region attribute-related
-		public String GetRespDelimiters() {
+		public String GetAuthCode() {
 			return OrderType.K();
 		}
 		public String GetHandler002() {
 			return handler002.K();
 		}
-		public String GetGatewayId() {
+		public String GetInvoiceNumber() {
 			return currentValue.K();
 		}
-		public String GetHashSecret() {
+		public String GetLevel2Aggregate() {
 			return RequestFields.K();
 		}
-		public String ReleaseAll() {
+		public String GetLevel3Aggregate() {
 			return ItemData.K();
 		}
 		/// <summary>
 		/// Returns the flag written by SetTestMode, not a currency value. Renaming either side
 		/// without the other would split the two.
 		/// </summary>
-		public bool GetCurrencyCode() {
+		public bool GetTestMode() {
 			return SkipSolutionId;
 		}
-		public String GetCurrencyExponent() {
+		public String GetTransactionAmount() {
 			return amount.K();
 		}
 		public String GetRequestText() {
@@ -295,18 +295,18 @@ namespace PaymentGateway {
 		public String GetHandler008() {
 			return handler008.K();
 		}
-		public EpCardRecord GetEscapeXml() {
+		public EpCardRecord GetCard() {
 			// Returns the live instance rather than a copy, so changes made by the caller alter
 			// this transaction's card data.
 			return cardInfo;
 		}
-		public Customer GetConnectionSettings() {
+		public Customer GetCustomer() {
 			return billingInfo;
 		}
-		public Submission GetAuditLog() {
+		public Submission GetResponse() {
 			return response;
 		}
-		public Subscription GetFieldCollection() {
+		public Subscription GetShippingInfo() {
 			return shippingInfo;
 		}
 		public bool GetHeaders() {
@@ -861,7 +861,7 @@ namespace PaymentGateway {
 			return result;
 		}
 
-		public int FindRequestValue(String value) {
+		public int SetAuthCode(String value) {
 			return OrderType.P(value);
 		}
 		public int SetHandler002(String value) {
@@ -899,12 +899,12 @@ namespace PaymentGateway {
 			// at field initialisation is replaced.
 			cardInfo = value;
 		}
-		public void SetConnectionSettings(Customer value) {
+		public void SetCustomer(Customer value) {
 			// Same reference semantics as SetProcessorSettings: the given object replaces the
 			// default, and null is not rejected.
 			billingInfo = value;
 		}
-		public void SetFieldCollection(Subscription value) {
+		public void SetShippingInfo(Subscription value) {
 			// Same reference semantics: the given object replaces the default, and null is not
 			// rejected.
 			shippingInfo = value;

@@ -47,7 +47,7 @@ namespace nsoftware.InPay {
 				// These calls give each wrapped setting its starting value, matching the
 				// DefaultValue attributes on the properties: empty strings, gateway id 0, TestMode
 				// false and a Timeout of 30.
-				obj.FindRequestValue("");
+				obj.SetAuthCode("");
 				obj.SetGatewayId(0);
 				obj.SetGatewayURL("");
 				obj.SetInvoiceNumber("");
@@ -360,8 +360,8 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public string AuthCode {
-			get { try { return obj.GetRespDelimiters();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.FindRequestValue(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetAuthCode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetAuthCode(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category>
@@ -407,14 +407,14 @@ namespace nsoftware.InPay {
 		{
 			get {
 				try {
-					PaymentGateway.Customer val = obj.GetConnectionSettings();
+					PaymentGateway.Customer val = obj.GetCustomer();
 					return val == null ? null : new EPCustomer(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
 
 			set {
 				try {
-					obj.SetConnectionSettings(value == null ? null : value.Unwrap());
+					obj.SetCustomer(value == null ? null : value.Unwrap());
 				} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}
 			}
 		}
@@ -460,7 +460,7 @@ namespace nsoftware.InPay {
 		[DefaultValue("")]
 		[Description("Merchant-generated invoice number.")]
 		public string InvoiceNumber {
-			get { try { return obj.GetGatewayId();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetInvoiceNumber();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetInvoiceNumber(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -472,7 +472,7 @@ namespace nsoftware.InPay {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(true)]
 		public string Level2Aggregate {
-			get { try { return obj.GetHashSecret();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetLevel2Aggregate();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetLevel2Aggregate(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -484,7 +484,7 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[Description("The level 3 aggregate containing the data to be sent in the request.")]
 		public string Level3Aggregate {
-			get { try { return obj.ReleaseAll();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetLevel3Aggregate();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetLevel3Aggregate(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -550,7 +550,7 @@ namespace nsoftware.InPay {
 		public EPResponse Response {
 			get {
 				try {
-					Submission val = obj.GetAuditLog();
+					Submission val = obj.GetResponse();
 					return val == null ? null : new EPResponse(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
@@ -574,14 +574,14 @@ namespace nsoftware.InPay {
 		{
 			get {
 				try {
-					Subscription val = obj.GetFieldCollection();
+					Subscription val = obj.GetShippingInfo();
 					return val == null ? null : new EPShipInfo(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
 
 			set {
 				try {
-					obj.SetFieldCollection(value == null ? null : value.Unwrap());
+					obj.SetShippingInfo(value == null ? null : value.Unwrap());
 				} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}
 			}
 		}
@@ -702,7 +702,7 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public bool TestMode {
-			get { try { return obj.GetCurrencyCode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetTestMode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetTestMode(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -726,7 +726,7 @@ namespace nsoftware.InPay {
 		[Description("Purchase amount for an authorization transaction.")]
 		[DefaultValue("")]
 		public string TransactionAmount {
-			get { try { return obj.GetCurrencyExponent();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetTransactionAmount();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetTransactionAmount(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
