@@ -12,7 +12,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     // The description is saved here, before any other step, so both the success path and the
     // failure path can write it back as the response body.
     TextBuffer savedDescription = new TextBuffer();
-    savedDescription.Set(Description());
+    savedDescription.Set(GetTransactionId());
 
     TextBuffer savedGateway, savedTag, savedReference, formatted;
 
@@ -22,7 +22,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     {
       if (this.CompareValues(RequestFields.Get(60), RequestFields.Get(56)) == 0)
       {
-        SetResponseBody("");
+        SetTransactionId("");
       }
     }
 
@@ -233,7 +233,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     catch (GatewayException)
     {
       SetGatewayURL(savedRequest.GetText());
-      SetResponseBody(savedDescription.GetText());
+      SetTransactionId(savedDescription.GetText());
       this.SetRespDelimiters(savedGateway.GetText());
       frequencyProvider.SetTag(savedTag.GetText());
       frequencyProvider.SetReference(savedReference.GetText());
@@ -243,7 +243,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     }
 
     SetGatewayURL(savedRequest.GetText());
-    SetResponseBody(savedDescription.GetText());
+    SetTransactionId(savedDescription.GetText());
     this.SetRespDelimiters(savedGateway.GetText());
     frequencyProvider.SetTag(savedTag.GetText());
     frequencyProvider.SetReference(savedReference.GetText());

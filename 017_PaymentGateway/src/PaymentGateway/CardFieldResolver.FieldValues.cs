@@ -444,13 +444,13 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 55:
         return GetCurrencyCode();
       case 56:
-        return Description();
+        return GetTransactionId();
       case 57:
-        return Password();
+        return GetSubscriptionName();
       case 58:
-        return MerchantId();
+        return GetSubscriptionDesc();
       case 59:
-        return ClearFields();
+        return GetInvoiceNumber();
       case 60:
         return ApiLoginId();
       case 61:
@@ -462,10 +462,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         return ServerHosts.GetAt(IsTestMode() ? 1 : 0);
       case 63:
         if (SecCodes.Size() == 0) return "";
-        // The value from GetCurrencyExponent is used as an index into SecCodes; a "NULL" entry
+        // The value from GetECheckPaymentType is used as an index into SecCodes; a "NULL" entry
         // sends nothing.
-        if (CompareNoCase(SecCodes.GetAt(GetCurrencyExponent()), "NULL") == 0) return "";
-        return SecCodes.GetAt(GetCurrencyExponent());
+        if (CompareNoCase(SecCodes.GetAt(GetECheckPaymentType()), "NULL") == 0) return "";
+        return SecCodes.GetAt(GetECheckPaymentType());
       case 64:
         return Country();
       case 65:

@@ -62,7 +62,7 @@ namespace PaymentGateway {
             }
             else if (this.LitleTransactionType() == 1) {
                 if (this.GeneralTransactionType() == 0) {
-                    if (this.N(this.MerchantId()) == 0)
+                    if (this.N(this.GetSubscriptionDesc()) == 0)
                         throw new GatewayException(593, "This gateway requires the SubscriptionDesc " +
                             "property for all transactions.");
 
@@ -866,10 +866,10 @@ namespace PaymentGateway {
             headers.h("X-VPS-VIT-Integration-Product: InPay\n");
             headers.h("X-VPS-VIT-Integration-Version: 6.0");
 
-            if (this.N(this.Description()) > 0)
+            if (this.N(this.GetTransactionId()) > 0)
             {
                 headers.h("\nX-VPS-REQUEST-ID: ");
-                headers.h(this.Description());
+                headers.h(this.GetTransactionId());
             }
 
             if (this.N(Currency()) > 0)

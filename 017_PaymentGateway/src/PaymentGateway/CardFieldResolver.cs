@@ -140,22 +140,22 @@ namespace PaymentGateway {
             try {L(name, value);} catch (GatewayException) {}
         }
 
-        public int GetCurrencyExponent() {return eCheckPaymentType;}
+        public int GetECheckPaymentType() {return eCheckPaymentType;}
         public string ApiLoginId() {return apiLoginId.K();}
-        public string ClearFields() {return transactionKey.K();}
-        public string MerchantId() {return dateBuffer.K();}
-        public string Password() {return expiryBuffer.K();}
+        public string GetInvoiceNumber() {return transactionKey.K();}
+        public string GetSubscriptionDesc() {return dateBuffer.K();}
+        public string GetSubscriptionName() {return expiryBuffer.K();}
         public bool IsTestMode() {return isRecurring;}
         public string GetGatewayId() {return amountText.K();}
-        public string Description() {return description.K();}
+        public string GetTransactionId() {return description.K();}
         
-        public CardData GetRespDelimiters() {return cardDetails;}
-        public Customer Transport() {return billingContact;}
-        public Account RequestOptions() {return bankAccount;}
-        public LedgerEntry RequestState() {return frequencyProvider;}
-        public Dimensions RequestFormatter() {return recurringInfo;}
-        public ContactDetails Validator() {return response;}
-        public Subscription Logger() {return addressFields;}
+        public CardData GetCard() {return cardDetails;}
+        public Customer GetCustomer() {return billingContact;}
+        public Account GetECheckBank() {return bankAccount;}
+        public LedgerEntry GetPaymentSchedule() {return frequencyProvider;}
+        public Dimensions GetSubscriptionDetails() {return recurringInfo;}
+        public ContactDetails GetResponse() {return response;}
+        public Subscription GetShippingInfo() {return addressFields;}
 
         public string FirstName() {return firstName.K();}
         public string LastName() {return lastName.K();}
@@ -294,8 +294,8 @@ namespace PaymentGateway {
         /// </summary>
         public int SetApiLoginId(string value) {return apiLoginId.P(value);}
         public int SetReference(string value) {return transactionKey.P(value);}
-        public int SetMerchantId(string value) {return dateBuffer.P(value);}
-        public int SetPassword(string value) {return expiryBuffer.P(value);}
+        public int SetSubscriptionDesc(string value) {return dateBuffer.P(value);}
+        public int SetSubscriptionName(string value) {return expiryBuffer.P(value);}
         /// <summary>
         /// Turning test mode on is allowed only when the setting is not "NULL" and
         /// base.ServerHosts.L() is non-zero. Turning it off is always accepted, and a rejected call
@@ -303,18 +303,18 @@ namespace PaymentGateway {
         /// </summary>
         public int SetTestMode(bool value) {if (value && (o(RequestFields.G(62), "NULL") == 0 || base.ServerHosts.L() == 0)) {throw new GatewayException(511,"This gateway does not support TestMode.");} isRecurring=value; return 0;}
         public int SetRespDelimiters(string value) {return amountText.P(value);}
-        public int SetResponseBody(string value) {return description.P(value);}
+        public int SetTransactionId(string value) {return description.P(value);}
 
         /// <summary>
         /// The field gets a new EpCardRecord built from the value. The setters below instead keep
         /// the exact object the caller passed, so later changes the caller makes to that object
         /// show up here.
         /// </summary>
-        public void SetConfiguration(CardData value) { cardDetails = new EpCardRecord(value);}
-        public void SetTransport(Customer value) {billingContact = value;}
-        public void SetRequestOptions(Account value) {bankAccount = value;}
-        public void SetRequestState(LedgerEntry value) {frequencyProvider = value;}
-        public void SetLogger(Subscription value) {addressFields = value;}
+        public void SetCard(CardData value) { cardDetails = new EpCardRecord(value);}
+        public void SetCustomer(Customer value) {billingContact = value;}
+        public void SetECheckBank(Account value) {bankAccount = value;}
+        public void SetPaymentSchedule(LedgerEntry value) {frequencyProvider = value;}
+        public void SetShippingInfo(Subscription value) {addressFields = value;}
 
         public int SetFirstName(string value) {return firstName.P(value);}
         public int SetLastName(string value) {return lastName.P(value);}

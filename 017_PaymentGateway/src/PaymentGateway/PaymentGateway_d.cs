@@ -46,7 +46,7 @@ namespace PaymentGateway {
 			billingContact.SetEmail(SendRequest(customerCardJson, "customer/email_address"));
 			billingContact.SetPhone(SendRequest(customerCardJson, "customer/phone_number"));
 			this.SetReference(SendRequest(customerCardJson, "customer/reference_id"));
-			SetMerchantId(SendRequest(customerCardJson, "customer/note"));
+			SetSubscriptionDesc(SendRequest(customerCardJson, "customer/note"));
 			
 			addressFields.SetStartDate(SendRequest(customerCardJson, "customer/address/address_line_1"));
 			addressFields.SetEndDate(SendRequest(customerCardJson, "customer/address/address_line_2"));
@@ -509,7 +509,7 @@ namespace PaymentGateway {
 				hasher.h(":");
 				hasher.h(GetFieldValue(52));
 				hasher.h(":");
-				hasher.h(ClearFields());
+				hasher.h(GetInvoiceNumber());
 				hasher.h(":");
 				hasher.h(seed.K());
 				hasher.GetRemoteValue();

@@ -77,11 +77,11 @@ obj.J(0);
       obj.SetReference("");
       ((GatewayTransaction2)obj).SetMerchantLogin("");
       obj.SetMerchantPassword("");
-      obj.SetMerchantId("");
-      obj.SetPassword("");
+      obj.SetSubscriptionDesc("");
+      obj.SetSubscriptionName("");
       obj.C(false);
       obj.rn(30);
-      obj.SetResponseBody("");
+      obj.SetTransactionId("");
       } catch (PaymentGateway.GatewayException) {
       }
 
@@ -405,7 +405,7 @@ obj.J(0);
         try {
           // Each read returns a new wrapper, so changes made to a returned object may not reach
           // the component unless it is assigned back.
-          PaymentGateway.CardData innerobj = obj.GetRespDelimiters();
+          PaymentGateway.CardData innerobj = obj.GetCard();
           if (innerobj == null) return null;
           return new CCCard(innerobj);
         } catch (GatewayException ex) {
@@ -415,7 +415,7 @@ obj.J(0);
       set {
         try {
           // Assigning null clears the card on the underlying object.
-          obj.SetConfiguration(value != null ? value.Unwrap() : null);
+          obj.SetCard(value != null ? value.Unwrap() : null);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -437,7 +437,7 @@ obj.J(0);
     public EPCustomer Customer {
       get {
         try {
-          PaymentGateway.Customer innerobj = obj.Transport();
+          PaymentGateway.Customer innerobj = obj.GetCustomer();
           if (innerobj == null) return null;
           return new EPCustomer(innerobj);
         } catch (GatewayException ex) {
@@ -446,7 +446,7 @@ obj.J(0);
       }
       set {
         try {
-          obj.SetTransport(value != null ? value.Unwrap() : null);
+          obj.SetCustomer(value != null ? value.Unwrap() : null);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -468,7 +468,7 @@ obj.J(0);
     public EPBank ECheckBank {
       get {
         try {
-          PaymentGateway.Account innerobj = obj.RequestOptions();
+          PaymentGateway.Account innerobj = obj.GetECheckBank();
           if (innerobj == null) return null;
           return new EPBank(innerobj);
         } catch (GatewayException ex) {
@@ -477,7 +477,7 @@ obj.J(0);
       }
       set {
         try {
-          obj.SetRequestOptions(value != null ? value.Unwrap() : null);
+          obj.SetECheckBank(value != null ? value.Unwrap() : null);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -501,7 +501,7 @@ obj.J(0);
       get {
         try {
           // The int from the underlying object is cast to the enum with no range check.
-          return (RecurringbillingECheckPaymentTypes) obj.GetCurrencyExponent();
+          return (RecurringbillingECheckPaymentTypes) obj.GetECheckPaymentType();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -574,7 +574,7 @@ obj.J(0);
     public string InvoiceNumber {
       get {
         try {
-          return obj.ClearFields();
+          return obj.GetInvoiceNumber();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -645,7 +645,7 @@ obj.J(0);
     public EPPaymentSchedule PaymentSchedule {
       get {
         try {
-          PaymentGateway.LedgerEntry innerobj = obj.RequestState();
+          PaymentGateway.LedgerEntry innerobj = obj.GetPaymentSchedule();
           if (innerobj == null) return null;
           return new EPPaymentSchedule(innerobj);
         } catch (GatewayException ex) {
@@ -654,7 +654,7 @@ obj.J(0);
       }
       set {
         try {
-          obj.SetRequestState(value != null ? value.Unwrap() : null);
+          obj.SetPaymentSchedule(value != null ? value.Unwrap() : null);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -708,7 +708,7 @@ obj.J(0);
     public EPRecurringResponse Response {
       get {
         try {
-          PaymentGateway.ContactDetails innerobj = obj.Validator();
+          PaymentGateway.ContactDetails innerobj = obj.GetResponse();
           if (innerobj == null) return null;
           return new EPRecurringResponse(innerobj);
         } catch (GatewayException ex) {
@@ -732,7 +732,7 @@ obj.J(0);
     public EPShipInfo ShippingInfo {
       get {
         try {
-          PaymentGateway.Subscription innerobj = obj.Logger();
+          PaymentGateway.Subscription innerobj = obj.GetShippingInfo();
           if (innerobj == null) return null;
           return new EPShipInfo(innerobj);
         } catch (GatewayException ex) {
@@ -741,7 +741,7 @@ obj.J(0);
       }
       set {
         try {
-          obj.SetLogger(value != null ? value.Unwrap() : null);
+          obj.SetShippingInfo(value != null ? value.Unwrap() : null);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -871,14 +871,14 @@ obj.J(0);
     public string SubscriptionDesc {
       get {
         try {
-          return obj.MerchantId();
+          return obj.GetSubscriptionDesc();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          obj.SetMerchantId(value);
+          obj.SetSubscriptionDesc(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -895,7 +895,7 @@ obj.J(0);
     public EPSubscriptionDetails SubscriptionDetails {
       get {
         try {
-          PaymentGateway.Dimensions innerobj = obj.RequestFormatter();
+          PaymentGateway.Dimensions innerobj = obj.GetSubscriptionDetails();
           if (innerobj == null) return null;
           return new EPSubscriptionDetails(innerobj);
         } catch (GatewayException ex) {
@@ -920,14 +920,14 @@ obj.J(0);
     public string SubscriptionName {
       get {
         try {
-          return obj.Password();
+          return obj.GetSubscriptionName();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          obj.SetPassword(value);
+          obj.SetSubscriptionName(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
@@ -994,14 +994,14 @@ obj.J(0);
     public string TransactionId {
       get {
         try {
-          return obj.Description();
+          return obj.GetTransactionId();
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
       }
       set {
         try {
-          obj.SetResponseBody(value);
+          obj.SetTransactionId(value);
         } catch (GatewayException ex) {
           throw new InPayRecurringbillingException(ex);
         }
