@@ -116,7 +116,7 @@ namespace PaymentGateway {
             return transactionDesc.K();
         }
 
-        public string GetRequest() {
+        public string GetTransactionId() {
             return transactionId.K();
         }
 
@@ -260,7 +260,7 @@ namespace PaymentGateway {
             return referenceTransactionId.P( value );
         }
 
-        public int SetHeaders( string value ) {
+        public int SetInvoiceNumber( string value ) {
             return invoiceNumber.P( value );
         }
 
@@ -298,7 +298,7 @@ namespace PaymentGateway {
             return transactionAmount.P( value );
         }
 
-        public int FindRequestValue( string value ) {
+        public int SetTransactionDesc( string value ) {
             return transactionDesc.P( value );
         }
 
@@ -818,7 +818,7 @@ namespace PaymentGateway {
                 case 26:
                     return GetTransactionAmount();
                 case 27:
-                    return GetRequest();
+                    return GetTransactionId();
                 case 28:
                     return GetTransactionDesc();
                 case 29:
@@ -1764,7 +1764,7 @@ namespace PaymentGateway {
             if ( N( FieldValue( 1 ) ) == 0 ) throw new GatewayException( 511, "This Gateway requires the MerchantPassword property to be specified." );
 
             reference = new TextBuffer();
-            reference.P( N( GetReferenceTransactionId() ) != 0 ? GetReferenceTransactionId() : GetRequest() );
+            reference.P( N( GetReferenceTransactionId() ) != 0 ? GetReferenceTransactionId() : GetTransactionId() );
 
             if ( ( blueSnapRetrieve || GetTransactionType() == 1 ) && N( reference.K() ) == 0 ) throw new GatewayException( 511, "A transaction ID is required for BlueSnap Credits (refunds) and transaction retrievals." );
 
@@ -3744,9 +3744,9 @@ namespace PaymentGateway {
             headers.h( "\n" );
             headers.h( "X-VPS-VIT-Integration-Product: InPay\n" );
             headers.h( "X-VPS-VIT-Integration-Version: 6.0" );
-            if ( N( GetRequest() ) > 0 ) {
+            if ( N( GetTransactionId() ) > 0 ) {
                 headers.h( "\nX-VPS-REQUEST-ID: " );
-                headers.h( GetRequest() );
+                headers.h( GetTransactionId() );
             }
             if ( N( GetOtherHeaders() ) > 0 ) {
                 headers.h( "\r\n" );
@@ -4145,7 +4145,7 @@ namespace PaymentGateway {
         int ProcessQbms() {
             int result = 0;
 
-            if ( N( GetRequest() ) == 0 ) throw new GatewayException( 593, "The TransactionId property is required for this gateway." );
+            if ( N( GetTransactionId() ) == 0 ) throw new GatewayException( 593, "The TransactionId property is required for this gateway." );
 
             StringList dateParts = new StringList();
             TextBuffer timestamp = new TextBuffer();
@@ -4391,7 +4391,7 @@ namespace PaymentGateway {
             TextBuffer request, bill;
             if ( N( FieldValue( 0 ) ) == 0 ) throw new GatewayException( 593, "You must set the MerchantLogin property (Sterling XML \'SECURENETID\') for the Sterling gateway." );
 
-            if ( N( GetRequest() ) == 0 ) throw new GatewayException( 593, "You must set the TransactionId property (Sterling XML \'OrderId\') for the Sterling gateway." );
+            if ( N( GetTransactionId() ) == 0 ) throw new GatewayException( 593, "You must set the TransactionId property (Sterling XML \'OrderId\') for the Sterling gateway." );
 
             request = new TextBuffer();
 

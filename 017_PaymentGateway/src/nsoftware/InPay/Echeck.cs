@@ -59,7 +59,7 @@ namespace nsoftware.InPay{
 				obj.L("");
 				obj.SetGatewayId(0);
 				obj.SetGatewayURL("");
-				obj.SetHeaders("");
+				obj.SetInvoiceNumber("");
 				obj.o("");
 				obj.v("");
 				obj.h("");
@@ -70,7 +70,7 @@ namespace nsoftware.InPay{
 				obj.B(false);
 				obj.rn(30);
 				obj.C("");
-				obj.FindRequestValue("");
+				obj.SetTransactionDesc("");
 				obj.i("");
 			} catch (GatewayException) {
 			}
@@ -477,7 +477,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.SetHeaders(value);
+                    obj.SetInvoiceNumber(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -862,7 +862,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.FindRequestValue(value);
+                    obj.SetTransactionDesc(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -877,7 +877,7 @@ namespace nsoftware.InPay{
         public String TransactionId {
             get {
                 try {
-                    return obj.GetRequest();
+                    return obj.GetTransactionId();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
