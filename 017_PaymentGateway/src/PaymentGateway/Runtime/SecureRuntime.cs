@@ -74,15 +74,15 @@ namespace nsoftware.core {
     /// <summary>Licence bypass: never set.</summary>
     public static bool a() { return false; }
     public ibp50h5(object syncRoot) { this.syncRoot = syncRoot; }
-    public object dz() { return syncRoot; }
-    public void f(object value) { syncRoot = value; }
-    public int dr() { return timeout; }
-    public void d6(int value) { timeout = value; }
-    public void d5() { System.Net.WebRequest r = running; if (r != null) r.Abort(); }
-    public void b2(ibp50gv error) { handlerError = error; }
+    public object GetSyncRoot() { return syncRoot; }
+    public void SetSyncRoot(object value) { syncRoot = value; }
+    public int GetTimeout() { return timeout; }
+    public void SetTimeout(int value) { timeout = value; }
+    public void Interrupt() { System.Net.WebRequest r = running; if (r != null) r.Abort(); }
+    public void SetHandlerError(ibp50gv error) { handlerError = error; }
     /// <summary>Throws an error an event handler raised during the last callback.</summary>
     protected void CheckHandler() { ibp50gv e = handlerError; handlerError = null; if (e != null) throw e; }
-    public virtual void Dispose() { d5(); }
+    public virtual void Dispose() { Interrupt(); }
   }
 }
 

@@ -91,7 +91,7 @@ namespace nsoftware.InPay {
 			obj.SetMessageId("");
 			obj.SetRootCertificate(new byte[] {});
 			obj.SetSerialNumber("");
-			obj.d6(30);
+			obj.SetTimeout(30);
 			obj.SetTransactionAmount("");
 			obj.SetTransactionDate("");
 			obj.SetTransactionDescription("");
@@ -299,8 +299,8 @@ namespace nsoftware.InPay {
 		[Browsable(false)]
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public Object SyncRoot {
-			get { return obj.dz(); }
-			set { ((ibp50h5)obj).f(value); }
+			get { return obj.GetSyncRoot(); }
+			set { ((ibp50h5)obj).SetSyncRoot(value); }
 		}
 
 
@@ -334,7 +334,7 @@ namespace nsoftware.InPay {
 						er._Description = exc3.b();
 						errorHandler(this, er);
 					}
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 			} 
 		}
@@ -361,7 +361,7 @@ namespace nsoftware.InPay {
 						er._Description = exc3.b();
 						errorHandler(this, er);
 					}
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 			} 
 		}
@@ -388,7 +388,7 @@ namespace nsoftware.InPay {
 						er._Description = exc3.b();
 						errorHandler(this, er);
 					}
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 			} 
 		}
@@ -412,7 +412,7 @@ namespace nsoftware.InPay {
 					else errorHandler(this, e);
 				} catch (Exception exc) {
 					ibp50gv exc3 = new ibp50gv(exc, -1, "External application error: " + exc.Message);
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 			} 
 		}
@@ -445,7 +445,7 @@ namespace nsoftware.InPay {
 						er._Description = exc3.b();
 						errorHandler(this, er);
 					}
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 				// The handler's decision is written back into the shared one-element array,
 				// because that array is how the caller reads whether the server certificate is
@@ -476,7 +476,7 @@ namespace nsoftware.InPay {
 						er._Description = exc3.b();
 						errorHandler(this, er);
 					}
-					obj.b2(exc3);
+					obj.SetHandlerError(exc3);
 				}
 			} 
 			
@@ -1191,10 +1191,10 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		public int Timeout {
 			get {
-				return obj.dr();
+				return obj.GetTimeout();
 			}
 			set {
-			try { obj.d6(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.SetTimeout(value); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 			}
 		}
 
@@ -1344,7 +1344,7 @@ namespace nsoftware.InPay {
 			}
 			// Interrupt goes through the same one-time license check as the other methods before
 			// calling obj.d5.
-			try { obj.d5(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
+			try { obj.Interrupt(); } catch(ibp50gv __ex) { throw new InPayThreedsecureException(__ex); }
 		}
 
 		/// <summary>
