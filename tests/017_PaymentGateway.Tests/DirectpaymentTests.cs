@@ -79,8 +79,8 @@ namespace PaymentGateway.Tests {
         Assert.Equal("4111111111111111", gw.LastRequest["ACCT"]);
         Assert.Equal("032030", gw.LastRequest["EXPDATE"]);
         Assert.Equal("Visa", gw.LastRequest["CREDITCARDTYPE"]);
-        Assert.Equal("TX42", req.GetAvsCvvResult().GetSignature());
-        Assert.Equal("Y", req.GetAvsCvvResult().GetPassword());
+        Assert.Equal("TX42", req.GetAvsCvvResult().GetTransactionId());
+        Assert.Equal("Y", req.GetAvsCvvResult().GetAVS());
         Assert.Equal("Success", req.GetResponseVar("ACK"));
       }
     }

@@ -62,10 +62,10 @@ namespace PaymentGateway {
         }
 
         protected internal override int ReadParameters() {
-            avsCvvResult.SetLoginId(ey("AMT"));
-            avsCvvResult.SetPassword(ey("AVSCODE"));
-            avsCvvResult.SetApiKey(ey("CVV2MATCH"));
-            avsCvvResult.SetSignature(ey("TRANSACTIONID"));
+            avsCvvResult.SetAmount(ey("AMT"));
+            avsCvvResult.SetAVS(ey("AVSCODE"));
+            avsCvvResult.SetCVV2Match(ey("CVV2MATCH"));
+            avsCvvResult.SetTransactionId(ey("TRANSACTIONID"));
 
             return base.ReadParameters();
         }

@@ -3,56 +3,56 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Holds the merchant's login details. Each value is kept only in its buffer.
+	/// Holds the reply values of a direct payment: amount, AVS code, CVV2 match and transaction id. Each value is kept only in its buffer.
 	/// </summary>
 	internal sealed class MerchantCredentials : ICloneable
 	{
 		// private data
-		private TextBuffer loginId = new TextBuffer();
-		private TextBuffer password = new TextBuffer();
-		private TextBuffer apiKey = new TextBuffer();
-		private TextBuffer signature = new TextBuffer();
+		private TextBuffer amount = new TextBuffer();
+		private TextBuffer avs = new TextBuffer();
+		private TextBuffer cvv2Match = new TextBuffer();
+		private TextBuffer transactionId = new TextBuffer();
 
 		public MerchantCredentials() {}
 
-		public string GetLoginId()
+		public string GetAmount()
 		{
-			return loginId.K();
+			return amount.K();
 		}
 
-		public string GetPassword()
+		public string GetAVS()
 		{
-			return password.K();
+			return avs.K();
 		}
 
-		public string GetApiKey()
+		public string GetCVV2Match()
 		{
-			return apiKey.K();
+			return cvv2Match.K();
 		}
 
-		public string GetSignature()
+		public string GetTransactionId()
 		{
-			return signature.K();
+			return transactionId.K();
 		}
 
-		public int SetLoginId(string inLoginId)
+		public int SetAmount(string inAmount)
 		{
-			return loginId.P(inLoginId);
+			return amount.P(inAmount);
 		}
 
-		public int SetPassword(string inPassword)
+		public int SetAVS(string inAvs)
 		{
-			return password.P(inPassword);
+			return avs.P(inAvs);
 		}
 
-		public int SetApiKey(string inApiKey)
+		public int SetCVV2Match(string inCvv2Match)
 		{
-			return apiKey.P(inApiKey);
+			return cvv2Match.P(inCvv2Match);
 		}
 
-		public int SetSignature(string inSignature)
+		public int SetTransactionId(string inTransactionId)
 		{
-			return signature.P(inSignature);
+			return transactionId.P(inTransactionId);
 		}
 
 		/// <summary>

@@ -43,10 +43,10 @@ namespace nsoftware.InPay {
   public class PayPalResponse {
     private readonly MerchantCredentials obj;
     internal PayPalResponse(MerchantCredentials obj) { this.obj = obj; }
-    public string Amount { get { return obj.GetLoginId(); } }
-    public string AVS { get { return obj.GetPassword(); } }
-    public string CVV2Match { get { return obj.GetApiKey(); } }
-    public string TransactionId { get { return obj.GetSignature(); } }
+    public string Amount { get { return obj.GetAmount(); } }
+    public string AVS { get { return obj.GetAVS(); } }
+    public string CVV2Match { get { return obj.GetCVV2Match(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
   }
 
   public class DirectpaymentErrorEventArgs : EventArgs {
