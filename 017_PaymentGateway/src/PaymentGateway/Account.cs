@@ -21,28 +21,28 @@ namespace PaymentGateway
 		{
 		}
 
-		public Account(string accountNumber, string routingNumber, int accountClass, int accountType)
-			: this(accountNumber, routingNumber, accountClass, accountType, "", "")
+		public Account(string routingNumber, string accountNumber, int accountClass, int accountType)
+			: this(routingNumber, accountNumber, accountClass, accountType, "", "")
 		{
 		}
 
 		private TextBuffer holderName = new TextBuffer();
 
-		private TextBuffer routingNumber = new TextBuffer();
+		private TextBuffer accountNumber = new TextBuffer();
 
 		private TextBuffer reference = new TextBuffer();
 
-		private TextBuffer accountNumber = new TextBuffer();
+		private TextBuffer routingNumber = new TextBuffer();
 
 		/// <summary>
 		/// Every field goes through its setter, so out-of-range class or type codes throw here just
 		/// as they do after construction.
 		/// </summary>
-		public Account(string accountNumber, string routingNumber, int accountClass, int accountType, string reference, string holderName)
+		public Account(string routingNumber, string accountNumber, int accountClass, int accountType, string reference, string holderName)
 			: base(new object())
 		{
-			this.SetAccountNumber(accountNumber);
 			this.SetRoutingNumber(routingNumber);
+			this.SetAccountNumber(accountNumber);
 			this.SetAccountClass(accountClass);
 			this.SetAccountType(accountType);
 			this.SetReference(reference);
@@ -54,9 +54,9 @@ namespace PaymentGateway
 			return this.holderName.P(value);
 		}
 
-		public int SetRoutingNumber(string value)
+		public int SetAccountNumber(string value)
 		{
-			return this.routingNumber.P(value);
+			return this.accountNumber.P(value);
 		}
 
 		/// <summary>
@@ -93,9 +93,9 @@ namespace PaymentGateway
 			return this.reference.P(value);
 		}
 
-		public int SetAccountNumber(string value)
+		public int SetRoutingNumber(string value)
 		{
-			return this.accountNumber.P(value);
+			return this.routingNumber.P(value);
 		}
 
 		public string GetHolderName()
@@ -103,9 +103,9 @@ namespace PaymentGateway
 			return this.holderName.K();
 		}
 
-		public string GetRoutingNumber()
+		public string GetAccountNumber()
 		{
-			return this.routingNumber.K();
+			return this.accountNumber.K();
 		}
 
 		public int GetAccountClass()
@@ -123,9 +123,9 @@ namespace PaymentGateway
 			return this.reference.K();
 		}
 
-		public string GetAccountNumber()
+		public string GetRoutingNumber()
 		{
-			return this.accountNumber.K();
+			return this.routingNumber.K();
 		}
 
 		/// <summary>
@@ -136,11 +136,11 @@ namespace PaymentGateway
 		{
 			int result = 0;
 			this.SetHolderName("");
-			this.SetRoutingNumber("");
+			this.SetAccountNumber("");
 			this.SetAccountClass(0);
 			this.SetAccountType(0);
 			this.SetReference("");
-			this.SetAccountNumber("");
+			this.SetRoutingNumber("");
 			return result;
 		}
 	}

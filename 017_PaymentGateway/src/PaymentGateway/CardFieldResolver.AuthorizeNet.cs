@@ -315,7 +315,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
         Encoder.AppendElement(xml, "dataValue", this.GetAuthNetOpaqueValue());
         xml.Append("\n</opaqueData>\n");
       }
-      else if (base.TextLength(bankAccount.GetRoutingNumber()) > 0)
+      else if (base.TextLength(bankAccount.GetAccountNumber()) > 0)
       {
         xml.Append("<bankAccount>\n");
         // Account type 0 with class 1 is sent as "business checking", with a space. The customer
@@ -1001,11 +1001,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/routingNumber");
-    bankAccount.SetAccountNumber(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetRoutingNumber(base.GetPropertySafe(path.GetText()));
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/accountNumber");
-    bankAccount.SetRoutingNumber(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetAccountNumber(base.GetPropertySafe(path.GetText()));
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/nameOnAccount");

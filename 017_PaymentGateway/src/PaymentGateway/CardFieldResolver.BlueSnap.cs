@@ -448,8 +448,8 @@ namespace PaymentGateway {
 				}
 				break;
 				case 3:
-				bankAccount.SetRoutingNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountNumber"));
-				bankAccount.SetAccountNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/routingNumber"));
+				bankAccount.SetAccountNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountNumber"));
+				bankAccount.SetRoutingNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/routingNumber"));
 				value.P(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountType"));
 				flag = value.o() <= 0;
 				if (!flag) {

@@ -68,7 +68,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   /// is present.
   /// </summary>
   private bool HasPaymentData() {
-    return LengthOf(cardDetails.GetNumber()) == 0 && LengthOf(cardDetails.GetMagneticStripe()) == 0 && LengthOf(bankAccount.GetRoutingNumber()) > 0;
+    return LengthOf(cardDetails.GetNumber()) == 0 && LengthOf(cardDetails.GetMagneticStripe()) == 0 && LengthOf(bankAccount.GetAccountNumber()) > 0;
   }
   /// <summary>
   /// Month 0 and any value outside 1 to 12 give an empty name.
@@ -299,9 +299,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 12:
         return "";
       case 13:
-        return HasPaymentData() ? bankAccount.GetAccountNumber() : "";
-      case 14:
         return HasPaymentData() ? bankAccount.GetRoutingNumber() : "";
+      case 14:
+        return HasPaymentData() ? bankAccount.GetAccountNumber() : "";
       case 15:
         if (!HasPaymentData()) return "";
         if (AccountHolderTypes.Size() == 0) return "";
@@ -824,7 +824,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     ValidateTransactionType(GeneralTransactionType());
     TextBuffer recurAmount;
     if (IsRecurring()) {
-      IsValidCheckDigit(bankAccount.GetAccountNumber());
+      IsValidCheckDigit(bankAccount.GetRoutingNumber());
     }
     // When the gateway has a frequency unit field, the frequency must be a whole number.
     if (CompareNoCase(RequestFields.GetAt(47), "NULL") != 0) {

@@ -740,9 +740,9 @@ namespace PaymentGateway {
                 case 1:
                     return GetMerchantPassword();
                 case 2:
-                    return account.GetAccountNumber();
-                case 3:
                     return account.GetRoutingNumber();
+                case 3:
+                    return account.GetAccountNumber();
                 case 4:
                     if ( base.CustomerTypes.L() == 0 ) return "";
 
@@ -1006,7 +1006,7 @@ namespace PaymentGateway {
             ValidateTransactionType( GetTransactionType() );
 
             if ( GetCheckRoutingNumber() ) {
-                IsValidCheckDigit( account.GetAccountNumber() );
+                IsValidCheckDigit( account.GetRoutingNumber() );
             }
 
             if ( o( ConfirmationValues.G( 0 ), "True" ) == 0 && transactionAmount.o() > 0 ) {
@@ -1998,8 +1998,8 @@ namespace PaymentGateway {
             UpdateApproval();
 
             account.Reset();
-            account.SetRoutingNumber(BI("ecpTransaction/accountNumber" ) );
-            account.SetAccountNumber(BI("ecpTransaction/routingNumber" ) );
+            account.SetAccountNumber(BI("ecpTransaction/accountNumber" ) );
+            account.SetRoutingNumber(BI("ecpTransaction/routingNumber" ) );
             value.P(BI("ecpTransaction/accountType" ) );
 
             if ( value.o() > 0 ) {

@@ -8,14 +8,14 @@ namespace nsoftware.InPay {
 
   public enum EcheckPaymentTypes { ptWEB = 0 }
 
-  /// <summary>The bank account of an eCheck (the engine's Account, in its field pairing).</summary>
+  /// <summary>The bank account of an eCheck (the engine's Account).</summary>
   public class EPBank {
     private readonly Account obj;
     public EPBank() : this(new Account()) {}
     internal EPBank(Account obj) { this.obj = obj; }
     internal Account Unwrap() { return obj; }
-    public string RoutingNumber { get { return obj.GetAccountNumber(); } set { obj.SetAccountNumber(value); } }
-    public string AccountNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
+    public string RoutingNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
+    public string AccountNumber { get { return obj.GetAccountNumber(); } set { obj.SetAccountNumber(value); } }
     public string AccountHolderName { get { return obj.GetHolderName(); } set { obj.SetHolderName(value); } }
     public string Name { get { return obj.GetReference(); } set { obj.SetReference(value); } }
     /// <summary>0 personal, 1 business.</summary>
