@@ -858,37 +858,37 @@ namespace PaymentGateway {
 
             switch ( index ) {
                 case 2:
-                    submission.SetSourceSystem( cleaned.K() );
+                    submission.SetApprovalCode( cleaned.K() );
                     break;
                 case 7:
                     submission.SetDocumentId( cleaned.K() );
                     break;
                 case 5:
-                    submission.SetBatchId( cleaned.K() );
+                    submission.SetAVSResult( cleaned.K() );
                     break;
                 case 0:
-                    submission.SetCustomerCode( cleaned.K() );
+                    submission.SetCode( cleaned.K() );
                     break;
                 case 4:
-                    submission.SetChannel( cleaned.K() );
+                    submission.SetCVVResult( cleaned.K() );
                     break;
                 case 9:
-                    submission.SetReference( cleaned.K() );
+                    submission.SetErrorCode( cleaned.K() );
                     break;
                 case 10:
-                    submission.SetComment( cleaned.K() );
+                    submission.SetErrorText( cleaned.K() );
                     break;
                 case 6:
-                    submission.SetPriority( cleaned.K() );
+                    submission.SetInvoiceNumber( cleaned.K() );
                     break;
                 case 8:
-                    submission.SetOwner( cleaned.K() );
+                    submission.SetProcessorCode( cleaned.K() );
                     break;
                 case 1:
-                    submission.SetStatus( cleaned.K() );
+                    submission.SetText( cleaned.K() );
                     break;
                 case 3:
-                    submission.SetSignature( cleaned.K() );
+                    submission.SetTransactionId( cleaned.K() );
                     break;
                 default:
                     throw new GatewayException( 508, "Error Indexing ResponseVals." );
@@ -992,8 +992,8 @@ namespace PaymentGateway {
         }
 
         int UpdateApproval() {
-            if ( base.FixedValues.C( submission.GetCustomerCode() ) >= 0 ) submission.SetIsQueued( true );
-            else submission.SetIsQueued( false );
+            if ( base.FixedValues.C( submission.GetCode() ) >= 0 ) submission.SetApproved( true );
+            else submission.SetApproved( false );
 
             return 0;
         }
@@ -1339,7 +1339,7 @@ namespace PaymentGateway {
                     reader.h(buffer.K());
                     reader.cg("/string/Response/Code");
                     OnFieldValue(0, reader.Wm());
-                    if(o(submission.GetCustomerCode(), "856") == 0) submission.SetIsQueued(true);
+                    if(o(submission.GetCode(), "856") == 0) submission.SetApproved(true);
                     reader.cg("/string/Response/Message");
                     OnFieldValue(1, reader.Wm());
                     reader.cg("/string/Response/Value");
@@ -1472,9 +1472,9 @@ namespace PaymentGateway {
 
             ParseXmlText( response );
 
-            if ( N( submission.GetCustomerCode() ) == 0 && N( submission.GetOwner() ) > 0 ) {
-                submission.SetCustomerCode( submission.GetOwner() );
-                submission.SetOwner( "" );
+            if ( N( submission.GetCode() ) == 0 && N( submission.GetProcessorCode() ) > 0 ) {
+                submission.SetCode( submission.GetProcessorCode() );
+                submission.SetProcessorCode( "" );
             }
 
             UpdateApproval();
@@ -1506,8 +1506,8 @@ namespace PaymentGateway {
                     reader.cg( "../value" );
                     value.P( reader.Wm() );
 
-                    if ( key.VV( "avsResult" ) ) submission.SetBatchId( value.K() );
-                    else if ( key.VV( "cvcResult" ) ) submission.SetChannel( value.K() );
+                    if ( key.VV( "avsResult" ) ) submission.SetAVSResult( value.K() );
+                    else if ( key.VV( "cvcResult" ) ) submission.SetCVVResult( value.K() );
                 }
             }
             catch ( GatewayException ) {
@@ -1561,7 +1561,7 @@ namespace PaymentGateway {
 
                 hash.P( base.GetHashSecret() );
                 hash.h( GetMerchantLogin() );
-                hash.h( submission.GetSignature() );
+                hash.h( submission.GetTransactionId() );
                 hash.h( GetTransactionAmount() );
                 hash.GetLocalValue();
                 hash.GetHeaderValue();
@@ -1670,12 +1670,12 @@ namespace PaymentGateway {
 
             if (reader.cD("/createTransactionResponse/transactionResponse/errors") == false) {
                 if (reader.cD("/ErrorResponse/messages") == false){
-                    submission.SetReference(BI("/createTransactionResponse/messages/message/code"));
-                    submission.SetComment(BI("/createTransactionResponse/messages/message/text"));
+                    submission.SetErrorCode(BI("/createTransactionResponse/messages/message/code"));
+                    submission.SetErrorText(BI("/createTransactionResponse/messages/message/text"));
                 }
                 else {
-                    submission.SetReference(BI("/ErrorResponse/messages/message/code"));
-                    submission.SetComment(BI("/ErrorResponse/messages/message/text"));
+                    submission.SetErrorCode(BI("/ErrorResponse/messages/message/code"));
+                    submission.SetErrorText(BI("/ErrorResponse/messages/message/text"));
                 }
             }
 
@@ -1745,9 +1745,9 @@ namespace PaymentGateway {
             ParseResponseText( submission.GetPayload() );
             submission.RegisterFields();
 
-            if ( R( submission.GetCustomerCode(), "1" ) != 0 ) {
-                submission.SetComment( submission.GetStatus() );
-                submission.SetReference( submission.GetCustomerCode() );
+            if ( R( submission.GetCode(), "1" ) != 0 ) {
+                submission.SetErrorText( submission.GetText() );
+                submission.SetErrorCode( submission.GetCode() );
             }
             return result;
         }
@@ -1935,7 +1935,7 @@ namespace PaymentGateway {
             }
 
             if ( GetTransactionType() == 1 && ( (ApiRequest)this ).B() ) {
-                submission.SetIsQueued( true );
+                submission.SetApproved( true );
                 return result;
             }
 
@@ -1943,15 +1943,15 @@ namespace PaymentGateway {
                 ParseJsonText( submission.GetPayload() );
             }
 
-            if ( N( submission.GetCustomerCode() ) == 0 ) {
-                submission.SetCustomerCode( SA( Dn() ) );
+            if ( N( submission.GetCode() ) == 0 ) {
+                submission.SetCode( SA( Dn() ) );
             }
 
             if ( N( submission.GetPayload() ) > 0 ) {
                 if ( JsonDocument.L( "/json/message" ) ) {
                     try {
                         JsonDocument.aX( "/json/" );
-                        submission.SetCustomerCode( BI( "message/[1]/code" ) );
+                        submission.SetCode( BI( "message/[1]/code" ) );
                     }
                     catch ( Exception ) {}
                 }
@@ -1991,9 +1991,9 @@ namespace PaymentGateway {
             value.P(submission.GetPayload());
             submission.Reset();
             submission.SetPayload( value.K() );
-            submission.SetCustomerCode(BI( "processingInfo/processingStatus" ) );
-            submission.SetSignature(BI("transactionId" ) );
-            submission.SetPriority(BI("merchantTransactionId" ) );
+            submission.SetCode(BI( "processingInfo/processingStatus" ) );
+            submission.SetTransactionId(BI("transactionId" ) );
+            submission.SetInvoiceNumber(BI("merchantTransactionId" ) );
 
             UpdateApproval();
 
@@ -2175,8 +2175,8 @@ namespace PaymentGateway {
             ParseXmlText( submission.GetPayload() );
 
             if ( submission.reference.Vh( "1" ) && submission.comment.Vh( "Approved." ) ) {
-                submission.SetReference( "" );
-                submission.SetComment( "" );
+                submission.SetErrorCode( "" );
+                submission.SetErrorText( "" );
             }
             return result;
         }
@@ -2489,7 +2489,7 @@ namespace PaymentGateway {
                 }
             }
 
-            submission.SetStatus( text.K() );
+            submission.SetText( text.K() );
 
             return 0;
         }
@@ -2683,12 +2683,12 @@ namespace PaymentGateway {
             ParseXmlResponse( base.ResponseFields, value.K(), "/root/" );
             UpdateApproval();
 
-            if ( N( submission.GetChannel() ) >= 4 ) {
-                value.P( submission.GetChannel() );
+            if ( N( submission.GetCVVResult() ) >= 4 ) {
+                value.P( submission.GetCVVResult() );
                 value.F( 3, 4 );
-                submission.SetChannel( value.K() );
+                submission.SetCVVResult( value.K() );
             }
-            else submission.SetChannel( "" );
+            else submission.SetCVVResult( "" );
 
             return result;
         }
@@ -2971,7 +2971,7 @@ namespace PaymentGateway {
 
             SendPost();
             ParseXmlText( submission.GetPayload() );
-            SetAchResultText( ( (StringHelper)this ).i( submission.GetCustomerCode() ) );
+            SetAchResultText( ( (StringHelper)this ).i( submission.GetCode() ) );
             return result;
         }
 
@@ -2980,36 +2980,36 @@ namespace PaymentGateway {
 
             switch ( code ) {
                 case 0:
-                    submission.SetStatus( "ACH OK." );
+                    submission.SetText( "ACH OK." );
                     break;
                 case 1:
-                    submission.SetStatus( "Validation error." );
+                    submission.SetText( "Validation error." );
                     break;
                 case 4:
-                    submission.SetStatus( "Data base error." );
+                    submission.SetText( "Data base error." );
                     break;
                 case 8:
-                    submission.SetStatus( "System error." );
+                    submission.SetText( "System error." );
                     break;
                 case 16:
-                    submission.SetStatus( "System error." );
+                    submission.SetText( "System error." );
                     break;
                 case 32:
-                    submission.SetStatus( "Authentication error: wrong login/password." );
+                    submission.SetText( "Authentication error: wrong login/password." );
                     break;
                 case 128:
-                    submission.SetStatus( "Authentication error: Unknown store." );
+                    submission.SetText( "Authentication error: Unknown store." );
                     break;
                 case 256:
-                    submission.SetStatus( "Authentication error: wrong authentication type." );
+                    submission.SetText( "Authentication error: wrong authentication type." );
                     break;
                 default:
-                    submission.SetStatus( "Unknown Reason Code." );
+                    submission.SetText( "Unknown Reason Code." );
                     break;
             }
 
             if ( code != 0 ) {
-                submission.SetComment( submission.GetStatus() );
+                submission.SetErrorText( submission.GetText() );
             }
             return result;
         }
@@ -3161,7 +3161,7 @@ namespace PaymentGateway {
             AddFields( false );
             SendTransactionRequest();
             ParseResponseText( submission.GetPayload() );
-            if ( N( submission.GetSourceSystem() ) == 0 ) {
+            if ( N( submission.GetApprovalCode() ) == 0 ) {
                 OnFieldValue( 0, "1" );
             }
             else {
@@ -3726,7 +3726,7 @@ namespace PaymentGateway {
                     }
                 }
             }
-            if ( N( submission.GetStatus() ) == 0 && N( scanner.GetText() ) > 0 ) {
+            if ( N( submission.GetText() ) == 0 && N( scanner.GetText() ) > 0 ) {
                 OnFieldValue( 1, scanner.GetText() );
             }
             UpdateApproval();
@@ -3797,9 +3797,9 @@ namespace PaymentGateway {
             SendPost();
             ParseResponseText( submission.GetPayload() );
             TextBuffer avs = new TextBuffer();
-            avs.P( submission.GetBatchId() );
+            avs.P( submission.GetAVSResult() );
             avs.h( GetProperty( "AVSZIP" ) );
-            submission.SetBatchId( avs.K() );
+            submission.SetAVSResult( avs.K() );
 
             return result;
         }
@@ -4072,13 +4072,13 @@ namespace PaymentGateway {
             reader.h(response.K());
             try {
                 if ( GetRecurringCheck() ) {
-                    if (reader.cD("/RecurringResult/error") == true) submission.SetComment( GetProperty("/RecurringResult/error") );
-                    if (reader.cD("/RecurringResult/code") == true) submission.SetReference( GetProperty("/RecurringResult/code") );
-                    if (reader.cD("/RecurringResult/code") == true) submission.SetCustomerCode( GetProperty("/RecurringResult/code") );
-                    if (reader.cD("/RecurringResult/Result") == true) submission.SetStatus( GetProperty("/RecurringResult/Result") );
-                    if (reader.cD("/RecurringResult/AuthCode") == true) submission.SetSourceSystem( GetProperty("/RecurringResult/AuthCode") );
-                    if (reader.cD("/RecurringResult/PNRef") == true) submission.SetSignature( GetProperty("/RecurringResult/PNRef") );
-                    if ( R( submission.GetCustomerCode(), "OK" ) == 0 && R( submission.GetComment(), "DECLINED" ) != 0 ) submission.SetIsQueued( true );
+                    if (reader.cD("/RecurringResult/error") == true) submission.SetErrorText( GetProperty("/RecurringResult/error") );
+                    if (reader.cD("/RecurringResult/code") == true) submission.SetErrorCode( GetProperty("/RecurringResult/code") );
+                    if (reader.cD("/RecurringResult/code") == true) submission.SetCode( GetProperty("/RecurringResult/code") );
+                    if (reader.cD("/RecurringResult/Result") == true) submission.SetText( GetProperty("/RecurringResult/Result") );
+                    if (reader.cD("/RecurringResult/AuthCode") == true) submission.SetApprovalCode( GetProperty("/RecurringResult/AuthCode") );
+                    if (reader.cD("/RecurringResult/PNRef") == true) submission.SetTransactionId( GetProperty("/RecurringResult/PNRef") );
+                    if ( R( submission.GetCode(), "OK" ) == 0 && R( submission.GetErrorText(), "DECLINED" ) != 0 ) submission.SetApproved( true );
                 }
             }
             catch ( Exception ) {
@@ -4285,7 +4285,7 @@ namespace PaymentGateway {
             catch ( GatewayException ) {
             }
 
-            submission.SetCustomerCode( SA( Dn() ) );
+            submission.SetCode( SA( Dn() ) );
 
             if ( N( submission.GetPayload() ) > 0 ) {
                 ParseJsonText( submission.GetPayload() );
@@ -4294,8 +4294,8 @@ namespace PaymentGateway {
                 UpdateApproval();
             }
 
-            if ( submission.GetIsQueued() && o( submission.GetStatus(), "DECLINED" ) == 0 ) {
-                submission.SetIsQueued( false );
+            if ( submission.IsApproved() && o( submission.GetText(), "DECLINED" ) == 0 ) {
+                submission.SetApproved( false );
             }
 
             return result;
@@ -4468,20 +4468,20 @@ namespace PaymentGateway {
                 reader.h(submission.GetPayload());
                 if (reader.cD("/HTML/BODY/P") == true) {
                     reader.cg("/HTML/BODY/P");
-                    submission.SetComment(reader.Wm());
-                    submission.SetCustomerCode("3");
+                    submission.SetErrorText(reader.Wm());
+                    submission.SetCode("3");
                 }
             }
 
             if ( submission.customerCode.Vh( "1" ) ) {
-                submission.SetStatus( "Approved" );
-                submission.SetComment( "" );
+                submission.SetText( "Approved" );
+                submission.SetErrorText( "" );
             }
             else if ( submission.customerCode.Vh( "2" )  ) {
-                submission.SetStatus( "Declined" );
+                submission.SetText( "Declined" );
             }
             else if ( submission.customerCode.Vh( "3" ) ) {
-                submission.SetStatus( "Error / Invalid Data" );
+                submission.SetText( "Error / Invalid Data" );
             }
 
             return result;

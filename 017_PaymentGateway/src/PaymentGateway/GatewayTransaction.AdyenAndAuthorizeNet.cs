@@ -94,7 +94,7 @@ namespace PaymentGateway
 					reader.Parse(body.GetText());
 					reader.SetXPath("/string/Response/Code");
 					OnFieldValue(0, reader.GetNodeText());
-					if (CompareText(response.GetCustomerCode(), "856") == 0) response.SetIsQueued(true);
+					if (CompareText(response.GetCode(), "856") == 0) response.SetApproved(true);
 					reader.SetXPath("/string/Response/Message");
 					OnFieldValue(1, reader.GetNodeText());
 				}
@@ -264,10 +264,10 @@ namespace PaymentGateway
 		private int ParseAdditionalData(string responseText)
 		{
 			AddSeparatedField(responseText);
-			if (GetLength(response.GetCustomerCode()) == 0 && GetLength(response.GetOwner()) > 0)
+			if (GetLength(response.GetCode()) == 0 && GetLength(response.GetProcessorCode()) > 0)
 			{
-				response.SetCustomerCode(response.GetOwner());
-				response.SetOwner("");
+				response.SetCode(response.GetProcessorCode());
+				response.SetProcessorCode("");
 			}
 			UpdateApprovalStatus();
 			XmlResponseReader reader = new XmlResponseReader(null, new object());
@@ -290,9 +290,9 @@ namespace PaymentGateway
 					key.Set(reader.GetNodeText());
 					reader.SetXPath("../value");
 					value.Set(reader.GetNodeText());
-					if (key.TextEqualsIgnoreCase("avsResult")) response.SetBatchId(value.GetText());
-					else if (key.TextEqualsIgnoreCase("cvcResult")) response.SetChannel(value.GetText());
-					else if (key.TextEqualsIgnoreCase("refusalReasonRaw")) response.SetComment(value.GetText());
+					if (key.TextEqualsIgnoreCase("avsResult")) response.SetAVSResult(value.GetText());
+					else if (key.TextEqualsIgnoreCase("cvcResult")) response.SetCVVResult(value.GetText());
+					else if (key.TextEqualsIgnoreCase("refusalReasonRaw")) response.SetErrorText(value.GetText());
 				}
 			}
 			catch (GatewayException) {}
@@ -499,7 +499,7 @@ namespace PaymentGateway
 			GetPairValue("csc_response", response.channel);
 			GetPairValue("avs_response", response.batchId);
 			GetPairValue("response_code", response.owner);
-			response.SetIsQueued(true);
+			response.SetApproved(true);
 			int count = ParameterPairs.GetCount();
 			for (int index = count - 1; index >= 0; index--)
 			{
@@ -578,7 +578,7 @@ namespace PaymentGateway
 				TokenResolver hash = new TokenResolver();
 				hash.Set(base.GetHashSecret());
 				hash.Append(GetMerchantLogin());
-				hash.Append(response.GetSignature());
+				hash.Append(response.GetTransactionId());
 				hash.Append(GetTransactionAmount());
 				hash.GetLocalValue();
 				hash.GetHeaderValue();

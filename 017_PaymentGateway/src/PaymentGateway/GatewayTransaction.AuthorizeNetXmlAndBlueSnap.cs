@@ -407,8 +407,8 @@ namespace PaymentGateway
 			// and comment.
 			if (((StringHelper)this).N(Lg())>0 && ((StringHelper)this).N(Lj())>0 && reader.cD("/createTransactionResponse/messages/message"))
 			{
-				response.SetReference(GetPropertySafe("/createTransactionResponse/messages/message/code"));
-				response.SetComment(GetPropertySafe("/createTransactionResponse/messages/message/text"));
+				response.SetErrorCode(GetPropertySafe("/createTransactionResponse/messages/message/code"));
+				response.SetErrorText(GetPropertySafe("/createTransactionResponse/messages/message/text"));
 			}
 
 			if (reader.cD("/createTransactionResponse/transactionResponse/splitTenderId"))
@@ -422,13 +422,13 @@ namespace PaymentGateway
 			{
 				if (reader.cD("/ErrorResponse/messages") == false)
 				{
-					response.SetReference(GetPropertySafe("/createTransactionResponse/messages/message/code"));
-					response.SetComment(GetPropertySafe("/createTransactionResponse/messages/message/text"));
+					response.SetErrorCode(GetPropertySafe("/createTransactionResponse/messages/message/code"));
+					response.SetErrorText(GetPropertySafe("/createTransactionResponse/messages/message/text"));
 				}
 				else
 				{
-					response.SetReference(GetPropertySafe("/ErrorResponse/messages/message/code"));
-					response.SetComment(GetPropertySafe("/ErrorResponse/messages/message/text"));
+					response.SetErrorCode(GetPropertySafe("/ErrorResponse/messages/message/code"));
+					response.SetErrorText(GetPropertySafe("/ErrorResponse/messages/message/text"));
 				}
 			}
 
@@ -725,10 +725,10 @@ namespace PaymentGateway
 
 			// Any customer code other than "1" copies the status into the comment and the code
 			// into the reference.
-			if (R(response.GetCustomerCode(), "1") != 0)
+			if (R(response.GetCode(), "1") != 0)
 			{
-				response.SetComment(response.GetStatus());
-				response.SetReference(response.GetCustomerCode());
+				response.SetErrorText(response.GetText());
+				response.SetErrorCode(response.GetCode());
 			}
 
 			return result;
@@ -976,7 +976,7 @@ namespace PaymentGateway
 			// before any response parsing.
 			if (TransactionType()==3 && ((ApiRequest)this).B())
 			{
-				response.SetIsQueued(true);
+				response.SetApproved(true);
 				return functionReturnValue;
 			}
 
@@ -987,9 +987,9 @@ namespace PaymentGateway
 			}
 			// When the reply carried no customer code, one is derived from SA(Dn()). The
 			// /json/message branch below can still overwrite it.
-			if (((StringHelper)this).N(response.GetCustomerCode()) == 0)
+			if (((StringHelper)this).N(response.GetCode()) == 0)
 			{
-				response.SetCustomerCode(SA(Dn()));
+				response.SetCode(SA(Dn()));
 			}
 			if (((StringHelper)this).N(response.GetPayload())>0)
 			{
@@ -998,7 +998,7 @@ namespace PaymentGateway
 					try
 					{
 						JsonDocument.aX("/json/");
-						response.SetCustomerCode(GetPropertySafe("message/[1]/code"));
+						response.SetCode(GetPropertySafe("message/[1]/code"));
 					}
 					catch (Exception)
 					{
@@ -1023,7 +1023,7 @@ namespace PaymentGateway
 						// The three AVS codes are joined in the order name, address, zip, with no
 						// separator, and stored in the batch ID slot. Example: "M" + "Y" + "N"
 						// gives "MYN".
-						response.SetBatchId(avs.K());
+						response.SetAVSResult(avs.K());
 					}
 					catch (Exception)
 					{

@@ -41,19 +41,19 @@ namespace PaymentGateway
             qslWork.Assign(response.GetPayload());
             response.Reset();
             response.SetPayload(qslWork.GetText());
-            response.SetCustomerCode(GetPropertySafe("processingInfo/processingStatus"));
-            response.SetSignature(GetPropertySafe("transactionId"));
-            response.SetChannel(GetPropertySafe("processingInfo/cvvResponseCode"));
-            response.SetPriority(GetPropertySafe("merchantTransactionId"));
+            response.SetCode(GetPropertySafe("processingInfo/processingStatus"));
+            response.SetTransactionId(GetPropertySafe("transactionId"));
+            response.SetCVVResult(GetPropertySafe("processingInfo/cvvResponseCode"));
+            response.SetInvoiceNumber(GetPropertySafe("merchantTransactionId"));
             if (JsonDocument.HasValue("/json/processingInfo/avsResponseCodeName"))
             {
                 qslWork.Assign(GetPropertySafe("processingInfo/avsResponseCodeName"));
                 qslWork.Append(GetPropertySafe("processingInfo/avsResponseCodeAddress"));
                 qslWork.Append(GetPropertySafe("processingInfo/avsResponseCodeZip"));
-                response.SetBatchId(qslWork.GetText());
+                response.SetAVSResult(qslWork.GetText());
             }
             UpdateApprovalStatus();
-            response.SetOwner(GetPropertySafe("cardTransactionType"));
+            response.SetProcessorCode(GetPropertySafe("cardTransactionType"));
             cardInfo.Clear();
             // other stuff
             qslWork.Assign(GetPropertySafe("wallet/applePay/cardType"));
@@ -527,8 +527,8 @@ namespace PaymentGateway
             AddSeparatedField(response.GetPayload());
             if (response.reference.EqualsText("1") && response.comment.EqualsText("Approved."))
             {
-                response.SetReference("");
-                response.SetComment("");
+                response.SetErrorCode("");
+                response.SetErrorText("");
             }
             return iRetCode;
         }

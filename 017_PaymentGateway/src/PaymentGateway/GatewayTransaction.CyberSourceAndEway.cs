@@ -130,7 +130,7 @@ namespace PaymentGateway
 							break;
 				}
 			}
-			response.SetStatus(AE.K());
+			response.SetText(AE.K());
 			return 0;
 		}
 		protected internal int BuildCyberSourceXmlRequest()
@@ -886,12 +886,12 @@ namespace PaymentGateway
 			else
 			{
 				ParseXmlResponse(Errors, response.GetPayload(), "/AuthorizeResponse/CreditCardTransactionResults/");
-				response.SetPriority(GetProperty("/AuthorizeResponse/OrderNumber"));
+				response.SetInvoiceNumber(GetProperty("/AuthorizeResponse/OrderNumber"));
 				((TextBuffer)AJ).a();
 				AJ.h(GetFieldValue(1));
 				AJ.h(GetProperty("/AuthorizeResponse/MerchantId"));
 				AJ.h(GetProperty("/AuthorizeResponse/AcquirerId"));
-				AJ.h(response.GetPriority());
+				AJ.h(response.GetInvoiceNumber());
 				AJ.GetRemoteValue();
 				AJ.BuildKeyBlock();
 				TextBuffer CB = new TextBuffer();

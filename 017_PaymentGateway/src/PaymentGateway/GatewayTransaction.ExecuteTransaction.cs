@@ -82,7 +82,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     TextBuffer AVSStreet = new TextBuffer();
     TextBuffer AVSZip = new TextBuffer();
     TextBuffer ResultCode = new TextBuffer();
-    ResultCode.P(response.GetBatchId());
+    ResultCode.P(response.GetAVSResult());
     // Gateway 43 returns a four-character AVS code with zip at position 1 and street at position
     // 2. Codes of any other length leave both results empty. Other gateways use one letter, and
     // unknown letters give Fail for both.
@@ -157,18 +157,18 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Encoder.B(sessionData, "CreditCardPostalCode", billingInfo.GetZip(), true);
     Encoder.B(sessionData, "CommercialCardCode", "", true);
     sessionData.h("</CreditCardTxnInputInfo><CreditCardTxnResultInfo>");
-    Encoder.B(sessionData, "ResultCode", response.GetCustomerCode(), true);
-    Encoder.B(sessionData, "ResultMessage", response.GetStatus(), true);
-    Encoder.B(sessionData, "CreditCardTransId", response.GetSignature(), true);
+    Encoder.B(sessionData, "ResultCode", response.GetCode(), true);
+    Encoder.B(sessionData, "ResultMessage", response.GetText(), true);
+    Encoder.B(sessionData, "CreditCardTransId", response.GetTransactionId(), true);
     Encoder.B(sessionData, "MerchantAccountNumber", GetMerchantLogin(), true);
-    Encoder.B(sessionData, "AuthorizationCode", response.GetSourceSystem(), true);
+    Encoder.B(sessionData, "AuthorizationCode", response.GetApprovalCode(), true);
     Encoder.B(sessionData, "AVSStreet", AVSStreet.K(), true);
     Encoder.B(sessionData, "AVSZip", AVSZip.K(), true);
     Encoder.B(sessionData, "ReconBatchId", "", true);
     Encoder.B(sessionData, "PaymentGroupingCode", "", true);
     // The payment status reads "Completed" only when the approval flag was set from the response
     // code.
-    Encoder.B(sessionData, "PaymentStatus",  response.GetIsQueued() ? "Completed" : "Unknown", true);
+    Encoder.B(sessionData, "PaymentStatus",  response.IsApproved() ? "Completed" : "Unknown", true);
     Encoder.B(sessionData, "TxnAuthorizationTime", "", true);
     Encoder.B(sessionData, "TxnAuthorizationStamp", "", true);
     sessionData.h("</CreditCardTxnResultInfo></CreditCardTxnInfo>");
@@ -582,27 +582,27 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   protected internal string GetResponseValue(int index) {
     switch (index) {
       case 2:
-        return response.GetSourceSystem();        
+        return response.GetApprovalCode();        
       case 7:
         return response.GetDocumentId();        
       case 5:
-        return response.GetBatchId();
+        return response.GetAVSResult();
       case 0:
-        return response.GetCustomerCode();
+        return response.GetCode();
       case 4:
-        return response.GetChannel();
+        return response.GetCVVResult();
       case 9:
-        return response.GetReference();
+        return response.GetErrorCode();
       case 10:
-        return response.GetComment();
+        return response.GetErrorText();
       case 6:
-        return response.GetPriority();
+        return response.GetInvoiceNumber();
       case 8:
-        return response.GetOwner();
+        return response.GetProcessorCode();
       case 1:
-        return response.GetStatus();
+        return response.GetText();
       case 3:
-        return response.GetSignature();
+        return response.GetTransactionId();
       case 11:
         return qv();                 
       default:
@@ -624,37 +624,37 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Encoder.F (SafeVal);
     switch (index) {
       case 2:       
-        response.SetSourceSystem(SafeVal.K());        
+        response.SetApprovalCode(SafeVal.K());        
         break;
       case 7:
         response.SetDocumentId(SafeVal.K());        
         break;
       case 5:
-        response.SetBatchId(SafeVal.K());        
+        response.SetAVSResult(SafeVal.K());        
         break;
       case 0:
-        response.SetCustomerCode(SafeVal.K());        
+        response.SetCode(SafeVal.K());        
         break;
       case 4:
-        response.SetChannel(SafeVal.K());        
+        response.SetCVVResult(SafeVal.K());        
         break;
       case 9:
-        response.SetReference(SafeVal.K());        
+        response.SetErrorCode(SafeVal.K());        
         break;
       case 10:
-        response.SetComment(SafeVal.K());        
+        response.SetErrorText(SafeVal.K());        
         break;
       case 6:
-        response.SetPriority(SafeVal.K());        
+        response.SetInvoiceNumber(SafeVal.K());        
         break;
       case 8:
-        response.SetOwner(SafeVal.K());        
+        response.SetProcessorCode(SafeVal.K());        
         break;
       case 1:
-        response.SetStatus(SafeVal.K());        
+        response.SetText(SafeVal.K());        
         break;
       case 3:
-        response.SetSignature(SafeVal.K());        
+        response.SetTransactionId(SafeVal.K());        
         break;
       case 11:
         OG(SafeVal.K());        
@@ -826,8 +826,8 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   /// The approved flag (IsQueued) is set from whether Buffer.C finds the response code.
   /// </summary>
   private int UpdateApprovalStatus() {    
-    if (Buffer.C(response.GetCustomerCode()) >= 0) response.SetIsQueued(true);
-    else response.SetIsQueued(false);
+    if (Buffer.C(response.GetCode()) >= 0) response.SetApproved(true);
+    else response.SetApproved(false);
     return 0;
   }
 

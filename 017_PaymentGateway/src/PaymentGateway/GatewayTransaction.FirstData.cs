@@ -234,13 +234,13 @@ namespace PaymentGateway {
 		ParseXmlResponse(base.Errors, rootXml.K(), "/root/");
 		this.UpdateApprovalStatus();
 
-		if(((StringHelper)this).N(response.GetChannel()) >= 4) {
-			ptxid.P(response.GetChannel());
+		if(((StringHelper)this).N(response.GetCVVResult()) >= 4) {
+			ptxid.P(response.GetCVVResult());
 			ptxid.F(3, 4);
-			response.SetChannel(ptxid.K());
+			response.SetCVVResult(ptxid.K());
 		}
 		else {
-			response.SetChannel("");
+			response.SetCVVResult("");
 		}
         	return ret_code;
     }
@@ -540,7 +540,7 @@ namespace PaymentGateway {
 
 		Tq(GetProperty("/TransactionResult/TransarmorToken"));
 		try {
-			if (this.o(GetProperty("/TransactionResult/Transaction_Approved"), "true") == 0) response.SetIsQueued(true); else response.SetIsQueued(false);
+			if (this.o(GetProperty("/TransactionResult/Transaction_Approved"), "true") == 0) response.SetApproved(true); else response.SetApproved(false);
 			TA(GetProperty("/TransactionResult/CurrentBalance"));
 		}
 		catch (GatewayException) {

@@ -691,10 +691,10 @@ namespace PaymentGateway {
         AddSeparatedField(response.GetPayload());
       }
 
-      if (o(response.GetStatus(), "Approved") == 0) {
-        response.SetIsQueued(true);
+      if (o(response.GetText(), "Approved") == 0) {
+        response.SetApproved(true);
       } else {
-        response.SetIsQueued(false);
+        response.SetApproved(false);
       }
 
       return myReturn;

@@ -145,8 +145,8 @@ namespace PaymentGateway {
             if (this.o(this.GetMitPriorTransId(), "null") == 0) {
                 SetMitPriorTransId("");
             }
-            if ((((StringHelper)this).N(response.GetCustomerCode()) > 0) && (((StringHelper)this).i(response.GetCustomerCode()) >= 0) && (((StringHelper)this).i(response.GetCustomerCode()) < 50)) {
-                response.SetIsQueued(true);
+            if ((((StringHelper)this).N(response.GetCode()) > 0) && (((StringHelper)this).i(response.GetCode()) >= 0) && (((StringHelper)this).i(response.GetCode()) < 50)) {
+                response.SetApproved(true);
             }
             return g;
         }
@@ -177,8 +177,8 @@ namespace PaymentGateway {
             qn.P(iu);
             if (base.GetGatewayId() == 25) {
                 if (qn.Vy("response_code") < 0) {
-                    response.SetIsQueued(false);
-                    response.SetComment(qn.K());
+                    response.SetApproved(false);
+                    response.SetErrorText(qn.K());
                 } else {
                     int rM = qn.Vy("response_order_id");
                     int del = qn.R("\">", rM);
@@ -331,9 +331,9 @@ namespace PaymentGateway {
             AddTrackData(response.GetPayload());
             response.RegisterFields();
             this.SetReference(GetPropertySafe("ssl_token"));
-            if ((((StringHelper)this).N(Ix()) > 0) && (!response.GetIsQueued())) {
-                if (this.o(response.GetStatus(), "SUCCESS") == 0) {
-                    response.SetIsQueued(true);
+            if ((((StringHelper)this).N(Ix()) > 0) && (!response.IsApproved())) {
+                if (this.o(response.GetText(), "SUCCESS") == 0) {
+                    response.SetApproved(true);
                 }
             }
             return g;

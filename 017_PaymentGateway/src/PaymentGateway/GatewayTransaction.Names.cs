@@ -123,6 +123,6 @@ namespace PaymentGateway {
 
   internal sealed partial class Submission {
     /// <summary>The transaction id of the reply.</summary>
-    public string z() { return GetSignature(); }
+    public string z() { return GetTransactionId(); }
   }
 }

@@ -486,11 +486,11 @@ namespace PaymentGateway {
         }
         if (!XmlDocument.cD("/Envelope/Body/PosResponse/Ver1.0/Transaction/[1]/RspCode")) {
         XmlDocument.cg("/Envelope/Body/PosResponse/Ver1.0/Header/GatewayRspCode");
-        response.SetCustomerCode(XmlDocument.Wm());
+        response.SetCode(XmlDocument.Wm());
         }
         if (!XmlDocument.cD("/Envelope/Body/PosResponse/Ver1.0/Transaction/[1]/RspText")) {
         XmlDocument.cg("/Envelope/Body/PosResponse/Ver1.0/Header/GatewayRspMsg");
-        response.SetStatus(XmlDocument.Wm());
+        response.SetText(XmlDocument.Wm());
         }
         
         UpdateApprovalStatus();
@@ -524,8 +524,8 @@ namespace PaymentGateway {
         
         response.RegisterFields();
         //process JetPay response
-        if (((StringHelper)this).N(response.GetSourceSystem()) > 0 && ((StringHelper)this).N(response.GetStatus()) == 0) {
-          response.SetCustomerCode("0");
+        if (((StringHelper)this).N(response.GetApprovalCode()) > 0 && ((StringHelper)this).N(response.GetText()) == 0) {
+          response.SetCode("0");
         }else{
           TextBuffer marker = new TextBuffer();
           TextBuffer text = new TextBuffer();
@@ -533,14 +533,14 @@ namespace PaymentGateway {
           int end = 0;
           
           marker.P("(error code ");
-          text.P(response.GetStatus());
+          text.P(response.GetText());
           start = text.VJ(marker.K());
           if (start == -1) start = text.VJ(marker.K());
           end = text.VJ(")");
           if (start != -1 && end != -1 && start < end) {
-            text.P(response.GetStatus());
+            text.P(response.GetText());
             text.F(start + marker.o(), end);
-            response.SetCustomerCode(text.K());
+            response.SetCode(text.K());
           }
         }
         UpdateApprovalStatus();
@@ -555,8 +555,8 @@ namespace PaymentGateway {
         CopyFieldsFromRequest(false); //Keep up the actual HTTP transfer.
         SubmitRequestOrRetry();
         AddTrackData(response.GetPayload());
-        if ((G(response.GetCustomerCode(), "E", 1) == 0 || G(response.GetCustomerCode(), "F", 1) == 0) && ((StringHelper)this).N(response.GetStatus()) == 0) {
-        response.SetStatus("Error/Failed. See ResponseData for detailed explanation.");
+        if ((G(response.GetCode(), "E", 1) == 0 || G(response.GetCode(), "F", 1) == 0) && ((StringHelper)this).N(response.GetText()) == 0) {
+        response.SetText("Error/Failed. See ResponseData for detailed explanation.");
         }
         return result;
     }
@@ -570,7 +570,7 @@ namespace PaymentGateway {
         if (TransactionType() == 1) S("PreAuth", ""); //Tell Heartland service we want a preauth, not a sale.
         SubmitRequestOrRetry();
         AddTrackData(response.GetPayload());
-        if (((StringHelper)this).N(response.GetSourceSystem()) == 0) {
+        if (((StringHelper)this).N(response.GetApprovalCode()) == 0) {
         OnFieldValue(0, "1"); //Error
         }else{
         OnFieldValue(0, "0"); //No Error

@@ -201,10 +201,10 @@ namespace PaymentGateway {
 
 			tbool = (TransactionType() == 5);
 			if (tbool) {
-				response.SetCustomerCode(response.GetReference());
-				response.SetStatus(response.GetComment());
-				tbool = (this.o(response.GetCustomerCode(), "0") == 0);
-				if (tbool) response.SetIsQueued(true);
+				response.SetCode(response.GetErrorCode());
+				response.SetText(response.GetErrorText());
+				tbool = (this.o(response.GetCode(), "0") == 0);
+				if (tbool) response.SetApproved(true);
 			}
 
 			return retVal;
@@ -484,7 +484,7 @@ namespace PaymentGateway {
 					}
 				}
 
-				tbool = (((StringHelper)this).N(response.GetStatus()) == 0 && ((StringHelper)this).N(scanner.GetText()) > 0);
+				tbool = (((StringHelper)this).N(response.GetText()) == 0 && ((StringHelper)this).N(scanner.GetText()) > 0);
 				if (tbool) {
 					OnFieldValue(1, scanner.GetText());
 				}
@@ -611,9 +611,9 @@ namespace PaymentGateway {
 			SubmitRequestWithSplit();
 			AddTrackData(this.response.GetPayload());
 			TextBuffer message = new TextBuffer();
-			message.P(response.GetBatchId());
+			message.P(response.GetAVSResult());
 			message.h(GetProperty("AVSZIP"));
-			response.SetBatchId(message.K());
+			response.SetAVSResult(message.K());
 			return retVal;
 		}
 		

@@ -317,11 +317,11 @@ namespace PaymentGateway
         {
           if (this.CompareText(GetProperty("dc_query_status"), "true") == 0 && response.customerCode.Length() == 0)
           {
-            response.SetIsQueued(true);
+            response.SetApproved(true);
           }
           else
           {
-            response.SetIsQueued(false);
+            response.SetApproved(false);
           }
         }
         catch (GatewayException)

@@ -544,7 +544,7 @@ protected internal int SendJsonRequest() {
                     JsonDocument.aX("/json/");
 
                     mU(GetPropertySafe("PGReferences/TokenizeReferenceID"));
-                    response.SetSignature(GetPropertySafe("PGReferences/ReserveReferenceID"));
+                    response.SetTransactionId(GetPropertySafe("PGReferences/ReserveReferenceID"));
                     mK(GetPropertySafe("PGReferences/ReserveReferenceID"));
                     mG(GetPropertySafe("PGReferences/CaptureReferenceID"));
                 }
@@ -791,24 +791,24 @@ protected internal int SendRepayRequest() {
             {
 
                 if ( au.cD("/RecurringResult/error") )
-                    response.SetComment(GetProperty("/RecurringResult/error"));
+                    response.SetErrorText(GetProperty("/RecurringResult/error"));
 
                 if ( au.cD("/RecurringResult/code") )
-                    response.SetReference(GetProperty("/RecurringResult/code"));
+                    response.SetErrorCode(GetProperty("/RecurringResult/code"));
                 if ( au.cD("/RecurringResult/code") )
-                    response.SetCustomerCode(GetProperty("/RecurringResult/code"));
+                    response.SetCode(GetProperty("/RecurringResult/code"));
 
                 if ( au.cD("/RecurringResult/Message") )
-                    response.SetStatus(GetProperty("/RecurringResult/Message"));
+                    response.SetText(GetProperty("/RecurringResult/Message"));
 
                 if ( au.cD("/RecurringResult/PNRef") )
-                    response.SetSignature(GetProperty("/RecurringResult/PNRef"));
+                    response.SetTransactionId(GetProperty("/RecurringResult/PNRef"));
 
                 if ( au.cD("/RecurringResult/AuthCode") )
-                    response.SetSourceSystem(GetProperty("/RecurringResult/AuthCode"));
+                    response.SetApprovalCode(GetProperty("/RecurringResult/AuthCode"));
 
-                if ( R(response.GetCustomerCode(), "OK") == 0 )
-                    response.SetIsQueued(true);
+                if ( R(response.GetCode(), "OK") == 0 )
+                    response.SetApproved(true);
 
             }
             else 
@@ -816,10 +816,10 @@ protected internal int SendRepayRequest() {
                 if ( this.CardNumber.o() > 0 )
                 {
                     if ( au.cD("/Response/Message") )
-                        response.SetStatus(GetProperty("/Response/Message"));
+                        response.SetText(GetProperty("/Response/Message"));
 
                     if ( au.cD("/Response/Message") )
-                        response.SetComment(GetProperty("/Response/Message"));
+                        response.SetErrorText(GetProperty("/Response/Message"));
                 }
             }
         }
@@ -1025,21 +1025,21 @@ protected internal int SendPriorityPaymentRequest() {
             AddJsonField(response.GetPayload());
         }
 
-        if ( ((StringHelper)this).N(this.response.GetCustomerCode()) == 0 )
+        if ( ((StringHelper)this).N(this.response.GetCode()) == 0 )
         {
-            this.response.SetCustomerCode(SA(Dn()));
-            this.response.SetIsQueued(((ApiRequest)this).B());
+            this.response.SetCode(SA(Dn()));
+            this.response.SetApproved(((ApiRequest)this).B());
         }
 
-        if ( this.response.GetIsQueued()  && (TransactionType() <= 1  || TransactionType() == 4 ) )
+        if ( this.response.IsApproved()  && (TransactionType() <= 1  || TransactionType() == 4 ) )
         {
             mb(GetPropertySafe("/json/paymentToken"));
         }
         else
         {
-            if ( !this.response.GetIsQueued()  && JsonDocument.L("/json/message") )
+            if ( !this.response.IsApproved()  && JsonDocument.L("/json/message") )
             {
-                this.response.SetStatus(GetPropertySafe("/json/message"));
+                this.response.SetText(GetPropertySafe("/json/message"));
             }
         }
 

@@ -73,10 +73,10 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     try
     {
       QueryScanner tmpStrArray = new QueryScanner();
-      tmpStrArray.d(response.GetOwner(), ":");
+      tmpStrArray.d(response.GetProcessorCode(), ":");
       tmpStrArray.F();
-      this.response.SetSourceSystem(tmpStrArray.q());
-      if (!response.GetIsQueued()) this.response.SetReference(this.response.GetSourceSystem());
+      this.response.SetApprovalCode(tmpStrArray.q());
+      if (!response.IsApproved()) this.response.SetErrorCode(this.response.GetApprovalCode());
     }
     catch (System.Exception)
     {
@@ -293,7 +293,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     this.SD(xg.i());
     this.SubmitRequestWithSplit();
    this.AddSeparatedField(response.GetPayload());
-   if (((StringHelper)this).N(this.response.GetBatchId()) > 0) this.response.batchId.h(",");
+   if (((StringHelper)this).N(this.response.GetAVSResult()) > 0) this.response.batchId.h(",");
     try
     {
      this.response.batchId.h(this.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip"));
@@ -388,7 +388,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     
     try{this.SubmitRequestWithSplit();}catch(GatewayException){}
     
-    this.response.SetCustomerCode( this.SA(Dn()));
+    this.response.SetCode( this.SA(Dn()));
 
     if (((StringHelper)this).N(this.response.GetPayload()) > 0)
     {
@@ -399,9 +399,9 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       this.UpdateApprovalStatus();
     }
 
-    if (this.response.GetIsQueued() && this.o(this.response.GetStatus(), "DECLINED") == 0)
+    if (this.response.IsApproved() && this.o(this.response.GetText(), "DECLINED") == 0)
     {
-      this.response.SetIsQueued(false);
+      this.response.SetApproved(false);
     }
     
     return ret;
@@ -825,7 +825,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     
     if (this.accessMode == 1)
     {
-      this.response.SetCustomerCode( this.SA(this.Dn()));
+      this.response.SetCode( this.SA(this.Dn()));
     }
     
     if (((StringHelper)this).N(this.response.GetPayload()) > 0)

@@ -42,7 +42,7 @@ namespace PaymentGateway
 			this.Reset();
 		}
 
-		public int SetIsQueued(bool value)
+		public int SetApproved(bool value)
 		{
 			isQueued = value;
 			return 0;
@@ -51,7 +51,7 @@ namespace PaymentGateway
 		/// <summary>
 		/// Every setter here returns 0 whatever the buffer call returns.
 		/// </summary>
-		public int SetSourceSystem(string value)
+		public int SetApprovalCode(string value)
 		{
 			this.sourceSystem.P(value);
 			return 0;
@@ -63,19 +63,19 @@ namespace PaymentGateway
 			return 0;
 		}
 
-		public int SetBatchId(string value)
+		public int SetAVSResult(string value)
 		{
 			this.batchId.P(value);
 			return 0;
 		}
 
-		public int SetCustomerCode(string value)
+		public int SetCode(string value)
 		{
 			this.customerCode.P(value);
 			return 0;
 		}
 
-		public int SetChannel(string value)
+		public int SetCVVResult(string value)
 		{
 			this.channel.P(value);
 			return 0;
@@ -96,48 +96,48 @@ namespace PaymentGateway
 			return 0;
 		}
 
-		public int SetReference(string value)
+		public int SetErrorCode(string value)
 		{
 			this.reference.P(value);
 			return 0;
 		}
 
-		public int SetComment(string value)
+		public int SetErrorText(string value)
 		{
 			this.comment.P(value);
 			return 0;
 		}
 
-		public int SetPriority(string value)
+		public int SetInvoiceNumber(string value)
 		{
 			this.priority.P(value);
 			return 0;
 		}
 
-		public int SetOwner(string value)
+		public int SetProcessorCode(string value)
 		{
 			this.owner.P(value);
 			return 0;
 		}
 
-		public int SetStatus(string value)
+		public int SetText(string value)
 		{
 			this.status.P(value);
 			return 0;
 		}
 
-		public int SetSignature(string value)
+		public int SetTransactionId(string value)
 		{
 			this.signature.P(value);
 			return 0;
 		}
 
-		public bool GetIsQueued()
+		public bool IsApproved()
 		{
 			return isQueued;
 		}
 
-		public string GetSourceSystem()
+		public string GetApprovalCode()
 		{
 			return this.sourceSystem.K();
 		}
@@ -147,17 +147,17 @@ namespace PaymentGateway
 			return this.documentId.K();
 		}
 
-		public string GetBatchId()
+		public string GetAVSResult()
 		{
 			return this.batchId.K();
 		}
 
-		public string GetCustomerCode()
+		public string GetCode()
 		{
 			return this.customerCode.K();
 		}
 
-		public string GetChannel()
+		public string GetCVVResult()
 		{
 			return this.channel.K();
 		}
@@ -167,32 +167,32 @@ namespace PaymentGateway
 			return this.payload.K();
 		}
 
-		public string GetReference()
+		public string GetErrorCode()
 		{
 			return this.reference.K();
 		}
 
-		public string GetComment()
+		public string GetErrorText()
 		{
 			return this.comment.K();
 		}
 
-		public string GetPriority()
+		public string GetInvoiceNumber()
 		{
 			return this.priority.K();
 		}
 
-		public string GetOwner()
+		public string GetProcessorCode()
 		{
 			return this.owner.K();
 		}
 
-		public string GetStatus()
+		public string GetText()
 		{
 			return this.status.K();
 		}
 
-		public string GetSignature()
+		public string GetTransactionId()
 		{
 			return this.signature.K();
 		}

@@ -49,17 +49,17 @@ namespace nsoftware.InPay {
   public class EPResponse {
     private readonly Submission obj;
     internal EPResponse(Submission obj) { this.obj = obj; }
-    public bool Approved { get { return obj.GetIsQueued(); } }
-    public string Code { get { return obj.GetCustomerCode(); } }
-    public string Text { get { return obj.GetStatus(); } }
-    public string ApprovalCode { get { return obj.GetSourceSystem(); } }
-    public string TransactionId { get { return obj.GetSignature(); } }
-    public string CVVResult { get { return obj.GetChannel(); } }
-    public string AVSResult { get { return obj.GetBatchId(); } }
-    public string InvoiceNumber { get { return obj.GetPriority(); } }
-    public string ProcessorCode { get { return obj.GetOwner(); } }
-    public string ErrorCode { get { return obj.GetReference(); } }
-    public string ErrorText { get { return obj.GetComment(); } }
+    public bool Approved { get { return obj.IsApproved(); } }
+    public string Code { get { return obj.GetCode(); } }
+    public string Text { get { return obj.GetText(); } }
+    public string ApprovalCode { get { return obj.GetApprovalCode(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string CVVResult { get { return obj.GetCVVResult(); } }
+    public string AVSResult { get { return obj.GetAVSResult(); } }
+    public string InvoiceNumber { get { return obj.GetInvoiceNumber(); } }
+    public string ProcessorCode { get { return obj.GetProcessorCode(); } }
+    public string ErrorCode { get { return obj.GetErrorCode(); } }
+    public string ErrorText { get { return obj.GetErrorText(); } }
     public string Data { get { return obj.GetPayload(); } }
   }
 
