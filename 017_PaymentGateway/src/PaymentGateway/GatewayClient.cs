@@ -2174,7 +2174,7 @@ namespace PaymentGateway {
             SendPost();
             ParseXmlText( submission.GetPayload() );
 
-            if ( submission.reference.Vh( "1" ) && submission.comment.Vh( "Approved." ) ) {
+            if ( submission.errorCode.Vh( "1" ) && submission.errorText.Vh( "Approved." ) ) {
                 submission.SetErrorCode( "" );
                 submission.SetErrorText( "" );
             }
@@ -2294,7 +2294,7 @@ namespace PaymentGateway {
                 throw ex;
             }
             ParseResponseText( submission.GetPayload() );
-            SetCyberSourceReasonText( submission.status.B() );
+            SetCyberSourceReasonText( submission.text.B() );
 
             return result;
         }
@@ -4473,14 +4473,14 @@ namespace PaymentGateway {
                 }
             }
 
-            if ( submission.customerCode.Vh( "1" ) ) {
+            if ( submission.code.Vh( "1" ) ) {
                 submission.SetText( "Approved" );
                 submission.SetErrorText( "" );
             }
-            else if ( submission.customerCode.Vh( "2" )  ) {
+            else if ( submission.code.Vh( "2" )  ) {
                 submission.SetText( "Declined" );
             }
-            else if ( submission.customerCode.Vh( "3" ) ) {
+            else if ( submission.code.Vh( "3" ) ) {
                 submission.SetText( "Error / Invalid Data" );
             }
 

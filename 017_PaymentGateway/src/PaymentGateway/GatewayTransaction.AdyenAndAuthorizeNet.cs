@@ -493,12 +493,12 @@ namespace PaymentGateway
 			value.Set(response.GetPayload());
 			response.Reset();
 			response.SetPayload(value.GetText());
-			GetPairValue("response", response.customerCode);
-			GetPairValue("response_text", response.status);
-			GetPairValue("transaction_id", response.signature);
-			GetPairValue("csc_response", response.channel);
-			GetPairValue("avs_response", response.batchId);
-			GetPairValue("response_code", response.owner);
+			GetPairValue("response", response.code);
+			GetPairValue("response_text", response.text);
+			GetPairValue("transaction_id", response.transactionId);
+			GetPairValue("csc_response", response.cvvResult);
+			GetPairValue("avs_response", response.avsResult);
+			GetPairValue("response_code", response.processorCode);
 			response.SetApproved(true);
 			int count = ParameterPairs.GetCount();
 			for (int index = count - 1; index >= 0; index--)

@@ -525,7 +525,7 @@ namespace PaymentGateway
             SetPostData(inputMessage.ToResultString());
             SubmitRequestWithSplit();
             AddSeparatedField(response.GetPayload());
-            if (response.reference.EqualsText("1") && response.comment.EqualsText("Approved."))
+            if (response.errorCode.EqualsText("1") && response.errorText.EqualsText("Approved."))
             {
                 response.SetErrorCode("");
                 response.SetErrorText("");
@@ -809,7 +809,7 @@ namespace PaymentGateway
                     workBuffer.Assign(response.GetPayload());
             }
             AddTrackData(workBuffer.GetText());
-            AppendReasonText(response.status.ToInt());
+            AppendReasonText(response.text.ToInt());
             return iRetCode;
         }
 

@@ -315,7 +315,7 @@ namespace PaymentGateway
       {
         try
         {
-          if (this.CompareText(GetProperty("dc_query_status"), "true") == 0 && response.customerCode.Length() == 0)
+          if (this.CompareText(GetProperty("dc_query_status"), "true") == 0 && response.code.Length() == 0)
           {
             response.SetApproved(true);
           }

@@ -293,10 +293,10 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     this.SD(xg.i());
     this.SubmitRequestWithSplit();
    this.AddSeparatedField(response.GetPayload());
-   if (((StringHelper)this).N(this.response.GetAVSResult()) > 0) this.response.batchId.h(",");
+   if (((StringHelper)this).N(this.response.GetAVSResult()) > 0) this.response.avsResult.h(",");
     try
     {
-     this.response.batchId.h(this.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip"));
+     this.response.avsResult.h(this.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip"));
     }
     catch(GatewayException) {}
     return ret;
@@ -832,7 +832,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     {
       this.AddJsonField(this.response.GetPayload());
       
-      if (this.response.isQueued)
+      if (this.response.approved)
       {
         TextBuffer tempPath2 = new TextBuffer();
         tempPath2.P(this.GetPropertySafe("result/[1]/card/token/value"));

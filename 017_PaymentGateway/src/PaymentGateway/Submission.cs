@@ -6,36 +6,36 @@ namespace PaymentGateway
 	/// </summary>
 	internal sealed partial class Submission : ICloneable
 	{
-		protected internal bool isQueued;
+		protected internal bool approved;
 
 		public object Clone()
 		{
 			return this.MemberwiseClone();
 		}
 
-		protected internal TextBuffer sourceSystem = new TextBuffer();
+		protected internal TextBuffer approvalCode = new TextBuffer();
 
 		protected internal TextBuffer documentId = new TextBuffer();
 
-		protected internal TextBuffer batchId = new TextBuffer();
+		protected internal TextBuffer avsResult = new TextBuffer();
 
-		protected internal TextBuffer customerCode = new TextBuffer();
+		protected internal TextBuffer code = new TextBuffer();
 
-		protected internal TextBuffer channel = new TextBuffer();
+		protected internal TextBuffer cvvResult = new TextBuffer();
 
 		protected internal TextBuffer payload = new TextBuffer();
 
-		protected internal TextBuffer reference = new TextBuffer();
+		protected internal TextBuffer errorCode = new TextBuffer();
 
-		protected internal TextBuffer comment = new TextBuffer();
+		protected internal TextBuffer errorText = new TextBuffer();
 
-		protected internal TextBuffer priority = new TextBuffer();
+		protected internal TextBuffer invoiceNumber = new TextBuffer();
 
-		protected internal TextBuffer owner = new TextBuffer();
+		protected internal TextBuffer processorCode = new TextBuffer();
 
-		protected internal TextBuffer status = new TextBuffer();
+		protected internal TextBuffer text = new TextBuffer();
 
-		protected internal TextBuffer signature = new TextBuffer();
+		protected internal TextBuffer transactionId = new TextBuffer();
 
 		public Submission()
 		{
@@ -44,7 +44,7 @@ namespace PaymentGateway
 
 		public int SetApproved(bool value)
 		{
-			isQueued = value;
+			approved = value;
 			return 0;
 		}
 
@@ -53,7 +53,7 @@ namespace PaymentGateway
 		/// </summary>
 		public int SetApprovalCode(string value)
 		{
-			this.sourceSystem.P(value);
+			this.approvalCode.P(value);
 			return 0;
 		}
 
@@ -65,19 +65,19 @@ namespace PaymentGateway
 
 		public int SetAVSResult(string value)
 		{
-			this.batchId.P(value);
+			this.avsResult.P(value);
 			return 0;
 		}
 
 		public int SetCode(string value)
 		{
-			this.customerCode.P(value);
+			this.code.P(value);
 			return 0;
 		}
 
 		public int SetCVVResult(string value)
 		{
-			this.channel.P(value);
+			this.cvvResult.P(value);
 			return 0;
 		}
 
@@ -98,48 +98,48 @@ namespace PaymentGateway
 
 		public int SetErrorCode(string value)
 		{
-			this.reference.P(value);
+			this.errorCode.P(value);
 			return 0;
 		}
 
 		public int SetErrorText(string value)
 		{
-			this.comment.P(value);
+			this.errorText.P(value);
 			return 0;
 		}
 
 		public int SetInvoiceNumber(string value)
 		{
-			this.priority.P(value);
+			this.invoiceNumber.P(value);
 			return 0;
 		}
 
 		public int SetProcessorCode(string value)
 		{
-			this.owner.P(value);
+			this.processorCode.P(value);
 			return 0;
 		}
 
 		public int SetText(string value)
 		{
-			this.status.P(value);
+			this.text.P(value);
 			return 0;
 		}
 
 		public int SetTransactionId(string value)
 		{
-			this.signature.P(value);
+			this.transactionId.P(value);
 			return 0;
 		}
 
 		public bool IsApproved()
 		{
-			return isQueued;
+			return approved;
 		}
 
 		public string GetApprovalCode()
 		{
-			return this.sourceSystem.K();
+			return this.approvalCode.K();
 		}
 
 		public string GetDocumentId()
@@ -149,17 +149,17 @@ namespace PaymentGateway
 
 		public string GetAVSResult()
 		{
-			return this.batchId.K();
+			return this.avsResult.K();
 		}
 
 		public string GetCode()
 		{
-			return this.customerCode.K();
+			return this.code.K();
 		}
 
 		public string GetCVVResult()
 		{
-			return this.channel.K();
+			return this.cvvResult.K();
 		}
 
 		public string GetPayload()
@@ -169,32 +169,32 @@ namespace PaymentGateway
 
 		public string GetErrorCode()
 		{
-			return this.reference.K();
+			return this.errorCode.K();
 		}
 
 		public string GetErrorText()
 		{
-			return this.comment.K();
+			return this.errorText.K();
 		}
 
 		public string GetInvoiceNumber()
 		{
-			return this.priority.K();
+			return this.invoiceNumber.K();
 		}
 
 		public string GetProcessorCode()
 		{
-			return this.owner.K();
+			return this.processorCode.K();
 		}
 
 		public string GetText()
 		{
-			return this.status.K();
+			return this.text.K();
 		}
 
 		public string GetTransactionId()
 		{
-			return this.signature.K();
+			return this.transactionId.K();
 		}
 
 		/// <summary>
@@ -202,19 +202,19 @@ namespace PaymentGateway
 		/// </summary>
 		protected internal int Reset()
 		{
-			isQueued = false;
-			this.sourceSystem.a();
+			approved = false;
+			this.approvalCode.a();
 			this.documentId.a();
-			this.batchId.a();
-			this.customerCode.a();
-			this.channel.a();
+			this.avsResult.a();
+			this.code.a();
+			this.cvvResult.a();
 			this.payload.a();
-			this.reference.a();
-			this.comment.a();
-			this.priority.a();
-			this.owner.a();
-			this.status.a();
-			this.signature.a();
+			this.errorCode.a();
+			this.errorText.a();
+			this.invoiceNumber.a();
+			this.processorCode.a();
+			this.text.a();
+			this.transactionId.a();
 			return 0;
 		}
 
@@ -225,17 +225,17 @@ namespace PaymentGateway
 		{
 			int result = 0;
 			ValueEncoder encoder = new ValueEncoder();
-			encoder.u(this.sourceSystem);
+			encoder.u(this.approvalCode);
 			encoder.u(this.documentId);
-			encoder.u(this.batchId);
-			encoder.u(this.customerCode);
-			encoder.u(this.channel);
-			encoder.u(this.reference);
-			encoder.u(this.comment);
-			encoder.u(this.priority);
-			encoder.u(this.owner);
-			encoder.u(this.status);
-			encoder.u(this.signature);
+			encoder.u(this.avsResult);
+			encoder.u(this.code);
+			encoder.u(this.cvvResult);
+			encoder.u(this.errorCode);
+			encoder.u(this.errorText);
+			encoder.u(this.invoiceNumber);
+			encoder.u(this.processorCode);
+			encoder.u(this.text);
+			encoder.u(this.transactionId);
 			return result;
 		}
 	}
