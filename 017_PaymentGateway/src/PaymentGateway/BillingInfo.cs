@@ -3,139 +3,139 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Holds the billing contact for a payment. Every field is free text and no setter checks its
-	/// format.
+	/// Holds the payment details a transaction reply reports. Every field is free text and no setter
+	/// checks its format.
 	/// </summary>
 	internal sealed class BillingInfo : ICloneable
 	{
 		// private data
-		private TextBuffer firstName = new TextBuffer();
-		private TextBuffer lastName = new TextBuffer();
-		private TextBuffer company = new TextBuffer();
-		private TextBuffer street = new TextBuffer();
-		private TextBuffer address2 = new TextBuffer();
-		private TextBuffer city = new TextBuffer();
-		private TextBuffer state = new TextBuffer();
-		private TextBuffer postalCode = new TextBuffer();
-		private TextBuffer country = new TextBuffer();
-		private TextBuffer phone = new TextBuffer();
-		private TextBuffer email = new TextBuffer();
+		private TextBuffer orderTime = new TextBuffer();
+		private TextBuffer exchangeRate = new TextBuffer();
+		private TextBuffer feeAmount = new TextBuffer();
+		private TextBuffer grossAmount = new TextBuffer();
+		private TextBuffer paymentType = new TextBuffer();
+		private TextBuffer pendingReason = new TextBuffer();
+		private TextBuffer settleAmount = new TextBuffer();
+		private TextBuffer paymentStatus = new TextBuffer();
+		private TextBuffer taxAmount = new TextBuffer();
+		private TextBuffer transactionId = new TextBuffer();
+		private TextBuffer transactionType = new TextBuffer();
 
 		public BillingInfo()
 		{
 		}
 
-		public string GetFirstName()
+		public string GetOrderTime()
 		{
-			return firstName.K();
+			return orderTime.K();
 		}
 
-		public string GetLastName()
+		public string GetExchangeRate()
 		{
-			return lastName.K();
+			return exchangeRate.K();
 		}
 
-		public string GetCompany()
+		public string GetFeeAmount()
 		{
-			return company.K();
+			return feeAmount.K();
 		}
 
-		public string GetStreet()
+		public string GetGrossAmount()
 		{
-			return street.K();
+			return grossAmount.K();
 		}
 
-		public string GetAddress2()
+		public string GetPaymentType()
 		{
-			return address2.K();
+			return paymentType.K();
 		}
 
-		public string GetCity()
+		public string GetPendingReason()
 		{
-			return city.K();
+			return pendingReason.K();
 		}
 
-		public string GetState()
+		public string GetSettleAmount()
 		{
-			return state.K();
+			return settleAmount.K();
 		}
 
-		public string GetPostalCode()
+		public string GetPaymentStatus()
 		{
-			return postalCode.K();
+			return paymentStatus.K();
 		}
 
-		public string GetCountry()
+		public string GetTaxAmount()
 		{
-			return country.K();
+			return taxAmount.K();
 		}
 
-		public string GetPhone()
+		public string GetTransactionId()
 		{
-			return phone.K();
+			return transactionId.K();
 		}
 
-		public string GetEmail()
+		public string GetTransactionType()
 		{
-			return email.K();
+			return transactionType.K();
 		}
 
 		/// <summary>
 		/// Each setter returns the value that its buffer's P call gives back, unchanged.
 		/// </summary>
-		public int SetFirstName(string inFirstName)
+		public int SetOrderTime(string inOrderTime)
 		{
-			return firstName.P(inFirstName);
+			return orderTime.P(inOrderTime);
 		}
 
-		public int SetLastName(string inLastName)
+		public int SetExchangeRate(string inExchangeRate)
 		{
-			return lastName.P(inLastName);
+			return exchangeRate.P(inExchangeRate);
 		}
 
-		public int SetCompany(string inCompany)
+		public int SetFeeAmount(string inFeeAmount)
 		{
-			return company.P(inCompany);
+			return feeAmount.P(inFeeAmount);
 		}
 
-		public int SetStreet(string inStreet)
+		public int SetGrossAmount(string inGrossAmount)
 		{
-			return street.P(inStreet);
+			return grossAmount.P(inGrossAmount);
 		}
 
-		public int SetAddress2(string inAddress2)
+		public int SetPaymentType(string inPaymentType)
 		{
-			return address2.P(inAddress2);
+			return paymentType.P(inPaymentType);
 		}
 
-		public int SetCity(string inCity)
+		public int SetPendingReason(string inPendingReason)
 		{
-			return city.P(inCity);
+			return pendingReason.P(inPendingReason);
 		}
 
-		public int SetState(string inState)
+		public int SetSettleAmount(string inSettleAmount)
 		{
-			return state.P(inState);
+			return settleAmount.P(inSettleAmount);
 		}
 
-		public int SetPostalCode(string inPostalCode)
+		public int SetPaymentStatus(string inPaymentStatus)
 		{
-			return postalCode.P(inPostalCode);
+			return paymentStatus.P(inPaymentStatus);
 		}
 
-		public int SetCountry(string inCountry)
+		public int SetTaxAmount(string inTaxAmount)
 		{
-			return country.P(inCountry);
+			return taxAmount.P(inTaxAmount);
 		}
 
-		public int SetPhone(string inPhone)
+		public int SetTransactionId(string inTransactionId)
 		{
-			return phone.P(inPhone);
+			return transactionId.P(inTransactionId);
 		}
 
-		public int SetEmail(string inEmail)
+		public int SetTransactionType(string inTransactionType)
 		{
-			return email.P(inEmail);
+			return transactionType.P(inTransactionType);
 		}
 
 		/// <summary>

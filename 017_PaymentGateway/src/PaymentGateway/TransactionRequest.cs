@@ -302,64 +302,63 @@ namespace PaymentGateway {
                 ShipToPhoneNum.P(shipToPhoneValue);
             }
 
-            // Transaction details from the reply are stored in the BillingInfo slots under
-            // unrelated setter names. Readers of GetPaymentInfo must use the same pairing, for
-            // example the ORDERTIME value lands in the first-name slot.
+            // Transaction details from the reply are stored in the BillingInfo that GetPaymentInfo
+            // returns.
             string orderTime = ey("ORDERTIME");
             if (((StringHelper) this).N(orderTime) > 0) {
-                paymentInfo.SetFirstName(orderTime);
+                paymentInfo.SetOrderTime(orderTime);
             }
 
             // AMT is read a second time here, so the paid amount is kept apart from the request
             // amount set above.
             string paidAmount = ey("AMT");
             if (((StringHelper) this).N(paidAmount) > 0) {
-                paymentInfo.SetStreet(paidAmount);
+                paymentInfo.SetGrossAmount(paidAmount);
             }
 
             string feeAmount = ey("FEEAMT");
             if (((StringHelper) this).N(feeAmount) > 0) {
-                paymentInfo.SetCompany(feeAmount);
+                paymentInfo.SetFeeAmount(feeAmount);
             }
 
             string settleAmount = ey("SETTLEAMT");
             if (((StringHelper) this).N(settleAmount) > 0) {
-                paymentInfo.SetState(settleAmount);
+                paymentInfo.SetSettleAmount(settleAmount);
             }
 
             string paidTax = ey("TAXAMT");
             if (((StringHelper) this).N(paidTax) > 0) {
-                paymentInfo.SetCountry(paidTax);
+                paymentInfo.SetTaxAmount(paidTax);
             }
 
             string exchangeRate = ey("EXCHANGERATE");
             if (((StringHelper) this).N(exchangeRate) > 0) {
-                paymentInfo.SetLastName(exchangeRate);
+                paymentInfo.SetExchangeRate(exchangeRate);
             }
 
             string paymentStatus = ey("PAYMENTSTATUS");
             if (((StringHelper) this).N(paymentStatus) > 0) {
-                paymentInfo.SetPostalCode(paymentStatus);
+                paymentInfo.SetPaymentStatus(paymentStatus);
             }
 
             string pendingReason = ey("PENDINGREASON");
             if (((StringHelper) this).N(pendingReason) > 0) {
-                paymentInfo.SetCity(pendingReason);
+                paymentInfo.SetPendingReason(pendingReason);
             }
 
             string transactionId = ey("TRANSACTIONID");
             if (((StringHelper) this).N(transactionId) > 0) {
-                paymentInfo.SetPhone(transactionId);
+                paymentInfo.SetTransactionId(transactionId);
             }
 
             string transactionType = ey("TRANSACTIONTYPE");
             if (((StringHelper) this).N(transactionType) > 0) {
-                paymentInfo.SetEmail(transactionType);
+                paymentInfo.SetTransactionType(transactionType);
             }
 
             string paymentType = ey("PAYMENTTYPE");
             if (((StringHelper) this).N(paymentType) > 0) {
-                paymentInfo.SetAddress2(paymentType);
+                paymentInfo.SetPaymentType(paymentType);
             }
 
             return base.ReadParameters();

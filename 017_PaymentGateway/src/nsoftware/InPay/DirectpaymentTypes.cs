@@ -39,7 +39,7 @@ namespace nsoftware.InPay {
     public string Zip { get { return obj.Comment(); } set { obj.FindComment(value); } }
   }
 
-  /// <summary>The reply of a direct payment (the pairing of CreditCardRequest.ReadParameters).</summary>
+  /// <summary>The reply of a direct payment (as CreditCardRequest.ReadParameters fills it).</summary>
   public class PayPalResponse {
     private readonly MerchantCredentials obj;
     internal PayPalResponse(MerchantCredentials obj) { this.obj = obj; }

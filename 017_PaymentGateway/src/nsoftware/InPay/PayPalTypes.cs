@@ -34,21 +34,21 @@ namespace nsoftware.InPay {
   /// <summary>Designer editor of the certificate properties.</summary>
   public class CertificateUITypeEditor : System.Drawing.Design.UITypeEditor {}
 
-  /// <summary>The payment a transaction reply reports (the pairing of TransactionRequest.ReadParameters).</summary>
+  /// <summary>The payment a transaction reply reports (as TransactionRequest.ReadParameters fills it).</summary>
   public class PayPalPayment {
     private readonly BillingInfo obj;
     internal PayPalPayment(BillingInfo obj) { this.obj = obj; }
-    public string OrderTime { get { return obj.GetFirstName(); } }
-    public string GrossAmount { get { return obj.GetStreet(); } }
-    public string FeeAmount { get { return obj.GetCompany(); } }
-    public string SettleAmount { get { return obj.GetState(); } }
-    public string TaxAmount { get { return obj.GetCountry(); } }
-    public string ExchangeRate { get { return obj.GetLastName(); } }
-    public string PaymentStatus { get { return obj.GetPostalCode(); } }
-    public string PendingReason { get { return obj.GetCity(); } }
-    public string TransactionId { get { return obj.GetPhone(); } }
-    public string TransactionType { get { return obj.GetEmail(); } }
-    public string PaymentType { get { return obj.GetAddress2(); } }
+    public string OrderTime { get { return obj.GetOrderTime(); } }
+    public string GrossAmount { get { return obj.GetGrossAmount(); } }
+    public string FeeAmount { get { return obj.GetFeeAmount(); } }
+    public string SettleAmount { get { return obj.GetSettleAmount(); } }
+    public string TaxAmount { get { return obj.GetTaxAmount(); } }
+    public string ExchangeRate { get { return obj.GetExchangeRate(); } }
+    public string PaymentStatus { get { return obj.GetPaymentStatus(); } }
+    public string PendingReason { get { return obj.GetPendingReason(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string TransactionType { get { return obj.GetTransactionType(); } }
+    public string PaymentType { get { return obj.GetPaymentType(); } }
   }
 
   /// <summary>One order line (the pairing of TransactionRequest's line item getters).</summary>
