@@ -3,22 +3,22 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Holds the result of a transaction. Status is a plain int that is stored without any check.
+	/// Holds one order line. Quantity is a plain int that is stored without any check.
 	/// </summary>
 	internal sealed class TransactionRecord : ICloneable
 	{
 		// private data
-		private TextBuffer authCode = new TextBuffer();
-		private TextBuffer memo = new TextBuffer();
-		private TextBuffer orderId = new TextBuffer();
-		private TextBuffer invoiceNumber = new TextBuffer();
+		private TextBuffer amount = new TextBuffer();
+		private TextBuffer description = new TextBuffer();
+		private TextBuffer name = new TextBuffer();
+		private TextBuffer number = new TextBuffer();
 		private TextBuffer note = new TextBuffer();
 		/// <summary>
-		/// The status starts at 0 unless the four-argument constructor or SetStatus assigns a
+		/// The quantity starts at 0 unless the four-argument constructor or SetQuantity assigns a
 		/// different value.
 		/// </summary>
-		private int status = 0;
-		private TextBuffer reference = new TextBuffer();
+		private int quantity = 0;
+		private TextBuffer taxAmount = new TextBuffer();
 
 		public TransactionRecord()	{}
 
@@ -26,50 +26,50 @@ namespace PaymentGateway
 		/// Each overload fills the same fields as the shorter one and adds one more. Fields that
 		/// are not given keep their new empty buffers.
 		/// </summary>
-		public TransactionRecord(string inOrderId) 
+		public TransactionRecord(string inName) 
 		{
-			orderId.P(inOrderId);
+			name.P(inName);
 		}
 
-		public TransactionRecord(string inOrderId, string inInvoiceNumber)
+		public TransactionRecord(string inName, string inNumber)
 		{
-			orderId.P(inOrderId);
-			invoiceNumber.P(inInvoiceNumber);
+			name.P(inName);
+			number.P(inNumber);
 		}
 
-		public TransactionRecord(string inOrderId, string inInvoiceNumber, string inAuthCode)
+		public TransactionRecord(string inName, string inNumber, string inAmount)
 		{
-			orderId.P(inOrderId);
-			invoiceNumber.P(inInvoiceNumber);
-			authCode.P(inAuthCode);
+			name.P(inName);
+			number.P(inNumber);
+			amount.P(inAmount);
 		}
 
-		public TransactionRecord(string inOrderId, string inInvoiceNumber, string inAuthCode, int inStatus)
+		public TransactionRecord(string inName, string inNumber, string inAmount, int inQuantity)
 		{
-			orderId.P(inOrderId);
-			invoiceNumber.P(inInvoiceNumber);
-			authCode.P(inAuthCode);
-			status = inStatus;
+			name.P(inName);
+			number.P(inNumber);
+			amount.P(inAmount);
+			quantity = inQuantity;
 		}
 
-		public string GetAuthCode()
+		public string GetAmount()
 		{
-			return authCode.K();
+			return amount.K();
 		}
 
-		public string GetMemo()
+		public string GetDescription()
 		{
-			return memo.K();
+			return description.K();
 		}
 
-		public string GetOrderId()
+		public string GetName()
 		{
-			return orderId.K();
+			return name.K();
 		}
 
-		public string GetInvoiceNumber()
+		public string GetNumber()
 		{
-			return invoiceNumber.K();
+			return number.K();
 		}
 
 		public string GetNote()
@@ -77,34 +77,34 @@ namespace PaymentGateway
 			return note.K();
 		}
 
-		public int GetStatus()
+		public int GetQuantity()
 		{
-			return status;
+			return quantity;
 		}
 
-		public string GetReference()
+		public string GetTaxAmount()
 		{
-			return reference.K();
+			return taxAmount.K();
 		}
 		
-		public int SetAuthCode(string inAuthCode)
+		public int SetAmount(string inAmount)
 		{
-			return authCode.P(inAuthCode);
+			return amount.P(inAmount);
 		}
 
-		public int SetMemo(string inMemo)
+		public int SetDescription(string inDescription)
 		{
-			return memo.P(inMemo);
+			return description.P(inDescription);
 		}
 
-		public int SetOrderId(string inOrderId)
+		public int SetName(string inName)
 		{
-			return orderId.P(inOrderId);
+			return name.P(inName);
 		}
 
-		public int SetInvoiceNumber(string inInvoiceNumber)
+		public int SetNumber(string inNumber)
 		{
-			return invoiceNumber.P(inInvoiceNumber);
+			return number.P(inNumber);
 		}
 
 		public int SetNote(string inNote)
@@ -115,16 +115,16 @@ namespace PaymentGateway
 		/// <summary>
 		/// Any int is accepted here, and the call always returns 0.
 		/// </summary>
-		public int SetStatus(int inStatus)
+		public int SetQuantity(int inQuantity)
 		{
-			status = inStatus;
+			quantity = inQuantity;
 
 			return 0;
 		}
 
-		public int SetReference(string inReference)
+		public int SetTaxAmount(string inTaxAmount)
 		{
-			return reference.P(inReference);
+			return taxAmount.P(inTaxAmount);
 		}
 
 		/// <summary>
@@ -133,12 +133,12 @@ namespace PaymentGateway
 		public object Clone()
 		{
 			TransactionRecord copy = (TransactionRecord)this.MemberwiseClone();
-			copy.authCode = CopyOf(authCode);
-			copy.memo = CopyOf(memo);
-			copy.orderId = CopyOf(orderId);
-			copy.invoiceNumber = CopyOf(invoiceNumber);
+			copy.amount = CopyOf(amount);
+			copy.description = CopyOf(description);
+			copy.name = CopyOf(name);
+			copy.number = CopyOf(number);
 			copy.note = CopyOf(note);
-			copy.reference = CopyOf(reference);
+			copy.taxAmount = CopyOf(taxAmount);
 			return copy;
 		}
 

@@ -126,32 +126,30 @@ namespace PaymentGateway {
         }
 
         /// <summary>
-        /// Line item fields share the getters of TransactionRecord under other names: the amount in
-        /// the auth-code slot, the name in the order-id slot and the tax in the reference slot. The
-        /// read and write paths rely on this mapping.
+        /// Line item fields are read through the getters of the TransactionRecord that holds the line.
         /// </summary>
         public string GetLineItemAmount(int index) {
-            return ((TransactionRecord) items.B(index)).GetAuthCode();
+            return ((TransactionRecord) items.B(index)).GetAmount();
         }
 
         public string GetLineItemDescription(int index) {
-            return ((TransactionRecord) items.B(index)).GetMemo();
+            return ((TransactionRecord) items.B(index)).GetDescription();
         }
 
         public string GetLineItemName(int index) {
-            return ((TransactionRecord) items.B(index)).GetOrderId();
+            return ((TransactionRecord) items.B(index)).GetName();
         }
 
         public string GetLineItemNumber(int index) {
-            return ((TransactionRecord) items.B(index)).GetInvoiceNumber();
+            return ((TransactionRecord) items.B(index)).GetNumber();
         }
 
         public int GetLineItemQuantity(int index) {
-            return ((TransactionRecord) items.B(index)).GetStatus();
+            return ((TransactionRecord) items.B(index)).GetQuantity();
         }
 
         public string GetLineItemTaxAmount(int index) {
-            return ((TransactionRecord) items.B(index)).GetReference();
+            return ((TransactionRecord) items.B(index)).GetTaxAmount();
         }
 
         public BillingInfo GetPaymentInfo() {
@@ -257,8 +255,8 @@ namespace PaymentGateway {
                 // The quantity text is converted to an int here, while amounts and tax stay as
                 // text.
                 TransactionRecord item = new TransactionRecord(name, number, lineAmount, ((StringHelper) this).i(quantity));
-                item.SetMemo(lineDescription);
-                item.SetReference(lineTax);
+                item.SetDescription(lineDescription);
+                item.SetTaxAmount(lineTax);
                 items.Add(item);
             }
 

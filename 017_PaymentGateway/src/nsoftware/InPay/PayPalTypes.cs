@@ -51,18 +51,18 @@ namespace nsoftware.InPay {
     public string PaymentType { get { return obj.GetPaymentType(); } }
   }
 
-  /// <summary>One order line (the pairing of TransactionRequest's line item getters).</summary>
+  /// <summary>One order line (read through TransactionRequest's line item getters).</summary>
   public class PayPalPaymentItem : ICloneable {
     private readonly TransactionRecord obj;
     public PayPalPaymentItem() : this(new TransactionRecord()) {}
     internal PayPalPaymentItem(TransactionRecord obj) { this.obj = obj; }
     internal TransactionRecord Unwrap() { return obj; }
-    public string Name { get { return obj.GetOrderId(); } set { obj.SetOrderId(value); } }
-    public string Number { get { return obj.GetInvoiceNumber(); } set { obj.SetInvoiceNumber(value); } }
-    public string Amount { get { return obj.GetAuthCode(); } set { obj.SetAuthCode(value); } }
-    public int Quantity { get { return obj.GetStatus(); } set { obj.SetStatus(value); } }
-    public string Description { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
-    public string TaxAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public string Name { get { return obj.GetName(); } set { obj.SetName(value); } }
+    public string Number { get { return obj.GetNumber(); } set { obj.SetNumber(value); } }
+    public string Amount { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
+    public int Quantity { get { return obj.GetQuantity(); } set { obj.SetQuantity(value); } }
+    public string Description { get { return obj.GetDescription(); } set { obj.SetDescription(value); } }
+    public string TaxAmount { get { return obj.GetTaxAmount(); } set { obj.SetTaxAmount(value); } }
     public object Clone() { return new PayPalPaymentItem((TransactionRecord)obj.Clone()); }
   }
 
