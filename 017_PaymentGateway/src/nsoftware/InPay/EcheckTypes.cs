@@ -45,7 +45,7 @@ namespace nsoftware.InPay {
     public string Fax { get { return obj.GetFax(); } set { obj.SetFax(value); } }
   }
 
-  /// <summary>The gateway's reply (the engine's Submission; the slots follow the order of the response fields).</summary>
+  /// <summary>The gateway's reply (the engine's Submission).</summary>
   public class EPResponse {
     private readonly Submission obj;
     internal EPResponse(Submission obj) { this.obj = obj; }
