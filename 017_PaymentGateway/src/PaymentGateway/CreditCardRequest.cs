@@ -134,72 +134,72 @@ namespace PaymentGateway {
 
                 // Payer fields are read from IpContext slots whose getter names differ from the
                 // request keys. For example EMAIL comes from Status and CITY from Author.
-                string email = payerDetails.Status();
+                string email = payerDetails.GetEmail();
                 if (((StringHelper) this).N(email) > 0) {
                     this.S("EMAIL", email);
                 }
 
-                string payerId = payerDetails.Owner();
+                string payerId = payerDetails.GetId();
                 if (((StringHelper) this).N(payerId) > 0) {
                     this.S("PAYERID", payerId);
                 }
 
-                string payerStatus = payerDetails.Tag();
+                string payerStatus = payerDetails.GetPayerStatus();
                 if (((StringHelper) this).N(payerStatus) > 0) {
                     this.S("PAYERSTATUS", payerStatus);
                 }
 
-                string countryCode = payerDetails.Category();
+                string countryCode = payerDetails.GetCountryCode();
                 if (((StringHelper) this).N(countryCode) > 0) {
                     this.S("COUNTRYCODE", countryCode);
                 }
 
-                string business = payerDetails.Title();
+                string business = payerDetails.GetBusiness();
                 if (((StringHelper) this).N(business) > 0) {
                     this.S("BUSINESS", business);
                 }
 
-                string salutation = payerDetails.Language();
+                string salutation = payerDetails.GetSalutation();
                 if (((StringHelper) this).N(salutation) > 0) {
                     this.S("SALUTATION", salutation);
                 }
 
-                string firstName = payerDetails.Version();
+                string firstName = payerDetails.GetFirstName();
                 if (((StringHelper) this).N(firstName) > 0) {
                     this.S("FIRSTNAME", firstName);
                 }
 
-                string middleName = payerDetails.Region();
+                string middleName = payerDetails.GetMiddleName();
                 if (((StringHelper) this).N(middleName) > 0) {
                     this.S("MIDDLENAME", middleName);
                 }
 
-                string lastName = payerDetails.Location();
+                string lastName = payerDetails.GetLastName();
                 if (((StringHelper) this).N(lastName) > 0) {
                     this.S("LASTNAME", lastName);
                 }
 
-                string street = payerDetails.Mime();
+                string street = payerDetails.GetStreet();
                 if (((StringHelper) this).N(street) > 0) {
                     this.S("STREET", street);
                 }
 
-                string street2 = payerDetails.Source();
+                string street2 = payerDetails.GetStreet2();
                 if (((StringHelper) this).N(street2) > 0) {
                     this.S("STREET2", street2);
                 }
 
-                string city = payerDetails.Author();
+                string city = payerDetails.GetCity();
                 if (((StringHelper) this).N(city) > 0) {
                     this.S("CITY", city);
                 }
 
-                string state = payerDetails.Code();
+                string state = payerDetails.GetState();
                 if (((StringHelper) this).N(state) > 0) {
                     this.S("STATE", state);
                 }
 
-                string zip = payerDetails.Comment();
+                string zip = payerDetails.GetZip();
                 if (((StringHelper) this).N(zip) > 0) {
                     this.S("ZIP", zip);
                 }
@@ -262,13 +262,13 @@ namespace PaymentGateway {
             // Copies the payer address over the ship-to fields, overwriting any values set by the
             // caller, even empty ones. The phone number is not copied.
             if (this.ShipToPayerAddress) {
-                ShipToCity.P(payerDetails.Author());
-                ShipToCountryCode.P(payerDetails.Category());
+                ShipToCity.P(payerDetails.GetCity());
+                ShipToCountryCode.P(payerDetails.GetCountryCode());
                 ShipToName.P(payerDetails.Name());
-                ShipToState.P(payerDetails.Code());
-                ShipToStreet.P(payerDetails.Mime());
-                ShipToStreet2.P(payerDetails.Source());
-                ShipToZip.P(payerDetails.Comment());
+                ShipToState.P(payerDetails.GetState());
+                ShipToStreet.P(payerDetails.GetStreet());
+                ShipToStreet2.P(payerDetails.GetStreet2());
+                ShipToZip.P(payerDetails.GetZip());
             }
 
             // Sets the kind to direct payment in case an earlier capture or void left it as 5 or

@@ -16,27 +16,27 @@ namespace nsoftware.InPay {
     public int CardType { get { return obj.GetCardType(); } set { obj.SetCardType(value); } }
   }
 
-  /// <summary>The person billed (the slots CreditCardRequest.WriteParameters sends).</summary>
+  /// <summary>The person billed (the values CreditCardRequest.WriteParameters sends).</summary>
   public class DirectPaymentPayer {
     private readonly IpContext obj;
     public DirectPaymentPayer() : this(new IpContext()) {}
     internal DirectPaymentPayer(IpContext obj) { this.obj = obj; }
     internal IpContext Unwrap() { return obj; }
     public string IPAddress { get { return obj.GetIpAddress(); } set { obj.SetIpAddress(value); } }
-    public string Email { get { return obj.Status(); } set { obj.FindStatus(value); } }
-    public string Id { get { return obj.Owner(); } }
-    public string PayerStatus { get { return obj.Tag(); } set { obj.FindTag(value); } }
-    public string CountryCode { get { return obj.Category(); } set { obj.FindCategory(value); } }
-    public string Business { get { return obj.Title(); } set { obj.FindName(value); } }
-    public string Salutation { get { return obj.Language(); } set { obj.FindLanguage(value); } }
-    public string FirstName { get { return obj.Version(); } set { obj.FindVersion(value); } }
-    public string MiddleName { get { return obj.Region(); } set { obj.FindRegion(value); } }
-    public string LastName { get { return obj.Location(); } set { obj.FindLocation(value); } }
-    public string Street { get { return obj.Mime(); } set { obj.FindMime(value); } }
-    public string Street2 { get { return obj.Source(); } set { obj.FindSource(value); } }
-    public string City { get { return obj.Author(); } set { obj.FindAuthor(value); } }
-    public string State { get { return obj.Code(); } set { obj.FindCode(value); } }
-    public string Zip { get { return obj.Comment(); } set { obj.FindComment(value); } }
+    public string Email { get { return obj.GetEmail(); } set { obj.SetEmail(value); } }
+    public string Id { get { return obj.GetId(); } }
+    public string PayerStatus { get { return obj.GetPayerStatus(); } set { obj.SetPayerStatus(value); } }
+    public string CountryCode { get { return obj.GetCountryCode(); } set { obj.SetCountryCode(value); } }
+    public string Business { get { return obj.GetBusiness(); } set { obj.SetBusiness(value); } }
+    public string Salutation { get { return obj.GetSalutation(); } set { obj.SetSalutation(value); } }
+    public string FirstName { get { return obj.GetFirstName(); } set { obj.SetFirstName(value); } }
+    public string MiddleName { get { return obj.GetMiddleName(); } set { obj.SetMiddleName(value); } }
+    public string LastName { get { return obj.GetLastName(); } set { obj.SetLastName(value); } }
+    public string Street { get { return obj.GetStreet(); } set { obj.SetStreet(value); } }
+    public string Street2 { get { return obj.GetStreet2(); } set { obj.SetStreet2(value); } }
+    public string City { get { return obj.GetCity(); } set { obj.SetCity(value); } }
+    public string State { get { return obj.GetState(); } set { obj.SetState(value); } }
+    public string Zip { get { return obj.GetZip(); } set { obj.SetZip(value); } }
   }
 
   /// <summary>The reply of a direct payment (as CreditCardRequest.ReadParameters fills it).</summary>
