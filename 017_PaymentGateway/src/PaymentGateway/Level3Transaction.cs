@@ -545,9 +545,8 @@ namespace PaymentGateway {
 
 		/// <summary>
 		/// The lists are emptied first so that no slot left over from an earlier, longer list
-		/// survives into the output. Each Shipment accessor maps to a fixed item field, and
-		/// SetTransactions must use the same pairing in reverse, or the data is scrambled on the
-		/// next round trip.
+		/// survives into the output. Each Shipment accessor maps to the item field of the same
+		/// name, and SetTransactions fills them back the same way.
 		/// </summary>
 		private void GetTransactions() {
 			// Convert object back to Property
@@ -555,20 +554,20 @@ namespace PaymentGateway {
 			ResizeFields(lineItems.Size());
 			for (int i = 0; i < lineItems.Size(); i++) {
 				Shipment l3t = (Shipment)lineItems.ItemAt(i);
-				SetCommodityCode(i, l3t.GetCarrier());
-				SetDescription(i, l3t.GetTrackingNumber());
-				SetDiscountAmount(i, l3t.GetServiceCode());
-				SetDiscountRate(i, l3t.GetOrigin());
-				SetName(i, l3t.GetDestination());
-				SetProductCode(i, l3t.GetNotes());
+				SetCommodityCode(i, l3t.GetCommodityCode());
+				SetDescription(i, l3t.GetDescription());
+				SetDiscountAmount(i, l3t.GetDiscountAmount());
+				SetDiscountRate(i, l3t.GetDiscountRate());
+				SetName(i, l3t.GetName());
+				SetProductCode(i, l3t.GetProductCode());
 				SetQuantity(i, l3t.GetQuantity());
-				SetTaxable(i, l3t.GetIsSigned());
-				SetTaxAmount(i, l3t.GetLabel());
-				SetTaxRate(i, l3t.GetReference());
-				SetTaxType(i, l3t.GetMemo());
-				SetTotal(i, l3t.GetStatus());
-				SetUnitCost(i, l3t.GetComment());
-				SetUnits(i, l3t.GetSender());
+				SetTaxable(i, l3t.GetTaxable());
+				SetTaxAmount(i, l3t.GetTaxAmount());
+				SetTaxRate(i, l3t.GetTaxRate());
+				SetTaxType(i, l3t.GetTaxType());
+				SetTotal(i, l3t.GetTotal());
+				SetUnitCost(i, l3t.GetUnitCost());
+				SetUnits(i, l3t.GetUnits());
 			}
 		}
 		
@@ -578,20 +577,20 @@ namespace PaymentGateway {
 				Shipment l3t = new Shipment();
 				
 				// Convert property into object
-				l3t.SetCarrier(GetCommodityCode(i));
-				l3t.SetTrackingNumber(GetDescription(i));
-				l3t.SetServiceCode(GetDiscountAmount(i));
-				l3t.SetOrigin(GetDiscountRate(i));
-				l3t.SetDestination(GetName(i));
-				l3t.SetNotes(GetProductCode(i));
+				l3t.SetCommodityCode(GetCommodityCode(i));
+				l3t.SetDescription(GetDescription(i));
+				l3t.SetDiscountAmount(GetDiscountAmount(i));
+				l3t.SetDiscountRate(GetDiscountRate(i));
+				l3t.SetName(GetName(i));
+				l3t.SetProductCode(GetProductCode(i));
 				l3t.SetQuantity(GetQuantity(i));
-				l3t.SetIsSigned(GetTaxable(i));
-				l3t.SetLabel(GetTaxAmount(i));
-				l3t.SetReference(GetTaxRate(i));
-				l3t.SetMemo(GetTaxType(i));
-				l3t.SetStatus(GetTotal(i));
-				l3t.SetComment(GetUnitCost(i));
-				l3t.SetSender(GetUnits(i));
+				l3t.SetTaxable(GetTaxable(i));
+				l3t.SetTaxAmount(GetTaxAmount(i));
+				l3t.SetTaxRate(GetTaxRate(i));
+				l3t.SetTaxType(GetTaxType(i));
+				l3t.SetTotal(GetTotal(i));
+				l3t.SetUnitCost(GetUnitCost(i));
+				l3t.SetUnits(GetUnits(i));
 
 				lineItems.Add(l3t);
 			}

@@ -3,29 +3,29 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Shipment record. Unlike the other records, it has no base class.
+	/// Level 3 line item record. Unlike the other records, it has no base class.
 	/// </summary>
 	internal sealed class Shipment : ICloneable
 	{
 		private int quantity;
 
-		private bool isSigned;
+		private bool taxable;
 
 		public object Clone()
 		{
 			Shipment copy = (Shipment)this.MemberwiseClone();
-			copy.carrier = CopyBuffer(this.carrier);
-			copy.trackingNumber = CopyBuffer(this.trackingNumber);
-			copy.serviceCode = CopyBuffer(this.serviceCode);
-			copy.origin = CopyBuffer(this.origin);
-			copy.destination = CopyBuffer(this.destination);
-			copy.notes = CopyBuffer(this.notes);
-			copy.label = CopyBuffer(this.label);
-			copy.reference = CopyBuffer(this.reference);
-			copy.memo = CopyBuffer(this.memo);
-			copy.status = CopyBuffer(this.status);
-			copy.comment = CopyBuffer(this.comment);
-			copy.sender = CopyBuffer(this.sender);
+			copy.commodityCode = CopyBuffer(this.commodityCode);
+			copy.description = CopyBuffer(this.description);
+			copy.discountAmount = CopyBuffer(this.discountAmount);
+			copy.discountRate = CopyBuffer(this.discountRate);
+			copy.name = CopyBuffer(this.name);
+			copy.productCode = CopyBuffer(this.productCode);
+			copy.taxAmount = CopyBuffer(this.taxAmount);
+			copy.taxRate = CopyBuffer(this.taxRate);
+			copy.taxType = CopyBuffer(this.taxType);
+			copy.total = CopyBuffer(this.total);
+			copy.unitCost = CopyBuffer(this.unitCost);
+			copy.units = CopyBuffer(this.units);
 			return copy;
 		}
 
@@ -36,63 +36,63 @@ namespace PaymentGateway
 			return copy;
 		}
 
-		private TextBuffer carrier = new TextBuffer();
+		private TextBuffer commodityCode = new TextBuffer();
 
-		private TextBuffer trackingNumber = new TextBuffer();
+		private TextBuffer description = new TextBuffer();
 
-		private TextBuffer serviceCode = new TextBuffer();
+		private TextBuffer discountAmount = new TextBuffer();
 
-		private TextBuffer origin = new TextBuffer();
+		private TextBuffer discountRate = new TextBuffer();
 
-		private TextBuffer destination = new TextBuffer();
+		private TextBuffer name = new TextBuffer();
 
-		private TextBuffer notes = new TextBuffer();
+		private TextBuffer productCode = new TextBuffer();
 
-		private TextBuffer label = new TextBuffer();
+		private TextBuffer taxAmount = new TextBuffer();
 
-		private TextBuffer reference = new TextBuffer();
+		private TextBuffer taxRate = new TextBuffer();
 
-		private TextBuffer memo = new TextBuffer();
+		private TextBuffer taxType = new TextBuffer();
 
-		private TextBuffer status = new TextBuffer();
+		private TextBuffer total = new TextBuffer();
 
-		private TextBuffer comment = new TextBuffer();
+		private TextBuffer unitCost = new TextBuffer();
 
-		private TextBuffer sender = new TextBuffer();
+		private TextBuffer units = new TextBuffer();
 
 		public Shipment()
 		{
 			this.Reset();
 		}
 
-		public string GetCarrier()
+		public string GetCommodityCode()
 		{
-			return this.carrier.K();
+			return this.commodityCode.K();
 		}
 
-		public string GetTrackingNumber()
+		public string GetDescription()
 		{
-			return this.trackingNumber.K();
+			return this.description.K();
 		}
 
-		public string GetServiceCode()
+		public string GetDiscountAmount()
 		{
-			return this.serviceCode.K();
+			return this.discountAmount.K();
 		}
 
-		public string GetOrigin()
+		public string GetDiscountRate()
 		{
-			return this.origin.K();
+			return this.discountRate.K();
 		}
 
-		public string GetDestination()
+		public string GetName()
 		{
-			return this.destination.K();
+			return this.name.K();
 		}
 
-		public string GetNotes()
+		public string GetProductCode()
 		{
-			return this.notes.K();
+			return this.productCode.K();
 		}
 
 		public int GetQuantity()
@@ -100,69 +100,69 @@ namespace PaymentGateway
 			return quantity;
 		}
 
-		public bool GetIsSigned()
+		public bool GetTaxable()
 		{
-			return isSigned;
+			return taxable;
 		}
 
-		public string GetLabel()
+		public string GetTaxAmount()
 		{
-			return this.label.K();
+			return this.taxAmount.K();
 		}
 
-		public string GetReference()
+		public string GetTaxRate()
 		{
-			return this.reference.K();
+			return this.taxRate.K();
 		}
 
-		public string GetMemo()
+		public string GetTaxType()
 		{
-			return this.memo.K();
+			return this.taxType.K();
 		}
 
-		public string GetStatus()
+		public string GetTotal()
 		{
-			return this.status.K();
+			return this.total.K();
 		}
 
-		public string GetComment()
+		public string GetUnitCost()
 		{
-			return this.comment.K();
+			return this.unitCost.K();
 		}
 
-		public string GetSender()
+		public string GetUnits()
 		{
-			return this.sender.K();
+			return this.units.K();
 		}
 
-		public int SetCarrier(string value)
+		public int SetCommodityCode(string value)
 		{
-			return this.carrier.P(value);
+			return this.commodityCode.P(value);
 		}
 
-		public int SetTrackingNumber(string value)
+		public int SetDescription(string value)
 		{
-			return this.trackingNumber.P(value);
+			return this.description.P(value);
 		}
 
-		public int SetServiceCode(string value)
+		public int SetDiscountAmount(string value)
 		{
-			return this.serviceCode.P(value);
+			return this.discountAmount.P(value);
 		}
 
-		public int SetOrigin(string value)
+		public int SetDiscountRate(string value)
 		{
-			return this.origin.P(value);
+			return this.discountRate.P(value);
 		}
 
-		public int SetDestination(string value)
+		public int SetName(string value)
 		{
-			return this.destination.P(value);
+			return this.name.P(value);
 		}
 
-		public int SetNotes(string value)
+		public int SetProductCode(string value)
 		{
-			return this.notes.P(value);
+			return this.productCode.P(value);
 		}
 
 		/// <summary>
@@ -174,63 +174,63 @@ namespace PaymentGateway
 			return 0;
 		}
 
-		public int SetIsSigned(bool value)
+		public int SetTaxable(bool value)
 		{
-			isSigned = value;
+			taxable = value;
 			return 0;
 		}
 
-		public int SetLabel(string value)
+		public int SetTaxAmount(string value)
 		{
-			return this.label.P(value);
+			return this.taxAmount.P(value);
 		}
 
-		public int SetReference(string value)
+		public int SetTaxRate(string value)
 		{
-			return this.reference.P(value);
+			return this.taxRate.P(value);
 		}
 
-		public int SetMemo(string value)
+		public int SetTaxType(string value)
 		{
-			return this.memo.P(value);
+			return this.taxType.P(value);
 		}
 
-		public int SetStatus(string value)
+		public int SetTotal(string value)
 		{
-			return this.status.P(value);
+			return this.total.P(value);
 		}
 
-		public int SetComment(string value)
+		public int SetUnitCost(string value)
 		{
-			return this.comment.P(value);
+			return this.unitCost.P(value);
 		}
 
-		public int SetSender(string value)
+		public int SetUnits(string value)
 		{
-			return this.sender.P(value);
+			return this.units.P(value);
 		}
 
 		/// <summary>
 		/// Clears the text fields directly instead of going through the setters. Quantity returns
-		/// to 0 and the signed flag to false.
+		/// to 0 and the taxable flag to false.
 		/// </summary>
 		public int Reset()
 		{
 			int result = 0;
-			this.carrier.a();
-			this.trackingNumber.a();
-			this.serviceCode.a();
-			this.origin.a();
-			this.destination.a();
-			this.notes.a();
-			this.label.a();
-			this.reference.a();
-			this.memo.a();
-			this.status.a();
-			this.comment.a();
-			this.sender.a();
+			this.commodityCode.a();
+			this.description.a();
+			this.discountAmount.a();
+			this.discountRate.a();
+			this.name.a();
+			this.productCode.a();
+			this.taxAmount.a();
+			this.taxRate.a();
+			this.taxType.a();
+			this.total.a();
+			this.unitCost.a();
+			this.units.a();
 			quantity = 0;
-			isSigned = false;
+			taxable = false;
 			return result;
 		}
 	}

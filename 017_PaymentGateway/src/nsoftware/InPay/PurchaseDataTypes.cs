@@ -52,20 +52,20 @@ namespace nsoftware.InPay {
     internal EPLineItem(Shipment obj) { this.obj = obj; }
     internal Shipment Unwrap() { return obj; }
 
-    public string CommodityCode { get { return obj.GetCarrier(); } set { obj.SetCarrier(value); } }
-    public string Description { get { return obj.GetTrackingNumber(); } set { obj.SetTrackingNumber(value); } }
-    public string DiscountAmount { get { return obj.GetServiceCode(); } set { obj.SetServiceCode(value); } }
-    public string DiscountRate { get { return obj.GetOrigin(); } set { obj.SetOrigin(value); } }
-    public string Name { get { return obj.GetDestination(); } set { obj.SetDestination(value); } }
-    public string ProductCode { get { return obj.GetNotes(); } set { obj.SetNotes(value); } }
+    public string CommodityCode { get { return obj.GetCommodityCode(); } set { obj.SetCommodityCode(value); } }
+    public string Description { get { return obj.GetDescription(); } set { obj.SetDescription(value); } }
+    public string DiscountAmount { get { return obj.GetDiscountAmount(); } set { obj.SetDiscountAmount(value); } }
+    public string DiscountRate { get { return obj.GetDiscountRate(); } set { obj.SetDiscountRate(value); } }
+    public string Name { get { return obj.GetName(); } set { obj.SetName(value); } }
+    public string ProductCode { get { return obj.GetProductCode(); } set { obj.SetProductCode(value); } }
     public int Quantity { get { return obj.GetQuantity(); } set { obj.SetQuantity(value); } }
-    public bool Taxable { get { return obj.GetIsSigned(); } set { obj.SetIsSigned(value); } }
-    public string TaxAmount { get { return obj.GetLabel(); } set { obj.SetLabel(value); } }
-    public string TaxRate { get { return obj.GetReference(); } set { obj.SetReference(value); } }
-    public string TaxType { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
-    public string Total { get { return obj.GetStatus(); } set { obj.SetStatus(value); } }
-    public string UnitCost { get { return obj.GetComment(); } set { obj.SetComment(value); } }
-    public string Units { get { return obj.GetSender(); } set { obj.SetSender(value); } }
+    public bool Taxable { get { return obj.GetTaxable(); } set { obj.SetTaxable(value); } }
+    public string TaxAmount { get { return obj.GetTaxAmount(); } set { obj.SetTaxAmount(value); } }
+    public string TaxRate { get { return obj.GetTaxRate(); } set { obj.SetTaxRate(value); } }
+    public string TaxType { get { return obj.GetTaxType(); } set { obj.SetTaxType(value); } }
+    public string Total { get { return obj.GetTotal(); } set { obj.SetTotal(value); } }
+    public string UnitCost { get { return obj.GetUnitCost(); } set { obj.SetUnitCost(value); } }
+    public string Units { get { return obj.GetUnits(); } set { obj.SetUnits(value); } }
     public object Clone() { return new EPLineItem((Shipment)obj.Clone()); }
   }
 
