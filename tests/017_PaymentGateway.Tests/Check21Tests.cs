@@ -24,8 +24,8 @@ namespace PaymentGateway.Tests {
 
     internal static CheckDetailCore Check(string amount, string sequence, int imageSize) {
       var c = new CheckDetailCore();
-      c.W(amount); c.EY("06100014"); c.EW("123456789/"); c.ER(sequence); c.EA("ACME");
-      c.EJ(Enumerable.Repeat((byte)0xAB, imageSize).ToArray()); c.EH(new byte[imageSize + 2]);
+      c.SetAmount(amount); c.SetMICRRoutingNumber("06100014"); c.SetMICROnUs("123456789/"); c.SetSequenceNumber(sequence); c.SetPayeeName("ACME");
+      c.SetFrontImageData(Enumerable.Repeat((byte)0xAB, imageSize).ToArray()); c.SetBackImageData(new byte[imageSize + 2]);
       return c;
     }
 

@@ -11,69 +11,69 @@ namespace PaymentGateway {
     private bool truncator, canRecreate, credit;
 
     public object Clone() { return MemberwiseClone(); }
-    public string An() { return "iso-8859-1"; }
+    public string GetCharset() { return "iso-8859-1"; }
 
-    public string E() { return amount; }
-    public void W(string value) { amount = value; }
-    public string AB() { return auxOnUs; }
-    public void Es(string value) { auxOnUs = value; }
-    public string At() { return processingCode; }
-    public void El(string value) { processingCode = value; }
-    public string Ak() { return routing; }
-    public void EY(string value) { routing = value; }
-    public string Ai() { return onUs; }
-    public void EW(string value) { onUs = value; }
-    public string AC() { return sequence; }
-    public void ER(string value) { sequence = value; }
-    public string Aw() { return payee; }
-    public void EA(string value) { payee = value; }
-    public bool As() { return credit; }
-    public void Ex(bool value) { credit = value; }
+    public string GetAmount() { return amount; }
+    public void SetAmount(string value) { amount = value; }
+    public string GetMICRAuxOnUs() { return auxOnUs; }
+    public void SetMICRAuxOnUs(string value) { auxOnUs = value; }
+    public string GetMICRProcessingCode() { return processingCode; }
+    public void SetMICRProcessingCode(string value) { processingCode = value; }
+    public string GetMICRRoutingNumber() { return routing; }
+    public void SetMICRRoutingNumber(string value) { routing = value; }
+    public string GetMICROnUs() { return onUs; }
+    public void SetMICROnUs(string value) { onUs = value; }
+    public string GetSequenceNumber() { return sequence; }
+    public void SetSequenceNumber(string value) { sequence = value; }
+    public string GetPayeeName() { return payee; }
+    public void SetPayeeName(string value) { payee = value; }
+    public bool IsCredit() { return credit; }
+    public void SetCredit(bool value) { credit = value; }
 
-    public string AA() { return bofdRouting; }
-    public void d(string value) { bofdRouting = value; }
-    public string y() { return bofdAccount; }
-    public void G(string value) { bofdAccount = value; }
-    public string X() { return bofdBranch; }
-    public void J(string value) { bofdBranch = value; }
-    public string z() { return bofdConversion; }
-    public void C(string value) { bofdConversion = value; }
-    public string AR() { return bofdCorrection; }
-    public bool Ay() { return truncator; }
-    public void EK(bool value) { truncator = value; }
+    public string GetBOFDRoutingNumber() { return bofdRouting; }
+    public void SetBOFDRoutingNumber(string value) { bofdRouting = value; }
+    public string GetBOFDAccountNumber() { return bofdAccount; }
+    public void SetBOFDAccountNumber(string value) { bofdAccount = value; }
+    public string GetBOFDBranch() { return bofdBranch; }
+    public void SetBOFDBranch(string value) { bofdBranch = value; }
+    public string GetBOFDConversionIndicator() { return bofdConversion; }
+    public void SetBOFDConversionIndicator(string value) { bofdConversion = value; }
+    public string GetBOFDCorrectionIndicator() { return bofdCorrection; }
+    public bool GetBOFDTruncator() { return truncator; }
+    public void SetBOFDTruncator(bool value) { truncator = value; }
 
-    public string Ap() { return imageCreatorRouting; }
-    public void EE(string value) { imageCreatorRouting = value; }
-    public int AV() { return imageFormat; }
-    public void Ei(int value) { imageFormat = value; }
-    public int AE() { return compression; }
-    public void EV(int value) { compression = value; }
-    public bool AD() { return canRecreate; }
-    public void EG(bool value) { canRecreate = value; }
+    public string GetImageCreatorRoutingNumber() { return imageCreatorRouting; }
+    public void SetImageCreatorRoutingNumber(string value) { imageCreatorRouting = value; }
+    public int GetImageFormat() { return imageFormat; }
+    public void SetImageFormat(int value) { imageFormat = value; }
+    public int GetImageCompression() { return compression; }
+    public void SetImageCompression(int value) { compression = value; }
+    public bool GetCanRecreateImages() { return canRecreate; }
+    public void SetCanRecreateImages(bool value) { canRecreate = value; }
 
     // Front image view.
-    public string R() { return frontFile; }
-    public void E(string value) { frontFile = value; }
-    public string AQ() { return frontDate; }
-    public void q(string value) { frontDate = value; }
-    public string AM() { return frontReference; }
-    public void z(string value) { frontReference = value; }
-    public byte[] AL() { return frontData; }
-    public void EJ(byte[] value) { frontData = value; }
-    public void m(byte[] data, int offset, int length) { frontData = Slice(data, offset, length); }
-    public int Aj() { return frontData == null ? 0 : frontData.Length; }
+    public string GetFrontImageFilename() { return frontFile; }
+    public void SetFrontImageFilename(string value) { frontFile = value; }
+    public string GetFrontImageCreationDate() { return frontDate; }
+    public void SetFrontImageCreationDate(string value) { frontDate = value; }
+    public string GetFrontImageReferenceKey() { return frontReference; }
+    public void SetFrontImageReferenceKey(string value) { frontReference = value; }
+    public byte[] GetFrontImageData() { return frontData; }
+    public void SetFrontImageData(byte[] value) { frontData = value; }
+    public void SetFrontImageData(byte[] data, int offset, int length) { frontData = Slice(data, offset, length); }
+    public int GetFrontImageLength() { return frontData == null ? 0 : frontData.Length; }
 
     // Back image view.
-    public string L() { return backFile; }
-    public void i(string value) { backFile = value; }
-    public string B() { return backDate; }
-    public void R(string value) { backDate = value; }
-    public string C() { return backReference; }
-    public void K(string value) { backReference = value; }
-    public byte[] i() { return backData; }
-    public void EH(byte[] value) { backData = value; }
-    public void h(byte[] data, int offset, int length) { backData = Slice(data, offset, length); }
-    public int Af() { return backData == null ? 0 : backData.Length; }
+    public string GetBackImageFilename() { return backFile; }
+    public void SetBackImageFilename(string value) { backFile = value; }
+    public string GetBackImageCreationDate() { return backDate; }
+    public void SetBackImageCreationDate(string value) { backDate = value; }
+    public string GetBackImageReferenceKey() { return backReference; }
+    public void SetBackImageReferenceKey(string value) { backReference = value; }
+    public byte[] GetBackImageData() { return backData; }
+    public void SetBackImageData(byte[] value) { backData = value; }
+    public void SetBackImageData(byte[] data, int offset, int length) { backData = Slice(data, offset, length); }
+    public int GetBackImageLength() { return backData == null ? 0 : backData.Length; }
 
     private static byte[] Slice(byte[] data, int offset, int length) {
       byte[] copy = new byte[length];

@@ -318,7 +318,7 @@ namespace PaymentGateway {
 							message.G(" is null.");
 							throw new GatewayException(-1, message.K());
 						}
-						if (item.As())
+						if (item.IsCredit())
 							credits.L(index);
 						else
 							checks.L(index);
@@ -542,12 +542,12 @@ namespace PaymentGateway {
 				LogStatus("BuildCreditRecord.");
 			OutputWriter record = new OutputWriter();
 			record.a("61");
-			AppendText(record, check.AB(), 15, ' ', 2);
-			AppendText(record, check.At(), 1, ' ', 1);
-			AppendText(record, check.Ak(), 9, ' ', 1);
-			AppendText(record, check.Ai(), 20, ' ', 2);
-			AppendText(record, check.E(), 10, '0', 2);
-			AppendText(record, check.AC(), 15, ' ', 1);
+			AppendText(record, check.GetMICRAuxOnUs(), 15, ' ', 2);
+			AppendText(record, check.GetMICRProcessingCode(), 1, ' ', 1);
+			AppendText(record, check.GetMICRRoutingNumber(), 9, ' ', 1);
+			AppendText(record, check.GetMICROnUs(), 20, ' ', 2);
+			AppendText(record, check.GetAmount(), 10, '0', 2);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
 			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			record.J(' ');
 			record.J('3');
@@ -562,12 +562,12 @@ namespace PaymentGateway {
 				LogStatus("BuildDetailRecord.");
 			OutputWriter record = new OutputWriter();
 			record.a("25");
-			AppendText(record, check.AB(), 15, ' ', 2);
-			AppendText(record, check.At(), 1, ' ', 1);
-			AppendText(record, check.Ak(), 9, ' ', 1);
-			AppendText(record, check.Ai(), 20, ' ', 2);
-			AppendText(record, check.E(), 10, '0', 2);
-			AppendText(record, check.AC(), 15, ' ', 1);
+			AppendText(record, check.GetMICRAuxOnUs(), 15, ' ', 2);
+			AppendText(record, check.GetMICRProcessingCode(), 1, ' ', 1);
+			AppendText(record, check.GetMICRRoutingNumber(), 9, ' ', 1);
+			AppendText(record, check.GetMICROnUs(), 20, ' ', 2);
+			AppendText(record, check.GetAmount(), 10, '0', 2);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
 			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			AppendText(record, returnAcceptance.K(), 1, ' ', 1);
 			record.J('1');
@@ -578,8 +578,8 @@ namespace PaymentGateway {
 			WriteRecord(record);
 			// The amount is added to both the file total and the bundle total only for detail
 			// records. Credit amounts are never added to either total.
-			fileTotalAmount += ((StringHelper)this).i(check.E());
-			bundleTotalAmount += ((StringHelper)this).i(check.E());
+			fileTotalAmount += ((StringHelper)this).i(check.GetAmount());
+			bundleTotalAmount += ((StringHelper)this).i(check.GetAmount());
 			return 0;
 		}
 		private int BuildAddendumARecord(CheckDetailCore check) {
@@ -590,15 +590,15 @@ namespace PaymentGateway {
 			// Only the first character of DetailAddendumRecordNumber is used, and '0' is used when
 			// it is empty.
 			record.J(detailAddendumRecordNumber.u() > 0 ? detailAddendumRecordNumber.N(0) : '0');
-			AppendText(record, check.AA(), 9, ' ', 1);
+			AppendText(record, check.GetBOFDRoutingNumber(), 9, ' ', 1);
 			AppendDate(record, GetBusinessDate());
-			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, check.y(), 18, ' ', 2);
-			AppendText(record, check.X(), 5, ' ', 1);
-			AppendText(record, check.Aw(), 15, ' ', 1);
-			record.J(check.Ay() ? 'Y' : 'N');
-			AppendText(record, check.z(), 1, ' ', 1);
-			AppendText(record, check.AR(), 1, ' ', 1);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
+			AppendText(record, check.GetBOFDAccountNumber(), 18, ' ', 2);
+			AppendText(record, check.GetBOFDBranch(), 5, ' ', 1);
+			AppendText(record, check.GetPayeeName(), 15, ' ', 1);
+			record.J(check.GetBOFDTruncator() ? 'Y' : 'N');
+			AppendText(record, check.GetBOFDConversionIndicator(), 1, ' ', 1);
+			AppendText(record, check.GetBOFDCorrectionIndicator(), 1, ' ', 1);
 			record.J(' ');
 			record.G("   ");
 			WriteRecord(record);
@@ -612,14 +612,14 @@ namespace PaymentGateway {
 			string imageFile;
 			int imageSize;
 			if (side == 0) {
-				imageDate = check.AQ();
-				imageSize = check.Aj();
-				imageFile = check.R();
+				imageDate = check.GetFrontImageCreationDate();
+				imageSize = check.GetFrontImageLength();
+				imageFile = check.GetFrontImageFilename();
 			}
 			else {
-				imageDate = check.B();
-				imageSize = check.Af();
-				imageFile = check.L();
+				imageDate = check.GetBackImageCreationDate();
+				imageSize = check.GetBackImageLength();
+				imageFile = check.GetBackImageFilename();
 			}
 			// The size falls back to the length of the file on disk. If it is still 0, both the
 			// image view detail record and, in most cases, the matching data record are skipped.
@@ -627,7 +627,7 @@ namespace PaymentGateway {
 				imageSize = GetImageFileSize(imageFile);
 			if (imageSize == 0)
 				return 0;
-			string routing = check.Ap();
+			string routing = check.GetImageCreatorRoutingNumber();
 			// An empty check routing falls back to the origin routing from the file header.
 			if (((StringHelper)this).N(routing) == 0)
 				routing = GetOriginRouting();
@@ -635,8 +635,8 @@ namespace PaymentGateway {
 			record.J('1');
 			AppendText(record, routing, 9, ' ', 1);
 			AppendDate(record, imageDate);
-			AppendNumber(record, check.AV(), 2);
-			AppendNumber(record, check.AE(), 2);
+			AppendNumber(record, check.GetImageFormat(), 2);
+			AppendNumber(record, check.GetImageCompression(), 2);
 			AppendNumber(record, imageSize, 7);
 			AppendNumber(record, side, 1);
 			record.G("00");
@@ -645,7 +645,7 @@ namespace PaymentGateway {
 			record.m(5, ' ');
 			record.m(7, '0');
 			record.m(7, '0');
-			record.J(check.AD() ? '0' : '1');
+			record.J(check.GetCanRecreateImages() ? '0' : '1');
 			record.m(8, ' ');
 			record.m(15, ' ');
 			WriteRecord(record);
@@ -660,16 +660,16 @@ namespace PaymentGateway {
 			byte[] imageData;
 			string imageFile;
 			if (side == 0) {
-				imageSize = check.Aj();
-				imageFile = check.R();
-				imageData = check.AL();
-				imageReference = check.AM();
+				imageSize = check.GetFrontImageLength();
+				imageFile = check.GetFrontImageFilename();
+				imageData = check.GetFrontImageData();
+				imageReference = check.GetFrontImageReferenceKey();
 			}
 			else {
-				imageSize = check.Af();
-				imageFile = check.L();
-				imageData = check.i();
-				imageReference = check.C();
+				imageSize = check.GetBackImageLength();
+				imageFile = check.GetBackImageFilename();
+				imageData = check.GetBackImageData();
+				imageReference = check.GetBackImageReferenceKey();
 			}
 			// A side with neither a preset size nor a file name produces no image data record,
 			// which mirrors the skip in BuildImageViewDetailRecord.
@@ -691,7 +691,7 @@ namespace PaymentGateway {
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
 			AppendDate(record, GetBusinessDate());
 			AppendText(record, cycleNumber, 2, ' ', 1);
-			AppendText(record, check.AC(), 15, ' ', 1);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
 			record.m(16, ' ');
 			record.m(16, ' ');
 			record.m(16, ' ');
@@ -722,7 +722,7 @@ namespace PaymentGateway {
 			// record.
 			for (int index = 0; index < bundle.Text.R(); index++) {
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-				if (!check.As())
+				if (!check.IsCredit())
 					itemCount++;
 			}
 			record.a("70");
@@ -747,7 +747,7 @@ namespace PaymentGateway {
 				PipelineState bundle = (PipelineState)bundles.L(bundleNo);
 				for (int index = 0; index < bundle.Text.R(); index++) {
 					CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-					if (!check.As())
+					if (!check.IsCredit())
 						itemCount++;
 				}
 			}
@@ -779,7 +779,7 @@ namespace PaymentGateway {
 					CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
 					// Each non-credit item counts its detail record, plus one addendum record when
 					// addenda are included. Each credit counts one record.
-					if (!check.As()) {
+					if (!check.IsCredit()) {
 						if (includeAddenda)
 							totalRecords += GetCollectionType() == 20 ? 0 : 2;
 						else
@@ -850,8 +850,8 @@ namespace PaymentGateway {
 				throw new GatewayException(508, "Error indexing bundles when building bundle header record.");
 			for (int index = 0; index < bundle.Text.R(); index++) {
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-				string frontFile = check.R();
-				string backFile = check.L();
+				string frontFile = check.GetFrontImageFilename();
+				string backFile = check.GetBackImageFilename();
 				if (frontFile.Length > 0 && !new FileHandle(frontFile).Exists()) {
 					if (bundleNo == 0)
 						throw new GatewayException(4, "FrontImageFilename specified at index " + index + " does not exist.");
@@ -1167,8 +1167,8 @@ namespace PaymentGateway {
 				}
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(request.E());
 				if (request.K())
-					return check.As() ? "True" : "False";
-				check.Ex(request.N());
+					return check.IsCredit() ? "True" : "False";
+				check.SetCredit(request.N());
 				return "";
 			}
 			return base.HandleProperty(request);

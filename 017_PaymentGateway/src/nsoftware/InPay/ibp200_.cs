@@ -97,7 +97,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.E();
+        return obj.GetAmount();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -105,7 +105,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.W(value);
+        obj.SetAmount(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -118,7 +118,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.B();
+        return obj.GetBackImageCreationDate();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -126,7 +126,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.R(value);
+        obj.SetBackImageCreationDate(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -138,7 +138,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.i();
+        return obj.GetBackImageData();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -148,7 +148,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
       try {
         // The incoming array is cloned before storing, so later changes to the caller's array do
         // not reach the stored image; null passes through as null.
-        obj.EH((value != null) ? (Byte[])value.Clone() : null);
+        obj.SetBackImageData((value != null) ? (Byte[])value.Clone() : null);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -161,7 +161,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
       try {
         // Text form of the same bytes as BackImageDataB, converted with the encoding selector
         // taken from the core.
-        return BytesDecoder.W(obj.i(), obj.An());
+        return BytesDecoder.W(obj.GetBackImageData(), obj.GetCharset());
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -171,7 +171,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
       try {
         // Decodes the text with the same selector and replaces the byte image, so this property
         // and BackImageDataB share one store.
-        obj.EH(BytesDecoder.J(value, obj.An()));
+        obj.SetBackImageData(BytesDecoder.J(value, obj.GetCharset()));
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -183,7 +183,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
   /// </summary>
   public void SetBackImageData(Byte[] backImageData, int offset, int length) {
     try {
-      obj.h(backImageData, offset, length);
+      obj.SetBackImageData(backImageData, offset, length);
     }
     catch (GatewayException e) {
       throw new InPayException(e);
@@ -195,7 +195,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.L();
+        return obj.GetBackImageFilename();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -203,7 +203,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.i(value);
+        obj.SetBackImageFilename(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -216,7 +216,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.C();
+        return obj.GetBackImageReferenceKey();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -224,7 +224,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.K(value);
+        obj.SetBackImageReferenceKey(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -237,7 +237,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.y();
+        return obj.GetBOFDAccountNumber();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -245,7 +245,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.G(value);
+        obj.SetBOFDAccountNumber(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -258,7 +258,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.X();
+        return obj.GetBOFDBranch();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -266,7 +266,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.J(value);
+        obj.SetBOFDBranch(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -279,7 +279,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.z();
+        return obj.GetBOFDConversionIndicator();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -287,7 +287,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.C(value);
+        obj.SetBOFDConversionIndicator(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -300,7 +300,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AA();
+        return obj.GetBOFDRoutingNumber();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -308,7 +308,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.d(value);
+        obj.SetBOFDRoutingNumber(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -321,7 +321,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.Ay();
+        return obj.GetBOFDTruncator();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -329,7 +329,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EK(value);
+        obj.SetBOFDTruncator(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -342,7 +342,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AD();
+        return obj.GetCanRecreateImages();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -350,7 +350,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EG(value);
+        obj.SetCanRecreateImages(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -363,7 +363,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AQ();
+        return obj.GetFrontImageCreationDate();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -371,7 +371,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.q(value);
+        obj.SetFrontImageCreationDate(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -383,7 +383,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AL();
+        return obj.GetFrontImageData();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -393,7 +393,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
       try {
         // The incoming array is cloned for the same reason as on the back image; null passes
         // through as null.
-        obj.EJ((value != null) ? (Byte[])value.Clone() : null);
+        obj.SetFrontImageData((value != null) ? (Byte[])value.Clone() : null);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -404,7 +404,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return BytesDecoder.W(obj.AL(), obj.An());
+        return BytesDecoder.W(obj.GetFrontImageData(), obj.GetCharset());
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -412,7 +412,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EJ(BytesDecoder.J(value, obj.An()));
+        obj.SetFrontImageData(BytesDecoder.J(value, obj.GetCharset()));
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -421,7 +421,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
   }
   public void SetFrontImageData(Byte[] frontImageData, int offset, int length) {
     try {
-      obj.m(frontImageData, offset, length);
+      obj.SetFrontImageData(frontImageData, offset, length);
     }
     catch (GatewayException e) {
       throw new InPayException(e);
@@ -433,7 +433,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.R();
+        return obj.GetFrontImageFilename();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -441,7 +441,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.E(value);
+        obj.SetFrontImageFilename(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -454,7 +454,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AM();
+        return obj.GetFrontImageReferenceKey();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -462,7 +462,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.z(value);
+        obj.SetFrontImageReferenceKey(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -479,7 +479,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return (CompressionTypes)obj.AE();
+        return (CompressionTypes)obj.GetImageCompression();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -487,7 +487,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EV((int)value);
+        obj.SetImageCompression((int)value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -500,7 +500,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.Ap();
+        return obj.GetImageCreatorRoutingNumber();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -508,7 +508,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EE(value);
+        obj.SetImageCreatorRoutingNumber(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -521,7 +521,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return (ImageFormats)obj.AV();
+        return (ImageFormats)obj.GetImageFormat();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -529,7 +529,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.Ei((int)value);
+        obj.SetImageFormat((int)value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -542,7 +542,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AB();
+        return obj.GetMICRAuxOnUs();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -550,7 +550,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.Es(value);
+        obj.SetMICRAuxOnUs(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -563,7 +563,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.Ai();
+        return obj.GetMICROnUs();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -571,7 +571,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EW(value);
+        obj.SetMICROnUs(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -584,7 +584,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.At();
+        return obj.GetMICRProcessingCode();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -592,7 +592,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.El(value);
+        obj.SetMICRProcessingCode(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -605,7 +605,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.Ak();
+        return obj.GetMICRRoutingNumber();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -613,7 +613,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EY(value);
+        obj.SetMICRRoutingNumber(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -626,7 +626,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.Aw();
+        return obj.GetPayeeName();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -634,7 +634,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.EA(value);
+        obj.SetPayeeName(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -647,7 +647,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.AC();
+        return obj.GetSequenceNumber();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -655,7 +655,7 @@ public class CheckDetail : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.ER(value);
+        obj.SetSequenceNumber(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
