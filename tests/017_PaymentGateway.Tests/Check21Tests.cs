@@ -178,8 +178,8 @@ namespace PaymentGateway.Tests {
       using (var ftp = new StandInFtp()) {
         var b = Check21Tests.Builder();
         var options = b.GetFileOptions();
-        options.FindStatusCode("127.0.0.1"); options.SetPollInterval(ftp.Port);
-        options.FindMessage("clerk"); options.FindAlias("secret"); options.FindPath("x937.dat");
+        options.SetRemoteHost("127.0.0.1"); options.SetRemotePort(ftp.Port);
+        options.SetUser("clerk"); options.SetPassword("secret"); options.SetRemoteFile("x937.dat");
         b.GetBundles().Add(Check21Tests.Check("700", "1", 8));
         b.SaveFile();
         Assert.Equal(12, Check21Tests.Records(ftp.Files["x937.dat"]).Count);
@@ -196,8 +196,8 @@ namespace PaymentGateway.Tests {
         using (var ftp = new StandInFtp()) {
           var b = Check21Tests.Builder();
           var options = b.GetFileOptions();
-          options.FindStatusCode("127.0.0.1"); options.SetPollInterval(ftp.Port);
-          options.FindMessage("clerk"); options.FindAlias("secret"); options.FindPath("x937.dat");
+          options.SetRemoteHost("127.0.0.1"); options.SetRemotePort(ftp.Port);
+          options.SetUser("clerk"); options.SetPassword("secret"); options.SetRemoteFile("x937.dat");
           b.SetFileName(path);
           b.GetBundles().Add(Check21Tests.Check("700", "1", 8));
           b.SaveFile();

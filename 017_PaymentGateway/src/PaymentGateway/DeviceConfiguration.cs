@@ -9,11 +9,11 @@ internal class DeviceConfiguration : ICloneable {
   /// </summary>
   public object Clone() {
     DeviceConfiguration copy = (DeviceConfiguration)MemberwiseClone();
-    copy.statusBuffer = CopyBuffer(statusBuffer);
-    copy.messageBuffer = CopyBuffer(messageBuffer);
-    copy.aliasBuffer = CopyBuffer(aliasBuffer);
-    copy.pathBuffer = CopyBuffer(pathBuffer);
-    copy.labelBuffer = CopyBuffer(labelBuffer);
+    copy.remoteHost = CopyBuffer(remoteHost);
+    copy.user = CopyBuffer(user);
+    copy.password = CopyBuffer(password);
+    copy.remoteFile = CopyBuffer(remoteFile);
+    copy.remotePath = CopyBuffer(remotePath);
     return copy;
   }
 
@@ -23,47 +23,47 @@ internal class DeviceConfiguration : ICloneable {
     return copy;
   }
 
-private TextBuffer statusBuffer = new TextBuffer();
-private TextBuffer messageBuffer = new TextBuffer();
-private TextBuffer aliasBuffer = new TextBuffer();
-private TextBuffer pathBuffer = new TextBuffer();
-private TextBuffer labelBuffer = new TextBuffer();
+private TextBuffer remoteHost = new TextBuffer();
+private TextBuffer user = new TextBuffer();
+private TextBuffer password = new TextBuffer();
+private TextBuffer remoteFile = new TextBuffer();
+private TextBuffer remotePath = new TextBuffer();
 
 /// <summary>
-/// Reset runs here, so every new instance starts with a poll interval of 21 and a timeout of 60.
+/// Reset runs here, so every new instance starts with a remote port of 21 and a timeout of 60.
 /// </summary>
 public DeviceConfiguration() {
   Reset();
 }
 
 public int Reset() {
-  statusBuffer.a();
-  messageBuffer.a();
-  aliasBuffer.a();
-  pathBuffer.a();
-  labelBuffer.a();
-  pollInterval = 21;
+  remoteHost.a();
+  user.a();
+  password.a();
+  remoteFile.a();
+  remotePath.a();
+  remotePort = 21;
   timeout = 60;
   return 0;
 }
 
 
-private int pollInterval;
+private int remotePort;
 private int timeout;
 
 
-public int FindStatusCode(string value) { return statusBuffer.P(value); }
+public int SetRemoteHost(string value) { return remoteHost.P(value); }
 
-public int FindMessage(string value) { return messageBuffer.P(value); }
+public int SetUser(string value) { return user.P(value); }
 
-public int FindAlias(string value) { return aliasBuffer.P(value); }
+public int SetPassword(string value) { return password.P(value); }
 
-public int FindPath(string value) { return pathBuffer.P(value); }
+public int SetRemoteFile(string value) { return remoteFile.P(value); }
 
-public int FindLabel(string value) { return labelBuffer.P(value); }
+public int SetRemotePath(string value) { return remotePath.P(value); }
 
 
-public int SetPollInterval(int value) { pollInterval = value; return 0; }
+public int SetRemotePort(int value) { remotePort = value; return 0; }
 
 /// <summary>
 /// Zero and negative values throw before the assignment, so a rejected call leaves the previous
@@ -73,17 +73,17 @@ public int SetTimeout(int value) { if (!(value > 0))
   throw new GatewayException(-1, "Invalid timeout value.");
  timeout = value; return 0; }
 
-public string GetStatusKey() { return statusBuffer.K(); }
+public string GetRemoteHost() { return remoteHost.K(); }
 
-public string GetMessageKey() { return messageBuffer.K(); }
+public string GetUser() { return user.K(); }
 
-public string GetAliasKey() { return aliasBuffer.K(); }
+public string GetPassword() { return password.K(); }
 
-public string GetPathKey() { return pathBuffer.K(); }
+public string GetRemoteFile() { return remoteFile.K(); }
 
-public string GetLabelKey() { return labelBuffer.K(); }
+public string GetRemotePath() { return remotePath.K(); }
 
-public int GetPollInterval() { return pollInterval; }
+public int GetRemotePort() { return remotePort; }
 
 public int GetTimeout() { return timeout; }
 }

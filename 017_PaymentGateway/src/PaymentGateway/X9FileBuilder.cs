@@ -390,18 +390,18 @@ namespace PaymentGateway {
 		public int SaveFile() {
 			try {
 				PrepareTempFile();
-				this.Kp(fileOptions.GetMessageKey());
-				this.KK(fileOptions.GetAliasKey());
-				base.rk(fileOptions.GetStatusKey());
-				this.Ki(fileOptions.GetPollInterval());
+				this.Kp(fileOptions.GetUser());
+				this.KK(fileOptions.GetPassword());
+				base.rk(fileOptions.GetRemoteHost());
+				this.Ki(fileOptions.GetRemotePort());
 				base.rn(fileOptions.GetTimeout());
 				BuildFile();
 				base.rs(true);
 				base.z();
 				KA(2);
 				base.rV(GetFileName());
-				this.KJ(fileOptions.GetPathKey());
-				this.KR(fileOptions.GetLabelKey());
+				this.KJ(fileOptions.GetRemoteFile());
+				this.KR(fileOptions.GetRemotePath());
 				// The upload fails with code 8 if the remote file exists and OverwriteRemoteFile
 				// is false.
 				if (this.QC() && !overwriteRemoteFile) {

@@ -948,7 +948,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetAliasKey();
+        return obj.GetPassword();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -956,7 +956,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.FindAlias(value);
+        obj.SetPassword(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -969,7 +969,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetPathKey();
+        return obj.GetRemoteFile();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -977,7 +977,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.FindPath(value);
+        obj.SetRemoteFile(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -990,7 +990,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetStatusKey();
+        return obj.GetRemoteHost();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -998,7 +998,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.FindStatusCode(value);
+        obj.SetRemoteHost(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1011,7 +1011,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetLabelKey();
+        return obj.GetRemotePath();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1019,7 +1019,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.FindLabel(value);
+        obj.SetRemotePath(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1036,7 +1036,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetPollInterval();
+        return obj.GetRemotePort();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1044,7 +1044,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.SetPollInterval(value);
+        obj.SetRemotePort(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1081,7 +1081,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     get
     {
       try {
-        return obj.GetMessageKey();
+        return obj.GetUser();
       }
       catch (GatewayException e) {
         throw new InPayException(e);
@@ -1089,7 +1089,7 @@ public class FTPSettings : ICloneable, IDisposable, IDescriptiveObject {
     }
     set {
       try {
-        obj.FindMessage(value);
+        obj.SetUser(value);
       }
       catch (GatewayException e) {
         throw new InPayException(e);
