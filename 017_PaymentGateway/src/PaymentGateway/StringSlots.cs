@@ -20,73 +20,73 @@ namespace PaymentGateway
 		{
 		}
 
-		private TextBuffer first = new TextBuffer();
-		private TextBuffer second = new TextBuffer();
-		private TextBuffer fourth = new TextBuffer();
-		private TextBuffer third = new TextBuffer();
+		private TextBuffer name = new TextBuffer();
+		private TextBuffer routingNumber = new TextBuffer();
+		private TextBuffer companyId = new TextBuffer();
+		private TextBuffer reference = new TextBuffer();
 
-		public StringSlots(string firstValue, string secondValue, string thirdValue, string fourthValue)
+		public StringSlots(string nameValue, string routingNumberValue, string referenceValue, string companyIdValue)
 		{
 			// Slots are set in order, so if one setter throws, the later slots keep their fresh
 			// buffers and the exception is dropped.
 			try
 			{
-				SetFirst(firstValue);
-				SetSecond(secondValue);
-				SetThird(thirdValue);
-				SetFourth(fourthValue);
+				SetName(nameValue);
+				SetRoutingNumber(routingNumberValue);
+				SetReference(referenceValue);
+				SetCompanyId(companyIdValue);
 			}
 			catch (System.Exception)
 			{
 			}
 		}
 
-		public int SetFirst(string value)
+		public int SetName(string value)
 		{
-			return first.P(value);
+			return name.P(value);
 		}
 
-		public int SetSecond(string value)
+		public int SetRoutingNumber(string value)
 		{
-			return second.P(value);
+			return routingNumber.P(value);
 		}
 
-		public int SetThird(string value)
+		public int SetReference(string value)
 		{
-			return third.P(value);
+			return reference.P(value);
 		}
 
-		public int SetFourth(string value)
+		public int SetCompanyId(string value)
 		{
-			return fourth.P(value);
+			return companyId.P(value);
 		}
 
-		public string GetFirst()
+		public string GetName()
 		{
-			return first.K();
+			return name.K();
 		}
 
-		public string GetSecond()
+		public string GetRoutingNumber()
 		{
-			return second.K();
+			return routingNumber.K();
 		}
 
-		public string GetThird()
+		public string GetReference()
 		{
-			return third.K();
+			return reference.K();
 		}
 
-		public string GetFourth()
+		public string GetCompanyId()
 		{
-			return fourth.K();
+			return companyId.K();
 		}
 
 		public int ClearAll()
 		{
-			first.a();
-			second.a();
-			fourth.a();
-			third.a();
+			name.a();
+			routingNumber.a();
+			companyId.a();
+			reference.a();
 			// Always returns zero, whatever the buffers did.
 			return 0;
 		}

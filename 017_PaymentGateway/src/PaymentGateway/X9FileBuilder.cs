@@ -222,16 +222,16 @@ namespace PaymentGateway {
 			return cashLetterId.K();
 		}
 		public string GetOriginName() {
-			return fileHeader.GetFirst();
+			return fileHeader.GetName();
 		}
 		public string GetOriginRouting() {
-			return fileHeader.GetSecond();
+			return fileHeader.GetRoutingNumber();
 		}
 		public string GetOriginReference() {
-			return fileHeader.GetThird();
+			return fileHeader.GetReference();
 		}
 		public string GetOriginCompanyId() {
-			return fileHeader.GetFourth();
+			return fileHeader.GetCompanyId();
 		}
 		public byte[] GetImageData() {
 			return outputData.R();

@@ -17,10 +17,10 @@ namespace nsoftware.InPay {
     public Origin() : this(new StringSlots()) {}
     internal Origin(StringSlots obj) { this.obj = obj; }
     internal StringSlots Unwrap() { return obj; }
-    public string Name { get { return obj.GetFirst(); } set { obj.SetFirst(value); } }
-    public string RoutingNumber { get { return obj.GetSecond(); } set { obj.SetSecond(value); } }
-    public string Reference { get { return obj.GetThird(); } set { obj.SetThird(value); } }
-    public string CompanyId { get { return obj.GetFourth(); } set { obj.SetFourth(value); } }
+    public string Name { get { return obj.GetName(); } set { obj.SetName(value); } }
+    public string RoutingNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
+    public string Reference { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public string CompanyId { get { return obj.GetCompanyId(); } set { obj.SetCompanyId(value); } }
   }
 
   public class Check21ErrorEventArgs : EventArgs {
