@@ -426,31 +426,31 @@ internal sealed partial class CardFieldResolver : GatewayConnector
       SetCustomerProfileId(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/firstName");
-      addressFields.SetPlanCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetFirstName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/lastName");
-      addressFields.SetBillingCycle(base.GetPropertySafe(path.GetText()));
+      addressFields.SetLastName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/company");
       this.SetShippingName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/address");
-      addressFields.SetStartDate(base.GetPropertySafe(path.GetText()));
+      addressFields.SetAddress(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/city");
-      addressFields.SetRenewalMode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetCity(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/state");
-      addressFields.SetSeatLabel(base.GetPropertySafe(path.GetText()));
+      addressFields.SetState(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/zip");
-      addressFields.SetTrialCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetZip(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/country");
-      addressFields.SetDiscountCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetCountry(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/phoneNumber");
-      addressFields.SetNotes(base.GetPropertySafe(path.GetText()));
+      addressFields.SetPhone(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/customerAddressId");
       SetPaymentProfileId(base.GetPropertySafe(path.GetText()));

@@ -367,29 +367,29 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 36:
         // As with the name, the two values are joined only when the second one has no field of its
         // own.
-        if (CompareNoCase(RequestFields.GetAt(37), "NULL") != 0) return addressFields.GetPlanCode();
-        ScratchBuffer.Assign(addressFields.GetPlanCode());
-        if (ScratchBuffer.Length() > 0 && LengthOf(addressFields.GetBillingCycle()) > 0) ScratchBuffer.Append(" ");
-        ScratchBuffer.Append(addressFields.GetBillingCycle());
+        if (CompareNoCase(RequestFields.GetAt(37), "NULL") != 0) return addressFields.GetFirstName();
+        ScratchBuffer.Assign(addressFields.GetFirstName());
+        if (ScratchBuffer.Length() > 0 && LengthOf(addressFields.GetLastName()) > 0) ScratchBuffer.Append(" ");
+        ScratchBuffer.Append(addressFields.GetLastName());
         return ScratchBuffer.GetText();
       case 37:
-        return addressFields.GetBillingCycle();
+        return addressFields.GetLastName();
       case 38:
-        return addressFields.GetStartDate();
+        return addressFields.GetAddress();
       case 39:
-        return addressFields.GetEndDate();
+        return addressFields.GetAddress2();
       case 40:
-        return addressFields.GetRenewalMode();
+        return addressFields.GetCity();
       case 41:
-        return addressFields.GetSeatLabel();
+        return addressFields.GetState();
       case 42:
-        return addressFields.GetTrialCode();
+        return addressFields.GetZip();
       case 43:
-        return addressFields.GetDiscountCode();
+        return addressFields.GetCountry();
       case 44:
-        return addressFields.GetCurrency();
+        return addressFields.GetEmail();
       case 45:
-        return addressFields.GetNotes();
+        return addressFields.GetPhone();
       case 46:
         return frequencyProvider.GetReference();
       case 47:

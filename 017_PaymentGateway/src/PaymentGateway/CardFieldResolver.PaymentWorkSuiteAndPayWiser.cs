@@ -319,22 +319,22 @@ namespace PaymentGateway
             addressFields.Reset();
             path.P(basePath);
             path.h("ShippingAddress/AddressLine1");
-            addressFields.SetStartDate(base.GetPropertySafe(path.K()));
+            addressFields.SetAddress(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/AddressLine2");
-            addressFields.SetEndDate(base.GetPropertySafe(path.K()));
+            addressFields.SetAddress2(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/City");
-            addressFields.SetRenewalMode(base.GetPropertySafe(path.K()));
+            addressFields.SetCity(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/PostalCode");
-            addressFields.SetTrialCode(base.GetPropertySafe(path.K()));
+            addressFields.SetZip(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/CountryCode");
-            addressFields.SetSeatLabel(base.GetPropertySafe(path.K()));
+            addressFields.SetState(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/StateProvinceCode");
-            addressFields.SetDiscountCode(base.GetPropertySafe(path.K()));
+            addressFields.SetCountry(base.GetPropertySafe(path.K()));
             return result;
         }
 

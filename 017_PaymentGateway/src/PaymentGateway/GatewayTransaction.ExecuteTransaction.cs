@@ -407,29 +407,29 @@ internal partial class GatewayTransaction : GatewayConfigurator{
         // This uses the same merging as the names: with no name in input slot 26, both values go
         // into one field.
         if (o(Inputs.G(26), "NULL") == 0) {
-          ScratchBuffer.P(shippingInfo.GetPlanCode());
-          if (ScratchBuffer.o() > 0 && ((StringHelper)this).N(shippingInfo.GetBillingCycle()) > 0) ScratchBuffer.h(" ");
-          ScratchBuffer.h(shippingInfo.GetBillingCycle());
+          ScratchBuffer.P(shippingInfo.GetFirstName());
+          if (ScratchBuffer.o() > 0 && ((StringHelper)this).N(shippingInfo.GetLastName()) > 0) ScratchBuffer.h(" ");
+          ScratchBuffer.h(shippingInfo.GetLastName());
           return ScratchBuffer.K();          
-        } else return shippingInfo.GetPlanCode();        
+        } else return shippingInfo.GetFirstName();        
       case 26:
-        return shippingInfo.GetBillingCycle();        
+        return shippingInfo.GetLastName();        
       case 27:
-        return shippingInfo.GetStartDate();        
+        return shippingInfo.GetAddress();        
       case 28:
-        return shippingInfo.GetEndDate();        
+        return shippingInfo.GetAddress2();        
       case 29:
-        return shippingInfo.GetRenewalMode();        
+        return shippingInfo.GetCity();        
       case 30:
-        return shippingInfo.GetSeatLabel();
+        return shippingInfo.GetState();
       case 31:
-        return shippingInfo.GetTrialCode();
+        return shippingInfo.GetZip();
       case 32:
-        return shippingInfo.GetDiscountCode();
+        return shippingInfo.GetCountry();
       case 33:
-        return shippingInfo.GetCurrency();
+        return shippingInfo.GetEmail();
       case 34:
-        return shippingInfo.GetNotes();
+        return shippingInfo.GetPhone();
       case 35:
         if (o(Inputs.G(35), "NULL") == 0) return "";
         return Retries.G(TransactionType());

@@ -48,14 +48,14 @@ namespace PaymentGateway {
 			this.SetReference(SendRequest(customerCardJson, "customer/reference_id"));
 			SetSubscriptionDesc(SendRequest(customerCardJson, "customer/note"));
 			
-			addressFields.SetStartDate(SendRequest(customerCardJson, "customer/address/address_line_1"));
-			addressFields.SetEndDate(SendRequest(customerCardJson, "customer/address/address_line_2"));
+			addressFields.SetAddress(SendRequest(customerCardJson, "customer/address/address_line_1"));
+			addressFields.SetAddress2(SendRequest(customerCardJson, "customer/address/address_line_2"));
 			localError.P(SendRequest(customerCardJson, "customer/address/address_line_3"));
 			if (localError.o() > 0)
 			{
 				AddPair("address.address_line_3", localError.K());
 			}
-			addressFields.SetRenewalMode(SendRequest(customerCardJson, "customer/address/locality"));
+			addressFields.SetCity(SendRequest(customerCardJson, "customer/address/locality"));
 			localError.P(SendRequest(customerCardJson, "customer/address/sublocality"));
 			if (localError.o() > 0)
 			{
@@ -71,7 +71,7 @@ namespace PaymentGateway {
 			{
 				AddPair("address.sublocality_3", localError.K());
 			}
-			addressFields.SetSeatLabel(SendRequest(customerCardJson, "customer/address/administrative_district_level_1"));
+			addressFields.SetState(SendRequest(customerCardJson, "customer/address/administrative_district_level_1"));
 			localError.P(SendRequest(customerCardJson, "customer/address/administrative_district_level_2"));
 			if (localError.o() > 0)
 			{
@@ -82,8 +82,8 @@ namespace PaymentGateway {
 			{
 				AddPair("address.administrative_district_level_3", localError.K());
 			}
-			addressFields.SetTrialCode(SendRequest(customerCardJson, "customer/address/postal_code"));
-			addressFields.SetDiscountCode(SendRequest(customerCardJson, "customer/address/country"));
+			addressFields.SetZip(SendRequest(customerCardJson, "customer/address/postal_code"));
+			addressFields.SetCountry(SendRequest(customerCardJson, "customer/address/country"));
 
 			if (CustomerProfileStatus() > -1)
 			{

@@ -2,7 +2,8 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Subscription terms. Dates, cycle and currency are kept as plain text with no format checks.
+	/// Shipping address: name, street, city, state, zip, country, email and phone. Every value is kept
+	/// as plain text with no format checks.
 	/// </summary>
 	internal sealed class Subscription : StringHelper, ICloneable
 	{
@@ -11,25 +12,25 @@ namespace PaymentGateway
 			return this.MemberwiseClone();
 		}
 
-		private TextBuffer planCode = new TextBuffer();
+		private TextBuffer firstName = new TextBuffer();
 
-		private TextBuffer billingCycle = new TextBuffer();
+		private TextBuffer lastName = new TextBuffer();
 
-		private TextBuffer startDate = new TextBuffer();
+		private TextBuffer address = new TextBuffer();
 
-		private TextBuffer endDate = new TextBuffer();
+		private TextBuffer address2 = new TextBuffer();
 
-		private TextBuffer renewalMode = new TextBuffer();
+		private TextBuffer city = new TextBuffer();
 
-		private TextBuffer seatLabel = new TextBuffer();
+		private TextBuffer state = new TextBuffer();
 
-		private TextBuffer trialCode = new TextBuffer();
+		private TextBuffer zip = new TextBuffer();
 
-		private TextBuffer discountCode = new TextBuffer();
+		private TextBuffer country = new TextBuffer();
 
-		private TextBuffer currency = new TextBuffer();
+		private TextBuffer email = new TextBuffer();
 
-		private TextBuffer notes = new TextBuffer();
+		private TextBuffer phone = new TextBuffer();
 
 		/// <summary>
 		/// The constructor runs Reset, so every field starts empty.
@@ -40,104 +41,104 @@ namespace PaymentGateway
 			this.Reset();
 		}
 
-		public int SetPlanCode(string value)
+		public int SetFirstName(string value)
 		{
-			return this.planCode.P(value);
+			return this.firstName.P(value);
 		}
 
-		public int SetBillingCycle(string value)
+		public int SetLastName(string value)
 		{
-			return this.billingCycle.P(value);
+			return this.lastName.P(value);
 		}
 
-		public int SetStartDate(string value)
+		public int SetAddress(string value)
 		{
-			return this.startDate.P(value);
+			return this.address.P(value);
 		}
 
-		public int SetEndDate(string value)
+		public int SetAddress2(string value)
 		{
-			return this.endDate.P(value);
+			return this.address2.P(value);
 		}
 
-		public int SetRenewalMode(string value)
+		public int SetCity(string value)
 		{
-			return this.renewalMode.P(value);
+			return this.city.P(value);
 		}
 
-		public int SetSeatLabel(string value)
+		public int SetState(string value)
 		{
-			return this.seatLabel.P(value);
+			return this.state.P(value);
 		}
 
-		public int SetTrialCode(string value)
+		public int SetZip(string value)
 		{
-			return this.trialCode.P(value);
+			return this.zip.P(value);
 		}
 
-		public int SetDiscountCode(string value)
+		public int SetCountry(string value)
 		{
-			return this.discountCode.P(value);
+			return this.country.P(value);
 		}
 
-		public int SetCurrency(string value)
+		public int SetEmail(string value)
 		{
-			return this.currency.P(value);
+			return this.email.P(value);
 		}
 
-		public int SetNotes(string value)
+		public int SetPhone(string value)
 		{
-			return this.notes.P(value);
+			return this.phone.P(value);
 		}
 
-		public string GetPlanCode()
+		public string GetFirstName()
 		{
-			return this.planCode.K();
+			return this.firstName.K();
 		}
 
-		public string GetBillingCycle()
+		public string GetLastName()
 		{
-			return this.billingCycle.K();
+			return this.lastName.K();
 		}
 
-		public string GetStartDate()
+		public string GetAddress()
 		{
-			return this.startDate.K();
+			return this.address.K();
 		}
 
-		public string GetEndDate()
+		public string GetAddress2()
 		{
-			return this.endDate.K();
+			return this.address2.K();
 		}
 
-		public string GetRenewalMode()
+		public string GetCity()
 		{
-			return this.renewalMode.K();
+			return this.city.K();
 		}
 
-		public string GetSeatLabel()
+		public string GetState()
 		{
-			return this.seatLabel.K();
+			return this.state.K();
 		}
 
-		public string GetTrialCode()
+		public string GetZip()
 		{
-			return this.trialCode.K();
+			return this.zip.K();
 		}
 
-		public string GetDiscountCode()
+		public string GetCountry()
 		{
-			return this.discountCode.K();
+			return this.country.K();
 		}
 
-		public string GetCurrency()
+		public string GetEmail()
 		{
-			return this.currency.K();
+			return this.email.K();
 		}
 
-		public string GetNotes()
+		public string GetPhone()
 		{
-			return this.notes.K();
+			return this.phone.K();
 		}
 
 		/// <summary>
@@ -147,16 +148,16 @@ namespace PaymentGateway
 		public int Reset()
 		{
 			int result = 0;
-			this.SetPlanCode("");
-			this.SetBillingCycle("");
-			this.SetStartDate("");
-			this.SetEndDate("");
-			this.SetRenewalMode("");
-			this.SetSeatLabel("");
-			this.SetTrialCode("");
-			this.SetDiscountCode("");
-			this.SetCurrency("");
-			this.SetNotes("");
+			this.SetFirstName("");
+			this.SetLastName("");
+			this.SetAddress("");
+			this.SetAddress2("");
+			this.SetCity("");
+			this.SetState("");
+			this.SetZip("");
+			this.SetCountry("");
+			this.SetEmail("");
+			this.SetPhone("");
 			return result;
 		}
 	}

@@ -64,16 +64,16 @@ namespace nsoftware.InPay {
     public EPShipInfo() : this(new Subscription()) {}
     internal EPShipInfo(Subscription obj) { this.obj = obj; }
     internal Subscription Unwrap() { return obj; }
-    public string FirstName { get { return obj.GetPlanCode(); } set { obj.SetPlanCode(value); } }
-    public string LastName { get { return obj.GetBillingCycle(); } set { obj.SetBillingCycle(value); } }
-    public string Address { get { return obj.GetStartDate(); } set { obj.SetStartDate(value); } }
-    public string Address2 { get { return obj.GetEndDate(); } set { obj.SetEndDate(value); } }
-    public string City { get { return obj.GetRenewalMode(); } set { obj.SetRenewalMode(value); } }
-    public string State { get { return obj.GetSeatLabel(); } set { obj.SetSeatLabel(value); } }
-    public string Zip { get { return obj.GetTrialCode(); } set { obj.SetTrialCode(value); } }
-    public string Country { get { return obj.GetDiscountCode(); } set { obj.SetDiscountCode(value); } }
-    public string Email { get { return obj.GetCurrency(); } set { obj.SetCurrency(value); } }
-    public string Phone { get { return obj.GetNotes(); } set { obj.SetNotes(value); } }
+    public string FirstName { get { return obj.GetFirstName(); } set { obj.SetFirstName(value); } }
+    public string LastName { get { return obj.GetLastName(); } set { obj.SetLastName(value); } }
+    public string Address { get { return obj.GetAddress(); } set { obj.SetAddress(value); } }
+    public string Address2 { get { return obj.GetAddress2(); } set { obj.SetAddress2(value); } }
+    public string City { get { return obj.GetCity(); } set { obj.SetCity(value); } }
+    public string State { get { return obj.GetState(); } set { obj.SetState(value); } }
+    public string Zip { get { return obj.GetZip(); } set { obj.SetZip(value); } }
+    public string Country { get { return obj.GetCountry(); } set { obj.SetCountry(value); } }
+    public string Email { get { return obj.GetEmail(); } set { obj.SetEmail(value); } }
+    public string Phone { get { return obj.GetPhone(); } set { obj.SetPhone(value); } }
   }
 
   /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's result slots).</summary>
