@@ -46,8 +46,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     savedReference = new TextBuffer();
 
     savedGateway.Set(this.GetGatewayId());
-    savedTag.Set(frequencyProvider.GetTag());
-    savedReference.Set(frequencyProvider.GetReference());
+    savedTag.Set(frequencyProvider.GetTrialAmount());
+    savedReference.Set(frequencyProvider.GetRecurringAmount());
 
     // Formatting runs only when an amount format is set. Each of the three values is formatted
     // only when it is non-empty, and all three use the same settings entry.
@@ -61,18 +61,18 @@ internal sealed partial class CardFieldResolver : GatewayConnector
         this.SetRespDelimiters(formatted.GetText());
       }
 
-      if (base.TextLength(frequencyProvider.GetTag()) > 0)
+      if (base.TextLength(frequencyProvider.GetTrialAmount()) > 0)
       {
-        formatted.Set(frequencyProvider.GetTag());
+        formatted.Set(frequencyProvider.GetTrialAmount());
         FormatAmount(formatted, FormatSettings.Get(0));
-        frequencyProvider.SetTag(formatted.GetText());
+        frequencyProvider.SetTrialAmount(formatted.GetText());
       }
 
-      if (base.TextLength(frequencyProvider.GetReference()) > 0)
+      if (base.TextLength(frequencyProvider.GetRecurringAmount()) > 0)
       {
-        formatted.Set(frequencyProvider.GetReference());
+        formatted.Set(frequencyProvider.GetRecurringAmount());
         FormatAmount(formatted, FormatSettings.Get(0));
-        frequencyProvider.SetReference(formatted.GetText());
+        frequencyProvider.SetRecurringAmount(formatted.GetText());
       }
     }
 
@@ -235,8 +235,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector
       SetGatewayURL(savedRequest.GetText());
       SetTransactionId(savedDescription.GetText());
       this.SetRespDelimiters(savedGateway.GetText());
-      frequencyProvider.SetTag(savedTag.GetText());
-      frequencyProvider.SetReference(savedReference.GetText());
+      frequencyProvider.SetTrialAmount(savedTag.GetText());
+      frequencyProvider.SetRecurringAmount(savedReference.GetText());
       // The login id is cleared on both paths, so it never carries over into the next call.
       SetApiLoginId("");
       throw;
@@ -245,8 +245,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     SetGatewayURL(savedRequest.GetText());
     SetTransactionId(savedDescription.GetText());
     this.SetRespDelimiters(savedGateway.GetText());
-    frequencyProvider.SetTag(savedTag.GetText());
-    frequencyProvider.SetReference(savedReference.GetText());
+    frequencyProvider.SetTrialAmount(savedTag.GetText());
+    frequencyProvider.SetRecurringAmount(savedReference.GetText());
     SetApiLoginId("");
 
     return result;

@@ -391,10 +391,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 45:
         return addressFields.GetPhone();
       case 46:
-        return frequencyProvider.GetReference();
+        return frequencyProvider.GetRecurringAmount();
       case 47:
-        if (IntervalUnits.Size() == 0) return frequencyProvider.GetMemo();
-        text = frequencyProvider.GetMemo();
+        if (IntervalUnits.Size() == 0) return frequencyProvider.GetFrequencyUnit();
+        text = frequencyProvider.GetFrequencyUnit();
         matchIndex = -1;
         for (int i = 0; i < IntervalUnitNames.Length && matchIndex < 0; i++) {
           string unitName = IntervalUnitNames[i];
@@ -409,8 +409,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         }
         return ScratchBuffer.GetText();
       case 48:
-        if (RecurringIntervals.Size() == 0) return frequencyProvider.GetCategory();
-        text = frequencyProvider.GetCategory();
+        if (RecurringIntervals.Size() == 0) return frequencyProvider.GetFrequency();
+        text = frequencyProvider.GetFrequency();
         matchIndex = -1;
         for (int i = 0; i < FrequencyNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(text, FrequencyNames[i]) == 0) matchIndex = i;
@@ -422,21 +422,21 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         return ScratchBuffer.GetText();
       case 49:
         // Zero means not set, so the field is left out.
-        if (frequencyProvider.GetAmount() == 0) return "";
+        if (frequencyProvider.GetTotalPayments() == 0) return "";
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(frequencyProvider.GetAmount());
+        ScratchBuffer.AppendInt(frequencyProvider.GetTotalPayments());
         return ScratchBuffer.GetText();
       case 50:
-        return FormatDateField(frequencyProvider.GetNote());
+        return FormatDateField(frequencyProvider.GetStartDate());
       case 51:
-        return FormatDateField(frequencyProvider.GetPayee());
+        return FormatDateField(frequencyProvider.GetEndDate());
       case 52:
-        return frequencyProvider.GetTag();
+        return frequencyProvider.GetTrialAmount();
       case 53:
         // Zero means not set, so the field is left out.
-        if (frequencyProvider.GetSequence() == 0) return "";
+        if (frequencyProvider.GetTrialPayments() == 0) return "";
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(frequencyProvider.GetSequence());
+        ScratchBuffer.AppendInt(frequencyProvider.GetTrialPayments());
         return ScratchBuffer.GetText();
       case 54:
         if (CompareNoCase(RequestFields.GetAt(54), "NULL") == 0) return "";
@@ -828,7 +828,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     }
     // When the gateway has a frequency unit field, the frequency must be a whole number.
     if (CompareNoCase(RequestFields.GetAt(47), "NULL") != 0) {
-      if (!Encoder.IsInteger(frequencyProvider.GetCategory())) throw new GatewayException(593, "PaymentScheduleFrequency must be an integer value for this gateway.");
+      if (!Encoder.IsInteger(frequencyProvider.GetFrequency())) throw new GatewayException(593, "PaymentScheduleFrequency must be an integer value for this gateway.");
     }
     // "True" means amounts need a decimal point ("10.00"); "False" means whole pennies with no
     // point ("1000"). Empty amounts are not checked.
@@ -839,7 +839,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     }
     recurAmount = new TextBuffer();
     // The recurring amount follows the same decimal rule as the transaction amount.
-    recurAmount.Assign(frequencyProvider.GetReference());
+    recurAmount.Assign(frequencyProvider.GetRecurringAmount());
     if (CompareNoCase(FormatSettings.GetAt(0), "True") == 0 && recurAmount.Length() > 0) {
       if (recurAmount.IndexOf(".") == -1) throw new GatewayException(511, "RecurAmount must be specified with a decimal point.");
     } else if (CompareNoCase(FormatSettings.GetAt(0), "False") == 0 && recurAmount.Length() > 0) {

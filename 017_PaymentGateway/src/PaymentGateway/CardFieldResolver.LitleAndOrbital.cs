@@ -756,9 +756,9 @@ namespace PaymentGateway {
 
             // A negative amount sends "~" for field 49, a positive amount sends the field's value,
             // and zero omits the element.
-            if (frequencyProvider.GetAmount() < 0) {
+            if (frequencyProvider.GetTotalPayments() < 0) {
                 Encoder.B(request, this.GetFieldName(49), "~", true);
-            } else if (frequencyProvider.GetAmount() > 0) {
+            } else if (frequencyProvider.GetTotalPayments() > 0) {
                 Encoder.E(request, this.GetFieldName(49), this.GetFieldValue(49));
             }
 

@@ -667,40 +667,40 @@ namespace PaymentGateway
                                 default:
                                     throw new GatewayException(593, "Invalid length for TotalPayments property.");
                             }
-                            if (this.o(frequencyProvider.GetCategory(), "Daily") == 0 || this.o(frequencyProvider.GetCategory(), "SemiMonthly") == 0)
+                            if (this.o(frequencyProvider.GetFrequency(), "Daily") == 0 || this.o(frequencyProvider.GetFrequency(), "SemiMonthly") == 0)
                             {
                                 pattern.h("D");
                                 pattern.h(schedule.K());
                                 pattern.h("02");
-                                if (this.o(frequencyProvider.GetCategory(), "Daily") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Daily") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "SemiMonthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "SemiMonthly") == 0)
                                 {
                                     pattern.h("015");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Weekly") == 0 || this.o(frequencyProvider.GetCategory(), "BiWeekly") == 0 || this.o(frequencyProvider.GetCategory(), "FourWeeks") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Weekly") == 0 || this.o(frequencyProvider.GetFrequency(), "BiWeekly") == 0 || this.o(frequencyProvider.GetFrequency(), "FourWeeks") == 0)
                             {
                                 pattern.h("W");
                                 pattern.h(schedule.K());
                                 pattern.h("02");
                                 pattern.h("");
-                                if (this.o(frequencyProvider.GetCategory(), "Weekly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Weekly") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "BiWeekly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "BiWeekly") == 0)
                                 {
                                     pattern.h("002");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "FourWeeks") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "FourWeeks") == 0)
                                 {
                                     pattern.h("004");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Monthly") == 0 || this.o(frequencyProvider.GetCategory(), "BiMonthly") == 0 || this.o(frequencyProvider.GetCategory(), "Quarterly") == 0 || this.o(frequencyProvider.GetCategory(), "SemiAnnually") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Monthly") == 0 || this.o(frequencyProvider.GetFrequency(), "BiMonthly") == 0 || this.o(frequencyProvider.GetFrequency(), "Quarterly") == 0 || this.o(frequencyProvider.GetFrequency(), "SemiAnnually") == 0)
                             {
                                 pattern.h("M");
                                 pattern.h(schedule.K());
@@ -712,24 +712,24 @@ namespace PaymentGateway
                                 pattern.h(scratch.K());
                                 pattern.h("ZZ");
                                 pattern.h("000");
-                                if (this.o(frequencyProvider.GetCategory(), "Monthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Monthly") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "BiMonthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "BiMonthly") == 0)
                                 {
                                     pattern.h("002");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "Quarterly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Quarterly") == 0)
                                 {
                                     pattern.h("003");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "SemiAnnually") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "SemiAnnually") == 0)
                                 {
                                     pattern.h("006");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Annually") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Annually") == 0)
                             {
                                 pattern.h("Y");
                                 pattern.h(schedule.K());

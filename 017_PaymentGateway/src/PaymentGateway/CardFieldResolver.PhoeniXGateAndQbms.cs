@@ -116,42 +116,42 @@ namespace PaymentGateway
 							this.S(this.GetFieldName(50), this.GetFieldValue(50));
 							this.S(this.GetFieldName(51), this.GetFieldValue(51));
 							this.S("NextBillDt", this.FormatDateField(this.Serial()));
-							if ( this.o(this.frequencyProvider.GetCategory(), "Weekly") == 0 )
+							if ( this.o(this.frequencyProvider.GetFrequency(), "Weekly") == 0 )
 							{
 								this.S("BillingPeriod", "WEEK");
 								this.S(this.GetFieldName(48), "1");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "BiWeekly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "BiWeekly") == 0 ) 
 							{
 								this.S("BillingPeriod", "DAY");
 								this.S(this.GetFieldName(48), "14");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "FourWeeks") == 0 )
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "FourWeeks") == 0 )
 							{
 								this.S("BillingPeriod", "DAY");
 								this.S(this.GetFieldName(48), "28");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Monthly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Monthly") == 0 ) 
 							{
 								this.S("BillingPeriod", "MONTH");
 								this.S(this.GetFieldName(48), "1");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Quarterly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Quarterly") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "4");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "SemiAnnually") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "SemiAnnually") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "2");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Annually") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Annually") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "1");
 							}
-							else if ( this.o (this.frequencyProvider.GetCategory(), "") == 0 && this.GeneralTransactionType() == 2) 
+							else if ( this.o (this.frequencyProvider.GetFrequency(), "") == 0 && this.GeneralTransactionType() == 2) 
 							{
 								this.S("BillingPeriod", "");
 								this.S(this.GetFieldName( 48 ), "");

@@ -2,44 +2,44 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Ledger line: text fields plus an integer amount and sequence number.
+	/// Payment schedule: text fields plus the integer total and trial payment counts.
 	/// </summary>
 	internal sealed class LedgerEntry : StringHelper, ICloneable
 	{
-		private int amount;
+		private int totalPayments;
 
-		private int sequence;
+		private int trialPayments;
 
 		public object Clone()
 		{
 			LedgerEntry copy = (LedgerEntry)this.MemberwiseClone();
-			copy.payee = new TextBuffer();
-			copy.payee.P(this.payee.K());
-			copy.memo = new TextBuffer();
-			copy.memo.P(this.memo.K());
-			copy.category = new TextBuffer();
-			copy.category.P(this.category.K());
-			copy.tag = new TextBuffer();
-			copy.tag.P(this.tag.K());
-			copy.reference = new TextBuffer();
-			copy.reference.P(this.reference.K());
-			copy.note = new TextBuffer();
-			copy.note.P(this.note.K());
+			copy.endDate = new TextBuffer();
+			copy.endDate.P(this.endDate.K());
+			copy.frequencyUnit = new TextBuffer();
+			copy.frequencyUnit.P(this.frequencyUnit.K());
+			copy.frequency = new TextBuffer();
+			copy.frequency.P(this.frequency.K());
+			copy.trialAmount = new TextBuffer();
+			copy.trialAmount.P(this.trialAmount.K());
+			copy.recurringAmount = new TextBuffer();
+			copy.recurringAmount.P(this.recurringAmount.K());
+			copy.startDate = new TextBuffer();
+			copy.startDate.P(this.startDate.K());
 			copy.writer = new ValueEncoder();
 			return copy;
 		}
 
-		private TextBuffer payee = new TextBuffer();
+		private TextBuffer endDate = new TextBuffer();
 
-		private TextBuffer memo = new TextBuffer();
+		private TextBuffer frequencyUnit = new TextBuffer();
 
-		private TextBuffer category = new TextBuffer();
+		private TextBuffer frequency = new TextBuffer();
 
-		private TextBuffer tag = new TextBuffer();
+		private TextBuffer trialAmount = new TextBuffer();
 
-		private TextBuffer reference = new TextBuffer();
+		private TextBuffer recurringAmount = new TextBuffer();
 
-		private TextBuffer note = new TextBuffer();
+		private TextBuffer startDate = new TextBuffer();
 
 		internal ValueEncoder writer = new ValueEncoder();
 
@@ -49,89 +49,89 @@ namespace PaymentGateway
 			this.Reset();
 		}
 
-		public int SetPayee(string value)
+		public int SetEndDate(string value)
 		{
-			return this.payee.P(value);
+			return this.endDate.P(value);
 		}
 
-		public int SetMemo(string value)
+		public int SetFrequencyUnit(string value)
 		{
-			return this.memo.P(value);
+			return this.frequencyUnit.P(value);
 		}
 
-		public int SetCategory(string value)
+		public int SetFrequency(string value)
 		{
-			return this.category.P(value);
+			return this.frequency.P(value);
 		}
 
-		public int SetTag(string value)
+		public int SetTrialAmount(string value)
 		{
-			return this.tag.P(value);
+			return this.trialAmount.P(value);
 		}
 
-		public int SetReference(string value)
+		public int SetRecurringAmount(string value)
 		{
-			return this.reference.P(value);
+			return this.recurringAmount.P(value);
 		}
 
-		public int SetNote(string value)
+		public int SetStartDate(string value)
 		{
-			return this.note.P(value);
+			return this.startDate.P(value);
 		}
 
 		/// <summary>
-		/// No range check, so any int is kept, including negative amounts.
+		/// No range check, so any int is kept, including negative counts.
 		/// </summary>
-		public int SetAmount(int value)
+		public int SetTotalPayments(int value)
 		{
-			amount = value;
+			totalPayments = value;
 			return 0;
 		}
 
-		public int SetSequence(int value)
+		public int SetTrialPayments(int value)
 		{
-			sequence = value;
+			trialPayments = value;
 			return 0;
 		}
 
-		public string GetPayee()
+		public string GetEndDate()
 		{
-			return this.payee.K();
+			return this.endDate.K();
 		}
 
-		public string GetMemo()
+		public string GetFrequencyUnit()
 		{
-			return this.memo.K();
+			return this.frequencyUnit.K();
 		}
 
-		public string GetCategory()
+		public string GetFrequency()
 		{
-			return this.category.K();
+			return this.frequency.K();
 		}
 
-		public string GetTag()
+		public string GetTrialAmount()
 		{
-			return this.tag.K();
+			return this.trialAmount.K();
 		}
 
-		public string GetReference()
+		public string GetRecurringAmount()
 		{
-			return this.reference.K();
+			return this.recurringAmount.K();
 		}
 
-		public string GetNote()
+		public string GetStartDate()
 		{
-			return this.note.K();
+			return this.startDate.K();
 		}
 
-		public int GetAmount()
+		public int GetTotalPayments()
 		{
-			return amount;
+			return totalPayments;
 		}
 
-		public int GetSequence()
+		public int GetTrialPayments()
 		{
-			return sequence;
+			return trialPayments;
 		}
 
 		/// <summary>
@@ -140,14 +140,14 @@ namespace PaymentGateway
 		public int Reset()
 		{
 			int result = 0;
-			this.payee.a();
-			this.memo.a();
-			this.category.a();
-			this.reference.a();
-			this.note.a();
-			this.SetAmount(0);
-			this.tag.a();
-			this.SetSequence(0);
+			this.endDate.a();
+			this.frequencyUnit.a();
+			this.frequency.a();
+			this.recurringAmount.a();
+			this.startDate.a();
+			this.SetTotalPayments(0);
+			this.trialAmount.a();
+			this.SetTrialPayments(0);
 			return result;
 		}
 	}

@@ -29,14 +29,14 @@ namespace nsoftware.InPay {
     public EPPaymentSchedule() : this(new LedgerEntry()) {}
     internal EPPaymentSchedule(LedgerEntry obj) { this.obj = obj; }
     internal LedgerEntry Unwrap() { return obj; }
-    public string Frequency { get { return obj.GetCategory(); } set { obj.SetCategory(value); } }
-    public string FrequencyUnit { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
-    public string RecurringAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
-    public int TotalPayments { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
-    public string StartDate { get { return obj.GetNote(); } set { obj.SetNote(value); } }
-    public string EndDate { get { return obj.GetPayee(); } set { obj.SetPayee(value); } }
-    public string TrialAmount { get { return obj.GetTag(); } set { obj.SetTag(value); } }
-    public int TrialPayments { get { return obj.GetSequence(); } set { obj.SetSequence(value); } }
+    public string Frequency { get { return obj.GetFrequency(); } set { obj.SetFrequency(value); } }
+    public string FrequencyUnit { get { return obj.GetFrequencyUnit(); } set { obj.SetFrequencyUnit(value); } }
+    public string RecurringAmount { get { return obj.GetRecurringAmount(); } set { obj.SetRecurringAmount(value); } }
+    public int TotalPayments { get { return obj.GetTotalPayments(); } set { obj.SetTotalPayments(value); } }
+    public string StartDate { get { return obj.GetStartDate(); } set { obj.SetStartDate(value); } }
+    public string EndDate { get { return obj.GetEndDate(); } set { obj.SetEndDate(value); } }
+    public string TrialAmount { get { return obj.GetTrialAmount(); } set { obj.SetTrialAmount(value); } }
+    public int TrialPayments { get { return obj.GetTrialPayments(); } set { obj.SetTrialPayments(value); } }
   }
 
   /// <summary>The gateway's reply (the engine's response slots, in the order of the response fields).</summary>
