@@ -391,11 +391,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     try
     {
       ExecuteWithRecurring();
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
     }
     catch (GatewayException)
     {
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
       throw;
     }
 
@@ -802,11 +802,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     try
     {
       ExecuteWithRecurring();
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
     }
     catch (GatewayException)
     {
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
       throw;
     }
 
@@ -870,14 +870,14 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     {
 
       reader.SetBuildDom(true);
-      reader.Load(response.GetStreet2());
+      reader.Load(response.GetData());
 
       // On an error reply, two response fields are copied into the state and city fields, and no
       // counting is done.
-      if (CompareStrings(response.GetCompanyName(), "Error") == 0)
+      if (CompareStrings(response.GetCode(), "Error") == 0)
       {
-        response.SetStateCode(response.GetPhoneNumber());
-        response.SetCityName(response.GetFirstName());
+        response.SetErrorText(response.GetText());
+        response.SetErrorCode(response.GetApprovalCode());
       }
       else
       {
@@ -975,7 +975,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     }
     prefix.Append("/");
 
-    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), prefix.GetText(), 20);
+    ParseXmlResponseFields(base.ResultFields, response.GetData(), prefix.GetText(), 20);
 
     path.Set(prefix.GetText());
     path.Append("customerPaymentProfileId");

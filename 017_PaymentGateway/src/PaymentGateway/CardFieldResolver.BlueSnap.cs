@@ -84,10 +84,10 @@ namespace PaymentGateway {
 			flag = GeneralTransactionType() != 1 && !(GeneralTransactionType() == 2);
 			if (!flag) {
 				try {
-					PostForm(response.GetStreet2());
-					response.SetEmailAddress(base.GetProperty("/response/accountId"));
-					response.SetCompanyName(base.GetProperty("/response/code"));
-					response.SetPhoneNumber(base.GetProperty("/response/message"));
+					PostForm(response.GetData());
+					response.SetSubscriptionId(base.GetProperty("/response/accountId"));
+					response.SetCode(base.GetProperty("/response/code"));
+					response.SetText(base.GetProperty("/response/message"));
 					UpdateStatus();
 				}
 				catch (GatewayException) {
@@ -95,7 +95,7 @@ namespace PaymentGateway {
 				}
 			}
 			else {
-				PostTransaction(response.GetStreet2());
+				PostTransaction(response.GetData());
 				response.RegisterFields();
 			}
 			return result;
@@ -305,13 +305,13 @@ namespace PaymentGateway {
 			}
 			catch (GatewayException) {
 			}
-			response.SetCompanyName(SA(Dn()));
-			PostJson(response.GetStreet2());
+			response.SetCode(SA(Dn()));
+			PostJson(response.GetData());
 			flag = !JsonDocument.L("/json/message");
 			if (!flag) {
 				try {
 					JsonDocument.aX("/json/");
-					response.SetCompanyName(base.GetPropertySafe("message/[1]/code"));
+					response.SetCode(base.GetPropertySafe("message/[1]/code"));
 				}
 				catch (System.Exception) {
 				}
@@ -326,7 +326,7 @@ namespace PaymentGateway {
 						paymentSourceJson.L();
 						paymentSourceJson.C(true);
 						paymentSourceJson.o(true);
-						paymentSourceJson.aI(response.GetStreet2());
+						paymentSourceJson.aI(response.GetData());
 					}
 					flag = !(GeneralTransactionType() == 3);
 					if (!flag) {
@@ -345,8 +345,8 @@ namespace PaymentGateway {
 			cardDetails.Clear();
 			bankAccount.Reset();
 			this.bankAccountNumber.a();
-			response.SetStreet("");
-			response.SetLastName("");
+			response.SetCVVResult("");
+			response.SetAVSResult("");
 			base.SetCurrencyCode("USD");
 			BX("");
 			Reset();
@@ -428,11 +428,11 @@ namespace PaymentGateway {
 				if (!flag) {
 					AddPair("cardLastFourDigits", value.K());
 				}
-				response.SetStreet(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/cvvResponseCode"));
+				response.SetCVVResult(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/cvvResponseCode"));
 				value.P(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeName"));
 				value.h(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeAddress"));
 				value.h(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeZip"));
-				response.SetLastName(value.K());
+				response.SetAVSResult(value.K());
 				billingContact.SetFirstName(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/firstName"));
 				billingContact.SetLastName(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/lastName"));
 				billingContact.SetAddress(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/address1"));
@@ -706,11 +706,11 @@ namespace PaymentGateway {
 			xml.h("</EngineDocList>\n");
 			SD(xml.i());
 			ExecuteWithRecurring();
-			PostForm(response.GetStreet2());
-			flag = !response.cityName.Vh("1") || !response.stateCode.Vh("Approved.");
+			PostForm(response.GetData());
+			flag = !response.errorCode.Vh("1") || !response.errorText.Vh("Approved.");
 			if (!flag) {
-				response.SetCityName("");
-				response.SetStateCode("");
+				response.SetErrorCode("");
+				response.SetErrorText("");
 			}
 			return result;
 		}

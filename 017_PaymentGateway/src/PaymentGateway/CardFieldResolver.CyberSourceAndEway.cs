@@ -102,17 +102,17 @@ namespace PaymentGateway
       catch (GatewayException ex)
       {
         nw = ex;
-        this.PostForm(this.response.GetStreet2());
+        this.PostForm(this.response.GetData());
         throw nw;
       }
       iSobj = new XmlResponseReader(null, new object());
       qj1.a();
-      if (this.response.street2.Vt("soap:Envelope"))
+      if (this.response.data.Vt("soap:Envelope"))
       {
         try
         {
           iSobj.cc(true);
-          iSobj.h(this.response.GetStreet2());
+          iSobj.h(this.response.GetData());
           iSobj.cg("/Envelope/Body/nvpReply");
           qj1.P(iSobj.Wm());
         }
@@ -123,20 +123,20 @@ namespace PaymentGateway
       }
       else
       {
-        qj1.P(this.response.GetStreet2());
+        qj1.P(this.response.GetData());
       }
       this.PostTransaction(qj1.K());
       if (this.GeneralTransactionType() == 0)
       {
-        this.response.SetEmailAddress(base.GetProperty("paySubscriptionCreateReply_subscriptionID"));
+        this.response.SetSubscriptionId(base.GetProperty("paySubscriptionCreateReply_subscriptionID"));
       }
       else if (this.GeneralTransactionType() == 2 && this.hasSubscription)
       {
-        this.response.SetEmailAddress(base.GetProperty("paySubscriptionDeleteReply_subscriptionID"));
+        this.response.SetSubscriptionId(base.GetProperty("paySubscriptionDeleteReply_subscriptionID"));
       }
       else if (this.GeneralTransactionType() != 3)
       {
-        this.response.SetEmailAddress(base.GetProperty("paySubscriptionUpdateReply_subscriptionID"));
+        this.response.SetSubscriptionId(base.GetProperty("paySubscriptionUpdateReply_subscriptionID"));
       }
       return num1;
     }
@@ -253,12 +253,12 @@ namespace PaymentGateway
       this.ExecuteWithFallback();
       XmlResponseReader iSobj = new XmlResponseReader(null, new object());
       TextBuffer qj2 = new TextBuffer();
-      if (this.response.street2.Vt("html"))
+      if (this.response.data.Vt("html"))
       {
         try
         {
           iSobj.cc(true);
-          iSobj.h(this.response.GetStreet2());
+          iSobj.h(this.response.GetData());
           iSobj.cg("/html/body");
           qj2.P(iSobj.Wm());
         }
@@ -268,7 +268,7 @@ namespace PaymentGateway
         }
       }
       else
-        qj2.P(this.response.GetStreet2());
+        qj2.P(this.response.GetData());
       this.SendWithSeparator(qj2.K(), ',', true);
       if (this.GeneralTransactionType() == 0)
       {
@@ -502,7 +502,7 @@ namespace PaymentGateway
       this.Su("text/xml; charset=utf-8");
       this.SD(qj.i());
       this.ExecuteWithRecurring();
-      this.PostForm(this.response.GetStreet2());
+      this.PostForm(this.response.GetData());
       if (this.GeneralTransactionType() == 3 && this.EwayTransactionType() == 1)
       {
         this.billingContact.Reset();
@@ -665,18 +665,18 @@ namespace PaymentGateway
       qj4.P("<root>");
       qj4.h(qj2.K());
       qj4.h("</root>");
-      this.response.SetStreet2(qj4.K());
+      this.response.SetData(qj4.K());
       this.ParseXmlResponse(base.ResponseFields, qj4.K(), "/root/");
       this.UpdateStatus();
-      if (((StringHelper) this).N(this.response.GetStreet()) >= 4)
+      if (((StringHelper) this).N(this.response.GetCVVResult()) >= 4)
       {
-        qj2.P(this.response.GetStreet());
+        qj2.P(this.response.GetCVVResult());
         qj2.F(3, 4);
-        this.response.SetStreet(qj2.K());
+        this.response.SetCVVResult(qj2.K());
       }
       else
       {
-        this.response.SetStreet("");
+        this.response.SetCVVResult("");
       }
       return num1;
     }

@@ -478,31 +478,31 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   protected internal string GetResponseValue(int fieldId) {
     switch (fieldId) {
       case 0:
-        return response.GetCompanyName();
+        return response.GetCode();
       case 1:
-        return response.GetPhoneNumber();
+        return response.GetText();
       case 2:
-        return response.GetFirstName();
+        return response.GetApprovalCode();
       case 3:
-        return response.GetFaxNumber();
+        return response.GetTransactionId();
       case 4:
-        return response.GetStreet();
+        return response.GetCVVResult();
       case 5:
-        return response.GetLastName();
+        return response.GetAVSResult();
       case 6:
-        return response.GetPostalCode();
+        return response.GetInvoiceNumber();
       case 7:
         return "";
       case 8:
-        return response.GetCountryCode();
+        return response.GetProcessorCode();
       case 9:
-        return response.GetCityName();
+        return response.GetErrorCode();
       case 10:
-        return response.GetStateCode();
+        return response.GetErrorText();
       case 11:
         return "";
       case 12:
-        return response.GetEmailAddress();
+        return response.GetSubscriptionId();
       case 20:
         return recurringInfo.GetTotalText();
       case 21:
@@ -538,41 +538,41 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     int matchIndex;
     switch (fieldId) {
       case 0:
-        response.SetCompanyName(buffer.GetText());
+        response.SetCode(buffer.GetText());
         break;
       case 1:
-        response.SetPhoneNumber(buffer.GetText());
+        response.SetText(buffer.GetText());
         break;
       case 2:
-        response.SetFirstName(buffer.GetText());
+        response.SetApprovalCode(buffer.GetText());
         break;
       case 3:
-        response.SetFaxNumber(buffer.GetText());
+        response.SetTransactionId(buffer.GetText());
         break;
       case 4:
-        response.SetStreet(buffer.GetText());
+        response.SetCVVResult(buffer.GetText());
         break;
       case 5:
-        response.SetLastName(buffer.GetText());
+        response.SetAVSResult(buffer.GetText());
         break;
       case 6:
-        response.SetPostalCode(buffer.GetText());
+        response.SetInvoiceNumber(buffer.GetText());
         break;
       case 7:
         break;
       case 8:
-        response.SetCountryCode(buffer.GetText());
+        response.SetProcessorCode(buffer.GetText());
         break;
       case 9:
-        response.SetCityName(buffer.GetText());
+        response.SetErrorCode(buffer.GetText());
         break;
       case 10:
-        response.SetStateCode(buffer.GetText());
+        response.SetErrorText(buffer.GetText());
         break;
       case 11:
         break;
       case 12:
-        response.SetEmailAddress(buffer.GetText());
+        response.SetSubscriptionId(buffer.GetText());
         break;
       case 20:
         recurringInfo.SetTotalText(buffer.GetText());
@@ -719,10 +719,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     } catch (GatewayException) {
       // The raw response is stored before rethrowing so it can still be read after a failed
       // request.
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int ExecuteWithRecurring() {
@@ -735,10 +735,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       SetPostData(GetGatewayURL());
       SendHttpRequest(2);
     } catch (GatewayException) {
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int ExecuteWithFallback() {
@@ -753,10 +753,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         SendGetRequest();
       }
     } catch (GatewayException) {
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int PostTransaction(string data) {
@@ -816,7 +816,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   private int UpdateStatus() {
     // The first response value is the result code; the transaction counts as complete only when
     // that code is in the success list.
-    response.SetIsComplete(SuccessCodes.IndexOf(response.GetCompanyName()) >= 0);
+    response.SetApproved(SuccessCodes.IndexOf(response.GetCode()) >= 0);
     return 0;
   }
   private int ValidateAmounts() {

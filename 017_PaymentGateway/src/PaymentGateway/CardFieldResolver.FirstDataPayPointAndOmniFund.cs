@@ -218,10 +218,10 @@ namespace PaymentGateway
             }
             catch (GatewayException ex)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 reader = new XmlResponseReader(null, new object());
                 reader.SetBuildDom(true);
-                reader.Parse(response.GetStreet2());
+                reader.Parse(response.GetData());
                 test = !reader.HasPath("");
                 if (!test)
                 {
@@ -230,7 +230,7 @@ namespace PaymentGateway
                 }
                 throw ex;
             }
-            PostForm(response.GetStreet2());
+            PostForm(response.GetData());
             return result;
         }
 
@@ -366,13 +366,13 @@ namespace PaymentGateway
 
             SetPostData(request.GetBytes());
             ExecuteWithRecurring();
-            PostForm(response.GetStreet2());
+            PostForm(response.GetData());
 
             {
-                bool test = !(response.stateCode.GetLength() == 0);
+                bool test = !(response.errorText.GetLength() == 0);
                 if (!test)
                 {
-                    response.SetIsComplete(true);
+                    response.SetApproved(true);
                 }
             }
 
@@ -666,10 +666,10 @@ namespace PaymentGateway
             }
             catch (GatewayException ex)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 throw ex;
             }
-            PostForm(response.GetStreet2());
+            PostForm(response.GetData());
 
             {
                 bool test = !(this.OmnifundTransactionType() == 1);
@@ -679,10 +679,10 @@ namespace PaymentGateway
                     if (!test)
                     {
                         OnFieldValue(1, base.GetProperty("/Envelope/Body/[1]/deleteCustomerResponse"));
-                        test = LengthOf(response.GetPhoneNumber()) <= 0;
+                        test = LengthOf(response.GetText()) <= 0;
                         if (!test)
                         {
-                            response.SetIsComplete(true);
+                            response.SetApproved(true);
                         }
                     }
                     else
@@ -690,20 +690,20 @@ namespace PaymentGateway
                         test = !(GeneralTransactionType() == 3);
                         if (!test)
                         {
-                            test = LengthOf(response.GetPhoneNumber()) <= 0;
+                            test = LengthOf(response.GetText()) <= 0;
                             if (!test)
                             {
-                                response.SetIsComplete(true);
+                                response.SetApproved(true);
                                 OnFieldValue(12, base.GetProperty("/Envelope/Body/[1]/[1]/customer_id"));
                                 OnFieldValue(21, base.GetProperty("/Envelope/Body/[1]/[1]/customer_id"));
                             }
                         }
                         else
                         {
-                            test = LengthOf(response.GetPhoneNumber()) <= 0;
+                            test = LengthOf(response.GetText()) <= 0;
                             if (!test)
                             {
-                                response.SetIsComplete(true);
+                                response.SetApproved(true);
                                 OnFieldValue(12, base.GetProperty("/Envelope/Body/[1]/[1]/customer_id"));
                             }
                         }
@@ -718,10 +718,10 @@ namespace PaymentGateway
                         if (!test)
                         {
                             OnFieldValue(1, base.GetProperty("/Envelope/Body/[1]/deleteAccountResponse"));
-                            test = LengthOf(response.GetPhoneNumber()) <= 0;
+                            test = LengthOf(response.GetText()) <= 0;
                             if (!test)
                             {
-                                response.SetIsComplete(true);
+                                response.SetApproved(true);
                             }
                         }
                         else
@@ -736,19 +736,19 @@ namespace PaymentGateway
                                 OnFieldValue(29, expiration.GetText());
                                 OnFieldValue(12, base.GetProperty("/Envelope/Body/[1]/[1]/account_id"));
                                 OnFieldValue(21, base.GetProperty("/Envelope/Body/[1]/[1]/account_id"));
-                                test = LengthOf(response.GetEmailAddress()) <= 0;
+                                test = LengthOf(response.GetSubscriptionId()) <= 0;
                                 if (!test)
                                 {
-                                    response.SetIsComplete(true);
+                                    response.SetApproved(true);
                                 }
                             }
                             else
                             {
                                 OnFieldValue(12, base.GetProperty("/Envelope/Body/[1]/[1]/account_id"));
-                                test = LengthOf(response.GetEmailAddress()) <= 0;
+                                test = LengthOf(response.GetSubscriptionId()) <= 0;
                                 if (!test)
                                 {
-                                    response.SetIsComplete(true);
+                                    response.SetApproved(true);
                                 }
                             }
                         }
@@ -762,19 +762,19 @@ namespace PaymentGateway
                             if (!test)
                             {
                                 OnFieldValue(1, base.GetProperty("/Envelope/Body/[1]/deleteTransactionResponse"));
-                                test = LengthOf(response.GetPhoneNumber()) <= 0;
+                                test = LengthOf(response.GetText()) <= 0;
                                 if (!test)
                                 {
-                                    response.SetIsComplete(true);
+                                    response.SetApproved(true);
                                 }
                             }
                             else
                             {
                                 OnFieldValue(12, base.GetProperty("/Envelope/Body/[1]/[1]/tran_id"));
-                                test = LengthOf(response.GetEmailAddress()) <= 0;
+                                test = LengthOf(response.GetSubscriptionId()) <= 0;
                                 if (!test)
                                 {
-                                    response.SetIsComplete(true);
+                                    response.SetApproved(true);
                                 }
                             }
                         }
@@ -814,8 +814,8 @@ namespace PaymentGateway
             }
 
             ExecuteWithFallback();
-            PostTransaction(response.GetStreet2());
-            test = !(LengthOf(response.GetFirstName()) == 0);
+            PostTransaction(response.GetData());
+            test = !(LengthOf(response.GetApprovalCode()) == 0);
             if (!test)
             {
                 OnFieldValue(0, "1");

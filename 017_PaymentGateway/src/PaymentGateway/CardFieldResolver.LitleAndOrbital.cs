@@ -267,7 +267,7 @@ namespace PaymentGateway {
             this.ExecuteWithRecurring();
 
             // The response body is parsed here, before the properties below are read from it.
-            this.PostForm(response.GetStreet2());
+            this.PostForm(response.GetData());
 
             try
             {
@@ -276,9 +276,9 @@ namespace PaymentGateway {
                 // without the recurring block still returns normally.
                 if (this.N(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/responseCode")) > 0)
                 {
-                    this.response.SetEmailAddress(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/subscriptionId"));
-                    this.response.SetCompanyName(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/responseCode"));
-                    this.response.SetPhoneNumber(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/responseMessage"));
+                    this.response.SetSubscriptionId(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/subscriptionId"));
+                    this.response.SetCode(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/responseCode"));
+                    this.response.SetText(base.GetProperty("/litleOnlineResponse/[1]/recurringResponse/responseMessage"));
                 }
             }
             catch (GatewayException nex) { } //don't care
@@ -399,7 +399,7 @@ namespace PaymentGateway {
 
             this.ExecuteWithRecurring();
 
-            this.PostForm(response.GetStreet2());
+            this.PostForm(response.GetData());
 
             // The gateway returns the literal text "null" for values that are absent. These are
             // replaced with empty strings before the completion flag is read.
@@ -418,16 +418,16 @@ namespace PaymentGateway {
                     // Completion is set only when the gateway answers exactly "true" or "false".
                     // Any other value, or a missing element, leaves the current flag as it was.
                     if (o(base.GetProperty("/response/receipt/RecurSuccess"), "true") == 0)
-                        response.SetIsComplete(true);
+                        response.SetApproved(true);
                     else if (o(base.GetProperty("/response/receipt/RecurSuccess"), "false") == 0)
-                        response.SetIsComplete(false);
+                        response.SetApproved(false);
                 }
                 else if (this.GeneralTransactionType() == 1 || this.GeneralTransactionType() == 2)
                 {
                     if (o(base.GetProperty("/response/receipt/RecurUpdateSuccess"), "true") == 0)
-                        response.SetIsComplete(true);
+                        response.SetApproved(true);
                     else if (o(base.GetProperty("/response/receipt/RecurUpdateSuccess"), "false") == 0)
-                        response.SetIsComplete(false);
+                        response.SetApproved(false);
                 }
             }
             catch (GatewayException nex) { } //don't care
@@ -454,7 +454,7 @@ namespace PaymentGateway {
 
             this.ExecuteWithFallback();
 
-            this.PostTransaction(response.GetStreet2());
+            this.PostTransaction(response.GetData());
 
             // For type 1, the parsed names and values are cleared and the body is parsed again
             // into the result fields, using 20 as the parse argument. The clear must come first,
@@ -463,14 +463,14 @@ namespace PaymentGateway {
             {
                 base.ParsedNames.C();
                 ParsedValues.C();
-                this.ParseResponseFields(base.ResultFields, response.GetStreet2(), 20);
+                this.ParseResponseFields(base.ResultFields, response.GetData(), 20);
             }
 
             response.RegisterFields();
 
-            if (!response.GetIsComplete() && o(response.GetPhoneNumber(), "SUCCESS") == 0)
+            if (!response.IsApproved() && o(response.GetText(), "SUCCESS") == 0)
             {
-                response.SetIsComplete(true);
+                response.SetApproved(true);
             }
 
             return r;
@@ -496,7 +496,7 @@ namespace PaymentGateway {
 
             this.ExecuteWithFallback();
 
-            this.PostTransaction(response.GetStreet2());
+            this.PostTransaction(response.GetData());
 
             response.RegisterFields();
 
@@ -616,7 +616,7 @@ namespace PaymentGateway {
 
             this.ExecuteWithRecurring();
 
-            this.PostForm(response.GetStreet2());
+            this.PostForm(response.GetData());
 
             // Only type 3 reads an expiry back from the response. If the path is missing, the
             // error is ignored and the fields stay unchanged.
@@ -813,11 +813,11 @@ namespace PaymentGateway {
             }
             catch (GatewayException e)
             {
-                this.PostForm(response.GetStreet2());
+                this.PostForm(response.GetData());
                 throw e;
             }
 
-            this.PostForm(response.GetStreet2());
+            this.PostForm(response.GetData());
 
             if (this.GeneralTransactionType() == 3)
             {
@@ -929,14 +929,14 @@ namespace PaymentGateway {
 
             this.ExecuteWithRecurring();
 
-            this.PostTransaction(response.GetStreet2());
+            this.PostTransaction(response.GetData());
 
             // The AVSZIP result is appended to whatever the last-name response slot already holds,
             // rather than replacing it.
             buffer.a();
-            buffer.P(response.GetLastName());
+            buffer.P(response.GetAVSResult());
             buffer.h(base.GetProperty("AVSZIP"));
-            response.SetLastName(buffer.K());
+            response.SetAVSResult(buffer.K());
 
             if (this.GeneralTransactionType() == 3)
             {
@@ -1051,7 +1051,7 @@ namespace PaymentGateway {
 
             ExecuteWithRecurring();
 
-            PostTransaction(response.GetStreet2());
+            PostTransaction(response.GetData());
             response.RegisterFields();
 
             return r;

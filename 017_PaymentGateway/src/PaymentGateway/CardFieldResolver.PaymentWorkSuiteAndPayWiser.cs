@@ -130,10 +130,10 @@ namespace PaymentGateway
             }
             catch (GatewayException ex)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 reader = new XmlResponseReader(null, new object());
                 reader.cc(true);
-                reader.h(response.GetStreet2());
+                reader.h(response.GetData());
                 if (reader.cD(""))
                 {
                     reader.cg("");
@@ -143,21 +143,21 @@ namespace PaymentGateway
             }
             if (PaymentWorkSuiteTransactionType() == 1)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 UpdateStatus();
                 if (GeneralTransactionType() == 3)
                 {
-                    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/Envelope/Body/[1]/[1]/Customer/", 20);
+                    ParseXmlResponseFields(base.ResultFields, response.GetData(), "/Envelope/Body/[1]/[1]/Customer/", 20);
                     ApplyShippingAddress("/Envelope/Body/[1]/[1]/Customer/");
                 }
             }
             else
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 UpdateStatus();
                 if (GeneralTransactionType() == 3)
                 {
-                    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/Envelope/Body/[1]/[1]/CreditCard/", 20);
+                    ParseXmlResponseFields(base.ResultFields, response.GetData(), "/Envelope/Body/[1]/[1]/CreditCard/", 20);
                     ApplyShippingAddress("/Envelope/Body/[1]/[1]/CreditCard/");
                 }
             }
@@ -462,7 +462,7 @@ namespace PaymentGateway
             this.WriteFormField(form, "INTEGRATORID", ClientId());
             this.S("PARMLIST", form.K());
             ExecuteWithFallback();
-            ParseResponse(response.GetStreet2());
+            ParseResponse(response.GetData());
             UpdateStatus();
             return result;
         }
@@ -846,7 +846,7 @@ namespace PaymentGateway
             Sx(this.GetMerchantPassword());
             SetGatewayURL(url.K());
             ExecuteWithRecurring();
-            PostJson(response.GetStreet2());
+            PostJson(response.GetData());
             if (PayWiserRequestType() == 1)
             {
                 if (JsonDocument.L("/json/"))
@@ -854,19 +854,19 @@ namespace PaymentGateway
                     try
                     {
                         JsonDocument.aX("/json/");
-                        response.SetFirstName(base.GetPropertySafe("TransactionStatusCode"));
-                        if (R(response.GetFirstName(), "20000") == 0)
+                        response.SetApprovalCode(base.GetPropertySafe("TransactionStatusCode"));
+                        if (R(response.GetApprovalCode(), "20000") == 0)
                         {
-                            response.SetIsComplete(true);
+                            response.SetApproved(true);
                         }
-                        response.SetCompanyName(base.GetPropertySafe("TransactionStatusCode"));
-                        response.SetCityName(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetCode(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetErrorCode(base.GetPropertySafe("TransactionStatusCode"));
                         this.SetRegion(base.GetPropertySafe("BankReferenceID"));
                         SetRootPath(base.GetPropertySafe("PGReferenceID"));
-                        response.SetCityName(base.GetPropertySafe("TransactionStatusCode"));
-                        response.SetFaxNumber(base.GetPropertySafe("PGReferenceID"));
-                        response.SetPhoneNumber(base.GetPropertySafe("TransactionStatusDescription"));
-                        response.SetStateCode(base.GetPropertySafe("TransactionStatusDescription"));
+                        response.SetErrorCode(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetTransactionId(base.GetPropertySafe("PGReferenceID"));
+                        response.SetText(base.GetPropertySafe("TransactionStatusDescription"));
+                        response.SetErrorText(base.GetPropertySafe("TransactionStatusDescription"));
                     }
                     catch (System.Exception)
                     {

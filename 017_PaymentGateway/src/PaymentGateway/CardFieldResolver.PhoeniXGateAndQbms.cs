@@ -239,7 +239,7 @@ namespace PaymentGateway
 			this.S("ExtData", extData.K());
 			this.SetGatewayURL( urlScratch.K() );
 			this.ExecuteWithFallback();
-			cStatus.P( this.response.GetStreet2() );
+			cStatus.P( this.response.GetData() );
 			cStatus.P( ByteTransform.a(9, cStatus.K()) );
 			
 			this.PostForm( cStatus.K() );
@@ -255,13 +255,13 @@ namespace PaymentGateway
 					if ( responseXML.cD("/Response/ExtData/CardSafeToken") )
 						this.SetLabel( base.GetProperty("/Response/ExtData/CardSafeToken") );
 					if ( responseXML.cD("/Response/RespMSG") )
-						this.response.SetPhoneNumber( base.GetProperty("/Response/RespMSG") );
+						this.response.SetText( base.GetProperty("/Response/RespMSG") );
 					if ( responseXML.cD("/Response/Result") )
-						this.response.SetCompanyName( base.GetProperty("/Response/Result") );
-					if ( this.R( this.response.GetCompanyName(), "0" ) == 0 )
-						this.response.SetIsComplete( true );
+						this.response.SetCode( base.GetProperty("/Response/Result") );
+					if ( this.R( this.response.GetCode(), "0" ) == 0 )
+						this.response.SetApproved( true );
 					else
-						this.response.SetStateCode( base.GetProperty("/Response/RespMSG") );
+						this.response.SetErrorText( base.GetProperty("/Response/RespMSG") );
 				}
 				else
 				{
@@ -394,7 +394,7 @@ namespace PaymentGateway
 			// Post request
 			this.SD( request.i() );
 			this.ExecuteWithRecurring();
-			this.PostForm( this.response.GetStreet2() );
+			this.PostForm( this.response.GetData() );
 			
 			return ReturnCode;
 		}
@@ -426,7 +426,7 @@ namespace PaymentGateway
 			this.FillRequestFields(false);
 			this.ExecuteWithFallback();
 			TextBuffer replacement = new TextBuffer();
-			replacement.P( this.response.GetStreet2() );
+			replacement.P( this.response.GetData() );
 			this.Encoder.u( replacement );
 			this.PostTransaction( replacement.K() );
 			
@@ -653,15 +653,15 @@ namespace PaymentGateway
 			// Post request
 			this.SD( request.i() );
 			this.ExecuteWithRecurring();
-			this.PostForm( this.response.GetStreet2() );
+			this.PostForm( this.response.GetData() );
 
-			if ( this.N(this.response.GetLastName()) > 0 )
-				this.response.lastName.h(",");
+			if ( this.N(this.response.GetAVSResult()) > 0 )
+				this.response.avsResult.h(",");
 				
 			// Process the results
 			try 
 			{
-				this.response.lastName.h( base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip") );
+				this.response.avsResult.h( base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip") );
 			} 
 			catch ( GatewayException ) 
 			{
@@ -671,16 +671,16 @@ namespace PaymentGateway
 			{
 				if ( this.QbmsTransactionType() == 0 ) 
 				{
-					this.response.SetFaxNumber(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/WalletEntryID"));
+					this.response.SetTransactionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/WalletEntryID"));
 				} 
 				else if ( this.GeneralTransactionType() == 3 )
 				{
-					this.response.SetEmailAddress(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/ScheduledBillingID"));
-					this.response.SetFaxNumber(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/WalletEntryID"));
+					this.response.SetSubscriptionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/ScheduledBillingID"));
+					this.response.SetTransactionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/WalletEntryID"));
 				} 
 				else 
 				{
-					this.response.SetEmailAddress(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBillingID"));
+					this.response.SetSubscriptionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBillingID"));
 				}
 			} 
 			catch ( GatewayException ) 
@@ -739,9 +739,9 @@ namespace PaymentGateway
 			if ( this.GeneralTransactionType() == 3 ) 
 			{
 				QueryScanner status = new QueryScanner();
-				status.d( this.response.GetStreet2(), "\r\n" );
+				status.d( this.response.GetData(), "\r\n" );
 				this.SplitDelimited(base.ResponseFields, status.q(), ',', true);
-				if ( i <= 0 || i > this.response.phoneNumber.B() )
+				if ( i <= 0 || i > this.response.text.B() )
 					throw new GatewayException(593, "SkipJackStatusIndex is out of range. It must be a value between 1 and the value returned via ResponseText.");
 				this.DelimitedValues.C();
 				for ( int j = 1; j < i; j++ )
@@ -752,7 +752,7 @@ namespace PaymentGateway
 			} 
 			else 
 			{
-				this.SendWithSeparator( this.response.GetStreet2(), ',', true );
+				this.SendWithSeparator( this.response.GetData(), ',', true );
 			}
 			this.UpdateStatus();
 			return returnCode;

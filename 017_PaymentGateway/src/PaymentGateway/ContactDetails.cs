@@ -2,28 +2,28 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Contact and address details. The fields are protected internal so that other types in the
-	/// assembly can read the buffers directly.
+	/// The reply of a recurring billing request. The fields are protected internal so that other
+	/// types in the assembly can read the buffers directly.
 	/// </summary>
 	internal sealed class ContactDetails : ICloneable
 	{
-		protected internal bool isComplete;
+		protected internal bool approved;
 
 		public object Clone()
 		{
 			ContactDetails copy = (ContactDetails)this.MemberwiseClone();
-			copy.firstName = CopyBuffer(this.firstName);
-			copy.lastName = CopyBuffer(this.lastName);
-			copy.companyName = CopyBuffer(this.companyName);
-			copy.street = CopyBuffer(this.street);
-			copy.street2 = CopyBuffer(this.street2);
-			copy.cityName = CopyBuffer(this.cityName);
-			copy.stateCode = CopyBuffer(this.stateCode);
-			copy.postalCode = CopyBuffer(this.postalCode);
-			copy.countryCode = CopyBuffer(this.countryCode);
-			copy.phoneNumber = CopyBuffer(this.phoneNumber);
-			copy.faxNumber = CopyBuffer(this.faxNumber);
-			copy.emailAddress = CopyBuffer(this.emailAddress);
+			copy.approvalCode = CopyBuffer(this.approvalCode);
+			copy.avsResult = CopyBuffer(this.avsResult);
+			copy.code = CopyBuffer(this.code);
+			copy.cvvResult = CopyBuffer(this.cvvResult);
+			copy.data = CopyBuffer(this.data);
+			copy.errorCode = CopyBuffer(this.errorCode);
+			copy.errorText = CopyBuffer(this.errorText);
+			copy.invoiceNumber = CopyBuffer(this.invoiceNumber);
+			copy.processorCode = CopyBuffer(this.processorCode);
+			copy.text = CopyBuffer(this.text);
+			copy.transactionId = CopyBuffer(this.transactionId);
+			copy.subscriptionId = CopyBuffer(this.subscriptionId);
 			return copy;
 		}
 
@@ -34,29 +34,29 @@ namespace PaymentGateway
 			return copy;
 		}
 
-		protected internal TextBuffer firstName = new TextBuffer();
+		protected internal TextBuffer approvalCode = new TextBuffer();
 
-		protected internal TextBuffer lastName = new TextBuffer();
+		protected internal TextBuffer avsResult = new TextBuffer();
 
-		protected internal TextBuffer companyName = new TextBuffer();
+		protected internal TextBuffer code = new TextBuffer();
 
-		protected internal TextBuffer street = new TextBuffer();
+		protected internal TextBuffer cvvResult = new TextBuffer();
 
-		protected internal TextBuffer street2 = new TextBuffer();
+		protected internal TextBuffer data = new TextBuffer();
 
-		protected internal TextBuffer cityName = new TextBuffer();
+		protected internal TextBuffer errorCode = new TextBuffer();
 
-		protected internal TextBuffer stateCode = new TextBuffer();
+		protected internal TextBuffer errorText = new TextBuffer();
 
-		protected internal TextBuffer postalCode = new TextBuffer();
+		protected internal TextBuffer invoiceNumber = new TextBuffer();
 
-		protected internal TextBuffer countryCode = new TextBuffer();
+		protected internal TextBuffer processorCode = new TextBuffer();
 
-		protected internal TextBuffer phoneNumber = new TextBuffer();
+		protected internal TextBuffer text = new TextBuffer();
 
-		protected internal TextBuffer faxNumber = new TextBuffer();
+		protected internal TextBuffer transactionId = new TextBuffer();
 
-		protected internal TextBuffer emailAddress = new TextBuffer();
+		protected internal TextBuffer subscriptionId = new TextBuffer();
 
 		public ContactDetails()
 		{
@@ -67,9 +67,9 @@ namespace PaymentGateway
 		/// The flag is only stored here. Nothing in this class sets or reads it apart from its
 		/// getter and Reset.
 		/// </summary>
-		public int SetIsComplete(bool value)
+		public int SetApproved(bool value)
 		{
-			isComplete = value;
+			approved = value;
 			return 0;
 		}
 
@@ -77,141 +77,141 @@ namespace PaymentGateway
 		/// Every setter here returns 0 whatever the buffer call returns, unlike the records that
 		/// pass that result back to the caller.
 		/// </summary>
-		public int SetFirstName(string value)
+		public int SetApprovalCode(string value)
 		{
-			this.firstName.P(value);
+			this.approvalCode.P(value);
 			return 0;
 		}
 
-		public int SetLastName(string value)
+		public int SetAVSResult(string value)
 		{
-			this.lastName.P(value);
+			this.avsResult.P(value);
 			return 0;
 		}
 
-		public int SetCompanyName(string value)
+		public int SetCode(string value)
 		{
-			this.companyName.P(value);
+			this.code.P(value);
 			return 0;
 		}
 
-		public int SetStreet(string value)
+		public int SetCVVResult(string value)
 		{
-			this.street.P(value);
+			this.cvvResult.P(value);
 			return 0;
 		}
 
-		public int SetStreet2(string value)
+		public int SetData(string value)
 		{
-			this.street2.P(value);
+			this.data.P(value);
 			return 0;
 		}
 
-		public int SetCityName(string value)
+		public int SetErrorCode(string value)
 		{
-			this.cityName.P(value);
+			this.errorCode.P(value);
 			return 0;
 		}
 
-		public int SetStateCode(string value)
+		public int SetErrorText(string value)
 		{
-			this.stateCode.P(value);
+			this.errorText.P(value);
 			return 0;
 		}
 
-		public int SetPostalCode(string value)
+		public int SetInvoiceNumber(string value)
 		{
-			this.postalCode.P(value);
+			this.invoiceNumber.P(value);
 			return 0;
 		}
 
-		public int SetCountryCode(string value)
+		public int SetProcessorCode(string value)
 		{
-			this.countryCode.P(value);
+			this.processorCode.P(value);
 			return 0;
 		}
 
-		public int SetPhoneNumber(string value)
+		public int SetText(string value)
 		{
-			this.phoneNumber.P(value);
+			this.text.P(value);
 			return 0;
 		}
 
-		public int SetFaxNumber(string value)
+		public int SetTransactionId(string value)
 		{
-			this.faxNumber.P(value);
+			this.transactionId.P(value);
 			return 0;
 		}
 
-		public int SetEmailAddress(string value)
+		public int SetSubscriptionId(string value)
 		{
-			this.emailAddress.P(value);
+			this.subscriptionId.P(value);
 			return 0;
 		}
 
-		public bool GetIsComplete()
+		public bool IsApproved()
 		{
-			return isComplete;
+			return approved;
 		}
 
-		public string GetFirstName()
+		public string GetApprovalCode()
 		{
-			return this.firstName.K();
+			return this.approvalCode.K();
 		}
 
-		public string GetLastName()
+		public string GetAVSResult()
 		{
-			return this.lastName.K();
+			return this.avsResult.K();
 		}
 
-		public string GetCompanyName()
+		public string GetCode()
 		{
-			return this.companyName.K();
+			return this.code.K();
 		}
 
-		public string GetStreet()
+		public string GetCVVResult()
 		{
-			return this.street.K();
+			return this.cvvResult.K();
 		}
 
-		public string GetStreet2()
+		public string GetData()
 		{
-			return this.street2.K();
+			return this.data.K();
 		}
 
-		public string GetCityName()
+		public string GetErrorCode()
 		{
-			return this.cityName.K();
+			return this.errorCode.K();
 		}
 
-		public string GetStateCode()
+		public string GetErrorText()
 		{
-			return this.stateCode.K();
+			return this.errorText.K();
 		}
 
-		public string GetPostalCode()
+		public string GetInvoiceNumber()
 		{
-			return this.postalCode.K();
+			return this.invoiceNumber.K();
 		}
 
-		public string GetCountryCode()
+		public string GetProcessorCode()
 		{
-			return this.countryCode.K();
+			return this.processorCode.K();
 		}
 
-		public string GetPhoneNumber()
+		public string GetText()
 		{
-			return this.phoneNumber.K();
+			return this.text.K();
 		}
 
-		public string GetFaxNumber()
+		public string GetTransactionId()
 		{
-			return this.faxNumber.K();
+			return this.transactionId.K();
 		}
 
-		public string GetEmailAddress()
+		public string GetSubscriptionId()
 		{
-			return this.emailAddress.K();
+			return this.subscriptionId.K();
 		}
 
 		/// <summary>
@@ -219,19 +219,19 @@ namespace PaymentGateway
 		/// </summary>
 		protected internal int Reset()
 		{
-			isComplete = false;
-			this.firstName.a();
-			this.lastName.a();
-			this.companyName.a();
-			this.street.a();
-			this.street2.a();
-			this.cityName.a();
-			this.stateCode.a();
-			this.postalCode.a();
-			this.countryCode.a();
-			this.phoneNumber.a();
-			this.faxNumber.a();
-			this.emailAddress.a();
+			approved = false;
+			this.approvalCode.a();
+			this.avsResult.a();
+			this.code.a();
+			this.cvvResult.a();
+			this.data.a();
+			this.errorCode.a();
+			this.errorText.a();
+			this.invoiceNumber.a();
+			this.processorCode.a();
+			this.text.a();
+			this.transactionId.a();
+			this.subscriptionId.a();
 			return 0;
 		}
 
@@ -243,17 +243,17 @@ namespace PaymentGateway
 		{
 			int result = 0;
 			ValueEncoder encoder = new ValueEncoder();
-			encoder.u(this.firstName);
-			encoder.u(this.lastName);
-			encoder.u(this.companyName);
-			encoder.u(this.street);
-			encoder.u(this.cityName);
-			encoder.u(this.stateCode);
-			encoder.u(this.postalCode);
-			encoder.u(this.countryCode);
-			encoder.u(this.phoneNumber);
-			encoder.u(this.faxNumber);
-			encoder.u(this.emailAddress);
+			encoder.u(this.approvalCode);
+			encoder.u(this.avsResult);
+			encoder.u(this.code);
+			encoder.u(this.cvvResult);
+			encoder.u(this.errorCode);
+			encoder.u(this.errorText);
+			encoder.u(this.invoiceNumber);
+			encoder.u(this.processorCode);
+			encoder.u(this.text);
+			encoder.u(this.transactionId);
+			encoder.u(this.subscriptionId);
 			return result;
 		}
 	}

@@ -293,19 +293,19 @@ namespace PaymentGateway {
 			}
 			catch (GatewayException) { }
 
-			response.SetCompanyName(SA(Dn()));
+			response.SetCode(SA(Dn()));
 
 			customerCardJson.L();
 			cardIndex = -1;
-			if (((StringHelper) this).N(response.GetStreet2()) > 0)
+			if (((StringHelper) this).N(response.GetData()) > 0)
 			{
-				PostJson(response.GetStreet2());
+				PostJson(response.GetData());
 
-				if (response.isComplete)
+				if (response.approved)
 				{
 					customerCardJson.C(true);
 					customerCardJson.o(true);
-					customerCardJson.aI(response.GetStreet2());
+					customerCardJson.aI(response.GetData());
 					cardIndex = CustomerCardId() > 0 ? 0 : -1;
 					ReadCustomerFields();
 				}
@@ -397,21 +397,21 @@ namespace PaymentGateway {
 
 			if (GeneralTransactionType() == 3)
 			{
-				ParseXmlResponse(base.ResponseFields, response.GetStreet2(), "/RecurringProfile/");
-				ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/RecurringProfile/", 20);
+				ParseXmlResponse(base.ResponseFields, response.GetData(), "/RecurringProfile/");
+				ParseXmlResponseFields(base.ResultFields, response.GetData(), "/RecurringProfile/", 20);
 			}
 			else
 			{
 				x = new XmlResponseReader(null, new object());
 				nodeValue = new TextBuffer();
 
-				if (response.street2.Vt("html"))
+				if (response.data.Vt("html"))
 				{
 					//Use a XmlDom object to parse the returned XML.
 					try
 					{
 						x.cc(true);
-						x.h(response.GetStreet2());
+						x.h(response.GetData());
 						x.cg("/html/body");
 						nodeValue.P(x.Wm());
 					}
@@ -422,15 +422,15 @@ namespace PaymentGateway {
 				}
 				else
 				{
-					nodeValue.P(response.GetStreet2());
+					nodeValue.P(response.GetData());
 				}
 				PostTransaction(nodeValue.K());
 				UpdateStatus();
 			}
 
-			if (((StringHelper) this).N(response.GetEmailAddress()) > 1)
+			if (((StringHelper) this).N(response.GetSubscriptionId()) > 1)
 			{
-				response.SetIsComplete(true);
+				response.SetApproved(true);
 			}
 
 			return returnValue;
@@ -525,7 +525,7 @@ namespace PaymentGateway {
 			}
 
 			ExecuteWithFallback();
-			PostTransaction(response.GetStreet2());
+			PostTransaction(response.GetData());
 			response.RegisterFields();
 
 			responseHash = new TextBuffer();
@@ -543,7 +543,7 @@ namespace PaymentGateway {
 				hasher.h(":");
 				hasher.h(base.GetProperty("UMresult"));
 				hasher.h(":");
-				hasher.h(response.GetFaxNumber());
+				hasher.h(response.GetTransactionId());
 				hasher.h(":");
 				hasher.h(scanner.q());
 

@@ -39,23 +39,23 @@ namespace nsoftware.InPay {
     public int TrialPayments { get { return obj.GetTrialPayments(); } set { obj.SetTrialPayments(value); } }
   }
 
-  /// <summary>The gateway's reply (the engine's response slots, in the order of the response fields).</summary>
+  /// <summary>The gateway's reply (the engine's ContactDetails).</summary>
   public class EPRecurringResponse {
     private readonly ContactDetails obj;
     internal EPRecurringResponse(ContactDetails obj) { this.obj = obj; }
-    public bool Approved { get { return obj.GetIsComplete(); } }
-    public string Code { get { return obj.GetCompanyName(); } }
-    public string Text { get { return obj.GetPhoneNumber(); } }
-    public string ApprovalCode { get { return obj.GetFirstName(); } }
-    public string TransactionId { get { return obj.GetFaxNumber(); } }
-    public string CVVResult { get { return obj.GetStreet(); } }
-    public string AVSResult { get { return obj.GetLastName(); } }
-    public string InvoiceNumber { get { return obj.GetPostalCode(); } }
-    public string ProcessorCode { get { return obj.GetCountryCode(); } }
-    public string ErrorCode { get { return obj.GetCityName(); } }
-    public string ErrorText { get { return obj.GetStateCode(); } }
-    public string SubscriptionId { get { return obj.GetEmailAddress(); } }
-    public string Data { get { return obj.GetStreet2(); } }
+    public bool Approved { get { return obj.IsApproved(); } }
+    public string Code { get { return obj.GetCode(); } }
+    public string Text { get { return obj.GetText(); } }
+    public string ApprovalCode { get { return obj.GetApprovalCode(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string CVVResult { get { return obj.GetCVVResult(); } }
+    public string AVSResult { get { return obj.GetAVSResult(); } }
+    public string InvoiceNumber { get { return obj.GetInvoiceNumber(); } }
+    public string ProcessorCode { get { return obj.GetProcessorCode(); } }
+    public string ErrorCode { get { return obj.GetErrorCode(); } }
+    public string ErrorText { get { return obj.GetErrorText(); } }
+    public string SubscriptionId { get { return obj.GetSubscriptionId(); } }
+    public string Data { get { return obj.GetData(); } }
   }
 
   /// <summary>Where the goods are shipped (the engine's shipping record).</summary>
