@@ -504,23 +504,23 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 12:
         return response.GetSubscriptionId();
       case 20:
-        return recurringInfo.GetTotalText();
+        return recurringInfo.GetStatus();
       case 21:
-        return recurringInfo.GetTaxText();
+        return recurringInfo.GetSubscriptionId();
       case 22:
-        return recurringInfo.GetSurchargeText();
+        return recurringInfo.GetRecurringAmount();
       case 23:
-        return recurringInfo.GetHeightText();
+        return recurringInfo.GetFrequencyUnit();
       case 24:
-        return recurringInfo.GetWeightText();
+        return recurringInfo.GetFrequency();
       case 25:
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(recurringInfo.GetWeight());
+        ScratchBuffer.AppendInt(recurringInfo.GetTotalPayments());
         return ScratchBuffer.GetText();
       case 26:
-        return recurringInfo.GetDiscountText();
+        return recurringInfo.GetStartDate();
       case 27:
-        return recurringInfo.GetWidthText();
+        return recurringInfo.GetEndDate();
       default:
         throw new GatewayException(508, "Error Indexing ResponseVals.");
     }
@@ -575,17 +575,17 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         response.SetSubscriptionId(buffer.GetText());
         break;
       case 20:
-        recurringInfo.SetTotalText(buffer.GetText());
+        recurringInfo.SetStatus(buffer.GetText());
         break;
       case 21:
-        recurringInfo.SetTaxText(buffer.GetText());
+        recurringInfo.SetSubscriptionId(buffer.GetText());
         break;
       case 22:
-        recurringInfo.SetSurchargeText(buffer.GetText());
+        recurringInfo.SetRecurringAmount(buffer.GetText());
         break;
       case 23:
         if (IntervalUnits.Size() == 0) {
-          recurringInfo.SetHeightText(buffer.GetText());
+          recurringInfo.SetFrequencyUnit(buffer.GetText());
           break;
         }
         matchIndex = -1;
@@ -594,11 +594,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         for (int i = 0; i < IntervalUnitNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(IntervalUnits.GetAt(i), buffer.GetText()) == 0) matchIndex = i;
         }
-        recurringInfo.SetHeightText(matchIndex >= 0 ? IntervalUnitNames[matchIndex] : buffer.GetText());
+        recurringInfo.SetFrequencyUnit(matchIndex >= 0 ? IntervalUnitNames[matchIndex] : buffer.GetText());
         break;
       case 24:
         if (RecurringIntervals.Size() == 0) {
-          recurringInfo.SetWeightText(buffer.GetText());
+          recurringInfo.SetFrequency(buffer.GetText());
           break;
         }
         matchIndex = -1;
@@ -607,33 +607,33 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         for (int i = 0; i < FrequencyNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(RecurringIntervals.GetAt(i), buffer.GetText()) == 0) matchIndex = i;
         }
-        recurringInfo.SetWeightText(matchIndex >= 0 ? FrequencyNames[matchIndex] : buffer.GetText());
+        recurringInfo.SetFrequency(matchIndex >= 0 ? FrequencyNames[matchIndex] : buffer.GetText());
         break;
       case 25:
-        recurringInfo.SetWeightFromText(buffer.GetText());
+        recurringInfo.SetTotalPaymentsFromText(buffer.GetText());
         break;
       case 26:
         // Response dates are changed from the gateway's DateFormat into the format returned by
         // Phone().
-        recurringInfo.SetDiscountText(ParseResponseDate(buffer.GetText()));
+        recurringInfo.SetStartDate(ParseResponseDate(buffer.GetText()));
         break;
       case 27:
-        recurringInfo.SetWidthText(ParseResponseDate(buffer.GetText()));
+        recurringInfo.SetEndDate(ParseResponseDate(buffer.GetText()));
         break;
       case 28:
-        recurringInfo.SetLengthText(buffer.GetText());
+        recurringInfo.SetCardNumber(buffer.GetText());
         break;
       case 29:
-        recurringInfo.SetLengthFromText(buffer.GetText());
+        recurringInfo.SetCardExpMonthFromText(buffer.GetText());
         break;
       case 30:
-        recurringInfo.SetWidthFromText(buffer.GetText());
+        recurringInfo.SetCardExpYearFromText(buffer.GetText());
         break;
       case 31:
-        recurringInfo.SetFinalText(buffer.GetText());
+        recurringInfo.SetName(buffer.GetText());
         break;
       case 32:
-        recurringInfo.SetHeightFromText(buffer.GetText());
+        recurringInfo.SetPaymentsRemainingFromText(buffer.GetText());
         break;
       case 33:
         recurringInfo.SetVolumeText(ParseResponseDate(buffer.GetText()));

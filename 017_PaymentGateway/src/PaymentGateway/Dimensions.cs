@@ -2,103 +2,103 @@ using System;
 namespace PaymentGateway
 {
 	/// <summary>
-	/// Package measures kept both as integers and as free text, with extra text fields for amounts.
+	/// Subscription details as the gateway reports them, kept both as integers and as free text.
 	/// </summary>
 	internal sealed class Dimensions : ICloneable
 	{
-		private int length;
+		private int cardExpMonth;
 
-		private int width;
+		private int cardExpYear;
 
-		private int height;
+		private int paymentsRemaining;
 
-		private int weight;
+		private int totalPayments;
 
 		public object Clone()
 		{
 			return this.MemberwiseClone();
 		}
 
-		protected internal TextBuffer totalText = new TextBuffer();
+		protected internal TextBuffer status = new TextBuffer();
 
-		protected internal TextBuffer taxText = new TextBuffer();
+		protected internal TextBuffer subscriptionId = new TextBuffer();
 
-		protected internal TextBuffer finalText = new TextBuffer();
+		protected internal TextBuffer name = new TextBuffer();
 
-		private TextBuffer lengthText = new TextBuffer();
+		private TextBuffer cardNumber = new TextBuffer();
 
-		private TextBuffer widthText = new TextBuffer();
+		private TextBuffer endDate = new TextBuffer();
 
-		private TextBuffer heightText = new TextBuffer();
+		private TextBuffer frequencyUnit = new TextBuffer();
 
-		private TextBuffer weightText = new TextBuffer();
+		private TextBuffer frequency = new TextBuffer();
 
 		private TextBuffer volumeText = new TextBuffer();
 
 		private TextBuffer rateText = new TextBuffer();
 
-		private TextBuffer surchargeText = new TextBuffer();
+		private TextBuffer recurringAmount = new TextBuffer();
 
-		private TextBuffer discountText = new TextBuffer();
+		private TextBuffer startDate = new TextBuffer();
 
 		public Dimensions()
 		{
 			this.Reset();
 		}
 
-		public int SetLength(int value)
+		public int SetCardExpMonth(int value)
 		{
-			length = value;
+			cardExpMonth = value;
 			return 0;
 		}
 
 		/// <summary>
-		/// Parses the text through a temporary buffer. The stored text field for length is left
+		/// Parses the text through a temporary buffer. The stored card number text is left
 		/// unchanged.
 		/// </summary>
-		public int SetLengthFromText(string value)
+		public int SetCardExpMonthFromText(string value)
 		{
 			TextBuffer buffer = new TextBuffer();
 			buffer.P(value);
-			length = buffer.B();
+			cardExpMonth = buffer.B();
 			return 0;
 		}
 
-		public int SetWidth(int value)
+		public int SetCardExpYear(int value)
 		{
-			width = value;
+			cardExpYear = value;
 			return 0;
 		}
 
 		/// <summary>
-		/// Same parse-through-buffer step as for length, and the width text is untouched.
+		/// Same parse-through-buffer step as for the expiry month, and the end date text is untouched.
 		/// </summary>
-		public int SetWidthFromText(string value)
+		public int SetCardExpYearFromText(string value)
 		{
 			TextBuffer buffer = new TextBuffer();
 			buffer.P(value);
-			width = buffer.B();
+			cardExpYear = buffer.B();
 			return 0;
 		}
 
-		public int SetLengthText(string value)
+		public int SetCardNumber(string value)
 		{
-			return this.lengthText.P(value);
+			return this.cardNumber.P(value);
 		}
 
-		public int SetWidthText(string value)
+		public int SetEndDate(string value)
 		{
-			return this.widthText.P(value);
+			return this.endDate.P(value);
 		}
 
-		public int SetHeightText(string value)
+		public int SetFrequencyUnit(string value)
 		{
-			return this.heightText.P(value);
+			return this.frequencyUnit.P(value);
 		}
 
-		public int SetWeightText(string value)
+		public int SetFrequency(string value)
 		{
-			return this.weightText.P(value);
+			return this.frequency.P(value);
 		}
 
 		public int SetVolumeText(string value)
@@ -111,93 +111,93 @@ namespace PaymentGateway
 			return this.rateText.P(value);
 		}
 
-		public int SetSurchargeText(string value)
+		public int SetRecurringAmount(string value)
 		{
-			return this.surchargeText.P(value);
+			return this.recurringAmount.P(value);
 		}
 
-		public int SetHeight(int value)
+		public int SetPaymentsRemaining(int value)
 		{
-			height = value;
+			paymentsRemaining = value;
 			return 0;
 		}
 
 		/// <summary>
-		/// Parses the text into the integer height. The height text field is left unchanged.
+		/// Parses the text into the integer count of payments remaining. The frequency unit text is left unchanged.
 		/// </summary>
-		public int SetHeightFromText(string value)
+		public int SetPaymentsRemainingFromText(string value)
 		{
 			TextBuffer buffer = new TextBuffer();
 			buffer.P(value);
-			height = buffer.B();
+			paymentsRemaining = buffer.B();
 			return 0;
 		}
 
-		public int SetDiscountText(string value)
+		public int SetStartDate(string value)
 		{
-			return this.discountText.P(value);
+			return this.startDate.P(value);
 		}
 
-		public int SetTotalText(string value)
+		public int SetStatus(string value)
 		{
-			return this.totalText.P(value);
+			return this.status.P(value);
 		}
 
-		public int SetTaxText(string value)
+		public int SetSubscriptionId(string value)
 		{
-			return this.taxText.P(value);
+			return this.subscriptionId.P(value);
 		}
 
-		public int SetFinalText(string value)
+		public int SetName(string value)
 		{
-			return this.finalText.P(value);
+			return this.name.P(value);
 		}
 
-		public int SetWeight(int value)
+		public int SetTotalPayments(int value)
 		{
-			weight = value;
+			totalPayments = value;
 			return 0;
 		}
 
 		/// <summary>
-		/// Parses the text into the integer weight. The weight text field is left unchanged.
+		/// Parses the text into the integer total of payments. The frequency text is left unchanged.
 		/// </summary>
-		public int SetWeightFromText(string value)
+		public int SetTotalPaymentsFromText(string value)
 		{
 			TextBuffer buffer = new TextBuffer();
 			buffer.P(value);
-			weight = buffer.B();
+			totalPayments = buffer.B();
 			return 0;
 		}
 
-		public int GetLength()
+		public int GetCardExpMonth()
 		{
-			return length;
+			return cardExpMonth;
 		}
 
-		public int GetWidth()
+		public int GetCardExpYear()
 		{
-			return width;
+			return cardExpYear;
 		}
 
-		public string GetLengthText()
+		public string GetCardNumber()
 		{
-			return this.lengthText.K();
+			return this.cardNumber.K();
 		}
 
-		public string GetWidthText()
+		public string GetEndDate()
 		{
-			return this.widthText.K();
+			return this.endDate.K();
 		}
 
-		public string GetHeightText()
+		public string GetFrequencyUnit()
 		{
-			return this.heightText.K();
+			return this.frequencyUnit.K();
 		}
 
-		public string GetWeightText()
+		public string GetFrequency()
 		{
-			return this.weightText.K();
+			return this.frequency.K();
 		}
 
 		public string GetVolumeText()
@@ -210,64 +210,64 @@ namespace PaymentGateway
 			return this.rateText.K();
 		}
 
-		public string GetSurchargeText()
+		public string GetRecurringAmount()
 		{
-			return this.surchargeText.K();
+			return this.recurringAmount.K();
 		}
 
-		public int GetHeight()
+		public int GetPaymentsRemaining()
 		{
-			return height;
+			return paymentsRemaining;
 		}
 
-		public string GetDiscountText()
+		public string GetStartDate()
 		{
-			return this.discountText.K();
+			return this.startDate.K();
 		}
 
-		public string GetTotalText()
+		public string GetStatus()
 		{
-			return this.totalText.K();
+			return this.status.K();
 		}
 
-		public string GetTaxText()
+		public string GetSubscriptionId()
 		{
-			return this.taxText.K();
+			return this.subscriptionId.K();
 		}
 
-		public string GetFinalText()
+		public string GetName()
 		{
-			return this.finalText.K();
+			return this.name.K();
 		}
 
-		public int GetWeight()
+		public int GetTotalPayments()
 		{
-			return weight;
+			return totalPayments;
 		}
 
 		/// <summary>
-		/// Clears all text and sets length, width and weight to 0.
+		/// Clears all text and sets the expiry month, expiry year and total payments to 0.
 		/// </summary>
 		protected internal int Reset()
 		{
 			int result = 0;
-			this.SetLength(0);
-			this.SetWidth(0);
-			this.lengthText.a();
-			this.widthText.a();
-			this.heightText.a();
-			this.weightText.a();
+			this.SetCardExpMonth(0);
+			this.SetCardExpYear(0);
+			this.cardNumber.a();
+			this.endDate.a();
+			this.frequencyUnit.a();
+			this.frequency.a();
 			this.volumeText.a();
 			this.rateText.a();
-			this.surchargeText.a();
-			// Height is set to -1 rather than 0, so after a reset GetHeight returns -1 until a
-			// value is given.
-			this.SetHeight(-1);
-			this.discountText.a();
-			this.totalText.a();
-			this.taxText.a();
-			this.finalText.a();
-			this.SetWeight(0);
+			this.recurringAmount.a();
+			// PaymentsRemaining is set to -1 rather than 0, so after a reset GetPaymentsRemaining
+			// returns -1 until a value is given.
+			this.SetPaymentsRemaining(-1);
+			this.startDate.a();
+			this.status.a();
+			this.subscriptionId.a();
+			this.name.a();
+			this.SetTotalPayments(0);
 			return result;
 		}
 	}

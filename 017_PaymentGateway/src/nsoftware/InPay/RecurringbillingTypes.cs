@@ -76,23 +76,23 @@ namespace nsoftware.InPay {
     public string Phone { get { return obj.GetPhone(); } set { obj.SetPhone(value); } }
   }
 
-  /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's result slots).</summary>
+  /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's Dimensions).</summary>
   public class EPSubscriptionDetails {
     private readonly Dimensions obj;
     internal EPSubscriptionDetails(Dimensions obj) { this.obj = obj; }
-    public string Status { get { return obj.GetTotalText(); } }
-    public string SubscriptionId { get { return obj.GetTaxText(); } }
-    public string RecurringAmount { get { return obj.GetSurchargeText(); } }
-    public string FrequencyUnit { get { return obj.GetHeightText(); } }
-    public string Frequency { get { return obj.GetWeightText(); } }
-    public int TotalPayments { get { return obj.GetWeight(); } }
-    public string StartDate { get { return obj.GetDiscountText(); } }
-    public string EndDate { get { return obj.GetWidthText(); } }
-    public string CardNumber { get { return obj.GetLengthText(); } }
-    public int CardExpMonth { get { return obj.GetLength(); } }
-    public int CardExpYear { get { return obj.GetWidth(); } }
-    public string Name { get { return obj.GetFinalText(); } }
-    public int PaymentsRemaining { get { return obj.GetHeight(); } }
+    public string Status { get { return obj.GetStatus(); } }
+    public string SubscriptionId { get { return obj.GetSubscriptionId(); } }
+    public string RecurringAmount { get { return obj.GetRecurringAmount(); } }
+    public string FrequencyUnit { get { return obj.GetFrequencyUnit(); } }
+    public string Frequency { get { return obj.GetFrequency(); } }
+    public int TotalPayments { get { return obj.GetTotalPayments(); } }
+    public string StartDate { get { return obj.GetStartDate(); } }
+    public string EndDate { get { return obj.GetEndDate(); } }
+    public string CardNumber { get { return obj.GetCardNumber(); } }
+    public int CardExpMonth { get { return obj.GetCardExpMonth(); } }
+    public int CardExpYear { get { return obj.GetCardExpYear(); } }
+    public string Name { get { return obj.GetName(); } }
+    public int PaymentsRemaining { get { return obj.GetPaymentsRemaining(); } }
   }
 
   /// <summary>Licence of Recurringbilling: a saved runtime key, else the development key (which the helper refuses).</summary>
