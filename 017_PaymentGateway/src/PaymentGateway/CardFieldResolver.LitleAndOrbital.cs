@@ -437,7 +437,7 @@ namespace PaymentGateway {
 
         /// <summary>
         /// Fills the request fields, posts the transaction and registers the response. A request is
-        /// treated as complete when the phone-number response slot holds "SUCCESS", even if the
+        /// treated as complete when the response text holds "SUCCESS", even if the
         /// parser did not mark it complete.
         /// </summary>
         protected internal int FinishRequest()
@@ -931,7 +931,7 @@ namespace PaymentGateway {
 
             this.PostTransaction(response.GetData());
 
-            // The AVSZIP result is appended to whatever the last-name response slot already holds,
+            // The AVSZIP result is appended to whatever the AVS result already holds,
             // rather than replacing it.
             buffer.a();
             buffer.P(response.GetAVSResult());

@@ -132,8 +132,7 @@ namespace PaymentGateway {
                     this.S("ISSUENUMBER", issueNumber.K());
                 }
 
-                // Payer fields are read from IpContext slots whose getter names differ from the
-                // request keys. For example EMAIL comes from Status and CITY from Author.
+                // Payer fields are read from IpContext.
                 string email = payerDetails.GetEmail();
                 if (((StringHelper) this).N(email) > 0) {
                     this.S("EMAIL", email);
