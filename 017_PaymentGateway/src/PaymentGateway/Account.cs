@@ -30,7 +30,7 @@ namespace PaymentGateway
 
 		private TextBuffer accountNumber = new TextBuffer();
 
-		private TextBuffer reference = new TextBuffer();
+		private TextBuffer bankName = new TextBuffer();
 
 		private TextBuffer routingNumber = new TextBuffer();
 
@@ -38,14 +38,14 @@ namespace PaymentGateway
 		/// Every field goes through its setter, so out-of-range class or type codes throw here just
 		/// as they do after construction.
 		/// </summary>
-		public Account(string routingNumber, string accountNumber, int accountClass, int accountType, string reference, string holderName)
+		public Account(string routingNumber, string accountNumber, int accountClass, int accountType, string bankName, string holderName)
 			: base(new object())
 		{
 			this.SetRoutingNumber(routingNumber);
 			this.SetAccountNumber(accountNumber);
 			this.SetAccountClass(accountClass);
 			this.SetAccountType(accountType);
-			this.SetReference(reference);
+			this.SetBankName(bankName);
 			this.SetHolderName(holderName);
 		}
 
@@ -88,9 +88,9 @@ namespace PaymentGateway
 			return 0;
 		}
 
-		public int SetReference(string value)
+		public int SetBankName(string value)
 		{
-			return this.reference.P(value);
+			return this.bankName.P(value);
 		}
 
 		public int SetRoutingNumber(string value)
@@ -118,9 +118,9 @@ namespace PaymentGateway
 			return accountType;
 		}
 
-		public string GetReference()
+		public string GetBankName()
 		{
-			return this.reference.K();
+			return this.bankName.K();
 		}
 
 		public string GetRoutingNumber()
@@ -139,7 +139,7 @@ namespace PaymentGateway
 			this.SetAccountNumber("");
 			this.SetAccountClass(0);
 			this.SetAccountType(0);
-			this.SetReference("");
+			this.SetBankName("");
 			this.SetRoutingNumber("");
 			return result;
 		}

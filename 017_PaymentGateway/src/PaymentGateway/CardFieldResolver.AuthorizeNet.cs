@@ -1013,7 +1013,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/bankName");
-    bankAccount.SetReference(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetBankName(base.GetPropertySafe(path.GetText()));
 
     return result;
 

@@ -313,7 +313,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         if (CompareNoCase(BankAccountTypes.GetAt(bankAccount.GetAccountType()), "NULL") == 0) return "";
         return BankAccountTypes.GetAt(bankAccount.GetAccountType());
       case 17:
-        return HasPaymentData() ? bankAccount.GetReference() : "";
+        return HasPaymentData() ? bankAccount.GetBankName() : "";
       case 18:
         if (!HasPaymentData()) return "";
         if (LengthOf(bankAccount.GetHolderName()) > 0) return bankAccount.GetHolderName();

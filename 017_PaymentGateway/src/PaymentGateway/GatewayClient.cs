@@ -756,7 +756,7 @@ namespace PaymentGateway {
 
                     return base.AccountTypes.G( account.GetAccountType() );
                 case 6:
-                    return account.GetReference();
+                    return account.GetBankName();
                 case 7:
                     if ( N( account.GetHolderName() ) > 0 ) return account.GetHolderName();
 

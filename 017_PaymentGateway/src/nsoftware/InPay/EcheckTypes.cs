@@ -17,7 +17,7 @@ namespace nsoftware.InPay {
     public string RoutingNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
     public string AccountNumber { get { return obj.GetAccountNumber(); } set { obj.SetAccountNumber(value); } }
     public string AccountHolderName { get { return obj.GetHolderName(); } set { obj.SetHolderName(value); } }
-    public string Name { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public string Name { get { return obj.GetBankName(); } set { obj.SetBankName(value); } }
     /// <summary>0 personal, 1 business.</summary>
     public int AccountClass { get { return obj.GetAccountClass(); } set { obj.SetAccountClass(value); } }
     /// <summary>0 checking, 1 savings.</summary>
