@@ -16,7 +16,7 @@ namespace PaymentGateway.Tests {
       b.SetRecordType(2);
       b.SetFileHeader(new StringSlots("ORIGIN BANK", "111000025", "JANE DOE", "5551234567"));
       b.SetDestinationRouting("021000021"); b.SetDestinationName("DEST BANK");
-      b.SetCreationDate("20240115"); b.SetOriginatorId("CL000001"); b.SetTypeIndicator("G");
+      b.SetBusinessDate("20240115"); b.SetCashLetterId("CL000001"); b.SetDocumentationType("G");
       b.m("FileCreationDate=20240115"); b.m("FileCreationTime=0930");
       b.m("CashLetterCreationDate=20240116"); b.m("CashLetterCreationTime=0931");
       return b;
@@ -24,8 +24,8 @@ namespace PaymentGateway.Tests {
 
     internal static CheckDetailCore Check(string amount, string sequence, int imageSize) {
       var c = new CheckDetailCore();
-      c.W(amount); c.EY("06100014"); c.EW("123456789/"); c.ER(sequence); c.EA("ACME");
-      c.EJ(Enumerable.Repeat((byte)0xAB, imageSize).ToArray()); c.EH(new byte[imageSize + 2]);
+      c.SetAmount(amount); c.SetMICRRoutingNumber("06100014"); c.SetMICROnUs("123456789/"); c.SetSequenceNumber(sequence); c.SetPayeeName("ACME");
+      c.SetFrontImageData(Enumerable.Repeat((byte)0xAB, imageSize).ToArray()); c.SetBackImageData(new byte[imageSize + 2]);
       return c;
     }
 
@@ -123,7 +123,7 @@ namespace PaymentGateway.Tests {
     public void CreditRecordKeepsItsLengthWithEmptyTypeIndicator() {
       var b = Builder();
       b.m("ASCIIOutput=true");
-      b.SetTypeIndicator("");
+      b.SetDocumentationType("");
       b.GetBundles().Add(Check("500", "1", 4));
       b.GetBundles().Add(Check("700", "2", 4));
       b.m("CheckIsCredit[0]=true");
@@ -178,8 +178,8 @@ namespace PaymentGateway.Tests {
       using (var ftp = new StandInFtp()) {
         var b = Check21Tests.Builder();
         var options = b.GetFileOptions();
-        options.FindStatusCode("127.0.0.1"); options.SetPollInterval(ftp.Port);
-        options.FindMessage("clerk"); options.FindAlias("secret"); options.FindPath("x937.dat");
+        options.SetRemoteHost("127.0.0.1"); options.SetRemotePort(ftp.Port);
+        options.SetUser("clerk"); options.SetPassword("secret"); options.SetRemoteFile("x937.dat");
         b.GetBundles().Add(Check21Tests.Check("700", "1", 8));
         b.SaveFile();
         Assert.Equal(12, Check21Tests.Records(ftp.Files["x937.dat"]).Count);
@@ -196,8 +196,8 @@ namespace PaymentGateway.Tests {
         using (var ftp = new StandInFtp()) {
           var b = Check21Tests.Builder();
           var options = b.GetFileOptions();
-          options.FindStatusCode("127.0.0.1"); options.SetPollInterval(ftp.Port);
-          options.FindMessage("clerk"); options.FindAlias("secret"); options.FindPath("x937.dat");
+          options.SetRemoteHost("127.0.0.1"); options.SetRemotePort(ftp.Port);
+          options.SetUser("clerk"); options.SetPassword("secret"); options.SetRemoteFile("x937.dat");
           b.SetFileName(path);
           b.GetBundles().Add(Check21Tests.Check("700", "1", 8));
           b.SaveFile();

@@ -12,7 +12,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     // The description is saved here, before any other step, so both the success path and the
     // failure path can write it back as the response body.
     TextBuffer savedDescription = new TextBuffer();
-    savedDescription.Set(Description());
+    savedDescription.Set(GetTransactionId());
 
     TextBuffer savedGateway, savedTag, savedReference, formatted;
 
@@ -22,7 +22,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     {
       if (this.CompareValues(RequestFields.Get(60), RequestFields.Get(56)) == 0)
       {
-        SetResponseBody("");
+        SetTransactionId("");
       }
     }
 
@@ -46,8 +46,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     savedReference = new TextBuffer();
 
     savedGateway.Set(this.GetGatewayId());
-    savedTag.Set(frequencyProvider.GetTag());
-    savedReference.Set(frequencyProvider.GetReference());
+    savedTag.Set(frequencyProvider.GetTrialAmount());
+    savedReference.Set(frequencyProvider.GetRecurringAmount());
 
     // Formatting runs only when an amount format is set. Each of the three values is formatted
     // only when it is non-empty, and all three use the same settings entry.
@@ -61,18 +61,18 @@ internal sealed partial class CardFieldResolver : GatewayConnector
         this.SetRespDelimiters(formatted.GetText());
       }
 
-      if (base.TextLength(frequencyProvider.GetTag()) > 0)
+      if (base.TextLength(frequencyProvider.GetTrialAmount()) > 0)
       {
-        formatted.Set(frequencyProvider.GetTag());
+        formatted.Set(frequencyProvider.GetTrialAmount());
         FormatAmount(formatted, FormatSettings.Get(0));
-        frequencyProvider.SetTag(formatted.GetText());
+        frequencyProvider.SetTrialAmount(formatted.GetText());
       }
 
-      if (base.TextLength(frequencyProvider.GetReference()) > 0)
+      if (base.TextLength(frequencyProvider.GetRecurringAmount()) > 0)
       {
-        formatted.Set(frequencyProvider.GetReference());
+        formatted.Set(frequencyProvider.GetRecurringAmount());
         FormatAmount(formatted, FormatSettings.Get(0));
-        frequencyProvider.SetReference(formatted.GetText());
+        frequencyProvider.SetRecurringAmount(formatted.GetText());
       }
     }
 
@@ -107,7 +107,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     SetTargetUrl(savedUrl.GetText());
     // The request is saved after this setup, and that saved request is what both exit paths
     // restore.
-    savedRequest.Set(this.GetRequest());
+    savedRequest.Set(this.GetGatewayURL());
 
     try
     {
@@ -232,21 +232,21 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     }
     catch (GatewayException)
     {
-      SetRequest(savedRequest.GetText());
-      SetResponseBody(savedDescription.GetText());
+      SetGatewayURL(savedRequest.GetText());
+      SetTransactionId(savedDescription.GetText());
       this.SetRespDelimiters(savedGateway.GetText());
-      frequencyProvider.SetTag(savedTag.GetText());
-      frequencyProvider.SetReference(savedReference.GetText());
+      frequencyProvider.SetTrialAmount(savedTag.GetText());
+      frequencyProvider.SetRecurringAmount(savedReference.GetText());
       // The login id is cleared on both paths, so it never carries over into the next call.
       SetApiLoginId("");
       throw;
     }
 
-    SetRequest(savedRequest.GetText());
-    SetResponseBody(savedDescription.GetText());
+    SetGatewayURL(savedRequest.GetText());
+    SetTransactionId(savedDescription.GetText());
     this.SetRespDelimiters(savedGateway.GetText());
-    frequencyProvider.SetTag(savedTag.GetText());
-    frequencyProvider.SetReference(savedReference.GetText());
+    frequencyProvider.SetTrialAmount(savedTag.GetText());
+    frequencyProvider.SetRecurringAmount(savedReference.GetText());
     SetApiLoginId("");
 
     return result;
@@ -315,7 +315,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
         Encoder.AppendElement(xml, "dataValue", this.GetAuthNetOpaqueValue());
         xml.Append("\n</opaqueData>\n");
       }
-      else if (base.TextLength(bankAccount.GetRoutingNumber()) > 0)
+      else if (base.TextLength(bankAccount.GetAccountNumber()) > 0)
       {
         xml.Append("<bankAccount>\n");
         // Account type 0 with class 1 is sent as "business checking", with a space. The customer
@@ -391,11 +391,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     try
     {
       ExecuteWithRecurring();
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
     }
     catch (GatewayException)
     {
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
       throw;
     }
 
@@ -426,31 +426,31 @@ internal sealed partial class CardFieldResolver : GatewayConnector
       SetCustomerProfileId(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/firstName");
-      addressFields.SetPlanCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetFirstName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/lastName");
-      addressFields.SetBillingCycle(base.GetPropertySafe(path.GetText()));
+      addressFields.SetLastName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/company");
       this.SetShippingName(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/address");
-      addressFields.SetStartDate(base.GetPropertySafe(path.GetText()));
+      addressFields.SetAddress(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/city");
-      addressFields.SetRenewalMode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetCity(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/state");
-      addressFields.SetSeatLabel(base.GetPropertySafe(path.GetText()));
+      addressFields.SetState(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/zip");
-      addressFields.SetTrialCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetZip(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/country");
-      addressFields.SetDiscountCode(base.GetPropertySafe(path.GetText()));
+      addressFields.SetCountry(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/phoneNumber");
-      addressFields.SetNotes(base.GetPropertySafe(path.GetText()));
+      addressFields.SetPhone(base.GetPropertySafe(path.GetText()));
 
       path.Set("/[1]/subscription/profile/shippingProfile/customerAddressId");
       SetPaymentProfileId(base.GetPropertySafe(path.GetText()));
@@ -802,11 +802,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     try
     {
       ExecuteWithRecurring();
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
     }
     catch (GatewayException)
     {
-      PostForm(response.GetStreet2());
+      PostForm(response.GetData());
       throw;
     }
 
@@ -870,14 +870,14 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     {
 
       reader.SetBuildDom(true);
-      reader.Load(response.GetStreet2());
+      reader.Load(response.GetData());
 
       // On an error reply, two response fields are copied into the state and city fields, and no
       // counting is done.
-      if (CompareStrings(response.GetCompanyName(), "Error") == 0)
+      if (CompareStrings(response.GetCode(), "Error") == 0)
       {
-        response.SetStateCode(response.GetPhoneNumber());
-        response.SetCityName(response.GetFirstName());
+        response.SetErrorText(response.GetText());
+        response.SetErrorCode(response.GetApprovalCode());
       }
       else
       {
@@ -975,7 +975,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
     }
     prefix.Append("/");
 
-    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), prefix.GetText(), 20);
+    ParseXmlResponseFields(base.ResultFields, response.GetData(), prefix.GetText(), 20);
 
     path.Set(prefix.GetText());
     path.Append("customerPaymentProfileId");
@@ -1001,11 +1001,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/routingNumber");
-    bankAccount.SetAccountNumber(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetRoutingNumber(base.GetPropertySafe(path.GetText()));
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/accountNumber");
-    bankAccount.SetRoutingNumber(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetAccountNumber(base.GetPropertySafe(path.GetText()));
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/nameOnAccount");
@@ -1013,7 +1013,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector
 
     path.Set(prefix.GetText());
     path.Append("payment/bankAccount/bankName");
-    bankAccount.SetReference(base.GetPropertySafe(path.GetText()));
+    bankAccount.SetBankName(base.GetPropertySafe(path.GetText()));
 
     return result;
 

@@ -28,28 +28,28 @@ namespace PaymentGateway {
 			SetPaymentProfileId(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("firstName");
-			addressFields.SetPlanCode(base.GetPropertySafe(path.K()));
+			addressFields.SetFirstName(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("lastName");
-			addressFields.SetBillingCycle(base.GetPropertySafe(path.K()));
+			addressFields.SetLastName(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("address");
-			addressFields.SetStartDate(base.GetPropertySafe(path.K()));
+			addressFields.SetAddress(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("city");
-			addressFields.SetRenewalMode(base.GetPropertySafe(path.K()));
+			addressFields.SetCity(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("state");
-			addressFields.SetSeatLabel(base.GetPropertySafe(path.K()));
+			addressFields.SetState(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("zip");
-			addressFields.SetTrialCode(base.GetPropertySafe(path.K()));
+			addressFields.SetZip(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("country");
-			addressFields.SetDiscountCode(base.GetPropertySafe(path.K()));
+			addressFields.SetCountry(base.GetPropertySafe(path.K()));
 			path.P(prefix.K());
 			path.h("phoneNumber");
-			addressFields.SetNotes(base.GetPropertySafe(path.K()));
+			addressFields.SetPhone(base.GetPropertySafe(path.K()));
 			return result;
 		}	
 		
@@ -63,8 +63,8 @@ namespace PaymentGateway {
 				this.S("passCode", GetFieldValue(1));
 				this.S("Amount", GetFieldValue(46));
 				this.S("serviceVersion", "1.0");
-				flag = !(this.o(this.GetRequest(), "https://www.beanstream.com/scripts/process_transaction.asp") == 0);
-				if (!flag) SetRequest("https://www.beanstream.com/scripts/recurring_billing.asp");
+				flag = !(this.o(this.GetGatewayURL(), "https://www.beanstream.com/scripts/process_transaction.asp") == 0);
+				if (!flag) SetGatewayURL("https://www.beanstream.com/scripts/recurring_billing.asp");
 			}
 			else {
 				this.S("merchant_id", GetFieldValue(0));
@@ -84,10 +84,10 @@ namespace PaymentGateway {
 			flag = GeneralTransactionType() != 1 && !(GeneralTransactionType() == 2);
 			if (!flag) {
 				try {
-					PostForm(response.GetStreet2());
-					response.SetEmailAddress(base.GetProperty("/response/accountId"));
-					response.SetCompanyName(base.GetProperty("/response/code"));
-					response.SetPhoneNumber(base.GetProperty("/response/message"));
+					PostForm(response.GetData());
+					response.SetSubscriptionId(base.GetProperty("/response/accountId"));
+					response.SetCode(base.GetProperty("/response/code"));
+					response.SetText(base.GetProperty("/response/message"));
 					UpdateStatus();
 				}
 				catch (GatewayException) {
@@ -95,7 +95,7 @@ namespace PaymentGateway {
 				}
 			}
 			else {
-				PostTransaction(response.GetStreet2());
+				PostTransaction(response.GetData());
 				response.RegisterFields();
 			}
 			return result;
@@ -113,7 +113,7 @@ namespace PaymentGateway {
 			if (!flag) throw new GatewayException(593, "Use either the GetSubscriptionStatus or the UpdateSubscription method when BlueSnapRequestType is 1, 2, or 3.");
 			flag = !(GeneralTransactionType() == 1 || GeneralTransactionType() == 3) || ((StringHelper)this).N(this.BankName()) != 0;
 			if (!flag) throw new GatewayException(511, "The BlueSnapVaultedShopperId configuration setting is required to retrieve or update a BlueSnap vaulted shopper profile.");
-			url.P(this.GetRequest());
+			url.P(this.GetGatewayURL());
 			url.E(base.ServerHosts.G(this.IsTestMode() ? 0 : 1), base.ServerHosts.G(this.IsTestMode() ? 1 : 0));
 			flag = GeneralTransactionType() != 1 && !(GeneralTransactionType() == 3);
 			if (!flag) {
@@ -294,9 +294,9 @@ namespace PaymentGateway {
 				headers.h(Currency());
 			}
 			Ac(headers.K());
-			Sy(GetResponseBody());
-			Sx(this.GetHeaders());
-			SetRequest(url.K());
+			Sy(GetMerchantLogin());
+			Sx(this.GetMerchantPassword());
+			SetGatewayURL(url.K());
 			AT(GeneralTransactionType() == 1 ? "PUT" : "");
 			try {
 				flag = !(GeneralTransactionType() == 3);
@@ -305,13 +305,13 @@ namespace PaymentGateway {
 			}
 			catch (GatewayException) {
 			}
-			response.SetCompanyName(SA(Dn()));
-			PostJson(response.GetStreet2());
+			response.SetCode(SA(Dn()));
+			PostJson(response.GetData());
 			flag = !JsonDocument.L("/json/message");
 			if (!flag) {
 				try {
 					JsonDocument.aX("/json/");
-					response.SetCompanyName(base.GetPropertySafe("message/[1]/code"));
+					response.SetCode(base.GetPropertySafe("message/[1]/code"));
 				}
 				catch (System.Exception) {
 				}
@@ -326,7 +326,7 @@ namespace PaymentGateway {
 						paymentSourceJson.L();
 						paymentSourceJson.C(true);
 						paymentSourceJson.o(true);
-						paymentSourceJson.aI(response.GetStreet2());
+						paymentSourceJson.aI(response.GetData());
 					}
 					flag = !(GeneralTransactionType() == 3);
 					if (!flag) {
@@ -345,8 +345,8 @@ namespace PaymentGateway {
 			cardDetails.Clear();
 			bankAccount.Reset();
 			this.bankAccountNumber.a();
-			response.SetStreet("");
-			response.SetLastName("");
+			response.SetCVVResult("");
+			response.SetAVSResult("");
 			base.SetCurrencyCode("USD");
 			BX("");
 			Reset();
@@ -372,14 +372,14 @@ namespace PaymentGateway {
 				billingContact.SetZip(this.SendRequest(paymentSourceJson, "zip"));
 				billingContact.SetCountry(this.SendRequest(paymentSourceJson, "country"));
 				billingContact.SetCustomerId(this.SendRequest(paymentSourceJson, "merchantShopperId"));
-				addressFields.SetPlanCode(this.SendRequest(paymentSourceJson, "shippingContactInfo/firstName"));
-				addressFields.SetBillingCycle(this.SendRequest(paymentSourceJson, "shippingContactInfo/lastName"));
-				addressFields.SetStartDate(this.SendRequest(paymentSourceJson, "shippingContactInfo/address1"));
-				addressFields.SetEndDate(this.SendRequest(paymentSourceJson, "shippingContactInfo/address2"));
-				addressFields.SetRenewalMode(this.SendRequest(paymentSourceJson, "shippingContactInfo/city"));
-				addressFields.SetSeatLabel(this.SendRequest(paymentSourceJson, "shippingContactInfo/state"));
-				addressFields.SetTrialCode(this.SendRequest(paymentSourceJson, "shippingContactInfo/zip"));
-				addressFields.SetDiscountCode(this.SendRequest(paymentSourceJson, "shippingContactInfo/country"));
+				addressFields.SetFirstName(this.SendRequest(paymentSourceJson, "shippingContactInfo/firstName"));
+				addressFields.SetLastName(this.SendRequest(paymentSourceJson, "shippingContactInfo/lastName"));
+				addressFields.SetAddress(this.SendRequest(paymentSourceJson, "shippingContactInfo/address1"));
+				addressFields.SetAddress2(this.SendRequest(paymentSourceJson, "shippingContactInfo/address2"));
+				addressFields.SetCity(this.SendRequest(paymentSourceJson, "shippingContactInfo/city"));
+				addressFields.SetState(this.SendRequest(paymentSourceJson, "shippingContactInfo/state"));
+				addressFields.SetZip(this.SendRequest(paymentSourceJson, "shippingContactInfo/zip"));
+				addressFields.SetCountry(this.SendRequest(paymentSourceJson, "shippingContactInfo/country"));
 				base.SetCurrencyCode(this.SendRequest(paymentSourceJson, "shopperCurrency"));
 				SetCity(this.SendRequest(paymentSourceJson, "companyName"));
 				value.P(this.SendRequest(paymentSourceJson, "softDescriptor"));
@@ -428,11 +428,11 @@ namespace PaymentGateway {
 				if (!flag) {
 					AddPair("cardLastFourDigits", value.K());
 				}
-				response.SetStreet(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/cvvResponseCode"));
+				response.SetCVVResult(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/cvvResponseCode"));
 				value.P(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeName"));
 				value.h(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeAddress"));
 				value.h(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "processingInfo/avsResponseCodeZip"));
-				response.SetLastName(value.K());
+				response.SetAVSResult(value.K());
 				billingContact.SetFirstName(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/firstName"));
 				billingContact.SetLastName(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/lastName"));
 				billingContact.SetAddress(this.SendRequestWithSuffix(paymentSourceJson, prefix.K(), "billingContactInfo/address1"));
@@ -448,8 +448,8 @@ namespace PaymentGateway {
 				}
 				break;
 				case 3:
-				bankAccount.SetRoutingNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountNumber"));
-				bankAccount.SetAccountNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/routingNumber"));
+				bankAccount.SetAccountNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountNumber"));
+				bankAccount.SetRoutingNumber(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/routingNumber"));
 				value.P(this.SendRequest(paymentSourceJson, "paymentSources/ecpInfo/ecp/accountType"));
 				flag = value.o() <= 0;
 				if (!flag) {
@@ -537,8 +537,8 @@ namespace PaymentGateway {
 			url.h(".bluesnap.com/services/2/vaulted-shoppers/");
 			url.h(this.BankName());
 			request.rZ();
-			request.Sy(GetResponseBody());
-			request.Sx(this.GetHeaders());
+			request.Sy(GetMerchantLogin());
+			request.Sx(this.GetMerchantPassword());
 			request.Su("application/json");
 			request.Ak("application/json");
 			try {
@@ -706,11 +706,11 @@ namespace PaymentGateway {
 			xml.h("</EngineDocList>\n");
 			SD(xml.i());
 			ExecuteWithRecurring();
-			PostForm(response.GetStreet2());
-			flag = !response.cityName.Vh("1") || !response.stateCode.Vh("Approved.");
+			PostForm(response.GetData());
+			flag = !response.errorCode.Vh("1") || !response.errorText.Vh("Approved.");
 			if (!flag) {
-				response.SetCityName("");
-				response.SetStateCode("");
+				response.SetErrorCode("");
+				response.SetErrorText("");
 			}
 			return result;
 		}

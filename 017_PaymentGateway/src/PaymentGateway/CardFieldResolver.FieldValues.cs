@@ -12,10 +12,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return ConfigureGateway(GatewayId);
   }
   /// <summary>
-  /// Transaction type 2 is capture. Failures come back as GatewayException, so the returned value
+  /// Transaction type 2 cancels the subscription. Failures come back as GatewayException, so the returned value
   /// is always 0.
   /// </summary>
-  public int ProcessCapture(string transactionId) {
+  public int CancelSubscription(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(2);
     SetApiLoginId(transactionId);
@@ -23,19 +23,19 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return result;
   }
   /// <summary>
-  /// Transaction type 0 is sale. Failures come back as GatewayException, so the returned value is
+  /// Transaction type 0 creates a subscription. Failures come back as GatewayException, so the returned value is
   /// always 0.
   /// </summary>
-  public int ProcessSale() {
+  public int CreateSubscription() {
     int result = 0;
     SetGeneralTransactionType(0);
     Execute();
     return result;
   }
   /// <summary>
-  /// Transaction type 3 is credit, and it also fills the recurring result fields from the response.
+  /// Transaction type 3 gets the subscription status, and it also fills the recurring result fields from the response.
   /// </summary>
-  public int ProcessCredit(string transactionId) {
+  public int GetSubscriptionStatus(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(3);
     SetApiLoginId(transactionId);
@@ -43,9 +43,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     return result;
   }
   /// <summary>
-  /// Sends transaction type 1 for the given transaction id.
+  /// Sends transaction type 1 (update) for the given subscription id.
   /// </summary>
-  public int SetCurrencyExponent(string transactionId) {
+  public int UpdateSubscription(string transactionId) {
     int result = 0;
     SetGeneralTransactionType(1);
     SetApiLoginId(transactionId);
@@ -68,7 +68,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   /// is present.
   /// </summary>
   private bool HasPaymentData() {
-    return LengthOf(cardDetails.GetNumber()) == 0 && LengthOf(cardDetails.GetMagneticStripe()) == 0 && LengthOf(bankAccount.GetRoutingNumber()) > 0;
+    return LengthOf(cardDetails.GetNumber()) == 0 && LengthOf(cardDetails.GetMagneticStripe()) == 0 && LengthOf(bankAccount.GetAccountNumber()) > 0;
   }
   /// <summary>
   /// Month 0 and any value outside 1 to 12 give an empty name.
@@ -241,9 +241,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     if (addressFields == null) addressFields = new Subscription();
     switch (fieldId) {
       case 0:
-        return GetResponseBody();
+        return GetMerchantLogin();
       case 1:
-        return GetHeaders();
+        return GetMerchantPassword();
       case 2:
         // Returns empty when the month is unset (-1), the card is not keyed, or there is no card
         // number.
@@ -299,9 +299,9 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 12:
         return "";
       case 13:
-        return HasPaymentData() ? bankAccount.GetAccountNumber() : "";
-      case 14:
         return HasPaymentData() ? bankAccount.GetRoutingNumber() : "";
+      case 14:
+        return HasPaymentData() ? bankAccount.GetAccountNumber() : "";
       case 15:
         if (!HasPaymentData()) return "";
         if (AccountHolderTypes.Size() == 0) return "";
@@ -313,7 +313,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         if (CompareNoCase(BankAccountTypes.GetAt(bankAccount.GetAccountType()), "NULL") == 0) return "";
         return BankAccountTypes.GetAt(bankAccount.GetAccountType());
       case 17:
-        return HasPaymentData() ? bankAccount.GetReference() : "";
+        return HasPaymentData() ? bankAccount.GetBankName() : "";
       case 18:
         if (!HasPaymentData()) return "";
         if (LengthOf(bankAccount.GetHolderName()) > 0) return bankAccount.GetHolderName();
@@ -367,34 +367,34 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 36:
         // As with the name, the two values are joined only when the second one has no field of its
         // own.
-        if (CompareNoCase(RequestFields.GetAt(37), "NULL") != 0) return addressFields.GetPlanCode();
-        ScratchBuffer.Assign(addressFields.GetPlanCode());
-        if (ScratchBuffer.Length() > 0 && LengthOf(addressFields.GetBillingCycle()) > 0) ScratchBuffer.Append(" ");
-        ScratchBuffer.Append(addressFields.GetBillingCycle());
+        if (CompareNoCase(RequestFields.GetAt(37), "NULL") != 0) return addressFields.GetFirstName();
+        ScratchBuffer.Assign(addressFields.GetFirstName());
+        if (ScratchBuffer.Length() > 0 && LengthOf(addressFields.GetLastName()) > 0) ScratchBuffer.Append(" ");
+        ScratchBuffer.Append(addressFields.GetLastName());
         return ScratchBuffer.GetText();
       case 37:
-        return addressFields.GetBillingCycle();
+        return addressFields.GetLastName();
       case 38:
-        return addressFields.GetStartDate();
+        return addressFields.GetAddress();
       case 39:
-        return addressFields.GetEndDate();
+        return addressFields.GetAddress2();
       case 40:
-        return addressFields.GetRenewalMode();
+        return addressFields.GetCity();
       case 41:
-        return addressFields.GetSeatLabel();
+        return addressFields.GetState();
       case 42:
-        return addressFields.GetTrialCode();
+        return addressFields.GetZip();
       case 43:
-        return addressFields.GetDiscountCode();
+        return addressFields.GetCountry();
       case 44:
-        return addressFields.GetCurrency();
+        return addressFields.GetEmail();
       case 45:
-        return addressFields.GetNotes();
+        return addressFields.GetPhone();
       case 46:
-        return frequencyProvider.GetReference();
+        return frequencyProvider.GetRecurringAmount();
       case 47:
-        if (IntervalUnits.Size() == 0) return frequencyProvider.GetMemo();
-        text = frequencyProvider.GetMemo();
+        if (IntervalUnits.Size() == 0) return frequencyProvider.GetFrequencyUnit();
+        text = frequencyProvider.GetFrequencyUnit();
         matchIndex = -1;
         for (int i = 0; i < IntervalUnitNames.Length && matchIndex < 0; i++) {
           string unitName = IntervalUnitNames[i];
@@ -409,8 +409,8 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         }
         return ScratchBuffer.GetText();
       case 48:
-        if (RecurringIntervals.Size() == 0) return frequencyProvider.GetCategory();
-        text = frequencyProvider.GetCategory();
+        if (RecurringIntervals.Size() == 0) return frequencyProvider.GetFrequency();
+        text = frequencyProvider.GetFrequency();
         matchIndex = -1;
         for (int i = 0; i < FrequencyNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(text, FrequencyNames[i]) == 0) matchIndex = i;
@@ -422,21 +422,21 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         return ScratchBuffer.GetText();
       case 49:
         // Zero means not set, so the field is left out.
-        if (frequencyProvider.GetAmount() == 0) return "";
+        if (frequencyProvider.GetTotalPayments() == 0) return "";
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(frequencyProvider.GetAmount());
+        ScratchBuffer.AppendInt(frequencyProvider.GetTotalPayments());
         return ScratchBuffer.GetText();
       case 50:
-        return FormatDateField(frequencyProvider.GetNote());
+        return FormatDateField(frequencyProvider.GetStartDate());
       case 51:
-        return FormatDateField(frequencyProvider.GetPayee());
+        return FormatDateField(frequencyProvider.GetEndDate());
       case 52:
-        return frequencyProvider.GetTag();
+        return frequencyProvider.GetTrialAmount();
       case 53:
         // Zero means not set, so the field is left out.
-        if (frequencyProvider.GetSequence() == 0) return "";
+        if (frequencyProvider.GetTrialPayments() == 0) return "";
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(frequencyProvider.GetSequence());
+        ScratchBuffer.AppendInt(frequencyProvider.GetTrialPayments());
         return ScratchBuffer.GetText();
       case 54:
         if (CompareNoCase(RequestFields.GetAt(54), "NULL") == 0) return "";
@@ -444,13 +444,13 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       case 55:
         return GetCurrencyCode();
       case 56:
-        return Description();
+        return GetTransactionId();
       case 57:
-        return Password();
+        return GetSubscriptionName();
       case 58:
-        return MerchantId();
+        return GetSubscriptionDesc();
       case 59:
-        return ClearFields();
+        return GetInvoiceNumber();
       case 60:
         return ApiLoginId();
       case 61:
@@ -462,10 +462,10 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         return ServerHosts.GetAt(IsTestMode() ? 1 : 0);
       case 63:
         if (SecCodes.Size() == 0) return "";
-        // The value from GetCurrencyExponent is used as an index into SecCodes; a "NULL" entry
+        // The value from GetECheckPaymentType is used as an index into SecCodes; a "NULL" entry
         // sends nothing.
-        if (CompareNoCase(SecCodes.GetAt(GetCurrencyExponent()), "NULL") == 0) return "";
-        return SecCodes.GetAt(GetCurrencyExponent());
+        if (CompareNoCase(SecCodes.GetAt(GetECheckPaymentType()), "NULL") == 0) return "";
+        return SecCodes.GetAt(GetECheckPaymentType());
       case 64:
         return Country();
       case 65:
@@ -478,49 +478,49 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   protected internal string GetResponseValue(int fieldId) {
     switch (fieldId) {
       case 0:
-        return response.GetCompanyName();
+        return response.GetCode();
       case 1:
-        return response.GetPhoneNumber();
+        return response.GetText();
       case 2:
-        return response.GetFirstName();
+        return response.GetApprovalCode();
       case 3:
-        return response.GetFaxNumber();
+        return response.GetTransactionId();
       case 4:
-        return response.GetStreet();
+        return response.GetCVVResult();
       case 5:
-        return response.GetLastName();
+        return response.GetAVSResult();
       case 6:
-        return response.GetPostalCode();
+        return response.GetInvoiceNumber();
       case 7:
         return "";
       case 8:
-        return response.GetCountryCode();
+        return response.GetProcessorCode();
       case 9:
-        return response.GetCityName();
+        return response.GetErrorCode();
       case 10:
-        return response.GetStateCode();
+        return response.GetErrorText();
       case 11:
         return "";
       case 12:
-        return response.GetEmailAddress();
+        return response.GetSubscriptionId();
       case 20:
-        return recurringInfo.GetTotalText();
+        return recurringInfo.GetStatus();
       case 21:
-        return recurringInfo.GetTaxText();
+        return recurringInfo.GetSubscriptionId();
       case 22:
-        return recurringInfo.GetSurchargeText();
+        return recurringInfo.GetRecurringAmount();
       case 23:
-        return recurringInfo.GetHeightText();
+        return recurringInfo.GetFrequencyUnit();
       case 24:
-        return recurringInfo.GetWeightText();
+        return recurringInfo.GetFrequency();
       case 25:
         ScratchBuffer.Clear();
-        ScratchBuffer.AppendInt(recurringInfo.GetWeight());
+        ScratchBuffer.AppendInt(recurringInfo.GetTotalPayments());
         return ScratchBuffer.GetText();
       case 26:
-        return recurringInfo.GetDiscountText();
+        return recurringInfo.GetStartDate();
       case 27:
-        return recurringInfo.GetWidthText();
+        return recurringInfo.GetEndDate();
       default:
         throw new GatewayException(508, "Error Indexing ResponseVals.");
     }
@@ -538,54 +538,54 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     int matchIndex;
     switch (fieldId) {
       case 0:
-        response.SetCompanyName(buffer.GetText());
+        response.SetCode(buffer.GetText());
         break;
       case 1:
-        response.SetPhoneNumber(buffer.GetText());
+        response.SetText(buffer.GetText());
         break;
       case 2:
-        response.SetFirstName(buffer.GetText());
+        response.SetApprovalCode(buffer.GetText());
         break;
       case 3:
-        response.SetFaxNumber(buffer.GetText());
+        response.SetTransactionId(buffer.GetText());
         break;
       case 4:
-        response.SetStreet(buffer.GetText());
+        response.SetCVVResult(buffer.GetText());
         break;
       case 5:
-        response.SetLastName(buffer.GetText());
+        response.SetAVSResult(buffer.GetText());
         break;
       case 6:
-        response.SetPostalCode(buffer.GetText());
+        response.SetInvoiceNumber(buffer.GetText());
         break;
       case 7:
         break;
       case 8:
-        response.SetCountryCode(buffer.GetText());
+        response.SetProcessorCode(buffer.GetText());
         break;
       case 9:
-        response.SetCityName(buffer.GetText());
+        response.SetErrorCode(buffer.GetText());
         break;
       case 10:
-        response.SetStateCode(buffer.GetText());
+        response.SetErrorText(buffer.GetText());
         break;
       case 11:
         break;
       case 12:
-        response.SetEmailAddress(buffer.GetText());
+        response.SetSubscriptionId(buffer.GetText());
         break;
       case 20:
-        recurringInfo.SetTotalText(buffer.GetText());
+        recurringInfo.SetStatus(buffer.GetText());
         break;
       case 21:
-        recurringInfo.SetTaxText(buffer.GetText());
+        recurringInfo.SetSubscriptionId(buffer.GetText());
         break;
       case 22:
-        recurringInfo.SetSurchargeText(buffer.GetText());
+        recurringInfo.SetRecurringAmount(buffer.GetText());
         break;
       case 23:
         if (IntervalUnits.Size() == 0) {
-          recurringInfo.SetHeightText(buffer.GetText());
+          recurringInfo.SetFrequencyUnit(buffer.GetText());
           break;
         }
         matchIndex = -1;
@@ -594,11 +594,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         for (int i = 0; i < IntervalUnitNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(IntervalUnits.GetAt(i), buffer.GetText()) == 0) matchIndex = i;
         }
-        recurringInfo.SetHeightText(matchIndex >= 0 ? IntervalUnitNames[matchIndex] : buffer.GetText());
+        recurringInfo.SetFrequencyUnit(matchIndex >= 0 ? IntervalUnitNames[matchIndex] : buffer.GetText());
         break;
       case 24:
         if (RecurringIntervals.Size() == 0) {
-          recurringInfo.SetWeightText(buffer.GetText());
+          recurringInfo.SetFrequency(buffer.GetText());
           break;
         }
         matchIndex = -1;
@@ -607,33 +607,33 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
         for (int i = 0; i < FrequencyNames.Length && matchIndex < 0; i++) {
           if (CompareNoCase(RecurringIntervals.GetAt(i), buffer.GetText()) == 0) matchIndex = i;
         }
-        recurringInfo.SetWeightText(matchIndex >= 0 ? FrequencyNames[matchIndex] : buffer.GetText());
+        recurringInfo.SetFrequency(matchIndex >= 0 ? FrequencyNames[matchIndex] : buffer.GetText());
         break;
       case 25:
-        recurringInfo.SetWeightFromText(buffer.GetText());
+        recurringInfo.SetTotalPaymentsFromText(buffer.GetText());
         break;
       case 26:
         // Response dates are changed from the gateway's DateFormat into the format returned by
         // Phone().
-        recurringInfo.SetDiscountText(ParseResponseDate(buffer.GetText()));
+        recurringInfo.SetStartDate(ParseResponseDate(buffer.GetText()));
         break;
       case 27:
-        recurringInfo.SetWidthText(ParseResponseDate(buffer.GetText()));
+        recurringInfo.SetEndDate(ParseResponseDate(buffer.GetText()));
         break;
       case 28:
-        recurringInfo.SetLengthText(buffer.GetText());
+        recurringInfo.SetCardNumber(buffer.GetText());
         break;
       case 29:
-        recurringInfo.SetLengthFromText(buffer.GetText());
+        recurringInfo.SetCardExpMonthFromText(buffer.GetText());
         break;
       case 30:
-        recurringInfo.SetWidthFromText(buffer.GetText());
+        recurringInfo.SetCardExpYearFromText(buffer.GetText());
         break;
       case 31:
-        recurringInfo.SetFinalText(buffer.GetText());
+        recurringInfo.SetName(buffer.GetText());
         break;
       case 32:
-        recurringInfo.SetHeightFromText(buffer.GetText());
+        recurringInfo.SetPaymentsRemainingFromText(buffer.GetText());
         break;
       case 33:
         recurringInfo.SetVolumeText(ParseResponseDate(buffer.GetText()));
@@ -714,15 +714,15 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   private int ExecuteSingleRequest() {
     int result = 0;
     try {
-      SetPostData(GetRequest());
+      SetPostData(GetGatewayURL());
       SendHttpRequest(1);
     } catch (GatewayException) {
       // The raw response is stored before rethrowing so it can still be read after a failed
       // request.
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int ExecuteWithRecurring() {
@@ -732,13 +732,13 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       if (RawRequestData.Length() > 0) {
         SetRequestBody(RawRequestData.ToBytes());
       }
-      SetPostData(GetRequest());
+      SetPostData(GetGatewayURL());
       SendHttpRequest(2);
     } catch (GatewayException) {
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int ExecuteWithFallback() {
@@ -749,14 +749,14 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
       if (RawRequestData.Length() > 0) {
         ExecuteWithRecurring();
       } else {
-        SetPostData(GetRequest());
+        SetPostData(GetGatewayURL());
         SendGetRequest();
       }
     } catch (GatewayException) {
-      response.SetStreet2(GetRawResponse());
+      response.SetData(GetRawResponse());
       throw;
     }
-    response.SetStreet2(GetRawResponse());
+    response.SetData(GetRawResponse());
     return result;
   }
   private int PostTransaction(string data) {
@@ -816,7 +816,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
   private int UpdateStatus() {
     // The first response value is the result code; the transaction counts as complete only when
     // that code is in the success list.
-    response.SetIsComplete(SuccessCodes.IndexOf(response.GetCompanyName()) >= 0);
+    response.SetApproved(SuccessCodes.IndexOf(response.GetCode()) >= 0);
     return 0;
   }
   private int ValidateAmounts() {
@@ -824,11 +824,11 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     ValidateTransactionType(GeneralTransactionType());
     TextBuffer recurAmount;
     if (IsRecurring()) {
-      IsValidCheckDigit(bankAccount.GetAccountNumber());
+      IsValidCheckDigit(bankAccount.GetRoutingNumber());
     }
     // When the gateway has a frequency unit field, the frequency must be a whole number.
     if (CompareNoCase(RequestFields.GetAt(47), "NULL") != 0) {
-      if (!Encoder.IsInteger(frequencyProvider.GetCategory())) throw new GatewayException(593, "PaymentScheduleFrequency must be an integer value for this gateway.");
+      if (!Encoder.IsInteger(frequencyProvider.GetFrequency())) throw new GatewayException(593, "PaymentScheduleFrequency must be an integer value for this gateway.");
     }
     // "True" means amounts need a decimal point ("10.00"); "False" means whole pennies with no
     // point ("1000"). Empty amounts are not checked.
@@ -839,7 +839,7 @@ internal sealed partial class CardFieldResolver : GatewayConnector {
     }
     recurAmount = new TextBuffer();
     // The recurring amount follows the same decimal rule as the transaction amount.
-    recurAmount.Assign(frequencyProvider.GetReference());
+    recurAmount.Assign(frequencyProvider.GetRecurringAmount());
     if (CompareNoCase(FormatSettings.GetAt(0), "True") == 0 && recurAmount.Length() > 0) {
       if (recurAmount.IndexOf(".") == -1) throw new GatewayException(511, "RecurAmount must be specified with a decimal point.");
     } else if (CompareNoCase(FormatSettings.GetAt(0), "False") == 0 && recurAmount.Length() > 0) {

@@ -130,10 +130,10 @@ namespace PaymentGateway
             }
             catch (GatewayException ex)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 reader = new XmlResponseReader(null, new object());
                 reader.cc(true);
-                reader.h(response.GetStreet2());
+                reader.h(response.GetData());
                 if (reader.cD(""))
                 {
                     reader.cg("");
@@ -143,21 +143,21 @@ namespace PaymentGateway
             }
             if (PaymentWorkSuiteTransactionType() == 1)
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 UpdateStatus();
                 if (GeneralTransactionType() == 3)
                 {
-                    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/Envelope/Body/[1]/[1]/Customer/", 20);
+                    ParseXmlResponseFields(base.ResultFields, response.GetData(), "/Envelope/Body/[1]/[1]/Customer/", 20);
                     ApplyShippingAddress("/Envelope/Body/[1]/[1]/Customer/");
                 }
             }
             else
             {
-                PostForm(response.GetStreet2());
+                PostForm(response.GetData());
                 UpdateStatus();
                 if (GeneralTransactionType() == 3)
                 {
-                    ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/Envelope/Body/[1]/[1]/CreditCard/", 20);
+                    ParseXmlResponseFields(base.ResultFields, response.GetData(), "/Envelope/Body/[1]/[1]/CreditCard/", 20);
                     ApplyShippingAddress("/Envelope/Body/[1]/[1]/CreditCard/");
                 }
             }
@@ -319,22 +319,22 @@ namespace PaymentGateway
             addressFields.Reset();
             path.P(basePath);
             path.h("ShippingAddress/AddressLine1");
-            addressFields.SetStartDate(base.GetPropertySafe(path.K()));
+            addressFields.SetAddress(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/AddressLine2");
-            addressFields.SetEndDate(base.GetPropertySafe(path.K()));
+            addressFields.SetAddress2(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/City");
-            addressFields.SetRenewalMode(base.GetPropertySafe(path.K()));
+            addressFields.SetCity(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/PostalCode");
-            addressFields.SetTrialCode(base.GetPropertySafe(path.K()));
+            addressFields.SetZip(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/CountryCode");
-            addressFields.SetSeatLabel(base.GetPropertySafe(path.K()));
+            addressFields.SetState(base.GetPropertySafe(path.K()));
             path.P(basePath);
             path.h("ShippingAddress/StateProvinceCode");
-            addressFields.SetDiscountCode(base.GetPropertySafe(path.K()));
+            addressFields.SetCountry(base.GetPropertySafe(path.K()));
             return result;
         }
 
@@ -462,7 +462,7 @@ namespace PaymentGateway
             this.WriteFormField(form, "INTEGRATORID", ClientId());
             this.S("PARMLIST", form.K());
             ExecuteWithFallback();
-            ParseResponse(response.GetStreet2());
+            ParseResponse(response.GetData());
             UpdateStatus();
             return result;
         }
@@ -607,7 +607,7 @@ namespace PaymentGateway
             TextBuffer schedule = new TextBuffer();
             TextBuffer pattern = new TextBuffer();
             TextBuffer scratch = new TextBuffer();
-            url.P(this.GetRequest());
+            url.P(this.GetGatewayURL());
             if (!url.Vm("/"))
             {
                 url.h("/");
@@ -667,40 +667,40 @@ namespace PaymentGateway
                                 default:
                                     throw new GatewayException(593, "Invalid length for TotalPayments property.");
                             }
-                            if (this.o(frequencyProvider.GetCategory(), "Daily") == 0 || this.o(frequencyProvider.GetCategory(), "SemiMonthly") == 0)
+                            if (this.o(frequencyProvider.GetFrequency(), "Daily") == 0 || this.o(frequencyProvider.GetFrequency(), "SemiMonthly") == 0)
                             {
                                 pattern.h("D");
                                 pattern.h(schedule.K());
                                 pattern.h("02");
-                                if (this.o(frequencyProvider.GetCategory(), "Daily") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Daily") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "SemiMonthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "SemiMonthly") == 0)
                                 {
                                     pattern.h("015");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Weekly") == 0 || this.o(frequencyProvider.GetCategory(), "BiWeekly") == 0 || this.o(frequencyProvider.GetCategory(), "FourWeeks") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Weekly") == 0 || this.o(frequencyProvider.GetFrequency(), "BiWeekly") == 0 || this.o(frequencyProvider.GetFrequency(), "FourWeeks") == 0)
                             {
                                 pattern.h("W");
                                 pattern.h(schedule.K());
                                 pattern.h("02");
                                 pattern.h("");
-                                if (this.o(frequencyProvider.GetCategory(), "Weekly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Weekly") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "BiWeekly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "BiWeekly") == 0)
                                 {
                                     pattern.h("002");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "FourWeeks") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "FourWeeks") == 0)
                                 {
                                     pattern.h("004");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Monthly") == 0 || this.o(frequencyProvider.GetCategory(), "BiMonthly") == 0 || this.o(frequencyProvider.GetCategory(), "Quarterly") == 0 || this.o(frequencyProvider.GetCategory(), "SemiAnnually") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Monthly") == 0 || this.o(frequencyProvider.GetFrequency(), "BiMonthly") == 0 || this.o(frequencyProvider.GetFrequency(), "Quarterly") == 0 || this.o(frequencyProvider.GetFrequency(), "SemiAnnually") == 0)
                             {
                                 pattern.h("M");
                                 pattern.h(schedule.K());
@@ -712,24 +712,24 @@ namespace PaymentGateway
                                 pattern.h(scratch.K());
                                 pattern.h("ZZ");
                                 pattern.h("000");
-                                if (this.o(frequencyProvider.GetCategory(), "Monthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Monthly") == 0)
                                 {
                                     pattern.h("001");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "BiMonthly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "BiMonthly") == 0)
                                 {
                                     pattern.h("002");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "Quarterly") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "Quarterly") == 0)
                                 {
                                     pattern.h("003");
                                 }
-                                if (this.o(frequencyProvider.GetCategory(), "SemiAnnually") == 0)
+                                if (this.o(frequencyProvider.GetFrequency(), "SemiAnnually") == 0)
                                 {
                                     pattern.h("006");
                                 }
                             }
-                            else if (this.o(frequencyProvider.GetCategory(), "Annually") == 0)
+                            else if (this.o(frequencyProvider.GetFrequency(), "Annually") == 0)
                             {
                                 pattern.h("Y");
                                 pattern.h(schedule.K());
@@ -842,11 +842,11 @@ namespace PaymentGateway
             json.h("}");
             Su("text/plain");
             SD(json.i());
-            Sy(GetResponseBody());
-            Sx(this.GetHeaders());
-            SetRequest(url.K());
+            Sy(GetMerchantLogin());
+            Sx(this.GetMerchantPassword());
+            SetGatewayURL(url.K());
             ExecuteWithRecurring();
-            PostJson(response.GetStreet2());
+            PostJson(response.GetData());
             if (PayWiserRequestType() == 1)
             {
                 if (JsonDocument.L("/json/"))
@@ -854,19 +854,19 @@ namespace PaymentGateway
                     try
                     {
                         JsonDocument.aX("/json/");
-                        response.SetFirstName(base.GetPropertySafe("TransactionStatusCode"));
-                        if (R(response.GetFirstName(), "20000") == 0)
+                        response.SetApprovalCode(base.GetPropertySafe("TransactionStatusCode"));
+                        if (R(response.GetApprovalCode(), "20000") == 0)
                         {
-                            response.SetIsComplete(true);
+                            response.SetApproved(true);
                         }
-                        response.SetCompanyName(base.GetPropertySafe("TransactionStatusCode"));
-                        response.SetCityName(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetCode(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetErrorCode(base.GetPropertySafe("TransactionStatusCode"));
                         this.SetRegion(base.GetPropertySafe("BankReferenceID"));
                         SetRootPath(base.GetPropertySafe("PGReferenceID"));
-                        response.SetCityName(base.GetPropertySafe("TransactionStatusCode"));
-                        response.SetFaxNumber(base.GetPropertySafe("PGReferenceID"));
-                        response.SetPhoneNumber(base.GetPropertySafe("TransactionStatusDescription"));
-                        response.SetStateCode(base.GetPropertySafe("TransactionStatusDescription"));
+                        response.SetErrorCode(base.GetPropertySafe("TransactionStatusCode"));
+                        response.SetTransactionId(base.GetPropertySafe("PGReferenceID"));
+                        response.SetText(base.GetPropertySafe("TransactionStatusDescription"));
+                        response.SetErrorText(base.GetPropertySafe("TransactionStatusDescription"));
                     }
                     catch (System.Exception)
                     {

@@ -18,7 +18,7 @@ namespace PaymentGateway
 			TextBuffer cStatus = new TextBuffer();
 			
 			// Build the URL
-			urlScratch.P(this.GetRequest());
+			urlScratch.P(this.GetGatewayURL());
 			if ( !urlScratch.Vm("/") ) 
 			{
 				urlScratch.h("/");
@@ -116,42 +116,42 @@ namespace PaymentGateway
 							this.S(this.GetFieldName(50), this.GetFieldValue(50));
 							this.S(this.GetFieldName(51), this.GetFieldValue(51));
 							this.S("NextBillDt", this.FormatDateField(this.Serial()));
-							if ( this.o(this.frequencyProvider.GetCategory(), "Weekly") == 0 )
+							if ( this.o(this.frequencyProvider.GetFrequency(), "Weekly") == 0 )
 							{
 								this.S("BillingPeriod", "WEEK");
 								this.S(this.GetFieldName(48), "1");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "BiWeekly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "BiWeekly") == 0 ) 
 							{
 								this.S("BillingPeriod", "DAY");
 								this.S(this.GetFieldName(48), "14");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "FourWeeks") == 0 )
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "FourWeeks") == 0 )
 							{
 								this.S("BillingPeriod", "DAY");
 								this.S(this.GetFieldName(48), "28");
 							} 
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Monthly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Monthly") == 0 ) 
 							{
 								this.S("BillingPeriod", "MONTH");
 								this.S(this.GetFieldName(48), "1");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Quarterly") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Quarterly") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "4");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "SemiAnnually") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "SemiAnnually") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "2");
 							}
-							else if ( this.o(this.frequencyProvider.GetCategory(), "Annually") == 0 ) 
+							else if ( this.o(this.frequencyProvider.GetFrequency(), "Annually") == 0 ) 
 							{
 								this.S("BillingPeriod", "YEAR");
 								this.S(this.GetFieldName(48), "1");
 							}
-							else if ( this.o (this.frequencyProvider.GetCategory(), "") == 0 && this.GeneralTransactionType() == 2) 
+							else if ( this.o (this.frequencyProvider.GetFrequency(), "") == 0 && this.GeneralTransactionType() == 2) 
 							{
 								this.S("BillingPeriod", "");
 								this.S(this.GetFieldName( 48 ), "");
@@ -237,9 +237,9 @@ namespace PaymentGateway
 			}
 			
 			this.S("ExtData", extData.K());
-			this.SetRequest( urlScratch.K() );
+			this.SetGatewayURL( urlScratch.K() );
 			this.ExecuteWithFallback();
-			cStatus.P( this.response.GetStreet2() );
+			cStatus.P( this.response.GetData() );
 			cStatus.P( ByteTransform.a(9, cStatus.K()) );
 			
 			this.PostForm( cStatus.K() );
@@ -255,13 +255,13 @@ namespace PaymentGateway
 					if ( responseXML.cD("/Response/ExtData/CardSafeToken") )
 						this.SetLabel( base.GetProperty("/Response/ExtData/CardSafeToken") );
 					if ( responseXML.cD("/Response/RespMSG") )
-						this.response.SetPhoneNumber( base.GetProperty("/Response/RespMSG") );
+						this.response.SetText( base.GetProperty("/Response/RespMSG") );
 					if ( responseXML.cD("/Response/Result") )
-						this.response.SetCompanyName( base.GetProperty("/Response/Result") );
-					if ( this.R( this.response.GetCompanyName(), "0" ) == 0 )
-						this.response.SetIsComplete( true );
+						this.response.SetCode( base.GetProperty("/Response/Result") );
+					if ( this.R( this.response.GetCode(), "0" ) == 0 )
+						this.response.SetApproved( true );
 					else
-						this.response.SetStateCode( base.GetProperty("/Response/RespMSG") );
+						this.response.SetErrorText( base.GetProperty("/Response/RespMSG") );
 				}
 				else
 				{
@@ -293,7 +293,7 @@ namespace PaymentGateway
 	
 			// Build request
 			request.h("<REQUEST KEY=\"");
-			request.h( this.GetResponseBody() );
+			request.h( this.GetMerchantLogin() );
 			request.h("\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n");
 			request.h("<TRANSACTION>\r\n");
 			request.h("<FIELDS>\r\n");
@@ -394,7 +394,7 @@ namespace PaymentGateway
 			// Post request
 			this.SD( request.i() );
 			this.ExecuteWithRecurring();
-			this.PostForm( this.response.GetStreet2() );
+			this.PostForm( this.response.GetData() );
 			
 			return ReturnCode;
 		}
@@ -426,7 +426,7 @@ namespace PaymentGateway
 			this.FillRequestFields(false);
 			this.ExecuteWithFallback();
 			TextBuffer replacement = new TextBuffer();
-			replacement.P( this.response.GetStreet2() );
+			replacement.P( this.response.GetData() );
 			this.Encoder.u( replacement );
 			this.PostTransaction( replacement.K() );
 			
@@ -653,15 +653,15 @@ namespace PaymentGateway
 			// Post request
 			this.SD( request.i() );
 			this.ExecuteWithRecurring();
-			this.PostForm( this.response.GetStreet2() );
+			this.PostForm( this.response.GetData() );
 
-			if ( this.N(this.response.GetLastName()) > 0 )
-				this.response.lastName.h(",");
+			if ( this.N(this.response.GetAVSResult()) > 0 )
+				this.response.avsResult.h(",");
 				
 			// Process the results
 			try 
 			{
-				this.response.lastName.h( base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip") );
+				this.response.avsResult.h( base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip") );
 			} 
 			catch ( GatewayException ) 
 			{
@@ -671,16 +671,16 @@ namespace PaymentGateway
 			{
 				if ( this.QbmsTransactionType() == 0 ) 
 				{
-					this.response.SetFaxNumber(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/WalletEntryID"));
+					this.response.SetTransactionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/WalletEntryID"));
 				} 
 				else if ( this.GeneralTransactionType() == 3 )
 				{
-					this.response.SetEmailAddress(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/ScheduledBillingID"));
-					this.response.SetFaxNumber(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/WalletEntryID"));
+					this.response.SetSubscriptionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/ScheduledBillingID"));
+					this.response.SetTransactionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBilling/WalletEntryID"));
 				} 
 				else 
 				{
-					this.response.SetEmailAddress(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBillingID"));
+					this.response.SetSubscriptionId(base.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/ScheduledBillingID"));
 				}
 			} 
 			catch ( GatewayException ) 
@@ -695,11 +695,11 @@ namespace PaymentGateway
 			int ReturnCode = 0;
 			
 			TextBuffer queryUrl = new TextBuffer();
-			queryUrl.P( this.GetRequest() );
+			queryUrl.P( this.GetGatewayURL() );
 			queryUrl.q();
 			if ( queryUrl.Vm("evolvcc.dll") ) 
 			{
-				queryUrl.P( this.GetRequest() );
+				queryUrl.P( this.GetGatewayURL() );
 				if ( this.GeneralTransactionType() == 1 )
 					queryUrl.h("?SJAPI_RecurringPaymentEdit");
 				else if ( this.GeneralTransactionType() == 2 )
@@ -710,7 +710,7 @@ namespace PaymentGateway
 					queryUrl.h("?SJAPI_RecurringPaymentAdd");
 			}
 			
-			this.SetRequest( queryUrl.K() );
+			this.SetGatewayURL( queryUrl.K() );
 			this.FillRequestFields(false);
 			if ( this.ShouldStop() && !this.cardDetails.v() ) 
 			{
@@ -739,9 +739,9 @@ namespace PaymentGateway
 			if ( this.GeneralTransactionType() == 3 ) 
 			{
 				QueryScanner status = new QueryScanner();
-				status.d( this.response.GetStreet2(), "\r\n" );
+				status.d( this.response.GetData(), "\r\n" );
 				this.SplitDelimited(base.ResponseFields, status.q(), ',', true);
-				if ( i <= 0 || i > this.response.phoneNumber.B() )
+				if ( i <= 0 || i > this.response.text.B() )
 					throw new GatewayException(593, "SkipJackStatusIndex is out of range. It must be a value between 1 and the value returned via ResponseText.");
 				this.DelimitedValues.C();
 				for ( int j = 1; j < i; j++ )
@@ -752,7 +752,7 @@ namespace PaymentGateway
 			} 
 			else 
 			{
-				this.SendWithSeparator( this.response.GetStreet2(), ',', true );
+				this.SendWithSeparator( this.response.GetData(), ',', true );
 			}
 			this.UpdateStatus();
 			return returnCode;

@@ -64,7 +64,7 @@ namespace PaymentGateway {
             if ( component != null ) component.FireError( code, description );
         }
 
-        public string GetAccountToken() {
+        public string GetCheckNumber() {
             return checkNumber.K();
         }
 
@@ -76,7 +76,7 @@ namespace PaymentGateway {
             return referenceTransactionId.K();
         }
 
-        public int GetEscapeXml() {
+        public int GetGateway() {
             return base.GatewayId;
         }
 
@@ -84,7 +84,7 @@ namespace PaymentGateway {
             return invoiceNumber.K();
         }
 
-        public string GetVersion() {
+        public string GetDriversLicenseNumber() {
             return driversLicenseNumber.K();
         }
 
@@ -96,7 +96,7 @@ namespace PaymentGateway {
             return dateOfBirth.K();
         }
 
-        public int GetCurrencyCode() {
+        public int GetPaymentType() {
             return paymentType;
         }
 
@@ -104,11 +104,11 @@ namespace PaymentGateway {
             return ssn.K();
         }
 
-        public bool GetHashSecret() {
+        public bool GetTestMode() {
             return testMode;
         }
 
-        public string ResetFields() {
+        public string GetTransactionAmount() {
             return transactionAmount.K();
         }
 
@@ -116,15 +116,15 @@ namespace PaymentGateway {
             return transactionDesc.K();
         }
 
-        public string GetRequest() {
+        public string GetTransactionId() {
             return transactionId.K();
         }
 
-        public string GetCurrencyExponent() {
+        public string GetAccountToken() {
             return accountToken.K();
         }
 
-        public string GetRespDelimiters() {
+        public string GetAuthCode() {
             return authCode.K();
         }
 
@@ -260,7 +260,7 @@ namespace PaymentGateway {
             return referenceTransactionId.P( value );
         }
 
-        public int SetHeaders( string value ) {
+        public int SetInvoiceNumber( string value ) {
             return invoiceNumber.P( value );
         }
 
@@ -283,7 +283,7 @@ namespace PaymentGateway {
             return 0;
         }
 
-        public int SetResponseBody( string value ) {
+        public int SetSsn( string value ) {
             return ssn.P( value );
         }
 
@@ -298,7 +298,7 @@ namespace PaymentGateway {
             return transactionAmount.P( value );
         }
 
-        public int FindRequestValue( string value ) {
+        public int SetTransactionDesc( string value ) {
             return transactionDesc.P( value );
         }
 
@@ -492,12 +492,12 @@ namespace PaymentGateway {
 
         protected internal override string ProcessSetting( FieldRequest setting ) {
             if ( setting.P( "AccountToken" ) ) {
-                if ( setting.K() ) return GetCurrencyExponent();
+                if ( setting.K() ) return GetAccountToken();
 
                 SetAccountToken( setting.h() );
                 return "";
             } else if ( setting.P( "AuthCode" ) ) {
-                if ( setting.K() ) return GetRespDelimiters();
+                if ( setting.K() ) return GetAuthCode();
 
                 SetAuthCode( setting.h() );
                 return "";
@@ -542,7 +542,7 @@ namespace PaymentGateway {
                 SetBlueSnapEnterpriseUdfs( setting.h() );
                 return "";
             } else if ( setting.P( "BlueSnapRetrieveTransaction" ) ) {
-                if ( GetEscapeXml() != 104 ) throw new GatewayException( 593, "BlueSnapRetrieveTransaction is only available for the BlueSnap gateway." );
+                if ( GetGateway() != 104 ) throw new GatewayException( 593, "BlueSnapRetrieveTransaction is only available for the BlueSnap gateway." );
 
                 try {
                     blueSnapRetrieve = true;
@@ -641,7 +641,7 @@ namespace PaymentGateway {
                 SetPayDirectSettleMerchantCode( setting.h() );
                 return "";
             } else if ( setting.P( "PayFlowProInquiry" ) ) {
-                if ( GetEscapeXml() != 6 ) throw new GatewayException( 593, "The PayFlowProInquiry configuration setting is only available for the PayFlowPro gateway." );
+                if ( GetGateway() != 6 ) throw new GatewayException( 593, "The PayFlowProInquiry configuration setting is only available for the PayFlowPro gateway." );
 
                 try {
                     payFlowProInquiry = true;
@@ -736,13 +736,13 @@ namespace PaymentGateway {
             if ( customer == null ) customer = new Customer();
             switch ( index ) {
                 case 0:
-                    return GetResponseBody();
+                    return GetMerchantLogin();
                 case 1:
-                    return GetHeaders();
+                    return GetMerchantPassword();
                 case 2:
-                    return account.GetAccountNumber();
-                case 3:
                     return account.GetRoutingNumber();
+                case 3:
+                    return account.GetAccountNumber();
                 case 4:
                     if ( base.CustomerTypes.L() == 0 ) return "";
 
@@ -756,7 +756,7 @@ namespace PaymentGateway {
 
                     return base.AccountTypes.G( account.GetAccountType() );
                 case 6:
-                    return account.GetReference();
+                    return account.GetBankName();
                 case 7:
                     if ( N( account.GetHolderName() ) > 0 ) return account.GetHolderName();
 
@@ -771,7 +771,7 @@ namespace PaymentGateway {
                     }
                     else return "";
                 case 8:
-                    return GetVersion();
+                    return GetDriversLicenseNumber();
                 case 9:
                     return GetDriversLicenseState();
                 case 10:
@@ -816,9 +816,9 @@ namespace PaymentGateway {
 
                     return base.TransactionTypes.G( GetTransactionType() );
                 case 26:
-                    return ResetFields();
+                    return GetTransactionAmount();
                 case 27:
-                    return GetRequest();
+                    return GetTransactionId();
                 case 28:
                     return GetTransactionDesc();
                 case 29:
@@ -828,17 +828,17 @@ namespace PaymentGateway {
                 case 31:
                     if ( base.EntryClasses.L() == 0 ) return "";
 
-                    if ( o( base.EntryClasses.G( GetCurrencyCode() ), "NULL" ) == 0 ) return "";
+                    if ( o( base.EntryClasses.G( GetPaymentType() ), "NULL" ) == 0 ) return "";
 
-                    return base.EntryClasses.G( GetCurrencyCode() );
+                    return base.EntryClasses.G( GetPaymentType() );
                 case 32:
-                    return GetAccountToken();
+                    return GetCheckNumber();
                 case 33:
                     if ( o( RequestFields.G( 33 ), "NULL" ) == 0 ) return "";
 
                     if ( BooleanValues.L() == 0 ) return "";
 
-                    return BooleanValues.G( GetHashSecret() ? 1 : 0 );
+                    return BooleanValues.G( GetTestMode() ? 1 : 0 );
                 default:
                     throw new GatewayException( 508, "Error Indexing FieldVals." );
             }
@@ -858,37 +858,37 @@ namespace PaymentGateway {
 
             switch ( index ) {
                 case 2:
-                    submission.SetSourceSystem( cleaned.K() );
+                    submission.SetApprovalCode( cleaned.K() );
                     break;
                 case 7:
                     submission.SetDocumentId( cleaned.K() );
                     break;
                 case 5:
-                    submission.SetBatchId( cleaned.K() );
+                    submission.SetAVSResult( cleaned.K() );
                     break;
                 case 0:
-                    submission.SetCustomerCode( cleaned.K() );
+                    submission.SetCode( cleaned.K() );
                     break;
                 case 4:
-                    submission.SetChannel( cleaned.K() );
+                    submission.SetCVVResult( cleaned.K() );
                     break;
                 case 9:
-                    submission.SetReference( cleaned.K() );
+                    submission.SetErrorCode( cleaned.K() );
                     break;
                 case 10:
-                    submission.SetComment( cleaned.K() );
+                    submission.SetErrorText( cleaned.K() );
                     break;
                 case 6:
-                    submission.SetPriority( cleaned.K() );
+                    submission.SetInvoiceNumber( cleaned.K() );
                     break;
                 case 8:
-                    submission.SetOwner( cleaned.K() );
+                    submission.SetProcessorCode( cleaned.K() );
                     break;
                 case 1:
-                    submission.SetStatus( cleaned.K() );
+                    submission.SetText( cleaned.K() );
                     break;
                 case 3:
-                    submission.SetSignature( cleaned.K() );
+                    submission.SetTransactionId( cleaned.K() );
                     break;
                 default:
                     throw new GatewayException( 508, "Error Indexing ResponseVals." );
@@ -916,7 +916,7 @@ namespace PaymentGateway {
         private int SendQuery() {
             int result = 0;
             try {
-                Sw( base.GetRequest() );
+                Sw( base.GetGatewayURL() );
                 SO( 1 );
             }
             catch ( GatewayException ex ) {
@@ -933,7 +933,7 @@ namespace PaymentGateway {
                 if ( base.RawRequestData.o() > 0 ) {
                     SD( base.RawRequestData.i() );
                 }
-                Sw( base.GetRequest() );
+                Sw( base.GetGatewayURL() );
                 SO( 2 );
             }
             catch ( GatewayException ex ) {
@@ -951,7 +951,7 @@ namespace PaymentGateway {
                     SendPost();
                 }
                 else {
-                    Sw( base.GetRequest() );
+                    Sw( base.GetGatewayURL() );
                     ( (GatewayBase)this ).C();
                 }
             }
@@ -992,8 +992,8 @@ namespace PaymentGateway {
         }
 
         int UpdateApproval() {
-            if ( base.FixedValues.C( submission.GetCustomerCode() ) >= 0 ) submission.SetIsQueued( true );
-            else submission.SetIsQueued( false );
+            if ( base.FixedValues.C( submission.GetCode() ) >= 0 ) submission.SetApproved( true );
+            else submission.SetApproved( false );
 
             return 0;
         }
@@ -1001,12 +1001,12 @@ namespace PaymentGateway {
         int ValidateRequest() {
             int result = 0;
 
-            if ( GetEscapeXml() == 104 && blueSnapRetrieve ) return result;
+            if ( GetGateway() == 104 && blueSnapRetrieve ) return result;
 
             ValidateTransactionType( GetTransactionType() );
 
             if ( GetCheckRoutingNumber() ) {
-                IsValidCheckDigit( account.GetAccountNumber() );
+                IsValidCheckDigit( account.GetRoutingNumber() );
             }
 
             if ( o( ConfirmationValues.G( 0 ), "True" ) == 0 && transactionAmount.o() > 0 ) {
@@ -1022,20 +1022,20 @@ namespace PaymentGateway {
         int ProcessTransaction() {
             int result = 0;
 
-            if ( N( GetReferenceTransactionId() ) > 0 && GetEscapeXml() > 0 ) {
+            if ( N( GetReferenceTransactionId() ) > 0 && GetGateway() > 0 ) {
                 if ( o( RequestFields.G( 30 ), RequestFields.G( 27 ) ) == 0 ) {
                     SetTransactionId( "" );
                 }
             }
 
-            if ( GetEscapeXml() == 0 ) throw new GatewayException( 510, "Must specify gateway" );
+            if ( GetGateway() == 0 ) throw new GatewayException( 510, "Must specify gateway" );
 
             TextBuffer savedAmount = new TextBuffer();
-            savedAmount.P( ResetFields() );
+            savedAmount.P( GetTransactionAmount() );
 
-            if ( GetAmountFormat() > 0 && N( ResetFields() ) > 0 ) {
+            if ( GetAmountFormat() > 0 && N( GetTransactionAmount() ) > 0 ) {
                 TextBuffer formatted = new TextBuffer();
-                formatted.P( ResetFields() );
+                formatted.P( GetTransactionAmount() );
                 FormatAmount( formatted, ConfirmationValues.G( 0 ) );
                 SetTransactionAmount( formatted.K() );
             }
@@ -1062,16 +1062,16 @@ namespace PaymentGateway {
             Ac( GetOtherHeaders() );
             C( 0 );
             AF( defaults.K() );
-            savedUrl.P( base.GetRequest() );
+            savedUrl.P( base.GetGatewayURL() );
 
-            savedPaymentType = GetCurrencyCode();
+            savedPaymentType = GetPaymentType();
             if ( GetTransactionType() == 1 ) {
                 if ( account.GetAccountClass() == 1 ) SetPaymentType( 3 );
                 else SetPaymentType( 1 );
             }
 
             try {
-                switch ( GetEscapeXml() ) {
+                switch ( GetGateway() ) {
                     case 86:
                         ProcessPaytypeCheck();
                         break;
@@ -1247,7 +1247,7 @@ namespace PaymentGateway {
                 }
             }
             catch ( GatewayException ex ) {
-                SetRequest( savedUrl.K() );
+                SetGatewayURL( savedUrl.K() );
                 SetReferenceTransactionId( "" );
                 SetPaymentType( savedPaymentType );
                 SetTransactionAmount( savedAmount.K() );
@@ -1255,7 +1255,7 @@ namespace PaymentGateway {
                 throw ex;
             }
 
-            SetRequest( savedUrl.K() );
+            SetGatewayURL( savedUrl.K() );
             SetReferenceTransactionId( "" );
             SetPaymentType( savedPaymentType );
             SetTransactionAmount( savedAmount.K() );
@@ -1298,7 +1298,7 @@ namespace PaymentGateway {
             }
 
             url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             if ( url.Vm("gateway.asmx") ) {
                 url.h( "/" );
@@ -1322,7 +1322,7 @@ namespace PaymentGateway {
                 }
             }
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             buffer.a();
             buffer.P( submission.GetPayload() );
@@ -1339,7 +1339,7 @@ namespace PaymentGateway {
                     reader.h(buffer.K());
                     reader.cg("/string/Response/Code");
                     OnFieldValue(0, reader.Wm());
-                    if(o(submission.GetCustomerCode(), "856") == 0) submission.SetIsQueued(true);
+                    if(o(submission.GetCode(), "856") == 0) submission.SetApproved(true);
                     reader.cg("/string/Response/Message");
                     OnFieldValue(1, reader.Wm());
                     reader.cg("/string/Response/Value");
@@ -1384,7 +1384,7 @@ namespace PaymentGateway {
             switch ( GetTransactionType() ) {
                 case 0:
                     request.h( "    <ns1:paymentRequest>\r\n" );
-                    if ( N( ResetFields() ) > 0 ) {
+                    if ( N( GetTransactionAmount() ) > 0 ) {
                         request.h( "      <amount xmlns=\"http://payment.services.adyen.com\">\r\n" );
                         AppendNamespacedElement( request, "currency", N( base.GetCurrencyCode() ) > 0 ? base.GetCurrencyCode() : "USD", commonNamespace.K() );
                         AppendNamespacedElement( request, FieldName( 26 ), FieldValue( 26 ), commonNamespace.K() );
@@ -1411,7 +1411,7 @@ namespace PaymentGateway {
 
                     request.h( "<ns1:modificationRequest>\r\n" );
                     AppendNamespacedElement( request, "merchantAccount", GetTerminalId(), paymentNamespace.K() );
-                    if ( N( ResetFields() ) > 0 ) {
+                    if ( N( GetTransactionAmount() ) > 0 ) {
                         request.h( "<modificationAmount xmlns=\"" );
                         request.h( paymentNamespace.K() );
                         request.h( "\">\r\n" );
@@ -1435,8 +1435,8 @@ namespace PaymentGateway {
             Su("application/soap+xml");
             SD( request.i() );
 
-            Sy( GetResponseBody() );
-            Sx( GetHeaders() );
+            Sy( GetMerchantLogin() );
+            Sx( GetMerchantPassword() );
 
             try {
                 SendPost();
@@ -1472,9 +1472,9 @@ namespace PaymentGateway {
 
             ParseXmlText( response );
 
-            if ( N( submission.GetCustomerCode() ) == 0 && N( submission.GetOwner() ) > 0 ) {
-                submission.SetCustomerCode( submission.GetOwner() );
-                submission.SetOwner( "" );
+            if ( N( submission.GetCode() ) == 0 && N( submission.GetProcessorCode() ) > 0 ) {
+                submission.SetCode( submission.GetProcessorCode() );
+                submission.SetProcessorCode( "" );
             }
 
             UpdateApproval();
@@ -1506,8 +1506,8 @@ namespace PaymentGateway {
                     reader.cg( "../value" );
                     value.P( reader.Wm() );
 
-                    if ( key.VV( "avsResult" ) ) submission.SetBatchId( value.K() );
-                    else if ( key.VV( "cvcResult" ) ) submission.SetChannel( value.K() );
+                    if ( key.VV( "avsResult" ) ) submission.SetAVSResult( value.K() );
+                    else if ( key.VV( "cvcResult" ) ) submission.SetCVVResult( value.K() );
                 }
             }
             catch ( GatewayException ) {
@@ -1520,7 +1520,7 @@ namespace PaymentGateway {
             int result = 0;
             TextBuffer url = new TextBuffer();
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             AddFields( false );
 
@@ -1560,9 +1560,9 @@ namespace PaymentGateway {
                 TokenResolver hash = new TokenResolver();
 
                 hash.P( base.GetHashSecret() );
-                hash.h( GetResponseBody() );
-                hash.h( submission.GetSignature() );
-                hash.h( ResetFields() );
+                hash.h( GetMerchantLogin() );
+                hash.h( submission.GetTransactionId() );
+                hash.h( GetTransactionAmount() );
                 hash.GetLocalValue();
                 hash.GetHeaderValue();
 
@@ -1580,7 +1580,7 @@ namespace PaymentGateway {
             TextBuffer url = new TextBuffer();
             Encoder.y( true );
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             request.h( "<?xml version=\"1.0\" encoding=\"utf-8\"?>" );
             request.h( "<createTransactionRequest xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"AnetApi/xml/v1/schema/AnetApiSchema.xsd\">" );
@@ -1670,12 +1670,12 @@ namespace PaymentGateway {
 
             if (reader.cD("/createTransactionResponse/transactionResponse/errors") == false) {
                 if (reader.cD("/ErrorResponse/messages") == false){
-                    submission.SetReference(BI("/createTransactionResponse/messages/message/code"));
-                    submission.SetComment(BI("/createTransactionResponse/messages/message/text"));
+                    submission.SetErrorCode(BI("/createTransactionResponse/messages/message/code"));
+                    submission.SetErrorText(BI("/createTransactionResponse/messages/message/text"));
                 }
                 else {
-                    submission.SetReference(BI("/ErrorResponse/messages/message/code"));
-                    submission.SetComment(BI("/ErrorResponse/messages/message/text"));
+                    submission.SetErrorCode(BI("/ErrorResponse/messages/message/code"));
+                    submission.SetErrorText(BI("/ErrorResponse/messages/message/text"));
                 }
             }
 
@@ -1745,9 +1745,9 @@ namespace PaymentGateway {
             ParseResponseText( submission.GetPayload() );
             submission.RegisterFields();
 
-            if ( R( submission.GetCustomerCode(), "1" ) != 0 ) {
-                submission.SetComment( submission.GetStatus() );
-                submission.SetReference( submission.GetCustomerCode() );
+            if ( R( submission.GetCode(), "1" ) != 0 ) {
+                submission.SetErrorText( submission.GetText() );
+                submission.SetErrorCode( submission.GetCode() );
             }
             return result;
         }
@@ -1764,12 +1764,12 @@ namespace PaymentGateway {
             if ( N( FieldValue( 1 ) ) == 0 ) throw new GatewayException( 511, "This Gateway requires the MerchantPassword property to be specified." );
 
             reference = new TextBuffer();
-            reference.P( N( GetReferenceTransactionId() ) != 0 ? GetReferenceTransactionId() : GetRequest() );
+            reference.P( N( GetReferenceTransactionId() ) != 0 ? GetReferenceTransactionId() : GetTransactionId() );
 
             if ( ( blueSnapRetrieve || GetTransactionType() == 1 ) && N( reference.K() ) == 0 ) throw new GatewayException( 511, "A transaction ID is required for BlueSnap Credits (refunds) and transaction retrievals." );
 
-            url.P( base.GetRequest() );
-            url.E( BooleanValues.G( GetHashSecret() ? 0 : 1 ), BooleanValues.G( GetHashSecret() ? 1 : 0 ) );
+            url.P( base.GetGatewayURL() );
+            url.E( BooleanValues.G( GetTestMode() ? 0 : 1 ), BooleanValues.G( GetTestMode() ? 1 : 0 ) );
 
             if ( GetTransactionType() == 1 ) {
                 url.E( "alt-transactions", "transactions" );
@@ -1786,10 +1786,10 @@ namespace PaymentGateway {
 
             if ( GetTransactionType() == 1 ) {
                 query = new TextBuffer();
-                if ( N( ResetFields() ) > 0 ) {
+                if ( N( GetTransactionAmount() ) > 0 ) {
                     query.o( '&' );
                     query.h( "amount=" );
-                    query.VU( ResetFields() );
+                    query.VU( GetTransactionAmount() );
                 }
                 value.P( base.FindRequestValue( "reason" ) );
                 if ( value.o() > 0 ) {
@@ -1816,7 +1816,7 @@ namespace PaymentGateway {
 
                 request.F();
                 request.d( "authorizedByShopper", paymentType == 0 ? "true" : "false", 4 );
-                AddQueryItem( request, FieldName( 26 ), ResetFields(), 3 );
+                AddQueryItem( request, FieldName( 26 ), GetTransactionAmount(), 3 );
                 AddQueryItem( request, "currency", N( base.GetCurrencyCode() ) > 0 ? base.GetCurrencyCode() : "USD", 2 );
                 AddQueryItem( request, FieldName( 29 ), GetInvoiceNumber(), 2 );
                 AddQueryItem( request, FieldName( 28 ), FieldValue( 28 ), 2 );
@@ -1918,10 +1918,10 @@ namespace PaymentGateway {
 
             Su( "application/json" );
             Ak( "application/json" );
-            Sy( GetResponseBody() );
-            Sx( GetHeaders() );
+            Sy( GetMerchantLogin() );
+            Sx( GetMerchantPassword() );
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
 
             if ( GetTransactionType() == 1 ) {
                 AT( "PUT" );
@@ -1935,7 +1935,7 @@ namespace PaymentGateway {
             }
 
             if ( GetTransactionType() == 1 && ( (ApiRequest)this ).B() ) {
-                submission.SetIsQueued( true );
+                submission.SetApproved( true );
                 return result;
             }
 
@@ -1943,15 +1943,15 @@ namespace PaymentGateway {
                 ParseJsonText( submission.GetPayload() );
             }
 
-            if ( N( submission.GetCustomerCode() ) == 0 ) {
-                submission.SetCustomerCode( SA( Dn() ) );
+            if ( N( submission.GetCode() ) == 0 ) {
+                submission.SetCode( SA( Dn() ) );
             }
 
             if ( N( submission.GetPayload() ) > 0 ) {
                 if ( JsonDocument.L( "/json/message" ) ) {
                     try {
                         JsonDocument.aX( "/json/" );
-                        submission.SetCustomerCode( BI( "message/[1]/code" ) );
+                        submission.SetCode( BI( "message/[1]/code" ) );
                     }
                     catch ( Exception ) {}
                 }
@@ -1991,15 +1991,15 @@ namespace PaymentGateway {
             value.P(submission.GetPayload());
             submission.Reset();
             submission.SetPayload( value.K() );
-            submission.SetCustomerCode(BI( "processingInfo/processingStatus" ) );
-            submission.SetSignature(BI("transactionId" ) );
-            submission.SetPriority(BI("merchantTransactionId" ) );
+            submission.SetCode(BI( "processingInfo/processingStatus" ) );
+            submission.SetTransactionId(BI("transactionId" ) );
+            submission.SetInvoiceNumber(BI("merchantTransactionId" ) );
 
             UpdateApproval();
 
             account.Reset();
-            account.SetRoutingNumber(BI("ecpTransaction/accountNumber" ) );
-            account.SetAccountNumber(BI("ecpTransaction/routingNumber" ) );
+            account.SetAccountNumber(BI("ecpTransaction/accountNumber" ) );
+            account.SetRoutingNumber(BI("ecpTransaction/routingNumber" ) );
             value.P(BI("ecpTransaction/accountType" ) );
 
             if ( value.o() > 0 ) {
@@ -2157,7 +2157,7 @@ namespace PaymentGateway {
             request.h( "      <Transaction>\n" );
             AppendTypedElement( request, FieldName( 29 ), FieldValue( 29 ), "String" );
             AppendTypedElement( request, FieldName( 25 ), FieldValue( 25 ), "String" );
-            if ( N( ResetFields() ) > 0 ) {
+            if ( N( GetTransactionAmount() ) > 0 ) {
                 request.h( "        <CurrentTotals>\n" );
                 request.h( "          <Totals>\n" );
                 AppendTypedElement( request, FieldName( 26 ), FieldValue( 26 ), "Money" );
@@ -2174,9 +2174,9 @@ namespace PaymentGateway {
             SendPost();
             ParseXmlText( submission.GetPayload() );
 
-            if ( submission.reference.Vh( "1" ) && submission.comment.Vh( "Approved." ) ) {
-                submission.SetReference( "" );
-                submission.SetComment( "" );
+            if ( submission.errorCode.Vh( "1" ) && submission.errorText.Vh( "Approved." ) ) {
+                submission.SetErrorCode( "" );
+                submission.SetErrorText( "" );
             }
             return result;
         }
@@ -2259,9 +2259,9 @@ namespace PaymentGateway {
             request.h( "  <soap:Header>\n" );
             request.h( "    <wsse:Security mustUnderstand=\"1\" xmlns:wsse=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">\n" );
             request.h( "" );
-            Encoder.E( request, "wsse:Username", GetResponseBody() );
+            Encoder.E( request, "wsse:Username", GetMerchantLogin() );
             request.h( "        <wsse:Password Type=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordText\">" );
-            request.h( GetHeaders() );
+            request.h( GetMerchantPassword() );
             request.h( "</wsse:Password>\n" );
             request.h( "      </wsse:UsernameToken>\n" );
             request.h( "    </wsse:Security>\n" );
@@ -2294,7 +2294,7 @@ namespace PaymentGateway {
                 throw ex;
             }
             ParseResponseText( submission.GetPayload() );
-            SetCyberSourceReasonText( submission.status.B() );
+            SetCyberSourceReasonText( submission.text.B() );
 
             return result;
         }
@@ -2489,7 +2489,7 @@ namespace PaymentGateway {
                 }
             }
 
-            submission.SetStatus( text.K() );
+            submission.SetText( text.K() );
 
             return 0;
         }
@@ -2645,7 +2645,7 @@ namespace PaymentGateway {
             TextBuffer host = new TextBuffer();
             int hostStart = 0;
             int portStart = 0;
-            host.P( base.GetRequest() );
+            host.P( base.GetGatewayURL() );
             hostStart = host.Vy( "://" );
             hostStart = hostStart < 0 ? 0 : hostStart + 3;
             portStart = host.VJ( ":" );
@@ -2683,12 +2683,12 @@ namespace PaymentGateway {
             ParseXmlResponse( base.ResponseFields, value.K(), "/root/" );
             UpdateApproval();
 
-            if ( N( submission.GetChannel() ) >= 4 ) {
-                value.P( submission.GetChannel() );
+            if ( N( submission.GetCVVResult() ) >= 4 ) {
+                value.P( submission.GetCVVResult() );
                 value.F( 3, 4 );
-                submission.SetChannel( value.K() );
+                submission.SetCVVResult( value.K() );
             }
-            else submission.SetChannel( "" );
+            else submission.SetCVVResult( "" );
 
             return result;
         }
@@ -2903,12 +2903,12 @@ namespace PaymentGateway {
             int key;
             TextBuffer headers;
 
-            if ( GetTransactionType() == 1 && ! ( GetCurrencyCode() == 1 || GetCurrencyCode() == 3 ) )
+            if ( GetTransactionType() == 1 && ! ( GetPaymentType() == 1 || GetPaymentType() == 3 ) )
                 throw new GatewayException( 593, "PaymentType must be set to \'CCD\' or \'PPD\' when performing a credit." );
 
-            if ( GetCurrencyCode() == 1 && account.GetAccountClass() != 0 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Personal\' when the \'PPD\' PaymentType is specified." );
+            if ( GetPaymentType() == 1 && account.GetAccountClass() != 0 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Personal\' when the \'PPD\' PaymentType is specified." );
 
-            if ( GetCurrencyCode() == 3 && account.GetAccountClass() != 1 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Business\' when the \'CCD\' PaymentType is specified." );
+            if ( GetPaymentType() == 3 && account.GetAccountClass() != 1 ) throw new GatewayException( 593, "Bank AccountClass must be set to \'Business\' when the \'CCD\' PaymentType is specified." );
 
             request = new TextBuffer();
             dateParts = new StringList();
@@ -2971,7 +2971,7 @@ namespace PaymentGateway {
 
             SendPost();
             ParseXmlText( submission.GetPayload() );
-            SetAchResultText( ( (StringHelper)this ).i( submission.GetCustomerCode() ) );
+            SetAchResultText( ( (StringHelper)this ).i( submission.GetCode() ) );
             return result;
         }
 
@@ -2980,36 +2980,36 @@ namespace PaymentGateway {
 
             switch ( code ) {
                 case 0:
-                    submission.SetStatus( "ACH OK." );
+                    submission.SetText( "ACH OK." );
                     break;
                 case 1:
-                    submission.SetStatus( "Validation error." );
+                    submission.SetText( "Validation error." );
                     break;
                 case 4:
-                    submission.SetStatus( "Data base error." );
+                    submission.SetText( "Data base error." );
                     break;
                 case 8:
-                    submission.SetStatus( "System error." );
+                    submission.SetText( "System error." );
                     break;
                 case 16:
-                    submission.SetStatus( "System error." );
+                    submission.SetText( "System error." );
                     break;
                 case 32:
-                    submission.SetStatus( "Authentication error: wrong login/password." );
+                    submission.SetText( "Authentication error: wrong login/password." );
                     break;
                 case 128:
-                    submission.SetStatus( "Authentication error: Unknown store." );
+                    submission.SetText( "Authentication error: Unknown store." );
                     break;
                 case 256:
-                    submission.SetStatus( "Authentication error: wrong authentication type." );
+                    submission.SetText( "Authentication error: wrong authentication type." );
                     break;
                 default:
-                    submission.SetStatus( "Unknown Reason Code." );
+                    submission.SetText( "Unknown Reason Code." );
                     break;
             }
 
             if ( code != 0 ) {
-                submission.SetComment( submission.GetStatus() );
+                submission.SetErrorText( submission.GetText() );
             }
             return result;
         }
@@ -3161,7 +3161,7 @@ namespace PaymentGateway {
             AddFields( false );
             SendTransactionRequest();
             ParseResponseText( submission.GetPayload() );
-            if ( N( submission.GetSourceSystem() ) == 0 ) {
+            if ( N( submission.GetApprovalCode() ) == 0 ) {
                 OnFieldValue( 0, "1" );
             }
             else {
@@ -3342,7 +3342,7 @@ namespace PaymentGateway {
 
             if ( N( FieldValue( 32 ) ) == 0 ) throw new GatewayException( 511, "Netbanx requires the CheckNumber property to be specified." );
 
-            if ( GetTransactionType() == 1 && GetCurrencyCode() == 0 ) SetPaymentType( 1 );
+            if ( GetTransactionType() == 1 && GetPaymentType() == 0 ) SetPaymentType( 1 );
             request = new TextBuffer();
             accountType = new TextBuffer();
             request.h( "txnMode=" );
@@ -3588,7 +3588,7 @@ namespace PaymentGateway {
             int result = 0;
 
             if ( payDirectConvenienceFee.o() == 0 && payDirectMerchantAmount.o() == 0 ) {
-                SetPayDirectMerchantAmount( ResetFields() );
+                SetPayDirectMerchantAmount( GetTransactionAmount() );
                 SetPayDirectConvenienceFee( "0.00" );
             }
             AddFields( false );
@@ -3597,7 +3597,7 @@ namespace PaymentGateway {
             S( "MerchantAmount", GetPayDirectMerchantAmount() );
             {
                 TextBuffer url = new TextBuffer();
-                url.P( base.GetRequest() );
+                url.P( base.GetGatewayURL() );
                 if ( url.Vm( ".com" ) ) {
                     url.h( "/" );
                 }
@@ -3607,7 +3607,7 @@ namespace PaymentGateway {
                     }
                 }
                 TextBuffer response = new TextBuffer();
-                SetRequest( url.K() );
+                SetGatewayURL( url.K() );
                 SendTransactionRequest();
                 response.P( submission.GetPayload() );
                 Encoder.u( response );
@@ -3726,7 +3726,7 @@ namespace PaymentGateway {
                     }
                 }
             }
-            if ( N( submission.GetStatus() ) == 0 && N( scanner.GetText() ) > 0 ) {
+            if ( N( submission.GetText() ) == 0 && N( scanner.GetText() ) > 0 ) {
                 OnFieldValue( 1, scanner.GetText() );
             }
             UpdateApproval();
@@ -3744,9 +3744,9 @@ namespace PaymentGateway {
             headers.h( "\n" );
             headers.h( "X-VPS-VIT-Integration-Product: InPay\n" );
             headers.h( "X-VPS-VIT-Integration-Version: 6.0" );
-            if ( N( GetRequest() ) > 0 ) {
+            if ( N( GetTransactionId() ) > 0 ) {
                 headers.h( "\nX-VPS-REQUEST-ID: " );
-                headers.h( GetRequest() );
+                headers.h( GetTransactionId() );
             }
             if ( N( GetOtherHeaders() ) > 0 ) {
                 headers.h( "\r\n" );
@@ -3776,7 +3776,7 @@ namespace PaymentGateway {
                 AddFields( false );
             }
             if ( RequestKeys.C( "USER" ) < 0 ) {
-                S( "USER", GetResponseBody() );
+                S( "USER", GetMerchantLogin() );
             }
 
             OutputWriter body = new OutputWriter();
@@ -3797,9 +3797,9 @@ namespace PaymentGateway {
             SendPost();
             ParseResponseText( submission.GetPayload() );
             TextBuffer avs = new TextBuffer();
-            avs.P( submission.GetBatchId() );
+            avs.P( submission.GetAVSResult() );
             avs.h( GetProperty( "AVSZIP" ) );
-            submission.SetBatchId( avs.K() );
+            submission.SetAVSResult( avs.K() );
 
             return result;
         }
@@ -3811,12 +3811,12 @@ namespace PaymentGateway {
             FormDataPart part;
 
             if ( GetTransactionType() == 2 ) {
-                if ( N( GetRespDelimiters() ) == 0 ) throw new GatewayException( 593, "You must set AuthCode when performing a VoidTransaction." );
+                if ( N( GetAuthCode() ) == 0 ) throw new GatewayException( 593, "You must set AuthCode when performing a VoidTransaction." );
 
                 S( FieldName( 0 ), FieldValue( 0 ) );
                 S( FieldName( 1 ), FieldValue( 1 ) );
                 S( FieldName( 25 ), FieldValue( 25 ) );
-                S( "pg_original_authorization_code", GetRespDelimiters() );
+                S( "pg_original_authorization_code", GetAuthCode() );
                 S( FieldName( 30 ), FieldValue( 30 ) );
             }
             else {
@@ -4001,7 +4001,7 @@ namespace PaymentGateway {
             TextBuffer url = new TextBuffer();
             TextBuffer response = new TextBuffer();
 
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
 
             if ( ! url.Vm( "/" ) ) url.h( "/" );
 
@@ -4048,7 +4048,7 @@ namespace PaymentGateway {
             else {
                 if ( merchantCode.o() == 0 ) throw new GatewayException( 511, "This Gateway requires the MerchantCode configuration setting to be specified." );
 
-                if ( GetEscapeXml() == 98 ) {
+                if ( GetGateway() == 98 ) {
                     url.a();
                     url.P( "https://admin.repayonline.com/ws/recurring.asmx/ProcessCheck?" );
                 }
@@ -4061,7 +4061,7 @@ namespace PaymentGateway {
                 S( FieldName( 29 ), FieldValue( 29 ) );
             }
             S( "ExtData", extData.K() );
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             response.P( submission.GetPayload() );
             response.P( ByteTransform.a( 9, response.K() ) );
@@ -4072,13 +4072,13 @@ namespace PaymentGateway {
             reader.h(response.K());
             try {
                 if ( GetRecurringCheck() ) {
-                    if (reader.cD("/RecurringResult/error") == true) submission.SetComment( GetProperty("/RecurringResult/error") );
-                    if (reader.cD("/RecurringResult/code") == true) submission.SetReference( GetProperty("/RecurringResult/code") );
-                    if (reader.cD("/RecurringResult/code") == true) submission.SetCustomerCode( GetProperty("/RecurringResult/code") );
-                    if (reader.cD("/RecurringResult/Result") == true) submission.SetStatus( GetProperty("/RecurringResult/Result") );
-                    if (reader.cD("/RecurringResult/AuthCode") == true) submission.SetSourceSystem( GetProperty("/RecurringResult/AuthCode") );
-                    if (reader.cD("/RecurringResult/PNRef") == true) submission.SetSignature( GetProperty("/RecurringResult/PNRef") );
-                    if ( R( submission.GetCustomerCode(), "OK" ) == 0 && R( submission.GetComment(), "DECLINED" ) != 0 ) submission.SetIsQueued( true );
+                    if (reader.cD("/RecurringResult/error") == true) submission.SetErrorText( GetProperty("/RecurringResult/error") );
+                    if (reader.cD("/RecurringResult/code") == true) submission.SetErrorCode( GetProperty("/RecurringResult/code") );
+                    if (reader.cD("/RecurringResult/code") == true) submission.SetCode( GetProperty("/RecurringResult/code") );
+                    if (reader.cD("/RecurringResult/Result") == true) submission.SetText( GetProperty("/RecurringResult/Result") );
+                    if (reader.cD("/RecurringResult/AuthCode") == true) submission.SetApprovalCode( GetProperty("/RecurringResult/AuthCode") );
+                    if (reader.cD("/RecurringResult/PNRef") == true) submission.SetTransactionId( GetProperty("/RecurringResult/PNRef") );
+                    if ( R( submission.GetCode(), "OK" ) == 0 && R( submission.GetErrorText(), "DECLINED" ) != 0 ) submission.SetApproved( true );
                 }
             }
             catch ( Exception ) {
@@ -4091,7 +4091,7 @@ namespace PaymentGateway {
             int result = 0;
             TextBuffer request = new TextBuffer();
             request.h( "<REQUEST KEY=\"" );
-            request.h( GetResponseBody() );
+            request.h( GetMerchantLogin() );
             request.h( "\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n" );
             request.h( "<TRANSACTION>\r\n" );
             request.h( "<FIELDS>\r\n" );
@@ -4145,7 +4145,7 @@ namespace PaymentGateway {
         int ProcessQbms() {
             int result = 0;
 
-            if ( N( GetRequest() ) == 0 ) throw new GatewayException( 593, "The TransactionId property is required for this gateway." );
+            if ( N( GetTransactionId() ) == 0 ) throw new GatewayException( 593, "The TransactionId property is required for this gateway." );
 
             StringList dateParts = new StringList();
             TextBuffer timestamp = new TextBuffer();
@@ -4169,8 +4169,8 @@ namespace PaymentGateway {
             request.h( "" );
             request.h( "<SignonMsgsRq>\r\n<SignonDesktopRq>\r\n" );
             Encoder.E( request, "ClientDateTime", timestamp.K() );
-            Encoder.E( request, "ApplicationLogin", GetResponseBody() );
-            Encoder.E( request, "ConnectionTicket", GetHeaders() );
+            Encoder.E( request, "ApplicationLogin", GetMerchantLogin() );
+            Encoder.E( request, "ConnectionTicket", GetMerchantPassword() );
             request.h( "" );
             request.h( "<" );
             request.h( base.TransactionTypes.G( GetTransactionType() ) );
@@ -4232,7 +4232,7 @@ namespace PaymentGateway {
 
             JsonWriter request = new JsonWriter(null, this);
             TextBuffer url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
             if ( ! url.Vm( "/" ) ) {
                 url.h( "/" );
             }
@@ -4257,8 +4257,8 @@ namespace PaymentGateway {
                 AddQueryItem( request, FieldName( 28 ), FieldValue( 28 ), 2 );
                 AddQueryItem( request, FieldName( 32 ), FieldValue( 32 ), 2 );
                 WriteDeviceContext( request );
-                if ( N( GetCurrencyExponent() ) > 0 ) {
-                    AddQueryItem( request, "token", GetCurrencyExponent(), 2);
+                if ( N( GetAccountToken() ) > 0 ) {
+                    AddQueryItem( request, "token", GetAccountToken(), 2);
                 }
                 else {
                     WriteBankAccount( request );
@@ -4277,7 +4277,7 @@ namespace PaymentGateway {
             request.d();
             SD(ByteTransform.ad(request.P()));
 
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
 
             try {
                 SendPost();
@@ -4285,7 +4285,7 @@ namespace PaymentGateway {
             catch ( GatewayException ) {
             }
 
-            submission.SetCustomerCode( SA( Dn() ) );
+            submission.SetCode( SA( Dn() ) );
 
             if ( N( submission.GetPayload() ) > 0 ) {
                 ParseJsonText( submission.GetPayload() );
@@ -4294,8 +4294,8 @@ namespace PaymentGateway {
                 UpdateApproval();
             }
 
-            if ( submission.GetIsQueued() && o( submission.GetStatus(), "DECLINED" ) == 0 ) {
-                submission.SetIsQueued( false );
+            if ( submission.IsApproved() && o( submission.GetText(), "DECLINED" ) == 0 ) {
+                submission.SetApproved( false );
             }
 
             return result;
@@ -4348,7 +4348,7 @@ namespace PaymentGateway {
             int result = 0;
 
             AddFields( false );
-            S( GetCurrencyCode() == 3 ? "C_ein" : "C_ssn", FieldValue( 11 ) );
+            S( GetPaymentType() == 3 ? "C_ein" : "C_ssn", FieldValue( 11 ) );
             SendTransactionRequest();
 
             if ( N( submission.GetPayload() ) == 0 ) throw new GatewayException( 513, "No response received from server." );
@@ -4391,7 +4391,7 @@ namespace PaymentGateway {
             TextBuffer request, bill;
             if ( N( FieldValue( 0 ) ) == 0 ) throw new GatewayException( 593, "You must set the MerchantLogin property (Sterling XML \'SECURENETID\') for the Sterling gateway." );
 
-            if ( N( GetRequest() ) == 0 ) throw new GatewayException( 593, "You must set the TransactionId property (Sterling XML \'OrderId\') for the Sterling gateway." );
+            if ( N( GetTransactionId() ) == 0 ) throw new GatewayException( 593, "You must set the TransactionId property (Sterling XML \'OrderId\') for the Sterling gateway." );
 
             request = new TextBuffer();
 
@@ -4468,20 +4468,20 @@ namespace PaymentGateway {
                 reader.h(submission.GetPayload());
                 if (reader.cD("/HTML/BODY/P") == true) {
                     reader.cg("/HTML/BODY/P");
-                    submission.SetComment(reader.Wm());
-                    submission.SetCustomerCode("3");
+                    submission.SetErrorText(reader.Wm());
+                    submission.SetCode("3");
                 }
             }
 
-            if ( submission.customerCode.Vh( "1" ) ) {
-                submission.SetStatus( "Approved" );
-                submission.SetComment( "" );
+            if ( submission.code.Vh( "1" ) ) {
+                submission.SetText( "Approved" );
+                submission.SetErrorText( "" );
             }
-            else if ( submission.customerCode.Vh( "2" )  ) {
-                submission.SetStatus( "Declined" );
+            else if ( submission.code.Vh( "2" )  ) {
+                submission.SetText( "Declined" );
             }
-            else if ( submission.customerCode.Vh( "3" ) ) {
-                submission.SetStatus( "Error / Invalid Data" );
+            else if ( submission.code.Vh( "3" ) ) {
+                submission.SetText( "Error / Invalid Data" );
             }
 
             return result;
@@ -4512,7 +4512,7 @@ namespace PaymentGateway {
                 S( "ProcessDate", processDate.K() );
             }
             url = new TextBuffer();
-            url.P( base.GetRequest() );
+            url.P( base.GetGatewayURL() );
             url.m();
             hostStart = url.Vy( "://" );
             if ( hostStart == -1 ) hostStart = 0;
@@ -4531,7 +4531,7 @@ namespace PaymentGateway {
                 else if ( GetTransactionType() == 1 ) url.h( "ACHVerifyCredit?" );
                 else url.h( "ACHVoidTransaction?" );
             }
-            SetRequest( url.K() );
+            SetGatewayURL( url.K() );
             SendTransactionRequest();
             ParseXmlText( submission.GetPayload() );
             return result;
@@ -4540,13 +4540,13 @@ namespace PaymentGateway {
         int ProcessTransFirst() {
             int result = 0;
             AddFields( false );
-            if ( o( "https://epaysecure.transfirst.com/eLink/checkPD.asp", base.GetRequest() ) == 0 ) {
+            if ( o( "https://epaysecure.transfirst.com/eLink/checkPD.asp", base.GetGatewayURL() ) == 0 ) {
                 switch ( GetTransactionType() ) {
                     case 0:
-                        SetRequest( "https://epaysecure.transfirst.com/eLink/checkPD.asp" );
+                        SetGatewayURL( "https://epaysecure.transfirst.com/eLink/checkPD.asp" );
                         break;
                     case 1:
-                        SetRequest( "https://epaysecure.transfirst.com/eLink/checkcreditpd.asp" );
+                        SetGatewayURL( "https://epaysecure.transfirst.com/eLink/checkcreditpd.asp" );
                         break;
                 }
             }

@@ -70,7 +70,7 @@ namespace PaymentGateway
 				SetParameter("noCodeOnCard", "false");
 			}
 			TextBuffer url = new TextBuffer();
-			url.Set(GetRequest());
+			url.Set(GetGatewayURL());
 			if (url.EndsWith("gateway.asmx"))
 			{
 				url.Append("/");
@@ -79,7 +79,7 @@ namespace PaymentGateway
 			{
 				url.Append(Retries.Get(TransactionType()));
 			}
-			SetRequest(url.GetText());
+			SetGatewayURL(url.GetText());
 			SubmitRequestOrRetry();
 			TextBuffer body = new TextBuffer();
 			body.Set(response.GetPayload());
@@ -94,7 +94,7 @@ namespace PaymentGateway
 					reader.Parse(body.GetText());
 					reader.SetXPath("/string/Response/Code");
 					OnFieldValue(0, reader.GetNodeText());
-					if (CompareText(response.GetCustomerCode(), "856") == 0) response.SetIsQueued(true);
+					if (CompareText(response.GetCode(), "856") == 0) response.SetApproved(true);
 					reader.SetXPath("/string/Response/Message");
 					OnFieldValue(1, reader.GetNodeText());
 				}
@@ -129,7 +129,7 @@ namespace PaymentGateway
 			if (type == 0 || type == 1)
 			{
 				request.Append("    <ns1:paymentRequest>\r\n");
-				if (GetLength(GetCurrencyExponent()) > 0)
+				if (GetLength(GetTransactionAmount()) > 0)
 				{
 					request.Append("      <amount xmlns=\"http://payment.services.adyen.com\">\r\n");
 					AppendXmlElement2(request, GetFieldName(37), GetFieldValue(37), commonNamespace.GetText());
@@ -212,7 +212,7 @@ namespace PaymentGateway
 				}
 				request.Append("<ns1:modificationRequest>\r\n");
 				AppendXmlElement2(request, "merchantAccount", GetTerminalId(), paymentNamespace.GetText());
-				if (GetLength(GetCurrencyExponent()) > 0)
+				if (GetLength(GetTransactionAmount()) > 0)
 				{
 					request.Append("<modificationAmount xmlns=\"");
 					request.Append(paymentNamespace.GetText());
@@ -235,8 +235,8 @@ namespace PaymentGateway
 			request.Append("</soap:Envelope>\r\n");
 			SetContentType("application/soap+xml");
 			SetPostData(request.GetBytes());
-			SetUser(GetResponseBody());
-			SetPassword(base.GetHeaders());
+			SetUser(GetMerchantLogin());
+			SetPassword(base.GetMerchantPassword());
 			try
 			{
 				SubmitRequestWithSplit();
@@ -264,10 +264,10 @@ namespace PaymentGateway
 		private int ParseAdditionalData(string responseText)
 		{
 			AddSeparatedField(responseText);
-			if (GetLength(response.GetCustomerCode()) == 0 && GetLength(response.GetOwner()) > 0)
+			if (GetLength(response.GetCode()) == 0 && GetLength(response.GetProcessorCode()) > 0)
 			{
-				response.SetCustomerCode(response.GetOwner());
-				response.SetOwner("");
+				response.SetCode(response.GetProcessorCode());
+				response.SetProcessorCode("");
 			}
 			UpdateApprovalStatus();
 			XmlResponseReader reader = new XmlResponseReader(null, new object());
@@ -290,9 +290,9 @@ namespace PaymentGateway
 					key.Set(reader.GetNodeText());
 					reader.SetXPath("../value");
 					value.Set(reader.GetNodeText());
-					if (key.TextEqualsIgnoreCase("avsResult")) response.SetBatchId(value.GetText());
-					else if (key.TextEqualsIgnoreCase("cvcResult")) response.SetChannel(value.GetText());
-					else if (key.TextEqualsIgnoreCase("refusalReasonRaw")) response.SetComment(value.GetText());
+					if (key.TextEqualsIgnoreCase("avsResult")) response.SetAVSResult(value.GetText());
+					else if (key.TextEqualsIgnoreCase("cvcResult")) response.SetCVVResult(value.GetText());
+					else if (key.TextEqualsIgnoreCase("refusalReasonRaw")) response.SetErrorText(value.GetText());
 				}
 			}
 			catch (GatewayException) {}
@@ -322,13 +322,13 @@ namespace PaymentGateway
 			{
 				TextBuffer originalUrl = new TextBuffer();
 				TextBuffer queryUrl = new TextBuffer();
-				originalUrl.Set(GetRequest());
-				queryUrl.Set(GetRequest());
+				originalUrl.Set(GetGatewayURL());
+				queryUrl.Set(GetGatewayURL());
 				queryUrl.Replace("transact.php", "query.php");
-				SetRequest(queryUrl.GetText());
+				SetGatewayURL(queryUrl.GetText());
 				SetParameter("report_type", "customer_vault");
-				SetParameter("username", GetResponseBody());
-				SetParameter("password", base.GetHeaders());
+				SetParameter("username", GetMerchantLogin());
+				SetParameter("password", base.GetMerchantPassword());
 				if (GetLength(billingInfo.GetCustomerId()) > 0)
 				{
 					SetParameter("customer_vault_id", billingInfo.GetCustomerId());
@@ -339,12 +339,12 @@ namespace PaymentGateway
 				}
 				catch (GatewayException)
 				{
-					if (originalUrl.Length() > 0) SetRequest(originalUrl.GetText());
+					if (originalUrl.Length() > 0) SetGatewayURL(originalUrl.GetText());
 					throw;
 				}
 				if (originalUrl.Length() > 0)
 				{
-					SetRequest(originalUrl.GetText());
+					SetGatewayURL(originalUrl.GetText());
 				}
 				AddSeparatedField(response.GetPayload());
 				LoadCustomerVaultResponse();
@@ -354,8 +354,8 @@ namespace PaymentGateway
 				if (apsRequestType == 3)
 				{
 					SetParameter("customer_vault", "delete_customer");
-					SetParameter("username", GetResponseBody());
-					SetParameter("password", base.GetHeaders());
+					SetParameter("username", GetMerchantLogin());
+					SetParameter("password", base.GetMerchantPassword());
 					if (GetLength(billingInfo.GetCustomerId()) > 0)
 					{
 						SetParameter("customer_vault_id", billingInfo.GetCustomerId());
@@ -371,8 +371,8 @@ namespace PaymentGateway
 					else
 					{
 						SetParameter("customer_vault", "update_customer");
-						SetParameter("username", GetResponseBody());
-						SetParameter("password", base.GetHeaders());
+						SetParameter("username", GetMerchantLogin());
+						SetParameter("password", base.GetMerchantPassword());
 						if (GetLength(cardInfo.GetNumber()) > 0 && GetLength(cardInfo.GetCvv()) > 0 && cardInfo.GetExpMonth() != -1 && cardInfo.GetExpYear() != -1)
 						{
 							SetParameter("ccnumber", cardInfo.GetNumber());
@@ -391,16 +391,16 @@ namespace PaymentGateway
 						SetParameter("email", billingInfo.GetEmail());
 						SetParameter("phone", billingInfo.GetPhone());
 						SetParameter("fax", billingInfo.GetFax());
-						SetParameter("shipping_firstname", shippingInfo.GetPlanCode());
-						SetParameter("shipping_lastname", shippingInfo.GetBillingCycle());
-						SetParameter("shipping_address1", shippingInfo.GetStartDate());
-						SetParameter("shipping_address2", shippingInfo.GetEndDate());
-						SetParameter("shipping_city", shippingInfo.GetRenewalMode());
-						SetParameter("shipping_state", shippingInfo.GetSeatLabel());
-						SetParameter("shipping_zip", shippingInfo.GetTrialCode());
-						SetParameter("shipping_country", shippingInfo.GetDiscountCode());
-						SetParameter("shipping_email", shippingInfo.GetCurrency());
-						SetParameter("shipping_phone", shippingInfo.GetNotes());
+						SetParameter("shipping_firstname", shippingInfo.GetFirstName());
+						SetParameter("shipping_lastname", shippingInfo.GetLastName());
+						SetParameter("shipping_address1", shippingInfo.GetAddress());
+						SetParameter("shipping_address2", shippingInfo.GetAddress2());
+						SetParameter("shipping_city", shippingInfo.GetCity());
+						SetParameter("shipping_state", shippingInfo.GetState());
+						SetParameter("shipping_zip", shippingInfo.GetZip());
+						SetParameter("shipping_country", shippingInfo.GetCountry());
+						SetParameter("shipping_email", shippingInfo.GetEmail());
+						SetParameter("shipping_phone", shippingInfo.GetPhone());
 						for (int index = 0; index < RequestKeys.Count(); index++)
 						{
 							SetParameter(GetRequestKey(index), GetRequestValue(index));
@@ -471,35 +471,35 @@ namespace PaymentGateway
 			billingInfo.SetFax(value.GetText());
 			shippingInfo.Reset();
 			GetPairValue("shipping_first_name", value);
-			shippingInfo.SetPlanCode(value.GetText());
+			shippingInfo.SetFirstName(value.GetText());
 			GetPairValue("shipping_last_name", value);
-			shippingInfo.SetBillingCycle(value.GetText());
+			shippingInfo.SetLastName(value.GetText());
 			GetPairValue("shipping_address_1", value);
-			shippingInfo.SetStartDate(value.GetText());
+			shippingInfo.SetAddress(value.GetText());
 			GetPairValue("shipping_address_2", value);
-			shippingInfo.SetEndDate(value.GetText());
+			shippingInfo.SetAddress2(value.GetText());
 			GetPairValue("shipping_city", value);
-			shippingInfo.SetRenewalMode(value.GetText());
+			shippingInfo.SetCity(value.GetText());
 			GetPairValue("shipping_state", value);
-			shippingInfo.SetSeatLabel(value.GetText());
+			shippingInfo.SetState(value.GetText());
 			GetPairValue("shipping_postal_code", value);
-			shippingInfo.SetTrialCode(value.GetText());
+			shippingInfo.SetZip(value.GetText());
 			GetPairValue("shipping_country", value);
-			shippingInfo.SetDiscountCode(value.GetText());
+			shippingInfo.SetCountry(value.GetText());
 			GetPairValue("shipping_email", value);
-			shippingInfo.SetCurrency(value.GetText());
+			shippingInfo.SetEmail(value.GetText());
 			GetPairValue("shipping_phone", value);
-			shippingInfo.SetNotes(value.GetText());
+			shippingInfo.SetPhone(value.GetText());
 			value.Set(response.GetPayload());
 			response.Reset();
 			response.SetPayload(value.GetText());
-			GetPairValue("response", response.customerCode);
-			GetPairValue("response_text", response.status);
-			GetPairValue("transaction_id", response.signature);
-			GetPairValue("csc_response", response.channel);
-			GetPairValue("avs_response", response.batchId);
-			GetPairValue("response_code", response.owner);
-			response.SetIsQueued(true);
+			GetPairValue("response", response.code);
+			GetPairValue("response_text", response.text);
+			GetPairValue("transaction_id", response.transactionId);
+			GetPairValue("csc_response", response.cvvResult);
+			GetPairValue("avs_response", response.avsResult);
+			GetPairValue("response_code", response.processorCode);
+			response.SetApproved(true);
 			int count = ParameterPairs.GetCount();
 			for (int index = count - 1; index >= 0; index--)
 			{
@@ -515,7 +515,7 @@ namespace PaymentGateway
 		protected internal int BuildAuthorizeNetForm()
 		{
 			TextBuffer url = new TextBuffer();
-			url.Set(GetRequest());
+			url.Set(GetGatewayURL());
 			if (TransactionType() == 5)
 			{
 				SetTransactionAmount("");
@@ -577,9 +577,9 @@ namespace PaymentGateway
 			{
 				TokenResolver hash = new TokenResolver();
 				hash.Set(base.GetHashSecret());
-				hash.Append(GetResponseBody());
-				hash.Append(response.GetSignature());
-				hash.Append(GetCurrencyExponent());
+				hash.Append(GetMerchantLogin());
+				hash.Append(response.GetTransactionId());
+				hash.Append(GetTransactionAmount());
 				hash.GetLocalValue();
 				hash.GetHeaderValue();
 				if (CompareText(hash.GetText(), DelimitedValues.Get(37)) != 0) throw new GatewayException(542, "Hash data returned from server differs from computed hash. (Use Config method to add HASHVALUE).");
@@ -592,9 +592,9 @@ namespace PaymentGateway
 			TextBuffer request = new TextBuffer();
 			TextBuffer section = new TextBuffer();
 			CardFields.Clear();
-			if (GetLength(GetHashSecret()) > 0)
+			if (GetLength(GetLevel2Aggregate()) > 0)
 			{
-				CardFields.Load(GetHashSecret());
+				CardFields.Load(GetLevel2Aggregate());
 			}
 			request.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n");
 			request.Append("<createCustomerProfileTransactionRequest xmlns=\"AnetApi/xml/v1/schema/AnetApiSchema.xsd\">\n");

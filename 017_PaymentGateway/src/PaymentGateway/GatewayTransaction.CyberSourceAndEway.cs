@@ -130,7 +130,7 @@ namespace PaymentGateway
 							break;
 				}
 			}
-			response.SetStatus(AE.K());
+			response.SetText(AE.K());
 			return 0;
 		}
 		protected internal int BuildCyberSourceXmlRequest()
@@ -268,10 +268,10 @@ namespace PaymentGateway
 			}
 			// The line item block is built when either the hash secret value or the pending item
 			// XML is non-empty. Both sources are loaded even when one of them is empty.
-			if (!(((StringHelper)this).N(GetHashSecret()) <= 0 && ((StringHelper)this).N(this.ReleaseAll()) <= 0))
+			if (!(((StringHelper)this).N(GetLevel2Aggregate()) <= 0 && ((StringHelper)this).N(this.GetLevel3Aggregate()) <= 0))
 			{
-				CardFields.L(GetHashSecret());
-				lineItems.LoadFromXml(this.ReleaseAll());
+				CardFields.L(GetLevel2Aggregate());
+				lineItems.LoadFromXml(this.GetLevel3Aggregate());
 				AE.h("<LineItemDetail>");
 				Encoder.E(AE, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 				Encoder.E(AE, "transactionVATstatus", "1");
@@ -375,7 +375,7 @@ namespace PaymentGateway
 				}
 			}
 
-			if (((StringHelper)this).N(GetHashSecret()) > 0)
+			if (((StringHelper)this).N(GetLevel2Aggregate()) > 0)
 			{
 				StringList CB = new StringList();
 				TokenResolver CE = new TokenResolver();
@@ -388,7 +388,7 @@ namespace PaymentGateway
 				for (int AU = 0; AU < CB.L(); AU++)
 				{
 					CE.h(CB.G(AU));
-					CE.h(GetHashSecret());
+					CE.h(GetLevel2Aggregate());
 				}
 				CE.GetRemoteValue();
 				CE.GetHeaderValue();
@@ -398,7 +398,7 @@ namespace PaymentGateway
 			}
 
 			AE.a();
-			AE.P(GetRequest());
+			AE.P(GetGatewayURL());
 			// The endpoint script is appended only when the configured URL ends in a directory or
 			// a known script name. A URL ending in anything else is used unchanged.
 			if (AE.Vm("/") || AE.Vm("prod") || AE.Vm("test") || AE.Vm("orderdirect.asp") || AE.Vm("maintenancedirect.asp"))
@@ -416,7 +416,7 @@ namespace PaymentGateway
 			}
 
 			Retries.d(TransactionType(), AG.K());
-			SetRequest(AE.K());
+			SetGatewayURL(AE.K());
 			SubmitRequestOrRetry();
 			XmlResponseReader CB2 = new XmlResponseReader(null, new object());
 			try
@@ -596,7 +596,7 @@ namespace PaymentGateway
 
 			// The default URL is chosen only when the request URL matches the stored default. A
 			// custom URL is kept as set.
-			if (o(GetRequest(), Options.K()) == 0)
+			if (o(GetGatewayURL(), Options.K()) == 0)
 			{
 				TextBuffer AG = new TextBuffer();
 				AG.P("https://www.eway.com.au/gateway");
@@ -604,7 +604,7 @@ namespace PaymentGateway
 				if (TransactionType() != 3 && TransactionType() != 2 && TransactionType() != 5 && ((StringHelper)this).N(GetFieldValue(5)) > 0)
 					AG.h("_cvn");
 
-				if (this.GetCurrencyCode())
+				if (this.GetTestMode())
 					AG.h("/xmltest/TestPage.asp");
 				else if (TransactionType() == 3)
 					AG.h("/xmlpaymentrefund.asp");
@@ -617,7 +617,7 @@ namespace PaymentGateway
 				else
 					AG.h("/xmlpayment.asp");
 
-				SetRequest(AG.K());
+				SetGatewayURL(AG.K());
 			}
 			SD(AE.i());
 			SubmitRequestWithSplit();
@@ -636,7 +636,7 @@ namespace PaymentGateway
 
 			// ExPay signs every request and checks reply hashes, so a hash secret is required up
 			// front.
-			if (((StringHelper)this).N(GetHashSecret()) == 0)
+			if (((StringHelper)this).N(GetLevel2Aggregate()) == 0)
 			{
 				throw new GatewayException(593, "You must set a HashSecret when using the ExPay gateway.");
 			}
@@ -644,7 +644,7 @@ namespace PaymentGateway
 			AE = new TextBuffer();
 			GatewayTransaction2.AppendUnixTime(AE);
 			AG = new OutputWriter();
-			AG.G(GetRequest());
+			AG.G(GetGatewayURL());
 			// A trailing slash is ensured so the method name is appended as a path segment.
 			if (!(AG.i("/")))
 				AG.G("/");
@@ -718,7 +718,7 @@ namespace PaymentGateway
 			ComputeHmacSha1(AJ.K(), ScratchBuffer);
 			S("hash", ScratchBuffer.K());
 
-			SetRequest(AG.K());
+			SetGatewayURL(AG.K());
 			SubmitRequestOrRetry();
 			AddJsonField(response.GetPayload());
 			// The reply is verified only when a response object exists. The hash is recomputed
@@ -753,7 +753,7 @@ namespace PaymentGateway
 			int AG = 0;
 
 			TokenResolver AJ = new TokenResolver();
-			byte[] AM = ByteTransform.aP(GetHashSecret());
+			byte[] AM = ByteTransform.aP(GetLevel2Aggregate());
 			byte[] AU = ByteTransform.aP(AC);
 			
 			try
@@ -791,7 +791,7 @@ namespace PaymentGateway
 				Encoder.E(AE, GetFieldName(0), GetFieldValue(0));
 				Encoder.E(AE, GetFieldName(40), GetFieldValue(40));
 				Encoder.E(AE, GetFieldName(36), AM.K());
-				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetCurrencyExponent()) == 0 ? "2" : GetCurrencyExponent());
+				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetTransactionAmount()) == 0 ? "2" : GetTransactionAmount());
 				AE.h("</TransactionModificationRequest>");
 			}
 			else
@@ -818,7 +818,7 @@ namespace PaymentGateway
 				Encoder.a(AE, "TransactionCode", AU);
 				Encoder.E(AE, GetFieldName(36), AM.K());
 				Encoder.E(AE, GetFieldName(37), GetFieldValue(37));
-				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetCurrencyExponent()) == 0 ? "2" : GetCurrencyExponent());
+				Encoder.E(AE, "CurrencyExponent", ((StringHelper)this).N(GetTransactionAmount()) == 0 ? "2" : GetTransactionAmount());
 				((TextBuffer)AJ).a();
 				AJ.h(GetFieldValue(1));
 				AJ.h(GetFieldValue(0));
@@ -863,7 +863,7 @@ namespace PaymentGateway
 				}
 				AE.h("</AuthorizeRequest>");
 			}
-			AG.P(GetRequest());
+			AG.P(GetGatewayURL());
 			// The operation name is appended only to the base service URL. A fully specified URL
 			// is left as is.
 			if (AG.Vm("PGServiceXML") || AG.Vm("PGServiceXML/"))
@@ -874,7 +874,7 @@ namespace PaymentGateway
 					AG.h("TransactionModification");
 				else
 					AG.h("Authorize");
-				SetRequest(AG.K());
+				SetGatewayURL(AG.K());
 			}
 			Su("application/xml");
 			SD(AE.i());
@@ -886,12 +886,12 @@ namespace PaymentGateway
 			else
 			{
 				ParseXmlResponse(Errors, response.GetPayload(), "/AuthorizeResponse/CreditCardTransactionResults/");
-				response.SetPriority(GetProperty("/AuthorizeResponse/OrderNumber"));
+				response.SetInvoiceNumber(GetProperty("/AuthorizeResponse/OrderNumber"));
 				((TextBuffer)AJ).a();
 				AJ.h(GetFieldValue(1));
 				AJ.h(GetProperty("/AuthorizeResponse/MerchantId"));
 				AJ.h(GetProperty("/AuthorizeResponse/AcquirerId"));
-				AJ.h(response.GetPriority());
+				AJ.h(response.GetInvoiceNumber());
 				AJ.GetRemoteValue();
 				AJ.BuildKeyBlock();
 				TextBuffer CB = new TextBuffer();

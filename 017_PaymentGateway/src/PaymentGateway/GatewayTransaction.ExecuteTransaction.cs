@@ -8,26 +8,26 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   /// <summary>
   /// Reuse the pair list, clearing it so earlier pairs are not sent again.
   /// </summary>
-  public int GetItemCount() {
+  public int ResetSpecialFields() {
     if (ParameterPairs == null) ParameterPairs = new LineItemList(); else ParameterPairs.Clear();
     return SetAmountFormat(GatewayId);
   }
 
-  public int Capture() {
+  public int AuthOnly() {
     int ret_code = 0;
     SetTransactionType(1);
     ExecuteTransaction();
     return ret_code;
   }
 
-  public int SubmitCredit() {
+  public int AVSOnly() {
     int ret_code = 0;
     SetTransactionType(7);
     ExecuteTransaction();
     return ret_code;
   }
 
-  public int Credit(string Code, string Msg) {
+  public int Capture(string Code, string Msg) {
     int ret_code = 0;
     SetTransactionType(2);
     T(Code);
@@ -36,7 +36,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     return ret_code;
   }
 
-  public int SubmitSale() {
+  public int Credit() {
     int ret_code = 0;
     SetTransactionType(4);
     ExecuteTransaction();
@@ -49,12 +49,12 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     // code again afterwards.
     if (((StringHelper)this).N(AuthCode) == 0) throw new GatewayException(593,"Force transactions require an AuthCode.");
     SetTransactionType(6);
-    FindRequestValue(AuthCode);
+    SetAuthCode(AuthCode);
     ExecuteTransaction();
     return ret_code;
   }
 
-  public int Authorize(string TransactionId,string PaymentGroupingCode) {
+  public int Refund(string TransactionId,string PaymentGroupingCode) {
     int ret_code = 0;
     SetTransactionType(3);
     T(TransactionId);
@@ -63,7 +63,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     return ret_code;
   }
 
-  public int AuthorizeOnly() {
+  public int Sale() {
     int ret_code = 0;
     SetTransactionType(0);
     ExecuteTransaction();
@@ -82,7 +82,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     TextBuffer AVSStreet = new TextBuffer();
     TextBuffer AVSZip = new TextBuffer();
     TextBuffer ResultCode = new TextBuffer();
-    ResultCode.P(response.GetBatchId());
+    ResultCode.P(response.GetAVSResult());
     // Gateway 43 returns a four-character AVS code with zip at position 1 and street at position
     // 2. Codes of any other length leave both results empty. Other gateways use one letter, and
     // unknown letters give Fail for both.
@@ -157,18 +157,18 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Encoder.B(sessionData, "CreditCardPostalCode", billingInfo.GetZip(), true);
     Encoder.B(sessionData, "CommercialCardCode", "", true);
     sessionData.h("</CreditCardTxnInputInfo><CreditCardTxnResultInfo>");
-    Encoder.B(sessionData, "ResultCode", response.GetCustomerCode(), true);
-    Encoder.B(sessionData, "ResultMessage", response.GetStatus(), true);
-    Encoder.B(sessionData, "CreditCardTransId", response.GetSignature(), true);
-    Encoder.B(sessionData, "MerchantAccountNumber", GetResponseBody(), true);
-    Encoder.B(sessionData, "AuthorizationCode", response.GetSourceSystem(), true);
+    Encoder.B(sessionData, "ResultCode", response.GetCode(), true);
+    Encoder.B(sessionData, "ResultMessage", response.GetText(), true);
+    Encoder.B(sessionData, "CreditCardTransId", response.GetTransactionId(), true);
+    Encoder.B(sessionData, "MerchantAccountNumber", GetMerchantLogin(), true);
+    Encoder.B(sessionData, "AuthorizationCode", response.GetApprovalCode(), true);
     Encoder.B(sessionData, "AVSStreet", AVSStreet.K(), true);
     Encoder.B(sessionData, "AVSZip", AVSZip.K(), true);
     Encoder.B(sessionData, "ReconBatchId", "", true);
     Encoder.B(sessionData, "PaymentGroupingCode", "", true);
     // The payment status reads "Completed" only when the approval flag was set from the response
     // code.
-    Encoder.B(sessionData, "PaymentStatus",  response.GetIsQueued() ? "Completed" : "Unknown", true);
+    Encoder.B(sessionData, "PaymentStatus",  response.IsApproved() ? "Completed" : "Unknown", true);
     Encoder.B(sessionData, "TxnAuthorizationTime", "", true);
     Encoder.B(sessionData, "TxnAuthorizationStamp", "", true);
     sessionData.h("</CreditCardTxnResultInfo></CreditCardTxnInfo>");
@@ -311,9 +311,9 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     if (shippingInfo == null) shippingInfo = new Subscription();        
     switch (FieldID) {
       case 0:
-        return GetResponseBody();
+        return GetMerchantLogin();
       case 1:
-        return base.GetHeaders();        
+        return base.GetMerchantPassword();        
       case 2:
         // Month and year use -1 for unset and are zero-padded to two digits, e.g. 3 becomes "03".
         // They are empty when the card check v() fails.
@@ -407,34 +407,34 @@ internal partial class GatewayTransaction : GatewayConfigurator{
         // This uses the same merging as the names: with no name in input slot 26, both values go
         // into one field.
         if (o(Inputs.G(26), "NULL") == 0) {
-          ScratchBuffer.P(shippingInfo.GetPlanCode());
-          if (ScratchBuffer.o() > 0 && ((StringHelper)this).N(shippingInfo.GetBillingCycle()) > 0) ScratchBuffer.h(" ");
-          ScratchBuffer.h(shippingInfo.GetBillingCycle());
+          ScratchBuffer.P(shippingInfo.GetFirstName());
+          if (ScratchBuffer.o() > 0 && ((StringHelper)this).N(shippingInfo.GetLastName()) > 0) ScratchBuffer.h(" ");
+          ScratchBuffer.h(shippingInfo.GetLastName());
           return ScratchBuffer.K();          
-        } else return shippingInfo.GetPlanCode();        
+        } else return shippingInfo.GetFirstName();        
       case 26:
-        return shippingInfo.GetBillingCycle();        
+        return shippingInfo.GetLastName();        
       case 27:
-        return shippingInfo.GetStartDate();        
+        return shippingInfo.GetAddress();        
       case 28:
-        return shippingInfo.GetEndDate();        
+        return shippingInfo.GetAddress2();        
       case 29:
-        return shippingInfo.GetRenewalMode();        
+        return shippingInfo.GetCity();        
       case 30:
-        return shippingInfo.GetSeatLabel();
+        return shippingInfo.GetState();
       case 31:
-        return shippingInfo.GetTrialCode();
+        return shippingInfo.GetZip();
       case 32:
-        return shippingInfo.GetDiscountCode();
+        return shippingInfo.GetCountry();
       case 33:
-        return shippingInfo.GetCurrency();
+        return shippingInfo.GetEmail();
       case 34:
-        return shippingInfo.GetNotes();
+        return shippingInfo.GetPhone();
       case 35:
         if (o(Inputs.G(35), "NULL") == 0) return "";
         return Retries.G(TransactionType());
       case 36:
-        return GetCurrencyExponent();
+        return GetTransactionAmount();
       case 37:
         return base.GetCurrencyCode();
       case 38:
@@ -442,7 +442,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       case 39:
         return P();
       case 40:
-        return this.GetGatewayId();
+        return this.GetInvoiceNumber();
       case 41:
         return OrderType.K();
       case 42:
@@ -453,7 +453,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       case 44:
         if (o(Inputs.G(44), "NULL") == 0) return "";
         if (Results.L() == 0) return "";
-        return Results.G(this.GetCurrencyCode() ? 1 : 0);
+        return Results.G(this.GetTestMode() ? 1 : 0);
       case 45: 
         return qM();
       case 46:
@@ -582,27 +582,27 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   protected internal string GetResponseValue(int index) {
     switch (index) {
       case 2:
-        return response.GetSourceSystem();        
+        return response.GetApprovalCode();        
       case 7:
         return response.GetDocumentId();        
       case 5:
-        return response.GetBatchId();
+        return response.GetAVSResult();
       case 0:
-        return response.GetCustomerCode();
+        return response.GetCode();
       case 4:
-        return response.GetChannel();
+        return response.GetCVVResult();
       case 9:
-        return response.GetReference();
+        return response.GetErrorCode();
       case 10:
-        return response.GetComment();
+        return response.GetErrorText();
       case 6:
-        return response.GetPriority();
+        return response.GetInvoiceNumber();
       case 8:
-        return response.GetOwner();
+        return response.GetProcessorCode();
       case 1:
-        return response.GetStatus();
+        return response.GetText();
       case 3:
-        return response.GetSignature();
+        return response.GetTransactionId();
       case 11:
         return qv();                 
       default:
@@ -624,37 +624,37 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Encoder.F (SafeVal);
     switch (index) {
       case 2:       
-        response.SetSourceSystem(SafeVal.K());        
+        response.SetApprovalCode(SafeVal.K());        
         break;
       case 7:
         response.SetDocumentId(SafeVal.K());        
         break;
       case 5:
-        response.SetBatchId(SafeVal.K());        
+        response.SetAVSResult(SafeVal.K());        
         break;
       case 0:
-        response.SetCustomerCode(SafeVal.K());        
+        response.SetCode(SafeVal.K());        
         break;
       case 4:
-        response.SetChannel(SafeVal.K());        
+        response.SetCVVResult(SafeVal.K());        
         break;
       case 9:
-        response.SetReference(SafeVal.K());        
+        response.SetErrorCode(SafeVal.K());        
         break;
       case 10:
-        response.SetComment(SafeVal.K());        
+        response.SetErrorText(SafeVal.K());        
         break;
       case 6:
-        response.SetPriority(SafeVal.K());        
+        response.SetInvoiceNumber(SafeVal.K());        
         break;
       case 8:
-        response.SetOwner(SafeVal.K());        
+        response.SetProcessorCode(SafeVal.K());        
         break;
       case 1:
-        response.SetStatus(SafeVal.K());        
+        response.SetText(SafeVal.K());        
         break;
       case 3:
-        response.SetSignature(SafeVal.K());        
+        response.SetTransactionId(SafeVal.K());        
         break;
       case 11:
         OG(SafeVal.K());        
@@ -691,8 +691,8 @@ internal partial class GatewayTransaction : GatewayConfigurator{
 
   private int FillLevel2Data(bool FormatOnly) {
     int retval = 0, i;
-    if (((StringHelper)this).N(GetHashSecret()) > 0 || FormatOnly) {
-      CardFields.L(GetHashSecret());
+    if (((StringHelper)this).N(GetLevel2Aggregate()) > 0 || FormatOnly) {
+      CardFields.L(GetLevel2Aggregate());
       for (i = 0; i < Outputs.L(); i++) {
         // When Level 2 field 4 has the same name as field 31, it is used only if field 31 is
         // empty, so one name is never filled twice.
@@ -746,7 +746,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   private int SubmitRequest() {
     int ret_code = 0;
     try {
-      Sw(GetRequest());
+      Sw(GetGatewayURL());
       SO(1);
     }
     catch (GatewayException e) {
@@ -764,7 +764,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       if (RawRequestData.o() > 0) {
         SD(RawRequestData.i());
       }
-      Sw(GetRequest());
+      Sw(GetGatewayURL());
       SO(2);
     }
     catch (GatewayException e) {
@@ -781,7 +781,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       if (RawRequestData.o() > 0) {
         SubmitRequestWithSplit();
       } else {
-        Sw(GetRequest());
+        Sw(GetGatewayURL());
         ((GatewayBase)this).C();
       }
     }
@@ -826,8 +826,8 @@ internal partial class GatewayTransaction : GatewayConfigurator{
   /// The approved flag (IsQueued) is set from whether Buffer.C finds the response code.
   /// </summary>
   private int UpdateApprovalStatus() {    
-    if (Buffer.C(response.GetCustomerCode()) >= 0) response.SetIsQueued(true);
-    else response.SetIsQueued(false);
+    if (Buffer.C(response.GetCode()) >= 0) response.SetApproved(true);
+    else response.SetApproved(false);
     return 0;
   }
 
@@ -865,13 +865,13 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     if (GatewayId == 0) throw new GatewayException(510, "Must specify gateway");
     TextBuffer GI = new TextBuffer();
     TextBuffer Dummy;
-    GI.P(GetCurrencyExponent());
+    GI.P(GetTransactionAmount());
     // The amount is reformatted only when an amount format is set and the value behind
-    // GetCurrencyExponent is non-empty. The original is kept in GI and written back through N when
+    // GetTransactionAmount is non-empty. The original is kept in GI and written back through N when
     // the call ends.
-    if (GetAmountFormat() > 0 && ((StringHelper)this).N(GetCurrencyExponent()) > 0) {
+    if (GetAmountFormat() > 0 && ((StringHelper)this).N(GetTransactionAmount()) > 0) {
       Dummy = new TextBuffer();
-      Dummy.P(GetCurrencyExponent());
+      Dummy.P(GetTransactionAmount());
       FormatAmount(Dummy, Pointers.G(0));
       N(Dummy.K());
     } 
@@ -898,7 +898,7 @@ internal partial class GatewayTransaction : GatewayConfigurator{
     Ac(LP());   
     C(0);
     AF(Saved.K());
-    SavedResp.P(GetRequest());
+    SavedResp.P(GetGatewayURL());
     try {
       switch (base.GetGatewayId()) {
       case 18:
@@ -1245,20 +1245,20 @@ internal partial class GatewayTransaction : GatewayConfigurator{
       // Undo every per-call change before rethrowing. The saved request, the value behind G, the
       // value behind N and the value set through T are put back, and a force's auth code is
       // cleared. Without this, a failed call would leave its inputs set for the next transaction.
-      SetRequest(SavedResp.K());
+      SetGatewayURL(SavedResp.K());
       G(Resp.K());    
       N(GI.K());
       T("");
-      if (TransactionType() == 6) FindRequestValue("");
+      if (TransactionType() == 6) SetAuthCode("");
       throw e;
     }
     // This mirrors the catch block: a successful call also restores the saved state, so the
     // per-call values never outlive one ExecuteTransaction.
-    SetRequest(SavedResp.K());
+    SetGatewayURL(SavedResp.K());
     G(Resp.K());    
     N(GI.K());
     T("");
-    if (TransactionType() == 6) FindRequestValue("");
+    if (TransactionType() == 6) SetAuthCode("");
     return ret_code;
   }
 

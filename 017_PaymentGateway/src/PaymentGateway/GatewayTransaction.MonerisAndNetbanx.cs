@@ -48,8 +48,8 @@ namespace PaymentGateway {
                 base.Encoder.E(co, GetFieldName(2), FormatExpirationDate(2));
             } else {
                 base.Encoder.E(co, GetFieldName(45), GetFieldValue(45));
-                if ((base.GetGatewayId() == 52) && (((StringHelper)this).N(GetHashSecret()) > 0)) {
-                    CardFields.L(GetHashSecret());
+                if ((base.GetGatewayId() == 52) && (((StringHelper)this).N(GetLevel2Aggregate()) > 0)) {
+                    CardFields.L(GetLevel2Aggregate());
                     base.Encoder.E(co, GetLevel2FieldName(0), GetLevel2FieldValue(0));
                     base.Encoder.E(co, GetLevel2FieldName(1), GetLevel2FieldValue(1));
                 }
@@ -84,8 +84,8 @@ namespace PaymentGateway {
             base.Encoder.B(co, GetFieldName(32), GetFieldValue(32), true);
             base.Encoder.B(co, GetFieldName(34), GetFieldValue(34), true);
             co.h("</shipping>");
-            if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-                lineItems.LoadFromXml(this.ReleaseAll());
+            if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+                lineItems.LoadFromXml(this.GetLevel3Aggregate());
                 for (int i = 0; i < lineItems.GetLineItemCount(); i++) {
                     co.h("<item>");
                     base.Encoder.B(co, GetLevel3FieldName(2), GetLevel3FieldValue(i, 2), true);
@@ -145,8 +145,8 @@ namespace PaymentGateway {
             if (this.o(this.GetMitPriorTransId(), "null") == 0) {
                 SetMitPriorTransId("");
             }
-            if ((((StringHelper)this).N(response.GetCustomerCode()) > 0) && (((StringHelper)this).i(response.GetCustomerCode()) >= 0) && (((StringHelper)this).i(response.GetCustomerCode()) < 50)) {
-                response.SetIsQueued(true);
+            if ((((StringHelper)this).N(response.GetCode()) > 0) && (((StringHelper)this).i(response.GetCode()) >= 0) && (((StringHelper)this).i(response.GetCode()) < 50)) {
+                response.SetApproved(true);
             }
             return g;
         }
@@ -154,8 +154,8 @@ namespace PaymentGateway {
             int iu = 0;
             CopyFieldsFromRequest(false);
             FillLevel2Data(false);
-            if (((StringHelper)this).N(this.ReleaseAll()) > 0) {
-                lineItems.LoadFromXml(this.ReleaseAll());
+            if (((StringHelper)this).N(this.GetLevel3Aggregate()) > 0) {
+                lineItems.LoadFromXml(this.GetLevel3Aggregate());
                 for (int i = 0; i < lineItems.GetLineItemCount(); i++) {
                     for (int j = 0; j < base.Pending.L(); j++) {
                         if (((StringHelper)this).N(GetLevel3FieldValue(i, j)) != 0) {
@@ -177,8 +177,8 @@ namespace PaymentGateway {
             qn.P(iu);
             if (base.GetGatewayId() == 25) {
                 if (qn.Vy("response_code") < 0) {
-                    response.SetIsQueued(false);
-                    response.SetComment(qn.K());
+                    response.SetApproved(false);
+                    response.SetErrorText(qn.K());
                 } else {
                     int rM = qn.Vy("response_order_id");
                     int del = qn.R("\">", rM);
@@ -216,7 +216,7 @@ namespace PaymentGateway {
             base.Encoder.E(m, GetFieldName(39), GetFieldValue(39));
             base.Encoder.E(m, GetFieldName(38), GetFieldValue(38));
             base.Encoder.E(m, GetFieldName(40), GetFieldValue(40));
-            CardFields.L(GetHashSecret());
+            CardFields.L(GetLevel2Aggregate());
             if (TransactionType() == 5) {
                 base.Encoder.E(m, GetFieldName(42), GetFieldValue(42));
             } else {
@@ -331,9 +331,9 @@ namespace PaymentGateway {
             AddTrackData(response.GetPayload());
             response.RegisterFields();
             this.SetReference(GetPropertySafe("ssl_token"));
-            if ((((StringHelper)this).N(Ix()) > 0) && (!response.GetIsQueued())) {
-                if (this.o(response.GetStatus(), "SUCCESS") == 0) {
-                    response.SetIsQueued(true);
+            if ((((StringHelper)this).N(Ix()) > 0) && (!response.IsApproved())) {
+                if (this.o(response.GetText(), "SUCCESS") == 0) {
+                    response.SetApproved(true);
                 }
             }
             return g;
@@ -548,8 +548,8 @@ namespace PaymentGateway {
                         base.Encoder.E(ax, "customerid", customerid.K());
                     }
                 }
-                if ((((StringHelper)this).N(GetHashSecret()) > 0) && ((TransactionType() == 1) || (TransactionType() == 0))) {
-                    CardFields.L(GetHashSecret());
+                if ((((StringHelper)this).N(GetLevel2Aggregate()) > 0) && ((TransactionType() == 1) || (TransactionType() == 0))) {
+                    CardFields.L(GetLevel2Aggregate());
                     ax.h("<purchasecardlevel2>");
                     base.Encoder.E(ax, GetLevel2FieldName(0), GetLevel2FieldValue(0));
                     base.Encoder.E(ax, GetLevel2FieldName(1), GetLevel2FieldValue(1));

@@ -2,9 +2,9 @@ namespace PaymentGateway {
   // GatewayTransaction2's members under the names the transaction engines call them.
   internal partial class GatewayTransaction2 {
     /// <summary>The gateway URL.</summary>
-    public string K() { return GetRequest(); }
+    public string K() { return GetGatewayURL(); }
     /// <summary>The merchant login.</summary>
-    public string i() { return GetResponseBody(); }
+    public string i() { return GetMerchantLogin(); }
     public int BB(string value) { return SetCurrencyCode(value); }
     /// <summary>CardToken (a stored card reference the gateways send instead of the number) and CardLast4Digits.</summary>
     public string m() { return GetReference(); }
@@ -12,7 +12,7 @@ namespace PaymentGateway {
     public int q(string value) { return SetReference(value); }
     public string o() { return GetVersion(); }
     public int Bt(string value) { return SetVersion(value); }
-    public int u(string value) { return SetRequest(value); }
+    public int u(string value) { return SetGatewayURL(value); }
     public int BX(string value) { return SetCurrencyExponent(value); }
   }
 
@@ -73,7 +73,7 @@ namespace PaymentGateway {
     public string GetProfile() { return base.FindRequestValue("profile"); }
     public int SetTransactionAmount(string value) { return SetAmount(value); }
     public int SetAmountValue(string value) { return SetAmount(value); }
-    public int SetApprovalCode(string value) { return FindRequestValue(value); }
+    public int SetApprovalCode(string value) { return SetAuthCode(value); }
     public int SetConfigValue(string name, string value) { return AddPair(name, value); }
     public int SetMetadata(string value) { return SetHandler040(value); }
     public int SetProfileToken(string value) { return SetReference(value); }
@@ -84,7 +84,7 @@ namespace PaymentGateway {
     private void ChunkString(string name, string value) { L(name, value); }
 
     // The members under the names the Retail component calls them.
-    public EpCardRecord GetCardReader() { return GetEscapeXml(); }
+    public EpCardRecord GetCardReader() { return GetCard(); }
     public int SetInvoiceNumber(string value) { return SetCurrentValue(value); }
     public int SetLevel2Aggregate(string value) { return SetRequestFields(value); }
     public int SetLevel3Aggregate(string value) { return SetItemData(value); }
@@ -123,6 +123,6 @@ namespace PaymentGateway {
 
   internal sealed partial class Submission {
     /// <summary>The transaction id of the reply.</summary>
-    public string z() { return GetSignature(); }
+    public string z() { return GetTransactionId(); }
   }
 }

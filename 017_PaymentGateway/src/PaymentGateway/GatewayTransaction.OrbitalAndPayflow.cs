@@ -201,10 +201,10 @@ namespace PaymentGateway {
 
 			tbool = (TransactionType() == 5);
 			if (tbool) {
-				response.SetCustomerCode(response.GetReference());
-				response.SetStatus(response.GetComment());
-				tbool = (this.o(response.GetCustomerCode(), "0") == 0);
-				if (tbool) response.SetIsQueued(true);
+				response.SetCode(response.GetErrorCode());
+				response.SetText(response.GetErrorText());
+				tbool = (this.o(response.GetCode(), "0") == 0);
+				if (tbool) response.SetApproved(true);
 			}
 
 			return retVal;
@@ -214,7 +214,7 @@ namespace PaymentGateway {
 			int retVal = 0;
 			bool tbool = RequestFields.o() > 0;
 			if (tbool) {
-				CardFields.L(GetHashSecret());
+				CardFields.L(GetLevel2Aggregate());
 				TextBuffer indicator = new TextBuffer();
 				switch(CardFields.N()) {
 					case 1: indicator.P("2"); break;
@@ -240,7 +240,7 @@ namespace PaymentGateway {
 			int retVal = 0; int i; StringList tn; StringList to; int j; TextBuffer val; int n;
 			bool tbool = RequestFields.o() > 0;
 			if (tbool) {
-				CardFields.L(GetHashSecret());
+				CardFields.L(GetLevel2Aggregate());
 				base.Encoder.E(xml, GetLevel2FieldName(0), GetLevel2FieldValue(0));
 				base.Encoder.E(xml, GetLevel2FieldName(4), GetLevel2FieldValue(4));
 				for (i = 0; i < CardFields.es(); ++i) {
@@ -251,7 +251,7 @@ namespace PaymentGateway {
 			}
 			tbool = ItemData.o() > 0;
 			if (tbool) {
-				lineItems.LoadFromXml(this.ReleaseAll());
+				lineItems.LoadFromXml(this.GetLevel3Aggregate());
 				tn = new StringList(); to = new StringList();
 				lineItems.SplitSpecialFields(-1, tn, to);
 				for (j = 0; j < tn.L(); ++j) {
@@ -286,7 +286,7 @@ namespace PaymentGateway {
 							base.Encoder.E(xml, tn.G(j), to.G(j));
 						}
 
-						base.Encoder.E(xml, GetLevel3FieldName(8), this.o(base.GetHeaders(), "000001") == 0 ? GetLevel3FieldValue(n,8) : "");
+						base.Encoder.E(xml, GetLevel3FieldName(8), this.o(base.GetMerchantPassword(), "000001") == 0 ? GetLevel3FieldValue(n,8) : "");
 						xml.h("</PC3LineItem>");
 					}
 
@@ -300,21 +300,21 @@ namespace PaymentGateway {
 			int retVal = 0;
 			bool tbool = (TransactionType() == 3);
 			if (tbool) {
-				this.S("RefundAmount", GetCurrencyExponent());
+				this.S("RefundAmount", GetTransactionAmount());
 				this.N("");
 				ms("");
 				sO("");
 			} else {
 				tbool = (TransactionType() == 2);
 				if (tbool) {
-					this.S("SettleAmount", GetCurrencyExponent());
+					this.S("SettleAmount", GetTransactionAmount());
 					this.N("");
 					ms("");
 					sO("");
 				} else {
 					tbool = (FirstAmount.o() == 0 && SecondAmount.o() == 0);
 					if (tbool) {
-						ms(GetCurrencyExponent());
+						ms(GetTransactionAmount());
 						sO("0.00");
 					}
 				}
@@ -326,7 +326,7 @@ namespace PaymentGateway {
 			this.S("MerchantAmount", Hr());
 			TextBuffer url;
 			url = new TextBuffer();
-			url.P(this.GetRequest());
+			url.P(this.GetGatewayURL());
 			tbool = !url.Vm(".com");
 			if (!tbool) url.h("/");
 			tbool = !url.Vm("/");
@@ -349,7 +349,7 @@ namespace PaymentGateway {
 			}
 
 			TextBuffer result = new TextBuffer();
-			SetRequest(url.K());
+			SetGatewayURL(url.K());
 			SubmitRequestOrRetry();
 			result.P(response.GetPayload());
 			base.Encoder.u(result);
@@ -484,7 +484,7 @@ namespace PaymentGateway {
 					}
 				}
 
-				tbool = (((StringHelper)this).N(response.GetStatus()) == 0 && ((StringHelper)this).N(scanner.GetText()) > 0);
+				tbool = (((StringHelper)this).N(response.GetText()) == 0 && ((StringHelper)this).N(scanner.GetText()) > 0);
 				if (tbool) {
 					OnFieldValue(1, scanner.GetText());
 				}
@@ -591,7 +591,7 @@ namespace PaymentGateway {
 			
 			tbool = (RequestKeys.C("USER") >= 0);
 			if (!tbool) {
-				this.S("USER", GetResponseBody());
+				this.S("USER", GetMerchantLogin());
 			}
 			OutputWriter req = new OutputWriter();
 			FormDataPart part;
@@ -611,9 +611,9 @@ namespace PaymentGateway {
 			SubmitRequestWithSplit();
 			AddTrackData(this.response.GetPayload());
 			TextBuffer message = new TextBuffer();
-			message.P(response.GetBatchId());
+			message.P(response.GetAVSResult());
 			message.h(GetProperty("AVSZIP"));
-			response.SetBatchId(message.K());
+			response.SetAVSResult(message.K());
 			return retVal;
 		}
 		
@@ -667,7 +667,7 @@ namespace PaymentGateway {
 			base.Encoder.E(inv, GetFieldName(13), GetFieldValue(13));
 			base.Encoder.E(inv, GetFieldName(6), GetFieldValue(6));
 			base.Encoder.E(inv, GetFieldName(12), GetFieldValue(12));
-			CardFields.L(GetHashSecret());
+			CardFields.L(GetLevel2Aggregate());
 			base.Encoder.E(inv, GetLevel2FieldName(1), GetLevel2FieldValue(1));
 			base.Encoder.E(inv, GetLevel2FieldName(0), GetLevel2FieldValue(0));
 			base.Encoder.E(inv, "Invoice", billTo.K());

@@ -218,7 +218,7 @@ protected internal int SendKeyedFieldsRequest() {
 
         ae = new TextBuffer();
         ae.h( "<REQUEST KEY=\"");
-        ae.h( GetResponseBody());
+        ae.h( GetMerchantLogin());
         ae.h( "\" PROTOCOL=\"1\" FMT=\"1\" ENCODING=\"0\">\r\n");
         ae.h( "<TRANSACTION>\r\n");
         ae.h( "<FIELDS>\r\n");
@@ -451,7 +451,7 @@ protected internal int SendJsonRequest() {
         ae = new TextBuffer();
         ag = new TextBuffer();
 
-        ag.P( GetRequest());
+        ag.P( GetGatewayURL());
 
         if ( !ag.Vm( "/"))  ag.h( "/");
 
@@ -525,11 +525,11 @@ protected internal int SendJsonRequest() {
 
         SD(ae.i());
 
-        Sy(GetResponseBody());
+        Sy(GetMerchantLogin());
 
-        Sx(base.GetHeaders());
+        Sx(base.GetMerchantPassword());
 
-        SetRequest(ag.K());
+        SetGatewayURL(ag.K());
 
         SubmitRequestWithSplit();
 
@@ -544,7 +544,7 @@ protected internal int SendJsonRequest() {
                     JsonDocument.aX("/json/");
 
                     mU(GetPropertySafe("PGReferences/TokenizeReferenceID"));
-                    response.SetSignature(GetPropertySafe("PGReferences/ReserveReferenceID"));
+                    response.SetTransactionId(GetPropertySafe("PGReferences/ReserveReferenceID"));
                     mK(GetPropertySafe("PGReferences/ReserveReferenceID"));
                     mG(GetPropertySafe("PGReferences/CaptureReferenceID"));
                 }
@@ -564,7 +564,7 @@ protected internal int SendRepayRequest() {
         XmlResponseReader au ;
 
         ae = new TextBuffer();
-        ae.P( GetRequest());
+        ae.P( GetGatewayURL());
 
         ag = new TextBuffer();
         aj = new TextBuffer();
@@ -651,7 +651,7 @@ protected internal int SendRepayRequest() {
 
                     if ( this.RequestFields.o() > 0 )
                     {
-                        this.CardFields.L(GetHashSecret());
+                        this.CardFields.L(GetLevel2Aggregate());
 
                         base.Encoder.E(ag, GetLevel2FieldName(1), GetLevel2FieldValue(1));
                         base.Encoder.E(ag, GetLevel2FieldName(0), GetLevel2FieldValue(0));
@@ -770,7 +770,7 @@ protected internal int SendRepayRequest() {
 
         this.S("ExtData", ag.K());
 
-        SetRequest(ae.K());
+        SetGatewayURL(ae.K());
 
         SubmitRequestOrRetry();
 
@@ -791,24 +791,24 @@ protected internal int SendRepayRequest() {
             {
 
                 if ( au.cD("/RecurringResult/error") )
-                    response.SetComment(GetProperty("/RecurringResult/error"));
+                    response.SetErrorText(GetProperty("/RecurringResult/error"));
 
                 if ( au.cD("/RecurringResult/code") )
-                    response.SetReference(GetProperty("/RecurringResult/code"));
+                    response.SetErrorCode(GetProperty("/RecurringResult/code"));
                 if ( au.cD("/RecurringResult/code") )
-                    response.SetCustomerCode(GetProperty("/RecurringResult/code"));
+                    response.SetCode(GetProperty("/RecurringResult/code"));
 
                 if ( au.cD("/RecurringResult/Message") )
-                    response.SetStatus(GetProperty("/RecurringResult/Message"));
+                    response.SetText(GetProperty("/RecurringResult/Message"));
 
                 if ( au.cD("/RecurringResult/PNRef") )
-                    response.SetSignature(GetProperty("/RecurringResult/PNRef"));
+                    response.SetTransactionId(GetProperty("/RecurringResult/PNRef"));
 
                 if ( au.cD("/RecurringResult/AuthCode") )
-                    response.SetSourceSystem(GetProperty("/RecurringResult/AuthCode"));
+                    response.SetApprovalCode(GetProperty("/RecurringResult/AuthCode"));
 
-                if ( R(response.GetCustomerCode(), "OK") == 0 )
-                    response.SetIsQueued(true);
+                if ( R(response.GetCode(), "OK") == 0 )
+                    response.SetApproved(true);
 
             }
             else 
@@ -816,10 +816,10 @@ protected internal int SendRepayRequest() {
                 if ( this.CardNumber.o() > 0 )
                 {
                     if ( au.cD("/Response/Message") )
-                        response.SetStatus(GetProperty("/Response/Message"));
+                        response.SetText(GetProperty("/Response/Message"));
 
                     if ( au.cD("/Response/Message") )
-                        response.SetComment(GetProperty("/Response/Message"));
+                        response.SetErrorText(GetProperty("/Response/Message"));
                 }
             }
         }
@@ -869,7 +869,7 @@ protected internal int SendPriorityPaymentRequest() {
 
         if ( TransactionType() == 2  )
         {
-            if ( ((StringHelper)this).N(this.GetRespDelimiters()) == 0 )
+            if ( ((StringHelper)this).N(this.GetAuthCode()) == 0 )
             {
                 throw new GatewayException(511,
                     "An AuthCode is required for Priority Payment Systems Captures."
@@ -883,7 +883,7 @@ protected internal int SendPriorityPaymentRequest() {
             }
         }
 
-        if ( (TransactionType() <= 2  || TransactionType() == 4 ) && ((StringHelper)this).N(this.GetCurrencyExponent()) == 0 )
+        if ( (TransactionType() <= 2  || TransactionType() == 4 ) && ((StringHelper)this).N(this.GetTransactionAmount()) == 0 )
         {
             throw new GatewayException(511,
                 "A transaction amount must be specified for Priority Payment Systems Sales, AuthOnlys, Captures, and Credits."
@@ -891,9 +891,9 @@ protected internal int SendPriorityPaymentRequest() {
         }
 
         ag = new TextBuffer();
-        ag.P(this.GetRequest());
+        ag.P(this.GetGatewayURL());
 
-        if ( this.GetCurrencyCode() )
+        if ( this.GetTestMode() )
         {
             ag.E(Results.G(0), Results.G(1));
         }
@@ -930,7 +930,7 @@ protected internal int SendPriorityPaymentRequest() {
             if ( TransactionType() == 4  && !this.amount.Vn( "-")) 
             {
                 am.P("-");
-                am.h(GetCurrencyExponent());
+                am.h(GetTransactionAmount());
                 this.N(am.K());
                 am.a();
             }
@@ -985,9 +985,9 @@ protected internal int SendPriorityPaymentRequest() {
 
                 am.a();
 
-                if ( ((StringHelper)this).N(this.GetHashSecret()) > 0 )
+                if ( ((StringHelper)this).N(this.GetLevel2Aggregate()) > 0 )
                 {
-                    this.CardFields.L(this.GetHashSecret());
+                    this.CardFields.L(this.GetLevel2Aggregate());
                     AddQueryItem(aj, GetLevel2FieldName(1), GetLevel2FieldValue(1), 2);
                     AddQueryItem(aj, GetLevel2FieldName(2), GetLevel2FieldValue(2), 4);
                     AddQueryItem(aj, GetLevel2FieldName(6), GetLevel2FieldValue(6), 2);
@@ -1007,7 +1007,7 @@ protected internal int SendPriorityPaymentRequest() {
         Sz(0);
         Sy(GetFieldValue(0));
         Sx(GetFieldValue(1));
-        SetRequest(ag.K());
+        SetGatewayURL(ag.K());
 
         if ( TransactionType() == 3  || TransactionType() == 5  )
         {
@@ -1025,21 +1025,21 @@ protected internal int SendPriorityPaymentRequest() {
             AddJsonField(response.GetPayload());
         }
 
-        if ( ((StringHelper)this).N(this.response.GetCustomerCode()) == 0 )
+        if ( ((StringHelper)this).N(this.response.GetCode()) == 0 )
         {
-            this.response.SetCustomerCode(SA(Dn()));
-            this.response.SetIsQueued(((ApiRequest)this).B());
+            this.response.SetCode(SA(Dn()));
+            this.response.SetApproved(((ApiRequest)this).B());
         }
 
-        if ( this.response.GetIsQueued()  && (TransactionType() <= 1  || TransactionType() == 4 ) )
+        if ( this.response.IsApproved()  && (TransactionType() <= 1  || TransactionType() == 4 ) )
         {
             mb(GetPropertySafe("/json/paymentToken"));
         }
         else
         {
-            if ( !this.response.GetIsQueued()  && JsonDocument.L("/json/message") )
+            if ( !this.response.IsApproved()  && JsonDocument.L("/json/message") )
             {
-                this.response.SetStatus(GetPropertySafe("/json/message"));
+                this.response.SetText(GetPropertySafe("/json/message"));
             }
         }
 

@@ -402,10 +402,10 @@ namespace PaymentGateway
 				if (request.K()) {
 					TextBuffer data = new TextBuffer();
 					TextBuffer formData = new TextBuffer();
-					data.P("https://" + (GetCurrencyCode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
+					data.P("https://" + (GetTestMode() ? "sandbox" : "ws") + ".bluesnap.com/services/2/payment-fields-tokens/");
 					ApiRequest http = new ApiRequest(null, this);
 					http.Sy(i());
-					http.Sx(base.GetHeaders());
+					http.Sx(base.GetMerchantPassword());
 					http.pn(data.K());
 					// The result is the Location header of the response with the request URL
 					// stripped out. What remains is the part that follows the base URL.
@@ -1460,14 +1460,14 @@ namespace PaymentGateway
 					throw new GatewayException(593, "SagePayRepeat requires a previous TransactionID value to be specified.");
 				}
 				// The repeat runs with retry slot 3 set to "REPEAT". The finally block then always
-				// writes "REFUND" into that slot, whether Authorize succeeds or throws. The slot
+				// writes "REFUND" into that slot, whether Refund succeeds or throws. The slot
 				// is not restored to its earlier value, so after a repeat, BarclayPartialRefund
 				// reads "False" until it is set again.
 				Retries.d(3, "REPEAT");
 				try {
-					// The passed transaction ID goes to Authorize together with the currency
-					// exponent, so the repeat uses the same exponent as ordinary authorizations.
-					Authorize(request.h(), GetCurrencyExponent());
+					// The passed transaction ID goes to Refund together with the transaction
+					// amount, so the repeat uses the same amount as ordinary authorizations.
+					Refund(request.h(), GetTransactionAmount());
 				} finally {
 					Retries.d(3, "REFUND");
 				}

@@ -73,10 +73,10 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     try
     {
       QueryScanner tmpStrArray = new QueryScanner();
-      tmpStrArray.d(response.GetOwner(), ":");
+      tmpStrArray.d(response.GetProcessorCode(), ":");
       tmpStrArray.F();
-      this.response.SetSourceSystem(tmpStrArray.q());
-      if (!response.GetIsQueued()) this.response.SetReference(this.response.GetSourceSystem());
+      this.response.SetApprovalCode(tmpStrArray.q());
+      if (!response.IsApproved()) this.response.SetErrorCode(this.response.GetApprovalCode());
     }
     catch (System.Exception)
     {
@@ -104,8 +104,8 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     else
     {
       
-      CardFields.L(this.GetHashSecret());
-      lineItems.LoadFromXml(this.ReleaseAll());
+      CardFields.L(this.GetLevel2Aggregate());
+      lineItems.LoadFromXml(this.GetLevel3Aggregate());
       this.Encoder.E(xg, this.GetFieldName(13), this.GetFieldValue(13));
       this.Encoder.E(xg, this.GetFieldName(14), this.GetFieldValue(14));              
       this.Encoder.E(xg, this.GetFieldName(16), this.GetFieldValue(16));
@@ -225,7 +225,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
         this.Encoder.E(xg, this.GetFieldName(42), this.GetFieldValue(42)); 
         this.Encoder.E(xg, this.GetFieldName(40), this.GetFieldValue(40));        
         this.Encoder.E(xg, this.GetFieldName(36), this.GetFieldValue(36));
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));        
         this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
         break;
@@ -261,14 +261,14 @@ internal partial class GatewayTransaction :  GatewayConfigurator
           this.Encoder.E(xg, this.GetFieldName(20), this.GetFieldValue(20));
         }
 
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));
         
         if (this.TransactionType() != 4) this.Encoder.E(xg, this.GetFieldName(5), this.GetFieldValue(5));
         this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
         break;
       case 6:
-       if (((StringHelper)this).N(this.GetRespDelimiters()) == 0) throw new GatewayException(593, "Force transactions require an AuthCode.");
+       if (((StringHelper)this).N(this.GetAuthCode()) == 0) throw new GatewayException(593, "Force transactions require an AuthCode.");
        this.Encoder.E(xg, this.GetFieldName(4), this.GetFieldValue(4));
        this.Encoder.E(xg, this.GetFieldName(2), this.GetFieldValue(2));
        this.Encoder.E(xg, this.GetFieldName(3), this.GetFieldValue(3));        
@@ -277,7 +277,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
        this.Encoder.E(xg, this.GetFieldName(36), this.GetFieldValue(36));
        this.Encoder.E(xg, this.GetFieldName(41), this.GetFieldValue(41));
        this.Encoder.E(xg, this.GetFieldName(39), this.GetFieldValue(39));
-        CardFields.L(this.GetHashSecret());
+        CardFields.L(this.GetLevel2Aggregate());
         this.Encoder.E(xg, this.GetLevel2FieldName(1), this.GetLevel2FieldValue(1));
        break;
           
@@ -293,10 +293,10 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     this.SD(xg.i());
     this.SubmitRequestWithSplit();
    this.AddSeparatedField(response.GetPayload());
-   if (((StringHelper)this).N(this.response.GetBatchId()) > 0) this.response.batchId.h(",");
+   if (((StringHelper)this).N(this.response.GetAVSResult()) > 0) this.response.avsResult.h(",");
     try
     {
-     this.response.batchId.h(this.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip"));
+     this.response.avsResult.h(this.GetProperty("/QBMSXML/QBMSXMLMsgsRs/[1]/AVSZip"));
     }
     catch(GatewayException) {}
     return ret;
@@ -311,7 +311,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     JsonWriter json = new JsonWriter(null, this);
     
     TextBuffer path = new TextBuffer();
-    path.P(this.GetRequest());
+    path.P(this.GetGatewayURL());
     if(!path.Vm("/")) path.h("/");
     
     TextBuffer reqID = new TextBuffer();
@@ -384,11 +384,11 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     }
     
     this.SD(ByteTransform.ad(json.P()));
-    this.SetRequest(path.K());
+    this.SetGatewayURL(path.K());
     
     try{this.SubmitRequestWithSplit();}catch(GatewayException){}
     
-    this.response.SetCustomerCode( this.SA(Dn()));
+    this.response.SetCode( this.SA(Dn()));
 
     if (((StringHelper)this).N(this.response.GetPayload()) > 0)
     {
@@ -399,9 +399,9 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       this.UpdateApprovalStatus();
     }
 
-    if (this.response.GetIsQueued() && this.o(this.response.GetStatus(), "DECLINED") == 0)
+    if (this.response.IsApproved() && this.o(this.response.GetText(), "DECLINED") == 0)
     {
-      this.response.SetIsQueued(false);
+      this.response.SetApproved(false);
     }
     
     return ret;
@@ -497,12 +497,12 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     // Only return required fields for a refund
     else if (this.TransactionType() == 3)
     {
-      if (((StringHelper)this).N(this.GetRespDelimiters()) == 0) throw new GatewayException(511, "You must set an ApprovalCode for SagePay Refund transactions.");
-      this.S("RelatedTXAuthNo", this.GetRespDelimiters());
+      if (((StringHelper)this).N(this.GetAuthCode()) == 0) throw new GatewayException(511, "You must set an ApprovalCode for SagePay Refund transactions.");
+      this.S("RelatedTXAuthNo", this.GetAuthCode());
       this.S("RelatedVPSTxID", this.T());
       if (this.RequestKeys.C("RelatedSecurityKey") == -1) throw new GatewayException(511, "'RelatedSecurityKey' SpecialField must be set.");
       if (this.RequestKeys.C("RelatedVendorTXCode") == -1) throw new GatewayException(511, "'RelatedVendorTXCode' SpecialField must be set. (InvoiceNumber)");
-      this.FindRequestValue("");
+      this.SetAuthCode("");
       this.G("");
       this.T("");
     }
@@ -547,9 +547,9 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     CopyFieldsFromRequest(false);
     TextBuffer tempPath1 = new TextBuffer();
     TextBuffer tempPath2 = new TextBuffer();
-    tempPath2.P(this.GetRequest());
+    tempPath2.P(this.GetGatewayURL());
     if (tempPath2.Vm("/")) tempPath2.VP(tempPath2.o() - 1);
-    tempPath1.P(this.GetRequest());
+    tempPath1.P(this.GetGatewayURL());
     tempPath1.q();
     if (tempPath1.Vm("simulator"))
     {
@@ -626,7 +626,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       }
     }
    
-    this.SetRequest(tempPath2.K());
+    this.SetGatewayURL(tempPath2.K());
 
     if (((StringHelper)this).N(this.LL()) > 0)
     {
@@ -701,12 +701,12 @@ internal partial class GatewayTransaction :  GatewayConfigurator
   protected internal int BuildRestTokenRequest() {
     int ret = 0;
     TextBuffer tempPath1 = new TextBuffer();
-    tempPath1.P(this.GetRequest());
+    tempPath1.P(this.GetGatewayURL());
     if(!tempPath1.Vm("/")) tempPath1.h("/");
     
     TextBuffer xg = new TextBuffer();
     xg.h("CompanyName: ");
-    xg.h(this.GetResponseBody());
+    xg.h(this.GetMerchantLogin());
     xg.h("\r\nInterfaceName: ");
     xg.h(this.OE());
     xg.h("\r\nInterfaceVersion: ");
@@ -714,7 +714,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     if (accessMode != 1)
     {
       xg.h("\r\nAccessToken: ");
-      xg.h(base.GetHeaders());
+      xg.h(base.GetMerchantPassword());
     }
     if (TransactionType() == 5) {
        xg.h("\r\nInvoice: ");
@@ -818,21 +818,21 @@ internal partial class GatewayTransaction :  GatewayConfigurator
     }
     this.SD(ByteTransform.ad(json.P()));
     this.Ac(xg.K());
-    this.SetRequest(tempPath1.K());
+    this.SetGatewayURL(tempPath1.K());
 
     // Check for exceptions BEFORE evaluating the result.
     try {this.SubmitRequestWithSplit();} catch(GatewayException) {}
     
     if (this.accessMode == 1)
     {
-      this.response.SetCustomerCode( this.SA(this.Dn()));
+      this.response.SetCode( this.SA(this.Dn()));
     }
     
     if (((StringHelper)this).N(this.response.GetPayload()) > 0)
     {
       this.AddJsonField(this.response.GetPayload());
       
-      if (this.response.isQueued)
+      if (this.response.approved)
       {
         TextBuffer tempPath2 = new TextBuffer();
         tempPath2.P(this.GetPropertySafe("result/[1]/card/token/value"));
@@ -841,7 +841,7 @@ internal partial class GatewayTransaction :  GatewayConfigurator
       
       if (this.accessMode == 1)
       {
-        this.SetHeaders(this.GetPropertySafe("result/[1]/credential/accessToken"));
+        this.SetMerchantPassword(this.GetPropertySafe("result/[1]/credential/accessToken"));
       }
     }
     else

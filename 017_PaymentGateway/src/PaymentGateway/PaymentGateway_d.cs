@@ -46,16 +46,16 @@ namespace PaymentGateway {
 			billingContact.SetEmail(SendRequest(customerCardJson, "customer/email_address"));
 			billingContact.SetPhone(SendRequest(customerCardJson, "customer/phone_number"));
 			this.SetReference(SendRequest(customerCardJson, "customer/reference_id"));
-			SetMerchantId(SendRequest(customerCardJson, "customer/note"));
+			SetSubscriptionDesc(SendRequest(customerCardJson, "customer/note"));
 			
-			addressFields.SetStartDate(SendRequest(customerCardJson, "customer/address/address_line_1"));
-			addressFields.SetEndDate(SendRequest(customerCardJson, "customer/address/address_line_2"));
+			addressFields.SetAddress(SendRequest(customerCardJson, "customer/address/address_line_1"));
+			addressFields.SetAddress2(SendRequest(customerCardJson, "customer/address/address_line_2"));
 			localError.P(SendRequest(customerCardJson, "customer/address/address_line_3"));
 			if (localError.o() > 0)
 			{
 				AddPair("address.address_line_3", localError.K());
 			}
-			addressFields.SetRenewalMode(SendRequest(customerCardJson, "customer/address/locality"));
+			addressFields.SetCity(SendRequest(customerCardJson, "customer/address/locality"));
 			localError.P(SendRequest(customerCardJson, "customer/address/sublocality"));
 			if (localError.o() > 0)
 			{
@@ -71,7 +71,7 @@ namespace PaymentGateway {
 			{
 				AddPair("address.sublocality_3", localError.K());
 			}
-			addressFields.SetSeatLabel(SendRequest(customerCardJson, "customer/address/administrative_district_level_1"));
+			addressFields.SetState(SendRequest(customerCardJson, "customer/address/administrative_district_level_1"));
 			localError.P(SendRequest(customerCardJson, "customer/address/administrative_district_level_2"));
 			if (localError.o() > 0)
 			{
@@ -82,8 +82,8 @@ namespace PaymentGateway {
 			{
 				AddPair("address.administrative_district_level_3", localError.K());
 			}
-			addressFields.SetTrialCode(SendRequest(customerCardJson, "customer/address/postal_code"));
-			addressFields.SetDiscountCode(SendRequest(customerCardJson, "customer/address/country"));
+			addressFields.SetZip(SendRequest(customerCardJson, "customer/address/postal_code"));
+			addressFields.SetCountry(SendRequest(customerCardJson, "customer/address/country"));
 
 			if (CustomerProfileStatus() > -1)
 			{
@@ -171,7 +171,7 @@ namespace PaymentGateway {
 			if (GeneralTransactionType() == 2 && SquareRequestType() == 1 && ((StringHelper) this).N(Locale()) == 0) // Card / delete, SquareCustomerCardId
 				throw new GatewayException(511, "The SquareCustomerCardId configuration setting is required to delete a Square customer card.");
 
-			nonceValue.P(this.GetRequest());
+			nonceValue.P(this.GetGatewayURL());
 			if (GeneralTransactionType() != 0 || SquareRequestType() == 1)
 			{
 				nonceValue.o('/');
@@ -275,7 +275,7 @@ namespace PaymentGateway {
 
 			Ak("application/json");
 
-			SetRequest(nonceValue.K());
+			SetGatewayURL(nonceValue.K());
 
 			if (GeneralTransactionType() == 2)
 				AT("DELETE");
@@ -293,19 +293,19 @@ namespace PaymentGateway {
 			}
 			catch (GatewayException) { }
 
-			response.SetCompanyName(SA(Dn()));
+			response.SetCode(SA(Dn()));
 
 			customerCardJson.L();
 			cardIndex = -1;
-			if (((StringHelper) this).N(response.GetStreet2()) > 0)
+			if (((StringHelper) this).N(response.GetData()) > 0)
 			{
-				PostJson(response.GetStreet2());
+				PostJson(response.GetData());
 
-				if (response.isComplete)
+				if (response.approved)
 				{
 					customerCardJson.C(true);
 					customerCardJson.o(true);
-					customerCardJson.aI(response.GetStreet2());
+					customerCardJson.aI(response.GetData());
 					cardIndex = CustomerCardId() > 0 ? 0 : -1;
 					ReadCustomerFields();
 				}
@@ -325,7 +325,7 @@ namespace PaymentGateway {
 			XmlResponseReader x;
 			TextBuffer nodeValue;
 
-			origURL.P(this.GetRequest());
+			origURL.P(this.GetGatewayURL());
 			origURL.m();
 
 			if (GeneralTransactionType() == 3) // For SyncSquareBankAccounts.Bulk, the previous URL was the bank account search querystring
@@ -391,27 +391,27 @@ namespace PaymentGateway {
 				origURL.h(base.ActionNames.G(GeneralTransactionType()));
 			}
 
-			SetRequest(origURL.K());
+			SetGatewayURL(origURL.K());
 
 			ExecuteWithFallback();
 
 			if (GeneralTransactionType() == 3)
 			{
-				ParseXmlResponse(base.ResponseFields, response.GetStreet2(), "/RecurringProfile/");
-				ParseXmlResponseFields(base.ResultFields, response.GetStreet2(), "/RecurringProfile/", 20);
+				ParseXmlResponse(base.ResponseFields, response.GetData(), "/RecurringProfile/");
+				ParseXmlResponseFields(base.ResultFields, response.GetData(), "/RecurringProfile/", 20);
 			}
 			else
 			{
 				x = new XmlResponseReader(null, new object());
 				nodeValue = new TextBuffer();
 
-				if (response.street2.Vt("html"))
+				if (response.data.Vt("html"))
 				{
 					//Use a XmlDom object to parse the returned XML.
 					try
 					{
 						x.cc(true);
-						x.h(response.GetStreet2());
+						x.h(response.GetData());
 						x.cg("/html/body");
 						nodeValue.P(x.Wm());
 					}
@@ -422,15 +422,15 @@ namespace PaymentGateway {
 				}
 				else
 				{
-					nodeValue.P(response.GetStreet2());
+					nodeValue.P(response.GetData());
 				}
 				PostTransaction(nodeValue.K());
 				UpdateStatus();
 			}
 
-			if (((StringHelper) this).N(response.GetEmailAddress()) > 1)
+			if (((StringHelper) this).N(response.GetSubscriptionId()) > 1)
 			{
-				response.SetIsComplete(true);
+				response.SetApproved(true);
 			}
 
 			return returnValue;
@@ -509,7 +509,7 @@ namespace PaymentGateway {
 				hasher.h(":");
 				hasher.h(GetFieldValue(52));
 				hasher.h(":");
-				hasher.h(ClearFields());
+				hasher.h(GetInvoiceNumber());
 				hasher.h(":");
 				hasher.h(seed.K());
 				hasher.GetRemoteValue();
@@ -525,7 +525,7 @@ namespace PaymentGateway {
 			}
 
 			ExecuteWithFallback();
-			PostTransaction(response.GetStreet2());
+			PostTransaction(response.GetData());
 			response.RegisterFields();
 
 			responseHash = new TextBuffer();
@@ -543,7 +543,7 @@ namespace PaymentGateway {
 				hasher.h(":");
 				hasher.h(base.GetProperty("UMresult"));
 				hasher.h(":");
-				hasher.h(response.GetFaxNumber());
+				hasher.h(response.GetTransactionId());
 				hasher.h(":");
 				hasher.h(scanner.q());
 
@@ -628,7 +628,7 @@ namespace PaymentGateway {
 		{
 			int returnValue = 0;
 			((GatewayConfigurator)this).ResolveValue(pos, true);
-			this.SetRequest(Options.K());
+			this.SetGatewayURL(Options.K());
 
 			if (this.o(((GatewayConfigurator)this).Pointers.G(4), "NULL") != 0)
 				this.SetCurrencyCode(((GatewayConfigurator)this).Pointers.G(4));

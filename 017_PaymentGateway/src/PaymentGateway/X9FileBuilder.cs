@@ -19,17 +19,17 @@ namespace PaymentGateway {
 		private LineItemList bundles = new LineItemList();
 		private StringSlots fileHeader = new StringSlots();
 		private DeviceConfiguration fileOptions = new DeviceConfiguration();
-		private OutputWriter typeIndicator = new OutputWriter();
-		private OutputWriter creationDate = new OutputWriter();
+		private OutputWriter documentationType = new OutputWriter();
+		private OutputWriter businessDate = new OutputWriter();
 		private OutputWriter destinationName = new OutputWriter();
 		private OutputWriter destinationRouting = new OutputWriter();
 		private OutputWriter outputData = new OutputWriter();
 		private OutputWriter fileId = new OutputWriter();
 		private OutputWriter fileName = new OutputWriter();
 		private OutputWriter fileUserField = new OutputWriter();
-		private OutputWriter collectionDate = new OutputWriter();
+		private OutputWriter settlementDate = new OutputWriter();
 		private OutputWriter reservedField = new OutputWriter();
-		private OutputWriter originatorId = new OutputWriter();
+		private OutputWriter cashLetterId = new OutputWriter();
 		private OutputWriter fileCreationDate = new OutputWriter();
 		private OutputWriter fileCreationTime = new OutputWriter();
 		private OutputWriter countryCode = new OutputWriter();
@@ -126,10 +126,10 @@ namespace PaymentGateway {
 		public int GetBundleCount() {
 			return bundles.R();
 		}
-		public int SetCreationDate(string value) {
-			return creationDate.a(value);
+		public int SetBusinessDate(string value) {
+			return businessDate.a(value);
 		}
-		public int SetProcessCode(string value) {
+		public int SetCycleNumber(string value) {
 			ValidateCurrentBundle();
 			CurrentBundle().Central.a(value);
 			return 0;
@@ -143,20 +143,20 @@ namespace PaymentGateway {
 		public int SetFileName(string value) {
 			return fileName.a(value);
 		}
-		public int SetBundleNumber(string value) {
+		public int SetReturnRoutingNumber(string value) {
 			ValidateCurrentBundle();
 			CurrentBundle().Alternate.a(value);
 			return 0;
 		}
-		public int SetCollectionDate(string value) {
-			return collectionDate.a(value);
+		public int SetSettlementDate(string value) {
+			return settlementDate.a(value);
 		}
 		public int SetRecordType(int value) {
 			recordType = value;
 			return 0;
 		}
-		public int SetTypeIndicator(string value) {
-			return typeIndicator.a(value);
+		public int SetDocumentationType(string value) {
+			return documentationType.a(value);
 		}
 		/// <summary>
 		/// Only the collection types 1, 2, 3 and 20 are accepted.
@@ -173,13 +173,13 @@ namespace PaymentGateway {
 					throw new GatewayException(-1, "Invalid value for CollectionType.");
 			}
 		}
-		public int SetOriginatorId(string value) {
-			return originatorId.a(value);
+		public int SetCashLetterId(string value) {
+			return cashLetterId.a(value);
 		}
-		public string GetCreationDate() {
-			return creationDate.K();
+		public string GetBusinessDate() {
+			return businessDate.K();
 		}
-		public string GetProcessCode() {
+		public string GetCycleNumber() {
 			try {
 				ValidateCurrentBundle();
 			}
@@ -188,7 +188,7 @@ namespace PaymentGateway {
 			}
 			return CurrentBundle().Central.K();
 		}
-		public string GetBundleNumber() {
+		public string GetReturnRoutingNumber() {
 			try {
 				ValidateCurrentBundle();
 			}
@@ -206,32 +206,32 @@ namespace PaymentGateway {
 		public string GetFileName() {
 			return fileName.K();
 		}
-		public string GetCollectionDate() {
-			return collectionDate.K();
+		public string GetSettlementDate() {
+			return settlementDate.K();
 		}
 		public int GetRecordType() {
 			return recordType;
 		}
-		public string GetTypeIndicator() {
-			return typeIndicator.K();
+		public string GetDocumentationType() {
+			return documentationType.K();
 		}
 		public int GetCollectionType() {
 			return collectionType;
 		}
-		public string GetOriginatorId() {
-			return originatorId.K();
+		public string GetCashLetterId() {
+			return cashLetterId.K();
 		}
 		public string GetOriginName() {
-			return fileHeader.GetFirst();
+			return fileHeader.GetName();
 		}
 		public string GetOriginRouting() {
-			return fileHeader.GetSecond();
+			return fileHeader.GetRoutingNumber();
 		}
 		public string GetOriginReference() {
-			return fileHeader.GetThird();
+			return fileHeader.GetReference();
 		}
 		public string GetOriginCompanyId() {
-			return fileHeader.GetFourth();
+			return fileHeader.GetCompanyId();
 		}
 		public byte[] GetImageData() {
 			return outputData.R();
@@ -262,14 +262,14 @@ namespace PaymentGateway {
 			overwriteRemoteFile = true;
 			recordType = 0;
 			collectionType = 0;
-			typeIndicator.J();
-			creationDate.J();
+			documentationType.J();
+			businessDate.J();
 			destinationName.J();
 			destinationRouting.J();
 			outputData.J();
 			fileName.J();
-			collectionDate.J();
-			originatorId.J();
+			settlementDate.J();
+			cashLetterId.J();
 			fileCreationDate.J();
 			fileCreationTime.J();
 			cashLetterCreationDate.J();
@@ -318,7 +318,7 @@ namespace PaymentGateway {
 							message.G(" is null.");
 							throw new GatewayException(-1, message.K());
 						}
-						if (item.As())
+						if (item.IsCredit())
 							credits.L(index);
 						else
 							checks.L(index);
@@ -390,18 +390,18 @@ namespace PaymentGateway {
 		public int SaveFile() {
 			try {
 				PrepareTempFile();
-				this.Kp(fileOptions.GetMessageKey());
-				this.KK(fileOptions.GetAliasKey());
-				base.rk(fileOptions.GetStatusKey());
-				this.Ki(fileOptions.GetPollInterval());
+				this.Kp(fileOptions.GetUser());
+				this.KK(fileOptions.GetPassword());
+				base.rk(fileOptions.GetRemoteHost());
+				this.Ki(fileOptions.GetRemotePort());
 				base.rn(fileOptions.GetTimeout());
 				BuildFile();
 				base.rs(true);
 				base.z();
 				KA(2);
 				base.rV(GetFileName());
-				this.KJ(fileOptions.GetPathKey());
-				this.KR(fileOptions.GetLabelKey());
+				this.KJ(fileOptions.GetRemoteFile());
+				this.KR(fileOptions.GetRemotePath());
 				// The upload fails with code 8 if the remote file exists and OverwriteRemoteFile
 				// is false.
 				if (this.QC() && !overwriteRemoteFile) {
@@ -471,7 +471,7 @@ namespace PaymentGateway {
 			AppendNumber(record, GetCollectionType(), 2);
 			AppendText(record, GetDestinationRouting(), 9, ' ', 1);
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendDate(record, cashLetterCreationDate);
 			AppendTime(record, cashLetterCreationTime);
 			switch (GetRecordType()) {
@@ -491,8 +491,8 @@ namespace PaymentGateway {
 					result = record.J('N');
 					break;
 			}
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
-			AppendText(record, GetOriginatorId(), 8, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
+			AppendText(record, GetCashLetterId(), 8, ' ', 1);
 			AppendText(record, GetOriginReference(), 14, ' ', 1);
 			AppendText(record, GetOriginCompanyId(), 10, ' ', 1);
 			AppendText(record, fedWorkType.K(), 1, ' ', 1);
@@ -519,14 +519,14 @@ namespace PaymentGateway {
 			AppendNumber(record, GetCollectionType(), 2);
 			AppendText(record, GetDestinationRouting(), 9, ' ', 1);
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendDate(record, bundle.Outgoing);
 			// The bundle ID uses the explicit BundleId first. If that is empty, a lone bundle
-			// takes the originator ID, and otherwise the bundle's index is used.
+			// takes the cash letter ID, and otherwise the bundle's index is used.
 			if (bundle.Lagging.u() > 0)
 				result = AppendText(record, bundle.Lagging.K(), 10, ' ', 1);
 			else if (bundleNo == 0 && bundles.R() == 1)
-				result = AppendText(record, GetOriginatorId(), 10, ' ', 1);
+				result = AppendText(record, GetCashLetterId(), 10, ' ', 1);
 			else
 				result = AppendNumberField(record, bundleNo, 10, ' ', 1);
 			AppendNumber(record, bundleNo, 4);
@@ -542,13 +542,13 @@ namespace PaymentGateway {
 				LogStatus("BuildCreditRecord.");
 			OutputWriter record = new OutputWriter();
 			record.a("61");
-			AppendText(record, check.AB(), 15, ' ', 2);
-			AppendText(record, check.At(), 1, ' ', 1);
-			AppendText(record, check.Ak(), 9, ' ', 1);
-			AppendText(record, check.Ai(), 20, ' ', 2);
-			AppendText(record, check.E(), 10, '0', 2);
-			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
+			AppendText(record, check.GetMICRAuxOnUs(), 15, ' ', 2);
+			AppendText(record, check.GetMICRProcessingCode(), 1, ' ', 1);
+			AppendText(record, check.GetMICRRoutingNumber(), 9, ' ', 1);
+			AppendText(record, check.GetMICROnUs(), 20, ' ', 2);
+			AppendText(record, check.GetAmount(), 10, '0', 2);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			record.J(' ');
 			record.J('3');
 			record.J(' ');
@@ -562,13 +562,13 @@ namespace PaymentGateway {
 				LogStatus("BuildDetailRecord.");
 			OutputWriter record = new OutputWriter();
 			record.a("25");
-			AppendText(record, check.AB(), 15, ' ', 2);
-			AppendText(record, check.At(), 1, ' ', 1);
-			AppendText(record, check.Ak(), 9, ' ', 1);
-			AppendText(record, check.Ai(), 20, ' ', 2);
-			AppendText(record, check.E(), 10, '0', 2);
-			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, GetTypeIndicator(), 1, ' ', 1);
+			AppendText(record, check.GetMICRAuxOnUs(), 15, ' ', 2);
+			AppendText(record, check.GetMICRProcessingCode(), 1, ' ', 1);
+			AppendText(record, check.GetMICRRoutingNumber(), 9, ' ', 1);
+			AppendText(record, check.GetMICROnUs(), 20, ' ', 2);
+			AppendText(record, check.GetAmount(), 10, '0', 2);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
+			AppendText(record, GetDocumentationType(), 1, ' ', 1);
 			AppendText(record, returnAcceptance.K(), 1, ' ', 1);
 			record.J('1');
 			record.J(bofdIndicator);
@@ -578,8 +578,8 @@ namespace PaymentGateway {
 			WriteRecord(record);
 			// The amount is added to both the file total and the bundle total only for detail
 			// records. Credit amounts are never added to either total.
-			fileTotalAmount += ((StringHelper)this).i(check.E());
-			bundleTotalAmount += ((StringHelper)this).i(check.E());
+			fileTotalAmount += ((StringHelper)this).i(check.GetAmount());
+			bundleTotalAmount += ((StringHelper)this).i(check.GetAmount());
 			return 0;
 		}
 		private int BuildAddendumARecord(CheckDetailCore check) {
@@ -590,15 +590,15 @@ namespace PaymentGateway {
 			// Only the first character of DetailAddendumRecordNumber is used, and '0' is used when
 			// it is empty.
 			record.J(detailAddendumRecordNumber.u() > 0 ? detailAddendumRecordNumber.N(0) : '0');
-			AppendText(record, check.AA(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
-			AppendText(record, check.AC(), 15, ' ', 1);
-			AppendText(record, check.y(), 18, ' ', 2);
-			AppendText(record, check.X(), 5, ' ', 1);
-			AppendText(record, check.Aw(), 15, ' ', 1);
-			record.J(check.Ay() ? 'Y' : 'N');
-			AppendText(record, check.z(), 1, ' ', 1);
-			AppendText(record, check.AR(), 1, ' ', 1);
+			AppendText(record, check.GetBOFDRoutingNumber(), 9, ' ', 1);
+			AppendDate(record, GetBusinessDate());
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
+			AppendText(record, check.GetBOFDAccountNumber(), 18, ' ', 2);
+			AppendText(record, check.GetBOFDBranch(), 5, ' ', 1);
+			AppendText(record, check.GetPayeeName(), 15, ' ', 1);
+			record.J(check.GetBOFDTruncator() ? 'Y' : 'N');
+			AppendText(record, check.GetBOFDConversionIndicator(), 1, ' ', 1);
+			AppendText(record, check.GetBOFDCorrectionIndicator(), 1, ' ', 1);
 			record.J(' ');
 			record.G("   ");
 			WriteRecord(record);
@@ -612,14 +612,14 @@ namespace PaymentGateway {
 			string imageFile;
 			int imageSize;
 			if (side == 0) {
-				imageDate = check.AQ();
-				imageSize = check.Aj();
-				imageFile = check.R();
+				imageDate = check.GetFrontImageCreationDate();
+				imageSize = check.GetFrontImageLength();
+				imageFile = check.GetFrontImageFilename();
 			}
 			else {
-				imageDate = check.B();
-				imageSize = check.Af();
-				imageFile = check.L();
+				imageDate = check.GetBackImageCreationDate();
+				imageSize = check.GetBackImageLength();
+				imageFile = check.GetBackImageFilename();
 			}
 			// The size falls back to the length of the file on disk. If it is still 0, both the
 			// image view detail record and, in most cases, the matching data record are skipped.
@@ -627,7 +627,7 @@ namespace PaymentGateway {
 				imageSize = GetImageFileSize(imageFile);
 			if (imageSize == 0)
 				return 0;
-			string routing = check.Ap();
+			string routing = check.GetImageCreatorRoutingNumber();
 			// An empty check routing falls back to the origin routing from the file header.
 			if (((StringHelper)this).N(routing) == 0)
 				routing = GetOriginRouting();
@@ -635,8 +635,8 @@ namespace PaymentGateway {
 			record.J('1');
 			AppendText(record, routing, 9, ' ', 1);
 			AppendDate(record, imageDate);
-			AppendNumber(record, check.AV(), 2);
-			AppendNumber(record, check.AE(), 2);
+			AppendNumber(record, check.GetImageFormat(), 2);
+			AppendNumber(record, check.GetImageCompression(), 2);
 			AppendNumber(record, imageSize, 7);
 			AppendNumber(record, side, 1);
 			record.G("00");
@@ -645,7 +645,7 @@ namespace PaymentGateway {
 			record.m(5, ' ');
 			record.m(7, '0');
 			record.m(7, '0');
-			record.J(check.AD() ? '0' : '1');
+			record.J(check.GetCanRecreateImages() ? '0' : '1');
 			record.m(8, ' ');
 			record.m(15, ' ');
 			WriteRecord(record);
@@ -660,16 +660,16 @@ namespace PaymentGateway {
 			byte[] imageData;
 			string imageFile;
 			if (side == 0) {
-				imageSize = check.Aj();
-				imageFile = check.R();
-				imageData = check.AL();
-				imageReference = check.AM();
+				imageSize = check.GetFrontImageLength();
+				imageFile = check.GetFrontImageFilename();
+				imageData = check.GetFrontImageData();
+				imageReference = check.GetFrontImageReferenceKey();
 			}
 			else {
-				imageSize = check.Af();
-				imageFile = check.L();
-				imageData = check.i();
-				imageReference = check.C();
+				imageSize = check.GetBackImageLength();
+				imageFile = check.GetBackImageFilename();
+				imageData = check.GetBackImageData();
+				imageReference = check.GetBackImageReferenceKey();
 			}
 			// A side with neither a preset size nor a file name produces no image data record,
 			// which mirrors the skip in BuildImageViewDetailRecord.
@@ -689,9 +689,9 @@ namespace PaymentGateway {
 			ImageCount++;
 			record.a("52");
 			AppendText(record, GetOriginRouting(), 9, ' ', 1);
-			AppendDate(record, GetCreationDate());
+			AppendDate(record, GetBusinessDate());
 			AppendText(record, cycleNumber, 2, ' ', 1);
-			AppendText(record, check.AC(), 15, ' ', 1);
+			AppendText(record, check.GetSequenceNumber(), 15, ' ', 1);
 			record.m(16, ' ');
 			record.m(16, ' ');
 			record.m(16, ' ');
@@ -722,7 +722,7 @@ namespace PaymentGateway {
 			// record.
 			for (int index = 0; index < bundle.Text.R(); index++) {
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-				if (!check.As())
+				if (!check.IsCredit())
 					itemCount++;
 			}
 			record.a("70");
@@ -747,7 +747,7 @@ namespace PaymentGateway {
 				PipelineState bundle = (PipelineState)bundles.L(bundleNo);
 				for (int index = 0; index < bundle.Text.R(); index++) {
 					CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-					if (!check.As())
+					if (!check.IsCredit())
 						itemCount++;
 				}
 			}
@@ -757,7 +757,7 @@ namespace PaymentGateway {
 			RecordFormatter.q(record, fileTotalAmount, 14);
 			AppendNumber(record, RecordCount, 9);
 			AppendText(record, GetOriginName(), 18, ' ', 1);
-			AppendDate(record, GetCollectionDate());
+			AppendDate(record, GetSettlementDate());
 			record.m(15, ' ');
 			WriteRecord(record);
 			return 0;
@@ -779,7 +779,7 @@ namespace PaymentGateway {
 					CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
 					// Each non-credit item counts its detail record, plus one addendum record when
 					// addenda are included. Each credit counts one record.
-					if (!check.As()) {
+					if (!check.IsCredit()) {
 						if (includeAddenda)
 							totalRecords += GetCollectionType() == 20 ? 0 : 2;
 						else
@@ -850,8 +850,8 @@ namespace PaymentGateway {
 				throw new GatewayException(508, "Error indexing bundles when building bundle header record.");
 			for (int index = 0; index < bundle.Text.R(); index++) {
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(index);
-				string frontFile = check.R();
-				string backFile = check.L();
+				string frontFile = check.GetFrontImageFilename();
+				string backFile = check.GetBackImageFilename();
 				if (frontFile.Length > 0 && !new FileHandle(frontFile).Exists()) {
 					if (bundleNo == 0)
 						throw new GatewayException(4, "FrontImageFilename specified at index " + index + " does not exist.");
@@ -1167,8 +1167,8 @@ namespace PaymentGateway {
 				}
 				CheckDetailCore check = (CheckDetailCore)bundle.Text.L(request.E());
 				if (request.K())
-					return check.As() ? "True" : "False";
-				check.Ex(request.N());
+					return check.IsCredit() ? "True" : "False";
+				check.SetCredit(request.N());
 				return "";
 			}
 			return base.HandleProperty(request);

@@ -58,19 +58,19 @@ namespace nsoftware.InPay{
 				obj.T("");
 				obj.L("");
 				obj.SetGatewayId(0);
-				obj.SetRequest("");
-				obj.SetHeaders("");
+				obj.SetGatewayURL("");
+				obj.SetInvoiceNumber("");
 				obj.o("");
 				obj.v("");
 				obj.h("");
-				((GatewayTransaction2)obj).SetResponseBody("");
-				((GatewayTransaction2)obj).SetHeaders("");
+				((GatewayTransaction2)obj).SetMerchantLogin("");
+				((GatewayTransaction2)obj).SetMerchantPassword("");
 				obj.S(0);
-				obj.SetResponseBody("");
+				obj.SetSsn("");
 				obj.B(false);
 				obj.rn(30);
 				obj.C("");
-				obj.FindRequestValue("");
+				obj.SetTransactionDesc("");
 				obj.i("");
 			} catch (GatewayException) {
 			}
@@ -353,7 +353,7 @@ namespace nsoftware.InPay{
         public String CheckNumber {
             get {
                 try {
-                    return obj.GetAccountToken();
+                    return obj.GetCheckNumber();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -426,7 +426,7 @@ namespace nsoftware.InPay{
                 try {
                     // The client's integer is cast straight to EcheckGateways without a range
                     // check. The setter likewise sends the enum's underlying int.
-                    return (EcheckGateways)obj.GetEscapeXml();
+                    return (EcheckGateways)obj.GetGateway();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -448,14 +448,14 @@ namespace nsoftware.InPay{
         public String GatewayURL {
             get {
                 try {
-                    return ((GatewayTransaction2)obj).GetRequest();
+                    return ((GatewayTransaction2)obj).GetGatewayURL();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    obj.SetRequest(value);
+                    obj.SetGatewayURL(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -477,7 +477,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.SetHeaders(value);
+                    obj.SetInvoiceNumber(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -514,7 +514,7 @@ namespace nsoftware.InPay{
         public String LicenseNumber {
             get {
                 try {
-                    return obj.GetVersion();
+                    return obj.GetDriversLicenseNumber();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -558,14 +558,14 @@ namespace nsoftware.InPay{
         public String MerchantLogin {
             get {
                 try {
-                    return obj.GetResponseBody();
+                    return obj.GetMerchantLogin();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    ((GatewayTransaction2)obj).SetResponseBody(value);
+                    ((GatewayTransaction2)obj).SetMerchantLogin(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -580,14 +580,14 @@ namespace nsoftware.InPay{
         public String MerchantPassword {
             get {
                 try {
-                    return obj.GetHeaders();
+                    return obj.GetMerchantPassword();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
             }
             set {
                 try {
-                    ((GatewayTransaction2)obj).SetHeaders(value);
+                    ((GatewayTransaction2)obj).SetMerchantPassword(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -604,7 +604,7 @@ namespace nsoftware.InPay{
                 try {
                     // The value comes back as an int and is cast to EcheckPaymentTypes. The
                     // default, ptWEB, corresponds to the 0 written by the constructor.
-                    return (EcheckPaymentTypes)obj.GetCurrencyCode();
+                    return (EcheckPaymentTypes)obj.GetPaymentType();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -770,7 +770,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.SetResponseBody(value);
+                    obj.SetSsn(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -785,7 +785,7 @@ namespace nsoftware.InPay{
         public bool TestMode {
             get {
                 try {
-                    return obj.GetHashSecret();
+                    return obj.GetTestMode();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -833,7 +833,7 @@ namespace nsoftware.InPay{
                 try {
                     // TransactionAmount is a string, so its format is passed to the gateway
                     // unchanged and never parsed here.
-                    return obj.ResetFields();
+                    return obj.GetTransactionAmount();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -862,7 +862,7 @@ namespace nsoftware.InPay{
             }
             set {
                 try {
-                    obj.FindRequestValue(value);
+                    obj.SetTransactionDesc(value);
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }
@@ -877,7 +877,7 @@ namespace nsoftware.InPay{
         public String TransactionId {
             get {
                 try {
-                    return obj.GetRequest();
+                    return obj.GetTransactionId();
                 } catch (GatewayException ex) {
                     throw new InPayEcheckException(ex);
                 }

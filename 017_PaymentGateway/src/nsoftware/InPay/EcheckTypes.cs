@@ -8,16 +8,16 @@ namespace nsoftware.InPay {
 
   public enum EcheckPaymentTypes { ptWEB = 0 }
 
-  /// <summary>The bank account of an eCheck (the engine's Account, in its field pairing).</summary>
+  /// <summary>The bank account of an eCheck (the engine's Account).</summary>
   public class EPBank {
     private readonly Account obj;
     public EPBank() : this(new Account()) {}
     internal EPBank(Account obj) { this.obj = obj; }
     internal Account Unwrap() { return obj; }
-    public string RoutingNumber { get { return obj.GetAccountNumber(); } set { obj.SetAccountNumber(value); } }
-    public string AccountNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
+    public string RoutingNumber { get { return obj.GetRoutingNumber(); } set { obj.SetRoutingNumber(value); } }
+    public string AccountNumber { get { return obj.GetAccountNumber(); } set { obj.SetAccountNumber(value); } }
     public string AccountHolderName { get { return obj.GetHolderName(); } set { obj.SetHolderName(value); } }
-    public string Name { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public string Name { get { return obj.GetBankName(); } set { obj.SetBankName(value); } }
     /// <summary>0 personal, 1 business.</summary>
     public int AccountClass { get { return obj.GetAccountClass(); } set { obj.SetAccountClass(value); } }
     /// <summary>0 checking, 1 savings.</summary>
@@ -45,21 +45,21 @@ namespace nsoftware.InPay {
     public string Fax { get { return obj.GetFax(); } set { obj.SetFax(value); } }
   }
 
-  /// <summary>The gateway's reply (the engine's Submission; the slots follow the order of the response fields).</summary>
+  /// <summary>The gateway's reply (the engine's Submission).</summary>
   public class EPResponse {
     private readonly Submission obj;
     internal EPResponse(Submission obj) { this.obj = obj; }
-    public bool Approved { get { return obj.GetIsQueued(); } }
-    public string Code { get { return obj.GetCustomerCode(); } }
-    public string Text { get { return obj.GetStatus(); } }
-    public string ApprovalCode { get { return obj.GetSourceSystem(); } }
-    public string TransactionId { get { return obj.GetSignature(); } }
-    public string CVVResult { get { return obj.GetChannel(); } }
-    public string AVSResult { get { return obj.GetBatchId(); } }
-    public string InvoiceNumber { get { return obj.GetPriority(); } }
-    public string ProcessorCode { get { return obj.GetOwner(); } }
-    public string ErrorCode { get { return obj.GetReference(); } }
-    public string ErrorText { get { return obj.GetComment(); } }
+    public bool Approved { get { return obj.IsApproved(); } }
+    public string Code { get { return obj.GetCode(); } }
+    public string Text { get { return obj.GetText(); } }
+    public string ApprovalCode { get { return obj.GetApprovalCode(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string CVVResult { get { return obj.GetCVVResult(); } }
+    public string AVSResult { get { return obj.GetAVSResult(); } }
+    public string InvoiceNumber { get { return obj.GetInvoiceNumber(); } }
+    public string ProcessorCode { get { return obj.GetProcessorCode(); } }
+    public string ErrorCode { get { return obj.GetErrorCode(); } }
+    public string ErrorText { get { return obj.GetErrorText(); } }
     public string Data { get { return obj.GetPayload(); } }
   }
 

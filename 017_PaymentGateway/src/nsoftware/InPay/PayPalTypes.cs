@@ -34,35 +34,35 @@ namespace nsoftware.InPay {
   /// <summary>Designer editor of the certificate properties.</summary>
   public class CertificateUITypeEditor : System.Drawing.Design.UITypeEditor {}
 
-  /// <summary>The payment a transaction reply reports (the pairing of TransactionRequest.ReadParameters).</summary>
+  /// <summary>The payment a transaction reply reports (as TransactionRequest.ReadParameters fills it).</summary>
   public class PayPalPayment {
     private readonly BillingInfo obj;
     internal PayPalPayment(BillingInfo obj) { this.obj = obj; }
-    public string OrderTime { get { return obj.GetFirstName(); } }
-    public string GrossAmount { get { return obj.GetStreet(); } }
-    public string FeeAmount { get { return obj.GetCompany(); } }
-    public string SettleAmount { get { return obj.GetState(); } }
-    public string TaxAmount { get { return obj.GetCountry(); } }
-    public string ExchangeRate { get { return obj.GetLastName(); } }
-    public string PaymentStatus { get { return obj.GetPostalCode(); } }
-    public string PendingReason { get { return obj.GetCity(); } }
-    public string TransactionId { get { return obj.GetPhone(); } }
-    public string TransactionType { get { return obj.GetEmail(); } }
-    public string PaymentType { get { return obj.GetAddress2(); } }
+    public string OrderTime { get { return obj.GetOrderTime(); } }
+    public string GrossAmount { get { return obj.GetGrossAmount(); } }
+    public string FeeAmount { get { return obj.GetFeeAmount(); } }
+    public string SettleAmount { get { return obj.GetSettleAmount(); } }
+    public string TaxAmount { get { return obj.GetTaxAmount(); } }
+    public string ExchangeRate { get { return obj.GetExchangeRate(); } }
+    public string PaymentStatus { get { return obj.GetPaymentStatus(); } }
+    public string PendingReason { get { return obj.GetPendingReason(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string TransactionType { get { return obj.GetTransactionType(); } }
+    public string PaymentType { get { return obj.GetPaymentType(); } }
   }
 
-  /// <summary>One order line (the pairing of TransactionRequest's line item getters).</summary>
+  /// <summary>One order line (read through TransactionRequest's line item getters).</summary>
   public class PayPalPaymentItem : ICloneable {
     private readonly TransactionRecord obj;
     public PayPalPaymentItem() : this(new TransactionRecord()) {}
     internal PayPalPaymentItem(TransactionRecord obj) { this.obj = obj; }
     internal TransactionRecord Unwrap() { return obj; }
-    public string Name { get { return obj.GetOrderId(); } set { obj.SetOrderId(value); } }
-    public string Number { get { return obj.GetInvoiceNumber(); } set { obj.SetInvoiceNumber(value); } }
-    public string Amount { get { return obj.GetAuthCode(); } set { obj.SetAuthCode(value); } }
-    public int Quantity { get { return obj.GetStatus(); } set { obj.SetStatus(value); } }
-    public string Description { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
-    public string TaxAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
+    public string Name { get { return obj.GetName(); } set { obj.SetName(value); } }
+    public string Number { get { return obj.GetNumber(); } set { obj.SetNumber(value); } }
+    public string Amount { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
+    public int Quantity { get { return obj.GetQuantity(); } set { obj.SetQuantity(value); } }
+    public string Description { get { return obj.GetDescription(); } set { obj.SetDescription(value); } }
+    public string TaxAmount { get { return obj.GetTaxAmount(); } set { obj.SetTaxAmount(value); } }
     public object Clone() { return new PayPalPaymentItem((TransactionRecord)obj.Clone()); }
   }
 

@@ -29,33 +29,33 @@ namespace nsoftware.InPay {
     public EPPaymentSchedule() : this(new LedgerEntry()) {}
     internal EPPaymentSchedule(LedgerEntry obj) { this.obj = obj; }
     internal LedgerEntry Unwrap() { return obj; }
-    public string Frequency { get { return obj.GetCategory(); } set { obj.SetCategory(value); } }
-    public string FrequencyUnit { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
-    public string RecurringAmount { get { return obj.GetReference(); } set { obj.SetReference(value); } }
-    public int TotalPayments { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
-    public string StartDate { get { return obj.GetNote(); } set { obj.SetNote(value); } }
-    public string EndDate { get { return obj.GetPayee(); } set { obj.SetPayee(value); } }
-    public string TrialAmount { get { return obj.GetTag(); } set { obj.SetTag(value); } }
-    public int TrialPayments { get { return obj.GetSequence(); } set { obj.SetSequence(value); } }
+    public string Frequency { get { return obj.GetFrequency(); } set { obj.SetFrequency(value); } }
+    public string FrequencyUnit { get { return obj.GetFrequencyUnit(); } set { obj.SetFrequencyUnit(value); } }
+    public string RecurringAmount { get { return obj.GetRecurringAmount(); } set { obj.SetRecurringAmount(value); } }
+    public int TotalPayments { get { return obj.GetTotalPayments(); } set { obj.SetTotalPayments(value); } }
+    public string StartDate { get { return obj.GetStartDate(); } set { obj.SetStartDate(value); } }
+    public string EndDate { get { return obj.GetEndDate(); } set { obj.SetEndDate(value); } }
+    public string TrialAmount { get { return obj.GetTrialAmount(); } set { obj.SetTrialAmount(value); } }
+    public int TrialPayments { get { return obj.GetTrialPayments(); } set { obj.SetTrialPayments(value); } }
   }
 
-  /// <summary>The gateway's reply (the engine's response slots, in the order of the response fields).</summary>
+  /// <summary>The gateway's reply (the engine's ContactDetails).</summary>
   public class EPRecurringResponse {
     private readonly ContactDetails obj;
     internal EPRecurringResponse(ContactDetails obj) { this.obj = obj; }
-    public bool Approved { get { return obj.GetIsComplete(); } }
-    public string Code { get { return obj.GetCompanyName(); } }
-    public string Text { get { return obj.GetPhoneNumber(); } }
-    public string ApprovalCode { get { return obj.GetFirstName(); } }
-    public string TransactionId { get { return obj.GetFaxNumber(); } }
-    public string CVVResult { get { return obj.GetStreet(); } }
-    public string AVSResult { get { return obj.GetLastName(); } }
-    public string InvoiceNumber { get { return obj.GetPostalCode(); } }
-    public string ProcessorCode { get { return obj.GetCountryCode(); } }
-    public string ErrorCode { get { return obj.GetCityName(); } }
-    public string ErrorText { get { return obj.GetStateCode(); } }
-    public string SubscriptionId { get { return obj.GetEmailAddress(); } }
-    public string Data { get { return obj.GetStreet2(); } }
+    public bool Approved { get { return obj.IsApproved(); } }
+    public string Code { get { return obj.GetCode(); } }
+    public string Text { get { return obj.GetText(); } }
+    public string ApprovalCode { get { return obj.GetApprovalCode(); } }
+    public string TransactionId { get { return obj.GetTransactionId(); } }
+    public string CVVResult { get { return obj.GetCVVResult(); } }
+    public string AVSResult { get { return obj.GetAVSResult(); } }
+    public string InvoiceNumber { get { return obj.GetInvoiceNumber(); } }
+    public string ProcessorCode { get { return obj.GetProcessorCode(); } }
+    public string ErrorCode { get { return obj.GetErrorCode(); } }
+    public string ErrorText { get { return obj.GetErrorText(); } }
+    public string SubscriptionId { get { return obj.GetSubscriptionId(); } }
+    public string Data { get { return obj.GetData(); } }
   }
 
   /// <summary>Where the goods are shipped (the engine's shipping record).</summary>
@@ -64,35 +64,35 @@ namespace nsoftware.InPay {
     public EPShipInfo() : this(new Subscription()) {}
     internal EPShipInfo(Subscription obj) { this.obj = obj; }
     internal Subscription Unwrap() { return obj; }
-    public string FirstName { get { return obj.GetPlanCode(); } set { obj.SetPlanCode(value); } }
-    public string LastName { get { return obj.GetBillingCycle(); } set { obj.SetBillingCycle(value); } }
-    public string Address { get { return obj.GetStartDate(); } set { obj.SetStartDate(value); } }
-    public string Address2 { get { return obj.GetEndDate(); } set { obj.SetEndDate(value); } }
-    public string City { get { return obj.GetRenewalMode(); } set { obj.SetRenewalMode(value); } }
-    public string State { get { return obj.GetSeatLabel(); } set { obj.SetSeatLabel(value); } }
-    public string Zip { get { return obj.GetTrialCode(); } set { obj.SetTrialCode(value); } }
-    public string Country { get { return obj.GetDiscountCode(); } set { obj.SetDiscountCode(value); } }
-    public string Email { get { return obj.GetCurrency(); } set { obj.SetCurrency(value); } }
-    public string Phone { get { return obj.GetNotes(); } set { obj.SetNotes(value); } }
+    public string FirstName { get { return obj.GetFirstName(); } set { obj.SetFirstName(value); } }
+    public string LastName { get { return obj.GetLastName(); } set { obj.SetLastName(value); } }
+    public string Address { get { return obj.GetAddress(); } set { obj.SetAddress(value); } }
+    public string Address2 { get { return obj.GetAddress2(); } set { obj.SetAddress2(value); } }
+    public string City { get { return obj.GetCity(); } set { obj.SetCity(value); } }
+    public string State { get { return obj.GetState(); } set { obj.SetState(value); } }
+    public string Zip { get { return obj.GetZip(); } set { obj.SetZip(value); } }
+    public string Country { get { return obj.GetCountry(); } set { obj.SetCountry(value); } }
+    public string Email { get { return obj.GetEmail(); } set { obj.SetEmail(value); } }
+    public string Phone { get { return obj.GetPhone(); } set { obj.SetPhone(value); } }
   }
 
-  /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's result slots).</summary>
+  /// <summary>A subscription as the gateway reports it (GetSubscriptionStatus; the engine's Dimensions).</summary>
   public class EPSubscriptionDetails {
     private readonly Dimensions obj;
     internal EPSubscriptionDetails(Dimensions obj) { this.obj = obj; }
-    public string Status { get { return obj.GetTotalText(); } }
-    public string SubscriptionId { get { return obj.GetTaxText(); } }
-    public string RecurringAmount { get { return obj.GetSurchargeText(); } }
-    public string FrequencyUnit { get { return obj.GetHeightText(); } }
-    public string Frequency { get { return obj.GetWeightText(); } }
-    public int TotalPayments { get { return obj.GetWeight(); } }
-    public string StartDate { get { return obj.GetDiscountText(); } }
-    public string EndDate { get { return obj.GetWidthText(); } }
-    public string CardNumber { get { return obj.GetLengthText(); } }
-    public int CardExpMonth { get { return obj.GetLength(); } }
-    public int CardExpYear { get { return obj.GetWidth(); } }
-    public string Name { get { return obj.GetFinalText(); } }
-    public int PaymentsRemaining { get { return obj.GetHeight(); } }
+    public string Status { get { return obj.GetStatus(); } }
+    public string SubscriptionId { get { return obj.GetSubscriptionId(); } }
+    public string RecurringAmount { get { return obj.GetRecurringAmount(); } }
+    public string FrequencyUnit { get { return obj.GetFrequencyUnit(); } }
+    public string Frequency { get { return obj.GetFrequency(); } }
+    public int TotalPayments { get { return obj.GetTotalPayments(); } }
+    public string StartDate { get { return obj.GetStartDate(); } }
+    public string EndDate { get { return obj.GetEndDate(); } }
+    public string CardNumber { get { return obj.GetCardNumber(); } }
+    public int CardExpMonth { get { return obj.GetCardExpMonth(); } }
+    public int CardExpYear { get { return obj.GetCardExpYear(); } }
+    public string Name { get { return obj.GetName(); } }
+    public int PaymentsRemaining { get { return obj.GetPaymentsRemaining(); } }
   }
 
   /// <summary>Licence of Recurringbilling: a saved runtime key, else the development key (which the helper refuses).</summary>

@@ -47,14 +47,14 @@ namespace nsoftware.InPay {
 				// These calls give each wrapped setting its starting value, matching the
 				// DefaultValue attributes on the properties: empty strings, gateway id 0, TestMode
 				// false and a Timeout of 30.
-				obj.FindRequestValue("");
+				obj.SetAuthCode("");
 				obj.SetGatewayId(0);
-				obj.SetRequest("");
+				obj.SetGatewayURL("");
 				obj.SetInvoiceNumber("");
 				obj.SetLevel2Aggregate("");
 				obj.SetLevel3Aggregate("");
-				obj.SetResponseBody("");
-				obj.SetHeaders("");
+				obj.SetMerchantLogin("");
+				obj.SetMerchantPassword("");
 				obj.SetTestMode(false);
 				obj.SetTimeout(30);
 				obj.SetTransactionAmount("");
@@ -360,8 +360,8 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public string AuthCode {
-			get { try { return obj.GetRespDelimiters();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.FindRequestValue(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetAuthCode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetAuthCode(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category>
@@ -407,14 +407,14 @@ namespace nsoftware.InPay {
 		{
 			get {
 				try {
-					PaymentGateway.Customer val = obj.GetConnectionSettings();
+					PaymentGateway.Customer val = obj.GetCustomer();
 					return val == null ? null : new EPCustomer(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
 
 			set {
 				try {
-					obj.SetConnectionSettings(value == null ? null : value.Unwrap());
+					obj.SetCustomer(value == null ? null : value.Unwrap());
 				} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}
 			}
 		}
@@ -448,8 +448,8 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public string GatewayURL {
-			get { try { return obj.GetRequest();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetRequest(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetGatewayURL();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetGatewayURL(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category><label>Invoice Number</label>
@@ -460,7 +460,7 @@ namespace nsoftware.InPay {
 		[DefaultValue("")]
 		[Description("Merchant-generated invoice number.")]
 		public string InvoiceNumber {
-			get { try { return obj.GetGatewayId();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetInvoiceNumber();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetInvoiceNumber(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -472,7 +472,7 @@ namespace nsoftware.InPay {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Browsable(true)]
 		public string Level2Aggregate {
-			get { try { return obj.GetHashSecret();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetLevel2Aggregate();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetLevel2Aggregate(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -484,7 +484,7 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[Description("The level 3 aggregate containing the data to be sent in the request.")]
 		public string Level3Aggregate {
-			get { try { return obj.ReleaseAll();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetLevel3Aggregate();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetLevel3Aggregate(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -496,8 +496,8 @@ namespace nsoftware.InPay {
 		[Browsable(true)]
 		[DefaultValue("")]
 		public string MerchantLogin {
-			get { try { return obj.GetResponseBody();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetResponseBody(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetMerchantLogin();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetMerchantLogin(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category><label>Merchant Password</label>
@@ -508,8 +508,8 @@ namespace nsoftware.InPay {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Merchant's Gateway password.")]
 		public string MerchantPassword {
-			get { try { return ((GatewayTransaction2) obj).GetHeaders();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
-			set { try { obj.SetHeaders(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return ((GatewayTransaction2) obj).GetMerchantPassword();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			set { try { obj.SetMerchantPassword(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
 		///<category>Retail</category>
@@ -550,7 +550,7 @@ namespace nsoftware.InPay {
 		public EPResponse Response {
 			get {
 				try {
-					Submission val = obj.GetAuditLog();
+					Submission val = obj.GetResponse();
 					return val == null ? null : new EPResponse(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
@@ -574,14 +574,14 @@ namespace nsoftware.InPay {
 		{
 			get {
 				try {
-					Subscription val = obj.GetFieldCollection();
+					Subscription val = obj.GetShippingInfo();
 					return val == null ? null : new EPShipInfo(val);
 				} catch (PaymentGateway.GatewayException e) { throw new InPayRetailException(e);}
 			} 
 
 			set {
 				try {
-					obj.SetFieldCollection(value == null ? null : value.Unwrap());
+					obj.SetShippingInfo(value == null ? null : value.Unwrap());
 				} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}
 			}
 		}
@@ -702,7 +702,7 @@ namespace nsoftware.InPay {
 		[Category("Retail")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public bool TestMode {
-			get { try { return obj.GetCurrencyCode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetTestMode();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetTestMode(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -726,7 +726,7 @@ namespace nsoftware.InPay {
 		[Description("Purchase amount for an authorization transaction.")]
 		[DefaultValue("")]
 		public string TransactionAmount {
-			get { try { return obj.GetCurrencyExponent();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
+			get { try { return obj.GetTransactionAmount();} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 			set { try { obj.SetTransactionAmount(value);} catch (PaymentGateway.GatewayException e) {throw new InPayRetailException(e);}   }
 		}
 
@@ -771,7 +771,7 @@ namespace nsoftware.InPay {
 		public void AuthOnly() { 
 			RTKCheck();
 			try {
-				obj.Capture();
+				obj.AuthOnly();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -780,7 +780,7 @@ namespace nsoftware.InPay {
 		public void AVSOnly() { 
 			RTKCheck();
 			try {
-				obj.SubmitCredit();
+				obj.AVSOnly();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -789,7 +789,7 @@ namespace nsoftware.InPay {
 		public void Capture(String transactionId, String captureAmount) { 
 			RTKCheck();
 			try {
-				obj.Credit(transactionId, captureAmount);
+				obj.Capture(transactionId, captureAmount);
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -813,7 +813,7 @@ namespace nsoftware.InPay {
 		public void Credit() { 
 			RTKCheck();
 			try {
-				obj.SubmitSale();
+				obj.Credit();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -858,7 +858,7 @@ namespace nsoftware.InPay {
 		public void Refund(String transactionId, String refundAmount) { 
 			RTKCheck();
 			try {
-				obj.Authorize(transactionId, refundAmount);
+				obj.Refund(transactionId, refundAmount);
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -876,7 +876,7 @@ namespace nsoftware.InPay {
 		public void ResetSpecialFields() { 
 			RTKCheck();
 			try {
-				obj.GetItemCount();
+				obj.ResetSpecialFields();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
@@ -885,7 +885,7 @@ namespace nsoftware.InPay {
 		public void Sale() { 
 			RTKCheck();
 			try {
-				obj.AuthorizeOnly();
+				obj.Sale();
 			} catch (PaymentGateway.GatewayException e) {
 				throw new InPayRetailException(e);
 			}
