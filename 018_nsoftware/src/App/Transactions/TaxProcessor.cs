@@ -71,7 +71,7 @@ namespace App.Transactions
 				base.Events = (IDataReceiver)eventSink;
 			}
 			this.ResetState();
-			base.SetDebugTrace(false);
+			base.SetIncludeLineItems(false);
 		}
 
 		protected internal override void ResetState()

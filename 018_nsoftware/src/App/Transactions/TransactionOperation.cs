@@ -17,32 +17,32 @@ namespace App.Transactions
 		
 		internal abstract int GetLineIndex();
 
-		public void SetQbposMode(bool aa)
+		public void SetIncludeLinkedTxns(bool aa)
 		{
-			IsVoided = aa;
+			IncludeLinkedTxns = aa;
 		}
 
-		public bool GetConnectionString()
+		public bool GetIncludeLinkedTxns()
 		{
-			return IsVoided;
+			return IncludeLinkedTxns;
 		}
 
-		public void SetDebugTrace(bool aa)
+		public void SetIncludeLineItems(bool aa)
 		{
-			IsPending = aa;
+			IncludeLineItems = aa;
 		}
 
-		public bool GetMessageSetId()
+		public bool GetIncludeLineItems()
 		{
-			return IsPending;
+			return IncludeLineItems;
 		}
 
-		internal System.String ParseConnectionString()
+		internal System.String TxnVoidOpenTag()
 		{
 			return "<TxnVoidRq>" + "<TxnVoidType>" + ObjectName() + "</TxnVoidType>";
 		}
 		
-		internal System.String GetRootElementName()
+		internal System.String TxnVoidCloseTag()
 		{
 			return "</TxnVoidRq>";
 		}
@@ -66,10 +66,10 @@ namespace App.Transactions
 		{
 			System.String t = "</TxnID>";
 			// IncludeLineItems is written only when there is no authentication ticket and
-			// IsPending is set, and IsPending defaults to true.
-			if (!this.HasAuthenticationTicket() && GetMessageSetId())
+			// the IncludeLineItems flag is set, and it defaults to true.
+			if (!this.HasAuthenticationTicket() && GetIncludeLineItems())
 				t += "<IncludeLineItems>true</IncludeLineItems>";
-			if (GetConnectionString())
+			if (GetIncludeLinkedTxns())
 				t += "<IncludeLinkedTxns>true</IncludeLinkedTxns>";
 			t += GetRequestXml();
 			// From version 2.0 on, and only without a ticket, the query asks for owner 0.
@@ -79,15 +79,15 @@ namespace App.Transactions
 			return t;
 		}
 
-		public bool IsVoided = false;
-		public bool IsPending = true;
+		public bool IncludeLinkedTxns = false;
+		public bool IncludeLineItems = true;
 		
 		public TransactionOperation(object parent) : base(parent)
 		{
 		}
 		
 		/// <summary>Sends a void request for the transaction.</summary>
-		public void  IsDebugTrace()
+		public void  VoidTransaction()
 		{
 			// Voiding is allowed only for the listed transaction types, and any other type throws
 			// 999 before anything is sent.
@@ -96,7 +96,7 @@ namespace App.Transactions
 				throw new QbStatus(999, "Internal error: Cancel not supported for " + ObjectName());
 			}
 			// Operation code 6 is the void request, wrapped in the TxnVoidRq tags built above.
-			System.String x = BuildRequest(6, this.ParseConnectionString(), this.GetRootElementName());
+			System.String x = BuildRequest(6, this.TxnVoidOpenTag(), this.TxnVoidCloseTag());
 			SendRequest(x, 6);
 		}
 

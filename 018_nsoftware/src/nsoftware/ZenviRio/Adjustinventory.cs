@@ -893,7 +893,7 @@ namespace nsoftware.ZenviRio {
 			try {
 				// Cancel, Delete and the other methods each pass through the runtime-key check
 				// first. Their NativeException is rethrown as the component exception.
-				obj.IsDebugTrace();
+				obj.VoidTransaction();
 			}
 			catch (App.Transactions.NativeException e) {
 				throw new ZenviRioAdjustinventoryException(e);

@@ -75,7 +75,7 @@ namespace nsoftware.ZenviRio {
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
 				obj.NoOp("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
 				obj.SetConnectionString("");
@@ -530,7 +530,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -538,7 +538,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -925,7 +925,7 @@ namespace nsoftware.ZenviRio {
 		public void Cancel() {
 			if (!rtk_pass) { LicenseKeyGenerator.K(72, typeof(nsoftware.ZenviRio.Bill), rtk); rtk_pass = true; }
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException e) {
 				throw new ZenviRioBillException(e);
 			}

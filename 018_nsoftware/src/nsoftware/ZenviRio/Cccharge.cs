@@ -776,7 +776,7 @@ namespace nsoftware.ZenviRio {
               LicenseKeyGenerator.UpdateLicense(33, typeof(Cccharge), rtk);
               rtk_pass = true;
           }
-          try { ((TransactionOperation)obj).IsDebugTrace(); }
+          try { ((TransactionOperation)obj).VoidTransaction(); }
           catch (NativeException __ex) {
               throw new ZenviRioCcchargeException(__ex);
           }

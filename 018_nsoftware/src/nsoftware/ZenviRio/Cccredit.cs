@@ -1084,7 +1084,7 @@ namespace nsoftware.ZenviRio {
 				App.Transactions.LicenseKeyGenerator.ValidateRuntimeKey(34, typeof(Cccredit), rtk); rtk_pass=true;
 			}
 			try {
-				((App.Transactions.TransactionOperation)obj).IsDebugTrace();
+				((App.Transactions.TransactionOperation)obj).VoidTransaction();
 			}
 			catch (App.Transactions.NativeException ex) {
 				throw new ZenviRioCccreditException(ex);

@@ -1062,7 +1062,7 @@ private OnWarningHandler bsi;
 			rtk_pass = true;
 		}
 		try {
-			((TransactionOperation)obj).IsDebugTrace();
+			((TransactionOperation)obj).VoidTransaction();
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioCheckException(ex);

@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
             }
             
         try {
-        ((TransactionOperation)(obj)).IsDebugTrace();
+        ((TransactionOperation)(obj)).VoidTransaction();
 
         }
         

@@ -67,7 +67,7 @@ namespace nsoftware.ZenviRio {
                 obj.SetCustomerName("");
                 obj.NoOp("");
                 obj.SetFinanceCharge(0);
-                obj.SetQbposMode(false);
+                obj.SetIncludeLinkedTxns(false);
                 obj.SetIsPending(false);
                 obj.SetIsToBePrinted(false);
                 obj.SetShipMethodName("");
@@ -854,14 +854,14 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns  { 
 			get { 
 				try {
-                    return ((TransactionOperation)obj).GetConnectionString();
+                    return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetQbposMode(value);
+                    obj.SetIncludeLinkedTxns(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1593,7 +1593,7 @@ namespace nsoftware.ZenviRio {
 		public void Cancel() {
 			if(!rtk_pass) { LicenseKeyGenerator.ValidateKey(38, typeof(Invoice), rtk); rtk_pass = true; }
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException ex) {
 				throw new ZenviRioInvoiceException(ex);
 			}

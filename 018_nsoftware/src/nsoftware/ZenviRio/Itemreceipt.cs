@@ -46,7 +46,7 @@ namespace nsoftware.ZenviRio {
 				// anything is sent.
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
 				obj.SetConnectionString("");
@@ -451,7 +451,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -459,7 +459,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -786,7 +786,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException e) {
 				throw new ZenviRioItemreceiptException(e);
 			}

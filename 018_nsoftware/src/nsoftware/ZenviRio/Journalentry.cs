@@ -670,7 +670,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 			rtk_pass = true;
 		}
 		try {
-			obj.IsDebugTrace();
+			obj.VoidTransaction();
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioJournalentryException(ex);

@@ -136,7 +136,7 @@ namespace nsoftware.ZenviRio {
             // designer compares against those attributes to decide what to serialize.
             obj.SetDueDate("");
             obj.SetExpectedDate("");
-            obj.SetQbposMode(false);
+            obj.SetIncludeLinkedTxns(false);
             obj.SetIsToBePrinted(true);
             obj.SetManuallyClosed(0);
             obj.SetMemo("");
@@ -672,7 +672,7 @@ protected override void Dispose(bool disposing)
 	  {
 	    get {
 	      try {
-	        return ((TransactionOperation)obj).GetConnectionString();
+	        return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 	      } catch(NativeException e) {
 	        throw new ZenviRioPurchaseorderException(e);
 	      }
@@ -680,7 +680,7 @@ protected override void Dispose(bool disposing)
 	    set {
 	      
 	      try {
-	        obj.SetQbposMode(value);
+	        obj.SetIncludeLinkedTxns(value);
 	      } catch(NativeException e) {
 	        throw new ZenviRioPurchaseorderException(e);
 	      }

@@ -120,7 +120,7 @@ obj.SetCustomerMessageFullName("");
 obj.SetCustomerMessageName("");
 ((App.Transactions.SalesDocument)obj).SetCustomerName("");
 obj.NoOp("");
-((App.Transactions.TransactionOperation)obj).SetQbposMode(false);
+((App.Transactions.TransactionOperation)obj).SetIncludeLinkedTxns(false);
 obj.SetIsToBePrinted(false);
 obj.SetManuallyClosed(0);
 obj.SetMemo("");
@@ -794,7 +794,7 @@ public Object SyncRoot {
 	public bool IncludeLinkedTxns {
 	  get {
 	  	try {
-	  		return ((App.Transactions.TransactionOperation)obj).GetConnectionString();
+	  		return ((App.Transactions.TransactionOperation)obj).GetIncludeLinkedTxns();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -802,7 +802,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  ((App.Transactions.TransactionOperation)obj).SetQbposMode(value);
+			  ((App.Transactions.TransactionOperation)obj).SetIncludeLinkedTxns(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1583,7 +1583,7 @@ public Object SyncRoot {
 			rtk_pass = true;
 		}
 		try {
-			((App.Transactions.TransactionOperation)obj).IsDebugTrace();
+			((App.Transactions.TransactionOperation)obj).VoidTransaction();
 		}
 		catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);

@@ -1260,7 +1260,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation) obj).IsDebugTrace();
+				((TransactionOperation) obj).VoidTransaction();
 			} catch(NativeException _ex) {
 				throw (new ZenviRioSalesreceiptException(_ex));
 			}

@@ -1012,7 +1012,7 @@ namespace nsoftware.ZenviRio{
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
             }catch (NativeException e) {
                 throw new ZenviRioStatementchargeException(e);
             }

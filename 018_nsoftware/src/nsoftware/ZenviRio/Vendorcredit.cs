@@ -70,7 +70,7 @@ namespace nsoftware.ZenviRio {
 				obj = new VendorCredit(this, syncObj);
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetMemo("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
@@ -595,7 +595,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -603,7 +603,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -980,7 +980,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			}
 			catch (NativeException _ex) {
 				throw new ZenviRioVendorcreditException((_ex));

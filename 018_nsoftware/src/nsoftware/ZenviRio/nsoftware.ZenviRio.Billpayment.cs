@@ -1156,7 +1156,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				  ((App.Transactions.TransactionOperation)obj).IsDebugTrace();
+				  ((App.Transactions.TransactionOperation)obj).VoidTransaction();
 			}
 			catch (NativeException e) {
 			  throw new ZenviRioBillpaymentException(e);
