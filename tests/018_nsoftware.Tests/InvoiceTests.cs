@@ -37,12 +37,12 @@ namespace ZenviRio.Tests {
 			line.SetRateByAmount("40.00");
 			invoice.GetLineItems().Add(line);
 			invoice.SendAdd();
-			string id = invoice.HasAuthenticationTicket();
+			string id = invoice.GetTxnId();
 			Assert.NotEqual("", id);
 
 			Invoice reader = NewInvoice(company);
 			reader.SendGet(id);
-			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
 			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetResponseXml());
 			Assert.Equal("120.00", reader.AddCloseXml());
 			Assert.False(reader.SendQuery());
@@ -63,8 +63,8 @@ namespace ZenviRio.Tests {
 
 			SalesOrder reader = new SalesOrder(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(order.HasAuthenticationTicket());
-			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
+			reader.SendGet(order.GetTxnId());
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
 			nsoftware.ZenviRio.SalesOrderItem line = new nsoftware.ZenviRio.SalesOrderItemList(reader.GetLineItems(), false)[0];
 			Assert.Equal("Consulting", line.ItemName);
 			Assert.Equal("100.00", line.Amount);
@@ -85,7 +85,7 @@ namespace ZenviRio.Tests {
 		[Fact]
 		public void UnknownCustomerIsRejected() {
 			Invoice invoice = NewInvoice("invoices-" + Guid.NewGuid().ToString("N") + ".qbw");
-			invoice.SetCustomerFullName("80000099-1111111111");
+			invoice.SetCustomerId("80000099-1111111111");
 			// QuickBooks status 3140 (invalid reference) is reported as error 808.
 			NativeException error = Assert.ThrowsAny<NativeException>(() => invoice.SendAdd());
 			Assert.Equal(808, error.GetCode());

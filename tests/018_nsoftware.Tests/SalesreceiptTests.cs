@@ -22,8 +22,8 @@ namespace ZenviRio.Tests {
 
 			SalesReceipt reader = new SalesReceipt(new Sink(), new object());
 			reader.SetConnectionString(connection);
-			reader.SendGet(receipt.HasAuthenticationTicket());
-			Assert.Equal("Dana Cole", reader.GetResponseXml());
+			reader.SendGet(receipt.GetTxnId());
+			Assert.Equal("Dana Cole", reader.GetCustomerName());
 			// The component reads DepositToAccountName and PaymentMethodName through these two.
 			Assert.Equal("Undeposited Funds", reader.GetShipMethodName());
 			Assert.Equal("Cash", reader.GetRequestMode());

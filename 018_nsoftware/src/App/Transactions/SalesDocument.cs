@@ -156,15 +156,15 @@ namespace App.Transactions {
 			this.SalesTaxPercentage.SetIncludeMode("EXCLUDE");
 		}
 		
-		public string HasAuthenticationTicket() {
+		public string GetTxnId() {
 			return this.TxnId.GetText();
 		}
 		
-		public string GetResponseXml() {
+		public string GetCustomerName() {
 			return this.Customer.GetFullName();
 		}
 		
-		public string IsBuildingRequest() {
+		public string GetCustomerId() {
 			return this.Customer.GetListId();
 		}
 		
@@ -172,11 +172,11 @@ namespace App.Transactions {
 			return this.RefNumber.GetText();
 		}
 		
-		public string IsQbposMode() {
+		public string GetTransactionDate() {
 			return this.TransactionDate.GetText();
 		}
 		
-		public string ParseConnectionString() {
+		public string GetShipDate() {
 			return this.ShipDate.GetText();
 		}
 		
@@ -184,35 +184,35 @@ namespace App.Transactions {
 			return this.ShipMethod.GetFullName();
 		}
 		
-		public string AddCloseXml() {
+		public string GetShipMethodId() {
 			return this.ShipMethod.GetListId();
 		}
 		
-		public string GetMessageFooter() {
+		public string GetDueDate() {
 			return this.DueDate.GetText();
 		}
 		
-		public string GetRequestXml2() {
+		public string GetShippingAddress() {
 			return this.ShippingAddress.GetAddressXml();
 		}
 		
-		public string ThrowHttpUnavailable() {
+		public string GetBillingAddress() {
 			return this.BillingAddress.GetAddressXml();
 		}
 		
-		public string ModCloseXml() {
+		public string GetSubtotal() {
 			return this.Subtotal.GetText();
 		}
 		
-		public string AddOpenXml() {
+		public string GetTaxItemName() {
 			return this.TaxItem.GetFullName();
 		}
 		
-		public string GetRequestMode() {
+		public string GetTaxItemId() {
 			return this.TaxItem.GetListId();
 		}
 		
-		public string GetDocumentText() {
+		public string GetSalesTaxTotal() {
 			return this.SalesTaxTotal.GetText();
 		}
 		
@@ -220,11 +220,11 @@ namespace App.Transactions {
 			return this.Memo.GetText();
 		}
 		
-		public string IsEnforceMaxLength() {
+		public string GetCustomerMessageName() {
 			return this.CustomerMessage.GetFullName();
 		}
 		
-		public string GetConnectionString() {
+		public string GetCustomerMessageId() {
 			return this.CustomerMessage.GetListId();
 		}
 		
@@ -240,7 +240,7 @@ namespace App.Transactions {
 			return this.SalesRep.GetFullName();
 		}
 		
-		public string GetSalesRepFullName() {
+		public string GetSalesRepId() {
 			return this.SalesRep.GetListId();
 		}
 		
@@ -248,19 +248,19 @@ namespace App.Transactions {
 			this.Customer.SetFullName(aa);
 		}
 		
-		public void SetCustomerFullName(string aa) {
+		public void SetCustomerId(string aa) {
 			this.Customer.SetListId(aa);
 		}
 		
-		public void ProcessResponse(string aa) {
+		public void SetRefNumber(string aa) {
 			this.RefNumber.AssignValue(aa);
 		}
 		
-		public void IsVersionSupported(string aa) {
+		public void SetTransactionDate(string aa) {
 			this.TransactionDate.AssignValue(aa);
 		}
 		
-		public void StripEnvelope(string aa) {
+		public void SetShipDate(string aa) {
 			this.ShipDate.AssignValue(aa);
 		}
 		
@@ -268,11 +268,11 @@ namespace App.Transactions {
 			this.ShipMethod.SetFullName(aa);
 		}
 		
-		public void ImportAcctSync(string aa) {
+		public void SetShipMethodId(string aa) {
 			this.ShipMethod.SetListId(aa);
 		}
 		
-		public void NoOp(string aa) {
+		public void SetDueDate(string aa) {
 			this.DueDate.AssignValue(aa);
 		}
 		
@@ -280,7 +280,7 @@ namespace App.Transactions {
 			this.ShippingAddress.SetAddress(aa);
 		}
 		
-		public void FindFieldIndex(string aa) {
+		public void SetBillingAddress(string aa) {
 			this.BillingAddress.SetAddress(aa);
 		}
 		
@@ -288,7 +288,7 @@ namespace App.Transactions {
 			this.TaxItem.SetFullName(aa);
 		}
 		
-		public void SetTaxItemFullName(string aa) {
+		public void SetTaxItemId(string aa) {
 			this.TaxItem.SetListId(aa);
 		}
 		
@@ -308,7 +308,7 @@ namespace App.Transactions {
 			this.IsToBeEmailed.SetFlag(aa);
 		}
 		
-		public void SetCustomerMessageFullName(string aa) {
+		public void SetCustomerMessageId(string aa) {
 			this.CustomerMessage.SetListId(aa);
 		}
 		
@@ -316,7 +316,7 @@ namespace App.Transactions {
 			this.SalesRep.SetFullName(aa);
 		}
 		
-		public void SetSalesRepFullName(string aa) {
+		public void SetSalesRepId(string aa) {
 			this.SalesRep.SetListId(aa);
 		}
 		

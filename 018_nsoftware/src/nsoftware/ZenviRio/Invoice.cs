@@ -60,12 +60,12 @@ namespace nsoftware.ZenviRio {
                 // other exception type propagates out of the constructor.
                 obj.IsVersionSupported("");
                 ((CustomerSalesDocument)obj).SetTaxItemName("");
-                obj.FindFieldIndex("");
-                obj.SetCustomerFullName("");
-                obj.SetCustomerMessageFullName("");
+                obj.SetBillingAddress("");
+                obj.SetCustomerId("");
+                obj.SetCustomerMessageId("");
                 obj.SetCustomerMessageName("");
                 obj.SetCustomerName("");
-                obj.NoOp("");
+                obj.SetDueDate("");
                 obj.SetFinanceCharge(0);
                 obj.SetIncludeLinkedTxns(false);
                 obj.SetIsPending(false);
@@ -75,20 +75,20 @@ namespace nsoftware.ZenviRio {
                 obj.ImportAcctSync("");
                 obj.SetConnectionString("");
                 obj.SetRequestMode(0);
-                obj.ProcessResponse("");
-                obj.SetSalesRepFullName("");
+                obj.SetRefNumber("");
+                obj.SetSalesRepId("");
                 obj.SetSalesRepName("");
-                obj.StripEnvelope("");
-                ((SalesDocument)obj).ImportAcctSync("");
+                obj.SetShipDate("");
+                ((SalesDocument)obj).SetShipMethodId("");
                 ((SalesDocument)obj).SetShipMethodName("");
                 ((SalesDocument)obj).SetShippingAddress("");
-                ((SalesDocument)obj).SetTaxItemFullName("");
+                ((SalesDocument)obj).SetTaxItemId("");
                 ((SalesDocument)obj).SetTaxItemName("");
                 obj.SetTaxItemName("");
                 obj.SetTaxItemFullName("");
                 obj.SetShippingAddress("");
                 obj.SetTermsName("");
-                ((SalesDocument)obj).IsVersionSupported("");
+                ((SalesDocument)obj).SetTransactionDate("");
             } catch (NativeException) {} // ignore any exceptions at this point
 
             // The branches are tried in order and only the first match runs. Only the first two
@@ -672,14 +672,14 @@ namespace nsoftware.ZenviRio {
 		public string BillingAddress  { 
 			get { 
 				try {
-                    return obj.ThrowHttpUnavailable();
+                    return obj.GetBillingAddress();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.FindFieldIndex(value);
+                    obj.SetBillingAddress(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -699,14 +699,14 @@ namespace nsoftware.ZenviRio {
 		public string CustomerId  { 
 			get { 
 				try {
-                    return obj.IsBuildingRequest();
+                    return obj.GetCustomerId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetCustomerFullName(value);
+                    obj.SetCustomerId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -723,14 +723,14 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageId  { 
 			get { 
 				try {
-                    return obj.GetConnectionString();
+                    return obj.GetCustomerMessageId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetCustomerMessageFullName(value);
+                    obj.SetCustomerMessageId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -747,7 +747,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageName  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).IsEnforceMaxLength();
+                    return ((SalesDocument)obj).GetCustomerMessageName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -776,7 +776,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerName  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).GetResponseXml();
+                    return ((SalesDocument)obj).GetCustomerName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -804,14 +804,14 @@ namespace nsoftware.ZenviRio {
 		public string DueDate  { 
 			get { 
 				try {
-                    return obj.GetMessageFooter();
+                    return obj.GetDueDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.NoOp(value);
+                    obj.SetDueDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1184,7 +1184,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId  { 
 			get { 
 				try {
-                    return obj.HasAuthenticationTicket();
+                    return obj.GetTxnId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1208,7 +1208,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set { 
 				try {
-                    obj.ProcessResponse(value);
+                    obj.SetRefNumber(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1225,14 +1225,14 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepId  { 
 			get { 
 				try {
-                    return obj.GetSalesRepFullName();
+                    return obj.GetSalesRepId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetSalesRepFullName(value);
+                    obj.SetSalesRepId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1275,7 +1275,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesTaxTotal  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).GetDocumentText();
+                    return ((SalesDocument)obj).GetSalesTaxTotal();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1292,14 +1292,14 @@ namespace nsoftware.ZenviRio {
 		public string ShipDate  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).ParseConnectionString();
+                    return ((SalesDocument)obj).GetShipDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.StripEnvelope(value);
+                    obj.SetShipDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1316,14 +1316,14 @@ namespace nsoftware.ZenviRio {
 		public string ShipMethodId  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).AddCloseXml();
+                    return ((SalesDocument)obj).GetShipMethodId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).ImportAcctSync(value);
+                    ((SalesDocument)obj).SetShipMethodId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1364,7 +1364,7 @@ namespace nsoftware.ZenviRio {
 		public string ShippingAddress  { 
 			get { 
 				try {
-                    return obj.GetRequestXml2();
+                    return obj.GetShippingAddress();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1390,7 +1390,7 @@ namespace nsoftware.ZenviRio {
 		public string Subtotal  { 
 			get { 
 				try {
-                    return obj.ModCloseXml();
+                    return obj.GetSubtotal();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1407,14 +1407,14 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemId  { 
 			get { 
 				try {
-                    return obj.GetRequestMode();
+                    return obj.GetTaxItemId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).SetTaxItemFullName(value);
+                    ((SalesDocument)obj).SetTaxItemId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1431,7 +1431,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemName  { 
 			get { 
 				try {
-                    return obj.AddOpenXml();
+                    return obj.GetTaxItemName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1551,14 +1551,14 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).IsQbposMode();
+                    return ((SalesDocument)obj).GetTransactionDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).IsVersionSupported(value);
+                    ((SalesDocument)obj).SetTransactionDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}

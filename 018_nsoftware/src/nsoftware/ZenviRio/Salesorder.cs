@@ -114,12 +114,12 @@ public Salesorder(System.ComponentModel.IContainer container) : this(container, 
 // These calls put the inner object into its default state. They share one try block, so a
 // NativeException from any call skips every call after it, and construction goes on without
 // rethrowing.
-obj.FindFieldIndex("");
-obj.SetCustomerFullName("");
-obj.SetCustomerMessageFullName("");
+obj.SetBillingAddress("");
+obj.SetCustomerId("");
+obj.SetCustomerMessageId("");
 obj.SetCustomerMessageName("");
 ((App.Transactions.SalesDocument)obj).SetCustomerName("");
-obj.NoOp("");
+obj.SetDueDate("");
 ((App.Transactions.TransactionOperation)obj).SetIncludeLinkedTxns(false);
 obj.SetIsToBePrinted(false);
 obj.SetManuallyClosed(0);
@@ -129,18 +129,18 @@ obj.SetCustomerName("");
 obj.SetConnectionMode(0);
 obj.SetConnectionString("");
 obj.SetRequestMode(0);
-obj.ProcessResponse("");
-obj.SetSalesRepFullName("");
+obj.SetRefNumber("");
+obj.SetSalesRepId("");
 obj.SetSalesRepName("");
-obj.StripEnvelope("");
-obj.ImportAcctSync("");
+obj.SetShipDate("");
+obj.SetShipMethodId("");
 obj.SetShipMethodName("");
 obj.SetShippingAddress("");
-obj.SetTaxItemFullName("");
+obj.SetTaxItemId("");
 obj.SetTaxItemName("");
 obj.ParseDataExt("");
 obj.SetTermsRef("");
-obj.IsVersionSupported("");
+obj.SetTransactionDate("");
        }
        catch (App.Transactions.NativeException e)
        {
@@ -638,7 +638,7 @@ public Object SyncRoot {
 	public string BillingAddress {
 	  get {
 	  	try {
-	  		return obj.ThrowHttpUnavailable();
+	  		return obj.GetBillingAddress();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -646,7 +646,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.FindFieldIndex(value);
+			  obj.SetBillingAddress(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -664,7 +664,7 @@ public Object SyncRoot {
 	public string CustomerId {
 	  get {
 	  	try {
-	  		return obj.IsBuildingRequest();
+	  		return obj.GetCustomerId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -672,7 +672,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetCustomerFullName(value);
+			  obj.SetCustomerId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -690,7 +690,7 @@ public Object SyncRoot {
 	public string CustomerMessageId {
 	  get {
 	  	try {
-	  		return ((App.Transactions.SalesDocument)obj).GetConnectionString();
+	  		return ((App.Transactions.SalesDocument)obj).GetCustomerMessageId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -698,7 +698,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetCustomerMessageFullName(value);
+			  obj.SetCustomerMessageId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -716,7 +716,7 @@ public Object SyncRoot {
 	public string CustomerMessageName {
 	  get {
 	  	try {
-	  		return obj.IsEnforceMaxLength();
+	  		return obj.GetCustomerMessageName();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -742,7 +742,7 @@ public Object SyncRoot {
 	public string CustomerName {
 	  get {
 	  	try {
-	  		return ((App.Transactions.SalesDocument)obj).GetResponseXml();
+	  		return ((App.Transactions.SalesDocument)obj).GetCustomerName();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -768,7 +768,7 @@ public Object SyncRoot {
 	public string DueDate {
 	  get {
 	  	try {
-	  		return obj.GetMessageFooter();
+	  		return obj.GetDueDate();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -776,7 +776,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.NoOp(value);
+			  obj.SetDueDate(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1188,7 +1188,7 @@ public Object SyncRoot {
 	  get {
 	  	try {
 	  		// Read-only and hidden from serialization, so designer-generated code never writes it.
-	  		return obj.HasAuthenticationTicket();
+	  		return obj.GetTxnId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1214,7 +1214,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.ProcessResponse(value);
+			  obj.SetRefNumber(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1232,7 +1232,7 @@ public Object SyncRoot {
 	public string SalesRepId {
 	  get {
 	  	try {
-	  		return obj.GetSalesRepFullName();
+	  		return obj.GetSalesRepId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1240,7 +1240,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetSalesRepFullName(value);
+			  obj.SetSalesRepId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1286,7 +1286,7 @@ public Object SyncRoot {
 	public string SalesTaxTotal {
 	  get {
 	  	try {
-	  		return ((App.Transactions.SalesDocument)obj).GetDocumentText();
+	  		return ((App.Transactions.SalesDocument)obj).GetSalesTaxTotal();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1304,7 +1304,7 @@ public Object SyncRoot {
 	public string ShipDate {
 	  get {
 	  	try {
-	  		return obj.ParseConnectionString();
+	  		return obj.GetShipDate();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1312,7 +1312,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.StripEnvelope(value);
+			  obj.SetShipDate(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1330,7 +1330,7 @@ public Object SyncRoot {
 	public string ShipMethodId {
 	  get {
 	  	try {
-	  		return ((App.Transactions.SalesDocument)obj).AddCloseXml();
+	  		return ((App.Transactions.SalesDocument)obj).GetShipMethodId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1338,7 +1338,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.ImportAcctSync(value);
+			  obj.SetShipMethodId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1382,7 +1382,7 @@ public Object SyncRoot {
 	public string ShippingAddress {
 	  get {
 	  	try {
-	  		return obj.GetRequestXml2();
+	  		return obj.GetShippingAddress();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1410,7 +1410,7 @@ public Object SyncRoot {
 	public string Subtotal {
 	  get {
 	  	try {
-	  		return obj.ModCloseXml();
+	  		return obj.GetSubtotal();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1428,7 +1428,7 @@ public Object SyncRoot {
 	public string TaxItemId {
 	  get {
 	  	try {
-	  		return obj.GetRequestMode();
+	  		return obj.GetTaxItemId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1436,7 +1436,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetTaxItemFullName(value);
+			  obj.SetTaxItemId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1454,7 +1454,7 @@ public Object SyncRoot {
 	public string TaxItemName {
 	  get {
 	  	try {
-	  		return obj.AddOpenXml();
+	  		return obj.GetTaxItemName();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1532,7 +1532,7 @@ public Object SyncRoot {
 	public string TransactionDate {
 	  get {
 	  	try {
-	  		return obj.IsQbposMode();
+	  		return obj.GetTransactionDate();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1540,7 +1540,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.IsVersionSupported(value);
+			  obj.SetTransactionDate(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);

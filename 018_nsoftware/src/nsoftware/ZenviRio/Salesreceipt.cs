@@ -63,15 +63,15 @@ namespace nsoftware.ZenviRio {
 			try {
 				syncObj = new object();
 				obj = new SalesReceipt(this, syncObj);
-				obj.FindFieldIndex("");
+				obj.SetBillingAddress("");
 				obj.SetCustomerFullName("");
-				((SalesDocument) obj).SetCustomerFullName("");
-				obj.SetCustomerMessageFullName("");
+				((SalesDocument) obj).SetCustomerId("");
+				obj.SetCustomerMessageId("");
 				obj.SetCustomerMessageName("");
 				obj.SetCustomerName("");
 				obj.ProcessResponse("");
 				obj.ParseDataExt("");
-				obj.NoOp("");
+				obj.SetDueDate("");
 				obj.SetIsPending(false);
 				obj.SetIsToBePrinted(false);
 				obj.SetMemo("");
@@ -79,16 +79,16 @@ namespace nsoftware.ZenviRio {
 				obj.SetPaymentMethod("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
-				((SalesDocument) obj).ProcessResponse("");
-				obj.SetSalesRepFullName("");
+				((SalesDocument) obj).SetRefNumber("");
+				obj.SetSalesRepId("");
 				obj.SetSalesRepName("");
-				obj.StripEnvelope("");
-				obj.ImportAcctSync("");
+				obj.SetShipDate("");
+				obj.SetShipMethodId("");
 				obj.SetShipMethodName("");
 				obj.SetShippingAddress("");
-				obj.SetTaxItemFullName("");
+				obj.SetTaxItemId("");
 				obj.SetTaxItemName("");
-				obj.IsVersionSupported("");
+				obj.SetTransactionDate("");
 			} catch (NativeException e) {}
 			// Three outcomes decide when the licence is checked. If no licence is required, or a
 			// runtime key was passed in and accepted, rtk_pass becomes true and the methods skip
@@ -476,7 +476,7 @@ namespace nsoftware.ZenviRio {
 			// object as ZenviRioSalesreceiptException. No other exception type is translated.
 			get {
 				try {
-					return obj.ThrowHttpUnavailable();
+					return obj.GetBillingAddress();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -484,7 +484,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.FindFieldIndex(value);
+					obj.SetBillingAddress(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -522,7 +522,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerId {
 			get {
 				try {
-					return ((SalesDocument) obj).IsBuildingRequest();
+					return ((SalesDocument) obj).GetCustomerId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -530,7 +530,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((SalesDocument) obj).SetCustomerFullName(value);
+					((SalesDocument) obj).SetCustomerId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -545,7 +545,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageId {
 			get {
 				try {
-					return obj.GetConnectionString();
+					return obj.GetCustomerMessageId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -553,7 +553,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetCustomerMessageFullName(value);
+					obj.SetCustomerMessageId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -568,7 +568,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageName {
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetCustomerMessageName();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -591,7 +591,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerName {
 			get {
 				try {
-					return obj.GetResponseXml();
+					return obj.GetCustomerName();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -660,7 +660,7 @@ namespace nsoftware.ZenviRio {
 		public string DueDate {
 			get {
 				try {
-					return ((SalesDocument) obj).GetMessageFooter();
+					return ((SalesDocument) obj).GetDueDate();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -668,7 +668,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.NoOp(value);
+					obj.SetDueDate(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -945,7 +945,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -968,7 +968,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((SalesDocument) obj).ProcessResponse(value);
+					((SalesDocument) obj).SetRefNumber(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -983,7 +983,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepId {
 			get {
 				try {
-					return obj.GetSalesRepFullName();
+					return obj.GetSalesRepId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -991,7 +991,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetSalesRepFullName(value);
+					obj.SetSalesRepId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1031,7 +1031,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesTaxTotal {
 			get {
 				try {
-					return ((SalesDocument) obj).GetDocumentText();
+					return ((SalesDocument) obj).GetSalesTaxTotal();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1046,7 +1046,7 @@ namespace nsoftware.ZenviRio {
 		public string ShipDate {
 			get {
 				try {
-					return obj.ParseConnectionString();
+					return obj.GetShipDate();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1054,7 +1054,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.StripEnvelope(value);
+					obj.SetShipDate(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1069,7 +1069,7 @@ namespace nsoftware.ZenviRio {
 		public string ShipMethodId {
 			get {
 				try {
-					return obj.AddCloseXml();
+					return obj.GetShipMethodId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1077,7 +1077,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ImportAcctSync(value);
+					obj.SetShipMethodId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1115,7 +1115,7 @@ namespace nsoftware.ZenviRio {
 		public string ShippingAddress {
 			get {
 				try {
-					return obj.GetRequestXml2();
+					return obj.GetShippingAddress();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1140,7 +1140,7 @@ namespace nsoftware.ZenviRio {
 		public string Subtotal {
 			get {
 				try {
-					return ((SalesDocument) obj).ModCloseXml();
+					return ((SalesDocument) obj).GetSubtotal();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1155,7 +1155,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemId {
 			get {
 				try {
-					return ((SalesDocument) obj).GetRequestMode();
+					return ((SalesDocument) obj).GetTaxItemId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1163,7 +1163,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetTaxItemFullName(value);
+					obj.SetTaxItemId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1178,7 +1178,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemName {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetTaxItemName();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1218,7 +1218,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetTransactionDate();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1226,7 +1226,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.IsVersionSupported(value);
+					obj.SetTransactionDate(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));

@@ -632,7 +632,7 @@ namespace nsoftware.ZenviRio {
 		public string DueDate {
 			get {
 				try {
-					return this._base.GetMessageFooter();
+					return this._base.GetDueDate();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
