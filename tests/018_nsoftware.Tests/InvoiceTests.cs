@@ -29,7 +29,7 @@ namespace ZenviRio.Tests {
 			AddCustomer(company, "Dana Cole");
 			Invoice invoice = NewInvoice(company);
 			invoice.SetCustomerName("Dana Cole");
-			invoice.ImportAcctSync("PO-7");
+			invoice.SetPONumber("PO-7");
 			// A line as the component's InvoiceItem sets it: ItemName, Quantity, Rate.
 			InvoiceLineLink line = new InvoiceLineLink();
 			((ItemLine2)line).SetItemName("Consulting");
@@ -43,7 +43,7 @@ namespace ZenviRio.Tests {
 			Invoice reader = NewInvoice(company);
 			reader.SendGet(id);
 			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
-			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetResponseXml());
+			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetPONumber());
 			Assert.Equal("120.00", reader.AddCloseXml());
 			Assert.False(reader.SendQuery());
 			Assert.Equal(1, reader.GetLineItems().Count());

@@ -395,43 +395,43 @@ namespace App.Transactions {
 			this.IsPending3 = new BoolField2(this, false, "IsPending", "IsPending", 1, 1, 2);
 		}
 		
-		public string ParseConnectionString() {
+		public string GetARAccountName() {
 			return this.ArAccount.GetFullName();
 		}
 		
-		public string GetShipMethodName() {
+		public string GetARAccountId() {
 			return this.ArAccount.GetListId();
 		}
 		
-		public string GetResponseXml() {
+		public string GetPONumber() {
 			return this.PoNumber.GetText();
 		}
 		
-		public string GetQbxmlVersion() {
+		public string GetTermsId() {
 			return this.Terms.GetListId();
 		}
 		
-		public string GetRootElementName() {
+		public string GetTermsName() {
 			return this.Terms.GetFullName();
 		}
 		
-		public bool GetDocumentText() {
+		public bool GetIsPending() {
 			return this.IsPending3.GetFlag();
 		}
 		
-		public void SetTaxItemName(string aa) {
+		public void SetARAccountName(string aa) {
 			this.ArAccount.SetFullName(aa);
 		}
 		
-		public void IsVersionSupported(string aa) {
+		public void SetARAccountId(string aa) {
 			this.ArAccount.SetListId(aa);
 		}
 		
-		public void ImportAcctSync(string aa) {
+		public void SetPONumber(string aa) {
 			this.PoNumber.AssignValue(aa);
 		}
 		
-		public void SetShippingAddress(string aa) {
+		public void SetTermsId(string aa) {
 			this.Terms.SetListId(aa);
 		}
 		

@@ -58,8 +58,8 @@ namespace nsoftware.ZenviRio {
                 // Each call below takes an empty or default value. A NativeException from building
                 // obj or from any of these calls skips the remaining calls and is ignored. Any
                 // other exception type propagates out of the constructor.
-                obj.IsVersionSupported("");
-                ((CustomerSalesDocument)obj).SetTaxItemName("");
+                obj.SetARAccountId("");
+                ((CustomerSalesDocument)obj).SetARAccountName("");
                 obj.SetBillingAddress("");
                 obj.SetCustomerId("");
                 obj.SetCustomerMessageId("");
@@ -72,7 +72,7 @@ namespace nsoftware.ZenviRio {
                 obj.SetIsToBePrinted(false);
                 obj.SetShipMethodName("");
                 obj.SetMemo("");
-                obj.ImportAcctSync("");
+                obj.SetPONumber("");
                 obj.SetConnectionString("");
                 obj.SetRequestMode(0);
                 obj.SetRefNumber("");
@@ -86,7 +86,7 @@ namespace nsoftware.ZenviRio {
                 ((SalesDocument)obj).SetTaxItemName("");
                 obj.SetTaxItemName("");
                 obj.SetTaxItemFullName("");
-                obj.SetShippingAddress("");
+                obj.SetTermsId("");
                 obj.SetTermsName("");
                 ((SalesDocument)obj).SetTransactionDate("");
             } catch (NativeException) {} // ignore any exceptions at this point
@@ -603,14 +603,14 @@ namespace nsoftware.ZenviRio {
 				// only NativeException in ZenviRioInvoiceException. Any other exception type passes
 				// through unwrapped.
 				try {
-                    return obj.GetShipMethodName();
+                    return obj.GetARAccountId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.IsVersionSupported(value);
+                    obj.SetARAccountId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -630,14 +630,14 @@ namespace nsoftware.ZenviRio {
 		public string ARAccountName  { 
 			get { 
 				try {
-                    return obj.ParseConnectionString();
+                    return obj.GetARAccountName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((CustomerSalesDocument)obj).SetTaxItemName(value);
+                    ((CustomerSalesDocument)obj).SetARAccountName(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -897,7 +897,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPending  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetDocumentText();
+                    return ((CustomerSalesDocument)obj).GetIsPending();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -996,14 +996,14 @@ namespace nsoftware.ZenviRio {
 		public string PONumber  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetResponseXml();
+                    return ((CustomerSalesDocument)obj).GetPONumber();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.ImportAcctSync(value);
+                    obj.SetPONumber(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1503,14 +1503,14 @@ namespace nsoftware.ZenviRio {
 		public string TermsId  { 
 			get { 
 				try {
-                    return obj.GetQbxmlVersion();
+                    return obj.GetTermsId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetShippingAddress(value);
+                    obj.SetTermsId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1527,7 +1527,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsName  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetRootElementName();
+                    return ((CustomerSalesDocument)obj).GetTermsName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
