@@ -545,7 +545,7 @@ namespace App.Transactions {
 			ResetState();
 		}
 		
-		public string ParseConnectionString() {
+		public string GetTotalAmount() {
 			return this.TotalAmount.GetText();
 		}
 		
@@ -553,7 +553,7 @@ namespace App.Transactions {
 			return this.CreditMemoLines.GetLines();
 		}
 		
-		public NativeList GetShipMethodName() {
+		public NativeList GetLinkedTransactions() {
 			return this.LinkedTxns.GetLines();
 		}
 		
