@@ -663,7 +663,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
     AdditionalNotes ab = (AdditionalNotes) this.AdditionalNotes.GetLines().i(aa);
 
-    return ab.GetOwner();
+    return ab.BuildNoteXml();
   }
 
 

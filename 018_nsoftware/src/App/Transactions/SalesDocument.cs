@@ -800,8 +800,8 @@ namespace App.Transactions {
 		}
 		
 		protected internal override void InitFields() {
-			// The children are created without an owner. NoteID defaults to -1, which GetOwner and
-			// MarkPending treat as absent.
+			// The children are created without an owner. NoteID defaults to -1, which BuildNoteXml and
+			// BuildNoteIdXml treat as absent.
 			this.noteId = new IntField(null, -1, "NoteID", "NoteID", 2, 0, 2);
 			this.noteDate = new DateField(null, "", "Date", "Date", 2, 2, 0);
 			this.noteText = new TextField(null, "", "Note", "Note", 0, 0, 2);
@@ -834,7 +834,7 @@ namespace App.Transactions {
 		/// Builds only the children that hold a value: the id when it is not -1, and the date and
 		/// text when they are non-empty.
 		/// </summary>
-		public string GetOwner() {
+		public string BuildNoteXml() {
 			string d = "";
 			if ((this.noteId.GetNumber() != -1)) {
 				d = (d + this.noteId.BuildXml());
@@ -848,7 +848,7 @@ namespace App.Transactions {
 			return d;
 		}
 		
-		public string MarkPending() {
+		public string BuildNoteIdXml() {
 			if ((this.noteId.GetNumber() != -1)) {
 				return this.noteId.BuildXml();
 			}
@@ -891,10 +891,10 @@ namespace App.Transactions {
 				if (l.Included) {
 					v = l.BuildXml();
 					// When CurrentOperation is 1, the note's id is prepended if the built XML has
-					// no NoteID. MarkPending returns "" when there is no id.
+					// no NoteID. BuildNoteIdXml returns "" when there is no id.
 					if (((this.CurrentOperation == 1) 
 								&& (v.IndexOf("<NoteID>") < 0))) {
-						v = (l.MarkPending() + v);
+						v = (l.BuildNoteIdXml() + v);
 					}
 					// Bare XML is wrapped once. When CurrentOperation is 0 it gets the add tags,
 					// otherwise the modify tags. Output that already starts with either tag is
