@@ -651,7 +651,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
   public int GetAdditionalNotesCount() {
-    return this.AdditionalNotes.OwnerAllowsRead();
+    return this.AdditionalNotes.GetNoteCount();
   }
 
 
@@ -890,7 +890,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
   public void SetAdditionalNoteItem(int aa, string ab) {
     // The count is checked before the cast, so an index of 3 with three notes is ignored.
-    if (aa < 0 || aa >= this.AdditionalNotes.OwnerAllowsRead())
+    if (aa < 0 || aa >= this.AdditionalNotes.GetNoteCount())
       return;
 
     AdditionalNotes ac = (AdditionalNotes) this.AdditionalNotes.GetLines().i(aa);

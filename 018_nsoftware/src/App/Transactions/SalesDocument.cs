@@ -911,14 +911,14 @@ namespace App.Transactions {
 			return d;
 		}
 		
-		public int OwnerAllowsRead() {
+		public int GetNoteCount() {
 			return this.Lines.L();
 		}
 		
 		public void SetNoteCount(int d) {
 			// Same resizing rule as for ship-to addresses. Shrinking truncates the list to d, and
 			// growing appends blank notes gated to 12.0.
-			int h = (d - this.OwnerAllowsRead());
+			int h = (d - this.GetNoteCount());
 			if ((h < 0)) {
 				this.Lines.x(d);
 			}
