@@ -742,7 +742,7 @@ namespace nsoftware.ZenviRio{
 		    get {
 		        try {
 		            // The cast is part of which member runs: without it the call binds to the
-		            // GetConnectionString that TransactionOperation declares, which gives a bool.
+		            // GetConnectionString that QbRequestBase declares, which gives a bool.
 		            return ((AccountingConnection)obj).GetConnectionString();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);
@@ -789,8 +789,7 @@ namespace nsoftware.ZenviRio{
 		public string QBRequestId {
 		    get {
 		        try {
-		            // The cast is part of which member runs: without it the call binds to the
-		            // GetMessageSetId that TransactionOperation declares, which gives a bool.
+		            // The cast names the AccountingConnection member, which gives the id.
 		            return ((AccountingConnection)obj).GetMessageSetId();
 		        } catch (NativeException e) {
 		            throw new ZenviRioStatementchargeException(e);

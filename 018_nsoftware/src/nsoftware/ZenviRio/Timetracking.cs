@@ -724,7 +724,7 @@ public string QBConnectionString {
   get {
     try {
       // The cast binds the call to the AccountingConnection member; without it the call binds to
-      // the GetConnectionString that TransactionOperation declares, which gives a bool.
+      // the GetConnectionString that QbRequestBase declares, which gives a bool.
       return ((App.Transactions.AccountingConnection) this.obj).GetConnectionString();
     }
     catch (App.Transactions.NativeException ex) {
@@ -787,8 +787,7 @@ public string QBRequestAggregate {
 public string QBRequestId {
   get {
     try {
-      // The cast binds to the AccountingConnection member. ServiceItemId calls GetMessageSetId on
-      // the engine type directly, so the cast decides which value is read.
+      // The cast binds to the AccountingConnection member.
       return ((App.Transactions.AccountingConnection) this.obj).GetMessageSetId();
     }
     catch (App.Transactions.NativeException ex) {
@@ -820,7 +819,6 @@ public TimetrackingQBRequestModes QBRequestMode {
   get {
     try {
       // The cast binds to the QbRequestBase member, which returns a value cast to the enum.
-      // PayrollWageItemId calls GetRequestMode on the engine type directly and gets a string.
       return (TimetrackingQBRequestModes) ((App.Transactions.QbRequestBase) this.obj).GetRequestMode();
     }
     catch (App.Transactions.NativeException ex) {
