@@ -137,7 +137,7 @@ internal sealed class CustomerRecord : ListQueryBase {
     JobDescription = new TextField(this, "", "JobDescription", "JobDesc", 1, 1, 2, 99);
     JobTypeRef = new ReferenceField(this, "", "JobType", "JobTypeRef", 1, 1, 2);
     // The group is built from the SeparateContact and name fields, so they must exist before this
-    // line. SetContactName parses into them and GetConnectionString joins them back.
+    // line. SetContactName parses into them and GetContactName joins them back.
     ContactNameBlock = new ContactFieldGroup(this.SeparateContact, Salutation, FirstName, this.MiddleInitial, LastName);
     ShippingAddressBlock = new AddressBlock(this, "", "ShippingAddressBlock", "ShipAddressBlock", 2, 2, 2);
     BillingAddressBlock = new AddressBlock(this, "", "BillingAddressBlock", "BillAddressBlock", 2, 2, 2);
@@ -314,7 +314,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public CreditCardInfo IsBuildingRequest() {
+  public CreditCardInfo GetDataExtensions() {
     return DataExtensions;
   }
 
@@ -347,28 +347,28 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public bool AddCloseXml() {
+  public bool GetIsActive() {
     return IsActive.GetFlag();
   }
 
 
 
 
-  public string AddOpenXml() {
+  public string GetParentFullName() {
     return ParentRef.GetFullName();
   }
 
 
 
 
-  public string GetRequestXml2() {
+  public string GetParentListId() {
     return ParentRef.GetListId();
   }
 
 
 
 
-  public string GetQbxmlVersion() {
+  public string GetCompanyName() {
     return CompanyName.GetText();
   }
 
@@ -382,14 +382,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public string GetMessageSetId() {
+  public string GetClassFullName() {
     return ClassRef.GetFullName();
   }
 
 
 
 
-  public void ProcessResponse(string aa) {
+  public void SetName(string aa) {
     CustomerName.AssignValue(aa);
   }
 
@@ -403,14 +403,14 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetParentListId(string aa) {
+  public void SetParentFullName(string aa) {
     ParentRef.SetFullName(aa);
   }
 
 
 
 
-  public void StripEnvelope(string aa) {
+  public void SetParentListId(string aa) {
     ParentRef.SetListId(aa);
   }
 
@@ -424,28 +424,28 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetClassFullName(string aa) {
+  public void SetClassListId(string aa) {
     ClassRef.SetListId(aa);
   }
 
 
 
 
-  public void SetClassListId(string aa) {
+  public void SetClassFullName(string aa) {
     ClassRef.SetFullName(aa);
   }
 
 
 
 
-  public string GetConnectionString() {
+  public string GetContactName() {
     return ContactNameBlock.BuildFullValue();
   }
 
 
 
 
-  public string IsDebugTrace() {
+  public string GetAltContactName() {
     return AltContactName.GetText();
   }
 
@@ -459,35 +459,35 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void FindFieldIndex(string aa) {
+  public void SetAltContactName(string aa) {
     AltContactName.AssignValue(aa);
   }
 
 
 
 
-  public string HasAuthenticationTicket() {
+  public string GetBillingAddress() {
     return BillingAddress.GetAddressXml();
   }
 
 
 
 
-  public string IsEnforceMaxLength() {
+  public string GetShippingAddress() {
     return ShippingAddress.GetAddressXml();
   }
 
 
 
 
-  public string SendQuery() {
+  public string GetPhone() {
     return Phone.GetText();
   }
 
 
 
 
-  public string ThrowHttpUnavailable() {
+  public string GetAltPhone() {
     return AltPhone.GetText();
   }
 
@@ -718,7 +718,7 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetCc(string aa) {
+  public void SetPhone(string aa) {
     Phone.AssignValue(aa);
   }
 
@@ -732,21 +732,21 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetSalesTaxCodeListId(string aa) {
+  public void SetFax(string aa) {
     Fax.AssignValue(aa);
   }
 
 
 
 
-  public void SetItemSalesTaxFullName(string aa) {
+  public void SetEmail(string aa) {
     Email.AssignValue(aa);
   }
 
 
 
 
-  public void SetItemSalesTaxListId(string aa) {
+  public void SetCc(string aa) {
     Cc.AssignValue(aa);
   }
 
@@ -760,21 +760,21 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetSalesTaxCodeListId2(string aa) {
+  public void SetSalesTaxCodeListId(string aa) {
     SalesTaxCodeRef.SetListId(aa);
   }
 
 
 
 
-  public void SetItemSalesTaxFullNameAlt(string aa) {
+  public void SetItemSalesTaxFullName(string aa) {
     ItemSalesTaxRef.SetFullName(aa);
   }
 
 
 
 
-  public void SetItemSalesTaxListIdAlt(string aa) {
+  public void SetItemSalesTaxListId(string aa) {
     ItemSalesTaxRef.SetListId(aa);
   }
 
@@ -802,28 +802,28 @@ internal sealed class CustomerRecord : ListQueryBase {
 
 
 
-  public void SetCustomerTypeListId(string aa) {
+  public void SetCustomerTypeFullName(string aa) {
     CustomerTypeRef.SetFullName(aa);
   }
 
 
 
 
-  public void SetCustomerTypeFullName(string aa) {
+  public void SetCustomerTypeListId(string aa) {
     CustomerTypeRef.SetListId(aa);
   }
 
 
 
 
-  public void SetTermsListId(string aa) {
+  public void SetTermsFullName(string aa) {
     TermsRef.SetFullName(aa);
   }
 
 
 
 
-  public void SetTermsFullName(string aa) {
+  public void SetTermsListId(string aa) {
     TermsRef.SetListId(aa);
   }
 
@@ -1063,7 +1063,7 @@ internal sealed class CustomerRecord : ListQueryBase {
         return this.GetCc();
       }
       else {
-        SetItemSalesTaxListId(aa.F());
+        SetCc(aa.F());
         return "";
       }
     } else if (aa.G("IncludePreferredDeliveryMethod")) {
@@ -1077,14 +1077,14 @@ internal sealed class CustomerRecord : ListQueryBase {
       if (aa.Q())
         return this.GetClassListId();
       else {
-        SetClassFullName(aa.F());
+        SetClassListId(aa.F());
         return "";
       }
     } else if (aa.G("ClassName")) {
       if (aa.Q())
-        return this.GetMessageSetId();
+        return this.GetClassFullName();
       else {
-        SetClassListId(aa.F());
+        SetClassFullName(aa.F());
         return "";
       }
     } else if (aa.G("AdditionalContactRefCount")) {
