@@ -185,23 +185,23 @@ internal sealed class SalesOrder:SalesDocument {
 	
 	
 	// Accessor methods for fields
-	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
-	public void ParseDataExt(string value) {Terms.SetListId(value);}	
-	public void SetTermsRef(string value) {Terms.SetFullName(value);}	
+	public void SetPONumber(string value) {PoNumber.AssignValue(value);}	
+	public void SetTermsId(string value) {Terms.SetListId(value);}	
+	public void SetTermsName(string value) {Terms.SetFullName(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
 	public void SetOther(string value) {Other.AssignValue(value);}	
-	public string IsDebugTrace() {return PoNumber.GetText();}	
-	public string GetResponseXml() {return Terms.GetFullName();}	
-	public string SendQuery() {return Terms.GetListId();}	
-	public string AddCloseXml() {return TotalAmount.GetText();}	
-	public bool GetDocumentText() {return FullyInvoiced.GetFlag();}	
-	public int GetMemo() {return ManuallyClosed.GetState();}	
+	public string GetPONumber() {return PoNumber.GetText();}	
+	public string GetTermsName() {return Terms.GetFullName();}	
+	public string GetTermsId() {return Terms.GetListId();}	
+	public string GetTotalAmount() {return TotalAmount.GetText();}	
+	public bool GetIsFullyInvoiced() {return FullyInvoiced.GetFlag();}	
+	public int GetManuallyClosed() {return ManuallyClosed.GetState();}	
 	// accessor methods for specific SalesOrder fields
 			
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public NativeList GetShipMethodName() {return LinkedTxns.GetLines();}
-	public string GetConnectionString() {return Other.GetText();}	
+	public NativeList GetLinkedTransactions() {return LinkedTxns.GetLines();}
+	public string GetOther() {return Other.GetText();}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
 		int index = 0;
 		if (field.Matches("LineItems.InventorySiteId")) {

@@ -125,7 +125,7 @@ obj.SetIsToBePrinted(false);
 obj.SetManuallyClosed(0);
 obj.SetMemo("");
 obj.SetOther("");
-obj.SetCustomerName("");
+obj.SetPONumber("");
 obj.SetConnectionMode(0);
 obj.SetConnectionString("");
 obj.SetRequestMode(0);
@@ -138,8 +138,8 @@ obj.SetShipMethodName("");
 obj.SetShippingAddress("");
 obj.SetTaxItemId("");
 obj.SetTaxItemName("");
-obj.ParseDataExt("");
-obj.SetTermsRef("");
+obj.SetTermsId("");
+obj.SetTermsName("");
 obj.SetTransactionDate("");
        }
        catch (App.Transactions.NativeException e)
@@ -599,7 +599,7 @@ public Object SyncRoot {
 	  // ZenviRioException.
 	  get {
 	  	try {
-	  		return new LinkedTransactionList(obj.GetShipMethodName(), true);
+	  		return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioException(e);
@@ -620,7 +620,7 @@ public Object SyncRoot {
 	  // There is no setter, and the designer neither shows it as editable nor serializes it.
 	  get {
 	  	try {
-	  		return obj.AddCloseXml();
+	  		return obj.GetTotalAmount();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -822,7 +822,7 @@ public Object SyncRoot {
 	public bool IsFullyInvoiced {
 	  get {
 	  	try {
-	  		return obj.GetDocumentText();
+	  		return obj.GetIsFullyInvoiced();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -868,7 +868,7 @@ public Object SyncRoot {
 	  	try {
 	  		// The integer is cast straight to the enum, so a value with no named member passes
 	  		// through unchecked.
-	  		return (ManuallyCloseds) obj.GetMemo();
+	  		return (ManuallyCloseds) obj.GetManuallyClosed();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -922,7 +922,7 @@ public Object SyncRoot {
 	public string Other {
 	  get {
 	  	try {
-	  		return obj.GetConnectionString();
+	  		return obj.GetOther();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -948,7 +948,7 @@ public Object SyncRoot {
 	public string PONumber {
 	  get {
 	  	try {
-	  		return obj.IsDebugTrace();
+	  		return obj.GetPONumber();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -956,7 +956,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetCustomerName(value);
+			  obj.SetPONumber(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1480,7 +1480,7 @@ public Object SyncRoot {
 	public string TermsId {
 	  get {
 	  	try {
-	  		return obj.GetResponseXml();
+	  		return obj.GetTermsName();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1488,7 +1488,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.ParseDataExt(value);
+			  obj.SetTermsId(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1506,7 +1506,7 @@ public Object SyncRoot {
 	public string TermsName {
 	  get {
 	  	try {
-	  		return obj.SendQuery();
+	  		return obj.GetTermsId();
 	  	}
 	  	catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
@@ -1514,7 +1514,7 @@ public Object SyncRoot {
 	  }
 	  set {
 		  try {
-			  obj.SetTermsRef(value);
+			  obj.SetTermsName(value);
 		  }
 		  catch(App.Transactions.NativeException e) {
 	  		throw new ZenviRioSalesorderException(e);
