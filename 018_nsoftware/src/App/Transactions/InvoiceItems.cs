@@ -283,8 +283,8 @@ internal sealed class SalesOrderLine:ExtendedItemLine {
 		Children[ChildCount++] = Other1;
 		Children[ChildCount++] = Other2;
 	}
-	public int MarkPending() {return manuallyClosed.GetState();}
-	public string GetDefaultMode() {return invoicedAmount.GetText();}
+	public int GetManuallyClosed() {return manuallyClosed.GetState();}
+	public string GetInvoicedAmount() {return invoicedAmount.GetText();}
 	public void SetManuallyClosed(int value) {
 		// The line must be editable before its state changes.
 		EnsureEditable();

@@ -171,7 +171,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
     // There is no setter, so callers can only read this value.
     get {
       try { 
-        return obj.GetDefaultMode(); 
+        return obj.GetInvoicedAmount(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
   }
@@ -242,7 +242,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
       try { 
         // The result is cast to the enum without a range check, so an undefined number comes back
         // as an unnamed enum value.
-        return (ManuallyCloseds) obj.MarkPending(); 
+        return (ManuallyCloseds) obj.GetManuallyClosed(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
