@@ -15,8 +15,8 @@ namespace ZenviRio.Tests {
 			SalesReceipt receipt = new SalesReceipt(new Sink(), new object());
 			receipt.SetConnectionString(connection);
 			receipt.SetCustomerName("Dana Cole");
-			receipt.ParseDataExt("Undeposited Funds");
-			receipt.SetPaymentMethod("Cash");
+			receipt.SetDepositToAccountName("Undeposited Funds");
+			receipt.SetPaymentMethodName("Cash");
 			new SalesReceiptItemList(receipt.GetLineItems(), false).Add(new SalesReceiptItem { ItemName = "Consulting", Quantity = "2", Rate = "30.00" });
 			receipt.SendAdd();
 
@@ -25,8 +25,8 @@ namespace ZenviRio.Tests {
 			reader.SendGet(receipt.GetTxnId());
 			Assert.Equal("Dana Cole", reader.GetCustomerName());
 			// The component reads DepositToAccountName and PaymentMethodName through these two.
-			Assert.Equal("Undeposited Funds", reader.GetShipMethodName());
-			Assert.Equal("Cash", reader.GetRequestMode());
+			Assert.Equal("Undeposited Funds", reader.GetDepositToAccountName());
+			Assert.Equal("Cash", reader.GetPaymentMethodName());
 			SalesReceiptItem line = new SalesReceiptItemList(reader.GetLineItems(), false)[0];
 			Assert.Equal("Consulting", line.ItemName);
 			Assert.Equal("60.00", line.Amount);

@@ -383,31 +383,31 @@ internal sealed class SalesReceipt:SalesDocument {
 			Events = (IDataReceiver)events;
 		ResetState();
 	}
-	public string IsBuildingRequest() {return TotalAmount.GetText();}	
-	public string GetShipMethodName() {return DepositToAccount.GetFullName();}	
-	public string ModCloseXml() {return DepositToAccount.GetListId();}	
-	public string IsDebugTrace() {return CheckNumber.GetText();}	
-	public string GetRequestMode() {return PaymentMethod.GetFullName();}	
-	public string GetMemo() {return PaymentMethod.GetListId();}	
-	public bool GetMessageFooter() {return IsPending2.GetFlag();}	
-	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
+	public string GetTotalAmount() {return TotalAmount.GetText();}	
+	public string GetDepositToAccountName() {return DepositToAccount.GetFullName();}	
+	public string GetDepositToAccountId() {return DepositToAccount.GetListId();}	
+	public string GetCheckNumber() {return CheckNumber.GetText();}	
+	public string GetPaymentMethodName() {return PaymentMethod.GetFullName();}	
+	public string GetPaymentMethodId() {return PaymentMethod.GetListId();}	
+	public bool GetIsPending() {return IsPending2.GetFlag();}	
+	public string GetCreditCardTxnInfo() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public void ParseDataExt(string value) {DepositToAccount.SetFullName(value);}	
-	public void ProcessResponse(string value) {DepositToAccount.SetListId(value);}	
-	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
-	public void SetPaymentMethod(string value) {PaymentMethod.SetFullName(value);}	
-	public void SetPaymentMethodRef(string value) {PaymentMethod.SetListId(value);}	
+	public void SetDepositToAccountName(string value) {DepositToAccount.SetFullName(value);}	
+	public void SetDepositToAccountId(string value) {DepositToAccount.SetListId(value);}	
+	public void SetCheckNumber(string value) {CheckNumber.AssignValue(value);}	
+	public void SetPaymentMethodName(string value) {PaymentMethod.SetFullName(value);}	
+	public void SetPaymentMethodId(string value) {PaymentMethod.SetListId(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
-	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
+	public void SetCreditCardTxnInfo(string value) {CreditCardTxn.SetIncludeMode(value);}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
 		int index = 0;
 		// The whole-aggregate names are tested before the prefixed child paths. An unmatched name
 		// falls through to the base class, and a set returns "".
 		if (field.Matches("CreditCardTxnInfo") || field.Matches("CCAggregate")) {
-			if (!field.IsGet())this.IsQbxmlVersionAtLeast(field.GetValue());
-			else return this.GetDocumentText();
+			if (!field.IsGet())this.SetCreditCardTxnInfo(field.GetValue());
+			else return this.GetCreditCardTxnInfo();
 		} else if (field.GetName().StartsWith("CreditCardTxnInfo/CreditCardTxnInputInfo/")) {
 			// 41 is the length of the prefix "CreditCardTxnInfo/CreditCardTxnInputInfo/", so only
 			// the child path after it is passed on.

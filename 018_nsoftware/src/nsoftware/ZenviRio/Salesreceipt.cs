@@ -64,19 +64,19 @@ namespace nsoftware.ZenviRio {
 				syncObj = new object();
 				obj = new SalesReceipt(this, syncObj);
 				obj.SetBillingAddress("");
-				obj.SetCustomerFullName("");
+				obj.SetCheckNumber("");
 				((SalesDocument) obj).SetCustomerId("");
 				obj.SetCustomerMessageId("");
 				obj.SetCustomerMessageName("");
 				obj.SetCustomerName("");
-				obj.ProcessResponse("");
-				obj.ParseDataExt("");
+				obj.SetDepositToAccountId("");
+				obj.SetDepositToAccountName("");
 				obj.SetDueDate("");
 				obj.SetIsPending(false);
 				obj.SetIsToBePrinted(false);
 				obj.SetMemo("");
-				obj.SetPaymentMethodRef("");
-				obj.SetPaymentMethod("");
+				obj.SetPaymentMethodId("");
+				obj.SetPaymentMethodName("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
 				((SalesDocument) obj).SetRefNumber("");
@@ -499,7 +499,7 @@ namespace nsoftware.ZenviRio {
 		public string CheckNumber {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetCheckNumber();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -507,7 +507,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetCustomerFullName(value);
+					obj.SetCheckNumber(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -614,7 +614,7 @@ namespace nsoftware.ZenviRio {
 		public string DepositToAccountId {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetDepositToAccountId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -622,7 +622,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ProcessResponse(value);
+					obj.SetDepositToAccountId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -637,7 +637,7 @@ namespace nsoftware.ZenviRio {
 		public string DepositToAccountName {
 			get {
 				try {
-					return obj.GetShipMethodName();
+					return obj.GetDepositToAccountName();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -645,7 +645,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ParseDataExt(value);
+					obj.SetDepositToAccountName(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -683,7 +683,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPending {
 			get {
 				try {
-					return obj.GetMessageFooter();
+					return obj.GetIsPending();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -752,7 +752,7 @@ namespace nsoftware.ZenviRio {
 		public string PaymentMethodId {
 			get {
 				try {
-					return obj.GetMemo();
+					return obj.GetPaymentMethodId();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -760,7 +760,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetPaymentMethodRef(value);
+					obj.SetPaymentMethodId(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -775,7 +775,7 @@ namespace nsoftware.ZenviRio {
 		public string PaymentMethodName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetPaymentMethodName();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -783,7 +783,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetPaymentMethod(value);
+					obj.SetPaymentMethodName(value);
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
@@ -1203,7 +1203,7 @@ namespace nsoftware.ZenviRio {
 		public string TotalAmount {
 			get {
 				try {
-					return obj.IsBuildingRequest();
+					return obj.GetTotalAmount();
 				}
 				catch(NativeException _ex) {
 					throw (new ZenviRioSalesreceiptException(_ex));
