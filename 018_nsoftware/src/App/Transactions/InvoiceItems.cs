@@ -500,15 +500,15 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	/// </summary>
 	public object Clone() {return this.MemberwiseClone();}
 	
-	public void SetItemSalesTax(string value) {reference.SetFullName(value);}	
+	public void SetItemName(string value) {reference.SetFullName(value);}	
 			
-	public void SetItemSalesTaxRef(string value) {reference.SetListId(value);}	
+	public void SetItemId(string value) {reference.SetListId(value);}	
 
 
 
-	public string GetItemSalesTax() {return reference.GetListId();}	
-	public string GetItemSalesTaxName() {return reference.GetFullName();}	
-	public string GetItemSalesTaxRefFullName() {return reference.BuildXml();}	
+	public string GetItemId() {return reference.GetListId();}	
+	public string GetItemName() {return reference.GetFullName();}	
+	public string BuildXml() {return reference.BuildXml();}	
 }
 
 internal sealed class AccountRecord2:System.ICloneable {

@@ -200,5 +200,5 @@ namespace App.Transactions
         /// Only each line's full-name text is concatenated, with no surrounding tags. An empty list
         /// yields an empty string.
         /// </summary>
-        internal override string BuildXml() { string xml = ""; for (int i = 0; i < Lines.L(); ++i) xml += ((SalesTaxItemRef)(Lines.s(i))).GetItemSalesTaxRefFullName(); return xml; }
+        internal override string BuildXml() { string xml = ""; for (int i = 0; i < Lines.L(); ++i) xml += ((SalesTaxItemRef)(Lines.s(i))).BuildXml(); return xml; }
     }}

@@ -39,7 +39,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
       // Native failures surface as ZenviRioException, the only exception type this class lets escape
       // from its properties.
       try {
-        return obj.GetItemSalesTax();
+        return obj.GetItemId();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -47,7 +47,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
     }
     set {
       try {
-        obj.SetItemSalesTaxRef(value);
+        obj.SetItemId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -59,7 +59,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
   public string ItemName {
     get {
       try {
-        return obj.GetItemSalesTaxName();
+        return obj.GetItemName();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -67,7 +67,7 @@ public class SalesTaxItem : System.ICloneable, System.IDisposable, App.Transacti
     }
     set {
       try {
-        obj.SetItemSalesTax(value);
+        obj.SetItemName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
