@@ -1,6 +1,6 @@
 // Written from its callers (absent from the part): an expense line of a check, bill, credit-card
 // charge/credit or item receipt ("ExpenseLineAdd"/"ExpenseLineMod"/"ExpenseLineRet"). Its members
-// are the ones the component's ExpenseLine calls; like ItemLine2, several hide AddModField's names.
+// are the ones the component's ExpenseLine calls.
 using System;
 
 namespace App.Transactions {
@@ -53,27 +53,27 @@ namespace App.Transactions {
 			Children[ChildCount++] = billableStatus;
 		}
 
-		public new string BuildAddOrMod() { return accountRef.GetListId(); }
-		public new void SetOptionalVersion(string value) { accountRef.SetListId(value); }
-		public new string Flag() { return accountRef.GetFullName(); }
-		public new void SetRequiredVersion(string value) { accountRef.SetFullName(value); }
+		public string GetAccountId() { return accountRef.GetListId(); }
+		public void SetAccountId(string value) { accountRef.SetListId(value); }
+		public string GetAccountName() { return accountRef.GetFullName(); }
+		public void SetAccountName(string value) { accountRef.SetFullName(value); }
 		public string Amount() { return amount.GetText(); }
-		public new void SetCachedValue(string value) { amount.ParseAmount(value); }
+		public void SetAmount(string value) { amount.ParseAmount(value); }
 		public int BillableStatus() { return billableStatus.GetNumber(); }
-		public new void SetReturnMode(int value) { billableStatus.IncludeAndSet(value); }
-		public string ClassFullName() { return ClassRef.GetListId(); }
-		public void SetClassListId(string value) { ClassRef.SetListId(value); }
-		public new string GetOwner() { return ClassRef.GetFullName(); }
-		public new void SetIncludeMode(string value) { ClassRef.SetFullName(value); }
-		public string CustomerFullName() { return CustomerRef.GetListId(); }
-		public new void SetDateValue(string value) { CustomerRef.SetListId(value); }
-		public string CustomerListId() { return CustomerRef.GetFullName(); }
-		public void SetCustomerFullName(string value) { CustomerRef.SetFullName(value); }
-		public new string OwnerAllowsEdit() { return Memo.GetText(); }
-		public new void SetTagBase(string value) { Memo.AssignValue(value); }
-		public string SalesTaxCodeFullName() { return SalesTaxCodeRef.GetListId(); }
-		public new void GetChildValue(string value) { SalesTaxCodeRef.SetListId(value); }
-		public new string IsPending() { return SalesTaxCodeRef.GetFullName(); }
-		public void SetSalesTaxCodeFullName(string value) { SalesTaxCodeRef.SetFullName(value); }
+		public void SetBillableStatus(int value) { billableStatus.IncludeAndSet(value); }
+		public string GetClassId() { return ClassRef.GetListId(); }
+		public void SetClassId(string value) { ClassRef.SetListId(value); }
+		public string GetClassName() { return ClassRef.GetFullName(); }
+		public void SetClassName(string value) { ClassRef.SetFullName(value); }
+		public string GetCustomerId() { return CustomerRef.GetListId(); }
+		public void SetCustomerId(string value) { CustomerRef.SetListId(value); }
+		public string GetCustomerName() { return CustomerRef.GetFullName(); }
+		public void SetCustomerName(string value) { CustomerRef.SetFullName(value); }
+		public string GetMemo() { return Memo.GetText(); }
+		public void SetMemo(string value) { Memo.AssignValue(value); }
+		public string GetTaxCodeId() { return SalesTaxCodeRef.GetListId(); }
+		public void SetTaxCodeId(string value) { SalesTaxCodeRef.SetListId(value); }
+		public string GetTaxCodeName() { return SalesTaxCodeRef.GetFullName(); }
+		public void SetTaxCodeName(string value) { SalesTaxCodeRef.SetFullName(value); }
 	}
 }

@@ -34,7 +34,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String AccountId {
     get {
       try {
-      return obj.BuildAddOrMod();
+      return obj.GetAccountId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -42,7 +42,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetOptionalVersion(value);
+        obj.SetAccountId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -54,7 +54,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String AccountName {
     get {
       try {
-      return obj.Flag();
+      return obj.GetAccountName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -62,7 +62,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetRequiredVersion(value);
+        obj.SetAccountName(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -82,7 +82,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetCachedValue(value);
+        obj.SetAmount(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -106,7 +106,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetReturnMode((int)value);
+        obj.SetBillableStatus((int)value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -118,7 +118,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String ClassId {
     get {
       try {
-      return obj.ClassFullName();
+      return obj.GetClassId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -126,7 +126,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetClassListId(value);
+        obj.SetClassId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -138,7 +138,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String ClassName {
     get {
       try {
-      return obj.GetOwner();
+      return obj.GetClassName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -146,7 +146,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetIncludeMode(value);
+        obj.SetClassName(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -158,7 +158,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String CustomerId {
     get {
       try {
-      return obj.CustomerFullName();
+      return obj.GetCustomerId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -166,7 +166,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetDateValue(value);
+        obj.SetCustomerId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -178,7 +178,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String CustomerName {
     get {
       try {
-      return obj.CustomerListId();
+      return obj.GetCustomerName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -186,7 +186,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetCustomerFullName(value);
+        obj.SetCustomerName(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -220,7 +220,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String Memo {
     get {
       try {
-      return obj.OwnerAllowsEdit();
+      return obj.GetMemo();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -228,7 +228,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetTagBase(value);
+        obj.SetMemo(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -240,7 +240,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String TaxCodeId {
     get {
       try {
-      return obj.SalesTaxCodeFullName();
+      return obj.GetTaxCodeId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -248,7 +248,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.GetChildValue(value);
+        obj.SetTaxCodeId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -260,7 +260,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
   public String TaxCodeName {
     get {
       try {
-      return obj.IsPending();
+      return obj.GetTaxCodeName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -268,7 +268,7 @@ public class ExpenseLine : ICloneable, IDisposable, App.Transactions.IDescriptiv
     }
     set {
       try {
-        obj.SetSalesTaxCodeFullName(value);
+        obj.SetTaxCodeName(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
