@@ -33,7 +33,7 @@ namespace ZenviRio.Tests {
 			// A line as the component's InvoiceItem sets it: ItemName, Quantity, Rate.
 			InvoiceLineLink line = new InvoiceLineLink();
 			((ItemLine2)line).SetItemName("Consulting");
-			((ItemLine2)line).SetDateValue("3");
+			((ItemLine2)line).SetQuantity("3");
 			line.SetRateByAmount("40.00");
 			invoice.GetLineItems().Add(line);
 			invoice.SendAdd();
@@ -47,7 +47,7 @@ namespace ZenviRio.Tests {
 			Assert.Equal("120.00", reader.AddCloseXml());
 			Assert.False(reader.SendQuery());
 			Assert.Equal(1, reader.GetLineItems().Count());
-			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetDefaultMode());
+			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetItemName());
 		}
 
 		[Fact]

@@ -250,9 +250,9 @@ namespace App.Transactions
 
 		protected internal override System.String BuildChildren()
 		{
-			// When the operation is 1 and the base GetDefaultMode result equals "subtotal" in any
+			// When the operation is 1 and the base GetItemName result equals "subtotal" in any
 			// case, only the line id and item ref are written and every other child is skipped.
-			if (CurrentOperation == 1 && TextUtility.EqualsIgnoreCase(base.GetDefaultMode(), "subtotal"))
+			if (CurrentOperation == 1 && TextUtility.EqualsIgnoreCase(base.GetItemName(), "subtotal"))
 			{
 				return base.DateField.RenderFor(CurrentOperation) + ItemRef.RenderFor(CurrentOperation);
 			}

@@ -424,11 +424,11 @@ namespace App.Transactions
 				iab = (ItemLine2)(LineGroup.GetLines().i(itemNumber));
 				if (qbUtil.Q())
 				{
-					return (iab.UsesElement());
+					return (iab.GetInventorySiteId());
 				}
 				else
 				{
-					iab.GetChildValue(qbUtil.F());
+					iab.SetInventorySiteId(qbUtil.F());
 					return "";
 				}
 			}
@@ -443,7 +443,7 @@ namespace App.Transactions
 					return (iab.GetInventorySiteLocationName());
 				else
 				{
-					iab.SetRequiredVersion(qbUtil.F());
+					iab.SetInventorySiteLocationName(qbUtil.F());
 					return "";
 				}
 			}
@@ -456,11 +456,11 @@ namespace App.Transactions
 				iab = (ItemLine2)(LineGroup.GetLines().i(itemNumber));
 				if (qbUtil.Q())
 				{
-					return (iab.GetInventorySiteLocationFullName());
+					return (iab.GetInventorySiteLocationId());
 				}
 				else
 				{
-					iab.SetAlternateValue(qbUtil.F());
+					iab.SetInventorySiteLocationId(qbUtil.F());
 					return "";
 				}
 			}

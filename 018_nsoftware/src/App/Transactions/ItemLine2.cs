@@ -109,12 +109,12 @@ namespace App.Transactions
 			base.Children[base.ChildCount++] = LinkToTxn;
 		}
 		
-		public System.String GetDefaultMode()
+		public System.String GetItemName()
 		{
 			return this.ItemRef.GetFullName();
 		}
 		
-		public System.String OwnerAllowsQuery()
+		public System.String GetItemId()
 		{
 			return this.ItemRef.GetListId();
 		}
@@ -124,7 +124,7 @@ namespace App.Transactions
 			return this.InventorySiteRef.GetFullName();
 		}
 		
-		public System.String UsesElement()
+		public System.String GetInventorySiteId()
 		{
 			return this.InventorySiteRef.GetListId();
 		}
@@ -134,22 +134,22 @@ namespace App.Transactions
 			return this.InventorySiteLocationRef.GetFullName();
 		}
 		
-		public System.String GetInventorySiteLocationFullName()
+		public System.String GetInventorySiteLocationId()
 		{
 			return this.InventorySiteLocationRef.GetListId();
 		}
 		
-		public System.String IsPending()
+		public System.String GetDescription()
 		{
 			return this.Description.GetText();
 		}
 		
-		public System.String MarkPending()
+		public System.String GetQuantity()
 		{
 			return this.SubRecord.GetRate();
 		}
 		
-		public System.String ClearPending()
+		public System.String GetUnitOfMeasure()
 		{
 			return base.ExtraField.GetText();
 		}
@@ -159,7 +159,7 @@ namespace App.Transactions
 			return this.ClassRef.GetFullName();
 		}
 		
-		public System.String GetClassFullName()
+		public System.String GetClassId()
 		{
 			return this.ClassRef.GetListId();
 		}
@@ -174,7 +174,7 @@ namespace App.Transactions
 			return this.SalesTaxCodeRef.GetFullName();
 		}
 		
-		public System.String GetSalesTaxCodeFullName()
+		public System.String GetSalesTaxCodeId()
 		{
 			return this.SalesTaxCodeRef.GetListId();
 		}
@@ -184,7 +184,7 @@ namespace App.Transactions
 			return this.OverrideItemAccountRef.GetFullName();
 		}
 		
-		public System.String GetOverrideItemAccountFullName()
+		public System.String GetOverrideItemAccountId()
 		{
 			return this.OverrideItemAccountRef.GetListId();
 		}
@@ -194,7 +194,7 @@ namespace App.Transactions
 			return RefField.GetFullName();
 		}
 		
-		public System.String GetItemGroupFullName()
+		public System.String GetItemGroupId()
 		{
 			return RefField.GetListId();
 		}
@@ -209,7 +209,7 @@ namespace App.Transactions
 			return this.Cost.GetText();
 		}
 		
-		public System.String GetCustomerFullName()
+		public System.String GetCustomerId()
 		{
 			return this.CustomerRef.GetListId();
 		}
@@ -224,9 +224,8 @@ namespace App.Transactions
 			return this.LinkToTxn.GetTxnId();
 		}
 
-		public System.String GetLinkToTxnType()
+		public System.String GetLinkToTxnLineId()
 		{
-			// Reads the transaction line id of the link, despite the method name.
 			return this.LinkToTxn.GetTxnLineId();
 		}
 
@@ -246,12 +245,12 @@ namespace App.Transactions
 			this.ItemRef.SetFullName(ItemName);
 		}
 		
-		public void  SetItemFullName(System.String ItemName)
+		public void  SetItemId(System.String ItemId)
 		{
 			EnsureEditable();
-			// The full-name setters go through SetListId, and the short-name setters go
-			// through SetRefName.
-			this.ItemRef.SetListId(ItemName);
+			// The id setters go through SetListId, and the name setters go through
+			// SetFullName.
+			this.ItemRef.SetListId(ItemId);
 		}
 		
 		public void  SetInventorySiteName(System.String InventorySite)
@@ -260,19 +259,19 @@ namespace App.Transactions
 			InventorySiteRef.SetFullName(InventorySite);
 		}
 
-		public void  GetChildValue(System.String InventorySite)
+		public void  SetInventorySiteId(System.String InventorySite)
 		{
 			EnsureEditable();
 			InventorySiteRef.SetListId(InventorySite);
 		}
 		
-		public void  SetRequiredVersion(System.String InventorySiteLocation)
+		public void  SetInventorySiteLocationName(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
 			this.InventorySiteLocationRef.SetFullName(InventorySiteLocation);
 		}
 		
-		public void  SetAlternateValue(System.String InventorySiteLocation)
+		public void  SetInventorySiteLocationId(System.String InventorySiteLocation)
 		{
 			EnsureEditable();
 			this.InventorySiteLocationRef.SetListId(InventorySiteLocation);
@@ -287,12 +286,12 @@ namespace App.Transactions
 			this.Description.AssignValue(Desc);
 		}
 
-		public void  SetDateValue(System.String Quantity)
+		public void  SetQuantity(System.String Quantity)
 		{
 			SubRecord.AssignRate(Quantity);
 		}
 
-		public void  SetElementName(System.String UnitOfMeasure)
+		public void  SetUnitOfMeasure(System.String UnitOfMeasure)
 		{
 			base.ExtraField.AssignValue(UnitOfMeasure);
 		}
@@ -303,13 +302,13 @@ namespace App.Transactions
 			this.ClassRef.SetFullName(Class);
 		}
 		
-		public void  SetTagBase(System.String Class)
+		public void  SetClassId(System.String Class)
 		{
 			EnsureEditable();
 			this.ClassRef.SetListId(Class);
 		}
 		
-		public void  SetName(System.String Amount)
+		public void  SetAmount(System.String Amount)
 		{
 			EnsureEditable();
 			this.Amount.ParseAmount(Amount);
@@ -321,7 +320,7 @@ namespace App.Transactions
 			SalesTaxCodeRef.SetFullName(SalesTaxCode);
 		}
 		
-		public void  SetSalesTaxCodeFullName(System.String SalesTaxCode)
+		public void  SetSalesTaxCodeId(System.String SalesTaxCode)
 		{
 			EnsureEditable();
 			SalesTaxCodeRef.SetListId(SalesTaxCode);
@@ -333,7 +332,7 @@ namespace App.Transactions
 			OverrideItemAccountRef.SetFullName(OverrideItemAccount);
 		}
 		
-		public void  SetOverrideItemAccountFullName(System.String OverrideItemAccount)
+		public void  SetOverrideItemAccountId(System.String OverrideItemAccount)
 		{
 			EnsureEditable();
 			OverrideItemAccountRef.SetListId(OverrideItemAccount);
@@ -344,7 +343,7 @@ namespace App.Transactions
 			RefField.SetFullName(ItemGroup);
 		}
 
-		public void  SetItemGroupFullName(System.String ItemGroup)
+		public void  SetItemGroupId(System.String ItemGroup)
 		{
 			RefField.SetListId(ItemGroup);
 		}
@@ -361,7 +360,7 @@ namespace App.Transactions
 			this.Cost.ParseAmount(Cost);
 		}
 		
-		public void  SetCustomerFullName(System.String Customer)
+		public void  SetCustomerId(System.String Customer)
 		{
 			EnsureEditable();
 			this.CustomerRef.SetListId(Customer);
@@ -378,7 +377,7 @@ namespace App.Transactions
 			this.LinkToTxn.SetTxnId(LinkToTxn);
 		}
 
-		public void  SetLinkToTxnType(System.String LinkToTxn)
+		public void  SetLinkToTxnLineId(System.String LinkToTxn)
 		{
 			this.LinkToTxn.SetTxnLineId(LinkToTxn);
 		}

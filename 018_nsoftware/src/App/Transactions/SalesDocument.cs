@@ -603,10 +603,10 @@ namespace App.Transactions {
 						ab = aa.U();
 						ac = !aa.Q();
 						if (!ac) {
-							return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationFullName();
+							return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationId();
 						}
 						else {
-							((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetAlternateValue(aa.F());
+							((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetInventorySiteLocationId(aa.F());
 						}
 					}
 					else {
@@ -618,7 +618,7 @@ namespace App.Transactions {
 								return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationName();
 							}
 							else {
-								((ItemLine2)((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab)))).SetRequiredVersion(aa.F());
+								((ItemLine2)((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab)))).SetInventorySiteLocationName(aa.F());
 							}
 						}
 						else {

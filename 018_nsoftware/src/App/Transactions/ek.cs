@@ -216,8 +216,8 @@ return "";
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.GetLinkToTxnType();
-line.SetLinkToTxnType(setting.GetValue());
+if (setting.IsGetter()) return line.GetLinkToTxnLineId();
+line.SetLinkToTxnLineId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineInventorySiteName") || setting.IsProperty("LineItems.InventorySiteName")) {
 index = setting.GetIndex();
@@ -230,23 +230,23 @@ return "";
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.UsesElement();
-line.GetChildValue(setting.GetValue());
+if (setting.IsGetter()) return line.GetInventorySiteId();
+line.SetInventorySiteId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineInventorySiteLocationName") || setting.IsProperty("LineItems.InventorySiteLocationName")) {
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
 if (setting.IsGetter()) return line.GetInventorySiteLocationName();
-line.SetRequiredVersion(setting.GetValue());
+line.SetInventorySiteLocationName(setting.GetValue());
 return
 "";
 } else if (setting.IsProperty("ItemLineInventorySiteLocationId") || setting.IsProperty("LineItems.InventorySiteLocationId")) {
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.GetInventorySiteLocationFullName();
-line.SetAlternateValue(setting.GetValue());
+if (setting.IsGetter()) return line.GetInventorySiteLocationId();
+line.SetInventorySiteLocationId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineSerialNumber") || setting.IsProperty("LineItems.SerialNumber")) {
 index = setting.GetIndex();

@@ -94,7 +94,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					((App.Transactions.ItemLine2) obj).SetName(value);
+					((App.Transactions.ItemLine2) obj).SetAmount(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -111,7 +111,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetClassFullName();
+					return obj.GetClassId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -122,7 +122,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetTagBase(value);
+					obj.SetClassId(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -166,7 +166,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.IsPending();
+					return obj.GetDescription();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -194,7 +194,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetItemGroupFullName();
+					return obj.GetItemGroupId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -205,7 +205,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetItemGroupFullName(value);
+					obj.SetItemGroupId(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -250,7 +250,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 				try
 				{
 					// The cast requires the inner object to derive from ItemLine2.
-					return ((App.Transactions.ItemLine2) obj).OwnerAllowsQuery();
+					return ((App.Transactions.ItemLine2) obj).GetItemId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -261,7 +261,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetItemFullName(value);
+					obj.SetItemId(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -277,7 +277,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return ((App.Transactions.ItemLine2) obj).GetDefaultMode();
+					return ((App.Transactions.ItemLine2) obj).GetItemName();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -390,7 +390,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetOverrideItemAccountFullName();
+					return obj.GetOverrideItemAccountId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -401,7 +401,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetOverrideItemAccountFullName(value);
+					obj.SetOverrideItemAccountId(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -502,7 +502,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 				{
 					// Reading this property still goes to the inner object. A NativeException
 					// raised there surfaces as an ZenviRioException.
-					return obj.MarkPending();
+					return obj.GetQuantity();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -513,7 +513,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					((App.Transactions.ItemLine2) obj).SetDateValue(value);
+					((App.Transactions.ItemLine2) obj).SetQuantity(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -613,7 +613,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetSalesTaxCodeFullName();
+					return obj.GetSalesTaxCodeId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -624,7 +624,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					((App.Transactions.ItemLine2) obj).SetSalesTaxCodeFullName(value);
+					((App.Transactions.ItemLine2) obj).SetSalesTaxCodeId(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -669,7 +669,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 				try
 				{
 					// The cast requires the inner object to derive from ItemLine2.
-					return ((App.Transactions.ItemLine2) obj).ClearPending();
+					return ((App.Transactions.ItemLine2) obj).GetUnitOfMeasure();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -680,7 +680,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetElementName(value);
+					obj.SetUnitOfMeasure(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{

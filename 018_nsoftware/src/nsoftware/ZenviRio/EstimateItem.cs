@@ -61,7 +61,7 @@ namespace nsoftware.ZenviRio{
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetName(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetAmount(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -69,11 +69,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ClassId {
 			get {
-				try { return obj.GetClassFullName();  }
+				try { return obj.GetClassId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetTagBase(value);  }
+				try { obj.SetClassId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -93,7 +93,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Description {
 			get {
-				try { return obj.IsPending();  }
+				try { return obj.GetDescription();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -105,11 +105,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string GroupId {
 			get {
-				try { return obj.GetItemGroupFullName();  }
+				try { return obj.GetItemGroupId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemGroupFullName(value);  }
+				try { obj.SetItemGroupId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -129,11 +129,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ItemId {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).OwnerAllowsQuery();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetItemId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemFullName(value);  }
+				try { obj.SetItemId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -141,7 +141,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ItemName {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).GetDefaultMode();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetItemName();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -213,11 +213,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string OverrideAccountId {
 			get {
-				try { return obj.GetOverrideItemAccountFullName();  }
+				try { return obj.GetOverrideItemAccountId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetOverrideItemAccountFullName(value);  }
+				try { obj.SetOverrideItemAccountId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -237,11 +237,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Quantity {
 			get {
-				try { return obj.MarkPending();  }
+				try { return obj.GetQuantity();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetDateValue(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetQuantity(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -285,11 +285,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string TaxCodeId {
 			get {
-				try { return obj.GetSalesTaxCodeFullName();  }
+				try { return obj.GetSalesTaxCodeId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetSalesTaxCodeFullName(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetSalesTaxCodeId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -309,11 +309,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string UnitOfMeasure {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).ClearPending();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetUnitOfMeasure();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetElementName(value);  }
+				try { obj.SetUnitOfMeasure(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

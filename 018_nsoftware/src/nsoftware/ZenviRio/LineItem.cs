@@ -68,7 +68,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetName(value);
+					((App.Transactions.ItemLine2)obj).SetAmount(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -95,12 +95,12 @@ using Microsoft.VisualBasic;
 		public string ClassId {
 			get {
 				try {
-					return(obj.GetClassFullName());
+					return(obj.GetClassId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetTagBase(value);
+					obj.SetClassId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -137,12 +137,12 @@ using Microsoft.VisualBasic;
 		public string CustomerId {
 			get {
 				try {
-					return(obj.GetCustomerFullName());
+					return(obj.GetCustomerId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetCustomerFullName(value);
+					obj.SetCustomerId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -165,7 +165,7 @@ using Microsoft.VisualBasic;
 		public string Description {
 			get {
 				try {
-					return(obj.IsPending());
+					return(obj.GetDescription());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -181,12 +181,12 @@ using Microsoft.VisualBasic;
 				try {
 					// Same precondition as the other ItemLine2 casts: obj must be of that type at
 					// runtime.
-					return(((App.Transactions.ItemLine2)obj).OwnerAllowsQuery());
+					return(((App.Transactions.ItemLine2)obj).GetItemId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetItemFullName(value);
+					obj.SetItemId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -195,7 +195,7 @@ using Microsoft.VisualBasic;
 		public string ItemName {
 			get {
 				try {
-					return(((App.Transactions.ItemLine2)obj).GetDefaultMode());
+					return(((App.Transactions.ItemLine2)obj).GetItemName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -271,12 +271,12 @@ using Microsoft.VisualBasic;
 		public string OverrideAccountId {
 			get {
 				try {
-					return(obj.GetOverrideItemAccountFullName());
+					return(obj.GetOverrideItemAccountId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetOverrideItemAccountFullName(value);
+					obj.SetOverrideItemAccountId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -327,12 +327,12 @@ using Microsoft.VisualBasic;
 		public string Quantity {
 			get {
 				try {
-					return(obj.MarkPending());
+					return(obj.GetQuantity());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetDateValue(value);
+					((App.Transactions.ItemLine2)obj).SetQuantity(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -384,12 +384,12 @@ using Microsoft.VisualBasic;
 		public string TaxCodeId {
 			get {
 				try {
-					return(obj.GetSalesTaxCodeFullName());
+					return(obj.GetSalesTaxCodeId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeFullName(value);
+					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -412,12 +412,12 @@ using Microsoft.VisualBasic;
 		public string UnitOfMeasure {
 			get {
 				try {
-					return(((App.Transactions.ItemLine2)obj).ClearPending());
+					return(((App.Transactions.ItemLine2)obj).GetUnitOfMeasure());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetElementName(value);
+					obj.SetUnitOfMeasure(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

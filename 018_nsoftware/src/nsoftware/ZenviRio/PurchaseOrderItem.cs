@@ -61,7 +61,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((ItemLine2) obj).SetName(value);
+					((ItemLine2) obj).SetAmount(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -73,7 +73,7 @@ namespace nsoftware.ZenviRio {
 		public string ClassId {
 			get {
 				try {
-					return obj.GetClassFullName();
+					return obj.GetClassId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -81,7 +81,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetTagBase(value);
+					obj.SetClassId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -113,7 +113,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerId {
 			get {
 				try {
-					return obj.GetCustomerFullName();
+					return obj.GetCustomerId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -121,7 +121,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetCustomerFullName(value);
+					obj.SetCustomerId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -153,7 +153,7 @@ namespace nsoftware.ZenviRio {
 		public string Description {
 			get {
 				try {
-					return obj.IsPending();
+					return obj.GetDescription();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -173,7 +173,7 @@ namespace nsoftware.ZenviRio {
 		public string GroupId {
 			get {
 				try {
-					return obj.GetItemGroupFullName();
+					return obj.GetItemGroupId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -181,7 +181,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetItemGroupFullName(value);
+					obj.SetItemGroupId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -213,7 +213,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemId {
 			get {
 				try {
-					return ((ItemLine2) obj).OwnerAllowsQuery();
+					return ((ItemLine2) obj).GetItemId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -221,7 +221,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetItemFullName(value);
+					obj.SetItemId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -233,7 +233,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemName {
 			get {
 				try {
-					return ((ItemLine2) obj).GetDefaultMode();
+					return ((ItemLine2) obj).GetItemName();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -337,7 +337,7 @@ namespace nsoftware.ZenviRio {
 		public string OverrideAccountId {
 			get {
 				try {
-					return obj.GetOverrideItemAccountFullName();
+					return obj.GetOverrideItemAccountId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -345,7 +345,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetOverrideItemAccountFullName(value);
+					obj.SetOverrideItemAccountId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -397,7 +397,7 @@ namespace nsoftware.ZenviRio {
 		public string Quantity {
 			get {
 				try {
-					return obj.MarkPending();
+					return obj.GetQuantity();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -405,7 +405,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((ItemLine2) obj).SetDateValue(value);
+					((ItemLine2) obj).SetQuantity(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -472,7 +472,7 @@ namespace nsoftware.ZenviRio {
 		public string UnitOfMeasure {
 			get {
 				try {
-					return ((ItemLine2) obj).ClearPending();
+					return ((ItemLine2) obj).GetUnitOfMeasure();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -480,7 +480,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetElementName(value);
+					obj.SetUnitOfMeasure(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);

@@ -89,7 +89,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetName(value);
+					((App.Transactions.ItemLine2)obj).SetAmount(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -104,7 +104,7 @@ namespace nsoftware.ZenviRio {
 		public string ClassId {
 			get {
 				try {
-					return obj.GetClassFullName();
+					return obj.GetClassId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -112,7 +112,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetTagBase(value);
+					obj.SetClassId(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -150,7 +150,7 @@ namespace nsoftware.ZenviRio {
 		public string Description {
 			get {
 				try {
-					return obj.IsPending();
+					return obj.GetDescription();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -173,7 +173,7 @@ namespace nsoftware.ZenviRio {
 		public string GroupId {
 			get {
 				try {
-					return obj.GetItemGroupFullName();
+					return obj.GetItemGroupId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -181,7 +181,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetItemGroupFullName(value);
+					obj.SetItemGroupId(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -219,7 +219,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemId {
 			get {
 				try {
-					return ((App.Transactions.ItemLine2)obj).OwnerAllowsQuery();
+					return ((App.Transactions.ItemLine2)obj).GetItemId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -227,7 +227,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetItemFullName(value);
+					obj.SetItemId(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -242,7 +242,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemName {
 			get {
 				try {
-					return ((App.Transactions.ItemLine2)obj).GetDefaultMode();
+					return ((App.Transactions.ItemLine2)obj).GetItemName();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -334,7 +334,7 @@ namespace nsoftware.ZenviRio {
 		public string OverrideAccountId {
 			get {
 				try {
-					return obj.GetOverrideItemAccountFullName();
+					return obj.GetOverrideItemAccountId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -342,7 +342,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetOverrideItemAccountFullName(value);
+					obj.SetOverrideItemAccountId(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -426,7 +426,7 @@ namespace nsoftware.ZenviRio {
 		public string Quantity {
 			get {
 				try {
-					return obj.MarkPending();
+					return obj.GetQuantity();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -434,7 +434,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetDateValue(value);
+					((App.Transactions.ItemLine2)obj).SetQuantity(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -518,7 +518,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxCodeId {
 			get {
 				try {
-					return obj.GetSalesTaxCodeFullName();
+					return obj.GetSalesTaxCodeId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -526,7 +526,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeFullName(value);
+					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeId(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -564,7 +564,7 @@ namespace nsoftware.ZenviRio {
 		public string UnitOfMeasure {
 			get {
 				try {
-					return ((App.Transactions.ItemLine2)obj).ClearPending();
+					return ((App.Transactions.ItemLine2)obj).GetUnitOfMeasure();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -572,7 +572,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetElementName(value);
+					obj.SetUnitOfMeasure(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);

@@ -61,7 +61,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetName(value);
+        obj.SetAmount(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -99,7 +99,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String ClassId {
     get {
       try {
-      return obj.GetClassFullName();
+      return obj.GetClassId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -107,7 +107,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetTagBase(value);
+        obj.SetClassId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -159,7 +159,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String CustomerId {
     get {
       try {
-      return obj.GetCustomerFullName();
+      return obj.GetCustomerId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -167,7 +167,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetCustomerFullName(value);
+        obj.SetCustomerId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -199,7 +199,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String Description {
     get {
       try {
-      return obj.IsPending();
+      return obj.GetDescription();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -219,7 +219,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String GroupId {
     get {
       try {
-      return obj.GetItemGroupFullName();
+      return obj.GetItemGroupId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -227,7 +227,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetItemGroupFullName(value);
+        obj.SetItemGroupId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -259,7 +259,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String ItemId {
     get {
       try {
-      return obj.OwnerAllowsQuery();
+      return obj.GetItemId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -267,7 +267,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetItemFullName(value);
+        obj.SetItemId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -279,7 +279,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String ItemName {
     get {
       try {
-      return obj.GetDefaultMode();
+      return obj.GetItemName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -321,7 +321,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String OverrideAccountId {
     get {
       try {
-      return obj.GetOverrideItemAccountFullName();
+      return obj.GetOverrideItemAccountId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -329,7 +329,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetOverrideItemAccountFullName(value);
+        obj.SetOverrideItemAccountId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -361,7 +361,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String Quantity {
     get {
       try {
-      return obj.MarkPending();
+      return obj.GetQuantity();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -369,7 +369,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetDateValue(value);
+        obj.SetQuantity(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -381,7 +381,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String TaxCodeId {
     get {
       try {
-      return obj.GetSalesTaxCodeFullName();
+      return obj.GetSalesTaxCodeId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -389,7 +389,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetSalesTaxCodeFullName(value);
+        obj.SetSalesTaxCodeId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -421,7 +421,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
   public String UnitOfMeasure {
     get {
       try {
-      return obj.ClearPending();
+      return obj.GetUnitOfMeasure();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -429,7 +429,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
     }
     set {
       try {
-        obj.SetElementName(value);
+        obj.SetUnitOfMeasure(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);

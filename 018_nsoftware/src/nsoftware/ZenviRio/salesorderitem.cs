@@ -65,7 +65,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   }
     set {
       try { 
-      ((ItemLine2)obj).SetName(value);
+      ((ItemLine2)obj).SetAmount(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -78,12 +78,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ClassId {
     get {
       try { 
-        return obj.GetClassFullName(); 
+        return obj.GetClassId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetTagBase(value);
+      obj.SetClassId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -114,7 +114,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Description {
     get {
       try { 
-        return obj.IsPending(); 
+        return obj.GetDescription(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -132,12 +132,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string GroupId {
     get {
       try { 
-        return obj.GetItemGroupFullName(); 
+        return obj.GetItemGroupId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetItemGroupFullName(value);
+      obj.SetItemGroupId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -184,12 +184,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ItemId {
     get {
       try { 
-        return ((ItemLine2)obj).OwnerAllowsQuery(); 
+        return ((ItemLine2)obj).GetItemId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetItemFullName(value);
+      obj.SetItemId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -202,7 +202,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ItemName {
     get {
       try { 
-        return ((ItemLine2)obj).GetDefaultMode(); 
+        return ((ItemLine2)obj).GetItemName(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -334,12 +334,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Quantity {
     get {
       try { 
-        return ((ItemLine2)obj).MarkPending(); 
+        return ((ItemLine2)obj).GetQuantity(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      ((ItemLine2)obj).SetDateValue(value);
+      ((ItemLine2)obj).SetQuantity(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -388,12 +388,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string TaxCodeId {
     get {
       try { 
-        return obj.GetSalesTaxCodeFullName(); 
+        return obj.GetSalesTaxCodeId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      ((ItemLine2)obj).SetSalesTaxCodeFullName(value);
+      ((ItemLine2)obj).SetSalesTaxCodeId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -424,12 +424,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string UnitOfMeasure {
     get {
       try { 
-        return ((ItemLine2)obj).ClearPending(); 
+        return ((ItemLine2)obj).GetUnitOfMeasure(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetElementName(value);
+      obj.SetUnitOfMeasure(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
