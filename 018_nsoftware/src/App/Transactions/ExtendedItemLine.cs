@@ -90,7 +90,7 @@ namespace App.Transactions
 			base.Children[base.ChildCount++] = Other2;
 		}
 
-		public System.String OwnerAllowsWrite()
+		public System.String GetRate()
 		{
 			return Rate.GetText();
 		}
@@ -100,62 +100,58 @@ namespace App.Transactions
 			return RatePercent.GetRate();
 		}
 
-		public System.String BuildAddOrMod()
+		public System.String GetServiceDate()
 		{
 			return ServiceDate.GetText();
 		}
 
-		/// <summary>
-		/// These `new` members hide the base methods of the same name, so which field is read
-		/// depends on the static type of the reference.
-		/// </summary>
-		public new System.String GetInventorySiteName()
+		public System.String GetOther1()
 		{
 			return Other1.GetText();
 		}
 
-		public new System.String GetDefaultMode()
+		public System.String GetOther2()
 		{
 			return Other2.GetText();
 		}
 		
-		public System.String Subscriptions()
+		public System.String GetPriceLevelName()
 		{
 			return PriceLevelRef.GetFullName();
 		}
 
-		public new System.String OwnerAllowsQuery()
+		public System.String GetPriceLevelId()
 		{
 			return PriceLevelRef.GetListId();
 		}
 
-		public System.String GetDateValue()
+		public System.String GetSiteName()
 		{
 			return SiteRef.GetFullName();
 		}
 
-		public System.String IsFlagged()
+		public System.String GetSiteId()
 		{
 			return SiteRef.GetListId();
 		}
 
-		public new System.String ClearPending()
+		public System.String GetOverrideUOMSetName()
 		{
 			return OverrideUomSetRef.GetFullName();
 		}
 
-		public System.String OwnerAllowsRead()
+		public System.String GetOverrideUOMSetId()
 		{
 			return OverrideUomSetRef.GetListId();
 		}
 
-		public new void  SetClassName(System.String ServiceDate)
+		public void  SetServiceDate(System.String ServiceDate)
 		{
 			EnsureEditable();
 			this.ServiceDate.AssignValue(ServiceDate);
 		}
 
-		public new void  SetDateValue(System.String Other1)
+		public void  SetOther1(System.String Other1)
 		{
 			EnsureEditable();
 			this.Other1.AssignValue(Other1);
@@ -173,19 +169,19 @@ namespace App.Transactions
 			SiteRef.SetFullName(InventorySite);
 		}
 
-		public new void  SetSalesTaxCodeFullName(System.String InventorySite)
+		public void  SetSiteId(System.String InventorySite)
 		{
 			EnsureEditable();
 			SiteRef.SetListId(InventorySite);
 		}
 
-		public new void  SetName(System.String OverrideUOMSet)
+		public void  SetOverrideUOMSetName(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
 			OverrideUomSetRef.SetFullName(OverrideUOMSet);
 		}
 		
-		public new void  SetRequiredVersion(System.String OverrideUOMSet)
+		public void  SetOverrideUOMSetId(System.String OverrideUOMSet)
 		{
 			EnsureEditable();
 			OverrideUomSetRef.SetListId(OverrideUOMSet);

@@ -207,12 +207,12 @@ internal sealed class SalesOrder:SalesDocument {
 		if (field.Matches("LineItems.InventorySiteId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).IsFlagged();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSalesTaxCodeFullName(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetSiteId();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSiteId(field.GetValue());
 		} else if (field.Matches("LineItems.InventorySiteName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetDateValue();
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetSiteName();
 			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSiteName(field.GetValue());
 		} else if (field.Matches("LineItems.SerialNumber")) {
 			index = field.GetIndex();
@@ -227,13 +227,13 @@ internal sealed class SalesOrder:SalesDocument {
 		} else if (field.Matches("LineItems.OverrideUOMSetName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).ClearPending();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetName(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetName();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetName(field.GetValue());
 		} else if (field.Matches("LineItems.OverrideUOMSetId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).OwnerAllowsRead();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetRequiredVersion(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetId();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetId(field.GetValue());
 		} else return base.GetOrSetField(field);
 		return "";
 	}
@@ -421,12 +421,12 @@ internal sealed class SalesReceipt:SalesDocument {
 		} else if (field.Matches("LineItems.InventorySiteId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).IsFlagged();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSalesTaxCodeFullName(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetSiteId();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSiteId(field.GetValue());
 		} else if (field.Matches("LineItems.InventorySiteName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetDateValue();
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetSiteName();
 			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSiteName(field.GetValue());
 		} else if (field.Matches("LineItems.SerialNumber")) {
 			index = field.GetIndex();
@@ -441,13 +441,13 @@ internal sealed class SalesReceipt:SalesDocument {
 		} else if (field.Matches("LineItems.OverrideUOMSetName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).ClearPending();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetName(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetName();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetName(field.GetValue());
 		} else if (field.Matches("LineItems.OverrideUOMSetId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).OwnerAllowsRead();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetRequiredVersion(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetId();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetId(field.GetValue());
 		} else if (field.Matches("LineItems.RateAlteredByUser") && !field.IsGet()) {
 			index = field.GetIndex();
 			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetRateEnabled(field.GetBoolValue());

@@ -579,10 +579,10 @@ namespace App.Transactions {
 				ab = aa.U();
 				ac = !aa.Q();
 				if (!ac) {
-					return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).IsFlagged();
+					return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetSiteId();
 				}
 				else {
-					((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSalesTaxCodeFullName(aa.F());
+					((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSiteId(aa.F());
 				}
 			}
 			else {
@@ -591,7 +591,7 @@ namespace App.Transactions {
 					ab = aa.U();
 					ac = !aa.Q();
 					if (!ac) {
-						return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetDateValue();
+						return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetSiteName();
 					}
 					else {
 						((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSiteName(aa.F());
@@ -651,10 +651,10 @@ namespace App.Transactions {
 										ab = aa.U();
 										ac = !aa.Q();
 										if (!ac) {
-											return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).ClearPending();
+											return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetOverrideUOMSetName();
 										}
 										else {
-											((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetName(aa.F());
+											((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetOverrideUOMSetName(aa.F());
 										}
 									}
 									else {
@@ -663,10 +663,10 @@ namespace App.Transactions {
 											ab = aa.U();
 											ac = !aa.Q();
 											if (!ac) {
-												return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).OwnerAllowsRead();
+												return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetOverrideUOMSetId();
 											}
 											else {
-												((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetRequiredVersion(aa.F());
+												((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetOverrideUOMSetId(aa.F());
 											}
 										}
 										else {

@@ -334,7 +334,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetInventorySiteName();
+					return obj.GetOther1();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -345,7 +345,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetDateValue(value);
+					obj.SetOther1(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -362,7 +362,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.GetDefaultMode();
+					return obj.GetOther2();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -445,7 +445,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.OwnerAllowsQuery();
+					return obj.GetPriceLevelId();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -472,7 +472,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.Subscriptions();
+					return obj.GetPriceLevelName();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -529,7 +529,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.OwnerAllowsWrite();
+					return obj.GetRate();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -585,7 +585,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					return obj.BuildAddOrMod();
+					return obj.GetServiceDate();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -596,7 +596,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 			{
 				try
 				{
-					obj.SetClassName(value);
+					obj.SetServiceDate(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{

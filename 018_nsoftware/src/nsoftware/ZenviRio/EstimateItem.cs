@@ -189,11 +189,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other1 {
 			get {
-				try { return obj.GetInventorySiteName();  }
+				try { return obj.GetOther1();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetDateValue(value);  }
+				try { obj.SetOther1(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -201,7 +201,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other2 {
 			get {
-				try { return obj.GetDefaultMode();  }
+				try { return obj.GetOther2();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -249,7 +249,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Rate {
 			get {
-				try { return obj.OwnerAllowsWrite();  }
+				try { return obj.GetRate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -273,11 +273,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ServiceDate {
 			get {
-				try { return ((App.Transactions.ExtendedItemLine)obj).BuildAddOrMod();  }
+				try { return ((App.Transactions.ExtendedItemLine)obj).GetServiceDate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetClassName(value);  }
+				try { obj.SetServiceDate(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

@@ -188,11 +188,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other1 {
 			get {
-				try { return obj.GetInventorySiteName();  }
+				try { return obj.GetOther1();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetDateValue(value);  }
+				try { obj.SetOther1(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -200,7 +200,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other2 {
 			get {
-				try { return obj.GetDefaultMode();  }
+				try { return obj.GetOther2();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -238,7 +238,7 @@ namespace nsoftware.ZenviRio{
 			get {
 				// Reads and writes go through separate native accessors. Text written here is not
 				// guaranteed to be read back in the same form.
-				try { return obj.OwnerAllowsQuery();  }
+				try { return obj.GetPriceLevelId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -250,7 +250,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string PriceLevelName {
 			get {
-				try { return obj.Subscriptions();  }
+				try { return obj.GetPriceLevelName();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -274,7 +274,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Rate {
 			get {
-				try { return obj.OwnerAllowsWrite();  }
+				try { return obj.GetRate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -298,11 +298,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ServiceDate {
 			get {
-				try { return obj.BuildAddOrMod();  }
+				try { return obj.GetServiceDate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetClassName(value);  }
+				try { obj.SetServiceDate(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

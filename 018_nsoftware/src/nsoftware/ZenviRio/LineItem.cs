@@ -243,12 +243,12 @@ using Microsoft.VisualBasic;
 		public string Other1 {
 			get {
 				try {
-					return(obj.GetInventorySiteName());
+					return(obj.GetOther1());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetDateValue(value);
+					obj.SetOther1(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -257,7 +257,7 @@ using Microsoft.VisualBasic;
 		public string Other2 {
 			get {
 				try {
-					return(obj.GetDefaultMode());
+					return(obj.GetOther2());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -299,7 +299,7 @@ using Microsoft.VisualBasic;
 		public string PriceLevelId {
 			get {
 				try {
-					return(obj.OwnerAllowsQuery());
+					return(obj.GetPriceLevelId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -313,7 +313,7 @@ using Microsoft.VisualBasic;
 		public string PriceLevelName {
 			get {
 				try {
-					return(obj.Subscriptions());
+					return(obj.GetPriceLevelName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -341,7 +341,7 @@ using Microsoft.VisualBasic;
 		public string Rate {
 			get {
 				try {
-					return(obj.OwnerAllowsWrite());
+					return(obj.GetRate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -370,12 +370,12 @@ using Microsoft.VisualBasic;
 		public string ServiceDate {
 			get {
 				try {
-					return(obj.BuildAddOrMod());
+					return(obj.GetServiceDate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetClassName(value);
+					obj.SetServiceDate(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

@@ -297,7 +297,7 @@ namespace nsoftware.ZenviRio {
 		public string Other1 {
 			get {
 				try {
-					return ((ExtendedItemLine) obj).GetInventorySiteName();
+					return ((ExtendedItemLine) obj).GetOther1();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -305,7 +305,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetDateValue(value);
+					obj.SetOther1(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -317,7 +317,7 @@ namespace nsoftware.ZenviRio {
 		public string Other2 {
 			get {
 				try {
-					return obj.GetDefaultMode();
+					return obj.GetOther2();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -417,7 +417,7 @@ namespace nsoftware.ZenviRio {
 		public string Rate {
 			get {
 				try {
-					return ((ExtendedItemLine) obj).OwnerAllowsWrite();
+					return ((ExtendedItemLine) obj).GetRate();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -452,7 +452,7 @@ namespace nsoftware.ZenviRio {
 		public string ServiceDate {
 			get {
 				try {
-					return obj.BuildAddOrMod();
+					return obj.GetServiceDate();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -460,7 +460,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetClassName(value);
+					obj.SetServiceDate(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);

@@ -288,7 +288,7 @@ namespace nsoftware.ZenviRio {
 		public string Other1 {
 			get {
 				try {
-					return obj.GetInventorySiteName();
+					return obj.GetOther1();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -296,7 +296,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetDateValue(value);
+					obj.SetOther1(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -311,7 +311,7 @@ namespace nsoftware.ZenviRio {
 		public string Other2 {
 			get {
 				try {
-					return obj.GetDefaultMode();
+					return obj.GetOther2();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -380,7 +380,7 @@ namespace nsoftware.ZenviRio {
 		public string PriceLevelId {
 			get {
 				try {
-					return obj.OwnerAllowsQuery();
+					return obj.GetPriceLevelId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -403,7 +403,7 @@ namespace nsoftware.ZenviRio {
 		public string PriceLevelName {
 			get {
 				try {
-					return obj.Subscriptions();
+					return obj.GetPriceLevelName();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -449,7 +449,7 @@ namespace nsoftware.ZenviRio {
 		public string Rate {
 			get {
 				try {
-					return obj.OwnerAllowsWrite();
+					return obj.GetRate();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -495,7 +495,7 @@ namespace nsoftware.ZenviRio {
 		public string ServiceDate {
 			get {
 				try {
-					return obj.BuildAddOrMod();
+					return obj.GetServiceDate();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);
@@ -503,7 +503,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetClassName(value);
+					obj.SetServiceDate(value);
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);

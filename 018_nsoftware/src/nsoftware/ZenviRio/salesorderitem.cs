@@ -262,12 +262,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Other1 {
     get {
       try { 
-        return obj.GetInventorySiteName(); 
+        return obj.GetOther1(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetDateValue(value);
+      obj.SetOther1(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -280,7 +280,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Other2 {
     get {
       try { 
-        return ((ExtendedItemLine)obj).GetDefaultMode(); 
+        return ((ExtendedItemLine)obj).GetOther2(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -298,7 +298,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string PriceLevelId {
     get {
       try { 
-        return obj.OwnerAllowsQuery(); 
+        return obj.GetPriceLevelId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -316,7 +316,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string PriceLevelName {
     get {
       try { 
-        return obj.Subscriptions(); 
+        return obj.GetPriceLevelName(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -352,7 +352,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Rate {
     get {
       try { 
-        return obj.OwnerAllowsWrite(); 
+        return obj.GetRate(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
