@@ -40,7 +40,7 @@ internal sealed class CashBackInfo : CompositeField {
 
 
 
-  public string ClearPending() {
+  public string GetAccountListId() {
     return account.GetListId();
   }
 
@@ -54,7 +54,7 @@ internal sealed class CashBackInfo : CompositeField {
 
 
 
-  public string Flag() {
+  public string GetLineId() {
     return lineId.GetText();
   }
 
@@ -68,21 +68,21 @@ internal sealed class CashBackInfo : CompositeField {
 
 
 
-  public string OwnerAllowsWrite() {
+  public string GetAmount() {
     return amount.GetText();
   }
 
 
 
 
-  public void GetChildValue(string d) {
+  public void SetAccountListId(string d) {
     account.SetListId(d);
   }
 
 
 
 
-  public void SetAlternateValue(string d) {
+  public void SetAccountFullName(string d) {
     account.SetFullName(d);
   }
 

@@ -132,7 +132,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string IsDebugTrace() {
-    return cashBack.Flag();
+    return cashBack.GetLineId();
   }
 
 
@@ -146,7 +146,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string GetRequestXml2() {
-    return cashBack.ClearPending();
+    return cashBack.GetAccountListId();
   }
 
 
@@ -160,7 +160,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public string GetCashBackLineId() {
-    return cashBack.OwnerAllowsWrite();
+    return cashBack.GetAmount();
   }
 
 
@@ -202,14 +202,14 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
   public void SetCashBackAccountFullName(string aa) {
-    cashBack.SetAlternateValue(aa);
+    cashBack.SetAccountFullName(aa);
   }
 
 
 
 
   public void SetCashBackAccountListId(string aa) {
-    cashBack.GetChildValue(aa);
+    cashBack.SetAccountListId(aa);
   }
 
 
