@@ -95,17 +95,17 @@ namespace ZenviRio.Tests {
 			// The engine the Deposit component creates, wired the same way; the line goes through its DepositLineItems list.
 			DepositRecord deposit = new DepositRecord(new Sink(), new object());
 			deposit.SetConnectionString(string.Format(Connection, company));
-			deposit.SetDepositToAccountListId("Checking");
+			deposit.SetDepositToAccountFullName("Checking");
 			deposit.SetTxnDate("2024-05-02");
-			new DepositLineList(deposit.GetElementXml(), false).Add(new DepositLine { AccountName = "Sales", Amount = "75.00", Memo = "Cash sale" });
+			new DepositLineList(deposit.GetDepositLines(), false).Add(new DepositLine { AccountName = "Sales", Amount = "75.00", Memo = "Cash sale" });
 			deposit.SendAdd();
 
 			DepositRecord reader = new DepositRecord(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(deposit.AddCloseXml());
-			Assert.Equal("Checking", reader.AddOpenXml());
-			Assert.Equal("2024-05-02", reader.IsEnforceMaxLength());
-			DepositLine line = new DepositLineList(reader.GetElementXml(), false)[0];
+			reader.SendGet(deposit.GetTxnId());
+			Assert.Equal("Checking", reader.GetDepositToAccountFullName());
+			Assert.Equal("2024-05-02", reader.GetTxnDate());
+			DepositLine line = new DepositLineList(reader.GetDepositLines(), false)[0];
 			Assert.Equal("Sales", line.AccountName);
 			Assert.Equal("75.00", line.Amount);
 			Assert.Equal("Cash sale", line.Memo);

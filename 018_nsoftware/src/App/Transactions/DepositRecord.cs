@@ -89,35 +89,35 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
 
-  public string AddCloseXml() {
+  public string GetTxnId() {
     return txnId.GetText();
   }
 
 
 
 
-  public string GetConnectionString() {
+  public string GetMemo() {
     return memo.GetText();
   }
 
 
 
 
-  public string IsEnforceMaxLength() {
+  public string GetTxnDate() {
     return txnDate.GetText();
   }
 
 
 
 
-  public string ModCloseXml() {
+  public string GetDepositTotal() {
     return depositTotal.GetText();
   }
 
 
 
 
-  public string AddOpenXml() {
+  public string GetDepositToAccountFullName() {
     return depositToAccount.GetFullName();
   }
 
@@ -131,7 +131,7 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
 
-  public string IsDebugTrace() {
+  public string GetCashBackLineId() {
     return cashBack.GetLineId();
   }
 
@@ -145,28 +145,28 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
 
-  public string GetRequestXml2() {
+  public string GetCashBackAccountListId() {
     return cashBack.GetAccountListId();
   }
 
 
 
 
-  public string GetCashBackAmount() {
+  public string GetCashBackMemo() {
     return cashBack.GetMemo();
   }
 
 
 
 
-  public string GetCashBackLineId() {
+  public string GetCashBackAmount() {
     return cashBack.GetAmount();
   }
 
 
 
 
-  public NativeList GetElementXml() {
+  public NativeList GetDepositLines() {
     return depositLines.GetLines();
   }
 
@@ -187,14 +187,14 @@ internal sealed class DepositRecord : TransactionOperation {
 
 
 
-  public void SetDepositToAccountListId(string aa) {
+  public void SetDepositToAccountFullName(string aa) {
     depositToAccount.SetFullName(aa);
   }
 
 
 
 
-  public void NoOp(string aa) {
+  public void SetDepositToAccountListId(string aa) {
     depositToAccount.SetListId(aa);
   }
 
@@ -277,7 +277,7 @@ internal sealed class DepositRecord : TransactionOperation {
       // deposit line at index ab.
       ab = aa.U();
       if (aa.Q()) {
-          return ((DepositLine2) GetElementXml().s(ab)).Subscriptions();
+          return ((DepositLine2) GetDepositLines().s(ab)).Subscriptions();
       }
     } else
       return base.GetOrSetField(aa);

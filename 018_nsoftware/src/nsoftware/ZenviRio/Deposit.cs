@@ -65,8 +65,8 @@ namespace nsoftware.ZenviRio {
 					obj.SetCashBackAmount("");
 					obj.SetCashBackMemo("");
 					// The same call the DepositToAccountId setter makes, here with an empty value.
-					obj.NoOp("");
 					obj.SetDepositToAccountListId("");
+					obj.SetDepositToAccountFullName("");
 					obj.SetMemo("");
 					obj.SetConnectionString("");
 					obj.SetRequestMode(0);
@@ -715,7 +715,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Each read builds a new list over the collection. Failures surface as
 					// ZenviRioException here, not ZenviRioDepositException as in the other members.
-					return new DepositLineList(obj.GetElementXml(), false);
+					return new DepositLineList(obj.GetDepositLines(), false);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -734,7 +734,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.GetRequestXml2();
+					return obj.GetCashBackAccountListId();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -784,7 +784,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.GetCashBackLineId();
+					return obj.GetCashBackAmount();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -812,7 +812,7 @@ namespace nsoftware.ZenviRio {
 			// No setter, so this value can only change through the record.
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetCashBackLineId();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -830,7 +830,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.GetCashBackAmount();
+					return obj.GetCashBackMemo();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -863,7 +863,7 @@ namespace nsoftware.ZenviRio {
 			
 			set {
 				try {
-					obj.NoOp(value);
+					obj.SetDepositToAccountListId(value);
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -880,7 +880,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetDepositToAccountFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -888,7 +888,7 @@ namespace nsoftware.ZenviRio {
 			
 			set {
 				try {
-					obj.SetDepositToAccountListId(value);
+					obj.SetDepositToAccountFullName(value);
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -905,7 +905,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.GetConnectionString();
+					return obj.GetMemo();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -1095,7 +1095,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Read-only; no setter exists, and a NativeException becomes
 					// ZenviRioDepositException as with the other properties.
-					return obj.AddCloseXml();
+					return obj.GetTxnId();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -1115,7 +1115,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetDepositTotal();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
@@ -1133,7 +1133,7 @@ namespace nsoftware.ZenviRio {
 				
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetTxnDate();
 				} catch (NativeException e) {
 					throw new ZenviRioDepositException(e);
 				}
