@@ -13,7 +13,7 @@ namespace ZenviRio.Tests {
 			host.EndSession(ticket);
 		}
 
-		// The engine the Company component creates, wired the same way; Get() is AddOpenXml.
+		// The engine the Company component creates, wired the same way; the component's Get() calls its Get.
 		private static CompanyInfo NewCompany(string company) {
 			CompanyInfo info = new CompanyInfo(new Sink(), new object());
 			info.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
@@ -26,9 +26,9 @@ namespace ZenviRio.Tests {
 			Host(company, "<CompanyAddRq><CompanyAdd><Name>Harbor Works</Name><CompanyName>Harbor Works</CompanyName><LegalCompanyName>Harbor Works LLC</LegalCompanyName>" +
 				"<Address><Addr1>1 Pier Rd</Addr1><City>Akron</City></Address><EIN>12-3456789</EIN></CompanyAdd></CompanyAddRq>");
 			CompanyInfo info = NewCompany(company);
-			info.AddOpenXml();
-			Assert.Equal("Harbor Works", info.IsQbposMode());
-			Assert.Equal("Harbor Works LLC", info.IsDebugTrace());
+			info.Get();
+			Assert.Equal("Harbor Works", info.GetCompanyName());
+			Assert.Equal("Harbor Works LLC", info.GetLegalName());
 			Assert.Equal("12-3456789", info.EinValue());
 			Assert.Contains("<Addr1>1 Pier Rd</Addr1>", info.AddressText());
 		}

@@ -171,7 +171,7 @@ namespace App.Transactions
       ResetState();
     }
     
-    public void AddOpenXml()
+    public void Get()
     {
       OpenConnection();
       System.String header = BuildRequestMessage(3);
@@ -182,12 +182,12 @@ namespace App.Transactions
       CloseConnection();
     }
     
-    public string IsQbposMode()
+    public string GetCompanyName()
     {
       return CompanyName.GetText();
     }
     
-    public string IsDebugTrace()
+    public string GetLegalName()
     {
       return LegalName.GetText();
     }
@@ -197,42 +197,42 @@ namespace App.Transactions
       return Address.GetAddressXml();
     }
     
-    public string ThrowHttpUnavailable()
+    public string GetLegalAddress()
     {
       return LegalAddress.GetAddressXml();
     }
 
-    public string IsBuildingRequest()
+    public string GetShipToAddress()
     {
       return ShipToAddress.GetAddressXml();
     }
 
-    public string GetMessageFooter()
+    public string GetPhone()
     {
       return Phone.GetText();
     }
     
-    public string AddCloseXml()
+    public string GetFax()
     {
       return Fax.GetText();
     }
     
-    public string GetRootElementName()
+    public string GetEmail()
     {
       return Email.GetText();
     }
     
-    public string GetRequestMode()
+    public string GetWebsite()
     {
       return Website.GetText();
     }
     
-    public string GetConnectionString()
+    public string GetFirstMonthFiscalYear()
     {
       return FirstMonthFiscalYear.GetText();
     }
     
-    public string GetDocumentText()
+    public string GetFirstMonthIncomeTaxYear()
     {
       return FirstMonthIncomeTaxYear.GetText();
     }

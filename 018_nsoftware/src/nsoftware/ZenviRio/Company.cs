@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
     public string CompanyName {
       get {
         try {
-          return obj.IsQbposMode();
+          return obj.GetCompanyName();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -498,7 +498,7 @@ namespace nsoftware.ZenviRio {
     public string Email {
       get {
         try {
-          return obj.GetRootElementName();
+          return obj.GetEmail();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -514,7 +514,7 @@ namespace nsoftware.ZenviRio {
     public string Fax {
       get {
         try {
-          return obj.AddCloseXml();
+          return obj.GetFax();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -546,7 +546,7 @@ namespace nsoftware.ZenviRio {
     public string FirstMonthFiscal {
       get {
         try {
-          return obj.GetConnectionString();
+          return obj.GetFirstMonthFiscalYear();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -562,7 +562,7 @@ namespace nsoftware.ZenviRio {
     public string FirstMonthTax {
       get {
         try {
-          return obj.GetDocumentText();
+          return obj.GetFirstMonthIncomeTaxYear();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -578,7 +578,7 @@ namespace nsoftware.ZenviRio {
     public string LegalAddress {
       get {
         try {
-          return obj.ThrowHttpUnavailable();
+          return obj.GetLegalAddress();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -594,7 +594,7 @@ namespace nsoftware.ZenviRio {
     public string LegalName {
       get {
         try {
-          return obj.IsDebugTrace();
+          return obj.GetLegalName();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -631,7 +631,7 @@ namespace nsoftware.ZenviRio {
     public string Phone {
       get {
         try {
-          return obj.GetMessageFooter();
+          return obj.GetPhone();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -760,7 +760,7 @@ namespace nsoftware.ZenviRio {
     public string ShipToAddress {
       get {
         try {
-          return obj.IsBuildingRequest();
+          return obj.GetShipToAddress();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -808,7 +808,7 @@ namespace nsoftware.ZenviRio {
     public string Website {
       get {
         try {
-          return obj.GetRequestMode();
+          return obj.GetWebsite();
         } catch (NativeException e) {
           throw new ZenviRioCompanyException(e);
         }
@@ -844,7 +844,7 @@ namespace nsoftware.ZenviRio {
         rtk_pass = true;
       }
       try {
-        obj.AddOpenXml();
+        obj.Get();
       } catch (NativeException e) {
         throw new ZenviRioCompanyException(e);
       }
