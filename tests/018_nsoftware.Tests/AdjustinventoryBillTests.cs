@@ -49,7 +49,7 @@ namespace ZenviRio.Tests {
 			BillTransaction reader = new BillTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(bill.SendQuery());
-			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
+			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
 			Assert.Equal("2024-08-15", reader.IsBuildingRequest());
 			Assert.False(reader.AddCloseXml());
 			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).IsDebugTrace(), false)[0].AccountName);

@@ -91,8 +91,8 @@ namespace ZenviRio.Tests {
 			ItemReceiptTxn reader = new ItemReceiptTxn(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(receipt.SendQuery());
-			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
-			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
+			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
+			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
 			Assert.Equal("Hinge", new StandardItemList(reader.GetLineItems(), false)[0].ItemName);
 		}
 
@@ -149,7 +149,7 @@ namespace ZenviRio.Tests {
 			VendorCredit reader = new VendorCredit(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(credit.SendQuery());
-			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
+			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
 			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).IsDebugTrace(), false)[0].Amount);
 		}
 

@@ -23,22 +23,22 @@ namespace App.Transactions
       APAccountRef.SetRequiredVersion("2.0");
     }
     
-    public string GetRequestXml()
+    public string GetAPAccountFullName()
     {
       return APAccountRef.GetFullName();
     }
     
-    public string AddOpenXml()
+    public string GetAPAccountListId()
     {
       return APAccountRef.GetListId();
     }
     
-    public string GetRequestMode()
+    public string GetVendorFullName()
     {
       return VendorRef.GetFullName();
     }
     
-    public string IsDebugTrace()
+    public string GetVendorListId()
     {
       return VendorRef.GetListId();
     }
@@ -58,7 +58,7 @@ namespace App.Transactions
       VendorRef.SetFullName(value);
     }
     
-    public void SetRefNumber(string value)
+    public void SetVendorListId(string value)
     {
       VendorRef.SetListId(value);
     }

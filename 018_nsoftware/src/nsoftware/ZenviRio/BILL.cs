@@ -84,7 +84,7 @@ namespace nsoftware.ZenviRio {
 				obj.ProcessResponse("");
 				obj.SetVendorFullName("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				((VendorTransaction)obj).SetVendorFullName("");
 			} catch (NativeException) { }
 
@@ -460,7 +460,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return ((VendorTransaction)obj).AddOpenXml();
+					return ((VendorTransaction)obj).GetAPAccountListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -483,7 +483,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -871,7 +871,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -879,7 +879,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -894,7 +894,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}

@@ -53,7 +53,7 @@ namespace nsoftware.ZenviRio {
 				obj.SetRequestMode((int)0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				obj.SetVendorFullName("");
 			} catch (NativeException ex) {}
 
@@ -405,7 +405,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetAPAccountListId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -428,7 +428,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -725,7 +725,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -733,7 +733,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -748,7 +748,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}

@@ -76,7 +76,7 @@ namespace nsoftware.ZenviRio {
 				obj.SetRequestMode(0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				obj.SetVendorFullName("");
 			}
 			catch (NativeException _ex) {
@@ -535,7 +535,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return ((VendorTransaction)obj).AddOpenXml();
+					return ((VendorTransaction)obj).GetAPAccountListId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -565,7 +565,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -903,7 +903,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -911,7 +911,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -934,7 +934,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
