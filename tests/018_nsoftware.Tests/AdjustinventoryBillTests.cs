@@ -43,7 +43,7 @@ namespace ZenviRio.Tests {
 			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
 			bill.SetTxnDate("2024-08-01");
 			bill.NoOp("2024-08-15");
-			new ExpenseLineList(((ExpenseTransactionBase)bill).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
+			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
 
 			BillTransaction reader = new BillTransaction(new Sink(), new object());
@@ -52,7 +52,7 @@ namespace ZenviRio.Tests {
 			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
 			Assert.Equal("2024-08-15", reader.IsBuildingRequest());
 			Assert.False(reader.AddCloseXml());
-			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).IsDebugTrace(), false)[0].AccountName);
+			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).GetExpenseLines(), false)[0].AccountName);
 		}
 	}
 }

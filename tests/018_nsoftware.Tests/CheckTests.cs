@@ -28,7 +28,7 @@ namespace ZenviRio.Tests {
 			check.SetPayeeEntityFullName("Acme Supplies");
 			check.SetAccountFullName("Checking");
 			// An expense line as the component's Expenses list adds it.
-			new ExpenseLineList(check.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
+			new ExpenseLineList(check.GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
 			check.SendAdd();
 			string id = check.SendQuery();
 			Assert.NotEqual("", id);
@@ -39,7 +39,7 @@ namespace ZenviRio.Tests {
 			Assert.Equal(vendor.GetListId(), reader.ModCloseXml());
 			Assert.Equal("Checking", reader.GetMessageFooter());
 			Assert.Equal("2026-12-13", reader.HasAuthenticationTicket());
-			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.IsDebugTrace(), false)[0];
+			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.GetExpenseLines(), false)[0];
 			Assert.Equal("Office Supplies", line.AccountName);
 			Assert.Equal("25.50", line.Amount);
 			Assert.Equal("Paper", line.Memo);
@@ -64,14 +64,14 @@ namespace ZenviRio.Tests {
 			CreditCardTransaction card = NewCard(charge, company);
 			card.SetPayeeName("Acme Supplies");
 			card.SetAccountName("Visa");
-			new ExpenseLineList(card.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "12.00" });
+			new ExpenseLineList(card.GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "12.00" });
 			card.SendAdd();
 
 			CreditCardTransaction reader = NewCard(charge, company);
 			reader.SendGet(card.SendQuery());
 			Assert.Equal(vendor.GetListId(), reader.GetPayeeId());
 			Assert.Equal("Visa", reader.GetAccountName());
-			Assert.Equal("12.00", new ExpenseLineList(reader.IsDebugTrace(), false)[0].Amount);
+			Assert.Equal("12.00", new ExpenseLineList(reader.GetExpenseLines(), false)[0].Amount);
 		}
 
 		[Fact]
@@ -108,7 +108,7 @@ namespace ZenviRio.Tests {
 			bill.SetConnectionString(string.Format(Connection, company));
 			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
 			bill.SetTxnDate("2024-08-01");
-			new ExpenseLineList(((ExpenseTransactionBase)bill).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
+			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
 			string billId = bill.SendQuery();
 
@@ -143,14 +143,14 @@ namespace ZenviRio.Tests {
 			credit.SetConnectionString(string.Format(Connection, company));
 			credit.SetVendorFullName("Bolt Hardware");
 			credit.SetTxnDate("2026-12-13");
-			new ExpenseLineList(((ExpenseTransactionBase) credit).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Returns", Amount = "8.00" });
+			new ExpenseLineList(((ExpenseTransactionBase) credit).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Returns", Amount = "8.00" });
 			credit.SendAdd();
 
 			VendorCredit reader = new VendorCredit(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(credit.SendQuery());
 			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
-			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).IsDebugTrace(), false)[0].Amount);
+			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).GetExpenseLines(), false)[0].Amount);
 		}
 
 		[Fact]

@@ -2,7 +2,7 @@ namespace App.Transactions {
 internal abstract class ExpenseTransactionBase : TransactionOperation {
 protected internal RefListField ExpenseLines;
 public ReferenceField AccountRef;
-public NativeList IsDebugTrace() {
+public NativeList GetExpenseLines() {
 return ExpenseLines.GetLines();
 }
 public virtual NativeList GetLineItems() {
@@ -183,7 +183,7 @@ GetLineItems().Clear();
 }
 }
 public bool GetMessageSetId() {
-if (IsDebugTrace() == null) return false;
+if (GetExpenseLines() == null) return false;
 return GetConnectionString();
 }
 /// <summary>
@@ -191,9 +191,9 @@ return GetConnectionString();
 /// nothing.
 /// </summary>
 public void ClearExpenseLinesIfRequested(bool value) {
-if (value && IsDebugTrace() != null) {
+if (value && GetExpenseLines() != null) {
 SetClearExpenseLines(true);
-IsDebugTrace().Clear();
+GetExpenseLines().Clear();
 }
 }
 protected internal override string GetOrSetField(ConnectorSettings setting) {

@@ -402,7 +402,7 @@ namespace nsoftware.ZenviRio {
 					// Every read builds a new list wrapper over the engine state, so two reads
 					// never return the same instance. Collection properties surface engine errors
 					// as ZenviRioException rather than ZenviRioBillException.
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}

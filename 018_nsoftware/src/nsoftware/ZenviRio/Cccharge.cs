@@ -470,7 +470,7 @@ namespace nsoftware.ZenviRio {
               try {
                   // A new wrapper around obj's current expense lines is built on every read. A
                   // NativeException here surfaces as ZenviRioException, not ZenviRioCcchargeException.
-                  return new ExpenseLineList(obj.IsDebugTrace(), false);
+                  return new ExpenseLineList(obj.GetExpenseLines(), false);
               }
               catch (NativeException __ex) {
                   throw new ZenviRioException(__ex);

@@ -653,7 +653,7 @@ namespace nsoftware.ZenviRio {
 					// Each read builds a new wrapper around obj's expense lines. A NativeException
 					// here becomes ZenviRioException, not the ZenviRioCccreditException used by the scalar
 					// properties.
-					return new ExpenseLineList(obj.IsDebugTrace(), false);
+					return new ExpenseLineList(obj.GetExpenseLines(), false);
 				}
 				catch(App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);

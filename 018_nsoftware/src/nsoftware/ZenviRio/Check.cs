@@ -563,7 +563,7 @@ private OnWarningHandler bsi;
 		try {
 			// Each read builds a new wrapper over obj's list. Failures are wrapped in
 			// ZenviRioException, not ZenviRioCheckException as the scalar properties are.
-			return new ExpenseLineList(obj.IsDebugTrace(),false);
+			return new ExpenseLineList(obj.GetExpenseLines(),false);
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioException(ex);

@@ -345,7 +345,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Each read builds a new list wrapper, so keep one instance rather than
 					// re-reading the property inside a loop.
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}

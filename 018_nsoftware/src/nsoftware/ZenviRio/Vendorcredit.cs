@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
 		public ExpenseLineList Expenses {
 			get {
 				try {
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioException(_ex);
