@@ -48,7 +48,7 @@ namespace ZenviRio.Tests {
 
 			BillTransaction reader = new BillTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(bill.SendQuery());
+			reader.SendGet(bill.GetTxnId());
 			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
 			Assert.Equal("2024-08-15", reader.IsBuildingRequest());
 			Assert.False(reader.AddCloseXml());

@@ -30,7 +30,7 @@ namespace ZenviRio.Tests {
 			// An expense line as the component's Expenses list adds it.
 			new ExpenseLineList(check.GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
 			check.SendAdd();
-			string id = check.SendQuery();
+			string id = check.GetTxnId();
 			Assert.NotEqual("", id);
 
 			CheckTransaction reader = NewCheck(company);
@@ -38,7 +38,7 @@ namespace ZenviRio.Tests {
 			Assert.Equal("Acme Supplies", reader.AddCloseXml());
 			Assert.Equal(vendor.GetListId(), reader.ModCloseXml());
 			Assert.Equal("Checking", reader.GetMessageFooter());
-			Assert.Equal("2026-12-13", reader.HasAuthenticationTicket());
+			Assert.Equal("2026-12-13", reader.GetTxnDate());
 			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.GetExpenseLines(), false)[0];
 			Assert.Equal("Office Supplies", line.AccountName);
 			Assert.Equal("25.50", line.Amount);
@@ -68,7 +68,7 @@ namespace ZenviRio.Tests {
 			card.SendAdd();
 
 			CreditCardTransaction reader = NewCard(charge, company);
-			reader.SendGet(card.SendQuery());
+			reader.SendGet(card.GetTxnId());
 			Assert.Equal(vendor.GetListId(), reader.GetPayeeId());
 			Assert.Equal("Visa", reader.GetAccountName());
 			Assert.Equal("12.00", new ExpenseLineList(reader.GetExpenseLines(), false)[0].Amount);
@@ -90,7 +90,7 @@ namespace ZenviRio.Tests {
 
 			ItemReceiptTxn reader = new ItemReceiptTxn(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(receipt.SendQuery());
+			reader.SendGet(receipt.GetTxnId());
 			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
 			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
 			Assert.Equal("Hinge", new StandardItemList(reader.GetLineItems(), false)[0].ItemName);
@@ -110,7 +110,7 @@ namespace ZenviRio.Tests {
 			bill.SetTxnDate("2024-08-01");
 			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
-			string billId = bill.SendQuery();
+			string billId = bill.GetTxnId();
 
 			// The engine the Billpayment component creates, wired the same way; the bill goes through its AppliedTo list.
 			BillPaymentTransaction payment = new BillPaymentTransaction(new Sink(), new object());
@@ -148,7 +148,7 @@ namespace ZenviRio.Tests {
 
 			VendorCredit reader = new VendorCredit(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(credit.SendQuery());
+			reader.SendGet(credit.GetTxnId());
 			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
 			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).GetExpenseLines(), false)[0].Amount);
 		}

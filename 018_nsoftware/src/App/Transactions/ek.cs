@@ -122,20 +122,20 @@ new BoolField2(this, false, "ClearItemLines", "ClearItemLines", 2, 1, 2);
 ClearExpenseLines = new BoolField2(this,
 false, "ClearExpenseLines", "ClearExpenseLines", 2, 1, 2);
 }
-public string SendQuery() {
+public string GetTxnId() {
 return TxnId.GetText();
 }
-public string HasAuthenticationTicket() {
+public string GetTxnDate() {
 return TxnDate.GetText();
 }
-public string ModCloseXml() {
+public string GetMemo() {
 return Memo.GetText();
 }
-public string IsQbposMode() {
+public string GetRefNumber() {
 return RefNumber
 .GetText();
 }
-public string GetRootElementName() {
+public string GetAmount() {
 return Amount.GetText();
 }
 public override NativeList GetLineItems() {
@@ -145,7 +145,7 @@ return ItemLines
 public bool GetClearItemLines() {
 return ClearItemLines.GetFlag();
 }
-public bool GetConnectionString()
+public bool GetClearExpenseLines()
 {
 return ClearExpenseLines.GetFlag();
 }
@@ -176,15 +176,15 @@ return GetClearItemLines();
 /// Setting the clear flag true also empties the local item lines, so lines added earlier are
 /// dropped; false leaves the flag and the lines unchanged.
 /// </summary>
-public void SetQbposMode(bool value) {
+public void ClearItemLinesIfRequested(bool value) {
 if (value && GetLineItems() != null) {
 SetClearItemLines(true);
 GetLineItems().Clear();
 }
 }
-public bool GetMessageSetId() {
+public bool IsClearingExpenseLines() {
 if (GetExpenseLines() == null) return false;
-return GetConnectionString();
+return GetClearExpenseLines();
 }
 /// <summary>
 /// Same rule for expense lines: true sets the flag and empties the local expense lines, false does
@@ -200,9 +200,9 @@ protected internal override string GetOrSetField(ConnectorSettings setting) {
 int index;
 ItemLine2 line;
 if (setting.IsProperty("ClearExpenseLinesFlag")) {
-if (!setting.IsGetter()) ClearExpenseLinesIfRequested(setting.GetBoolValue()); else return GetMessageSetId() ? "True" : "False";
+if (!setting.IsGetter()) ClearExpenseLinesIfRequested(setting.GetBoolValue()); else return IsClearingExpenseLines() ? "True" : "False";
 } else if (setting.IsProperty("ClearItemLinesFlag")) {
-if (!setting.IsGetter()) SetQbposMode(setting.GetBoolValue()); else return this.IsClearingItemLines() ? "True" : "False";
+if (!setting.IsGetter()) ClearItemLinesIfRequested(setting.GetBoolValue()); else return this.IsClearingItemLines() ? "True" : "False";
 } else if (setting.IsProperty("ItemLineLinkToTxnId")) {
 index = setting.GetIndex();
 // An out-of-range item-line index returns an empty string for both get and set instead of

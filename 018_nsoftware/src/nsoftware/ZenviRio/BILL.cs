@@ -446,7 +446,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -593,7 +593,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -763,7 +763,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -778,7 +778,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -848,7 +848,7 @@ namespace nsoftware.ZenviRio {
 			
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}

@@ -539,7 +539,7 @@ namespace nsoftware.ZenviRio {
       [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
       public string Amount {
           get {
-              try { return ((ItemExpenseTransaction)obj).GetRootElementName(); }
+              try { return ((ItemExpenseTransaction)obj).GetAmount(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
       }
@@ -551,7 +551,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string Memo {
           get {
-              try { return ((ItemExpenseTransaction)obj).ModCloseXml(); }
+              try { return ((ItemExpenseTransaction)obj).GetMemo(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {
@@ -715,7 +715,7 @@ namespace nsoftware.ZenviRio {
           get {
               // RefId has no setter. Its value comes only from obj, so it stays as obj last
               // reported it.
-              try { return obj.SendQuery(); }
+              try { return obj.GetTxnId(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
       }
@@ -727,7 +727,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string RefNumber {
           get {
-              try { return obj.IsQbposMode(); }
+              try { return obj.GetRefNumber(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {
@@ -743,7 +743,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string TransactionDate {
           get {
-              try { return obj.HasAuthenticationTicket(); }
+              try { return obj.GetTxnDate(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {

@@ -749,7 +749,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount  {
 			get {
 				try {
-					return ((App.Transactions.ItemExpenseTransaction)obj).GetRootElementName();
+					return ((App.Transactions.ItemExpenseTransaction)obj).GetAmount();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -765,7 +765,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo  {
 			get {
 				try {
-					return ((App.Transactions.ItemExpenseTransaction)obj).ModCloseXml();
+					return ((App.Transactions.ItemExpenseTransaction)obj).GetMemo();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -1000,7 +1000,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId  {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -1016,7 +1016,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber  {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);
@@ -1040,7 +1040,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate  {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioCccreditException(ex);

@@ -681,7 +681,7 @@ private OnWarningHandler bsi;
 	public string Amount {
 		get {
 			try {
-				return obj.GetRootElementName();
+				return obj.GetAmount();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -725,7 +725,7 @@ private OnWarningHandler bsi;
 	public string Memo {
 		get {
 			try {
-				return ((ItemExpenseTransaction)obj).ModCloseXml();
+				return ((ItemExpenseTransaction)obj).GetMemo();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -971,7 +971,7 @@ private OnWarningHandler bsi;
 	public string RefId {
 		get {
 			try {
-				return obj.SendQuery();
+				return obj.GetTxnId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -989,7 +989,7 @@ private OnWarningHandler bsi;
 	public string RefNumber {
 		get {
 			try {
-				return obj.IsQbposMode();
+				return obj.GetRefNumber();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -1015,7 +1015,7 @@ private OnWarningHandler bsi;
 	public string TransactionDate {
 		get {
 			try {
-				return obj.HasAuthenticationTicket();
+				return obj.GetTxnDate();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);

@@ -390,7 +390,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -497,7 +497,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -664,7 +664,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -679,7 +679,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -702,7 +702,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}

@@ -514,7 +514,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -622,7 +622,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -825,7 +825,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -843,7 +843,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -873,7 +873,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
