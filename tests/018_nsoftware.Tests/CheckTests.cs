@@ -116,17 +116,17 @@ namespace ZenviRio.Tests {
 			BillPaymentTransaction payment = new BillPaymentTransaction(new Sink(), new object());
 			payment.SetConnectionString(string.Format(Connection, company));
 			payment.SetPayeeEntityFullName("Bolt Hardware");
-			payment.NoOp("Checking");
-			payment.ImportAcctSync("1001");
+			payment.SetBankAccountFullName("Checking");
+			payment.SetRefNumber("1001");
 			new AppliedToList(payment.AppliedToTxnList(), false).Add(new AppliedTo { RefId = billId, PaymentAmount = "40.00" });
 			payment.SendAdd();
 
 			BillPaymentTransaction reader = new BillPaymentTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(payment.IsQbposMode());
-			Assert.Equal(vendor.GetListId(), reader.GetMessageFooter());
-			Assert.Equal("Checking", reader.AddCloseXml());
-			Assert.Equal("1001", reader.GetDocumentText());
+			reader.SendGet(payment.GetTxnId());
+			Assert.Equal(vendor.GetListId(), reader.GetPayeeEntityListId());
+			Assert.Equal("Checking", reader.GetBankAccountFullName());
+			Assert.Equal("1001", reader.GetRefNumber());
 			// The stand-in keeps no AppliedToTxnRet, so the applied bill is checked in the request sent.
 			Assert.Contains("<AppliedToTxnAdd><TxnID>" + billId + "</TxnID><PaymentAmount>40.00</PaymentAmount>", payment.GetRequestXml2());
 		}

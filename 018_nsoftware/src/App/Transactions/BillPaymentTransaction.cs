@@ -59,7 +59,7 @@ namespace App.Transactions
 
     internal override string ObjectName()
     {
-      return (("BillPayment" + (IsDebugTrace() == 0 ? "Check" : "CreditCard")));
+      return (("BillPayment" + (GetPaymentMethod() == 0 ? "Check" : "CreditCard")));
     }
 
     internal override int GetParentIndex()
@@ -120,7 +120,7 @@ namespace App.Transactions
       Fields[FieldCount++] = appliedToTxns;
       Fields[FieldCount++] = address;
       Fields[FieldCount++] = addressBlock;
-      SetRequestMode(0);
+      SetPaymentMethod(0);
     }
 
     protected internal override void ThrowUpdateUnsupported()
@@ -130,7 +130,7 @@ namespace App.Transactions
       {
         throw new QbStatus(752, "QBXMLVersion must be 6.0 or higher to modify BillPayments.");
       }
-      allowed = (IsDebugTrace() == 0);
+      allowed = (GetPaymentMethod() == 0);
       if ((allowed == false))
       {
         throw new QbStatus(421, "Updates are only allowed for the \'Check\' PaymentMethod.");
@@ -148,7 +148,7 @@ namespace App.Transactions
     
     public override void SendAdd()
     {
-      System.Boolean isCheck = (IsDebugTrace() == 0);
+      System.Boolean isCheck = (GetPaymentMethod() == 0);
       if (isCheck)
       {
         System.Boolean hasValue = (isToBePrinted.IsEmpty() || refNumber.IsEmpty());
@@ -181,77 +181,77 @@ namespace App.Transactions
       }
     }
     
-    public int IsDebugTrace()
+    public int GetPaymentMethod()
     {
       return paymentMethod;
     }
     
-    public string IsQbposMode()
+    public string GetTxnId()
     {
       return txnId.GetText();
     }
     
-    public string APAccountFullName()
+    public string GetAPAccountListId()
     {
       return apAccount.GetListId();
     }
     
-    public string ParseConnectionString()
+    public string GetAPAccountFullName()
     {
       return apAccount.GetFullName();
     }
     
-    public string GetConnectionMode()
+    public string GetBankAccountListId()
     {
       return bankAccount.GetListId();
     }
     
-    public string AddCloseXml()
+    public string GetBankAccountFullName()
     {
       return bankAccount.GetFullName();
     }
     
-    public string GetMessageSetId()
+    public string GetCreditCardAccountListId()
     {
       return creditCardAccount.GetListId();
     }
     
-    public string IsEnforceMaxLength()
+    public string GetCreditCardAccountFullName()
     {
       return creditCardAccount.GetFullName();
     }
     
-    public bool GetRequestMode()
+    public bool GetIsToBePrinted()
     {
       return isToBePrinted.GetFlag();
     }
     
-    public string AddOpenXml()
+    public string GetMemo()
     {
       return memo.GetText();
     }
     
-    public string GetMessageFooter()
+    public string GetPayeeEntityListId()
     {
       return payeeEntity.GetListId();
     }
     
-    public string GetConnectionString()
+    public string GetPayeeEntityFullName()
     {
       return payeeEntity.GetFullName();
     }
     
-    public string GetDocumentText()
+    public string GetRefNumber()
     {
       return refNumber.GetText();
     }
     
-    public string GetResponseXml()
+    public string GetTxnDate()
     {
       return txnDate.GetText();
     }
     
-    public string ModCloseXml()
+    public string GetAmount()
     {
       return amount.GetText();
     }
@@ -276,7 +276,7 @@ namespace App.Transactions
       bankAccount.SetListId(value);
     }
     
-    public void NoOp(string value)
+    public void SetBankAccountFullName(string value)
     {
       bankAccount.SetFullName(value);
     }
@@ -315,7 +315,7 @@ namespace App.Transactions
       payeeEntity.SetFullName(value);
     }
     
-    public void ImportAcctSync(string value)
+    public void SetRefNumber(string value)
     {
       refNumber.AssignValue(value);
       if ((paymentMethod == 0))
@@ -329,7 +329,7 @@ namespace App.Transactions
       txnDate.AssignValue(value);
     }
     
-    public void SetRequestMode(int method)
+    public void SetPaymentMethod(int method)
     {
       switch (method)
       {

@@ -79,7 +79,7 @@ namespace nsoftware.ZenviRio {
 				
 				obj.SetBankAccountListId("");
 				
-				obj.NoOp("");
+				obj.SetBankAccountFullName("");
 				
 				obj.SetCreditCardAccountListId("");
 				
@@ -93,16 +93,15 @@ namespace nsoftware.ZenviRio {
 				
 				obj.SetPayeeEntityFullName("");
 				
-				// This SetRequestMode is the one PaymentMethod writes. The cast call below resets
-				// the separate mode that QBRequestMode writes.
-				obj.SetRequestMode(0);
+				// SetPaymentMethod is what PaymentMethod writes. The cast SetRequestMode call below
+				// resets the separate mode that QBRequestMode writes.
+				obj.SetPaymentMethod(0);
 				
 				obj.SetConnectionString("");
 				
 				((App.Transactions.QbRequestBase)obj).SetRequestMode(0);
 				
-				// RefNumber writes through ImportAcctSync, so this clears it.
-				obj.ImportAcctSync("");
+				obj.SetRefNumber("");
 				
 				obj.SetTxnDate("");
 				
@@ -572,7 +571,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					  return obj.ModCloseXml();
+					  return obj.GetAmount();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -590,7 +589,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return obj.APAccountFullName();
+					return obj.GetAPAccountListId();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -616,7 +615,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.ParseConnectionString();
+					return obj.GetAPAccountFullName();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -642,7 +641,7 @@ namespace nsoftware.ZenviRio {
 		public string BankAccountId {
 			get {
 				try {
-					return obj.GetConnectionMode();
+					return obj.GetBankAccountListId();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -668,7 +667,7 @@ namespace nsoftware.ZenviRio {
 		public string BankAccountName {
 			get {
 				try {
-					return obj.AddCloseXml();
+					return obj.GetBankAccountFullName();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -676,7 +675,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.NoOp(value);
+					obj.SetBankAccountFullName(value);
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -694,7 +693,7 @@ namespace nsoftware.ZenviRio {
 		public string CreditCardId {
 			get {
 				try {
-					return obj.GetMessageSetId();
+					return obj.GetCreditCardAccountListId();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -720,7 +719,7 @@ namespace nsoftware.ZenviRio {
 		public string CreditCardName {
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetCreditCardAccountFullName();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -746,7 +745,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsToBePrinted {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetIsToBePrinted();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -772,7 +771,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetMemo();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -798,7 +797,7 @@ namespace nsoftware.ZenviRio {
 		public string PayeeId {
 			get {
 				try {
-					return obj.GetMessageFooter();
+					return obj.GetPayeeEntityListId();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -824,7 +823,7 @@ namespace nsoftware.ZenviRio {
 		public string PayeeName {
 			get {
 				try {
-					return obj.GetConnectionString();
+					return obj.GetPayeeEntityFullName();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -852,7 +851,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// The int is cast without a range check, so a value outside
 					// BillpaymentPaymentMethods comes back unchanged.
-					return (BillpaymentPaymentMethods)obj.IsDebugTrace();
+					return (BillpaymentPaymentMethods)obj.GetPaymentMethod();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -860,7 +859,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRequestMode((int) value);
+					obj.SetPaymentMethod((int) value);
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -879,7 +878,7 @@ namespace nsoftware.ZenviRio {
 			get {
 				try {
 					// The cast reaches the AccountingConnection version of GetConnectionString.
-					// PayeeName calls the uncast method of the same name.
+					// Without it the call binds to the bool GetConnectionString that QbRequestBase declares.
 					return ((App.Transactions.AccountingConnection)obj).GetConnectionString();
 				}
 				catch (NativeException e) {
@@ -1044,7 +1043,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetTxnId();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -1062,7 +1061,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.GetDocumentText();
+					return obj.GetRefNumber();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -1070,7 +1069,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ImportAcctSync(value);
+					obj.SetRefNumber(value);
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
@@ -1088,7 +1087,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.GetResponseXml();
+					return obj.GetTxnDate();
 				}
 				catch (NativeException e) {
 				  throw new ZenviRioBillpaymentException(e);
