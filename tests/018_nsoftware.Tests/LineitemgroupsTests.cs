@@ -13,13 +13,13 @@ namespace ZenviRio.Tests {
 		public void ReadsAGroupAndWritesItsModification() {
 			// The engine the Lineitemgroups component creates, loaded and changed as its Aggregate and Quantity do.
 			ItemLineGroup group = new ItemLineGroup(new Sink(), new object());
-			group.LoadCertificateFile(GroupRet);
-			Assert.Equal(2, group.AddCloseXml());
-			Assert.Equal("Kit", group.IsQbposMode());
-			Assert.Equal("30.00", group.IsEnforceMaxLength());
-			Assert.Equal(1, group.GetRequestMode().Count());
-			group.ProcessResponse("3");
-			string mod = group.GetDocumentText();
+			group.ParseAggregate(GroupRet);
+			Assert.Equal(2, group.GetGroupType());
+			Assert.Equal("Kit", group.GetItemGroupRefFullName());
+			Assert.Equal("30.00", group.GetTotalAmount());
+			Assert.Equal(1, group.GetLineItems().Count());
+			group.SetQuantity("3");
+			string mod = group.GetGroupUpdateAggregate();
 			Assert.StartsWith("<EstimateLineGroupMod><TxnLineID>41-1</TxnLineID>", mod);
 			Assert.Contains("<Quantity>3</Quantity>", mod);
 			Assert.Contains("<EstimateLineMod><TxnLineID>42-1</TxnLineID>", mod);
@@ -30,7 +30,7 @@ namespace ZenviRio.Tests {
 		[Fact]
 		public void UnknownGroupTypeIsRejected() {
 			ItemLineGroup group = new ItemLineGroup(new Sink(), new object());
-			NativeException error = Assert.ThrowsAny<NativeException>(() => group.BuildRequestMessage(7));
+			NativeException error = Assert.ThrowsAny<NativeException>(() => group.SetGroupType(7));
 			Assert.Equal(104, error.GetCode());
 		}
 	}

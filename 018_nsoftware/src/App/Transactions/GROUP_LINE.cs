@@ -48,7 +48,7 @@ namespace App.Transactions
 		internal int GroupType = 0;
 		internal string TxnLineId = "";
 		internal string Description = "";
-		internal bool HasChanges = false;
+		internal bool PrintItemsInGroup = false;
 		internal string TotalAmount = "";
 		internal string UnitOfMeasure = "";
 
@@ -64,11 +64,11 @@ namespace App.Transactions
 		{
 			Quantity = new RateField(this, "", "Quantity", "Quantity", 1, 1, 2);
 			ItemGroupRef = new ReferenceField(this, "", "ItemGroupRef", "ItemGroupRef", 1, 1, 2);
-			// Defaults to plain item line names; BuildRequestMessage switches them to a
+			// Defaults to plain item line names; SetGroupType switches them to a
 			// transaction type.
 			LineGroup = new ItemLineCollection(this, "ItemLine", "ItemLineGroup", "ItemLineRet", "ItemLineGroupRet", 1, 1, 2);
 
-			HasChanges = false;
+			PrintItemsInGroup = false;
 			GroupType = 0;
 			Description = "";
 			TxnLineId = "";
@@ -106,17 +106,17 @@ namespace App.Transactions
 			ItemGroupRef.SetListId(s);
 		}
 
-		public void FindFieldIndex(string s)
+		public void SetItemGroupRefFullName(string s)
 		{
 			ItemGroupRef.SetFullName(s);
 		}
 
-		public void ProcessResponse(string s)
+		public void SetQuantity(string s)
 		{
 			Quantity.IncludeAndSet(s);
 		}
 
-		public void ImportAcctSync(string s)
+		public void SetTxnLineId(string s)
 		{
 			TxnLineId = s;
 		}
@@ -131,7 +131,7 @@ namespace App.Transactions
 		/// 2 estimate, 3 invoice, 4 purchase order, 5 sales order, 6 sales receipt, and 0 the
 		/// generic item line.
 		/// </summary>
-		public void BuildRequestMessage(int s)
+		public void SetGroupType(int s)
 		{
 			if (s<0 || s>=7)
 				throw new QbStatus(104, "Invalid value for GroupType.");
@@ -169,17 +169,17 @@ namespace App.Transactions
 			}
 		}
 
-		public void StripEnvelope(string s)
+		public void SetUnitOfMeasure(string s)
 		{
 			UnitOfMeasure = s;
 		}
 
-		public string IsDebugTrace()
+		public string GetItemGroupRefListId()
 		{
 			return ItemGroupRef.GetListId();
 		}
 
-		public string IsQbposMode()
+		public string GetItemGroupRefFullName()
 		{
 			return ItemGroupRef.GetFullName();
 		}
@@ -189,48 +189,48 @@ namespace App.Transactions
 			return Quantity.GetRate();
 		}
 
-		public string ParseConnectionString()
+		public string GetTxnLineId()
 		{
 			return TxnLineId;
 		}
 
-		public string GetConnectionMode()
+		public string GetDescription()
 		{
 			return Description;
 		}
 
-		public int AddCloseXml()
+		public int GetGroupType()
 		{
 			return GroupType;
 		}
 
-		public bool GetMessageSetId()
+		public bool GetPrintItemsInGroup()
 		{
-			return HasChanges;
+			return PrintItemsInGroup;
 		}
 
-		public string IsEnforceMaxLength()
+		public string GetTotalAmount()
 		{
 			return TotalAmount;
 		}
 
-		public NativeList GetRequestMode()
+		public NativeList GetLineItems()
 		{
 			return (LineGroup.GetLines());
 		}
 
-		public string AddOpenXml()
+		public string GetUnitOfMeasure()
 		{
 			return UnitOfMeasure;
 		}
 
 		/// <summary>
-		/// Must use the same GroupType mapping as BuildRequestMessage and GetModCloseTag, or the
+		/// Must use the same GroupType mapping as SetGroupType and GetModCloseTag, or the
 		/// opening tag, closing tag and child lines will disagree.
 		/// </summary>
 		private string GetModOpenTag()
 		{
-			switch ( AddCloseXml())
+			switch ( GetGroupType())
 			{
 				case 4:
 					return "<PurchaseOrderLineGroupMod>";
@@ -251,7 +251,7 @@ namespace App.Transactions
 
 		private string GetModCloseTag()
 		{
-			switch ( AddCloseXml())
+			switch ( GetGroupType())
 			{
 				case 4:
 					return "</PurchaseOrderLineGroupMod>";
@@ -270,7 +270,7 @@ namespace App.Transactions
 			}
 		}
 
-		public string GetDocumentText()
+		public string GetGroupUpdateAggregate()
 		{
 			string s = "";
 			s += this.GetModOpenTag();
@@ -294,7 +294,7 @@ namespace App.Transactions
 				linesRequest.t(true);
 				linesRequest.Z("<Dummy>" + LineGroup.RenderFor(1) + "</Dummy>");
 
-				switch ( AddCloseXml())
+				switch ( GetGroupType())
 				{
 					case 4:
 						TL purchaseOrderLines = new TL(this, "PurchaseOrderLine", "", "PurchaseOrderLineMod", "", 1, 1, 2);
@@ -339,7 +339,7 @@ namespace App.Transactions
 			return s;
 		}
 
-		public void LoadCertificateFile(string s)
+		public void ParseAggregate(string s)
 		{
 			QbXmlRequest tempI = new QbXmlRequest();
 			tempI.t(true);
@@ -356,7 +356,7 @@ namespace App.Transactions
 				RequestMessage temp = (RequestMessage)(mi.i(i));
 				string s2 = temp.U();
 				if (s2.Equals("TxnLineID"))
-					ImportAcctSync(temp.L());
+					SetTxnLineId(temp.L());
 				else if (s2.Equals("Quantity"))
 					Quantity.SetValue(temp.L());
 				else if (s2.Equals("UnitOfMeasure"))
@@ -376,13 +376,13 @@ namespace App.Transactions
 
 			// StartsWith is used so that both the Ret and non-Ret element names map to the same
 			// type.
-			if (s1.StartsWith("PurchaseOrderLineGroup"))this.BuildRequestMessage(4);
-			else if (s1.StartsWith("EstimateLineGroup"))this.BuildRequestMessage(2);
-			else if (s1.StartsWith("SalesOrderLineGroup"))this.BuildRequestMessage(5);
-			else if (s1.StartsWith("SalesReceiptLineGroup"))this.BuildRequestMessage(6);
-			else if (s1.StartsWith("InvoiceLineGroup"))this.BuildRequestMessage(3);
-			else if (s1.StartsWith("CreditMemoLineGroup"))this.BuildRequestMessage(1);
-			else this.BuildRequestMessage(0);
+			if (s1.StartsWith("PurchaseOrderLineGroup"))this.SetGroupType(4);
+			else if (s1.StartsWith("EstimateLineGroup"))this.SetGroupType(2);
+			else if (s1.StartsWith("SalesOrderLineGroup"))this.SetGroupType(5);
+			else if (s1.StartsWith("SalesReceiptLineGroup"))this.SetGroupType(6);
+			else if (s1.StartsWith("InvoiceLineGroup"))this.SetGroupType(3);
+			else if (s1.StartsWith("CreditMemoLineGroup"))this.SetGroupType(1);
+			else this.SetGroupType(0);
 
 			//The string is formatted for either an ItemLineRet or an ItemLineGroupRet.
 			LineGroup.ParseLines(tempI);

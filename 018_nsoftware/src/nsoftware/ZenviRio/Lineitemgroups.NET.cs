@@ -87,11 +87,11 @@ namespace nsoftware.ZenviRio
 				syncObj = new object();
 				obj = new App.Transactions.ItemLineGroup(this, syncObj);
 				obj.SetItemGroupRefListId("");
-				obj.FindFieldIndex("");
-				obj.BuildRequestMessage(0);
-				obj.ImportAcctSync("");
-				obj.ProcessResponse("");
-				obj.StripEnvelope("");
+				obj.SetItemGroupRefFullName("");
+				obj.SetGroupType(0);
+				obj.SetTxnLineId("");
+				obj.SetQuantity("");
+				obj.SetUnitOfMeasure("");
 			}
 			catch (App.Transactions.NativeException) {
 			}
@@ -327,7 +327,7 @@ namespace nsoftware.ZenviRio
 			get {  
 				try {
 					// Every get returns a new LineItemList.
-					return (new LineItemList(obj.GetRequestMode(),false));
+					return (new LineItemList(obj.GetLineItems(),false));
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioException(e));
@@ -347,7 +347,7 @@ namespace nsoftware.ZenviRio
 		public string Description {
 			get {  
 				try {
-					return obj.GetConnectionMode();
+					return obj.GetDescription();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -365,7 +365,7 @@ namespace nsoftware.ZenviRio
 		public string GroupId {
 			get {  
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetItemGroupRefListId();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -391,7 +391,7 @@ namespace nsoftware.ZenviRio
 		public string GroupName {
 			get {  
 				try {
-					return obj.IsQbposMode();
+					return obj.GetItemGroupRefFullName();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -399,7 +399,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.FindFieldIndex(value);
+					obj.SetItemGroupRefFullName(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -417,7 +417,7 @@ namespace nsoftware.ZenviRio
 		public LineitemgroupsGroupTypes GroupType {
 			get {  
 				try {
-					return (LineitemgroupsGroupTypes) obj.AddCloseXml();
+					return (LineitemgroupsGroupTypes) obj.GetGroupType();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -425,7 +425,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.BuildRequestMessage((int) value);
+					obj.SetGroupType((int) value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -443,7 +443,7 @@ namespace nsoftware.ZenviRio
 		public string LineId {
 			get {  
 				try {
-					return obj.ParseConnectionString();
+					return obj.GetTxnLineId();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -451,7 +451,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.ImportAcctSync(value);
+					obj.SetTxnLineId(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -471,7 +471,7 @@ namespace nsoftware.ZenviRio
 		public bool PrintItemsInGroup {
 			get {  
 				try {
-					return obj.GetMessageSetId();
+					return obj.GetPrintItemsInGroup();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -524,7 +524,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.ProcessResponse(value);
+					obj.SetQuantity(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -544,7 +544,7 @@ namespace nsoftware.ZenviRio
 		public string TotalAmount {
 			get {  
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetTotalAmount();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -562,7 +562,7 @@ namespace nsoftware.ZenviRio
 		public string UnitOfMeasure {
 			get {  
 				try {
-					return obj.AddOpenXml();
+					return obj.GetUnitOfMeasure();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -570,7 +570,7 @@ namespace nsoftware.ZenviRio
 			}
 			set {  
 				try {
-					obj.StripEnvelope(value);
+					obj.SetUnitOfMeasure(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw(new ZenviRioLineitemgroupsException(e));
@@ -620,7 +620,7 @@ namespace nsoftware.ZenviRio
 				}
 
 			try {
-				return obj.GetDocumentText();
+				return obj.GetGroupUpdateAggregate();
 			}
 			catch (App.Transactions.NativeException e) {
 				throw(new ZenviRioLineitemgroupsException(e));
@@ -640,7 +640,7 @@ namespace nsoftware.ZenviRio
 				}
 
 			try {
-				obj.LoadCertificateFile(aggregate);
+				obj.ParseAggregate(aggregate);
 			}
 			catch (App.Transactions.NativeException e) {
 				throw(new ZenviRioLineitemgroupsException(e));
