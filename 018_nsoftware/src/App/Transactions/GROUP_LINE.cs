@@ -396,7 +396,7 @@ namespace App.Transactions
 			// Read-only, with no bounds check on the index, unlike the branches that follow.
 			if (qbUtil.G("LineItems.InvoicedAmount") && qbUtil.Q())
 			{
-				return (((ItemLineMod)(LineGroup.GetLines().i(qbUtil.U()))).GetOwner());
+				return (((ItemLineMod)(LineGroup.GetLines().i(qbUtil.U()))).GetInvoicedAmount());
 			}
 			else if (qbUtil.G("ItemLineInventorySiteName") 
 				|| qbUtil.G("LineItems.InventorySiteName"))

@@ -75,12 +75,12 @@ namespace App.Transactions
 		    Children[ChildCount++] = isManuallyClosed;
         }
 
-        public string GetOwner()
+        public string GetInvoicedAmount()
         {
             return invoicedAmount.GetText();
         }
 
-        public int GetRatePercent()
+        public int GetIsManuallyClosed()
         {
             return isManuallyClosed.GetState();
         }

@@ -229,7 +229,7 @@ using Microsoft.VisualBasic;
 		public ManuallyCloseds ManuallyClosed {
 			get {
 				try {
-					return (ManuallyCloseds)(obj.GetRatePercent());
+					return (ManuallyCloseds)(obj.GetIsManuallyClosed());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
