@@ -79,19 +79,19 @@ addSerialNumber.SetRequiredVersion("11.0");
 removeSerialNumber.SetRequiredVersion("11.0");
 serialNumberAddedOrRemoved.SetRequiredVersion("11.0");
 }
-public string GetDateValue() {
+public string GetItemListId() {
 return itemRef.GetListId();
 }
-public string OwnerAllowsEdit() {
+public string GetItemFullName() {
 return itemRef.GetFullName();
 }
-public string OwnerAllowsRead() {
+public string GetInventorySiteLocationListId() {
 return inventorySiteLocationRef.GetListId();
 }
-public string Flag() {
+public string GetInventorySiteLocationFullName() {
 return inventorySiteLocationRef.GetFullName();
 }
-public string ClearPending() {
+public string GetQuantityDifference() {
 return quantityDifference.GetRate();
 }
 public string GetValueDifference() {
@@ -100,10 +100,10 @@ return valueDifference.GetText();
 public string GetNewValue() {
 return newValue.GetText();
 }
-public string GetOwner() {
+public string GetNewQuantity() {
 return newQuantity.GetRate();
 }
-public string GetReturnMode() {
+public string GetLotNumber() {
 return lotNumber.GetText();
 }
 public string
@@ -113,32 +113,32 @@ return serialNumber.GetText();
 public string GetSerialNumberAddedOrRemoved() {
 return serialNumberAddedOrRemoved.GetText();
 }
-public void SetItemFullName(string
+public void SetItemListId(string
 value) {
 itemRef.SetListId(value);
 }
-public void SetItemListId(string value) {
+public void SetItemFullName(string value) {
 itemRef.SetFullName(value);
 }
-public void SetRequiredVersion(string value) {
+public void SetInventorySiteLocationListId(string value) {
 inventorySiteLocationRef.SetListId(value);
 }
-public void SetIncludeMode(string value) {
+public void SetInventorySiteLocationFullName(string value) {
 inventorySiteLocationRef.SetFullName(value);
 }
-public void SetAlternateValue(string value) {
+public void SetLotNumber(string value) {
 lotNumber.AssignValue(value);
 }
 public void SetAddSerialNumber(string value) {
 addSerialNumber.AssignValue(value);
 }
-public void SetDateValue(string value) {
+public void SetRemoveSerialNumber(string value) {
 removeSerialNumber.AssignValue(value);
 }
 public void SetSerialNumber(string value) {
 serialNumber.AssignValue(value);
 }
-public void SetCachedValue(string value) {
+public void SetValueDifference(string value) {
 valueDifference.SetText(value);
 }
 /// <summary>
@@ -153,7 +153,7 @@ quantityDifference.AssignRate(value);
 /// NewValue and ValueDifference are likewise exclusive; this setter blanks the difference before
 /// storing the new value.
 /// </summary>
-public void SetModSuffix(string value) {
+public void SetNewValue(string value) {
 valueDifference.SetText("");
 newValue.SetText(value);
 }

@@ -157,24 +157,24 @@ int index;
 if (setting.IsProperty("Adjustments.LotNumber")) {
 index = setting.GetIndex();
 if (setting.IsGetter())
-return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).GetReturnMode();
+return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).GetLotNumber();
 else {
-((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetAlternateValue(setting.GetValue());
+((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetLotNumber(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("Adjustments.InventorySiteLocationId")) {
 index = setting.GetIndex();
-if (setting.IsGetter()) return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).OwnerAllowsRead();
+if (setting.IsGetter()) return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).GetInventorySiteLocationListId();
 else {
-((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetRequiredVersion(setting.GetValue());
+((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetInventorySiteLocationListId(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("Adjustments.InventorySiteLocationName"))
 {
 index = setting.GetIndex();
-if (setting.IsGetter()) return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).Flag();
+if (setting.IsGetter()) return ((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).GetInventorySiteLocationFullName();
 else {
-((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetIncludeMode(setting.GetValue());
+((AdjustmentLine)adjustmentLines.GetLines().GetItem(index)).SetInventorySiteLocationFullName(setting.GetValue());
 return "";
 }
 } else if (setting.IsProperty("Adjustments.AddSerialNumber") && !setting.IsGetter()) {
@@ -183,7 +183,7 @@ GetItem(setting.GetIndex())).SetAddSerialNumber(setting.GetValue());
 return "";
 } else if (setting.IsProperty("Adjustments.RemoveSerialNumber")
 && !setting.IsGetter()) {
-((AdjustmentLine)adjustmentLines.GetLines().GetItem(setting.GetIndex())).SetDateValue(setting.GetValue());
+((AdjustmentLine)adjustmentLines.GetLines().GetItem(setting.GetIndex())).SetRemoveSerialNumber(setting.GetValue());
 return "";
 } else if (setting.IsProperty(
 "Adjustments.SerialNumber")) {

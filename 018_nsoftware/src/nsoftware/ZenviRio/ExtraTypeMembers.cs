@@ -34,7 +34,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   public String ItemId {
     get {
       try {
-      return obj.GetDateValue();
+      return obj.GetItemListId();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -42,7 +42,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
     }
     set {
       try {
-        obj.SetItemFullName(value);
+        obj.SetItemListId(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -54,7 +54,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   public String ItemName {
     get {
       try {
-      return obj.OwnerAllowsEdit();
+      return obj.GetItemFullName();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -62,7 +62,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
     }
     set {
       try {
-        obj.SetItemListId(value);
+        obj.SetItemFullName(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -96,7 +96,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   public String NewQuantity {
     get {
       try {
-      return obj.GetOwner();
+      return obj.GetNewQuantity();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -124,7 +124,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
     }
     set {
       try {
-        obj.SetModSuffix(value);
+        obj.SetNewValue(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -136,7 +136,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
   public String QuantityDifference {
     get {
       try {
-      return obj.ClearPending();
+      return obj.GetQuantityDifference();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
@@ -164,7 +164,7 @@ public class Adjustment : ICloneable, IDisposable, App.Transactions.IDescriptive
     }
     set {
       try {
-        obj.SetCachedValue(value);
+        obj.SetValueDifference(value);
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);
