@@ -15,17 +15,17 @@ namespace ZenviRio.Tests {
 		public void AddsABankAccountAndFindsItByName() {
 			string company = "accounts-" + Guid.NewGuid().ToString("N") + ".qbw";
 			AccountRecord account = NewAccount(company);
-			account.ImportAcctSync("Operating");
+			account.SetAccountName("Operating");
 			account.SetAccountType((int) nsoftware.ZenviRio.AccountTypeTypes.atBank);
 			account.SetAccountNumber("1010");
 			account.SendAdd();
-			Assert.NotEqual("", account.AddOpenXml());
+			Assert.NotEqual("", account.GetListId());
 
 			AccountRecord reader = NewAccount(company);
 			reader.BuildGetByName("Operating");
-			Assert.Equal(account.AddOpenXml(), reader.AddOpenXml());
-			Assert.Equal(nsoftware.ZenviRio.AccountTypeTypes.atBank, (nsoftware.ZenviRio.AccountTypeTypes) reader.GetRequestMode());
-			Assert.Equal("1010", reader.GetConnectionString());
+			Assert.Equal(account.GetListId(), reader.GetListId());
+			Assert.Equal(nsoftware.ZenviRio.AccountTypeTypes.atBank, (nsoftware.ZenviRio.AccountTypeTypes) reader.GetAccountType());
+			Assert.Equal("1010", reader.GetAccountNumber());
 		}
 
 		[Fact]
@@ -34,9 +34,9 @@ namespace ZenviRio.Tests {
 			AccountRecord account = new AccountRecord(new Sink(), new object());
 			account.SetConnectionString("QBOESessionTicket=\"T-1\" ApplicationName=\"Tests\"");
 			account.SetRequestMode(1);
-			account.ImportAcctSync("Operating");
+			account.SetAccountName("Operating");
 			account.SetAccountType((int) nsoftware.ZenviRio.AccountTypeTypes.atBank);
-			account.ParseDataExt("12-34");
+			account.SetBankNumber("12-34");
 			account.SendAdd();
 			Assert.Contains("<Name>Operating</Name>", account.RequestXml);
 			Assert.DoesNotContain("BankNumber", account.RequestXml);

@@ -196,67 +196,67 @@ namespace App.Transactions {
 		public void SetActive(bool p) {
 			IsActive.SetFlag(p);
 		}
-		public void FindFieldIndex(string p) {
+		public void SetParentName(string p) {
 			ParentRef.SetFullName(p);
 		}
-		public void ProcessResponse(string p) {
+		public void SetParentId(string p) {
 			ParentRef.SetListId(p);
 		}
-		public void ImportAcctSync(string p) {
+		public void SetAccountName(string p) {
 			AccountName.AssignValue(p);
 		}
 		public void SetAccountNumber(string p) {
 			AccountNumber.AssignValue(p);
 		}
-		public void ParseDataExt(string p) {
+		public void SetBankNumber(string p) {
 			BankNumber.AssignValue(p);
 		}
-		public void StripEnvelope(string p) {
+		public void SetOpeningBalance(string p) {
 			OpeningBalance.ParseAmount(p);
 		}
-		public void LoadCertificateFile(string p) {
+		public void SetOpeningBalanceDate(string p) {
 			OpeningBalanceDate.AssignValue(p);
 		}
-		public void SetRequestXml(string p) {
+		public void SetDescription(string p) {
 			Description.AssignValue(p);
 		}
 		public void SetAccountType(int p) {
 			AccountType.IncludeAndSet(p);
 		}
-		public string AddOpenXml() {
+		public string GetListId() {
 			return ListId.GetText();
 		}
-		public bool AddCloseXml() {
+		public bool GetIsActive() {
 			return IsActive.GetFlag();
 		}
-		public string ParseConnectionString() {
+		public string GetParentName() {
 			return ParentRef.GetFullName();
 		}
-		public string ModCloseXml() {
+		public string GetParentId() {
 			return ParentRef.GetListId();
 		}
-		public string IsQbposMode() {
+		public string GetAccountName() {
 			return AccountName.GetText();
 		}
-		public string GetConnectionString() {
+		public string GetAccountNumber() {
 			return AccountNumber.GetText();
 		}
-		public string IsBuildingRequest() {
+		public string GetBankNumber() {
 			return BankNumber.GetText();
 		}
-		public string GetMessageSetId() {
+		public string GetTotalBalance() {
 			return TotalBalance.GetText();
 		}
-		public string GetConnectionMode() {
+		public string GetOpeningBalance() {
 			return OpeningBalance.GetText();
 		}
-		public string ThrowHttpUnavailable() {
+		public string GetOpeningBalanceDate() {
 			return OpeningBalanceDate.GetText();
 		}
-		public string GetRequestXml() {
+		public string GetDescription() {
 			return Description.GetText();
 		}
-		public int GetRequestMode() {
+		public int GetAccountType() {
 			return AccountType.GetNumber();
 		}
 		protected internal override void ThrowUpdateUnsupported() {
@@ -266,7 +266,7 @@ namespace App.Transactions {
 			throw new QbStatus(421, "QBXMLVersion must be 6.0 or higher to modify Accounts.");
 		}
 		protected internal override void OnParsed(QbXmlRequest p) {
-			if (GetRequestMode()==18) {
+			if (GetAccountType()==18) {
 				FireError(104, "QuickBooks has returned an undocumented Account Type.");
 				SetAccountType(0);
 			}

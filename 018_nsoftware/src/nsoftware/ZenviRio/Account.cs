@@ -65,16 +65,16 @@ namespace nsoftware.ZenviRio {
         // Each field is written once with its default: empty strings, 0 for both enum-backed
         // fields, and true for active. A NativeException here is swallowed so the component can
         // still be constructed, for example in the designer.
-        obj.ImportAcctSync("");
+        obj.SetAccountName("");
         obj.SetAccountNumber("");
         obj.SetAccountType(0);
-        obj.ParseDataExt("");
-        obj.SetRequestXml("");
+        obj.SetBankNumber("");
+        obj.SetDescription("");
         obj.SetActive(true);
-        obj.StripEnvelope("");
-        obj.LoadCertificateFile("");
-        obj.ProcessResponse("");
-        obj.FindFieldIndex("");
+        obj.SetOpeningBalance("");
+        obj.SetOpeningBalanceDate("");
+        obj.SetParentId("");
+        obj.SetParentName("");
         obj.SetConnectionString("");
         obj.SetRequestMode(0);
       }
@@ -409,14 +409,14 @@ if (value == "-")
         // Each accessor turns the record's NativeException into ZenviRioAccountException, so callers
         // only have to catch the latter.
         try {
-          return obj.IsQbposMode();
+          return obj.GetAccountName();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.ImportAcctSync(value);
+          obj.SetAccountName(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -431,7 +431,7 @@ if (value == "-")
     public string AccountNumber {
       get {
         try {
-          return obj.GetConnectionString();
+          return obj.GetAccountNumber();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
@@ -453,7 +453,7 @@ if (value == "-")
     public AccountTypeTypes AccountType {
       get {
         try {
-          return (AccountTypeTypes) obj.GetRequestMode();
+          return (AccountTypeTypes) obj.GetAccountType();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
@@ -477,7 +477,7 @@ if (value == "-")
     public string Balance {
       get {
         try {
-          return obj.GetMessageSetId();
+          return obj.GetTotalBalance();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
@@ -491,14 +491,14 @@ if (value == "-")
     public string BankNumber {
       get {
         try {
-          return obj.IsBuildingRequest();
+          return obj.GetBankNumber();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.ParseDataExt(value);
+          obj.SetBankNumber(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -513,14 +513,14 @@ if (value == "-")
     public string Description {
       get {
         try {
-          return obj.GetRequestXml();
+          return obj.GetDescription();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.SetRequestXml(value);
+          obj.SetDescription(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -535,7 +535,7 @@ if (value == "-")
     public bool IsActive {
       get {
         try {
-          return obj.AddCloseXml();
+          return obj.GetIsActive();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
@@ -557,14 +557,14 @@ if (value == "-")
     public string OpeningBalance {
       get {
         try {
-          return obj.GetConnectionMode();
+          return obj.GetOpeningBalance();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.StripEnvelope(value);
+          obj.SetOpeningBalance(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -579,14 +579,14 @@ if (value == "-")
     public string OpeningBalanceDate {
       get {
         try {
-          return obj.ThrowHttpUnavailable();
+          return obj.GetOpeningBalanceDate();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.LoadCertificateFile(value);
+          obj.SetOpeningBalanceDate(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -601,14 +601,14 @@ if (value == "-")
     public string ParentId {
       get {
         try {
-          return obj.ModCloseXml();
+          return obj.GetParentId();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.ProcessResponse(value);
+          obj.SetParentId(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -623,14 +623,14 @@ if (value == "-")
     public string ParentName {
       get {
         try {
-          return obj.ParseConnectionString();
+          return obj.GetParentName();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
       }
       set {
         try {
-          obj.FindFieldIndex(value);
+          obj.SetParentName(value);
         }
         catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -645,8 +645,8 @@ if (value == "-")
     public string QBConnectionString {
       get {
         try {
-          // This reads through the AccountingConnection view of obj, whereas AccountNumber calls
-          // GetConnectionString on obj itself.
+          // This reads through the AccountingConnection view of obj; without the cast the call
+          // binds to the bool GetConnectionString that QbRequestBase declares.
           return ((App.Transactions.AccountingConnection)obj).GetConnectionString();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
@@ -785,7 +785,7 @@ if (value == "-")
     public string RefId {
       get {
         try {
-          return obj.AddOpenXml();
+          return obj.GetListId();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioAccountException(e);
         }
