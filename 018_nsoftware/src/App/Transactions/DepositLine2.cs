@@ -105,7 +105,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		overrideClassRef.SetValue(classRef.GetFormattedValue());
 	}
 
-	public void SetCachedValue(string d) {
+	public void SetEntityId(string d) {
 		entity.SetListId(d);
 	}
 
@@ -113,11 +113,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		entity.SetFullName(d);
 	}
 
-	public void GetChildValue(string d) {
+	public void SetAccountId(string d) {
 		account.SetListId(d);
 	}
 
-	public void SetMinVersion(string d) {
+	public void SetAccountName(string d) {
 		account.SetFullName(d);
 	}
 
@@ -142,7 +142,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		paymentMethod.SetListId(d);
 	}
 
-	public void SetRequiredVersion(string d) {
+	public void SetPaymentMethodName(string d) {
 		paymentMethod.SetFullName(d);
 	}
 
@@ -150,7 +150,7 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 	/// The class reference is mirrored into the override class reference, as with SetClassName
 	/// below.
 	/// </summary>
-	public void SetListName(string d) {
+	public void SetClassId(string d) {
 		classRef.SetListId(d);
 		overrideClassRef.SetListId(d);
 	}
@@ -160,11 +160,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		overrideClassRef.SetFullName(d);
 	}
 
-	public void SetAlternateValue(string d) {
+	public void SetAmount(string d) {
 		amount.ParseAmount(d);
 	}
 
-	public void SetOptionalVersion(string d) {
+	public void SetPaymentTxnId(string d) {
 		paymentTxnId.AssignValue(d);
 	}
 
@@ -172,15 +172,15 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		paymentTxnLineId.AssignValue(d);
 	}
 
-	public string Subscriptions() {
+	public string GetTxnType() {
 		return txnType.GetText();
 	}
 
-	public string GetDateValue() {
+	public string GetTxnId() {
 		return txnId.GetText();
 	}
 
-	public string BuildAddOrMod() {
+	public string GetEntityId() {
 		return entity.GetListId();
 	}
 
@@ -192,11 +192,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		return account.GetListId();
 	}
 
-	public string OwnerAllowsWrite() {
+	public string GetAccountName() {
 		return account.GetFullName();
 	}
 
-	public string OwnerAllowsEdit() {
+	public string GetMemo() {
 		return memo.GetText();
 	}
 
@@ -204,11 +204,11 @@ internal sealed class DepositLine2 : AddModField, System.ICloneable {
 		return checkNumber.GetText();
 	}
 
-	public string IsPending() {
+	public string GetPaymentMethodId() {
 		return paymentMethod.GetListId();
 	}
 
-	public string GetReturnMode() {
+	public string GetPaymentMethodName() {
 		return paymentMethod.GetFullName();
 	}
 

@@ -277,7 +277,7 @@ internal sealed class DepositRecord : TransactionOperation {
       // deposit line at index ab.
       ab = aa.U();
       if (aa.Q()) {
-          return ((DepositLine2) GetDepositLines().s(ab)).Subscriptions();
+          return ((DepositLine2) GetDepositLines().s(ab)).GetTxnType();
       }
     } else
       return base.GetOrSetField(aa);

@@ -47,7 +47,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.GetChildValue(value);
+					obj.SetAccountId(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -59,14 +59,14 @@ namespace nsoftware.ZenviRio {
 		public string AccountName {
 			get {
 				try {
-					return obj.OwnerAllowsWrite();
+					return obj.GetAccountName();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetMinVersion(value);
+					obj.SetAccountName(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -86,7 +86,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetAlternateValue(value);
+					obj.SetAmount(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -124,7 +124,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetListName(value);
+					obj.SetClassId(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -157,14 +157,14 @@ namespace nsoftware.ZenviRio {
 		public string EntityId {
 			get {
 				try {
-					return obj.BuildAddOrMod();
+					return obj.GetEntityId();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetCachedValue(value);
+					obj.SetEntityId(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -216,7 +216,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.OwnerAllowsEdit();
+					return obj.GetMemo();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -242,7 +242,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetOptionalVersion(value);
+					obj.SetPaymentTxnId(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -275,7 +275,7 @@ namespace nsoftware.ZenviRio {
 		public string PaymentMethodId {
 			get {
 				try {
-					return obj.IsPending();
+					return obj.GetPaymentMethodId();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -294,14 +294,14 @@ namespace nsoftware.ZenviRio {
 		public string PaymentMethodName {
 			get {
 				try {
-					return obj.GetReturnMode();
+					return obj.GetPaymentMethodName();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetRequiredVersion(value);
+					obj.SetPaymentMethodName(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -314,7 +314,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.GetDateValue();
+					return obj.GetTxnId();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
