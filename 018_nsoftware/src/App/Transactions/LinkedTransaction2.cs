@@ -55,17 +55,17 @@ namespace App.Transactions
 			Children[ChildCount++] = Amount;
 		}
 
-		public System.String MarkPending()
+		public System.String GetTxnId()
 		{
 			return TxnId.GetText();
 		}
 
-		public System.String OwnerAllowsEdit()
+		public System.String GetTxnType()
 		{
 			return TxnType.GetText();
 		}
 
-		public System.String BuildAddOrMod()
+		public System.String GetTxnDate()
 		{
 			return TxnDate.GetText();
 		}
@@ -75,14 +75,13 @@ namespace App.Transactions
 			return RefNumber.GetText();
 		}
 
-		public System.String UsesElement()
+		public System.String GetLinkType()
 		{
 			return LinkType.GetText();
 		}
 
-		public System.String IsPending()
+		public System.String GetAmount()
 		{
-			// Amount is read through GetOwner, not f like the other accessors.
 			return Amount.GetText();
 		}
 	}

@@ -38,7 +38,7 @@ namespace nsoftware.ZenviRio{
                 // unchanged. The other getters follow the same pattern.
                 try
                 {
-                    return obj.IsPending();
+                    return obj.GetAmount();
                 }
                 catch (NativeException ex)
                 {
@@ -54,7 +54,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.BuildAddOrMod();
+                    return obj.GetTxnDate();
                 }
                 catch (NativeException ex)
                 {
@@ -70,7 +70,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.UsesElement();
+                    return obj.GetLinkType();
                 }
                 catch (NativeException ex)
                 {
@@ -102,7 +102,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.MarkPending();
+                    return obj.GetTxnId();
                 }
                 catch (NativeException ex)
                 {
@@ -118,7 +118,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.OwnerAllowsEdit();
+                    return obj.GetTxnType();
                 }
                 catch (NativeException ex)
                 {
