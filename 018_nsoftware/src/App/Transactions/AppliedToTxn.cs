@@ -108,10 +108,10 @@ else builder.Append(this.CloseTag());
 }
 return builder.ToXml();
 }
-public string OwnerAllowsQuery() {
+public string GetAmount() {
 return amount.GetText();
 }
-public string Flag() {
+public string GetBalanceRemaining() {
 return balanceRemaining.GetText();
 }
 public string GetCreditMemoAppliedAmount() {
@@ -121,22 +121,22 @@ public string GetCreditMemoId() {
 return creditMemoId
 .GetText();
 }
-public string OwnerAllowsWrite() {
+public string GetDiscountAccountListId() {
 return discountAccountRef.GetListId();
 }
-public string MarkPending() {
+public string GetDiscountAccountFullName() {
 return discountAccountRef.GetFullName();
 }
-public string OwnerAllowsEdit() {
+public string GetDiscountAmount() {
 return discountAmount.GetText();
 }
-public string UsesElement() {
+public string GetPaymentAmount() {
 return paymentAmount.GetText();
 }
-public string GetDateValue() {
+public string GetAppliedTxnId() {
 return appliedTxnId.GetText();
 }
-public string Subscriptions() {
+public string GetRefNumber() {
 return refNumber.GetText();
 }
 public string GetTransactionType() {
@@ -148,19 +148,19 @@ return transactionDate.GetText();
 public void SetCreditMemoAppliedAmount(string value) {
 creditMemoAppliedAmount.ParseAmount(value);
 }
-public void SetOptionalVersion(string value) {
+public void SetCreditMemoId(string value) {
 creditMemoId.AssignValue(value);
 }
-public void SetDiscountAccountFullName(string value) {
+public void SetDiscountAccountListId(string value) {
 discountAccountRef.SetListId(value);
 }
-public void SetDiscountAccountListId(string value) {
+public void SetDiscountAccountFullName(string value) {
 discountAccountRef.SetFullName(value);
 }
-public void SetCachedValue(string value) {
+public void SetDiscountAmount(string value) {
 discountAmount.ParseAmount(value);
 }
-public void SetMinVersion(string value)
+public void SetPaymentAmount(string value)
 {
 paymentAmount.ParseAmount(value);
 }

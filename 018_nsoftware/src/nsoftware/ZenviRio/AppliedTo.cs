@@ -38,7 +38,7 @@ namespace nsoftware.ZenviRio{
                 // remaining accessors follow this pattern.
                 try
                 {
-                    return obj.OwnerAllowsQuery();
+                    return obj.GetAmount();
                 }
                 catch (NativeException ex)
                 {
@@ -54,7 +54,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.Flag();
+                    return obj.GetBalanceRemaining();
                 }
                 catch (NativeException ex)
                 {
@@ -110,7 +110,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    obj.SetOptionalVersion(value);
+                    obj.SetCreditMemoId(value);
                 }
                 catch (NativeException ex)
                 {
@@ -126,34 +126,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.OwnerAllowsWrite();
-                }
-                catch (NativeException ex)
-                {
-                    throw new ZenviRioException(ex);
-                }
-            }
-            set
-            {
-                try
-                {
-                    obj.SetDiscountAccountFullName(value);
-                }
-                catch (NativeException ex)
-                {
-                    throw new ZenviRioException(ex);
-                }
-            }
-        }
-
-        [DefaultValue("")]
-        public String DiscountAccountName
-        {
-            get
-            {
-                try
-                {
-                    return obj.MarkPending();
+                    return obj.GetDiscountAccountListId();
                 }
                 catch (NativeException ex)
                 {
@@ -174,13 +147,13 @@ namespace nsoftware.ZenviRio{
         }
 
         [DefaultValue("")]
-        public String DiscountAmount
+        public String DiscountAccountName
         {
             get
             {
                 try
                 {
-                    return obj.OwnerAllowsEdit();
+                    return obj.GetDiscountAccountFullName();
                 }
                 catch (NativeException ex)
                 {
@@ -191,7 +164,34 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    obj.SetCachedValue(value);
+                    obj.SetDiscountAccountFullName(value);
+                }
+                catch (NativeException ex)
+                {
+                    throw new ZenviRioException(ex);
+                }
+            }
+        }
+
+        [DefaultValue("")]
+        public String DiscountAmount
+        {
+            get
+            {
+                try
+                {
+                    return obj.GetDiscountAmount();
+                }
+                catch (NativeException ex)
+                {
+                    throw new ZenviRioException(ex);
+                }
+            }
+            set
+            {
+                try
+                {
+                    obj.SetDiscountAmount(value);
                 }
                 catch (NativeException ex)
                 {
@@ -207,7 +207,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.UsesElement();
+                    return obj.GetPaymentAmount();
                 }
                 catch (NativeException ex)
                 {
@@ -218,7 +218,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    obj.SetMinVersion(value);
+                    obj.SetPaymentAmount(value);
                 }
                 catch (NativeException ex)
                 {
@@ -234,7 +234,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.GetDateValue();
+                    return obj.GetAppliedTxnId();
                 }
                 catch (NativeException ex)
                 {
@@ -261,7 +261,7 @@ namespace nsoftware.ZenviRio{
             {
                 try
                 {
-                    return obj.Subscriptions();
+                    return obj.GetRefNumber();
                 }
                 catch (NativeException ex)
                 {
