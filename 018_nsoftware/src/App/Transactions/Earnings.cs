@@ -51,7 +51,7 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 		Children[ChildCount++] = RatePercent;
 	}
 
-	public void SetCachedValue(string d) {
+	public void SetPayrollItemWageName(string d) {
 		PayrollItemWage.SetFullName(d);
 	}
 
@@ -62,7 +62,7 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	/// <summary>
 	/// Setting the rate clears the rate percent first, so at most one of the two holds a value.
 	/// </summary>
-	public void GetChildValue(string d) {
+	public void SetRate(string d) {
 		RatePercent.AssignRate("");
 		Rate.AssignRate(d);
 	}
@@ -70,12 +70,12 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 	/// <summary>
 	/// The reverse of the rate setter: the rate is cleared and the percent is set.
 	/// </summary>
-	public void SetMinVersion(string d) {
+	public void SetRatePercent(string d) {
 		Rate.AssignRate("");
 		RatePercent.AssignRate(d);
 	}
 
-	public string ClearPending() {
+	public string GetPayrollItemWageName() {
 		return PayrollItemWage.GetFullName();
 	}
 
@@ -83,7 +83,7 @@ internal sealed class Earnings : AddModField, System.ICloneable {
 		return PayrollItemWage.GetListId();
 	}
 
-	public string Flag() {
+	public string GetRate() {
 		return Rate.GetRate();
 	}
 

@@ -39,14 +39,14 @@ namespace nsoftware.ZenviRio {
 			// exception types pass through unchanged.
 			get {
 				try {
-					return obj.Flag();
+					return obj.GetRate();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.GetChildValue(value);
+					obj.SetRate(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -65,7 +65,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetMinVersion(value);
+					obj.SetRatePercent(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -96,14 +96,14 @@ namespace nsoftware.ZenviRio {
 		public string WageName {
 			get {
 				try {
-					return obj.ClearPending();
+					return obj.GetPayrollItemWageName();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetCachedValue(value);
+					obj.SetPayrollItemWageName(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
