@@ -52,7 +52,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 		return accrualPeriod.GetNumber();
 	}
 
-	public string Flag() {
+	public string GetAccrualStartDate() {
 		return accrualStartDate.GetText();
 	}
 
@@ -60,7 +60,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 		return hoursAccrued.GetText();
 	}
 
-	public string OwnerAllowsEdit() {
+	public string GetHoursAvailable() {
 		return hoursAvailable.GetText();
 	}
 
@@ -80,7 +80,7 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 		accrualPeriod.IncludeAndSet(d);
 	}
 
-	public void SetOptionalVersion(string d) {
+	public void SetAccrualStartDate(string d) {
 		accrualStartDate.AssignValue(d);
 	}
 
@@ -92,11 +92,11 @@ internal sealed class AccrualHours : ValueField, System.ICloneable {
 		hoursAvailable.SetHoursMinutes(d);
 	}
 
-	public void SetCachedValue(string d) {
+	public void SetMaximumHours(string d) {
 		maximumHours.SetHoursMinutes(d);
 	}
 
-	public void SetMinVersion(string d) {
+	public void SetHoursUsed(string d) {
 		hoursUsed.SetHoursMinutes(d);
 	}
 

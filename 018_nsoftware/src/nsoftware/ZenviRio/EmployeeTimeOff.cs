@@ -58,14 +58,14 @@ namespace nsoftware.ZenviRio {
 		public string AccrualStartDate {
 			get {
 				try {
-					return obj.Flag();
+					return obj.GetAccrualStartDate();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetOptionalVersion(value);
+					obj.SetAccrualStartDate(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -96,7 +96,7 @@ namespace nsoftware.ZenviRio {
 		public string Available {
 			get {
 				try {
-					return obj.OwnerAllowsEdit();
+					return obj.GetHoursAvailable();
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -122,7 +122,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetCachedValue(value);
+					obj.SetMaximumHours(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
@@ -161,7 +161,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetMinVersion(value);
+					obj.SetHoursUsed(value);
 				} catch(App.Transactions.NativeException  e) {
 					throw new ZenviRioException(e);
 				}
