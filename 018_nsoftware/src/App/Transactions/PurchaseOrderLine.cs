@@ -62,31 +62,31 @@ namespace App.Transactions {
       Children[ChildCount++] = Other2;
     }
 
-    public string ClearPending()
+    public string GetManufacturerPartNumber()
     {
       return manufacturerPartNumber.GetText();
     }
 
-    public int GetInventorySiteName()
+    public int GetManuallyClosed()
     {
       return manuallyClosed.GetState();
     }
 
-    public string Flag()
+    public string GetReceivedQuantity()
     {
     return receivedQuantity.GetRate();
     }
 
-    public bool GetInventorySiteLocationName()
+    public bool GetPrintItemsInGroup()
     {
     return printItemsInGroup.GetFlag();
     }
-    public string OwnerAllowsWrite()
+    public string GetTotalAmount()
     {
     return totalAmount.GetText();
     }
 
-    public void SetIncludeMode(string value)
+    public void SetManufacturerPartNumber(string value)
     {
     // Each setter checks that the line can be edited before it changes a field.
     EnsureEditable();

@@ -275,7 +275,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// The int from the line is cast to ManuallyCloseds without validation, so
 					// unknown values come through as unnamed enum values.
-					return (ManuallyCloseds) obj.GetInventorySiteName();
+					return (ManuallyCloseds) obj.GetManuallyClosed();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -377,7 +377,7 @@ namespace nsoftware.ZenviRio {
 		public string PartNumber {
 			get {
 				try {
-					return obj.ClearPending();
+					return obj.GetManufacturerPartNumber();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -385,7 +385,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetIncludeMode(value);
+					obj.SetManufacturerPartNumber(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -440,7 +440,7 @@ namespace nsoftware.ZenviRio {
 		public string ReceivedQuantity {
 			get {
 				try {
-					return obj.Flag();
+					return obj.GetReceivedQuantity();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
