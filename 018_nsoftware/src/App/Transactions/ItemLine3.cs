@@ -60,17 +60,17 @@ namespace App.Transactions
 
 		#region SDK- Public Methods
 
-		public string Subscriptions()
+		public string GetQuantity()
 		{
 			return SubRecord.GetFormattedValue();
 		}
 
-		public string GetDateValue()
+		public string GetItemName()
 		{
 			return itemRef.GetFullName();
 		}
 
-		public string BuildAddOrMod()
+		public string GetItemId()
 		{
 			return itemRef.GetListId();
 		}
@@ -80,22 +80,22 @@ namespace App.Transactions
 			return ExtraField.GetText();
 		}
 
-		public void SetCachedValue(string s)
+		public void SetQuantity(string s)
 		{
 			SubRecord.AssignRate(s);
 		}
 
-		public void SetDateValue(string s)
+		public void SetItemName(string s)
 		{
 			itemRef.SetFullName(s);
 		}
 
-		public void SetItemRefName(string s)
+		public void SetItemId(string s)
 		{
 			itemRef.SetListId(s);
 		}
 
-		public void SetModSuffix(string s)
+		public void SetUnitOfMeasure(string s)
 		{
 			ExtraField.AssignValue(s);
 		}

@@ -40,7 +40,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
       // Native failures are rethrown as ZenviRioException so callers only ever see the component's own
       // exception type.
       try {
-        return obj.BuildAddOrMod();
+        return obj.GetItemId();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -48,7 +48,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
     }
     set {
       try {
-        obj.SetItemRefName(value);
+        obj.SetItemId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -60,7 +60,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
   public string ItemName {
     get {
       try {
-        return obj.GetDateValue();
+        return obj.GetItemName();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -68,7 +68,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
     }
     set {
       try {
-        obj.SetDateValue(value);
+        obj.SetItemName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -80,7 +80,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
   public string Quantity {
     get {
       try {
-        return obj.Subscriptions();
+        return obj.GetQuantity();
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -88,7 +88,7 @@ public class ItemLine : System.ICloneable, System.IDisposable, App.Transactions.
     }
     set {
       try {
-        obj.SetCachedValue(value);
+        obj.SetQuantity(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
