@@ -44,8 +44,8 @@ namespace ZenviRio.Tests {
 			reader.SendGet(id);
 			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
 			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetPONumber());
-			Assert.Equal("120.00", reader.AddCloseXml());
-			Assert.False(reader.SendQuery());
+			Assert.Equal("120.00", reader.GetBalanceRemaining());
+			Assert.False(reader.GetIsPaid());
 			Assert.Equal(1, reader.GetLineItems().Count());
 			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetItemName());
 		}

@@ -108,19 +108,19 @@ namespace App.Transactions {
 			return this.InvoiceLines.GetLines();
 		}
 
-		public NativeList GetRequestXml() {
+		public NativeList GetLinkedTransactions() {
 			return this.LinkedTxns.GetLines();
 		}
 
-		public string IsEnforceMaxLength() {
+		public string GetAppliedAmount() {
 			return this.AppliedAmount.GetText();
 		}
 
-		public string AddCloseXml() {
+		public string GetBalanceRemaining() {
 			return this.BalanceRemaining.GetText();
 		}
 
-		public int GetResponseXml() {
+		public int GetFinanceCharge() {
 			return this.FinanceCharge.GetState();
 		}
 
@@ -128,31 +128,31 @@ namespace App.Transactions {
 			this.FinanceCharge.SetState(aa);
 		}
 
-		public bool SendQuery() {
+		public bool GetIsPaid() {
 			return this.IsPaid.GetFlag();
 		}
 
-		public string GetRootElementName() {
+		public string GetLinkToTxnId() {
 			return this.LinkToTxnIds.Subscriptions();
 		}
 
-		public void SetShipMethodName(string aa) {
+		public void SetLinkToTxnId(string aa) {
 			this.LinkToTxnIds.SetCurrentValue(aa);
 		}
 
-		public string IsQbposMode() {
+		public string GetTemplateId() {
 			return this.AccountRef.GetListId();
 		}
 
-		public void SetTaxItemName(string aa) {
+		public void SetTemplateName(string aa) {
 			this.AccountRef.SetFullName(aa);
 		}
 
-		public string GetDocumentText() {
+		public string GetTemplateName() {
 			return this.AccountRef.GetFullName();
 		}
 
-		public void SetTaxItemFullName(string aa) {
+		public void SetTemplateId(string aa) {
 			this.AccountRef.SetListId(aa);
 		}
 	}

@@ -70,7 +70,7 @@ namespace nsoftware.ZenviRio {
                 obj.SetIncludeLinkedTxns(false);
                 obj.SetIsPending(false);
                 obj.SetIsToBePrinted(false);
-                obj.SetShipMethodName("");
+                obj.SetLinkToTxnId("");
                 obj.SetMemo("");
                 obj.SetPONumber("");
                 obj.SetConnectionString("");
@@ -84,8 +84,8 @@ namespace nsoftware.ZenviRio {
                 ((SalesDocument)obj).SetShippingAddress("");
                 ((SalesDocument)obj).SetTaxItemId("");
                 ((SalesDocument)obj).SetTaxItemName("");
-                obj.SetTaxItemName("");
-                obj.SetTaxItemFullName("");
+                obj.SetTemplateName("");
+                obj.SetTemplateId("");
                 obj.SetTermsId("");
                 obj.SetTermsName("");
                 ((SalesDocument)obj).SetTransactionDate("");
@@ -559,7 +559,7 @@ namespace nsoftware.ZenviRio {
 		public LinkedTransactionList LinkedTxns  { 
 			get {
 				try {
-					return new LinkedTransactionList(obj.GetRequestXml(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException ex) {
 					throw new ZenviRioException(ex);
 				}
@@ -580,7 +580,7 @@ namespace nsoftware.ZenviRio {
 				try {
                     // This property is read-only and hidden from designer serialization, so the
                     // designer never writes it. Its value comes only from the inner object.
-                    return obj.IsEnforceMaxLength();
+                    return obj.GetAppliedAmount();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -656,7 +656,7 @@ namespace nsoftware.ZenviRio {
 		public string BalanceRemaining  { 
 			get { 
 				try {
-                    return obj.AddCloseXml();
+                    return obj.GetBalanceRemaining();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -828,7 +828,7 @@ namespace nsoftware.ZenviRio {
 		public InvoiceFinanceCharges FinanceCharge  { 
 			get { 
 				try {
-                    return (InvoiceFinanceCharges)obj.GetResponseXml();
+                    return (InvoiceFinanceCharges)obj.GetFinanceCharge();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -880,7 +880,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPaid  { 
 			get { 
 				try {
-                    return obj.SendQuery();
+                    return obj.GetIsPaid();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -948,14 +948,14 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId  { 
 			get { 
 				try {
-                    return obj.GetRootElementName();
+                    return obj.GetLinkToTxnId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetShipMethodName(value);
+                    obj.SetLinkToTxnId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1455,14 +1455,14 @@ namespace nsoftware.ZenviRio {
 		public string TemplateId  { 
 			get { 
 				try {
-                    return obj.IsQbposMode();
+                    return obj.GetTemplateId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetTaxItemName(value);
+                    obj.SetTemplateName(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1479,14 +1479,14 @@ namespace nsoftware.ZenviRio {
 		public string TemplateName  { 
 			get { 
 				try {
-                    return obj.GetDocumentText();
+                    return obj.GetTemplateName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetTaxItemFullName(value);
+                    obj.SetTemplateId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
