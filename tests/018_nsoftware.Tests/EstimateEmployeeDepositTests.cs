@@ -14,15 +14,15 @@ namespace ZenviRio.Tests {
 			// The engine the Estimate component creates, wired the same way; the line goes through its LineItems list.
 			App.Transactions.Estimate estimate = new App.Transactions.Estimate(new Sink(), new object());
 			estimate.SetConnectionString(string.Format(Connection, company));
-			estimate.StripEnvelope("Dana Cole");
+			estimate.SetCustomerName("Dana Cole");
 			estimate.SetPoNumber("PO-9");
 			new EstimateItemList(estimate.GetLineItems(), false).Add(new EstimateItem { ItemName = "Consulting", Quantity = "2", Rate = "50.00", MarkupRatePercent = "10" });
 			estimate.SendAdd();
 
 			App.Transactions.Estimate reader = new App.Transactions.Estimate(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(estimate.IsEnforceMaxLength());
-			Assert.Equal("Dana Cole", reader.IsBuildingRequest());
+			reader.SendGet(estimate.GetTxnId());
+			Assert.Equal("Dana Cole", reader.GetCustomerName());
 			Assert.Equal("PO-9", reader.PoNumber());
 			Assert.Equal("100.00", reader.Subtotal());
 			Assert.True(reader.IsActive());

@@ -97,7 +97,7 @@ namespace App.Transactions {
 			return this.EstimateLines.GetLines();
 		}
 
-		public NativeList LinkedTxnList() {
+		public NativeList GetLinkedTransactions() {
 			return this.LinkedTxns.GetLines();
 		}
 
@@ -105,15 +105,15 @@ namespace App.Transactions {
 			return this.TotalAmountField.GetText();
 		}
 
-		public new string IsQbposMode() {
+		public new string GetBillingAddress() {
 			return this.BillingAddress.GetAddressXml();
 		}
 
-		public new void ParseDataExt(string aa) {
+		public new void SetBillingAddress(string aa) {
 			this.BillingAddress.SetAddress(aa);
 		}
 
-		public new string GetQbxmlVersion() {
+		public new string GetCustomerId() {
 			return this.Customer.GetListId();
 		}
 
@@ -121,27 +121,27 @@ namespace App.Transactions {
 			this.Customer.SetListId(aa);
 		}
 
-		public new string IsBuildingRequest() {
+		public new string GetCustomerName() {
 			return this.Customer.GetFullName();
 		}
 
-		public new void StripEnvelope(string aa) {
+		public new void SetCustomerName(string aa) {
 			this.Customer.SetFullName(aa);
 		}
 
-		public string CustomerMessageFullName() {
+		public string GetCustomerMessageId() {
 			return this.CustomerMessage.GetListId();
 		}
 
-		public new void ImportAcctSync(string aa) {
+		public new void SetCustomerMessageId(string aa) {
 			this.CustomerMessage.SetListId(aa);
 		}
 
-		public string CustomerMessageListId() {
+		public string GetCustomerMessageName() {
 			return this.CustomerMessage.GetFullName();
 		}
 
-		public new void FindFieldIndex(string aa) {
+		public new void SetCustomerMessageName(string aa) {
 			this.CustomerMessage.SetFullName(aa);
 		}
 
@@ -157,7 +157,7 @@ namespace App.Transactions {
 			this.IsActiveField.SetFlag(aa);
 		}
 
-		public new string ThrowHttpUnavailable() {
+		public new string GetMemo() {
 			return this.Memo.GetText();
 		}
 
@@ -173,11 +173,11 @@ namespace App.Transactions {
 			return ((QbRequestBase)(this)).GetResponseXml();
 		}
 
-		public new string IsEnforceMaxLength() {
+		public new string GetTxnId() {
 			return this.TxnId.GetText();
 		}
 
-		public new string AddOpenXml() {
+		public new string GetRefNumber() {
 			return this.RefNumber.GetText();
 		}
 
@@ -185,7 +185,7 @@ namespace App.Transactions {
 			this.RefNumber.AssignValue(aa);
 		}
 
-		public string SalesRepFullName() {
+		public string GetSalesRepId() {
 			return this.SalesRep.GetListId();
 		}
 
@@ -193,7 +193,7 @@ namespace App.Transactions {
 			this.SalesRep.SetListId(aa);
 		}
 
-		public string SalesRepListId() {
+		public string GetSalesRepName() {
 			return this.SalesRep.GetFullName();
 		}
 
@@ -201,7 +201,7 @@ namespace App.Transactions {
 			this.SalesRep.SetFullName(aa);
 		}
 
-		public new string GetRequestMode() {
+		public new string GetSalesTaxTotal() {
 			return this.SalesTaxTotal.GetText();
 		}
 
@@ -209,15 +209,15 @@ namespace App.Transactions {
 			return base.Subtotal.GetText();
 		}
 
-		public new string GetRequestXml2() {
+		public new string GetTaxItemId() {
 			return this.TaxItem.GetListId();
 		}
 
-		public new void IsVersionSupported(string aa) {
+		public new void SetTaxItemId(string aa) {
 			this.TaxItem.SetListId(aa);
 		}
 
-		public new string GetConnectionMode() {
+		public new string GetTaxItemName() {
 			return this.TaxItem.GetFullName();
 		}
 
@@ -225,7 +225,7 @@ namespace App.Transactions {
 			this.TaxItem.SetFullName(aa);
 		}
 
-		public string TermsFullName() {
+		public string GetTermsId() {
 			return this.Terms.GetListId();
 		}
 
@@ -233,7 +233,7 @@ namespace App.Transactions {
 			this.Terms.SetListId(aa);
 		}
 
-		public string TermsListId() {
+		public string GetTermsName() {
 			return this.Terms.GetFullName();
 		}
 
@@ -241,11 +241,11 @@ namespace App.Transactions {
 			this.Terms.SetFullName(aa);
 		}
 
-		public new string GetRequestXml() {
+		public new string GetTransactionDate() {
 			return this.TransactionDate.GetText();
 		}
 
-		public void SetTxnDate(string aa) {
+		public void SetTransactionDate(string aa) {
 			this.TransactionDate.AssignValue(aa);
 		}
 

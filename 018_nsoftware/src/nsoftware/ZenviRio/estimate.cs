@@ -80,11 +80,11 @@ namespace nsoftware.ZenviRio {
                 // the value its DefaultValue attribute declares: empty strings, IsActive true and
                 // rmOnline. The designer omits a property from serialization only when it matches
                 // DefaultValue, so these two must stay in step.
-                this._base.ParseDataExt("");
+                this._base.SetBillingAddress("");
                 this._base.SetCustomerListId("");
-                this._base.ImportAcctSync("");
-                this._base.FindFieldIndex("");
-                this._base.StripEnvelope("");
+                this._base.SetCustomerMessageId("");
+                this._base.SetCustomerMessageName("");
+                this._base.SetCustomerName("");
                 this._base.SetDueDate("");
                 this._base.SetIsActive(true);
                 this._base.SetMemo("");
@@ -94,11 +94,11 @@ namespace nsoftware.ZenviRio {
                 this._base.SetRefNumber("");
                 this._base.SetSalesRepListId("");
                 this._base.SetSalesRepFullName("");
-                this._base.IsVersionSupported("");
+                this._base.SetTaxItemId("");
                 this._base.SetTaxItemFullName("");
                 this._base.SetTermsListId("");
                 this._base.SetTermsFullName("");
-                this._base.SetTxnDate("");
+                this._base.SetTransactionDate("");
 			}
 			catch (App.Transactions.NativeException) {
 			}
@@ -492,7 +492,7 @@ namespace nsoftware.ZenviRio {
 			    try {
 			    	// Like LineItems, this returns a fresh wrapper on each read and throws
 			    	// ZenviRioException rather than ZenviRioEstimateException.
-			    	return new LinkedTransactionList(this._base.LinkedTxnList(), true);
+			    	return new LinkedTransactionList(this._base.GetLinkedTransactions(), true);
 			    }
 			    catch(App.Transactions.NativeException e) {
                     throw new ZenviRioException(e);
@@ -522,7 +522,7 @@ namespace nsoftware.ZenviRio {
 		public string BillingAddress {
 			get {
 				try {
-					return this._base.IsQbposMode();
+					return this._base.GetBillingAddress();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -530,7 +530,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.ParseDataExt(value);
+				    this._base.SetBillingAddress(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
@@ -544,7 +544,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerId {
 			get {
 				try {
-					return this._base.GetQbxmlVersion();
+					return this._base.GetCustomerId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -566,7 +566,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageId {
 			get {
 				try {
-					return this._base.CustomerMessageFullName();
+					return this._base.GetCustomerMessageId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -574,7 +574,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.ImportAcctSync(value);
+				    this._base.SetCustomerMessageId(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
@@ -588,7 +588,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageName {
 			get {
 				try {
-					return this._base.CustomerMessageListId();
+					return this._base.GetCustomerMessageName();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -596,7 +596,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.FindFieldIndex(value);
+				    this._base.SetCustomerMessageName(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
@@ -610,7 +610,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerName {
 			get {
 				try {
-					return this._base.IsBuildingRequest();
+					return this._base.GetCustomerName();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -618,7 +618,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.StripEnvelope(value);
+				    this._base.SetCustomerName(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
@@ -676,7 +676,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return this._base.ThrowHttpUnavailable();
+					return this._base.GetMemo();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -863,7 +863,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return this._base.IsEnforceMaxLength();
+					return this._base.GetTxnId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -877,7 +877,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return this._base.AddOpenXml();
+					return this._base.GetRefNumber();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -899,7 +899,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepId {
 			get {
 				try {
-					return this._base.SalesRepFullName();
+					return this._base.GetSalesRepId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -921,7 +921,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepName {
 			get {
 				try {
-					return this._base.SalesRepListId();
+					return this._base.GetSalesRepName();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -945,7 +945,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesTaxTotal {
 			get {
 				try {
-					return this._base.GetRequestMode();
+					return this._base.GetSalesTaxTotal();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -975,7 +975,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemId {
 			get {
 				try {
-					return this._base.GetRequestXml2();
+					return this._base.GetTaxItemId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -983,7 +983,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.IsVersionSupported(value);
+				    this._base.SetTaxItemId(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
@@ -997,7 +997,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemName {
 			get {
 				try {
-					return this._base.GetConnectionMode();
+					return this._base.GetTaxItemName();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -1019,7 +1019,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsId {
 			get {
 				try {
-					return this._base.TermsFullName();
+					return this._base.GetTermsId();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -1041,7 +1041,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsName {
 			get {
 				try {
-					return this._base.TermsListId();
+					return this._base.GetTermsName();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -1063,7 +1063,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return this._base.GetRequestXml();
+					return this._base.GetTransactionDate();
 				}
 				catch(App.Transactions.NativeException e) {
 					throw new ZenviRioEstimateException(e);
@@ -1071,7 +1071,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 			    try {
-				    this._base.SetTxnDate(value);
+				    this._base.SetTransactionDate(value);
 			    }
 			    catch(App.Transactions.NativeException e) {
 				    throw new ZenviRioEstimateException(e);
