@@ -35,9 +35,9 @@ namespace ZenviRio.Tests {
 
 			CheckTransaction reader = NewCheck(company);
 			reader.SendGet(id);
-			Assert.Equal("Acme Supplies", reader.AddCloseXml());
-			Assert.Equal(vendor.GetListId(), reader.ModCloseXml());
-			Assert.Equal("Checking", reader.GetMessageFooter());
+			Assert.Equal("Acme Supplies", reader.GetPayeeEntityFullName());
+			Assert.Equal(vendor.GetListId(), reader.GetPayeeEntityListId());
+			Assert.Equal("Checking", reader.GetAccountFullName());
 			Assert.Equal("2026-12-13", reader.GetTxnDate());
 			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.GetExpenseLines(), false)[0];
 			Assert.Equal("Office Supplies", line.AccountName);
@@ -156,7 +156,7 @@ namespace ZenviRio.Tests {
 		[Fact]
 		public void UnknownPayeeIsRejected() {
 			CheckTransaction check = NewCheck("checks-" + Guid.NewGuid().ToString("N") + ".qbw");
-			check.StripEnvelope("80000042-1111111111");
+			check.SetPayeeEntityListId("80000042-1111111111");
 			check.SetAccountFullName("Checking");
 			Assert.Equal(808, Assert.ThrowsAny<NativeException>(() => check.SendAdd()).GetCode());
 		}

@@ -101,32 +101,32 @@ namespace App.Transactions
       ResetState();
     }
 
-    public string AddCloseXml()
+    public string GetPayeeEntityFullName()
     {
       return PayeeEntity.GetFullName();
     }
     
-    public string ModCloseXml()
+    public string GetPayeeEntityListId()
     {
       return PayeeEntity.GetListId();
     }
     
-    public string GetMessageFooter()
+    public string GetAccountFullName()
     {
       return Account.GetFullName();
     }
     
-    public string IsEnforceMaxLength()
+    public string GetAccountListId()
     {
       return Account.GetListId();
     }
     
-    public string GetResponseXml()
+    public string GetAddress()
     {
       return Address.GetAddressXml();
     }
     
-    public bool ParseConnectionString()
+    public bool GetIsToBePrinted()
     {
       return IsToBePrinted.GetFlag();
     }
@@ -136,7 +136,7 @@ namespace App.Transactions
       PayeeEntity.SetFullName(value);
     }
     
-    public void StripEnvelope(string value)
+    public void SetPayeeEntityListId(string value)
     {
       PayeeEntity.SetListId(value);
     }
@@ -146,17 +146,17 @@ namespace App.Transactions
       Account.SetFullName(value);
     }
     
-    public void SetTxnDate(string value)
+    public void SetAccountListId(string value)
     {
       Account.SetListId(value);
     }
     
-    public void ParseDataExt(string value)
+    public void SetAddress(string value)
     {
       Address.SetAddress(value);
     }
     
-    public void GetPort(bool value)
+    public void SetIsToBePrinted(bool value)
     {
       IsToBePrinted.SetFlag(value);
     }

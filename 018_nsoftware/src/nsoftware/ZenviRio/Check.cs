@@ -89,13 +89,13 @@ public class Check : Component, IComponentCore, IDataReceiver, IClientManager
 		obj = new CheckTransaction(this, syncObj);
 
 
-				obj.SetTxnDate("");
+				obj.SetAccountListId("");
 		obj.SetAccountFullName("");
-		obj.ParseDataExt("");
-		obj.GetPort((false));
+		obj.SetAddress("");
+		obj.SetIsToBePrinted((false));
 		obj.SetMemo("");
 
-		obj.StripEnvelope("");
+		obj.SetPayeeEntityListId("");
 
 		obj.SetPayeeEntityFullName("");
 		obj.SetConnectionString("");
@@ -601,7 +601,7 @@ private OnWarningHandler bsi;
 		// through unchanged.
 		get {
 			try {
-				return obj.IsEnforceMaxLength();
+				return obj.GetAccountListId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -609,7 +609,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.SetTxnDate(value);
+				obj.SetAccountListId(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -627,7 +627,7 @@ private OnWarningHandler bsi;
 	public string AccountName {
 		get {
 			try {
-				return obj.GetMessageFooter();
+				return obj.GetAccountFullName();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -653,7 +653,7 @@ private OnWarningHandler bsi;
 	public string Address {
 		get {
 			try {
-				return obj.GetResponseXml();
+				return obj.GetAddress();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -661,7 +661,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.ParseDataExt(value);
+				obj.SetAddress(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -699,7 +699,7 @@ private OnWarningHandler bsi;
 	public bool IsToBePrinted {
 		get {
 			try {
-				return obj.ParseConnectionString();
+				return obj.GetIsToBePrinted();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -707,7 +707,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.GetPort(value);
+				obj.SetIsToBePrinted(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -751,7 +751,7 @@ private OnWarningHandler bsi;
 	public string PayeeId {
 		get {
 			try {
-				return obj.ModCloseXml();
+				return obj.GetPayeeEntityListId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -759,7 +759,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.StripEnvelope(value);
+				obj.SetPayeeEntityListId(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -777,7 +777,7 @@ private OnWarningHandler bsi;
 	public string PayeeName {
 		get {
 			try {
-				return obj.AddCloseXml();
+				return obj.GetPayeeEntityFullName();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
