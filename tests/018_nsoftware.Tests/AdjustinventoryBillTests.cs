@@ -42,7 +42,7 @@ namespace ZenviRio.Tests {
 			bill.SetConnectionString(string.Format(Connection, company));
 			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
 			bill.SetTxnDate("2024-08-01");
-			bill.NoOp("2024-08-15");
+			bill.SetDueDate("2024-08-15");
 			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
 
@@ -50,8 +50,8 @@ namespace ZenviRio.Tests {
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.SendGet(bill.GetTxnId());
 			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
-			Assert.Equal("2024-08-15", reader.IsBuildingRequest());
-			Assert.False(reader.AddCloseXml());
+			Assert.Equal("2024-08-15", reader.GetDueDate());
+			Assert.False(reader.GetIsPaid());
 			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).GetExpenseLines(), false)[0].AccountName);
 		}
 	}

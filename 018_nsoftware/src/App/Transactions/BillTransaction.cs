@@ -91,47 +91,47 @@ namespace App.Transactions
       }
     }
     
-    public string IsBuildingRequest()
+    public string GetDueDate()
     {
       return DueDate.GetText();
     }
     
-    public string IsClearingItemLines()
+    public string GetTermsListId()
     {
       return Terms.GetListId();
     }
     
-    public string TermsListId()
+    public string GetTermsFullName()
     {
       return Terms.GetFullName();
     }
     
-    public bool AddCloseXml()
+    public bool GetIsPaid()
     {
       return IsPaid.GetFlag();
     }
     
-    public string AddOpenXml()
+    public string GetLinkToTxnId()
     {
       return LinkToTxnId.GetText();
     }
     
-    public NativeList GetRequestXml2()
+    public NativeList GetLinkedTransactions()
     {
       return LinkedTxns.GetLines();
     }
     
-    public void NoOp(string value)
+    public void SetDueDate(string value)
     {
       DueDate.AssignValue(value);
     }
     
-    public void ProcessResponse(string value)
+    public void SetTermsListId(string value)
     {
       Terms.SetListId(value);
     }
     
-    public void SetVendorFullName(string value)
+    public void SetTermsFullName(string value)
     {
       Terms.SetFullName(value);
     }

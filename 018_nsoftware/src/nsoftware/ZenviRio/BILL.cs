@@ -74,15 +74,15 @@ namespace nsoftware.ZenviRio {
 				// here is swallowed so construction still reaches the license check.
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				obj.NoOp("");
+				obj.SetDueDate("");
 				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
-				obj.ProcessResponse("");
-				obj.SetVendorFullName("");
+				obj.SetTermsListId("");
+				obj.SetTermsFullName("");
 				obj.SetTxnDate("");
 				obj.SetVendorListId("");
 				((VendorTransaction)obj).SetVendorFullName("");
@@ -430,7 +430,7 @@ namespace nsoftware.ZenviRio {
 		public LinkedTransactionList LinkedTxns {
 			get {
 				try {
-					return new LinkedTransactionList(obj.GetRequestXml2(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -507,7 +507,7 @@ namespace nsoftware.ZenviRio {
 			
 			get {
 				try {
-					return obj.IsBuildingRequest();
+					return obj.GetDueDate();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -515,7 +515,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.NoOp(value);
+					obj.SetDueDate(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -555,7 +555,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPaid {
 			get {
 				try {
-					return obj.AddCloseXml();
+					return obj.GetIsPaid();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -570,7 +570,7 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetLinkToTxnId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -801,7 +801,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsId {
 			get {
 				try {
-					return obj.IsClearingItemLines();
+					return obj.GetTermsListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -809,7 +809,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ProcessResponse(value);
+					obj.SetTermsListId(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -824,7 +824,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsName {
 			get {
 				try {
-					return obj.TermsListId();
+					return obj.GetTermsFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -832,7 +832,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetVendorFullName(value);
+					obj.SetTermsFullName(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
