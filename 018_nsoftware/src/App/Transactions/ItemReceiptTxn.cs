@@ -94,12 +94,12 @@ namespace App.Transactions
 			linkToTxnId.AssignValue(newV);
 		}
 
-		public string IsEnforceMaxLength()
+		public string GetLinkToTxnId()
 		{
 			return linkToTxnId.GetText();
 		}
 
-		public NativeList GetRequestXml2()
+		public NativeList GetLinkedTransactions()
 		{
 			return LinkedTxns.GetLines();
 		}

@@ -375,7 +375,7 @@ namespace nsoftware.ZenviRio {
 			get {
 				try {
 					// Each read builds a new wrapper.
-					return new LinkedTransactionList(obj.GetRequestXml2(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -474,7 +474,7 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId {
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetLinkToTxnId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
