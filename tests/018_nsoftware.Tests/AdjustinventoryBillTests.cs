@@ -13,7 +13,7 @@ namespace ZenviRio.Tests {
 			// The engine the Adjustinventory component creates, set as its AccountName, TransactionDate and Adjustments do.
 			InventoryAdjustment adjustment = new InventoryAdjustment(new Sink(), new object());
 			adjustment.SetConnectionString(string.Format(Connection, company));
-			adjustment.StripEnvelope("Inventory Adjustments");
+			adjustment.SetAccountFullName("Inventory Adjustments");
 			adjustment.SetTxnDate("2024-07-01");
 			new AdjustmentList(adjustment.GetLines(), false).Add(new Adjustment { ItemName = "Widget", NewQuantity = "8" });
 			adjustment.SendAdd();
@@ -21,9 +21,9 @@ namespace ZenviRio.Tests {
 
 			InventoryAdjustment reader = new InventoryAdjustment(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(adjustment.ParseConnectionString());
-			Assert.Equal("Inventory Adjustments", reader.GetMessageFooter());
-			Assert.Equal("2024-07-01", reader.GetResponseXml());
+			reader.SendGet(adjustment.GetTxnId());
+			Assert.Equal("Inventory Adjustments", reader.GetAccountFullName());
+			Assert.Equal("2024-07-01", reader.GetTransactionDate());
 			Assert.Equal("Widget", new AdjustmentList(reader.GetLines(), false)[0].ItemName);
 		}
 

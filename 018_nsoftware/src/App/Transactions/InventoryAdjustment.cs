@@ -75,57 +75,57 @@ base.SetQbxmlVersion(version);
 protected internal override void ThrowUpdateUnsupported() {
 if (!IsVersionSupported("9.0")) throw new QbStatus(752, "QBXMLVersion must be 9.0 or higher to modify Checks.");
 }
-public string ParseConnectionString() {
+public string GetTxnId() {
 return txnId.GetText();
 }
-public string GetMessageFooter() {
+public string GetAccountFullName() {
 return accountRef.GetFullName();
 }
-public string IsBuildingRequest() {
+public string GetAccountListId() {
 return accountRef.GetListId();
 }
-public string GetClassFullName() {
+public string GetClassListId() {
 return classRef.GetListId();
 }
-public string GetClassListId() {
+public string GetClassFullName() {
 return classRef.GetFullName();
 }
-public string GetDocumentText() {
+public string GetCustomerFullName() {
 return customerRef.GetFullName();
 }
-public string GetRequestMode() {
+public string GetCustomerListId() {
 return customerRef.GetListId();
 }
-public string GetRootElementName() {
+public string GetMemo() {
 return memo.GetText();
 }
-public string IsEnforceMaxLength() {
+public string GetRefNumber() {
 return refNumber.GetText();
 }
-public string GetResponseXml() {
+public string GetTransactionDate() {
 return txnDate.GetText();
 }
-public void StripEnvelope(string value) {
+public void SetAccountFullName(string value) {
 accountRef.SetFullName(value);
 }
-public void SetAccountFullName(string value) {
+public void SetAccountListId(string value) {
 accountRef.SetListId(value);
 }
-public void NoOp(string value)
+public void SetClassListId(string value)
 {
 classRef.SetListId(value);
 }
-public void SetClassListId(string value) {
+public void SetClassFullName(string value) {
 classRef.SetFullName(value);
 }
-public void SetCustomerListId(string value)
+public void SetCustomerFullName(string value)
 {
 customerRef.SetFullName(value);
 }
-public void FindFieldIndex(string value) {
+public void SetCustomerListId(string value) {
 customerRef.SetListId(value);
 }
-public void ParseDataExt(string value)
+public void SetRefNumber(string value)
 {
 refNumber.AssignValue(value);
 }

@@ -52,16 +52,16 @@ namespace nsoftware.ZenviRio {
 			try {
 				this.syncObj = new object();
 				this.obj = new App.Transactions.InventoryAdjustment(this, this.syncObj);
+				this.obj.SetAccountListId("");
 				this.obj.SetAccountFullName("");
-				this.obj.StripEnvelope("");
-				this.obj.NoOp("");
 				this.obj.SetClassListId("");
-				this.obj.FindFieldIndex("");
+				this.obj.SetClassFullName("");
 				this.obj.SetCustomerListId("");
+				this.obj.SetCustomerFullName("");
 				this.obj.SetMemo("");
 				this.obj.SetConnectionString("");
 				this.obj.SetRequestMode(0);
-				this.obj.ParseDataExt("");
+				this.obj.SetRefNumber("");
 				this.obj.SetTxnDate("");
 			}
 			catch (App.Transactions.NativeException) {
@@ -506,7 +506,30 @@ namespace nsoftware.ZenviRio {
 		public  string AccountId {
 			get {
 				try {
-					return obj.IsBuildingRequest();
+					return obj.GetAccountListId();
+				}
+				catch (App.Transactions.NativeException e) {
+					throw new ZenviRioAdjustinventoryException(e);
+				}
+			}
+			set {
+				try {
+					obj.SetAccountListId(value);
+				}
+				catch (App.Transactions.NativeException e) {
+					throw new ZenviRioAdjustinventoryException(e);
+				}
+			}
+		}
+
+		[Category("AdjustInventory")]
+		[Description("Reference to account from which funds are being drawn.")]
+		[DefaultValue("")]
+		[Browsable(true)]
+		public  string AccountName {
+			get {
+				try {
+					return obj.GetAccountFullName();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -523,56 +546,10 @@ namespace nsoftware.ZenviRio {
 		}
 
 		[Category("AdjustInventory")]
-		[Description("Reference to account from which funds are being drawn.")]
-		[DefaultValue("")]
-		[Browsable(true)]
-		public  string AccountName {
-			get {
-				try {
-					return obj.GetMessageFooter();
-				}
-				catch (App.Transactions.NativeException e) {
-					throw new ZenviRioAdjustinventoryException(e);
-				}
-			}
-			set {
-				try {
-					obj.StripEnvelope(value);
-				}
-				catch (App.Transactions.NativeException e) {
-					throw new ZenviRioAdjustinventoryException(e);
-				}
-			}
-		}
-
-		[Category("AdjustInventory")]
 		[Description("Reference to the class of the Inventory Adjustment.")]
 		[DefaultValue("")]
 		[Browsable(true)]
 		public  string ClassId {
-			get {
-				try {
-					return obj.GetClassFullName();
-				}
-				catch (App.Transactions.NativeException e) {
-					throw new ZenviRioAdjustinventoryException(e);
-				}
-			}
-			set {
-				try {
-					obj.NoOp(value);
-				}
-				catch (App.Transactions.NativeException e) {
-					throw new ZenviRioAdjustinventoryException(e);
-				}
-			}
-		}
-
-		[Category("AdjustInventory")]
-		[Description("Reference to the class of the Inventory Adjustment.")]
-		[DefaultValue("")]
-		[Browsable(true)]
-		public  string ClassName {
 			get {
 				try {
 					return obj.GetClassListId();
@@ -592,13 +569,13 @@ namespace nsoftware.ZenviRio {
 		}
 
 		[Category("AdjustInventory")]
-		[Description("A reference to the customer or customer job.")]
+		[Description("Reference to the class of the Inventory Adjustment.")]
 		[DefaultValue("")]
 		[Browsable(true)]
-		public  string CustomerId {
+		public  string ClassName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetClassFullName();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -606,7 +583,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.FindFieldIndex(value);
+					obj.SetClassFullName(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -618,10 +595,10 @@ namespace nsoftware.ZenviRio {
 		[Description("A reference to the customer or customer job.")]
 		[DefaultValue("")]
 		[Browsable(true)]
-		public  string CustomerName {
+		public  string CustomerId {
 			get {
 				try {
-					return obj.GetDocumentText();
+					return obj.GetCustomerListId();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -638,13 +615,36 @@ namespace nsoftware.ZenviRio {
 		}
 
 		[Category("AdjustInventory")]
+		[Description("A reference to the customer or customer job.")]
+		[DefaultValue("")]
+		[Browsable(true)]
+		public  string CustomerName {
+			get {
+				try {
+					return obj.GetCustomerFullName();
+				}
+				catch (App.Transactions.NativeException e) {
+					throw new ZenviRioAdjustinventoryException(e);
+				}
+			}
+			set {
+				try {
+					obj.SetCustomerFullName(value);
+				}
+				catch (App.Transactions.NativeException e) {
+					throw new ZenviRioAdjustinventoryException(e);
+				}
+			}
+		}
+
+		[Category("AdjustInventory")]
 		[Description("Memo to appear on internal reports only.")]
 		[DefaultValue("")]
 		[Browsable(true)]
 		public  string Memo {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetMemo();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -813,7 +813,7 @@ namespace nsoftware.ZenviRio {
 		public  string RefId {
 			get {
 				try {
-					return obj.ParseConnectionString();
+					return obj.GetTxnId();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -828,7 +828,7 @@ namespace nsoftware.ZenviRio {
 		public  string RefNumber {
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetRefNumber();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -836,7 +836,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ParseDataExt(value);
+					obj.SetRefNumber(value);
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
@@ -851,7 +851,7 @@ namespace nsoftware.ZenviRio {
 		public  string TransactionDate {
 			get {
 				try {
-					return obj.GetResponseXml();
+					return obj.GetTransactionDate();
 				}
 				catch (App.Transactions.NativeException e) {
 					throw new ZenviRioAdjustinventoryException(e);
