@@ -16,21 +16,21 @@ namespace ZenviRio.Tests {
 		public void PostsABalancedEntryAndReadsItsLinesBack() {
 			string company = "journal-" + Guid.NewGuid().ToString("N") + ".qbw";
 			JournalEntryTxn entry = NewEntry(company);
-			entry.ProcessResponse("2026-12-13");
+			entry.SetTransactionDate("2026-12-13");
 			// The lines as the component's JournalLines list adds them.
-			JournalLineList lines = new JournalLineList(entry.GetRequestXml(), false);
+			JournalLineList lines = new JournalLineList(entry.GetJournalLines(), false);
 			lines.Add(new JournalLine { LineType = JournalLineTypes.jltDebit, AccountName = "Checking", Amount = "100.00" });
 			lines.Add(new JournalLine { LineType = JournalLineTypes.jltCredit, AccountName = "Owner Equity", Amount = "100.00", Memo = "Capital" });
 			entry.SendAdd();
 
 			JournalEntryTxn reader = NewEntry(company);
-			reader.SendGet(entry.GetResponseXml());
-			JournalLineList read = new JournalLineList(reader.GetRequestXml(), false);
+			reader.SendGet(entry.GetTxnId());
+			JournalLineList read = new JournalLineList(reader.GetJournalLines(), false);
 			Assert.Equal(2, read.Count);
 			Assert.Equal(JournalLineTypes.jltCredit, read[1].LineType);
 			Assert.Equal("Owner Equity", read[1].AccountName);
 			Assert.Equal("Capital", read[1].Memo);
-			Assert.Equal("2026-12-13", reader.GetDocumentText());
+			Assert.Equal("2026-12-13", reader.GetTransactionDate());
 		}
 	}
 }

@@ -123,27 +123,27 @@ namespace App.Transactions
 			ResetState();
 		}
 
-		public string GetResponseXml()
+		public string GetTxnId()
 		{
 			return TxnId.GetText();
 		}
 
-		public string GetRootElementName()
+		public string GetRefNumber()
 		{
 			return RefNumber.GetText();
 		}
 
-		public string GetDocumentText()
+		public string GetTransactionDate()
 		{
 			return TransactionDate.GetText();
 		}
 
-		public int HasAuthenticationTicket()
+		public int GetIsAdjustment()
 		{
 			return IsAdjustment.GetState();
 		}
 
-		public NativeList GetRequestXml()
+		public NativeList GetJournalLines()
 		{
 			return JournalLines.GetLines();
 		}
@@ -153,12 +153,12 @@ namespace App.Transactions
 			IsAdjustment.SetState(value);
 		}
 
-		public void ProcessResponse(string value)
+		public void SetTransactionDate(string value)
 		{
 			TransactionDate.AssignValue(value);
 		}
 
-		public void IsQbxmlVersionAtLeast(string value)
+		public void SetRefNumber(string value)
 		{
 			RefNumber.AssignValue(value);
 		}

@@ -58,8 +58,8 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 			obj.SetAdjustmentFlag(0);
 			obj.SetConnectionString("");
 			obj.SetRequestMode(0);
-			obj.IsQbxmlVersionAtLeast("");
-			obj.ProcessResponse("");
+			obj.SetRefNumber("");
+			obj.SetTransactionDate("");
 		}
 		catch (NativeException) {
 		}
@@ -405,7 +405,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 			try {
 				// Each read builds a new list from the wrapped object's current request XML, so
 				// callers should not cache it across changes.
-				return new JournalLineList(obj.GetRequestXml(), false);
+				return new JournalLineList(obj.GetJournalLines(), false);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioException(ex);
@@ -420,7 +420,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 	public JournalentryAdjustments Adjustment {
 		get {
 			try {
-				return (JournalentryAdjustments)obj.HasAuthenticationTicket();
+				return (JournalentryAdjustments)obj.GetIsAdjustment();
 			}
 			catch (NativeException ex) {
 				// Every property maps NativeException to ZenviRioJournalentryException, so callers
@@ -592,7 +592,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 	public string RefId {
 		get {
 			try {
-				return obj.GetResponseXml();
+				return obj.GetTxnId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioJournalentryException(ex);
@@ -607,7 +607,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 	public string RefNumber {
 		get {
 			try {
-				return obj.GetRootElementName();
+				return obj.GetRefNumber();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioJournalentryException(ex);
@@ -615,7 +615,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 		}
 		set {
 			try {
-				obj.IsQbxmlVersionAtLeast(value);
+				obj.SetRefNumber(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioJournalentryException(ex);
@@ -630,7 +630,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 	public string TransactionDate {
 		get {
 			try {
-				return obj.GetDocumentText();
+				return obj.GetTransactionDate();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioJournalentryException(ex);
@@ -638,7 +638,7 @@ public class Journalentry : Component, TelriRaComponent7, IDataReceiver, IClient
 		}
 		set {
 			try {
-				obj.ProcessResponse(value);
+				obj.SetTransactionDate(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioJournalentryException(ex);
