@@ -231,9 +231,9 @@ namespace App.Transactions
 			//	<JournalCreditLine xmlns=""> ... </JournalCreditLine>
 
 			if (xmlStuff.IndexOf("<JournalCreditLine")<0)
-				GetValueFor(0);								//Debit
+				SetLineType(0);								//Debit
 			else
-				GetValueFor(1);								//Credit
+				SetLineType(1);								//Credit
 		}
 
 		public object Clone()										
@@ -321,17 +321,17 @@ namespace App.Transactions
 			return "Journal" + LineType.GetFormattedValue() + "Line";
 		}
 
-		public string ClearPending()
+		public string GetAccountFullName()
 		{
 			return Account.GetFullName();
 		}
 
-		public string GetAccountFullName()
+		public string GetAccountListId()
 		{
 			return Account.GetListId();
 		}
 
-		public string Flag()
+		public string GetAmount()
 		{
 			return Amount.GetText();
 		}
@@ -340,7 +340,7 @@ namespace App.Transactions
 			return Memo.GetText();
 		}
 
-		public string OwnerAllowsWrite()
+		public string GetEntityFullName()
 		{
 			return Entity.GetFullName();
 		}
@@ -354,7 +354,7 @@ namespace App.Transactions
 		{
 			return Class.GetFullName();
 		}
-		public string BuildAddOrMod()
+		public string GetClassListId()
 		{
 			return Class.GetListId();
 		}
@@ -364,7 +364,7 @@ namespace App.Transactions
 			return BillableStatus.GetNumber();
 		}
 
-		public string Subscriptions()
+		public string GetTaxItemListId()
 		{
 			return TaxItem.GetListId();
 		}
@@ -379,12 +379,12 @@ namespace App.Transactions
 			return LineType.GetNumber();
 		}
 
-		public void SetAccountListId(string s)
+		public void SetAccountFullName(string s)
 		{
 			Account.SetFullName(s);
 		}
 
-		public void SetAccountFullName(string s)
+		public void SetAccountListId(string s)
 		{
 			Account.SetListId(s);
 		}
@@ -393,26 +393,26 @@ namespace App.Transactions
 		{
 			Amount.ParseAmount(s);
 		}
-		public void SetRequiredVersion(string v)
+		public void SetMemo(string v)
 		{
 			Memo.AssignValue(v);
 		}
 
-		public void SetEntityListId(string v)
+		public void SetEntityFullName(string v)
 		{
 			Entity.SetFullName(v);
 		}
 
-		public void SetEntityFullName(string v)
+		public void SetEntityListId(string v)
 		{
 			Entity.SetListId(v);
 		}
 	
-		public void SetCachedValue(string v)
+		public void SetClassFullName(string v)
 		{
 			Class.SetFullName(v);
 		}
-		public void SetClassFullName(string v)
+		public void SetClassListId(string v)
 		{
 			Class.SetListId(v);
 		}
@@ -422,17 +422,17 @@ namespace App.Transactions
 			BillableStatus.IncludeAndSet(v);
 		}
 
-		public void SetTaxItemFullName(string v)
+		public void SetTaxItemListId(string v)
 		{
 			TaxItem.SetListId(v);
 		}
 
-		public void SetOptionalVersion(string v)
+		public void SetTaxItemFullName(string v)
 		{
 			TaxItem.SetFullName(v);
 		}
 	
-		public void GetValueFor(int v)
+		public void SetLineType(int v)
 		{
 			LineType.IncludeAndSet(v);
 		}

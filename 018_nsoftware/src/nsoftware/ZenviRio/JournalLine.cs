@@ -47,6 +47,20 @@ using Microsoft.VisualBasic;
 		public string AccountId {
 			get {
 				try {
+					return(obj.GetAccountListId());
+				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
+			}
+			set {
+				try {
+					obj.SetAccountListId(value);
+				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
+			}
+		}
+
+		[DefaultValue("")]
+		public string AccountName {
+			get {
+				try {
 					return(obj.GetAccountFullName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
@@ -58,24 +72,10 @@ using Microsoft.VisualBasic;
 		}
 
 		[DefaultValue("")]
-		public string AccountName {
-			get {
-				try {
-					return(obj.ClearPending());
-				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
-			}
-			set {
-				try {
-					obj.SetAccountListId(value);
-				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
-			}
-		}
-
-		[DefaultValue("")]
 		public string Amount {
 			get {
 				try {
-					return(obj.Flag());
+					return(obj.GetAmount());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -107,12 +107,12 @@ using Microsoft.VisualBasic;
 		public string ClassId {
 			get {
 				try {
-					return(obj.BuildAddOrMod());
+					return(obj.GetClassListId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetClassFullName(value);
+					obj.SetClassListId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -126,7 +126,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					obj.SetCachedValue(value);
+					obj.SetClassFullName(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -140,7 +140,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					obj.SetEntityFullName(value);
+					obj.SetEntityListId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -149,12 +149,12 @@ using Microsoft.VisualBasic;
 		public string EntityName {
 			get {
 				try {
-					return(obj.OwnerAllowsWrite());
+					return(obj.GetEntityFullName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetEntityListId(value);
+					obj.SetEntityFullName(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -182,7 +182,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					obj.GetValueFor((int)(value));
+					obj.SetLineType((int)(value));
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -196,7 +196,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					obj.SetRequiredVersion(value);
+					obj.SetMemo(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -205,12 +205,12 @@ using Microsoft.VisualBasic;
 		public string TaxItemId {
 			get {
 				try {
-					return(obj.Subscriptions());
+					return(obj.GetTaxItemListId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetTaxItemFullName(value);
+					obj.SetTaxItemListId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -224,7 +224,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					obj.SetOptionalVersion(value);
+					obj.SetTaxItemFullName(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
