@@ -52,7 +52,7 @@ namespace ZenviRio.Tests {
 			// The engine the Employee component creates, set as its EmployeeName, EmployeeType, HiredDate and PayPeriod do.
 			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
 			employee.SetConnectionString(string.Format(Connection, company));
-			employee.IsQbxmlVersionAtLeast("Ann Lee");
+			employee.SetEmployeeName("Ann Lee");
 			employee.SetEmployeeType((int) EmployeeEmployeeTypes.etOfficer);
 			employee.SetHiredDate("2024-03-01");
 			employee.SetPayPeriod((int) EmployeePayPeriods.ppBiweekly);
@@ -61,8 +61,8 @@ namespace ZenviRio.Tests {
 			App.Transactions.Employee reader = new App.Transactions.Employee(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.BuildGetByName("Ann Lee");
-			Assert.Equal(EmployeeEmployeeTypes.etOfficer, (EmployeeEmployeeTypes) reader.GetResponseXml());
-			Assert.Equal("2024-03-01", reader.GetQbxmlVersion());
+			Assert.Equal(EmployeeEmployeeTypes.etOfficer, (EmployeeEmployeeTypes) reader.GetEmployeeType());
+			Assert.Equal("2024-03-01", reader.GetHiredDate());
 			Assert.Equal(EmployeePayPeriods.ppBiweekly, (EmployeePayPeriods) reader.GetPayPeriod());
 		}
 
@@ -72,13 +72,13 @@ namespace ZenviRio.Tests {
 			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
 			employee.SetConnectionString(string.Format(Connection, company));
 			// Surname, comma, space, then only a title: not split into parts, kept as the whole name.
-			employee.IsQbxmlVersionAtLeast("Lee, Dr");
+			employee.SetEmployeeName("Lee, Dr");
 			employee.SendAdd();
 
 			App.Transactions.Employee reader = new App.Transactions.Employee(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.BuildGetByName("Lee, Dr");
-			Assert.Equal("Lee, Dr", reader.GetRootElementName());
+			Assert.Equal("Lee, Dr", reader.GetEmployeeName());
 		}
 
 		[Fact]

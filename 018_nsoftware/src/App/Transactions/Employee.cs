@@ -116,15 +116,15 @@ internal sealed class Employee : ListQueryBase {
 		ResetState();
 	}
 
-	public string ThrowHttpUnavailable() {
+	public string GetListId() {
 		return ListId.GetText();
 	}
 
-	public bool ModCloseXml() {
+	public bool GetIsActive() {
 		return IsActive.GetFlag();
 	}
 
-	public void IsSslEnabled(bool aa) {
+	public void SetIsActive(bool aa) {
 		IsActive.SetFlag(aa);
 	}
 
@@ -132,43 +132,43 @@ internal sealed class Employee : ListQueryBase {
 		return Notes.GetText();
 	}
 
-	public string GetRootElementName() {
+	public string GetEmployeeName() {
 		return NameParts.BuildFullValue();
 	}
 
-	public string AddOpenXml() {
+	public string GetJobTitle() {
 		return JobTitle.GetText();
 	}
 
-	public string AddCloseXml() {
+	public string GetAddress() {
 		return Address.GetAddressXml();
 	}
 
-	public string GetDocumentText() {
+	public string GetPhone() {
 		return Phone.GetText();
 	}
 
-	public string ParseConnectionString() {
+	public string GetAltPhone() {
 		return AltPhone.GetText();
 	}
 
-	public string HasAuthenticationTicket() {
+	public string GetSSN() {
 		return Ssn.GetText();
 	}
 
-	public string GetConnectionString() {
+	public string GetEmail() {
 		return Email.GetText();
 	}
 
-	public int GetResponseXml() {
+	public int GetEmployeeType() {
 		return EmployeeType.GetNumber();
 	}
 
-	public int SendQuery() {
+	public int GetGender() {
 		return Gender.GetNumber();
 	}
 
-	public string GetQbxmlVersion() {
+	public string GetHiredDate() {
 		return HiredDate.GetText();
 	}
 
@@ -180,11 +180,11 @@ internal sealed class Employee : ListQueryBase {
 		return AccountNumber.GetText();
 	}
 
-	public void ProcessResponse(string aa) {
+	public void SetNotes(string aa) {
 		Notes.AssignValue(aa);
 	}
 
-	public void IsQbxmlVersionAtLeast(string aa) {
+	public void SetEmployeeName(string aa) {
 		NameParts.ClearAndParse(aa);
 	}
 
@@ -192,7 +192,7 @@ internal sealed class Employee : ListQueryBase {
 		JobTitle.AssignValue(aa);
 	}
 
-	public void IsVersionSupported(string aa) {
+	public void SetAddress(string aa) {
 		Address.SetAddress(aa);
 	}
 
@@ -203,7 +203,7 @@ internal sealed class Employee : ListQueryBase {
 	/// <summary>
 	/// This setter writes AltPhone, not Mobile.
 	/// </summary>
-	public void SetMobile(string aa) {
+	public void SetAltPhone(string aa) {
 		AltPhone.AssignValue(aa);
 	}
 
@@ -314,7 +314,7 @@ internal sealed class Employee : ListQueryBase {
 				if (!ab) {
 					this.SetJobTitle(aa.F());
 				} else {
-					return AddOpenXml();
+					return GetJobTitle();
 				}
 			} else {
 				return base.GetOrSetField(aa);

@@ -100,15 +100,15 @@ namespace nsoftware.ZenviRio{
         // matches its DefaultValue attributes for those properties.
         obj = new App.Transactions.Employee(this, syncObj);
         obj.SetAccountNumber("");
-        obj.IsVersionSupported("");
-        obj.SetMobile("");
+        obj.SetAddress("");
+        obj.SetAltPhone("");
         obj.SetEmail("");
-        obj.IsQbxmlVersionAtLeast("");
+        obj.SetEmployeeName("");
         obj.SetEmployeeType(0);
         obj.SetGender(0);
         obj.SetHiredDate("");
-        obj.IsSslEnabled(true);
-        obj.ProcessResponse("");
+        obj.SetIsActive(true);
+        obj.SetNotes("");
         obj.SetPayPeriod(0);
         obj.SetPayrollClassId("");
         obj.SetPayrollClassName("");
@@ -609,14 +609,14 @@ namespace nsoftware.ZenviRio{
     public String Address {
       get {
         try {
-          return obj.AddCloseXml();
+          return obj.GetAddress();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
       }
       set {
         try {
-          obj.IsVersionSupported(value);
+          obj.SetAddress(value);
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -632,14 +632,14 @@ namespace nsoftware.ZenviRio{
     public String AltPhone {
       get {
         try {
-          return obj.ParseConnectionString();
+          return obj.GetAltPhone();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
       }
       set {
         try {
-          obj.SetMobile(value);
+          obj.SetAltPhone(value);
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -655,7 +655,7 @@ namespace nsoftware.ZenviRio{
     public String Email {
       get {
         try {
-          return obj.GetConnectionString();
+          return obj.GetEmail();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -678,14 +678,14 @@ namespace nsoftware.ZenviRio{
     public String EmployeeName {
       get {
         try {
-          return obj.GetRootElementName();
+          return obj.GetEmployeeName();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
       }
       set {
         try {
-          obj.IsQbxmlVersionAtLeast(value);
+          obj.SetEmployeeName(value);
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -704,7 +704,7 @@ namespace nsoftware.ZenviRio{
           // The int is cast without a range check. A value outside the enum gives an undefined
           // enum value, not an exception. The same holds for Gender, PayPeriod, QBRequestMode and
           // UseTimeDataToCreatePaychecks.
-          return (EmployeeEmployeeTypes) obj.GetResponseXml();
+          return (EmployeeEmployeeTypes) obj.GetEmployeeType();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -727,7 +727,7 @@ namespace nsoftware.ZenviRio{
     public EmployeeGenders Gender {
       get {
         try {
-          return (EmployeeGenders) obj.SendQuery();
+          return (EmployeeGenders) obj.GetGender();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -750,7 +750,7 @@ namespace nsoftware.ZenviRio{
     public String HiredDate {
       get {
         try {
-          return obj.GetQbxmlVersion();
+          return obj.GetHiredDate();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -773,14 +773,14 @@ namespace nsoftware.ZenviRio{
     public Boolean IsActive {
       get {
         try {
-          return obj.ModCloseXml();
+          return obj.GetIsActive();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
       }
       set {
         try {
-          obj.IsSslEnabled(value);
+          obj.SetIsActive(value);
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -803,7 +803,7 @@ namespace nsoftware.ZenviRio{
       }
       set {
         try {
-          obj.ProcessResponse(value);
+          obj.SetNotes(value);
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -888,7 +888,7 @@ namespace nsoftware.ZenviRio{
     public String Phone {
       get {
         try {
-          return obj.GetDocumentText();
+          return obj.GetPhone();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -911,8 +911,8 @@ namespace nsoftware.ZenviRio{
     public String QBConnectionString {
       get {
         try {
-          // The cast selects AccountingConnection's GetConnectionString. The Email getter calls
-          // GetConnectionString through obj's own type instead.
+          // The cast selects AccountingConnection's GetConnectionString; without it the call
+          // binds to the bool GetConnectionString that QbRequestBase declares.
           return ((App.Transactions.AccountingConnection) obj).GetConnectionString();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
@@ -1010,8 +1010,7 @@ namespace nsoftware.ZenviRio{
     public String QBResponseAggregate {
       get {
         try {
-          // The cast selects QbRequestBase's GetResponseXml. The EmployeeType getter calls
-          // GetResponseXml through obj's own type instead.
+          // The cast selects QbRequestBase's GetResponseXml.
           return ((App.Transactions.QbRequestBase) obj).GetResponseXml();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
@@ -1038,8 +1037,7 @@ namespace nsoftware.ZenviRio{
     public String QBXMLVersion {
       get {
         try {
-          // The cast selects AccountingConnection's GetQbxmlVersion. The HiredDate getter calls
-          // GetQbxmlVersion through obj's own type instead.
+          // The cast selects AccountingConnection's GetQbxmlVersion.
           return ((App.Transactions.AccountingConnection) obj).GetQbxmlVersion();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
@@ -1066,7 +1064,7 @@ namespace nsoftware.ZenviRio{
       get {
         try {
           // Read-only. The value is set by the server and can only be read back.
-          return obj.ThrowHttpUnavailable();
+          return obj.GetListId();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -1105,7 +1103,7 @@ namespace nsoftware.ZenviRio{
     public String SSN {
       get {
         try {
-          return obj.HasAuthenticationTicket();
+          return obj.GetSSN();
         } catch(App.Transactions.NativeException e) {
           throw new ZenviRioEmployeeException(e);
         }
@@ -1212,8 +1210,7 @@ namespace nsoftware.ZenviRio{
         App.Transactions.LicenseKeyGenerator.ValidateKey(37, typeof(nsoftware.ZenviRio.Employee), rtk);
 		    rtk_pass = true;
 		  }
-      // Keep the cast. Member lookup goes through QbRequestBase here, while the Gender getter
-      // calls SendQuery through obj's own type.
+      // The cast makes member lookup go through QbRequestBase here.
       try {
         ((App.Transactions.QbRequestBase) obj).SendQuery();
       } catch(App.Transactions.NativeException e) {
@@ -1273,8 +1270,7 @@ namespace nsoftware.ZenviRio{
         App.Transactions.LicenseKeyGenerator.ValidateKey(37, typeof(nsoftware.ZenviRio.Employee), rtk);
 		    rtk_pass = true;
 		  }
-      // The cast picks QbRequestBase's ProcessResponse. The Notes setter calls ProcessResponse
-      // through obj's own type instead.
+      // The cast picks QbRequestBase's ProcessResponse.
       try {
         ((App.Transactions.QbRequestBase) obj).ProcessResponse(XMLData);
       } catch(App.Transactions.NativeException e) {
