@@ -37,23 +37,23 @@ namespace App.Transactions {
 			this.SetModSuffix("EstimateLineGroupRet");
 		}
 
-		public new string BuildAddOrMod() {
+		public new string GetMarkupRate() {
 			return this.MarkupRate.GetText();
 		}
 
 		/// <summary>Markup rate and markup rate percent exclude each other, as Rate and RatePercent do.</summary>
-		public new void GetChildValue(string markupRate) {
+		public new void SetMarkupRate(string markupRate) {
 			EnsureEditable();
 			this.MarkupRate.ParseAmount(markupRate);
 			this.MarkupRatePercent.SetIncluded(false);
 			this.MarkupRatePercent.AssignRate("");
 		}
 
-		public new string Flag() {
+		public new string GetMarkupRatePercent() {
 			return this.MarkupRatePercent.GetRate();
 		}
 
-		public new void SetListName(string markupRatePercent) {
+		public new void SetMarkupRatePercent(string markupRatePercent) {
 			EnsureEditable();
 			this.MarkupRatePercent.AssignRate(markupRatePercent);
 			this.MarkupRate.SetIncluded(false);

@@ -165,11 +165,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string MarkupRate {
 			get {
-				try { return obj.BuildAddOrMod();  }
+				try { return obj.GetMarkupRate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.GetChildValue(value);  }
+				try { obj.SetMarkupRate(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -177,11 +177,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string MarkupRatePercent {
 			get {
-				try { return obj.Flag();  }
+				try { return obj.GetMarkupRatePercent();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetListName(value);  }
+				try { obj.SetMarkupRatePercent(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
