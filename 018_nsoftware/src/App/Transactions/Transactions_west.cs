@@ -61,24 +61,23 @@ namespace App.Transactions
 		}
 		
 
-		public System.String GetTxnId()
+		public System.String GetLinkToTxnId()
 		{
 			return invoiceLink.GetTxnId();
 		}
 		
-		public System.String GetTxnType()
+		public System.String GetLinkToTxnLineId()
 		{
-			// This returns the link's line id, not a type.
 			return invoiceLink.GetTxnLineId();
 		}
 		
-		public void  SetItemName(System.String value)
+		public void  SetLinkToTxnId(System.String value)
 		{
 			// The value is stored as the linked transaction id.
 			invoiceLink.SetTxnId(value);
 		}
 		
-		public void  SetItemFullName(System.String value)
+		public void  SetLinkToTxnLineId(System.String value)
 		{
 			// The value is stored as the linked transaction line id.
 			invoiceLink.SetTxnLineId(value);

@@ -164,11 +164,11 @@ namespace nsoftware.ZenviRio{
 			get {
 				// The link fields come from the native object's transaction accessors, so their
 				// format is whatever those accessors return.
-				try { return obj.GetTxnId();  }
+				try { return obj.GetLinkToTxnId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemName(value);  }
+				try { obj.SetLinkToTxnId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -176,11 +176,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string LinkToTxnLineId {
 			get {
-				try { return obj.GetTxnType();  }
+				try { return obj.GetLinkToTxnLineId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemFullName(value);  }
+				try { obj.SetLinkToTxnLineId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
