@@ -1134,12 +1134,12 @@ namespace App.Transactions
 			return this.vendorTypeRef.GetListId();
 		}
 
-		public string GetTermsId()
+		public string GetTermsName()
 		{
 			return this.termsRef.GetFullName();
 		}
 
-		public string GetTermsName()
+		public string GetTermsId()
 		{
 			return this.termsRef.GetListId();
 		}

@@ -979,7 +979,7 @@ namespace nsoftware.ZenviRio {
     public string TermsId {
       get {
         try {
-          return obj.GetTermsId();
+          return obj.GetTermsName();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
@@ -1003,7 +1003,7 @@ namespace nsoftware.ZenviRio {
     public string TermsName {
       get {
         try {
-          return obj.GetTermsName();
+          return obj.GetTermsId();
         }
         catch (NativeException ex) {
           throw new ZenviRioVendorException(ex);
