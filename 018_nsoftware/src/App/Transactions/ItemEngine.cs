@@ -191,14 +191,14 @@ namespace App.Transactions {
 			purchase.SetPurchaseCost(Text(doc, sale + "PurchaseCost"));
 			purchase.SetPurchaseDate(Text(doc, r + "PurchaseDate") + Text(doc, r + "InventoryDate"));
 			string vendor = itemType == 6 ? r + "TaxVendorRef/" : sale + "PrefVendorRef/";
-			purchase.SetVendorFullName(Text(doc, vendor + "ListID"));
-			purchase.SetVendorListId(Text(doc, vendor + "FullName"));
-			purchase.SetExpenseAccountFullName(Text(doc, sale + "ExpenseAccountRef/ListID"));
-			purchase.SetExpenseAccountListId(Text(doc, sale + "ExpenseAccountRef/FullName"));
-			purchase.SetCogsAccountFullName(Text(doc, r + "COGSAccountRef/ListID"));
-			purchase.SetCogsAccountListId(Text(doc, r + "COGSAccountRef/FullName"));
-			purchase.SetAssetAccountFullName(Text(doc, r + "AssetAccountRef/ListID"));
-			purchase.SetAssetAccountListId(Text(doc, r + "AssetAccountRef/FullName"));
+			purchase.SetVendorListId(Text(doc, vendor + "ListID"));
+			purchase.SetVendorFullName(Text(doc, vendor + "FullName"));
+			purchase.SetExpenseAccountListId(Text(doc, sale + "ExpenseAccountRef/ListID"));
+			purchase.SetExpenseAccountFullName(Text(doc, sale + "ExpenseAccountRef/FullName"));
+			purchase.SetCogsAccountListId(Text(doc, r + "COGSAccountRef/ListID"));
+			purchase.SetCogsAccountFullName(Text(doc, r + "COGSAccountRef/FullName"));
+			purchase.SetAssetAccountListId(Text(doc, r + "AssetAccountRef/ListID"));
+			purchase.SetAssetAccountFullName(Text(doc, r + "AssetAccountRef/FullName"));
 			if (itemType == 9 || itemType == 10)
 				lines.AssignLine(doc, itemType == 9);
 			if (itemType == 11)

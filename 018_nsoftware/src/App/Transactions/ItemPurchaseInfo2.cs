@@ -90,42 +90,42 @@ namespace App.Transactions
 			return PurchasePreferredVendor.GetFullName();
 		}
 
-		public void SetAssetAccountFullName(string s)
+		public void SetAssetAccountListId(string s)
 		{
 			PurchaseAssetAccount.SetListId(s);
 		}
 
-		public void SetAssetAccountListId(string s)
+		public void SetAssetAccountFullName(string s)
 		{
 			PurchaseAssetAccount.SetFullName(s);
 		}
 
-		public void SetCogsAccountFullName(string s)
+		public void SetCogsAccountListId(string s)
 		{
 			PurchaseCogsAccount.SetListId(s);
 		}
 
-		public void SetCogsAccountListId(string s)
+		public void SetCogsAccountFullName(string s)
 		{
 			PurchaseCogsAccount.SetFullName(s);
 		}
 
-		public void SetExpenseAccountFullName(string s)
+		public void SetExpenseAccountListId(string s)
 		{
 			PurchaseExpenseAccount.SetListId(s);
 		}
 
-		public void SetExpenseAccountListId(string s)
+		public void SetExpenseAccountFullName(string s)
 		{
 			PurchaseExpenseAccount.SetFullName(s);
 		}
 
-		public void SetVendorFullName(string s)
+		public void SetVendorListId(string s)
 		{
 			PurchasePreferredVendor.SetListId(s);
 		}
 
-		public void SetVendorListId(string s)
+		public void SetVendorFullName(string s)
 		{
 			PurchasePreferredVendor.SetFullName(s);
 		}

@@ -51,7 +51,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetAssetAccountFullName(value);
+        obj.SetAssetAccountListId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -71,7 +71,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetAssetAccountListId(value);
+        obj.SetAssetAccountFullName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -91,7 +91,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetCogsAccountFullName(value);
+        obj.SetCogsAccountListId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -111,7 +111,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetCogsAccountListId(value);
+        obj.SetCogsAccountFullName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -195,7 +195,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetExpenseAccountFullName(value);
+        obj.SetExpenseAccountListId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -215,7 +215,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetExpenseAccountListId(value);
+        obj.SetExpenseAccountFullName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -235,7 +235,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetVendorFullName(value);
+        obj.SetVendorListId(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
@@ -255,7 +255,7 @@ public class ItemPurchaseInfo : System.ICloneable, System.IDisposable, App.Trans
     }
     set {
       try {
-        obj.SetVendorListId(value);
+        obj.SetVendorFullName(value);
       }
       catch(App.Transactions.NativeException _ex) {
         throw new ZenviRioException(_ex);
