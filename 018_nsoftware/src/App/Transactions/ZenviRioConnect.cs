@@ -62,11 +62,11 @@ namespace App.Transactions
 		public CreditCardInfo(string creditCardNumber, int expirationMonth, int expirationYear, string creditCardAddress, string creditCardPostalCode)
 		{
 			this.Initialize("CreditCardInfo", 1, 1, 2);
-			SetRequiredVersion(creditCardNumber);
-			SetLevel(expirationMonth);
+			SetCardNumber(creditCardNumber);
+			SetExpirationMonth(expirationMonth);
 			SetExpirationYear(expirationYear);
 			SetAddress(creditCardAddress);
-			SetCachedValue(creditCardPostalCode);
+			SetPostalCode(creditCardPostalCode);
 		}
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace App.Transactions
 		/// Returns the credit card address
 		/// </summary>
 		/// <returns> The address. </returns>
-		public string OwnerAllowsRead()
+		public string GetAddress()
 		{
 			return addressField.GetText();
 		}
@@ -115,7 +115,7 @@ namespace App.Transactions
 		/// Returns the expiration month
 		/// </summary>
 		/// <returns> The month the card expires. </returns>
-		public int Subscriptions()
+		public int GetExpirationMonth()
 		{
 			return expirationMonthField.GetNumber();
 		}
@@ -124,7 +124,7 @@ namespace App.Transactions
 		/// Returns the expiration year
 		/// </summary>
 		/// <returns> The year of expiration. </returns>
-		public int Flag()
+		public int GetExpirationYear()
 		{
 			return expirationYearField.GetNumber();
 		}
@@ -151,7 +151,7 @@ namespace App.Transactions
 		/// Returns the postal code
 		/// </summary>
 		/// <returns> The postal code for the billing address. </returns>
-		public string OwnerAllowsQuery()
+		public string GetPostalCode()
 		{
 			return postalCodeField.GetText();
 		}
@@ -167,7 +167,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for expirationMonth.  
 		/// </summary>
-		public void SetLevel(int value)
+		public void SetExpirationMonth(int value)
 		{
 			expirationMonthField.IncludeAndSet(value);
 		}
@@ -183,7 +183,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for nameOnCard.
 		/// </summary>
-		public void SetAlternateValue(string value)
+		public void SetNameOnCard(string value)
 		{
 			nameOnCardField.AssignValue(value);
 		}
@@ -191,7 +191,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for The credit card number.
 		/// </summary>
-		public void SetRequiredVersion(string value)
+		public void SetCardNumber(string value)
 		{
 			cardNumberField.AssignValue(value);
 		}
@@ -199,7 +199,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for creditCardPostalCode.
 		/// </summary>
-		public void SetCachedValue(string value)
+		public void SetPostalCode(string value)
 		{
 			postalCodeField.AssignValue(value);
 		}

@@ -52,7 +52,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					return obj.OwnerAllowsRead();
+					return obj.GetAddress();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -84,7 +84,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					return obj.Subscriptions();
+					return obj.GetExpirationMonth();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -95,7 +95,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					obj.SetLevel(value);
+					obj.SetExpirationMonth(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -116,7 +116,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					return obj.Flag();
+					return obj.GetExpirationYear();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -155,7 +155,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					obj.SetAlternateValue(value);
+					obj.SetNameOnCard(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -183,7 +183,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					obj.SetRequiredVersion(value);
+					obj.SetCardNumber(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -200,7 +200,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					return obj.OwnerAllowsQuery();
+					return obj.GetPostalCode();
                 }
 				catch(App.Transactions.NativeException ex)
 				{
@@ -211,7 +211,7 @@ public class QBCard :ICloneable, IDisposable, App.Transactions.IDescriptiveProps
 			{
 				try
 				{
-					obj.SetCachedValue(value);
+					obj.SetPostalCode(value);
                 }
 				catch(App.Transactions.NativeException ex)
 				{
