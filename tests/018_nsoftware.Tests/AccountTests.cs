@@ -56,8 +56,8 @@ namespace ZenviRio.Tests {
 			reader.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
 			reader.SetListType((int) nsoftware.ZenviRio.QblistsListTypes.ltClass);
 			reader.BuildGetByName("Retail");
-			Assert.NotEqual("", entry.IsBuildingRequest());
-			Assert.Equal(entry.IsBuildingRequest(), reader.IsBuildingRequest());
+			Assert.NotEqual("", entry.GetListId());
+			Assert.Equal(entry.GetListId(), reader.GetListId());
 			Assert.Equal("Retail", reader.GetDocumentText());
 		}
 	}

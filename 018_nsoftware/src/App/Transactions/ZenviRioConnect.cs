@@ -314,7 +314,7 @@ namespace App.Transactions
 			wageTypeField.DefaultMode = 2;
 			expenseAccountField.DefaultMode = 2;
 
-			switch (ModCloseXml()) {
+			switch (GetListType()) {
 				case 1:
 				case 2:
 				case 3:
@@ -369,7 +369,7 @@ namespace App.Transactions
 		/// named list to use.
 		/// </summary>
 		/// <value> The type of the list </value>
-		public int ModCloseXml()
+		public int GetListType()
 		{
 			return listType;
 		}
@@ -386,7 +386,7 @@ namespace App.Transactions
 		/// This property may only be used to get the salesRepEntityRef, as FullName
 		/// is a read-only field. This field is used when referring to QuickBooks Desktop SalesRep.
 		/// </summary>
-		public string AddCloseXml()
+		public string GetSalesRepListId()
 		{
 			return salesRepEntityField.GetListId();
 		}
@@ -394,7 +394,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Wheteher or not the object is taxable.
 		/// </summary>
-		public bool IsEnforceMaxLength()
+		public bool GetIsTaxable()
 		{
 			return isTaxableField.GetFlag();
 		}
@@ -402,7 +402,7 @@ namespace App.Transactions
 		/// <summary>
 		/// The QuickBooks Desktop description of the SalesTaxCode.
 		/// </summary>
-		public string ThrowHttpUnavailable()
+		public string GetDescription()
 		{
 			return descriptionField.GetText();
 		}
@@ -418,7 +418,7 @@ namespace App.Transactions
 		/// <summary>
 		/// This property is used to get the QBXML-defined accountRef utilized solely by PayrollItemWages.
 		/// </summary>
-		public string GetConnectionMode()
+		public string GetExpenseAccountFullName()
 		{
 			return expenseAccountField.GetFullName();
 		}
@@ -428,7 +428,7 @@ namespace App.Transactions
 		/// as FullName is a read-only field. This field is used when referring
 		/// to QuickBooks Desktop PayrollItemWage.
 		/// </summary>
-		public string GetMessageFooter()
+		public string GetExpenseAccountListId()
 		{
 			return expenseAccountField.GetListId();
 		}
@@ -446,7 +446,7 @@ namespace App.Transactions
 		/// This property may only be used to get the QBXML DueDay in the
 		/// terms lists.
 		/// </summary>
-		public int GetRequestXml2()
+		public int GetDueDay()
 		{
 			return dueDayField.GetNumber();
 		}
@@ -455,7 +455,7 @@ namespace App.Transactions
 		/// This property may only be used to get the QBXML DiscountDay in the
 		/// terms lists.
 		/// </summary>
-		public int ParseConnectionString()
+		public int GetDiscountDay()
 		{
 			return discountDayField.GetNumber();
 		}
@@ -471,7 +471,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for parentFullName.
 		/// </summary>
-		public void ParseDataExt(string value)
+		public void SetParentListId(string value)
 		{
 			parentField.SetListId(value);
 		}
@@ -507,7 +507,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for salesRepEntityFullName.
 		/// </summary>
-		public void SetSalesRepFullName(string value)
+		public void SetSalesRepListId(string value)
 		{
 			salesRepEntityField.SetListId(value);
 		}
@@ -539,7 +539,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Mutator for AccountFullName.
 		/// </summary>
-		public void SetExpenseAccountName(string value)
+		public void SetExpenseAccountListId(string value)
 		{
 			expenseAccountField.SetListId(value);
 		}
@@ -595,7 +595,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Accessor for IDFieldName.
 		/// </summary>
-		public string IsBuildingRequest()
+		public string GetListId()
 		{
 			return listIdField.GetText();
 		}
@@ -603,7 +603,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Accessor for isActive.
 		/// </summary>
-		public bool IsQbposMode()
+		public bool GetIsActive()
 		{
 			return isActiveField.GetFlag();
 		}
@@ -611,7 +611,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Accessor for parentListID.
 		/// </summary>
-		public string GetRequestXml()
+		public string GetParentListId()
 		{
 			return parentField.GetListId();
 		}
@@ -619,7 +619,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Accessor for parentFullName.
 		/// </summary>
-		public string GetConnectionString()
+		public string GetParentFullName()
 		{
 			return parentField.GetFullName();
 		}
@@ -631,7 +631,7 @@ namespace App.Transactions
 		{
 			// For the SalesRep type (8) the display name comes from the Initial field, matching
 			// how SetDisplayName writes both fields.
-			if (ModCloseXml() == 8)
+			if (GetListType() == 8)
 				return initialField.GetText();
 			else
 				return nameField.GetText();
@@ -639,7 +639,7 @@ namespace App.Transactions
 
 		internal override string ObjectName()
 		{
-			return this.ResolveListTypeName(ModCloseXml());
+			return this.ResolveListTypeName(GetListType());
 		}
 
 		// Used to convert between tag name and numbers for switch statement
@@ -696,9 +696,9 @@ namespace App.Transactions
 
 			// The list type must be set before the request is built, and PayrollItemWage (type 5)
 			// needs version 2.0. The same checks are repeated in SendGet and BuildGetByName.
-			if (this.ModCloseXml() == 0)
+			if (this.GetListType() == 0)
 				throw new QbStatus(999, "You must set the ListType before attempting this transaction.");
-			if (this.ModCloseXml() == 5 && !this.IsVersionSupported("2.0"))
+			if (this.GetListType() == 5 && !this.IsVersionSupported("2.0"))
 				throw new QbStatus(752, "QBXMLVersion must be 2.0 or greater to add a PayrollItemWage.");
 
 			return base.BuildRequestBody(mode);
@@ -706,9 +706,9 @@ namespace App.Transactions
 
 		public override void SendGet(string id)
 		{
-			if (this.ModCloseXml() == 0)
+			if (this.GetListType() == 0)
 				throw new QbStatus(999, "You must set the ListType before attempting this transaction.");
-			if (this.ModCloseXml() == 5 && !this.IsVersionSupported("2.0"))
+			if (this.GetListType() == 5 && !this.IsVersionSupported("2.0"))
 				throw new QbStatus(752, "QBXMLVersion must be 2.0 or greater for PayrollItemWage.");
 
 			base.SendGet(id);
@@ -716,9 +716,9 @@ namespace App.Transactions
 
 		public override void BuildGetByName(string name)
 		{
-			if (this.ModCloseXml() == 0)
+			if (this.GetListType() == 0)
 				throw new QbStatus(999, "You must set the ListType before attempting this transaction.");
-			if (this.ModCloseXml() == 5 && !this.IsVersionSupported("2.0"))
+			if (this.GetListType() == 5 && !this.IsVersionSupported("2.0"))
 				throw new QbStatus(752, "QBXMLVersion must be 2.0 or greater for PayrollItemWage.");
 
 			base.BuildGetByName(name);
@@ -730,7 +730,7 @@ namespace App.Transactions
 
 			// Updates are allowed only for SalesRep (8) and Vehicle (10), and they also need
 			// version 3.0.
-			if (this.ModCloseXml() != 8 && this.ModCloseXml() != 10)
+			if (this.GetListType() != 8 && this.GetListType() != 10)
 				throw new QbStatus(999, "Updates only supported for the SalesRep and Vehicle ListTypes.");
 			if (!IsVersionSupported("3.0"))
 				throw new QbStatus(752, "QBXMLVersion must be 3.0 or higher to modify SalesReps.");

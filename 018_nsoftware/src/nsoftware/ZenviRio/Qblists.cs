@@ -71,15 +71,15 @@ namespace nsoftware.ZenviRio {
 				m.SetIsActive(true);
 				m.SetIsTaxable(false);
 				m.SetListType(0);
-				m.ParseDataExt("");
+				m.SetParentListId("");
 				m.SetParentFullName("");
-				m.SetExpenseAccountName("");
+				m.SetExpenseAccountListId("");
 				m.SetExpenseAccountFullName("");
 				m.SetWageType("");
 				m.SetConnectionString("");
 				m.SetDisplayName("");
 				m.SetRequestMode(0);
-				m.SetSalesRepFullName("");
+				m.SetSalesRepListId("");
 				m.SetSalesRepName("");
 				m.SetDescription("");
 				m.SetDiscountDay(0);
@@ -494,7 +494,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsActive {
 			get {
 				try {
-					return m.IsQbposMode();
+					return m.GetIsActive();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -518,7 +518,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsTaxable {
 			get {
 				try {
-					return m.IsEnforceMaxLength();
+					return m.GetIsTaxable();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -544,7 +544,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// The stored int is cast straight to the enum. A value with no named member
 					// comes back as a bare number rather than failing.
-					return (QblistsListTypes) m.ModCloseXml();
+					return (QblistsListTypes) m.GetListType();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -568,7 +568,7 @@ namespace nsoftware.ZenviRio {
 		public string ParentId {
 			get {
 				try {
-					return m.GetRequestXml();
+					return m.GetParentListId();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -576,7 +576,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					m.ParseDataExt(value);
+					m.SetParentListId(value);
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -592,7 +592,7 @@ namespace nsoftware.ZenviRio {
 		public string ParentName {
 			get {
 				try {
-					return m.GetConnectionString();
+					return m.GetParentFullName();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -616,7 +616,7 @@ namespace nsoftware.ZenviRio {
 		public string PayrollAccountId {
 			get {
 				try {
-					return m.GetMessageFooter();
+					return m.GetExpenseAccountListId();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -624,7 +624,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					m.SetExpenseAccountName(value);
+					m.SetExpenseAccountListId(value);
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -640,7 +640,7 @@ namespace nsoftware.ZenviRio {
 		public string PayrollAccountName {
 			get {
 				try {
-					return m.GetConnectionMode();
+					return m.GetExpenseAccountFullName();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -689,7 +689,7 @@ namespace nsoftware.ZenviRio {
 			get {
 				try {
 					// The cast selects the AccountingConnection version of GetConnectionString.
-					// ParentName calls the ListRecord member of the same name, which may differ.
+					// Without it the call binds to the bool GetConnectionString that QbRequestBase declares.
 					return ((AccountingConnection)m).GetConnectionString();
 				}
 				catch (NativeException e) {
@@ -739,8 +739,7 @@ namespace nsoftware.ZenviRio {
 		public string QBRequestAggregate {
 			get {
 				try {
-					// The cast selects the QbRequestBase version of GetRequestXml2. TermsDueDay
-					// uses the int-returning ListRecord member of the same name.
+					// The cast selects the QbRequestBase version of GetRequestXml2.
 					return ((QbRequestBase)m).GetRequestXml2();
 				}
 				catch (NativeException e) {
@@ -870,7 +869,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return m.IsBuildingRequest();
+					return m.GetListId();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -886,7 +885,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepEntityId {
 			get {
 				try {
-					return m.AddCloseXml();
+					return m.GetSalesRepListId();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -894,7 +893,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					m.SetSalesRepFullName(value);
+					m.SetSalesRepListId(value);
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -934,7 +933,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxCodeDescription {
 			get {
 				try {
-					return m.ThrowHttpUnavailable();
+					return m.GetDescription();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -958,7 +957,7 @@ namespace nsoftware.ZenviRio {
 		public int TermsDiscountDay {
 			get {
 				try {
-					return m.ParseConnectionString();
+					return m.GetDiscountDay();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
@@ -1006,7 +1005,7 @@ namespace nsoftware.ZenviRio {
 		public int TermsDueDay {
 			get {
 				try {
-					return m.GetRequestXml2();
+					return m.GetDueDay();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
