@@ -107,7 +107,7 @@ namespace App.Transactions
 			return m_Addr1;
 		}
 		
-		public void  SetMinVersion(System.String s)
+		public void  SetAddr2(System.String s)
 		{
 			m_Addr2 = s;
 			QbXmlRequest.ValidateText(s);
@@ -146,18 +146,18 @@ namespace App.Transactions
 			QbXmlRequest.ValidateText(s);
 		}
 		
-		public System.String Flag()
+		public System.String GetAddr5()
 		{
 			return m_Addr5;
 		}
 		
-		public void  SetRequiredVersion(System.String s)
+		public void  SetCity(System.String s)
 		{
 			m_City = s;
 			QbXmlRequest.ValidateText(s);
 		}
 		
-		public System.String Subscriptions()
+		public System.String GetCity()
 		{
 			return m_City;
 		}
@@ -168,7 +168,7 @@ namespace App.Transactions
 			QbXmlRequest.ValidateText(s);
 		}
 		
-		public System.String OwnerAllowsEdit()
+		public System.String GetState()
 		{
 			return m_State;
 		}
@@ -184,7 +184,7 @@ namespace App.Transactions
 			return m_PostalCode;
 		}
 		
-		public void  SetAlternateValue(System.String s)
+		public void  SetCountry(System.String s)
 		{
 			m_Country = s;
 			QbXmlRequest.ValidateText(s);
@@ -195,7 +195,7 @@ namespace App.Transactions
 			return m_Country;
 		}
 		
-		public void  SetOptionalVersion(System.String s)
+		public void  SetNote(System.String s)
 		{
 			m_Note = s;
 			QbXmlRequest.ValidateText(s);
@@ -221,12 +221,12 @@ namespace App.Transactions
 			IsLegacyFormat = legacy;
 		}
 		
-		public bool GetDefaultMode()
+		public bool GetLine3Allowed()
 		{
 			return Line3Allowed;
 		}
 		
-		public bool IsFlagged()
+		public bool GetLegacyFormat()
 		{
 			return IsLegacyFormat;
 		}
@@ -457,7 +457,7 @@ namespace App.Transactions
 		{
 			if (base.OwnerAllowsEdit())
 				return true;
-			if (this.GetDefaultMode())
+			if (this.GetLine3Allowed())
 				return true;
 			// The address counts as complete with at least one of lines 1 to 3, a city, a state
 			// and a valid postal code, for example "1 Main St", "Akron", "OH", "44070".
@@ -515,7 +515,7 @@ namespace App.Transactions
 			}
 			// In the legacy format from 6.0 on, only Addr1 to Addr5 are written, and the
 			// restriction checks below are skipped.
-			if (IsVersionAtLeast("6.0") && IsFlagged())
+			if (IsVersionAtLeast("6.0") && GetLegacyFormat())
 			{
 				xtra += WrapElement("Addr1", m_Addr1);
 				xtra += WrapElement("Addr2", m_Addr2);
