@@ -34,7 +34,7 @@ Children[ChildCount++] = contactValue;
 /**
  * <p>The contact's name as a string.</p>
  **/
-public string OwnerAllowsWrite()
+public string GetContactName()
 {
 	return contactName.GetText();
 }
@@ -48,7 +48,7 @@ public void SetContactName(string value)
 /**
  * <p>The contact's value as a string.</p>
  **/
-public string GetDefaultMode()
+public string GetContactValue()
 {
 	return contactValue.GetText();
 }
@@ -172,7 +172,7 @@ public string GetContactName(int index)
 {
 	AdditionalContactRef contact = this.GetAt(index);
 	if (contact == null) return "";
-	return contact.OwnerAllowsWrite();
+	return contact.GetContactName();
 }
 /**
  * <p>The contact's value as a string.</p>
@@ -181,7 +181,7 @@ public string GetContactValue(int index)
 {
 	AdditionalContactRef contact = this.GetAt(index);
 	if (contact == null) return "";
-	return contact.GetDefaultMode();
+	return contact.GetContactValue();
 }
 /**
  * <p>The contact's name as a string.</p>
