@@ -133,7 +133,7 @@ namespace App.Transactions {
 		}
 
 		public string GetLinkToTxnId() {
-			return this.LinkToTxnIds.Subscriptions();
+			return this.LinkToTxnIds.GetCurrentValue();
 		}
 
 		public void SetLinkToTxnId(string aa) {

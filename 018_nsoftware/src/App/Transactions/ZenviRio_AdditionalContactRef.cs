@@ -428,9 +428,9 @@ int end = xml.IndexOf(closeTag);
 field.SetValue(TextUtility.Extract(xml,start,end)); 
 Lines.Add((object)field); 
 }
-public string Subscriptions()
+public string GetCurrentValue()
 {
-	// Reads the entry at the cursor set by SetLevel; past the end it returns an empty string.
+	// Reads the entry at the cursor set by SetIndex; past the end it returns an empty string.
 	return this.GetValue(currentIndex);
 }
 public string GetValue(int index)
@@ -478,7 +478,7 @@ public int GetIndex()
 {
 	return currentIndex;
 }
-public void SetLevel(int index)
+public void SetIndex(int index)
 {
 	currentIndex = index;
 }
