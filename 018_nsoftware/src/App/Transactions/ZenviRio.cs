@@ -883,7 +883,7 @@ namespace App.Transactions {
 			if (ui is IDataReceiver) Events = (IDataReceiver)ui;
 			ResetState();
 		}
-		public int GetRequestXml2() { return AutoApplyMode; }
+		public int GetAutoApplyMode() { return AutoApplyMode; }
 		/// <summary>
 		/// Only values 0 to 3 are accepted; anything else throws 104 and leaves the current mode
 		/// unchanged.
@@ -899,34 +899,34 @@ namespace App.Transactions {
 			throw new QbStatus(104, "Bad value for enumerated field AutoApply.");
 			} 
 		}
-		public string IsQbposMode() { return TransactionId.GetText(); }
+		public string GetTxnId() { return TransactionId.GetText(); }
 		public string GetRefNumber() { return RefNumber.GetText(); }
-		public string SendQuery() { return TransactionDate.GetText(); }
-		public string GetRequestMode() { return Customer.GetFullName(); }
-		public string GetQbxmlVersion() { return Customer.GetListId(); }
-		public string GetRootElementName() { return ArAccount.GetFullName(); }
-		public string GetMessageFooter() { return ArAccount.GetListId(); }
-		public string IsBuildingRequest() { return Memo.GetText(); }
-		public string GetConnectionString() { return Amount.GetText(); }
-		public string GetDocumentText() { return DepositToAccount.GetFullName(); }
-		public string AddCloseXml() { return DepositToAccount.GetListId(); }
-		public string ParseConnectionString() { return PaymentMethod.GetFullName(); }
-		public string GetPaymentMethodFullName() { return PaymentMethod.GetListId(); }
+		public string GetTransactionDate() { return TransactionDate.GetText(); }
+		public string GetCustomerFullName() { return Customer.GetFullName(); }
+		public string GetCustomerListId() { return Customer.GetListId(); }
+		public string GetARAccountFullName() { return ArAccount.GetFullName(); }
+		public string GetARAccountListId() { return ArAccount.GetListId(); }
+		public string GetMemo() { return Memo.GetText(); }
+		public string GetAmount() { return Amount.GetText(); }
+		public string GetDepositToAccountFullName() { return DepositToAccount.GetFullName(); }
+		public string GetDepositToAccountListId() { return DepositToAccount.GetListId(); }
+		public string GetPaymentMethodFullName() { return PaymentMethod.GetFullName(); }
+		public string GetPaymentMethodListId() { return PaymentMethod.GetListId(); }
 		public string GetUnusedPayment() { return UnusedPayment.GetText(); }
 		public string GetCreditCardTxnInfo() { return CreditCardTxnInfo.GetFormattedValue(); }
 		public NativeList GetAppliedTo() { return AppliedTo.GetLines(); }
 		public void SetRefNumber(string value) { RefNumber.AssignValue(value); }
-		public void NoOp(string value) { TransactionDate.AssignValue(value); }
-		public void SetCustomerId(string value) { Customer.SetFullName(value); }
-		public void SetCustomerFullName(string value) { Customer.SetListId(value); }
-		public void FindFieldIndex(string value) { ArAccount.SetFullName(value); }
-		public void ParseDataExt(string value) { ArAccount.SetListId(value); }
+		public void SetTransactionDate(string value) { TransactionDate.AssignValue(value); }
+		public void SetCustomerFullName(string value) { Customer.SetFullName(value); }
+		public void SetCustomerListId(string value) { Customer.SetListId(value); }
+		public void SetARAccountFullName(string value) { ArAccount.SetFullName(value); }
+		public void SetARAccountListId(string value) { ArAccount.SetListId(value); }
 		public void SetMemo(string value) { Memo.AssignValue(value); }
 		public void SetAmount(string value) { Amount.ParseAmount(value); }
-		public void SetDepositToAccountId(string value) { DepositToAccount.SetFullName(value); }
-		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetListId(value); }
-		public void SetPaymentMethodId(string value) { PaymentMethod.SetFullName(value); }
-		public void SetPaymentMethodFullName(string value) { PaymentMethod.SetListId(value); }
+		public void SetDepositToAccountFullName(string value) { DepositToAccount.SetFullName(value); }
+		public void SetDepositToAccountListId(string value) { DepositToAccount.SetListId(value); }
+		public void SetPaymentMethodFullName(string value) { PaymentMethod.SetFullName(value); }
+		public void SetPaymentMethodListId(string value) { PaymentMethod.SetListId(value); }
 		public void SetCreditCardTxnInfo(string value) { CreditCardTxnInfo.SetIncludeMode(value); }
 		protected internal override string GetOrSetField(ConnectorSettings vBDataType) {
 			if (vBDataType.G("CreditCardTxnInfo") || vBDataType.G("CCAggregate")) {
