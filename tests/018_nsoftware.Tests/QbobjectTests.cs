@@ -8,8 +8,8 @@ namespace ZenviRio.Tests {
 		// The engine the Qbobject component creates, set up as its ObjectName/ObjectType/QBConnectionString do.
 		private static QueryRequest NewQuery(string company) {
 			QueryRequest query = new QueryRequest(new Sink(), new object());
-			query.NoOp("Vendor");
-			query.ProcessResponse("List");
+			query.SetObjectName("Vendor");
+			query.SetObjectType("List");
 			query.SetConnectionString("CompanyFile=\"" + company + "\" ApplicationName=\"Tests\"");
 			return query;
 		}
@@ -24,7 +24,7 @@ namespace ZenviRio.Tests {
 
 			QueryRequest reader = NewQuery(company);
 			reader.IsVersionSupported("Delta Tools");
-			QBObjectResultList results = new QBObjectResultList(reader.GetQbxmlVersion(), true);
+			QBObjectResultList results = new QBObjectResultList(reader.GetResults(), true);
 			Assert.Equal(1, results.Count);
 			Assert.Equal("Vendor", results[0].ObjectName);
 			Assert.Contains("<CompanyName>Delta Tools Inc</CompanyName>", results[0].Aggregate);
@@ -33,7 +33,7 @@ namespace ZenviRio.Tests {
 		[Fact]
 		public void LookupByNameNeedsAListObject() {
 			QueryRequest query = NewQuery("objects.qbw");
-			query.ProcessResponse("Txn");
+			query.SetObjectType("Txn");
 			Assert.Equal(451, Assert.ThrowsAny<NativeException>(() => query.IsVersionSupported("Delta Tools")).GetCode());
 		}
 	}

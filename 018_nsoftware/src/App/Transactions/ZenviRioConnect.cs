@@ -912,27 +912,27 @@ namespace App.Transactions
 		/// <summary>
 		/// Returns the list of element name/value parts parsed from the response.
 		/// </summary>
-		public NativeList GetQbxmlVersion()
+		public NativeList GetResults()
 		{
 			return results;
 		}
 
-		public string GetRequestMode()
+		public string GetObjectName()
 		{
 			return objectName;
 		}
 
-		public void NoOp(string name)
+		public void SetObjectName(string name)
 		{
 			objectName = name;
 		}
 
-		public string ThrowHttpUnavailable()
+		public string GetObjectType()
 		{
 			return objectType;
 		}
 
-		public void ProcessResponse(string type)
+		public void SetObjectType(string type)
 		{
 			objectType = type;
 		}
@@ -1031,7 +1031,7 @@ namespace App.Transactions
 			SendRequest(request, 3);
 		}
 
-		public string ImportAcctSync(string xml)
+		public string SendRawXML(string xml)
 		{
 			// An empty request is rejected before anything is sent. The response is parsed only
 			// when the ParseResponse setting is true, which is the default.
@@ -1059,7 +1059,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Resets the Raw XML var. Used internally.
 		/// </summary>
-		public void GetDocumentText()
+		public void ResetQueue()
 		{
 			requestBuilder = new XmlBuilder();
 		}
@@ -1080,7 +1080,7 @@ namespace App.Transactions
 		/// This method sends the data that has been added to the class' internal XML data buffer to QuickBooks,
 		/// parses the response and then clears the buffer.
 		/// </summary>
-		public void GetMessageFooter()
+		public void ProcessQueue()
 		{
 			this.ResponseXml = "";
 			string request = GetRootElementName();
@@ -1091,7 +1091,7 @@ namespace App.Transactions
 				string response = SendRequest(request);
 				ParseReturnedObject(response);
 			}
-			this.GetDocumentText();
+			this.ResetQueue();
 		}
 
 		/// <summary>

@@ -73,8 +73,8 @@ namespace nsoftware.ZenviRio {
 			{
 				syncObj = new object();
 				obj = new App.Transactions.QueryRequest(this, syncObj);
-				obj.NoOp("");
-				obj.ProcessResponse("");
+				obj.SetObjectName("");
+				obj.SetObjectType("");
 				obj.SetConnectionString("");
 				// 0 is QbobjectQBRequestModes.rmOnline, matching the QBRequestMode default.
 				obj.SetRequestMode(0);
@@ -502,7 +502,7 @@ namespace nsoftware.ZenviRio {
 			get {
 				// Builds a new list on every read. Failures surface as ZenviRioException, unlike the
 				// other properties.
-				try { return new QBObjectResultList(this.obj.GetQbxmlVersion(), true); }
+				try { return new QBObjectResultList(this.obj.GetResults(), true); }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -513,11 +513,11 @@ namespace nsoftware.ZenviRio {
 		[Description("The name of the object.")]
 		public String ObjectName {
 			get {
-				try { return obj.GetRequestMode(); }
+				try { return obj.GetObjectName(); }
 				catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 			}
 			set {
-				try { obj.NoOp(value); }
+				try { obj.SetObjectName(value); }
 				catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 			}
 		}
@@ -527,11 +527,11 @@ namespace nsoftware.ZenviRio {
 		[Description("The type of the object - generally List or Txn.")]
 		public String ObjectType {
 			get {
-				try { return obj.ThrowHttpUnavailable(); }
+				try { return obj.GetObjectType(); }
 				catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 			}
 			set {
-				try { obj.ProcessResponse(value); }
+				try { obj.SetObjectType(value); }
 				catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 			}
 		}
@@ -827,7 +827,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				this.obj.GetMessageFooter();
+				this.obj.ProcessQueue();
 			}
 			catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 		}
@@ -863,7 +863,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				this.obj.GetDocumentText();
+				this.obj.ResetQueue();
 			}
 			catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 		}
@@ -875,7 +875,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				return this.obj.ImportAcctSync(XMLString);
+				return this.obj.SendRawXML(XMLString);
 			}
 			catch(App.Transactions.NativeException e) { throw new ZenviRioQbobjectException(e); }			
 		}
