@@ -197,7 +197,7 @@ namespace App.Transactions {
 			return this.SalesRep.GetFullName();
 		}
 
-		public new void SetSalesRepFullName(string aa) {
+		public void SetSalesRepFullName(string aa) {
 			this.SalesRep.SetFullName(aa);
 		}
 
@@ -221,7 +221,7 @@ namespace App.Transactions {
 			return this.TaxItem.GetFullName();
 		}
 
-		public new void SetTaxItemFullName(string aa) {
+		public void SetTaxItemFullName(string aa) {
 			this.TaxItem.SetFullName(aa);
 		}
 

@@ -37,23 +37,23 @@ namespace App.Transactions {
 			this.SetModSuffix("EstimateLineGroupRet");
 		}
 
-		public new string GetMarkupRate() {
+		public string GetMarkupRate() {
 			return this.MarkupRate.GetText();
 		}
 
 		/// <summary>Markup rate and markup rate percent exclude each other, as Rate and RatePercent do.</summary>
-		public new void SetMarkupRate(string markupRate) {
+		public void SetMarkupRate(string markupRate) {
 			EnsureEditable();
 			this.MarkupRate.ParseAmount(markupRate);
 			this.MarkupRatePercent.SetIncluded(false);
 			this.MarkupRatePercent.AssignRate("");
 		}
 
-		public new string GetMarkupRatePercent() {
+		public string GetMarkupRatePercent() {
 			return this.MarkupRatePercent.GetRate();
 		}
 
-		public new void SetMarkupRatePercent(string markupRatePercent) {
+		public void SetMarkupRatePercent(string markupRatePercent) {
 			EnsureEditable();
 			this.MarkupRatePercent.AssignRate(markupRatePercent);
 			this.MarkupRate.SetIncluded(false);
