@@ -680,13 +680,13 @@ namespace App.Transactions {
 		internal AddModField() {
 			Initialize("", 1, 1, 2);
 		}
-		public string GetOwner() {
+		public string GetListName() {
 			return ListName;
 		}
 		public virtual string GetTagBase() {
 			return TagBase;
 		}
-		public string ClearPending() {
+		public string GetElementName() {
 			return ElementName;
 		}
 		internal override string GetTagName() {
@@ -713,22 +713,22 @@ namespace App.Transactions {
 			string tmpval;
 			// The Add and Mod tags are named after ElementName when UsesElement is true, and after
 			// ListName otherwise.
-			tmpval = "<"+(UsesElement() ?  ClearPending() : GetOwner())+"Add>";
+			tmpval = "<"+(UsesElement() ?  GetElementName() : GetListName())+"Add>";
 			return tmpval;
 		}
 		public override string CloseTag() { 
 			string tmpval;
-			tmpval = "</"+(UsesElement() ?  ClearPending() : GetOwner())+"Add>";
+			tmpval = "</"+(UsesElement() ?  GetElementName() : GetListName())+"Add>";
 			return tmpval; 
 		}
 		public override string OpenModTag() {
 			string tmpval;
-			tmpval = "<"+(UsesElement() ?  ClearPending() : GetOwner())+"Mod>";
+			tmpval = "<"+(UsesElement() ?  GetElementName() : GetListName())+"Mod>";
 			return tmpval;
 		}
 		public override string CloseModTag() { 
 			string tmpval;
-			tmpval = "</"+(UsesElement() ?  ClearPending() : GetOwner())+"Mod>";
+			tmpval = "</"+(UsesElement() ?  GetElementName() : GetListName())+"Mod>";
 			return tmpval; 
 		}
 		internal override string BuildXml() {
