@@ -644,7 +644,7 @@ namespace App.Transactions {
 			}
 			return false;
 		}
-		public string GetDefaultMode() {
+		public string GetAggregate() {
 			// returns qbXML transmitted
 			if (CachedValue.Length > 0 && ! IsIncluded()) return CachedValue;
 			if (CachedAlternate.Length > 0 && ! IsIncluded()) return CachedAlternate;

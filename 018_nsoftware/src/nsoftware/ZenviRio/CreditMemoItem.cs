@@ -55,7 +55,7 @@ public class CreditMemoItem :ICloneable, IDisposable, App.Transactions.IDescript
 				{
 					// The cast requires the inner object to derive from ValueField. If it does
 					// not, InvalidCastException escapes without conversion.
-					return ((App.Transactions.ValueField) obj).GetDefaultMode();
+					return ((App.Transactions.ValueField) obj).GetAggregate();
                 }
 				catch(App.Transactions.NativeException ex)
 				{

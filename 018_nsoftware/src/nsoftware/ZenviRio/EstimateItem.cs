@@ -45,7 +45,7 @@ namespace nsoftware.ZenviRio{
 				// Only NativeException is converted to ZenviRioException. Any other exception, such as
 				// an InvalidCastException from this cast, reaches the caller unchanged. The same
 				// pattern holds for every property.
-				try { return ((App.Transactions.ValueField)obj).GetDefaultMode();  }
+				try { return ((App.Transactions.ValueField)obj).GetAggregate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {

@@ -42,7 +42,7 @@ namespace nsoftware.ZenviRio{
 			get {
 				// Only NativeException is turned into ZenviRioException. Other exceptions, including a
 				// failed cast, pass through unchanged. Every property follows this pattern.
-				try { return ((App.Transactions.ValueField)obj).GetDefaultMode();  }
+				try { return ((App.Transactions.ValueField)obj).GetAggregate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {

@@ -49,7 +49,7 @@ using Microsoft.VisualBasic;
 				try {
 					// This cast succeeds only if the runtime type of obj derives from ValueField;
 					// otherwise it throws InvalidCastException, which is not translated.
-					return(((App.Transactions.ValueField)obj).GetDefaultMode());
+					return(((App.Transactions.ValueField)obj).GetAggregate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {

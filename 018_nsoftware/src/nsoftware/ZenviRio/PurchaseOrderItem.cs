@@ -32,7 +32,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Reading goes through the ValueField view of the line, while writing uses the
 					// line's own setter.
-					return ((ValueField)obj).GetDefaultMode();
+					return ((ValueField)obj).GetAggregate();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);

@@ -58,7 +58,7 @@ namespace nsoftware.ZenviRio {
 				// catch ZenviRioException for failures raised by the native layer; other exception
 				// types pass through unchanged.
 				try {
-					return ((App.Transactions.ValueField)obj).GetDefaultMode();
+					return ((App.Transactions.ValueField)obj).GetAggregate();
 				}
 				catch (App.Transactions.NativeException ex) {
 					throw new ZenviRioException(ex);

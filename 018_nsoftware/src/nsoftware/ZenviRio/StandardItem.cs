@@ -33,7 +33,7 @@ public class StandardItem : ICloneable, IDisposable, App.Transactions.IDescripti
       try {
       // This cast is not guarded by the catch below, so a failed cast escapes as
       // InvalidCastException, not ZenviRioException.
-      return ((App.Transactions.ValueField)(obj)).GetDefaultMode();
+      return ((App.Transactions.ValueField)(obj)).GetAggregate();
       }
       catch (App.Transactions.NativeException ex) {
         throw new ZenviRioException(ex);

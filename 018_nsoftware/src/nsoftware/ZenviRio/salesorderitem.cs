@@ -42,7 +42,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
       // Only NativeException is rethrown as ZenviRioException, and other exceptions pass through
       // unchanged. This holds for every accessor in this type.
       try { 
-        return ((ValueField)obj).GetDefaultMode(); 
+        return ((ValueField)obj).GetAggregate(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
