@@ -30,7 +30,7 @@ internal sealed class DataExtRecord : QbRequestBase {
 
 
 
-  public void ParseDataExt(string aa) {
+  public void SetDataExtValue(string aa) {
     DataExtValue = aa;
   }
 

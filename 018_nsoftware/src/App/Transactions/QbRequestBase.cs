@@ -771,7 +771,7 @@ namespace App.Transactions {
 			dataExt.SetDebugTrace(this.IsDebugTrace());
 			dataExt.Events = this.Events;
 			dataExt.SetDataExtName(aa);
-			dataExt.ParseDataExt(ab);
+			dataExt.SetDataExtValue(ab);
 			if (this is ListQueryBase) {
 				dataExt.SetDataExtOwnerType(1);
 			} else {
