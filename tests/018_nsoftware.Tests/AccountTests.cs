@@ -58,7 +58,7 @@ namespace ZenviRio.Tests {
 			reader.BuildGetByName("Retail");
 			Assert.NotEqual("", entry.GetListId());
 			Assert.Equal(entry.GetListId(), reader.GetListId());
-			Assert.Equal("Retail", reader.GetDocumentText());
+			Assert.Equal("Retail", reader.GetDisplayName());
 		}
 	}
 }

@@ -627,7 +627,7 @@ namespace App.Transactions
 		/// <summary>
 		/// Accessor for name.
 		/// </summary>
-		public string GetDocumentText()
+		public string GetDisplayName()
 		{
 			// For the SalesRep type (8) the display name comes from the Initial field, matching
 			// how SetDisplayName writes both fields.

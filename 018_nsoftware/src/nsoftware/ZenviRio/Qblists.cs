@@ -714,7 +714,7 @@ namespace nsoftware.ZenviRio {
 		public string QBName {
 			get {
 				try {
-					return m.GetDocumentText();
+					return m.GetDisplayName();
 				}
 				catch (NativeException e) {
 					throw new ZenviRioQblistsException(e);
