@@ -50,7 +50,7 @@ namespace App.Transactions {
 			string r1 = ""+BuildRequestMessage(3)+BeginFullNameQuery()+fn1+EndFullNameQuery()+GetMessageFooter();
 			SendRequest(r1, 3);
 		}
-		public string StripEnvelope(string fullName) {
+		public string BuildGetByNameQuery(string fullName) {
 			fullName = QbXmlRequest.P(fullName.Trim());
 			if (fullName.Equals("")) throw new QbStatus(110, "A full name must be specified to GetByName.");
 			string fn1 = FormatName(fullName);
@@ -66,7 +66,7 @@ namespace App.Transactions {
 				// When Q() is false the GetByName setting yields an empty string instead of
 				// building a query.
 				if (!p.Q()) return "";
-				return StripEnvelope(p.F());
+				return BuildGetByNameQuery(p.F());
 			}
 			return base.GetOrSetField(p);
 		}
