@@ -11,17 +11,17 @@ namespace ZenviRio.Tests {
 			// The engine the Pricelevel component creates, set as its PriceLevelName and Items do.
 			ComponentCore level = new ComponentCore(new Sink(), new object());
 			level.SetConnectionString(connection);
-			level.Q("Wholesale");
-			new PriceLevelItemList(level.a(), false).Add(new PriceLevelItem { ItemName = "Widget", CustomPrice = "9.00" });
+			level.SetName("Wholesale");
+			new PriceLevelItemList(level.GetItems(), false).Add(new PriceLevelItem { ItemName = "Widget", CustomPrice = "9.00" });
 			level.SendAdd();
 			Assert.Contains("<PriceLevelPerItem><ItemRef><FullName>Widget</FullName></ItemRef><CustomPrice>9.00</CustomPrice></PriceLevelPerItem>", level.RequestXml);
 
 			ComponentCore reader = new ComponentCore(new Sink(), new object());
 			reader.SetConnectionString(connection);
-			reader.Ig("Wholesale");
-			Assert.Equal(level.GetRequestXml(), reader.GetRequestXml());
-			Assert.True(reader.j());
-			PriceLevelItem item = new PriceLevelItemList(reader.a(), false)[0];
+			reader.GetByName("Wholesale");
+			Assert.Equal(level.GetListId(), reader.GetListId());
+			Assert.True(reader.GetIsActive());
+			PriceLevelItem item = new PriceLevelItemList(reader.GetItems(), false)[0];
 			Assert.Equal("Widget", item.ItemName);
 			Assert.Equal("9.00", item.CustomPrice);
 		}

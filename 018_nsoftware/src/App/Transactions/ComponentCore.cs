@@ -1,6 +1,6 @@
 // Written from its callers (absent from the part): the price-level engine the Pricelevel component
-// creates, and PriceLevelItemImpl, the per-item price its PriceLevelItem wraps. Both keep the short
-// member names their callers use. A price level is a list entry (qbXML 4.0 and up) that holds either a
+// creates, and PriceLevelItemImpl, the per-item price its PriceLevelItem wraps. A price level is a
+// list entry (qbXML 4.0 and up) that holds either a
 // fixed percentage or a list of per-item prices (PriceLevelPerItem).
 namespace App.Transactions {
 	internal sealed class ComponentCore : ListQueryBase {
@@ -61,19 +61,19 @@ namespace App.Transactions {
 			perItem.ParseLines(reply);
 		}
 
-		public new string GetRequestXml() { return listId.GetText(); }
-		public string L() { return name.GetText(); }
-		public void Q(string value) { name.AssignValue(value); }
-		public bool j() { return isActive.GetFlag(); }
-		public void e(bool value) { isActive.SetFlag(value); }
-		public int D() { return priceLevelType.GetNumber(); }
-		public void P(int value) { priceLevelType.SetNumber(value); }
-		public string o() { return fixedPercentage.GetText(); }
-		public NativeList a() { return perItem.GetLines(); }
-		public void Ig(string fullName) { BuildGetByName(fullName); }
+		public string GetListId() { return listId.GetText(); }
+		public string GetName() { return name.GetText(); }
+		public void SetName(string value) { name.AssignValue(value); }
+		public bool GetIsActive() { return isActive.GetFlag(); }
+		public void SetIsActive(bool value) { isActive.SetFlag(value); }
+		public int GetPriceLevelType() { return priceLevelType.GetNumber(); }
+		public void SetPriceLevelType(int value) { priceLevelType.SetNumber(value); }
+		public string GetFixedPercentage() { return fixedPercentage.GetText(); }
+		public NativeList GetItems() { return perItem.GetLines(); }
+		public void GetByName(string fullName) { BuildGetByName(fullName); }
 
 		/// <summary>A level holds a fixed percentage or per-item prices, so setting the percentage empties the list.</summary>
-		public void L(string value) {
+		public void SetFixedPercentage(string value) {
 			if (value.Length > 0)
 				perItem.GetLines().Clear();
 			fixedPercentage.AssignValue(value);
