@@ -130,18 +130,18 @@ namespace App.Transactions {
 		public override string OpenModTag() { return OpenTag(); }
 		public override string CloseModTag() { return CloseTag(); }
 
-		public string i() { return itemRef.GetListId(); }
-		public void Q(string value) { itemRef.SetListId(value); }
-		public string o() { return itemRef.GetFullName(); }
-		public void c(string value) { itemRef.SetFullName(value); }
-		public string s() { return customPrice.GetText(); }
-		public string e() { return customPricePercent.GetRate(); }
-		public string n() { return adjustPercentage.GetRate(); }
-		public int D() { return adjustRelativeTo.GetNumber(); }
-		public void U(int value) { adjustRelativeTo.IncludeAndSet(value); }
+		public string GetItemId() { return itemRef.GetListId(); }
+		public void SetItemId(string value) { itemRef.SetListId(value); }
+		public string GetItemName() { return itemRef.GetFullName(); }
+		public void SetItemName(string value) { itemRef.SetFullName(value); }
+		public string GetCustomPrice() { return customPrice.GetText(); }
+		public string GetCustomPricePercent() { return customPricePercent.GetRate(); }
+		public string GetAdjustPercentage() { return adjustPercentage.GetRate(); }
+		public int GetAdjustRelativeTo() { return adjustRelativeTo.GetNumber(); }
+		public void SetAdjustRelativeTo(int value) { adjustRelativeTo.IncludeAndSet(value); }
 
 		/// <summary>The three ways to price an item exclude each other, as Rate and RatePercent do on a line.</summary>
-		public void M(string value) {
+		public void SetCustomPrice(string value) {
 			customPrice.ParseAmount(value);
 			customPricePercent.SetIncluded(false);
 			customPricePercent.AssignRate("");
@@ -149,7 +149,7 @@ namespace App.Transactions {
 			adjustPercentage.AssignRate("");
 		}
 
-		public void n(string value) {
+		public void SetCustomPricePercent(string value) {
 			customPricePercent.IncludeAndSet(value);
 			customPrice.SetIncluded(false);
 			customPrice.SetText("");
@@ -157,7 +157,7 @@ namespace App.Transactions {
 			adjustPercentage.AssignRate("");
 		}
 
-		public void h(string value) {
+		public void SetAdjustPercentage(string value) {
 			adjustPercentage.IncludeAndSet(value);
 			customPrice.SetIncluded(false);
 			customPrice.SetText("");

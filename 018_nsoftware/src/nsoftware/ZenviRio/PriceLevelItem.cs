@@ -32,7 +32,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Stays a string in both directions; no numeric parsing or range check happens
 					// here.
-					return obj.n();
+					return obj.GetAdjustPercentage();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -40,7 +40,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.h(value);
+					obj.SetAdjustPercentage(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -54,7 +54,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// The int from the wrapped object is cast without validation, so a value
 					// outside TAdjustRelativeTos comes through as an unnamed enum value.
-					return (TAdjustRelativeTos) obj.D();
+					return (TAdjustRelativeTos) obj.GetAdjustRelativeTo();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -62,7 +62,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.U((int) value);
+					obj.SetAdjustRelativeTo((int) value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -74,7 +74,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomPrice {
 			get {
 				try {
-					return obj.s();
+					return obj.GetCustomPrice();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -82,7 +82,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.M(value);
+					obj.SetCustomPrice(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -94,7 +94,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomPricePercent {
 			get {
 				try {
-					return obj.e();
+					return obj.GetCustomPricePercent();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -102,7 +102,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.n(value);
+					obj.SetCustomPricePercent(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -114,7 +114,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemId {
 			get {
 				try {
-					return obj.i();
+					return obj.GetItemId();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -122,7 +122,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.Q(value);
+					obj.SetItemId(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -134,7 +134,7 @@ namespace nsoftware.ZenviRio {
 		public string ItemName {
 			get {
 				try {
-					return obj.o();
+					return obj.GetItemName();
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
@@ -142,7 +142,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.c(value);
+					obj.SetItemName(value);
 				}
 				catch (NativeException __ex) {
 					throw new ZenviRioException(__ex);
