@@ -28,18 +28,18 @@ namespace ZenviRio.Tests {
 			check.SetPayeeEntityFullName("Acme Supplies");
 			check.SetAccountFullName("Checking");
 			// An expense line as the component's Expenses list adds it.
-			new ExpenseLineList(check.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
+			new ExpenseLineList(check.GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Office Supplies", Amount = "25.50", Memo = "Paper" });
 			check.SendAdd();
-			string id = check.SendQuery();
+			string id = check.GetTxnId();
 			Assert.NotEqual("", id);
 
 			CheckTransaction reader = NewCheck(company);
 			reader.SendGet(id);
-			Assert.Equal("Acme Supplies", reader.AddCloseXml());
-			Assert.Equal(vendor.GetListId(), reader.ModCloseXml());
-			Assert.Equal("Checking", reader.GetMessageFooter());
-			Assert.Equal("2026-12-13", reader.HasAuthenticationTicket());
-			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.IsDebugTrace(), false)[0];
+			Assert.Equal("Acme Supplies", reader.GetPayeeEntityFullName());
+			Assert.Equal(vendor.GetListId(), reader.GetPayeeEntityListId());
+			Assert.Equal("Checking", reader.GetAccountFullName());
+			Assert.Equal("2026-12-13", reader.GetTxnDate());
+			nsoftware.ZenviRio.ExpenseLine line = new ExpenseLineList(reader.GetExpenseLines(), false)[0];
 			Assert.Equal("Office Supplies", line.AccountName);
 			Assert.Equal("25.50", line.Amount);
 			Assert.Equal("Paper", line.Memo);
@@ -64,14 +64,14 @@ namespace ZenviRio.Tests {
 			CreditCardTransaction card = NewCard(charge, company);
 			card.SetPayeeName("Acme Supplies");
 			card.SetAccountName("Visa");
-			new ExpenseLineList(card.IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "12.00" });
+			new ExpenseLineList(card.GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "12.00" });
 			card.SendAdd();
 
 			CreditCardTransaction reader = NewCard(charge, company);
-			reader.SendGet(card.SendQuery());
+			reader.SendGet(card.GetTxnId());
 			Assert.Equal(vendor.GetListId(), reader.GetPayeeId());
 			Assert.Equal("Visa", reader.GetAccountName());
-			Assert.Equal("12.00", new ExpenseLineList(reader.IsDebugTrace(), false)[0].Amount);
+			Assert.Equal("12.00", new ExpenseLineList(reader.GetExpenseLines(), false)[0].Amount);
 		}
 
 		[Fact]
@@ -90,9 +90,9 @@ namespace ZenviRio.Tests {
 
 			ItemReceiptTxn reader = new ItemReceiptTxn(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(receipt.SendQuery());
-			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
-			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
+			reader.SendGet(receipt.GetTxnId());
+			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
+			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
 			Assert.Equal("Hinge", new StandardItemList(reader.GetLineItems(), false)[0].ItemName);
 		}
 
@@ -108,25 +108,25 @@ namespace ZenviRio.Tests {
 			bill.SetConnectionString(string.Format(Connection, company));
 			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
 			bill.SetTxnDate("2024-08-01");
-			new ExpenseLineList(((ExpenseTransactionBase)bill).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
+			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
-			string billId = bill.SendQuery();
+			string billId = bill.GetTxnId();
 
 			// The engine the Billpayment component creates, wired the same way; the bill goes through its AppliedTo list.
 			BillPaymentTransaction payment = new BillPaymentTransaction(new Sink(), new object());
 			payment.SetConnectionString(string.Format(Connection, company));
 			payment.SetPayeeEntityFullName("Bolt Hardware");
-			payment.NoOp("Checking");
-			payment.ImportAcctSync("1001");
+			payment.SetBankAccountFullName("Checking");
+			payment.SetRefNumber("1001");
 			new AppliedToList(payment.AppliedToTxnList(), false).Add(new AppliedTo { RefId = billId, PaymentAmount = "40.00" });
 			payment.SendAdd();
 
 			BillPaymentTransaction reader = new BillPaymentTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(payment.IsQbposMode());
-			Assert.Equal(vendor.GetListId(), reader.GetMessageFooter());
-			Assert.Equal("Checking", reader.AddCloseXml());
-			Assert.Equal("1001", reader.GetDocumentText());
+			reader.SendGet(payment.GetTxnId());
+			Assert.Equal(vendor.GetListId(), reader.GetPayeeEntityListId());
+			Assert.Equal("Checking", reader.GetBankAccountFullName());
+			Assert.Equal("1001", reader.GetRefNumber());
 			// The stand-in keeps no AppliedToTxnRet, so the applied bill is checked in the request sent.
 			Assert.Contains("<AppliedToTxnAdd><TxnID>" + billId + "</TxnID><PaymentAmount>40.00</PaymentAmount>", payment.GetRequestXml2());
 		}
@@ -143,20 +143,20 @@ namespace ZenviRio.Tests {
 			credit.SetConnectionString(string.Format(Connection, company));
 			credit.SetVendorFullName("Bolt Hardware");
 			credit.SetTxnDate("2026-12-13");
-			new ExpenseLineList(((ExpenseTransactionBase) credit).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Returns", Amount = "8.00" });
+			new ExpenseLineList(((ExpenseTransactionBase) credit).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Returns", Amount = "8.00" });
 			credit.SendAdd();
 
 			VendorCredit reader = new VendorCredit(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(credit.SendQuery());
-			Assert.Equal(vendor.GetListId(), reader.IsDebugTrace());
-			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).IsDebugTrace(), false)[0].Amount);
+			reader.SendGet(credit.GetTxnId());
+			Assert.Equal(vendor.GetListId(), reader.GetVendorListId());
+			Assert.Equal("8.00", new ExpenseLineList(((ExpenseTransactionBase) reader).GetExpenseLines(), false)[0].Amount);
 		}
 
 		[Fact]
 		public void UnknownPayeeIsRejected() {
 			CheckTransaction check = NewCheck("checks-" + Guid.NewGuid().ToString("N") + ".qbw");
-			check.StripEnvelope("80000042-1111111111");
+			check.SetPayeeEntityListId("80000042-1111111111");
 			check.SetAccountFullName("Checking");
 			Assert.Equal(808, Assert.ThrowsAny<NativeException>(() => check.SendAdd()).GetCode());
 		}

@@ -14,15 +14,15 @@ namespace ZenviRio.Tests {
 			// The engine the Estimate component creates, wired the same way; the line goes through its LineItems list.
 			App.Transactions.Estimate estimate = new App.Transactions.Estimate(new Sink(), new object());
 			estimate.SetConnectionString(string.Format(Connection, company));
-			estimate.StripEnvelope("Dana Cole");
+			estimate.SetCustomerName("Dana Cole");
 			estimate.SetPoNumber("PO-9");
 			new EstimateItemList(estimate.GetLineItems(), false).Add(new EstimateItem { ItemName = "Consulting", Quantity = "2", Rate = "50.00", MarkupRatePercent = "10" });
 			estimate.SendAdd();
 
 			App.Transactions.Estimate reader = new App.Transactions.Estimate(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(estimate.IsEnforceMaxLength());
-			Assert.Equal("Dana Cole", reader.IsBuildingRequest());
+			reader.SendGet(estimate.GetTxnId());
+			Assert.Equal("Dana Cole", reader.GetCustomerName());
 			Assert.Equal("PO-9", reader.PoNumber());
 			Assert.Equal("100.00", reader.Subtotal());
 			Assert.True(reader.IsActive());
@@ -52,7 +52,7 @@ namespace ZenviRio.Tests {
 			// The engine the Employee component creates, set as its EmployeeName, EmployeeType, HiredDate and PayPeriod do.
 			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
 			employee.SetConnectionString(string.Format(Connection, company));
-			employee.IsQbxmlVersionAtLeast("Ann Lee");
+			employee.SetEmployeeName("Ann Lee");
 			employee.SetEmployeeType((int) EmployeeEmployeeTypes.etOfficer);
 			employee.SetHiredDate("2024-03-01");
 			employee.SetPayPeriod((int) EmployeePayPeriods.ppBiweekly);
@@ -61,8 +61,8 @@ namespace ZenviRio.Tests {
 			App.Transactions.Employee reader = new App.Transactions.Employee(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.BuildGetByName("Ann Lee");
-			Assert.Equal(EmployeeEmployeeTypes.etOfficer, (EmployeeEmployeeTypes) reader.GetResponseXml());
-			Assert.Equal("2024-03-01", reader.GetQbxmlVersion());
+			Assert.Equal(EmployeeEmployeeTypes.etOfficer, (EmployeeEmployeeTypes) reader.GetEmployeeType());
+			Assert.Equal("2024-03-01", reader.GetHiredDate());
 			Assert.Equal(EmployeePayPeriods.ppBiweekly, (EmployeePayPeriods) reader.GetPayPeriod());
 		}
 
@@ -72,13 +72,13 @@ namespace ZenviRio.Tests {
 			App.Transactions.Employee employee = new App.Transactions.Employee(new Sink(), new object());
 			employee.SetConnectionString(string.Format(Connection, company));
 			// Surname, comma, space, then only a title: not split into parts, kept as the whole name.
-			employee.IsQbxmlVersionAtLeast("Lee, Dr");
+			employee.SetEmployeeName("Lee, Dr");
 			employee.SendAdd();
 
 			App.Transactions.Employee reader = new App.Transactions.Employee(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
 			reader.BuildGetByName("Lee, Dr");
-			Assert.Equal("Lee, Dr", reader.GetRootElementName());
+			Assert.Equal("Lee, Dr", reader.GetEmployeeName());
 		}
 
 		[Fact]
@@ -95,17 +95,17 @@ namespace ZenviRio.Tests {
 			// The engine the Deposit component creates, wired the same way; the line goes through its DepositLineItems list.
 			DepositRecord deposit = new DepositRecord(new Sink(), new object());
 			deposit.SetConnectionString(string.Format(Connection, company));
-			deposit.SetDepositToAccountListId("Checking");
+			deposit.SetDepositToAccountFullName("Checking");
 			deposit.SetTxnDate("2024-05-02");
-			new DepositLineList(deposit.GetElementXml(), false).Add(new DepositLine { AccountName = "Sales", Amount = "75.00", Memo = "Cash sale" });
+			new DepositLineList(deposit.GetDepositLines(), false).Add(new DepositLine { AccountName = "Sales", Amount = "75.00", Memo = "Cash sale" });
 			deposit.SendAdd();
 
 			DepositRecord reader = new DepositRecord(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(deposit.AddCloseXml());
-			Assert.Equal("Checking", reader.AddOpenXml());
-			Assert.Equal("2024-05-02", reader.IsEnforceMaxLength());
-			DepositLine line = new DepositLineList(reader.GetElementXml(), false)[0];
+			reader.SendGet(deposit.GetTxnId());
+			Assert.Equal("Checking", reader.GetDepositToAccountFullName());
+			Assert.Equal("2024-05-02", reader.GetTxnDate());
+			DepositLine line = new DepositLineList(reader.GetDepositLines(), false)[0];
 			Assert.Equal("Sales", line.AccountName);
 			Assert.Equal("75.00", line.Amount);
 			Assert.Equal("Cash sale", line.Memo);

@@ -1,6 +1,6 @@
 // Written from its callers (absent from the part): the price-level engine the Pricelevel component
-// creates, and PriceLevelItemImpl, the per-item price its PriceLevelItem wraps. Both keep the short
-// member names their callers use. A price level is a list entry (qbXML 4.0 and up) that holds either a
+// creates, and PriceLevelItemImpl, the per-item price its PriceLevelItem wraps. A price level is a
+// list entry (qbXML 4.0 and up) that holds either a
 // fixed percentage or a list of per-item prices (PriceLevelPerItem).
 namespace App.Transactions {
 	internal sealed class ComponentCore : ListQueryBase {
@@ -61,19 +61,19 @@ namespace App.Transactions {
 			perItem.ParseLines(reply);
 		}
 
-		public new string GetRequestXml() { return listId.GetText(); }
-		public string L() { return name.GetText(); }
-		public void Q(string value) { name.AssignValue(value); }
-		public bool j() { return isActive.GetFlag(); }
-		public void e(bool value) { isActive.SetFlag(value); }
-		public int D() { return priceLevelType.GetNumber(); }
-		public void P(int value) { priceLevelType.SetNumber(value); }
-		public string o() { return fixedPercentage.GetText(); }
-		public NativeList a() { return perItem.GetLines(); }
-		public void Ig(string fullName) { BuildGetByName(fullName); }
+		public string GetListId() { return listId.GetText(); }
+		public string GetName() { return name.GetText(); }
+		public void SetName(string value) { name.AssignValue(value); }
+		public bool GetIsActive() { return isActive.GetFlag(); }
+		public void SetIsActive(bool value) { isActive.SetFlag(value); }
+		public int GetPriceLevelType() { return priceLevelType.GetNumber(); }
+		public void SetPriceLevelType(int value) { priceLevelType.SetNumber(value); }
+		public string GetFixedPercentage() { return fixedPercentage.GetText(); }
+		public NativeList GetItems() { return perItem.GetLines(); }
+		public void GetByName(string fullName) { BuildGetByName(fullName); }
 
 		/// <summary>A level holds a fixed percentage or per-item prices, so setting the percentage empties the list.</summary>
-		public void L(string value) {
+		public void SetFixedPercentage(string value) {
 			if (value.Length > 0)
 				perItem.GetLines().Clear();
 			fixedPercentage.AssignValue(value);
@@ -130,18 +130,18 @@ namespace App.Transactions {
 		public override string OpenModTag() { return OpenTag(); }
 		public override string CloseModTag() { return CloseTag(); }
 
-		public string i() { return itemRef.GetListId(); }
-		public void Q(string value) { itemRef.SetListId(value); }
-		public string o() { return itemRef.GetFullName(); }
-		public void c(string value) { itemRef.SetFullName(value); }
-		public string s() { return customPrice.GetText(); }
-		public string e() { return customPricePercent.GetRate(); }
-		public string n() { return adjustPercentage.GetRate(); }
-		public int D() { return adjustRelativeTo.GetNumber(); }
-		public void U(int value) { adjustRelativeTo.IncludeAndSet(value); }
+		public string GetItemId() { return itemRef.GetListId(); }
+		public void SetItemId(string value) { itemRef.SetListId(value); }
+		public string GetItemName() { return itemRef.GetFullName(); }
+		public void SetItemName(string value) { itemRef.SetFullName(value); }
+		public string GetCustomPrice() { return customPrice.GetText(); }
+		public string GetCustomPricePercent() { return customPricePercent.GetRate(); }
+		public string GetAdjustPercentage() { return adjustPercentage.GetRate(); }
+		public int GetAdjustRelativeTo() { return adjustRelativeTo.GetNumber(); }
+		public void SetAdjustRelativeTo(int value) { adjustRelativeTo.IncludeAndSet(value); }
 
 		/// <summary>The three ways to price an item exclude each other, as Rate and RatePercent do on a line.</summary>
-		public void M(string value) {
+		public void SetCustomPrice(string value) {
 			customPrice.ParseAmount(value);
 			customPricePercent.SetIncluded(false);
 			customPricePercent.AssignRate("");
@@ -149,7 +149,7 @@ namespace App.Transactions {
 			adjustPercentage.AssignRate("");
 		}
 
-		public void n(string value) {
+		public void SetCustomPricePercent(string value) {
 			customPricePercent.IncludeAndSet(value);
 			customPrice.SetIncluded(false);
 			customPrice.SetText("");
@@ -157,7 +157,7 @@ namespace App.Transactions {
 			adjustPercentage.AssignRate("");
 		}
 
-		public void h(string value) {
+		public void SetAdjustPercentage(string value) {
 			adjustPercentage.IncludeAndSet(value);
 			customPrice.SetIncluded(false);
 			customPrice.SetText("");

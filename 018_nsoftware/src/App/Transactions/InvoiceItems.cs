@@ -185,34 +185,34 @@ internal sealed class SalesOrder:SalesDocument {
 	
 	
 	// Accessor methods for fields
-	public void SetCustomerName(string value) {PoNumber.AssignValue(value);}	
-	public void ParseDataExt(string value) {Terms.SetListId(value);}	
-	public void SetTermsRef(string value) {Terms.SetFullName(value);}	
+	public void SetPONumber(string value) {PoNumber.AssignValue(value);}	
+	public void SetTermsId(string value) {Terms.SetListId(value);}	
+	public void SetTermsName(string value) {Terms.SetFullName(value);}	
 	public void SetManuallyClosed(int value) {ManuallyClosed.SetState(value);}	
 	public void SetOther(string value) {Other.AssignValue(value);}	
-	public string IsDebugTrace() {return PoNumber.GetText();}	
-	public string GetResponseXml() {return Terms.GetFullName();}	
-	public string SendQuery() {return Terms.GetListId();}	
-	public string AddCloseXml() {return TotalAmount.GetText();}	
-	public bool GetDocumentText() {return FullyInvoiced.GetFlag();}	
-	public int GetMemo() {return ManuallyClosed.GetState();}	
+	public string GetPONumber() {return PoNumber.GetText();}	
+	public string GetTermsName() {return Terms.GetFullName();}	
+	public string GetTermsId() {return Terms.GetListId();}	
+	public string GetTotalAmount() {return TotalAmount.GetText();}	
+	public bool GetIsFullyInvoiced() {return FullyInvoiced.GetFlag();}	
+	public int GetManuallyClosed() {return ManuallyClosed.GetState();}	
 	// accessor methods for specific SalesOrder fields
 			
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public NativeList GetShipMethodName() {return LinkedTxns.GetLines();}
-	public string GetConnectionString() {return Other.GetText();}	
+	public NativeList GetLinkedTransactions() {return LinkedTxns.GetLines();}
+	public string GetOther() {return Other.GetText();}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
 		int index = 0;
 		if (field.Matches("LineItems.InventorySiteId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).IsFlagged();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSalesTaxCodeFullName(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetSiteId();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSiteId(field.GetValue());
 		} else if (field.Matches("LineItems.InventorySiteName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetDateValue();
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetSiteName();
 			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetSiteName(field.GetValue());
 		} else if (field.Matches("LineItems.SerialNumber")) {
 			index = field.GetIndex();
@@ -227,13 +227,13 @@ internal sealed class SalesOrder:SalesDocument {
 		} else if (field.Matches("LineItems.OverrideUOMSetName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).ClearPending();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetName(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetName();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetName(field.GetValue());
 		} else if (field.Matches("LineItems.OverrideUOMSetId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).OwnerAllowsRead();
-			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetRequiredVersion(field.GetValue());
+				return ((SalesOrderLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetId();
+			((SalesOrderLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetId(field.GetValue());
 		} else return base.GetOrSetField(field);
 		return "";
 	}
@@ -283,8 +283,8 @@ internal sealed class SalesOrderLine:ExtendedItemLine {
 		Children[ChildCount++] = Other1;
 		Children[ChildCount++] = Other2;
 	}
-	public int MarkPending() {return manuallyClosed.GetState();}
-	public string GetDefaultMode() {return invoicedAmount.GetText();}
+	public int GetManuallyClosed() {return manuallyClosed.GetState();}
+	public string GetInvoicedAmount() {return invoicedAmount.GetText();}
 	public void SetManuallyClosed(int value) {
 		// The line must be editable before its state changes.
 		EnsureEditable();
@@ -383,31 +383,31 @@ internal sealed class SalesReceipt:SalesDocument {
 			Events = (IDataReceiver)events;
 		ResetState();
 	}
-	public string IsBuildingRequest() {return TotalAmount.GetText();}	
-	public string GetShipMethodName() {return DepositToAccount.GetFullName();}	
-	public string ModCloseXml() {return DepositToAccount.GetListId();}	
-	public string IsDebugTrace() {return CheckNumber.GetText();}	
-	public string GetRequestMode() {return PaymentMethod.GetFullName();}	
-	public string GetMemo() {return PaymentMethod.GetListId();}	
-	public bool GetMessageFooter() {return IsPending2.GetFlag();}	
-	public string GetDocumentText() {return CreditCardTxn.GetFormattedValue();}	
+	public string GetTotalAmount() {return TotalAmount.GetText();}	
+	public string GetDepositToAccountName() {return DepositToAccount.GetFullName();}	
+	public string GetDepositToAccountId() {return DepositToAccount.GetListId();}	
+	public string GetCheckNumber() {return CheckNumber.GetText();}	
+	public string GetPaymentMethodName() {return PaymentMethod.GetFullName();}	
+	public string GetPaymentMethodId() {return PaymentMethod.GetListId();}	
+	public bool GetIsPending() {return IsPending2.GetFlag();}	
+	public string GetCreditCardTxnInfo() {return CreditCardTxn.GetFormattedValue();}	
 	// accessor methods for specific SalesReceipt fields
 	// A metadata dispatch method for LineItems:
 	public override NativeList GetLineItems() {return Lines.GetLines();}
-	public void ParseDataExt(string value) {DepositToAccount.SetFullName(value);}	
-	public void ProcessResponse(string value) {DepositToAccount.SetListId(value);}	
-	public void SetCustomerFullName(string value) {CheckNumber.AssignValue(value);}	
-	public void SetPaymentMethod(string value) {PaymentMethod.SetFullName(value);}	
-	public void SetPaymentMethodRef(string value) {PaymentMethod.SetListId(value);}	
+	public void SetDepositToAccountName(string value) {DepositToAccount.SetFullName(value);}	
+	public void SetDepositToAccountId(string value) {DepositToAccount.SetListId(value);}	
+	public void SetCheckNumber(string value) {CheckNumber.AssignValue(value);}	
+	public void SetPaymentMethodName(string value) {PaymentMethod.SetFullName(value);}	
+	public void SetPaymentMethodId(string value) {PaymentMethod.SetListId(value);}	
 	public void SetIsPending(bool value) {IsPending2.SetFlag(value);}	
-	public void IsQbxmlVersionAtLeast(string value) {CreditCardTxn.SetIncludeMode(value);}	
+	public void SetCreditCardTxnInfo(string value) {CreditCardTxn.SetIncludeMode(value);}	
 	protected internal override string GetOrSetField(ConnectorSettings field) {
 		int index = 0;
 		// The whole-aggregate names are tested before the prefixed child paths. An unmatched name
 		// falls through to the base class, and a set returns "".
 		if (field.Matches("CreditCardTxnInfo") || field.Matches("CCAggregate")) {
-			if (!field.IsGet())this.IsQbxmlVersionAtLeast(field.GetValue());
-			else return this.GetDocumentText();
+			if (!field.IsGet())this.SetCreditCardTxnInfo(field.GetValue());
+			else return this.GetCreditCardTxnInfo();
 		} else if (field.GetName().StartsWith("CreditCardTxnInfo/CreditCardTxnInputInfo/")) {
 			// 41 is the length of the prefix "CreditCardTxnInfo/CreditCardTxnInputInfo/", so only
 			// the child path after it is passed on.
@@ -421,12 +421,12 @@ internal sealed class SalesReceipt:SalesDocument {
 		} else if (field.Matches("LineItems.InventorySiteId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).IsFlagged();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSalesTaxCodeFullName(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetSiteId();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSiteId(field.GetValue());
 		} else if (field.Matches("LineItems.InventorySiteName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetDateValue();
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetSiteName();
 			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetSiteName(field.GetValue());
 		} else if (field.Matches("LineItems.SerialNumber")) {
 			index = field.GetIndex();
@@ -441,13 +441,13 @@ internal sealed class SalesReceipt:SalesDocument {
 		} else if (field.Matches("LineItems.OverrideUOMSetName")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).ClearPending();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetName(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetName();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetName(field.GetValue());
 		} else if (field.Matches("LineItems.OverrideUOMSetId")) {
 			index = field.GetIndex();
 			if (field.IsGet())
-				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).OwnerAllowsRead();
-			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetRequiredVersion(field.GetValue());
+				return ((SalesReceiptLine)Lines.GetLines().GetAt(index)).GetOverrideUOMSetId();
+			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetOverrideUOMSetId(field.GetValue());
 		} else if (field.Matches("LineItems.RateAlteredByUser") && !field.IsGet()) {
 			index = field.GetIndex();
 			((SalesReceiptLine)Lines.GetLines().GetAt(index)).SetRateEnabled(field.GetBoolValue());
@@ -500,15 +500,15 @@ internal sealed class SalesTaxItemRef:System.ICloneable {
 	/// </summary>
 	public object Clone() {return this.MemberwiseClone();}
 	
-	public void SetItemSalesTax(string value) {reference.SetFullName(value);}	
+	public void SetItemName(string value) {reference.SetFullName(value);}	
 			
-	public void SetItemSalesTaxRef(string value) {reference.SetListId(value);}	
+	public void SetItemId(string value) {reference.SetListId(value);}	
 
 
 
-	public string GetItemSalesTax() {return reference.GetListId();}	
-	public string GetItemSalesTaxName() {return reference.GetFullName();}	
-	public string GetItemSalesTaxRefFullName() {return reference.BuildXml();}	
+	public string GetItemId() {return reference.GetListId();}	
+	public string GetItemName() {return reference.GetFullName();}	
+	public string BuildXml() {return reference.BuildXml();}	
 }
 
 internal sealed class AccountRecord2:System.ICloneable {

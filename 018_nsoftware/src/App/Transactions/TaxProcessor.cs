@@ -71,7 +71,7 @@ namespace App.Transactions
 				base.Events = (IDataReceiver)eventSink;
 			}
 			this.ResetState();
-			base.SetDebugTrace(false);
+			base.SetIncludeLineItems(false);
 		}
 
 		protected internal override void ResetState()
@@ -1134,12 +1134,12 @@ namespace App.Transactions
 			return this.vendorTypeRef.GetListId();
 		}
 
-		public string GetTermsId()
+		public string GetTermsName()
 		{
 			return this.termsRef.GetFullName();
 		}
 
-		public string GetTermsName()
+		public string GetTermsId()
 		{
 			return this.termsRef.GetListId();
 		}

@@ -61,24 +61,23 @@ namespace App.Transactions
 		}
 		
 
-		public System.String GetTxnId()
+		public System.String GetLinkToTxnId()
 		{
 			return invoiceLink.GetTxnId();
 		}
 		
-		public System.String GetTxnType()
+		public System.String GetLinkToTxnLineId()
 		{
-			// This returns the link's line id, not a type.
 			return invoiceLink.GetTxnLineId();
 		}
 		
-		public void  SetItemName(System.String value)
+		public void  SetLinkToTxnId(System.String value)
 		{
 			// The value is stored as the linked transaction id.
 			invoiceLink.SetTxnId(value);
 		}
 		
-		public void  SetItemFullName(System.String value)
+		public void  SetLinkToTxnLineId(System.String value)
 		{
 			// The value is stored as the linked transaction line id.
 			invoiceLink.SetTxnLineId(value);
@@ -200,5 +199,5 @@ namespace App.Transactions
         /// Only each line's full-name text is concatenated, with no surrounding tags. An empty list
         /// yields an empty string.
         /// </summary>
-        internal override string BuildXml() { string xml = ""; for (int i = 0; i < Lines.L(); ++i) xml += ((SalesTaxItemRef)(Lines.s(i))).GetItemSalesTaxRefFullName(); return xml; }
+        internal override string BuildXml() { string xml = ""; for (int i = 0; i < Lines.L(); ++i) xml += ((SalesTaxItemRef)(Lines.s(i))).BuildXml(); return xml; }
     }}

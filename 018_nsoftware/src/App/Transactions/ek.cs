@@ -2,7 +2,7 @@ namespace App.Transactions {
 internal abstract class ExpenseTransactionBase : TransactionOperation {
 protected internal RefListField ExpenseLines;
 public ReferenceField AccountRef;
-public NativeList IsDebugTrace() {
+public NativeList GetExpenseLines() {
 return ExpenseLines.GetLines();
 }
 public virtual NativeList GetLineItems() {
@@ -122,20 +122,20 @@ new BoolField2(this, false, "ClearItemLines", "ClearItemLines", 2, 1, 2);
 ClearExpenseLines = new BoolField2(this,
 false, "ClearExpenseLines", "ClearExpenseLines", 2, 1, 2);
 }
-public string SendQuery() {
+public string GetTxnId() {
 return TxnId.GetText();
 }
-public string HasAuthenticationTicket() {
+public string GetTxnDate() {
 return TxnDate.GetText();
 }
-public string ModCloseXml() {
+public string GetMemo() {
 return Memo.GetText();
 }
-public string IsQbposMode() {
+public string GetRefNumber() {
 return RefNumber
 .GetText();
 }
-public string GetRootElementName() {
+public string GetAmount() {
 return Amount.GetText();
 }
 public override NativeList GetLineItems() {
@@ -145,7 +145,7 @@ return ItemLines
 public bool GetClearItemLines() {
 return ClearItemLines.GetFlag();
 }
-public bool GetConnectionString()
+public bool GetClearExpenseLines()
 {
 return ClearExpenseLines.GetFlag();
 }
@@ -176,33 +176,33 @@ return GetClearItemLines();
 /// Setting the clear flag true also empties the local item lines, so lines added earlier are
 /// dropped; false leaves the flag and the lines unchanged.
 /// </summary>
-public void SetQbposMode(bool value) {
+public void ClearItemLinesIfRequested(bool value) {
 if (value && GetLineItems() != null) {
 SetClearItemLines(true);
 GetLineItems().Clear();
 }
 }
-public bool GetMessageSetId() {
-if (IsDebugTrace() == null) return false;
-return GetConnectionString();
+public bool IsClearingExpenseLines() {
+if (GetExpenseLines() == null) return false;
+return GetClearExpenseLines();
 }
 /// <summary>
 /// Same rule for expense lines: true sets the flag and empties the local expense lines, false does
 /// nothing.
 /// </summary>
 public void ClearExpenseLinesIfRequested(bool value) {
-if (value && IsDebugTrace() != null) {
+if (value && GetExpenseLines() != null) {
 SetClearExpenseLines(true);
-IsDebugTrace().Clear();
+GetExpenseLines().Clear();
 }
 }
 protected internal override string GetOrSetField(ConnectorSettings setting) {
 int index;
 ItemLine2 line;
 if (setting.IsProperty("ClearExpenseLinesFlag")) {
-if (!setting.IsGetter()) ClearExpenseLinesIfRequested(setting.GetBoolValue()); else return GetMessageSetId() ? "True" : "False";
+if (!setting.IsGetter()) ClearExpenseLinesIfRequested(setting.GetBoolValue()); else return IsClearingExpenseLines() ? "True" : "False";
 } else if (setting.IsProperty("ClearItemLinesFlag")) {
-if (!setting.IsGetter()) SetQbposMode(setting.GetBoolValue()); else return this.IsClearingItemLines() ? "True" : "False";
+if (!setting.IsGetter()) ClearItemLinesIfRequested(setting.GetBoolValue()); else return this.IsClearingItemLines() ? "True" : "False";
 } else if (setting.IsProperty("ItemLineLinkToTxnId")) {
 index = setting.GetIndex();
 // An out-of-range item-line index returns an empty string for both get and set instead of
@@ -216,8 +216,8 @@ return "";
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.GetLinkToTxnType();
-line.SetLinkToTxnType(setting.GetValue());
+if (setting.IsGetter()) return line.GetLinkToTxnLineId();
+line.SetLinkToTxnLineId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineInventorySiteName") || setting.IsProperty("LineItems.InventorySiteName")) {
 index = setting.GetIndex();
@@ -230,23 +230,23 @@ return "";
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.UsesElement();
-line.GetChildValue(setting.GetValue());
+if (setting.IsGetter()) return line.GetInventorySiteId();
+line.SetInventorySiteId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineInventorySiteLocationName") || setting.IsProperty("LineItems.InventorySiteLocationName")) {
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
 if (setting.IsGetter()) return line.GetInventorySiteLocationName();
-line.SetRequiredVersion(setting.GetValue());
+line.SetInventorySiteLocationName(setting.GetValue());
 return
 "";
 } else if (setting.IsProperty("ItemLineInventorySiteLocationId") || setting.IsProperty("LineItems.InventorySiteLocationId")) {
 index = setting.GetIndex();
 if (index < 0 || index >= ItemLines.GetLines().GetCount()) return "";
 line = (ItemLine2)ItemLines.GetLines().GetItem(index);
-if (setting.IsGetter()) return line.GetInventorySiteLocationFullName();
-line.SetAlternateValue(setting.GetValue());
+if (setting.IsGetter()) return line.GetInventorySiteLocationId();
+line.SetInventorySiteLocationId(setting.GetValue());
 return "";
 } else if (setting.IsProperty("ItemLineSerialNumber") || setting.IsProperty("LineItems.SerialNumber")) {
 index = setting.GetIndex();

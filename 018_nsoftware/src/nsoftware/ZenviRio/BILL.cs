@@ -74,17 +74,17 @@ namespace nsoftware.ZenviRio {
 				// here is swallowed so construction still reaches the license check.
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				obj.NoOp("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				obj.SetDueDate("");
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
-				obj.ProcessResponse("");
-				obj.SetVendorFullName("");
+				obj.SetTermsListId("");
+				obj.SetTermsFullName("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				((VendorTransaction)obj).SetVendorFullName("");
 			} catch (NativeException) { }
 
@@ -402,7 +402,7 @@ namespace nsoftware.ZenviRio {
 					// Every read builds a new list wrapper over the engine state, so two reads
 					// never return the same instance. Collection properties surface engine errors
 					// as ZenviRioException rather than ZenviRioBillException.
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -430,7 +430,7 @@ namespace nsoftware.ZenviRio {
 		public LinkedTransactionList LinkedTxns {
 			get {
 				try {
-					return new LinkedTransactionList(obj.GetRequestXml2(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -446,7 +446,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -460,7 +460,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return ((VendorTransaction)obj).AddOpenXml();
+					return ((VendorTransaction)obj).GetAPAccountListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -483,7 +483,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -507,7 +507,7 @@ namespace nsoftware.ZenviRio {
 			
 			get {
 				try {
-					return obj.IsBuildingRequest();
+					return obj.GetDueDate();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -515,7 +515,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.NoOp(value);
+					obj.SetDueDate(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -530,7 +530,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -538,7 +538,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -555,7 +555,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPaid {
 			get {
 				try {
-					return obj.AddCloseXml();
+					return obj.GetIsPaid();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -570,7 +570,7 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetLinkToTxnId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -593,7 +593,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -763,7 +763,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -778,7 +778,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -801,7 +801,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsId {
 			get {
 				try {
-					return obj.IsClearingItemLines();
+					return obj.GetTermsListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -809,7 +809,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.ProcessResponse(value);
+					obj.SetTermsListId(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -824,7 +824,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsName {
 			get {
 				try {
-					return obj.TermsListId();
+					return obj.GetTermsFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -832,7 +832,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetVendorFullName(value);
+					obj.SetTermsFullName(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -848,7 +848,7 @@ namespace nsoftware.ZenviRio {
 			
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -871,7 +871,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -879,7 +879,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -894,7 +894,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				} catch (NativeException e) {
 					throw new ZenviRioBillException(e);
 				}
@@ -925,7 +925,7 @@ namespace nsoftware.ZenviRio {
 		public void Cancel() {
 			if (!rtk_pass) { LicenseKeyGenerator.K(72, typeof(nsoftware.ZenviRio.Bill), rtk); rtk_pass = true; }
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException e) {
 				throw new ZenviRioBillException(e);
 			}

@@ -470,7 +470,7 @@ namespace nsoftware.ZenviRio {
               try {
                   // A new wrapper around obj's current expense lines is built on every read. A
                   // NativeException here surfaces as ZenviRioException, not ZenviRioCcchargeException.
-                  return new ExpenseLineList(obj.IsDebugTrace(), false);
+                  return new ExpenseLineList(obj.GetExpenseLines(), false);
               }
               catch (NativeException __ex) {
                   throw new ZenviRioException(__ex);
@@ -539,7 +539,7 @@ namespace nsoftware.ZenviRio {
       [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
       public string Amount {
           get {
-              try { return ((ItemExpenseTransaction)obj).GetRootElementName(); }
+              try { return ((ItemExpenseTransaction)obj).GetAmount(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
       }
@@ -551,7 +551,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string Memo {
           get {
-              try { return ((ItemExpenseTransaction)obj).ModCloseXml(); }
+              try { return ((ItemExpenseTransaction)obj).GetMemo(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {
@@ -715,7 +715,7 @@ namespace nsoftware.ZenviRio {
           get {
               // RefId has no setter. Its value comes only from obj, so it stays as obj last
               // reported it.
-              try { return obj.SendQuery(); }
+              try { return obj.GetTxnId(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
       }
@@ -727,7 +727,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string RefNumber {
           get {
-              try { return obj.IsQbposMode(); }
+              try { return obj.GetRefNumber(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {
@@ -743,7 +743,7 @@ namespace nsoftware.ZenviRio {
 	  [Category("CCCharge")]
       public string TransactionDate {
           get {
-              try { return obj.HasAuthenticationTicket(); }
+              try { return obj.GetTxnDate(); }
               catch (NativeException __ex) { throw new ZenviRioCcchargeException(__ex); }
           }
           set {
@@ -776,7 +776,7 @@ namespace nsoftware.ZenviRio {
               LicenseKeyGenerator.UpdateLicense(33, typeof(Cccharge), rtk);
               rtk_pass = true;
           }
-          try { ((TransactionOperation)obj).IsDebugTrace(); }
+          try { ((TransactionOperation)obj).VoidTransaction(); }
           catch (NativeException __ex) {
               throw new ZenviRioCcchargeException(__ex);
           }

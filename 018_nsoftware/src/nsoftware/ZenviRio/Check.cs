@@ -89,13 +89,13 @@ public class Check : Component, IComponentCore, IDataReceiver, IClientManager
 		obj = new CheckTransaction(this, syncObj);
 
 
-				obj.SetTxnDate("");
+				obj.SetAccountListId("");
 		obj.SetAccountFullName("");
-		obj.ParseDataExt("");
-		obj.GetPort((false));
+		obj.SetAddress("");
+		obj.SetIsToBePrinted((false));
 		obj.SetMemo("");
 
-		obj.StripEnvelope("");
+		obj.SetPayeeEntityListId("");
 
 		obj.SetPayeeEntityFullName("");
 		obj.SetConnectionString("");
@@ -563,7 +563,7 @@ private OnWarningHandler bsi;
 		try {
 			// Each read builds a new wrapper over obj's list. Failures are wrapped in
 			// ZenviRioException, not ZenviRioCheckException as the scalar properties are.
-			return new ExpenseLineList(obj.IsDebugTrace(),false);
+			return new ExpenseLineList(obj.GetExpenseLines(),false);
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioException(ex);
@@ -601,7 +601,7 @@ private OnWarningHandler bsi;
 		// through unchanged.
 		get {
 			try {
-				return obj.IsEnforceMaxLength();
+				return obj.GetAccountListId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -609,7 +609,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.SetTxnDate(value);
+				obj.SetAccountListId(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -627,7 +627,7 @@ private OnWarningHandler bsi;
 	public string AccountName {
 		get {
 			try {
-				return obj.GetMessageFooter();
+				return obj.GetAccountFullName();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -653,7 +653,7 @@ private OnWarningHandler bsi;
 	public string Address {
 		get {
 			try {
-				return obj.GetResponseXml();
+				return obj.GetAddress();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -661,7 +661,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.ParseDataExt(value);
+				obj.SetAddress(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -681,7 +681,7 @@ private OnWarningHandler bsi;
 	public string Amount {
 		get {
 			try {
-				return obj.GetRootElementName();
+				return obj.GetAmount();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -699,7 +699,7 @@ private OnWarningHandler bsi;
 	public bool IsToBePrinted {
 		get {
 			try {
-				return obj.ParseConnectionString();
+				return obj.GetIsToBePrinted();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -707,7 +707,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.GetPort(value);
+				obj.SetIsToBePrinted(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -725,7 +725,7 @@ private OnWarningHandler bsi;
 	public string Memo {
 		get {
 			try {
-				return ((ItemExpenseTransaction)obj).ModCloseXml();
+				return ((ItemExpenseTransaction)obj).GetMemo();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -751,7 +751,7 @@ private OnWarningHandler bsi;
 	public string PayeeId {
 		get {
 			try {
-				return obj.ModCloseXml();
+				return obj.GetPayeeEntityListId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -759,7 +759,7 @@ private OnWarningHandler bsi;
 		}
 		set {
 			try {
-				obj.StripEnvelope(value);
+				obj.SetPayeeEntityListId(value);
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -777,7 +777,7 @@ private OnWarningHandler bsi;
 	public string PayeeName {
 		get {
 			try {
-				return obj.AddCloseXml();
+				return obj.GetPayeeEntityFullName();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -971,7 +971,7 @@ private OnWarningHandler bsi;
 	public string RefId {
 		get {
 			try {
-				return obj.SendQuery();
+				return obj.GetTxnId();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -989,7 +989,7 @@ private OnWarningHandler bsi;
 	public string RefNumber {
 		get {
 			try {
-				return obj.IsQbposMode();
+				return obj.GetRefNumber();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -1015,7 +1015,7 @@ private OnWarningHandler bsi;
 	public string TransactionDate {
 		get {
 			try {
-				return obj.HasAuthenticationTicket();
+				return obj.GetTxnDate();
 			}
 			catch (NativeException ex) {
 				throw new ZenviRioCheckException(ex);
@@ -1062,7 +1062,7 @@ private OnWarningHandler bsi;
 			rtk_pass = true;
 		}
 		try {
-			((TransactionOperation)obj).IsDebugTrace();
+			((TransactionOperation)obj).VoidTransaction();
 		}
 		catch (NativeException ex) {
 			throw new ZenviRioCheckException(ex);

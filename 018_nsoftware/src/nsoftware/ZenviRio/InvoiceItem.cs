@@ -42,7 +42,7 @@ namespace nsoftware.ZenviRio{
 			get {
 				// Only NativeException is turned into ZenviRioException. Other exceptions, including a
 				// failed cast, pass through unchanged. Every property follows this pattern.
-				try { return ((App.Transactions.ValueField)obj).GetDefaultMode();  }
+				try { return ((App.Transactions.ValueField)obj).GetAggregate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -58,7 +58,7 @@ namespace nsoftware.ZenviRio{
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetName(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetAmount(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -66,11 +66,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ClassId {
 			get {
-				try { return obj.GetClassFullName();  }
+				try { return obj.GetClassId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetTagBase(value);  }
+				try { obj.SetClassId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -90,7 +90,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Description {
 			get {
-				try { return obj.IsPending();  }
+				try { return obj.GetDescription();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -102,11 +102,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string GroupId {
 			get {
-				try { return obj.GetItemGroupFullName();  }
+				try { return obj.GetItemGroupId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemGroupFullName(value);  }
+				try { obj.SetItemGroupId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -126,11 +126,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ItemId {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).OwnerAllowsQuery();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetItemId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetItemFullName(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetItemId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -138,7 +138,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ItemName {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).GetDefaultMode();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetItemName();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -164,11 +164,11 @@ namespace nsoftware.ZenviRio{
 			get {
 				// The link fields come from the native object's transaction accessors, so their
 				// format is whatever those accessors return.
-				try { return obj.GetTxnId();  }
+				try { return obj.GetLinkToTxnId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemName(value);  }
+				try { obj.SetLinkToTxnId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -176,11 +176,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string LinkToTxnLineId {
 			get {
-				try { return obj.GetTxnType();  }
+				try { return obj.GetLinkToTxnLineId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetItemFullName(value);  }
+				try { obj.SetLinkToTxnLineId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -188,11 +188,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other1 {
 			get {
-				try { return obj.GetInventorySiteName();  }
+				try { return obj.GetOther1();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetDateValue(value);  }
+				try { obj.SetOther1(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -200,7 +200,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Other2 {
 			get {
-				try { return obj.GetDefaultMode();  }
+				try { return obj.GetOther2();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -212,11 +212,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string OverrideAccountId {
 			get {
-				try { return obj.GetOverrideItemAccountFullName();  }
+				try { return obj.GetOverrideItemAccountId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetOverrideItemAccountFullName(value);  }
+				try { obj.SetOverrideItemAccountId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -238,7 +238,7 @@ namespace nsoftware.ZenviRio{
 			get {
 				// Reads and writes go through separate native accessors. Text written here is not
 				// guaranteed to be read back in the same form.
-				try { return obj.OwnerAllowsQuery();  }
+				try { return obj.GetPriceLevelId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -250,7 +250,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string PriceLevelName {
 			get {
-				try { return obj.Subscriptions();  }
+				try { return obj.GetPriceLevelName();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -262,11 +262,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Quantity {
 			get {
-				try { return obj.MarkPending();  }
+				try { return obj.GetQuantity();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetDateValue(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetQuantity(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -274,7 +274,7 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string Rate {
 			get {
-				try { return obj.OwnerAllowsWrite();  }
+				try { return obj.GetRate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -298,11 +298,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string ServiceDate {
 			get {
-				try { return obj.BuildAddOrMod();  }
+				try { return obj.GetServiceDate();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetClassName(value);  }
+				try { obj.SetServiceDate(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -310,11 +310,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string TaxCodeId {
 			get {
-				try { return obj.GetSalesTaxCodeFullName();  }
+				try { return obj.GetSalesTaxCodeId();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { ((App.Transactions.ItemLine2)obj).SetSalesTaxCodeFullName(value);  }
+				try { ((App.Transactions.ItemLine2)obj).SetSalesTaxCodeId(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -334,11 +334,11 @@ namespace nsoftware.ZenviRio{
 		[DefaultValue("")]
 		 public string UnitOfMeasure {
 			get {
-				try { return ((App.Transactions.ItemLine2)obj).ClearPending();  }
+				try { return ((App.Transactions.ItemLine2)obj).GetUnitOfMeasure();  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
-				try { obj.SetElementName(value);  }
+				try { obj.SetUnitOfMeasure(value);  }
 				catch (App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}

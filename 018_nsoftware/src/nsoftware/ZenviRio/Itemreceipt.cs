@@ -46,14 +46,14 @@ namespace nsoftware.ZenviRio {
 				// anything is sent.
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetLinkToTxnId("");
 				obj.SetMemo("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode((int)0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				obj.SetVendorFullName("");
 			} catch (NativeException ex) {}
 
@@ -345,7 +345,7 @@ namespace nsoftware.ZenviRio {
 				try {
 					// Each read builds a new list wrapper, so keep one instance rather than
 					// re-reading the property inside a loop.
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -375,7 +375,7 @@ namespace nsoftware.ZenviRio {
 			get {
 				try {
 					// Each read builds a new wrapper.
-					return new LinkedTransactionList(obj.GetRequestXml2(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException e) {
 					throw new ZenviRioException(e);
 				}
@@ -390,7 +390,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -405,7 +405,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return obj.AddOpenXml();
+					return obj.GetAPAccountListId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -428,7 +428,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -451,7 +451,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -459,7 +459,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -474,7 +474,7 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId {
 			get {
 				try {
-					return obj.IsEnforceMaxLength();
+					return obj.GetLinkToTxnId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -497,7 +497,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -664,7 +664,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -679,7 +679,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -702,7 +702,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -725,7 +725,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -733,7 +733,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -748,7 +748,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				} catch(NativeException e) {
 					throw new ZenviRioItemreceiptException(e);
 				}
@@ -786,7 +786,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException e) {
 				throw new ZenviRioItemreceiptException(e);
 			}

@@ -70,13 +70,13 @@ namespace nsoftware.ZenviRio {
 				obj = new VendorCredit(this, syncObj);
 				obj.SetAPAccountListId("");
 				obj.SetAPAccountFullName("");
-				((TransactionOperation)obj).SetQbposMode(false);
+				((TransactionOperation)obj).SetIncludeLinkedTxns(false);
 				obj.SetMemo("");
 				obj.SetConnectionString("");
 				obj.SetRequestMode(0);
 				((ItemExpenseTransaction)obj).SetRefNumber("");
 				obj.SetTxnDate("");
-				obj.SetRefNumber("");
+				obj.SetVendorListId("");
 				obj.SetVendorFullName("");
 			}
 			catch (NativeException _ex) {
@@ -450,7 +450,7 @@ namespace nsoftware.ZenviRio {
 		public ExpenseLineList Expenses {
 			get {
 				try {
-					return new ExpenseLineList(((ExpenseTransactionBase)obj).IsDebugTrace(), false);
+					return new ExpenseLineList(((ExpenseTransactionBase)obj).GetExpenseLines(), false);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioException(_ex);
@@ -514,7 +514,7 @@ namespace nsoftware.ZenviRio {
 		public string Amount {
 			get {
 				try {
-					return obj.GetRootElementName();
+					return obj.GetAmount();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -535,7 +535,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountId {
 			get {
 				try {
-					return ((VendorTransaction)obj).AddOpenXml();
+					return ((VendorTransaction)obj).GetAPAccountListId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -565,7 +565,7 @@ namespace nsoftware.ZenviRio {
 		public string APAccountName {
 			get {
 				try {
-					return obj.GetRequestXml();
+					return obj.GetAPAccountFullName();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -595,7 +595,7 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns {
 			get {
 				try {
-					return ((TransactionOperation)obj).GetConnectionString();
+					return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -603,7 +603,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					((TransactionOperation)obj).SetQbposMode(value);
+					((TransactionOperation)obj).SetIncludeLinkedTxns(value);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -622,7 +622,7 @@ namespace nsoftware.ZenviRio {
 		public string Memo {
 			get {
 				try {
-					return obj.ModCloseXml();
+					return obj.GetMemo();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -825,7 +825,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId {
 			get {
 				try {
-					return obj.SendQuery();
+					return obj.GetTxnId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -843,7 +843,7 @@ namespace nsoftware.ZenviRio {
 		public string RefNumber {
 			get {
 				try {
-					return obj.IsQbposMode();
+					return obj.GetRefNumber();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -873,7 +873,7 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate {
 			get {
 				try {
-					return obj.HasAuthenticationTicket();
+					return obj.GetTxnDate();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -903,7 +903,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorId {
 			get {
 				try {
-					return obj.IsDebugTrace();
+					return obj.GetVendorListId();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -911,7 +911,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set {
 				try {
-					obj.SetRefNumber(value);
+					obj.SetVendorListId(value);
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -934,7 +934,7 @@ namespace nsoftware.ZenviRio {
 		public string VendorName {
 			get {
 				try {
-					return obj.GetRequestMode();
+					return obj.GetVendorFullName();
 				}
 				catch (NativeException _ex) {
 					throw new ZenviRioVendorcreditException((_ex));
@@ -980,7 +980,7 @@ namespace nsoftware.ZenviRio {
 				rtk_pass = true;
 			}
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			}
 			catch (NativeException _ex) {
 				throw new ZenviRioVendorcreditException((_ex));

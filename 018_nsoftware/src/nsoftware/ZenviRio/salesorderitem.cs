@@ -42,7 +42,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
       // Only NativeException is rethrown as ZenviRioException, and other exceptions pass through
       // unchanged. This holds for every accessor in this type.
       try { 
-        return ((ValueField)obj).GetDefaultMode(); 
+        return ((ValueField)obj).GetAggregate(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -65,7 +65,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   }
     set {
       try { 
-      ((ItemLine2)obj).SetName(value);
+      ((ItemLine2)obj).SetAmount(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -78,12 +78,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ClassId {
     get {
       try { 
-        return obj.GetClassFullName(); 
+        return obj.GetClassId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetTagBase(value);
+      obj.SetClassId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -114,7 +114,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Description {
     get {
       try { 
-        return obj.IsPending(); 
+        return obj.GetDescription(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -132,12 +132,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string GroupId {
     get {
       try { 
-        return obj.GetItemGroupFullName(); 
+        return obj.GetItemGroupId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetItemGroupFullName(value);
+      obj.SetItemGroupId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -171,7 +171,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
     // There is no setter, so callers can only read this value.
     get {
       try { 
-        return obj.GetDefaultMode(); 
+        return obj.GetInvoicedAmount(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
   }
@@ -184,12 +184,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ItemId {
     get {
       try { 
-        return ((ItemLine2)obj).OwnerAllowsQuery(); 
+        return ((ItemLine2)obj).GetItemId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetItemFullName(value);
+      obj.SetItemId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -202,7 +202,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string ItemName {
     get {
       try { 
-        return ((ItemLine2)obj).GetDefaultMode(); 
+        return ((ItemLine2)obj).GetItemName(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -242,7 +242,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
       try { 
         // The result is cast to the enum without a range check, so an undefined number comes back
         // as an unnamed enum value.
-        return (ManuallyCloseds) obj.MarkPending(); 
+        return (ManuallyCloseds) obj.GetManuallyClosed(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -262,12 +262,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Other1 {
     get {
       try { 
-        return obj.GetInventorySiteName(); 
+        return obj.GetOther1(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetDateValue(value);
+      obj.SetOther1(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -280,7 +280,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Other2 {
     get {
       try { 
-        return ((ExtendedItemLine)obj).GetDefaultMode(); 
+        return ((ExtendedItemLine)obj).GetOther2(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -298,7 +298,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string PriceLevelId {
     get {
       try { 
-        return obj.OwnerAllowsQuery(); 
+        return obj.GetPriceLevelId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -316,7 +316,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string PriceLevelName {
     get {
       try { 
-        return obj.Subscriptions(); 
+        return obj.GetPriceLevelName(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -334,12 +334,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Quantity {
     get {
       try { 
-        return ((ItemLine2)obj).MarkPending(); 
+        return ((ItemLine2)obj).GetQuantity(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      ((ItemLine2)obj).SetDateValue(value);
+      ((ItemLine2)obj).SetQuantity(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -352,7 +352,7 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string Rate {
     get {
       try { 
-        return obj.OwnerAllowsWrite(); 
+        return obj.GetRate(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
@@ -388,12 +388,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string TaxCodeId {
     get {
       try { 
-        return obj.GetSalesTaxCodeFullName(); 
+        return obj.GetSalesTaxCodeId(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      ((ItemLine2)obj).SetSalesTaxCodeFullName(value);
+      ((ItemLine2)obj).SetSalesTaxCodeId(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
@@ -424,12 +424,12 @@ public class SalesOrderItem : System.ICloneable, System.IDisposable, IDescriptiv
   public string UnitOfMeasure {
     get {
       try { 
-        return ((ItemLine2)obj).ClearPending(); 
+        return ((ItemLine2)obj).GetUnitOfMeasure(); 
       } catch (NativeException e) { throw new ZenviRioException(e); }
   }
     set {
       try { 
-      obj.SetElementName(value);
+      obj.SetUnitOfMeasure(value);
       } catch (NativeException e) { throw new ZenviRioException(e); }
     }
   }
