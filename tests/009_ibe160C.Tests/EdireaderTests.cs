@@ -25,8 +25,8 @@ public class EdireaderTests {
         Owner owner = new Owner();
         EdiReaderEngine engine = new EdiReaderEngine(owner, new object());
         engine.kD(standard);
-        engine.U(document);
-        engine.PX();
+        engine.SetInputData(document);
+        engine.Parse();
         return owner.Events;
     }
 
@@ -77,8 +77,8 @@ public class EdireaderTests {
         engine.kD(0);
         engine.H(5);
         engine.kW(config);
-        engine.U(X12.Replace("BEG*00*SA*PO123**20240101~", "BEG*00*SA:PO123~"));
-        engine.PX();
+        engine.SetInputData(X12.Replace("BEG*00*SA*PO123**20240101~", "BEG*00*SA:PO123~"));
+        engine.Parse();
         System.IO.Directory.Delete(dir, true);
         Assert.Equal(new[] { "StartInterchange ISA 000000001", "StartGroup GS 1", "StartTransaction ST 0001 850",
             "Segment BEG BEG*00*SA:PO123~", "EndTransaction SE 0001 3", "EndGroup GE 1 1", "EndInterchange IEA 000000001" }, owner.Events);

@@ -94,26 +94,26 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         parser.r(base.F());
     }
 
-    public string m()
+    public string GetEncoding()
     {
         return encoding;
     }
 
-    public void e(string value)
+    public void SetEncoding(string value)
     {
         encoding = value;
     }
 
-    public int C()
+    public int GetBuildDOM()
     {
         return domMode;
     }
 
     /// <summary>
-    /// Any value outside 0..3 becomes 3. Mode 3 means no tree is built, so C() always returns a
+    /// Any value outside 0..3 becomes 3. Mode 3 means no tree is built, so GetBuildDOM() always returns a
     /// value the insert-mode switches below can handle.
     /// </summary>
-    public void o(int value)
+    public void SetBuildDOM(int value)
     {
         domMode = value;
         if (!(domMode >= 0 && domMode <= 3))
@@ -122,27 +122,27 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public long T()
+    public long GetOffset()
     {
         return charsParsed;
     }
 
-    public string y()
+    public string GetInputData()
     {
         return inputData;
     }
 
-    public void U(string value)
+    public void SetInputData(string value)
     {
         inputData = value;
     }
 
-    public string S()
+    public string GetInputFile()
     {
         return inputFile;
     }
 
-    public void w(string value)
+    public void SetInputFile(string value)
     {
         inputFile = value;
     }
@@ -152,12 +152,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return resolveXPathOnSet;
     }
 
-    public void v(bool value)
+    public void SetResolveXPathOnSet(bool value)
     {
         resolveXPathOnSet = value;
     }
 
-    public string j()
+    public string GetExtraData()
     {
         return this.parser.r();
     }
@@ -167,7 +167,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// set identifier of its envelope. Returns "" when there is no tree position or no enclosing
     /// transaction.
     /// </summary>
-    public string e()
+    public string GetXTransactionCode()
     {
         if (currentNode != null)
         {
@@ -189,7 +189,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// Without a tree, values come from the last element reported by the parser. Once a tree is
     /// being built, only the tree position counts, even while currentNode is still null.
     /// </summary>
-    public string G()
+    public string GetXSegment()
     {
         if (currentNode != null)
         {
@@ -202,7 +202,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return "";
     }
 
-    public int U()
+    public int GetXSegmentNumber()
     {
         if (currentNode != null)
         {
@@ -215,7 +215,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return 0;
     }
 
-    public string v()
+    public string GetXTag()
     {
         if (currentNode != null)
         {
@@ -228,7 +228,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return "";
     }
 
-    public int w()
+    public int GetXChildren()
     {
         if (currentNode != null)
         {
@@ -237,7 +237,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return 0;
     }
 
-    public int i()
+    public int GetXSegmentType()
     {
         if (currentNode != null)
         {
@@ -250,12 +250,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return 0;
     }
 
-    public string r()
+    public string GetXPath()
     {
         return currentXPath;
     }
 
-    public void l(string xpath)
+    public void SetXPath(string xpath)
     {
         // Null, "" and "." leave the current position as it is. Any other path that matches no
         // node raises error 1012.
@@ -268,7 +268,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public CI n()
+    public CI GetXElements()
     {
         // The current element is found by Py(), which applies the same tree-or-element rule as the
         // readers above.
@@ -301,7 +301,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// is an unterminated segment. Second, each open envelope bit is tested, innermost first (bit 4
     /// transaction, bit 2 group, bit 1 interchange), so the deepest open level is reported.
     /// </summary>
-    public void F()
+    public void Flush()
     {
         CheckBusy();
         String remaining = this.parser.r().Trim();
@@ -323,7 +323,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public void x(Cl stream)
+    public void SetInputStream(Cl stream)
     {
         inputStream = stream;
     }
@@ -332,7 +332,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// The input source is chosen in a fixed order: the stream if one is set, then the file if its
     /// name is non-empty, and otherwise the in-memory text.
     /// </summary>
-    public void PX()
+    public void Parse()
     {
         if (inputStream != null)
         {
@@ -348,16 +348,16 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public void PP()
+    public void Reset()
     {
         ResetState();
     }
 
     /// <summary>
-    /// This returns false, without throwing, when no tree exists, unlike l(), which raises error
+    /// This returns false, without throwing, when no tree exists, unlike SetXPath(), which raises error
     /// 1013 through SelectXPath.
     /// </summary>
-    public bool q(string xpath)
+    public bool TryXPath(string xpath)
     {
         if (!(xpath == null || Iul.T(xpath, "") || Iul.T(xpath, ".")))
         {
@@ -376,12 +376,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return false;
     }
 
-    public bool b(string xpath)
+    public bool HasXPath(string xpath)
     {
         return XPathExists(xpath);
     }
 
-    public String Pk()
+    public String DisplayXMLInfo()
     {
         StringBuilder sb = new StringBuilder(10000);
         if (domRoot != null)
@@ -404,9 +404,9 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (config.r())
             {
-                return m();
+                return GetEncoding();
             }
-            e(config.U());
+            SetEncoding(config.U());
         }
         else if (config.w("CrossFieldValidationEnabled"))
         {
@@ -414,7 +414,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 return "" + GetCrossFieldValidation();
             }
-            Dh(config.x());
+            SetCrossFieldValidation(config.x());
         }
         else if (config.w("ResolveXPathOnSet")) 
         {
@@ -422,7 +422,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 return "" + GetResolveXPathOnSet();
             }
-            v(config.x());
+            SetResolveXPathOnSet(config.x());
         }
         else if (config.w("ElementDelimiter"))
         {
@@ -474,7 +474,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
         else if ((config.w("PrintXElements") || config.w("PrintXML")) && config.r())
         {
-            return Pk();
+            return DisplayXMLInfo();
         }
         else if (config.w("AllowShortISA"))
         {
@@ -482,7 +482,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 return "" + GetAllowShortISA();
             }
-            Ds(config.x());
+            SetAllowShortISA(config.x());
         }
         else if (config.w("AllowTrailingSeparator"))
         {
@@ -490,7 +490,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 return "" + GetAllowTrailingSeparator();
             }
-            DR(config.x());
+            SetAllowTrailingSeparator(config.x());
         }
         else if (config.w("UseSchemaId"))
         {
@@ -517,7 +517,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary>
     /// Characters are fed to the parser one at a time, without calling ResetParse or parser.H() and
-    /// without parser.K() at the end. Successive calls therefore continue one document, and F() can
+    /// without parser.K() at the end. Successive calls therefore continue one document, and Flush() can
     /// check completeness afterwards.
     /// </summary>
     protected internal void T(string data)
@@ -574,7 +574,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 // After a file parse that builds a tree, the position is moved to the root. An
                 // unmatched "/" would raise error 1012.
-                l("/");
+                SetXPath("/");
             }
         }
         catch (System.IO.IOException ex)
@@ -632,7 +632,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
                 parser.K();
                 if (IsBuildingDom())
                 {
-                    l("/");
+                    SetXPath("/");
                 }
             }
             catch (System.IO.IOException ex)
@@ -711,7 +711,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return this.parser.l();
     }
 
-    protected internal void Dh(bool value)
+    protected internal void SetCrossFieldValidation(bool value)
     {
         this.parser.x(value);
     }
@@ -721,7 +721,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return this.parser.A();
     }
 
-    protected internal void DR(bool value)
+    protected internal void SetAllowTrailingSeparator(bool value)
     {
         this.parser.i(value);
     }
@@ -731,7 +731,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return this.parser.S();
     }
 
-    protected internal void Ds(bool value)
+    protected internal void SetAllowShortISA(bool value)
     {
         // The flag is stored locally as well, because ResetParse pushes it back into the parser.
         allowShortISA = value;
@@ -788,7 +788,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// </summary>
     private int GetChildInsertMode()
     {
-        switch (C())
+        switch (GetBuildDOM())
         {
         case 0:
         case 1:
@@ -804,7 +804,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// </summary>
     private int GetRootInsertMode()
     {
-        switch (C())
+        switch (GetBuildDOM())
         {
         case 0:
             return 0;
@@ -817,7 +817,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private bool IsBuildingDom()
     {
-        return C() != 3;
+        return GetBuildDOM() != 3;
     }
 
     /// <summary>

@@ -104,11 +104,11 @@ namespace nsoftware.InEDI {
         // methods can always take it.
         syncObj = new Object();
         obj = new ibe160C.EdiReaderEngine(this, syncObj);
-        obj.o(0);
+        obj.SetBuildDOM(0);
         obj.kD(0);
-        obj.U("");
+        obj.SetInputData("");
         obj.H(0);
-        obj.l("");
+        obj.SetXPath("");
       } catch (ibe160C.PA) {
         // Ignore exceptions when setting initial state
       }      if (ibe160C.um.T()) {
@@ -1179,7 +1179,7 @@ namespace nsoftware.InEDI {
           // A new list wrapper is built on every read, so keep the result in a local variable when
           // going through many elements. This getter throws InEDIException, while the other
           // properties throw InEDIEdireaderException.
-          return new EDIElementList(obj.n(), true);
+          return new EDIElementList(obj.GetXElements(), true);
     }
         catch (ibe160C.PA e) {
           throw new InEDIException(e);
@@ -1206,7 +1206,7 @@ namespace nsoftware.InEDI {
         try {
           // The integer from the inner object is cast to the enum without a range check; a value
           // that has no named member still comes back as that number.
-          return (EdireaderBuildDOMs) obj.C();
+          return (EdireaderBuildDOMs) obj.GetBuildDOM();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1216,7 +1216,7 @@ namespace nsoftware.InEDI {
         try {
           // Enum values are passed to the inner object as their integer values, so the order of
           // the enum members must match what the inner object expects.
-          obj.o((int) value);
+          obj.SetBuildDOM((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1304,7 +1304,7 @@ namespace nsoftware.InEDI {
     public string ExtraData {
       get {
         try {
-          return obj.j();
+          return obj.GetExtraData();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1325,7 +1325,7 @@ namespace nsoftware.InEDI {
     public string InputData {
       get {
         try {
-          return obj.y();
+          return obj.GetInputData();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1333,7 +1333,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.U(value);
+          obj.SetInputData(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1357,8 +1357,7 @@ namespace nsoftware.InEDI {
     public string InputFile {
       get {
         try {
-          // This reads through obj.S(), the same call the firing methods use for Charset.
-          return obj.S();
+          return obj.GetInputFile();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1366,7 +1365,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.w(value);
+          obj.SetInputFile(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1390,7 +1389,7 @@ namespace nsoftware.InEDI {
     public long Offset {
       get {
         try {
-          return obj.T();
+          return obj.GetOffset();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1444,9 +1443,7 @@ namespace nsoftware.InEDI {
     public int XChildren {
       get {
         try {
-          // This reads through obj.w(), the same member name the InputFile setter calls with a
-          // string.
-          return obj.w();
+          return obj.GetXChildren();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1472,7 +1469,7 @@ namespace nsoftware.InEDI {
     public string XPath {
       get {
         try {
-          return obj.r();
+          return obj.GetXPath();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1482,7 +1479,7 @@ namespace nsoftware.InEDI {
         try {
           // A relative path is resolved against the value set before, so the result depends on the
           // order in which XPath is assigned.
-          obj.l(value);
+          obj.SetXPath(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1505,7 +1502,7 @@ namespace nsoftware.InEDI {
     public string XSegment {
       get {
         try {
-          return obj.G();
+          return obj.GetXSegment();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1528,7 +1525,7 @@ namespace nsoftware.InEDI {
     public int XSegmentNumber {
       get {
         try {
-          return obj.U();
+          return obj.GetXSegmentNumber();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1551,7 +1548,7 @@ namespace nsoftware.InEDI {
     public EdireaderXSegmentTypes XSegmentType {
       get {
         try {
-          return (EdireaderXSegmentTypes) obj.i();
+          return (EdireaderXSegmentTypes) obj.GetXSegmentType();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1574,7 +1571,7 @@ namespace nsoftware.InEDI {
     public string XTag {
       get {
         try {
-          return obj.v();
+          return obj.GetXTag();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1597,7 +1594,7 @@ namespace nsoftware.InEDI {
     public string XTransactionCode {
       get {
         try {
-          return obj.e();
+          return obj.GetXTransactionCode();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1696,7 +1693,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return obj.Pk();
+        return obj.DisplayXMLInfo();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1717,7 +1714,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.F();
+        obj.Flush();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1738,7 +1735,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return obj.b(XPath);
+        return obj.HasXPath(XPath);
     }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1812,7 +1809,7 @@ namespace nsoftware.InEDI {
       try {
         // The inner parser raises the Fire methods above while it runs, so handlers run during
         // this call, on this thread unless InvokeThrough is set.
-        obj.PX();
+        obj.Parse();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1835,7 +1832,7 @@ namespace nsoftware.InEDI {
       try {
         // Loaded schemas stay loaded after this call; only the parse state and progress are
         // cleared.
-        obj.PP();
+        obj.Reset();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1859,7 +1856,7 @@ namespace nsoftware.InEDI {
       try {
         // The same direct cast as in LoadSchemaStream applies: only streams of the inner stream
         // type are accepted without an InvalidCastException.
-        obj.x((ibe160C.Cl)inputStream);
+        obj.SetInputStream((ibe160C.Cl)inputStream);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1882,7 +1879,7 @@ namespace nsoftware.InEDI {
       try {
         // Unlike HasXPath, this call changes the current XPath when it succeeds, so the
         // X-properties read afterwards describe the new segment.
-        return obj.q(xpath);
+        return obj.TryXPath(xpath);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
