@@ -24,7 +24,7 @@ public class EdireaderTests {
     private static List<string> Parse(int standard, string document) {
         Owner owner = new Owner();
         EdiReaderEngine engine = new EdiReaderEngine(owner, new object());
-        engine.kD(standard);
+        engine.SetEDIStandard(standard);
         engine.SetInputData(document);
         engine.Parse();
         return owner.Events;
@@ -74,9 +74,9 @@ public class EdireaderTests {
             "<Include href=\"850.segment\"/><Group name=\"message\"><Segment ref=\"ST\"/><Segment ref=\"BEG\"/><Segment ref=\"SE\"/></Group></schema>");
         Owner owner = new Owner();
         EdiReaderEngine engine = new EdiReaderEngine(owner, new object());
-        engine.kD(0);
-        engine.H(5);
-        engine.kW(config);
+        engine.SetEDIStandard(0);
+        engine.SetSchemaFormat(5);
+        engine.LoadSchema(config);
         engine.SetInputData(X12.Replace("BEG*00*SA*PO123**20240101~", "BEG*00*SA:PO123~"));
         engine.Parse();
         System.IO.Directory.Delete(dir, true);

@@ -6,7 +6,7 @@ using Xunit;
 public class EdiwriterTests {
     static EdiWriterEngine Writer() {
         var w = new EdiWriterEngine(null, new object());
-        w.kD(0); w.x(0); w.b(""); w.H(0);
+        w.SetEDIStandard(0); w.x(0); w.b(""); w.SetSchemaFormat(0);
         return w;
     }
 

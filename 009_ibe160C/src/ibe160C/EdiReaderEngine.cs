@@ -42,9 +42,9 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         parser = new Iud(this);
         parser.A(this);
         ResetState();
-        // kD(0) runs after ResetState so the parser already exists and preserveWhitespace is
+        // SetEDIStandard(0) runs after ResetState so the parser already exists and preserveWhitespace is
         // already false when the dialect is applied.
-        kD(0);
+        SetEDIStandard(0);
     }
 
     private void ResetState()
@@ -79,10 +79,10 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         parser.H(allowShortISA);
     }
 
-    public override void kD(int tm)
+    public override void SetEDIStandard(int tm)
     {
-        base.kD(tm);
-        // The dialect from the base is read again after base.kD so the parser receives the one
+        base.SetEDIStandard(tm);
+        // The dialect from the base is read again after base.SetEDIStandard so the parser receives the one
         // just selected.
         IuI edi = base.F();
         // Only a dialect whose pg() returns 2 is cast to Iuv and given the whitespace flag; any
@@ -977,27 +977,27 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         macro.v(data);
         // Maps the base format code to Ivr's format code: 0 to 1, 1 to 0, 3 to 2, 4 to 3 and 5 to
         // 4. Other codes leave Ivr at its defaults.
-        if (base.j() == 0)
+        if (base.GetEDIStandard() == 0)
         {
             macro.G(1);
             macro.U(0);
         }
-        else if (base.j() == 1)
+        else if (base.GetEDIStandard() == 1)
         {
             macro.G(0);
             macro.U(0);
         }
-        else if (base.j() == 3)
+        else if (base.GetEDIStandard() == 3)
         {
             macro.G(2);
             macro.U(0);
         }
-        else if (base.j() == 4)
+        else if (base.GetEDIStandard() == 4)
         {
             macro.G(3);
             macro.U(0);
         }
-        else if (base.j() == 5)
+        else if (base.GetEDIStandard() == 5)
         {
             macro.G(4);
             macro.U(0);
@@ -1293,7 +1293,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         ICx pSchema = j(envelope_path);
         if (pSchema == null)
         {
-            Ek(envelope_path, o());
+            Ek(envelope_path, GetEDIStandardVersion());
             pSchema = j(envelope_path);
         }
         parser.C(pSchema);

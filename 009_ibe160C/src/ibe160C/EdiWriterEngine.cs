@@ -120,7 +120,7 @@ namespace ibe160C
     }
 
     public void Z(Boolean value) {
-        if (!(base.j() != 2 || base.F() == null)) {
+        if (!(base.GetEDIStandard() != 2 || base.F() == null)) {
             Iuv xmlSyntax = (Iuv)(object)base.F();
             xmlSyntax.U(value);
         }
@@ -183,7 +183,7 @@ namespace ibe160C
         try {
             PrepareOutput();
 
-            Boolean skip = base.j() == 2 ? true : false;
+            Boolean skip = base.GetEDIStandard() == 2 ? true : false;
             if (!skip) {
                 // Outside XML, an empty segment delimiter (char 0) with suffix 0 would leave
                 // segments unseparated. This is allowed only when the syntax reports pL() > 0.
@@ -239,7 +239,7 @@ namespace ibe160C
 
             // In syntax 5 the interchange header is held open while it has no elements yet, so it
             // is not flushed empty. Any other pending segment is flushed before the group header.
-            Boolean skip = currentSegment == null || currentLevel == 1 && base.j() == 5 && !(currentSegment.i() > 0) ? true : false;
+            Boolean skip = currentSegment == null || currentLevel == 1 && base.GetEDIStandard() == 5 && !(currentSegment.i() > 0) ? true : false;
             if (!skip) {
                 FlushSegment();
             }
@@ -275,7 +275,7 @@ namespace ibe160C
 
             // Uses the same rule as when a group starts: a still-empty syntax 5 interchange header
             // stays pending.
-            Boolean skip = currentSegment == null || currentLevel == 1 && base.j() == 5 && !(currentSegment.i() > 0) ? true : false;
+            Boolean skip = currentSegment == null || currentLevel == 1 && base.GetEDIStandard() == 5 && !(currentSegment.i() > 0) ? true : false;
             if (!skip) {
                 FlushSegment();
             }
@@ -550,7 +550,7 @@ namespace ibe160C
 
         // Only the XML form writes loop wrapper tags, and only for names that g() accepts with
         // "*".
-        skip = base.j() != 2 || this.g(loopName, "*") == 0 ? true : false;
+        skip = base.GetEDIStandard() != 2 || this.g(loopName, "*") == 0 ? true : false;
         if (!skip) {
             text = "<" + loopName + " type=\"Loop\">";
             WriteText(text);
@@ -574,7 +574,7 @@ namespace ibe160C
         loopName = (string)(loopStack.r());
         loopStack.y(loopStack.j() - 1);
 
-        skip = base.j() != 2 || this.g(loopName, "*") == 0 ? true : false;
+        skip = base.GetEDIStandard() != 2 || this.g(loopName, "*") == 0 ? true : false;
         if (!skip) {
             WriteText("</" + loopName + ">");
         }
@@ -1098,7 +1098,7 @@ namespace ibe160C
 
         outputData.C();
 
-        H(0);
+        SetSchemaFormat(0);
         ResetState();
 
         if (outputStream != null) {
@@ -1184,14 +1184,14 @@ namespace ibe160C
     }
 
     private int GetSyntaxVersion() {
-        if (base.j() == 1) {
+        if (base.GetEDIStandard() == 1) {
             return ((IuA)(object)base.F()).U();
         }
         return 0;
     }
 
     private void SetSyntaxVersion(int value) {
-        if (base.j() == 1) {
+        if (base.GetEDIStandard() == 1) {
             ((IuA)(object)base.F()).w(value);
         }
     }
@@ -1320,9 +1320,9 @@ namespace ibe160C
             if (!skip) {
                 FinalizeHeaderSegment();
 
-                // Validation runs only when base.d() is non-zero. Cross-field checks run only
+                // Validation runs only when base.GetStrictValidation() is non-zero. Cross-field checks run only
                 // after the per-segment validation, and only when x() is set.
-                skip = base.d() == 0 ? true : false;
+                skip = base.GetStrictValidation() == 0 ? true : false;
                 if (!skip) {
                     currentSegment.S(this, true);
                     skip = !x() ? true : false;
@@ -1334,7 +1334,7 @@ namespace ibe160C
                 // In the XML form (syntax 2) the suffix is passed as the line ending for each
                 // element line. Suffix 0 gives "\r\n" here but writes no separate line ending
                 // after the segment; other values (1 = "\r", 2 = "\n") do both.
-                skip = !(base.j() == 2) ? true : false;
+                skip = !(base.GetEDIStandard() == 2) ? true : false;
                 if (!skip) {
                     skip = !(suffixMode == 1) ? true : false;
                     if (!skip) {
@@ -1352,9 +1352,9 @@ namespace ibe160C
                     }
 
                     xmlSyntax = (Iuv)(object)base.F();
-                    xmlSyntax.e(base.i());
+                    xmlSyntax.e(base.GetUseXMLComments());
                     xmlSyntax.P(currentSegment, lineEnding, j(), v(), writer);
-                } else if (base.j() == 5) {
+                } else if (base.GetEDIStandard() == 5) {
                     // In syntax 5 a header segment at its own level (FHS at 1, BHS at 2, MSH at 3)
                     // is flagged. Its writer then treats the delimiter characters that follow the
                     // tag differently from ordinary data.

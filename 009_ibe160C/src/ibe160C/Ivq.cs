@@ -35,11 +35,11 @@ namespace ibe160C {
 		public Ivq(object owner) : base(owner) {
 		}
 		
-		public string o() {
+		public string GetEDIStandardVersion() {
 			return this.parser.pO();
 		}
 		
-		public int j() {
+		public int GetEDIStandard() {
 			return this.ediStandard;
 		}
 		
@@ -48,7 +48,7 @@ namespace ibe160C {
 		/// cases 0 to 2 receive the qualifier check setting and, for 0 and 2, the repetition
 		/// separator. Values outside 0 to 5 keep the current parser.
 		/// </summary>
-		public virtual void kD(int standard) {
+		public virtual void SetEDIStandard(int standard) {
 			this.ediStandard = standard;
 			switch (this.ediStandard) {
 			case 0:
@@ -75,31 +75,31 @@ namespace ibe160C {
 			}
 		}
 		
-		public int v() {
+		public int GetSchemaFormat() {
 			return this.schemaFormat;
 		}
 		
-		public void H(int value) {
+		public void SetSchemaFormat(int value) {
 			this.schemaFormat = value;
 		}
 		
-		public int d() {
+		public int GetStrictValidation() {
 			return this.strictValidation;
 		}
 		
-		public void y(int value) {
+		public void SetStrictValidation(int value) {
 			this.strictValidation = value;
 		}
 		
-		public bool C() {
+		public bool GetRepetitionSeparator() {
 			return this.repetitionSeparator;
 		}
 		
 		/// <summary>
-		/// The cast depends on ediStandard matching the parser's type. That holds because kD sets
+		/// The cast depends on ediStandard matching the parser's type. That holds because SetEDIStandard sets
 		/// both together.
 		/// </summary>
-		public void S(bool value) {
+		public void SetRepetitionSeparator(bool value) {
 			this.repetitionSeparator = value;
 			if (this.ediStandard == 0) {
 				ICm x12Parser = (ICm)this.parser;
@@ -111,22 +111,22 @@ namespace ibe160C {
 			}
 		}
 		
-		public bool m() {
+		public bool GetCheckQualifiers() {
 			return this.checkQualifiers;
 		}
 		
-		public virtual void m(bool value) {
+		public virtual void SetCheckQualifiers(bool value) {
 			this.checkQualifiers = value;
 			if (this.parser != null && this.parser.m() != this.checkQualifiers) {
 				this.parser.QY(this.checkQualifiers);
 			}
 		}
 		
-		public int i() {
+		public int GetUseXMLComments() {
 			return this.useXmlComments;
 		}
 		
-		public void w(int value) {
+		public void SetUseXMLComments(int value) {
 			this.useXmlComments = value;
 		}
 		
@@ -154,7 +154,7 @@ namespace ibe160C {
 		/// Settings are copied into the schema store before each load, so later changes to them do
 		/// not affect schemas already loaded.
 		/// </summary>
-		public virtual void kW(string file) {
+		public virtual void LoadSchema(string file) {
 			this.schemas.w(this.xsdLoopIdentifier);
 			this.schemas.m(this.xsdRootElement);
 			this.schemas.o(this.schemaVersion);
@@ -163,7 +163,7 @@ namespace ibe160C {
 			this.schemas.U(file, this.schemaFormat);
 		}
 		
-		public void U(string file, string value) {
+		public void CompileSchema(string file, string value) {
 			IfC loader = new IfC();
 			loader.T(this.xsdLoopIdentifier);
 			loader.b(this.xsdRootElement);
@@ -172,11 +172,11 @@ namespace ibe160C {
 			root.QF(value);
 		}
 		
-		public string U() {
+		public string DisplaySchemaInfo() {
 			return this.PrintSchemas();
 		}
 		
-		public virtual void ka(Cl stream) {
+		public virtual void LoadSchemaStream(Cl stream) {
 			this.schemas.w(this.xsdLoopIdentifier);
 			this.schemas.m(this.xsdRootElement);
 			this.schemas.q(stream, this.schemaFormat);
@@ -199,14 +199,14 @@ namespace ibe160C {
 				this.xsdRootElement = setting.U();
 			} else if (setting.w("ISA11IsRepetitionSeparator")) {
 				if (setting.r()) {
-					return this.C() + "";
+					return this.GetRepetitionSeparator() + "";
 				}
-				this.S(setting.x());
+				this.SetRepetitionSeparator(setting.x());
 			} else if (setting.w("CheckISAQualifiers")) {
 				if (setting.r()) {
-					return this.m() + "";
+					return this.GetCheckQualifiers() + "";
 				}
-				this.m(setting.x());
+				this.SetCheckQualifiers(setting.x());
 			} else if (setting.w("printSchemas") && setting.r()) {
 				return this.PrintSchemas();
 			} else if (setting.w("SchemaVersion")) {
@@ -226,25 +226,25 @@ namespace ibe160C {
 				this.schemaDictionaryFile = setting.U();
 			} else if (setting.w("UseXMLComments")) {
 				if (setting.r()) {
-					return this.i() == 1 ? "True" : "False";
+					return this.GetUseXMLComments() == 1 ? "True" : "False";
 				}
 				// "2" is stored as 2 as is, and other values are treated as booleans, 1 or 0. The
 				// read side reports "True" only for 1.
 				if (setting.U().Trim().Equals("" + 2)) {
-					this.w(setting.m());
+					this.SetUseXMLComments(setting.m());
 				} else {
-					this.w(setting.x() ? 1 : 0);
+					this.SetUseXMLComments(setting.x() ? 1 : 0);
 				}
 			} else if (setting.w("StrictSchemaValidation")) {
 				if (setting.r()) {
-					return "" + this.d();
+					return "" + this.GetStrictValidation();
 				}
 				this.SetStrictValidation(setting.U());
 			} else if (setting.w("EDIStandard")) {
 				if (setting.r()) {
-					return "" + this.j();
+					return "" + this.GetEDIStandard();
 				}
-				this.kD(setting.m());
+				this.SetEDIStandard(setting.m());
 			} else if (setting.w("CacheJSONSchemas")) {
 				if (setting.r()) {
 					return "" + IJE.dpl;
@@ -266,9 +266,9 @@ namespace ibe160C {
 		/// issue.
 		/// </summary>
 		public void s(int code, string message, int segmentIndex, string segmentName, string elementReference, string dataType, string level, int position) {
-			if (this.d() == 1) {
+			if (this.GetStrictValidation() == 1) {
 				this.c(code, message, segmentIndex, segmentName, elementReference, dataType, level, position);
-			} else if (this.d() == 2) {
+			} else if (this.GetStrictValidation() == 2) {
 				throw new PA(1099, message);
 			}
 		}

@@ -161,7 +161,7 @@ namespace ibe160C
         /// changes, InitDelimiters reloads the defaults and clears delimitersSet, so user
         /// delimiters set earlier are not passed to the formatter.
         /// </summary>
-        public override void kD(int i)
+        public override void SetEDIStandard(int i)
         {
 			int j = this.componentType;
 			switch(i)
@@ -173,9 +173,9 @@ namespace ibe160C
 				case 5: j = 4; break;
 			}
 			G(j);
-            base.kD(i);
+            base.SetEDIStandard(i);
 			IuI u = base.F();
-			// Only formatters of kind 2 take the metadata XML, the namespace from base.i() and the
+			// Only formatters of kind 2 take the metadata XML, the UseXMLComments value from base.GetUseXMLComments() and the
 			// whitespace flag.
 			if (u.pg() == 2)
 			{
@@ -183,7 +183,7 @@ namespace ibe160C
 				v.n(this.ixMetaXml);
 				v.d(this.gsMetaXml);
 				v.v(this.txMetaXml);
-				v.e(base.i());
+				v.e(base.GetUseXMLComments());
 				v.b(this.preserveWhitespace);
 			}
 
@@ -258,10 +258,10 @@ namespace ibe160C
 			ResetState();
 		}
 
-		public override void kW(string n)
+		public override void LoadSchema(string n)
 		{
-			base.kW(n);
-			this.writer.kW(n);
+			base.LoadSchema(n);
+			this.writer.LoadSchema(n);
 		}
 
 		public override void kM(IJg g)
@@ -270,9 +270,9 @@ namespace ibe160C
 			this.writer.kM(g);
 		}
 
-		public override void ka(Cl s)
+		public override void LoadSchemaStream(Cl s)
 		{
-			base.ka(s);
+			base.LoadSchemaStream(s);
 			// The writer gets the formatter that base.T() returns after the base class has taken
 			// the stream.
 			this.writer.kM(base.T());
@@ -352,7 +352,7 @@ namespace ibe160C
 			}
 			else if(P.r() && P.w("EDIStandardVersion"))
 			{
-				return o();
+				return GetEDIStandardVersion();
 			}
 			else if(P.w("ElementDelimiter"))
 			{
@@ -567,7 +567,7 @@ namespace ibe160C
 		{
 			// Output uses OutputEncoding when it is set and falls back to Encoding.
 			this.writer.y((this.outputEncoding.Length > 0 ? q() : x()));
-			this.writer.m(this.m());
+			this.writer.SetCheckQualifiers(this.GetCheckQualifiers());
 			
 			// Input type 2 or translation type 2 is refused with error 1105.
 			if (this.inputType == 2 || this.translationType == 2)
@@ -581,64 +581,64 @@ namespace ibe160C
 				// set to the same code as the reader. Type 1 swaps the two sides.
 				if (this.translationType == 0)
 				{
-					this.kD(1);
-					this.writer.kD(2);
+					this.SetEDIStandard(1);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(1);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(1);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(1);
 				}
 			}
 			else if (this.componentType == 1)	// interchange
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(0);
-					this.writer.kD(2);
+					this.SetEDIStandard(0);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(0);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(0);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(0);
 				}
 			}
 			else if (this.componentType == 2)	// schema
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(3);
-					this.writer.kD(2);
+					this.SetEDIStandard(3);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(3);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(3);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(3);
 				}
 			}
 			else if (this.componentType == 3)
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(4);
-					this.writer.kD(2);
+					this.SetEDIStandard(4);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(4);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(4);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(4);
 					// force the layout to TX
 					Iuv m = (Iuv)base.F();
 					m.q(4);
@@ -648,16 +648,16 @@ namespace ibe160C
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(5);
-					this.writer.kD(2);
+					this.SetEDIStandard(5);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(5);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(5);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(5);
 					Iuv m = (Iuv)base.F();
 					m.q(5);
 				}
@@ -672,9 +672,9 @@ namespace ibe160C
 			this.writer.C(this.writerLevel);
 			this.writer.Z(this.useSchemaId);
 			this.writer.oo(true);
-			this.writer.y(this.d());
+			this.writer.SetStrictValidation(this.GetStrictValidation());
 			// The cross field validation writer gets same metadata
-			this.validator.v(this.d());
+			this.validator.v(this.GetStrictValidation());
 			this.validator.H(this.allowShortIsa);
 		}
 
@@ -1090,11 +1090,11 @@ namespace ibe160C
 		public void Ek(IuI am, string s)
 		{
 			ICx anoden2 = this.j(s);
-			// If no entry is found, Ek(s, o()) is called and the lookup is retried. The result may
+			// If no entry is found, Ek(s, GetEDIStandardVersion()) is called and the lookup is retried. The result may
 			// still be null.
 			if(anoden2 == null) // Not found
 			{
-				this.Ek(s, this.o());
+				this.Ek(s, this.GetEDIStandardVersion());
 				anoden2 = this.j(s);
 			}
 

@@ -105,9 +105,9 @@ namespace nsoftware.InEDI {
         syncObj = new Object();
         obj = new ibe160C.EdiReaderEngine(this, syncObj);
         obj.SetBuildDOM(0);
-        obj.kD(0);
+        obj.SetEDIStandard(0);
         obj.SetInputData("");
-        obj.H(0);
+        obj.SetSchemaFormat(0);
         obj.SetXPath("");
       } catch (ibe160C.PA) {
         // Ignore exceptions when setting initial state
@@ -1248,7 +1248,7 @@ namespace nsoftware.InEDI {
         try {
           // The getter reads through the Ivq interface, while the setter writes through obj
           // directly.
-          return (EdireaderEDIStandards) ((ibe160C.Ivq) obj).j();
+          return (EdireaderEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1256,7 +1256,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.kD((int) value);
+          obj.SetEDIStandard((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1279,7 +1279,7 @@ namespace nsoftware.InEDI {
     public string EDIStandardVersion {
       get {
         try {
-          return obj.o();
+          return obj.GetEDIStandardVersion();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1412,7 +1412,7 @@ namespace nsoftware.InEDI {
     public EdireaderSchemaFormats SchemaFormat {
       get {
         try {
-          return (EdireaderSchemaFormats) ((ibe160C.Ivq) obj).v();
+          return (EdireaderSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1420,7 +1420,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.H((int) value);
+          obj.SetSchemaFormat((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1624,7 +1624,7 @@ namespace nsoftware.InEDI {
       try {
         // The XSD file is read from the first path and the compiled schema is written to the
         // second.
-        obj.U(xsdSchema, binSchema);
+        obj.CompileSchema(xsdSchema, binSchema);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1676,7 +1676,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return ((ibe160C.Ivq) obj).U();
+        return ((ibe160C.Ivq) obj).DisplaySchemaInfo();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1757,7 +1757,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.kW(fileName);
+        obj.LoadSchema(fileName);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1783,7 +1783,7 @@ namespace nsoftware.InEDI {
         // The stream is cast straight to the inner stream type; a stream of another type makes the
         // cast throw InvalidCastException, which the catch below does not handle because it only
         // catches PA.
-        obj.ka((ibe160C.Cl)schemaStream);
+        obj.LoadSchemaStream((ibe160C.Cl)schemaStream);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);

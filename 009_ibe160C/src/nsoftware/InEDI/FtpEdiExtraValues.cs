@@ -200,10 +200,10 @@ Ediwriter
 		try {
 			syncObj = new System.Object();
 			obj = new ibe160C.EdiWriterEngine(this, syncObj);
-			obj.kD(0);
+			obj.SetEDIStandard(0);
 			obj.x(0);
 			obj.b("");
-			obj.H(0); }
+			obj.SetSchemaFormat(0); }
 		catch(ibe160C.PA) {
 			}
 		// License resolution runs in order. A global check from ibe160C.um.T wins first. Next
@@ -470,13 +470,13 @@ Ediwriter
 	    		// Each property wraps the worker's PA in InEDIEdiwriterException, so callers see
 	    		// one exception type. The integer from the worker is cast to the enum unchecked,
 	    		// so values outside it pass through.
-	    		return (EdiwriterEDIStandards) ((ibe160C.Ivq) obj).j(); } 
+	    		return (EdiwriterEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				// The enum is passed as its integer value and is not range-checked here.
-				obj.kD((int)value); }
+				obj.SetEDIStandard((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -548,12 +548,12 @@ Ediwriter
 	public EdiwriterSchemaFormats SchemaFormat  {
         get {
 			try {
-	    		return (EdiwriterSchemaFormats) ((ibe160C.Ivq) obj).v(); } 
+	    		return (EdiwriterSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.H((int)value); }
+				obj.SetSchemaFormat((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -579,7 +579,7 @@ public void
 		// On the first call this registers the stored key, which may be null, and sets rtk_pass.
 		// Later calls skip this. The same guard opens every public method.
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.U(xsdSchema, binSchema); } 
+			obj.CompileSchema(xsdSchema, binSchema); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -618,7 +618,7 @@ public void
 public String
 	DisplaySchemaInfo() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			return obj.U(); } 
+			return obj.DisplaySchemaInfo(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -646,7 +646,7 @@ public void
 public void
 	LoadSchema(String fileName) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.kW(fileName); } 
+			obj.LoadSchema(fileName); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -655,7 +655,7 @@ public void
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			// A cast from Stream to ibe160C.Cl. A stream that is not that type throws
 			// InvalidCastException, which is not wrapped in InEDIEdiwriterException.
-			obj.ka((ibe160C.Cl) schemaStream); } 
+			obj.LoadSchemaStream((ibe160C.Cl) schemaStream); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
