@@ -6,27 +6,27 @@ using Xunit;
 public class EdiwriterTests {
     static EdiWriterEngine Writer() {
         var w = new EdiWriterEngine(null, new object());
-        w.SetEDIStandard(0); w.x(0); w.b(""); w.SetSchemaFormat(0);
+        w.SetEDIStandard(0); w.SetFileWriteMode(0); w.SetOutputFile(""); w.SetSchemaFormat(0);
         return w;
     }
 
-    static void Segment(EdiWriterEngine w, params string[] elements) { foreach (var e in elements) w.oP(e); w.q(); }
+    static void Segment(EdiWriterEngine w, params string[] elements) { foreach (var e in elements) w.WriteElementString(e); w.EndSegment(); }
 
     [Fact]
     public void WritesAnX12InterchangeWithCountedTrailers() {
         var w = Writer();
-        w.ox("00401");
+        w.StartInterchangeHeader("00401");
         Segment(w, "00", "          ", "00", "          ", "ZZ", "SENDER         ", "ZZ", "RECEIVER       ", "240101", "1200", "U", "00401", "000000001", "0", "T", ">");
-        w.P();
+        w.StartFunctionalGroupHeader();
         Segment(w, "PO", "SENDER", "RECEIVER", "20240101", "1200", "1", "X", "004010");
-        w.oJ("850");
+        w.StartTransactionHeader("850");
         Segment(w, "850", "0001");
-        w.oS("BEG");
+        w.StartSegment("BEG");
         Segment(w, "00", "SA", "PO123", "", "20240101");
-        w.F(); w.y(); w.Z();
+        w.CreateTransactionFooter(); w.CreateFunctionalGroupFooter(); w.CreateInterchangeFooter();
         Assert.Equal("ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240101*1200*U*00401*000000001*0*T*>~" +
             "GS*PO*SENDER*RECEIVER*20240101*1200*1*X*004010~ST*850*0001~BEG*00*SA*PO123**20240101~SE*3*0001~GE*1*1~IEA*1*000000001~",
-            System.Text.Encoding.ASCII.GetString(w.K()));
+            System.Text.Encoding.ASCII.GetString(w.GetOutputDataB()));
     }
 
     [Fact]
@@ -34,8 +34,8 @@ public class EdiwriterTests {
         string file = Path.GetTempFileName();
         try {
             var w = Writer();
-            w.b(file);
-            Assert.Equal(306, Assert.Throws<PA>(() => w.ox("00401")).U());
+            w.SetOutputFile(file);
+            Assert.Equal(306, Assert.Throws<PA>(() => w.StartInterchangeHeader("00401")).U());
         } finally { File.Delete(file); }
     }
 }

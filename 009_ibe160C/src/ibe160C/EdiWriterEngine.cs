@@ -24,19 +24,19 @@ namespace ibe160C
         }
     }
 
-    public Boolean x() {
+    public Boolean GetCrossFieldValidation() {
         return crossFieldValidation;
     }
 
-    public void o(Boolean value) {
+    public void SetCrossFieldValidation(Boolean value) {
         crossFieldValidation = value;
     }
 
-    public int d() {
+    public int GetFileWriteMode() {
         return fileWriteMode;
     }
 
-    public void x(int value) {
+    public void SetFileWriteMode(int value) {
         fileWriteMode = value;
         // Only modes 0 to 2 are kept; anything else becomes 0.
         if (!(fileWriteMode < 0 ? false : fileWriteMode <= 2)) {
@@ -44,56 +44,56 @@ namespace ibe160C
         }
     }
 
-    public Boolean m() {
+    public Boolean GetTransactionOnly() {
         return transactionOnly;
     }
 
-    public void S(Boolean value) {
+    public void SetTransactionOnly(Boolean value) {
         transactionOnly = value;
     }
 
-    public Boolean j() {
+    public Boolean GetIncludeEmptyElements() {
         return includeEmptyElements;
     }
 
-    public void F(Boolean value) {
+    public void SetIncludeEmptyElements(Boolean value) {
         includeEmptyElements = value;
     }
 
-    public Boolean v() {
+    public Boolean GetExpandQualifierValues() {
         return expandQualifierValues;
     }
 
-    public void P(Boolean value) {
+    public void SetExpandQualifierValues(Boolean value) {
         expandQualifierValues = value;
     }
 
-    public string w() {
+    public string GetUNH2ControllingAgency() {
         return controllingAgency;
     }
 
-    public void l(string value) {
+    public void SetUNH2ControllingAgency(string value) {
         controllingAgency = value;
     }
 
-    public string e() {
+    public string GetEncoding() {
         return encoding;
     }
 
-    public void y(string value) {
+    public void SetEncoding(string value) {
         encoding = value;
     }
 
-    public string S() {
+    public string GetOutputFile() {
         return outputFile;
     }
 
-    public void b(string value) {
+    public void SetOutputFile(string value) {
         outputFile = value;
         this.serviceStringWritten = false;
     }
 
-    public int i() {
+    public int GetSuffix() {
         return suffixMode;
     }
 
@@ -101,17 +101,17 @@ namespace ibe160C
     /// Suffix changes are ignored while an interchange is open, so one document never mixes line
     /// endings.
     /// </summary>
-    public void C(int value) {
+    public void SetSuffix(int value) {
         if (currentLevel == 0) {
             suffixMode = value;
         }
     }
 
-    public Boolean n() {
+    public Boolean GetIncludeUNA() {
         return includeServiceString;
     }
 
-    public void d(Boolean value) {
+    public void SetIncludeUNA(Boolean value) {
         includeServiceString = value;
     }
 
@@ -130,18 +130,18 @@ namespace ibe160C
     /// Returns memory output. While the in-memory stream is still open, its current bytes are
     /// copied into outputData first.
     /// </summary>
-    public byte[] K() {
+    public byte[] GetOutputDataB() {
         if (!(outputStream == null || !((object)outputStream is KA))) {
             outputData.d(((KA)(object)outputStream).x());
         }
         return outputData.e();
     }
 
-    public Boolean C() {
+    public Boolean GetCloseStreamAfterInterchange() {
         return closeStreamAfterInterchange;
     }
 
-    public void oh(Boolean value) {
+    public void SetCloseStreamAfterInterchange(Boolean value) {
         closeStreamAfterInterchange = value;
     }
 
@@ -149,14 +149,14 @@ namespace ibe160C
         skipMemoryOutput = value;
     }
 
-    public void T() {
+    public void DoReset() {
         Reset();
     }
 
     /// <summary>
     /// Flushes the pending segment, then the stream, without closing any levels.
     /// </summary>
-    public void G() {
+    public void Flush() {
         Boolean skip = currentSegment == null ? true : false;
         if (!skip) {
             FlushSegment();
@@ -176,7 +176,7 @@ namespace ibe160C
     /// Starts an interchange. Any open interchange is closed first, which writes its trailers. An
     /// error is reported through the error event and is also rethrown.
     /// </summary>
-    public void ox(string version) {
+    public void StartInterchangeHeader(string version) {
         IuI syntax = base.F();
         PA failure = null;
         CloseLevelsAbove(0);
@@ -230,7 +230,7 @@ namespace ibe160C
         }
     }
 
-    public void P() {
+    public void StartFunctionalGroupHeader() {
         PA failure = null;
         IuI syntax = base.F();
         CloseLevelsAbove(1);
@@ -265,7 +265,7 @@ namespace ibe160C
         }
     }
 
-    public void oJ(string transactionId) {
+    public void StartTransactionHeader(string transactionId) {
         PA failure = null;
         IuI syntax = base.F();
         CloseLevelsAbove(2);
@@ -300,11 +300,11 @@ namespace ibe160C
                 transactionHeader = segmentFactory.x();
                 skip = !(syntax.pg() == 1) ? true : false;
                 if (!skip) {
-                    ((IuA)(object)syntax).S(w());
+                    ((IuA)(object)syntax).S(GetUNH2ControllingAgency());
                 } else {
                     skip = !(syntax.pg() == 2) ? true : false;
                     if (!skip) {
-                        ((Iuv)(object)syntax).r(w());
+                        ((Iuv)(object)syntax).r(GetUNH2ControllingAgency());
                     }
                 }
 
@@ -335,7 +335,7 @@ namespace ibe160C
         }
     }
 
-    public void oS(string segmentId) {
+    public void StartSegment(string segmentId) {
         x(segmentId, null, null, false);
     }
 
@@ -410,7 +410,7 @@ namespace ibe160C
         segmentCount++;
     }
 
-    public void q() {
+    public void EndSegment() {
         FlushSegment();
     }
 
@@ -418,7 +418,7 @@ namespace ibe160C
     /// Closes the transaction: writes the trailer with the final segment count, then returns to the
     /// level it was opened from. In transaction-only mode it also finishes the whole output.
     /// </summary>
-    public void F() {
+    public void CreateTransactionFooter() {
         FlushSegment();
 
         IuI syntax = base.F();
@@ -433,7 +433,7 @@ namespace ibe160C
         transactionSchema = null;
         transactionHeader = null;
 
-        skip = m() ? true : false;
+        skip = GetTransactionOnly() ? true : false;
         if (!skip) {
             currentLevel = levelBeforeTransaction;
         } else {
@@ -446,12 +446,12 @@ namespace ibe160C
     /// Closes the functional group, first closing an open transaction. Syntax 5 writes no group
     /// trailer here.
     /// </summary>
-    public void y() {
+    public void CreateFunctionalGroupFooter() {
         FlushSegment();
 
         Boolean skip = !(currentLevel == 3) ? true : false;
         if (!skip) {
-            F();
+            CreateTransactionFooter();
         }
 
         // A group must be the current level by now, otherwise this throws.
@@ -476,20 +476,20 @@ namespace ibe160C
     /// Closes the interchange. A transaction opened directly in the interchange is closed on its
     /// own, without touching a group.
     /// </summary>
-    public void Z() {
+    public void CreateInterchangeFooter() {
         FlushSegment();
 
         Boolean skip = !(currentLevel == 2) ? true : false;
         if (!skip) {
-            y();
+            CreateFunctionalGroupFooter();
         } else {
             skip = !(currentLevel == 3) ? true : false;
             if (!skip) {
                 skip = !(levelBeforeTransaction == 2) ? true : false;
                 if (!skip) {
-                    y();
+                    CreateFunctionalGroupFooter();
                 } else {
-                    F();
+                    CreateTransactionFooter();
                 }
             }
         }
@@ -580,21 +580,21 @@ namespace ibe160C
         }
     }
 
-    public void oP(string value) {
+    public void WriteElementString(string value) {
         CheckSegmentStarted();
-        dj();
+        StartElement();
 
         currentSegment.y(elementIndex, value);
-        dv();
+        EndElement();
     }
 
-    public void dd() {
+    public void SkipElement() {
         CheckSegmentStarted();
-        dj();
-        dv();
+        StartElement();
+        EndElement();
     }
 
-    public void dm() {
+    public void SkipComponent() {
         CheckSegmentStarted();
         componentIndex++;
         subComponentIndex = -1;
@@ -604,13 +604,13 @@ namespace ibe160C
     /// Opens the next element. A still-open element is closed first, which advances the index. With
     /// a segment schema, a position beyond the schema throws.
     /// </summary>
-    public void dj() {
+    public void StartElement() {
         CheckSegmentStarted();
 
         IvA elementSchema;
         Boolean skip = !elementOpen ? true : false;
         if (!skip) {
-            dv();
+            EndElement();
         }
 
         elementSchema = currentSegment.QW(elementIndex);
@@ -624,7 +624,7 @@ namespace ibe160C
         elementOpen = true;
     }
 
-    public void dv() {
+    public void EndElement() {
         CheckSegmentStarted();
 
         if (elementOpen) {
@@ -638,7 +638,7 @@ namespace ibe160C
     /// steps back so the repetition attaches to the same element. The syntax must allow repeats and
     /// a repetition delimiter must be set.
     /// </summary>
-    public void dw() {
+    public void RepeatElement() {
         CheckSegmentStarted();
 
         IuI syntax = base.F();
@@ -663,7 +663,7 @@ namespace ibe160C
         subComponentIndex = -1;
     }
 
-    public void og(string value) {
+    public void WriteComponentString(string value) {
         CheckSegmentStarted();
 
         if (!elementOpen) {
@@ -690,7 +690,7 @@ namespace ibe160C
     /// Writes caller-supplied text as a whole transaction. It is refused while a transaction is
     /// open, and it still counts toward the trailer's transaction total.
     /// </summary>
-    public void oy(string text) {
+    public void WriteTransaction(string text) {
       FlushSegment();
       Boolean inTransaction = currentLevel == 3 ? true : false;
       if (!inTransaction)
@@ -707,7 +707,7 @@ namespace ibe160C
       }
     }
 
-    public void ob(Cl stream) {
+    public void SetOutputStream(Cl stream) {
         outputStream = stream;
         this.serviceStringWritten = false;
     }
@@ -724,10 +724,10 @@ namespace ibe160C
          skip = !setting.r() ? true : false;
          if(!skip)
          {
-            return "" + da() +"";
+            return "" + GetElementDelimiter() +"";
             
          }
-         this.oV(v(setting)); 
+         this.SetElementDelimiter(v(setting)); 
          
       }
       else{
@@ -738,10 +738,10 @@ namespace ibe160C
             skip = !setting.r() ? true : false;
             if(!skip)
             {
-               return "" + dS() +"";
+               return "" + GetSegmentDelimiter() +"";
                
             }
-            this.oM(o(setting, true)); 
+            this.SetSegmentDelimiter(o(setting, true)); 
             
          }
          else{
@@ -752,10 +752,10 @@ namespace ibe160C
                skip = !setting.r() ? true : false;
                if(!skip)
                {
-                  return "" + de() +"";
+                  return "" + GetComponentDelimiter() +"";
                   
                }
-               this.oC(v(setting)); 
+               this.SetComponentDelimiter(v(setting)); 
                
             }
             else{
@@ -766,10 +766,10 @@ namespace ibe160C
                   skip = !setting.r() ? true : false;
                   if(!skip)
                   {
-                     return "" + dR() +"";
+                     return "" + GetReleaseChar() +"";
                      
                   }
-                  this.ok(v(setting)); 
+                  this.SetReleaseChar(v(setting)); 
                   
                }
                else{
@@ -780,10 +780,10 @@ namespace ibe160C
                      skip = !setting.r() ? true : false;
                      if(!skip)
                      {
-                        return "" + di() +"";
+                        return "" + GetRepetitionChar() +"";
                         
                      }
-                     this.ot(v(setting)); 
+                     this.SetRepetitionChar(v(setting)); 
                      
                   }
                   else{
@@ -794,10 +794,10 @@ namespace ibe160C
                         skip = !setting.r() ? true : false;
                         if(!skip)
                         {
-                           return "" + n() +"";
+                           return "" + GetIncludeUNA() +"";
                            
                         }
-                        this.d(setting.x()); 
+                        this.SetIncludeUNA(setting.x()); 
                         
                      }
                      else{
@@ -822,10 +822,10 @@ namespace ibe160C
                               skip = !setting.r() ? true : false;
                               if(!skip)
                               {
-                                 return "" + i() +"";
+                                 return "" + GetSuffix() +"";
                                  
                               }
-                              this.C(setting.m()); 
+                              this.SetSuffix(setting.m()); 
                               
                            }
                            else{
@@ -836,10 +836,10 @@ namespace ibe160C
                                  skip = !setting.r() ? true : false;
                                  if(!skip)
                                  {
-                                    return e();
+                                    return GetEncoding();
                                     
                                  }
-                                 this.y(setting.U()); 
+                                 this.SetEncoding(setting.U()); 
                                  
                               }
                               else{
@@ -850,10 +850,10 @@ namespace ibe160C
                                     skip = !setting.r() ? true : false;
                                     if(!skip)
                                     {
-                                       return "" + C() +"";
+                                       return "" + GetCloseStreamAfterInterchange() +"";
                                        
                                     }
-                                    this.oh(setting.x()); 
+                                    this.SetCloseStreamAfterInterchange(setting.x()); 
                                     
                                  }
                                  else{
@@ -864,10 +864,10 @@ namespace ibe160C
                                        skip = !setting.r() ? true : false;
                                        if(!skip)
                                        {
-                                          return "" + x() +"";
+                                          return "" + GetCrossFieldValidation() +"";
                                           
                                        }
-                                       this.o(setting.x()); 
+                                       this.SetCrossFieldValidation(setting.x()); 
                                        
                                     }
                                     else{
@@ -878,10 +878,10 @@ namespace ibe160C
                                           skip = !setting.r() ? true : false;
                                           if(!skip)
                                           {
-                                             return "" + m() +"";
+                                             return "" + GetTransactionOnly() +"";
                                              
                                           }
-                                          this.S(setting.x()); 
+                                          this.SetTransactionOnly(setting.x()); 
                                           
                                        }
                                        else{
@@ -892,10 +892,10 @@ namespace ibe160C
                                              skip = !setting.r() ? true : false;
                                              if(!skip)
                                              {
-                                                return "" + j() +"";
+                                                return "" + GetIncludeEmptyElements() +"";
                                                 
                                              }
-                                             this.F(setting.x()); 
+                                             this.SetIncludeEmptyElements(setting.x()); 
                                              
                                           }
                                           else{
@@ -906,10 +906,10 @@ namespace ibe160C
                                                 skip = !setting.r() ? true : false;
                                                 if(!skip)
                                                 {
-                                                   return "" + v() +"";
+                                                   return "" + GetExpandQualifierValues() +"";
                                                    
                                                 }
-                                                this.P(setting.x()); 
+                                                this.SetExpandQualifierValues(setting.x()); 
                                                 
                                              }
                                              else{
@@ -920,10 +920,10 @@ namespace ibe160C
                                                    skip = !setting.r() ? true : false;
                                                    if(!skip)
                                                    {
-                                                      return w();
+                                                      return GetUNH2ControllingAgency();
                                                       
                                                    }
-                                                   this.l(setting.U()); 
+                                                   this.SetUNH2ControllingAgency(setting.U()); 
                                                 }
                                                 else{
                                                    return base.cs(setting); 
@@ -974,7 +974,7 @@ namespace ibe160C
             var repeatCount = element.QM();
             if (repeatCount <= 0)
             {
-                oP(element.i());
+                WriteElementString(element.i());
             }
             else
             {
@@ -984,9 +984,9 @@ namespace ibe160C
                     element.o(repeat);
                     if (repeat > 0)
                     {
-                        dw();
+                        RepeatElement();
                     }
-                    oP(element.i());
+                    WriteElementString(element.i());
                 }
             }
         }
@@ -995,11 +995,11 @@ namespace ibe160C
             var repeatCount = element.QM();
             if (repeatCount <= 0)
             {
-                dj();
+                StartElement();
                 var components = element.C();
                 if (components == null || components.e() <= 0)
                 {
-                    og(element.i());
+                    WriteComponentString(element.i());
                 }
                 else
                 {
@@ -1009,7 +1009,7 @@ namespace ibe160C
                         var hasSubComponents = component.A();
                         // A component with sub-components gets an empty component value. Its
                         // content is written as sub-components instead.
-                        og(hasSubComponents ? "" : component.l());
+                        WriteComponentString(hasSubComponents ? "" : component.l());
 
                         if (hasSubComponents)
                         {
@@ -1030,23 +1030,23 @@ namespace ibe160C
                     }
                 }
 
-                dv();
+                EndElement();
             }
             else
             {
-                dj();
+                StartElement();
                 for (int repeat = 0; repeat < repeatCount; repeat++)
                 {
                     element.o(repeat);
                     if (repeat > 0)
                     {
-                        dw();
+                        RepeatElement();
                     }
 
                     var components = element.C();
                     if (components == null || components.e() <= 0)
                     {
-                        og(element.i());
+                        WriteComponentString(element.i());
                     }
                     else
                     {
@@ -1054,7 +1054,7 @@ namespace ibe160C
                         {
                             var component = components.q(componentPos);
                             var hasSubComponents = component.A();
-                            og(hasSubComponents ? "" : component.l());
+                            WriteComponentString(hasSubComponents ? "" : component.l());
 
                             if (hasSubComponents)
                             {
@@ -1076,7 +1076,7 @@ namespace ibe160C
                     }
                 }
 
-                dv();
+                EndElement();
             }
         }
 
@@ -1133,51 +1133,51 @@ namespace ibe160C
         elementOpen = false;
     }
 
-    protected internal char de() {
+    protected internal char GetComponentDelimiter() {
         return this.l().b();
     }
 
-    protected internal void oC(char value) {
+    protected internal void SetComponentDelimiter(char value) {
         if (currentLevel == 0) {
             this.l().C(value);
         }
     }
 
-    protected internal char da() {
+    protected internal char GetElementDelimiter() {
         return this.l().i();
     }
 
-    protected internal void oV(char value) {
+    protected internal void SetElementDelimiter(char value) {
         if (currentLevel == 0) {
             this.l().P(value);
         }
     }
 
-    protected internal char dS() {
+    protected internal char GetSegmentDelimiter() {
         return this.l().m();
     }
 
-    protected internal void oM(char value) {
+    protected internal void SetSegmentDelimiter(char value) {
         if (currentLevel == 0) {
             this.l().S(value);
         }
     }
 
-    protected internal char di() {
+    protected internal char GetRepetitionChar() {
         return this.l().S();
     }
 
-    protected internal void ot(char value) {
+    protected internal void SetRepetitionChar(char value) {
         if (currentLevel == 0) {
             this.l().b(value);
         }
     }
 
-    protected internal char dR() {
+    protected internal char GetReleaseChar() {
         return this.l().y();
     }
 
-    protected internal void ok(char value) {
+    protected internal void SetReleaseChar(char value) {
         if (currentLevel == 0) {
             this.l().T(value);
         }
@@ -1209,7 +1209,7 @@ namespace ibe160C
 
         // FileWriteMode 0 refuses to overwrite an existing file. Modes 1 and 2 are passed to the
         // file stream as append = (mode == 2), so mode 1 overwrites.
-        skip = !(outputFile.Length > 0 && d() == 0) || !Iul.wv(outputFile) ? true : false;
+        skip = !(outputFile.Length > 0 && GetFileWriteMode() == 0) || !Iul.wv(outputFile) ? true : false;
         if (!skip) {
             throw new PA(306, "File \"" + outputFile + "\" exists and FileWriteMode is not set to overwrite or append.");
         }
@@ -1225,7 +1225,7 @@ namespace ibe160C
             skip = outputFile.Length <= 0 ? true : false;
             if (!skip) {
                 try {
-                    outputStream = new KE(outputFile, d() == 2);
+                    outputStream = new KE(outputFile, GetFileWriteMode() == 2);
                 } catch (FileNotFoundException ex) {
                     throw new PA(306, "An I/O exception has occurred: " + PA.G(ex));
                 }
@@ -1245,7 +1245,7 @@ namespace ibe160C
 
     /// <summary>
     /// Closes any open levels, then flushes. Only an owned stream is closed and released. An
-    /// in-memory stream's bytes are copied to outputData before closing, so K() can still return
+    /// in-memory stream's bytes are copied to outputData before closing, so GetOutputDataB() can still return
     /// them afterwards.
     /// </summary>
     private void FinishOutput() {
@@ -1288,13 +1288,13 @@ namespace ibe160C
 
         switch (currentLevel) {
             case 1:
-                Z();
+                CreateInterchangeFooter();
                 break;
             case 2:
-                y();
+                CreateFunctionalGroupFooter();
                 break;
             case 3:
-                F();
+                CreateTransactionFooter();
                 break;
         }
     }
@@ -1321,11 +1321,11 @@ namespace ibe160C
                 FinalizeHeaderSegment();
 
                 // Validation runs only when base.GetStrictValidation() is non-zero. Cross-field checks run only
-                // after the per-segment validation, and only when x() is set.
+                // after the per-segment validation, and only when GetCrossFieldValidation() is set.
                 skip = base.GetStrictValidation() == 0 ? true : false;
                 if (!skip) {
                     currentSegment.S(this, true);
-                    skip = !x() ? true : false;
+                    skip = !GetCrossFieldValidation() ? true : false;
                     if (!skip) {
                         currentSegment.pg(this);
                     }
@@ -1353,7 +1353,7 @@ namespace ibe160C
 
                     xmlSyntax = (Iuv)(object)base.F();
                     xmlSyntax.e(base.GetUseXMLComments());
-                    xmlSyntax.P(currentSegment, lineEnding, j(), v(), writer);
+                    xmlSyntax.P(currentSegment, lineEnding, GetIncludeEmptyElements(), GetExpandQualifierValues(), writer);
                 } else if (base.GetEDIStandard() == 5) {
                     // In syntax 5 a header segment at its own level (FHS at 1, BHS at 2, MSH at 3)
                     // is flagged. Its writer then treats the delimiter characters that follow the
@@ -1363,14 +1363,14 @@ namespace ibe160C
                         headerFlag = 1;
                     }
 
-                    currentSegment.P(l(), headerFlag, j(), writer);
+                    currentSegment.P(l(), headerFlag, GetIncludeEmptyElements(), writer);
                 } else {
-                    currentSegment.P(l(), headerFlag, j(), writer);
+                    currentSegment.P(l(), headerFlag, GetIncludeEmptyElements(), writer);
                 }
 
                 // Bytes are encoded with the configured encoding name, "ascii" by default. The
                 // same bytes go to the stream and to the output event.
-                data = Pb.fo(writer.H(), e());
+                data = Pb.fo(writer.H(), GetEncoding());
 
                 if (outputStream != null) {
                     outputStream.cz(data);
@@ -1412,7 +1412,7 @@ namespace ibe160C
     }
 
     private void WriteText(string text) {
-        byte[] data = Pb.fo(text, e());
+        byte[] data = Pb.fo(text, GetEncoding());
         WriteBytes(data, 0, data.Length);
     }
 
@@ -1441,17 +1441,17 @@ namespace ibe160C
 
         Boolean skip = !(suffixMode == 1) ? true : false;
         if (!skip) {
-            data = Pb.fo("\r", e());
+            data = Pb.fo("\r", GetEncoding());
         } else {
             skip = !(suffixMode == 2) ? true : false;
             if (!skip) {
-                data = Pb.fo("\n", e());
+                data = Pb.fo("\n", GetEncoding());
             } else {
                 skip = !(suffixMode == 0) ? true : false;
                 if (!skip) {
                     return;
                 }
-                data = Pb.fo("\r\n", e());
+                data = Pb.fo("\r\n", GetEncoding());
             }
         }
 

@@ -101,7 +101,7 @@ namespace ibe160C
 			this.renameTo.Clear();
 			this.pending.Clear();
 			this.validator.C();
-			this.writer.T();
+			this.writer.DoReset();
 			this.cache.Clear();
 			this.buffer.C();
 		}
@@ -295,7 +295,7 @@ namespace ibe160C
 				if(P.r()) return ("" + this.validator.l());
 				this.validator.x(P.x());
 				// A single flag drives cross-field validation in both the reader and the writer.
-				this.writer.o(P.x()); // same flag is used both for the reader and writer
+				this.writer.SetCrossFieldValidation(P.x()); // same flag is used both for the reader and writer
 			}
             else if(P.w("RenamingRulesData"))
 			{
@@ -566,7 +566,7 @@ namespace ibe160C
 		private void PrepareTranslation()
 		{
 			// Output uses OutputEncoding when it is set and falls back to Encoding.
-			this.writer.y((this.outputEncoding.Length > 0 ? q() : x()));
+			this.writer.SetEncoding((this.outputEncoding.Length > 0 ? q() : x()));
 			this.writer.SetCheckQualifiers(this.GetCheckQualifiers());
 			
 			// Input type 2 or translation type 2 is refused with error 1105.
@@ -669,7 +669,7 @@ namespace ibe160C
 			{
 				this.writer.P(this.delimiters);
 			}
-			this.writer.C(this.writerLevel);
+			this.writer.SetSuffix(this.writerLevel);
 			this.writer.Z(this.useSchemaId);
 			this.writer.oo(true);
 			this.writer.SetStrictValidation(this.GetStrictValidation());
@@ -682,7 +682,7 @@ namespace ibe160C
 		private void CleanupTranslation()
 		{
 			this.validator.C();
-			this.writer.T();
+			this.writer.DoReset();
 			this.busy = false;
 			this.openBlocks = 0;
 			this.frames.Clear();
@@ -754,19 +754,19 @@ namespace ibe160C
 		{
             IuI outFormatter = ((Ivq)this.writer).F();
 
-			// This path runs when the validator reports F() and the writer reports n(). With no
+			// This path runs when the validator reports F() and the writer reports GetIncludeUNA(). With no
 			// user delimiters, the output delimiters are copied from the input formatter.
 			if (this.validator.F() && 
-				this.writer.n())
+				this.writer.GetIncludeUNA())
 			{
-				this.writer.d(true);
+				this.writer.SetIncludeUNA(true);
 
 				if (!this.delimitersSet)
 				{
 					IuI inFormatter = base.F();
 					outFormatter.QI(inFormatter.j());	// set based on input
 				}
-				this.writer.ox("");
+				this.writer.StartInterchangeHeader("");
 	
 				if (outFormatter.pp())
 				{
@@ -775,7 +775,7 @@ namespace ibe160C
 				return;
 			}
 
-            this.writer.ox("");
+            this.writer.StartInterchangeHeader("");
 			if(outFormatter.pp())
 			{
 				this.WriteElements(mc);
@@ -799,13 +799,13 @@ namespace ibe160C
 			{
 				this.WriteElement(mc, true);
 			}
-			this.writer.Z();
+			this.writer.CreateInterchangeFooter();
 			this.writer.e(false);
 		}
 		// called at a group header
         private void WriteGroupStart(IlJ anodei)
 		{
-			this.writer.P();
+			this.writer.StartFunctionalGroupHeader();
 			this.WriteElements(anodei);
 		}
 		// called at a group trailer
@@ -819,7 +819,7 @@ namespace ibe160C
 				this.WriteElement(mc, true);
 			}
 
-			this.writer.y();
+			this.writer.CreateFunctionalGroupFooter();
 		}
 		// called at a transaction set header
         private void WriteTransactionStart(IlJ mc)
@@ -828,7 +828,7 @@ namespace ibe160C
 			IuI tlp = ((Ivq)this.writer).F(); // outbound component data
 			string sPrefix = cmf.QB(mc);
 			tlp.QL(cmf.pO());
-			this.writer.oJ(sPrefix);
+			this.writer.StartTransactionHeader(sPrefix);
 			if (tlp.pX())
 			{
 				this.WriteElements(mc);
@@ -843,7 +843,7 @@ namespace ibe160C
 			{
 				this.WriteElement(mc, true);
 			}
-			this.writer.F();
+			this.writer.CreateTransactionFooter();
 		}
 
 		private void WriteFrameStart(string sMetaData)
@@ -902,7 +902,7 @@ namespace ibe160C
 			}
 
 			this.WriteElements(mc);
-			this.writer.q();
+			this.writer.EndSegment();
 		}
 
         /// <summary>
@@ -1016,14 +1016,14 @@ namespace ibe160C
 			// fourth component (index 3) of the second element, when present.
 			if ("UNH".Equals(v.T()))
 			{
-				this.writer.l("");		// by default
+				this.writer.SetUNH2ControllingAgency("");		// by default
 				if (v.i() >= 2)		// It has UNH and something else.
 				{
 					Ivm x = v.Qu(1);
 					if(x.Qr() >= 4)
 					{
 						Ivg y = x.m(3);			// 4'th, Index 3
-						this.writer.l(y.l());
+						this.writer.SetUNH2ControllingAgency(y.l());
 					}
 				}
 			}

@@ -201,8 +201,8 @@ Ediwriter
 			syncObj = new System.Object();
 			obj = new ibe160C.EdiWriterEngine(this, syncObj);
 			obj.SetEDIStandard(0);
-			obj.x(0);
-			obj.b("");
+			obj.SetFileWriteMode(0);
+			obj.SetOutputFile("");
 			obj.SetSchemaFormat(0); }
 		catch(ibe160C.PA) {
 			}
@@ -487,12 +487,12 @@ Ediwriter
 	public EdiwriterFileWriteModes FileWriteMode  {
         get {
 			try {
-	    		return (EdiwriterFileWriteModes) obj.d(); } 
+	    		return (EdiwriterFileWriteModes) obj.GetFileWriteMode(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.x((int)value); }
+				obj.SetFileWriteMode((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -506,7 +506,7 @@ Ediwriter
 			try {
 	    		// The return value is cast, not copied, so the caller sees whatever array the
 	    		// worker returns.
-	    		return (byte[]) obj.K(); } 
+	    		return (byte[]) obj.GetOutputDataB(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -520,7 +520,7 @@ Ediwriter
 			try {
 	    		// Decodes the worker's current output bytes with the worker's charset on every
 	    		// read.
-	    		return (String) ibe160C.Kb.U(obj.K(), ((ibe160C.um) obj).S()); } 
+	    		return (String) ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um) obj).S()); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -532,12 +532,12 @@ Ediwriter
 	public String OutputFile  {
         get {
 			try {
-	    		return (String) obj.S(); } 
+	    		return (String) obj.GetOutputFile(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.b((String) value); }
+				obj.SetOutputFile((String) value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -565,12 +565,12 @@ Ediwriter
 	public EdiwriterSuffixes Suffix  {
         get {
 			try {
-	    		return (EdiwriterSuffixes) obj.i(); } 
+	    		return (EdiwriterSuffixes) obj.GetSuffix(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.C((int)value); }
+				obj.SetSuffix((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -597,21 +597,21 @@ public String
 public void
 	CreateFunctionalGroupFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.y(); } 
+			obj.CreateFunctionalGroupFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateInterchangeFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.Z(); } 
+			obj.CreateInterchangeFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateTransactionFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.F(); } 
+			obj.CreateTransactionFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -625,21 +625,21 @@ public String
 public void
 	EndElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dv(); } 
+			obj.EndElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	EndSegment() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.q(); } 
+			obj.EndSegment(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Flush() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.G(); } 
+			obj.Flush(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -662,14 +662,14 @@ public void
 public void
 	RepeatElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dw(); } 
+			obj.RepeatElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Reset() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.T(); } 
+			obj.DoReset(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -678,77 +678,77 @@ public void
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			// Same cast as LoadSchemaStream. Only Cl instances are accepted without an
 			// InvalidCastException.
-			obj.ob((ibe160C.Cl) outputStream); } 
+			obj.SetOutputStream((ibe160C.Cl) outputStream); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipComponent() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dm(); } 
+			obj.SkipComponent(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dd(); } 
+			obj.SkipElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dj(); } 
+			obj.StartElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartFunctionalGroupHeader() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.P(); } 
+			obj.StartFunctionalGroupHeader(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartInterchangeHeader(String version) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.ox(version); } 
+			obj.StartInterchangeHeader(version); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartSegment(String segmentType) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oS(segmentType); } 
+			obj.StartSegment(segmentType); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartTransactionHeader(String code) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oJ(code); } 
+			obj.StartTransactionHeader(code); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteComponentString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.og(value); } 
+			obj.WriteComponentString(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteElementString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oP(value); } 
+			obj.WriteElementString(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteTransaction(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oy(value); } 
+			obj.WriteTransaction(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } } 
 
