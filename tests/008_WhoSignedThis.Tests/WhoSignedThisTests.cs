@@ -48,10 +48,10 @@ public class WhoSignedThisTests {
     private static As2SenderEngine Verify(string dir, out PA error) {
         var engine = new As2SenderEngine(null, new object());
         string[] files = Directory.GetFiles(dir, "*.mdn");
-        if (files.Length > 0) engine.hw(new MDNReceipt("", File.ReadAllBytes(files[0])).Unwrap());
-        engine.hq("whatever, sha1");
+        if (files.Length > 0) engine.SetMDNReceipt(new MDNReceipt("", File.ReadAllBytes(files[0])).Unwrap());
+        engine.SetOriginalContentMIC("whatever, sha1");
         ((um)engine).F("AcceptAnySignerCert=true");
-        error = Record.Exception(() => engine.dP()) as PA;
+        error = Record.Exception(() => engine.VerifyReceipt()) as PA;
         return engine;
     }
 
@@ -73,8 +73,8 @@ public class WhoSignedThisTests {
         // and the program writes the signer's certificate to <AS2To>.cer.
         Assert.NotNull(error);
         Assert.Equal(522, error.U());
-        Assert.Equal(Convert.ToBase64String(cert.RawData), new Certificate(engine.P()).Encoded);
-        Assert.Equal("PartnerB", engine.d());
+        Assert.Equal(Convert.ToBase64String(cert.RawData), new Certificate(engine.GetReceiptSignerCert()).Encoded);
+        Assert.Equal("PartnerB", engine.GetAS2To());
     }
 
     [Fact]
@@ -82,7 +82,7 @@ public class WhoSignedThisTests {
         PA error;
         As2SenderEngine engine = Verify(Folder("altered", Encoding.ASCII.GetBytes(Signed(SelfSigned(), Report.Replace("processed", "processed ")))), out error);
         Assert.Equal(532, error.U());
-        Assert.Null(engine.P());
+        Assert.Null(engine.GetReceiptSignerCert());
     }
 
     [Fact]
@@ -90,7 +90,7 @@ public class WhoSignedThisTests {
         PA error;
         As2SenderEngine engine = Verify(Folder("unsigned", Encoding.ASCII.GetBytes(Parties + Report)), out error);
         Assert.Equal(531, error.U());
-        Assert.Null(engine.P());
+        Assert.Null(engine.GetReceiptSignerCert());
     }
 
     [Fact]

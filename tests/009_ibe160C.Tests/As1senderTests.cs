@@ -43,7 +43,7 @@ public class As1senderTests {
         engine.P("b@partnerb.test");
         engine.d("127.0.0.1");
         ((um)engine).F("SMTPPort=" + smtp);
-        engine.T(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
+        engine.SetEDIData(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
         engine.P();
         string mail = sent.Result;
         Assert.Contains("MAIL FROM:<a@partnera.test>\nRCPT TO:<b@partnerb.test>\n", mail);
@@ -52,7 +52,7 @@ public class As1senderTests {
 
         string mdn = "From: b@partnerb.test\r\nTo: a@partnera.test\r\nSubject: receipt\r\nContent-Type: multipart/report; report-type=disposition-notification; boundary=\"r\"\r\n\r\n" +
             "--r\r\nContent-Type: text/plain\r\n\r\nReceived.\r\n--r\r\nContent-Type: message/disposition-notification\r\n\r\n" +
-            "Original-Message-ID: <" + engine.Qk() + ">\r\nDisposition: automatic-action/MDN-sent-automatically; processed\r\n\r\n--r--\r\n";
+            "Original-Message-ID: <" + engine.GetMessageId() + ">\r\nDisposition: automatic-action/MDN-sent-automatically; processed\r\n\r\n--r--\r\n";
         var (pop, asked) = Peer("+OK ready", "+OK", "+OK", "+OK 1 " + mdn.Length, "+OK 1 " + mdn.Length, "+OK 1 u1",
             "+OK\r\n" + mdn.Replace("\r\n.", "\r\n..") + ".", "+OK\r\n" + mdn + ".", "+OK bye");
         ((um)engine).F("POPPort=" + pop);
@@ -65,7 +65,7 @@ public class As1senderTests {
         engine.wG();
         Assert.Equal("USER user\nPASS secret\nSTAT\nLIST 1\nUIDL 1\nTOP 1 0\nRETR 1\nQUIT\n", asked.Result);
         Assert.Equal("b@partnerb.test", engine.T());
-        Assert.Contains("processed", engine.F().m());
+        Assert.Contains("processed", engine.GetMDNReceipt().m());
     }
 
     [Fact]

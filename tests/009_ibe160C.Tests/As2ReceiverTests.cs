@@ -52,10 +52,10 @@ public class As2ReceiverTests {
         Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
         engine.cu("", "", "");
         var sender = new As2SenderEngine(null, new object());
-        sender.hw(new Ilx(engine.EP().A(), engine.EP().w()));
-        sender.hq(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
-        sender.dP();
-        Assert.Equal("CN=PartnerB", sender.P().pT());
+        sender.SetMDNReceipt(new Ilx(engine.EP().A(), engine.EP().w()));
+        sender.SetOriginalContentMIC(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
+        sender.VerifyReceipt();
+        Assert.Equal("CN=PartnerB", sender.GetReceiptSignerCert().pT());
     }
 
     [Fact]

@@ -62,7 +62,7 @@ internal sealed class As1SenderEngine:
 
     public void w() {
         popClient.b();
-        this.hw(new Ilx(popClient.Uk(), popClient.UV(), false));
+        this.SetMDNReceipt(new Ilx(popClient.Uk(), popClient.UV(), false));
 	    cri = popClient.fW();
 	    H = popClient.UO();
 
@@ -78,15 +78,15 @@ internal sealed class As1SenderEngine:
 
 
     public void j() {
-        bool hasRequest = this.dx() != null;
+        bool hasRequest = this.GetSigningCert() != null;
 		bool hasRecipient =
-			y().j() > 0
-			&& !base.w().Equals("");
+			GetRecipientCerts().j() > 0
+			&& !base.GetEncryptionAlgorithm().Equals("");
 		bool isSingle =
-			base.j() == 1;
+			base.GetCompressionFormat() == 1;
 		bool wantsSignedReceipt =
 			!cpm.Equals("")
-			&& C().ToLower().IndexOf("signed-receipt-protocol") != -1;
+			&& GetMDNOptions().ToLower().IndexOf("signed-receipt-protocol") != -1;
     }
 
     private void ApplySmtpSettings() {
@@ -220,7 +220,7 @@ internal sealed class As1SenderEngine:
 			this.messageData = output.x();
 			smtpClient.Oh(cri);
 			smtpClient.Ok(H);
-			smtpClient.Ot(dj());
+			smtpClient.Ot(GetSubject());
 			string messageId = "";
 			bool flag = !D.Equals("*");
 			if (!flag) {
@@ -248,7 +248,7 @@ internal sealed class As1SenderEngine:
 				this.cpz.e(".log", "---BEGIN REQUEST---\r\n");
 				this.cpz.e(".log", "From: " + cri + "\r\n");
 				this.cpz.e(".log", "To: " + H + "\r\n");
-				this.cpz.e(".log", "Subject: " + this.dj() + "\r\n");
+				this.cpz.e(".log", "Subject: " + this.GetSubject() + "\r\n");
 				this.cpz.e(".log", "Message-Id: <" + this.smtpClient.Kl() + ">\r\n");
 				this.cpz.e(".log", "<Note: this is not the complete list of SMTP headers.>");
 				this.cpz.e(".log", "\r\n\r\n");
@@ -511,7 +511,7 @@ internal sealed class As1SenderEngine:
         return popClient.US();
     }
 
-	public override string Qk() {
+	public override string GetMessageId() {
         if (D.Equals("*") && generatedMessageId.Length > 0) {
             return generatedMessageId;
         }
@@ -726,7 +726,7 @@ internal sealed class As1SenderEngine:
             if (tc1 == null)
                 throw new Exception("No test case!");
 
-            Ivx request = base.v();
+            Ivx request = base.GetEDIData();
             request.w(cra.drd + (String)tc1.W[0]);
 
             request.C((String)tc1.dqw[0]);
@@ -736,27 +736,27 @@ internal sealed class As1SenderEngine:
                 for (int index = 1; index < tc1.W.Count; index++)
                 {
                     IvY next = new IvY(cra.drd + (String)tc1.W[index]);
-                    this.dv().Add((Object)next);
+                    this.GetAttachments().Add((Object)next);
                 }
             }
             v(cra.drf);
             P(tc1.I);
-            base.w(cra.I);
+            base.SetLogDirectory(cra.I);
             W = W + "[InSitu.cs] Performing test. AS1From: " + G() + "; AS1To = " + T() + "\r\n";
 
             d(cra.h);
 
-            if (tc1.S) q(1);
+            if (tc1.S) SetCompressionFormat(1);
 
             if (tc1.N)
             {
                 nq oCookie = new nq(2, cra.L, cra.n, cra.B);
-                hG(oCookie);
+                SetSigningCert(oCookie);
             }
 
             if (!tc1.b)
             {
-                i("");
+                SetEncryptionAlgorithm("");
             }
             else
             {
@@ -766,14 +766,14 @@ internal sealed class As1SenderEngine:
 
             if (tc1.l)
             {
-                hP(this.G());
+                SetMDNTo(this.G());
                 if (!tc1.i)
                 {
-                    hr("");
+                    SetMDNOptions("");
                 }
                 else
                 {
-                    hT(new nq(Path.Combine(cra.s, tc1.v)));
+                    SetReceiptSignerCert(new nq(Path.Combine(cra.s, tc1.v)));
                 }
             }
             W += "[InSitu.cs] Set all InSitu configuration.";

@@ -147,71 +147,71 @@ namespace ibe160C {
             cqn.b();
         }
         /// <summary>AS2 From header.</summary>
-        public string x() {
+        public string GetAS2From() {
             return b;
         }
-        public void r(string value) {
+        public void SetAS2From(string value) {
             b = value;
         }
         /// <summary>AS2 To header.</summary>
-        public string d() {
+        public string GetAS2To() {
             return u;
         }
-        public void P(string value) {
+        public void SetAS2To(string value) {
             u = value;
         }
         /// <summary>AS2 version.</summary>
-        public string m() {
+        public string GetAS2Version() {
             return cpl;
         }
-        public void x(string value) {
+        public void SetAS2Version(string value) {
             cpl = value;
         }
         /// <summary>Type of compression to apply.</summary>
-        public int j() {
+        public int GetCompressionFormat() {
             return cqc;
         }
-        public void q(int value) {
+        public void SetCompressionFormat(int value) {
             if (!(value == 0 ? true : value == 1)) {
                 throw new PA(511, "Unsupported compression format.");
             }
             cqc = value;
         }
         /// <summary>The file to transmit.</summary>
-        public Ivx v() {
+        public Ivx GetEDIData() {
             return cph;
         }
-        public void T(Ivx value) {
+        public void SetEDIData(Ivx value) {
             cph = value;
         }
-        public string w() {
+        public string GetEncryptionAlgorithm() {
             return cqn.y();
         }
-        public void i(string value) {
+        public void SetEncryptionAlgorithm(string value) {
             cqn.T(value);
         }
-        public string e() {
+        public string GetLogFile() {
             return cpz.l();
         }
-        public string S() {
+        public string GetLogDirectory() {
             return cpz.U();
         }
-        public void w(string value) {
+        public void SetLogDirectory(string value) {
             cpz.U(value);
         }
-        public string i() {
+        public string GetLogOptions() {
             return logOptions;
         }
-        public void F(string value) {
+        public void SetLogOptions(string value) {
             logOptions = value;
         }
         protected internal bool G(string option) {
             return logOptions.IndexOf(cps) != -1 || !(logOptions.IndexOf(option) == -1);
         }
-        public string n() {
+        public string GetAsyncMDNInfoDir() {
             return cqa;
         }
-        public void C(string dir) {
+        public void SetAsyncMDNInfoDir(string dir) {
             cqa = "";
             bool skip = !dir.Equals("");
             if (skip) {
@@ -230,17 +230,17 @@ namespace ibe160C {
                 }
             }
         }
-        public string K() {
+        public string GetMDNDeliveryOption() {
             return cpo;
         }
-        public void S(string value) {
+        public void SetMDNDeliveryOption(string value) {
             cpo = value;
         }
         /// <summary>Disposition-Notification-Options header value.</summary>
-        public string C() {
+        public string GetMDNOptions() {
             return cpn;
         }
-        public void hr(string value) {
+        public void SetMDNOptions(string value) {
             bool skip = !value.ToLower().Equals("sha1") && !value.ToLower().Equals("sha-1");
             if (!skip) {
                 value = "signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha1";
@@ -273,17 +273,17 @@ namespace ibe160C {
             cpn = value;
         }
         /// <summary>Disposition-Notification-To address.</summary>
-        public string T() {
+        public string GetMDNTo() {
             return cpm;
         }
-        public void hP(string value) {
+        public void SetMDNTo(string value) {
             cpm = value;
         }
         /// <summary>Unique identifier for each message.</summary>
-        public virtual string Qk() {
+        public virtual string GetMessageId() {
             return D;
         }
-        public void hx(string messageId) {
+        public void SetMessageId(string messageId) {
             c = false;
             char[] invalid;
             bool skip = !messageId.Equals("");
@@ -305,7 +305,7 @@ namespace ibe160C {
                 }
             }
         }
-        public void hq(string mic) {
+        public void SetOriginalContentMIC(string mic) {
             OJ lines;
             string line, message;
             bool skip = !mic.Equals("");
@@ -363,7 +363,7 @@ namespace ibe160C {
             }
         }
         /// <summary>MIC used to validate any MDN responses to this request.</summary>
-        public string G() {
+        public string GetOriginalContentMIC() {
             string result = "";
             bool skip = X == null;
             if (!skip) {
@@ -388,24 +388,24 @@ namespace ibe160C {
             }
             return result;
         }
-        public nq P() {
+        public nq GetReceiptSignerCert() {
             if (receiptSignerCertType == 1) {
                 return rolloverReceiptSignerCert;
             } else return M;
         }
-        public void hT(nq cert) {
+        public void SetReceiptSignerCert(nq cert) {
             if (receiptSignerCertType == 1) {
                 rolloverReceiptSignerCert = cert;
             } else M = cert;
         }
-        public void hi(nq cert) {
+        public void SetSSLAcceptServerCert(nq cert) {
             if (sslAcceptServerCertType == 1) {
                 ags = cert;
             } else {
                 Tm(cert);
             }
         }
-        public nq q() {
+        public nq GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return ags;
             } else {
@@ -413,10 +413,10 @@ namespace ibe160C {
             }
         }
         /// <summary>The headers and content returned in the MDN.</summary>
-        public Ilx F() {
+        public Ilx GetMDNReceipt() {
             return cpq == null ? cpr : cpq;
         }
-        public void hw(Ilx mdn) {
+        public void SetMDNReceipt(Ilx mdn) {
             cpq = mdn;
             CI headers;
             string message, error;
@@ -482,98 +482,98 @@ namespace ibe160C {
             }
         }
         /// <summary>Certificates to use in message encryption.</summary>
-        public CI y() {
+        public CI GetRecipientCerts() {
             return cqn.n();
         }
         /// <summary>Signature algorithm.</summary>
-        public string Z() {
+        public string GetSignatureAlgorithm() {
             return cpy;
         }
-        public void hF(string value) {
+        public void SetSignatureAlgorithm(string value) {
             try {
                 cpy = Iul.T(value);
             } catch (PA) {
                 throw new PA(601, "Unsupported signature algorithm.");
             }
             if (cpy.Length > 0) {
-                this.hr(cpy);
+                this.SetMDNOptions(cpy);
             }
         }
-        public nq dx() {
+        public nq GetSigningCert() {
             return cqn.T();
         }
-        public nq dd() {
+        public nq GetRolloverSigningCert() {
             return cqn.F();
         }
         /// <summary>Cert to use for message signing.</summary>
-        public void hG(nq cert) {
+        public void SetSigningCert(nq cert) {
             if (!(cert == null ? true : cert.pb())) {
                 throw new PA(223, "SigningCert must have a private key.");
             }
             cqn.n(cert);
         }
-        public void hC(nq cert) {
+        public void SetRolloverSigningCert(nq cert) {
             if (!(cert == null ? true : cert.pb())) {
                 throw new PA(223, "RolloverSigningCert must have a private key.");
             }
             cqn.S(cert);
         }
-        public bool dm() {
+        public bool GetAcceptAnySignerCert() {
             return acceptAnySignerCert;
         }
-        public void hS(bool value) {
+        public void SetAcceptAnySignerCert(bool value) {
             acceptAnySignerCert = value;
         }
         /// <summary>Subject line of the request.</summary>
-        public string dj() {
+        public string GetSubject() {
             return E;
         }
-        public void Pr(string value) {
+        public void SetSubject(string value) {
             E = value;
         }
-        public CI dv() {
+        public CI GetAttachments() {
             return this.attachments;
         }
-        public CI dw() {
+        public CI GetCEMDetails() {
             return cemInfo.S();
         }
-        public string dO() {
+        public string GetEtag() {
             return etag;
         }
-        public void Ph(string value) {
+        public void SetEtag(string value) {
             etag = value;
         }
-        public string du() {
+        public string GetRestartDirectory() {
             return cqb;
         }
-        public void PP(string value) {
+        public void SetRestartDirectory(string value) {
             cqb = value;
         }
-        public string de() {
+        public string GetLogFilename() {
             return cpz.o();
         }
-        public void PJ(string value) {
+        public void SetLogFilename(string value) {
             cpz.w(value);
         }
-        public void PD(string value) {
+        public void SetRSAHashAlgorithm(string value) {
             rsaHashAlgorithm = value;
         }
-        public string da() {
+        public string GetRSAHashAlgorithm() {
             return rsaHashAlgorithm;
         }
-        public string dS() {
+        public string GetMGF1HashAlgorithm() {
             return mgf1HashAlgorithm;
         }
-        public void Pa(string value) {
+        public void SetMGF1HashAlgorithm(string value) {
             mgf1HashAlgorithm = value;
         }
-        public void Px(string value) {
+        public void SetOAEPParams(string value) {
             oaepParams = value;
         }
-        public string di() {
+        public string GetOAEPParams() {
             return oaepParams;
         }
-        public void Pq(string profile) {
+        public void SetTPInfo(string profile) {
             IEC parsed = new IEC(null, this);
             parsed.Ka(profile);
             if (parsed.q().Equals("self")) {
@@ -706,11 +706,11 @@ namespace ibe160C {
                 partner.Ka(partnerProfile);
                 skip = self.hF() == null;
                 if (!skip) {
-                    r(self.hF());
+                    SetAS2From(self.hF());
                 }
                 skip = partner.hF() == null;
                 if (!skip) {
-                    this.P(partner.hF());
+                    this.SetAS2To(partner.hF());
                 }
                 skip = self.hS() == null;
                 if (!skip) {
@@ -731,7 +731,7 @@ namespace ibe160C {
                         }
                         skip = !sentDir.v() || !sentDir.wP();
                         if (!skip) {
-                            w(sentDir.ww());
+                            SetLogDirectory(sentDir.ww());
                         }
                     } catch (System.Exception) {
                     }
@@ -740,9 +740,9 @@ namespace ibe160C {
                 if (!skip) {
                     skip = self.hq() == null || self.hq().Equals("");
                     if (!skip) {
-                        this.hP(self.hq());
+                        this.SetMDNTo(self.hq());
                     } else {
-                        this.hP("request-mdn@none.org");
+                        this.SetMDNTo("request-mdn@none.org");
                     }
                 }
                 skip = cpm.Equals("");
@@ -758,7 +758,7 @@ namespace ibe160C {
                             message = "Async MDN requested, but url for Async MDN not specified.";
                             throw new PA(618, message);
                         }
-                        this.S(self.hT());
+                        this.SetMDNDeliveryOption(self.hT());
                     }
                 }
                 encryptionCert = partner.hG();
@@ -774,20 +774,20 @@ namespace ibe160C {
                         message = "Encryption preferred, but partner's encryption cert not specified.";
                         throw new PA(618, message);
                     }
-                    i("3DES");
+                    SetEncryptionAlgorithm("3DES");
                 } else {
-                    i("");
+                    SetEncryptionAlgorithm("");
                 }
                 skip = !partner.Px();
                 if (!skip) {
                     receiptCert = partner.hC();
                     skip = receiptCert == null;
                     if (!skip) {
-                        hT(receiptCert);
+                        SetReceiptSignerCert(receiptCert);
                     } else {
                         skip = encryptionCert == null;
                         if (!skip) {
-                            hT(encryptionCert);
+                            SetReceiptSignerCert(encryptionCert);
                         } else {
                             message = "Requesting signed MDN, but partner's signing cert unknown.";
                             throw new PA(618, message);
@@ -800,11 +800,11 @@ namespace ibe160C {
                     fallbackCert = self.hG();
                     skip = signingCert == null;
                     if (!skip) {
-                        hG(signingCert);
+                        SetSigningCert(signingCert);
                     } else {
                         skip = fallbackCert == null;
                         if (!skip) {
-                            hG(fallbackCert);
+                            SetSigningCert(fallbackCert);
                         } else {
                             message = "Preference to sign outgoing data, but neither signing nor encryption cert(is also used for signing if a separate signing cert is not configured) is specified.";
                             throw new PA(618, message);
@@ -813,11 +813,11 @@ namespace ibe160C {
                 }
                 skip = partner.hS() == null;
                 if (!skip) {
-                    hi(partner.hS());
+                    SetSSLAcceptServerCert(partner.hS());
                 }
                 skip = !partner.PP();
                 if (!skip) {
-                    q(1);
+                    SetCompressionFormat(1);
                 }
                 skip = partner.hw() == null;
                 if (!skip) {
@@ -825,7 +825,7 @@ namespace ibe160C {
                 }
                 skip = partner.hP() == null;
                 if (!skip) {
-                    C(partner.hP());
+                    SetAsyncMDNInfoDir(partner.hP());
                 }
             }
         }
@@ -946,7 +946,7 @@ namespace ibe160C {
         private void ResolveMicAlgorithm() {
             micAlgorithm = 0;
             string algorithm;
-            bool skip = this.dx() == null && (cpm.Equals("") || cpn.Equals(""));
+            bool skip = this.GetSigningCert() == null && (cpm.Equals("") || cpn.Equals(""));
             if (!skip) {
                 algorithm = cpy.ToLower();
                 skip = !algorithm.Equals("sha1");
@@ -1202,7 +1202,7 @@ namespace ibe160C {
             if (!skip) {
                 headers = ibe160C.Pb.Dx(data.e(0, separator));
                 body = data.Kj(separator + um.Y.Length);
-                this.hw(new Ilx(headers, body, false));
+                this.SetMDNReceipt(new Ilx(headers, body, false));
             } else {
                 throw new PA(305, "Can not find headers separator(CRLFCRLF) of MDN file.");
             }
@@ -1318,7 +1318,7 @@ namespace ibe160C {
         /// <summary>Adds a header to the request.</summary>
         /// <remarks>If a header with the same name already exists, the new value replaces the old value.
         /// </remarks>
-        public void d(string name, string value) {
+        public void SetRequestHeader(string name, string value) {
             int index = headerNames.IndexOf(name);
             if (index == -1) {
                 headerNames.Add(name);
@@ -1328,7 +1328,7 @@ namespace ibe160C {
             }
         }
         /// <summary>Verifies a previously received MDN.</summary>
-        public void dP() {
+        public void VerifyReceipt() {
             OE infoFile;
             qg reader;
             string mic, options, message;
@@ -1358,13 +1358,13 @@ namespace ibe160C {
                         mic = reader.ox();
                         skip = mic == null;
                         if (!skip) {
-                            this.hq(mic);
+                            this.SetOriginalContentMIC(mic);
                         }
                         reader.QD("/AsyncMDNVerificationData/OriginalMDNOptions");
                         options = reader.ox();
                         skip = options == null;
                         if (!skip) {
-                            this.hr(options);
+                            this.SetMDNOptions(options);
                         }
                     } else {
                         message = "The AysncMDNInfoDir was set, but the file corresponding to the incoming message could not be found. Please set the OriginalContentMIC and OriginalMDNOptions and try again.";
@@ -1391,9 +1391,9 @@ namespace ibe160C {
             if (!skip) {
                 cpz.e(".log", "MDN verification requested.\r\n");
                 cpz.e(".log", "Original message Id: " + cpq.H() + "\r\n");
-                skip = this.G() == null || this.G().Equals("");
+                skip = this.GetOriginalContentMIC() == null || this.GetOriginalContentMIC().Equals("");
                 if (!skip) {
-                    cpz.e(".log", "Original message MIC: " + this.G() + "\r\n");
+                    cpz.e(".log", "Original message MIC: " + this.GetOriginalContentMIC() + "\r\n");
                 }
                 cpz.e(".log", "MDN Options: " + cpn + "\r\n");
             }
@@ -1419,7 +1419,7 @@ namespace ibe160C {
             }
         }
         /// <summary>Requests certificates for message encryption and signing.</summary>
-        public void Pi(string requestId) {
+        public void SendCEMRequest(string requestId) {
             cemMode = 1;
             try {
                 cemInfo.C(requestId);
@@ -1434,7 +1434,7 @@ namespace ibe160C {
                 cemMode = 0;
             }
         }
-        public void PO(string requestId) {
+        public void SendCEMResponse(string requestId) {
             CI details;
             Ivb detail;
             Cl request;
@@ -1480,9 +1480,9 @@ namespace ibe160C {
             }
         }
         /// <summary>Creates a test MDN.</summary>
-        public virtual void dF() {
+        public virtual void ReadAsyncReceipt() {
             Ifh sample = new Ifh();
-            this.hw(new Ilx(sample.e(), sample.r(), false));
+            this.SetMDNReceipt(new Ilx(sample.e(), sample.r(), false));
         }
         public static string x(string text, string oldValue, string newValue) {
             return text.Replace(oldValue, newValue);
@@ -1546,8 +1546,8 @@ namespace ibe160C {
             string target, mode;
             int index;
             if (option.w("AS2Version")) {
-                if (option.r()) return this.m();
-                this.x(option.j());
+                if (option.r()) return this.GetAS2Version();
+                this.SetAS2Version(option.j());
             } else if (option.w("AuthScheme")) {
                 if (option.r()) return "" + jS();
                 this.Pn(option.m());
@@ -1559,8 +1559,8 @@ namespace ibe160C {
             } else if (option.w("DebugInfo")) {
                 return W;
             } else if (option.w("AcceptAnySignerCert")) {
-                if (option.r()) return "" + this.dm();
-                this.hS(option.x());
+                if (option.r()) return "" + this.GetAcceptAnySignerCert();
+                this.SetAcceptAnySignerCert(option.x());
             } else if (option.w("FollowRedirects")) {
                 if (option.r()) return "" + ju();
                 kQ(option.m());
@@ -1604,8 +1604,8 @@ namespace ibe160C {
             } else if (option.w("InSitu-Status-Dir")) {
                 Xr = option.j();
             } else if (option.w("LogOptions")) {
-                if (option.r()) return i();
-                F(option.j().ToLower());
+                if (option.r()) return GetLogOptions();
+                SetLogOptions(option.j().ToLower());
             } else if (option.w("Password")) {
                 if (option.r()) return jq();
                 base.Pi(option.U());
@@ -1634,8 +1634,8 @@ namespace ibe160C {
             } else if (option.w("MessageHeaders") && option.r()) {
                 return messageHeaders;
             } else if (option.w("Subject")) {
-                if (option.r()) return dj();
-                this.Pr(option.U());
+                if (option.r()) return GetSubject();
+                this.SetSubject(option.U());
             } else if (option.w("User")) {
                 if (option.r()) return jy();
                 base.Pw(option.U());
@@ -1655,8 +1655,8 @@ namespace ibe160C {
                 if (option.r()) return encodeToTempDir;
                 encodeToTempDir = option.U();
             } else if (option.w("LogFilename")) {
-                if (option.r()) return de();
-                this.PJ(option.U());
+                if (option.r()) return GetLogFilename();
+                this.SetLogFilename(option.U());
             } else if (option.w("SendContentTransferEncoding")) {
                 if (option.r()) return "" + sendContentTransferEncoding;
                 sendContentTransferEncoding = option.x();
@@ -1704,14 +1704,14 @@ namespace ibe160C {
                 if (option.r()) return "" + normalizeMic;
                 normalizeMic = option.x();
             } else if (option.w("RSAHashAlgorithm") || option.w("OAEPRSAHashAlgorithm")) {
-                if (option.r()) return "" + da();
-                PD(option.j());
+                if (option.r()) return "" + GetRSAHashAlgorithm();
+                SetRSAHashAlgorithm(option.j());
             } else if (option.w("MGF1HashAlgorithm") || option.w("OAEPMGF1HashAlgorithm")) {
-                if (option.r()) return "" + this.dS();
-                Pa(option.j());
+                if (option.r()) return "" + this.GetMGF1HashAlgorithm();
+                SetMGF1HashAlgorithm(option.j());
             } else if (option.w("OAEPParams")) {
-                if (option.r()) return "" + di();
-                this.Px(option.j());
+                if (option.r()) return "" + GetOAEPParams();
+                this.SetOAEPParams(option.j());
             } else if (option.w("ApplyB64Encoding")) {
                 if (option.r()) return "" + cqi;
                 cqi = option.x();
@@ -2032,9 +2032,9 @@ namespace ibe160C {
             lastMessageId = D;
             ApplyStandardHeaders();
             XC = this.dC();
-            encrypt = y().j() > 0 && !w().Equals("");
-            sign = !(this.dx() == null);
-            compress = j() == 1;
+            encrypt = GetRecipientCerts().j() > 0 && !GetEncryptionAlgorithm().Equals("");
+            sign = !(this.GetSigningCert() == null);
+            compress = GetCompressionFormat() == 1;
             W = W + "[AS2Sender] Sign: " + sign + " Encrypt: " + encrypt + " Compress: " + compress + "\r\n";
             skip = !G(cpt);
             if (!skip) {
@@ -2044,8 +2044,8 @@ namespace ibe160C {
                 }
                 cpz.e(".log", "Originator: " + Qp() + "\r\n");
                 cpz.e(".log", "Recipient: " + QV() + "\r\n");
-                cpz.e(".log", "Signature: " + (sign ? "on (" + Z() + ")" : "off") + "\r\n");
-                cpz.e(".log", "Encryption: " + (encrypt ? "on (" + w() + ")" : "off") + "\r\n");
+                cpz.e(".log", "Signature: " + (sign ? "on (" + GetSignatureAlgorithm() + ")" : "off") + "\r\n");
+                cpz.e(".log", "Encryption: " + (encrypt ? "on (" + GetEncryptionAlgorithm() + ")" : "off") + "\r\n");
                 cpz.e(".log", "Compression: " + (compress ? "on" : "off") + "\r\n");
                 cpz.e(".log", "Filename: " + cph.y() + "\r\n");
                 cpz.e(".log", "MDN Requested: ");
@@ -2066,9 +2066,9 @@ namespace ibe160C {
                 }
             }
             cqn.bg(G(cpu) ? cpz : null);
-            cqn.o(da());
-            cqn.m(this.dS());
-            cqn.w(di());
+            cqn.o(GetRSAHashAlgorithm());
+            cqn.m(this.GetMGF1HashAlgorithm());
+            cqn.w(GetOAEPParams());
             skip = !G(cpu);
             if (!skip) {
                 request = new IJY(request, cpz, ".dat");
@@ -2134,14 +2134,14 @@ namespace ibe160C {
                 request = cqn.O(request, encrypt, compress, sign, headers, cqi, micAlgorithm);
                 XC += Pw(cqn.m());
             }
-            skip = this.n().Equals("") || this.K().Equals("");
+            skip = this.GetAsyncMDNInfoDir().Equals("") || this.GetMDNDeliveryOption().Equals("");
             if (!skip) {
                 o = D;
                 skip = !hashLogNames;
                 if (!skip) {
                     o = PG(o);
                 }
-                cqn.T(this.n(), C(), o, customData);
+                cqn.T(this.GetAsyncMDNInfoDir(), GetMDNOptions(), o, customData);
             }
             skip = !logRequest || !G(g);
             if (!skip) {
@@ -2212,10 +2212,10 @@ namespace ibe160C {
                 }
             }
         }
-        public void dZ() {
+        public void Post() {
             if (cqb.Length > 0) {
                 etag = "";
-                this.mx();
+                this.Restart();
             } else {
                 Cl request = dy();
                 SendRequest(request);
@@ -2229,7 +2229,7 @@ namespace ibe160C {
             return builder.ToString();
         }
         /// <summary>Sends the message so that an interrupted transfer can be resumed later.</summary>
-        public string mx() {
+        public string Restart() {
             string headers = "";
             OE dir, urlFile, headersFile, bodyFile, infoFile;
             Cl request;
@@ -2287,8 +2287,8 @@ namespace ibe160C {
                         info.hg("<RestartMDNVerificationData>\n");
                         info.hg("<MessageId>" + D + "</MessageId>\n");
                         info.hg("<MDNTo>" + cpm + "</MDNTo>\n");
-                        info.hg("<OriginalContentMIC>" + this.G() + "</OriginalContentMIC>\n");
-                        info.hg("<OriginalMDNOptions>" + C() + "</OriginalMDNOptions>\n");
+                        info.hg("<OriginalContentMIC>" + this.GetOriginalContentMIC() + "</OriginalContentMIC>\n");
+                        info.hg("<OriginalMDNOptions>" + GetMDNOptions() + "</OriginalMDNOptions>\n");
                         skip = ibe160C.Pb.Dp(customData);
                         if (!skip) {
                             info.hg("<CustomData>" + customData + "</CustomData>\n");
@@ -2385,25 +2385,25 @@ namespace ibe160C {
                         mic = reader.ox();
                         skip = mic == null;
                         if (!skip) {
-                            this.hq(mic);
+                            this.SetOriginalContentMIC(mic);
                         }
                         reader.QD("/RestartMDNVerificationData/OriginalMDNOptions");
                         options = reader.ox();
                         skip = options == null;
                         if (!skip) {
-                            this.hr(options);
+                            this.SetMDNOptions(options);
                         }
                         reader.QD("/RestartMDNVerificationData/MDNTo");
                         mdnTo = reader.ox();
                         skip = mdnTo == null;
                         if (!skip) {
-                            this.hP(mdnTo);
+                            this.SetMDNTo(mdnTo);
                         }
                         reader.QD("/RestartMDNVerificationData/MessageId");
                         messageId = reader.ox();
                         skip = messageId == null;
                         if (!skip) {
-                            this.hx(messageId);
+                            this.SetMessageId(messageId);
                         }
                     }
                 } catch (System.Exception) {

@@ -16,7 +16,7 @@ namespace ibe160C {
 		/// dropped.
 		/// </summary>
 		public IfK(object owner, object context) : base(new Ift(), context) {
-			base.x("1.0");
+			base.SetAS2Version("1.0");
 			http=new FtpEngine(this, context);
 			// Errors during the initial transfer setup are ignored so construction always
 			// succeeds.
@@ -39,10 +39,10 @@ namespace ibe160C {
 		protected internal override string cs(qz setting) {
 			if(setting.w("LogFilename")) {
 				if(!setting.r()) {
-					this.PJ(setting.U());
+					this.SetLogFilename(setting.U());
 					return "";
 				}
-				return de();
+				return GetLogFilename();
 			}
 			if(setting.w("CalculateProcessingPercentDone")) {
 				if(!setting.r()) {
@@ -143,7 +143,7 @@ namespace ibe160C {
 			}
 			// The receipt is processed only after the reader is closed and the temporary file may
 			// have been deleted.
-			this.hw(new Ilx("", content, false));
+			this.SetMDNReceipt(new Ilx("", content, false));
 		}
 
 		public void l(string remoteFile) {
@@ -252,19 +252,19 @@ namespace ibe160C {
 		}
 
 		public void U(string value) {
-			base.x(value);
+			base.SetAS2Version(value);
 		}
 
 		public string T() {
-			return base.m();
+			return base.GetAS2Version();
 		}
 
 		public void x(string value) {
-			base.r(value);
+			base.SetAS2From(value);
 		}
 
 		public void C(string value) {
-			this.P(value);
+			this.SetAS2To(value);
 		}
 
 		public void FireConnectionStatus(string host, int statusCode, string description) {
@@ -280,11 +280,11 @@ namespace ibe160C {
 		}
 
 		public string G() {
-			return base.x();
+			return base.GetAS2From();
 		}
 
 		public string v() {
-			return d();
+			return GetAS2To();
 		}
 
 		public void e(string value) {
@@ -318,7 +318,7 @@ namespace ibe160C {
 		/// </summary>
 		public override void ca() {
 			base.ca();
-			base.x("1.0");
+			base.SetAS2Version("1.0");
 			skipInterrupt=false;
 			http=new FtpEngine(this, adf);
 			try {

@@ -64,20 +64,20 @@ namespace nsoftware.InEDI {
         // 60 timeout, the MDNOptions string and the UserAgent text. Otherwise the designer will
         // serialize or reset the wrong values.
         obj = new As2SenderEngine(this, syncObj);
-        obj.r("");
-        obj.P("");
-        obj.C("");
-        obj.q(0);
-        obj.i("3DES");
-        obj.Ph("");
-        obj.w("");
-        obj.S("");
-        obj.hr("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
-        obj.hP("");
-        obj.hq("");
-        obj.PP("");
-        obj.hF("sha-256");
-        obj.Pr("");
+        obj.SetAS2From("");
+        obj.SetAS2To("");
+        obj.SetAsyncMDNInfoDir("");
+        obj.SetCompressionFormat(0);
+        obj.SetEncryptionAlgorithm("3DES");
+        obj.SetEtag("");
+        obj.SetLogDirectory("");
+        obj.SetMDNDeliveryOption("");
+        obj.SetMDNOptions("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
+        obj.SetMDNTo("");
+        obj.SetOriginalContentMIC("");
+        obj.SetRestartDirectory("");
+        obj.SetSignatureAlgorithm("sha-256");
+        obj.SetSubject("");
         obj.cO(60);
         ((ibe160C.Cb)obj).PO("");
         obj.kX("EDI Integrator AS2Sender Component - www.nsoftware.com");
@@ -701,7 +701,7 @@ namespace nsoftware.InEDI {
           // Each get returns a new list wrapper over obj's collection, so changes made through the
           // wrapper go to the component. The collection getters rethrow PA as InEDIException, not
           // InEDIAs2senderException.
-          return new EDIAttachmentList(obj.dv(), false);
+          return new EDIAttachmentList(obj.GetAttachments(), false);
         }
         catch(PA e) {
           throw new InEDIException(e);
@@ -721,7 +721,7 @@ namespace nsoftware.InEDI {
     public CEMDetailList CEMDetails {
       get {
         try {
-          return new CEMDetailList(obj.dw(), false);
+          return new CEMDetailList(obj.GetCEMDetails(), false);
         }
         catch(PA e) {
           throw new InEDIException(e);
@@ -761,7 +761,7 @@ namespace nsoftware.InEDI {
     public EDIData EDIData {
       get {
         try {
-          Ivx val = obj.v();
+          Ivx val = obj.GetEDIData();
           // The getter returns null when obj has no value. The setter passes null on to obj rather
           // than unwrapping it.
           return val != null ? new EDIData(val) : (EDIData)null;
@@ -772,7 +772,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.T((value == null) ? null : (value.Unwrap()));
+          obj.SetEDIData((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -833,7 +833,7 @@ namespace nsoftware.InEDI {
     public MDNReceipt MDNReceipt {
       get {
         try {
-          Ilx val = obj.F();
+          Ilx val = obj.GetMDNReceipt();
           return val != null ? new MDNReceipt(val) : (MDNReceipt)null;
         }
         catch(PA e) {
@@ -842,7 +842,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hw((value == null) ? null : (value.Unwrap()));
+          obj.SetMDNReceipt((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -900,7 +900,7 @@ namespace nsoftware.InEDI {
     public Certificate ReceiptSignerCert {
       get {
         try {
-          nq val = obj.P();
+          nq val = obj.GetReceiptSignerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(PA e) {
@@ -909,7 +909,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hT((value == null) ? null : (value.Unwrap()));
+          obj.SetReceiptSignerCert((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -933,7 +933,7 @@ namespace nsoftware.InEDI {
     public CertificateList RecipientCerts {
       get {
         try {
-          return new CertificateList(obj.y(), false);
+          return new CertificateList(obj.GetRecipientCerts(), false);
         }
         catch(PA e) {
           throw new InEDIException(e);
@@ -954,7 +954,7 @@ namespace nsoftware.InEDI {
     public Certificate RolloverSigningCert {
       get {
         try {
-          nq val = obj.dd();
+          nq val = obj.GetRolloverSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(PA e) {
@@ -963,7 +963,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hC((value == null) ? null : (value.Unwrap()));
+          obj.SetRolloverSigningCert((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -988,7 +988,7 @@ namespace nsoftware.InEDI {
     public Certificate SigningCert {
       get {
         try {
-          nq val = obj.dx();
+          nq val = obj.GetSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(PA e) {
@@ -997,7 +997,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hG((value == null) ? null : (value.Unwrap()));
+          obj.SetSigningCert((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1022,7 +1022,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          nq val = obj.q();
+          nq val = obj.GetSSLAcceptServerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(PA e) {
@@ -1031,7 +1031,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hi((value == null) ? null : (value.Unwrap()));
+          obj.SetSSLAcceptServerCert((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1119,7 +1119,7 @@ namespace nsoftware.InEDI {
     public string AS2From {
       get {
         try {
-          return obj.x();
+          return obj.GetAS2From();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1127,7 +1127,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.r(value);
+          obj.SetAS2From(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1146,7 +1146,7 @@ namespace nsoftware.InEDI {
     public string AS2To {
       get {
         try {
-          return obj.d();
+          return obj.GetAS2To();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1154,7 +1154,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.P(value);
+          obj.SetAS2To(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1178,7 +1178,7 @@ namespace nsoftware.InEDI {
     public string AS2Version {
       get {
         try {
-          return obj.m();
+          return obj.GetAS2Version();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1198,7 +1198,7 @@ namespace nsoftware.InEDI {
     public string AsyncMDNInfoDir {
       get {
         try {
-          return obj.n();
+          return obj.GetAsyncMDNInfoDir();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1206,7 +1206,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.C(value);
+          obj.SetAsyncMDNInfoDir(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1225,7 +1225,7 @@ namespace nsoftware.InEDI {
     public As2senderCompressionFormats CompressionFormat {
       get {
         try {
-          return (As2senderCompressionFormats)obj.j();
+          return (As2senderCompressionFormats)obj.GetCompressionFormat();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1233,7 +1233,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.q((int)value);
+          obj.SetCompressionFormat((int)value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1252,7 +1252,7 @@ namespace nsoftware.InEDI {
     public string EncryptionAlgorithm {
       get {
         try {
-          return obj.w();
+          return obj.GetEncryptionAlgorithm();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1260,7 +1260,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.i(value);
+          obj.SetEncryptionAlgorithm(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1279,7 +1279,7 @@ namespace nsoftware.InEDI {
     public string Etag {
       get {
         try {
-          return obj.dO();
+          return obj.GetEtag();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1287,7 +1287,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.Ph(value);
+          obj.SetEtag(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1362,7 +1362,7 @@ namespace nsoftware.InEDI {
     public string LogDirectory {
       get {
         try {
-          return obj.S();
+          return obj.GetLogDirectory();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1370,7 +1370,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.w(value);
+          obj.SetLogDirectory(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1391,7 +1391,7 @@ namespace nsoftware.InEDI {
     public string LogFile {
       get {
         try {
-          return obj.e();
+          return obj.GetLogFile();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1411,7 +1411,7 @@ namespace nsoftware.InEDI {
     public string MDNDeliveryOption {
       get {
         try {
-          return obj.K();
+          return obj.GetMDNDeliveryOption();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1419,7 +1419,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.S(value);
+          obj.SetMDNDeliveryOption(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1438,7 +1438,7 @@ namespace nsoftware.InEDI {
     public string MDNOptions {
       get {
         try {
-          return obj.C();
+          return obj.GetMDNOptions();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1446,7 +1446,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hr(value);
+          obj.SetMDNOptions(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1465,7 +1465,7 @@ namespace nsoftware.InEDI {
     public string MDNTo {
       get {
         try {
-          return obj.T();
+          return obj.GetMDNTo();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1473,7 +1473,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hP(value);
+          obj.SetMDNTo(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1493,7 +1493,7 @@ namespace nsoftware.InEDI {
     public string MessageId {
       get {
         try {
-          return obj.Qk();
+          return obj.GetMessageId();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1501,7 +1501,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hx(value);
+          obj.SetMessageId(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1520,7 +1520,7 @@ namespace nsoftware.InEDI {
     public string OriginalContentMIC {
       get {
         try {
-          return obj.G();
+          return obj.GetOriginalContentMIC();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1528,7 +1528,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hq(value);
+          obj.SetOriginalContentMIC(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1547,7 +1547,7 @@ namespace nsoftware.InEDI {
     public string RestartDirectory {
       get {
         try {
-          return obj.du();
+          return obj.GetRestartDirectory();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1555,7 +1555,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.PP(value);
+          obj.SetRestartDirectory(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1574,7 +1574,7 @@ namespace nsoftware.InEDI {
     public string SignatureAlgorithm {
       get {
         try {
-          return obj.Z();
+          return obj.GetSignatureAlgorithm();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1582,7 +1582,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.hF(value);
+          obj.SetSignatureAlgorithm(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1601,7 +1601,7 @@ namespace nsoftware.InEDI {
     public string Subject {
       get {
         try {
-          return obj.dj();
+          return obj.GetSubject();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1609,7 +1609,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.Pr(value);
+          obj.SetSubject(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1766,7 +1766,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.dZ();
+        obj.Post();
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1780,7 +1780,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.dF();
+        obj.ReadAsyncReceipt();
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1808,7 +1808,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.mx();
+        obj.Restart();
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1822,7 +1822,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.Pi(requestId);
+        obj.SendCEMRequest(requestId);
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1836,7 +1836,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.PO(requestId);
+        obj.SendCEMResponse(requestId);
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1850,7 +1850,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.d(headerName, headerValue);
+        obj.SetRequestHeader(headerName, headerValue);
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1864,7 +1864,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.Pq(profile);
+        obj.SetTPInfo(profile);
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);
@@ -1878,7 +1878,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.dP();
+        obj.VerifyReceipt();
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);

@@ -181,30 +181,28 @@ namespace nsoftware.InEDI {
 			try {
 				syncObj = new object();
 				obj = new As1SenderEngine(this, syncObj);
-				// Each setter call here matches a public property's DefaultValue attribute: q is
-				// CompressionFormat (cfNone), i is EncryptionAlgorithm, v is From, ((As2SenderEngine)obj).w is
-				// LogDirectory, d is MailServer, hr is MDNOptions, hP is MDNTo, hq is
-				// OriginalContentMIC, T is Password, P is SendTo, hF is SignatureAlgorithm, ww is
-				// SSLStartMode, Pr is Subject and G is User. Change a default in both places or
+				// Each setter call here matches a public property's DefaultValue attribute (v is
+				// From, d is MailServer, T is Password, P is SendTo, ww is
+				// SSLStartMode and G is User). Change a default in both places or
 				// the designer will serialize values that look like changes.
-				obj.q(0);
-				obj.i("3DES");
+				obj.SetCompressionFormat(0);
+				obj.SetEncryptionAlgorithm("3DES");
 				obj.v("");
-				((As2SenderEngine)obj).w("");
+				((As2SenderEngine)obj).SetLogDirectory("");
 				obj.d("");
 				// This string must stay identical to the DefaultValue on MDNOptions; otherwise the
 				// designer treats the constructed value as non-default and writes it into
 				// generated code.
-				obj.hr("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
-				obj.hP("");
-				obj.hq("");
+				obj.SetMDNOptions("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
+				obj.SetMDNTo("");
+				obj.SetOriginalContentMIC("");
 				obj.T("");
 				obj.P("");
-				obj.hF("sha-256");
+				obj.SetSignatureAlgorithm("sha-256");
 				// ww is the SSLStartMode setter, so this raw value has to stay in step with the
 				// sslNone default declared on that property.
 				obj.ww(3);
-				obj.Pr("AS1 Message");
+				obj.SetSubject("AS1 Message");
 				obj.G("");
 			} catch (PA) { }
 			// License handling has three exclusive paths: um.T() passing, an explicit runtime key,
@@ -691,13 +689,13 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.dv(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.GetAttachments(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 	/// <summary>The EDI or other data to be sent.</summary>
 	[Description("The EDI or other data to be sent.")]
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
-	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).v(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).GetEDIData(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEDIData((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// The designer serializes EDIData only when it is non-null. The other ShouldSerialize methods
 	/// below follow the same rule for their properties.
@@ -725,7 +723,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.F(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hw((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.GetMDNReceipt(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNReceipt((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeMDNReceipt() {
 		return (this.MDNReceipt == null) ? false : true;
@@ -738,7 +736,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).P(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hT((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeReceiptSignerCert() {
 		return (ReceiptSignerCert == null) ? false : true;
@@ -750,7 +748,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.y(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.GetRecipientCerts(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 
 	/// <summary>Contains the certificate to use when signing messages.</summary>
 	/// <remarks>Use this property to set the certificate to sign messages with. This is the private key for the certificate.</remarks>
@@ -759,7 +757,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Editor(typeof(nsoftware.InEDI.CertificateUITypeEditor), typeof(UITypeEditor))]
 	[Category("AS1Sender")]
-	public Certificate SigningCert { get { try { nq retVal__ = obj.dx(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hG((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SigningCert { get { try { nq retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSigningCert() {
 		return (SigningCert == null) ? false : true;
@@ -814,7 +812,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Description("The compression format (if any) to use.")]
 	[Category("AS1Sender")]
-	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).j(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.q((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).GetCompressionFormat(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetCompressionFormat((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Shows whether the component is connected.</summary>
 	/// <remarks>Set this property to True to create a connection to the mail server, using the connection parameters initially entered. Set this property to False to close the connection.</remarks>
 	[Description("Shows whether the component is connected.")]
@@ -829,7 +827,7 @@ namespace nsoftware.InEDI {
 	[Description("The algorithm used to encrypt the EDI data.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).w(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.i(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).GetEncryptionAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEncryptionAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the original message.</summary>
 	/// <remarks>Use this property to set the complete email address of the user sending the message. This may appear on the recipient's computer in the Inbox folder to indicate who the message is from.  Note that you may also prefix this with an optional free-form name of the user.</remarks>
 	[DefaultValue("")]
@@ -851,7 +849,7 @@ namespace nsoftware.InEDI {
 	[Description("The path to a directory for logging.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string LogDirectory { get { try { return obj.S(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).w(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogDirectory { get { try { return obj.GetLogDirectory(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).SetLogDirectory(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The log file written.</summary>
 	/// <remarks>This property contains the name of the active log file.</remarks>
 	[Browsable(true)]
@@ -860,7 +858,7 @@ namespace nsoftware.InEDI {
 	[Description("The log file written.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string LogFile { get { try { return obj.e(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogFile { get { try { return obj.GetLogFile(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the Cc header of the mail message.</summary>
 	/// <remarks>The value of the Cc header of the mail message.</remarks>
 	[Description("The value of the Cc header of the mail message.")]
@@ -981,14 +979,14 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("Used to indicate the options requested for the MDN receipt.")]
-	public string MDNOptions { get { try { return obj.C(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hr(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNOptions { get { try { return obj.GetMDNOptions(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNOptions(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The system to which an MDN should be directed.</summary>
 	/// <remarks>Use this property to specify the address to which the Message Disposition Notification should be returned.</remarks>
 	[Description("The system to which an MDN should be directed.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MDNTo { get { try { return ((As2SenderEngine)obj).T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hP(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNTo { get { try { return ((As2SenderEngine)obj).GetMDNTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Id of the message.</summary>
 	/// <remarks>Used to set the Message ID for the Sent message. This is the unique identifier used when replying with a Message Disposition Notification (MDN).</remarks>
 	[Description("The Id of the message.")]
@@ -996,14 +994,14 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MessageId { get { try { return obj.Qk(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hx(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MessageId { get { try { return obj.GetMessageId(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMessageId(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Message Integrity Check(s) (one-way hash) of the outgoing message.</summary>
 	/// <remarks>Use this property to set the original content MIC from the outgoing message.</remarks>
 	[DefaultValue("")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("The Message Integrity Check(s) (one-way hash) of the outgoing message.")]
-	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hq(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).GetOriginalContentMIC(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetOriginalContentMIC(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The password for your incoming mail server.</summary>
 	/// <remarks>This property specifies the password associated with the <code>User</code>.</remarks>
 	[Browsable(true)]
@@ -1024,7 +1022,7 @@ namespace nsoftware.InEDI {
 	[Description("Signature algorithm to be used in outgoing messages.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string SignatureAlgorithm { get { try { return obj.Z(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hF(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SignatureAlgorithm { get { try { return obj.GetSignatureAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSignatureAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Determines how the component starts the SSL negotiation. By default, SSL will not be used.</summary>
 	/// <remarks>This property determines how the component secures the connection to the mail server.</remarks>
 	[Category("AS1Sender")]
@@ -1038,7 +1036,7 @@ namespace nsoftware.InEDI {
 	[Description("The subject of the message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string Subject { get { try { return obj.dj(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.Pr(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Subject { get { try { return obj.GetSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSubject(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The username for your incoming mail server.</summary>
 	/// <remarks>Set the <code>User</code> property with your username.</remarks>
 	[Browsable(true)]
@@ -1177,7 +1175,7 @@ namespace nsoftware.InEDI {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
 			 // The header applies to later requests, not to one already in progress.
-			 obj.d(headerName, headerValue);
+			 obj.SetRequestHeader(headerName, headerValue);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1188,7 +1186,7 @@ namespace nsoftware.InEDI {
 	public void VerifyReceipt() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.dP();
+			 obj.VerifyReceipt();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
