@@ -35,13 +35,13 @@ public class As2ReceiverTests {
         string body = "--sig\r\n" + Encoding.ASCII.GetString(Part) + "\r\n--sig\r\nContent-Type: application/pkcs7-signature\r\nContent-Transfer-Encoding: base64\r\n\r\n" +
             Convert.ToBase64String(cms.Encode(), Base64FormattingOptions.InsertLineBreaks) + "\r\n--sig--\r\n";
         var engine = new As2ReceiverEngine(null, new object());
-        engine.PC("AS2-From: PartnerA\r\nAS2-To: PartnerB\r\nAS2-Version: 1.2\r\nMessage-ID: <m1@partnera>\r\n" +
+        engine.SetRequestHeadersString("AS2-From: PartnerA\r\nAS2-To: PartnerB\r\nAS2-Version: 1.2\r\nMessage-ID: <m1@partnera>\r\n" +
             "Content-Type: multipart/signed; protocol=\"application/pkcs7-signature\"; micalg=sha1; boundary=\"sig\"\r\nDisposition-Notification-To: a@partnera\r\n" +
             "Disposition-Notification-Options: signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha1\r\n");
-        engine.Pl(Encoding.ASCII.GetBytes(body));
-        engine.PX(new nq(partner.RawData));
-        engine.T(new nq(3, receiver.Export(X509ContentType.Pfx, "pw"), "pw", "*"));
-        engine.gq();
+        engine.SetRequestB(Encoding.ASCII.GetBytes(body));
+        engine.SetSignerCert(new nq(partner.RawData));
+        engine.SetCertificate(new nq(3, receiver.Export(X509ContentType.Pfx, "pw"), "pw", "*"));
+        engine.ParseRequest();
         return engine;
     }
 
@@ -49,10 +49,10 @@ public class As2ReceiverTests {
     public void SignedMessageGetsASignedReceiptTheSenderVerifies() {
         X509Certificate2 partner = SelfSigned("PartnerA");
         As2ReceiverEngine engine = Receive(partner, partner, SelfSigned("PartnerB"));
-        Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
-        engine.cu("", "", "");
+        Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.GetEDIData().K()));
+        engine.CreateMDNReceipt("", "", "");
         var sender = new As2SenderEngine(null, new object());
-        sender.SetMDNReceipt(new Ilx(engine.EP().A(), engine.EP().w()));
+        sender.SetMDNReceipt(new Ilx(engine.GetMDNReceipt().A(), engine.GetMDNReceipt().w()));
         sender.SetOriginalContentMIC(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
         sender.VerifyReceipt();
         Assert.Equal("CN=PartnerB", sender.GetReceiptSignerCert().pT());

@@ -16,18 +16,18 @@ public class As3receiverTests : System.IDisposable {
             "Message-ID: <m1@partnera>\r\n" + receiptTo + "Content-Type: application/edi-x12\r\n\r\nISA*00*...~") };
         var (port, commands) = FtpTests.Peer(files);
         var engine = new As3ReceiverEngine(null, new object());
-        engine.l("127.0.0.1"); engine.Z(port); engine.U("edi"); engine.v("secret"); engine.KX(10); engine.b(logs);
+        engine.l("127.0.0.1"); engine.Z(port); engine.U("edi"); engine.v("secret"); engine.KX(10); engine.SetLogDirectory(logs);
         engine.v();
         engine.m("in.as3");
-        engine.gq();
-        engine.cu("", "", "");
+        engine.ParseRequest();
+        engine.CreateMDNReceipt("", "", "");
         return (engine, files, commands);
     }
 
     [Fact]
     public void ReadsARequestAndSendsTheReceiptBack() {
         var (engine, files, commands) = Receive("Disposition-Notification-To: ftp://partnera/mdn\r\n");
-        Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.H().K()));
+        Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.GetEDIData().K()));
         engine.F("out.mdn");
         engine.S();
         string mdn = Encoding.ASCII.GetString(files["out.mdn"]);

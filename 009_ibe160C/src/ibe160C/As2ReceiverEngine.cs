@@ -158,19 +158,19 @@ namespace ibe160C {
             }
         }
 
-        public virtual void kJ(string value) {
+        public virtual void SetLocalHost(string value) {
             httpClient.cI(value);
         }
 
-        public virtual string kM() {
+        public virtual string GetLocalHost() {
             return httpClient.Ec();
         }
 
-        public string w() {
+        public string GetMDNMessageId() {
             return "<" + mdnMessageId + ">";
         }
 
-        public void P(string value) {
+        public void SetMDNMessageId(string value) {
             if (!ibe160C.Pb.Dp(value)) {
                 if (value.StartsWith("<")) {
                     value = ibe160C.Pb.fE(value, 1);
@@ -195,43 +195,43 @@ namespace ibe160C {
             }
         }
 
-        public string S() {
+        public string GetAS2From() {
             return cnb;
         }
 
-        public string i() {
+        public string GetAS2To() {
             return cnc;
         }
 
-        public string l() {
+        public string GetAS2VersionIncoming() {
             return f;
         }
 
-        public string q() {
+        public string GetAS2Version() {
             return cna;
         }
 
-        public void l(string value) {
+        public void SetAS2Version(string value) {
             cna = value;
         }
 
-        public int d() {
+        public int GetErrorProcessingFlags() {
             return errorProcessingFlags;
         }
 
-        public void m(int value) {
+        public void SetErrorProcessingFlags(int value) {
             errorProcessingFlags = value;
         }
 
-        public int b() {
+        public int GetErrorReportingFlags() {
             return errorReportingFlags;
         }
 
-        public void C(int value) {
+        public void SetErrorReportingFlags(int value) {
             errorReportingFlags = value;
         }
 
-        public nq j() {
+        public nq GetCertificate() {
             if (certificateType == 0) {
                 return primaryCert;
             } else if (certificateType == 1) {
@@ -243,7 +243,7 @@ namespace ibe160C {
             }
         }
 
-        public void T(nq value) {
+        public void SetCertificate(nq value) {
             if (!(value == null || value.pb())) {
                 throw new PA(223, "Certificate must have a private key.");
             }
@@ -258,65 +258,65 @@ namespace ibe160C {
             }
         }
 
-        public nq P() {
+        public nq GetRolloverCertificate() {
             return rolloverCert;
         }
 
-        public void y(nq value) {
+        public void SetRolloverCertificate(nq value) {
             if (!(value == null || value.pb())) {
                 throw new PA(223, "RolloverCertificate must have a private key.");
             }
             rolloverCert = value;
         }
 
-        public nq x() {
+        public nq GetSSLCert() {
             return sslCert;
         }
 
-        public void S(nq value) {
+        public void SetSSLCert(nq value) {
             if (!(value == null || value.pb())) {
                 throw new PA(223, "SSLCert must have a private key.");
             }
             sslCert = value;
         }
 
-        public int T() {
+        public int GetCompressionFormat() {
             return cmw;
         }
 
-        public Ivx H() {
+        public Ivx GetEDIData() {
             return ediData;
         }
 
-        public string y() {
+        public string GetEncryptionType() {
             return encryptionType;
         }
 
-        public string m() {
+        public string GetEncryptionAlgorithm() {
             return encryptionAlgorithm;
         }
 
-        public string Ew() {
+        public string GetEncryptionPaddingScheme() {
             return encryptionPaddingScheme;
         }
 
-        public string ES() {
+        public string GetLogFile() {
             return cng.l();
         }
 
-        public string Ei() {
+        public string GetLogDirectory() {
             return cng.U();
         }
 
-        public void b(string value) {
+        public void SetLogDirectory(string value) {
             cng.U(value);
         }
 
-        public string El() {
+        public string GetLogOptions() {
             return logOptions;
         }
 
-        public void j(string value) {
+        public void SetLogOptions(string value) {
             logOptions = value;
         }
 
@@ -324,27 +324,27 @@ namespace ibe160C {
             return logOptions.IndexOf(cmo) != -1 || logOptions.IndexOf(option) != -1;
         }
 
-        public string Eq() {
+        public string GetIncomingDirectory() {
             return incomingDirectory;
         }
 
-        public void G(string value) {
+        public void SetIncomingDirectory(string value) {
             incomingDirectory = value;
         }
 
-        public string Ed() {
+        public string GetCEMCertDir() {
             return cemCertDir;
         }
 
-        public void U(string value) {
+        public void SetCEMCertDir(string value) {
             cemCertDir = value;
         }
 
-        public int Eb() {
+        public int GetMDNMICAlgorithm() {
             return s;
         }
 
-        public void v(int value) {
+        public void SetMDNMICAlgorithm(int value) {
             s = value;
         }
 
@@ -384,63 +384,63 @@ namespace ibe160C {
             return result + "\r\n";
         }
 
-        public Ilx EP() {
+        public Ilx GetMDNReceipt() {
             return cnh;
         }
 
-        public void w(Ilx value) {
+        public void SetMDNReceipt(Ilx value) {
             cnh = value;
         }
 
-        public string Ex() {
+        public string GetMDNReportingUA() {
             return mdnReportingUA;
         }
 
-        public void i(string value) {
+        public void SetMDNReportingUA(string value) {
             mdnReportingUA = value;
         }
 
-        public int ET() {
+        public int GetMDNSendingMode() {
             return cmv;
         }
 
-        public void r(int value) {
+        public void SetMDNSendingMode(int value) {
             cmv = value;
         }
 
-        public string EH() {
+        public string GetMDNTo() {
             return cnf;
         }
 
-        public string Ey() {
+        public string GetMDNWarning() {
             return mdnWarning;
         }
 
-        public void n(string value) {
+        public void SetMDNWarning(string value) {
             mdnWarning = value;
         }
 
-        public string Em() {
+        public string GetMessageId() {
             return cne;
         }
 
-        public string aw() {
+        public string GetReceiptDeliveryOption() {
             return z;
         }
 
-        public void F(string value) {
+        public void SetSenderSignatureAlgorithm(string value) {
             QU = value;
         }
 
-        public string aE() {
+        public string GetSenderSignatureAlgorithm() {
             return QU;
         }
 
-        public string aa() {
+        public string GetSenderSignatureScheme() {
             return Qw;
         }
 
-        public nq ag() {
+        public nq GetSignerCert() {
             if (signerCertType == 1) {
                 return signerCertSecondary;
             } else {
@@ -448,7 +448,7 @@ namespace ibe160C {
             }
         }
 
-        public void PX(nq value) {
+        public void SetSignerCert(nq value) {
             if (signerCertType == 1) {
                 signerCertSecondary = value;
             } else {
@@ -462,11 +462,11 @@ namespace ibe160C {
             }
         }
 
-        public bool aS() {
+        public bool GetAcceptAnySignerCert() {
             return acceptAnySignerCert;
         }
 
-        public void PP(bool value) {
+        public void SetAcceptAnySignerCert(bool value) {
             acceptAnySignerCert = value;
         }
 
@@ -478,11 +478,11 @@ namespace ibe160C {
             cmu = value;
         }
 
-        public byte[] ac() {
+        public byte[] GetRequestB() {
             return com;
         }
 
-        public void Pl(byte[] value) {
+        public void SetRequestB(byte[] value) {
             processingStatus = 32768;
             cmh = null;
             com = value != null ? value : um.X;
@@ -491,7 +491,7 @@ namespace ibe160C {
             }
         }
 
-        public CI au() {
+        public CI GetRequestHeaders() {
             return col;
         }
 
@@ -500,53 +500,53 @@ namespace ibe160C {
             aT();
         }
 
-        public string al() {
+        public string GetRequestHeadersString() {
             return wz.G(col);
         }
 
-        public void PC(string value) {
+        public void SetRequestHeadersString(string value) {
             wz.F(col, value);
             processingStatus = 32768;
             aT();
         }
 
-        public string aV() {
+        public string GetRequestedMICAlgorithms() {
             return Qp;
         }
 
-        public string aq() {
+        public string GetRequestedSignatureProtocol() {
             return QQ;
         }
 
-        public int ad() {
+        public int GetScanResult() {
             return processingStatus;
         }
 
-        public string ab() {
+        public string GetSignatureType() {
             return signatureType;
         }
 
-        public CI aN() {
+        public CI GetAttachments() {
             return mimeParser.KU();
         }
 
-        public CI aj() {
+        public CI GetCEMDetails() {
             return cemHandler.S();
         }
 
-        public void PT(Yl value) {
+        public void SetFirewall(Yl value) {
             transportSettings = value;
         }
 
-        public Yl aR() {
+        public Yl GetFirewall() {
             return transportSettings;
         }
 
-        public string af() {
+        public string GetLogFilename() {
             return cng.o();
         }
 
-        public void Py(string value) {
+        public void SetLogFilename(string value) {
             cng.w(value);
         }
 
@@ -650,11 +650,11 @@ namespace ibe160C {
             }
         }
 
-        public void PS(Cl value) {
+        public void SetRequestStream(Cl value) {
             cmh = value;
         }
 
-        public virtual void ka() {
+        public virtual void ReadRequest() {
             HttpContext context = httpContext;
             if (context == null) {
                 throw new PA(704, "There is not a current HTTP Context.");
@@ -712,8 +712,8 @@ namespace ibe160C {
 
         protected internal override string cs(qz setting) {
             if (setting.w("AcceptAnySignerCert")) {
-                if (setting.r()) return "" + aS();
-                PP(setting.x());
+                if (setting.r()) return "" + GetAcceptAnySignerCert();
+                SetAcceptAnySignerCert(setting.x());
             } else if (setting.w("AcceptAnySSLServerCert") || setting.w("AcceptAnyServerCert")) {
                 if (setting.r()) return "" + acceptAnyServerCert;
                 acceptAnyServerCert = setting.x();
@@ -739,10 +739,10 @@ namespace ibe160C {
                 if (setting.r()) return "" + mimeParser.G();
                 mimeParser.q(setting.m());
             } else if (setting.w("AS2Version") || setting.w("AS2VersionOutgoing")) {
-                if (setting.r()) return q();
-                l(setting.j());
+                if (setting.r()) return GetAS2Version();
+                SetAS2Version(setting.j());
             } else if (setting.w("AS2VersionIncoming") && setting.r()) {
-                return l();
+                return GetAS2VersionIncoming();
             } else if (setting.w("data-dir")) {
                 dataDir = setting.j();
             } else if (setting.w("debuginfo")) {
@@ -751,17 +751,17 @@ namespace ibe160C {
                 if (setting.r()) return "" + decodeQuotedPrintable;
                 decodeQuotedPrintable = setting.x();
             } else if (setting.w("EncryptionAlgorithm") && setting.r()) {
-                return tK.H(m());
+                return tK.H(GetEncryptionAlgorithm());
             } else if (setting.w("EncryptionPaddingScheme") && setting.r()) {
-                return Ew();
+                return GetEncryptionPaddingScheme();
             } else if (setting.w("EncryptionType") && setting.r()) {
-                return y();
+                return GetEncryptionType();
             } else if (setting.w("ErrorProcessingFlags")) {
-                if (setting.r()) return "" + d();
-                m(setting.m());
+                if (setting.r()) return "" + GetErrorProcessingFlags();
+                SetErrorProcessingFlags(setting.m());
             } else if (setting.w("ErrorReportingFlags")) {
-                if (setting.r()) return "" + b();
-                C(setting.m());
+                if (setting.r()) return "" + GetErrorReportingFlags();
+                SetErrorReportingFlags(setting.m());
             } else if (setting.w("FileName") && setting.r()) {
                 return fileName;
             } else if (setting.w("InSitu-Archive-Dir")) {
@@ -778,23 +778,23 @@ namespace ibe160C {
             } else if (setting.w("InSitu-Status-Dir")) {
                 inSituStatusDir = setting.j();
             } else if (setting.w("LogOptions")) {
-                if (setting.r()) return El();
-                j(setting.j().ToLower());
+                if (setting.r()) return GetLogOptions();
+                SetLogOptions(setting.j().ToLower());
             } else if (setting.w("MDNMessageId")) {
-                if (setting.r()) return w();
-                P(setting.U());
+                if (setting.r()) return GetMDNMessageId();
+                SetMDNMessageId(setting.U());
             } else if (setting.w("MDNMICAlgorithm")) {
-                if (setting.r()) return "" + Eb();
-                v(setting.m());
+                if (setting.r()) return "" + GetMDNMICAlgorithm();
+                SetMDNMICAlgorithm(setting.m());
             } else if (setting.w("MDNReportingUA")) {
-                if (setting.r()) return Ex();
-                i(setting.U());
+                if (setting.r()) return GetMDNReportingUA();
+                SetMDNReportingUA(setting.U());
             } else if (setting.w("MDNSendingMode")) {
-                if (setting.r()) return "" + ET();
-                r(setting.m());
+                if (setting.r()) return "" + GetMDNSendingMode();
+                SetMDNSendingMode(setting.m());
             } else if (setting.w("MDNWarning")) {
-                if (setting.r()) return Ey();
-                n(setting.U());
+                if (setting.r()) return GetMDNWarning();
+                SetMDNWarning(setting.U());
             } else if (setting.w("ProcessingError")) {
                 if (setting.r()) return "" + (processingStatus != 0);
                 if (setting.x()) {
@@ -815,9 +815,9 @@ namespace ibe160C {
                 if (setting.r()) return "" + cmn;
                 cmn = setting.j();
             } else if (setting.w("RequestedMICAlgorithms") && setting.r()) {
-                return aV();
+                return GetRequestedMICAlgorithms();
             } else if (setting.w("RequestedSignatureProtocol") && setting.r()) {
-                return aq();
+                return GetRequestedSignatureProtocol();
             } else if (setting.w("RequireEncrypt")) {
                 if (setting.r()) return "" + requireEncrypt;
                 requireEncrypt = setting.x();
@@ -831,12 +831,12 @@ namespace ibe160C {
                 if (setting.r()) return "" + requirePss;
                 requirePss = setting.x();
             } else if (setting.w("SenderSignatureAlgorithm")) {
-                if (setting.r()) return aE();
-                F(setting.j());
+                if (setting.r()) return GetSenderSignatureAlgorithm();
+                SetSenderSignatureAlgorithm(setting.j());
             } else if (setting.w("SenderSignatureScheme") && setting.r()) {
-                return aa();
+                return GetSenderSignatureScheme();
             } else if (setting.w("SignatureType") && setting.r()) {
-                return ab();
+                return GetSignatureType();
             } else if (setting.w("SignWithSecondary")) {
                 if (setting.r()) return "" + signWithSecondary;
                 signWithSecondary = setting.x();
@@ -892,14 +892,14 @@ namespace ibe160C {
                 if (setting.r()) return "" + logHeadersSeparately;
                 logHeadersSeparately = setting.x();
             } else if (setting.w("LogFilename")) {
-                if (setting.r()) return af();
-                Py(setting.U());
+                if (setting.r()) return GetLogFilename();
+                SetLogFilename(setting.U());
             } else if (setting.w("ETag") && setting.r()) {
                 string etag = GetETag();
                 return etag == null ? "" : etag;
             } else if (setting.w("CEMCertDir")) {
-                if (setting.r()) return Ed();
-                U(setting.j());
+                if (setting.r()) return GetCEMCertDir();
+                SetCEMCertDir(setting.j());
             } else if (setting.w("InvalidFilenameMDNAction")) {
                 if (setting.r()) return "" + invalidFilenameMdnAction;
                 invalidFilenameMdnAction = setting.m();
@@ -978,7 +978,7 @@ namespace ibe160C {
             return "";
         }
 
-        public void Ph(nq value) {
+        public void SetSSLAcceptServerCert(nq value) {
             if (sslAcceptServerCertType == 1) {
                 sslAcceptServerCertAlt = value;
             } else {
@@ -986,7 +986,7 @@ namespace ibe160C {
             }
         }
 
-        public nq aH() {
+        public nq GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return sslAcceptServerCertAlt;
             } else {
@@ -994,15 +994,15 @@ namespace ibe160C {
             }
         }
 
-        public string ay() {
+        public string GetRestartDirectory() {
             return restartDirectory;
         }
 
-        public void Pj(string value) {
+        public void SetRestartDirectory(string value) {
             restartDirectory = value;
         }
 
-        public void Pa(string value) {
+        public void SetTPInfo(string value) {
             IEC profile = new IEC(null, this);
             profile.Ka(value);
             ApplyProfile(profile);
@@ -1047,17 +1047,17 @@ namespace ibe160C {
             }
             if (invalidFilenameMdnAction == 1) {
                 if (isDuplicate) {
-                    n("Duplicate-filename-encountered, unique filename generated");
+                    SetMDNWarning("Duplicate-filename-encountered, unique filename generated");
                     if (e(cmp)) {
                         cng.e(".log", "Duplicate document detected, unique filename generated.\r\n");
                     }
                 } else if (isIllegal) {
-                    n("Illegal filename, unique filename generated");
+                    SetMDNWarning("Illegal filename, unique filename generated");
                     if (e(cmp)) {
                         cng.e(".log", "Illegal filename, unique filename generated.\r\n");
                     }
                 } else if (isEmpty) {
-                    n("Filename for payload not provided, unique filename generated");
+                    SetMDNWarning("Filename for payload not provided, unique filename generated");
                     if (e(cmp)) {
                         cng.e(".log", "Filename for payload not provided, unique filename generated.\r\n");
                     }
@@ -1144,7 +1144,7 @@ namespace ibe160C {
             if (eventSink != null) eventSink.FireLog(logType, data);
         }
 
-        public void cB(string url, byte[] receipt, string headers) {
+        public void SendAsyncMDN(string url, byte[] receipt, string headers) {
             if (url == null) {
                 throw new PA(772, "Could not send Async MDN: you must specify the URL.");
             }
@@ -1207,7 +1207,7 @@ namespace ibe160C {
             }
         }
 
-        public virtual void kz() {
+        public virtual void SendResponse() {
             PA failure = null;
             bool acknowledge = false;
             if (ibe160C.Pb.Dp(cnf)) {
@@ -1231,7 +1231,7 @@ namespace ibe160C {
                 acknowledge = !alreadyAcknowledged;
             }
             if (acknowledge) {
-                am();
+                AckRequest();
             }
             WriteMdnLog();
             if (!cnf.Equals("") && z.Equals("")) {
@@ -1273,7 +1273,7 @@ namespace ibe160C {
                 }
             } else if (!cnf.Equals("") && !z.Equals("")) {
                 try {
-                    cB(z, cnh.w(), cnh.A());
+                    SendAsyncMDN(z, cnh.w(), cnh.A());
                     if (e(cmp)) {
                         cng.e(".log", "Asynchronous receipt delivered successfully.\r\n");
                     }
@@ -1346,7 +1346,7 @@ namespace ibe160C {
             }
         }
 
-        public virtual void Qs() {
+        public virtual void Reset() {
             requireSign = false;
             requireEncrypt = false;
             requirePss = false;
@@ -1456,7 +1456,7 @@ namespace ibe160C {
             signerCACerts.Clear();
         }
 
-        public void am() {
+        public void AckRequest() {
             if (!(cnf != null && cnf.Length > 0) || !z.Equals("")) {
                 HttpContext context = httpContext;
                 if (context == null) {
@@ -1526,7 +1526,7 @@ namespace ibe160C {
             securityProcessor.kk(processChunkedEncoding);
             PA failure = null;
             try {
-                securityProcessor.o(al(), cmh);
+                securityProcessor.o(GetRequestHeadersString(), cmh);
                 if (coq) {
                     securityProcessor.PX();
                 }
@@ -1698,7 +1698,7 @@ namespace ibe160C {
 
         protected internal void gw() {
             if (cmh == null) {
-                ka();
+                ReadRequest();
             }
             if (cmh == null) {
                 throw new PA(704, "No request present.");
@@ -1729,7 +1729,7 @@ namespace ibe160C {
                 } catch (IOException ex) {
                     throw new PA(703, "Cannot read request stream: " + PA.G(ex));
                 }
-                PC(headerBuffer.j());
+                SetRequestHeadersString(headerBuffer.j());
             }
             if (ibe160C.Pb.Dp(cne)) {
                 aT();
@@ -1797,11 +1797,11 @@ namespace ibe160C {
             if (!requiredAS2To.Equals("") && !cnc.Equals(requiredAS2To)) {
                 throw new PA(773, "Post to unkown trading partner " + cnc + ". Post was from " + cnb + ".");
             }
-            if (requireSign && ab().Equals("")) {
+            if (requireSign && GetSignatureType().Equals("")) {
                 processingStatus |= 64;
                 throw new PA(773, "A signature was expected and not provided.");
             }
-            if (requireEncrypt && y().Equals("")) {
+            if (requireEncrypt && GetEncryptionType().Equals("")) {
                 processingStatus |= 64;
                 throw new PA(773, "Encryption was expected, and an unencrypted message was received.");
             }
@@ -1848,7 +1848,7 @@ namespace ibe160C {
         private void ApplyProfile(IEC profile) {
             if (profile.q().Equals("self")) {
                 if (profile.hG() != null) {
-                    T(profile.hG());
+                    SetCertificate(profile.hG());
                 }
                 if (profile.hF() != null) {
                     requiredAS2To = profile.hF();
@@ -1858,14 +1858,14 @@ namespace ibe160C {
                     acceptAnyServerCert = true;
                 } else {
                     if (profile.hC() != null) {
-                        PX(profile.hC());
+                        SetSignerCert(profile.hC());
                     } else if (profile.hG() != null) {
-                        PX(profile.hG());
+                        SetSignerCert(profile.hG());
                     }
                     if (profile.hS() != null) {
-                        Ph(profile.hS());
+                        SetSSLAcceptServerCert(profile.hS());
                     } else if (profile.hG() != null) {
-                        Ph(profile.hG());
+                        SetSSLAcceptServerCert(profile.hG());
                     }
                 }
                 if (profile.C() != null) {
@@ -1875,7 +1875,7 @@ namespace ibe160C {
                             logDirectory.wc();
                         }
                         if (logDirectory.v() && logDirectory.wP()) {
-                            b(logDirectory.ww());
+                            SetLogDirectory(logDirectory.ww());
                         }
                     } catch (IOException) {
                         throw new PA(701, "Uanble to access the log directory " + profile.C() + OE.o() + "Received.");
@@ -1893,7 +1893,7 @@ namespace ibe160C {
             }
         }
 
-        public void gi() {
+        public void ProcessRestartRequest() {
             gw();
             StartLogging();
             string etag = GetETag();
@@ -1918,7 +1918,7 @@ namespace ibe160C {
             return etag;
         }
 
-        public void gq() {
+        public void ParseRequest() {
             signWithSecondary = false;
             encryptionType = "";
             signatureType = "";
@@ -1942,7 +1942,7 @@ namespace ibe160C {
             processingStatus = 0;
             StartLogging();
             bool requestLogPending = true;
-            string headers = al();
+            string headers = GetRequestHeadersString();
             if (ibe160C.Pb.Dp(cmn) && restartDirectory.Length > 0 && HasHeader("etag")) {
                 string etag = GetETag();
                 string contentRange = GetHeader("Content-Range");
@@ -2004,7 +2004,7 @@ namespace ibe160C {
                 }
             } else if (detectDuplicates) {
                 if (CheckDuplicate(false) == 1) {
-                    n("duplicate-document");
+                    SetMDNWarning("duplicate-document");
                     if (e(cmp)) cng.e(".log", "Duplicate document detected.\r\n");
                     return;
                 }
@@ -2056,7 +2056,7 @@ namespace ibe160C {
                         isCertExchange = lowerContentType.IndexOf("application/ediint-cert-exchange+xml") >= 0;
                         if (isMultipartRelated && isCertExchange) {
                             byte[] payload = ReadCertExchangePayload(cmh);
-                            ProcessCertExchange(payload, al());
+                            ProcessCertExchange(payload, GetRequestHeadersString());
                         } else {
                             if (lowerContentType.IndexOf("disposition-notification") != -1) {
                                 extraLogText += "WARNING!!! This looks like an AsyncMDN, please ensure your partner is posting to the correct URL.";
@@ -2161,7 +2161,7 @@ namespace ibe160C {
 
         private int CheckDuplicate(bool record) {
             try {
-                string folder = Ei().Trim();
+                string folder = GetLogDirectory().Trim();
                 if (!ibe160C.Pb.Dp(detectDuplicatesFolder)) folder = detectDuplicatesFolder;
                 if (folder.EndsWith("\\") || folder.EndsWith("/")) folder = ibe160C.Pb.W(folder, 0, folder.Length - 1);
                 KI path = new KI();
@@ -2213,7 +2213,7 @@ namespace ibe160C {
         }
 
         private void StartRequestLogging(bool ownsStream) {
-            string headers = al();
+            string headers = GetRequestHeadersString();
             while (!headers.EndsWith("\r\n\r\n")) {
                 headers += "\r\n";
             }
@@ -2234,7 +2234,7 @@ namespace ibe160C {
             try {
                 Cl payloadLog = null;
                 if (e(cms)) payloadLog = new tw(null, cng, ".dat");
-                Kd decoder = new Kd(decodeTempDirectory.Length > 0 ? decodeTempDirectory : incomingDirectory, al(), false, payloadLog, ediData.S(), (Kt)this);
+                Kd decoder = new Kd(decodeTempDirectory.Length > 0 ? decodeTempDirectory : incomingDirectory, GetRequestHeadersString(), false, payloadLog, ediData.S(), (Kt)this);
                 IuJ digest = null;
                 string algorithm = GetMicAlgorithm();
                 if (ibe160C.Pb.Dp(algorithm)) algorithm = "sha1";
@@ -2270,7 +2270,7 @@ namespace ibe160C {
         private byte[] ReadCertExchangePayload(Cl input) {
             Cl payloadLog = null;
             if (e(cms)) payloadLog = new tw(null, cng, ".dat");
-            Kd decoder = new Kd("", al(), false, payloadLog, (Cl)null, (Kt)this);
+            Kd decoder = new Kd("", GetRequestHeadersString(), false, payloadLog, (Cl)null, (Kt)this);
             IuJ digest = null;
             try {
                 digest = new IuJ("SHA1", (Cl)decoder);
@@ -2567,16 +2567,16 @@ namespace ibe160C {
                 headers = headers + "Subject: " + responseSubject + "\r\n";
                 headers += "Content-Description: MIME Message\r\n";
                 if (mdnMessageId == null) {
-                    P("@" + cnb);
+                    SetMDNMessageId("@" + cnb);
                 } else {
-                    P(mdnMessageId);
+                    SetMDNMessageId(mdnMessageId);
                 }
-                headers = headers + "Message-ID: " + w() + "\r\n";
+                headers = headers + "Message-ID: " + GetMDNMessageId() + "\r\n";
             }
             return headers;
         }
 
-        public virtual void cu(string headers, string report, string text) {
+        public virtual void CreateMDNReceipt(string headers, string report, string text) {
             if (report != null && report.StartsWith("@")) {
                 report = ibe160C.Pb.fE(report, 1);
             } else {
@@ -2636,14 +2636,14 @@ namespace ibe160C {
             }
         }
 
-        public virtual void QO() {
+        public virtual void ProcessRequest() {
             try {
-                gq();
+                ParseRequest();
             } catch (PA ex) {
                 z(ex);
             }
             try {
-                cu("", "", "");
+                CreateMDNReceipt("", "", "");
             } catch (Exception ex) {
                 if (ex is PA) {
                     z(ex);
@@ -2732,7 +2732,7 @@ namespace ibe160C {
             ICS spec = cpa.dqz;
             string path = statusDir + spec.dqu.X + ".uld";
             FileStream stream = new FileStream(path, FileMode.Create);
-            byte[] headerBytes = ibe160C.Pb.Dy(al());
+            byte[] headerBytes = ibe160C.Pb.Dy(GetRequestHeadersString());
             stream.Write(headerBytes, 0, headerBytes.Length);
             stream.Write(um.acy, 0, 2);
             cmh = new IJw(cmh, (Cl)(Stream)stream, ownsStream);

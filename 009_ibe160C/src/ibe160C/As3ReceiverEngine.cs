@@ -40,11 +40,11 @@ internal sealed class As3ReceiverEngine:
         return createdWorkspace;
     }
 
-    public override void kJ(string value) {
+    public override void SetLocalHost(string value) {
 		Q.cI(value);
 	}
 
-	public override string kM() {
+	public override string GetLocalHost() {
 		return Q.Ec();
 	}
 
@@ -92,8 +92,8 @@ internal sealed class As3ReceiverEngine:
 		}
 	}
 
-	public override void QO() {
-        base.QO();
+	public override void ProcessRequest() {
+        base.ProcessRequest();
 		createdWorkspace = false;
 	}
 
@@ -132,7 +132,7 @@ internal sealed class As3ReceiverEngine:
 			catch (IOException) {
 			}
 		}
-		flag = EH() != null && !EH().Equals("");
+		flag = GetMDNTo() != null && !GetMDNTo().Equals("");
 		if (!flag) {
 			throw new PA(1002, "A response was not requested or MDNTo was not specified.");
 		}
@@ -150,15 +150,15 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string P() {
-        return base.l();
+        return base.GetAS2VersionIncoming();
     }
 
 	public string y() {
-        return base.q();
+        return base.GetAS2Version();
     }
 
 	public void H(string value) {
-        base.l(value);
+        base.SetAS2Version(value);
     }
 
 	public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
@@ -174,11 +174,11 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string e() {
-        return base.S();
+        return base.GetAS2From();
     }
 
 	public string U() {
-        return this.i();
+        return this.GetAS2To();
     }
 
 	public void P(string value) {
@@ -207,8 +207,8 @@ internal sealed class As3ReceiverEngine:
         Q.il(value);
     }
 
-	public override void Qs() {
-        base.Qs();
+	public override void Reset() {
+        base.Reset();
 		Q = new FtpEngine(this, this.adf);
 
 		try {
@@ -256,14 +256,14 @@ internal sealed class As3ReceiverEngine:
 		if (flag) {
 			flag = !entry.r();
 			if (!flag) {
-				return ab();
+				return GetSignatureType();
 			}
 		} else {
 			flag = entry.w("EncryptionType");
 			if (flag) {
 				flag = !entry.r();
 				if (!flag) {
-					return base.y();
+					return base.GetEncryptionType();
 				}
 			} else {
 				flag = entry.w("UseIPv6");
@@ -278,9 +278,9 @@ internal sealed class As3ReceiverEngine:
 					if (flag) {
 						flag = !entry.r();
 						if (!flag) {
-							return af();
+							return GetLogFilename();
 						}
-						Py(entry.U());
+						SetLogFilename(entry.U());
 					} else {
 						flag = entry.w("Timeout");
 						if (flag) {

@@ -45,13 +45,13 @@ namespace ibe160C
 			base.kf(ownerObject);
 		} // kf
 
-		public override void ka() {
+		public override void ReadRequest() {
 			popClient.b();
 			cmh = new Kf(popClient.UV());
 			Pm(popClient.UN());
 			G = popClient.UO();
 			this.P = popClient.fW();
-		} // ka
+		} // ReadRequest
 		
 		private void PrepareSmtp() {
 			bool isEmpty;
@@ -75,10 +75,10 @@ namespace ibe160C
 				smtpClient.OE(this.cpe);
 			}
 			
-			smtpClient.cI(kM());
+			smtpClient.cI(GetLocalHost());
 		} // PrepareSmtp
 
-		public override void kz() {
+		public override void SendResponse() {
 			PA error = null;
 			bool flag;
 			try {
@@ -98,7 +98,7 @@ namespace ibe160C
 			if(flag) {
 				throw error;
 			}
-		} // kz
+		} // SendResponse
 
 		public void x(string value) {
 			if(K()) {
@@ -127,7 +127,7 @@ namespace ibe160C
 			try {
 				smtpClient.Oh(this.P);
 				smtpClient.Ok(this.G);
-				smtpClient.Ot(("Message Disposition Notification for " + Em()));
+				smtpClient.Ot(("Message Disposition Notification for " + GetMessageId()));
 				smtpClient.gc("*");
 				smtpClient.OL(cnh.A());
 				smtpClient.OY(cnh.w());
@@ -137,7 +137,7 @@ namespace ibe160C
 					cng.e(".log", ("From: " + this.P + "\r\n"));
 					cng.e(".log", ("To: " + this.G + "\r\n"));
 					cng.e(".log", ("Subject: Message Disposition Notification for " +
-					Em() + "\r\n"));
+					GetMessageId() + "\r\n"));
 					cng.e(".log", ("<Note: this is not the complete list of SMTP " +
 					"headers.>"));
 					cng.e(".log", ("\r\n\r\n"));
@@ -290,13 +290,13 @@ namespace ibe160C
 			return "";
 		} // cs
 
-		public override void kJ(string value) {
+		public override void SetLocalHost(string value) {
 			popClient.cI(value);
-		} // kJ
+		} // SetLocalHost
 
-		public override string kM() {
+		public override string GetLocalHost() {
 			return popClient.Ec();
-		} // kM
+		} // GetLocalHost
 
 		public void C(string value) {
 			this.G = value;
@@ -404,8 +404,8 @@ namespace ibe160C
 			}
 		} // iY
 
-		public override void Qs() {
-			base.Qs();
+		public override void Reset() {
+			base.Reset();
 			cpd = "";
 			G = "";
 			this.P = "";
@@ -429,7 +429,7 @@ namespace ibe160C
 			pQ = "";
 			pp = "";
 			c = true;
-		} // Qs
+		} // Reset
 
 		public void ip() {
 			popClient.T();

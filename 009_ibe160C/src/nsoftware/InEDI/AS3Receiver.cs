@@ -54,7 +54,7 @@ namespace nsoftware.InEDI {
                 obj = new ibe160C.As3ReceiverEngine(this, syncObj);
                 //set defaults:
                 obj.H("1.0");
-                obj.b("");
+                obj.SetLogDirectory("");
                 obj.K("");
                 // Passive mode is on by default, matching the DefaultValue on Passive.
                 obj.Km(true);
@@ -62,8 +62,8 @@ namespace nsoftware.InEDI {
                 obj.l("");
                 obj.T("");
                 // Starts with an empty request buffer rather than null.
-                obj.Pl(new byte[0]);
-                obj.PC("");
+                obj.SetRequestB(new byte[0]);
+                obj.SetRequestHeadersString("");
                 obj.KB(3);
                 // Timeout starts at 60, matching the DefaultValue on Timeout.
                 obj.KX(60);
@@ -658,7 +658,7 @@ namespace nsoftware.InEDI {
               try {
                 // A new list wrapper is built on every read, so holding a reference does not track
                 // later messages.
-                return new EDIAttachmentList(obj.aN(), true);
+                return new EDIAttachmentList(obj.GetAttachments(), true);
               }
               catch (ibe160C.PA e) {
                 throw new InEDIException(e);
@@ -676,7 +676,7 @@ namespace nsoftware.InEDI {
         public Certificate Certificate {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.j();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetCertificate();
                     // A null certificate from obj reads as null rather than as an empty
                     // Certificate.
                     return val == null ? null : new Certificate(val);
@@ -689,7 +689,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Assigning null passes null through to obj, which clears the certificate.
-                    obj.T((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetCertificate((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -712,7 +712,7 @@ namespace nsoftware.InEDI {
         public EDIData EDIData {
             get {
                 try {
-                    ibe160C.Ivx val = (ibe160C.Ivx) obj.H();
+                    ibe160C.Ivx val = (ibe160C.Ivx) obj.GetEDIData();
                     return val == null ? null : new EDIData(val);
                 }
                 catch (ibe160C.PA e) {
@@ -768,7 +768,7 @@ namespace nsoftware.InEDI {
         public MDNReceipt MDNReceipt {
             get {
                 try {
-                    ibe160C.Ilx val = (ibe160C.Ilx) obj.EP();
+                    ibe160C.Ilx val = (ibe160C.Ilx) obj.GetMDNReceipt();
                     return val == null ? null : new MDNReceipt(val);
                 }
                 catch (ibe160C.PA e) {
@@ -778,7 +778,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.w((ibe160C.Ilx)(value == null ? null : value.Unwrap()));
+                    obj.SetMDNReceipt((ibe160C.Ilx)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -800,7 +800,7 @@ namespace nsoftware.InEDI {
             get {
               try {
                 // A new header list wrapper is built on every read.
-                return new HeaderList(obj.au(), false);
+                return new HeaderList(obj.GetRequestHeaders(), false);
               }
               catch (ibe160C.PA e) {
                 throw new InEDIException(e);
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
         public Certificate SignerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.ag();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSignerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -828,7 +828,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.PX((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSignerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -882,7 +882,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).x();
+                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).GetSSLCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -1023,7 +1023,7 @@ namespace nsoftware.InEDI {
         public As3receiverCompressionFormats CompressionFormat {
             get {
                 try {
-                    return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).T();
+                    return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).GetCompressionFormat();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1116,7 +1116,7 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.kM();
+                    return obj.GetLocalHost();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1125,7 +1125,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.kJ(value);
+                    obj.SetLocalHost(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1141,7 +1141,7 @@ namespace nsoftware.InEDI {
         public string LogDirectory {
             get {
                 try {
-                    return obj.Ei();
+                    return obj.GetLogDirectory();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1150,7 +1150,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.b(value);
+                    obj.SetLogDirectory(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1168,7 +1168,7 @@ namespace nsoftware.InEDI {
         public string LogFile {
             get {
                 try {
-                    return obj.ES();
+                    return obj.GetLogFile();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1185,7 +1185,7 @@ namespace nsoftware.InEDI {
         public string MDNTo {
             get {
                 try {
-                    return obj.EH();
+                    return obj.GetMDNTo();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1212,7 +1212,7 @@ namespace nsoftware.InEDI {
         public string MessageId {
             get {
                 try {
-                    return obj.Em();
+                    return obj.GetMessageId();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1358,7 +1358,7 @@ namespace nsoftware.InEDI {
         public byte[] RequestB {
             get {
                 try {
-                    return (byte[]) obj.ac();
+                    return (byte[]) obj.GetRequestB();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1369,7 +1369,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The array is cloned, so later changes to the caller's array do not alter the
                     // stored request. Null is passed through as null.
-                    obj.Pl((byte[])(value == null ? null : value.Clone()));
+                    obj.SetRequestB((byte[])(value == null ? null : value.Clone()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1387,7 +1387,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Bytes are decoded with the component's current charset. Changing the charset
                     // between a set and a get can give back a different string.
-                    return ibe160C.Kb.U(obj.ac(), ((ibe160C.um)obj).S());
+                    return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).S());
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1397,7 +1397,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // The string is encoded with the current charset before it is stored as bytes.
-                    obj.Pl(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+                    obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1408,7 +1408,7 @@ namespace nsoftware.InEDI {
             try {
                 // Only the bytes from offset through offset + length - 1 are stored. For example,
                 // offset 4 with length 10 keeps bytes 4 to 13.
-                obj.Pl(ibe160C.Pb.o((byte[]) value, offset, length));
+                obj.SetRequestB(ibe160C.Pb.o((byte[]) value, offset, length));
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1423,7 +1423,7 @@ namespace nsoftware.InEDI {
         public string RequestHeadersString {
             get {
                 try {
-                    return obj.al();
+                    return obj.GetRequestHeadersString();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1434,7 +1434,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Headers set as a string are stored apart from the request body, which is set
                     // through Request, RequestB or SetRequest.
-                    obj.PC(value);
+                    obj.SetRequestHeadersString(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1453,7 +1453,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // Holds the result of the last ParseRequest call and reads 0 by default.
-                    return obj.ad();
+                    return obj.GetScanResult();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1592,7 +1592,7 @@ namespace nsoftware.InEDI {
             try {
                 // The headers, MDN text and message are passed straight through. The resulting
                 // receipt is then read from MDNReceipt.
-                obj.cu(headers, MDN, message);
+                obj.CreateMDNReceipt(headers, MDN, message);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1712,7 +1712,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The outcome of parsing is read afterwards from ScanResult.
-                obj.gq();
+                obj.ParseRequest();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1726,7 +1726,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.QO();
+                obj.ProcessRequest();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1758,7 +1758,7 @@ namespace nsoftware.InEDI {
             try {
                 // Reset goes to obj. Event subscriptions and InvokeThrough belong to this wrapper
                 // and are not touched here.
-                obj.Qs();
+                obj.Reset();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);

@@ -52,10 +52,10 @@ namespace nsoftware.InEDI {
 				// Empty values set the incoming, log and restart directories and the raw header
 				// string to a known starting state. A PA thrown while building obj is swallowed,
 				// so obj can be null afterwards and later calls would fail on it.
-				obj.G("");
-				obj.b("");
-				obj.PC("");
-				obj.Pj("");
+				obj.SetIncomingDirectory("");
+				obj.SetLogDirectory("");
+				obj.SetRequestHeadersString("");
+				obj.SetRestartDirectory("");
 			} catch (PA) {}
 			// In design mode no license check is made and the check on later method calls is
 			// marked as done.
@@ -233,7 +233,7 @@ namespace nsoftware.InEDI {
 		[ Description("Gets or sets an object that can be used to synchronize access to this component."), Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden) ]
 		public object SyncRoot {
             get {
-                return obj.m();
+                return obj.GetEncryptionAlgorithm();
             }
             set {
                 obj.P(value);
@@ -251,7 +251,7 @@ namespace nsoftware.InEDI {
 		public void FireCEMRequest(string requestId, string as2From)  {
 			if (OnCEMRequest != null) {
 				As2receiverCEMRequestEventArgs arg = new As2receiverCEMRequestEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._RequestId = requestId;
 				arg._As2From = as2From;
@@ -292,7 +292,7 @@ namespace nsoftware.InEDI {
 		public void FireCEMResponse(string requestId, string as2From)  {
 			if (OnCEMResponse != null) {
 				As2receiverCEMResponseEventArgs arg = new As2receiverCEMResponseEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._RequestId = requestId;
 				arg._As2From = as2From;
@@ -333,7 +333,7 @@ namespace nsoftware.InEDI {
 		public void FireEDIDataInfo(string name, string dataType, bool[] duplicate)  {
 			if (OnEDIDataInfo != null) {
 				As2receiverEDIDataInfoEventArgs arg = new As2receiverEDIDataInfoEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._Name = name;
 				arg._DataType = dataType;
@@ -377,7 +377,7 @@ namespace nsoftware.InEDI {
 		public void FireError(int errorCode, string description)  {
 			if (OnError != null) {
 				As2receiverErrorEventArgs arg = new As2receiverErrorEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._ErrorCode = errorCode;
 				arg._Description = description;
@@ -407,7 +407,7 @@ namespace nsoftware.InEDI {
 		public void FireLog(string logType, byte[] logMessage)  {
 			if (OnLog != null) {
 				As2receiverLogEventArgs arg = new As2receiverLogEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._LogType = logType;
 				arg._LogMessageB = logMessage;
@@ -443,7 +443,7 @@ namespace nsoftware.InEDI {
 		public void FireRecipientInfo(string issuer, string serialNumber, string encryptionAlgorithm)  {
 			if (OnRecipientInfo != null) {
 				As2receiverRecipientInfoEventArgs arg = new As2receiverRecipientInfoEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._Issuer = issuer;
 				arg._SerialNumber = serialNumber;
@@ -480,7 +480,7 @@ namespace nsoftware.InEDI {
 		public void FireSignerCertInfo(string issuer, string serialNumber)  {
 			if (OnSignerCertInfo != null) {
 				As2receiverSignerCertInfoEventArgs arg = new As2receiverSignerCertInfoEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._Issuer = issuer;
 				arg._SerialNumber = serialNumber;
@@ -520,7 +520,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept)  {
 			if (OnSSLServerAuthentication != null) {
 				As2receiverSSLServerAuthenticationEventArgs arg = new As2receiverSSLServerAuthenticationEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._CertEncodedB = certEncoded;
 				arg._CertSubject = certSubject;
@@ -560,7 +560,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLStatus(string message)  {
 			if (OnSSLStatus != null) {
 				As2receiverSSLStatusEventArgs arg = new As2receiverSSLStatusEventArgs();
-				arg.Charset = obj.S();
+				arg.Charset = obj.GetAS2From();
 				// assign parameter properties to event args
 				arg._Message = message;
 				try {
@@ -597,7 +597,7 @@ namespace nsoftware.InEDI {
 				try {
 					// Each read builds a new list wrapper over obj's data. Cache the result
 					// instead of reading the property in a loop.
-					return new EDIAttachmentList(obj.aN(), true);
+					return new EDIAttachmentList(obj.GetAttachments(), true);
 				}
 				catch (PA e) {
 					throw new InEDIException(e);
@@ -609,7 +609,7 @@ namespace nsoftware.InEDI {
 		public CEMDetailList CEMDetails {
 			get {
 				try {
-					return new CEMDetailList(obj.aj(), false);
+					return new CEMDetailList(obj.GetCEMDetails(), false);
 				}
 				catch (PA e) {
 					throw new InEDIException(e);
@@ -621,7 +621,7 @@ namespace nsoftware.InEDI {
 		public Certificate Certificate {
 			get {
 				try {
-					ibe160C.nq temp = obj.j();
+					ibe160C.nq temp = obj.GetCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (PA e) {
@@ -630,7 +630,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.T((value != null) ? value.Unwrap(): null);
+					obj.SetCertificate((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -651,7 +651,7 @@ namespace nsoftware.InEDI {
 		public EDIData EDIData {
 			get {
 				try {
-					ibe160C.Ivx temp = obj.H();
+					ibe160C.Ivx temp = obj.GetEDIData();
 					return (temp != null) ? new EDIData(temp) : null;
 				}
 				catch (PA e) {
@@ -672,7 +672,7 @@ namespace nsoftware.InEDI {
 		public Firewall Firewall {
 			get {
 				try {
-					ibe160C.Yl temp = obj.aR();
+					ibe160C.Yl temp = obj.GetFirewall();
 					return (temp != null) ? new Firewall(temp) : null;
 				}
 				catch (PA e) {
@@ -681,7 +681,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.PT((value != null) ? value.Unwrap(): null);
+					obj.SetFirewall((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -698,7 +698,7 @@ namespace nsoftware.InEDI {
 		public MDNReceipt MDNReceipt {
 			get {
 				try {
-					ibe160C.Ilx temp = obj.EP();
+					ibe160C.Ilx temp = obj.GetMDNReceipt();
 					return (temp != null) ? new MDNReceipt(temp) : null;
 				}
 				catch (PA e) {
@@ -707,7 +707,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.w((value != null) ? value.Unwrap(): null);
+					obj.SetMDNReceipt((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -724,7 +724,7 @@ namespace nsoftware.InEDI {
 		public HeaderList RequestHeaders {
 			get {
 				try {
-					return new HeaderList(obj.au(), false);
+					return new HeaderList(obj.GetRequestHeaders(), false);
 				}
 				catch (PA e) {
 					throw new InEDIException(e);
@@ -736,7 +736,7 @@ namespace nsoftware.InEDI {
 		public Certificate RolloverCertificate {
 			get {
 				try {
-					ibe160C.nq temp = obj.P();
+					ibe160C.nq temp = obj.GetRolloverCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (PA e) {
@@ -745,7 +745,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.y((value != null) ? value.Unwrap(): null);
+					obj.SetRolloverCertificate((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -762,7 +762,7 @@ namespace nsoftware.InEDI {
 		public Certificate SignerCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.ag();
+					ibe160C.nq temp = obj.GetSignerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (PA e) {
@@ -771,7 +771,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.PX((value != null) ? value.Unwrap(): null);
+					obj.SetSignerCert((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -788,7 +788,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.aH();
+					ibe160C.nq temp = obj.GetSSLAcceptServerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (PA e) {
@@ -797,7 +797,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.Ph((value != null) ? value.Unwrap(): null);
+					obj.SetSSLAcceptServerCert((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -814,7 +814,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.x();
+					ibe160C.nq temp = obj.GetSSLCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (PA e) {
@@ -823,7 +823,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.S((value != null) ? value.Unwrap(): null);
+					obj.SetSSLCert((value != null) ? value.Unwrap(): null);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -840,7 +840,7 @@ namespace nsoftware.InEDI {
 		public string AS2From {
 			get {
 				try {
-					return obj.S();
+					return obj.GetAS2From();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -852,7 +852,7 @@ namespace nsoftware.InEDI {
 		public string AS2To {
 			get {
 				try {
-					return obj.i();
+					return obj.GetAS2To();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -864,7 +864,7 @@ namespace nsoftware.InEDI {
 		public As2receiverCompressionFormats CompressionFormat {
 			get {
 				try {
-					return (As2receiverCompressionFormats) obj.T();
+					return (As2receiverCompressionFormats) obj.GetCompressionFormat();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -876,7 +876,7 @@ namespace nsoftware.InEDI {
 		public string IncomingDirectory {
 			get {
 				try {
-					return obj.Eq();
+					return obj.GetIncomingDirectory();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -884,7 +884,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.G( value);
+					obj.SetIncomingDirectory( value);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -896,7 +896,7 @@ namespace nsoftware.InEDI {
 		public string LocalHost {
 			get {
 				try {
-					return obj.kM();
+					return obj.GetLocalHost();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -904,7 +904,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.kJ( value);
+					obj.SetLocalHost( value);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -916,7 +916,7 @@ namespace nsoftware.InEDI {
 		public string LogDirectory {
 			get {
 				try {
-					return obj.Ei();
+					return obj.GetLogDirectory();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -924,7 +924,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.b( value);
+					obj.SetLogDirectory( value);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -936,7 +936,7 @@ namespace nsoftware.InEDI {
 		public string LogFile {
 			get {
 				try {
-					return obj.ES();
+					return obj.GetLogFile();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -948,7 +948,7 @@ namespace nsoftware.InEDI {
 		public string MDNTo {
 			get {
 				try {
-					return obj.EH();
+					return obj.GetMDNTo();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -960,7 +960,7 @@ namespace nsoftware.InEDI {
 		public string MessageId {
 			get {
 				try {
-					return obj.Em();
+					return obj.GetMessageId();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -972,7 +972,7 @@ namespace nsoftware.InEDI {
 		public string ReceiptDeliveryOption {
 			get {
 				try {
-					return obj.aw();
+					return obj.GetReceiptDeliveryOption();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -984,7 +984,7 @@ namespace nsoftware.InEDI {
 		public byte[] RequestB {
 			get {
 				try {
-					return obj.ac();
+					return obj.GetRequestB();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -994,7 +994,7 @@ namespace nsoftware.InEDI {
 				try {
 					// The array is cloned, so the caller changing its buffer later does not alter
 					// the stored request. The getter returns obj's array directly.
-					obj.Pl(((value == null) ? (byte[])null : (byte[])value.Clone()));
+					obj.SetRequestB(((value == null) ? (byte[])null : (byte[])value.Clone()));
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1007,9 +1007,9 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					// The text view converts the stored request bytes using the value from
-					// obj.S(). A string set and read back can therefore differ if that conversion
+					// obj.GetAS2From(). A string set and read back can therefore differ if that conversion
 					// cannot represent every character.
-					return ibe160C.Kb.U(obj.ac(), obj.S());
+					return ibe160C.Kb.U(obj.GetRequestB(), obj.GetAS2From());
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1018,7 +1018,7 @@ namespace nsoftware.InEDI {
 			set {
 				try {
 					
-		            obj.Pl(ibe160C.Kb.b(value, obj.S()));
+		            obj.SetRequestB(ibe160C.Kb.b(value, obj.GetAS2From()));
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1032,7 +1032,7 @@ namespace nsoftware.InEDI {
         /// </summary>
         public void SetRequest(byte[] value, int offset, int length) {
             try {
-                obj.Pl(ibe160C.Pb.o(value, offset, length));
+                obj.SetRequestB(ibe160C.Pb.o(value, offset, length));
             }
 			catch (PA e) {
 				throw new InEDIAs2receiverException(e);
@@ -1043,7 +1043,7 @@ namespace nsoftware.InEDI {
 		public string RequestHeadersString {
 			get {
 				try {
-					return obj.al();
+					return obj.GetRequestHeadersString();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1051,7 +1051,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.PC( value);
+					obj.SetRequestHeadersString( value);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1063,7 +1063,7 @@ namespace nsoftware.InEDI {
 		public string RestartDirectory {
 			get {
 				try {
-					return obj.ay();
+					return obj.GetRestartDirectory();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1071,7 +1071,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.Pj( value);
+					obj.SetRestartDirectory( value);
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1083,7 +1083,7 @@ namespace nsoftware.InEDI {
 		public int ScanResult {
 			get {
 				try {
-					return obj.ad();
+					return obj.GetScanResult();
 				}
 				catch (PA e) {
 					throw new InEDIAs2receiverException(e);
@@ -1100,7 +1100,7 @@ namespace nsoftware.InEDI {
 public void AckRequest() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.am();
+		obj.AckRequest();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1124,7 +1124,7 @@ public string Config(string configurationString) {
 public void CreateMDNReceipt(string headers, string MDN, string message) {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.cu(headers, MDN, message);
+		obj.CreateMDNReceipt(headers, MDN, message);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1134,7 +1134,7 @@ public void CreateMDNReceipt(string headers, string MDN, string message) {
 public void ParseRequest() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.gq();
+		obj.ParseRequest();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1144,7 +1144,7 @@ public void ParseRequest() {
 public void ProcessRequest() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.QO();
+		obj.ProcessRequest();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1154,7 +1154,7 @@ public void ProcessRequest() {
 public void ProcessRestartRequest() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.gi();
+		obj.ProcessRestartRequest();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1164,7 +1164,7 @@ public void ProcessRestartRequest() {
 public void ReadRequest() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.ka();
+		obj.ReadRequest();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1174,7 +1174,7 @@ public void ReadRequest() {
 public void Reset() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.Qs();
+		obj.Reset();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1188,7 +1188,7 @@ public void Reset() {
 public void SendAsyncMDN(string remoteURL, byte[] MDNReceipt, string MDNReceiptHeaders) {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.cB(remoteURL, MDNReceipt, MDNReceiptHeaders);
+		obj.SendAsyncMDN(remoteURL, MDNReceipt, MDNReceiptHeaders);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1198,7 +1198,7 @@ public void SendAsyncMDN(string remoteURL, byte[] MDNReceipt, string MDNReceiptH
 public void SendResponse() {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.kz();
+		obj.SendResponse();
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1211,7 +1211,7 @@ public void SendResponse() {
 public void SetRequestStream(System.IO.Stream inputStream) {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.PS(inputStream);
+		obj.SetRequestStream(inputStream);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
@@ -1221,7 +1221,7 @@ public void SetRequestStream(System.IO.Stream inputStream) {
 public void SetTPInfo(string profile) {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
 	try {
-		obj.Pa(profile);
+		obj.SetTPInfo(profile);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);
