@@ -8,8 +8,8 @@ public class HtmlmailerTests {
     private static string Send(System.Action<HtmlMailerEngine> compose) {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new HtmlMailerEngine(null, new object());
-        engine.cu(0); engine.K(""); engine.bT(""); engine.bh(true); engine.TJ(3); engine.cO(10);
-        engine.OO("127.0.0.1"); engine.Og(port); engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test");
+        engine.SetAuthMechanism(0); engine.K(""); engine.bT(""); engine.bh(true); engine.SetSSLStartMode(3); engine.cO(10);
+        engine.SetMailServer("127.0.0.1"); engine.SetMailPort(port); engine.SetFrom("a@partnera.test"); engine.SetSendTo("b@partnerb.test");
         compose(engine);
         engine.EB();
         return sent.Result;

@@ -15,9 +15,9 @@ public class SmtpTests {
 
     private static SmtpEngine Engine(Owner owner, int port) {
         var engine = new SmtpEngine(owner, new object());
-        engine.cu(0); engine.TJ(3); engine.cO(10);
-        engine.OO("127.0.0.1"); engine.Og(port);
-        engine.Oh("a@partnera.test"); engine.Ok("b@partnerb.test"); engine.Op("c@partnerc.test");
+        engine.SetAuthMechanism(0); engine.SetSSLStartMode(3); engine.cO(10);
+        engine.SetMailServer("127.0.0.1"); engine.SetMailPort(port);
+        engine.SetFrom("a@partnera.test"); engine.SetSendTo("b@partnerb.test"); engine.SetBCc("c@partnerc.test");
         return engine;
     }
 
@@ -26,9 +26,9 @@ public class SmtpTests {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 ok", "250 queued", "221 bye");
         var owner = new Owner();
         var engine = Engine(owner, port);
-        engine.Ot("Order");
-        engine.ON("Hello\r\n.dot");
-        engine.EB();
+        engine.SetSubject("Order");
+        engine.SetMessageText("Hello\r\n.dot");
+        engine.Send();
         Assert.Equal("EHLO " + System.Net.Dns.GetHostName() + "\nMAIL FROM:<a@partnera.test>\nRCPT TO:<b@partnerb.test>\nRCPT TO:<c@partnerc.test>\nDATA\n" +
             "From: a@partnera.test\nTo: b@partnerb.test\nSubject: Order\n\nHello\n..dot\nQUIT\n", sent.Result);
         Assert.Contains("transfer 100", owner.Trail);
@@ -39,7 +39,7 @@ public class SmtpTests {
     public void RefusedRecipientFailsTheSend() {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "550 no such user");
         var engine = Engine(new Owner(), port);
-        Assert.Equal(763, Assert.Throws<PA>(() => engine.EB()).U());
+        Assert.Equal(763, Assert.Throws<PA>(() => engine.Send()).U());
         Assert.Equal("550 no such user", ((Jz)engine).H());
         Assert.False(engine.of());
     }

@@ -37,7 +37,7 @@ internal sealed class As1SenderEngine:
         try
         {
             popClient.TJ(3);
-            smtpClient.TJ(3);
+            smtpClient.SetSSLStartMode(3);
         }
         catch (System.Exception)
         {
@@ -94,20 +94,20 @@ internal sealed class As1SenderEngine:
 
         if (!useMailFrom)
         {
-            smtpClient.OO(crj);
+            smtpClient.SetMailServer(crj);
         }
         else
         {
-            smtpClient.OO(this.m);
+            smtpClient.SetMailServer(this.m);
         }
-		smtpClient.Og(crl);
+		smtpClient.SetMailPort(crl);
         useMailFrom = this.t.Equals("");
 		if (!useMailFrom) {
-			smtpClient.Oc(t);
+			smtpClient.SetUser(t);
 		}
 		useMailFrom = u.Equals("");
 		if (!useMailFrom) {
-			smtpClient.OE(u);
+			smtpClient.SetPassword(u);
 		}
 	}
 
@@ -127,7 +127,7 @@ internal sealed class As1SenderEngine:
 		this.cqy = new Pf();
 		failure = null;
 		try {
-			smtpClient.EB();
+			smtpClient.Send();
 		}
 		catch (PA ex) {
 			failure = ex;
@@ -154,13 +154,13 @@ internal sealed class As1SenderEngine:
 
 	public void w(string value) {
 	    this.b();
-		smtpClient.EL(value);
+		smtpClient.Queue(value);
 
 	}
 
 	public void j(string value) {
 		this.ApplySmtpSettings();
-		smtpClient.Et(value);
+		smtpClient.ProcessQueue(value);
 	}
 
 	public override void ca() {
@@ -182,7 +182,7 @@ internal sealed class As1SenderEngine:
 
         try {
             popClient.TJ(3);
-            smtpClient.TJ(3);
+            smtpClient.SetSSLStartMode(3);
         }
         catch (System.Exception) {
         }
@@ -218,9 +218,9 @@ internal sealed class As1SenderEngine:
 
 
 			this.messageData = output.x();
-			smtpClient.Oh(cri);
-			smtpClient.Ok(H);
-			smtpClient.Ot(GetSubject());
+			smtpClient.SetFrom(cri);
+			smtpClient.SetSendTo(H);
+			smtpClient.SetSubject(GetSubject());
 			string messageId = "";
 			bool flag = !D.Equals("*");
 			if (!flag) {
@@ -230,7 +230,7 @@ internal sealed class As1SenderEngine:
 			} else {
 				messageId = D;
 			}
-			smtpClient.gc(messageId);
+			smtpClient.SetMessageId(messageId);
 			String headers = "";
 			flag = (!cpp.Equals("") || jr().Equals(""));
 			if (!flag) {
@@ -238,8 +238,8 @@ internal sealed class As1SenderEngine:
 			} 
 			headers += XC;
 			
-			smtpClient.OL(headers);
-			smtpClient.OY(messageData);
+			smtpClient.SetOtherHeaders(headers);
+			smtpClient.SetMessageB(messageData);
 
 			flag = !base.G(As2SenderEngine.cpt);
 			if (!flag) {
@@ -249,7 +249,7 @@ internal sealed class As1SenderEngine:
 				this.cpz.e(".log", "From: " + cri + "\r\n");
 				this.cpz.e(".log", "To: " + H + "\r\n");
 				this.cpz.e(".log", "Subject: " + this.GetSubject() + "\r\n");
-				this.cpz.e(".log", "Message-Id: <" + this.smtpClient.Kl() + ">\r\n");
+				this.cpz.e(".log", "Message-Id: <" + this.smtpClient.GetMessageId() + ">\r\n");
 				this.cpz.e(".log", "<Note: this is not the complete list of SMTP headers.>");
 				this.cpz.e(".log", "\r\n\r\n");
 				this.cpz.o(".log", this.messageData);
@@ -368,15 +368,15 @@ internal sealed class As1SenderEngine:
 									if (!flag) {
 										return string.Concat("", ((Jz)smtpClient).d());
 									}
-									smtpClient.cu(entry.m());
+									smtpClient.SetAuthMechanism(entry.m());
 								} else {
 								    flag = entry.w("");
 									if (flag) {
 										flag = !entry.r();
 										if (!flag) {
-											return string.Concat("", smtpClient.vl());
+											return string.Concat("", smtpClient.GetSSLStartMode());
 										}
-										smtpClient.TJ(entry.m());
+										smtpClient.SetSSLStartMode(entry.m());
 									} else {
 									    flag = entry.w("DetachedSignature");
 										if (flag) {
@@ -710,7 +710,7 @@ internal sealed class As1SenderEngine:
 
 	public void ww(int value) {
         popClient.TJ(value);
-		smtpClient.TJ(value); 
+		smtpClient.SetSSLStartMode(value); 
     }
 
 	protected internal override ICd QQ() {

@@ -1194,11 +1194,11 @@ namespace ibe160C {
                     string recipient = ibe160C.Pb.fE(url, 7);
                     SmtpEngine mailer = new SmtpEngine(null, this);
                     mailer.BQ(smtpServer);
-                    mailer.Oh(smtpFrom);
-                    mailer.OL(headers);
-                    mailer.OY(receipt);
-                    mailer.Ok(recipient);
-                    mailer.EB();
+                    mailer.SetFrom(smtpFrom);
+                    mailer.SetOtherHeaders(headers);
+                    mailer.SetMessageB(receipt);
+                    mailer.SetSendTo(recipient);
+                    mailer.Send();
                 } catch (PA ex) {
                     throw new PA(761, "Could not mail asynchronous receipt: " + ex.w());
                 }

@@ -56,11 +56,11 @@ namespace ibe160C {
         /// <summary>Interrupts the operation in progress.</summary>
         public new void d() { cI(); }
 
-        public new void EB() { Compose(base.EB); }
+        public new void EB() { Compose(base.Send); }
 
         public new string EL(string folder) {
             string path = null;
-            Compose(() => path = base.EL(folder));
+            Compose(() => path = base.Queue(folder));
             return path;
         }
 
@@ -88,8 +88,8 @@ namespace ibe160C {
 
         // Sends the MIME form of the message through SmtpEngine, then puts back the other headers and body.
         private void Compose(System.Action send) {
-            string other = EJ();
-            byte[] body = Ks();
+            string other = GetOtherHeaders();
+            byte[] body = GetMessageB();
             string charset = base.S(), alternative = "=_alt" + System.Guid.NewGuid().ToString("N");
             string content = "--" + alternative + "\r\nContent-Type: text/plain; charset=\"" + charset + "\"\r\n\r\n" + Pb.Dj(Kb.b(text, charset)) + "\r\n";
             if (html.Length > 0) content += "--" + alternative + "\r\n" + Html(charset);
@@ -107,13 +107,13 @@ namespace ibe160C {
                 content += "--" + mixed + "--\r\n";
                 type = "multipart/mixed; boundary=\"" + mixed + "\"";
             }
-            OL((other.Length > 0 ? other.TrimEnd('\r', '\n') + "\r\n" : "") + "MIME-Version: 1.0\r\nContent-Type: " + type);
-            OY(Pb.DS(content));
+            SetOtherHeaders((other.Length > 0 ? other.TrimEnd('\r', '\n') + "\r\n" : "") + "MIME-Version: 1.0\r\nContent-Type: " + type);
+            SetMessageB(Pb.DS(content));
             try {
                 send();
             } finally {
-                OL(other);
-                OY(body);
+                SetOtherHeaders(other);
+                SetMessageB(body);
             }
         }
     }

@@ -28,68 +28,68 @@ namespace ibe160C {
             if (colon > 0) port = int.Parse(value.Substring(colon + 1));
         }
 
-        public void OO(string value) { server = value ?? ""; }
-        public string KF() { return server; }
-        public void Og(int value) { port = value; }
-        public int KY() { return port; }
-        public void Oc(string value) { user = value ?? ""; }
-        public string KK() { return user; }
-        public void OE(string value) { password = value ?? ""; }
-        public string Km() { return password; }
-        public void cu(int value) { authMechanism = value; }
+        public void SetMailServer(string value) { server = value ?? ""; }
+        public string GetMailServer() { return server; }
+        public void SetMailPort(int value) { port = value; }
+        public int GetMailPort() { return port; }
+        public void SetUser(string value) { user = value ?? ""; }
+        public string GetUser() { return user; }
+        public void SetPassword(string value) { password = value ?? ""; }
+        public string GetPassword() { return password; }
+        public void SetAuthMechanism(int value) { authMechanism = value; }
         int Jz.d() { return authMechanism; }
         string Jz.H() { return lastReply; }
-        public void TJ(int value) { sslStartMode = value; }
-        public int vl() { return sslStartMode; }
+        public void SetSSLStartMode(int value) { sslStartMode = value; }
+        public int GetSSLStartMode() { return sslStartMode; }
         public void Tz(bool value) { acceptAnyServerCert = value; }
-        public void OD(bool value) { allowExtensions = value; }
-        public bool KN() { return allowExtensions; }
-        public bool Z() { return !busy; }
+        public void SetAllowExtensions(bool value) { allowExtensions = value; }
+        public bool GetAllowExtensions() { return allowExtensions; }
+        public bool IsIdle() { return !busy; }
 
-        public void Oh(string value) { from = value ?? ""; }
-        public string KB() { return from; }
-        public void Ok(string value) { sendTo = value ?? ""; Recipients(); }
-        public string KH() { return sendTo; }
-        public void OQ(string value) { cc = value ?? ""; Recipients(); }
-        public string KP() { return cc; }
-        public void Op(string value) { bcc = value ?? ""; Recipients(); }
-        public string KC() { return bcc; }
-        public void Ot(string value) { subject = value ?? ""; }
-        public string Kd() { return subject; }
-        public void gc(string value) { messageId = value ?? ""; }
-        public string Kl() { return messageId; }
-        public void OR(string value) { date = value ?? ""; }
-        public string KT() { return date; }
-        public void OX(string value) { replyTo = value ?? ""; }
-        public string KE() { return replyTo; }
-        public void OV(string value) { returnPath = value ?? ""; }
-        public string KG() { return returnPath; }
-        public void Oz(string value) { deliveryNotificationTo = value ?? ""; }
-        public string KU() { return deliveryNotificationTo; }
-        public void gE(string value) { readReceiptTo = value ?? ""; }
-        public string KZ() { return readReceiptTo; }
-        public void gs(int value) { importance = value; }
-        public int Kv() { return importance; }
-        public void OW(int value) { priority = value; }
-        public int Kr() { return priority; }
-        public void Oa(int value) { sensitivity = value; }
-        public int Ka() { return sensitivity; }
+        public void SetFrom(string value) { from = value ?? ""; }
+        public string GetFrom() { return from; }
+        public void SetSendTo(string value) { sendTo = value ?? ""; Recipients(); }
+        public string GetSendTo() { return sendTo; }
+        public void SetCc(string value) { cc = value ?? ""; Recipients(); }
+        public string GetCc() { return cc; }
+        public void SetBCc(string value) { bcc = value ?? ""; Recipients(); }
+        public string GetBCc() { return bcc; }
+        public void SetSubject(string value) { subject = value ?? ""; }
+        public string GetSubject() { return subject; }
+        public void SetMessageId(string value) { messageId = value ?? ""; }
+        public string GetMessageId() { return messageId; }
+        public void SetMessageDate(string value) { date = value ?? ""; }
+        public string GetMessageDate() { return date; }
+        public void SetReplyTo(string value) { replyTo = value ?? ""; }
+        public string GetReplyTo() { return replyTo; }
+        public void SetReturnPath(string value) { returnPath = value ?? ""; }
+        public string GetReturnPath() { return returnPath; }
+        public void SetDeliveryNotificationTo(string value) { deliveryNotificationTo = value ?? ""; }
+        public string GetDeliveryNotificationTo() { return deliveryNotificationTo; }
+        public void SetReadReceiptTo(string value) { readReceiptTo = value ?? ""; }
+        public string GetReadReceiptTo() { return readReceiptTo; }
+        public void SetImportance(int value) { importance = value; }
+        public int GetImportance() { return importance; }
+        public void SetPriority(int value) { priority = value; }
+        public int GetPriority() { return priority; }
+        public void SetSensitivity(int value) { sensitivity = value; }
+        public int GetSensitivity() { return sensitivity; }
 
         /// <summary>Sets the other headers (added after the ones built from the settings).</summary>
-        public void OL(string value) { headers = value ?? ""; }
-        public string EJ() { return headers; }
+        public void SetOtherHeaders(string value) { headers = value ?? ""; }
+        public string GetOtherHeaders() { return headers; }
 
         /// <summary>Sets the message body.</summary>
-        public void OY(byte[] value) { body = value ?? um.X; bodyStream = null; }
-        public byte[] Ks() { return body; }
-        public void ON(string value) { OY(Kb.b(value ?? "", S())); }
-        public string KQ() { return Kb.U(body, S()); }
+        public void SetMessageB(byte[] value) { body = value ?? um.X; bodyStream = null; }
+        public byte[] GetMessageB() { return body; }
+        public void SetMessageText(string value) { SetMessageB(Kb.b(value ?? "", S())); }
+        public string GetMessageText() { return Kb.U(body, S()); }
 
         /// <summary>Takes the message body from a stream when the message is sent.</summary>
-        public void EY(Cl stream) { bodyStream = stream; }
+        public void SetMessageStream(Cl stream) { bodyStream = stream; }
 
         /// <summary>The recipients (addresses of SendTo, Cc and BCc).</summary>
-        public CI KX() { return recipients; }
+        public CI GetMessageRecipients() { return recipients; }
 
         private void Recipients() {
             recipients = new CI();
@@ -99,7 +99,7 @@ namespace ibe160C {
         }
 
         /// <summary>The message headers: From and To lines (unless the other headers hold them), Cc, Subject, Date, Message-ID, Reply-To, Return-Path, the notification addresses, importance, priority and sensitivity (when given), then the other headers.</summary>
-        public string d() {
+        public string GetMessageHeadersString() {
             string text = "";
             string names = "\r\n" + headers.ToLower();
             if (from.Length > 0 && names.IndexOf("\r\nfrom:") < 0) text += "From: " + from + "\r\n";
@@ -120,9 +120,9 @@ namespace ibe160C {
         }
 
         /// <summary>The message headers as fields.</summary>
-        public CI T() {
+        public CI GetMessageHeaders() {
             CI fields = new CI();
-            foreach (string line in d().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
+            foreach (string line in GetMessageHeadersString().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 int colon = line.IndexOf(':');
                 if (colon > 0) fields.Add(new Yh(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
             }
@@ -130,7 +130,7 @@ namespace ibe160C {
         }
 
         /// <summary>Clears the message headers.</summary>
-        public new void H() {
+        public new void ResetHeaders() {
             from = sendTo = cc = bcc = subject = messageId = date = replyTo = returnPath = deliveryNotificationTo = readReceiptTo = headers = "";
             importance = priority = sensitivity = 0;
             Recipients();
@@ -138,7 +138,7 @@ namespace ibe160C {
 
         private byte[] Message() {
             byte[] text = bodyStream == null ? body : Read(bodyStream);
-            return Pb.DS(d() + "\r\n" + Pb.Dj(text));
+            return Pb.DS(GetMessageHeadersString() + "\r\n" + Pb.Dj(text));
         }
 
         private static byte[] Read(Cl stream) {
@@ -150,7 +150,7 @@ namespace ibe160C {
         }
 
         /// <summary>Connects to the mail server and logs in (AUTH LOGIN when a user is set).</summary>
-        public new void m() {
+        public new void Connect() {
             received.SetLength(0);
             K(server, port);
             Reply(220);
@@ -163,12 +163,12 @@ namespace ibe160C {
         }
 
         /// <summary>Connects (true) or disconnects (false).</summary>
-        public new void BC(bool value) {
-            if (value) m(); else F();
+        public new void SetConnected(bool value) {
+            if (value) Connect(); else Disconnect();
         }
 
         /// <summary>Quits and disconnects.</summary>
-        public void F() {
+        public void Disconnect() {
             try {
                 if (of()) Command("QUIT", 221);
             } finally {
@@ -177,22 +177,22 @@ namespace ibe160C {
         }
 
         /// <summary>Sends the message.</summary>
-        public void EB() { Transaction("MAIL"); }
+        public void Send() { Transaction("MAIL"); }
 
         /// <summary>Sends the message to the recipients' terminals and mailboxes (SAML).</summary>
-        public void P() { Transaction("SAML"); }
+        public void SendToTerminalAndEmail() { Transaction("SAML"); }
 
         /// <summary>Sends the message to the recipients' terminals only (SEND).</summary>
-        public void C() { Transaction("SEND"); }
+        public void SendToTerminalOnly() { Transaction("SEND"); }
 
         /// <summary>Sends the message to the recipients' terminals, or else their mailboxes (SOML).</summary>
-        public void G() { Transaction("SOML"); }
+        public void SendToTerminalOrEmail() { Transaction("SOML"); }
 
         private void Transaction(string verb) {
             bool connected = of();
             busy = true;
             try {
-                if (!connected) m();
+                if (!connected) Connect();
                 Command(verb + " FROM:<" + from + ">", 250);
                 for (int i = 0; i < recipients.j(); i++) Command("RCPT TO:<" + recipients.q(i) + ">", 250, 251);
                 Command("DATA", 354);
@@ -200,7 +200,7 @@ namespace ibe160C {
                 Bh(data);
                 if (events != null) events.FireTransfer(0, data.Length, 100);
                 Reply(250);
-                if (!connected) F();
+                if (!connected) Disconnect();
             } catch (PA) {
                 if (!connected) ov();
                 throw;
@@ -210,12 +210,12 @@ namespace ibe160C {
         }
 
         /// <summary>Asks the server to verify an address (VRFY).</summary>
-        public void EI(string address) {
+        public void Verify(string address) {
             Connected(() => Command("VRFY " + address, 250, 251, 252));
         }
 
         /// <summary>Asks the server to expand a mailing list (EXPN); each member is reported.</summary>
-        public void ER(string address) {
+        public void Expand(string address) {
             Connected(() => {
                 foreach (string line in Command("EXPN " + address, 250))
                     if (events is Px) ((Px)events).FireExpand(line.Substring(System.Math.Min(4, line.Length)));
@@ -223,38 +223,38 @@ namespace ibe160C {
         }
 
         /// <summary>Sends a command line and reads the reply (any code).</summary>
-        public void Ou(string value) {
+        public void SetCommand(string value) {
             Command(value, null);
         }
 
         private void Connected(System.Action action) {
             bool connected = of();
-            if (!connected) m();
+            if (!connected) Connect();
             try {
                 action();
             } finally {
-                if (!connected) F();
+                if (!connected) Disconnect();
             }
         }
 
         /// <summary>Writes the message to a file in the queue folder (its name is returned).</summary>
-        public string EL(string folder) {
+        public string Queue(string folder) {
             string path = System.IO.Path.Combine(folder, (messageId.Length > 0 ? messageId : System.Guid.NewGuid().ToString("N")).Replace('@', '_') + ".queued");
             System.IO.File.WriteAllBytes(path, Pb.DS(from + "\r\n" + string.Join(",", (string[])recipients.ToArray(typeof(string))) + "\r\n" + Pb.Dj(Message())));
             return path;
         }
 
         /// <summary>Sends every message queued in the folder, deleting each file once sent.</summary>
-        public void Et(string folder) {
+        public void ProcessQueue(string folder) {
             foreach (string path in System.IO.Directory.GetFiles(folder, "*.queued")) {
                 string[] parts = Pb.Dj(System.IO.File.ReadAllBytes(path)).Split(new string[] { "\r\n" }, 3, System.StringSplitOptions.None);
-                H();
+                ResetHeaders();
                 from = parts[0];
                 foreach (string to in parts[1].Split(',')) recipients.Add(to);
                 int end = parts[2].IndexOf("\r\n\r\n");
                 headers = parts[2].Substring(0, end + 2);
-                OY(Pb.DS(parts[2].Substring(end + 4)));
-                EB();
+                SetMessageB(Pb.DS(parts[2].Substring(end + 4)));
+                Send();
                 System.IO.File.Delete(path);
             }
         }
@@ -262,13 +262,13 @@ namespace ibe160C {
         /// <summary>Resets: disconnects and clears the message and the settings.</summary>
         public override void ca() {
             base.ca();
-            H();
+            ResetHeaders();
             server = user = password = lastReply = "";
             port = 25;
             authMechanism = 0;
             sslStartMode = 3;
             allowExtensions = true;
-            OY(um.X);
+            SetMessageB(um.X);
         }
 
         public override void FireError(int code, string description) {

@@ -29,7 +29,7 @@ namespace ibe160C
 			
 			try {
 				popClient.TJ(3);
-				smtpClient.TJ(3);
+				smtpClient.SetSSLStartMode(3);
 			} catch (PA) { }
 			
 			pX = "";
@@ -58,21 +58,21 @@ namespace ibe160C
 			isEmpty = d.Equals("");
 			
 			if(!isEmpty) {
-				smtpClient.OO(this.d);
+				smtpClient.SetMailServer(this.d);
 			}else{
-				smtpClient.OO(this.cpd);
+				smtpClient.SetMailServer(this.cpd);
 			}
 			
-			smtpClient.Og(cpg);
+			smtpClient.SetMailPort(cpg);
 			
 			isEmpty = V.Equals("");
 			if(!isEmpty) {
-				smtpClient.Oc(this.V);
+				smtpClient.SetUser(this.V);
 			}
 			
 			isEmpty = cpe.Equals("");
 			if(!isEmpty) {
-				smtpClient.OE(this.cpe);
+				smtpClient.SetPassword(this.cpe);
 			}
 			
 			smtpClient.cI(GetLocalHost());
@@ -85,7 +85,7 @@ namespace ibe160C
 				flag = K();
 				if(flag) {
 					PrepareSmtp();
-					smtpClient.EB();
+					smtpClient.Send();
 				}
 			} catch(PA caught) {
 				error = caught;
@@ -102,13 +102,13 @@ namespace ibe160C
 
 		public void x(string value) {
 			if(K()) {
-				smtpClient.EL(value);
+				smtpClient.Queue(value);
 			}
 		} // x
 
 		public void e(string value) {
 			PrepareSmtp();
-			smtpClient.Et(value);
+			smtpClient.ProcessQueue(value);
 		} // e
 
 		public bool K() {
@@ -125,12 +125,12 @@ namespace ibe160C
 				return false;
 			}
 			try {
-				smtpClient.Oh(this.P);
-				smtpClient.Ok(this.G);
-				smtpClient.Ot(("Message Disposition Notification for " + GetMessageId()));
-				smtpClient.gc("*");
-				smtpClient.OL(cnh.A());
-				smtpClient.OY(cnh.w());
+				smtpClient.SetFrom(this.P);
+				smtpClient.SetSendTo(this.G);
+				smtpClient.SetSubject(("Message Disposition Notification for " + GetMessageId()));
+				smtpClient.SetMessageId("*");
+				smtpClient.SetOtherHeaders(cnh.A());
+				smtpClient.SetMessageB(cnh.w());
 				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag) {
 					cng.e(".log", ("---BEGIN RESPONSE---\r\n"));
@@ -240,15 +240,15 @@ namespace ibe160C
 											if(!ah) {
 												return (""+((Jz)smtpClient).d());
 											}
-											smtpClient.cu(setting.m());
+											smtpClient.SetAuthMechanism(setting.m());
 										}else{
 											ah = (!setting.w(""));
 											if(!ah) {
 												ah = (!setting.r());
 												if(!ah) {
-													return (""+smtpClient.vl());
+													return (""+smtpClient.GetSSLStartMode());
 												}
-												smtpClient.TJ(setting.m());
+												smtpClient.SetSSLStartMode(setting.m());
 											}else{
 												ah = (!setting.w("DetachedSignature"));
 												if(!ah) {
@@ -422,7 +422,7 @@ namespace ibe160C
 			
 			try {
 				popClient.TJ(3);
-				smtpClient.TJ(3);
+				smtpClient.SetSSLStartMode(3);
 			} catch (PA) { }
 			
 			pX = "";
@@ -557,7 +557,7 @@ namespace ibe160C
 		
 		public void H(int value) {
 			popClient.TJ(value);
-			smtpClient.TJ(value);
+			smtpClient.SetSSLStartMode(value);
 		}
 
 		internal protected override ICd Qg() {

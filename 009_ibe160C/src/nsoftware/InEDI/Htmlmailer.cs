@@ -106,23 +106,23 @@ namespace nsoftware.InEDI {
                 // From, Importance, MailServer, MessageHTML, MessageText, ParseHTML (true),
                 // Priority, ReadReceiptTo, ReplyTo, SendTo, Sensitivity, SSLStartMode, Subject and
                 // Timeout (60).
-                obj.cu(0);
-                obj.Op(System.String.Empty);
-                obj.OQ(System.String.Empty);
-                obj.Oz(System.String.Empty);
-                obj.Oh(System.String.Empty);
-                obj.gs(0);
-                obj.OO(System.String.Empty);
+                obj.SetAuthMechanism(0);
+                obj.SetBCc(System.String.Empty);
+                obj.SetCc(System.String.Empty);
+                obj.SetDeliveryNotificationTo(System.String.Empty);
+                obj.SetFrom(System.String.Empty);
+                obj.SetImportance(0);
+                obj.SetMailServer(System.String.Empty);
                 obj.K(System.String.Empty);
                 obj.bT(System.String.Empty);
                 obj.bh(true);
-                obj.OW(0);
-                obj.gE(System.String.Empty);
-                obj.OX(System.String.Empty);
-                obj.Ok(System.String.Empty);
-                obj.Oa(0);
-                obj.TJ(3);
-                obj.Ot(System.String.Empty);
+                obj.SetPriority(0);
+                obj.SetReadReceiptTo(System.String.Empty);
+                obj.SetReplyTo(System.String.Empty);
+                obj.SetSendTo(System.String.Empty);
+                obj.SetSensitivity(0);
+                obj.SetSSLStartMode(3);
+                obj.SetSubject(System.String.Empty);
                 obj.cO(60);
             } catch (ibe160C.PA e) {}
             // The license checks are tried in order, and only the first matching branch runs.
@@ -674,7 +674,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // This returns a new wrapper on each read, like Attachments.
-                    return new MessageRecipientList(obj.KX(), false);
+                    return new MessageRecipientList(obj.GetMessageRecipients(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -776,7 +776,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.cu((int)value);
+                    obj.SetAuthMechanism((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -793,14 +793,14 @@ namespace nsoftware.InEDI {
         public string BCc {
             get {
                 try {
-                    return obj.KC();
+                    return obj.GetBCc();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Op(value);
+                    obj.SetBCc(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -817,14 +817,14 @@ namespace nsoftware.InEDI {
         public string Cc {
             get {
                 try {
-                    return obj.KP();
+                    return obj.GetCc();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OQ(value);
+                    obj.SetCc(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -850,7 +850,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.Ou(value);
+                    obj.SetCommand(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -875,7 +875,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Assigning true connects and false disconnects, through the inner object.
-                    obj.BC(value);
+                    obj.SetConnected(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -895,14 +895,14 @@ namespace nsoftware.InEDI {
         public string DeliveryNotificationTo {
             get {
                 try {
-                    return obj.KU();
+                    return obj.GetDeliveryNotificationTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oz(value);
+                    obj.SetDeliveryNotificationTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -919,14 +919,14 @@ namespace nsoftware.InEDI {
         public string From {
             get {
                 try {
-                    return obj.KB();
+                    return obj.GetFrom();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oh(value);
+                    obj.SetFrom(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -967,7 +967,7 @@ namespace nsoftware.InEDI {
         public bool Idle {
             get {
                 try {
-                    return obj.Z();
+                    return obj.IsIdle();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -984,14 +984,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerImportances Importance {
             get {
                 try {
-                    return (HtmlmailerImportances)obj.Kv();
+                    return (HtmlmailerImportances)obj.GetImportance();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gs((int)value);
+                    obj.SetImportance((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1050,14 +1050,14 @@ namespace nsoftware.InEDI {
         public int MailPort {
             get {
                 try {
-                    return obj.KY();
+                    return obj.GetMailPort();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Og(value);
+                    obj.SetMailPort(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1075,14 +1075,14 @@ namespace nsoftware.InEDI {
         public string MailServer {
             get {
                 try {
-                    return obj.KF();
+                    return obj.GetMailServer();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OO(value);
+                    obj.SetMailServer(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1100,14 +1100,14 @@ namespace nsoftware.InEDI {
         public string MessageDate {
             get {
                 try {
-                    return obj.KT();
+                    return obj.GetMessageDate();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OR(value);
+                    obj.SetMessageDate(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1149,14 +1149,14 @@ namespace nsoftware.InEDI {
         public string MessageId {
             get {
                 try {
-                    return obj.Kl();
+                    return obj.GetMessageId();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gc(value);
+                    obj.SetMessageId(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1199,14 +1199,14 @@ namespace nsoftware.InEDI {
         public string OtherHeaders {
             get {
                 try {
-                    return obj.EJ();
+                    return obj.GetOtherHeaders();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OL(value);
+                    obj.SetOtherHeaders(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1247,14 +1247,14 @@ namespace nsoftware.InEDI {
         public string Password {
             get {
                 try {
-                    return obj.Km();
+                    return obj.GetPassword();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OE(value);
+                    obj.SetPassword(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1271,14 +1271,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerPriorities Priority {
             get {
                 try {
-                    return (HtmlmailerPriorities)obj.Kr();
+                    return (HtmlmailerPriorities)obj.GetPriority();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OW((int)value);
+                    obj.SetPriority((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1297,14 +1297,14 @@ namespace nsoftware.InEDI {
         public string ReadReceiptTo {
             get {
                 try {
-                    return obj.KZ();
+                    return obj.GetReadReceiptTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gE(value);
+                    obj.SetReadReceiptTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1321,14 +1321,14 @@ namespace nsoftware.InEDI {
         public string ReplyTo {
             get {
                 try {
-                    return obj.KE();
+                    return obj.GetReplyTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OX(value);
+                    obj.SetReplyTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1345,14 +1345,14 @@ namespace nsoftware.InEDI {
         public string SendTo {
             get {
                 try {
-                    return obj.KH();
+                    return obj.GetSendTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Ok(value);
+                    obj.SetSendTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1369,14 +1369,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerSensitivities Sensitivity {
             get {
                 try {
-                    return (HtmlmailerSensitivities)obj.Ka();
+                    return (HtmlmailerSensitivities)obj.GetSensitivity();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oa((int)value);
+                    obj.SetSensitivity((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1418,14 +1418,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerSSLStartModes SSLStartMode {
             get {
                 try {
-                    return (HtmlmailerSSLStartModes)obj.vl();
+                    return (HtmlmailerSSLStartModes)obj.GetSSLStartMode();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.TJ((int)value);
+                    obj.SetSSLStartMode((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1442,14 +1442,14 @@ namespace nsoftware.InEDI {
         public string Subject {
             get {
                 try {
-                    return obj.Kd();
+                    return obj.GetSubject();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Ot(value);
+                    obj.SetSubject(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1492,14 +1492,14 @@ namespace nsoftware.InEDI {
         public string User {
             get {
                 try {
-                    return obj.KK();
+                    return obj.GetUser();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oc(value);
+                    obj.SetUser(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1579,7 +1579,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.SmtpEngine)obj).m();
+                ((ibe160C.SmtpEngine)obj).Connect();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1600,7 +1600,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.SmtpEngine)obj).F();
+                ((ibe160C.SmtpEngine)obj).Disconnect();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1659,7 +1659,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // This sends messages previously written by Queue into the same directory.
-                obj.Et(queueDir);
+                obj.ProcessQueue(queueDir);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1719,7 +1719,7 @@ namespace nsoftware.InEDI {
             try {
                 // Unlike Reset, this clears only message headers, recipients, attachments and
                 // images.
-                obj.H();
+                obj.ResetHeaders();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }

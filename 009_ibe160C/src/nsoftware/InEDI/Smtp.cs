@@ -122,25 +122,25 @@ namespace nsoftware.InEDI {
             {
                 syncObj = new object();
                 obj = new SmtpEngine(this, syncObj);
-                obj.cu(0);
+                obj.SetAuthMechanism(0);
                 
-                obj.Op("");
-                obj.OQ("");
-                obj.Oz("");
-                obj.Oh("");
-                obj.gs(0);
-                obj.OO("");
-                obj.ON("");
-                obj.OW(0);
-                obj.gE("");
-                obj.OX("");
-                obj.OV("");
-                obj.Ok("");
-                obj.Oa(0);
-                obj.TJ(3);
+                obj.SetBCc("");
+                obj.SetCc("");
+                obj.SetDeliveryNotificationTo("");
+                obj.SetFrom("");
+                obj.SetImportance(0);
+                obj.SetMailServer("");
+                obj.SetMessageText("");
+                obj.SetPriority(0);
+                obj.SetReadReceiptTo("");
+                obj.SetReplyTo("");
+                obj.SetReturnPath("");
+                obj.SetSendTo("");
+                obj.SetSensitivity(0);
+                obj.SetSSLStartMode(3);
                 
                 
-                obj.Ot("");
+                obj.SetSubject("");
                 obj.cO(60);
             }
             catch (PA) { }
@@ -728,7 +728,7 @@ namespace nsoftware.InEDI {
                 get {
                     // A new HeaderList view is built over obj on each read. Errors surface as
                     // InEDIException here, not as InEDISmtpException.
-                    try { return new HeaderList(obj.T(), true); }
+                    try { return new HeaderList(obj.GetMessageHeaders(), true); }
                     catch (PA ex) { throw new InEDIException(ex); }
                 }
             }
@@ -744,7 +744,7 @@ namespace nsoftware.InEDI {
     	get {
     		// A new list view is built on each read. Like MessageHeaders, this property throws
     		// InEDIException rather than InEDISmtpException.
-    		try { return new MessageRecipientList(obj.KX(), false); }
+    		try { return new MessageRecipientList(obj.GetMessageRecipients(), false); }
     		catch (PA ex) { throw new InEDIException(ex); }
     	}
     }
@@ -850,11 +850,11 @@ namespace nsoftware.InEDI {
             [DefaultValue(true)]
             public bool AllowExtensions {
                 get {
-                    try { return obj.KN(); }
+                    try { return obj.GetAllowExtensions(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OD(value); }
+                    try { obj.SetAllowExtensions(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -870,12 +870,12 @@ namespace nsoftware.InEDI {
             public SmtpAuthMechanisms AuthMechanism {
     			get {
     				// The value comes from obj through its Jz view, while the setter goes through
-    				// cu. Both sides convert by the enum's integer value with no range check.
+    				// SetAuthMechanism. Both sides convert by the enum's integer value with no range check.
     				try { return (SmtpAuthMechanisms) ((Jz) obj).d(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.cu((int) value); }
+    				try { obj.SetAuthMechanism((int) value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -890,11 +890,11 @@ namespace nsoftware.InEDI {
             [Description("A comma separated list of addresses for blind carbon copies (optional).")]
             public string BCc {
                 get {
-                    try { return obj.KC(); }
+                    try { return obj.GetBCc(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Op(value); }
+                    try { obj.SetBCc(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -910,11 +910,11 @@ namespace nsoftware.InEDI {
             [Description("A comma separated list of addresses for carbon copies (optional).")]
             public string Cc {
                 get {
-                    try { return obj.KP(); }
+                    try { return obj.GetCc(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OQ(value); }
+                    try { obj.SetCc(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -935,7 +935,7 @@ namespace nsoftware.InEDI {
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Ou(value); }
+                    try { obj.SetCommand(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -954,7 +954,7 @@ namespace nsoftware.InEDI {
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.BC(value); }
+    				try { obj.SetConnected(value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -968,11 +968,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string DeliveryNotificationTo {
                 get {
-                    try { return obj.KU(); }
+                    try { return obj.GetDeliveryNotificationTo(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Oz(value); }
+                    try { obj.SetDeliveryNotificationTo(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -987,11 +987,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string From {
                 get {
-                    try { return obj.KB(); }
+                    try { return obj.GetFrom(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Oh(value); }
+                    try { obj.SetFrom(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1008,7 +1008,7 @@ namespace nsoftware.InEDI {
             [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
             public bool Idle {
     			get {
-    				try { return obj.Z(); }
+    				try { return obj.IsIdle(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1022,11 +1022,11 @@ namespace nsoftware.InEDI {
         	[DefaultValue(SmtpImportances.miUnspecified)]
             public SmtpImportances Importance {
     			get {
-    				try { return (SmtpImportances) obj.Kv(); }
+    				try { return (SmtpImportances) obj.GetImportance(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.gs((int) value); }
+    				try { obj.SetImportance((int) value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1080,11 +1080,11 @@ namespace nsoftware.InEDI {
         	[DefaultValue(25)]
             public int MailPort {
     			get {
-    				try { return obj.KY(); }
+    				try { return obj.GetMailPort(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.Og(value); }
+    				try { obj.SetMailPort(value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1098,11 +1098,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string MailServer {
                 get {
-                    try { return obj.KF(); }
+                    try { return obj.GetMailServer(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OO(value); }
+                    try { obj.SetMailServer(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1116,13 +1116,13 @@ namespace nsoftware.InEDI {
             
             public byte[] MessageB {
     			get {
-    				try { return obj.Ks(); }
+    				try { return obj.GetMessageB(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				// The array is cloned, so later changes by the caller to its own array do not
     				// affect the stored message. Null is passed through unchanged.
-    				try { obj.OY(value == null ? null : (byte[]) value.Clone()); }
+    				try { obj.SetMessageB(value == null ? null : (byte[]) value.Clone()); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1140,11 +1140,11 @@ namespace nsoftware.InEDI {
                     // Message and MessageB share one store. The text is converted with the charset
                     // obj currently reports, so changing that charset between a set and a get can
                     // change the text read back.
-                    try { return Kb.U(obj.Ks(), ((um)obj).S()); }
+                    try { return Kb.U(obj.GetMessageB(), ((um)obj).S()); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OY(Kb.b(value, ((um)obj).S())); }
+                    try { obj.SetMessageB(Kb.b(value, ((um)obj).S())); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1154,7 +1154,7 @@ namespace nsoftware.InEDI {
         		/// </summary>
         		public void SetMessage(byte[] value, int offset, int length) {
         			// Only bytes from offset to offset+length of value are stored, copied by Pb.o.
-        			try { obj.OY(Pb.o(value, offset, length)); }
+        			try { obj.SetMessageB(Pb.o(value, offset, length)); }
         			catch (PA ex) { throw new InEDISmtpException(ex); }
         		}
             /// <summary>
@@ -1168,11 +1168,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("*")]
             public string MessageDate {
                 get {
-                    try { return obj.KT(); }
+                    try { return obj.GetMessageDate(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OR(value); }
+                    try { obj.SetMessageDate(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1188,7 +1188,7 @@ namespace nsoftware.InEDI {
             [ReadOnly(true)]
             public string MessageHeadersString {
     			get {
-    				try { return obj.d(); }
+    				try { return obj.GetMessageHeadersString(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1203,11 +1203,11 @@ namespace nsoftware.InEDI {
             [Description("The Message Identifier for the message.")]
             public string MessageId {
                 get {
-                    try { return obj.Kl(); }
+                    try { return obj.GetMessageId(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.gc(value); }
+                    try { obj.SetMessageId(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1222,11 +1222,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string MessageText {
                 get {
-                    try { return obj.KQ(); }
+                    try { return obj.GetMessageText(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.ON(value); }
+                    try { obj.SetMessageText(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1243,11 +1243,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string OtherHeaders {
                 get {
-                    try { return obj.EJ(); }
+                    try { return obj.GetOtherHeaders(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OL(value); }
+                    try { obj.SetOtherHeaders(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1263,11 +1263,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string Password {
                 get {
-                    try { return obj.Km(); }
+                    try { return obj.GetPassword(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OE(value); }
+                    try { obj.SetPassword(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1282,11 +1282,11 @@ namespace nsoftware.InEDI {
         	[DefaultValue(SmtpPriorities.epUnspecified)]
             public SmtpPriorities Priority {
     			get {
-    				try { return (SmtpPriorities) obj.Kr(); }
+    				try { return (SmtpPriorities) obj.GetPriority(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.OW((int) value); }
+    				try { obj.SetPriority((int) value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1300,11 +1300,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string ReadReceiptTo {
                 get {
-                    try { return obj.KZ(); }
+                    try { return obj.GetReadReceiptTo(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.gE(value); }
+                    try { obj.SetReadReceiptTo(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1319,11 +1319,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string ReplyTo {
                 get {
-                    try { return obj.KE(); }
+                    try { return obj.GetReplyTo(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OX(value); }
+                    try { obj.SetReplyTo(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1338,11 +1338,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string ReturnPath {
                 get {
-                    try { return obj.KG(); }
+                    try { return obj.GetReturnPath(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.OV(value); }
+                    try { obj.SetReturnPath(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1357,11 +1357,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string SendTo {
                 get {
-                    try { return obj.KH(); }
+                    try { return obj.GetSendTo(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Ok(value); }
+                    try { obj.SetSendTo(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1376,11 +1376,11 @@ namespace nsoftware.InEDI {
             [DefaultValue(SmtpSensitivities.esUnspecified)]
             public SmtpSensitivities Sensitivity {
                 get {
-                    try { return (SmtpSensitivities) obj.Ka(); }
+                    try { return (SmtpSensitivities) obj.GetSensitivity(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Oa((int) value); }
+                    try { obj.SetSensitivity((int) value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1412,11 +1412,11 @@ namespace nsoftware.InEDI {
         	[DefaultValue(SmtpSSLStartModes.sslNone)]
             public SmtpSSLStartModes SSLStartMode {
     			get {
-    				try { return (SmtpSSLStartModes) obj.vl(); }
+    				try { return (SmtpSSLStartModes) obj.GetSSLStartMode(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.TJ((int) value); }
+    				try { obj.SetSSLStartMode((int) value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }
@@ -1431,11 +1431,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string Subject {
                 get {
-                    try { return obj.Kd(); }
+                    try { return obj.GetSubject(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Ot(value); }
+                    try { obj.SetSubject(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1470,11 +1470,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string User {
                 get {
-                    try { return obj.KK(); }
+                    try { return obj.GetUser(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.Oc(value); }
+                    try { obj.SetUser(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1515,7 +1515,7 @@ namespace nsoftware.InEDI {
                 }
                 // All work is done by obj. Its PA errors are rethrown as InEDISmtpException, with
                 // the original kept as the inner cause by the constructor argument.
-                try { obj.m(); }
+                try { obj.Connect(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1527,7 +1527,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.F(); }
+                try { obj.Disconnect(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1551,7 +1551,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.ER(emailAddress); }
+                try { obj.Expand(emailAddress); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1575,7 +1575,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.Et(queueDir); }
+                try { obj.ProcessQueue(queueDir); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1587,7 +1587,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { return obj.EL(queueDir); }
+                try { return obj.Queue(queueDir); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1611,7 +1611,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.H(); }
+                try { obj.ResetHeaders(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1625,7 +1625,7 @@ namespace nsoftware.InEDI {
                 }
                 // Send uses whatever properties were set beforehand; Reset clears them, so calling
                 // Reset first sends an empty message.
-                try { obj.EB(); }
+                try { obj.Send(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1637,7 +1637,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.P(); }
+                try { obj.SendToTerminalAndEmail(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1649,7 +1649,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.C(); }
+                try { obj.SendToTerminalOnly(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
@@ -1661,7 +1661,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.G(); }
+                try { obj.SendToTerminalOrEmail(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>
@@ -1675,7 +1675,7 @@ namespace nsoftware.InEDI {
                 // The stream is cast to Cl before it is passed on. Any stream that is not a Cl
                 // fails the cast with InvalidCastException, which the PA handler does not catch. A
                 // null stream passes the cast as null.
-                try { obj.EY((Cl) messageStream); }
+                try { obj.SetMessageStream((Cl) messageStream); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>
@@ -1686,7 +1686,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.EI(emailAddress); }
+                try { obj.Verify(emailAddress); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 
