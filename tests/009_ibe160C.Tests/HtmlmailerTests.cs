@@ -8,10 +8,10 @@ public class HtmlmailerTests {
     private static string Send(System.Action<HtmlMailerEngine> compose) {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new HtmlMailerEngine(null, new object());
-        engine.SetAuthMechanism(0); engine.K(""); engine.bT(""); engine.bh(true); engine.SetSSLStartMode(3); engine.cO(10);
+        engine.SetAuthMechanism(0); engine.SetMessageHTML(""); engine.SetMessageText(""); engine.SetParseHTML(true); engine.SetSSLStartMode(3); engine.cO(10);
         engine.SetMailServer("127.0.0.1"); engine.SetMailPort(port); engine.SetFrom("a@partnera.test"); engine.SetSendTo("b@partnerb.test");
         compose(engine);
-        engine.EB();
+        engine.Send();
         return sent.Result;
     }
 
@@ -21,7 +21,7 @@ public class HtmlmailerTests {
         File.WriteAllText(file, "ISA*00*...~");
         File.WriteAllText(image, "PNG");
         try {
-            string mail = Send(e => { e.K("<p>Order <b>PO123</b></p><img src=\"" + image + "\">"); e.r(file); });
+            string mail = Send(e => { e.SetMessageHTML("<p>Order <b>PO123</b></p><img src=\"" + image + "\">"); e.AddAttachment(file); });
             Assert.Contains("MIME-Version: 1.0\nContent-Type: multipart/mixed;", mail);
             Assert.Contains("Content-Type: text/plain; charset=\"utf-8\"\n\nOrder PO123\n", mail);
             Assert.Contains("Content-Type: text/html; charset=\"utf-8\"\n\n<p>Order <b>PO123</b></p><img src=\"cid:image1\">\n", mail);
@@ -32,7 +32,7 @@ public class HtmlmailerTests {
 
     [Fact]
     public void TextKeptAsSetWhenHtmlIsNotParsed() {
-        string mail = Send(e => { e.bh(false); e.bT("Plain"); e.K("<i>Rich</i>"); });
+        string mail = Send(e => { e.SetParseHTML(false); e.SetMessageText("Plain"); e.SetMessageHTML("<i>Rich</i>"); });
         Assert.Contains("Content-Type: multipart/alternative;", mail);
         Assert.Contains("charset=\"utf-8\"\n\nPlain\n", mail);
     }

@@ -14,7 +14,7 @@ namespace ibe160C {
         }
 
         /// <summary>Sets the HTML body; with ParseHTML on, its text becomes the plain-text body.</summary>
-        public void K(string value) {
+        public void SetMessageHTML(string value) {
             html = value ?? "";
             images = new CI();
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(html, "src=\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
@@ -23,42 +23,42 @@ namespace ibe160C {
                 System.Text.RegularExpressions.Regex.Replace(html, @"<br\s*/?>|</p>", "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase), "<[^>]*>", "")).Trim();
         }
 
-        public new string G() { return html; }
-        public void bT(string value) { text = value ?? ""; }
-        public new string F() { return text; }
-        public void bh(bool value) { parseHtml = value; }
-        public bool y() { return parseHtml; }
+        public new string GetMessageHTML() { return html; }
+        public void SetMessageText(string value) { text = value ?? ""; }
+        public new string GetMessageText() { return text; }
+        public void SetParseHTML(bool value) { parseHtml = value; }
+        public bool GetParseHTML() { return parseHtml; }
 
         /// <summary>Takes the HTML body from a local file.</summary>
-        public void bg(string value) {
+        public void SetHTMLFile(string value) {
             htmlFile = value ?? "";
-            if (htmlFile.Length > 0) K(System.IO.File.ReadAllText(htmlFile));
+            if (htmlFile.Length > 0) SetMessageHTML(System.IO.File.ReadAllText(htmlFile));
         }
 
-        public string q() { return htmlFile; }
+        public string GetHTMLFile() { return htmlFile; }
 
         /// <summary>Takes the HTML body from a stream.</summary>
-        public void F(Cl stream) {
+        public void SetMessageHTMLStream(Cl stream) {
             System.IO.MemoryStream data = new System.IO.MemoryStream();
             ((System.IO.Stream)stream).CopyTo(data);
-            K(Kb.U(data.ToArray(), base.S()));
+            SetMessageHTML(Kb.U(data.ToArray(), base.S()));
         }
 
         /// <summary>The files to attach.</summary>
-        public new CI S() { return attachments; }
+        public new CI GetAttachments() { return attachments; }
 
         /// <summary>Adds a file to attach.</summary>
-        public void r(string fileName) { attachments.Add(fileName); }
+        public void AddAttachment(string fileName) { attachments.Add(fileName); }
 
         /// <summary>The images of the HTML body.</summary>
-        public new CI T() { return images; }
+        public new CI GetImages() { return images; }
 
         /// <summary>Interrupts the operation in progress.</summary>
-        public new void d() { cI(); }
+        public new void DoInterrupt() { cI(); }
 
-        public new void EB() { Compose(base.Send); }
+        public new void Send() { Compose(base.Send); }
 
-        public new string EL(string folder) {
+        public new string Queue(string folder) {
             string path = null;
             Compose(() => path = base.Queue(folder));
             return path;

@@ -113,9 +113,9 @@ namespace nsoftware.InEDI {
                 obj.SetFrom(System.String.Empty);
                 obj.SetImportance(0);
                 obj.SetMailServer(System.String.Empty);
-                obj.K(System.String.Empty);
-                obj.bT(System.String.Empty);
-                obj.bh(true);
+                obj.SetMessageHTML(System.String.Empty);
+                obj.SetMessageText(System.String.Empty);
+                obj.SetParseHTML(true);
                 obj.SetPriority(0);
                 obj.SetReadReceiptTo(System.String.Empty);
                 obj.SetReplyTo(System.String.Empty);
@@ -596,7 +596,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Each read builds a new wrapper over the inner list. Cache the result instead
                     // of re-reading it in a loop.
-                    return new FileAttachmentList(obj.S(), false);
+                    return new FileAttachmentList(obj.GetAttachments(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -655,7 +655,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Entries here are meant to describe files already added with AddAttachment.
                     // Set ContentID and ContentType after adding the file.
-                    return new HTMLImageList(obj.T(), false);
+                    return new HTMLImageList(obj.GetImages(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -943,14 +943,14 @@ namespace nsoftware.InEDI {
         public string HTMLFile {
             get {
                 try {
-                    return obj.q();
+                    return obj.GetHTMLFile();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bg(value);
+                    obj.SetHTMLFile(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1124,14 +1124,14 @@ namespace nsoftware.InEDI {
         public string MessageHTML {
             get {
                 try {
-                    return obj.G();
+                    return obj.GetMessageHTML();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.K(value);
+                    obj.SetMessageHTML(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1174,14 +1174,14 @@ namespace nsoftware.InEDI {
         public string MessageText {
             get {
                 try {
-                    return obj.F();
+                    return obj.GetMessageText();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bT(value);
+                    obj.SetMessageText(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1223,14 +1223,14 @@ namespace nsoftware.InEDI {
         public bool ParseHTML {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetParseHTML();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bh(value);
+                    obj.SetParseHTML(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1529,7 +1529,7 @@ namespace nsoftware.InEDI {
             try {
                 // The path is handed on as given. Errors for a bad path surface from the inner
                 // object as InEDIHtmlmailerException.
-                obj.r(fileName);
+                obj.AddAttachment(fileName);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1640,7 +1640,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // Interrupt resets the component and closes the connection without raising events.
-                obj.d();
+                obj.DoInterrupt();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1680,7 +1680,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The return value is the path of the file the inner object created in queueDir.
-                return obj.EL(queueDir);
+                return obj.Queue(queueDir);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1739,7 +1739,7 @@ namespace nsoftware.InEDI {
             try {
                 // Send uses the bodies, headers, recipients and attachments set at the time of the
                 // call. A stream given to SetMessageHTMLStream must still be readable here.
-                obj.EB();
+                obj.Send();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1765,7 +1765,7 @@ namespace nsoftware.InEDI {
                 // The stream is cast directly to the inner stream type. A stream of another type
                 // throws InvalidCastException, which is not wrapped because only the inner
                 // exception type is caught.
-                obj.F((ibe160C.Cl)messageStream);
+                obj.SetMessageHTMLStream((ibe160C.Cl)messageStream);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
