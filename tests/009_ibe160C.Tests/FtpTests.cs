@@ -66,8 +66,8 @@ public class FtpTests {
 
     private static FtpEngine Engine(Owner owner, int port) {
         var engine = new FtpEngine(owner, new object());
-        engine.ix(true); engine.TJ(3); engine.cO(10); engine.io(0);
-        engine.w("127.0.0.1"); engine.BV(port); engine.iE("edi"); engine.im("secret");
+        engine.SetPassive(true); engine.SetSSLStartMode(3); engine.cO(10); engine.SetTransferMode(0);
+        engine.SetRemoteHost("127.0.0.1"); engine.BV(port); engine.SetUser("edi"); engine.SetPassword("secret");
         return engine;
     }
 
@@ -81,11 +81,11 @@ public class FtpTests {
         Directory.CreateDirectory(dir);
         try {
             File.WriteAllText(Path.Combine(dir, "out.edi"), "ISA*00*...~");
-            engine.oo();
-            engine.ic(Path.Combine(dir, "out.edi")); engine.iR("in.edi"); engine.oJ();
-            engine.iR(""); engine.Z();
-            engine.ic(Path.Combine(dir, "back.edi")); engine.iR("in.edi"); engine.d();
-            engine.oh();
+            engine.Logon();
+            engine.SetLocalFile(Path.Combine(dir, "out.edi")); engine.SetRemoteFile("in.edi"); engine.Upload();
+            engine.SetRemoteFile(""); engine.ListDirectoryLong();
+            engine.SetLocalFile(Path.Combine(dir, "back.edi")); engine.SetRemoteFile("in.edi"); engine.Download();
+            engine.Logoff();
             Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(files["in.edi"]));
             Assert.Equal(new[] { "in.edi 11" }, owner.Listing);
             Assert.Equal("ISA*00*...~", File.ReadAllText(Path.Combine(dir, "back.edi")));
@@ -97,10 +97,10 @@ public class FtpTests {
     public void MissingRemoteFileFailsTheDownloadWithTheServersCode() {
         var (port, commands) = Peer(new Dictionary<string, byte[]>());
         var engine = Engine(new Owner(), port);
-        engine.oo();
-        engine.iR("none.edi");
-        Assert.Equal(550, Assert.Throws<PA>(() => engine.d()).U());
-        Assert.Equal("550 not found", engine.H());
-        engine.oh();
+        engine.Logon();
+        engine.SetRemoteFile("none.edi");
+        Assert.Equal(550, Assert.Throws<PA>(() => engine.Download()).U());
+        Assert.Equal("550 not found", engine.GetLastReply());
+        engine.Logoff();
     }
 }

@@ -18,8 +18,8 @@ internal sealed class As3ReceiverEngine:
 		}
 		Q = new FtpEngine(this, context);
 		try {
-		    Q.ix(true);
-			Q.io(2);
+		    Q.SetPassive(true);
+			Q.SetTransferMode(2);
 		}
 		catch (PA) {
 		}
@@ -57,7 +57,7 @@ internal sealed class As3ReceiverEngine:
 		if (!flag) {
 			throw new PA(1001, "You must set the request filename first.");
 		}
-		Q.iR(fileName);
+		Q.SetRemoteFile(fileName);
 
 		flag = cng.m();
 		if (!flag) {
@@ -67,11 +67,11 @@ internal sealed class As3ReceiverEngine:
 		}
 
 		string localFile = cng.v(".as3");
-		Q.ic(localFile);
-		Q.d();
+		Q.SetLocalFile(localFile);
+		Q.Download();
 		try {
-			cmn = Q.m();
-			cmh = new Kl(Q.m());
+			cmn = Q.GetLocalFile();
+			cmh = new Kl(Q.GetLocalFile());
 
 			this.gw();
 			col.Clear();
@@ -140,9 +140,9 @@ internal sealed class As3ReceiverEngine:
 		if (!flag) {
 			throw new PA(0, "You must connect before.");
 		}
-		Q.ic(localFile);
-		Q.iR(remoteFile);
-		Q.oJ();
+		Q.SetLocalFile(localFile);
+		Q.SetRemoteFile(remoteFile);
+		Q.Upload();
 		flag = cng.A();
 		if (!flag) {
 			new OE(localFile).P();
@@ -186,25 +186,25 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public long C(string remoteFile) {
-		Q.iR(remoteFile);
-		return Q.oa();
+		Q.SetRemoteFile(remoteFile);
+		return Q.GetFileSize();
     }
 
 	public string G(string remoteFile) {
-		Q.iR(remoteFile);
-		return Q.oR();
+		Q.SetRemoteFile(remoteFile);
+		return Q.GetFileTime();
     }
 
 	public string b() {
-        return Q.H();
+        return Q.GetLastReply();
     }
 
 	public string n() {
-        return Q.ot();
+        return Q.GetRemotePath();
     }
 
 	public void T(string value) {
-        Q.il(value);
+        Q.SetRemotePath(value);
     }
 
 	public override void Reset() {
@@ -212,8 +212,8 @@ internal sealed class As3ReceiverEngine:
 		Q = new FtpEngine(this, this.adf);
 
 		try {
-			Q.ix(true);
-			Q.io(2);
+			Q.SetPassive(true);
+			Q.SetTransferMode(2);
 		}
 		catch (PA) {
 		}
@@ -226,29 +226,29 @@ internal sealed class As3ReceiverEngine:
     {
         if (skipSend) return;
 
-        Q.b();
+        Q.Abort();
     }
 
 	public void d(string value) { //MDNTo
-        Q.v(value);
+        Q.DeleteFile(value);
     }
 
 	public void w(string remoteFile) {
-        Q.iR(remoteFile);
-		Q.e();
+        Q.SetRemoteFile(remoteFile);
+		Q.ListDirectory();
     }
 
 	public void o(string remoteFile) {
-		Q.iR(remoteFile);
-		Q.Z();
+		Q.SetRemoteFile(remoteFile);
+		Q.ListDirectoryLong();
     }
 
 	public void v() {
-        Q.oo();
+        Q.Logon();
     }
 
 	public void S() {
-        Q.oh();
+        Q.Logoff();
     }
 
 	protected internal override string cs(qz entry) {
@@ -343,19 +343,19 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string q() {
-        return Q.oC();
+        return Q.GetUser();
     }
 
 	public void U(string value) {
-        Q.iE(value);
+        Q.SetUser(value);
     }
 
 	public string C() {
-        return Q.oV();
+        return Q.GetPassword();
     }
 
 	public void v(string value) {
-        Q.im(value);
+        Q.SetPassword(value);
     }
 
 	public string A() {
@@ -363,7 +363,7 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public void l(string value) {
-        Q.w(value);
+        Q.SetRemoteHost(value);
     }
 
 	public int T() {
@@ -436,12 +436,12 @@ internal sealed class As3ReceiverEngine:
 
 	public void Km(bool value) {
 		if (Q != null) {
-			Q.ix(value);
+			Q.SetPassive(value);
 		}
     }
 
 	public bool x() {
-        return Q.oI();
+        return Q.IsPassive();
     }
 
 	public void KF(nq value) {
@@ -461,11 +461,11 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public int MP() {
-        return Q.vl();
+        return Q.GetSSLStartMode();
     }
 
 	public void KB(int value) {
-        Q.TJ(value);
+        Q.SetSSLStartMode(value);
     }
 
 }

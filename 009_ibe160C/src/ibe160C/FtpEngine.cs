@@ -18,42 +18,42 @@ namespace ibe160C {
         }
 
         public void @if(string value) { account = value ?? ""; }
-        public string oM() { return account; }
-        public void iE(string value) { user = value ?? ""; }
-        public new string oC() { return user; }
-        public void im(string value) { password = value ?? ""; }
-        public string oV() { return password; }
-        public void w(string value) { BQ(value ?? ""); }
-        public void ic(string value) { localFile = value ?? ""; }
-        public new string m() { return localFile; }
-        public void iR(string value) { remoteFile = value ?? ""; }
-        public string ok() { return remoteFile; }
-        public void ih(string value) { startByte = value ?? ""; }
-        public string oe() { return startByte; }
-        public void ip(bool value) { overwrite = value; }
-        public bool ol() { return overwrite; }
-        public void ix(bool value) { passive = value; }
-        public bool oI() { return passive; }
-        public void io(int value) { transferMode = value; if (of()) Type(); }
-        public int oW() { return transferMode; }
-        public void TJ(int value) { sslStartMode = value; }
-        public int vl() { return sslStartMode; }
+        public string GetAccount() { return account; }
+        public void SetUser(string value) { user = value ?? ""; }
+        public new string GetUser() { return user; }
+        public void SetPassword(string value) { password = value ?? ""; }
+        public string GetPassword() { return password; }
+        public void SetRemoteHost(string value) { BQ(value ?? ""); }
+        public void SetLocalFile(string value) { localFile = value ?? ""; }
+        public new string GetLocalFile() { return localFile; }
+        public void SetRemoteFile(string value) { remoteFile = value ?? ""; }
+        public string GetRemoteFile() { return remoteFile; }
+        public void SetStartByte(string value) { startByte = value ?? ""; }
+        public string GetStartByte() { return startByte; }
+        public void SetOverwrite(bool value) { overwrite = value; }
+        public bool GetOverwrite() { return overwrite; }
+        public void SetPassive(bool value) { passive = value; }
+        public bool IsPassive() { return passive; }
+        public void SetTransferMode(int value) { transferMode = value; if (of()) Type(); }
+        public int GetTransferMode() { return transferMode; }
+        public void SetSSLStartMode(int value) { sslStartMode = value; }
+        public int GetSSLStartMode() { return sslStartMode; }
         public void TQ(bool value) { maskSensitive = value; }
         public bool vY() { return maskSensitive; }
-        public new string H() { return lastReply; }
-        public bool xJ() { return !busy; }
-        public CI xS() { return dirList; }
-        public void ig(Cl stream) { downloadStream = stream; }
-        public void iD(Cl stream) { uploadStream = stream; }
+        public new string GetLastReply() { return lastReply; }
+        public bool IsIdle() { return !busy; }
+        public CI GetDirList() { return dirList; }
+        public void SetDownloadStream(Cl stream) { downloadStream = stream; }
+        public void SetUploadStream(Cl stream) { uploadStream = stream; }
 
         /// <summary>Sets the remote path; when logged on, changes to it.</summary>
-        public void il(string value) {
+        public void SetRemotePath(string value) {
             if (of() && (value ?? "").Length > 0) Command("CWD " + value, 250);
             remotePath = value ?? "";
         }
 
         /// <summary>The remote path (the server's working directory when logged on).</summary>
-        public string ot() {
+        public string GetRemotePath() {
             if (!of()) return remotePath;
             string reply = Command("PWD", 257);
             int open = reply.IndexOf('"'), close = reply.LastIndexOf('"');
@@ -61,7 +61,7 @@ namespace ibe160C {
         }
 
         /// <summary>Logs on to RemoteHost:RemotePort and changes to the remote path.</summary>
-        public new void oo() {
+        public new void Logon() {
             received.SetLength(0);
             K(base.oC(), oH());
             try {
@@ -78,7 +78,7 @@ namespace ibe160C {
         }
 
         /// <summary>Logs off (QUIT) and disconnects.</summary>
-        public void oh() {
+        public void Logoff() {
             try {
                 if (of()) Command("QUIT", 221);
             } finally {
@@ -88,35 +88,35 @@ namespace ibe160C {
 
         /// <summary>Logs on (true) or off (false).</summary>
         public void @is(bool value) {
-            if (value) oo(); else oh();
+            if (value) Logon(); else Logoff();
         }
 
         /// <summary>Sends a command line and reads the reply (any code).</summary>
         public void @in(string value) { Command(value, null); }
 
-        public void v(string fileName) { Command("DELE " + fileName, 250); }
-        public void n(string directory) { Command("MKD " + directory, 257); }
-        public void iJ(string directory) { Command("RMD " + directory, 250); }
+        public void DeleteFile(string fileName) { Command("DELE " + fileName, 250); }
+        public void MakeDirectory(string directory) { Command("MKD " + directory, 257); }
+        public void RemoveDirectory(string directory) { Command("RMD " + directory, 250); }
 
         /// <summary>Renames RemoteFile to the new name.</summary>
-        public void ii(string newName) {
+        public void RenameFile(string newName) {
             Command("RNFR " + remoteFile, 350);
             Command("RNTO " + newName, 250);
         }
 
         /// <summary>Whether RemoteFile exists (SIZE answers it).</summary>
-        public new bool ob() { return Code(Command("SIZE " + remoteFile, 213, 550)) == 213; }
+        public new bool GetFileExists() { return Code(Command("SIZE " + remoteFile, 213, 550)) == 213; }
 
-        public long oa() { return long.Parse(Command("SIZE " + remoteFile, 213).Substring(4).Trim()); }
-        public string oR() { return Command("MDTM " + remoteFile, 213).Substring(4).Trim(); }
+        public long GetFileSize() { return long.Parse(Command("SIZE " + remoteFile, 213).Substring(4).Trim()); }
+        public string GetFileTime() { return Command("MDTM " + remoteFile, 213).Substring(4).Trim(); }
 
         /// <summary>Aborts the transfer in progress.</summary>
-        public void b() {
+        public void Abort() {
             if (of()) Command("ABOR", null);
         }
 
         /// <summary>Downloads RemoteFile to LocalFile, the download stream, or (neither set) the Transfer event only.</summary>
-        public void d() {
+        public void Download() {
             if (localFile.Length > 0 && System.IO.File.Exists(localFile) && !overwrite && startByte.Length == 0)
                 throw new PA(118, "Local file already exists and Overwrite is false.");
             System.IO.Stream target = downloadStream != null ? (System.IO.Stream)downloadStream
@@ -128,9 +128,9 @@ namespace ibe160C {
             }
         }
 
-        public void oJ() { Upload("STOR " + remoteFile); }
-        public void C() { Upload("APPE " + remoteFile); }
-        public void ox() { Upload("STOU"); }
+        public void Upload() { Upload("STOR " + remoteFile); }
+        public void Append() { Upload("APPE " + remoteFile); }
+        public void StoreUnique() { Upload("STOU"); }
 
         private void Upload(string command) {
             System.IO.Stream source = uploadStream != null ? (System.IO.Stream)uploadStream : new System.IO.FileStream(localFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
@@ -142,10 +142,10 @@ namespace ibe160C {
         }
 
         /// <summary>Lists the names matching RemoteFile (NLST).</summary>
-        public void e() { List("NLST", false); }
+        public void ListDirectory() { List("NLST", false); }
 
         /// <summary>Lists the entries matching RemoteFile in long form (LIST).</summary>
-        public void Z() { List("LIST", true); }
+        public void ListDirectoryLong() { List("LIST", true); }
 
         private void List(string verb, bool longForm) {
             System.IO.MemoryStream text = new System.IO.MemoryStream();

@@ -21,8 +21,8 @@ namespace ibe160C {
 			// Errors during the initial transfer setup are ignored so construction always
 			// succeeds.
 			try {
-				http.io(2);
-				http.TJ(3);
+				http.SetTransferMode(2);
+				http.SetSSLStartMode(3);
 				cO(((Jt)this).w());
 			}
 			catch(System.Exception) {
@@ -96,10 +96,10 @@ namespace ibe160C {
 			if(fileName.Equals("")) {
 				throw new PA(901, "You must specify a filename.");
 			}
-			http.iR(fileName);
+			http.SetRemoteFile(fileName);
 			// The session is opened only if one is not already open.
 			if(http.of() == false) {
-				http.oo();
+				http.Logon();
 			}
 			if(cpz.m() == false) {
 				if(cpz.A() == false) {
@@ -112,8 +112,8 @@ namespace ibe160C {
 			// The receipt is downloaded to a temporary file, read fully into memory, then handed
 			// on for processing.
 			string tempFile=cpz.v(".as3-mdn");
-			http.ic(tempFile);
-			http.d();
+			http.SetLocalFile(tempFile);
+			http.Download();
 			byte[] content=null;
 			Kl reader=null;
 			try {
@@ -223,9 +223,9 @@ namespace ibe160C {
 				if(http.of() == false && logonAfterProcessing) {
 					this.P();
 				}
-				http.ic(tempFile);
-				http.iR(remoteFile);
-				http.oJ();
+				http.SetLocalFile(tempFile);
+				http.SetRemoteFile(remoteFile);
+				http.Upload();
 				// The temporary file is kept only when the condition tested here holds; otherwise
 				// it is deleted after upload.
 				if(cpz.A()) {
@@ -292,25 +292,25 @@ namespace ibe160C {
 		}
 
 		public long r(string remoteFile) {
-			http.iR(remoteFile);
-			return http.oa();
+			http.SetRemoteFile(remoteFile);
+			return http.GetFileSize();
 		}
 
 		public string S(string remoteFile) {
-			http.iR(remoteFile);
-			return http.oR();
+			http.SetRemoteFile(remoteFile);
+			return http.GetFileTime();
 		}
 
 		public string l() {
-			return http.H();
+			return http.GetLastReply();
 		}
 
 		public string m() {
-			return http.ot();
+			return http.GetRemotePath();
 		}
 
 		public void K(string value) {
-			http.il(value);
+			http.SetRemotePath(value);
 		}
 
 		/// <summary>
@@ -322,8 +322,8 @@ namespace ibe160C {
 			skipInterrupt=false;
 			http=new FtpEngine(this, adf);
 			try {
-				http.io(2);
-				http.TJ(3);
+				http.SetTransferMode(2);
+				http.SetSSLStartMode(3);
 				cO(((Jt)this).w());
 			}
 			catch(System.Exception) {
@@ -335,29 +335,29 @@ namespace ibe160C {
 			if(skipInterrupt) {
 				return ;
 			}
-			http.b();
+			http.Abort();
 		}
 
 		public void m(string value) {
-			http.v(value);
+			http.DeleteFile(value);
 		}
 
 		public void F(string remoteFile) {
-			http.iR(remoteFile);
-			http.e();
+			http.SetRemoteFile(remoteFile);
+			http.ListDirectory();
 		}
 
 		public void TD(string remoteFile) {
-			http.iR(remoteFile);
-			http.Z();
+			http.SetRemoteFile(remoteFile);
+			http.ListDirectoryLong();
 		}
 
 		public void P() {
-			http.oo();
+			http.Logon();
 		}
 
 		public void S() {
-			http.oh();
+			http.Logoff();
 		}
 
 		public bool o() {
@@ -369,19 +369,19 @@ namespace ibe160C {
 		}
 
 		public string H() {
-			return http.oC();
+			return http.GetUser();
 		}
 
 		public void TB(string value) {
-			http.iE(value);
+			http.SetUser(value);
 		}
 
 		public string n() {
-			return http.oV();
+			return http.GetPassword();
 		}
 
 		public void Tl(string value) {
-			http.im(value);
+			http.SetPassword(value);
 		}
 
 		public string i() {
@@ -389,7 +389,7 @@ namespace ibe160C {
 		}
 
 		public void TU(string value) {
-			http.w(value);
+			http.SetRemoteHost(value);
 		}
 
 		public int F() {
@@ -475,12 +475,12 @@ namespace ibe160C {
 
 		public void TI(bool value) {
 			if(http != null) {
-				http.ix(value);
+				http.SetPassive(value);
 			}
 		}
 
 		public bool r() {
-			return http.oI();
+			return http.IsPassive();
 		}
 
 		public void TQ(nq value) {
@@ -500,11 +500,11 @@ namespace ibe160C {
 		}
 
 		public int kv() {
-			return http.vl();
+			return http.GetSSLStartMode();
 		}
 
 		public void TC(int value) {
-			http.TJ(value);
+			http.SetSSLStartMode(value);
 		}
 	}
 }

@@ -87,19 +87,19 @@ namespace nsoftware.InEDI {
                 // one here without its attribute makes the designer serialise or reset the wrong
                 // value.
                 obj.@if("");
-                obj.ic("");
-                obj.ip(false);
-                obj.ix(true);
-                obj.im("");
-                obj.iR("");
-                obj.w("");
-                obj.il("");
+                obj.SetLocalFile("");
+                obj.SetOverwrite(false);
+                obj.SetPassive(true);
+                obj.SetPassword("");
+                obj.SetRemoteFile("");
+                obj.SetRemoteHost("");
+                obj.SetRemotePath("");
                 // SSLStartMode starts as the value 3 cast to FtpSSLStartModes, while its attribute
                 // declares sslNone.
-                obj.TJ(0x3);
+                obj.SetSSLStartMode(0x3);
                 obj.cO(60);
-                obj.io(0);
-                obj.iE("");
+                obj.SetTransferMode(0);
+                obj.SetUser("");
             } catch (PA) {}
 
 
@@ -627,7 +627,7 @@ namespace nsoftware.InEDI {
                 try {
                     // A new DirEntryList is built on every read, so callers should keep the result
                     // in a variable instead of reading the property repeatedly in a loop.
-                    DirEntryList col = new DirEntryList(obj.xS(), true);
+                    DirEntryList col = new DirEntryList(obj.GetDirList(), true);
                     return col;
                 } catch (PA ipe) {
                     throw new InEDIException(ipe);
@@ -762,7 +762,7 @@ namespace nsoftware.InEDI {
         public string Account {
             get { 
                 try {
-                    return obj.oM();
+                    return obj.GetAccount();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
         public bool FileExists {
             get { 
                 try {
-                    return obj.ob();
+                    return obj.GetFileExists();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }
@@ -846,7 +846,7 @@ namespace nsoftware.InEDI {
         public long FileSize {
             get { 
                 try {
-                    return obj.oa();
+                    return obj.GetFileSize();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }
@@ -862,7 +862,7 @@ namespace nsoftware.InEDI {
         public string FileTime {
             get { 
                 try {
-                    return obj.oR();
+                    return obj.GetFileTime();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }
@@ -878,7 +878,7 @@ namespace nsoftware.InEDI {
         public bool Idle {
             get { 
                 try {
-                    return obj.xJ();
+                    return obj.IsIdle();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }
@@ -894,7 +894,7 @@ namespace nsoftware.InEDI {
         public string LastReply {
             get { 
                 try {
-                    return obj.H();
+                    return obj.GetLastReply();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }
@@ -908,12 +908,12 @@ namespace nsoftware.InEDI {
         public string LocalFile {
             get { 
                 try {
-                    return obj.m();
+                    return obj.GetLocalFile();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.ic(value);
+                    obj.SetLocalFile(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -949,12 +949,12 @@ namespace nsoftware.InEDI {
         public bool Overwrite {
             get { 
                 try {
-                    return obj.ol();
+                    return obj.GetOverwrite();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.ip(value);
+                    obj.SetOverwrite(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -969,12 +969,12 @@ namespace nsoftware.InEDI {
         public bool Passive {
             get { 
                 try {
-                    return obj.oI();
+                    return obj.IsPassive();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.ix(value);
+                    obj.SetPassive(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -989,12 +989,12 @@ namespace nsoftware.InEDI {
         public string Password {
             get { 
                 try {
-                    return obj.oV();
+                    return obj.GetPassword();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.im(value);
+                    obj.SetPassword(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1009,12 +1009,12 @@ namespace nsoftware.InEDI {
         public string RemoteFile {
             get { 
                 try {
-                    return obj.ok();
+                    return obj.GetRemoteFile();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.iR(value);
+                    obj.SetRemoteFile(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1034,7 +1034,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.w(value);
+                    obj.SetRemoteHost(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1049,12 +1049,12 @@ namespace nsoftware.InEDI {
         public string RemotePath {
             get { 
                 try {
-                    return obj.ot();
+                    return obj.GetRemotePath();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.il(value);
+                    obj.SetRemotePath(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1113,12 +1113,12 @@ namespace nsoftware.InEDI {
                 try {
                     // The int from obj is cast without checking, so a value outside
                     // FtpSSLStartModes comes back as an undefined enum value.
-                    return (FtpSSLStartModes) obj.vl();
+                    return (FtpSSLStartModes) obj.GetSSLStartMode();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.TJ((int) value);
+                    obj.SetSSLStartMode((int) value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1136,12 +1136,12 @@ namespace nsoftware.InEDI {
             // checks are left to obj.
             get { 
                 try {
-                    return obj.oe();
+                    return obj.GetStartByte();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.ih(value);
+                    obj.SetStartByte(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1178,12 +1178,12 @@ namespace nsoftware.InEDI {
                 try {
                     // This is cast like SSLStartMode. 0 stands for tmDefault, which keeps the
                     // server's initial mode.
-                    return (FtpTransferModes) obj.oW();
+                    return (FtpTransferModes) obj.GetTransferMode();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.io((int) value);
+                    obj.SetTransferMode((int) value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1198,12 +1198,12 @@ namespace nsoftware.InEDI {
         public string User {
             get { 
                 try {
-                    return obj.oC();
+                    return obj.GetUser();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.iE(value);
+                    obj.SetUser(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1221,7 +1221,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.b();
+                obj.Abort();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1233,7 +1233,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.C();
+                obj.Append();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1264,7 +1264,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.v(fileName);
+                obj.DeleteFile(fileName);
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1299,7 +1299,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.d();
+                obj.Download();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1323,7 +1323,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.e();
+                obj.ListDirectory();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1335,7 +1335,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.Z();
+                obj.ListDirectoryLong();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1347,7 +1347,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.oh();
+                obj.Logoff();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1359,7 +1359,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.oo();
+                obj.Logon();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1371,7 +1371,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.n(newDir);
+                obj.MakeDirectory(newDir);
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1383,7 +1383,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.iJ(dirName);
+                obj.RemoveDirectory(dirName);
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1395,7 +1395,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.ii(newName);
+                obj.RenameFile(newName);
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1430,7 +1430,7 @@ namespace nsoftware.InEDI {
                 // InvalidCastException, which is not one of the PA errors converted to
                 // InEDIFtpException. Per the remarks, the stream must be writable and data is
                 // appended at its end.
-                obj.ig((Cl) downloadStream);
+                obj.SetDownloadStream((Cl) downloadStream);
                 
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
@@ -1450,7 +1450,7 @@ namespace nsoftware.InEDI {
             try {
                 // The same cast applies here. Per the remarks, the stream must be readable, is
                 // rewound to the start, and is used only when LocalFile does not exist.
-                obj.iD((Cl) uploadStream);
+                obj.SetUploadStream((Cl) uploadStream);
                 
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
@@ -1463,7 +1463,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.ox();
+                obj.StoreUnique();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
@@ -1480,7 +1480,7 @@ namespace nsoftware.InEDI {
             try {
                 // Per the remarks, LocalFile takes precedence over an upload stream set earlier,
                 // and an existing RemoteFile is overwritten.
-                obj.oJ();
+                obj.Upload();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 
