@@ -47,11 +47,11 @@ public class MllpTests
         var message = Encoding.ASCII.GetBytes("MSH|^~\\&|A|B|C|D|20240101||ADT^A01|1|P|2.5\r");
         var push = Encoding.ASCII.GetBytes("\x0bMSH|^~\\&|C|D|A|B|20240101||ACK|2|P|2.5\r\x1c\r");
         var (engine, peer) = Start(Ack, push);
-        engine.H(message);
-        engine.d();
-        for (int i = 0; i < 50 && engine.H().Length == 0; i++) engine.fp();
+        engine.SetInputDataB(message);
+        engine.Send();
+        for (int i = 0; i < 50 && engine.GetOutputDataB().Length == 0; i++) engine.fp();
         Assert.Equal(Ack, peer.Result);
-        Assert.Equal("MSH|^~\\&|C|D|A|B|20240101||ACK|2|P|2.5\r", Encoding.ASCII.GetString(engine.H()));
+        Assert.Equal("MSH|^~\\&|C|D|A|B|20240101||ACK|2|P|2.5\r", Encoding.ASCII.GetString(engine.GetOutputDataB()));
         engine.ov();
     }
 
@@ -59,8 +59,8 @@ public class MllpTests
     public void NegativeAcknowledgementFailsTheSend()
     {
         var (engine, peer) = Start(Nak, null);
-        engine.H(Encoding.ASCII.GetBytes("MSH|x\r"));
-        var e = Assert.Throws<PA>(() => engine.d());
+        engine.SetInputDataB(Encoding.ASCII.GetBytes("MSH|x\r"));
+        var e = Assert.Throws<PA>(() => engine.Send());
         Assert.Equal(670, e.U());
         Assert.Equal(Encoding.ASCII.GetBytes("\x0bMSH|x\r\x1c\r"), peer.Result);
         engine.ov();

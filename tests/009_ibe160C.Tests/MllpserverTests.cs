@@ -33,8 +33,8 @@ public class MllpserverTests {
         // A thread of its own: the pool may be busy with the other tests' peers.
         var sent = Task.Factory.StartNew(() => {
             client.K("127.0.0.1", server.get_LocalPort());
-            client.H(Encoding.ASCII.GetBytes("MSH|^~\\&|A|B|C|D|20240101||ADT^A01|1|P|2.5\r"));
-            try { client.d(); } finally { client.ov(); }
+            client.SetInputDataB(Encoding.ASCII.GetBytes("MSH|^~\\&|A|B|C|D|20240101||ADT^A01|1|P|2.5\r"));
+            try { client.Send(); } finally { client.ov(); }
         }, TaskCreationOptions.LongRunning);
         for (int i = 0; i < 500 && !sent.IsCompleted; i++) { server.DoEvents(); System.Threading.Thread.Sleep(10); }
         server.Shutdown();

@@ -116,7 +116,7 @@ namespace ibe160C
         /// Gets the name of the file that receives incoming data.
         /// </summary>
         /// <value>A string containing the output file name.</value>
-        public string U()
+        public string GetOutputFilename()
         {
             return this.outputFile;
         }
@@ -125,7 +125,7 @@ namespace ibe160C
         /// Sets the name of the file that receives incoming data.
         /// </summary>
         /// <param name="aa"></param>
-        public void v(string aa)
+        public void SetOutputFilename(string aa)
         {
             outputFile = aa;
         }
@@ -156,7 +156,7 @@ namespace ibe160C
         /// Gets the received data.
         /// </summary>
         /// <value>The data collected by the class after the transfer ended.</value>
-        public byte[] H()
+        public byte[] GetOutputDataB()
         {
             return outputData.m();
         }
@@ -167,7 +167,7 @@ namespace ibe160C
         /// Gets the name of the file to send.
         /// </summary>
         /// <value>A string containing the input file name.</value>
-        public string q()
+        public string GetInputFilename()
         {
             return inputFile;
         }
@@ -176,7 +176,7 @@ namespace ibe160C
         /// Sets the name of the file to send.
         /// </summary>
         /// <param name="aa"></param>
-        public void x(string aa)
+        public void SetInputFilename(string aa)
         {
             inputFile = aa;
         }
@@ -207,7 +207,7 @@ namespace ibe160C
         /// Gets the input data.
         /// </summary>
         /// <returns>The data block to be sent out.</returns>
-        public byte[] P()
+        public byte[] GetInputDataB()
         {
             return inputData;
         }
@@ -216,7 +216,7 @@ namespace ibe160C
         /// Sets the input data.
         /// </summary>
         /// <param name="aa"></param>
-        public void H(byte[] aa)
+        public void SetInputDataB(byte[] aa)
         {
             inputData = aa;
         }
@@ -227,7 +227,7 @@ namespace ibe160C
         /// Gets the MLLP version being used.
         /// </summary>
         /// <value><see cref="MllpClientEngine.version"/></value>
-        public int y()
+        public int GetVersion()
         {
             return (version);
         }
@@ -237,7 +237,7 @@ namespace ibe160C
         /// </summary>
         /// <param name="aa">The new value for the <see cref="MllpClientEngine.version"/></param>
         /// <exception cref="PA">The value specified is neither 1 nor 2.</exception>
-        public void G(int aa)
+        public void SetVersion(int aa)
         {
             // Rejects any version other than 1 or 2, and leaves the current value unchanged when
             // it does.
@@ -383,7 +383,7 @@ namespace ibe160C
         /// The object is placed in the non-listening state and all buffers and
         /// data members are cleared.
         /// </summary>
-        public void v()
+        public void Reset()
         {
             //Make sure the object is stopped first of all...
 
@@ -432,14 +432,14 @@ namespace ibe160C
         #endregion
 
         #region SetInputStream(Stream InputStream)
-        public void j(Cl InputStream)
+        public void SetInputStream(Cl InputStream)
         {
             C(InputStream);
         }
         #endregion
 
         #region SetOutputStream(Stream OutputStream)
-        public void K(Cl OutputStream)
+        public void SetOutputStream(Cl OutputStream)
         {
             o(OutputStream);
         }
@@ -449,7 +449,7 @@ namespace ibe160C
         /// <summary>
         /// Sends the input stream, input file or input data as one MLLP block.
         /// </summary>
-        public void d()
+        public void Send()
         {
             bool connected;
 
@@ -486,18 +486,18 @@ namespace ibe160C
                     Bg(T());
 
                 }
-                else if (q().Length > 0)
+                else if (GetInputFilename().Length > 0)
                 {
                     // We're sending from a file
-                    this.LogVerbose("Sending data from the input file \"" + q() + "\".");
-                    Bp(q());
+                    this.LogVerbose("Sending data from the input file \"" + GetInputFilename() + "\".");
+                    Bp(GetInputFilename());
 
                 }
                 else
                 {
                     // We're sending from our data element
                     this.LogVerbose("Sending data from InputData (" + inputData.Length + " bytes).");
-                    Bh(this.P());
+                    Bh(this.GetInputDataB());
                 }
 
                 // Send the end block and EOL bytes
@@ -697,10 +697,10 @@ namespace ibe160C
                         i();
                         // A new file is opened for each incoming message when an output file name
                         // is set.
-                        if (U().Length > 0)
+                        if (GetOutputFilename().Length > 0)
                         {
                             if (outputFileStream != null) { try { outputFileStream.EV(); } catch (System.Exception) { } }
-                            outputFileStream = new KE(U());
+                            outputFileStream = new KE(GetOutputFilename());
                         }
                         // Skips the start character so it does not become part of the message
                         // text.
@@ -816,7 +816,7 @@ namespace ibe160C
 
                 try
                 {
-                    this.LogInfo("Writing received data to the output file \"" + U() + "\".");
+                    this.LogInfo("Writing received data to the output file \"" + GetOutputFilename() + "\".");
 
                     // Write to file as we go
                     outputFileStream.cz(receivedMessageData);

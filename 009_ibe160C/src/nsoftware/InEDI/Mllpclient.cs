@@ -831,7 +831,7 @@ namespace nsoftware.InEDI {
     public byte[] InputDataB {
       get {
         try {
-          return obj.P();
+          return obj.GetInputDataB();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -841,7 +841,7 @@ namespace nsoftware.InEDI {
         try {
           // The array is cloned, so later changes the caller makes to its own array do not alter
           // the data to be sent. Null is passed through as null.
-          obj.H(value == null ? null : (byte[])(value.Clone()));
+          obj.SetInputDataB(value == null ? null : (byte[])(value.Clone()));
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -859,7 +859,7 @@ namespace nsoftware.InEDI {
         try {
           // Bytes are decoded using the component's current charset. Changing the charset changes
           // how the same stored bytes read back.
-          return ibe160C.Kb.U(obj.P(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetInputDataB(), ((ibe160C.um)obj).S());
 
         }
         catch(ibe160C.PA e) {
@@ -870,7 +870,7 @@ namespace nsoftware.InEDI {
         try {
           // The string is encoded with the current charset at the time of setting, so set the
           // charset before InputData.
-          obj.H(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+          obj.SetInputDataB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
 
         }
         catch(ibe160C.PA e) {
@@ -883,7 +883,7 @@ namespace nsoftware.InEDI {
       try {
         // Only the given range of value is taken. How an offset or length outside the array is
         // treated depends on Pb.o.
-        obj.H(ibe160C.Pb.o(value, offset, length));
+        obj.SetInputDataB(ibe160C.Pb.o(value, offset, length));
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -898,7 +898,7 @@ namespace nsoftware.InEDI {
     public string InputFilename {
       get {
         try {
-          return obj.q();
+          return obj.GetInputFilename();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -906,7 +906,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.x(value);
+          obj.SetInputFilename(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -994,7 +994,7 @@ namespace nsoftware.InEDI {
     public byte[] OutputDataB {
       get {
         try {
-          return obj.H();
+          return obj.GetOutputDataB();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1012,7 +1012,7 @@ namespace nsoftware.InEDI {
         try {
           // Decoded with the same charset as InputData. OutputDataB holds the same bytes without
           // decoding.
-          return ibe160C.Kb.U(obj.H(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um)obj).S());
 
         }
         catch(ibe160C.PA e) {
@@ -1029,7 +1029,7 @@ namespace nsoftware.InEDI {
     public string OutputFilename {
       get {
         try {
-          return obj.U();
+          return obj.GetOutputFilename();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1037,7 +1037,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.v(value);
+          obj.SetOutputFilename(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1148,7 +1148,7 @@ namespace nsoftware.InEDI {
         try {
           // The raw integer is cast without range checking, so a value outside MllpclientVersions
           // comes back as an undefined enum value.
-          return (MllpclientVersions)obj.y();
+          return (MllpclientVersions)obj.GetVersion();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1156,7 +1156,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.G((int)value);
+          obj.SetVersion((int)value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1263,7 +1263,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.v();
+        obj.Reset();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1277,7 +1277,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.d();
+        obj.Send();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1291,7 +1291,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.j(inputStream);
+        obj.SetInputStream(inputStream);
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1305,7 +1305,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.K(outputStream);
+        obj.SetOutputStream(outputStream);
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
