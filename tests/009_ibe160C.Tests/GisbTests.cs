@@ -71,14 +71,14 @@ public class GisbTests : IDisposable {
     private (GisbSenderEngine, GisbReceiverEngine) Engines(bool encrypt) {
         PgpKeyRingGenerator a = Keys("Sender <a@partnera.test>"), b = Keys("Receiver <b@partnerb.test>");
         var sender = new GisbSenderEngine(null, new object());
-        sender.m("PARTNERA");
-        sender.j("PARTNERB");
-        sender.C("http://127.0.0.1/receipts");
-        sender.i(true);
-        sender.S(encrypt);
-        sender.G().C("X12");
-        sender.G().v(Edi);
-        foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.w(p.Split('=')[0], p.Split('=')[1]);
+        sender.SetDataFrom("PARTNERA");
+        sender.SetDataTo("PARTNERB");
+        sender.SetReceiptTo("http://127.0.0.1/receipts");
+        sender.SetSignData(true);
+        sender.SetEncryptData(encrypt);
+        sender.GetGISBData().C("X12");
+        sender.GetGISBData().v(Edi);
+        foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.SetPGPParam(p.Split('=')[0], p.Split('=')[1]);
         var receiver = new GisbReceiverEngine(null, new object());
         foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.b(p.Split('=')[0], p.Split('=')[1]);
         return (sender, receiver);
@@ -91,15 +91,15 @@ public class GisbTests : IDisposable {
         receiver.j(true);
         var (port, peer) = Peer(receiver);
         sender.PO("http://127.0.0.1:" + port + "/gisb");
-        sender.wd();
+        sender.Post();
         Assert.Null(peer.Result);
         Assert.Equal(Edi, receiver.P().K());
         Assert.Equal("PARTNERA", receiver.G());
         Assert.Equal("X12", receiver.P().T());
         Assert.Equal("pgp-signature", receiver.i());
-        Assert.Equal("ok", sender.wf());
-        Assert.Equal(receiver.kx(), sender.wj());
-        Assert.Contains("multipart/signed", sender.wb());
+        Assert.Equal("ok", sender.GetRequestStatus());
+        Assert.Equal(receiver.kx(), sender.GetTransactionId());
+        Assert.Contains("multipart/signed", sender.GetReplyHeaders());
     }
 
     [Fact]
@@ -108,9 +108,9 @@ public class GisbTests : IDisposable {
         receiver.A(true);
         var (port, peer) = Peer(receiver);
         sender.PO("http://127.0.0.1:" + port + "/gisb");
-        var error = Assert.Throws<PA>(() => sender.wd());
+        var error = Assert.Throws<PA>(() => sender.Post());
         Assert.Equal(666, peer.Result.U());
         Assert.Equal(662, error.U());
-        Assert.Equal("EEDM602: File Not Encrypted.", sender.wf());
+        Assert.Equal("EEDM602: File Not Encrypted.", sender.GetRequestStatus());
     }
 }

@@ -215,157 +215,157 @@ namespace ibe160C
 	    	return (this.logOptions.IndexOf(LogAll) != -1) || (this.logOptions.IndexOf(option) != -1);
 	    }
 
-	    public string j()
+	    public string GetDataFrom()
 	    {
 	    	return this.O;
 	    }
 
-	    public void m(string value)
+	    public void SetDataFrom(string value)
 	    {
 	    	this.O = value;
 	    }
 
-	    public string v()
+	    public string GetDataTo()
 	    {
 	    	return this.U;
 	    }
 
-	    public void j(string value)
+	    public void SetDataTo(string value)
 	    {
 	    	this.U = value;
 	    }
 
-	    public string P()
+	    public string GetPGPProvider()
 	    {
 	    	return this.pgpMime.m();
 	    }
 
-	    public void v(string value)
+	    public void SetPGPProvider(string value)
 	    {
 	    	this.pgpMime.q(value);
 	    }
 
-	    public string b()
+	    public string GetGISBVersion()
 	    {
 	    	return this.czj;
 	    }
 
-	    public void w(string value)
+	    public void SetGISBVersion(string value)
 	    {
 	    	this.czj = value;
 	    }
 
-	    public Iln G()
+	    public Iln GetGISBData()
 	    {
 	    	return this.J;
 	    }
 
-	    public void e(Iln value)
+	    public void SetGISBData(Iln value)
 	    {
 	    	this.J = value;	
 	    }
 
-	    public bool T()
+	    public bool GetEncryptData()
 	    {
 	    	return this.czn;
 	    }
 
-	    public void S(bool value)
+	    public void SetEncryptData(bool value)
 	    {
 	    	this.czn = value;
 	    }
 
-	    public bool l()
+	    public bool GetSignData()
 	    {
 	    	return this.g;
 	    }
 
-	    public void i(bool value)
+	    public void SetSignData(bool value)
 	    {
 	    	this.g = value;
 	    }
 
-	    public string d()
+	    public string GetLogFile()
 	    {
 	    	return this.czp.l();
 	    }
 
-	    public string K()
+	    public string GetLogDirectory()
 	    {
 	    	return this.czp.x();
 	    }
 
-	    public void n(string value)
+	    public void SetLogDirectory(string value)
 	    {
 	    	this.czp.U(value);
 	    }
 
-	    public string o()
+	    public string GetReceiptSecurity()
 	    {
 	    	return this.H;
 	    }
 
-	    public void K(string value)
+	    public void SetReceiptSecurity(string value)
 	    {
 	    	this.H = value;
 	    }
 
-	    public string wX()
+	    public string GetReceiptTo()
 	    {
 	    	return this.M;
 	    }
 
-	    public void C(string value)
+	    public void SetReceiptTo(string value)
 	    {
 	    	this.M = value;
 	    }
 
-	    public string ww()
+	    public string GetReceiptType()
 	    {
 	    	return this.czk;
 	    }
 
-	    public void T(string value)
+	    public void SetReceiptType(string value)
 	    {
 	    	this.czk = value;
 	    }
 
-	    public string wj()
+	    public string GetTransactionId()
 	    {
 	    	return this.czo;
 	    }
 
-	    public string wv()
+	    public string GetReceiptSigningProtocol()
 	    {
 	    	return this.a;
 	    }
 
-	    public byte[] wP()
+	    public byte[] GetResponseContentB()
 	    {
 	    	return this.czm;
 	    }
 
-	    public string wb()
+	    public string GetReplyHeaders()
 	    {
 	    	return this.s;
 	    }
 
-	    public string wf()
+	    public string GetRequestStatus()
 	    {
 	    	return this.W;
 	    }
 
-	    public string wc()
+	    public string GetSubject()
 	    {
 	    	return this.L;
 	    }
 
-	    public void G(string value)
+	    public void SetSubject(string value)
 	    {
 	    	this.L = value;
 	    }	    
 
-	    public CI wE()
+	    public CI GetDataElements()
 	    {
 	    	return this.otherFields;
 	    }
@@ -390,7 +390,7 @@ namespace ibe160C
 	    	this.pgpMime.A(value);
 	    }
 
-	    public void w(string name, string value)
+	    public void SetPGPParam(string name, string value)
 	    {
 	        this.pgpMime.w(name, value);
 	    }
@@ -652,8 +652,8 @@ namespace ibe160C
 				this.czp.e(".log", "OUTGOING TRANSMISSION TO " + this.n() + "\r\n");
 			}
 
-			this.czp.e(".log", "Originator: " + this.j() + "\r\n");
-			this.czp.e(".log", "Recipient: " + this.v() + "\r\n");
+			this.czp.e(".log", "Originator: " + this.GetDataFrom() + "\r\n");
+			this.czp.e(".log", "Recipient: " + this.GetDataTo() + "\r\n");
 			this.czp.e(".log", "Signature: " + (this.g ? "on" : "off") + "\r\n");
 			this.czp.e(".log", "Encryption: " + (this.czn ? "on" : "off") + "\r\n");
 			if (!this.M.Equals(""))
@@ -836,7 +836,7 @@ namespace ibe160C
 
         public void wa()
 		{
-			if (!this.K().Equals(""))
+			if (!this.GetLogDirectory().Equals(""))
 			{
 				this.czp.v();
 			}
@@ -1011,7 +1011,7 @@ namespace ibe160C
 			}
         }
 
-        public void wd()
+        public void Post()
 		{
 			this.wa();
 			try

@@ -74,17 +74,17 @@ namespace nsoftware.InEDI {
 			try {
 				this.syncObj = new object();
 				obj = new GisbSenderEngine(this, syncObj);
-				obj.m("");
-				obj.j("");
-				obj.S(false);
-				obj.w("1.6");
-				obj.n("");
-				obj.v("");
-				obj.K("signed-receipt-protocol=optional, pgp-signature; signed-receipt-micalg=optional, sha1, md5");
-				obj.C("");
-				obj.T("gisb-acknowledgement-receipt");
-				obj.i(false);
-				obj.G("");
+				obj.SetDataFrom("");
+				obj.SetDataTo("");
+				obj.SetEncryptData(false);
+				obj.SetGISBVersion("1.6");
+				obj.SetLogDirectory("");
+				obj.SetPGPProvider("");
+				obj.SetReceiptSecurity("signed-receipt-protocol=optional, pgp-signature; signed-receipt-micalg=optional, sha1, md5");
+				obj.SetReceiptTo("");
+				obj.SetReceiptType("gisb-acknowledgement-receipt");
+				obj.SetSignData(false);
+				obj.SetSubject("");
 				obj.cO(60);
 				obj.PO("");
 				obj.kX("EDI Integrator GISBSender Component - www.nsoftware.com");
@@ -671,7 +671,7 @@ namespace nsoftware.InEDI {
 		public GISBElementList DataElements { 
 			get {
 				try {
-					return new GISBElementList(obj.wE(), false); 
+					return new GISBElementList(obj.GetDataElements(), false); 
 				} catch(PA e) {
 					throw new InEDIException(e);
 				}
@@ -711,14 +711,14 @@ namespace nsoftware.InEDI {
 		[Browsable(false)]
 		public GISBData GISBData {
 			get {
-				try { Iln v = obj.G();
+				try { Iln v = obj.GetGISBData();
 					return v == null ? null : new GISBData(v);
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
-				try { obj.e(value == null ? null : value.Unwrap());}
+				try { obj.SetGISBData(value == null ? null : value.Unwrap());}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -833,14 +833,14 @@ namespace nsoftware.InEDI {
 		public string DataFrom {
 			get {
 				try {
-					return obj.j();
+					return obj.GetDataFrom();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.m(value);
+					obj.SetDataFrom(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -855,14 +855,14 @@ namespace nsoftware.InEDI {
 		public string DataTo {
 			get {
 				try {
-					return obj.v();
+					return obj.GetDataTo();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.j(value);
+					obj.SetDataTo(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -877,14 +877,14 @@ namespace nsoftware.InEDI {
 		public bool EncryptData {
 			get {
 				try {
-					return obj.T();
+					return obj.GetEncryptData();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.S(value);
+					obj.SetEncryptData(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -899,14 +899,14 @@ namespace nsoftware.InEDI {
 		public string GISBVersion {
 			get {
 				try {
-					return obj.b();
+					return obj.GetGISBVersion();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.w(value);
+					obj.SetGISBVersion(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -944,14 +944,14 @@ namespace nsoftware.InEDI {
 		public string LogDirectory {
 			get {
 				try {
-					return obj.K();
+					return obj.GetLogDirectory();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.n(value);
+					obj.SetLogDirectory(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -968,7 +968,7 @@ namespace nsoftware.InEDI {
 		public string LogFile {
 			get {
 				try {
-					return obj.d();
+					return obj.GetLogFile();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -982,14 +982,14 @@ namespace nsoftware.InEDI {
 		public string PGPProvider {
 			get {
 				try {
-					return obj.P();
+					return obj.GetPGPProvider();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.v(value);
+					obj.SetPGPProvider(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1004,14 +1004,14 @@ namespace nsoftware.InEDI {
 		public string ReceiptSecurity {
 			get {
 				try {
-					return obj.o();
+					return obj.GetReceiptSecurity();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.K(value);
+					obj.SetReceiptSecurity(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1028,7 +1028,7 @@ namespace nsoftware.InEDI {
 		public string ReceiptSigningProtocol {
 			get {
 				try {
-					return obj.wv();
+					return obj.GetReceiptSigningProtocol();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1042,14 +1042,14 @@ namespace nsoftware.InEDI {
 		public string ReceiptTo {
 			get {
 				try {
-					return obj.wX();
+					return obj.GetReceiptTo();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.C(value);
+					obj.SetReceiptTo(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1064,14 +1064,14 @@ namespace nsoftware.InEDI {
 		public string ReceiptType {
 			get {
 				try {
-					return obj.ww();
+					return obj.GetReceiptType();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.T(value);
+					obj.SetReceiptType(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1088,7 +1088,7 @@ namespace nsoftware.InEDI {
 		public string ReplyHeaders {
 			get {
 				try {
-					return obj.wb();
+					return obj.GetReplyHeaders();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1104,7 +1104,7 @@ namespace nsoftware.InEDI {
 		public string RequestStatus {
 			get {
 				try {
-					return obj.wf();
+					return obj.GetRequestStatus();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1119,7 +1119,7 @@ namespace nsoftware.InEDI {
 		public byte[] ResponseContentB {
 			get {
 				try {
-					return obj.wP();
+					return obj.GetResponseContentB();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1136,7 +1136,7 @@ namespace nsoftware.InEDI {
 				try {
 					// The bytes are decoded with the current Charset on every read. The same bytes
 					// are available undecoded through ResponseContentB.
-					return Kb.U(obj.wP(), ((um)obj).S());
+					return Kb.U(obj.GetResponseContentB(), ((um)obj).S());
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1150,14 +1150,14 @@ namespace nsoftware.InEDI {
 		public bool SignData {
 			get {
 				try {
-					return obj.l();
+					return obj.GetSignData();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.i(value);
+					obj.SetSignData(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1172,14 +1172,14 @@ namespace nsoftware.InEDI {
 		public string Subject {
 			get {
 				try {
-					return obj.wc();
+					return obj.GetSubject();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.G(value);
+					obj.SetSubject(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1220,7 +1220,7 @@ namespace nsoftware.InEDI {
 		public string TransactionId {
 			get {
 				try {
-					return obj.wj();
+					return obj.GetTransactionId();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1313,7 +1313,7 @@ namespace nsoftware.InEDI {
 			try {
 				// Post runs synchronously on the calling thread, and all events fire from inside
 				// this call.
-				obj.wd();
+				obj.Post();
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
@@ -1337,7 +1337,7 @@ namespace nsoftware.InEDI {
 				rtk_pass = true;
 			}
 			try {
-				obj.w(name, value);
+				obj.SetPGPParam(name, value);
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
@@ -1351,7 +1351,7 @@ namespace nsoftware.InEDI {
 			try {
 				// The direct cast throws InvalidCastException for a stream that is not a Cl. That
 				// exception is not a PA, so it is not wrapped and reaches the caller unchanged.
-				obj.G().T((Cl)uploadStream);
+				obj.GetGISBData().T((Cl)uploadStream);
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
