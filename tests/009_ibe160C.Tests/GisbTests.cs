@@ -55,11 +55,11 @@ public class GisbTests : IDisposable {
                 int length = int.Parse(headers.Split('\n').First(l => l.StartsWith("Content-Length:")).Substring(15).Trim());
                 var body = new byte[length];
                 for (int read = 0; read < length;) read += s.Read(body, read, length - read);
-                receiver.P(headers);
-                receiver.K(body);
+                receiver.SetRequestHeaders(headers);
+                receiver.SetRequestB(body);
                 PA error = null;
-                try { receiver.To(); } catch (PA e) { error = e; }
-                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receiver.n().TrimEnd('\r', '\n') + "\r\nContent-Length: " + receiver.H().Length + "\r\n\r\n").Concat(receiver.H()).ToArray();
+                try { receiver.ProcessRequest(); } catch (PA e) { error = e; }
+                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receiver.GetResponseHeaders().TrimEnd('\r', '\n') + "\r\nContent-Length: " + receiver.GetResponseB().Length + "\r\n\r\n").Concat(receiver.GetResponseB()).ToArray();
                 s.Write(answer, 0, answer.Length);
                 listener.Stop();
                 return error;
@@ -80,7 +80,7 @@ public class GisbTests : IDisposable {
         sender.GetGISBData().v(Edi);
         foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.SetPGPParam(p.Split('=')[0], p.Split('=')[1]);
         var receiver = new GisbReceiverEngine(null, new object());
-        foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.b(p.Split('=')[0], p.Split('=')[1]);
+        foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.SetPGPParam(p.Split('=')[0], p.Split('=')[1]);
         return (sender, receiver);
     }
 
@@ -93,12 +93,12 @@ public class GisbTests : IDisposable {
         sender.PO("http://127.0.0.1:" + port + "/gisb");
         sender.Post();
         Assert.Null(peer.Result);
-        Assert.Equal(Edi, receiver.P().K());
-        Assert.Equal("PARTNERA", receiver.G());
-        Assert.Equal("X12", receiver.P().T());
-        Assert.Equal("pgp-signature", receiver.i());
+        Assert.Equal(Edi, receiver.GetGISBData().K());
+        Assert.Equal("PARTNERA", receiver.GetDataFrom());
+        Assert.Equal("X12", receiver.GetGISBData().T());
+        Assert.Equal("pgp-signature", receiver.GetReceiptSigningProtocol());
         Assert.Equal("ok", sender.GetRequestStatus());
-        Assert.Equal(receiver.kx(), sender.GetTransactionId());
+        Assert.Equal(receiver.GetTransactionId(), sender.GetTransactionId());
         Assert.Contains("multipart/signed", sender.GetReplyHeaders());
     }
 

@@ -104,84 +104,84 @@ namespace ibe160C
 		{
 		    return this._logOptions.IndexOf(OptionAll) != -1 || this._logOptions.IndexOf(op) != -1;
 		  } // checkOp
-	public string G()
+	public string GetDataFrom()
 	    {
 	      return cyh;
 	    }
 	
-	public string v()
+	public string GetDataTo()
 	    {
 	      return cyi;
 	    }
 	
-	public string l()
+	public string GetGISBVersion()
 	    {
 	      return cyj;
 	    }
 	
-	public string m()
+	public string GetErrorMessage()
 	    {
 	      return cyl;
 	    }
 	
-	public string x()
+	public string GetEncryptionType()
 	    {
 	      return _encryptionInfo;
 	    }
 	
-	public Iln P()
+	public Iln GetGISBData()
 	    {
 	      return _message;
 	    }
 	
-	public String S()
+	public String GetLogFile()
 	    {
 	      return cyt.l();
 	    }
 	
-	public String o()
+	public String GetLogDirectory()
 	    {
 	      return cyt.x();
 	    }
 	
-	public void x(String value)
+	public void SetLogDirectory(String value)
 	    {
 	      cyt.U(value);
 	    }
 	
-	public byte[] H()
+	public byte[] GetResponseB()
 	    {
 	      return s;
 	    }
 	
-	public string n()
+	public string GetResponseHeaders()
 	    {
 	      return cyq;
 	    }
 	
-	public string i()
+	public string GetReceiptSigningProtocol()
 	    {
 	      return cyn;
 	    }
-	public void C( string value)
+	public void SetReceiptSigningProtocol( string value)
 	    {
 	      cyn = value;
 	    }
 	
-	public string F()
+	public string GetServerId()
 	    {
 	      return cyk;
 	    }
-	public void H( string value)
+	public void SetServerId( string value)
 	    {
 	      cyk = value;
 	    }
 	
-	public string w()
+	public string GetPGPProvider()
 	    {
 	      return _pgp.m();
 	    }
-	public void G( string value)
+	public void SetPGPProvider( string value)
 	    {
 	      _pgp.q(value);
 	    }
@@ -204,60 +204,60 @@ namespace ibe160C
 	      _requireSignature = value;
 	    }
 	
-	public byte[] kT()
+	public byte[] GetRequestB()
 	    {
 	      return cyz == null ? um.X : cyz;
 	    }
 	/// <summary>
 	/// Setting raw data or headers from outside forces them to be parsed again in kr.
 	/// </summary>
-	public void K( byte[] value)
+	public void SetRequestB( byte[] value)
 	    {
 	      _parseHeaders = true;
 
 	      cyz = value;
 	    }
 	
-	public string kG()
+	public string GetRequestHeaders()
 	    {
 	      return cyy;
 	    }
-	public void P( string value)
+	public void SetRequestHeaders( string value)
 	    {
 	      _parseHeaders = true;
 
 	      cyy = value;
 	    }
 	
-	public string kv()
+	public string GetReceiptType()
 	    {
 	      return cyo;
 	    }
 	
-	public string kl()
+	public string GetRequestStatus()
 	    {
 	      return V;
 	    }
-	public void l( string value)
+	public void SetRequestStatus( string value)
 	    {
 	      V = value;
 	    }
 	
-	public string km()
+	public string GetSignatureType()
 	    {
 	      return _signatureInfo;
 	    }
 	
-	public string kx()
+	public string GetTransactionId()
 	    {
 	      return D;
 	    }
-	public void m( string value)
+	public void SetTransactionId( string value)
 	    {
 	      D = value;
 	    }
 	
-	public CI kP()
+	public CI GetDataElements()
 									    {
 									      return _parameters;
 									    }
@@ -279,7 +279,7 @@ namespace ibe160C
 	    {
 	      _pgp.A(value);
 	    }
-	public void b( string directoryPath, string key)
+	public void SetPGPParam( string directoryPath, string key)
 	    {
 	      _pgp.w(directoryPath, key);
 	    }
@@ -422,7 +422,7 @@ namespace ibe160C
 	  } // LogResponse
 
 
-	public void kF()
+	public void ReadRequest()
 	  {
 	    Ifh hr;
 
@@ -466,7 +466,7 @@ namespace ibe160C
 	/// <summary>
 	/// The response is logged before the null check, so an empty response is still logged.
 	/// </summary>
-	public void kw()
+	public void SendResponse()
 	  {
 	    HttpContext httpCon;
 	    HttpResponse httpRes;
@@ -570,7 +570,7 @@ namespace ibe160C
 	    if(this.cyz == null || this.cyz.Length == 0)
 	      {
 	        // read the message from the HTTP request
-	        this.kF();
+	        this.ReadRequest();
 	      } // if
 
 	    if(this.cyz == null || this.cyz.Length == 0)
@@ -637,7 +637,7 @@ namespace ibe160C
 	/// Resets all state, including the log options, and creates a new PGP object, so PGP settings
 	/// made through cs are lost.
 	/// </summary>
-	public void Tk()
+	public void Reset()
 	  {
 	    cyh = "";
 	    cyi = "";
@@ -682,7 +682,7 @@ namespace ibe160C
 	  
   private void ResetRequestState()
     {
-      // s is set to null here, not to an empty array. kw treats null as "no response to send".
+      // s is set to null here, not to an empty array. SendResponse treats null as "no response to send".
       s = null;
 
   		cyq = "";
@@ -696,7 +696,7 @@ namespace ibe160C
   		cyn = "";
 			_parameters.Clear();
 
-  		// Defaults to version 1.4. Tv raises this to 1.6 only when 1.6 receipt fields are present.
+  		// Defaults to version 1.4. ParseFormData raises this to 1.6 only when 1.6 receipt fields are present.
   		cyj = "1.4";
 
   		// A new transaction id is made for each parsed request. It goes into the trans-id line of
@@ -761,7 +761,7 @@ namespace ibe160C
   /// read, then the required fields are checked. ResetRequestState must run before the loop so the
   /// defaults it sets (version "1.4", a new transaction id) can be overwritten by posted fields.
   /// </summary>
-  public void Tv()
+  public void ParseFormData()
   	{
 			wf headerSet;
 
@@ -985,7 +985,7 @@ namespace ibe160C
 	/// request is logged, the PGP data is processed, the payload is logged, and last the payload is
 	/// written. Any PA is logged and then thrown again after the rest of the body is skipped.
 	/// </summary>
-	public void Tl()
+	public void ParseRequest()
 		{
     		PA ex = null;
             bool newContainer;
@@ -1014,7 +1014,7 @@ namespace ibe160C
 
 		        if(this._parseForm)
 		          {
-		            Tv();
+		            ParseFormData();
 		          }
 
 		        LogRequest();
@@ -1134,8 +1134,8 @@ namespace ibe160C
         } // if
             
       content = content + "request-status=" + V + "*\r\n";
-      content = content + "server-id=" + F() + "*\r\n";
-      content = content + "trans-id=" + this.kx() + "*\r\n";
+      content = content + "server-id=" + GetServerId() + "*\r\n";
+      content = content + "trans-id=" + this.GetTransactionId() + "*\r\n";
       
       return content;
     } // BuildReceiptContent
@@ -1232,7 +1232,7 @@ namespace ibe160C
   /// type other than gisb-acknowledgement-receipt. Only the full 1.6 report request gets the
   /// multipart report.
   /// </summary>
-  public void TS()
+  public void CreateResponse()
     {
       CI ed;
       Yh headerBody;
@@ -1286,7 +1286,7 @@ namespace ibe160C
   /// gets the error status. A processing error takes priority over a receipt error. Non-PA receipt
   /// errors are wrapped as 801.
   /// </summary>
-  public void To()
+  public void ProcessRequest()
     {
       PA ex = null;
 	    
@@ -1294,7 +1294,7 @@ namespace ibe160C
 	    {
 	      try
 	      {
-	        this.Tl();
+	        this.ParseRequest();
 	      }
 	      catch(PA pe)
 	      {
@@ -1306,7 +1306,7 @@ namespace ibe160C
 	      try
 	        {
             // create an acknowledgement receipt
-            this.TS();
+            this.CreateResponse();
 	        }
 	      catch(Exception _ex) 
 	        {

@@ -158,13 +158,13 @@ namespace nsoftware.InEDI
 
 				// These are the initial property values. RequestStatus starts as "ok" to match its
 				// DefaultValue attribute, and the rest start empty.
-				obj.x(""); // LogDirectory
-				obj.G(""); // PGPProvider
-				obj.C(""); // ReceiptSigningProtocol
-				obj.P(""); // RequestHeaders
-				obj.l("ok"); // RequestStatus
-				obj.H(""); // ServerId
-				obj.m(""); // TransactionId
+				obj.SetLogDirectory(""); // LogDirectory
+				obj.SetPGPProvider(""); // PGPProvider
+				obj.SetReceiptSigningProtocol(""); // ReceiptSigningProtocol
+				obj.SetRequestHeaders(""); // RequestHeaders
+				obj.SetRequestStatus("ok"); // RequestStatus
+				obj.SetServerId(""); // ServerId
+				obj.SetTransactionId(""); // TransactionId
 			}
 			catch (ibe160C.PA e) {}
 
@@ -507,7 +507,7 @@ namespace nsoftware.InEDI
 				{
 					// A new wrapper is created on each read. The false argument is passed through
 					// as given.
-					return new GISBElementList(obj.kP(), false);
+					return new GISBElementList(obj.GetDataElements(), false);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -534,7 +534,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-                    ibe160C.Iln v = obj.P();
+                    ibe160C.Iln v = obj.GetGISBData();
                     // Returns null when no payload has been parsed, instead of an empty object.
                     return (v != null ? new GISBData(v) : null);
 				}
@@ -572,7 +572,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.G();
+					return obj.GetDataFrom();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -598,7 +598,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.v();
+					return obj.GetDataTo();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -624,7 +624,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.x();
+					return obj.GetEncryptionType();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -650,7 +650,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.m();
+					return obj.GetErrorMessage();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -676,7 +676,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.l();
+					return obj.GetGISBVersion();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -700,7 +700,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.o();
+					return obj.GetLogDirectory();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -711,7 +711,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.x(value);
+					obj.SetLogDirectory(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -737,7 +737,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.S();
+					return obj.GetLogFile();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -761,7 +761,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.w();
+					return obj.GetPGPProvider();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -772,7 +772,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.G(value);
+					obj.SetPGPProvider(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -796,7 +796,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.i();
+					return obj.GetReceiptSigningProtocol();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -807,7 +807,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.C(value);
+					obj.SetReceiptSigningProtocol(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -833,7 +833,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.kv();
+					return obj.GetReceiptType();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -857,7 +857,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.kT();
+					return obj.GetRequestB();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -870,7 +870,7 @@ namespace nsoftware.InEDI
 				{
 					// The caller's array is cloned, so later changes to it do not alter the stored
 					// request. Null is passed through.
-					obj.K(value != null ? (byte[])value.Clone() : null);
+					obj.SetRequestB(value != null ? (byte[])value.Clone() : null);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -897,7 +897,7 @@ namespace nsoftware.InEDI
 				{
 					// The text view decodes the same bytes as RequestB, using the inner object's
 					// current charset, so the two views always agree.
-					return ibe160C.Kb.U(obj.kT(), ((ibe160C.um)obj).S());
+					return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).S());
 				}
 				catch(ibe160C.PA e)
 				{
@@ -910,7 +910,7 @@ namespace nsoftware.InEDI
 				{
 					// The string is encoded with the current charset before storing. Changing the
 					// charset afterward changes what Request returns.
-					obj.K(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+					obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
 				}
 				catch(ibe160C.PA e)
 				{
@@ -925,7 +925,7 @@ namespace nsoftware.InEDI
 	    {
 	        try
 	        {
-                obj.K(ibe160C.Pb.o(value, offset, length));
+                obj.SetRequestB(ibe160C.Pb.o(value, offset, length));
             }
 	        catch (ibe160C.PA e)
 	        {
@@ -948,7 +948,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.kG();
+					return obj.GetRequestHeaders();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -959,7 +959,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.P(value);
+					obj.SetRequestHeaders(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -983,7 +983,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.kl();
+					return obj.GetRequestStatus();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -994,7 +994,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.l(value);
+					obj.SetRequestStatus(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1019,7 +1019,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.H();
+					return obj.GetResponseB();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1045,7 +1045,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return ibe160C.Kb.U(obj.H(), ((ibe160C.um)obj).S());
+					return ibe160C.Kb.U(obj.GetResponseB(), ((ibe160C.um)obj).S());
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1071,7 +1071,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.n();
+					return obj.GetResponseHeaders();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1095,7 +1095,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.F();
+					return obj.GetServerId();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1106,7 +1106,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.H(value);
+					obj.SetServerId(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1132,7 +1132,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.km();
+					return obj.GetSignatureType();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1156,7 +1156,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return obj.kx();
+					return obj.GetTransactionId();
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1167,7 +1167,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					obj.m(value);
+					obj.SetTransactionId(value);
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1215,7 +1215,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.TS();
+				obj.CreateResponse();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1231,7 +1231,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.Tv();
+				obj.ParseFormData();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1247,7 +1247,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.Tl();
+				obj.ParseRequest();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1263,7 +1263,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.To();
+				obj.ProcessRequest();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1280,7 +1280,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.kF();
+				obj.ReadRequest();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1297,7 +1297,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.Tk();
+				obj.Reset();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1315,7 +1315,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.kw();
+				obj.SendResponse();
 			}
 			catch(ibe160C.PA e)
 			{
@@ -1331,7 +1331,7 @@ namespace nsoftware.InEDI
             if (!rtk_pass) { ibe160C.n.s(98, typeof(Gisbreceiver), rtk); rtk_pass = true; }
 			try
 			{
-				obj.b(name, value);
+				obj.SetPGPParam(name, value);
 			}
 			catch(ibe160C.PA e)
 			{
