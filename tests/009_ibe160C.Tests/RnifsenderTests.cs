@@ -36,19 +36,19 @@ public class RnifsenderTests {
     private static RnifSenderEngine Engine(int port) {
         var engine = new RnifSenderEngine(null, new object());
         engine.PO("http://127.0.0.1:" + port + "/rnif");
-        engine.PF("3A4");
-        engine.PG("PIP-0001");
-        engine.PP("V02.00");
-        engine.Gl("Request Purchase Order");
-        engine.GE("Buyer");
-        engine.GR("Buyer Service");
-        engine.Ga("Seller");
-        engine.Gy("Seller Service");
-        engine.GB("Purchase Order Request Action");
-        engine.GF("987654321");
-        engine.GP("123456789");
-        engine.Gd("TRACK-42");
-        engine.F("<Pip3A4PurchaseOrderRequest><PurchaseOrder>4711</PurchaseOrder></Pip3A4PurchaseOrderRequest>");
+        engine.SetPIPCode("3A4");
+        engine.SetPIPInstanceId("PIP-0001");
+        engine.SetPIPVersion("V02.00");
+        engine.SetBusinessActivity("Request Purchase Order");
+        engine.SetFromRole("Buyer");
+        engine.SetFromService("Buyer Service");
+        engine.SetToRole("Seller");
+        engine.SetToService("Seller Service");
+        engine.SetActionCode("Purchase Order Request Action");
+        engine.SetMessageReceiverId("987654321");
+        engine.SetMessageSenderId("123456789");
+        engine.SetMessageTrackingId("TRACK-42");
+        engine.SetServiceContent("<Pip3A4PurchaseOrderRequest><PurchaseOrder>4711</PurchaseOrder></Pip3A4PurchaseOrderRequest>");
         return engine;
     }
 
@@ -56,7 +56,7 @@ public class RnifsenderTests {
     public void PostsAnRnif2MessageAndParsesTheSyncReply() {
         var (port, peer) = Peer();
         var engine = Engine(port);
-        engine.sg();
+        engine.Post();
         string request = peer.Result;
         Assert.Contains("x-RN-Version: RosettaNet/V02.00", request);
         Assert.Contains("x-RN-Response-Type: sync", request);
@@ -64,7 +64,7 @@ public class RnifsenderTests {
         Assert.Contains("<GlobalBusinessIdentifier>987654321</GlobalBusinessIdentifier>", request);
         Assert.Contains("<InstanceIdentifier>TRACK-42</InstanceIdentifier>", request);
         Assert.Contains("<PurchaseOrder>4711</PurchaseOrder>", request);
-        Assert.Contains("200 OK", engine.sv());
+        Assert.Contains("200 OK", engine.GetReplyHeaders());
     }
 
     [Fact]
@@ -72,7 +72,7 @@ public class RnifsenderTests {
         var (port, peer) = Peer();
         var engine = Engine(port);
         ((um)engine).F("RequireSignature=true");
-        var error = Assert.Throws<PA>(() => engine.sg());
+        var error = Assert.Throws<PA>(() => engine.Post());
         Assert.Contains("A signature was expected and not provided.", error.w());
         peer.Wait();
     }

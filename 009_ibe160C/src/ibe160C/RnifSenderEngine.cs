@@ -41,13 +41,13 @@ namespace ibe160C {
 		private nq responseCert = null;
 
 		/// <summary>
-		/// When true, sg signs with signerCert. When false, it uses certificate, which is also the
+		/// When true, Post signs with signerCert. When false, it uses certificate, which is also the
 		/// reply's decryption certificate.
 		/// </summary>
 		private bool useSignerCert = true;
 
 		/// <summary>
-		/// Null or empty means post over HTTP. Any other value makes sg write the request to this
+		/// Null or empty means post over HTTP. Any other value makes Post write the request to this
 		/// path instead of sending it.
 		/// </summary>
 		private string postToFile = null;
@@ -72,211 +72,211 @@ namespace ibe160C {
 			}
 		}
 
-		public CI x() {
+		public CI GetAttachments() {
 			return message.T();
 		}
 
-		public string e() {
+		public string GetServiceContent() {
 			return message.q();
 		}
 
-		public int C() {
+		public int GetEncryptionType() {
 			return message.x();
 		}
 
-		public int w() {
+		public int GetResponseType() {
 			return responseType;
 		}
 
-		public int F() {
+		public int GetRNIFVersion() {
 			return rnifVersion;
 		}
 
-		public string y() {
+		public string GetEncryptionAlgorithm() {
 			return message.v();
 		}
 
-		public nq v() {
+		public nq GetCertificate() {
 			return certificate;
 		}
 
-		public nq r() {
+		public nq GetRecipientCert() {
 			return message.K();
 		}
 
-		public nq q() {
+		public nq GetReceiptSignerCert() {
 			return responseCert;
 		}
 
-		public nq o() {
+		public nq GetSignerCert() {
 			return signerCert;
 		}
 
-		public string K() {
+		public string GetSignatureAlgorithm() {
 			return tK.H(message.l());
 		}
 
-		public string H() {
+		public string GetPreambleHeaderXML() {
 			return message.qT();
 		}
 
-		public string T() {
+		public string GetStandardName() {
 			return message.qq();
 		}
 
-		public string Z() {
+		public string GetStandardVersion() {
 			return message.qO();
 		}
 
-		public string ex() {
+		public string GetDeliveryHeaderXML() {
 			return message.qc();
 		}
 
-		public string ee() {
+		public string GetMessageDateTime() {
 			return message.qx();
 		}
 
-		public string es() {
+		public string GetMessageReceiverId() {
 			return message.qs();
 		}
 
-		public string eC() {
+		public string GetMessageReceiverLocation() {
 			return message.qd();
 		}
 
-		public string ew() {
+		public string GetMessageSenderId() {
 			return message.qF();
 		}
 
-		public string eF() {
+		public string GetMessageSenderLocation() {
 			return message.qi();
 		}
 
-		public string eL() {
+		public string GetMessageTrackingId() {
 			return message.qu();
 		}
 
-		public bool eM() {
+		public bool IsSecureTransportRequired() {
 			return message.qv();
 		}
 
-		public string eB() {
+		public string GetServiceHeaderXML() {
 			return message.qW();
 		}
 
-		public string eN() {
+		public string GetBusinessActivity() {
 			return message.qB();
 		}
 
-		public bool ey() {
+		public bool IsActionMessage() {
 			return message.qK();
 		}
 
-		public string eg() {
+		public string GetActionCode() {
 			return message.qA();
 		}
 
-		public string ev() {
+		public string GetActionMessageStandardName() {
 			return message.qJ();
 		}
 
-		public string ea() {
+		public string GetActionMessageStandardVersion() {
 			return message.qY();
 		}
 
-		public bool er() {
+		public bool IsSignalMessage() {
 			return message.qn();
 		}
 
-		public string eu() {
+		public string GetSignalCode() {
 			return message.qM();
 		}
 
-		public string eD() {
+		public string GetSignalVersion() {
 			return message.ql();
 		}
 
-		public string eq() {
+		public string GetFromRole() {
 			return message.qr();
 		}
 
-		public string ep() {
+		public string GetFromService() {
 			return message.qZ();
 		}
 
-		public bool eI() {
+		public bool IsReplyMessage() {
 			return message.OT();
 		}
 
-		public string eo() {
+		public string GetOriginalActionCode() {
 			return message.Oq();
 		}
 
-		public string eK() {
+		public string GetOriginalMessageStandardName() {
 			return message.Ox();
 		}
 
-		public string eH() {
+		public string GetOriginalMessageStandardVersion() {
 			return message.OP();
 		}
 
-		public string eT() {
+		public string GetOriginalMessageTrackingId() {
 			return message.OH();
 		}
 
-		public string eJ() {
+		public string GetToRole() {
 			return message.Od();
 		}
 
-		public string eZ() {
+		public string GetToService() {
 			return message.OF();
 		}
 
-		public int sx() {
+		public int GetGlobalUsageCode() {
 			return message.Oi();
 		}
 
-		public string se() {
+		public string GetPartnerPIPBindingId() {
 			return message.Ov();
 		}
 
-		public string ss() {
+		public string GetPIPCode() {
 			return message.OK();
 		}
 
-		public string sC() {
+		public string GetPIPInstanceId() {
 			return message.OA();
 		}
 
-		public string sw() {
+		public string GetPIPVersion() {
 			return message.On();
 		}
 
-		public CI sF() {
+		public CI GetQOSSpecifications() {
 			return message.Or();
 		}
 
-		public bool sL() {
+		public bool IsPartnerKnown() {
 			return message.OZ();
 		}
 
-		public string sM() {
+		public string GetPartnerId() {
 			return message.cT();
 		}
 
-		public string sB() {
+		public string GetPartnerLocation() {
 			return message.cq();
 		}
 
-		public string sN() {
+		public string GetPartnerURL() {
 			return message.cx();
 		}
 
-		public void F(string value) {
+		public void SetServiceContent(string value) {
 			message.P(value);
 		}
 
-		public void G(int value) {
+		public void SetEncryptionType(int value) {
 			message.S(value);
 		}
 
@@ -284,7 +284,7 @@ namespace ibe160C {
 		/// Only 0 (sync) and 1 (async) are accepted. Any other value raises error 3004 before the
 		/// field is changed.
 		/// </summary>
-		public void P(int value) {
+		public void SetResponseType(int value) {
 			if (!(value < 0 ? false : value < 2)) {
 				throw new PA(3004, "Invalid response type value.");
 			}
@@ -295,7 +295,7 @@ namespace ibe160C {
 		/// Accepts only 0 (1.1) or 1 (2.0). The value is stored here and in the message, so both
 		/// stay in step.
 		/// </summary>
-		public void d(int value) {
+		public void SetRNIFVersion(int value) {
 			if (!(value < 0 ? false : value < 2)) {
 				throw new PA(3004, "Invalid RNIF version value.");
 			}
@@ -303,7 +303,7 @@ namespace ibe160C {
 			message.v(value);
 		}
 
-		public void m(string value) {
+		public void SetEncryptionAlgorithm(string value) {
 			message.o(value);
 		}
 
@@ -311,22 +311,22 @@ namespace ibe160C {
 		/// Null is allowed and clears the certificate. A non-null certificate must have a private
 		/// key (error 223), because it is used to decrypt and possibly to sign.
 		/// </summary>
-		public void l(nq value) {
+		public void SetCertificate(nq value) {
 			if (!(value == null ? true : value.pb())) {
 				throw new PA(223, "Certificate must have a private key.");
 			}
 			certificate = value;
 		}
 
-		public void H(nq value) {
+		public void SetRecipientCert(nq value) {
 			message.H(value);
 		}
 
-		public void w(nq value) {
+		public void SetReceiptSignerCert(nq value) {
 			responseCert = value;
 		}
 
-		public void K(nq value) {
+		public void SetSignerCert(nq value) {
 			if (!(value == null ? true : value.pb())) {
 				throw new PA(223, "SignerCert must have a private key.");
 			}
@@ -336,159 +336,159 @@ namespace ibe160C {
 		/// <summary>
 		/// The name is converted by Iul.T before it reaches the message.
 		/// </summary>
-		public void n(string value) {
+		public void SetSignatureAlgorithm(string value) {
 			message.F(Iul.T(value));
 		}
 
-		public void x(string value) {
+		public void SetPreambleHeaderXML(string value) {
 			message.w(value);
 		}
 
-		public void j(string value) {
+		public void SetStandardName(string value) {
 			message.j(value);
 		}
 
-		public void i(string value) {
+		public void SetStandardVersion(string value) {
 			message.r(value);
 		}
 
-		public void y(string value) {
+		public void SetDeliveryHeaderXML(string value) {
 			message.kT(value);
 		}
 
-		public void Z(string value) {
+		public void SetMessageDateTime(string value) {
 			message.kl(value);
 		}
 
-		public void GF(string value) {
+		public void SetMessageReceiverId(string value) {
 			message.km(value);
 		}
 
-		public void GG(string value) {
+		public void SetMessageReceiverLocation(string value) {
 			message.ko(value);
 		}
 
-		public void GP(string value) {
+		public void SetMessageSenderId(string value) {
 			message.kH(value);
 		}
 
-		public void GQ(string value) {
+		public void SetMessageSenderLocation(string value) {
 			message.ki(value);
 		}
 
-		public void Gd(string value) {
+		public void SetMessageTrackingId(string value) {
 			message.kF(value);
 		}
 
-		public void GV(bool value) {
+		public void SetSecureTransportRequired(bool value) {
 			message.kw(value);
 		}
 
-		public void Gm(string value) {
+		public void SetServiceHeaderXML(string value) {
 			message.kj(value);
 		}
 
-		public void Gl(string value) {
+		public void SetBusinessActivity(string value) {
 			message.Tu(value);
 		}
 
-		public void GH(bool value) {
+		public void SetActionMessage(bool value) {
 			message.kr(value);
 		}
 
-		public void GB(string value) {
+		public void SetActionCode(string value) {
 			message.Ta(value);
 		}
 
-		public void Gw(string value) {
+		public void SetActionMessageStandardName(string value) {
 			message.Tk(value);
 		}
 
-		public void Gt(string value) {
+		public void SetActionMessageStandardVersion(string value) {
 			message.TT(value);
 		}
 
-		public void Gu(bool value) {
+		public void SetSignalMessage(bool value) {
 			message.TG(value);
 		}
 
-		public void Gc(string value) {
+		public void SetSignalCode(string value) {
 			message.Tv(value);
 		}
 
-		public void GK(string value) {
+		public void SetSignalVersion(string value) {
 			message.TB(value);
 		}
 
-		public void GE(string value) {
+		public void SetFromRole(string value) {
 			message.Tl(value);
 		}
 
-		public void GR(string value) {
+		public void SetFromService(string value) {
 			message.TE(value);
 		}
 
-		public void Gs(bool value) {
+		public void SetReplyMessage(bool value) {
 			message.Tm(value);
 		}
 
-		public void Gn(string value) {
+		public void SetOriginalActionCode(string value) {
 			message.Tc(value);
 		}
 
-		public void Gx(string value) {
+		public void SetOriginalMessageStandardName(string value) {
 			message.Tx(value);
 		}
 
-		public void Gj(string value) {
+		public void SetOriginalMessageStandardVersion(string value) {
 			message.TP(value);
 		}
 
-		public void Gi(string value) {
+		public void SetOriginalMessageTrackingId(string value) {
 			message.TS(value);
 		}
 
-		public void Ga(string value) {
+		public void SetToRole(string value) {
 			message.To(value);
 		}
 
-		public void Gy(string value) {
+		public void SetToService(string value) {
 			message.TD(value);
 		}
 
-		public void GO(int value) {
+		public void SetGlobalUsageCode(int value) {
 			message.TY(value);
 		}
 
-		public void GZ(string value) {
+		public void SetPartnerPIPBindingId(string value) {
 			message.TH(value);
 		}
 
-		public void PF(string value) {
+		public void SetPIPCode(string value) {
 			message.Tn(value);
 		}
 
-		public void PG(string value) {
+		public void SetPIPInstanceId(string value) {
 			message.Ti(value);
 		}
 
-		public void PP(string value) {
+		public void SetPIPVersion(string value) {
 			message.TF(value);
 		}
 
-		public void PQ(bool value) {
+		public void SetPartnerKnown(bool value) {
 			message.Tj(value);
 		}
 
-		public void Pd(string value) {
+		public void SetPartnerId(string value) {
 			message.Tr(value);
 		}
 
-		public void PV(string value) {
+		public void SetPartnerLocation(string value) {
 			message.TQ(value);
 		}
 
-		public void Pm(string value) {
+		public void SetPartnerURL(string value) {
 			message.Tz(value);
 		}
 
@@ -638,7 +638,7 @@ namespace ibe160C {
 		/// Adds a header or replaces the value of an existing one. Name matching follows
 		/// CI.IndexOf. Order of first insertion is kept.
 		/// </summary>
-		public void d(string name, string value) {
+		public void SetRequestHeader(string name, string value) {
 			int index = headerNames.IndexOf(name);
 			if (index == -1)
 			{
@@ -671,7 +671,7 @@ namespace ibe160C {
 		/// builds the message. The built headers and body are handed to the base transport before
 		/// the reply object is reset.
 		/// </summary>
-		public void sg() {
+		public void Post() {
 			message.n(useSignerCert ? signerCert : certificate);
 			if (rnifVersion == 0)
 			{
@@ -681,8 +681,8 @@ namespace ibe160C {
 			}
 			else
 			{
-				d("x-RN-Version", "RosettaNet/V02.00");
-				d("x-RN-Response-Type", (responseType == 0) ? "sync" : "async");
+				SetRequestHeader("x-RN-Version", "RosettaNet/V02.00");
+				SetRequestHeader("x-RN-Response-Type", (responseType == 0) ? "sync" : "async");
 			}
 
 			message.cl();
@@ -695,18 +695,18 @@ namespace ibe160C {
 			if (!PostsToFile()) {
 				base.y(n());
 				// Only RNIF 2.0 replies are parsed. For 1.1 the transport response is left to the
-				// caller through sv and sa.
+				// caller through GetReplyHeaders and GetReplyDataB.
 				if (!(rnifVersion != 1)) {
 					response.kv(jn());
 					response.kG(jA());
 					response.n(certificate);
 					// The reply is checked against responseCert if one is set. Otherwise it falls
-					// back to the certificate read through r().
+					// back to the certificate read through GetRecipientCert().
 					if (responseCert != null) {
 						response.i(responseCert);
 					}
 					else  {
-						response.i(r());
+						response.i(GetRecipientCert());
 					}
 					try {
 						// A sync reply carries the business message and is parsed now. An async
@@ -730,11 +730,11 @@ namespace ibe160C {
 			}
 		}
 
-		public string sv() {
+		public string GetReplyHeaders() {
 			return jn();
 		}
 
-		public byte[] sa() {
+		public byte[] GetReplyDataB() {
 			return jA();
 		}
 

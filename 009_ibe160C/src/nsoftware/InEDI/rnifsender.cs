@@ -108,48 +108,48 @@ namespace nsoftware.InEDI {
 		try {
 		syncObj = new object();
 		obj = new ibe160C.RnifSenderEngine(this, syncObj);
-		obj.GB("");
-		obj.GH((bool) false);
-		obj.Gw("");
-		obj.Gt("");
-		obj.Gl("");
-		obj.y("");
-		obj.m("3DES");
-		obj.GE("");
-		obj.GR("");
-		obj.GO((int) 0);
-		obj.Z("");
-		obj.GF("");
-		obj.GG("");
-		obj.GP("");
-		obj.GQ("");
-		obj.Gd("");
-		obj.Gn("");
-		obj.Gx("");
-		obj.Gj("");
-		obj.Gi("");
-		obj.Pd("");
-		obj.PQ((bool) false);
-		obj.PV("");
-		obj.GZ("");
-		obj.Pm("");
-		obj.PF("");
-		obj.PG("");
-		obj.PP("");
-		obj.x("");
-		obj.Gs((bool) false);
-		obj.GV((bool) false);
-		obj.F("");
-		obj.Gm("");
-		obj.Gc("");
-		obj.Gu((bool) false);
-		obj.GK("");
-		obj.n("sha-256");
-		obj.j("");
-		obj.i("");
+		obj.SetActionCode("");
+		obj.SetActionMessage((bool) false);
+		obj.SetActionMessageStandardName("");
+		obj.SetActionMessageStandardVersion("");
+		obj.SetBusinessActivity("");
+		obj.SetDeliveryHeaderXML("");
+		obj.SetEncryptionAlgorithm("3DES");
+		obj.SetFromRole("");
+		obj.SetFromService("");
+		obj.SetGlobalUsageCode((int) 0);
+		obj.SetMessageDateTime("");
+		obj.SetMessageReceiverId("");
+		obj.SetMessageReceiverLocation("");
+		obj.SetMessageSenderId("");
+		obj.SetMessageSenderLocation("");
+		obj.SetMessageTrackingId("");
+		obj.SetOriginalActionCode("");
+		obj.SetOriginalMessageStandardName("");
+		obj.SetOriginalMessageStandardVersion("");
+		obj.SetOriginalMessageTrackingId("");
+		obj.SetPartnerId("");
+		obj.SetPartnerKnown((bool) false);
+		obj.SetPartnerLocation("");
+		obj.SetPartnerPIPBindingId("");
+		obj.SetPartnerURL("");
+		obj.SetPIPCode("");
+		obj.SetPIPInstanceId("");
+		obj.SetPIPVersion("");
+		obj.SetPreambleHeaderXML("");
+		obj.SetReplyMessage((bool) false);
+		obj.SetSecureTransportRequired((bool) false);
+		obj.SetServiceContent("");
+		obj.SetServiceHeaderXML("");
+		obj.SetSignalCode("");
+		obj.SetSignalMessage((bool) false);
+		obj.SetSignalVersion("");
+		obj.SetSignatureAlgorithm("sha-256");
+		obj.SetStandardName("");
+		obj.SetStandardVersion("");
 		obj.cO((int) 60);
-		obj.Ga("");
-		obj.Gy("");
+		obj.SetToRole("");
+		obj.SetToService("");
 		obj.PO("");
 		} catch (ibe160C.PA) {
 		}
@@ -714,7 +714,7 @@ namespace nsoftware.InEDI {
 			// InEDIException, not InEDIRnifsenderException.
 			get {
 				try {
-					return new RNIFAttachmentList(obj.x(), false);
+					return new RNIFAttachmentList(obj.GetAttachments(), false);
 				} catch (ibe160C.PA ex) {
 					throw new InEDIException(ex);
 				}
@@ -739,7 +739,7 @@ namespace nsoftware.InEDI {
 			// null, and anything else is wrapped in a new Certificate on every read.
 			get {
 				try {
-					ibe160C.nq val = obj.v();
+					ibe160C.nq val = obj.GetCertificate();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -749,7 +749,7 @@ namespace nsoftware.InEDI {
 			// Unwrap.
 			set {
 				try {
-					obj.l(value != null ? value.Unwrap() : null);
+					obj.SetCertificate(value != null ? value.Unwrap() : null);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -874,7 +874,7 @@ namespace nsoftware.InEDI {
 			// setter, so the collection is changed through that list.
 			get {
 				try {
-					return new QOSSpecificationList(obj.sF(), false);
+					return new QOSSpecificationList(obj.GetQOSSpecifications(), false);
 				} catch (ibe160C.PA ex) {
 					throw new InEDIException(ex);
 				}
@@ -897,7 +897,7 @@ namespace nsoftware.InEDI {
 		public Certificate ReceiptSignerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.q();
+					ibe160C.nq val = obj.GetReceiptSignerCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -905,7 +905,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.w(value != null ? value.Unwrap() : null);
+					obj.SetReceiptSignerCert(value != null ? value.Unwrap() : null);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -932,7 +932,7 @@ namespace nsoftware.InEDI {
 		public Certificate RecipientCert {
 			get {
 				try {
-					ibe160C.nq val = obj.r();
+					ibe160C.nq val = obj.GetRecipientCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -940,7 +940,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.H(value != null ? value.Unwrap() : null);
+					obj.SetRecipientCert(value != null ? value.Unwrap() : null);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -967,7 +967,7 @@ namespace nsoftware.InEDI {
 		public Certificate SignerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.o();
+					ibe160C.nq val = obj.GetSignerCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -975,7 +975,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.K(value != null ? value.Unwrap() : null);
+					obj.SetSignerCert(value != null ? value.Unwrap() : null);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1111,14 +1111,14 @@ namespace nsoftware.InEDI {
 		public string ActionCode {
 			get {
 				try {
-					return obj.eg();
+					return obj.GetActionCode();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GB(value);
+					obj.SetActionCode(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1139,14 +1139,14 @@ namespace nsoftware.InEDI {
 		public bool ActionMessage {
 			get {
 				try {
-					return obj.ey();
+					return obj.IsActionMessage();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GH(value);
+					obj.SetActionMessage(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1167,14 +1167,14 @@ namespace nsoftware.InEDI {
 		public string ActionMessageStandardName {
 			get {
 				try {
-					return obj.ev();
+					return obj.GetActionMessageStandardName();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gw(value);
+					obj.SetActionMessageStandardName(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1195,14 +1195,14 @@ namespace nsoftware.InEDI {
 		public string ActionMessageStandardVersion {
 			get {
 				try {
-					return obj.ea();
+					return obj.GetActionMessageStandardVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gt(value);
+					obj.SetActionMessageStandardVersion(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1223,14 +1223,14 @@ namespace nsoftware.InEDI {
 		public string BusinessActivity {
 			get {
 				try {
-					return obj.eN();
+					return obj.GetBusinessActivity();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gl(value);
+					obj.SetBusinessActivity(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1251,14 +1251,14 @@ namespace nsoftware.InEDI {
 		public string DeliveryHeaderXML {
 			get {
 				try {
-					return obj.ex();
+					return obj.GetDeliveryHeaderXML();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.y(value);
+					obj.SetDeliveryHeaderXML(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1309,14 +1309,14 @@ namespace nsoftware.InEDI {
 			// whatever the inner object reports after the set.
 			get {
 				try {
-					return obj.y();
+					return obj.GetEncryptionAlgorithm();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.m(value);
+					obj.SetEncryptionAlgorithm(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1350,14 +1350,14 @@ namespace nsoftware.InEDI {
 			// named member comes back as an unnamed enum value.
 			get {
 				try {
-					return(RnifsenderEncryptionTypes) obj.C();
+					return(RnifsenderEncryptionTypes) obj.GetEncryptionType();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.G((int) value);
+					obj.SetEncryptionType((int) value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1378,14 +1378,14 @@ namespace nsoftware.InEDI {
 		public string FromRole {
 			get {
 				try {
-					return obj.eq();
+					return obj.GetFromRole();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GE(value);
+					obj.SetFromRole(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1406,14 +1406,14 @@ namespace nsoftware.InEDI {
 		public string FromService {
 			get {
 				try {
-					return obj.ep();
+					return obj.GetFromService();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GR(value);
+					obj.SetFromService(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1442,17 +1442,17 @@ namespace nsoftware.InEDI {
 		[DefaultValue(RnifsenderGlobalUsageCodes.gucTest)]
 		public RnifsenderGlobalUsageCodes GlobalUsageCode {
 			// Same unchecked cast as EncryptionType. The constructor seeds 0 for this property
-			// through GO.
+			// through SetGlobalUsageCode.
 			get {
 				try {
-					return(RnifsenderGlobalUsageCodes) obj.sx();
+					return(RnifsenderGlobalUsageCodes) obj.GetGlobalUsageCode();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GO((int) value);
+					obj.SetGlobalUsageCode((int) value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1502,14 +1502,14 @@ namespace nsoftware.InEDI {
 		public string MessageDateTime {
 			get {
 				try {
-					return obj.ee();
+					return obj.GetMessageDateTime();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Z(value);
+					obj.SetMessageDateTime(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1530,14 +1530,14 @@ namespace nsoftware.InEDI {
 		public string MessageReceiverId {
 			get {
 				try {
-					return obj.es();
+					return obj.GetMessageReceiverId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GF(value);
+					obj.SetMessageReceiverId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1558,14 +1558,14 @@ namespace nsoftware.InEDI {
 		public string MessageReceiverLocation {
 			get {
 				try {
-					return obj.eC();
+					return obj.GetMessageReceiverLocation();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GG(value);
+					obj.SetMessageReceiverLocation(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1586,14 +1586,14 @@ namespace nsoftware.InEDI {
 		public string MessageSenderId {
 			get {
 				try {
-					return obj.ew();
+					return obj.GetMessageSenderId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GP(value);
+					obj.SetMessageSenderId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1614,14 +1614,14 @@ namespace nsoftware.InEDI {
 		public string MessageSenderLocation {
 			get {
 				try {
-					return obj.eF();
+					return obj.GetMessageSenderLocation();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GQ(value);
+					obj.SetMessageSenderLocation(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1642,14 +1642,14 @@ namespace nsoftware.InEDI {
 		public string MessageTrackingId {
 			get {
 				try {
-					return obj.eL();
+					return obj.GetMessageTrackingId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gd(value);
+					obj.SetMessageTrackingId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1670,14 +1670,14 @@ namespace nsoftware.InEDI {
 		public string OriginalActionCode {
 			get {
 				try {
-					return obj.eo();
+					return obj.GetOriginalActionCode();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gn(value);
+					obj.SetOriginalActionCode(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1698,14 +1698,14 @@ namespace nsoftware.InEDI {
 		public string OriginalMessageStandardName {
 			get {
 				try {
-					return obj.eK();
+					return obj.GetOriginalMessageStandardName();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gx(value);
+					obj.SetOriginalMessageStandardName(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1726,14 +1726,14 @@ namespace nsoftware.InEDI {
 		public string OriginalMessageStandardVersion {
 			get {
 				try {
-					return obj.eH();
+					return obj.GetOriginalMessageStandardVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gj(value);
+					obj.SetOriginalMessageStandardVersion(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1754,14 +1754,14 @@ namespace nsoftware.InEDI {
 		public string OriginalMessageTrackingId {
 			get {
 				try {
-					return obj.eT();
+					return obj.GetOriginalMessageTrackingId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gi(value);
+					obj.SetOriginalMessageTrackingId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1782,14 +1782,14 @@ namespace nsoftware.InEDI {
 		public string PartnerId {
 			get {
 				try {
-					return obj.sM();
+					return obj.GetPartnerId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Pd(value);
+					obj.SetPartnerId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1810,14 +1810,14 @@ namespace nsoftware.InEDI {
 		public bool PartnerKnown {
 			get {
 				try {
-					return obj.sL();
+					return obj.IsPartnerKnown();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PQ(value);
+					obj.SetPartnerKnown(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1838,14 +1838,14 @@ namespace nsoftware.InEDI {
 		public string PartnerLocation {
 			get {
 				try {
-					return obj.sB();
+					return obj.GetPartnerLocation();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PV(value);
+					obj.SetPartnerLocation(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1866,14 +1866,14 @@ namespace nsoftware.InEDI {
 		public string PartnerPIPBindingId {
 			get {
 				try {
-					return obj.se();
+					return obj.GetPartnerPIPBindingId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GZ(value);
+					obj.SetPartnerPIPBindingId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1894,14 +1894,14 @@ namespace nsoftware.InEDI {
 		public string PartnerURL {
 			get {
 				try {
-					return obj.sN();
+					return obj.GetPartnerURL();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Pm(value);
+					obj.SetPartnerURL(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1922,14 +1922,14 @@ namespace nsoftware.InEDI {
 		public string PIPCode {
 			get {
 				try {
-					return obj.ss();
+					return obj.GetPIPCode();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PF(value);
+					obj.SetPIPCode(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1950,14 +1950,14 @@ namespace nsoftware.InEDI {
 		public string PIPInstanceId {
 			get {
 				try {
-					return obj.sC();
+					return obj.GetPIPInstanceId();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PG(value);
+					obj.SetPIPInstanceId(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1978,14 +1978,14 @@ namespace nsoftware.InEDI {
 		public string PIPVersion {
 			get {
 				try {
-					return obj.sw();
+					return obj.GetPIPVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PP(value);
+					obj.SetPIPVersion(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2006,14 +2006,14 @@ namespace nsoftware.InEDI {
 		public string PreambleHeaderXML {
 			get {
 				try {
-					return obj.H();
+					return obj.GetPreambleHeaderXML();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.x(value);
+					obj.SetPreambleHeaderXML(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2035,7 +2035,7 @@ namespace nsoftware.InEDI {
 			// Returns the array from the inner object as is, with no copy.
 			get {
 				try {
-					return obj.sa();
+					return obj.GetReplyDataB();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
@@ -2060,7 +2060,7 @@ namespace nsoftware.InEDI {
 			// that charset changes how the same reply reads.
 			get {
 				try {
-					return ibe160C.Kb.U(obj.sa(), ((ibe160C.um) obj).S());
+					return ibe160C.Kb.U(obj.GetReplyDataB(), ((ibe160C.um) obj).S());
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
@@ -2084,7 +2084,7 @@ namespace nsoftware.InEDI {
 		public string ReplyHeaders {
 			get {
 				try {
-					return obj.sv();
+					return obj.GetReplyHeaders();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
@@ -2103,14 +2103,14 @@ namespace nsoftware.InEDI {
 		public bool ReplyMessage {
 			get {
 				try {
-					return obj.eI();
+					return obj.IsReplyMessage();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gs(value);
+					obj.SetReplyMessage(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2142,14 +2142,14 @@ namespace nsoftware.InEDI {
 			// Unchecked integer-to-enum cast, like EncryptionType.
 			get {
 				try {
-					return(RnifsenderResponseTypes) obj.w();
+					return(RnifsenderResponseTypes) obj.GetResponseType();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.P((int) value);
+					obj.SetResponseType((int) value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2172,14 +2172,14 @@ namespace nsoftware.InEDI {
 			// Unchecked integer-to-enum cast, like EncryptionType.
 			get {
 				try {
-					return(RnifsenderRNIFVersions) obj.F();
+					return(RnifsenderRNIFVersions) obj.GetRNIFVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.d((int) value);
+					obj.SetRNIFVersion((int) value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2200,14 +2200,14 @@ namespace nsoftware.InEDI {
 		public bool SecureTransportRequired {
 			get {
 				try {
-					return obj.eM();
+					return obj.IsSecureTransportRequired();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GV(value);
+					obj.SetSecureTransportRequired(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2230,14 +2230,14 @@ namespace nsoftware.InEDI {
 		public string ServiceContent {
 			get {
 				try {
-					return obj.e();
+					return obj.GetServiceContent();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.F(value);
+					obj.SetServiceContent(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2258,14 +2258,14 @@ namespace nsoftware.InEDI {
 		public string ServiceHeaderXML {
 			get {
 				try {
-					return obj.eB();
+					return obj.GetServiceHeaderXML();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gm(value);
+					obj.SetServiceHeaderXML(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2286,14 +2286,14 @@ namespace nsoftware.InEDI {
 		public string SignalCode {
 			get {
 				try {
-					return obj.eu();
+					return obj.GetSignalCode();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gc(value);
+					obj.SetSignalCode(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2314,14 +2314,14 @@ namespace nsoftware.InEDI {
 		public bool SignalMessage {
 			get {
 				try {
-					return obj.er();
+					return obj.IsSignalMessage();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gu(value);
+					obj.SetSignalMessage(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2342,14 +2342,14 @@ namespace nsoftware.InEDI {
 		public string SignalVersion {
 			get {
 				try {
-					return obj.eD();
+					return obj.GetSignalVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.GK(value);
+					obj.SetSignalVersion(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2370,14 +2370,14 @@ namespace nsoftware.InEDI {
 		public string SignatureAlgorithm {
 			get {
 				try {
-					return obj.K();
+					return obj.GetSignatureAlgorithm();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.n(value);
+					obj.SetSignatureAlgorithm(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2398,14 +2398,14 @@ namespace nsoftware.InEDI {
 		public string StandardName {
 			get {
 				try {
-					return obj.T();
+					return obj.GetStandardName();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.j(value);
+					obj.SetStandardName(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2426,14 +2426,14 @@ namespace nsoftware.InEDI {
 		public string StandardVersion {
 			get {
 				try {
-					return obj.Z();
+					return obj.GetStandardVersion();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.i(value);
+					obj.SetStandardVersion(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2490,14 +2490,14 @@ namespace nsoftware.InEDI {
 		public string ToRole {
 			get {
 				try {
-					return obj.eJ();
+					return obj.GetToRole();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Ga(value);
+					obj.SetToRole(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2518,14 +2518,14 @@ namespace nsoftware.InEDI {
 		public string ToService {
 			get {
 				try {
-					return obj.eZ();
+					return obj.GetToService();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.Gy(value);
+					obj.SetToService(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2602,7 +2602,7 @@ namespace nsoftware.InEDI {
 			try {
 				// The call blocks the caller. Events raised during the post fire on this thread,
 				// or are marshalled through InvokeThrough.
-				obj.sg();
+				obj.Post();
 			} catch (ibe160C.PA ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
@@ -2666,7 +2666,7 @@ namespace nsoftware.InEDI {
 				// The header and value are passed through without checks. Whether a repeated
 				// header replaces the earlier value or adds another one depends on the inner
 				// object.
-				obj.d(header, value);
+				obj.SetRequestHeader(header, value);
 			} catch (ibe160C.PA ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
