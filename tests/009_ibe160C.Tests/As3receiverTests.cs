@@ -16,9 +16,9 @@ public class As3receiverTests : System.IDisposable {
             "Message-ID: <m1@partnera>\r\n" + receiptTo + "Content-Type: application/edi-x12\r\n\r\nISA*00*...~") };
         var (port, commands) = FtpTests.Peer(files);
         var engine = new As3ReceiverEngine(null, new object());
-        engine.l("127.0.0.1"); engine.Z(port); engine.U("edi"); engine.v("secret"); engine.KX(10); engine.SetLogDirectory(logs);
-        engine.v();
-        engine.m("in.as3");
+        engine.SetRemoteHost("127.0.0.1"); engine.SetRemotePort(port); engine.SetUser("edi"); engine.SetPassword("secret"); engine.SetTimeout(10); engine.SetLogDirectory(logs);
+        engine.Logon();
+        engine.ReadRequest("in.as3");
         engine.ParseRequest();
         engine.CreateMDNReceipt("", "", "");
         return (engine, files, commands);
@@ -28,8 +28,8 @@ public class As3receiverTests : System.IDisposable {
     public void ReadsARequestAndSendsTheReceiptBack() {
         var (engine, files, commands) = Receive("Disposition-Notification-To: ftp://partnera/mdn\r\n");
         Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.GetEDIData().K()));
-        engine.F("out.mdn");
-        engine.S();
+        engine.SendResponse("out.mdn");
+        engine.Logoff();
         string mdn = Encoding.ASCII.GetString(files["out.mdn"]);
         Assert.StartsWith("AS3-From: PartnerB\r\nAS3-To: PartnerA\r\n", mdn);
         Assert.Contains("Original-Message-ID: <m1@partnera>\r\nDisposition: automatic-action/MDN-sent-automatically; processed", mdn);
@@ -39,8 +39,8 @@ public class As3receiverTests : System.IDisposable {
     [Fact]
     public void NoReceiptIsSentWhenNoneWasAskedFor() {
         var (engine, files, _) = Receive("");
-        Assert.Equal(1002, Assert.Throws<PA>(() => engine.F("out.mdn")).U());
-        engine.S();
+        Assert.Equal(1002, Assert.Throws<PA>(() => engine.SendResponse("out.mdn")).U());
+        engine.Logoff();
         Assert.False(files.ContainsKey("out.mdn"));
     }
 }

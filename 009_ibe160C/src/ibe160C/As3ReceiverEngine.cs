@@ -48,11 +48,11 @@ internal sealed class As3ReceiverEngine:
 		return Q.Ec();
 	}
 
-	public void K(string value) {
+	public void SetMDNTo(string value) {
 		cnf = value;
 	}
 
-	public void m(string fileName) {
+	public void ReadRequest(string fileName) {
 		bool flag = !fileName.Equals("");
 		if (!flag) {
 			throw new PA(1001, "You must set the request filename first.");
@@ -97,7 +97,7 @@ internal sealed class As3ReceiverEngine:
 		createdWorkspace = false;
 	}
 
-	public void F(string remoteFile) {
+	public void SendResponse(string remoteFile) {
         bool flag = !remoteFile.Equals("");
 		if (!flag) {
 			throw new PA(903, "You must specify a remote file.");
@@ -149,15 +149,15 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public string P() {
+	public string GetAS3VersionIncoming() {
         return base.GetAS2VersionIncoming();
     }
 
-	public string y() {
+	public string GetAS3VersionOutgoing() {
         return base.GetAS2Version();
     }
 
-	public void H(string value) {
+	public void SetAS3VersionOutgoing(string value) {
         base.SetAS2Version(value);
     }
 
@@ -173,37 +173,37 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public string e() {
+	public string GetAS3From() {
         return base.GetAS2From();
     }
 
-	public string U() {
+	public string GetAS3To() {
         return this.GetAS2To();
     }
 
-	public void P(string value) {
+	public void SetFTPCommand(string value) {
         Q.@in(value);
     }
 
-	public long C(string remoteFile) {
+	public long GetFileSize(string remoteFile) {
 		Q.SetRemoteFile(remoteFile);
 		return Q.GetFileSize();
     }
 
-	public string G(string remoteFile) {
+	public string GetFileTime(string remoteFile) {
 		Q.SetRemoteFile(remoteFile);
 		return Q.GetFileTime();
     }
 
-	public string b() {
+	public string GetFTPLastReply() {
         return Q.GetLastReply();
     }
 
-	public string n() {
+	public string GetRemotePath() {
         return Q.GetRemotePath();
     }
 
-	public void T(string value) {
+	public void SetRemotePath(string value) {
         Q.SetRemotePath(value);
     }
 
@@ -222,32 +222,32 @@ internal sealed class As3ReceiverEngine:
 		pp = "AS3-Version";
     }
 
-    public void d()
+    public void Abort()
     {
         if (skipSend) return;
 
         Q.Abort();
     }
 
-	public void d(string value) { //MDNTo
+	public void DeleteFile(string value) { //MDNTo
         Q.DeleteFile(value);
     }
 
-	public void w(string remoteFile) {
+	public void ListDirectory(string remoteFile) {
         Q.SetRemoteFile(remoteFile);
 		Q.ListDirectory();
     }
 
-	public void o(string remoteFile) {
+	public void ListDirectoryLong(string remoteFile) {
 		Q.SetRemoteFile(remoteFile);
 		Q.ListDirectoryLong();
     }
 
-	public void v() {
+	public void Logon() {
         Q.Logon();
     }
 
-	public void S() {
+	public void Logoff() {
         Q.Logoff();
     }
 
@@ -334,51 +334,51 @@ internal sealed class As3ReceiverEngine:
         Q.cY();
     }
 
-	public bool r() {
+	public bool IsConnected() {
         return Q.of();
     }
 
-	public void r(bool value) {
+	public void SetConnected(bool value) {
         Q.@is(value);
     }
 
-	public string q() {
+	public string GetUser() {
         return Q.GetUser();
     }
 
-	public void U(string value) {
+	public void SetUser(string value) {
         Q.SetUser(value);
     }
 
-	public string C() {
+	public string GetPassword() {
         return Q.GetPassword();
     }
 
-	public void v(string value) {
+	public void SetPassword(string value) {
         Q.SetPassword(value);
     }
 
-	public string A() {
+	public string GetRemoteHost() {
         return ((Jd) Q).oC();
     }
 
-	public void l(string value) {
+	public void SetRemoteHost(string value) {
         Q.SetRemoteHost(value);
     }
 
-	public int T() {
+	public int GetRemotePort() {
         return Q.oH();
     }
 
-	public void Z(int value) {
+	public void SetRemotePort(int value) {
         Q.BV(value);
     }
 
-	public int K() {
+	public int GetTimeout() {
         return Q.w();
     }
 
-	public void KX(int value) {
+	public void SetTimeout(int value) {
         Q.cO(value);
     }
 
@@ -424,47 +424,47 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public void KK(Yl value) {
+	public void SetFirewall(Yl value) {
 		if (Q != null) {
 			Q.Bx(value);
 		}
     }
 
-	public Yl l() {
+	public Yl GetFirewall() {
         return ((Jd) Q).oo();
     }
 
-	public void Km(bool value) {
+	public void SetPassive(bool value) {
 		if (Q != null) {
 			Q.SetPassive(value);
 		}
     }
 
-	public bool x() {
+	public bool IsPassive() {
         return Q.IsPassive();
     }
 
-	public void KF(nq value) {
+	public void SetSSLAcceptServerCert(nq value) {
         Q.Tm(value);
     }
 
-	public nq Mf() {
+	public nq GetSSLAcceptServerCert() {
         return Q.vm();
     }
 
-	public void KY(nq value) {
+	public void SetSSLCert(nq value) {
         Q.cR(value);
     }
 
-	public nq MM() {
+	public nq GetSSLServerCert() {
         return Q.vQ();
     }
 
-	public int MP() {
+	public int GetSSLStartMode() {
         return Q.GetSSLStartMode();
     }
 
-	public void KB(int value) {
+	public void SetSSLStartMode(int value) {
         Q.SetSSLStartMode(value);
     }
 

@@ -53,21 +53,21 @@ namespace nsoftware.InEDI {
                 syncObj = new object();
                 obj = new ibe160C.As3ReceiverEngine(this, syncObj);
                 //set defaults:
-                obj.H("1.0");
+                obj.SetAS3VersionOutgoing("1.0");
                 obj.SetLogDirectory("");
-                obj.K("");
+                obj.SetMDNTo("");
                 // Passive mode is on by default, matching the DefaultValue on Passive.
-                obj.Km(true);
-                obj.v("");
-                obj.l("");
-                obj.T("");
+                obj.SetPassive(true);
+                obj.SetPassword("");
+                obj.SetRemoteHost("");
+                obj.SetRemotePath("");
                 // Starts with an empty request buffer rather than null.
                 obj.SetRequestB(new byte[0]);
                 obj.SetRequestHeadersString("");
-                obj.KB(3);
+                obj.SetSSLStartMode(3);
                 // Timeout starts at 60, matching the DefaultValue on Timeout.
-                obj.KX(60);
-                obj.U("");
+                obj.SetTimeout(60);
+                obj.SetUser("");
             }
             catch (ibe160C.PA) { }
 
@@ -737,7 +737,7 @@ namespace nsoftware.InEDI {
         public Firewall Firewall {
             get {
                 try {
-                    ibe160C.Yl val = (ibe160C.Yl) obj.l();
+                    ibe160C.Yl val = (ibe160C.Yl) obj.GetFirewall();
                     return val == null ? null : new Firewall(val);
                 }
                 catch (ibe160C.PA e) {
@@ -747,7 +747,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KK((ibe160C.Yl)(value == null ? null : value.Unwrap()));
+                    obj.SetFirewall((ibe160C.Yl)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -850,7 +850,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLAcceptServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.Mf();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLAcceptServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -860,7 +860,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KF((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLAcceptServerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -892,7 +892,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KY((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -914,7 +914,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.MM();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -941,7 +941,7 @@ namespace nsoftware.InEDI {
         public string AS3From {
             get {
                 try {
-                    return obj.e();
+                    return obj.GetAS3From();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -960,7 +960,7 @@ namespace nsoftware.InEDI {
         public string AS3To {
             get {
                 try {
-                    return obj.U();
+                    return obj.GetAS3To();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -979,7 +979,7 @@ namespace nsoftware.InEDI {
         public string AS3VersionIncoming {
             get {
                 try {
-                    return obj.P();
+                    return obj.GetAS3VersionIncoming();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -996,7 +996,7 @@ namespace nsoftware.InEDI {
         public string AS3VersionOutgoing {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetAS3VersionOutgoing();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1005,7 +1005,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.H(value);
+                    obj.SetAS3VersionOutgoing(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1041,7 +1041,7 @@ namespace nsoftware.InEDI {
         public bool Connected {
             get {
                 try {
-                    return obj.r();
+                    return obj.IsConnected();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Setting this drives the connection state through obj rather than just
                     // storing a flag.
-                    obj.r(value);
+                    obj.SetConnected(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1080,7 +1080,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.P(value);
+                    obj.SetFTPCommand(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1098,7 +1098,7 @@ namespace nsoftware.InEDI {
         public string FTPLastReply {
             get {
                 try {
-                    return obj.b();
+                    return obj.GetFTPLastReply();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1194,7 +1194,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.K(value);
+                    obj.SetMDNTo(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1229,7 +1229,7 @@ namespace nsoftware.InEDI {
         public bool Passive {
             get {
                 try {
-                    return obj.x();
+                    return obj.IsPassive();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1238,7 +1238,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.Km(value);
+                    obj.SetPassive(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1255,7 +1255,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // The password is returned as plain text from obj.
-                    return obj.C();
+                    return obj.GetPassword();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1264,7 +1264,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.v(value);
+                    obj.SetPassword(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1280,7 +1280,7 @@ namespace nsoftware.InEDI {
         public string RemoteHost {
             get {
                 try {
-                    return obj.A();
+                    return obj.GetRemoteHost();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1289,7 +1289,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.l(value);
+                    obj.SetRemoteHost(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1305,7 +1305,7 @@ namespace nsoftware.InEDI {
         public string RemotePath {
             get {
                 try {
-                    return obj.n();
+                    return obj.GetRemotePath();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1314,7 +1314,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.T(value);
+                    obj.SetRemotePath(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1333,7 +1333,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The port defaults to 21, the standard FTP control port. It is hidden from
                     // the property grid.
-                    return obj.T();
+                    return obj.GetRemotePort();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1342,7 +1342,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.Z(value);
+                    obj.SetRemotePort(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1470,7 +1470,7 @@ namespace nsoftware.InEDI {
         public As3receiverSSLStartModes SSLStartMode {
             get {
                 try {
-                    return (As3receiverSSLStartModes)obj.MP();
+                    return (As3receiverSSLStartModes)obj.GetSSLStartMode();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1481,7 +1481,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The enum is stored as its integer value, and the getter casts it back. A
                     // value with no enum member therefore reads back as that raw number.
-                    obj.KB((int)value);
+                    obj.SetSSLStartMode((int)value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1497,7 +1497,7 @@ namespace nsoftware.InEDI {
         public int Timeout {
             get {
                 try {
-                    return obj.K();
+                    return obj.GetTimeout();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1507,7 +1507,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Timeout starts at 60.
-                    obj.KX(value);
+                    obj.SetTimeout(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1523,7 +1523,7 @@ namespace nsoftware.InEDI {
         public string User {
             get {
                 try {
-                    return obj.q();
+                    return obj.GetUser();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1532,7 +1532,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.U(value);
+                    obj.SetUser(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
             try {
                 // Abort goes to obj like every other method. Its PA failures surface as
                 // InEDIAs3receiverException, the same as the other calls.
-                obj.d();
+                obj.Abort();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1606,7 +1606,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.d(fileName);
+                obj.DeleteFile(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1622,7 +1622,7 @@ namespace nsoftware.InEDI {
             try {
                 // Returns nothing. The size is delivered through events or properties that obj
                 // fills in.
-                obj.C(fileName);
+                obj.GetFileSize(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1638,7 +1638,7 @@ namespace nsoftware.InEDI {
             try {
                 // Returns nothing. The time is delivered through events or properties that obj
                 // fills in.
-                obj.G(fileName);
+                obj.GetFileTime(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1654,7 +1654,7 @@ namespace nsoftware.InEDI {
             try {
                 // Directory entries arrive through OnDirList, one event per entry, and not as a
                 // return value.
-                obj.w(filesToList);
+                obj.ListDirectory(filesToList);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1669,7 +1669,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // Entries arrive through OnDirList, like ListDirectory.
-                obj.o(filesToList);
+                obj.ListDirectoryLong(filesToList);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1683,7 +1683,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.S();
+                obj.Logoff();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1697,7 +1697,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.v();
+                obj.Logon();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1742,7 +1742,7 @@ namespace nsoftware.InEDI {
             try {
                 // The file is read into the request buffer, replacing whatever Request, RequestB
                 // or SetRequest held.
-                obj.m(filename);
+                obj.ReadRequest(filename);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1773,7 +1773,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The filename is passed to obj unchanged.
-                obj.F(filename);
+                obj.SendResponse(filename);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
