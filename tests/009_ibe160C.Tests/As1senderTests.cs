@@ -39,12 +39,12 @@ public class As1senderTests {
         var (smtp, sent) = Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new As1SenderEngine(null, new object());
         engine.cO(10);
-        engine.v("a@partnera.test");
-        engine.P("b@partnerb.test");
-        engine.d("127.0.0.1");
+        engine.SetFrom("a@partnera.test");
+        engine.SetSendTo("b@partnerb.test");
+        engine.SetMailServer("127.0.0.1");
         ((um)engine).F("SMTPPort=" + smtp);
         engine.SetEDIData(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
-        engine.P();
+        engine.Send();
         string mail = sent.Result;
         Assert.Contains("MAIL FROM:<a@partnera.test>\nRCPT TO:<b@partnerb.test>\n", mail);
         Assert.Contains("To: b@partnerb.test\n", mail);
@@ -56,15 +56,15 @@ public class As1senderTests {
         var (pop, asked) = Peer("+OK ready", "+OK", "+OK", "+OK 1 " + mdn.Length, "+OK 1 " + mdn.Length, "+OK 1 u1",
             "+OK\r\n" + mdn.Replace("\r\n.", "\r\n..") + ".", "+OK\r\n" + mdn + ".", "+OK bye");
         ((um)engine).F("POPPort=" + pop);
-        engine.G("user");
-        engine.T("secret");
-        engine.wu();
-        Assert.Equal(1, engine.d());
-        Assert.Equal("u1", engine.wc());
-        engine.w();
-        engine.wG();
+        engine.SetUser("user");
+        engine.SetPassword("secret");
+        engine.Connect();
+        Assert.Equal(1, engine.GetMailMessageCount());
+        Assert.Equal("u1", engine.GetMailMessageUID());
+        engine.ReadReceipt();
+        engine.Disconnect();
         Assert.Equal("USER user\nPASS secret\nSTAT\nLIST 1\nUIDL 1\nTOP 1 0\nRETR 1\nQUIT\n", asked.Result);
-        Assert.Equal("b@partnerb.test", engine.T());
+        Assert.Equal("b@partnerb.test", engine.GetSendTo());
         Assert.Contains("processed", engine.GetMDNReceipt().m());
     }
 
@@ -73,9 +73,9 @@ public class As1senderTests {
         var (pop, asked) = Peer("+OK ready", "+OK", "-ERR bad password");
         var engine = new As1SenderEngine(null, new object());
         engine.cO(10);
-        engine.d("127.0.0.1");
+        engine.SetMailServer("127.0.0.1");
         ((um)engine).F("POPPort=" + pop);
-        var error = Assert.Throws<PA>(() => engine.wu());
+        var error = Assert.Throws<PA>(() => engine.Connect());
         Assert.Equal(770, error.U());
         Assert.Equal("USER \nPASS \n", asked.Result);
     }

@@ -60,7 +60,7 @@ internal sealed class As1SenderEngine:
         base.Qh();
     }
 
-    public void w() {
+    public void ReadReceipt() {
         popClient.b();
         this.SetMDNReceipt(new Ilx(popClient.Uk(), popClient.UV(), false));
 	    cri = popClient.fW();
@@ -112,7 +112,7 @@ internal sealed class As1SenderEngine:
 	}
 
 
-	public void P() {
+	public void Send() {
 		this.b();
 		this.ApplySmtpSettings();
 
@@ -152,13 +152,13 @@ internal sealed class As1SenderEngine:
 		}
 	}
 
-	public void w(string value) {
+	public void Queue(string value) {
 	    this.b();
 		smtpClient.Queue(value);
 
 	}
 
-	public void j(string value) {
+	public void ProcessQueue(string value) {
 		this.ApplySmtpSettings();
 		smtpClient.ProcessQueue(value);
 	}
@@ -287,19 +287,19 @@ internal sealed class As1SenderEngine:
     }
 
 
-	public void v(string value) {
+	public void SetFrom(string value) {
         cri = value;
     }
 
-	public string G() {
+	public string GetFrom() {
         return cri;
     }
 
-	public void P(string value) {
+	public void SetSendTo(string value) {
         H = value;
     }
 
-	public string T() {
+	public string GetSendTo() {
         return H;
     }
 
@@ -456,58 +456,58 @@ internal sealed class As1SenderEngine:
 		return "";
 	}
 
-	public string l() {
+	public string GetMailMessageCc() {
         return popClient.Uh();
     }
 
-	public int d() {
+	public int GetMailMessageCount() {
         return popClient.Ur();
     }
 
-	public string K() {
+	public string GetMailMessageDate() {
         return popClient.Up();
     }
 
-	public string o() {
+	public string GetMailMessageFrom() {
         return popClient.UO();
     }
 
-	public string wX() {
+	public string GetMailMessageHeaders() {
         return popClient.Uk();
     }
 
-	public void b(int value) {
+	public void SetMailMessageNumber(int value) {
         popClient.S(value);
 		if (popClient.of()) {
 			popClient.d();
 		}
     }
 
-	public int ww() {
+	public int GetMailMessageNumber() {
         return popClient.Ug();
     }
 
-	public string wj() {
+	public string GetMailMessageReplyTo() {
         return popClient.UZ();
     }
 
-	public int wv() {
+	public int GetMailMessageSize() {
         return popClient.Uq();
     }
 
-	public string wP() {
+	public string GetMailMessageSubject() {
         return popClient.Uj();
     }
 
-	public string wb() {
+	public string GetMailMessageText() {
         return popClient.Ui();
     }
 
-	public string wf() {
+	public string GetMailMessageTo() {
         return popClient.fW();
     }
 
-	public string wc() {
+	public string GetMailMessageUID() {
         return popClient.US();
     }
 
@@ -519,23 +519,23 @@ internal sealed class As1SenderEngine:
         return D;
     }
 
-	public void G(string value) {
+	public void SetUser(string value) {
         popClient.i(value);
     }
 
-	public string wE() {
+	public string GetUser() {
         return popClient.UY();
     }
 
-	public void T(string value) {
+	public void SetPassword(string value) {
         popClient.w(value);
     }
 
-	public string wQ() {
+	public string GetPassword() {
         return popClient.Uc();
     }
 
-	public void wu() {
+	public void Connect() {
         bool hasPopServer = !B.Equals("");
         if (!hasPopServer) {
             popClient.e(m);
@@ -554,27 +554,27 @@ internal sealed class As1SenderEngine:
 
     }
 
-	public void wG() {
+	public void Disconnect() {
         popClient.T();
     }
 
-	public bool wT() {
+	public bool IsConnected() {
         return popClient.of();
     }
 
-	public void l(bool value) {
+	public void SetConnected(bool value) {
         popClient.BC(value);
     }
 
-	public void wh() {
+	public void DeleteMessage() {
         popClient.m();
     }
 
-	public string wI() {
+	public string GetMailServer() {
         return m;
     }
 
-	public void d(string value) {
+	public void SetMailServer(string value) {
         m = value;
     }
 
@@ -657,7 +657,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public void K(Yl value) {
+	public void SetFirewall(Yl value) {
 		bool flag = popClient != null;
 		if (flag) {
 			popClient.Bx(value);
@@ -668,7 +668,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public Yl wM() {
+	public Yl GetFirewall() {
 		bool flag = popClient != null;
 		if (flag) {
 			return popClient.oo();
@@ -682,39 +682,39 @@ internal sealed class As1SenderEngine:
         }
     }
 
-	public void o(nq value) {
+	public void SetSSLAcceptServerCert(nq value) {
         popClient.Tm(value);
 		smtpClient.Tm(value);
     }
 
-	public nq wa() {
+	public nq GetSSLAcceptServerCert() {
         return popClient.vm();
     }
 
-	public void wX(nq value) {
+	public void SetSSLCert(nq value) {
         smtpClient.cR(value); 
 		popClient.cR(value);
     }
 
-	public nq wY() {
+	public nq GetSSLCert() {
         return popClient.cW();
     }
 
-	public nq wd() {
+	public nq GetSSLServerCert() {
         return popClient.vQ();
     }
 
-	public int ws() {
+	public int GetSSLStartMode() {
         return popClient.vl();
     }
 
-	public void ww(int value) {
+	public void SetSSLStartMode(int value) {
         popClient.TJ(value);
 		smtpClient.SetSSLStartMode(value); 
     }
 
 	protected internal override ICd QQ() {
-        return base.H(o(), wf());
+        return base.H(GetMailMessageFrom(), GetMailMessageTo());
     }
 
     // InSitu testing
@@ -739,12 +739,12 @@ internal sealed class As1SenderEngine:
                     this.GetAttachments().Add((Object)next);
                 }
             }
-            v(cra.drf);
-            P(tc1.I);
+            SetFrom(cra.drf);
+            SetSendTo(tc1.I);
             base.SetLogDirectory(cra.I);
-            W = W + "[InSitu.cs] Performing test. AS1From: " + G() + "; AS1To = " + T() + "\r\n";
+            W = W + "[InSitu.cs] Performing test. AS1From: " + GetFrom() + "; AS1To = " + GetSendTo() + "\r\n";
 
-            d(cra.h);
+            SetMailServer(cra.h);
 
             if (tc1.S) SetCompressionFormat(1);
 
@@ -766,7 +766,7 @@ internal sealed class As1SenderEngine:
 
             if (tc1.l)
             {
-                SetMDNTo(this.G());
+                SetMDNTo(this.GetFrom());
                 if (!tc1.i)
                 {
                     SetMDNOptions("");
@@ -788,7 +788,7 @@ internal sealed class As1SenderEngine:
         }
         try
         {
-            P();
+            Send();
 
 
             this.W += "[InSitu.cs] InSitu test was successful.";

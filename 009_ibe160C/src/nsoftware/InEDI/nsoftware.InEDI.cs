@@ -181,29 +181,28 @@ namespace nsoftware.InEDI {
 			try {
 				syncObj = new object();
 				obj = new As1SenderEngine(this, syncObj);
-				// Each setter call here matches a public property's DefaultValue attribute (v is
-				// From, d is MailServer, T is Password, P is SendTo, ww is
-				// SSLStartMode and G is User). Change a default in both places or
+				// Each setter call here matches a public property's DefaultValue attribute.
+				// Change a default in both places or
 				// the designer will serialize values that look like changes.
 				obj.SetCompressionFormat(0);
 				obj.SetEncryptionAlgorithm("3DES");
-				obj.v("");
+				obj.SetFrom("");
 				((As2SenderEngine)obj).SetLogDirectory("");
-				obj.d("");
+				obj.SetMailServer("");
 				// This string must stay identical to the DefaultValue on MDNOptions; otherwise the
 				// designer treats the constructed value as non-default and writes it into
 				// generated code.
 				obj.SetMDNOptions("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
 				obj.SetMDNTo("");
 				obj.SetOriginalContentMIC("");
-				obj.T("");
-				obj.P("");
+				obj.SetPassword("");
+				obj.SetSendTo("");
 				obj.SetSignatureAlgorithm("sha-256");
-				// ww is the SSLStartMode setter, so this raw value has to stay in step with the
-				// sslNone default declared on that property.
-				obj.ww(3);
+				// This raw value has to stay in step with the
+				// sslNone default declared on the SSLStartMode property.
+				obj.SetSSLStartMode(3);
 				obj.SetSubject("AS1 Message");
-				obj.G("");
+				obj.SetUser("");
 			} catch (PA) { }
 			// License handling has three exclusive paths: um.T() passing, an explicit runtime key,
 			// or LicenseManager validation. Only the last keeps a License object in lob.
@@ -711,7 +710,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Firewall Firewall { get { try { Yl retVal__ = obj.wM(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.K((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Firewall Firewall { get { try { Yl retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeFirewall() {
 		return (this.Firewall == null) ? false : true;
@@ -770,7 +769,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
 	[Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
-	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.wa(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.o((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLAcceptServerCert() {
 		return (SSLAcceptServerCert == null) ? false : true;
@@ -783,7 +782,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Description("The certificate to be used during SSL negotiation.")]
 	[Category("AS1Sender")]
-	public Certificate SSLCert { get { try { nq retVal__ = obj.wY(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.wX((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLCert { get { try { nq retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLCert() {
 		return (SSLCert == null) ? false : true;
@@ -796,7 +795,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate SSLServerCert { get { try { nq retVal__ = obj.wd(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLServerCert { get { try { nq retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// SSLServerCert is read-only and reflects the last connection, so it is never written to
 	/// designer code.
@@ -820,7 +819,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[DefaultValue(false)]
 	[Browsable(false)]
-	public bool Connected { get { try { return obj.wT(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.l(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public bool Connected { get { try { return obj.IsConnected(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetConnected(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The algorithm used to encrypt the EDI data.</summary>
 	/// <remarks>Used to specify what encryption algorithm to use to encrypt this message.</remarks>
 	[DefaultValue("3DES")]
@@ -834,7 +833,7 @@ namespace nsoftware.InEDI {
 	[Description("The sender of the original message.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string From { get { try { return obj.G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.v(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string From { get { try { return obj.GetFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFrom(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The name of the local host or user-assigned IP interface through which connections are initiated or accepted.</summary>
 	/// <remarks><para>Use this property to specify the local network interface for initiating connections.  This is particularly useful for machines with multiple IP addresses assigned to the same physical network interface.</para><para>Valid settings include any host or user-defined name that is capable of being resolved to a valid local IP interface, or a string representation of the IP address itself.</para></remarks>
 	[DefaultValue("")]
@@ -867,7 +866,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MailMessageCc { get { try { return obj.l(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageCc { get { try { return obj.GetMailMessageCc(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The number of messages waiting in the mailbox.</summary>
 	/// <remarks>Once a connection to the server is established, this property is automatically set to the number of messages waiting in the user's mailbox.</remarks>
 	[ReadOnly(true)]
@@ -876,7 +875,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue(0)]
-	public int MailMessageCount { get { try { return obj.d(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageCount { get { try { return obj.GetMailMessageCount(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message date for the currently selected message.</summary>
 	/// <remarks>The message date for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -885,7 +884,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageDate { get { try { return obj.K(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageDate { get { try { return obj.GetMailMessageDate(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the mail message.</summary>
 	/// <remarks>The sender of the mail message.</remarks>
 	[Description("The sender of the mail message.")]
@@ -894,7 +893,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string MailMessageFrom { get { try { return obj.o(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageFrom { get { try { return obj.GetMailMessageFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message headers for the currently selected message.</summary>
 	/// <remarks>The message headers for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -903,7 +902,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageHeaders { get { try { return obj.wX(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageHeaders { get { try { return obj.GetMailMessageHeaders(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message number on the incoming mail server.</summary>
 	/// <remarks>Use this property to select a new message from the mail server.</remarks>
 	[DefaultValue(0)]
@@ -911,7 +910,7 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public int MailMessageNumber { get { try { return obj.ww(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.b(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageNumber { get { try { return obj.GetMailMessageNumber(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailMessageNumber(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the ReplyTo header of the mail message.</summary>
 	/// <remarks>The value of the ReplyTo header of the mail message.</remarks>
 	[ReadOnly(true)]
@@ -920,7 +919,7 @@ namespace nsoftware.InEDI {
 	[Description("The value of the ReplyTo header of the mail message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string MailMessageReplyTo { get { try { return obj.wj(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageReplyTo { get { try { return obj.GetMailMessageReplyTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The size of the mail message.</summary>
 	/// <remarks>The size of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -929,7 +928,7 @@ namespace nsoftware.InEDI {
 	[Description("The size of the mail message.")]
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
-	public int MailMessageSize { get { try { return obj.wv(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageSize { get { try { return obj.GetMailMessageSize(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the mail message.</summary>
 	/// <remarks>The subject of the mail message.</remarks>
 	[DefaultValue("")]
@@ -938,7 +937,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Description("The subject of the mail message.")]
-	public string MailMessageSubject { get { try { return obj.wP(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageSubject { get { try { return obj.GetMailMessageSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The text of the mail message.</summary>
 	/// <remarks>The text of the mail message.</remarks>
 	[Description("The text of the mail message.")]
@@ -947,7 +946,7 @@ namespace nsoftware.InEDI {
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
 	[Browsable(true)]
-	public string MailMessageText { get { try { return obj.wb(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageText { get { try { return obj.GetMailMessageText(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the mail message.</summary>
 	/// <remarks>The recipient of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -956,7 +955,7 @@ namespace nsoftware.InEDI {
 	[Description("The recipient of the mail message.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailMessageTo { get { try { return obj.wf(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageTo { get { try { return obj.GetMailMessageTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The unique id of the mail message.</summary>
 	/// <remarks>The unique id of the mail message. Not supported by all servers.</remarks>
 	[Description("The unique id of the mail message.")]
@@ -965,14 +964,14 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageUID { get { try { return obj.wc(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageUID { get { try { return obj.GetMailMessageUID(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The address of your mail server.</summary>
 	/// <remarks><para>This property specifies the hostname or IP address of the mail server.</para><para>The <code>Connect</code> method will connect to this mail server.</para></remarks>
 	[Browsable(true)]
 	[Description("The address of your mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailServer { get { try { return obj.wI(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.d(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailServer { get { try { return obj.GetMailServer(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailServer(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Used to indicate the options requested for the MDN receipt.</summary>
 	/// <remarks>This property sets the values of the Disposition-Notification-Options header to return with the MDN receipt.</remarks>
 	[DefaultValue("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1")]
@@ -1008,14 +1007,14 @@ namespace nsoftware.InEDI {
 	[Description("The password for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string Password { get { try { return obj.wQ(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Password { get { try { return obj.GetPassword(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetPassword(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the message.</summary>
 	/// <remarks>Use this property to set the email address of the user to whom the email is to be sent. Note that you may also prefix this with a free-form name of the recipient.</remarks>
 	[Browsable(true)]
 	[Description("The recipient of the message.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string SendTo { get { try { return obj.T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.P(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SendTo { get { try { return obj.GetSendTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSendTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Signature algorithm to be used in outgoing messages.</summary>
 	/// <remarks>Use this property to set the signature algorithm to be used in creating a signature to send with outgoing messages.</remarks>
 	[DefaultValue("sha-256")]
@@ -1029,7 +1028,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Description("Determines how the component starts the SSL negotiation. By default, SSL will not be used.")]
 	[DefaultValue(As1senderSSLStartModes.sslNone)]
-	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.ws(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.ww((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.GetSSLStartMode(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLStartMode((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the message.</summary>
 	/// <remarks>Use this property to set the subject of the email message. This may appear on the recipient's computer in the Inbox folder next to the name of the message's author.</remarks>
 	[DefaultValue("AS1 Message")]
@@ -1043,7 +1042,7 @@ namespace nsoftware.InEDI {
 	[Description("The username for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string User { get { try { return obj.wE(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.G(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string User { get { try { return obj.GetUser(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetUser(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 		/// <summary>Returns information about the current component version, or assigns a user-defined string to the component.</summary>
 		/// <param name="configurationString">A configuration keyword.</param>
 		/// <returns>The value of the keyword.</returns>
@@ -1072,7 +1071,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // Synchronous: returns only after the attempt has succeeded or failed. Failures are
 			 // rethrown as InEDIAs1senderException, like every method below.
-			 obj.wu();
+			 obj.Connect();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1085,7 +1084,7 @@ namespace nsoftware.InEDI {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
 			 // Acts on whichever message MailMessageNumber currently selects.
-			 obj.wh();
+			 obj.DeleteMessage();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1097,7 +1096,7 @@ namespace nsoftware.InEDI {
 	public void Disconnect() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.wG();
+			 obj.Disconnect();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1111,7 +1110,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // The directory is passed on unchanged; what counts as a valid path is decided by
 			 // obj.
-			 obj.j(directory);
+			 obj.ProcessQueue(directory);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1126,7 +1125,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // Writes the current component state to a file in the directory instead of sending it
 			 // now; ProcessQueue handles it later.
-			 obj.w(directory);
+			 obj.Queue(directory);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1137,7 +1136,7 @@ namespace nsoftware.InEDI {
 	public void ReadReceipt() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.w();
+			 obj.ReadReceipt();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1161,7 +1160,7 @@ namespace nsoftware.InEDI {
 	public void Send() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.P();
+			 obj.Send();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
