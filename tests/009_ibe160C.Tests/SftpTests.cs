@@ -135,13 +135,13 @@ public class SftpTests {
         string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edi");
         File.WriteAllText(local, "ISA*00*          *00*~IEA*1*000000001~");
         var engine = Engine(root);
-        engine.v(local);
-        engine.w("order.edi");
-        engine.kj();
+        engine.SetLocalFile(local);
+        engine.SetRemoteFile("order.edi");
+        engine.Upload();
         Assert.Equal("ISA*00*          *00*~IEA*1*000000001~", File.ReadAllText(Path.Combine(root, "order.edi")));
-        engine.w("");
-        engine.kq();
-        Assert.EndsWith(" order.edi", (string)Assert.Single(engine.q()));
+        engine.SetRemoteFile("");
+        engine.ListDirectory();
+        Assert.EndsWith(" order.edi", (string)Assert.Single(engine.GetDirList()));
         ((rf)engine).kk();
         Assert.False(engine.of());
     }
@@ -149,8 +149,8 @@ public class SftpTests {
     [Fact]
     public void DownloadingAMissingFileIsAnError() {
         var engine = Engine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sftp-" + Guid.NewGuid())).FullName);
-        engine.v(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edi"));
-        engine.w("missing.edi");
-        Assert.Equal(1120, Assert.Throws<PA>(() => engine.kk()).U());
+        engine.SetLocalFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edi"));
+        engine.SetRemoteFile("missing.edi");
+        Assert.Equal(1120, Assert.Throws<PA>(() => engine.Download()).U());
     }
 }

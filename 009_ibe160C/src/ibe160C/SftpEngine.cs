@@ -37,23 +37,23 @@ namespace ibe160C {
             if (events != null) events.FireDisconnected(statusCode, description);
         }
 
-        public string o() { return localFile; }
-        public new void v(string value) { localFile = value ?? ""; }
-        public string d() { return remoteFile; }
-        public new void w(string value) { remoteFile = value ?? ""; }
-        public bool i() { return overwrite; }
-        public void m(bool value) { overwrite = value; }
-        public long b() { return startByte; }
-        public void d(long value) { startByte = value; }
-        public bool j() { return !busy; }
-        public CI q() { return dirList; }
-        public void fp(Cl stream) { downloadStream = stream; }
-        public void fB(Cl stream) { uploadStream = stream; }
+        public string GetLocalFile() { return localFile; }
+        public new void SetLocalFile(string value) { localFile = value ?? ""; }
+        public string GetRemoteFile() { return remoteFile; }
+        public new void SetRemoteFile(string value) { remoteFile = value ?? ""; }
+        public bool GetOverwrite() { return overwrite; }
+        public void SetOverwrite(bool value) { overwrite = value; }
+        public long GetStartByte() { return startByte; }
+        public void SetStartByte(long value) { startByte = value; }
+        public bool IsIdle() { return !busy; }
+        public CI GetDirList() { return dirList; }
+        public void SetDownloadStream(Cl stream) { downloadStream = stream; }
+        public void SetUploadStream(Cl stream) { uploadStream = stream; }
 
         /// <summary>The remote folder: the server's working folder once logged on.</summary>
-        public string y() { return of() ? Sftp().WorkingDirectory : remotePath; }
+        public string GetRemotePath() { return of() ? Sftp().WorkingDirectory : remotePath; }
 
-        public void fx(string value) {
+        public void SetRemotePath(string value) {
             remotePath = value ?? "";
             if (of() && remotePath.Length > 0) Run(() => Sftp().ChangeDirectory(remotePath), "");
         }
@@ -78,8 +78,8 @@ namespace ibe160C {
         }
 
         /// <summary>Queues a local/remote pair for the next Upload or Download.</summary>
-        public void S(string local, string remote) { queue.Add(new string[] { local ?? "", remote ?? "" }); }
-        public void kw() { queue.Clear(); }
+        public void QueueFile(string local, string remote) { queue.Add(new string[] { local ?? "", remote ?? "" }); }
+        public void ResetQueue() { queue.Clear(); }
 
         private System.Collections.Generic.List<string[]> Transfers() {
             System.Collections.Generic.List<string[]> pairs = new System.Collections.Generic.List<string[]>();
@@ -89,9 +89,9 @@ namespace ibe160C {
             return pairs;
         }
 
-        public void kj() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], false); }
-        public void kF() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], true); }
-        public new void kk() { foreach (string[] pair in Transfers()) Download(pair[0], pair[1]); }
+        public void Upload() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], false); }
+        public void Append() { foreach (string[] pair in Transfers()) Upload(pair[0], pair[1], true); }
+        public new void Download() { foreach (string[] pair in Transfers()) Download(pair[0], pair[1]); }
 
         private void Upload(string local, string remote, bool append) {
             Renci.SshNet.SftpClient sftp = Sftp();
@@ -153,7 +153,7 @@ namespace ibe160C {
         }
 
         /// <summary>Lists RemotePath (RemoteFile, when set, is a file mask with * and ?).</summary>
-        public void kq() {
+        public void ListDirectory() {
             Renci.SshNet.SftpClient sftp = Sftp();
             dirList.Clear();
             string folder = remotePath.Length > 0 ? remotePath : sftp.WorkingDirectory;
@@ -170,37 +170,37 @@ namespace ibe160C {
             }, folder);
         }
 
-        public void fS(string file) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteFile(Remote(file)), file); }
-        public void fi(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.CreateDirectory(Remote(folder)), folder); }
-        public void fK(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteDirectory(Remote(folder)), folder); }
+        public void DeleteFile(string file) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteFile(Remote(file)), file); }
+        public void MakeDirectory(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.CreateDirectory(Remote(folder)), folder); }
+        public void RemoveDirectory(string folder) { Renci.SshNet.SftpClient sftp = Sftp(); Run(() => sftp.DeleteDirectory(Remote(folder)), folder); }
 
         /// <summary>Renames RemoteFile to the new name.</summary>
-        public void fl(string newName) {
+        public void RenameFile(string newName) {
             Renci.SshNet.SftpClient sftp = Sftp();
             Run(() => sftp.RenameFile(Remote(remoteFile), Remote(newName)), remoteFile);
             remoteFile = newName;
         }
 
         /// <summary>Whether RemoteFile is there.</summary>
-        public bool ko() {
+        public bool GetFileExists() {
             Renci.SshNet.SftpClient sftp = Sftp();
             bool exists = false;
             Run(() => exists = sftp.Exists(Remote(remoteFile)), remoteFile);
             return exists;
         }
 
-        /// <summary>The attributes of RemoteFile (those set with fw, until they are applied).</summary>
-        public rP kd() {
+        /// <summary>The attributes of RemoteFile (those set with SetFileAttributes, until they are applied).</summary>
+        public rP GetFileAttributes() {
             if (fileAttributes != null || !of() || Pb.Dp(remoteFile)) return fileAttributes;
             rP attributes = null;
             Run(() => attributes = new rP(Sftp().GetAttributes(Remote(remoteFile))), remoteFile);
             return attributes;
         }
 
-        public void fw(rP value) { fileAttributes = value; }
+        public void SetFileAttributes(rP value) { fileAttributes = value; }
 
-        /// <summary>Applies the attributes set with fw to RemoteFile.</summary>
-        public void ks() {
+        /// <summary>Applies the attributes set with SetFileAttributes to RemoteFile.</summary>
+        public void UpdateFileAttributes() {
             Renci.SshNet.SftpClient sftp = Sftp();
             if (fileAttributes == null) throw new PA(1115, "No file attributes are set.");
             Run(() => {
@@ -212,11 +212,11 @@ namespace ibe160C {
         }
 
         // Raw SSH packets belong to SSH.NET, which gives no access to them.
-        public string Dg(byte[] packet) { throw RawPackets(); }
-        public byte[] DU(string packet) { throw RawPackets(); }
-        public string S(byte[] payload, string field) { throw RawPackets(); }
-        public byte[] x(byte[] payload, string field) { throw RawPackets(); }
-        public byte[] F(byte[] payload, string fieldType, string fieldValue) { throw RawPackets(); }
+        public string EncodePacket(byte[] packet) { throw RawPackets(); }
+        public byte[] DecodePacket(string packet) { throw RawPackets(); }
+        public string GetSSHParam(byte[] payload, string field) { throw RawPackets(); }
+        public byte[] GetSSHParamBytes(byte[] payload, string field) { throw RawPackets(); }
+        public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) { throw RawPackets(); }
 
         private static PA RawPackets() {
             return new PA(1116, "SSH packets are handled by the SSH library and cannot be read or built here.");

@@ -102,11 +102,11 @@ namespace nsoftware.InEDI {
                     // DefaultValue attribute. Empty paths, local port 0, no overwrite, SSH port
                     // 22, start byte 0 and timeout 60 must all stay in step with those attributes,
                     // or the designer will write out values the user never changed.
-                    obj.v("");
+                    obj.SetLocalFile("");
                     obj.cY(0);
-                    obj.m(false);
-                    obj.w("");
-                    obj.fx("");
+                    obj.SetOverwrite(false);
+                    obj.SetRemoteFile("");
+                    obj.SetRemotePath("");
                     // Auth mode 2 is the designer default amPassword, as given by the DefaultValue
                     // attribute on SSHAuthMode.
                     obj.C(2);
@@ -120,7 +120,7 @@ namespace nsoftware.InEDI {
                     ((ibe160C.rf) (obj)).v("");
                     // The start byte takes a long, so 0L picks the Int64 overload and not one of
                     // the other overloads of the same name.
-                    obj.d(0L);
+                    obj.SetStartByte(0L);
                     obj.cO(60);
                 }
             }
@@ -889,7 +889,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kF();
+                obj.Append();
             }
             catch(ibe160C.PA ex) {
                 // Core exceptions are wrapped in InEDISftpException, so callers catch one public
@@ -923,7 +923,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.DU(encodedPacket);
+                return obj.DecodePacket(encodedPacket);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -940,7 +940,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fS(fileName);
+                obj.DeleteFile(fileName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -973,7 +973,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kk();
+                obj.Download();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -986,7 +986,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.Dg(packet);
+                return obj.EncodePacket(packet);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -999,7 +999,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.S(payload, field);
+                return obj.GetSSHParam(payload, field);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1012,7 +1012,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.x(payload, field);
+                return obj.GetSSHParamBytes(payload, field);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1045,7 +1045,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kq();
+                obj.ListDirectory();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1058,7 +1058,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fi(newDir);
+                obj.MakeDirectory(newDir);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1074,7 +1074,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.S(localFile, remoteFile);
+                obj.QueueFile(localFile, remoteFile);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1087,7 +1087,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fK(dirName);
+                obj.RemoveDirectory(dirName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1103,7 +1103,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl(newName);
+                obj.RenameFile(newName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1129,7 +1129,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kw();
+                obj.ResetQueue();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1144,7 +1144,7 @@ namespace nsoftware.InEDI {
             try {
                 // The Stream is cast directly to the core's stream type. Streams of any other type
                 // throw InvalidCastException before the core sees them.
-                obj.fp((ibe160C.Cl) downloadStream);
+                obj.SetDownloadStream((ibe160C.Cl) downloadStream);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1157,7 +1157,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.F(payload, fieldType, fieldValue);
+                return obj.SetSSHParam(payload, fieldType, fieldValue);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1172,7 +1172,7 @@ namespace nsoftware.InEDI {
             try {
                 // The upload stream gets the same direct cast, with the same rule on the stream
                 // type.
-                obj.fB((ibe160C.Cl) uploadStream);
+                obj.SetUploadStream((ibe160C.Cl) uploadStream);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1215,7 +1215,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.ks();
+                obj.UpdateFileAttributes();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1232,7 +1232,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kj();
+                obj.Upload();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1253,7 +1253,7 @@ namespace nsoftware.InEDI {
                 try {
                     // A new wrapper is built on each read, so do not keep a reference to it and
                     // expect it to update after later listings.
-                    return new DirEntryList(obj.q(), true);
+                    return new DirEntryList(obj.GetDirList(), true);
                 }
                 catch(ibe160C.PA ex) {
                     // This getter wraps errors in InEDIException and not InEDISftpException as the
@@ -1271,7 +1271,7 @@ namespace nsoftware.InEDI {
         public SFTPFileAttributes FileAttributes {
             get {
                 try {
-                    ibe160C.rP __retVal = obj.kd();
+                    ibe160C.rP __retVal = obj.GetFileAttributes();
 					
                     // A null from the core stays null. Otherwise a new wrapper is made on every
                     // read.
@@ -1285,7 +1285,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Setting null clears the value in the core. Otherwise the wrapped core object
                     // is passed through.
-                    obj.fw(value == null ? null : value.Unwrap());
+                    obj.SetFileAttributes(value == null ? null : value.Unwrap());
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1440,7 +1440,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // Each read asks the core about the current RemoteFile.
-                    return obj.ko();
+                    return obj.GetFileExists();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1458,7 +1458,7 @@ namespace nsoftware.InEDI {
         public bool Idle {
             get {
                 try {
-                    return obj.j();
+                    return obj.IsIdle();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1474,7 +1474,7 @@ namespace nsoftware.InEDI {
         public string LocalFile {
             get {
                 try {
-                    return obj.o();
+                    return obj.GetLocalFile();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1482,7 +1482,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.v(value);
+                    obj.SetLocalFile(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1549,7 +1549,7 @@ namespace nsoftware.InEDI {
         public bool Overwrite {
             get {
                 try {
-                    return obj.i();
+                    return obj.GetOverwrite();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.m(value);
+                    obj.SetOverwrite(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1573,7 +1573,7 @@ namespace nsoftware.InEDI {
         public string RemoteFile {
             get {
                 try {
-                    return obj.d();
+                    return obj.GetRemoteFile();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1581,7 +1581,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.w(value);
+                    obj.SetRemoteFile(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1597,7 +1597,7 @@ namespace nsoftware.InEDI {
         public string RemotePath {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetRemotePath();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1605,7 +1605,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.fx(value);
+                    obj.SetRemotePath(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1795,7 +1795,7 @@ namespace nsoftware.InEDI {
         public System.Int64 StartByte {
             get {
                 try {
-                    return obj.b();
+                    return obj.GetStartByte();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1805,7 +1805,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The long value selects the start byte overload, separate from the
                     // SSHPassword setter that takes a string.
-                    obj.d(value);
+                    obj.SetStartByte(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
