@@ -54,9 +54,9 @@ public class OftpserverTests {
         var server = new OftpServerEngine(owner, new object());
         server.cI("127.0.0.1");
         server.cY(0);
-        server.d("O0013000002PARTNERB");
-        server.v("O0013000002PARTNERB");
-        server.C("SECRETB");
+        server.SetServerSSIDCode("O0013000002PARTNERB");
+        server.SetServerSFIDCode("O0013000002PARTNERB");
+        server.SetServerPassword("SECRETB");
         server.Ec(true);
         var stop = new CancellationTokenSource();
         Task.Run(() => { while (!stop.IsCancellationRequested) { server.fl(); Thread.Sleep(5); } });

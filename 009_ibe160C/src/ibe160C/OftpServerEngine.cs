@@ -26,22 +26,22 @@ namespace ibe160C {
             events = owner as Pn;
         }
 
-        public new string G() { return serverPassword; }
-        public new void C(string value) { serverPassword = value ?? ""; }
-        public string e() { return serverSFIDCode; }
-        public new void v(string value) { serverSFIDCode = value ?? ""; }
-        public string r() { return serverSSIDCode; }
-        public void d(string value) { serverSSIDCode = value ?? ""; }
-        public bool U() { return useSSL; }
-        public void m(bool value) { useSSL = value; }
-        public bool cu() { return sslAuthenticateClients; }
-        public void cX(bool value) { sslAuthenticateClients = value; }
-        public CI j() { return trustedCerts; }
+        public new string GetServerPassword() { return serverPassword; }
+        public new void SetServerPassword(string value) { serverPassword = value ?? ""; }
+        public string GetServerSFIDCode() { return serverSFIDCode; }
+        public new void SetServerSFIDCode(string value) { serverSFIDCode = value ?? ""; }
+        public string GetServerSSIDCode() { return serverSSIDCode; }
+        public void SetServerSSIDCode(string value) { serverSSIDCode = value ?? ""; }
+        public bool GetUseSSL() { return useSSL; }
+        public void SetUseSSL(bool value) { useSSL = value; }
+        public bool GetSSLAuthenticateClients() { return sslAuthenticateClients; }
+        public void SetSSLAuthenticateClients(bool value) { sslAuthenticateClients = value; }
+        public CI GetTrustedCerts() { return trustedCerts; }
 
         /// <summary>The certificate of the current CertificateType (0: the one for every use).</summary>
-        public nq v() { return o(certificateType == 0 ? 1 : certificateType); }
+        public nq GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }
 
-        public void j(nq value) {
+        public void SetCertificate(nq value) {
             if (value != null) U(value);
             if (certificateType == 0) foreach (int type in new int[] { 1, 2, 3, 4 }) certificates[type] = value;
             else certificates[certificateType] = value;
@@ -95,34 +95,34 @@ namespace ibe160C {
         }
 
         /// <summary>Sends a file to the client (its SFID code the destination).</summary>
-        public void o(string connectionId, string clientSFIDCode, string fileName, string virtualFileName) {
+        public void SendFile(string connectionId, string clientSFIDCode, string fileName, string virtualFileName) {
             OftpConnectionEngine connection = Oftp(connectionId);
             connection.KQ(clientSFIDCode ?? "");
             connection.A(serverSFIDCode, fileName, virtualFileName ?? "");
         }
 
         /// <summary>Sends an end-to-end response (positive when the reason code is 0).</summary>
-        public void X(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, string creator, int reasonCode, string reasonText, string fileHash, string signature) {
+        public void SendEndResponse(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, string creator, int reasonCode, string reasonText, string fileHash, string signature) {
             Oftp(connectionId).s(virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
         }
 
         /// <summary>Ends the OFTP session.</summary>
-        public void F(string connectionId) {
+        public void Logoff(string connectionId) {
             Oftp(connectionId).tz();
         }
 
         /// <summary>Sends the certificate in the store (of ExchangeCertStoreType, the one matching ExchangeCertSubject) as the certificate exchange file of the type.</summary>
-        public void x(string connectionId, string clientSFIDCode, string certificateStore, int certificateExchangeType) {
+        public void ExchangeCertificate(string connectionId, string clientSFIDCode, string certificateStore, int certificateExchangeType) {
             string file = IEv.M(certificateStore, exchangeCertStoreType, exchangeCertSubject, tempPath, adf());
             try {
-                o(connectionId, clientSFIDCode, file, IEl.Qu(certificateExchangeType));
+                SendFile(connectionId, clientSFIDCode, file, IEl.Qu(certificateExchangeType));
             } finally {
                 IEl.QM(file);
             }
         }
 
         /// <summary>Loads TrustedCerts from TrustedCertsData: a trusted service list (a file, an http(s) address or the XML itself).</summary>
-        public void Dr() {
+        public void ImportTrustedCerts() {
             trustedCerts.Clear();
             IEv.i(trustedCertsData, trustedCerts, "", followRedirects);
         }

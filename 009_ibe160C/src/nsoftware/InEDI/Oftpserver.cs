@@ -63,10 +63,10 @@ namespace nsoftware.InEDI {
         // ServerSFIDCode and ServerSSIDCode, and SSLAuthenticateClients false.
         obj.b(60);
         obj.cY(3305);
-        obj.C("");
-        obj.v("");
-        obj.d("");
-        obj.cX(false);
+        obj.SetServerPassword("");
+        obj.SetServerSFIDCode("");
+        obj.SetServerSSIDCode("");
+        obj.SetSSLAuthenticateClients(false);
       } catch (ibe160C.PA ) { }
       if ((ibe160C.um.T())) {
         rtk_pass = true;
@@ -909,7 +909,7 @@ namespace nsoftware.InEDI {
      public Certificate Certificate {
       get {
         try {
-          ibe160C.nq iobj = obj.v();
+          ibe160C.nq iobj = obj.GetCertificate();
           // A null from the inner object becomes a null Certificate rather than an empty wrapper.
           // Each get builds a new wrapper.
           return iobj != null ? new Certificate(iobj) : null;
@@ -922,7 +922,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // Null is passed through so that assigning null clears the certificate.
-          obj.j(value != null ? value.Unwrap() : null);
+          obj.SetCertificate(value != null ? value.Unwrap() : null);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -997,7 +997,7 @@ namespace nsoftware.InEDI {
         try {
           // A new CertificateList is built over the inner list on each get. Failures surface as
           // InEDIException.
-          return new CertificateList(obj.j(), false);
+          return new CertificateList(obj.GetTrustedCerts(), false);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIException(ex);
@@ -1162,7 +1162,7 @@ namespace nsoftware.InEDI {
     public string ServerPassword {
       get {
         try {
-          return obj.G();
+          return obj.GetServerPassword();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1172,7 +1172,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor starts this as an empty string through the same call, so the default
           // is "" and not null.
-          obj.C(value);
+          obj.SetServerPassword(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1190,7 +1190,7 @@ namespace nsoftware.InEDI {
     public string ServerSFIDCode {
       get {
         try {
-          return obj.e();
+          return obj.GetServerSFIDCode();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1199,7 +1199,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // This starts empty through the same call in the constructor.
-          obj.v(value);
+          obj.SetServerSFIDCode(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1217,7 +1217,7 @@ namespace nsoftware.InEDI {
     public string ServerSSIDCode {
       get {
         try {
-          return obj.r();
+          return obj.GetServerSSIDCode();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1226,7 +1226,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // This starts empty through the same call in the constructor.
-          obj.d(value);
+          obj.SetServerSSIDCode(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1244,7 +1244,7 @@ namespace nsoftware.InEDI {
     public bool SSLAuthenticateClients {
       get {
         try {
-          return obj.cu();
+          return obj.GetSSLAuthenticateClients();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1254,7 +1254,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor passes false through this call, so client certificates are not
           // requested unless this is set.
-          obj.cX(value);
+          obj.SetSSLAuthenticateClients(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1273,7 +1273,7 @@ namespace nsoftware.InEDI {
     public bool UseSSL {
       get {
         try {
-          return obj.U();
+          return obj.GetUseSSL();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1283,7 +1283,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor does not set this, so its initial value comes from the inner object.
           // The DefaultValue attribute states false.
-          obj.m(value);
+          obj.SetUseSSL(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1365,7 +1365,7 @@ namespace nsoftware.InEDI {
       try {
         // certificateExchangeType is passed through unchanged. It is the same value later reported
         // in OnCertificateReceived.
-        obj.x(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
+        obj.ExchangeCertificate(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1382,7 +1382,7 @@ namespace nsoftware.InEDI {
       try {
         // This fills the list exposed by TrustedCerts, so it should run before signatures are
         // verified.
-        obj.Dr();
+        obj.ImportTrustedCerts();
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1412,7 +1412,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.F(connectionId);
+        obj.Logoff(connectionId);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1446,7 +1446,7 @@ namespace nsoftware.InEDI {
       try {
         // The arguments mirror the fields of OftpserverEndResponseEventArgs, so values taken from
         // OnEndTransfer can be passed straight through.
-        obj.X(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
+        obj.SendEndResponse(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1463,7 +1463,7 @@ namespace nsoftware.InEDI {
       try {
         // fileName is the local path and virtualFileName is the name negotiated with the partner;
         // both are passed through unchanged.
-        obj.o(connectionId, clientSFIDCode, fileName, virtualFileName);
+        obj.SendFile(connectionId, clientSFIDCode, fileName, virtualFileName);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
