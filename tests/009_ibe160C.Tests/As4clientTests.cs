@@ -50,13 +50,13 @@ public class As4clientTests {
     // The engine with the component's defaults, two parties and one X12 payload.
     private static As4ClientEngine Engine(int port) {
         var engine = new As4ClientEngine(null, new object());
-        engine.IK("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
-        engine.Ir("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
-        engine.Ab("sha-256");
+        engine.SetService("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
+        engine.SetServiceAction("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
+        engine.SetSignatureAlgorithm("sha-256");
         engine.PO("http://127.0.0.1:" + port + "/as4");
-        engine.er().r("org:sender");
-        engine.eu().r("org:receiver");
-        engine.eI().Add(new IvE(Encoding.ASCII.GetBytes("ISA*00*          *00*~IEA*1*000000001~"), "application/edi-x12"));
+        engine.GetAS4From().r("org:sender");
+        engine.GetAS4To().r("org:receiver");
+        engine.GetEDIData().Add(new IvE(Encoding.ASCII.GetBytes("ISA*00*          *00*~IEA*1*000000001~"), "application/edi-x12"));
         return engine;
     }
 
@@ -64,19 +64,19 @@ public class As4clientTests {
     public void SendsAUserMessageAndChecksTheSyncReceipt() {
         var (port, peer) = Receiver(request => Receipt(request));
         var engine = Engine(port);
-        engine.U();
+        engine.SendFiles();
         string request = peer.Result;
         Assert.Contains("<eb3:PartyId>org:sender</eb3:PartyId>", request);
         Assert.Contains("<eb3:Service>http://docs.oasis-open.org/ebxml-msg/as4/200902/service</eb3:Service>", request);
         Assert.Contains("ISA*00*", request);
-        Assert.Equal(engine.ev(), engine.eZ().m());
-        Assert.Contains("org:receiver", engine.eZ().K());
+        Assert.Equal(engine.GetOriginalSOAPMessageId(), engine.GetReceipt().m());
+        Assert.Contains("org:receiver", engine.GetReceipt().K());
     }
 
     [Fact]
     public void AReceiptForAnotherMessageIsRefused() {
         var (port, peer) = Receiver(request => Receipt(request, "other@127.0.0.1"));
-        var error = Assert.Throws<PA>(() => Engine(port).U());
+        var error = Assert.Throws<PA>(() => Engine(port).SendFiles());
         Assert.Equal(1214, error.U());
         peer.Wait();
     }

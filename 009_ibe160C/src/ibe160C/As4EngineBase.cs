@@ -320,38 +320,38 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return Convert.ToString(X.o());
     }
-    public void II(string value)
+    public void SetAsyncReceiptInfoDir(string value)
     {
         asyncReceiptInfoDir = value;
     }
-    public string es()
+    public string GetAsyncReceiptInfoDir()
     {
         return asyncReceiptInfoDir;
     }
-    public void IA(string value)
+    public void SetMPC(string value)
     {
         NQ = value;
     }
-    public string eC()
+    public string GetMPC()
     {
         return NQ;
     }
-    public int ew()
+    public int GetCompressionFormat()
     {
         return compressionMode;
     }
-    public void If(int value)
+    public void SetCompressionFormat(int value)
     {
         compressionMode = value;
     }
   /**
    * <summary>Gets the value of the ContentEncryptionAlgorithm property.</summary>
    **/
-    public string eF()
+    public string GetEncryptionAlgorithm()
     {
         return contentEncryptionAlgorithm;
     }
-    public void Iv(string value)
+    public void SetEncryptionAlgorithm(string value)
     {
         contentEncryptionAlgorithm = value;
     }
@@ -385,23 +385,23 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return this.oaepParams;
     }
-    public CI eN()
+    public CI GetRecipientCerts()
     {
         return this.additionalItems;
     }
-    public nq ey()
+    public nq GetSigningCert()
     {
         return certificate;
     }
-    public void IJ(nq value)
+    public void SetSigningCert(nq value)
     {
         certificate = value;
     }
-    public string eg()
+    public string GetOriginalSOAPMessage()
     {
         return this.NH;
     }
-    public void IC(string value)
+    public void SetOriginalSOAPMessage(string value)
     {
         NH = value;
         qg parser = new qg(null, m());
@@ -410,67 +410,67 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (parser.QY("/Envelope/Header/Messaging/UserMessage/MessageInfo/MessageId"))
         {
             parser.QD("/Envelope/Header/Messaging/UserMessage/MessageInfo/MessageId");
-            this.In(parser.ox());
+            this.SetOriginalSOAPMessageId(parser.ox());
         }
     }
-    public string ev()
+    public string GetOriginalSOAPMessageId()
     {
         return this.Nm;
     }
-    public void In(string value)
+    public void SetOriginalSOAPMessageId(string value)
     {
         Nm = value;
     }
-    public int ea()
+    public int GetReceiptReplyMode()
     {
         return this.receiptReplyMode;
     }
-    public void IY(int value)
+    public void SetReceiptReplyMode(int value)
     {
         receiptReplyMode = value;
     }
   /**
    * <summary>Gets the AS4From party.</summary>
    **/
-    public IvJ er()
+    public IvJ GetAS4From()
     {
         return this.g;
     }
-    public void Iw(IvJ value)
+    public void SetAS4From(IvJ value)
     {
         this.g = value;
     }
-    public IvJ eu()
+    public IvJ GetAS4To()
     {
         return this.csn;
     }
-    public void Iq(IvJ value)
+    public void SetAS4To(IvJ value)
     {
         this.csn = value;
     }
-    public nq eD()
+    public nq GetCertificate()
     {
         return partyCertificate;
     }
-    public void IP(nq value)
+    public void SetCertificate(nq value)
     {
         partyCertificate = value;
     }
   /**
    * <summary>Gets the value of the ConversationId property.</summary>
    **/
-    public string eq()
+    public string GetConversationId()
     {
         return Nu;
     }
-    public void Ig(string value)
+    public void SetConversationId(string value)
     {
         Nu = value;
     }
   /**
    * <summary>Sets the value of the Profile property.</summary>
    **/
-    public void Ix(int profile)
+    public void SetProfile(int profile)
     {
         switch (profile)
         {
@@ -484,23 +484,23 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         cse = profile;
         if (profile == 1)
         {
-            this.If(1);
+            this.SetCompressionFormat(1);
             this.Av(true);
-            this.Iv("AES128GCM");
+            this.SetEncryptionAlgorithm("AES128GCM");
             detectDuplicates = true;
-            this.Ab("SHA256");
+            this.SetSignatureAlgorithm("SHA256");
             this.Il("SHA256");
             this.Au("SHA256");
             this.IE("SHA256");
         }
         if (profile == 2)
         {
-            this.If(1);
+            this.SetCompressionFormat(1);
             this.Av(true);
-            this.Iv("AES128GCM");
+            this.SetEncryptionAlgorithm("AES128GCM");
             this.fA(true);
             this.ff(true);
-            this.Ab("SHA256");
+            this.SetSignatureAlgorithm("SHA256");
             this.Il("SHA256");
             this.Au("SHA256");
             this.IE("SHA256");
@@ -511,28 +511,28 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
   /**
    * <summary>Gets the value of the Profile property.</summary>
    **/
-    public int ep()
+    public int GetProfile()
     {
         return cse;
     }
   /**
    * <summary>Returns the collection of payload items.</summary>
    **/
-    public CI eI()
+    public CI GetEDIData()
     {
         return this.csp;
     }
   /**
    * <summary>Returns the collection of ErrorInfo items.</summary>
    **/
-    public CI eo()
+    public CI GetErrors()
     {
         return this.O;
     }
   /**
    * <summary>Gets the value of the MessageId property.</summary>
    **/
-    public string eK()
+    public string GetMessageId()
     {
         return W;
     }
@@ -541,18 +541,18 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         this.W = value;
         this.a = true;
     }
-    public string eH()
+    public string GetRefToMessageId()
     {
         return csg;
     }
-    public void Im(string value)
+    public void SetRefToMessageId(string value)
     {
         this.csg = value;
     }
   /**
    * <summary>Returns the collection of message properties.</summary>
    **/
-    public CI eT()
+    public CI GetMessageProperties()
     {
         return this.cso;
     }
@@ -560,52 +560,52 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return this.csq;
     }
-    public Ivn eZ()
+    public Ivn GetReceipt()
     {
         return this.J;
     }
-    public void IO(Ivn value)
+    public void SetReceipt(Ivn value)
     {
         J = value;
     }
   /**
    * <summary>Gets the value of the Service property.</summary>
    **/
-    public string sx()
+    public string GetService()
     {
         return Nv;
     }
-    public void IK(string value)
+    public void SetService(string value)
     {
         Nv = value;
     }
   /**
    * <summary>Gets the value of the ServiceType property.</summary>
    **/
-    public string se()
+    public string GetServiceType()
     {
         return Ne;
     }
-    public void It(string value)
+    public void SetServiceType(string value)
     {
         Ne = value;
     }
   /**
    * <summary>Gets the value of the Action property.</summary>
    **/
-    public string ss()
+    public string GetServiceAction()
     {
         return No;
     }
-    public void Ir(string value)
+    public void SetServiceAction(string value)
     {
         No = value;
     }
-    public string sC()
+    public string GetAgreementRef()
     {
         return NG;
     }
-    public void IS(string value)
+    public void SetAgreementRef(string value)
     {
         NG = value;
     }
@@ -625,11 +625,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         NS = value;
     }
-    public string sL()
+    public string GetSignatureAlgorithm()
     {
         return signatureAlgorithm;
     }
-    public void Ab(string value)
+    public void SetSignatureAlgorithm(string value)
     {
         if (value == null)
         {
@@ -680,11 +680,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    public void AI(nq value)
+    public void SetSignerCert(nq value)
     {
         signerCertificate = value;
     }
-    public nq sM()
+    public nq GetSignerCert()
     {
         return signerCertificate;
     }
@@ -816,7 +816,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         NH = ReadOriginalMessage(refToMessageId);
                         if (ibe160C.Pb.Dp(NH))
                         {
-                            m(0, "Original message was not found in the AsyncReceiptInfoDir: " + es());
+                            m(0, "Original message was not found in the AsyncReceiptInfoDir: " + GetAsyncReceiptInfoDir());
                             AddErrorForCode(1214);
                             throw new PA(1214, "Original message was not found in the AsyncReceiptInfoDir.");
                         }
@@ -1049,48 +1049,48 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             if (setting.r())
             {
-                return "" + er().A();
+                return "" + GetAS4From().A();
             }
-            er().q(setting.m());
+            GetAS4From().q(setting.m());
         } else if (setting.w("FromId"))
         {
             int index = setting.v();
             if (setting.r())
             {
-                return "" + er().T(index);
+                return "" + GetAS4From().T(index);
             }
-            er().m(index, setting.j());
+            GetAS4From().m(index, setting.j());
         } else if (setting.w("FromIdType"))
         {
             int index = setting.v();
             if (setting.r())
             {
-                return "" + er().i(index);
+                return "" + GetAS4From().i(index);
             }
-            er().F(index, setting.j());
+            GetAS4From().F(index, setting.j());
         } else if (setting.w("ToIdCount"))
         {
             if (setting.r())
             {
-                return "" + eu().A();
+                return "" + GetAS4To().A();
             }
-            eu().q(setting.m());
+            GetAS4To().q(setting.m());
         } else if (setting.w("ToId"))
         {
             int index = setting.v();
             if (setting.r())
             {
-                return "" + eu().T(index);
+                return "" + GetAS4To().T(index);
             }
-            eu().m(index, setting.j());
+            GetAS4To().m(index, setting.j());
         } else if (setting.w("ToIdType"))
         {
             int index = setting.v();
             if (setting.r())
             {
-                return "" + eu().i(index);
+                return "" + GetAS4To().i(index);
             }
-            eu().F(index, setting.j());
+            GetAS4To().F(index, setting.j());
         } else if (setting.w("agreementRefPMode"))
         {
             if (setting.r())
@@ -1324,7 +1324,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             bool partFlag = part.KR();
             bool closeOutput = false;
             Cl output = part.d();
-            if (output == null && !ibe160C.Pb.Dp(CM()))
+            if (output == null && !ibe160C.Pb.Dp(GetIncomingDirectory()))
             {
                 OE directory = new OE(dataDirectory);
                 directory.wc();
@@ -1605,11 +1605,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         message.fa(Nf);
         message.fJ(soapPrefix);
         message.fw(soapVersion);
-        message.Sx(ey());
-        message.fZ(sL());
-        message.d(eD());
-        message.Z(sM());
-        message.ff(eF());
+        message.Sx(GetSigningCert());
+        message.fZ(GetSignatureAlgorithm());
+        message.d(GetCertificate());
+        message.Z(GetSignerCert());
+        message.ff(GetEncryptionAlgorithm());
         message.fp(su());
         message.fS(eL());
         message.fd(sr());
@@ -1624,10 +1624,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             message.fx(additionalItems);
         }
-        message.SY(!ibe160C.Pb.Dp(this.Cr()));
-        message.Sp(this.Cr());
-        message.SB(this.Cv());
-        message.SE(Ca());
+        message.SY(!ibe160C.Pb.Dp(this.GetTokenUser()));
+        message.Sp(this.GetTokenUser());
+        message.SB(this.GetTokenPassword());
+        message.SE(GetTokenPasswordType());
         message.Sq(this.Cu());
         message.l(r());
         for (int i = 0;i < r();i++)
@@ -1842,7 +1842,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         if (detectDuplicates)
         {
-            if (ibe160C.Pb.Dp(CF()))
+            if (ibe160C.Pb.Dp(GetLogDirectory()))
             {
                 error = "LogDirectory must be set if DetectDuplicates is enabled.";
                 m(0, error);
@@ -1882,8 +1882,8 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         m(1, "Parsing eb message.");
         ctj.fa(Nf);
-        ctj.d(eD());
-        ctj.Z(sM());
+        ctj.d(GetCertificate());
+        ctj.Z(GetSignerCert());
         ctj.i(signerCACerts);
         ctj.S(verifySignerCertChain);
         ctj.x("/Envelope/Header/Messaging");
@@ -1917,9 +1917,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 csx = null;
                 csr = false;
             }
-            if (sM() == null)
+            if (GetSignerCert() == null)
             {
-                AI(ctj.pp());
+                SetSignerCert(ctj.pp());
             }
         }
         if ((sy() & 2) == 2)
@@ -1981,7 +1981,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 string error = "The MPC in the response does not match the MPC in the request: expected: " + NQ + ", but was: " + mpc;
                 m(0, error);
-                this.IA(mpc);
+                this.SetMPC(mpc);
             }
         }
         qO partyInfo = null;
@@ -2319,7 +2319,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             errorCode = "EBMS:0009";
             shortDescription = "InvalidHeader";
             category = "Unpackaging";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1242)
         {
             errorCode = "EBMS:0101";
@@ -2331,43 +2331,43 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             errorCode = "EBMS:0101";
             shortDescription = "FailedAuthentication";
             category = "Processing";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1238 || code == 1236)
         {
             errorCode = "EBMS:0102";
             shortDescription = "FailedDecryption";
             category = "Processing";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1220)
         {
             errorCode = "EBMS:0303";
             shortDescription = "DecompressionFailure";
             category = "Communication";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1239 || code == 1240)
         {
             errorCode = "EBMS:0103";
             shortDescription = "PolicyNoncompliance";
             category = "Processing";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1214 || code == 1240)
         {
             errorCode = "EBMS:0302";
             shortDescription = "InvalidReceipt";
             category = "Communication";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else if (code == 1204)
         {
             errorCode = "EBMS:0011";
             shortDescription = "ExternalPayloadError";
             category = "Content";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         } else
         {
             errorCode = "EBMS:0004";
             shortDescription = "Other";
             category = "Content";
-            refToMessageInError = eK();
+            refToMessageInError = GetMessageId();
         }
         Ivu error = new Ivu(errorCode, severity, description, shortDescription);
         error.n(refToMessageInError);
@@ -2588,7 +2588,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
                 writer.T(ebPrefix + ":PartProperties", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
                 CI properties = new CI();
-                if (ew() == 1)
+                if (GetCompressionFormat() == 1)
                 {
                     if (!(IEm.Xa(part.T()) && !this.compressXmlPayloads))
                     {
@@ -2832,7 +2832,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         try
         {
-            string directory = CF().Trim();
+            string directory = GetLogDirectory().Trim();
             if (directory.EndsWith("\\") || directory.EndsWith("/"))
             {
                 directory = ibe160C.Pb.W(directory, 0, directory.Length - 1);
@@ -2904,14 +2904,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     private void RefreshLogDirectory()
     {
-        string oldDirectory = CF();
-        string oldLogName = CL();
+        string oldDirectory = GetLogDirectory();
+        string oldLogName = GetLogFile();
         this.X.w();
         this.X.v();
-        if (!oldLogName.Equals(CL()))
+        if (!oldLogName.Equals(GetLogFile()))
         {
             // The log directory has changed.
-            OE newLog = new OE(CL());
+            OE newLog = new OE(GetLogFile());
             string newLogName = newLog.j();
             OE oldDir = new OE(oldDirectory);
             OE[] files = oldDir.wQ();
@@ -2919,7 +2919,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 string fileName = files[i].j();
                 string extension = ibe160C.Pb.fE(fileName, fileName.IndexOf('.'));
-                OE target = new OE(CF(), newLogName + extension);
+                OE target = new OE(GetLogDirectory(), newLogName + extension);
                 if (target.j().Equals(fileName))
                 {
                     continue;
@@ -2930,7 +2930,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
                 wx.W(files[i], target);
             }
-            if (!CF().Equals(oldDirectory))
+            if (!GetLogDirectory().Equals(oldDirectory))
             {
                 oldDir.P();
             }
@@ -3187,7 +3187,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     protected internal void Ah(string message)
     {
-        if (!ibe160C.Pb.Dp(es()))
+        if (!ibe160C.Pb.Dp(GetAsyncReceiptInfoDir()))
         {
             qg parser = new qg(null, new object());
             parser.Qr(true);
@@ -3312,11 +3312,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     public new virtual void cc(string issuer, string serialNumber, string subjectKeyIdentifier, string algorithm)
     {
-        ctj.d(eD());
+        ctj.d(GetCertificate());
     }
     public new virtual void cN(string issuer, string serialNumber, string subjectKeyIdentifier)
     {
-        ctj.Z(sM());
+        ctj.Z(GetSignerCert());
     }
     public new virtual void cE(string name, string[] values, string text, bool[] flags)
     {
@@ -3340,15 +3340,15 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return soapPrefix;
     }
-    public void Ad(string value)
+    public void SetLogDirectory(string value)
     {
         X.U(value);
     }
-    public string CF()
+    public string GetLogDirectory()
     {
         return X.U();
     }
-    public string CL()
+    public string GetLogFile()
     {
         return X.l();
     }
@@ -3398,11 +3398,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         return false;
     }
-    public string CM()
+    public string GetIncomingDirectory()
     {
         return dataDirectory;
     }
-    public void Az(string value)
+    public void SetIncomingDirectory(string value)
     {
         dataDirectory = value;
     }
@@ -3460,27 +3460,27 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         requireSignature = value;
     }
-    public void fv(string value)
+    public void SetTokenPassword(string value)
     {
         password = value;
     }
-    public string Cv()
+    public string GetTokenPassword()
     {
         return password;
     }
-    public void fl(int value)
+    public void SetTokenPasswordType(int value)
     {
         passwordType = value;
     }
-    public int Ca()
+    public int GetTokenPasswordType()
     {
         return passwordType;
     }
-    public void fE(string value)
+    public void SetTokenUser(string value)
     {
         userName = value;
     }
-    public string Cr()
+    public string GetTokenUser()
     {
         return userName;
     }

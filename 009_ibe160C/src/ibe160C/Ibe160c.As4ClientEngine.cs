@@ -30,7 +30,7 @@ namespace ibe160C {
 			return this.J;
 		}
 		
-		public void  U() {
+		public void  SendFiles() {
 			this.sK();
 			IEK builder;
 			// Checked before any state is reset, so a missing URL leaves the previous result
@@ -50,7 +50,7 @@ namespace ibe160C {
 				try {
 					// Runs after a successful post; any failure here is reported as 1206 even
 					// though the post already went out.
-					this.IC(builder.pL());
+					this.SetOriginalSOAPMessage(builder.pL());
 				}
 				catch (System.Exception) {
 					this.m(0, "Could not build user message.");
@@ -74,12 +74,12 @@ namespace ibe160C {
 				if (base.M == 1) {
 					this.so();
 				}
-				this.An(ev());
+				this.An(GetOriginalSOAPMessageId());
 				this.AC(this.csq);
 			}
 		}
 		
-		public void  m() {
+		public void  ReceiveFiles() {
 			this.sK();
 			IEK builder;
 			// Resets J only when it is the same object as csq, so a separately held result keeps
@@ -117,7 +117,7 @@ namespace ibe160C {
 			this.An(CB());
 		}
 		
-		public void  b() {
+		public void  SendReceipt() {
 			this.sK();
 			IEK builder;
 			// A receipt refers to the earlier message held in J, so nothing can be built without

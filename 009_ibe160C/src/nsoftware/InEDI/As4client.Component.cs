@@ -46,30 +46,30 @@ namespace nsoftware.InEDI {
 try {
         syncObj = new object();
         obj = new As4ClientEngine(this, syncObj);
-        obj.IS("");
-        obj.II("");
-        obj.If(0);
-        obj.Ig("");
+        obj.SetAgreementRef("");
+        obj.SetAsyncReceiptInfoDir("");
+        obj.SetCompressionFormat(0);
+        obj.SetConversationId("");
         // Must stay equal to the DefaultValue of EncryptionAlgorithm.
-        obj.Iv("AES128GCM");
-        obj.Az("");
-        obj.Ad("");
-        obj.IA("");
-        obj.Ix(0);
-        obj.IY(0);
-        obj.Im("");
+        obj.SetEncryptionAlgorithm("AES128GCM");
+        obj.SetIncomingDirectory("");
+        obj.SetLogDirectory("");
+        obj.SetMPC("");
+        obj.SetProfile(0);
+        obj.SetReceiptReplyMode(0);
+        obj.SetRefToMessageId("");
         // Must stay equal to the DefaultValue of Service.
-        obj.IK("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
+        obj.SetService("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
         // Must stay equal to the DefaultValue of ServiceAction.
-        obj.Ir("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
-        obj.It("");
+        obj.SetServiceAction("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
+        obj.SetServiceType("");
         // Must stay equal to the DefaultValue of SignatureAlgorithm.
-        obj.Ab("sha-256");
+        obj.SetSignatureAlgorithm("sha-256");
         // Must stay equal to the DefaultValue of Timeout.
         obj.cO(60);
-        obj.fv("");
-        obj.fl(0);
-        obj.fE("");
+        obj.SetTokenPassword("");
+        obj.SetTokenPasswordType(0);
+        obj.SetTokenUser("");
         obj.PO("");
       } catch (PA) { }
 	  
@@ -679,13 +679,13 @@ try {
           // Each read builds a new wrapper around the inner party info, so changes made to a
           // returned object act on the shared inner state and not on a copy. A null inner value
           // gives null.
-          IvJ retVal = obj.er();
+          IvJ retVal = obj.GetAS4From();
           return retVal == null ? null : new EBPartyInfo(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
         // Assigning null passes null through to clear the value, not an empty party.
-        try {obj.Iw(value == null ? null : value.Unwrap());}
+        try {obj.SetAS4From(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -708,12 +708,12 @@ try {
     public EBPartyInfo AS4To {
       get {
         try {
-          IvJ retVal = obj.eu();
+          IvJ retVal = obj.GetAS4To();
           return retVal == null ? null : new EBPartyInfo(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.Iq(value == null ? null : value.Unwrap());}
+        try {obj.SetAS4To(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -732,12 +732,12 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate Certificate {
       get {
         try {
-          nq retVal = obj.eD();
+          nq retVal = obj.GetCertificate();
           return retVal == null ? null : new Certificate(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.IP(value == null ? null : value.Unwrap());}
+        try {obj.SetCertificate(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -773,7 +773,7 @@ try {
     public EBDataList EDIData {
       get {
         try {
-          return new EBDataList(obj.eI(), false);
+          return new EBDataList(obj.GetEDIData(), false);
         }catch (PA e) { throw new InEDIException(e); }
     }
     }
@@ -787,7 +787,7 @@ try {
     public EBErrorList Errors {
       get {
         try {
-          return new EBErrorList(obj.eo(), false);
+          return new EBErrorList(obj.GetErrors(), false);
         }catch (PA e) { throw new InEDIException(e); }
     }
     }
@@ -825,7 +825,7 @@ try {
     public EBPropertyList MessageProperties {
       get {
         try {
-          return new EBPropertyList(obj.eT(), false);
+          return new EBPropertyList(obj.GetMessageProperties(), false);
         }catch (PA e) { throw new InEDIException(e); }
     }
     }
@@ -863,12 +863,12 @@ try {
     public EBReceipt Receipt {
       get {
         try {
-          Ivn retVal = obj.eZ();
+          Ivn retVal = obj.GetReceipt();
           return retVal == null ? null : new EBReceipt(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.IO(value == null ? null : value.Unwrap());}
+        try {obj.SetReceipt(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -887,7 +887,7 @@ try {
     public CertificateList RecipientCerts {
       get {
         try {
-          return new CertificateList(obj.eN(), false);
+          return new CertificateList(obj.GetRecipientCerts(), false);
         }catch (PA e) { throw new InEDIException(e); }
     }
     }
@@ -901,12 +901,12 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SignerCert {
       get {
         try {
-          nq retVal = obj.sM();
+          nq retVal = obj.GetSignerCert();
           return retVal == null ? null : new Certificate(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.AI(value == null ? null : value.Unwrap());}
+        try {obj.SetSignerCert(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -925,12 +925,12 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SigningCert {
       get {
         try {
-          nq retVal = obj.ey();
+          nq retVal = obj.GetSigningCert();
           return retVal == null ? null : new Certificate(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.IJ(value == null ? null : value.Unwrap());}
+        try {obj.SetSigningCert(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -1020,11 +1020,11 @@ try {
     [Browsable(true)]
     public string AgreementRef {
       get {
-        try { return obj.sC(); }
+        try { return obj.GetAgreementRef(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.IS(value); }
+        try { obj.SetAgreementRef(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1037,11 +1037,11 @@ try {
     [Browsable(true)]
     public string AsyncReceiptInfoDir {
       get {
-        try { return obj.es(); }
+        try { return obj.GetAsyncReceiptInfoDir(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.II(value); }
+        try { obj.SetAsyncReceiptInfoDir(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1056,10 +1056,10 @@ try {
       get {
         // The stored integer is cast without a range check, so an unexpected inner value gives an
         // undefined enum member instead of an error.
-        try { return (As4clientCompressionFormats) obj.ew(); }
+        try { return (As4clientCompressionFormats) obj.GetCompressionFormat(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       } set {
-        try { obj.If((int)value); }
+        try { obj.SetCompressionFormat((int)value); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1072,11 +1072,11 @@ try {
     [Browsable(true)]
     public string ConversationId {
       get {
-        try { return obj.eq(); }
+        try { return obj.GetConversationId(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Ig(value); }
+        try { obj.SetConversationId(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1089,11 +1089,11 @@ try {
     [Browsable(true)]
     public string EncryptionAlgorithm {
       get {
-        try { return obj.eF(); }
+        try { return obj.GetEncryptionAlgorithm(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Iv(value); }
+        try { obj.SetEncryptionAlgorithm(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1106,11 +1106,11 @@ try {
     [Browsable(true)]
     public string IncomingDirectory {
       get {
-        try { return obj.CM(); }
+        try { return obj.GetIncomingDirectory(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Az(value); }
+        try { obj.SetIncomingDirectory(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1140,11 +1140,11 @@ try {
     [Browsable(true)]
     public string LogDirectory {
       get {
-        try { return obj.CF(); }
+        try { return obj.GetLogDirectory(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Ad(value); }
+        try { obj.SetLogDirectory(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1158,7 +1158,7 @@ try {
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string LogFile {
       get {
-        try { return obj.CL(); }
+        try { return obj.GetLogFile(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1171,7 +1171,7 @@ try {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string MessageId {
       get {
-        try { return obj.eK(); }
+        try { return obj.GetMessageId(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
@@ -1188,11 +1188,11 @@ try {
     [Browsable(true)]
     public string MPC {
       get {
-        try { return obj.eC(); }
+        try { return obj.GetMPC(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.IA(value); }
+        try { obj.SetMPC(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1205,11 +1205,11 @@ try {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string OriginalSOAPMessage {
       get {
-        try { return obj.eg(); }
+        try { return obj.GetOriginalSOAPMessage(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.IC(value); }
+        try { obj.SetOriginalSOAPMessage(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1222,11 +1222,11 @@ try {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string OriginalSOAPMessageId {
       get {
-        try { return obj.ev(); }
+        try { return obj.GetOriginalSOAPMessageId(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.In(value); }
+        try { obj.SetOriginalSOAPMessageId(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1239,10 +1239,10 @@ try {
     [Browsable(true)]
     public As4clientProfiles Profile{
       get {
-        try { return (As4clientProfiles) obj.ep(); }
+        try { return (As4clientProfiles) obj.GetProfile(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       } set {
-        try { obj.Ix((int)value); }
+        try { obj.SetProfile((int)value); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1255,10 +1255,10 @@ try {
     [Browsable(true)]
     public As4clientReceiptReplyModes ReceiptReplyMode{
       get {
-        try { return (As4clientReceiptReplyModes) obj.ea(); }
+        try { return (As4clientReceiptReplyModes) obj.GetReceiptReplyMode(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       } set {
-        try { obj.IY((int)value); }
+        try { obj.SetReceiptReplyMode((int)value); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1271,11 +1271,11 @@ try {
     [Browsable(true)]
     public string RefToMessageId {
       get {
-        try { return obj.eH(); }
+        try { return obj.GetRefToMessageId(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Im(value); }
+        try { obj.SetRefToMessageId(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1288,11 +1288,11 @@ try {
     [Browsable(true)]
     public string Service {
       get {
-        try { return obj.sx(); }
+        try { return obj.GetService(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.IK(value); }
+        try { obj.SetService(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1305,11 +1305,11 @@ try {
     [Browsable(true)]
     public string ServiceAction {
       get {
-        try { return obj.ss(); }
+        try { return obj.GetServiceAction(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Ir(value); }
+        try { obj.SetServiceAction(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1322,11 +1322,11 @@ try {
     [Browsable(true)]
     public string ServiceType {
       get {
-        try { return obj.se(); }
+        try { return obj.GetServiceType(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.It(value); }
+        try { obj.SetServiceType(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1339,11 +1339,11 @@ try {
     [Browsable(true)]
     public string SignatureAlgorithm {
       get {
-        try { return obj.sL(); }
+        try { return obj.GetSignatureAlgorithm(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.Ab(value); }
+        try { obj.SetSignatureAlgorithm(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1374,11 +1374,11 @@ try {
     [Browsable(true)]
     public string TokenPassword {
       get {
-        try { return obj.Cv(); }
+        try { return obj.GetTokenPassword(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.fv(value); }
+        try { obj.SetTokenPassword(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1391,10 +1391,10 @@ try {
     [Browsable(true)]
     public As4clientTokenPasswordTypes TokenPasswordType{
       get {
-        try { return (As4clientTokenPasswordTypes) obj.Ca(); }
+        try { return (As4clientTokenPasswordTypes) obj.GetTokenPasswordType(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       } set {
-        try { obj.fl((int)value); }
+        try { obj.SetTokenPasswordType((int)value); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1407,11 +1407,11 @@ try {
     [Browsable(true)]
     public string TokenUser {
       get {
-        try { return obj.Cr(); }
+        try { return obj.GetTokenUser(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.fE(value); }
+        try { obj.SetTokenUser(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1485,7 +1485,7 @@ try {
         n.s(86, typeof(As4client), rtk);
         this.rtk_pass = true;
       }
-	try {obj.m();}
+	try {obj.ReceiveFiles();}
       catch (PA e) { throw new InEDIAs4clientException(e); }
     }
 
@@ -1508,7 +1508,7 @@ try {
         n.s(86, typeof(As4client), rtk);
         this.rtk_pass = true;
       }
-	try {obj.U();}
+	try {obj.SendFiles();}
       catch (PA e) { throw new InEDIAs4clientException(e); }
     }
 
@@ -1519,7 +1519,7 @@ try {
         n.s(86, typeof(As4client), rtk);
         this.rtk_pass = true;
       }
-	try {obj.b();}
+	try {obj.SendReceipt();}
       catch (PA e) { throw new InEDIAs4clientException(e); }
     }
 
