@@ -52,8 +52,8 @@ public class OftpserverTests {
     // The server engine listening on 127.0.0.1, pumped on a worker until the test ends.
     private static (OftpServerEngine, CancellationTokenSource) Server(Owner owner) {
         var server = new OftpServerEngine(owner, new object());
-        server.cI("127.0.0.1");
-        server.cY(0);
+        server.SetLocalHost("127.0.0.1");
+        server.SetLocalPort(0);
         server.SetServerSSIDCode("O0013000002PARTNERB");
         server.SetServerSFIDCode("O0013000002PARTNERB");
         server.SetServerPassword("SECRETB");

@@ -159,11 +159,11 @@ namespace ibe160C {
         }
 
         public virtual void SetLocalHost(string value) {
-            httpClient.cI(value);
+            httpClient.SetLocalHost(value);
         }
 
         public virtual string GetLocalHost() {
-            return httpClient.Ec();
+            return httpClient.GetLocalHost();
         }
 
         public string GetMDNMessageId() {

@@ -41,11 +41,11 @@ internal sealed class As3ReceiverEngine:
     }
 
     public override void SetLocalHost(string value) {
-		Q.cI(value);
+		Q.SetLocalHost(value);
 	}
 
 	public override string GetLocalHost() {
-		return Q.Ec();
+		return Q.GetLocalHost();
 	}
 
 	public void SetMDNTo(string value) {
@@ -359,7 +359,7 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string GetRemoteHost() {
-        return ((Jd) Q).oC();
+        return ((Jd) Q).GetRemoteHost();
     }
 
 	public void SetRemoteHost(string value) {
@@ -367,11 +367,11 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public int GetRemotePort() {
-        return Q.oH();
+        return Q.GetRemotePort();
     }
 
 	public void SetRemotePort(int value) {
-        Q.BV(value);
+        Q.SetRemotePort(value);
     }
 
 	public int GetTimeout() {

@@ -14,7 +14,7 @@ namespace ibe160C {
 
         public FtpEngine(object owner, object context) : base(owner, context) {
             events = owner as Pu;
-            BV(21);
+            SetRemotePort(21);
         }
 
         public void @if(string value) { account = value ?? ""; }
@@ -63,7 +63,7 @@ namespace ibe160C {
         /// <summary>Logs on to RemoteHost:RemotePort and changes to the remote path.</summary>
         public new void Logon() {
             received.SetLength(0);
-            K(base.oC(), oH());
+            K(base.GetRemoteHost(), GetRemotePort());
             try {
                 Reply(220);
                 int code = Code(Command("USER " + user, 230, 331, 332));
@@ -220,7 +220,7 @@ namespace ibe160C {
             transferMode = 0;
             downloadStream = uploadStream = null;
             dirList = new CI();
-            BV(21);
+            SetRemotePort(21);
         }
 
         public override void FireError(int code, string description) {

@@ -385,7 +385,7 @@ namespace ibe160C {
 		}
 
 		public string i() {
-			return ((Jd) http).oC();
+			return ((Jd) http).GetRemoteHost();
 		}
 
 		public void TU(string value) {
@@ -393,11 +393,11 @@ namespace ibe160C {
 		}
 
 		public int F() {
-			return http.oH();
+			return http.GetRemotePort();
 		}
 
 		public void TY(int value) {
-			http.BV(value);
+			http.SetRemotePort(value);
 		}
 
 		public int w() {

@@ -31,21 +31,21 @@ namespace ibe160C {
         /// <summary>UseIPv6 setting (kept and reported; connections resolve the host as the system does).</summary>
         public void Tx(bool value) { useIPv6 = value; }
         public bool vo() { return useIPv6; }
-        public bool ob() { return keepAlive; }
-        public void BF(bool value) { keepAlive = value; }
-        public string Ec() { return localHost; }
-        public void cI(string value) { localHost = value; }
-        public int EE() { return localPort; }
-        public void cY(int value) { localPort = value; }
-        public string oC() { return remoteHost; }
+        public bool GetKeepAlive() { return keepAlive; }
+        public void SetKeepAlive(bool value) { keepAlive = value; }
+        public string GetLocalHost() { return localHost; }
+        public void SetLocalHost(string value) { localHost = value; }
+        public int GetLocalPort() { return localPort; }
+        public void SetLocalPort(int value) { localPort = value; }
+        public string GetRemoteHost() { return remoteHost; }
         public void BQ(string value) { remoteHost = value; }
-        public int oH() { return remotePort; }
-        public void BV(int value) {
+        public int GetRemotePort() { return remotePort; }
+        public void SetRemotePort(int value) {
             if (value < 0 || value > 65535) throw new PA(1001, "Invalid port: " + value);
             remotePort = value;
         }
-        public bool vE() { return sslEnabled; }
-        public void Th(bool value) { sslEnabled = value; }
+        public bool GetSSLEnabled() { return sslEnabled; }
+        public void SetSSLEnabled(bool value) { sslEnabled = value; }
         public Yl oo() { return firewall; }
         public void Bx(Yl value) { firewall = value; }
         public nq vm() { return sslAcceptServerCert; }
@@ -56,7 +56,7 @@ namespace ibe160C {
 
         /// <summary>The object sends and events synchronize on.</summary>
         public object adf() { return base.adf; }
-        public void T(object value) { base.adf = value; }
+        public void SetSyncRoot(object value) { base.adf = value; }
 
         /// <summary>The local end of the connection (the address a data connection is offered on).</summary>
         public System.Net.EndPoint Ez() {
@@ -124,7 +124,7 @@ namespace ibe160C {
         }
 
         /// <summary>Processes what has arrived so far without waiting.</summary>
-        public void fl() {
+        public void DoEvents() {
             Read(0);
         }
 

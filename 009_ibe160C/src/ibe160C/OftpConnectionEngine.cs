@@ -109,7 +109,7 @@ namespace ibe160C
 		{
 			this.parentClass = parentClass;
 			Ba(4);
-			BV(3305);
+			SetRemotePort(3305);
 			ca();
 		}
 
@@ -497,7 +497,7 @@ namespace ibe160C
 		{
 			CheckSecurityParams(1);
 			if (!isSpeaker && state != 0)
-				fl();
+				DoEvents();
 			if (!i())
 			{
 				throw new PA(687, "The client is not ready to receive files.");

@@ -81,7 +81,7 @@ namespace ibe160C {
         }
 
         protected internal override Jd B(System.Net.Sockets.Socket socket, string connectionId) {
-            OftpConnectionEngine connection = new OftpConnectionEngine(this, socket, adf(), Ec());
+            OftpConnectionEngine connection = new OftpConnectionEngine(this, socket, adf(), GetLocalHost());
             connection.KD(serverSSIDCode);
             connection.Kc(serverPassword);
             connection.KN(tempPath);

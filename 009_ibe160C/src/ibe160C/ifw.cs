@@ -75,7 +75,7 @@ namespace ibe160C
 				smtpClient.SetPassword(this.cpe);
 			}
 			
-			smtpClient.cI(GetLocalHost());
+			smtpClient.SetLocalHost(GetLocalHost());
 		} // PrepareSmtp
 
 		public override void SendResponse() {
@@ -291,11 +291,11 @@ namespace ibe160C
 		} // cs
 
 		public override void SetLocalHost(string value) {
-			popClient.cI(value);
+			popClient.SetLocalHost(value);
 		} // SetLocalHost
 
 		public override string GetLocalHost() {
-			return popClient.Ec();
+			return popClient.GetLocalHost();
 		} // GetLocalHost
 
 		public void C(string value) {

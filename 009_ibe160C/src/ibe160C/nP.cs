@@ -23,7 +23,7 @@ namespace ibe160C {
             this.socket = socket;
             this.sync = sync;
             stream = new System.Net.Sockets.NetworkStream(socket, true);
-            cI(localHost ?? "");
+            SetLocalHost(localHost ?? "");
             System.Net.IPEndPoint remote = socket.RemoteEndPoint as System.Net.IPEndPoint;
             if (remote != null) BQ(remote.Address.ToString());
         }

@@ -20,7 +20,7 @@ namespace ibe160C {
 
         /// <summary>The port listened on (the one the system gave for port 0).</summary>
         public new int EE() {
-            return listener == null ? base.EE() : ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            return listener == null ? base.GetLocalPort() : ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         /// <summary>The open connections by id.</summary>
@@ -47,11 +47,11 @@ namespace ibe160C {
                 return;
             }
             try {
-                listener = new System.Net.Sockets.TcpListener(Ec().Length > 0 ? System.Net.IPAddress.Parse(Ec()) : System.Net.IPAddress.Any, base.EE());
+                listener = new System.Net.Sockets.TcpListener(GetLocalHost().Length > 0 ? System.Net.IPAddress.Parse(GetLocalHost()) : System.Net.IPAddress.Any, base.GetLocalPort());
                 listener.Start(backlog);
             } catch (System.Exception ex) {
                 listener = null;
-                throw new PA(ex, 1108, "Cannot listen on port " + base.EE() + ": " + ex.Message);
+                throw new PA(ex, 1108, "Cannot listen on port " + base.GetLocalPort() + ": " + ex.Message);
             }
         }
 

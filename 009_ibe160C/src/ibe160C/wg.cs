@@ -21,7 +21,7 @@ namespace ibe160C {
         public void Tz(bool value) { acceptAnyServerCert = value; }
         public bool vS() { return acceptAnyServerCert; }
         public void e(string value) { BQ(value); }
-        public void U(int value) { BV(value); }
+        public void U(int value) { SetRemotePort(value); }
         public void i(string value) { user = value ?? ""; }
         public string UY() { return user; }
         public void w(string value) { password = value ?? ""; }

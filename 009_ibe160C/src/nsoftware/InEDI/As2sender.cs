@@ -683,7 +683,7 @@ namespace nsoftware.InEDI {
       // The getter and setter reach the sync root through two different interfaces of obj, um and
       // Jd.
       get { return ((um)obj).m(); }
-      set { ((Jd)obj).T(value); }
+      set { ((Jd)obj).SetSyncRoot(value); }
     }
     #endregion
     #endregion
@@ -1335,7 +1335,7 @@ namespace nsoftware.InEDI {
     public string LocalHost {
       get {
         try {
-          return obj.Ec();
+          return obj.GetLocalHost();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1343,7 +1343,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cI(value);
+          obj.SetLocalHost(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1738,7 +1738,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.fl();
+        obj.DoEvents();
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);

@@ -252,7 +252,7 @@ try {
     [Browsable(false)]
     public object SyncRoot {
 	  get { return ((um)obj).m(); }
-	  set { ((Jd)obj).T(value); }
+	  set { ((Jd)obj).SetSyncRoot(value); }
 	}
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireConnected(int statusCode, string description) {
@@ -1123,11 +1123,11 @@ try {
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string LocalHost {
       get {
-        try { return obj.Ec(); }
+        try { return obj.GetLocalHost(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.cI(value); }
+        try { obj.SetLocalHost(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }
@@ -1461,7 +1461,7 @@ try {
       }
 	// Inner errors from every method are rethrown as InEDIAs4clientException so callers catch a
 	// single type.
-	try {obj.fl();}
+	try {obj.DoEvents();}
       catch (PA e) { throw new InEDIAs4clientException(e); }
     }
 

@@ -277,7 +277,7 @@ namespace nsoftware.InEDI {
             // SyncRoot reads and writes go to obj. syncObj itself is not replaced, so the lock
             // used for event marshalling stays the same.
             get { return ((um) obj).m(); }
-            set { obj.T(value); }
+            set { obj.SetSyncRoot(value); }
         }
 
 
@@ -929,12 +929,12 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get { 
                 try {
-                    return obj.Ec();
+                    return obj.GetLocalHost();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.cI(value);
+                    obj.SetLocalHost(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1029,7 +1029,7 @@ namespace nsoftware.InEDI {
         public string RemoteHost {
             get { 
                 try {
-                    return ((Jd) obj).oC();
+                    return ((Jd) obj).GetRemoteHost();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
@@ -1070,12 +1070,12 @@ namespace nsoftware.InEDI {
         public int RemotePort {
             get { 
                 try {
-                    return obj.oH();
+                    return obj.GetRemotePort();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.BV(value);
+                    obj.SetRemotePort(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1091,12 +1091,12 @@ namespace nsoftware.InEDI {
         public bool SSLEnabled {
             get { 
                 try {
-                    return obj.vE();
+                    return obj.GetSSLEnabled();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.Th(value);
+                    obj.SetSSLEnabled(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
@@ -1276,7 +1276,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl();
+                obj.DoEvents();
             } catch(PA ipe) {throw new InEDIFtpException(ipe);}
         }
 

@@ -240,7 +240,7 @@ namespace nsoftware.InEDI {
 			// SyncRoot is stored in obj and accessed through two different interfaces. Setting it
 			// does not replace syncObj, which keeps guarding event marshalling.
 			get { return ((um)obj).m(); }
-			set { ((Jd)obj).T(value); }
+			set { ((Jd)obj).SetSyncRoot(value); }
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnected(int statusCode, string description) {
@@ -922,14 +922,14 @@ namespace nsoftware.InEDI {
 		public string LocalHost {
 			get {
 				try {
-					return obj.Ec();
+					return obj.GetLocalHost();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.cI(value);
+					obj.SetLocalHost(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1299,7 +1299,7 @@ namespace nsoftware.InEDI {
 				rtk_pass = true;
 			}
 			try {
-				obj.fl();
+				obj.DoEvents();
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}

@@ -304,7 +304,7 @@ namespace nsoftware.InEDI {
             // SyncRoot is read and written through the inner object, not through syncObj, which
             // the event dispatch uses.
             get { return ((ibe160C.um)obj).m(); }
-            set { obj.T(value); }
+            set { obj.SetSyncRoot(value); }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -1026,14 +1026,14 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.Ec();
+                    return obj.GetLocalHost();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.cI(value);
+                    obj.SetLocalHost(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1394,14 +1394,14 @@ namespace nsoftware.InEDI {
         public bool SSLEnabled {
             get {
                 try {
-                    return obj.vE();
+                    return obj.GetSSLEnabled();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Th(value);
+                    obj.SetSSLEnabled(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1619,7 +1619,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl();
+                obj.DoEvents();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }

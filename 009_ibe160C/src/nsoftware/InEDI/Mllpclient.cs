@@ -163,10 +163,10 @@ namespace nsoftware.InEDI {
      try {
       syncObj = new object();
       obj = new ibe160C.MllpClientEngine(this, syncObj);
-      obj.BF(false);
-      obj.cY(0);
+      obj.SetKeepAlive(false);
+      obj.SetLocalPort(0);
       obj.BQ("");
-      obj.BV(0);
+      obj.SetRemotePort(0);
       obj.cO(60);
      } catch (ibe160C.PA) {
      }
@@ -249,7 +249,7 @@ namespace nsoftware.InEDI {
       // The read and the write go to different members of the inner object, shown here as um.m and
       // MllpClientEngine.T.
       get{return ((ibe160C.um)obj).m();}
-      set{obj.T(value);}
+      set{obj.SetSyncRoot(value);}
     }
 #endregion SyncRoot
 
@@ -921,7 +921,7 @@ namespace nsoftware.InEDI {
     public bool KeepAlive {
       get {
         try {
-          return obj.ob();
+          return obj.GetKeepAlive();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -929,7 +929,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.BF(value);
+          obj.SetKeepAlive(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -947,7 +947,7 @@ namespace nsoftware.InEDI {
     public string LocalHost {
       get {
         try {
-          return obj.Ec();
+          return obj.GetLocalHost();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -955,7 +955,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cI(value);
+          obj.SetLocalHost(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -970,7 +970,7 @@ namespace nsoftware.InEDI {
     public int LocalPort {
       get {
         try {
-          return obj.EE();
+          return obj.GetLocalPort();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -978,7 +978,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cY(value);
+          obj.SetLocalPort(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEDI {
     public string RemoteHost {
       get {
         try {
-          return obj.oC();
+          return obj.GetRemoteHost();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1075,7 +1075,7 @@ namespace nsoftware.InEDI {
     public int RemotePort {
       get {
         try {
-          return obj.oH();
+          return obj.GetRemotePort();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1083,7 +1083,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.BV(value);
+          obj.SetRemotePort(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1099,7 +1099,7 @@ namespace nsoftware.InEDI {
     public bool SSLEnabled {
       get {
         try {
-          return obj.vE();
+          return obj.GetSSLEnabled();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1107,7 +1107,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.Th(value);
+          obj.SetSSLEnabled(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1235,7 +1235,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.fl();
+        obj.DoEvents();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);

@@ -62,7 +62,7 @@ namespace nsoftware.InEDI {
         // DefaultValue attributes: DefaultTimeout 60, LocalPort 3305, empty ServerPassword,
         // ServerSFIDCode and ServerSSIDCode, and SSLAuthenticateClients false.
         obj.b(60);
-        obj.cY(3305);
+        obj.SetLocalPort(3305);
         obj.SetServerPassword("");
         obj.SetServerSFIDCode("");
         obj.SetServerSSIDCode("");
@@ -370,7 +370,7 @@ namespace nsoftware.InEDI {
       // Both the getter and the setter go straight to the inner object, not to the syncObj field
       // used by the Fire methods.
       get { return ((ibe160C.um) obj).m(); }
-      set { obj.T(value); }
+      set { obj.SetSyncRoot(value); }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -1108,7 +1108,7 @@ namespace nsoftware.InEDI {
         try {
           // The getter and setter use different inner calls. The constructor does not set this, so
           // its starting value comes from the inner object.
-          return obj.Ec();
+          return obj.GetLocalHost();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1116,7 +1116,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cI(value);
+          obj.SetLocalHost(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1144,7 +1144,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor passes 3305 through this same call, matching the DefaultValue
           // attribute.
-          obj.cY(value);
+          obj.SetLocalPort(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);

@@ -9,7 +9,7 @@ namespace nsoftware.InEDI {
     /// <summary>Whether the connection is open.</summary>
     public bool Connected { get { return obj.of(); } }
     /// <summary>The client's address.</summary>
-    public string RemoteHost { get { return obj.oC(); } }
+    public string RemoteHost { get { return obj.GetRemoteHost(); } }
     /// <summary>The client's port.</summary>
     public int RemotePort { get { return obj.oH(); } }
   }

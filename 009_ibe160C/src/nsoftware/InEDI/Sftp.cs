@@ -103,7 +103,7 @@ namespace nsoftware.InEDI {
                     // 22, start byte 0 and timeout 60 must all stay in step with those attributes,
                     // or the designer will write out values the user never changed.
                     obj.SetLocalFile("");
-                    obj.cY(0);
+                    obj.SetLocalPort(0);
                     obj.SetOverwrite(false);
                     obj.SetRemoteFile("");
                     obj.SetRemotePath("");
@@ -344,7 +344,7 @@ namespace nsoftware.InEDI {
                 return ((ibe160C.um)(obj)).m();
             }
             set {
-                ((ibe160C.Jd)(obj)).T(value);
+                ((ibe160C.Jd)(obj)).SetSyncRoot(value);
             }
         }
 
@@ -956,7 +956,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl();
+                obj.DoEvents();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1499,7 +1499,7 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.Ec();
+                    return obj.GetLocalHost();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1507,7 +1507,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.cI(value);
+                    obj.SetLocalHost(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1523,7 +1523,7 @@ namespace nsoftware.InEDI {
         public int LocalPort {
             get {
                 try {
-                    return obj.EE();
+                    return obj.GetLocalPort();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1533,7 +1533,7 @@ namespace nsoftware.InEDI {
                 try {
                     // 0 is the default port value, matching the constructor and the DefaultValue
                     // attribute.
-                    obj.cY(value);
+                    obj.SetLocalPort(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);

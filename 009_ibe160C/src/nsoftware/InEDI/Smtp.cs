@@ -365,7 +365,7 @@ namespace nsoftware.InEDI {
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Object SyncRoot {
             get { return (Object)((um)obj).m(); }
-            set { obj.T(value); }
+            set { obj.SetSyncRoot(value); }
         }
 
         /// <summary>
@@ -1060,11 +1060,11 @@ namespace nsoftware.InEDI {
             [DefaultValue("")]
             public string LocalHost {
                 get {
-                    try { return obj.Ec(); }
+                    try { return obj.GetLocalHost(); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.cI(value); }
+                    try { obj.SetLocalHost(value); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1394,11 +1394,11 @@ namespace nsoftware.InEDI {
             [DefaultValue(false)]
             public bool SSLEnabled {
             	get {
-            		try { return obj.vE(); }
+            		try { return obj.GetSSLEnabled(); }
             		catch (PA ex) { throw new InEDISmtpException(ex); }
             	}
             	set {
-            		try { obj.Th(value); }
+            		try { obj.SetSSLEnabled(value); }
             		catch (PA ex) { throw new InEDISmtpException(ex); }
             	}
             }
@@ -1539,7 +1539,7 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                try { obj.fl(); }
+                try { obj.DoEvents(); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
 

@@ -360,7 +360,7 @@ namespace nsoftware.InEDI {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.Browsable(false)]
-		public Object SyncRoot { get { return ((um)obj).m(); } set { ((Jd)obj).T(value); } }
+		public Object SyncRoot { get { return ((um)obj).m(); } set { ((Jd)obj).SetSyncRoot(value); } }
 	
 		#pragma warning restore 1591
 
@@ -841,7 +841,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Browsable(true)]
 	[Description("The name of the local host or user-assigned IP interface through which connections are initiated or accepted.")]
-	public string LocalHost { get { try { return obj.Ec(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.cI(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LocalHost { get { try { return obj.GetLocalHost(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetLocalHost(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The path to a directory for logging.</summary>
 	/// <remarks><para>This property specifies the directory where log files will be placed. The name of the file written is available through the <code>LogFile</code> property.</para></remarks>
 	[Browsable(true)]

@@ -299,7 +299,7 @@ namespace nsoftware.InEDI {
 			// Reading and writing go through two different interfaces of the inner object. Whether
 			// a value that is set here is the one that is read back depends on that object.
 			get { return ((ibe160C.um) obj).m(); }
-			set { ((ibe160C.Jd) obj).T(value); }
+			set { ((ibe160C.Jd) obj).SetSyncRoot(value); }
 		}
 		#region FireEvents
 		/// <summary>
@@ -1474,14 +1474,14 @@ namespace nsoftware.InEDI {
 		public string LocalHost {
 			get {
 				try {
-					return obj.Ec();
+					return obj.GetLocalHost();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.cI(value);
+					obj.SetLocalHost(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
