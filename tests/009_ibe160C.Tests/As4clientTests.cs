@@ -53,7 +53,7 @@ public class As4clientTests {
         engine.SetService("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
         engine.SetServiceAction("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
         engine.SetSignatureAlgorithm("sha-256");
-        engine.PO("http://127.0.0.1:" + port + "/as4");
+        engine.SetURL("http://127.0.0.1:" + port + "/as4");
         engine.GetAS4From().r("org:sender");
         engine.GetAS4To().r("org:receiver");
         engine.GetEDIData().Add(new IvE(Encoding.ASCII.GetBytes("ISA*00*          *00*~IEA*1*000000001~"), "application/edi-x12"));

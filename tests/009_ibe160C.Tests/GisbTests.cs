@@ -90,7 +90,7 @@ public class GisbTests : IDisposable {
         receiver.A(true);
         receiver.j(true);
         var (port, peer) = Peer(receiver);
-        sender.PO("http://127.0.0.1:" + port + "/gisb");
+        sender.SetURL("http://127.0.0.1:" + port + "/gisb");
         sender.Post();
         Assert.Null(peer.Result);
         Assert.Equal(Edi, receiver.GetGISBData().K());
@@ -107,7 +107,7 @@ public class GisbTests : IDisposable {
         var (sender, receiver) = Engines(false);
         receiver.A(true);
         var (port, peer) = Peer(receiver);
-        sender.PO("http://127.0.0.1:" + port + "/gisb");
+        sender.SetURL("http://127.0.0.1:" + port + "/gisb");
         var error = Assert.Throws<PA>(() => sender.Post());
         Assert.Equal(666, peer.Result.U());
         Assert.Equal(662, error.U());

@@ -35,7 +35,7 @@ public class RnifsenderTests {
 
     private static RnifSenderEngine Engine(int port) {
         var engine = new RnifSenderEngine(null, new object());
-        engine.PO("http://127.0.0.1:" + port + "/rnif");
+        engine.SetURL("http://127.0.0.1:" + port + "/rnif");
         engine.SetPIPCode("3A4");
         engine.SetPIPInstanceId("PIP-0001");
         engine.SetPIPVersion("V02.00");

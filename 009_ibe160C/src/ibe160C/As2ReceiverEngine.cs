@@ -2657,7 +2657,7 @@ namespace ibe160C {
         private static Cb CreateHttpClient(As2ReceiverEngine receiver, object settings) {
             Cb client = new Cb(receiver, settings);
             client.ky("1.1");
-            client.kX("EDI Integrator AS2Receiver Component - www.nsoftware.com");
+            client.SetUserAgent("EDI Integrator AS2Receiver Component - www.nsoftware.com");
             return client;
         }
 

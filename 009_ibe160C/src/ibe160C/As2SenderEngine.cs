@@ -90,7 +90,7 @@ namespace ibe160C {
             NewMessageId();
             Qh();
             ky("1.1");
-            kX("EDI Integrator AS2Sender Component - www.nsoftware.com");
+            SetUserAgent("EDI Integrator AS2Sender Component - www.nsoftware.com");
             cB(262144);
             cpz.w("%Timestamp%-sent");
         }
@@ -114,7 +114,7 @@ namespace ibe160C {
             reservedHeaders[index++] = "Content-Length";
         }
         public override void ca() {
-            base.G();
+            base.ResetHeaders();
             cqz = null;
             X = null;
             cph = new Ivx();
@@ -821,7 +821,7 @@ namespace ibe160C {
                 }
                 skip = partner.hw() == null;
                 if (!skip) {
-                    base.PO(partner.hw());
+                    base.SetURL(partner.hw());
                 }
                 skip = partner.hP() == null;
                 if (!skip) {
@@ -1640,8 +1640,8 @@ namespace ibe160C {
                 if (option.r()) return jy();
                 base.Pw(option.U());
             } else if (option.w("UserAgent")) {
-                if (option.r()) return je();
-                kX(option.U());
+                if (option.r()) return GetUserAgent();
+                SetUserAgent(option.U());
             } else if (option.w("EncodedMessageId")) {
                 if (option.r()) return o;
                 o = option.U();
@@ -1952,7 +1952,7 @@ namespace ibe160C {
             W += "[ --- CAS2Sender --- ]\r\n";
             W = W + " AS2From = " + b + "\r\n";
             W = W + " AS2To = " + u + "\r\n";
-            W = W + " URL: " + base.n() + "\r\n";
+            W = W + " URL: " + base.GetURL() + "\r\n";
             Cl request;
             string[] boundary;
             string message;
@@ -2038,9 +2038,9 @@ namespace ibe160C {
             W = W + "[AS2Sender] Sign: " + sign + " Encrypt: " + encrypt + " Compress: " + compress + "\r\n";
             skip = !G(cpt);
             if (!skip) {
-                skip = base.n().Equals("");
+                skip = base.GetURL().Equals("");
                 if (!skip) {
-                    cpz.e(".log", "OUTGOING TRANSMISSION TO " + base.n() + "\r\n");
+                    cpz.e(".log", "OUTGOING TRANSMISSION TO " + base.GetURL() + "\r\n");
                 }
                 cpz.e(".log", "Originator: " + Qp() + "\r\n");
                 cpz.e(".log", "Recipient: " + QV() + "\r\n");
@@ -2280,7 +2280,7 @@ namespace ibe160C {
                         headers = XC;
                         headersOut.cz(ibe160C.Pb.DS(headers));
                         urlOut = new KE(urlFile);
-                        urlOut.cz(ibe160C.Pb.DS(base.n()));
+                        urlOut.cz(ibe160C.Pb.DS(base.GetURL()));
                         skip = !(X == null);
                         if (!skip) X = cqn.S();
                         info = new KI();
@@ -2425,14 +2425,14 @@ namespace ibe160C {
                             data.o(readBuffer, 0, count);
                         }
                         headers = data.K();
-                        skip = !(base.n().Length == 0);
+                        skip = !(base.GetURL().Length == 0);
                         if (!skip) {
                             urlIn = new Kl(System.IO.Path.Combine(cqb, etag + ".url"));
                             data.x();
                             while ((count = urlIn.ca(readBuffer)) > 0) {
                                 data.o(readBuffer, 0, count);
                             }
-                            base.PO(data.K());
+                            base.SetURL(data.K());
                         }
                     } catch (System.Exception ex) {
                         throw new PA(303, PA.G(ex));
@@ -2455,7 +2455,7 @@ namespace ibe160C {
             savedSetting = jf();
             Pe(false);
             try {
-                T(base.n());
+                T(base.GetURL());
             } finally {
                 Pe(savedSetting);
             }
@@ -2533,7 +2533,7 @@ namespace ibe160C {
                         this.A(request);
                     }
                     km(XC);
-                    y(base.n());
+                    y(base.GetURL());
                     skip = !(cqb.Length == 0 || cemMode == 1 || cemMode == 2) || X != null;
                     if (!skip) {
                         X = cqn.S();

@@ -118,7 +118,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         ctj = new IEK(this, context);
         ctj.fE(X);
         ky("1.1");
-        kX("EDI Integrator " + name + " Component - www.nsoftware.com");
+        SetUserAgent("EDI Integrator " + name + " Component - www.nsoftware.com");
         cse = 0;
         ebPrefix = "eb3";
         soapPrefix = "soapenv";

@@ -46,17 +46,17 @@ namespace ibe160C {
 
         public override void ca() {
             base.ca();
-            G();
+            ResetHeaders();
         }
 
         /// <summary>Resets the engine as ca() does; the AS4 engines extend it with their own state.</summary>
         protected internal virtual void Eh() {
             base.ca();
-            G();
+            ResetHeaders();
         }
 
         /// <summary>Clears the state of the last request.</summary>
-        public void G() {
+        public void ResetHeaders() {
             responseHeaders = "";
             responseBody = um.X;
             statusCode = 0;
@@ -79,13 +79,13 @@ namespace ibe160C {
         /// <summary>A cookie was set by the server.</summary>
         public virtual void c(string name, string value, string expires, string domain, string path, bool secure) { }
 
-        public string n() { return url; }
+        public string GetURL() { return url; }
         /// <summary>Content-Type of the request (nothing in the built code sets it).</summary>
         public string jr() { return contentType; }
-        public void PO(string value) { url = value ?? ""; }
+        public void SetURL(string value) { url = value ?? ""; }
         public void ky(string value) { httpVersion = value; }
-        public void kX(string value) { userAgent = value ?? ""; }
-        public string je() { return userAgent; }
+        public void SetUserAgent(string value) { userAgent = value ?? ""; }
+        public string GetUserAgent() { return userAgent; }
         public void cB(int value) { bufferSize = value; }
         public void Pw(string value) { user = value ?? ""; }
         public string jy() { return user; }
@@ -110,9 +110,9 @@ namespace ibe160C {
         public void Pe(bool value) { errorOnStatus = value; }
         public void Tz(bool value) { acceptAnyServerCert = value; }
         public bool jf() { return errorOnStatus; }
-        public wO jB() { return proxy; }
-        public void Ph(wO value) { proxy = value ?? new wO(); }
-        public CI jW() { return cookies; }
+        public wO GetProxy() { return proxy; }
+        public void SetProxy(wO value) { proxy = value ?? new wO(); }
+        public CI GetCookies() { return cookies; }
         /// <summary>Whether the request body may be sent as it is read (HTTP/1.1 chunked); else it is buffered first.</summary>
         public bool jm() { return httpVersion == "1.1"; }
         /// <summary>Headers of the last response.</summary>
@@ -174,7 +174,7 @@ namespace ibe160C {
 
         /// <summary>Posts the request body (post data, post stream or attached file) to the URL.</summary>
         public void y(string address) {
-            PO(address);
+            SetURL(address);
             byte[] body = postData;
             if (body == null && postStream != null) {
                 KA all = new KA();
@@ -189,13 +189,13 @@ namespace ibe160C {
 
         /// <summary>Asks the URL for its headers only.</summary>
         public void T(string address) {
-            PO(address);
+            SetURL(address);
             Send("HEAD", null);
         }
 
         /// <summary>Gets the URL.</summary>
         public void C(string address) {
-            PO(address);
+            SetURL(address);
             Send("GET", null);
         }
 

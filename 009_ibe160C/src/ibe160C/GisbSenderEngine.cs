@@ -13,7 +13,7 @@ namespace ibe160C
             this.pgpMime = new IEu(this, delegateData);
 
             ky("1.1");
-            kX("EDI Integrator GISBSender Component - www.componentvendor.example");
+            SetUserAgent("EDI Integrator GISBSender Component - www.componentvendor.example");
 
             this.czp = new Ivd(this);
             czp.w("%Timestamp%-sent");
@@ -23,7 +23,7 @@ namespace ibe160C
         public override void ca()
         {	
             // Reset to the defaults the field declarations use, including the X12 data format.
-            base.G();
+            base.ResetHeaders();
             
             this.J = new Iln();
             this.J.C("X12");
@@ -647,9 +647,9 @@ namespace ibe160C
 
         private void LogTransmissionInfo()
         {
-            if (!this.n().Equals(""))
+            if (!this.GetURL().Equals(""))
 			{
-				this.czp.e(".log", "OUTGOING TRANSMISSION TO " + this.n() + "\r\n");
+				this.czp.e(".log", "OUTGOING TRANSMISSION TO " + this.GetURL() + "\r\n");
 			}
 
 			this.czp.e(".log", "Originator: " + this.GetDataFrom() + "\r\n");
@@ -1026,7 +1026,7 @@ namespace ibe160C
 				}
 				try
 				{
-                    ((Cb) this).y(this.n());
+                    ((Cb) this).y(this.GetURL());
 				}
 				finally
 				{

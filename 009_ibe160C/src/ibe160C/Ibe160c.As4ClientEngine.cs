@@ -35,7 +35,7 @@ namespace ibe160C {
 			IEK builder;
 			// Checked before any state is reset, so a missing URL leaves the previous result
 			// untouched.
-			if (ibe160C.Pb.Dp(this.n())) {
+			if (ibe160C.Pb.Dp(this.GetURL())) {
 				this.m(0, "URL is required.");
 				throw new PA(1211, "URL is required.");
 			}
@@ -190,7 +190,7 @@ namespace ibe160C {
 					this.Ah(builder.pL());
 				}
 				if (!this.PostsToFile()) {
-					this.y(this.n());
+					this.y(this.GetURL());
 				}
 			}
 			catch (System.Exception ex) {

@@ -693,7 +693,7 @@ namespace ibe160C {
 			// exchange remains.
 			response.xT();
 			if (!PostsToFile()) {
-				base.y(n());
+				base.y(GetURL());
 				// Only RNIF 2.0 replies are parsed. For 1.1 the transport response is left to the
 				// caller through GetReplyHeaders and GetReplyDataB.
 				if (!(rnifVersion != 1)) {

@@ -79,8 +79,8 @@ namespace nsoftware.InEDI {
         obj.SetSignatureAlgorithm("sha-256");
         obj.SetSubject("");
         obj.cO(60);
-        ((ibe160C.Cb)obj).PO("");
-        obj.kX("EDI Integrator AS2Sender Component - www.nsoftware.com");
+        ((ibe160C.Cb)obj).SetURL("");
+        obj.SetUserAgent("EDI Integrator AS2Sender Component - www.nsoftware.com");
       }
       catch (PA) {
       }
@@ -741,7 +741,7 @@ namespace nsoftware.InEDI {
     public HTTPCookieList Cookies {
       get {
         try {
-          return new HTTPCookieList(obj.jW(), false);
+          return new HTTPCookieList(obj.GetCookies(), false);
         }
         catch(PA e) {
           throw new InEDIException(e);
@@ -866,7 +866,7 @@ namespace nsoftware.InEDI {
     public Proxy Proxy {
       get {
         try {
-          wO val = obj.jB();
+          wO val = obj.GetProxy();
           return val != null ? new Proxy(val) : (Proxy)null;
         }
         catch(PA e) {
@@ -875,7 +875,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.Ph((value == null) ? null : (value.Unwrap()));
+          obj.SetProxy((value == null) ? null : (value.Unwrap()));
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1659,7 +1659,7 @@ namespace nsoftware.InEDI {
         try {
           // URL is read and written through the Cb view of obj. The constructor sets its default
           // the same way.
-          return ((ibe160C.Cb)obj).n();
+          return ((ibe160C.Cb)obj).GetURL();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1667,7 +1667,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          ((ibe160C.Cb)obj).PO(value);
+          ((ibe160C.Cb)obj).SetURL(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1686,7 +1686,7 @@ namespace nsoftware.InEDI {
     public string UserAgent {
       get {
         try {
-          return obj.je();
+          return obj.GetUserAgent();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1694,7 +1694,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.kX(value);
+          obj.SetUserAgent(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);

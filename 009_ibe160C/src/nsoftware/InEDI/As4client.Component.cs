@@ -70,7 +70,7 @@ try {
         obj.SetTokenPassword("");
         obj.SetTokenPasswordType(0);
         obj.SetTokenUser("");
-        obj.PO("");
+        obj.SetURL("");
       } catch (PA) { }
 	  
       // License checks run after the inner object exists. The first branch that applies marks the
@@ -759,7 +759,7 @@ try {
           // A fresh list wrapper is made on every read over the same inner collection, so
           // reference comparison between two reads fails. Failures here throw the general
           // InEDIException, not the component-specific one.
-          return new HTTPCookieList(obj.jW(), false);
+          return new HTTPCookieList(obj.GetCookies(), false);
         }catch (PA e) { throw new InEDIException(e); }
     }
     }
@@ -839,12 +839,12 @@ try {
     public Proxy Proxy {
       get {
         try {
-          wO retVal = obj.jB();
+          wO retVal = obj.GetProxy();
           return retVal == null ? null : new Proxy(retVal);
         }catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try {obj.Ph(value == null ? null : value.Unwrap());}
+        try {obj.SetProxy(value == null ? null : value.Unwrap());}
         catch (PA e){ throw new InEDIAs4clientException(e);}
       }
     }
@@ -1424,11 +1424,11 @@ try {
     [Browsable(true)]
     public string URL {
       get {
-        try { return obj.n(); }
+        try { return obj.GetURL(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.PO(value); }
+        try { obj.SetURL(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }

@@ -86,8 +86,8 @@ namespace nsoftware.InEDI {
 				obj.SetSignData(false);
 				obj.SetSubject("");
 				obj.cO(60);
-				obj.PO("");
-				obj.kX("EDI Integrator GISBSender Component - www.nsoftware.com");
+				obj.SetURL("");
+				obj.SetUserAgent("EDI Integrator GISBSender Component - www.nsoftware.com");
 			} catch (PA) {}
 			// Only one of these branches runs. When a runtime key string is passed, it is handed
 			// to n.s and the deferred check in the public methods is skipped.
@@ -657,7 +657,7 @@ namespace nsoftware.InEDI {
 				try {
 					// Each read builds a new list wrapper over obj's collection, so callers should
 					// not compare instances by reference.
-					return new HTTPCookieList(obj.jW(), false); 
+					return new HTTPCookieList(obj.GetCookies(), false); 
 				} catch(PA e) {
 					throw new InEDIException(e);
 				}
@@ -735,14 +735,14 @@ namespace nsoftware.InEDI {
 		[Browsable(true)]
 		public Proxy Proxy {
 			get {
-				try { wO v = obj.jB();
+				try { wO v = obj.GetProxy();
 					return v == null ? null : new Proxy(v);
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
-				try { obj.Ph(value == null ? null : value.Unwrap());}
+				try { obj.SetProxy(value == null ? null : value.Unwrap());}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1234,14 +1234,14 @@ namespace nsoftware.InEDI {
 		public string URL {
 			get {
 				try {
-					return obj.n();
+					return obj.GetURL();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.PO(value);
+					obj.SetURL(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);
@@ -1256,14 +1256,14 @@ namespace nsoftware.InEDI {
 		public string UserAgent {
 			get {
 				try {
-					return obj.je();
+					return obj.GetUserAgent();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.kX(value);
+					obj.SetUserAgent(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);

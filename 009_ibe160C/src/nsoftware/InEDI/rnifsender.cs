@@ -150,7 +150,7 @@ namespace nsoftware.InEDI {
 		obj.cO((int) 60);
 		obj.SetToRole("");
 		obj.SetToService("");
-		obj.PO("");
+		obj.SetURL("");
 		} catch (ibe160C.PA) {
 		}
 		// Each of the three branches below ends with rtk_pass set or with a license validated.
@@ -781,7 +781,7 @@ namespace nsoftware.InEDI {
 			// same cookies.
 			get {
 				try {
-					return new HTTPCookieList(obj.jW(), false);
+					return new HTTPCookieList(obj.GetCookies(), false);
 				} catch (ibe160C.PA ex) {
 					throw new InEDIException(ex);
 				}
@@ -838,7 +838,7 @@ namespace nsoftware.InEDI {
 		public Proxy Proxy {
 			get {
 				try {
-					ibe160C.wO val = obj.jB();
+					ibe160C.wO val = obj.GetProxy();
 					return val != null ? new Proxy(val) : null;
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -846,7 +846,7 @@ namespace nsoftware.InEDI {
 			}
 			set {
 				try {
-					obj.Ph(value != null ? value.Unwrap() : null);
+					obj.SetProxy(value != null ? value.Unwrap() : null);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2546,14 +2546,14 @@ namespace nsoftware.InEDI {
 		public string URL {
 			get {
 				try {
-					return obj.n();
+					return obj.GetURL();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.PO(value);
+					obj.SetURL(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -2640,7 +2640,7 @@ namespace nsoftware.InEDI {
 		  rtk_pass = true;
 		  }
 			try {
-				obj.G();
+				obj.ResetHeaders();
 			} catch (ibe160C.PA ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
