@@ -50,7 +50,7 @@ public class WhoSignedThisTests {
         string[] files = Directory.GetFiles(dir, "*.mdn");
         if (files.Length > 0) engine.SetMDNReceipt(new MDNReceipt("", File.ReadAllBytes(files[0])).Unwrap());
         engine.SetOriginalContentMIC("whatever, sha1");
-        ((um)engine).F("AcceptAnySignerCert=true");
+        ((um)engine).Config("AcceptAnySignerCert=true");
         error = Record.Exception(() => engine.VerifyReceipt()) as PA;
         return engine;
     }

@@ -42,7 +42,7 @@ public class As1senderTests {
         engine.SetFrom("a@partnera.test");
         engine.SetSendTo("b@partnerb.test");
         engine.SetMailServer("127.0.0.1");
-        ((um)engine).F("SMTPPort=" + smtp);
+        ((um)engine).Config("SMTPPort=" + smtp);
         engine.SetEDIData(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
         engine.Send();
         string mail = sent.Result;
@@ -55,7 +55,7 @@ public class As1senderTests {
             "Original-Message-ID: <" + engine.GetMessageId() + ">\r\nDisposition: automatic-action/MDN-sent-automatically; processed\r\n\r\n--r--\r\n";
         var (pop, asked) = Peer("+OK ready", "+OK", "+OK", "+OK 1 " + mdn.Length, "+OK 1 " + mdn.Length, "+OK 1 u1",
             "+OK\r\n" + mdn.Replace("\r\n.", "\r\n..") + ".", "+OK\r\n" + mdn + ".", "+OK bye");
-        ((um)engine).F("POPPort=" + pop);
+        ((um)engine).Config("POPPort=" + pop);
         engine.SetUser("user");
         engine.SetPassword("secret");
         engine.Connect();
@@ -74,7 +74,7 @@ public class As1senderTests {
         var engine = new As1SenderEngine(null, new object());
         engine.cO(10);
         engine.SetMailServer("127.0.0.1");
-        ((um)engine).F("POPPort=" + pop);
+        ((um)engine).Config("POPPort=" + pop);
         var error = Assert.Throws<PA>(() => engine.Connect());
         Assert.Equal(770, error.U());
         Assert.Equal("USER \nPASS \n", asked.Result);

@@ -71,7 +71,7 @@ public class RnifsenderTests {
     public void AnUnsignedReplyIsRefusedWhereASignatureIsRequired() {
         var (port, peer) = Peer();
         var engine = Engine(port);
-        ((um)engine).F("RequireSignature=true");
+        ((um)engine).Config("RequireSignature=true");
         var error = Assert.Throws<PA>(() => engine.Post());
         Assert.Contains("A signature was expected and not provided.", error.w());
         peer.Wait();

@@ -797,7 +797,7 @@ internal sealed class As1SenderEngine:
         }
         catch (Exception e)
         {
-            return "[InSitu.cs] ERROR in InSitu: " + ((um)this).F("debuginfo") + " - " + e.Message;
+            return "[InSitu.cs] ERROR in InSitu: " + ((um)this).Config("debuginfo") + " - " + e.Message;
         }
     }
 

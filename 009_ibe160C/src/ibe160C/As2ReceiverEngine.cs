@@ -1159,7 +1159,7 @@ namespace ibe160C {
                     if (httpClient == null) {
                         httpClient = CreateHttpClient(this, adf);
                     }
-                    ((um)httpClient).F("RecordToFile=" + base.F("RecordToFile"));
+                    ((um)httpClient).Config("RecordToFile=" + base.Config("RecordToFile"));
                     if (user != null && !ibe160C.Pb.fq(user, "")) {
                         httpClient.Pn(authScheme);
                         httpClient.Pw(user);
@@ -2604,7 +2604,7 @@ namespace ibe160C {
             if (ibe160C.Pb.fq(protocol, "pkcs7-signature") && (primaryCert != null || typeOneCert != null)) {
                 tO signer = new tO(null, adf);
                 if (useCryptoApi) {
-                    signer.F("UseCryptoAPI=true");
+                    signer.Config("UseCryptoAPI=true");
                 }
                 signer.Bw(useOldRsa);
                 signer.BP(usePss);

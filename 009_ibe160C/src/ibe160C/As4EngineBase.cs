@@ -404,7 +404,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     public void SetOriginalSOAPMessage(string value)
     {
         NH = value;
-        qg parser = new qg(null, m());
+        qg parser = new qg(null, GetSyncRoot());
         parser.Qr(true);
         parser.Qe(NH);
         if (parser.QY("/Envelope/Header/Messaging/UserMessage/MessageInfo/MessageId"))
@@ -1742,7 +1742,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         for (int i = 0;i < debugSettings.j();i++)
         {
             string debugSetting = debugSettings.q(i).ToString();
-            ctj.F(debugSetting);
+            ctj.Config(debugSetting);
         }
         ctj.fq(sN());
         ctj.fB(csx);

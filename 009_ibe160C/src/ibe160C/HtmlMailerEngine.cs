@@ -41,7 +41,7 @@ namespace ibe160C {
         public void SetMessageHTMLStream(Cl stream) {
             System.IO.MemoryStream data = new System.IO.MemoryStream();
             ((System.IO.Stream)stream).CopyTo(data);
-            SetMessageHTML(Kb.U(data.ToArray(), base.S()));
+            SetMessageHTML(Kb.U(data.ToArray(), base.GetCharset()));
         }
 
         /// <summary>The files to attach.</summary>
@@ -90,7 +90,7 @@ namespace ibe160C {
         private void Compose(System.Action send) {
             string other = GetOtherHeaders();
             byte[] body = GetMessageB();
-            string charset = base.S(), alternative = "=_alt" + System.Guid.NewGuid().ToString("N");
+            string charset = base.GetCharset(), alternative = "=_alt" + System.Guid.NewGuid().ToString("N");
             string content = "--" + alternative + "\r\nContent-Type: text/plain; charset=\"" + charset + "\"\r\n\r\n" + Pb.Dj(Kb.b(text, charset)) + "\r\n";
             if (html.Length > 0) content += "--" + alternative + "\r\n" + Html(charset);
             content += "--" + alternative + "--\r\n";

@@ -404,7 +404,7 @@ namespace ibe160C {
       engine.NN();
       // Defaults to automatic DSA hash selection. This is overridden below only when a value was
       // set through the parameter method.
-      engine.F("AutoSelectDSASignatureHashAlgorithm=true");
+      engine.Config("AutoSelectDSASignatureHashAlgorithm=true");
       engine.DD(engineOption);
       zv signerKey = new zv(this.homeDir);
       signerKey.e(passphrase);
@@ -421,7 +421,7 @@ namespace ibe160C {
       if (!ibe160C.Pb.Dp(compressionMethod))engine.o(compressionMethod);
       if (!ibe160C.Pb.Dp(encryptingAlgorithm))engine.v(encryptingAlgorithm);
       if (!ibe160C.Pb.Dp(this.signingAlgorithm))engine.Z(IEu.ToPgpHashName(this.signingAlgorithm));
-      if (!ibe160C.Pb.Dp(dsaHashAutoSelect))engine.F("AutoSelectDSASignatureHashAlgorithm=" + dsaHashAutoSelect);
+      if (!ibe160C.Pb.Dp(dsaHashAutoSelect))engine.Config("AutoSelectDSASignatureHashAlgorithm=" + dsaHashAutoSelect);
     }
     private byte[] EngineEncrypt(byte[] data, bool sign) {
       try {
@@ -471,7 +471,7 @@ namespace ibe160C {
         // The detached signature is handed over as an encoded setting, while the signed content
         // goes in as the input data.
         string setting = "DetachedSignatureData=" + ibe160C.Pb.Dj(ibe160C.Pb.o(8,signature));
-        pgpEngine.F(setting);
+        pgpEngine.Config(setting);
         pgpEngine.U(true);
         pgpEngine.T(data);
         pgpEngine.NG();

@@ -904,8 +904,8 @@ namespace ibe160C
 						Im.G(challenge);
 						tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 						encryptor.Z(false);
-						encryptor.F("IncludeHeaders=false");
-						encryptor.F("IncludeInternalHeaders=false");
+						encryptor.Config("IncludeHeaders=false");
+						encryptor.Config("IncludeInternalHeaders=false");
 						encryptor.Br(challenge);
 						encryptor.oE().Add(authRecipientCert);
 						switch (encryptionAlgorithm)
@@ -1139,8 +1139,8 @@ namespace ibe160C
 				KE signedFile = new KE(basePath + ".signed");
 				tO signer = new tO(new SmimeErrorHandler(this), new object());
 				signer.Z(false);
-				signer.F("IncludeHeaders=false");
-				signer.F("IncludeInternalHeaders=false");
+				signer.Config("IncludeHeaders=false");
+				signer.Config("IncludeInternalHeaders=false");
 				signer.o(false);
 				signer.w(K(3));
 				signer.m(inputStream);
@@ -1187,8 +1187,8 @@ namespace ibe160C
 				KE encryptedFile = new KE(basePath + ".encrypted");
 				tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 				encryptor.Z(false);
-				encryptor.F("IncludeHeaders=false");
-				encryptor.F("IncludeInternalHeaders=false");
+				encryptor.Config("IncludeHeaders=false");
+				encryptor.Config("IncludeInternalHeaders=false");
 				encryptor.m(inputStream);
 				encryptor.F(encryptedFile);
 				if (fileEncryptCert != null) encryptor.oE().Add(fileEncryptCert);
@@ -1510,7 +1510,7 @@ namespace ibe160C
 				decryptor.Br(challenge);
 				decryptor.w(K(1));
 				decryptor.q(K(10));
-				decryptor.F("parseInternalHeaders=false");
+				decryptor.Config("parseInternalHeaders=false");
 				decryptor.v();
 			}
 			catch (Exception exc)
@@ -1658,7 +1658,7 @@ namespace ibe160C
 					verifier.Z(false);
 					verifier.Br(signature);
 					verifier.v(receiptVerifyCert);
-					verifier.F("parseInternalHeaders=false");
+					verifier.Config("parseInternalHeaders=false");
 					verifier.d();
 				}
 				catch (Exception exc)
@@ -1690,7 +1690,7 @@ namespace ibe160C
 					verifier.Z(false);
 					verifier.Br(signature);
 					verifier.v(receiptVerifyCert);
-					verifier.F("parseInternalHeaders=false");
+					verifier.Config("parseInternalHeaders=false");
 					verifier.d();
 				}
 				catch (Exception exc)
@@ -1917,7 +1917,7 @@ namespace ibe160C
 						tO decryptor = new tO(new SmimeErrorHandler(this), new object());
 						decryptor.w(K(2));
 						decryptor.q(K(10));
-						decryptor.F("parseInternalHeaders=false");
+						decryptor.Config("parseInternalHeaders=false");
 						decryptor.BI(sourceFile);
 						decryptor.Bs(decryptedFile);
 						decryptor.v();
@@ -2004,7 +2004,7 @@ namespace ibe160C
 						if (extraVerifyCert != null) verifier.v(extraVerifyCert);
 						verifier.m(input);
 						verifier.F(output);
-						verifier.F("parseInternalHeaders=false");
+						verifier.Config("parseInternalHeaders=false");
 						verifier.d();
 						input.EV();
 						input = null;

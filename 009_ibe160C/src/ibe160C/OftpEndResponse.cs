@@ -341,8 +341,8 @@ namespace ibe160C
 
                     tO encrype = new tO(null, encrypter);
                     encrype.Z(false);
-                    encrype.F("IncludeHeaders=false");
-                    encrype.F("IncludeInternalHeaders=false");
+                    encrype.Config("IncludeHeaders=false");
+                    encrype.Config("IncludeInternalHeaders=false");
                     encrype.w(esid);
                     encrype.Br(BuildSignedData(level));
                     encrype.o(false);
@@ -424,8 +424,8 @@ namespace ibe160C
                     byte[] hash = fileHash;
                     tO encrifei = new tO(null, encrypter);
                     encrifei.Z(false);
-                    encrifei.F("IncludeHeaders=false");
-                    encrifei.F("IncludeInternalHeaders=false");
+                    encrifei.Config("IncludeHeaders=false");
+                    encrifei.Config("IncludeInternalHeaders=false");
                     encrifei.w(esid);
                     encrifei.Br(BuildSignedData(level));
                     encrifei.o(false);

@@ -82,8 +82,8 @@ namespace ibe160C {
         /// <summary>Sets the message body.</summary>
         public void SetMessageB(byte[] value) { body = value ?? um.X; bodyStream = null; }
         public byte[] GetMessageB() { return body; }
-        public void SetMessageText(string value) { SetMessageB(Kb.b(value ?? "", S())); }
-        public string GetMessageText() { return Kb.U(body, S()); }
+        public void SetMessageText(string value) { SetMessageB(Kb.b(value ?? "", GetCharset())); }
+        public string GetMessageText() { return Kb.U(body, GetCharset()); }
 
         /// <summary>Takes the message body from a stream when the message is sent.</summary>
         public void SetMessageStream(Cl stream) { bodyStream = stream; }

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Base of the component engines (components themselves): configuration settings through F(string).
+    // Base of the component engines (components themselves): configuration settings through Config(string).
     internal class um : System.ComponentModel.Component {
         /// <summary>An empty byte array.</summary>
         public static readonly byte[] X = new byte[0];
@@ -33,12 +33,12 @@ namespace ibe160C {
         }
 
         /// <summary>Character set of the texts the engine hands out.</summary>
-        public string S() {
+        public string GetCharset() {
             return charset;
         }
 
         /// <summary>The object the engine synchronizes on.</summary>
-        public object m() {
+        public object GetSyncRoot() {
             return adf;
         }
 
@@ -82,7 +82,7 @@ namespace ibe160C {
         }
 
         /// <summary>Reads ("Name") or sets ("Name=Value") a configuration setting.</summary>
-        public string F(string setting) {
+        public string Config(string setting) {
             return cs(new qz(setting));
         }
 

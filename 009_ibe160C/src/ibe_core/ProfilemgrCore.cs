@@ -28,7 +28,7 @@ namespace ibe_core {
             events = owner as IProfilemgrEvents;
         }
 
-        public object GetSyncObject() { return m(); }
+        public object GetSyncObject() { return GetSyncRoot(); }
         public void SetSyncObject(object value) { P(value); }
 
         /// <summary>Hands an error from an event handler to the owner's error event.</summary>

@@ -260,7 +260,7 @@ namespace nsoftware.InEDI {
             get {
                 // The lock object is owned by obj, so getting and setting it go through obj rather
                 // than the syncObj field.
-                return ((ibe160C.um)obj).m();
+                return ((ibe160C.um)obj).GetSyncRoot();
             }
             set {
                 ((ibe160C.um)obj).P(value);
@@ -290,7 +290,7 @@ namespace nsoftware.InEDI {
             As3receiverConnectionStatusEventArgs e = new As3receiverConnectionStatusEventArgs();
             // Charset comes from the component's current setting, so it is taken at firing time
             // and not at subscription time.
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._ConnectionEvent = connectionEvent;   
             e._StatusCode = statusCode;   
             e._Description = description;   
@@ -331,7 +331,7 @@ namespace nsoftware.InEDI {
         public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) {
             if (OnDirList == null) return;
             As3receiverDirListEventArgs e = new As3receiverDirListEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._DirEntry = dirEntry;   
             e._FileName = fileName;   
             e._IsDir = isDir;   
@@ -365,7 +365,7 @@ namespace nsoftware.InEDI {
         public void FireEndTransfer(int direction) {
             if (OnEndTransfer == null) return;
             As3receiverEndTransferEventArgs e = new As3receiverEndTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -395,7 +395,7 @@ namespace nsoftware.InEDI {
         public void FireError(int errorCode, string description) {
             if (OnError == null) return;
             As3receiverErrorEventArgs e = new As3receiverErrorEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._ErrorCode = errorCode;   
             e._Description = description;   
             try {
@@ -422,7 +422,7 @@ namespace nsoftware.InEDI {
         public void FireLog(string logType, byte[] logMessage) {
             if (OnLog == null) return;
             As3receiverLogEventArgs e = new As3receiverLogEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._LogType = logType;   
             e._LogMessageB = logMessage;   
             try {
@@ -453,7 +453,7 @@ namespace nsoftware.InEDI {
         public void FirePITrail(int direction, string message) {
             if (OnPITrail == null) return;
             As3receiverPITrailEventArgs e = new As3receiverPITrailEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             e._Message = message;   
             try {
@@ -484,7 +484,7 @@ namespace nsoftware.InEDI {
         public void FireSignerCertInfo(string issuer, string serialNumber) {
             if (OnSignerCertInfo == null) return;
             As3receiverSignerCertInfoEventArgs e = new As3receiverSignerCertInfoEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Issuer = issuer;   
             e._SerialNumber = serialNumber;   
             try {
@@ -515,7 +515,7 @@ namespace nsoftware.InEDI {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLServerAuthentication == null) return;
             As3receiverSSLServerAuthenticationEventArgs e = new As3receiverSSLServerAuthenticationEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._CertEncodedB = certEncoded;   
             e._CertSubject = certSubject;   
             e._CertIssuer = certIssuer;   
@@ -555,7 +555,7 @@ namespace nsoftware.InEDI {
         public void FireSSLStatus(string message) {
             if (OnSSLStatus == null) return;
             As3receiverSSLStatusEventArgs e = new As3receiverSSLStatusEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Message = message;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -585,7 +585,7 @@ namespace nsoftware.InEDI {
         public void FireStartTransfer(int direction) {
             if (OnStartTransfer == null) return;
             As3receiverStartTransferEventArgs e = new As3receiverStartTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -615,7 +615,7 @@ namespace nsoftware.InEDI {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
             if (OnTransfer == null) return;
             As3receiverTransferEventArgs e = new As3receiverTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             e._BytesTransferred = bytesTransferred;   
             e._PercentDone = percentDone;   
@@ -1387,7 +1387,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Bytes are decoded with the component's current charset. Changing the charset
                     // between a set and a get can give back a different string.
-                    return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).S());
+                    return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).GetCharset());
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1397,7 +1397,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // The string is encoded with the current charset before it is stored as bytes.
-                    obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+                    obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1576,7 +1576,7 @@ namespace nsoftware.InEDI {
                 return J.m();
             }
             try {
-                return ((ibe160C.um)obj).F(configurationString);
+                return ((ibe160C.um)obj).Config(configurationString);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);

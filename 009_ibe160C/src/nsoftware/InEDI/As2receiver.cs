@@ -1109,12 +1109,12 @@ public void AckRequest() {
 
 public string Config(string configurationString) {
 	if (!rtk_pass) { n.s(92, typeof(As2receiver), rtk); rtk_pass = true; }
-	// "NodeID" is answered locally by J.m and never reaches obj.F.
+	// "NodeID" is answered locally by J.m and never reaches obj.Config.
 	if (configurationString == "NodeID") {
 		return J.m();
 	}
 	try {
-		return ((um)obj).F(configurationString);
+		return ((um)obj).Config(configurationString);
 	}
 	catch (PA e) {
 		throw new InEDIAs2receiverException(e);

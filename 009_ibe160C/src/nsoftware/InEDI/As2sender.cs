@@ -199,7 +199,7 @@ namespace nsoftware.InEDI {
         string description) {
       if (OnConnected != null) {
         As2senderConnectedEventArgs e = new As2senderConnectedEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -250,7 +250,7 @@ namespace nsoftware.InEDI {
         string description) {
       if (OnDisconnected != null) {
         As2senderDisconnectedEventArgs e = new As2senderDisconnectedEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -290,7 +290,7 @@ namespace nsoftware.InEDI {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         As2senderEndTransferEventArgs e = new As2senderEndTransferEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Direction = direction;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -330,7 +330,7 @@ namespace nsoftware.InEDI {
         string description) {
       if (OnError != null) {
         As2senderErrorEventArgs e = new As2senderErrorEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -368,7 +368,7 @@ namespace nsoftware.InEDI {
         string value) {
       if (OnHeader != null) {
         As2senderHeaderEventArgs e = new As2senderHeaderEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -409,7 +409,7 @@ namespace nsoftware.InEDI {
         byte[] logMessage) {
       if (OnLog != null) {
         As2senderLogEventArgs e = new As2senderLogEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._LogType = logType;
         e._LogMessageB = logMessage;
         try {
@@ -454,7 +454,7 @@ namespace nsoftware.InEDI {
         bool secure) {
       if (OnSetCookie != null) {
         As2senderSetCookieEventArgs e = new As2senderSetCookieEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -502,7 +502,7 @@ namespace nsoftware.InEDI {
         bool[] accept) {
       if (OnSSLServerAuthentication != null) {
         As2senderSSLServerAuthenticationEventArgs e = new As2senderSSLServerAuthenticationEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -550,7 +550,7 @@ namespace nsoftware.InEDI {
     public void FireSSLStatus(string message) {
       if (OnSSLStatus != null) {
         As2senderSSLStatusEventArgs e = new As2senderSSLStatusEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Message = message;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -589,7 +589,7 @@ namespace nsoftware.InEDI {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         As2senderStartTransferEventArgs e = new As2senderStartTransferEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Direction = direction;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -631,7 +631,7 @@ namespace nsoftware.InEDI {
         byte[] text) {
       if (OnTransfer != null) {
         As2senderTransferEventArgs e = new As2senderTransferEventArgs();
-        e.Charset = ((um)obj).S();
+        e.Charset = ((um)obj).GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -682,7 +682,7 @@ namespace nsoftware.InEDI {
     public object SyncRoot {
       // The getter and setter reach the sync root through two different interfaces of obj, um and
       // Jd.
-      get { return ((um)obj).m(); }
+      get { return ((um)obj).GetSyncRoot(); }
       set { ((Jd)obj).SetSyncRoot(value); }
     }
     #endregion
@@ -1725,7 +1725,7 @@ namespace nsoftware.InEDI {
       try {
         // Errors of type PA from obj are rethrown as InEDIAs2senderException, as in every property
         // and method below.
-        return ((um)obj).F(configurationString);
+        return ((um)obj).Config(configurationString);
       }
       catch(PA e) {
         throw new InEDIAs2senderException(e);

@@ -251,7 +251,7 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [Browsable(false)]
     public object SyncRoot {
-	  get { return ((um)obj).m(); }
+	  get { return ((um)obj).GetSyncRoot(); }
 	  set { ((Jd)obj).SetSyncRoot(value); }
 	}
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -262,7 +262,7 @@ try {
         e = new As4clientConnectedEventArgs();
         // Every event carries the inner object's current charset so handlers can decode the string
         // fields.
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -300,7 +300,7 @@ try {
       As4clientDisconnectedEventArgs e = null;
 	  if (OnDisconnected != null) {
         e = new As4clientDisconnectedEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -330,7 +330,7 @@ try {
       As4clientEndTransferEventArgs e = null;
 	  if (OnEndTransfer != null) {
         e = new As4clientEndTransferEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Direction  = direction;
         try {
           if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -359,7 +359,7 @@ try {
       As4clientErrorEventArgs e = null;
 	  if (OnError != null) {
         e = new As4clientErrorEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._ErrorCode   = errorCode;
         e._Description = description;
         try {
@@ -385,7 +385,7 @@ try {
       As4clientHeaderEventArgs e = null;
 	  if (OnHeader != null) {
         e = new As4clientHeaderEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Field      = field;
         e._Value      = value;
         try {
@@ -415,7 +415,7 @@ try {
       As4clientLogEventArgs e = null;
 	  if (OnLog != null) {
         e = new As4clientLogEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._LogType    = logType;
         e._LogMessage = logMessage;
         try {
@@ -445,7 +445,7 @@ try {
       As4clientRecipientInfoEventArgs e = null;
 	  if (OnRecipientInfo != null) {
         e = new As4clientRecipientInfoEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Issuer     = issuer;
         e._SerialNumber = serialNumber;
         e._EncryptionAlgorithm = encryptionAlgorithm;
@@ -477,7 +477,7 @@ try {
       As4clientSetCookieEventArgs e = null;
 	  if (OnSetCookie != null) {
         e = new As4clientSetCookieEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Name       = name;
         e._Value      = value;
         e._Expires    = expires;
@@ -511,7 +511,7 @@ try {
       As4clientSignerCertInfoEventArgs e = null;
 	  if (OnSignerCertInfo != null) {
         e = new As4clientSignerCertInfoEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Issuer     = issuer;
         e._SerialNumber = serialNumber;
         e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -542,7 +542,7 @@ try {
       As4clientSSLServerAuthenticationEventArgs e = null;
 	  if (OnSSLServerAuthentication != null) {
         e = new As4clientSSLServerAuthenticationEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._CertEncodedB   = certEncoded;
         e._CertSubject    = certSubject;
         e._CertIssuer     = certIssuer;
@@ -581,7 +581,7 @@ try {
       As4clientSSLStatusEventArgs e = null;
 	  if (OnSSLStatus != null) {
         e = new As4clientSSLStatusEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Message    = message;
         try {
           if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -610,7 +610,7 @@ try {
       As4clientStartTransferEventArgs e = null;
 	  if (OnStartTransfer != null) {
         e = new As4clientStartTransferEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Direction  = direction;
         try {
           if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -639,7 +639,7 @@ try {
       As4clientTransferEventArgs e = null;
 	  if (OnTransfer != null) {
         e = new As4clientTransferEventArgs();
-        e.Charset    = ((um)obj).S();
+        e.Charset    = ((um)obj).GetCharset();
         e._Direction  = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -1448,7 +1448,7 @@ try {
       try {
         // Other configuration strings are passed to the inner object unchanged, and its errors are
         // rethrown as the component exception type.
-        return ((um)obj).F(configurationString);
+        return ((um)obj).Config(configurationString);
       }catch (PA e) { throw new InEDIAs4clientException(e); }
     }
 

@@ -600,7 +600,7 @@ namespace nsoftware.InEDI {
       get {
         // SyncRoot is kept by the inner object, not in the syncObj field; the firing methods
         // always lock syncObj, whatever value is set here.
-        return ((ibe160C.um)obj).m();
+        return ((ibe160C.um)obj).GetSyncRoot();
     
       }
       set {
@@ -630,7 +630,7 @@ namespace nsoftware.InEDI {
         e = new EdireaderEndFunctionalGroupEventArgs();
         // Every firing method copies the inner object's current charset into the event args before
         // raising the event.
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Count = count;
@@ -689,7 +689,7 @@ namespace nsoftware.InEDI {
       EdireaderEndInterchangeEventArgs e = null;
       if (OnEndInterchange != null) {
         e = new EdireaderEndInterchangeEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -730,7 +730,7 @@ namespace nsoftware.InEDI {
       EdireaderEndLoopEventArgs e = null;
       if (OnEndLoop != null) {
         e = new EdireaderEndLoopEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if (invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -773,7 +773,7 @@ namespace nsoftware.InEDI {
       EdireaderEndTransactionEventArgs e = null;
       if (OnEndTransaction != null) {
         e = new EdireaderEndTransactionEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Count = count;
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
       EdireaderErrorEventArgs e = null;
       if (OnError != null) {
         e = new EdireaderErrorEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -857,7 +857,7 @@ namespace nsoftware.InEDI {
       EdireaderResolveSchemaEventArgs e = null;
       if (OnResolveSchema != null) {
         e = new EdireaderResolveSchemaEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._TransactionCode = transactionCode;
         e._StandardVersion = standardVersion;
         try {
@@ -901,7 +901,7 @@ namespace nsoftware.InEDI {
       EdireaderSegmentEventArgs e = null;
       if (OnSegment != null) {
         e = new EdireaderSegmentEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._Name = name;
         e._LoopName = loopName;
@@ -946,7 +946,7 @@ namespace nsoftware.InEDI {
       EdireaderStartFunctionalGroupEventArgs e = null;
       if (OnStartFunctionalGroup != null) {
         e = new EdireaderStartFunctionalGroupEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -990,7 +990,7 @@ namespace nsoftware.InEDI {
       EdireaderStartInterchangeEventArgs e = null;
       if (OnStartInterchange != null) {
         e = new EdireaderStartInterchangeEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -1033,7 +1033,7 @@ namespace nsoftware.InEDI {
       EdireaderStartLoopEventArgs e = null;
       if (OnStartLoop != null) {
         e = new EdireaderStartLoopEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Name = name;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -1077,7 +1077,7 @@ namespace nsoftware.InEDI {
       EdireaderStartTransactionEventArgs e = null;
       if (OnStartTransaction != null) {
         e = new EdireaderStartTransactionEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Code = code;
@@ -1127,7 +1127,7 @@ namespace nsoftware.InEDI {
       EdireaderWarningEventArgs e = null;
       if (OnWarning != null) {
         e = new EdireaderWarningEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._WarnCode = warnCode;
         e._Message = message;
         e._SegmentNumber = segmentNumber;
@@ -1651,7 +1651,7 @@ namespace nsoftware.InEDI {
         return ibe160C.J.m();
     }
       try {
-        return obj.F(configurationString);
+        return obj.Config(configurationString);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);

@@ -276,7 +276,7 @@ namespace nsoftware.InEDI {
         public object SyncRoot {
             // SyncRoot reads and writes go to obj. syncObj itself is not replaced, so the lock
             // used for event marshalling stays the same.
-            get { return ((um) obj).m(); }
+            get { return ((um) obj).GetSyncRoot(); }
             set { obj.SetSyncRoot(value); }
         }
 
@@ -292,7 +292,7 @@ namespace nsoftware.InEDI {
         {
             if (OnConnectionStatus != null) {
                 FtpConnectionStatusEventArgs e = new FtpConnectionStatusEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._ConnectionEvent = connectionEvent;
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -343,7 +343,7 @@ namespace nsoftware.InEDI {
         {
             if (OnDirList != null) {
                 FtpDirListEventArgs e = new FtpDirListEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._DirEntry = dirEntry;
                 e._FileName = fileName;
                 e._IsDir = isDir;
@@ -381,7 +381,7 @@ namespace nsoftware.InEDI {
             // Direction is passed through as an int. Its meaning is decided by the caller.
             if (OnEndTransfer != null) {
                 FtpEndTransferEventArgs e = new FtpEndTransferEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._Direction = direction;
 
                 try {
@@ -416,7 +416,7 @@ namespace nsoftware.InEDI {
             // endless recursion. The error only goes to obj.z.
             if (OnError != null) {
                 FtpErrorEventArgs e = new FtpErrorEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
 
@@ -442,7 +442,7 @@ namespace nsoftware.InEDI {
         {
             if (OnPITrail != null) {
                 FtpPITrailEventArgs e = new FtpPITrailEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._Direction = direction;
                 e._Message = message;
 
@@ -476,7 +476,7 @@ namespace nsoftware.InEDI {
         {
             if (OnSSLServerAuthentication != null) {
                 FtpSSLServerAuthenticationEventArgs e = new FtpSSLServerAuthenticationEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._CertEncodedB = certEncoded;
                 e._CertSubject = certSubject;
                 e._CertIssuer = certIssuer;
@@ -518,7 +518,7 @@ namespace nsoftware.InEDI {
         {
             if (OnSSLStatus != null) {
                 FtpSSLStatusEventArgs e = new FtpSSLStatusEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._Message = message;
 
                 try {
@@ -551,7 +551,7 @@ namespace nsoftware.InEDI {
         {
             if (OnStartTransfer != null) {
                 FtpStartTransferEventArgs e = new FtpStartTransferEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._Direction = direction;
 
                 try {
@@ -584,7 +584,7 @@ namespace nsoftware.InEDI {
         {
             if (OnTransfer != null) {
                 FtpTransferEventArgs e = new FtpTransferEventArgs();
-                e.Charset = ((um) obj).S();
+                e.Charset = ((um) obj).GetCharset();
                 e._Direction = direction;
                 e._BytesTransferred = bytesTransferred;
                 e._PercentDone = percentDone;
@@ -1251,7 +1251,7 @@ namespace nsoftware.InEDI {
             }
             else {
                 try {
-                    return ((um) obj).F(configurationString);
+                    return ((um) obj).Config(configurationString);
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
         }

@@ -360,7 +360,7 @@ Ediwriter
 	public object SyncRoot {
 		// Reads and writes the lock object held by the worker. Replacing it does not change
 		// syncObj, which the Fire methods use to wait.
-		get { return ((ibe160C.um) obj).m(); }
+		get { return ((ibe160C.um) obj).GetSyncRoot(); }
 		set { ((ibe160C.um) obj).P(value); }
 	}
 
@@ -374,7 +374,7 @@ Ediwriter
   			EdiwriterErrorEventArgs e = new EdiwriterErrorEventArgs();
 			// The charset comes from the worker's current state when the event is created.
 			// OutputData later decodes with it.
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -400,7 +400,7 @@ Ediwriter
 	public void FireOutput(byte[] outputData) {
 		if(onOutputHandler != null) {
   			EdiwriterOutputEventArgs e = new EdiwriterOutputEventArgs();
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._OutputDataB = outputData;
 			try {
 				if(invoker != null && invoker.InvokeRequired) {
@@ -430,7 +430,7 @@ Ediwriter
 	public void FireWarning(int warnCode, String message, int segmentNumber, String segmentTag, String segmentErrorCode, String elementErrorCode, int elementPosition) {
 		if(onWarningHandler != null) {
   			EdiwriterWarningEventArgs e = new EdiwriterWarningEventArgs();
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._WarnCode = warnCode;
 			e._Message = message;
 			e._SegmentNumber = segmentNumber;
@@ -520,7 +520,7 @@ Ediwriter
 			try {
 	    		// Decodes the worker's current output bytes with the worker's charset on every
 	    		// read.
-	    		return (String) ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um) obj).S()); } 
+	    		return (String) ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um) obj).GetCharset()); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -586,11 +586,11 @@ public void
 public String
 	Config(String configurationString) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }
-		// "NodeID" is answered locally and never reaches obj.F. It is still subject to the key
+		// "NodeID" is answered locally and never reaches obj.Config. It is still subject to the key
 		// registration above.
 		if(configurationString == "NodeID") return ibe160C.J.m();
 		try {
-			return obj.F(configurationString); } 
+			return obj.Config(configurationString); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 

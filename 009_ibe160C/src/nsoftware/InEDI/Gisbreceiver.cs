@@ -379,7 +379,7 @@ namespace nsoftware.InEDI
 		{
 			get
 			{
-				return ((ibe160C.um)obj).m();
+				return ((ibe160C.um)obj).GetSyncRoot();
 			}
 			set
 			{
@@ -399,7 +399,7 @@ namespace nsoftware.InEDI
 				GisbreceiverErrorEventArgs e = new GisbreceiverErrorEventArgs();
 				// The charset is captured at fire time. It is not used by the error args' own
 				// properties.
-				e.Charset = ((ibe160C.um)obj).S();
+				e.Charset = ((ibe160C.um)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -453,7 +453,7 @@ namespace nsoftware.InEDI
 			if (dvo != null)
 			{
 				GisbreceiverLogEventArgs e = new GisbreceiverLogEventArgs();
-				e.Charset = ((ibe160C.um)obj).S();
+				e.Charset = ((ibe160C.um)obj).GetCharset();
 				e._LogType = logType;
 				e._LogMessageB = logMessage;
 
@@ -897,7 +897,7 @@ namespace nsoftware.InEDI
 				{
 					// The text view decodes the same bytes as RequestB, using the inner object's
 					// current charset, so the two views always agree.
-					return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).S());
+					return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).GetCharset());
 				}
 				catch(ibe160C.PA e)
 				{
@@ -910,7 +910,7 @@ namespace nsoftware.InEDI
 				{
 					// The string is encoded with the current charset before storing. Changing the
 					// charset afterward changes what Request returns.
-					obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+					obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1045,7 +1045,7 @@ namespace nsoftware.InEDI
 			{
 				try
 				{
-					return ibe160C.Kb.U(obj.GetResponseB(), ((ibe160C.um)obj).S());
+					return ibe160C.Kb.U(obj.GetResponseB(), ((ibe160C.um)obj).GetCharset());
 				}
 				catch(ibe160C.PA e)
 				{
@@ -1196,7 +1196,7 @@ namespace nsoftware.InEDI
 			}
 			try
 			{
-				return obj.F(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch(ibe160C.PA e)
 			{

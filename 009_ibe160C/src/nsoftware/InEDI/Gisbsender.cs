@@ -239,7 +239,7 @@ namespace nsoftware.InEDI {
 		public object SyncRoot {
 			// SyncRoot is stored in obj and accessed through two different interfaces. Setting it
 			// does not replace syncObj, which keeps guarding event marshalling.
-			get { return ((um)obj).m(); }
+			get { return ((um)obj).GetSyncRoot(); }
 			set { ((Jd)obj).SetSyncRoot(value); }
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -253,7 +253,7 @@ namespace nsoftware.InEDI {
 
 			// Every event args object takes the component's current Charset from obj. The args use
 			// it to turn byte fields into strings.
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._StatusCode = statusCode;
 			e._Description = description;
 
@@ -296,7 +296,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderDisconnectedEventArgs e = new GisbsenderDisconnectedEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._StatusCode = statusCode;
 			e._Description = description;
 
@@ -331,7 +331,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderEndTransferEventArgs e = new GisbsenderEndTransferEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Direction = direction;
 
 			
@@ -365,7 +365,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderErrorEventArgs e = new GisbsenderErrorEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 
@@ -394,7 +394,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderHeaderEventArgs e = new GisbsenderHeaderEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Field = field;
 			e._Value = value;
 
@@ -429,7 +429,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderLogEventArgs e = new GisbsenderLogEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._LogType = logType;
 			e._LogMessageB = logMessage;
 
@@ -464,7 +464,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderSetCookieEventArgs e = new GisbsenderSetCookieEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Name = name;
 			e._Value = value;
 			e._Expires = expires;
@@ -503,7 +503,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderSSLServerAuthenticationEventArgs e = new GisbsenderSSLServerAuthenticationEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
 			e._CertIssuer = certIssuer;
@@ -546,7 +546,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderSSLStatusEventArgs e = new GisbsenderSSLStatusEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Message = message;
 
 			
@@ -580,7 +580,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderStartTransferEventArgs e = new GisbsenderStartTransferEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Direction = direction;
 
 			
@@ -614,7 +614,7 @@ namespace nsoftware.InEDI {
 			}
 			GisbsenderTransferEventArgs e = new GisbsenderTransferEventArgs();
 
-			e.Charset = ((um)obj).S();
+			e.Charset = ((um)obj).GetCharset();
 			e._Direction = direction;
 			e._BytesTransferred = bytesTransferred;
 			e._PercentDone = percentDone;
@@ -1136,7 +1136,7 @@ namespace nsoftware.InEDI {
 				try {
 					// The bytes are decoded with the current Charset on every read. The same bytes
 					// are available undecoded through ResponseContentB.
-					return Kb.U(obj.GetResponseContentB(), ((um)obj).S());
+					return Kb.U(obj.GetResponseContentB(), ((um)obj).GetCharset());
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
@@ -1287,7 +1287,7 @@ namespace nsoftware.InEDI {
 				return J.m();
 			}
 			try {
-				return ((um)obj).F(configurationString);
+				return ((um)obj).Config(configurationString);
 			} catch (PA ex) {
 				throw new InEDIGisbsenderException(ex);
 			}

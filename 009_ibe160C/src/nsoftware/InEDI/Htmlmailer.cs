@@ -303,7 +303,7 @@ namespace nsoftware.InEDI {
         public object SyncRoot {
             // SyncRoot is read and written through the inner object, not through syncObj, which
             // the event dispatch uses.
-            get { return ((ibe160C.um)obj).m(); }
+            get { return ((ibe160C.um)obj).GetSyncRoot(); }
             set { obj.SetSyncRoot(value); }
         }
 
@@ -313,7 +313,7 @@ namespace nsoftware.InEDI {
                 HtmlmailerConnectionStatusEventArgs args = new HtmlmailerConnectionStatusEventArgs();
     // Charset is set first so the args can use it when converting the string fields assigned after
     // it.
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._ConnectionEvent = connectionEvent;
                 args._StatusCode = statusCode;
                 args._Description = description;
@@ -359,7 +359,7 @@ namespace nsoftware.InEDI {
         public void FireEndTransfer(int direction) {
             if (OnEndTransfer != null) {
                 HtmlmailerEndTransferEventArgs args = new HtmlmailerEndTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -389,7 +389,7 @@ namespace nsoftware.InEDI {
         public void FireError(int errorCode, string description) {
             if (OnError != null) {
                 HtmlmailerErrorEventArgs args = new HtmlmailerErrorEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._ErrorCode = errorCode;
                 args._Description = description;
                 try {
@@ -417,7 +417,7 @@ namespace nsoftware.InEDI {
         public void FirePITrail(int direction, string message) {
             if (OnPITrail != null) {
                 HtmlmailerPITrailEventArgs args = new HtmlmailerPITrailEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 args._Message = message;
                 try {
@@ -448,7 +448,7 @@ namespace nsoftware.InEDI {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLServerAuthentication != null) {
                 HtmlmailerSSLServerAuthenticationEventArgs args = new HtmlmailerSSLServerAuthenticationEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._CertEncodedB = certEncoded;
                 args._CertSubject = certSubject;
                 args._CertIssuer = certIssuer;
@@ -488,7 +488,7 @@ namespace nsoftware.InEDI {
         public void FireSSLStatus(string message) {
             if (OnSSLStatus != null) {
                 HtmlmailerSSLStatusEventArgs args = new HtmlmailerSSLStatusEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Message = message;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -518,7 +518,7 @@ namespace nsoftware.InEDI {
         public void FireStartTransfer(int direction) {
             if (OnStartTransfer != null) {
                 HtmlmailerStartTransferEventArgs args = new HtmlmailerStartTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -548,7 +548,7 @@ namespace nsoftware.InEDI {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
             if (OnTransfer != null) {
                 HtmlmailerTransferEventArgs args = new HtmlmailerTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 args._BytesTransferred = bytesTransferred;
                 args._PercentDone = percentDone;
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Passing "Name=Value" sets a setting, while a bare name reads it. Inner
                     // errors surface as InEDIHtmlmailerException.
-                    return ((ibe160C.um)obj).F(configurationString);
+                    return ((ibe160C.um)obj).Config(configurationString);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }

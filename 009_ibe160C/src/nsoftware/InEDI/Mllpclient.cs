@@ -248,7 +248,7 @@ namespace nsoftware.InEDI {
     public object SyncRoot {
       // The read and the write go to different members of the inner object, shown here as um.m and
       // MllpClientEngine.T.
-      get{return ((ibe160C.um)obj).m();}
+      get{return ((ibe160C.um)obj).GetSyncRoot();}
       set{obj.SetSyncRoot(value);}
     }
 #endregion SyncRoot
@@ -264,7 +264,7 @@ namespace nsoftware.InEDI {
         MllpclientAckInEventArgs e = new MllpclientAckInEventArgs();
         // Charset is set on every event args object, apparently so its string members can convert
         // from the raw bytes; the same line appears in each Fire method.
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Accepted = accepted;
         try {
           if(invoker != null && invoker.InvokeRequired) {
@@ -303,7 +303,7 @@ namespace nsoftware.InEDI {
     public void FireAckOut(bool[] accept) {
       if(OnAckOut != null) {
         MllpclientAckOutEventArgs e = new MllpclientAckOutEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         // accept is a one-element array used as an in/out flag. Index 0 carries the current value
         // in and the handler's choice back out.
         e._Accept = accept[0];
@@ -340,7 +340,7 @@ namespace nsoftware.InEDI {
     public void FireConnected(int statusCode, string description) {
       if(OnConnected != null) {
         MllpclientConnectedEventArgs e = new MllpclientConnectedEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -373,7 +373,7 @@ namespace nsoftware.InEDI {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if(OnConnectionStatus != null) {
         MllpclientConnectionStatusEventArgs e = new MllpclientConnectionStatusEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -407,7 +407,7 @@ namespace nsoftware.InEDI {
     public void FireDisconnected(int statusCode, string description) {
       if(OnDisconnected != null) {
         MllpclientDisconnectedEventArgs e = new MllpclientDisconnectedEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -440,7 +440,7 @@ namespace nsoftware.InEDI {
     public void FireEndTransfer() {
       if(OnEndTransfer != null) {
         MllpclientEndTransferEventArgs e = new MllpclientEndTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if(invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -471,7 +471,7 @@ namespace nsoftware.InEDI {
     public void FireError(int errorCode, string description) {
       if(OnError != null) {
         MllpclientErrorEventArgs e = new MllpclientErrorEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -500,7 +500,7 @@ namespace nsoftware.InEDI {
     public void FireLog(int logLevel, string message, string logType) {
       if(OnLog != null) {
         MllpclientLogEventArgs e = new MllpclientLogEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -534,7 +534,7 @@ namespace nsoftware.InEDI {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if(OnSSLServerAuthentication != null) {
         MllpclientSSLServerAuthenticationEventArgs e = new MllpclientSSLServerAuthenticationEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -573,7 +573,7 @@ namespace nsoftware.InEDI {
     public void FireSSLStatus(string message) {
       if(OnSSLStatus != null) {
         MllpclientSSLStatusEventArgs e = new MllpclientSSLStatusEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Message = message;
         try {
           if(invoker != null && invoker.InvokeRequired) {
@@ -605,7 +605,7 @@ namespace nsoftware.InEDI {
     public void FireStartTransfer() {
       if(OnStartTransfer != null) {
         MllpclientStartTransferEventArgs e = new MllpclientStartTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if(invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -636,7 +636,7 @@ namespace nsoftware.InEDI {
     public void FireTransfer(long bytesTransferred, byte[] data) {
       if(OnTransfer != null) {
         MllpclientTransferEventArgs e = new MllpclientTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._BytesTransferred = bytesTransferred;
         e._DataB = data;
         try {
@@ -859,7 +859,7 @@ namespace nsoftware.InEDI {
         try {
           // Bytes are decoded using the component's current charset. Changing the charset changes
           // how the same stored bytes read back.
-          return ibe160C.Kb.U(obj.GetInputDataB(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetInputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
         catch(ibe160C.PA e) {
@@ -870,7 +870,7 @@ namespace nsoftware.InEDI {
         try {
           // The string is encoded with the current charset at the time of setting, so set the
           // charset before InputData.
-          obj.SetInputDataB(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+          obj.SetInputDataB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
 
         }
         catch(ibe160C.PA e) {
@@ -1012,7 +1012,7 @@ namespace nsoftware.InEDI {
         try {
           // Decoded with the same charset as InputData. OutputDataB holds the same bytes without
           // decoding.
-          return ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
         catch(ibe160C.PA e) {
@@ -1178,7 +1178,7 @@ namespace nsoftware.InEDI {
         try {
           // Any other configuration string is passed through unchanged, and its result is returned
           // as the inner object gives it.
-          return ((ibe160C.um)obj).F(configurationString);
+          return ((ibe160C.um)obj).Config(configurationString);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);

@@ -369,7 +369,7 @@ namespace nsoftware.InEDI {
     public object SyncRoot {
       // Both the getter and the setter go straight to the inner object, not to the syncObj field
       // used by the Fire methods.
-      get { return ((ibe160C.um) obj).m(); }
+      get { return ((ibe160C.um) obj).GetSyncRoot(); }
       set { obj.SetSyncRoot(value); }
     }
 
@@ -381,7 +381,7 @@ namespace nsoftware.InEDI {
         OftpserverAcceptConnectionEventArgs e = new OftpserverAcceptConnectionEventArgs();
         // Charset is set before the fields so handlers see the character set in effect for this
         // firing.
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._ClientSSIDCode = clientSSIDCode;
         e._ClientPassword = clientPassword;
@@ -430,7 +430,7 @@ namespace nsoftware.InEDI {
     public void FireAcceptFile(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, bool[] accept, string[] filename, bool[] overwrite, int[] errorCode, string[] errorDescription) {
       if (acceptFileHandler != null) {
         OftpserverAcceptFileEventArgs e = new OftpserverAcceptFileEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._VirtualFileName = virtualFileName;
         e._VirtualFileDate = virtualFileDate;
@@ -474,7 +474,7 @@ namespace nsoftware.InEDI {
     public void FireCertificateReceived(string connectionId, string certificateFileName, int certificateExchangeType) {
       if (certificateReceivedHandler != null) {
         OftpserverCertificateReceivedEventArgs e = new OftpserverCertificateReceivedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._CertificateFileName = certificateFileName;
         e._CertificateExchangeType = certificateExchangeType;
@@ -504,7 +504,7 @@ namespace nsoftware.InEDI {
     public void FireConnected(string connectionId, int statusCode, string description) {
       if (connectedHandler != null) {
         OftpserverConnectedEventArgs e = new OftpserverConnectedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -534,7 +534,7 @@ namespace nsoftware.InEDI {
     public void FireConnectionRequest(string address, int port, bool[] accept) {
       if (connectionRequestHandler != null) {
         OftpserverConnectionRequestEventArgs e = new OftpserverConnectionRequestEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._Address = address;
         e._Port = port;
         e._Accept = accept[0];
@@ -567,7 +567,7 @@ namespace nsoftware.InEDI {
     public void FireDisconnected(string connectionId, int statusCode, string description) {
       if (disconnectedHandler != null) {
         OftpserverDisconnectedEventArgs e = new OftpserverDisconnectedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -597,7 +597,7 @@ namespace nsoftware.InEDI {
     public void FireEndResponse(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, string creator, int reasonCode, string reasonText, string[] fileHash, string signature, int direction) {
       if (endResponseHandler != null) {
         OftpserverEndResponseEventArgs e = new OftpserverEndResponseEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._VirtualFileName = virtualFileName;
         e._VirtualFileDate = virtualFileDate;
@@ -637,7 +637,7 @@ namespace nsoftware.InEDI {
     public void FireEndTransfer(string connectionId, int direction, string localFile, string virtualFileName, string virtualFileDate, string destination, string originator, int reasonCode, string reasonText, long fileSize, string fileHash, bool[] sendEndResponse) {
       if (endTransferHandler != null) {
         OftpserverEndTransferEventArgs e = new OftpserverEndTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile;
@@ -679,7 +679,7 @@ namespace nsoftware.InEDI {
     public void FireError(string connectionId, int errorCode, string description) {
       if (errorHandler != null) {
         OftpserverErrorEventArgs e = new OftpserverErrorEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._ErrorCode = errorCode;
         e._Description = description;
@@ -705,7 +705,7 @@ namespace nsoftware.InEDI {
     public void FirePITrail(string connectionId, int direction, byte[] data, int commandId, string commandDescription) {
       if (piTrailHandler != null) {
         OftpserverPITrailEventArgs e = new OftpserverPITrailEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._DataB = data;
@@ -737,7 +737,7 @@ namespace nsoftware.InEDI {
     public void FireReadyToSend(string connectionId) {
       if (readyToSendHandler != null) {
         OftpserverReadyToSendEventArgs e = new OftpserverReadyToSendEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -765,7 +765,7 @@ namespace nsoftware.InEDI {
     public void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (sslClientAuthenticationHandler != null) {
         OftpserverSSLClientAuthenticationEventArgs e = new OftpserverSSLClientAuthenticationEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
@@ -801,7 +801,7 @@ namespace nsoftware.InEDI {
     public void FireSSLStatus(string connectionId, string message) {
       if (sslStatusHandler != null) {
         OftpserverSSLStatusEventArgs e = new OftpserverSSLStatusEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Message = message;
         try {
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
     public void FireStartTransfer(string connectionId, int direction, string[] localFile, string virtualFileName, string virtualFileDate, string destination, string originator) {
       if (startTransferHandler != null) {
         OftpserverStartTransferEventArgs e = new OftpserverStartTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile[0];
@@ -867,7 +867,7 @@ namespace nsoftware.InEDI {
     public void FireTransfer(string connectionId, int direction, string localFile, string virtualFileName, string virtualFileDate, string destination, string originator, long bytesTransferred, byte[] text) {
       if (transferHandler != null) {
         OftpserverTransferEventArgs e = new OftpserverTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile;
@@ -1312,7 +1312,7 @@ namespace nsoftware.InEDI {
         return ibe160C.J.m();
       } else {
         try {
-          return ((ibe160C.um) obj).F(configurationString);
+          return ((ibe160C.um) obj).Config(configurationString);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);

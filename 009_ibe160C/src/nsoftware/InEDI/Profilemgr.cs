@@ -133,7 +133,7 @@ namespace nsoftware.InEDI {
 	public void FireError(int errorCode, string description) {
 		if (OnError != null) {
 			ProfilemgrErrorEventArgs e = new ProfilemgrErrorEventArgs();
-			e.Charset = ((ibe160C.um)obj).S();
+			e.Charset = ((ibe160C.um)obj).GetCharset();
 			e._ErrorCode = errorCode; e._Description = description;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -162,7 +162,7 @@ namespace nsoftware.InEDI {
 	public void FirePartner(string partnerIdentifier, string partnerURL) {
 		if (OnPartner != null) {
 			ProfilemgrPartnerEventArgs e = new ProfilemgrPartnerEventArgs();
-			e.Charset = ((ibe160C.um)obj).S();
+			e.Charset = ((ibe160C.um)obj).GetCharset();
 			e._partnerIdentifier = partnerIdentifier; e._partnerURL = partnerURL;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -197,7 +197,7 @@ namespace nsoftware.InEDI {
 	public void FirePartnerDirectory(string name, string[] directory) {
 		if (OnPartnerDirectory != null) {
 			ProfilemgrPartnerDirectoryEventArgs e = new ProfilemgrPartnerDirectoryEventArgs();
-			e.Charset = ((ibe160C.um)obj).S();
+			e.Charset = ((ibe160C.um)obj).GetCharset();
 			e._Name = name; e._Directory = directory[0];
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -233,7 +233,7 @@ namespace nsoftware.InEDI {
 	public void FireProperty(string propName, string propValue) {
 		if (OnProperty != null) {
 			ProfilemgrPropertyEventArgs e = new ProfilemgrPropertyEventArgs();
-			e.Charset = ((ibe160C.um)obj).S();
+			e.Charset = ((ibe160C.um)obj).GetCharset();
 			e._propName = propName; e._propValue = propValue;
 			try {
 				if (invoker != null && invoker.InvokeRequired) {
@@ -518,7 +518,7 @@ namespace nsoftware.InEDI {
 	public string Config(string configurationString) {
 		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }
 		if (configurationString == "NodeID") { return ibe160C.J.m(); }
-		try { return ((ibe160C.um)this.obj).F(configurationString); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
+		try { return ((ibe160C.um)this.obj).Config(configurationString); } catch(InEDIException e) { throw new InEDIProfilemgrException(e); }
 	}
 	public void DeleteProfile(string partnerOrganization) {
 		if (!rtk_pass) { ibe160C.n.s(99, typeof(Profilemgr), rtk); rtk_pass = true; }

@@ -341,7 +341,7 @@ namespace nsoftware.InEDI {
             get {
                 // Reads and writes go to the core, so the sync object is held there and not in the
                 // syncObj field of this class.
-                return ((ibe160C.um)(obj)).m();
+                return ((ibe160C.um)(obj)).GetSyncRoot();
             }
             set {
                 ((ibe160C.Jd)(obj)).SetSyncRoot(value);
@@ -360,7 +360,7 @@ namespace nsoftware.InEDI {
             if (OnConnected != null) {
                 SftpConnectedEventArgs e = new SftpConnectedEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -411,7 +411,7 @@ namespace nsoftware.InEDI {
             if (OnConnectionStatus != null) {
                 SftpConnectionStatusEventArgs e = new SftpConnectionStatusEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._ConnectionEvent = connectionEvent;
                 e._StatusCode = statusCode;
@@ -452,7 +452,7 @@ namespace nsoftware.InEDI {
             if (OnDirList != null) {
                 SftpDirListEventArgs e = new SftpDirListEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._DirEntry = dirEntry;
                 e._FileName = fileName;
@@ -495,7 +495,7 @@ namespace nsoftware.InEDI {
             if (OnDisconnected != null) {
                 SftpDisconnectedEventArgs e = new SftpDisconnectedEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -535,7 +535,7 @@ namespace nsoftware.InEDI {
             if (OnEndTransfer != null) {
                 SftpEndTransferEventArgs e = new SftpEndTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -580,7 +580,7 @@ namespace nsoftware.InEDI {
             if (OnError != null) {
                 SftpErrorEventArgs e = new SftpErrorEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._ErrorCode = errorCode;
                 e._Description = description;
@@ -614,7 +614,7 @@ namespace nsoftware.InEDI {
             if (OnSSHCustomAuth != null) {
                 SftpSSHCustomAuthEventArgs e = new SftpSSHCustomAuthEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Packet = packet[0];
 
@@ -655,7 +655,7 @@ namespace nsoftware.InEDI {
             if (OnSSHKeyboardInteractive != null) {
                 SftpSSHKeyboardInteractiveEventArgs e = new SftpSSHKeyboardInteractiveEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Name = name;
                 e._Instructions = instructions;
@@ -700,7 +700,7 @@ namespace nsoftware.InEDI {
             if (OnSSHServerAuthentication != null) {
                 SftpSSHServerAuthenticationEventArgs e = new SftpSSHServerAuthenticationEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 // The host key bytes are passed by reference and not copied. A handler that
                 // changes e's byte array changes the caller's buffer.
@@ -750,7 +750,7 @@ namespace nsoftware.InEDI {
             if (OnSSHStatus != null) {
                 SftpSSHStatusEventArgs e = new SftpSSHStatusEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Message = message;
 
@@ -789,7 +789,7 @@ namespace nsoftware.InEDI {
             if (OnStartTransfer != null) {
                 SftpStartTransferEventArgs e = new SftpStartTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
             if (OnTransfer != null) {
                 SftpTransferEventArgs e = new SftpTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -910,7 +910,7 @@ namespace nsoftware.InEDI {
             // connection.
             if (configurationString == "NodeID") return ibe160C.J.m();
             try {
-                return ((ibe160C.um)(obj)).F(configurationString);
+                return ((ibe160C.um)(obj)).Config(configurationString);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);

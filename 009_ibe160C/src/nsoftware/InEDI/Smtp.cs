@@ -364,7 +364,7 @@ namespace nsoftware.InEDI {
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Object SyncRoot {
-            get { return (Object)((um)obj).m(); }
+            get { return (Object)((um)obj).GetSyncRoot(); }
             set { obj.SetSyncRoot(value); }
         }
 
@@ -377,7 +377,7 @@ namespace nsoftware.InEDI {
         public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
             if (connectionStatusHandler != null) {
                 SmtpConnectionStatusEventArgs e = new SmtpConnectionStatusEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._ConnectionEvent = connectionEvent;
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -419,7 +419,7 @@ namespace nsoftware.InEDI {
         public void FireEndTransfer(int direction) {
             if (endTransferHandler != null) {
                 SmtpEndTransferEventArgs e = new SmtpEndTransferEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Direction = direction;
                 
                 
@@ -452,7 +452,7 @@ namespace nsoftware.InEDI {
         public void FireError(int errorCode, string description) {
             if (errorHandler != null) {
                 SmtpErrorEventArgs e = new SmtpErrorEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 
@@ -481,7 +481,7 @@ namespace nsoftware.InEDI {
         public void FireExpand(string address) {
             if (expandHandler != null) {
                 SmtpExpandEventArgs e = new SmtpExpandEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Address = address;
                 
                 
@@ -514,7 +514,7 @@ namespace nsoftware.InEDI {
         public void FirePITrail(int direction, string message) {
             if (piTrailHandler != null) {
                 SmtpPITrailEventArgs e = new SmtpPITrailEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Direction = direction;
                 e._Message = message;
                 
@@ -547,7 +547,7 @@ namespace nsoftware.InEDI {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (sslServerAuthenticationHandler != null) {
                 SmtpSSLServerAuthenticationEventArgs e = new SmtpSSLServerAuthenticationEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._CertEncodedB = certEncoded;
                 e._CertSubject = certSubject;
                 e._CertIssuer = certIssuer;
@@ -588,7 +588,7 @@ namespace nsoftware.InEDI {
         public void FireSSLStatus(string message) {
             if (sslStatusHandler != null) {
                 SmtpSSLStatusEventArgs e = new SmtpSSLStatusEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Message = message;
                 
                 
@@ -621,7 +621,7 @@ namespace nsoftware.InEDI {
         public void FireStartTransfer(int direction) {
             if (startTransferHandler != null) {
                 SmtpStartTransferEventArgs e = new SmtpStartTransferEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Direction = direction;
                 
                 
@@ -654,7 +654,7 @@ namespace nsoftware.InEDI {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
             if (transferHandler != null) {
                 SmtpTransferEventArgs e = new SmtpTransferEventArgs();
-                e.Charset = ((um)obj).S();
+                e.Charset = ((um)obj).GetCharset();
                 e._Direction = direction;
                 e._BytesTransferred = bytesTransferred;
                 e._PercentDone = percentDone;
@@ -1140,11 +1140,11 @@ namespace nsoftware.InEDI {
                     // Message and MessageB share one store. The text is converted with the charset
                     // obj currently reports, so changing that charset between a set and a get can
                     // change the text read back.
-                    try { return Kb.U(obj.GetMessageB(), ((um)obj).S()); }
+                    try { return Kb.U(obj.GetMessageB(), ((um)obj).GetCharset()); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
-                    try { obj.SetMessageB(Kb.b(value, ((um)obj).S())); }
+                    try { obj.SetMessageB(Kb.b(value, ((um)obj).GetCharset())); }
                     catch (PA ex) { throw new InEDISmtpException(ex); }
                 }
             }
@@ -1502,7 +1502,7 @@ namespace nsoftware.InEDI {
                     return J.m();                
                 }
 
-                try { return ((um)obj).F(configurationString); }
+                try { return ((um)obj).Config(configurationString); }
                 catch (PA ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>

@@ -360,7 +360,7 @@ namespace nsoftware.InEDI {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.Browsable(false)]
-		public Object SyncRoot { get { return ((um)obj).m(); } set { ((Jd)obj).SetSyncRoot(value); } }
+		public Object SyncRoot { get { return ((um)obj).GetSyncRoot(); } set { ((Jd)obj).SetSyncRoot(value); } }
 	
 		#pragma warning restore 1591
 
@@ -374,7 +374,7 @@ namespace nsoftware.InEDI {
 				As1senderConnectionStatusEventArgs e = new As1senderConnectionStatusEventArgs();
 				// Charset is read when the event fires, so a Config change between events is
 				// reflected in the next one.
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -414,7 +414,7 @@ namespace nsoftware.InEDI {
 		public void FireEndTransfer(){
 			if (this.OnEndTransfer != null) {
 				As1senderEndTransferEventArgs e = new As1senderEndTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
 					  lock (syncObj) {
@@ -442,7 +442,7 @@ namespace nsoftware.InEDI {
 		public void FireError(int errorCode, string description){
 			if (this.OnError != null) {
 				As1senderErrorEventArgs e = new As1senderErrorEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -470,7 +470,7 @@ namespace nsoftware.InEDI {
 		public void FireHeader(string field, string value){
 			if (this.OnHeader != null) {
 				As1senderHeaderEventArgs e = new As1senderHeaderEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 				try {
@@ -500,7 +500,7 @@ namespace nsoftware.InEDI {
 		public void FireLog(string logType, byte[] logMessage){
 			if (this.OnLog != null) {
 				As1senderLogEventArgs e = new As1senderLogEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._LogType = logType;
 				// The log bytes are passed by reference, not copied, so a handler that changes the
 				// array changes what the caller holds.
@@ -532,7 +532,7 @@ namespace nsoftware.InEDI {
 		public void FirePITrail(int direction, string message){
 			if (this.OnPITrail != null) {
 				As1senderPITrailEventArgs e = new As1senderPITrailEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 				try {
@@ -562,7 +562,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept){
 			if (this.OnSSLServerAuthentication != null) {
 				As1senderSSLServerAuthenticationEventArgs e = new As1senderSSLServerAuthenticationEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -600,7 +600,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLStatus(string message){
 			if (this.OnSSLStatus != null) {
 				As1senderSSLStatusEventArgs e = new As1senderSSLStatusEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -629,7 +629,7 @@ namespace nsoftware.InEDI {
 		public void FireStartTransfer(){
 			if (this.OnStartTransfer != null) {
 				As1senderStartTransferEventArgs e = new As1senderStartTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
 					  lock (syncObj) {
@@ -657,7 +657,7 @@ namespace nsoftware.InEDI {
 		public void FireTransfer(long bytesTransferred){
 			if (this.OnTransfer != null) {
 				As1senderTransferEventArgs e = new As1senderTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._BytesTransferred = bytesTransferred;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -1058,7 +1058,7 @@ namespace nsoftware.InEDI {
 		try {
 			// All other keywords, including unknown ones, go to obj, and its failures surface as
 			// InEDIAs1senderException.
-			return ((um)obj).F(configurationString);
+			return ((um)obj).Config(configurationString);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);

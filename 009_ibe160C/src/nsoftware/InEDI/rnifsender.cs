@@ -298,7 +298,7 @@ namespace nsoftware.InEDI {
 		public object SyncRoot {
 			// Reading and writing go through two different interfaces of the inner object. Whether
 			// a value that is set here is the one that is read back depends on that object.
-			get { return ((ibe160C.um) obj).m(); }
+			get { return ((ibe160C.um) obj).GetSyncRoot(); }
 			set { ((ibe160C.Jd) obj).SetSyncRoot(value); }
 		}
 		#region FireEvents
@@ -312,7 +312,7 @@ namespace nsoftware.InEDI {
 		public void FireConnected(int statusCode, string description) {
 			if (OnConnected != null) {
 				RnifsenderConnectedEventArgs e = new RnifsenderConnectedEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -354,7 +354,7 @@ namespace nsoftware.InEDI {
 		public void FireDisconnected(int statusCode, string description) {
 			if (OnDisconnected != null) {
 				RnifsenderDisconnectedEventArgs e = new RnifsenderDisconnectedEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -386,7 +386,7 @@ namespace nsoftware.InEDI {
 		public void FireEndTransfer(int direction) {
 			if (OnEndTransfer != null) {
 				RnifsenderEndTransferEventArgs e = new RnifsenderEndTransferEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Direction = direction;
 				try {
 					if (invoker != null && invoker.InvokeRequired)
@@ -421,7 +421,7 @@ namespace nsoftware.InEDI {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				RnifsenderErrorEventArgs e = new RnifsenderErrorEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -447,7 +447,7 @@ namespace nsoftware.InEDI {
 		public void FireHeader(string field, string value) {
 			if (OnHeader != null) {
 				RnifsenderHeaderEventArgs e = new RnifsenderHeaderEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 				try {
@@ -483,7 +483,7 @@ namespace nsoftware.InEDI {
 		public void FireRedirect(string location, bool [] accept) {
 			if (OnRedirect != null) {
 				RnifsenderRedirectEventArgs e = new RnifsenderRedirectEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Location = location;
 				// accept must hold at least one element. An empty array throws here, before any
 				// handler runs.
@@ -521,7 +521,7 @@ namespace nsoftware.InEDI {
 		public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
 			if (OnSetCookie != null) {
 				RnifsenderSetCookieEventArgs e = new RnifsenderSetCookieEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Name = name;
 				e._Value = value;
 				e._Expires = expires;
@@ -561,7 +561,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool [] accept) {
 			if (OnSSLServerAuthentication != null) {
 				RnifsenderSSLServerAuthenticationEventArgs e = new RnifsenderSSLServerAuthenticationEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -600,7 +600,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLStatus(string message) {
 			if (OnSSLStatus != null) {
 				RnifsenderSSLStatusEventArgs e = new RnifsenderSSLStatusEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired)
@@ -631,7 +631,7 @@ namespace nsoftware.InEDI {
 		public void FireStartTransfer(int direction) {
 			if (OnStartTransfer != null) {
 				RnifsenderStartTransferEventArgs e = new RnifsenderStartTransferEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Direction = direction;
 				try {
 					if (invoker != null && invoker.InvokeRequired)
@@ -666,7 +666,7 @@ namespace nsoftware.InEDI {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
 			if (OnTransfer != null) {
 				RnifsenderTransferEventArgs e = new RnifsenderTransferEventArgs();
-				e.Charset = ((ibe160C.um) obj).S();
+				e.Charset = ((ibe160C.um) obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -2060,7 +2060,7 @@ namespace nsoftware.InEDI {
 			// that charset changes how the same reply reads.
 			get {
 				try {
-					return ibe160C.Kb.U(obj.GetReplyDataB(), ((ibe160C.um) obj).S());
+					return ibe160C.Kb.U(obj.GetReplyDataB(), ((ibe160C.um) obj).GetCharset());
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
@@ -2583,7 +2583,7 @@ namespace nsoftware.InEDI {
 			try {
 				// Every other setting name is passed to the inner object. Its errors are rethrown
 				// as InEDIRnifsenderException.
-				return ((ibe160C.um) obj).F(configurationString);
+				return ((ibe160C.um) obj).Config(configurationString);
 			} catch (ibe160C.PA ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
