@@ -38,7 +38,7 @@ public class As1senderTests {
     public void SendsOverSmtpAndReadsTheReceiptOverPop3() {
         var (smtp, sent) = Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new As1SenderEngine(null, new object());
-        engine.cO(10);
+        engine.SetTimeout(10);
         engine.SetFrom("a@partnera.test");
         engine.SetSendTo("b@partnerb.test");
         engine.SetMailServer("127.0.0.1");
@@ -72,7 +72,7 @@ public class As1senderTests {
     public void RefusedPop3LoginFails() {
         var (pop, asked) = Peer("+OK ready", "+OK", "-ERR bad password");
         var engine = new As1SenderEngine(null, new object());
-        engine.cO(10);
+        engine.SetTimeout(10);
         engine.SetMailServer("127.0.0.1");
         ((um)engine).Config("POPPort=" + pop);
         var error = Assert.Throws<PA>(() => engine.Connect());

@@ -66,7 +66,7 @@ public class FtpTests {
 
     private static FtpEngine Engine(Owner owner, int port) {
         var engine = new FtpEngine(owner, new object());
-        engine.SetPassive(true); engine.SetSSLStartMode(3); engine.cO(10); engine.SetTransferMode(0);
+        engine.SetPassive(true); engine.SetSSLStartMode(3); engine.SetTimeout(10); engine.SetTransferMode(0);
         engine.SetRemoteHost("127.0.0.1"); engine.SetRemotePort(port); engine.SetUser("edi"); engine.SetPassword("secret");
         return engine;
     }

@@ -8,7 +8,7 @@ public class HtmlmailerTests {
     private static string Send(System.Action<HtmlMailerEngine> compose) {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new HtmlMailerEngine(null, new object());
-        engine.SetAuthMechanism(0); engine.SetMessageHTML(""); engine.SetMessageText(""); engine.SetParseHTML(true); engine.SetSSLStartMode(3); engine.cO(10);
+        engine.SetAuthMechanism(0); engine.SetMessageHTML(""); engine.SetMessageText(""); engine.SetParseHTML(true); engine.SetSSLStartMode(3); engine.SetTimeout(10);
         engine.SetMailServer("127.0.0.1"); engine.SetMailPort(port); engine.SetFrom("a@partnera.test"); engine.SetSendTo("b@partnerb.test");
         compose(engine);
         engine.Send();

@@ -36,7 +36,7 @@ public class MllpTests
             }
         });
         var engine = new MllpClientEngine(null, new object());
-        engine.cO(10);
+        engine.SetTimeout(10);
         engine.K("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
         return (engine, peer);
     }

@@ -29,7 +29,7 @@ public class MllpserverTests {
         server.set_LocalHost("127.0.0.1");
         server.set_Listening(true);
         var client = new MllpClientEngine(null, new object());
-        client.cO(10);
+        client.SetTimeout(10);
         // A thread of its own: the pool may be busy with the other tests' peers.
         var sent = Task.Factory.StartNew(() => {
             client.K("127.0.0.1", server.get_LocalPort());

@@ -15,7 +15,7 @@ public class SmtpTests {
 
     private static SmtpEngine Engine(Owner owner, int port) {
         var engine = new SmtpEngine(owner, new object());
-        engine.SetAuthMechanism(0); engine.SetSSLStartMode(3); engine.cO(10);
+        engine.SetAuthMechanism(0); engine.SetSSLStartMode(3); engine.SetTimeout(10);
         engine.SetMailServer("127.0.0.1"); engine.SetMailPort(port);
         engine.SetFrom("a@partnera.test"); engine.SetSendTo("b@partnerb.test"); engine.SetBCc("c@partnerc.test");
         return engine;

@@ -931,8 +931,8 @@ namespace ibe160C {
             } else if (setting.w("ProxyAuthorization") || setting.w("ProxyAuthScheme") || setting.w("ProxyPassword") || setting.w("ProxyPort") || setting.w("ProxyServer") || setting.w("ProxySSL") || setting.w("ProxyUser") || setting.w("FirewallData") || setting.w("InBufferSize") || setting.w("OutBufferSize") || setting.w("SSLEnabledProtocols") || setting.w("UseIPv6") || setting.w("FollowRedirects") || setting.w("UserAgent") || setting.w("UsePlatformHTTPClient") || setting.w("HttpVersion") || setting.w("ReuseSSLSession") || setting.w("SSLCipherStrength") || setting.w("SSLIncludeCertChain") || setting.w("SSLSecurityFlags") || setting.w("SSLEnabledCipherSuites") || setting.w("TLS12SignatureAlgorithms") || setting.w("TLS12SupportedGroups") || setting.w("TLS13SupportedGroups") || setting.w("TLS13KeyShareGroups") || setting.w("TLS13SignatureAlgorithms")) {
                 httpClient.cs(setting);
             } else if (setting.w("AsyncMDNTimeout")) {
-                if (setting.r()) return "" + httpClient.w();
-                httpClient.cO(setting.m());
+                if (setting.r()) return "" + httpClient.GetTimeout();
+                httpClient.SetTimeout(setting.m());
             } else if (setting.w("From")) {
                 if (setting.r()) return httpClient.jo();
                 httpClient.Pz(setting.U());

@@ -286,9 +286,9 @@ internal sealed class As3ReceiverEngine:
 						if (flag) {
 							flag = !entry.r();
 							if (!flag) {
-								return String.Concat("", Q.w());
+								return String.Concat("", Q.GetTimeout());
 							}
-							Q.cO(entry.m());
+							Q.SetTimeout(entry.m());
 						} else {
 							flag = entry.w("MaskSensitive");
 							if (flag) {
@@ -375,11 +375,11 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public int GetTimeout() {
-        return Q.w();
+        return Q.GetTimeout();
     }
 
 	public void SetTimeout(int value) {
-        Q.cO(value);
+        Q.SetTimeout(value);
     }
 
 	public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) {

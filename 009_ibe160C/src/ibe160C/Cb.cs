@@ -233,9 +233,9 @@ namespace ibe160C {
             int port = viaProxy ? proxy.Port : target.Port;
             System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient();
             try {
-                client.ReceiveTimeout = client.SendTimeout = w() > 0 ? w() * 1000 : 0;
+                client.ReceiveTimeout = client.SendTimeout = GetTimeout() > 0 ? GetTimeout() * 1000 : 0;
                 System.IAsyncResult pending = client.BeginConnect(host, port, null, null);
-                if (w() > 0 && !pending.AsyncWaitHandle.WaitOne(w() * 1000)) throw new PA(301, "Timeout connecting to " + host + ".");
+                if (GetTimeout() > 0 && !pending.AsyncWaitHandle.WaitOne(GetTimeout() * 1000)) throw new PA(301, "Timeout connecting to " + host + ".");
                 client.EndConnect(pending);
                 k(0, "Connected to " + host + ":" + port + ".");
                 System.IO.Stream stream = client.GetStream();

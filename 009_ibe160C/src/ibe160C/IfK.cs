@@ -23,7 +23,7 @@ namespace ibe160C {
 			try {
 				http.SetTransferMode(2);
 				http.SetSSLStartMode(3);
-				cO(((Jt)this).w());
+				SetTimeout(((Jt)this).GetTimeout());
 			}
 			catch(System.Exception) {
 			}
@@ -60,10 +60,10 @@ namespace ibe160C {
 			}
 			if(setting.w("Timeout")) {
 				if(!setting.r()) {
-					http.cO(setting.m());
+					http.SetTimeout(setting.m());
 					return "";
 				}
-				return "" + http.w();
+				return "" + http.GetTimeout();
 			}
 			if(setting.w("MaskSensitive")) {
 				if(!setting.r()) {
@@ -324,7 +324,7 @@ namespace ibe160C {
 			try {
 				http.SetTransferMode(2);
 				http.SetSSLStartMode(3);
-				cO(((Jt)this).w());
+				SetTimeout(((Jt)this).GetTimeout());
 			}
 			catch(System.Exception) {
 			}
@@ -401,16 +401,16 @@ namespace ibe160C {
 		}
 
 		public int w() {
-			return http.w();
+			return http.GetTimeout();
 		}
 
 		/// <summary>
 		/// The null check is needed because the base constructor can call this before the transfer
 		/// object exists.
 		/// </summary>
-		public override void cO(int timeout) {
+		public override void SetTimeout(int timeout) {
 			if(http != null) {
-				http.cO(timeout);
+				http.SetTimeout(timeout);
 			}
 		}
 

@@ -83,7 +83,7 @@ namespace ibe160C {
                     ? new TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(localHost.Length > 0 ? localHost : "0.0.0.0"), localPort))
                     : new TcpClient();
                 IAsyncResult pending = client.BeginConnect(host, port, null, null);
-                if (w() > 0 && !pending.AsyncWaitHandle.WaitOne(w() * 1000)) {
+                if (GetTimeout() > 0 && !pending.AsyncWaitHandle.WaitOne(GetTimeout() * 1000)) {
                     client.Close();
                     throw new PA(1107, "Timeout while connecting to " + host + ":" + port + ".");
                 }
@@ -134,7 +134,7 @@ namespace ibe160C {
                 interrupted = false;
                 throw new PA(1118, "Operation interrupted.");
             }
-            Read(w() > 0 ? System.Math.Min(w() * 1000, 100) : 100);
+            Read(GetTimeout() > 0 ? System.Math.Min(GetTimeout() * 1000, 100) : 100);
         }
 
         /// <summary>Processes data already waiting before a send starts.</summary>
@@ -212,7 +212,7 @@ namespace ibe160C {
             remoteHost = "";
             remotePort = 0;
             sslEnabled = false;
-            cO(60);
+            SetTimeout(60);
             firewall = null;
             sslAcceptServerCert = null;
             sslCert = null;

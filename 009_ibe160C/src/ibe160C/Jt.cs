@@ -11,12 +11,12 @@ namespace ibe160C {
         }
 
         /// <summary>Timeout in seconds.</summary>
-        public virtual int w() {
+        public virtual int GetTimeout() {
             return timeout;
         }
 
         /// <summary>Sets the timeout in seconds.</summary>
-        public virtual void cO(int value) {
+        public virtual void SetTimeout(int value) {
             timeout = value;
         }
 

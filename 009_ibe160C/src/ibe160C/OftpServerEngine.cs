@@ -86,7 +86,7 @@ namespace ibe160C {
             connection.Kc(serverPassword);
             connection.KN(tempPath);
             connection.Kz(receivedFileNameFormat);
-            connection.cO(base.G());
+            connection.SetTimeout(base.G());
             return connection;
         }
 

@@ -302,7 +302,7 @@ namespace ibe160C {
 
         /// <summary>The next line from the server, waiting for it up to the timeout.</summary>
         private string Line() {
-            long deadline = Ov.F() + (w() > 0 ? w() * 1000L : long.MaxValue / 2);
+            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');

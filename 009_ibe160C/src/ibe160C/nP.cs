@@ -99,7 +99,7 @@ namespace ibe160C {
         /// <summary>Waits briefly for this connection's data and processes it; past Timeout without data it fails (201).</summary>
         public new void fp() {
             if (!of()) throw new PA(1117, "The connection is closed.");
-            if (!ReadWaiting(100) && w() > 0 && System.Environment.TickCount - lastData > w() * 1000L) throw new PA(201, "Timeout.");
+            if (!ReadWaiting(100) && GetTimeout() > 0 && System.Environment.TickCount - lastData > GetTimeout() * 1000L) throw new PA(201, "Timeout.");
         }
 
         /// <summary>Reads what has arrived (waiting up to waitMs for it) and hands it on; whether anything came.</summary>

@@ -52,7 +52,7 @@ namespace ibe160C {
             e(host);
             o(port);
             Renci.SshNet.ConnectionInfo connection = new Renci.SshNet.ConnectionInfo(host, port, user, new Renci.SshNet.PasswordAuthenticationMethod(user, password));
-            if (w() > 0) connection.Timeout = System.TimeSpan.FromSeconds(w());
+            if (GetTimeout() > 0) connection.Timeout = System.TimeSpan.FromSeconds(GetTimeout());
             Allow(connection.Encryptions, v(), "encryption");
             Allow(connection.CompressionAlgorithms, r(), "compression");
             Renci.SshNet.BaseClient client = MakeClient(connection);

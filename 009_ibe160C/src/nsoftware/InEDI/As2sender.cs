@@ -78,7 +78,7 @@ namespace nsoftware.InEDI {
         obj.SetRestartDirectory("");
         obj.SetSignatureAlgorithm("sha-256");
         obj.SetSubject("");
-        obj.cO(60);
+        obj.SetTimeout(60);
         ((ibe160C.Cb)obj).SetURL("");
         obj.SetUserAgent("EDI Integrator AS2Sender Component - www.nsoftware.com");
       }
@@ -1629,8 +1629,8 @@ namespace nsoftware.InEDI {
       get {
         try {
           // The getter reads the timeout through the Jt view of obj, but the setter writes it
-          // through obj.cO. Both must keep referring to the same value.
-          return ((ibe160C.Jt)obj).w();
+          // through obj.SetTimeout. Both must keep referring to the same value.
+          return ((ibe160C.Jt)obj).GetTimeout();
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);
@@ -1638,7 +1638,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cO(value);
+          obj.SetTimeout(value);
         }
         catch(PA e) {
           throw new InEDIAs2senderException(e);

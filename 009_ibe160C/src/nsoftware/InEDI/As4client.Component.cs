@@ -66,7 +66,7 @@ try {
         // Must stay equal to the DefaultValue of SignatureAlgorithm.
         obj.SetSignatureAlgorithm("sha-256");
         // Must stay equal to the DefaultValue of Timeout.
-        obj.cO(60);
+        obj.SetTimeout(60);
         obj.SetTokenPassword("");
         obj.SetTokenPasswordType(0);
         obj.SetTokenUser("");
@@ -1357,11 +1357,11 @@ try {
     public int Timeout {
       get {
         // Reads through an interface cast while the setter calls the inner object directly.
-        try { return ((Jt)obj).w(); }
+        try { return ((Jt)obj).GetTimeout(); }
         catch (PA e) { throw new InEDIAs4clientException(e); }
       }
       set {
-        try { obj.cO(value); }
+        try { obj.SetTimeout(value); }
         catch(PA e) { throw new InEDIAs4clientException(e); }
       }
     }

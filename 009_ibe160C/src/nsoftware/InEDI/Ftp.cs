@@ -97,7 +97,7 @@ namespace nsoftware.InEDI {
                 // SSLStartMode starts as the value 3 cast to FtpSSLStartModes, while its attribute
                 // declares sslNone.
                 obj.SetSSLStartMode(0x3);
-                obj.cO(60);
+                obj.SetTimeout(60);
                 obj.SetTransferMode(0);
                 obj.SetUser("");
             } catch (PA) {}
@@ -1156,12 +1156,12 @@ namespace nsoftware.InEDI {
         public int Timeout {
             get { 
                 try {
-                    return obj.w();
+                    return obj.GetTimeout();
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
-                    obj.cO(value);
+                    obj.SetTimeout(value);
                     
                 } catch(PA ipe) {throw new InEDIFtpException(ipe);}
             }

@@ -85,7 +85,7 @@ namespace nsoftware.InEDI {
 				obj.SetReceiptType("gisb-acknowledgement-receipt");
 				obj.SetSignData(false);
 				obj.SetSubject("");
-				obj.cO(60);
+				obj.SetTimeout(60);
 				obj.SetURL("");
 				obj.SetUserAgent("EDI Integrator GISBSender Component - www.nsoftware.com");
 			} catch (PA) {}
@@ -1194,16 +1194,16 @@ namespace nsoftware.InEDI {
 		public int Timeout {
 			get {
 				try {
-					// The getter reads through the Jt interface, while the setter calls cO
+					// The getter reads through the Jt interface, while the setter calls SetTimeout
 					// directly on obj. Both must refer to the same stored value.
-					return ((Jt)obj).w();
+					return ((Jt)obj).GetTimeout();
 				} catch(PA e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try {
-					obj.cO(value);
+					obj.SetTimeout(value);
 				}
 				catch(PA e) {
 					throw new InEDIGisbsenderException(e);

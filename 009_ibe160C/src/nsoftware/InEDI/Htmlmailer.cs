@@ -123,7 +123,7 @@ namespace nsoftware.InEDI {
                 obj.SetSensitivity(0);
                 obj.SetSSLStartMode(3);
                 obj.SetSubject(System.String.Empty);
-                obj.cO(60);
+                obj.SetTimeout(60);
             } catch (ibe160C.PA e) {}
             // The license checks are tried in order, and only the first matching branch runs.
             // rtk_pass records that no deferred registration is needed on the first method call.
@@ -1468,14 +1468,14 @@ namespace nsoftware.InEDI {
                 try {
                     // Timeout is in seconds. The constructor sets it to 60 to match its
                     // DefaultValue.
-                    return ((ibe160C.Jt)obj).w();
+                    return ((ibe160C.Jt)obj).GetTimeout();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.cO(value);
+                    obj.SetTimeout(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }

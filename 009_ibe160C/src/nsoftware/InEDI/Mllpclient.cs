@@ -167,7 +167,7 @@ namespace nsoftware.InEDI {
       obj.SetLocalPort(0);
       obj.BQ("");
       obj.SetRemotePort(0);
-      obj.cO(60);
+      obj.SetTimeout(60);
      } catch (ibe160C.PA) {
      }
 
@@ -1122,7 +1122,7 @@ namespace nsoftware.InEDI {
     public int Timeout {
       get {
         try {
-          return obj.w();
+          return obj.GetTimeout();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1130,7 +1130,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cO(value);
+          obj.SetTimeout(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);

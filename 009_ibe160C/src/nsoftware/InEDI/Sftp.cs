@@ -121,7 +121,7 @@ namespace nsoftware.InEDI {
                     // The start byte takes a long, so 0L picks the Int64 overload and not one of
                     // the other overloads of the same name.
                     obj.SetStartByte(0L);
-                    obj.cO(60);
+                    obj.SetTimeout(60);
                 }
             }
             catch (ibe160C.PA ex) {
@@ -1821,7 +1821,7 @@ namespace nsoftware.InEDI {
         public int Timeout {
             get {
                 try {
-                    return ((ibe160C.Jt) (obj)).w();
+                    return ((ibe160C.Jt) (obj)).GetTimeout();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1830,7 +1830,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // The value is the timeout in the core. The default is 60.
-                    obj.cO(value);
+                    obj.SetTimeout(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);

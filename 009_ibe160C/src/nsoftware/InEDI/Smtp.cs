@@ -141,7 +141,7 @@ namespace nsoftware.InEDI {
                 
                 
                 obj.SetSubject("");
-                obj.cO(60);
+                obj.SetTimeout(60);
             }
             catch (PA) { }
 
@@ -1449,13 +1449,13 @@ namespace nsoftware.InEDI {
             [DefaultValue(60)]
             public int Timeout {
     			get {
-    				// The value is read through obj's Jt view and written through cO. The
+    				// The value is read through obj's Jt view and written through SetTimeout. The
     				// constructor sets 60, which matches the declared default.
-    				try { return ((Jt) obj).w(); }
+    				try { return ((Jt) obj).GetTimeout(); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
-    				try { obj.cO(value); }
+    				try { obj.SetTimeout(value); }
     				catch (PA ex) { throw new InEDISmtpException(ex); }
     			}
             }

@@ -147,7 +147,7 @@ namespace nsoftware.InEDI {
 		obj.SetSignatureAlgorithm("sha-256");
 		obj.SetStandardName("");
 		obj.SetStandardVersion("");
-		obj.cO((int) 60);
+		obj.SetTimeout((int) 60);
 		obj.SetToRole("");
 		obj.SetToService("");
 		obj.SetURL("");
@@ -2458,18 +2458,18 @@ namespace nsoftware.InEDI {
 		[Category("RNIFSender")]
 		[Browsable(true)]
 		public int Timeout {
-			// Read through a separate interface of the inner object and written through cO. The
+			// Read through a separate interface of the inner object and written through SetTimeout. The
 			// constructor seeds 60, matching the DefaultValue attribute. Zero means no timeout.
 			get {
 				try {
-					return ((ibe160C.Jt) obj).w();
+					return ((ibe160C.Jt) obj).GetTimeout();
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
 			set {
 				try {
-					obj.cO(value);
+					obj.SetTimeout(value);
 		
 				} catch (ibe160C.PA ex) {
 					throw new InEDIRnifsenderException(ex);
