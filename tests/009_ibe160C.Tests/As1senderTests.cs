@@ -38,13 +38,13 @@ public class As1senderTests {
     public void SendsOverSmtpAndReadsTheReceiptOverPop3() {
         var (smtp, sent) = Peer("220 hi", "250 hello", "250 ok", "250 ok", "250 queued", "221 bye");
         var engine = new As1SenderEngine(null, new object());
-        engine.cO(10);
-        engine.v("a@partnera.test");
-        engine.P("b@partnerb.test");
-        engine.d("127.0.0.1");
-        ((um)engine).F("SMTPPort=" + smtp);
-        engine.T(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
-        engine.P();
+        engine.SetTimeout(10);
+        engine.SetFrom("a@partnera.test");
+        engine.SetSendTo("b@partnerb.test");
+        engine.SetMailServer("127.0.0.1");
+        ((um)engine).Config("SMTPPort=" + smtp);
+        engine.SetEDIData(new Ivx(Encoding.ASCII.GetBytes("ISA*00*...~"), "application/edi-x12"));
+        engine.Send();
         string mail = sent.Result;
         Assert.Contains("MAIL FROM:<a@partnera.test>\nRCPT TO:<b@partnerb.test>\n", mail);
         Assert.Contains("To: b@partnerb.test\n", mail);
@@ -52,30 +52,30 @@ public class As1senderTests {
 
         string mdn = "From: b@partnerb.test\r\nTo: a@partnera.test\r\nSubject: receipt\r\nContent-Type: multipart/report; report-type=disposition-notification; boundary=\"r\"\r\n\r\n" +
             "--r\r\nContent-Type: text/plain\r\n\r\nReceived.\r\n--r\r\nContent-Type: message/disposition-notification\r\n\r\n" +
-            "Original-Message-ID: <" + engine.Qk() + ">\r\nDisposition: automatic-action/MDN-sent-automatically; processed\r\n\r\n--r--\r\n";
+            "Original-Message-ID: <" + engine.GetMessageId() + ">\r\nDisposition: automatic-action/MDN-sent-automatically; processed\r\n\r\n--r--\r\n";
         var (pop, asked) = Peer("+OK ready", "+OK", "+OK", "+OK 1 " + mdn.Length, "+OK 1 " + mdn.Length, "+OK 1 u1",
             "+OK\r\n" + mdn.Replace("\r\n.", "\r\n..") + ".", "+OK\r\n" + mdn + ".", "+OK bye");
-        ((um)engine).F("POPPort=" + pop);
-        engine.G("user");
-        engine.T("secret");
-        engine.wu();
-        Assert.Equal(1, engine.d());
-        Assert.Equal("u1", engine.wc());
-        engine.w();
-        engine.wG();
+        ((um)engine).Config("POPPort=" + pop);
+        engine.SetUser("user");
+        engine.SetPassword("secret");
+        engine.Connect();
+        Assert.Equal(1, engine.GetMailMessageCount());
+        Assert.Equal("u1", engine.GetMailMessageUID());
+        engine.ReadReceipt();
+        engine.Disconnect();
         Assert.Equal("USER user\nPASS secret\nSTAT\nLIST 1\nUIDL 1\nTOP 1 0\nRETR 1\nQUIT\n", asked.Result);
-        Assert.Equal("b@partnerb.test", engine.T());
-        Assert.Contains("processed", engine.F().m());
+        Assert.Equal("b@partnerb.test", engine.GetSendTo());
+        Assert.Contains("processed", engine.GetMDNReceipt().m());
     }
 
     [Fact]
     public void RefusedPop3LoginFails() {
         var (pop, asked) = Peer("+OK ready", "+OK", "-ERR bad password");
         var engine = new As1SenderEngine(null, new object());
-        engine.cO(10);
-        engine.d("127.0.0.1");
-        ((um)engine).F("POPPort=" + pop);
-        var error = Assert.Throws<PA>(() => engine.wu());
+        engine.SetTimeout(10);
+        engine.SetMailServer("127.0.0.1");
+        ((um)engine).Config("POPPort=" + pop);
+        var error = Assert.Throws<PA>(() => engine.Connect());
         Assert.Equal(770, error.U());
         Assert.Equal("USER \nPASS \n", asked.Result);
     }

@@ -55,11 +55,11 @@ public class GisbTests : IDisposable {
                 int length = int.Parse(headers.Split('\n').First(l => l.StartsWith("Content-Length:")).Substring(15).Trim());
                 var body = new byte[length];
                 for (int read = 0; read < length;) read += s.Read(body, read, length - read);
-                receiver.P(headers);
-                receiver.K(body);
+                receiver.SetRequestHeaders(headers);
+                receiver.SetRequestB(body);
                 PA error = null;
-                try { receiver.To(); } catch (PA e) { error = e; }
-                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receiver.n().TrimEnd('\r', '\n') + "\r\nContent-Length: " + receiver.H().Length + "\r\n\r\n").Concat(receiver.H()).ToArray();
+                try { receiver.ProcessRequest(); } catch (PA e) { error = e; }
+                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receiver.GetResponseHeaders().TrimEnd('\r', '\n') + "\r\nContent-Length: " + receiver.GetResponseB().Length + "\r\n\r\n").Concat(receiver.GetResponseB()).ToArray();
                 s.Write(answer, 0, answer.Length);
                 listener.Stop();
                 return error;
@@ -71,16 +71,16 @@ public class GisbTests : IDisposable {
     private (GisbSenderEngine, GisbReceiverEngine) Engines(bool encrypt) {
         PgpKeyRingGenerator a = Keys("Sender <a@partnera.test>"), b = Keys("Receiver <b@partnerb.test>");
         var sender = new GisbSenderEngine(null, new object());
-        sender.m("PARTNERA");
-        sender.j("PARTNERB");
-        sender.C("http://127.0.0.1/receipts");
-        sender.i(true);
-        sender.S(encrypt);
-        sender.G().C("X12");
-        sender.G().v(Edi);
-        foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.w(p.Split('=')[0], p.Split('=')[1]);
+        sender.SetDataFrom("PARTNERA");
+        sender.SetDataTo("PARTNERB");
+        sender.SetReceiptTo("http://127.0.0.1/receipts");
+        sender.SetSignData(true);
+        sender.SetEncryptData(encrypt);
+        sender.GetGISBData().C("X12");
+        sender.GetGISBData().v(Edi);
+        foreach (var p in new[] { "homedir=" + Home(a, b), "userid=a@partnera", "passphrase=pw", "recipient-userid=b@partnerb" }) sender.SetPGPParam(p.Split('=')[0], p.Split('=')[1]);
         var receiver = new GisbReceiverEngine(null, new object());
-        foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.b(p.Split('=')[0], p.Split('=')[1]);
+        foreach (var p in new[] { "homedir=" + Home(b, a), "userid=b@partnerb", "passphrase=pw", "recipient-userid=a@partnera" }) receiver.SetPGPParam(p.Split('=')[0], p.Split('=')[1]);
         return (sender, receiver);
     }
 
@@ -90,16 +90,16 @@ public class GisbTests : IDisposable {
         receiver.A(true);
         receiver.j(true);
         var (port, peer) = Peer(receiver);
-        sender.PO("http://127.0.0.1:" + port + "/gisb");
-        sender.wd();
+        sender.SetURL("http://127.0.0.1:" + port + "/gisb");
+        sender.Post();
         Assert.Null(peer.Result);
-        Assert.Equal(Edi, receiver.P().K());
-        Assert.Equal("PARTNERA", receiver.G());
-        Assert.Equal("X12", receiver.P().T());
-        Assert.Equal("pgp-signature", receiver.i());
-        Assert.Equal("ok", sender.wf());
-        Assert.Equal(receiver.kx(), sender.wj());
-        Assert.Contains("multipart/signed", sender.wb());
+        Assert.Equal(Edi, receiver.GetGISBData().K());
+        Assert.Equal("PARTNERA", receiver.GetDataFrom());
+        Assert.Equal("X12", receiver.GetGISBData().T());
+        Assert.Equal("pgp-signature", receiver.GetReceiptSigningProtocol());
+        Assert.Equal("ok", sender.GetRequestStatus());
+        Assert.Equal(receiver.GetTransactionId(), sender.GetTransactionId());
+        Assert.Contains("multipart/signed", sender.GetReplyHeaders());
     }
 
     [Fact]
@@ -107,10 +107,10 @@ public class GisbTests : IDisposable {
         var (sender, receiver) = Engines(false);
         receiver.A(true);
         var (port, peer) = Peer(receiver);
-        sender.PO("http://127.0.0.1:" + port + "/gisb");
-        var error = Assert.Throws<PA>(() => sender.wd());
+        sender.SetURL("http://127.0.0.1:" + port + "/gisb");
+        var error = Assert.Throws<PA>(() => sender.Post());
         Assert.Equal(666, peer.Result.U());
         Assert.Equal(662, error.U());
-        Assert.Equal("EEDM602: File Not Encrypted.", sender.wf());
+        Assert.Equal("EEDM602: File Not Encrypted.", sender.GetRequestStatus());
     }
 }

@@ -52,11 +52,11 @@ public class OftpserverTests {
     // The server engine listening on 127.0.0.1, pumped on a worker until the test ends.
     private static (OftpServerEngine, CancellationTokenSource) Server(Owner owner) {
         var server = new OftpServerEngine(owner, new object());
-        server.cI("127.0.0.1");
-        server.cY(0);
-        server.d("O0013000002PARTNERB");
-        server.v("O0013000002PARTNERB");
-        server.C("SECRETB");
+        server.SetLocalHost("127.0.0.1");
+        server.SetLocalPort(0);
+        server.SetServerSSIDCode("O0013000002PARTNERB");
+        server.SetServerSFIDCode("O0013000002PARTNERB");
+        server.SetServerPassword("SECRETB");
         server.Ec(true);
         var stop = new CancellationTokenSource();
         Task.Run(() => { while (!stop.IsCancellationRequested) { server.fl(); Thread.Sleep(5); } });

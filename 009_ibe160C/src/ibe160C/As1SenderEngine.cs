@@ -37,7 +37,7 @@ internal sealed class As1SenderEngine:
         try
         {
             popClient.TJ(3);
-            smtpClient.TJ(3);
+            smtpClient.SetSSLStartMode(3);
         }
         catch (System.Exception)
         {
@@ -60,9 +60,9 @@ internal sealed class As1SenderEngine:
         base.Qh();
     }
 
-    public void w() {
+    public void ReadReceipt() {
         popClient.b();
-        this.hw(new Ilx(popClient.Uk(), popClient.UV(), false));
+        this.SetMDNReceipt(new Ilx(popClient.Uk(), popClient.UV(), false));
 	    cri = popClient.fW();
 	    H = popClient.UO();
 
@@ -78,15 +78,15 @@ internal sealed class As1SenderEngine:
 
 
     public void j() {
-        bool hasRequest = this.dx() != null;
+        bool hasRequest = this.GetSigningCert() != null;
 		bool hasRecipient =
-			y().j() > 0
-			&& !base.w().Equals("");
+			GetRecipientCerts().j() > 0
+			&& !base.GetEncryptionAlgorithm().Equals("");
 		bool isSingle =
-			base.j() == 1;
+			base.GetCompressionFormat() == 1;
 		bool wantsSignedReceipt =
 			!cpm.Equals("")
-			&& C().ToLower().IndexOf("signed-receipt-protocol") != -1;
+			&& GetMDNOptions().ToLower().IndexOf("signed-receipt-protocol") != -1;
     }
 
     private void ApplySmtpSettings() {
@@ -94,25 +94,25 @@ internal sealed class As1SenderEngine:
 
         if (!useMailFrom)
         {
-            smtpClient.OO(crj);
+            smtpClient.SetMailServer(crj);
         }
         else
         {
-            smtpClient.OO(this.m);
+            smtpClient.SetMailServer(this.m);
         }
-		smtpClient.Og(crl);
+		smtpClient.SetMailPort(crl);
         useMailFrom = this.t.Equals("");
 		if (!useMailFrom) {
-			smtpClient.Oc(t);
+			smtpClient.SetUser(t);
 		}
 		useMailFrom = u.Equals("");
 		if (!useMailFrom) {
-			smtpClient.OE(u);
+			smtpClient.SetPassword(u);
 		}
 	}
 
 
-	public void P() {
+	public void Send() {
 		this.b();
 		this.ApplySmtpSettings();
 
@@ -127,7 +127,7 @@ internal sealed class As1SenderEngine:
 		this.cqy = new Pf();
 		failure = null;
 		try {
-			smtpClient.EB();
+			smtpClient.Send();
 		}
 		catch (PA ex) {
 			failure = ex;
@@ -152,15 +152,15 @@ internal sealed class As1SenderEngine:
 		}
 	}
 
-	public void w(string value) {
+	public void Queue(string value) {
 	    this.b();
-		smtpClient.EL(value);
+		smtpClient.Queue(value);
 
 	}
 
-	public void j(string value) {
+	public void ProcessQueue(string value) {
 		this.ApplySmtpSettings();
-		smtpClient.Et(value);
+		smtpClient.ProcessQueue(value);
 	}
 
 	public override void ca() {
@@ -182,7 +182,7 @@ internal sealed class As1SenderEngine:
 
         try {
             popClient.TJ(3);
-            smtpClient.TJ(3);
+            smtpClient.SetSSLStartMode(3);
         }
         catch (System.Exception) {
         }
@@ -218,9 +218,9 @@ internal sealed class As1SenderEngine:
 
 
 			this.messageData = output.x();
-			smtpClient.Oh(cri);
-			smtpClient.Ok(H);
-			smtpClient.Ot(dj());
+			smtpClient.SetFrom(cri);
+			smtpClient.SetSendTo(H);
+			smtpClient.SetSubject(GetSubject());
 			string messageId = "";
 			bool flag = !D.Equals("*");
 			if (!flag) {
@@ -230,7 +230,7 @@ internal sealed class As1SenderEngine:
 			} else {
 				messageId = D;
 			}
-			smtpClient.gc(messageId);
+			smtpClient.SetMessageId(messageId);
 			String headers = "";
 			flag = (!cpp.Equals("") || jr().Equals(""));
 			if (!flag) {
@@ -238,8 +238,8 @@ internal sealed class As1SenderEngine:
 			} 
 			headers += XC;
 			
-			smtpClient.OL(headers);
-			smtpClient.OY(messageData);
+			smtpClient.SetOtherHeaders(headers);
+			smtpClient.SetMessageB(messageData);
 
 			flag = !base.G(As2SenderEngine.cpt);
 			if (!flag) {
@@ -248,8 +248,8 @@ internal sealed class As1SenderEngine:
 				this.cpz.e(".log", "---BEGIN REQUEST---\r\n");
 				this.cpz.e(".log", "From: " + cri + "\r\n");
 				this.cpz.e(".log", "To: " + H + "\r\n");
-				this.cpz.e(".log", "Subject: " + this.dj() + "\r\n");
-				this.cpz.e(".log", "Message-Id: <" + this.smtpClient.Kl() + ">\r\n");
+				this.cpz.e(".log", "Subject: " + this.GetSubject() + "\r\n");
+				this.cpz.e(".log", "Message-Id: <" + this.smtpClient.GetMessageId() + ">\r\n");
 				this.cpz.e(".log", "<Note: this is not the complete list of SMTP headers.>");
 				this.cpz.e(".log", "\r\n\r\n");
 				this.cpz.o(".log", this.messageData);
@@ -287,19 +287,19 @@ internal sealed class As1SenderEngine:
     }
 
 
-	public void v(string value) {
+	public void SetFrom(string value) {
         cri = value;
     }
 
-	public string G() {
+	public string GetFrom() {
         return cri;
     }
 
-	public void P(string value) {
+	public void SetSendTo(string value) {
         H = value;
     }
 
-	public string T() {
+	public string GetSendTo() {
         return H;
     }
 
@@ -368,15 +368,15 @@ internal sealed class As1SenderEngine:
 									if (!flag) {
 										return string.Concat("", ((Jz)smtpClient).d());
 									}
-									smtpClient.cu(entry.m());
+									smtpClient.SetAuthMechanism(entry.m());
 								} else {
 								    flag = entry.w("");
 									if (flag) {
 										flag = !entry.r();
 										if (!flag) {
-											return string.Concat("", smtpClient.vl());
+											return string.Concat("", smtpClient.GetSSLStartMode());
 										}
-										smtpClient.TJ(entry.m());
+										smtpClient.SetSSLStartMode(entry.m());
 									} else {
 									    flag = entry.w("DetachedSignature");
 										if (flag) {
@@ -456,62 +456,62 @@ internal sealed class As1SenderEngine:
 		return "";
 	}
 
-	public string l() {
+	public string GetMailMessageCc() {
         return popClient.Uh();
     }
 
-	public int d() {
+	public int GetMailMessageCount() {
         return popClient.Ur();
     }
 
-	public string K() {
+	public string GetMailMessageDate() {
         return popClient.Up();
     }
 
-	public string o() {
+	public string GetMailMessageFrom() {
         return popClient.UO();
     }
 
-	public string wX() {
+	public string GetMailMessageHeaders() {
         return popClient.Uk();
     }
 
-	public void b(int value) {
+	public void SetMailMessageNumber(int value) {
         popClient.S(value);
 		if (popClient.of()) {
 			popClient.d();
 		}
     }
 
-	public int ww() {
+	public int GetMailMessageNumber() {
         return popClient.Ug();
     }
 
-	public string wj() {
+	public string GetMailMessageReplyTo() {
         return popClient.UZ();
     }
 
-	public int wv() {
+	public int GetMailMessageSize() {
         return popClient.Uq();
     }
 
-	public string wP() {
+	public string GetMailMessageSubject() {
         return popClient.Uj();
     }
 
-	public string wb() {
+	public string GetMailMessageText() {
         return popClient.Ui();
     }
 
-	public string wf() {
+	public string GetMailMessageTo() {
         return popClient.fW();
     }
 
-	public string wc() {
+	public string GetMailMessageUID() {
         return popClient.US();
     }
 
-	public override string Qk() {
+	public override string GetMessageId() {
         if (D.Equals("*") && generatedMessageId.Length > 0) {
             return generatedMessageId;
         }
@@ -519,23 +519,23 @@ internal sealed class As1SenderEngine:
         return D;
     }
 
-	public void G(string value) {
+	public void SetUser(string value) {
         popClient.i(value);
     }
 
-	public string wE() {
+	public string GetUser() {
         return popClient.UY();
     }
 
-	public void T(string value) {
+	public void SetPassword(string value) {
         popClient.w(value);
     }
 
-	public string wQ() {
+	public string GetPassword() {
         return popClient.Uc();
     }
 
-	public void wu() {
+	public void Connect() {
         bool hasPopServer = !B.Equals("");
         if (!hasPopServer) {
             popClient.e(m);
@@ -554,27 +554,27 @@ internal sealed class As1SenderEngine:
 
     }
 
-	public void wG() {
+	public void Disconnect() {
         popClient.T();
     }
 
-	public bool wT() {
+	public bool IsConnected() {
         return popClient.of();
     }
 
-	public void l(bool value) {
+	public void SetConnected(bool value) {
         popClient.BC(value);
     }
 
-	public void wh() {
+	public void DeleteMessage() {
         popClient.m();
     }
 
-	public string wI() {
+	public string GetMailServer() {
         return m;
     }
 
-	public void d(string value) {
+	public void SetMailServer(string value) {
         m = value;
     }
 
@@ -657,7 +657,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public void K(Yl value) {
+	public void SetFirewall(Yl value) {
 		bool flag = popClient != null;
 		if (flag) {
 			popClient.Bx(value);
@@ -668,7 +668,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public Yl wM() {
+	public Yl GetFirewall() {
 		bool flag = popClient != null;
 		if (flag) {
 			return popClient.oo();
@@ -682,39 +682,39 @@ internal sealed class As1SenderEngine:
         }
     }
 
-	public void o(nq value) {
+	public void SetSSLAcceptServerCert(nq value) {
         popClient.Tm(value);
 		smtpClient.Tm(value);
     }
 
-	public nq wa() {
+	public nq GetSSLAcceptServerCert() {
         return popClient.vm();
     }
 
-	public void wX(nq value) {
+	public void SetSSLCert(nq value) {
         smtpClient.cR(value); 
 		popClient.cR(value);
     }
 
-	public nq wY() {
+	public nq GetSSLCert() {
         return popClient.cW();
     }
 
-	public nq wd() {
+	public nq GetSSLServerCert() {
         return popClient.vQ();
     }
 
-	public int ws() {
+	public int GetSSLStartMode() {
         return popClient.vl();
     }
 
-	public void ww(int value) {
+	public void SetSSLStartMode(int value) {
         popClient.TJ(value);
-		smtpClient.TJ(value); 
+		smtpClient.SetSSLStartMode(value); 
     }
 
 	protected internal override ICd QQ() {
-        return base.H(o(), wf());
+        return base.H(GetMailMessageFrom(), GetMailMessageTo());
     }
 
     // InSitu testing
@@ -726,7 +726,7 @@ internal sealed class As1SenderEngine:
             if (tc1 == null)
                 throw new Exception("No test case!");
 
-            Ivx request = base.v();
+            Ivx request = base.GetEDIData();
             request.w(cra.drd + (String)tc1.W[0]);
 
             request.C((String)tc1.dqw[0]);
@@ -736,27 +736,27 @@ internal sealed class As1SenderEngine:
                 for (int index = 1; index < tc1.W.Count; index++)
                 {
                     IvY next = new IvY(cra.drd + (String)tc1.W[index]);
-                    this.dv().Add((Object)next);
+                    this.GetAttachments().Add((Object)next);
                 }
             }
-            v(cra.drf);
-            P(tc1.I);
-            base.w(cra.I);
-            W = W + "[InSitu.cs] Performing test. AS1From: " + G() + "; AS1To = " + T() + "\r\n";
+            SetFrom(cra.drf);
+            SetSendTo(tc1.I);
+            base.SetLogDirectory(cra.I);
+            W = W + "[InSitu.cs] Performing test. AS1From: " + GetFrom() + "; AS1To = " + GetSendTo() + "\r\n";
 
-            d(cra.h);
+            SetMailServer(cra.h);
 
-            if (tc1.S) q(1);
+            if (tc1.S) SetCompressionFormat(1);
 
             if (tc1.N)
             {
                 nq oCookie = new nq(2, cra.L, cra.n, cra.B);
-                hG(oCookie);
+                SetSigningCert(oCookie);
             }
 
             if (!tc1.b)
             {
-                i("");
+                SetEncryptionAlgorithm("");
             }
             else
             {
@@ -766,14 +766,14 @@ internal sealed class As1SenderEngine:
 
             if (tc1.l)
             {
-                hP(this.G());
+                SetMDNTo(this.GetFrom());
                 if (!tc1.i)
                 {
-                    hr("");
+                    SetMDNOptions("");
                 }
                 else
                 {
-                    hT(new nq(Path.Combine(cra.s, tc1.v)));
+                    SetReceiptSignerCert(new nq(Path.Combine(cra.s, tc1.v)));
                 }
             }
             W += "[InSitu.cs] Set all InSitu configuration.";
@@ -788,7 +788,7 @@ internal sealed class As1SenderEngine:
         }
         try
         {
-            P();
+            Send();
 
 
             this.W += "[InSitu.cs] InSitu test was successful.";
@@ -797,7 +797,7 @@ internal sealed class As1SenderEngine:
         }
         catch (Exception e)
         {
-            return "[InSitu.cs] ERROR in InSitu: " + ((um)this).F("debuginfo") + " - " + e.Message;
+            return "[InSitu.cs] ERROR in InSitu: " + ((um)this).Config("debuginfo") + " - " + e.Message;
         }
     }
 

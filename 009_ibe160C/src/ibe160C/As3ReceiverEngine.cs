@@ -18,8 +18,8 @@ internal sealed class As3ReceiverEngine:
 		}
 		Q = new FtpEngine(this, context);
 		try {
-		    Q.ix(true);
-			Q.io(2);
+		    Q.SetPassive(true);
+			Q.SetTransferMode(2);
 		}
 		catch (PA) {
 		}
@@ -40,24 +40,24 @@ internal sealed class As3ReceiverEngine:
         return createdWorkspace;
     }
 
-    public override void kJ(string value) {
-		Q.cI(value);
+    public override void SetLocalHost(string value) {
+		Q.SetLocalHost(value);
 	}
 
-	public override string kM() {
-		return Q.Ec();
+	public override string GetLocalHost() {
+		return Q.GetLocalHost();
 	}
 
-	public void K(string value) {
+	public void SetMDNTo(string value) {
 		cnf = value;
 	}
 
-	public void m(string fileName) {
+	public void ReadRequest(string fileName) {
 		bool flag = !fileName.Equals("");
 		if (!flag) {
 			throw new PA(1001, "You must set the request filename first.");
 		}
-		Q.iR(fileName);
+		Q.SetRemoteFile(fileName);
 
 		flag = cng.m();
 		if (!flag) {
@@ -67,11 +67,11 @@ internal sealed class As3ReceiverEngine:
 		}
 
 		string localFile = cng.v(".as3");
-		Q.ic(localFile);
-		Q.d();
+		Q.SetLocalFile(localFile);
+		Q.Download();
 		try {
-			cmn = Q.m();
-			cmh = new Kl(Q.m());
+			cmn = Q.GetLocalFile();
+			cmh = new Kl(Q.GetLocalFile());
 
 			this.gw();
 			col.Clear();
@@ -92,12 +92,12 @@ internal sealed class As3ReceiverEngine:
 		}
 	}
 
-	public override void QO() {
-        base.QO();
+	public override void ProcessRequest() {
+        base.ProcessRequest();
 		createdWorkspace = false;
 	}
 
-	public void F(string remoteFile) {
+	public void SendResponse(string remoteFile) {
         bool flag = !remoteFile.Equals("");
 		if (!flag) {
 			throw new PA(903, "You must specify a remote file.");
@@ -132,7 +132,7 @@ internal sealed class As3ReceiverEngine:
 			catch (IOException) {
 			}
 		}
-		flag = EH() != null && !EH().Equals("");
+		flag = GetMDNTo() != null && !GetMDNTo().Equals("");
 		if (!flag) {
 			throw new PA(1002, "A response was not requested or MDNTo was not specified.");
 		}
@@ -140,25 +140,25 @@ internal sealed class As3ReceiverEngine:
 		if (!flag) {
 			throw new PA(0, "You must connect before.");
 		}
-		Q.ic(localFile);
-		Q.iR(remoteFile);
-		Q.oJ();
+		Q.SetLocalFile(localFile);
+		Q.SetRemoteFile(remoteFile);
+		Q.Upload();
 		flag = cng.A();
 		if (!flag) {
 			new OE(localFile).P();
 		}
     }
 
-	public string P() {
-        return base.l();
+	public string GetAS3VersionIncoming() {
+        return base.GetAS2VersionIncoming();
     }
 
-	public string y() {
-        return base.q();
+	public string GetAS3VersionOutgoing() {
+        return base.GetAS2Version();
     }
 
-	public void H(string value) {
-        base.l(value);
+	public void SetAS3VersionOutgoing(string value) {
+        base.SetAS2Version(value);
     }
 
 	public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
@@ -173,47 +173,47 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public string e() {
-        return base.S();
+	public string GetAS3From() {
+        return base.GetAS2From();
     }
 
-	public string U() {
-        return this.i();
+	public string GetAS3To() {
+        return this.GetAS2To();
     }
 
-	public void P(string value) {
+	public void SetFTPCommand(string value) {
         Q.@in(value);
     }
 
-	public long C(string remoteFile) {
-		Q.iR(remoteFile);
-		return Q.oa();
+	public long GetFileSize(string remoteFile) {
+		Q.SetRemoteFile(remoteFile);
+		return Q.GetFileSize();
     }
 
-	public string G(string remoteFile) {
-		Q.iR(remoteFile);
-		return Q.oR();
+	public string GetFileTime(string remoteFile) {
+		Q.SetRemoteFile(remoteFile);
+		return Q.GetFileTime();
     }
 
-	public string b() {
-        return Q.H();
+	public string GetFTPLastReply() {
+        return Q.GetLastReply();
     }
 
-	public string n() {
-        return Q.ot();
+	public string GetRemotePath() {
+        return Q.GetRemotePath();
     }
 
-	public void T(string value) {
-        Q.il(value);
+	public void SetRemotePath(string value) {
+        Q.SetRemotePath(value);
     }
 
-	public override void Qs() {
-        base.Qs();
+	public override void Reset() {
+        base.Reset();
 		Q = new FtpEngine(this, this.adf);
 
 		try {
-			Q.ix(true);
-			Q.io(2);
+			Q.SetPassive(true);
+			Q.SetTransferMode(2);
 		}
 		catch (PA) {
 		}
@@ -222,33 +222,33 @@ internal sealed class As3ReceiverEngine:
 		pp = "AS3-Version";
     }
 
-    public void d()
+    public void Abort()
     {
         if (skipSend) return;
 
-        Q.b();
+        Q.Abort();
     }
 
-	public void d(string value) { //MDNTo
-        Q.v(value);
+	public void DeleteFile(string value) { //MDNTo
+        Q.DeleteFile(value);
     }
 
-	public void w(string remoteFile) {
-        Q.iR(remoteFile);
-		Q.e();
+	public void ListDirectory(string remoteFile) {
+        Q.SetRemoteFile(remoteFile);
+		Q.ListDirectory();
     }
 
-	public void o(string remoteFile) {
-		Q.iR(remoteFile);
-		Q.Z();
+	public void ListDirectoryLong(string remoteFile) {
+		Q.SetRemoteFile(remoteFile);
+		Q.ListDirectoryLong();
     }
 
-	public void v() {
-        Q.oo();
+	public void Logon() {
+        Q.Logon();
     }
 
-	public void S() {
-        Q.oh();
+	public void Logoff() {
+        Q.Logoff();
     }
 
 	protected internal override string cs(qz entry) {
@@ -256,14 +256,14 @@ internal sealed class As3ReceiverEngine:
 		if (flag) {
 			flag = !entry.r();
 			if (!flag) {
-				return ab();
+				return GetSignatureType();
 			}
 		} else {
 			flag = entry.w("EncryptionType");
 			if (flag) {
 				flag = !entry.r();
 				if (!flag) {
-					return base.y();
+					return base.GetEncryptionType();
 				}
 			} else {
 				flag = entry.w("UseIPv6");
@@ -278,17 +278,17 @@ internal sealed class As3ReceiverEngine:
 					if (flag) {
 						flag = !entry.r();
 						if (!flag) {
-							return af();
+							return GetLogFilename();
 						}
-						Py(entry.U());
+						SetLogFilename(entry.U());
 					} else {
 						flag = entry.w("Timeout");
 						if (flag) {
 							flag = !entry.r();
 							if (!flag) {
-								return String.Concat("", Q.w());
+								return String.Concat("", Q.GetTimeout());
 							}
-							Q.cO(entry.m());
+							Q.SetTimeout(entry.m());
 						} else {
 							flag = entry.w("MaskSensitive");
 							if (flag) {
@@ -334,52 +334,52 @@ internal sealed class As3ReceiverEngine:
         Q.cY();
     }
 
-	public bool r() {
+	public bool IsConnected() {
         return Q.of();
     }
 
-	public void r(bool value) {
+	public void SetConnected(bool value) {
         Q.@is(value);
     }
 
-	public string q() {
-        return Q.oC();
+	public string GetUser() {
+        return Q.GetUser();
     }
 
-	public void U(string value) {
-        Q.iE(value);
+	public void SetUser(string value) {
+        Q.SetUser(value);
     }
 
-	public string C() {
-        return Q.oV();
+	public string GetPassword() {
+        return Q.GetPassword();
     }
 
-	public void v(string value) {
-        Q.im(value);
+	public void SetPassword(string value) {
+        Q.SetPassword(value);
     }
 
-	public string A() {
-        return ((Jd) Q).oC();
+	public string GetRemoteHost() {
+        return ((Jd) Q).GetRemoteHost();
     }
 
-	public void l(string value) {
-        Q.w(value);
+	public void SetRemoteHost(string value) {
+        Q.SetRemoteHost(value);
     }
 
-	public int T() {
-        return Q.oH();
+	public int GetRemotePort() {
+        return Q.GetRemotePort();
     }
 
-	public void Z(int value) {
-        Q.BV(value);
+	public void SetRemotePort(int value) {
+        Q.SetRemotePort(value);
     }
 
-	public int K() {
-        return Q.w();
+	public int GetTimeout() {
+        return Q.GetTimeout();
     }
 
-	public void KX(int value) {
-        Q.cO(value);
+	public void SetTimeout(int value) {
+        Q.SetTimeout(value);
     }
 
 	public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) {
@@ -424,48 +424,48 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public void KK(Yl value) {
+	public void SetFirewall(Yl value) {
 		if (Q != null) {
 			Q.Bx(value);
 		}
     }
 
-	public Yl l() {
+	public Yl GetFirewall() {
         return ((Jd) Q).oo();
     }
 
-	public void Km(bool value) {
+	public void SetPassive(bool value) {
 		if (Q != null) {
-			Q.ix(value);
+			Q.SetPassive(value);
 		}
     }
 
-	public bool x() {
-        return Q.oI();
+	public bool IsPassive() {
+        return Q.IsPassive();
     }
 
-	public void KF(nq value) {
+	public void SetSSLAcceptServerCert(nq value) {
         Q.Tm(value);
     }
 
-	public nq Mf() {
+	public nq GetSSLAcceptServerCert() {
         return Q.vm();
     }
 
-	public void KY(nq value) {
+	public void SetSSLCert(nq value) {
         Q.cR(value);
     }
 
-	public nq MM() {
+	public nq GetSSLServerCert() {
         return Q.vQ();
     }
 
-	public int MP() {
-        return Q.vl();
+	public int GetSSLStartMode() {
+        return Q.GetSSLStartMode();
     }
 
-	public void KB(int value) {
-        Q.TJ(value);
+	public void SetSSLStartMode(int value) {
+        Q.SetSSLStartMode(value);
     }
 
 }

@@ -16,14 +16,14 @@ namespace ibe160C {
 		/// dropped.
 		/// </summary>
 		public IfK(object owner, object context) : base(new Ift(), context) {
-			base.x("1.0");
+			base.SetAS2Version("1.0");
 			http=new FtpEngine(this, context);
 			// Errors during the initial transfer setup are ignored so construction always
 			// succeeds.
 			try {
-				http.io(2);
-				http.TJ(3);
-				cO(((Jt)this).w());
+				http.SetTransferMode(2);
+				http.SetSSLStartMode(3);
+				SetTimeout(((Jt)this).GetTimeout());
 			}
 			catch(System.Exception) {
 			}
@@ -39,10 +39,10 @@ namespace ibe160C {
 		protected internal override string cs(qz setting) {
 			if(setting.w("LogFilename")) {
 				if(!setting.r()) {
-					this.PJ(setting.U());
+					this.SetLogFilename(setting.U());
 					return "";
 				}
-				return de();
+				return GetLogFilename();
 			}
 			if(setting.w("CalculateProcessingPercentDone")) {
 				if(!setting.r()) {
@@ -60,10 +60,10 @@ namespace ibe160C {
 			}
 			if(setting.w("Timeout")) {
 				if(!setting.r()) {
-					http.cO(setting.m());
+					http.SetTimeout(setting.m());
 					return "";
 				}
-				return "" + http.w();
+				return "" + http.GetTimeout();
 			}
 			if(setting.w("MaskSensitive")) {
 				if(!setting.r()) {
@@ -96,10 +96,10 @@ namespace ibe160C {
 			if(fileName.Equals("")) {
 				throw new PA(901, "You must specify a filename.");
 			}
-			http.iR(fileName);
+			http.SetRemoteFile(fileName);
 			// The session is opened only if one is not already open.
 			if(http.of() == false) {
-				http.oo();
+				http.Logon();
 			}
 			if(cpz.m() == false) {
 				if(cpz.A() == false) {
@@ -112,8 +112,8 @@ namespace ibe160C {
 			// The receipt is downloaded to a temporary file, read fully into memory, then handed
 			// on for processing.
 			string tempFile=cpz.v(".as3-mdn");
-			http.ic(tempFile);
-			http.d();
+			http.SetLocalFile(tempFile);
+			http.Download();
 			byte[] content=null;
 			Kl reader=null;
 			try {
@@ -143,7 +143,7 @@ namespace ibe160C {
 			}
 			// The receipt is processed only after the reader is closed and the temporary file may
 			// have been deleted.
-			this.hw(new Ilx("", content, false));
+			this.SetMDNReceipt(new Ilx("", content, false));
 		}
 
 		public void l(string remoteFile) {
@@ -223,9 +223,9 @@ namespace ibe160C {
 				if(http.of() == false && logonAfterProcessing) {
 					this.P();
 				}
-				http.ic(tempFile);
-				http.iR(remoteFile);
-				http.oJ();
+				http.SetLocalFile(tempFile);
+				http.SetRemoteFile(remoteFile);
+				http.Upload();
 				// The temporary file is kept only when the condition tested here holds; otherwise
 				// it is deleted after upload.
 				if(cpz.A()) {
@@ -252,19 +252,19 @@ namespace ibe160C {
 		}
 
 		public void U(string value) {
-			base.x(value);
+			base.SetAS2Version(value);
 		}
 
 		public string T() {
-			return base.m();
+			return base.GetAS2Version();
 		}
 
 		public void x(string value) {
-			base.r(value);
+			base.SetAS2From(value);
 		}
 
 		public void C(string value) {
-			this.P(value);
+			this.SetAS2To(value);
 		}
 
 		public void FireConnectionStatus(string host, int statusCode, string description) {
@@ -280,11 +280,11 @@ namespace ibe160C {
 		}
 
 		public string G() {
-			return base.x();
+			return base.GetAS2From();
 		}
 
 		public string v() {
-			return d();
+			return GetAS2To();
 		}
 
 		public void e(string value) {
@@ -292,25 +292,25 @@ namespace ibe160C {
 		}
 
 		public long r(string remoteFile) {
-			http.iR(remoteFile);
-			return http.oa();
+			http.SetRemoteFile(remoteFile);
+			return http.GetFileSize();
 		}
 
 		public string S(string remoteFile) {
-			http.iR(remoteFile);
-			return http.oR();
+			http.SetRemoteFile(remoteFile);
+			return http.GetFileTime();
 		}
 
 		public string l() {
-			return http.H();
+			return http.GetLastReply();
 		}
 
 		public string m() {
-			return http.ot();
+			return http.GetRemotePath();
 		}
 
 		public void K(string value) {
-			http.il(value);
+			http.SetRemotePath(value);
 		}
 
 		/// <summary>
@@ -318,13 +318,13 @@ namespace ibe160C {
 		/// </summary>
 		public override void ca() {
 			base.ca();
-			base.x("1.0");
+			base.SetAS2Version("1.0");
 			skipInterrupt=false;
 			http=new FtpEngine(this, adf);
 			try {
-				http.io(2);
-				http.TJ(3);
-				cO(((Jt)this).w());
+				http.SetTransferMode(2);
+				http.SetSSLStartMode(3);
+				SetTimeout(((Jt)this).GetTimeout());
 			}
 			catch(System.Exception) {
 			}
@@ -335,29 +335,29 @@ namespace ibe160C {
 			if(skipInterrupt) {
 				return ;
 			}
-			http.b();
+			http.Abort();
 		}
 
 		public void m(string value) {
-			http.v(value);
+			http.DeleteFile(value);
 		}
 
 		public void F(string remoteFile) {
-			http.iR(remoteFile);
-			http.e();
+			http.SetRemoteFile(remoteFile);
+			http.ListDirectory();
 		}
 
 		public void TD(string remoteFile) {
-			http.iR(remoteFile);
-			http.Z();
+			http.SetRemoteFile(remoteFile);
+			http.ListDirectoryLong();
 		}
 
 		public void P() {
-			http.oo();
+			http.Logon();
 		}
 
 		public void S() {
-			http.oh();
+			http.Logoff();
 		}
 
 		public bool o() {
@@ -369,48 +369,48 @@ namespace ibe160C {
 		}
 
 		public string H() {
-			return http.oC();
+			return http.GetUser();
 		}
 
 		public void TB(string value) {
-			http.iE(value);
+			http.SetUser(value);
 		}
 
 		public string n() {
-			return http.oV();
+			return http.GetPassword();
 		}
 
 		public void Tl(string value) {
-			http.im(value);
+			http.SetPassword(value);
 		}
 
 		public string i() {
-			return ((Jd) http).oC();
+			return ((Jd) http).GetRemoteHost();
 		}
 
 		public void TU(string value) {
-			http.w(value);
+			http.SetRemoteHost(value);
 		}
 
 		public int F() {
-			return http.oH();
+			return http.GetRemotePort();
 		}
 
 		public void TY(int value) {
-			http.BV(value);
+			http.SetRemotePort(value);
 		}
 
 		public int w() {
-			return http.w();
+			return http.GetTimeout();
 		}
 
 		/// <summary>
 		/// The null check is needed because the base constructor can call this before the transfer
 		/// object exists.
 		/// </summary>
-		public override void cO(int timeout) {
+		public override void SetTimeout(int timeout) {
 			if(http != null) {
-				http.cO(timeout);
+				http.SetTimeout(timeout);
 			}
 		}
 
@@ -475,12 +475,12 @@ namespace ibe160C {
 
 		public void TI(bool value) {
 			if(http != null) {
-				http.ix(value);
+				http.SetPassive(value);
 			}
 		}
 
 		public bool r() {
-			return http.oI();
+			return http.IsPassive();
 		}
 
 		public void TQ(nq value) {
@@ -500,11 +500,11 @@ namespace ibe160C {
 		}
 
 		public int kv() {
-			return http.vl();
+			return http.GetSSLStartMode();
 		}
 
 		public void TC(int value) {
-			http.TJ(value);
+			http.SetSSLStartMode(value);
 		}
 	}
 }

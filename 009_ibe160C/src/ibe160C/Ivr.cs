@@ -101,7 +101,7 @@ namespace ibe160C
 			this.renameTo.Clear();
 			this.pending.Clear();
 			this.validator.C();
-			this.writer.T();
+			this.writer.DoReset();
 			this.cache.Clear();
 			this.buffer.C();
 		}
@@ -161,7 +161,7 @@ namespace ibe160C
         /// changes, InitDelimiters reloads the defaults and clears delimitersSet, so user
         /// delimiters set earlier are not passed to the formatter.
         /// </summary>
-        public override void kD(int i)
+        public override void SetEDIStandard(int i)
         {
 			int j = this.componentType;
 			switch(i)
@@ -173,9 +173,9 @@ namespace ibe160C
 				case 5: j = 4; break;
 			}
 			G(j);
-            base.kD(i);
+            base.SetEDIStandard(i);
 			IuI u = base.F();
-			// Only formatters of kind 2 take the metadata XML, the namespace from base.i() and the
+			// Only formatters of kind 2 take the metadata XML, the UseXMLComments value from base.GetUseXMLComments() and the
 			// whitespace flag.
 			if (u.pg() == 2)
 			{
@@ -183,7 +183,7 @@ namespace ibe160C
 				v.n(this.ixMetaXml);
 				v.d(this.gsMetaXml);
 				v.v(this.txMetaXml);
-				v.e(base.i());
+				v.e(base.GetUseXMLComments());
 				v.b(this.preserveWhitespace);
 			}
 
@@ -258,10 +258,10 @@ namespace ibe160C
 			ResetState();
 		}
 
-		public override void kW(string n)
+		public override void LoadSchema(string n)
 		{
-			base.kW(n);
-			this.writer.kW(n);
+			base.LoadSchema(n);
+			this.writer.LoadSchema(n);
 		}
 
 		public override void kM(IJg g)
@@ -270,9 +270,9 @@ namespace ibe160C
 			this.writer.kM(g);
 		}
 
-		public override void ka(Cl s)
+		public override void LoadSchemaStream(Cl s)
 		{
-			base.ka(s);
+			base.LoadSchemaStream(s);
 			// The writer gets the formatter that base.T() returns after the base class has taken
 			// the stream.
 			this.writer.kM(base.T());
@@ -295,7 +295,7 @@ namespace ibe160C
 				if(P.r()) return ("" + this.validator.l());
 				this.validator.x(P.x());
 				// A single flag drives cross-field validation in both the reader and the writer.
-				this.writer.o(P.x()); // same flag is used both for the reader and writer
+				this.writer.SetCrossFieldValidation(P.x()); // same flag is used both for the reader and writer
 			}
             else if(P.w("RenamingRulesData"))
 			{
@@ -352,7 +352,7 @@ namespace ibe160C
 			}
 			else if(P.r() && P.w("EDIStandardVersion"))
 			{
-				return o();
+				return GetEDIStandardVersion();
 			}
 			else if(P.w("ElementDelimiter"))
 			{
@@ -566,8 +566,8 @@ namespace ibe160C
 		private void PrepareTranslation()
 		{
 			// Output uses OutputEncoding when it is set and falls back to Encoding.
-			this.writer.y((this.outputEncoding.Length > 0 ? q() : x()));
-			this.writer.m(this.m());
+			this.writer.SetEncoding((this.outputEncoding.Length > 0 ? q() : x()));
+			this.writer.SetCheckQualifiers(this.GetCheckQualifiers());
 			
 			// Input type 2 or translation type 2 is refused with error 1105.
 			if (this.inputType == 2 || this.translationType == 2)
@@ -581,64 +581,64 @@ namespace ibe160C
 				// set to the same code as the reader. Type 1 swaps the two sides.
 				if (this.translationType == 0)
 				{
-					this.kD(1);
-					this.writer.kD(2);
+					this.SetEDIStandard(1);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(1);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(1);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(1);
 				}
 			}
 			else if (this.componentType == 1)	// interchange
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(0);
-					this.writer.kD(2);
+					this.SetEDIStandard(0);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(0);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(0);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(0);
 				}
 			}
 			else if (this.componentType == 2)	// schema
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(3);
-					this.writer.kD(2);
+					this.SetEDIStandard(3);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(3);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(3);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(3);
 				}
 			}
 			else if (this.componentType == 3)
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(4);
-					this.writer.kD(2);
+					this.SetEDIStandard(4);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(4);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(4);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(4);
 					// force the layout to TX
 					Iuv m = (Iuv)base.F();
 					m.q(4);
@@ -648,16 +648,16 @@ namespace ibe160C
 			{
 				if (this.translationType == 0)
 				{
-					this.kD(5);
-					this.writer.kD(2);
+					this.SetEDIStandard(5);
+					this.writer.SetEDIStandard(2);
 					Iuv m = (Iuv)((Ivq)this.writer).F();
 					m.q(5);
 					m.w(this.xmlNamespace);
 				}
 				else if (this.translationType == 1)
 				{
-					this.kD(2);
-					this.writer.kD(5);
+					this.SetEDIStandard(2);
+					this.writer.SetEDIStandard(5);
 					Iuv m = (Iuv)base.F();
 					m.q(5);
 				}
@@ -669,12 +669,12 @@ namespace ibe160C
 			{
 				this.writer.P(this.delimiters);
 			}
-			this.writer.C(this.writerLevel);
+			this.writer.SetSuffix(this.writerLevel);
 			this.writer.Z(this.useSchemaId);
 			this.writer.oo(true);
-			this.writer.y(this.d());
+			this.writer.SetStrictValidation(this.GetStrictValidation());
 			// The cross field validation writer gets same metadata
-			this.validator.v(this.d());
+			this.validator.v(this.GetStrictValidation());
 			this.validator.H(this.allowShortIsa);
 		}
 
@@ -682,7 +682,7 @@ namespace ibe160C
 		private void CleanupTranslation()
 		{
 			this.validator.C();
-			this.writer.T();
+			this.writer.DoReset();
 			this.busy = false;
 			this.openBlocks = 0;
 			this.frames.Clear();
@@ -754,19 +754,19 @@ namespace ibe160C
 		{
             IuI outFormatter = ((Ivq)this.writer).F();
 
-			// This path runs when the validator reports F() and the writer reports n(). With no
+			// This path runs when the validator reports F() and the writer reports GetIncludeUNA(). With no
 			// user delimiters, the output delimiters are copied from the input formatter.
 			if (this.validator.F() && 
-				this.writer.n())
+				this.writer.GetIncludeUNA())
 			{
-				this.writer.d(true);
+				this.writer.SetIncludeUNA(true);
 
 				if (!this.delimitersSet)
 				{
 					IuI inFormatter = base.F();
 					outFormatter.QI(inFormatter.j());	// set based on input
 				}
-				this.writer.ox("");
+				this.writer.StartInterchangeHeader("");
 	
 				if (outFormatter.pp())
 				{
@@ -775,7 +775,7 @@ namespace ibe160C
 				return;
 			}
 
-            this.writer.ox("");
+            this.writer.StartInterchangeHeader("");
 			if(outFormatter.pp())
 			{
 				this.WriteElements(mc);
@@ -799,13 +799,13 @@ namespace ibe160C
 			{
 				this.WriteElement(mc, true);
 			}
-			this.writer.Z();
+			this.writer.CreateInterchangeFooter();
 			this.writer.e(false);
 		}
 		// called at a group header
         private void WriteGroupStart(IlJ anodei)
 		{
-			this.writer.P();
+			this.writer.StartFunctionalGroupHeader();
 			this.WriteElements(anodei);
 		}
 		// called at a group trailer
@@ -819,7 +819,7 @@ namespace ibe160C
 				this.WriteElement(mc, true);
 			}
 
-			this.writer.y();
+			this.writer.CreateFunctionalGroupFooter();
 		}
 		// called at a transaction set header
         private void WriteTransactionStart(IlJ mc)
@@ -828,7 +828,7 @@ namespace ibe160C
 			IuI tlp = ((Ivq)this.writer).F(); // outbound component data
 			string sPrefix = cmf.QB(mc);
 			tlp.QL(cmf.pO());
-			this.writer.oJ(sPrefix);
+			this.writer.StartTransactionHeader(sPrefix);
 			if (tlp.pX())
 			{
 				this.WriteElements(mc);
@@ -843,7 +843,7 @@ namespace ibe160C
 			{
 				this.WriteElement(mc, true);
 			}
-			this.writer.F();
+			this.writer.CreateTransactionFooter();
 		}
 
 		private void WriteFrameStart(string sMetaData)
@@ -902,7 +902,7 @@ namespace ibe160C
 			}
 
 			this.WriteElements(mc);
-			this.writer.q();
+			this.writer.EndSegment();
 		}
 
         /// <summary>
@@ -1016,14 +1016,14 @@ namespace ibe160C
 			// fourth component (index 3) of the second element, when present.
 			if ("UNH".Equals(v.T()))
 			{
-				this.writer.l("");		// by default
+				this.writer.SetUNH2ControllingAgency("");		// by default
 				if (v.i() >= 2)		// It has UNH and something else.
 				{
 					Ivm x = v.Qu(1);
 					if(x.Qr() >= 4)
 					{
 						Ivg y = x.m(3);			// 4'th, Index 3
-						this.writer.l(y.l());
+						this.writer.SetUNH2ControllingAgency(y.l());
 					}
 				}
 			}
@@ -1090,11 +1090,11 @@ namespace ibe160C
 		public void Ek(IuI am, string s)
 		{
 			ICx anoden2 = this.j(s);
-			// If no entry is found, Ek(s, o()) is called and the lookup is retried. The result may
+			// If no entry is found, Ek(s, GetEDIStandardVersion()) is called and the lookup is retried. The result may
 			// still be null.
 			if(anoden2 == null) // Not found
 			{
-				this.Ek(s, this.o());
+				this.Ek(s, this.GetEDIStandardVersion());
 				anoden2 = this.j(s);
 			}
 

@@ -29,7 +29,7 @@ namespace ibe160C
 			
 			try {
 				popClient.TJ(3);
-				smtpClient.TJ(3);
+				smtpClient.SetSSLStartMode(3);
 			} catch (PA) { }
 			
 			pX = "";
@@ -45,47 +45,47 @@ namespace ibe160C
 			base.kf(ownerObject);
 		} // kf
 
-		public override void ka() {
+		public override void ReadRequest() {
 			popClient.b();
 			cmh = new Kf(popClient.UV());
 			Pm(popClient.UN());
 			G = popClient.UO();
 			this.P = popClient.fW();
-		} // ka
+		} // ReadRequest
 		
 		private void PrepareSmtp() {
 			bool isEmpty;
 			isEmpty = d.Equals("");
 			
 			if(!isEmpty) {
-				smtpClient.OO(this.d);
+				smtpClient.SetMailServer(this.d);
 			}else{
-				smtpClient.OO(this.cpd);
+				smtpClient.SetMailServer(this.cpd);
 			}
 			
-			smtpClient.Og(cpg);
+			smtpClient.SetMailPort(cpg);
 			
 			isEmpty = V.Equals("");
 			if(!isEmpty) {
-				smtpClient.Oc(this.V);
+				smtpClient.SetUser(this.V);
 			}
 			
 			isEmpty = cpe.Equals("");
 			if(!isEmpty) {
-				smtpClient.OE(this.cpe);
+				smtpClient.SetPassword(this.cpe);
 			}
 			
-			smtpClient.cI(kM());
+			smtpClient.SetLocalHost(GetLocalHost());
 		} // PrepareSmtp
 
-		public override void kz() {
+		public override void SendResponse() {
 			PA error = null;
 			bool flag;
 			try {
 				flag = K();
 				if(flag) {
 					PrepareSmtp();
-					smtpClient.EB();
+					smtpClient.Send();
 				}
 			} catch(PA caught) {
 				error = caught;
@@ -98,17 +98,17 @@ namespace ibe160C
 			if(flag) {
 				throw error;
 			}
-		} // kz
+		} // SendResponse
 
 		public void x(string value) {
 			if(K()) {
-				smtpClient.EL(value);
+				smtpClient.Queue(value);
 			}
 		} // x
 
 		public void e(string value) {
 			PrepareSmtp();
-			smtpClient.Et(value);
+			smtpClient.ProcessQueue(value);
 		} // e
 
 		public bool K() {
@@ -125,19 +125,19 @@ namespace ibe160C
 				return false;
 			}
 			try {
-				smtpClient.Oh(this.P);
-				smtpClient.Ok(this.G);
-				smtpClient.Ot(("Message Disposition Notification for " + Em()));
-				smtpClient.gc("*");
-				smtpClient.OL(cnh.A());
-				smtpClient.OY(cnh.w());
+				smtpClient.SetFrom(this.P);
+				smtpClient.SetSendTo(this.G);
+				smtpClient.SetSubject(("Message Disposition Notification for " + GetMessageId()));
+				smtpClient.SetMessageId("*");
+				smtpClient.SetOtherHeaders(cnh.A());
+				smtpClient.SetMessageB(cnh.w());
 				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag) {
 					cng.e(".log", ("---BEGIN RESPONSE---\r\n"));
 					cng.e(".log", ("From: " + this.P + "\r\n"));
 					cng.e(".log", ("To: " + this.G + "\r\n"));
 					cng.e(".log", ("Subject: Message Disposition Notification for " +
-					Em() + "\r\n"));
+					GetMessageId() + "\r\n"));
 					cng.e(".log", ("<Note: this is not the complete list of SMTP " +
 					"headers.>"));
 					cng.e(".log", ("\r\n\r\n"));
@@ -240,15 +240,15 @@ namespace ibe160C
 											if(!ah) {
 												return (""+((Jz)smtpClient).d());
 											}
-											smtpClient.cu(setting.m());
+											smtpClient.SetAuthMechanism(setting.m());
 										}else{
 											ah = (!setting.w(""));
 											if(!ah) {
 												ah = (!setting.r());
 												if(!ah) {
-													return (""+smtpClient.vl());
+													return (""+smtpClient.GetSSLStartMode());
 												}
-												smtpClient.TJ(setting.m());
+												smtpClient.SetSSLStartMode(setting.m());
 											}else{
 												ah = (!setting.w("DetachedSignature"));
 												if(!ah) {
@@ -290,13 +290,13 @@ namespace ibe160C
 			return "";
 		} // cs
 
-		public override void kJ(string value) {
-			popClient.cI(value);
-		} // kJ
+		public override void SetLocalHost(string value) {
+			popClient.SetLocalHost(value);
+		} // SetLocalHost
 
-		public override string kM() {
-			return popClient.Ec();
-		} // kM
+		public override string GetLocalHost() {
+			return popClient.GetLocalHost();
+		} // GetLocalHost
 
 		public void C(string value) {
 			this.G = value;
@@ -404,8 +404,8 @@ namespace ibe160C
 			}
 		} // iY
 
-		public override void Qs() {
-			base.Qs();
+		public override void Reset() {
+			base.Reset();
 			cpd = "";
 			G = "";
 			this.P = "";
@@ -422,14 +422,14 @@ namespace ibe160C
 			
 			try {
 				popClient.TJ(3);
-				smtpClient.TJ(3);
+				smtpClient.SetSSLStartMode(3);
 			} catch (PA) { }
 			
 			pX = "";
 			pQ = "";
 			pp = "";
 			c = true;
-		} // Qs
+		} // Reset
 
 		public void ip() {
 			popClient.T();
@@ -557,7 +557,7 @@ namespace ibe160C
 		
 		public void H(int value) {
 			popClient.TJ(value);
-			smtpClient.TJ(value);
+			smtpClient.SetSSLStartMode(value);
 		}
 
 		internal protected override ICd Qg() {

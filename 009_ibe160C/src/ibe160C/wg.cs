@@ -21,7 +21,7 @@ namespace ibe160C {
         public void Tz(bool value) { acceptAnyServerCert = value; }
         public bool vS() { return acceptAnyServerCert; }
         public void e(string value) { BQ(value); }
-        public void U(int value) { BV(value); }
+        public void U(int value) { SetRemotePort(value); }
         public void i(string value) { user = value ?? ""; }
         public string UY() { return user; }
         public void w(string value) { password = value ?? ""; }
@@ -127,7 +127,7 @@ namespace ibe160C {
 
         /// <summary>The next line from the server, waiting for it up to the timeout.</summary>
         private string Line() {
-            long deadline = Ov.F() + (w() > 0 ? w() * 1000L : long.MaxValue / 2);
+            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');

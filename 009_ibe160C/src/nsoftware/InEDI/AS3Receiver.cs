@@ -53,21 +53,21 @@ namespace nsoftware.InEDI {
                 syncObj = new object();
                 obj = new ibe160C.As3ReceiverEngine(this, syncObj);
                 //set defaults:
-                obj.H("1.0");
-                obj.b("");
-                obj.K("");
+                obj.SetAS3VersionOutgoing("1.0");
+                obj.SetLogDirectory("");
+                obj.SetMDNTo("");
                 // Passive mode is on by default, matching the DefaultValue on Passive.
-                obj.Km(true);
-                obj.v("");
-                obj.l("");
-                obj.T("");
+                obj.SetPassive(true);
+                obj.SetPassword("");
+                obj.SetRemoteHost("");
+                obj.SetRemotePath("");
                 // Starts with an empty request buffer rather than null.
-                obj.Pl(new byte[0]);
-                obj.PC("");
-                obj.KB(3);
+                obj.SetRequestB(new byte[0]);
+                obj.SetRequestHeadersString("");
+                obj.SetSSLStartMode(3);
                 // Timeout starts at 60, matching the DefaultValue on Timeout.
-                obj.KX(60);
-                obj.U("");
+                obj.SetTimeout(60);
+                obj.SetUser("");
             }
             catch (ibe160C.PA) { }
 
@@ -260,7 +260,7 @@ namespace nsoftware.InEDI {
             get {
                 // The lock object is owned by obj, so getting and setting it go through obj rather
                 // than the syncObj field.
-                return ((ibe160C.um)obj).m();
+                return ((ibe160C.um)obj).GetSyncRoot();
             }
             set {
                 ((ibe160C.um)obj).P(value);
@@ -290,7 +290,7 @@ namespace nsoftware.InEDI {
             As3receiverConnectionStatusEventArgs e = new As3receiverConnectionStatusEventArgs();
             // Charset comes from the component's current setting, so it is taken at firing time
             // and not at subscription time.
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._ConnectionEvent = connectionEvent;   
             e._StatusCode = statusCode;   
             e._Description = description;   
@@ -331,7 +331,7 @@ namespace nsoftware.InEDI {
         public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) {
             if (OnDirList == null) return;
             As3receiverDirListEventArgs e = new As3receiverDirListEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._DirEntry = dirEntry;   
             e._FileName = fileName;   
             e._IsDir = isDir;   
@@ -365,7 +365,7 @@ namespace nsoftware.InEDI {
         public void FireEndTransfer(int direction) {
             if (OnEndTransfer == null) return;
             As3receiverEndTransferEventArgs e = new As3receiverEndTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -395,7 +395,7 @@ namespace nsoftware.InEDI {
         public void FireError(int errorCode, string description) {
             if (OnError == null) return;
             As3receiverErrorEventArgs e = new As3receiverErrorEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._ErrorCode = errorCode;   
             e._Description = description;   
             try {
@@ -422,7 +422,7 @@ namespace nsoftware.InEDI {
         public void FireLog(string logType, byte[] logMessage) {
             if (OnLog == null) return;
             As3receiverLogEventArgs e = new As3receiverLogEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._LogType = logType;   
             e._LogMessageB = logMessage;   
             try {
@@ -453,7 +453,7 @@ namespace nsoftware.InEDI {
         public void FirePITrail(int direction, string message) {
             if (OnPITrail == null) return;
             As3receiverPITrailEventArgs e = new As3receiverPITrailEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             e._Message = message;   
             try {
@@ -484,7 +484,7 @@ namespace nsoftware.InEDI {
         public void FireSignerCertInfo(string issuer, string serialNumber) {
             if (OnSignerCertInfo == null) return;
             As3receiverSignerCertInfoEventArgs e = new As3receiverSignerCertInfoEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Issuer = issuer;   
             e._SerialNumber = serialNumber;   
             try {
@@ -515,7 +515,7 @@ namespace nsoftware.InEDI {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLServerAuthentication == null) return;
             As3receiverSSLServerAuthenticationEventArgs e = new As3receiverSSLServerAuthenticationEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._CertEncodedB = certEncoded;   
             e._CertSubject = certSubject;   
             e._CertIssuer = certIssuer;   
@@ -555,7 +555,7 @@ namespace nsoftware.InEDI {
         public void FireSSLStatus(string message) {
             if (OnSSLStatus == null) return;
             As3receiverSSLStatusEventArgs e = new As3receiverSSLStatusEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Message = message;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -585,7 +585,7 @@ namespace nsoftware.InEDI {
         public void FireStartTransfer(int direction) {
             if (OnStartTransfer == null) return;
             As3receiverStartTransferEventArgs e = new As3receiverStartTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             try {
                 if (invoker != null && invoker.InvokeRequired) {
@@ -615,7 +615,7 @@ namespace nsoftware.InEDI {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
             if (OnTransfer == null) return;
             As3receiverTransferEventArgs e = new As3receiverTransferEventArgs();
-            e.Charset = ((ibe160C.um)obj).S();
+            e.Charset = ((ibe160C.um)obj).GetCharset();
             e._Direction = direction;   
             e._BytesTransferred = bytesTransferred;   
             e._PercentDone = percentDone;   
@@ -658,7 +658,7 @@ namespace nsoftware.InEDI {
               try {
                 // A new list wrapper is built on every read, so holding a reference does not track
                 // later messages.
-                return new EDIAttachmentList(obj.aN(), true);
+                return new EDIAttachmentList(obj.GetAttachments(), true);
               }
               catch (ibe160C.PA e) {
                 throw new InEDIException(e);
@@ -676,7 +676,7 @@ namespace nsoftware.InEDI {
         public Certificate Certificate {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.j();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetCertificate();
                     // A null certificate from obj reads as null rather than as an empty
                     // Certificate.
                     return val == null ? null : new Certificate(val);
@@ -689,7 +689,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Assigning null passes null through to obj, which clears the certificate.
-                    obj.T((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetCertificate((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -712,7 +712,7 @@ namespace nsoftware.InEDI {
         public EDIData EDIData {
             get {
                 try {
-                    ibe160C.Ivx val = (ibe160C.Ivx) obj.H();
+                    ibe160C.Ivx val = (ibe160C.Ivx) obj.GetEDIData();
                     return val == null ? null : new EDIData(val);
                 }
                 catch (ibe160C.PA e) {
@@ -737,7 +737,7 @@ namespace nsoftware.InEDI {
         public Firewall Firewall {
             get {
                 try {
-                    ibe160C.Yl val = (ibe160C.Yl) obj.l();
+                    ibe160C.Yl val = (ibe160C.Yl) obj.GetFirewall();
                     return val == null ? null : new Firewall(val);
                 }
                 catch (ibe160C.PA e) {
@@ -747,7 +747,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KK((ibe160C.Yl)(value == null ? null : value.Unwrap()));
+                    obj.SetFirewall((ibe160C.Yl)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -768,7 +768,7 @@ namespace nsoftware.InEDI {
         public MDNReceipt MDNReceipt {
             get {
                 try {
-                    ibe160C.Ilx val = (ibe160C.Ilx) obj.EP();
+                    ibe160C.Ilx val = (ibe160C.Ilx) obj.GetMDNReceipt();
                     return val == null ? null : new MDNReceipt(val);
                 }
                 catch (ibe160C.PA e) {
@@ -778,7 +778,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.w((ibe160C.Ilx)(value == null ? null : value.Unwrap()));
+                    obj.SetMDNReceipt((ibe160C.Ilx)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -800,7 +800,7 @@ namespace nsoftware.InEDI {
             get {
               try {
                 // A new header list wrapper is built on every read.
-                return new HeaderList(obj.au(), false);
+                return new HeaderList(obj.GetRequestHeaders(), false);
               }
               catch (ibe160C.PA e) {
                 throw new InEDIException(e);
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
         public Certificate SignerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.ag();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSignerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -828,7 +828,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.PX((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSignerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -850,7 +850,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLAcceptServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.Mf();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLAcceptServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -860,7 +860,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KF((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLAcceptServerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -882,7 +882,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).x();
+                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).GetSSLCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -892,7 +892,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.KY((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -914,7 +914,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.MM();
+                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.PA e) {
@@ -941,7 +941,7 @@ namespace nsoftware.InEDI {
         public string AS3From {
             get {
                 try {
-                    return obj.e();
+                    return obj.GetAS3From();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -960,7 +960,7 @@ namespace nsoftware.InEDI {
         public string AS3To {
             get {
                 try {
-                    return obj.U();
+                    return obj.GetAS3To();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -979,7 +979,7 @@ namespace nsoftware.InEDI {
         public string AS3VersionIncoming {
             get {
                 try {
-                    return obj.P();
+                    return obj.GetAS3VersionIncoming();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -996,7 +996,7 @@ namespace nsoftware.InEDI {
         public string AS3VersionOutgoing {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetAS3VersionOutgoing();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1005,7 +1005,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.H(value);
+                    obj.SetAS3VersionOutgoing(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1023,7 +1023,7 @@ namespace nsoftware.InEDI {
         public As3receiverCompressionFormats CompressionFormat {
             get {
                 try {
-                    return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).T();
+                    return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).GetCompressionFormat();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1041,7 +1041,7 @@ namespace nsoftware.InEDI {
         public bool Connected {
             get {
                 try {
-                    return obj.r();
+                    return obj.IsConnected();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Setting this drives the connection state through obj rather than just
                     // storing a flag.
-                    obj.r(value);
+                    obj.SetConnected(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1080,7 +1080,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.P(value);
+                    obj.SetFTPCommand(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1098,7 +1098,7 @@ namespace nsoftware.InEDI {
         public string FTPLastReply {
             get {
                 try {
-                    return obj.b();
+                    return obj.GetFTPLastReply();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1116,7 +1116,7 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.kM();
+                    return obj.GetLocalHost();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1125,7 +1125,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.kJ(value);
+                    obj.SetLocalHost(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1141,7 +1141,7 @@ namespace nsoftware.InEDI {
         public string LogDirectory {
             get {
                 try {
-                    return obj.Ei();
+                    return obj.GetLogDirectory();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1150,7 +1150,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.b(value);
+                    obj.SetLogDirectory(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1168,7 +1168,7 @@ namespace nsoftware.InEDI {
         public string LogFile {
             get {
                 try {
-                    return obj.ES();
+                    return obj.GetLogFile();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1185,7 +1185,7 @@ namespace nsoftware.InEDI {
         public string MDNTo {
             get {
                 try {
-                    return obj.EH();
+                    return obj.GetMDNTo();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1194,7 +1194,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.K(value);
+                    obj.SetMDNTo(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1212,7 +1212,7 @@ namespace nsoftware.InEDI {
         public string MessageId {
             get {
                 try {
-                    return obj.Em();
+                    return obj.GetMessageId();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1229,7 +1229,7 @@ namespace nsoftware.InEDI {
         public bool Passive {
             get {
                 try {
-                    return obj.x();
+                    return obj.IsPassive();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1238,7 +1238,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.Km(value);
+                    obj.SetPassive(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1255,7 +1255,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // The password is returned as plain text from obj.
-                    return obj.C();
+                    return obj.GetPassword();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1264,7 +1264,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.v(value);
+                    obj.SetPassword(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1280,7 +1280,7 @@ namespace nsoftware.InEDI {
         public string RemoteHost {
             get {
                 try {
-                    return obj.A();
+                    return obj.GetRemoteHost();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1289,7 +1289,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.l(value);
+                    obj.SetRemoteHost(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1305,7 +1305,7 @@ namespace nsoftware.InEDI {
         public string RemotePath {
             get {
                 try {
-                    return obj.n();
+                    return obj.GetRemotePath();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1314,7 +1314,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.T(value);
+                    obj.SetRemotePath(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1333,7 +1333,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The port defaults to 21, the standard FTP control port. It is hidden from
                     // the property grid.
-                    return obj.T();
+                    return obj.GetRemotePort();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1342,7 +1342,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.Z(value);
+                    obj.SetRemotePort(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1358,7 +1358,7 @@ namespace nsoftware.InEDI {
         public byte[] RequestB {
             get {
                 try {
-                    return (byte[]) obj.ac();
+                    return (byte[]) obj.GetRequestB();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1369,7 +1369,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The array is cloned, so later changes to the caller's array do not alter the
                     // stored request. Null is passed through as null.
-                    obj.Pl((byte[])(value == null ? null : value.Clone()));
+                    obj.SetRequestB((byte[])(value == null ? null : value.Clone()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1387,7 +1387,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Bytes are decoded with the component's current charset. Changing the charset
                     // between a set and a get can give back a different string.
-                    return ibe160C.Kb.U(obj.ac(), ((ibe160C.um)obj).S());
+                    return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).GetCharset());
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1397,7 +1397,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // The string is encoded with the current charset before it is stored as bytes.
-                    obj.Pl(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+                    obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1408,7 +1408,7 @@ namespace nsoftware.InEDI {
             try {
                 // Only the bytes from offset through offset + length - 1 are stored. For example,
                 // offset 4 with length 10 keeps bytes 4 to 13.
-                obj.Pl(ibe160C.Pb.o((byte[]) value, offset, length));
+                obj.SetRequestB(ibe160C.Pb.o((byte[]) value, offset, length));
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1423,7 +1423,7 @@ namespace nsoftware.InEDI {
         public string RequestHeadersString {
             get {
                 try {
-                    return obj.al();
+                    return obj.GetRequestHeadersString();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1434,7 +1434,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Headers set as a string are stored apart from the request body, which is set
                     // through Request, RequestB or SetRequest.
-                    obj.PC(value);
+                    obj.SetRequestHeadersString(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1453,7 +1453,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // Holds the result of the last ParseRequest call and reads 0 by default.
-                    return obj.ad();
+                    return obj.GetScanResult();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1470,7 +1470,7 @@ namespace nsoftware.InEDI {
         public As3receiverSSLStartModes SSLStartMode {
             get {
                 try {
-                    return (As3receiverSSLStartModes)obj.MP();
+                    return (As3receiverSSLStartModes)obj.GetSSLStartMode();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1481,7 +1481,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The enum is stored as its integer value, and the getter casts it back. A
                     // value with no enum member therefore reads back as that raw number.
-                    obj.KB((int)value);
+                    obj.SetSSLStartMode((int)value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1497,7 +1497,7 @@ namespace nsoftware.InEDI {
         public int Timeout {
             get {
                 try {
-                    return obj.K();
+                    return obj.GetTimeout();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1507,7 +1507,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Timeout starts at 60.
-                    obj.KX(value);
+                    obj.SetTimeout(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1523,7 +1523,7 @@ namespace nsoftware.InEDI {
         public string User {
             get {
                 try {
-                    return obj.q();
+                    return obj.GetUser();
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1532,7 +1532,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.U(value);
+                    obj.SetUser(value);
                 }
                 catch (ibe160C.PA e) {
                     throw new InEDIAs3receiverException(e);
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
             try {
                 // Abort goes to obj like every other method. Its PA failures surface as
                 // InEDIAs3receiverException, the same as the other calls.
-                obj.d();
+                obj.Abort();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1576,7 +1576,7 @@ namespace nsoftware.InEDI {
                 return J.m();
             }
             try {
-                return ((ibe160C.um)obj).F(configurationString);
+                return ((ibe160C.um)obj).Config(configurationString);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1592,7 +1592,7 @@ namespace nsoftware.InEDI {
             try {
                 // The headers, MDN text and message are passed straight through. The resulting
                 // receipt is then read from MDNReceipt.
-                obj.cu(headers, MDN, message);
+                obj.CreateMDNReceipt(headers, MDN, message);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1606,7 +1606,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.d(fileName);
+                obj.DeleteFile(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1622,7 +1622,7 @@ namespace nsoftware.InEDI {
             try {
                 // Returns nothing. The size is delivered through events or properties that obj
                 // fills in.
-                obj.C(fileName);
+                obj.GetFileSize(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1638,7 +1638,7 @@ namespace nsoftware.InEDI {
             try {
                 // Returns nothing. The time is delivered through events or properties that obj
                 // fills in.
-                obj.G(fileName);
+                obj.GetFileTime(fileName);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1654,7 +1654,7 @@ namespace nsoftware.InEDI {
             try {
                 // Directory entries arrive through OnDirList, one event per entry, and not as a
                 // return value.
-                obj.w(filesToList);
+                obj.ListDirectory(filesToList);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1669,7 +1669,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // Entries arrive through OnDirList, like ListDirectory.
-                obj.o(filesToList);
+                obj.ListDirectoryLong(filesToList);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1683,7 +1683,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.S();
+                obj.Logoff();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1697,7 +1697,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.v();
+                obj.Logon();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1712,7 +1712,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The outcome of parsing is read afterwards from ScanResult.
-                obj.gq();
+                obj.ParseRequest();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1726,7 +1726,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.QO();
+                obj.ProcessRequest();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1742,7 +1742,7 @@ namespace nsoftware.InEDI {
             try {
                 // The file is read into the request buffer, replacing whatever Request, RequestB
                 // or SetRequest held.
-                obj.m(filename);
+                obj.ReadRequest(filename);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1758,7 +1758,7 @@ namespace nsoftware.InEDI {
             try {
                 // Reset goes to obj. Event subscriptions and InvokeThrough belong to this wrapper
                 // and are not touched here.
-                obj.Qs();
+                obj.Reset();
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);
@@ -1773,7 +1773,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The filename is passed to obj unchanged.
-                obj.F(filename);
+                obj.SendResponse(filename);
             }
             catch (ibe160C.PA e) {
                 throw new InEDIAs3receiverException(e);

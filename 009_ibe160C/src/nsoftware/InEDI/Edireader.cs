@@ -104,11 +104,11 @@ namespace nsoftware.InEDI {
         // methods can always take it.
         syncObj = new Object();
         obj = new ibe160C.EdiReaderEngine(this, syncObj);
-        obj.o(0);
-        obj.kD(0);
-        obj.U("");
-        obj.H(0);
-        obj.l("");
+        obj.SetBuildDOM(0);
+        obj.SetEDIStandard(0);
+        obj.SetInputData("");
+        obj.SetSchemaFormat(0);
+        obj.SetXPath("");
       } catch (ibe160C.PA) {
         // Ignore exceptions when setting initial state
       }      if (ibe160C.um.T()) {
@@ -600,7 +600,7 @@ namespace nsoftware.InEDI {
       get {
         // SyncRoot is kept by the inner object, not in the syncObj field; the firing methods
         // always lock syncObj, whatever value is set here.
-        return ((ibe160C.um)obj).m();
+        return ((ibe160C.um)obj).GetSyncRoot();
     
       }
       set {
@@ -630,7 +630,7 @@ namespace nsoftware.InEDI {
         e = new EdireaderEndFunctionalGroupEventArgs();
         // Every firing method copies the inner object's current charset into the event args before
         // raising the event.
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Count = count;
@@ -689,7 +689,7 @@ namespace nsoftware.InEDI {
       EdireaderEndInterchangeEventArgs e = null;
       if (OnEndInterchange != null) {
         e = new EdireaderEndInterchangeEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -730,7 +730,7 @@ namespace nsoftware.InEDI {
       EdireaderEndLoopEventArgs e = null;
       if (OnEndLoop != null) {
         e = new EdireaderEndLoopEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if (invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -773,7 +773,7 @@ namespace nsoftware.InEDI {
       EdireaderEndTransactionEventArgs e = null;
       if (OnEndTransaction != null) {
         e = new EdireaderEndTransactionEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Count = count;
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
       EdireaderErrorEventArgs e = null;
       if (OnError != null) {
         e = new EdireaderErrorEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -857,7 +857,7 @@ namespace nsoftware.InEDI {
       EdireaderResolveSchemaEventArgs e = null;
       if (OnResolveSchema != null) {
         e = new EdireaderResolveSchemaEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._TransactionCode = transactionCode;
         e._StandardVersion = standardVersion;
         try {
@@ -901,7 +901,7 @@ namespace nsoftware.InEDI {
       EdireaderSegmentEventArgs e = null;
       if (OnSegment != null) {
         e = new EdireaderSegmentEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._Name = name;
         e._LoopName = loopName;
@@ -946,7 +946,7 @@ namespace nsoftware.InEDI {
       EdireaderStartFunctionalGroupEventArgs e = null;
       if (OnStartFunctionalGroup != null) {
         e = new EdireaderStartFunctionalGroupEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -990,7 +990,7 @@ namespace nsoftware.InEDI {
       EdireaderStartInterchangeEventArgs e = null;
       if (OnStartInterchange != null) {
         e = new EdireaderStartInterchangeEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._FullSegment = fullSegment;
@@ -1033,7 +1033,7 @@ namespace nsoftware.InEDI {
       EdireaderStartLoopEventArgs e = null;
       if (OnStartLoop != null) {
         e = new EdireaderStartLoopEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Name = name;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -1077,7 +1077,7 @@ namespace nsoftware.InEDI {
       EdireaderStartTransactionEventArgs e = null;
       if (OnStartTransaction != null) {
         e = new EdireaderStartTransactionEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Tag = tag;
         e._ControlNumber = controlNumber;
         e._Code = code;
@@ -1127,7 +1127,7 @@ namespace nsoftware.InEDI {
       EdireaderWarningEventArgs e = null;
       if (OnWarning != null) {
         e = new EdireaderWarningEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._WarnCode = warnCode;
         e._Message = message;
         e._SegmentNumber = segmentNumber;
@@ -1179,7 +1179,7 @@ namespace nsoftware.InEDI {
           // A new list wrapper is built on every read, so keep the result in a local variable when
           // going through many elements. This getter throws InEDIException, while the other
           // properties throw InEDIEdireaderException.
-          return new EDIElementList(obj.n(), true);
+          return new EDIElementList(obj.GetXElements(), true);
     }
         catch (ibe160C.PA e) {
           throw new InEDIException(e);
@@ -1206,7 +1206,7 @@ namespace nsoftware.InEDI {
         try {
           // The integer from the inner object is cast to the enum without a range check; a value
           // that has no named member still comes back as that number.
-          return (EdireaderBuildDOMs) obj.C();
+          return (EdireaderBuildDOMs) obj.GetBuildDOM();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1216,7 +1216,7 @@ namespace nsoftware.InEDI {
         try {
           // Enum values are passed to the inner object as their integer values, so the order of
           // the enum members must match what the inner object expects.
-          obj.o((int) value);
+          obj.SetBuildDOM((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1248,7 +1248,7 @@ namespace nsoftware.InEDI {
         try {
           // The getter reads through the Ivq interface, while the setter writes through obj
           // directly.
-          return (EdireaderEDIStandards) ((ibe160C.Ivq) obj).j();
+          return (EdireaderEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1256,7 +1256,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.kD((int) value);
+          obj.SetEDIStandard((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1279,7 +1279,7 @@ namespace nsoftware.InEDI {
     public string EDIStandardVersion {
       get {
         try {
-          return obj.o();
+          return obj.GetEDIStandardVersion();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1304,7 +1304,7 @@ namespace nsoftware.InEDI {
     public string ExtraData {
       get {
         try {
-          return obj.j();
+          return obj.GetExtraData();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1325,7 +1325,7 @@ namespace nsoftware.InEDI {
     public string InputData {
       get {
         try {
-          return obj.y();
+          return obj.GetInputData();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1333,7 +1333,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.U(value);
+          obj.SetInputData(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1357,8 +1357,7 @@ namespace nsoftware.InEDI {
     public string InputFile {
       get {
         try {
-          // This reads through obj.S(), the same call the firing methods use for Charset.
-          return obj.S();
+          return obj.GetInputFile();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1366,7 +1365,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.w(value);
+          obj.SetInputFile(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1390,7 +1389,7 @@ namespace nsoftware.InEDI {
     public long Offset {
       get {
         try {
-          return obj.T();
+          return obj.GetOffset();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1413,7 +1412,7 @@ namespace nsoftware.InEDI {
     public EdireaderSchemaFormats SchemaFormat {
       get {
         try {
-          return (EdireaderSchemaFormats) ((ibe160C.Ivq) obj).v();
+          return (EdireaderSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1421,7 +1420,7 @@ namespace nsoftware.InEDI {
     }
       set {
         try {
-          obj.H((int) value);
+          obj.SetSchemaFormat((int) value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1444,9 +1443,7 @@ namespace nsoftware.InEDI {
     public int XChildren {
       get {
         try {
-          // This reads through obj.w(), the same member name the InputFile setter calls with a
-          // string.
-          return obj.w();
+          return obj.GetXChildren();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1472,7 +1469,7 @@ namespace nsoftware.InEDI {
     public string XPath {
       get {
         try {
-          return obj.r();
+          return obj.GetXPath();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1482,7 +1479,7 @@ namespace nsoftware.InEDI {
         try {
           // A relative path is resolved against the value set before, so the result depends on the
           // order in which XPath is assigned.
-          obj.l(value);
+          obj.SetXPath(value);
         }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1505,7 +1502,7 @@ namespace nsoftware.InEDI {
     public string XSegment {
       get {
         try {
-          return obj.G();
+          return obj.GetXSegment();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1528,7 +1525,7 @@ namespace nsoftware.InEDI {
     public int XSegmentNumber {
       get {
         try {
-          return obj.U();
+          return obj.GetXSegmentNumber();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1551,7 +1548,7 @@ namespace nsoftware.InEDI {
     public EdireaderXSegmentTypes XSegmentType {
       get {
         try {
-          return (EdireaderXSegmentTypes) obj.i();
+          return (EdireaderXSegmentTypes) obj.GetXSegmentType();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1574,7 +1571,7 @@ namespace nsoftware.InEDI {
     public string XTag {
       get {
         try {
-          return obj.v();
+          return obj.GetXTag();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1597,7 +1594,7 @@ namespace nsoftware.InEDI {
     public string XTransactionCode {
       get {
         try {
-          return obj.e();
+          return obj.GetXTransactionCode();
     }
         catch (ibe160C.PA e) {
           throw new InEDIEdireaderException(e);
@@ -1627,7 +1624,7 @@ namespace nsoftware.InEDI {
       try {
         // The XSD file is read from the first path and the compiled schema is written to the
         // second.
-        obj.U(xsdSchema, binSchema);
+        obj.CompileSchema(xsdSchema, binSchema);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1654,7 +1651,7 @@ namespace nsoftware.InEDI {
         return ibe160C.J.m();
     }
       try {
-        return obj.F(configurationString);
+        return obj.Config(configurationString);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1679,7 +1676,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return ((ibe160C.Ivq) obj).U();
+        return ((ibe160C.Ivq) obj).DisplaySchemaInfo();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1696,7 +1693,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return obj.Pk();
+        return obj.DisplayXMLInfo();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1717,7 +1714,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.F();
+        obj.Flush();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1738,7 +1735,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        return obj.b(XPath);
+        return obj.HasXPath(XPath);
     }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1760,7 +1757,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.kW(fileName);
+        obj.LoadSchema(fileName);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1786,7 +1783,7 @@ namespace nsoftware.InEDI {
         // The stream is cast straight to the inner stream type; a stream of another type makes the
         // cast throw InvalidCastException, which the catch below does not handle because it only
         // catches PA.
-        obj.ka((ibe160C.Cl)schemaStream);
+        obj.LoadSchemaStream((ibe160C.Cl)schemaStream);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1812,7 +1809,7 @@ namespace nsoftware.InEDI {
       try {
         // The inner parser raises the Fire methods above while it runs, so handlers run during
         // this call, on this thread unless InvokeThrough is set.
-        obj.PX();
+        obj.Parse();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1835,7 +1832,7 @@ namespace nsoftware.InEDI {
       try {
         // Loaded schemas stay loaded after this call; only the parse state and progress are
         // cleared.
-        obj.PP();
+        obj.Reset();
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1859,7 +1856,7 @@ namespace nsoftware.InEDI {
       try {
         // The same direct cast as in LoadSchemaStream applies: only streams of the inner stream
         // type are accepted without an InvalidCastException.
-        obj.x((ibe160C.Cl)inputStream);
+        obj.SetInputStream((ibe160C.Cl)inputStream);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);
@@ -1882,7 +1879,7 @@ namespace nsoftware.InEDI {
       try {
         // Unlike HasXPath, this call changes the current XPath when it succeeds, so the
         // X-properties read afterwards describe the new segment.
-        return obj.q(xpath);
+        return obj.TryXPath(xpath);
       }
       catch (ibe160C.PA e) {
         throw new InEDIEdireaderException(e);

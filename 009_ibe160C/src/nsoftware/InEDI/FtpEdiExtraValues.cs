@@ -200,10 +200,10 @@ Ediwriter
 		try {
 			syncObj = new System.Object();
 			obj = new ibe160C.EdiWriterEngine(this, syncObj);
-			obj.kD(0);
-			obj.x(0);
-			obj.b("");
-			obj.H(0); }
+			obj.SetEDIStandard(0);
+			obj.SetFileWriteMode(0);
+			obj.SetOutputFile("");
+			obj.SetSchemaFormat(0); }
 		catch(ibe160C.PA) {
 			}
 		// License resolution runs in order. A global check from ibe160C.um.T wins first. Next
@@ -360,7 +360,7 @@ Ediwriter
 	public object SyncRoot {
 		// Reads and writes the lock object held by the worker. Replacing it does not change
 		// syncObj, which the Fire methods use to wait.
-		get { return ((ibe160C.um) obj).m(); }
+		get { return ((ibe160C.um) obj).GetSyncRoot(); }
 		set { ((ibe160C.um) obj).P(value); }
 	}
 
@@ -374,7 +374,7 @@ Ediwriter
   			EdiwriterErrorEventArgs e = new EdiwriterErrorEventArgs();
 			// The charset comes from the worker's current state when the event is created.
 			// OutputData later decodes with it.
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -400,7 +400,7 @@ Ediwriter
 	public void FireOutput(byte[] outputData) {
 		if(onOutputHandler != null) {
   			EdiwriterOutputEventArgs e = new EdiwriterOutputEventArgs();
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._OutputDataB = outputData;
 			try {
 				if(invoker != null && invoker.InvokeRequired) {
@@ -430,7 +430,7 @@ Ediwriter
 	public void FireWarning(int warnCode, String message, int segmentNumber, String segmentTag, String segmentErrorCode, String elementErrorCode, int elementPosition) {
 		if(onWarningHandler != null) {
   			EdiwriterWarningEventArgs e = new EdiwriterWarningEventArgs();
-			e.Charset = ((ibe160C.um) obj).S();
+			e.Charset = ((ibe160C.um) obj).GetCharset();
 			e._WarnCode = warnCode;
 			e._Message = message;
 			e._SegmentNumber = segmentNumber;
@@ -470,13 +470,13 @@ Ediwriter
 	    		// Each property wraps the worker's PA in InEDIEdiwriterException, so callers see
 	    		// one exception type. The integer from the worker is cast to the enum unchecked,
 	    		// so values outside it pass through.
-	    		return (EdiwriterEDIStandards) ((ibe160C.Ivq) obj).j(); } 
+	    		return (EdiwriterEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				// The enum is passed as its integer value and is not range-checked here.
-				obj.kD((int)value); }
+				obj.SetEDIStandard((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -487,12 +487,12 @@ Ediwriter
 	public EdiwriterFileWriteModes FileWriteMode  {
         get {
 			try {
-	    		return (EdiwriterFileWriteModes) obj.d(); } 
+	    		return (EdiwriterFileWriteModes) obj.GetFileWriteMode(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.x((int)value); }
+				obj.SetFileWriteMode((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -506,7 +506,7 @@ Ediwriter
 			try {
 	    		// The return value is cast, not copied, so the caller sees whatever array the
 	    		// worker returns.
-	    		return (byte[]) obj.K(); } 
+	    		return (byte[]) obj.GetOutputDataB(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -520,7 +520,7 @@ Ediwriter
 			try {
 	    		// Decodes the worker's current output bytes with the worker's charset on every
 	    		// read.
-	    		return (String) ibe160C.Kb.U(obj.K(), ((ibe160C.um) obj).S()); } 
+	    		return (String) ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um) obj).GetCharset()); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -532,12 +532,12 @@ Ediwriter
 	public String OutputFile  {
         get {
 			try {
-	    		return (String) obj.S(); } 
+	    		return (String) obj.GetOutputFile(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.b((String) value); }
+				obj.SetOutputFile((String) value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -548,12 +548,12 @@ Ediwriter
 	public EdiwriterSchemaFormats SchemaFormat  {
         get {
 			try {
-	    		return (EdiwriterSchemaFormats) ((ibe160C.Ivq) obj).v(); } 
+	    		return (EdiwriterSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.H((int)value); }
+				obj.SetSchemaFormat((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -565,12 +565,12 @@ Ediwriter
 	public EdiwriterSuffixes Suffix  {
         get {
 			try {
-	    		return (EdiwriterSuffixes) obj.i(); } 
+	    		return (EdiwriterSuffixes) obj.GetSuffix(); } 
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
-				obj.C((int)value); }
+				obj.SetSuffix((int)value); }
 			catch(ibe160C.PA pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
@@ -579,74 +579,74 @@ public void
 		// On the first call this registers the stored key, which may be null, and sets rtk_pass.
 		// Later calls skip this. The same guard opens every public method.
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.U(xsdSchema, binSchema); } 
+			obj.CompileSchema(xsdSchema, binSchema); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public String
 	Config(String configurationString) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }
-		// "NodeID" is answered locally and never reaches obj.F. It is still subject to the key
+		// "NodeID" is answered locally and never reaches obj.Config. It is still subject to the key
 		// registration above.
 		if(configurationString == "NodeID") return ibe160C.J.m();
 		try {
-			return obj.F(configurationString); } 
+			return obj.Config(configurationString); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateFunctionalGroupFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.y(); } 
+			obj.CreateFunctionalGroupFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateInterchangeFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.Z(); } 
+			obj.CreateInterchangeFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateTransactionFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.F(); } 
+			obj.CreateTransactionFooter(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public String
 	DisplaySchemaInfo() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			return obj.U(); } 
+			return obj.DisplaySchemaInfo(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	EndElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dv(); } 
+			obj.EndElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	EndSegment() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.q(); } 
+			obj.EndSegment(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Flush() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.G(); } 
+			obj.Flush(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	LoadSchema(String fileName) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.kW(fileName); } 
+			obj.LoadSchema(fileName); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -655,21 +655,21 @@ public void
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			// A cast from Stream to ibe160C.Cl. A stream that is not that type throws
 			// InvalidCastException, which is not wrapped in InEDIEdiwriterException.
-			obj.ka((ibe160C.Cl) schemaStream); } 
+			obj.LoadSchemaStream((ibe160C.Cl) schemaStream); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	RepeatElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dw(); } 
+			obj.RepeatElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Reset() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.T(); } 
+			obj.DoReset(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -678,77 +678,77 @@ public void
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			// Same cast as LoadSchemaStream. Only Cl instances are accepted without an
 			// InvalidCastException.
-			obj.ob((ibe160C.Cl) outputStream); } 
+			obj.SetOutputStream((ibe160C.Cl) outputStream); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipComponent() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dm(); } 
+			obj.SkipComponent(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dd(); } 
+			obj.SkipElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.dj(); } 
+			obj.StartElement(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartFunctionalGroupHeader() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.P(); } 
+			obj.StartFunctionalGroupHeader(); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartInterchangeHeader(String version) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.ox(version); } 
+			obj.StartInterchangeHeader(version); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartSegment(String segmentType) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oS(segmentType); } 
+			obj.StartSegment(segmentType); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartTransactionHeader(String code) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oJ(code); } 
+			obj.StartTransactionHeader(code); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteComponentString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.og(value); } 
+			obj.WriteComponentString(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteElementString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oP(value); } 
+			obj.WriteElementString(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteTransaction(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			obj.oy(value); } 
+			obj.WriteTransaction(value); } 
 		catch(ibe160C.PA pae) {
 		    throw new InEDIEdiwriterException(pae); } } } 
 

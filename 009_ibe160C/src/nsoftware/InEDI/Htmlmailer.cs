@@ -106,24 +106,24 @@ namespace nsoftware.InEDI {
                 // From, Importance, MailServer, MessageHTML, MessageText, ParseHTML (true),
                 // Priority, ReadReceiptTo, ReplyTo, SendTo, Sensitivity, SSLStartMode, Subject and
                 // Timeout (60).
-                obj.cu(0);
-                obj.Op(System.String.Empty);
-                obj.OQ(System.String.Empty);
-                obj.Oz(System.String.Empty);
-                obj.Oh(System.String.Empty);
-                obj.gs(0);
-                obj.OO(System.String.Empty);
-                obj.K(System.String.Empty);
-                obj.bT(System.String.Empty);
-                obj.bh(true);
-                obj.OW(0);
-                obj.gE(System.String.Empty);
-                obj.OX(System.String.Empty);
-                obj.Ok(System.String.Empty);
-                obj.Oa(0);
-                obj.TJ(3);
-                obj.Ot(System.String.Empty);
-                obj.cO(60);
+                obj.SetAuthMechanism(0);
+                obj.SetBCc(System.String.Empty);
+                obj.SetCc(System.String.Empty);
+                obj.SetDeliveryNotificationTo(System.String.Empty);
+                obj.SetFrom(System.String.Empty);
+                obj.SetImportance(0);
+                obj.SetMailServer(System.String.Empty);
+                obj.SetMessageHTML(System.String.Empty);
+                obj.SetMessageText(System.String.Empty);
+                obj.SetParseHTML(true);
+                obj.SetPriority(0);
+                obj.SetReadReceiptTo(System.String.Empty);
+                obj.SetReplyTo(System.String.Empty);
+                obj.SetSendTo(System.String.Empty);
+                obj.SetSensitivity(0);
+                obj.SetSSLStartMode(3);
+                obj.SetSubject(System.String.Empty);
+                obj.SetTimeout(60);
             } catch (ibe160C.PA e) {}
             // The license checks are tried in order, and only the first matching branch runs.
             // rtk_pass records that no deferred registration is needed on the first method call.
@@ -303,8 +303,8 @@ namespace nsoftware.InEDI {
         public object SyncRoot {
             // SyncRoot is read and written through the inner object, not through syncObj, which
             // the event dispatch uses.
-            get { return ((ibe160C.um)obj).m(); }
-            set { obj.T(value); }
+            get { return ((ibe160C.um)obj).GetSyncRoot(); }
+            set { obj.SetSyncRoot(value); }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -313,7 +313,7 @@ namespace nsoftware.InEDI {
                 HtmlmailerConnectionStatusEventArgs args = new HtmlmailerConnectionStatusEventArgs();
     // Charset is set first so the args can use it when converting the string fields assigned after
     // it.
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._ConnectionEvent = connectionEvent;
                 args._StatusCode = statusCode;
                 args._Description = description;
@@ -359,7 +359,7 @@ namespace nsoftware.InEDI {
         public void FireEndTransfer(int direction) {
             if (OnEndTransfer != null) {
                 HtmlmailerEndTransferEventArgs args = new HtmlmailerEndTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -389,7 +389,7 @@ namespace nsoftware.InEDI {
         public void FireError(int errorCode, string description) {
             if (OnError != null) {
                 HtmlmailerErrorEventArgs args = new HtmlmailerErrorEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._ErrorCode = errorCode;
                 args._Description = description;
                 try {
@@ -417,7 +417,7 @@ namespace nsoftware.InEDI {
         public void FirePITrail(int direction, string message) {
             if (OnPITrail != null) {
                 HtmlmailerPITrailEventArgs args = new HtmlmailerPITrailEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 args._Message = message;
                 try {
@@ -448,7 +448,7 @@ namespace nsoftware.InEDI {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLServerAuthentication != null) {
                 HtmlmailerSSLServerAuthenticationEventArgs args = new HtmlmailerSSLServerAuthenticationEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._CertEncodedB = certEncoded;
                 args._CertSubject = certSubject;
                 args._CertIssuer = certIssuer;
@@ -488,7 +488,7 @@ namespace nsoftware.InEDI {
         public void FireSSLStatus(string message) {
             if (OnSSLStatus != null) {
                 HtmlmailerSSLStatusEventArgs args = new HtmlmailerSSLStatusEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Message = message;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -518,7 +518,7 @@ namespace nsoftware.InEDI {
         public void FireStartTransfer(int direction) {
             if (OnStartTransfer != null) {
                 HtmlmailerStartTransferEventArgs args = new HtmlmailerStartTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 try {
                     if ((invoker == null) || (!invoker.InvokeRequired))
@@ -548,7 +548,7 @@ namespace nsoftware.InEDI {
         public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
             if (OnTransfer != null) {
                 HtmlmailerTransferEventArgs args = new HtmlmailerTransferEventArgs();
-    args.Charset = ((ibe160C.um)obj).S();
+    args.Charset = ((ibe160C.um)obj).GetCharset();
                 args._Direction = direction;
                 args._BytesTransferred = bytesTransferred;
                 args._PercentDone = percentDone;
@@ -596,7 +596,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Each read builds a new wrapper over the inner list. Cache the result instead
                     // of re-reading it in a loop.
-                    return new FileAttachmentList(obj.S(), false);
+                    return new FileAttachmentList(obj.GetAttachments(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -655,7 +655,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Entries here are meant to describe files already added with AddAttachment.
                     // Set ContentID and ContentType after adding the file.
-                    return new HTMLImageList(obj.T(), false);
+                    return new HTMLImageList(obj.GetImages(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -674,7 +674,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // This returns a new wrapper on each read, like Attachments.
-                    return new MessageRecipientList(obj.KX(), false);
+                    return new MessageRecipientList(obj.GetMessageRecipients(), false);
                 } catch (ibe160C.PA ex) {
     throw new InEDIException(ex);
                 }
@@ -776,7 +776,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.cu((int)value);
+                    obj.SetAuthMechanism((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -793,14 +793,14 @@ namespace nsoftware.InEDI {
         public string BCc {
             get {
                 try {
-                    return obj.KC();
+                    return obj.GetBCc();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Op(value);
+                    obj.SetBCc(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -817,14 +817,14 @@ namespace nsoftware.InEDI {
         public string Cc {
             get {
                 try {
-                    return obj.KP();
+                    return obj.GetCc();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OQ(value);
+                    obj.SetCc(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -850,7 +850,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.Ou(value);
+                    obj.SetCommand(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -875,7 +875,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Assigning true connects and false disconnects, through the inner object.
-                    obj.BC(value);
+                    obj.SetConnected(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -895,14 +895,14 @@ namespace nsoftware.InEDI {
         public string DeliveryNotificationTo {
             get {
                 try {
-                    return obj.KU();
+                    return obj.GetDeliveryNotificationTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oz(value);
+                    obj.SetDeliveryNotificationTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -919,14 +919,14 @@ namespace nsoftware.InEDI {
         public string From {
             get {
                 try {
-                    return obj.KB();
+                    return obj.GetFrom();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oh(value);
+                    obj.SetFrom(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -943,14 +943,14 @@ namespace nsoftware.InEDI {
         public string HTMLFile {
             get {
                 try {
-                    return obj.q();
+                    return obj.GetHTMLFile();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bg(value);
+                    obj.SetHTMLFile(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -967,7 +967,7 @@ namespace nsoftware.InEDI {
         public bool Idle {
             get {
                 try {
-                    return obj.Z();
+                    return obj.IsIdle();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -984,14 +984,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerImportances Importance {
             get {
                 try {
-                    return (HtmlmailerImportances)obj.Kv();
+                    return (HtmlmailerImportances)obj.GetImportance();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gs((int)value);
+                    obj.SetImportance((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1026,14 +1026,14 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.Ec();
+                    return obj.GetLocalHost();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.cI(value);
+                    obj.SetLocalHost(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1050,14 +1050,14 @@ namespace nsoftware.InEDI {
         public int MailPort {
             get {
                 try {
-                    return obj.KY();
+                    return obj.GetMailPort();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Og(value);
+                    obj.SetMailPort(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1075,14 +1075,14 @@ namespace nsoftware.InEDI {
         public string MailServer {
             get {
                 try {
-                    return obj.KF();
+                    return obj.GetMailServer();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OO(value);
+                    obj.SetMailServer(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1100,14 +1100,14 @@ namespace nsoftware.InEDI {
         public string MessageDate {
             get {
                 try {
-                    return obj.KT();
+                    return obj.GetMessageDate();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OR(value);
+                    obj.SetMessageDate(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1124,14 +1124,14 @@ namespace nsoftware.InEDI {
         public string MessageHTML {
             get {
                 try {
-                    return obj.G();
+                    return obj.GetMessageHTML();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.K(value);
+                    obj.SetMessageHTML(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1149,14 +1149,14 @@ namespace nsoftware.InEDI {
         public string MessageId {
             get {
                 try {
-                    return obj.Kl();
+                    return obj.GetMessageId();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gc(value);
+                    obj.SetMessageId(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1174,14 +1174,14 @@ namespace nsoftware.InEDI {
         public string MessageText {
             get {
                 try {
-                    return obj.F();
+                    return obj.GetMessageText();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bT(value);
+                    obj.SetMessageText(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1199,14 +1199,14 @@ namespace nsoftware.InEDI {
         public string OtherHeaders {
             get {
                 try {
-                    return obj.EJ();
+                    return obj.GetOtherHeaders();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OL(value);
+                    obj.SetOtherHeaders(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1223,14 +1223,14 @@ namespace nsoftware.InEDI {
         public bool ParseHTML {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetParseHTML();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.bh(value);
+                    obj.SetParseHTML(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1247,14 +1247,14 @@ namespace nsoftware.InEDI {
         public string Password {
             get {
                 try {
-                    return obj.Km();
+                    return obj.GetPassword();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OE(value);
+                    obj.SetPassword(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1271,14 +1271,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerPriorities Priority {
             get {
                 try {
-                    return (HtmlmailerPriorities)obj.Kr();
+                    return (HtmlmailerPriorities)obj.GetPriority();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OW((int)value);
+                    obj.SetPriority((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1297,14 +1297,14 @@ namespace nsoftware.InEDI {
         public string ReadReceiptTo {
             get {
                 try {
-                    return obj.KZ();
+                    return obj.GetReadReceiptTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.gE(value);
+                    obj.SetReadReceiptTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1321,14 +1321,14 @@ namespace nsoftware.InEDI {
         public string ReplyTo {
             get {
                 try {
-                    return obj.KE();
+                    return obj.GetReplyTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.OX(value);
+                    obj.SetReplyTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1345,14 +1345,14 @@ namespace nsoftware.InEDI {
         public string SendTo {
             get {
                 try {
-                    return obj.KH();
+                    return obj.GetSendTo();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Ok(value);
+                    obj.SetSendTo(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1369,14 +1369,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerSensitivities Sensitivity {
             get {
                 try {
-                    return (HtmlmailerSensitivities)obj.Ka();
+                    return (HtmlmailerSensitivities)obj.GetSensitivity();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oa((int)value);
+                    obj.SetSensitivity((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1394,14 +1394,14 @@ namespace nsoftware.InEDI {
         public bool SSLEnabled {
             get {
                 try {
-                    return obj.vE();
+                    return obj.GetSSLEnabled();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Th(value);
+                    obj.SetSSLEnabled(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1418,14 +1418,14 @@ namespace nsoftware.InEDI {
         public HtmlmailerSSLStartModes SSLStartMode {
             get {
                 try {
-                    return (HtmlmailerSSLStartModes)obj.vl();
+                    return (HtmlmailerSSLStartModes)obj.GetSSLStartMode();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.TJ((int)value);
+                    obj.SetSSLStartMode((int)value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1442,14 +1442,14 @@ namespace nsoftware.InEDI {
         public string Subject {
             get {
                 try {
-                    return obj.Kd();
+                    return obj.GetSubject();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Ot(value);
+                    obj.SetSubject(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1468,14 +1468,14 @@ namespace nsoftware.InEDI {
                 try {
                     // Timeout is in seconds. The constructor sets it to 60 to match its
                     // DefaultValue.
-                    return ((ibe160C.Jt)obj).w();
+                    return ((ibe160C.Jt)obj).GetTimeout();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.cO(value);
+                    obj.SetTimeout(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1492,14 +1492,14 @@ namespace nsoftware.InEDI {
         public string User {
             get {
                 try {
-                    return obj.KK();
+                    return obj.GetUser();
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
-                    obj.Oc(value);
+                    obj.SetUser(value);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1529,7 +1529,7 @@ namespace nsoftware.InEDI {
             try {
                 // The path is handed on as given. Errors for a bad path surface from the inner
                 // object as InEDIHtmlmailerException.
-                obj.r(fileName);
+                obj.AddAttachment(fileName);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Passing "Name=Value" sets a setting, while a bare name reads it. Inner
                     // errors surface as InEDIHtmlmailerException.
-                    return ((ibe160C.um)obj).F(configurationString);
+                    return ((ibe160C.um)obj).Config(configurationString);
                 } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
@@ -1579,7 +1579,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.SmtpEngine)obj).m();
+                ((ibe160C.SmtpEngine)obj).Connect();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1600,7 +1600,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                ((ibe160C.SmtpEngine)obj).F();
+                ((ibe160C.SmtpEngine)obj).Disconnect();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1619,7 +1619,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl();
+                obj.DoEvents();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1640,7 +1640,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // Interrupt resets the component and closes the connection without raising events.
-                obj.d();
+                obj.DoInterrupt();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1659,7 +1659,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // This sends messages previously written by Queue into the same directory.
-                obj.Et(queueDir);
+                obj.ProcessQueue(queueDir);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1680,7 +1680,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The return value is the path of the file the inner object created in queueDir.
-                return obj.EL(queueDir);
+                return obj.Queue(queueDir);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1719,7 +1719,7 @@ namespace nsoftware.InEDI {
             try {
                 // Unlike Reset, this clears only message headers, recipients, attachments and
                 // images.
-                obj.H();
+                obj.ResetHeaders();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1739,7 +1739,7 @@ namespace nsoftware.InEDI {
             try {
                 // Send uses the bodies, headers, recipients and attachments set at the time of the
                 // call. A stream given to SetMessageHTMLStream must still be readable here.
-                obj.EB();
+                obj.Send();
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }
@@ -1765,7 +1765,7 @@ namespace nsoftware.InEDI {
                 // The stream is cast directly to the inner stream type. A stream of another type
                 // throws InvalidCastException, which is not wrapped because only the inner
                 // exception type is caught.
-                obj.F((ibe160C.Cl)messageStream);
+                obj.SetMessageHTMLStream((ibe160C.Cl)messageStream);
             } catch (ibe160C.PA ex) {
     throw new InEDIHtmlmailerException(ex);
             }

@@ -163,11 +163,11 @@ namespace nsoftware.InEDI {
      try {
       syncObj = new object();
       obj = new ibe160C.MllpClientEngine(this, syncObj);
-      obj.BF(false);
-      obj.cY(0);
+      obj.SetKeepAlive(false);
+      obj.SetLocalPort(0);
       obj.BQ("");
-      obj.BV(0);
-      obj.cO(60);
+      obj.SetRemotePort(0);
+      obj.SetTimeout(60);
      } catch (ibe160C.PA) {
      }
 
@@ -248,8 +248,8 @@ namespace nsoftware.InEDI {
     public object SyncRoot {
       // The read and the write go to different members of the inner object, shown here as um.m and
       // MllpClientEngine.T.
-      get{return ((ibe160C.um)obj).m();}
-      set{obj.T(value);}
+      get{return ((ibe160C.um)obj).GetSyncRoot();}
+      set{obj.SetSyncRoot(value);}
     }
 #endregion SyncRoot
 
@@ -264,7 +264,7 @@ namespace nsoftware.InEDI {
         MllpclientAckInEventArgs e = new MllpclientAckInEventArgs();
         // Charset is set on every event args object, apparently so its string members can convert
         // from the raw bytes; the same line appears in each Fire method.
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Accepted = accepted;
         try {
           if(invoker != null && invoker.InvokeRequired) {
@@ -303,7 +303,7 @@ namespace nsoftware.InEDI {
     public void FireAckOut(bool[] accept) {
       if(OnAckOut != null) {
         MllpclientAckOutEventArgs e = new MllpclientAckOutEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         // accept is a one-element array used as an in/out flag. Index 0 carries the current value
         // in and the handler's choice back out.
         e._Accept = accept[0];
@@ -340,7 +340,7 @@ namespace nsoftware.InEDI {
     public void FireConnected(int statusCode, string description) {
       if(OnConnected != null) {
         MllpclientConnectedEventArgs e = new MllpclientConnectedEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -373,7 +373,7 @@ namespace nsoftware.InEDI {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if(OnConnectionStatus != null) {
         MllpclientConnectionStatusEventArgs e = new MllpclientConnectionStatusEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -407,7 +407,7 @@ namespace nsoftware.InEDI {
     public void FireDisconnected(int statusCode, string description) {
       if(OnDisconnected != null) {
         MllpclientDisconnectedEventArgs e = new MllpclientDisconnectedEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -440,7 +440,7 @@ namespace nsoftware.InEDI {
     public void FireEndTransfer() {
       if(OnEndTransfer != null) {
         MllpclientEndTransferEventArgs e = new MllpclientEndTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if(invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -471,7 +471,7 @@ namespace nsoftware.InEDI {
     public void FireError(int errorCode, string description) {
       if(OnError != null) {
         MllpclientErrorEventArgs e = new MllpclientErrorEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -500,7 +500,7 @@ namespace nsoftware.InEDI {
     public void FireLog(int logLevel, string message, string logType) {
       if(OnLog != null) {
         MllpclientLogEventArgs e = new MllpclientLogEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -534,7 +534,7 @@ namespace nsoftware.InEDI {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if(OnSSLServerAuthentication != null) {
         MllpclientSSLServerAuthenticationEventArgs e = new MllpclientSSLServerAuthenticationEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -573,7 +573,7 @@ namespace nsoftware.InEDI {
     public void FireSSLStatus(string message) {
       if(OnSSLStatus != null) {
         MllpclientSSLStatusEventArgs e = new MllpclientSSLStatusEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._Message = message;
         try {
           if(invoker != null && invoker.InvokeRequired) {
@@ -605,7 +605,7 @@ namespace nsoftware.InEDI {
     public void FireStartTransfer() {
       if(OnStartTransfer != null) {
         MllpclientStartTransferEventArgs e = new MllpclientStartTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         try {
           if(invoker != null && invoker.InvokeRequired) {
             lock(syncObj) {
@@ -636,7 +636,7 @@ namespace nsoftware.InEDI {
     public void FireTransfer(long bytesTransferred, byte[] data) {
       if(OnTransfer != null) {
         MllpclientTransferEventArgs e = new MllpclientTransferEventArgs();
-        e.Charset = ((ibe160C.um)obj).S();
+        e.Charset = ((ibe160C.um)obj).GetCharset();
         e._BytesTransferred = bytesTransferred;
         e._DataB = data;
         try {
@@ -831,7 +831,7 @@ namespace nsoftware.InEDI {
     public byte[] InputDataB {
       get {
         try {
-          return obj.P();
+          return obj.GetInputDataB();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -841,7 +841,7 @@ namespace nsoftware.InEDI {
         try {
           // The array is cloned, so later changes the caller makes to its own array do not alter
           // the data to be sent. Null is passed through as null.
-          obj.H(value == null ? null : (byte[])(value.Clone()));
+          obj.SetInputDataB(value == null ? null : (byte[])(value.Clone()));
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -859,7 +859,7 @@ namespace nsoftware.InEDI {
         try {
           // Bytes are decoded using the component's current charset. Changing the charset changes
           // how the same stored bytes read back.
-          return ibe160C.Kb.U(obj.P(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetInputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
         catch(ibe160C.PA e) {
@@ -870,7 +870,7 @@ namespace nsoftware.InEDI {
         try {
           // The string is encoded with the current charset at the time of setting, so set the
           // charset before InputData.
-          obj.H(ibe160C.Kb.b(value, ((ibe160C.um)obj).S()));
+          obj.SetInputDataB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
 
         }
         catch(ibe160C.PA e) {
@@ -883,7 +883,7 @@ namespace nsoftware.InEDI {
       try {
         // Only the given range of value is taken. How an offset or length outside the array is
         // treated depends on Pb.o.
-        obj.H(ibe160C.Pb.o(value, offset, length));
+        obj.SetInputDataB(ibe160C.Pb.o(value, offset, length));
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -898,7 +898,7 @@ namespace nsoftware.InEDI {
     public string InputFilename {
       get {
         try {
-          return obj.q();
+          return obj.GetInputFilename();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -906,7 +906,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.x(value);
+          obj.SetInputFilename(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -921,7 +921,7 @@ namespace nsoftware.InEDI {
     public bool KeepAlive {
       get {
         try {
-          return obj.ob();
+          return obj.GetKeepAlive();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -929,7 +929,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.BF(value);
+          obj.SetKeepAlive(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -947,7 +947,7 @@ namespace nsoftware.InEDI {
     public string LocalHost {
       get {
         try {
-          return obj.Ec();
+          return obj.GetLocalHost();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -955,7 +955,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cI(value);
+          obj.SetLocalHost(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -970,7 +970,7 @@ namespace nsoftware.InEDI {
     public int LocalPort {
       get {
         try {
-          return obj.EE();
+          return obj.GetLocalPort();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -978,7 +978,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cY(value);
+          obj.SetLocalPort(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -994,7 +994,7 @@ namespace nsoftware.InEDI {
     public byte[] OutputDataB {
       get {
         try {
-          return obj.H();
+          return obj.GetOutputDataB();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1012,7 +1012,7 @@ namespace nsoftware.InEDI {
         try {
           // Decoded with the same charset as InputData. OutputDataB holds the same bytes without
           // decoding.
-          return ibe160C.Kb.U(obj.H(), ((ibe160C.um)obj).S());
+          return ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
         catch(ibe160C.PA e) {
@@ -1029,7 +1029,7 @@ namespace nsoftware.InEDI {
     public string OutputFilename {
       get {
         try {
-          return obj.U();
+          return obj.GetOutputFilename();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1037,7 +1037,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.v(value);
+          obj.SetOutputFilename(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEDI {
     public string RemoteHost {
       get {
         try {
-          return obj.oC();
+          return obj.GetRemoteHost();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1075,7 +1075,7 @@ namespace nsoftware.InEDI {
     public int RemotePort {
       get {
         try {
-          return obj.oH();
+          return obj.GetRemotePort();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1083,7 +1083,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.BV(value);
+          obj.SetRemotePort(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1099,7 +1099,7 @@ namespace nsoftware.InEDI {
     public bool SSLEnabled {
       get {
         try {
-          return obj.vE();
+          return obj.GetSSLEnabled();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1107,7 +1107,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.Th(value);
+          obj.SetSSLEnabled(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1122,7 +1122,7 @@ namespace nsoftware.InEDI {
     public int Timeout {
       get {
         try {
-          return obj.w();
+          return obj.GetTimeout();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1130,7 +1130,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cO(value);
+          obj.SetTimeout(value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1148,7 +1148,7 @@ namespace nsoftware.InEDI {
         try {
           // The raw integer is cast without range checking, so a value outside MllpclientVersions
           // comes back as an undefined enum value.
-          return (MllpclientVersions)obj.y();
+          return (MllpclientVersions)obj.GetVersion();
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1156,7 +1156,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.G((int)value);
+          obj.SetVersion((int)value);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1178,7 +1178,7 @@ namespace nsoftware.InEDI {
         try {
           // Any other configuration string is passed through unchanged, and its result is returned
           // as the inner object gives it.
-          return ((ibe160C.um)obj).F(configurationString);
+          return ((ibe160C.um)obj).Config(configurationString);
         }
         catch(ibe160C.PA e) {
           throw new InEDIMllpclientException(e);
@@ -1235,7 +1235,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.fl();
+        obj.DoEvents();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1263,7 +1263,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.v();
+        obj.Reset();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1277,7 +1277,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.d();
+        obj.Send();
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1291,7 +1291,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.j(inputStream);
+        obj.SetInputStream(inputStream);
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);
@@ -1305,7 +1305,7 @@ namespace nsoftware.InEDI {
       }
 
       try {
-        obj.K(outputStream);
+        obj.SetOutputStream(outputStream);
       }
       catch(ibe160C.PA e) {
         throw new InEDIMllpclientException(e);

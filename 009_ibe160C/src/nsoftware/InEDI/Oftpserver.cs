@@ -62,11 +62,11 @@ namespace nsoftware.InEDI {
         // DefaultValue attributes: DefaultTimeout 60, LocalPort 3305, empty ServerPassword,
         // ServerSFIDCode and ServerSSIDCode, and SSLAuthenticateClients false.
         obj.b(60);
-        obj.cY(3305);
-        obj.C("");
-        obj.v("");
-        obj.d("");
-        obj.cX(false);
+        obj.SetLocalPort(3305);
+        obj.SetServerPassword("");
+        obj.SetServerSFIDCode("");
+        obj.SetServerSSIDCode("");
+        obj.SetSSLAuthenticateClients(false);
       } catch (ibe160C.PA ) { }
       if ((ibe160C.um.T())) {
         rtk_pass = true;
@@ -369,8 +369,8 @@ namespace nsoftware.InEDI {
     public object SyncRoot {
       // Both the getter and the setter go straight to the inner object, not to the syncObj field
       // used by the Fire methods.
-      get { return ((ibe160C.um) obj).m(); }
-      set { obj.T(value); }
+      get { return ((ibe160C.um) obj).GetSyncRoot(); }
+      set { obj.SetSyncRoot(value); }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -381,7 +381,7 @@ namespace nsoftware.InEDI {
         OftpserverAcceptConnectionEventArgs e = new OftpserverAcceptConnectionEventArgs();
         // Charset is set before the fields so handlers see the character set in effect for this
         // firing.
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._ClientSSIDCode = clientSSIDCode;
         e._ClientPassword = clientPassword;
@@ -430,7 +430,7 @@ namespace nsoftware.InEDI {
     public void FireAcceptFile(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, bool[] accept, string[] filename, bool[] overwrite, int[] errorCode, string[] errorDescription) {
       if (acceptFileHandler != null) {
         OftpserverAcceptFileEventArgs e = new OftpserverAcceptFileEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._VirtualFileName = virtualFileName;
         e._VirtualFileDate = virtualFileDate;
@@ -474,7 +474,7 @@ namespace nsoftware.InEDI {
     public void FireCertificateReceived(string connectionId, string certificateFileName, int certificateExchangeType) {
       if (certificateReceivedHandler != null) {
         OftpserverCertificateReceivedEventArgs e = new OftpserverCertificateReceivedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._CertificateFileName = certificateFileName;
         e._CertificateExchangeType = certificateExchangeType;
@@ -504,7 +504,7 @@ namespace nsoftware.InEDI {
     public void FireConnected(string connectionId, int statusCode, string description) {
       if (connectedHandler != null) {
         OftpserverConnectedEventArgs e = new OftpserverConnectedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -534,7 +534,7 @@ namespace nsoftware.InEDI {
     public void FireConnectionRequest(string address, int port, bool[] accept) {
       if (connectionRequestHandler != null) {
         OftpserverConnectionRequestEventArgs e = new OftpserverConnectionRequestEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._Address = address;
         e._Port = port;
         e._Accept = accept[0];
@@ -567,7 +567,7 @@ namespace nsoftware.InEDI {
     public void FireDisconnected(string connectionId, int statusCode, string description) {
       if (disconnectedHandler != null) {
         OftpserverDisconnectedEventArgs e = new OftpserverDisconnectedEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -597,7 +597,7 @@ namespace nsoftware.InEDI {
     public void FireEndResponse(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, string creator, int reasonCode, string reasonText, string[] fileHash, string signature, int direction) {
       if (endResponseHandler != null) {
         OftpserverEndResponseEventArgs e = new OftpserverEndResponseEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._VirtualFileName = virtualFileName;
         e._VirtualFileDate = virtualFileDate;
@@ -637,7 +637,7 @@ namespace nsoftware.InEDI {
     public void FireEndTransfer(string connectionId, int direction, string localFile, string virtualFileName, string virtualFileDate, string destination, string originator, int reasonCode, string reasonText, long fileSize, string fileHash, bool[] sendEndResponse) {
       if (endTransferHandler != null) {
         OftpserverEndTransferEventArgs e = new OftpserverEndTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile;
@@ -679,7 +679,7 @@ namespace nsoftware.InEDI {
     public void FireError(string connectionId, int errorCode, string description) {
       if (errorHandler != null) {
         OftpserverErrorEventArgs e = new OftpserverErrorEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._ErrorCode = errorCode;
         e._Description = description;
@@ -705,7 +705,7 @@ namespace nsoftware.InEDI {
     public void FirePITrail(string connectionId, int direction, byte[] data, int commandId, string commandDescription) {
       if (piTrailHandler != null) {
         OftpserverPITrailEventArgs e = new OftpserverPITrailEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._DataB = data;
@@ -737,7 +737,7 @@ namespace nsoftware.InEDI {
     public void FireReadyToSend(string connectionId) {
       if (readyToSendHandler != null) {
         OftpserverReadyToSendEventArgs e = new OftpserverReadyToSendEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         try {
           if (invoker != null && invoker.InvokeRequired) {
@@ -765,7 +765,7 @@ namespace nsoftware.InEDI {
     public void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (sslClientAuthenticationHandler != null) {
         OftpserverSSLClientAuthenticationEventArgs e = new OftpserverSSLClientAuthenticationEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
@@ -801,7 +801,7 @@ namespace nsoftware.InEDI {
     public void FireSSLStatus(string connectionId, string message) {
       if (sslStatusHandler != null) {
         OftpserverSSLStatusEventArgs e = new OftpserverSSLStatusEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Message = message;
         try {
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
     public void FireStartTransfer(string connectionId, int direction, string[] localFile, string virtualFileName, string virtualFileDate, string destination, string originator) {
       if (startTransferHandler != null) {
         OftpserverStartTransferEventArgs e = new OftpserverStartTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile[0];
@@ -867,7 +867,7 @@ namespace nsoftware.InEDI {
     public void FireTransfer(string connectionId, int direction, string localFile, string virtualFileName, string virtualFileDate, string destination, string originator, long bytesTransferred, byte[] text) {
       if (transferHandler != null) {
         OftpserverTransferEventArgs e = new OftpserverTransferEventArgs();
-        e.Charset = ((ibe160C.um) obj).S();
+        e.Charset = ((ibe160C.um) obj).GetCharset();
         e._ConnectionId = connectionId;
         e._Direction = direction;
         e._LocalFile = localFile;
@@ -909,7 +909,7 @@ namespace nsoftware.InEDI {
      public Certificate Certificate {
       get {
         try {
-          ibe160C.nq iobj = obj.v();
+          ibe160C.nq iobj = obj.GetCertificate();
           // A null from the inner object becomes a null Certificate rather than an empty wrapper.
           // Each get builds a new wrapper.
           return iobj != null ? new Certificate(iobj) : null;
@@ -922,7 +922,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // Null is passed through so that assigning null clears the certificate.
-          obj.j(value != null ? value.Unwrap() : null);
+          obj.SetCertificate(value != null ? value.Unwrap() : null);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -997,7 +997,7 @@ namespace nsoftware.InEDI {
         try {
           // A new CertificateList is built over the inner list on each get. Failures surface as
           // InEDIException.
-          return new CertificateList(obj.j(), false);
+          return new CertificateList(obj.GetTrustedCerts(), false);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIException(ex);
@@ -1108,7 +1108,7 @@ namespace nsoftware.InEDI {
         try {
           // The getter and setter use different inner calls. The constructor does not set this, so
           // its starting value comes from the inner object.
-          return obj.Ec();
+          return obj.GetLocalHost();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1116,7 +1116,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          obj.cI(value);
+          obj.SetLocalHost(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1144,7 +1144,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor passes 3305 through this same call, matching the DefaultValue
           // attribute.
-          obj.cY(value);
+          obj.SetLocalPort(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1162,7 +1162,7 @@ namespace nsoftware.InEDI {
     public string ServerPassword {
       get {
         try {
-          return obj.G();
+          return obj.GetServerPassword();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1172,7 +1172,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor starts this as an empty string through the same call, so the default
           // is "" and not null.
-          obj.C(value);
+          obj.SetServerPassword(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1190,7 +1190,7 @@ namespace nsoftware.InEDI {
     public string ServerSFIDCode {
       get {
         try {
-          return obj.e();
+          return obj.GetServerSFIDCode();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1199,7 +1199,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // This starts empty through the same call in the constructor.
-          obj.v(value);
+          obj.SetServerSFIDCode(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1217,7 +1217,7 @@ namespace nsoftware.InEDI {
     public string ServerSSIDCode {
       get {
         try {
-          return obj.r();
+          return obj.GetServerSSIDCode();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1226,7 +1226,7 @@ namespace nsoftware.InEDI {
       set {
         try {
           // This starts empty through the same call in the constructor.
-          obj.d(value);
+          obj.SetServerSSIDCode(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1244,7 +1244,7 @@ namespace nsoftware.InEDI {
     public bool SSLAuthenticateClients {
       get {
         try {
-          return obj.cu();
+          return obj.GetSSLAuthenticateClients();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1254,7 +1254,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor passes false through this call, so client certificates are not
           // requested unless this is set.
-          obj.cX(value);
+          obj.SetSSLAuthenticateClients(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1273,7 +1273,7 @@ namespace nsoftware.InEDI {
     public bool UseSSL {
       get {
         try {
-          return obj.U();
+          return obj.GetUseSSL();
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1283,7 +1283,7 @@ namespace nsoftware.InEDI {
         try {
           // The constructor does not set this, so its initial value comes from the inner object.
           // The DefaultValue attribute states false.
-          obj.m(value);
+          obj.SetUseSSL(value);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1312,7 +1312,7 @@ namespace nsoftware.InEDI {
         return ibe160C.J.m();
       } else {
         try {
-          return ((ibe160C.um) obj).F(configurationString);
+          return ((ibe160C.um) obj).Config(configurationString);
         }
         catch(ibe160C.PA ex) {
           throw new InEDIOftpserverException(ex);
@@ -1365,7 +1365,7 @@ namespace nsoftware.InEDI {
       try {
         // certificateExchangeType is passed through unchanged. It is the same value later reported
         // in OnCertificateReceived.
-        obj.x(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
+        obj.ExchangeCertificate(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1382,7 +1382,7 @@ namespace nsoftware.InEDI {
       try {
         // This fills the list exposed by TrustedCerts, so it should run before signatures are
         // verified.
-        obj.Dr();
+        obj.ImportTrustedCerts();
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1412,7 +1412,7 @@ namespace nsoftware.InEDI {
         rtk_pass = true;
       }
       try {
-        obj.F(connectionId);
+        obj.Logoff(connectionId);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1446,7 +1446,7 @@ namespace nsoftware.InEDI {
       try {
         // The arguments mirror the fields of OftpserverEndResponseEventArgs, so values taken from
         // OnEndTransfer can be passed straight through.
-        obj.X(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
+        obj.SendEndResponse(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }
@@ -1463,7 +1463,7 @@ namespace nsoftware.InEDI {
       try {
         // fileName is the local path and virtualFileName is the name negotiated with the partner;
         // both are passed through unchanged.
-        obj.o(connectionId, clientSFIDCode, fileName, virtualFileName);
+        obj.SendFile(connectionId, clientSFIDCode, fileName, virtualFileName);
       } catch(ibe160C.PA ex) {
         throw new InEDIOftpserverException(ex);
       }

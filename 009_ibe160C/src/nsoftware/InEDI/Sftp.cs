@@ -102,11 +102,11 @@ namespace nsoftware.InEDI {
                     // DefaultValue attribute. Empty paths, local port 0, no overwrite, SSH port
                     // 22, start byte 0 and timeout 60 must all stay in step with those attributes,
                     // or the designer will write out values the user never changed.
-                    obj.v("");
-                    obj.cY(0);
-                    obj.m(false);
-                    obj.w("");
-                    obj.fx("");
+                    obj.SetLocalFile("");
+                    obj.SetLocalPort(0);
+                    obj.SetOverwrite(false);
+                    obj.SetRemoteFile("");
+                    obj.SetRemotePath("");
                     // Auth mode 2 is the designer default amPassword, as given by the DefaultValue
                     // attribute on SSHAuthMode.
                     obj.C(2);
@@ -120,8 +120,8 @@ namespace nsoftware.InEDI {
                     ((ibe160C.rf) (obj)).v("");
                     // The start byte takes a long, so 0L picks the Int64 overload and not one of
                     // the other overloads of the same name.
-                    obj.d(0L);
-                    obj.cO(60);
+                    obj.SetStartByte(0L);
+                    obj.SetTimeout(60);
                 }
             }
             catch (ibe160C.PA ex) {
@@ -341,10 +341,10 @@ namespace nsoftware.InEDI {
             get {
                 // Reads and writes go to the core, so the sync object is held there and not in the
                 // syncObj field of this class.
-                return ((ibe160C.um)(obj)).m();
+                return ((ibe160C.um)(obj)).GetSyncRoot();
             }
             set {
-                ((ibe160C.Jd)(obj)).T(value);
+                ((ibe160C.Jd)(obj)).SetSyncRoot(value);
             }
         }
 
@@ -360,7 +360,7 @@ namespace nsoftware.InEDI {
             if (OnConnected != null) {
                 SftpConnectedEventArgs e = new SftpConnectedEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -411,7 +411,7 @@ namespace nsoftware.InEDI {
             if (OnConnectionStatus != null) {
                 SftpConnectionStatusEventArgs e = new SftpConnectionStatusEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._ConnectionEvent = connectionEvent;
                 e._StatusCode = statusCode;
@@ -452,7 +452,7 @@ namespace nsoftware.InEDI {
             if (OnDirList != null) {
                 SftpDirListEventArgs e = new SftpDirListEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._DirEntry = dirEntry;
                 e._FileName = fileName;
@@ -495,7 +495,7 @@ namespace nsoftware.InEDI {
             if (OnDisconnected != null) {
                 SftpDisconnectedEventArgs e = new SftpDisconnectedEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -535,7 +535,7 @@ namespace nsoftware.InEDI {
             if (OnEndTransfer != null) {
                 SftpEndTransferEventArgs e = new SftpEndTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -580,7 +580,7 @@ namespace nsoftware.InEDI {
             if (OnError != null) {
                 SftpErrorEventArgs e = new SftpErrorEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._ErrorCode = errorCode;
                 e._Description = description;
@@ -614,7 +614,7 @@ namespace nsoftware.InEDI {
             if (OnSSHCustomAuth != null) {
                 SftpSSHCustomAuthEventArgs e = new SftpSSHCustomAuthEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Packet = packet[0];
 
@@ -655,7 +655,7 @@ namespace nsoftware.InEDI {
             if (OnSSHKeyboardInteractive != null) {
                 SftpSSHKeyboardInteractiveEventArgs e = new SftpSSHKeyboardInteractiveEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Name = name;
                 e._Instructions = instructions;
@@ -700,7 +700,7 @@ namespace nsoftware.InEDI {
             if (OnSSHServerAuthentication != null) {
                 SftpSSHServerAuthenticationEventArgs e = new SftpSSHServerAuthenticationEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 // The host key bytes are passed by reference and not copied. A handler that
                 // changes e's byte array changes the caller's buffer.
@@ -750,7 +750,7 @@ namespace nsoftware.InEDI {
             if (OnSSHStatus != null) {
                 SftpSSHStatusEventArgs e = new SftpSSHStatusEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Message = message;
 
@@ -789,7 +789,7 @@ namespace nsoftware.InEDI {
             if (OnStartTransfer != null) {
                 SftpStartTransferEventArgs e = new SftpStartTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
             if (OnTransfer != null) {
                 SftpTransferEventArgs e = new SftpTransferEventArgs();
 
-                e.Charset = ((ibe160C.um)(obj)).S();
+                e.Charset = ((ibe160C.um)(obj)).GetCharset();
 
                 e._Direction = direction;
                 e._LocalFile = localFile;
@@ -889,7 +889,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kF();
+                obj.Append();
             }
             catch(ibe160C.PA ex) {
                 // Core exceptions are wrapped in InEDISftpException, so callers catch one public
@@ -910,7 +910,7 @@ namespace nsoftware.InEDI {
             // connection.
             if (configurationString == "NodeID") return ibe160C.J.m();
             try {
-                return ((ibe160C.um)(obj)).F(configurationString);
+                return ((ibe160C.um)(obj)).Config(configurationString);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -923,7 +923,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.DU(encodedPacket);
+                return obj.DecodePacket(encodedPacket);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -940,7 +940,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fS(fileName);
+                obj.DeleteFile(fileName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -956,7 +956,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl();
+                obj.DoEvents();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -973,7 +973,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kk();
+                obj.Download();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -986,7 +986,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.Dg(packet);
+                return obj.EncodePacket(packet);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -999,7 +999,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.S(payload, field);
+                return obj.GetSSHParam(payload, field);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1012,7 +1012,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.x(payload, field);
+                return obj.GetSSHParamBytes(payload, field);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1045,7 +1045,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kq();
+                obj.ListDirectory();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1058,7 +1058,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fi(newDir);
+                obj.MakeDirectory(newDir);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1074,7 +1074,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.S(localFile, remoteFile);
+                obj.QueueFile(localFile, remoteFile);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1087,7 +1087,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fK(dirName);
+                obj.RemoveDirectory(dirName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1103,7 +1103,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.fl(newName);
+                obj.RenameFile(newName);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1129,7 +1129,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kw();
+                obj.ResetQueue();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1144,7 +1144,7 @@ namespace nsoftware.InEDI {
             try {
                 // The Stream is cast directly to the core's stream type. Streams of any other type
                 // throw InvalidCastException before the core sees them.
-                obj.fp((ibe160C.Cl) downloadStream);
+                obj.SetDownloadStream((ibe160C.Cl) downloadStream);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1157,7 +1157,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                return obj.F(payload, fieldType, fieldValue);
+                return obj.SetSSHParam(payload, fieldType, fieldValue);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1172,7 +1172,7 @@ namespace nsoftware.InEDI {
             try {
                 // The upload stream gets the same direct cast, with the same rule on the stream
                 // type.
-                obj.fB((ibe160C.Cl) uploadStream);
+                obj.SetUploadStream((ibe160C.Cl) uploadStream);
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1215,7 +1215,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.ks();
+                obj.UpdateFileAttributes();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1232,7 +1232,7 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                obj.kj();
+                obj.Upload();
             }
             catch(ibe160C.PA ex) {
                 throw new InEDISftpException(ex);
@@ -1253,7 +1253,7 @@ namespace nsoftware.InEDI {
                 try {
                     // A new wrapper is built on each read, so do not keep a reference to it and
                     // expect it to update after later listings.
-                    return new DirEntryList(obj.q(), true);
+                    return new DirEntryList(obj.GetDirList(), true);
                 }
                 catch(ibe160C.PA ex) {
                     // This getter wraps errors in InEDIException and not InEDISftpException as the
@@ -1271,7 +1271,7 @@ namespace nsoftware.InEDI {
         public SFTPFileAttributes FileAttributes {
             get {
                 try {
-                    ibe160C.rP __retVal = obj.kd();
+                    ibe160C.rP __retVal = obj.GetFileAttributes();
 					
                     // A null from the core stays null. Otherwise a new wrapper is made on every
                     // read.
@@ -1285,7 +1285,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Setting null clears the value in the core. Otherwise the wrapped core object
                     // is passed through.
-                    obj.fw(value == null ? null : value.Unwrap());
+                    obj.SetFileAttributes(value == null ? null : value.Unwrap());
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1440,7 +1440,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     // Each read asks the core about the current RemoteFile.
-                    return obj.ko();
+                    return obj.GetFileExists();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1458,7 +1458,7 @@ namespace nsoftware.InEDI {
         public bool Idle {
             get {
                 try {
-                    return obj.j();
+                    return obj.IsIdle();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1474,7 +1474,7 @@ namespace nsoftware.InEDI {
         public string LocalFile {
             get {
                 try {
-                    return obj.o();
+                    return obj.GetLocalFile();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1482,7 +1482,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.v(value);
+                    obj.SetLocalFile(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1499,7 +1499,7 @@ namespace nsoftware.InEDI {
         public string LocalHost {
             get {
                 try {
-                    return obj.Ec();
+                    return obj.GetLocalHost();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1507,7 +1507,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.cI(value);
+                    obj.SetLocalHost(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1523,7 +1523,7 @@ namespace nsoftware.InEDI {
         public int LocalPort {
             get {
                 try {
-                    return obj.EE();
+                    return obj.GetLocalPort();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1533,7 +1533,7 @@ namespace nsoftware.InEDI {
                 try {
                     // 0 is the default port value, matching the constructor and the DefaultValue
                     // attribute.
-                    obj.cY(value);
+                    obj.SetLocalPort(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1549,7 +1549,7 @@ namespace nsoftware.InEDI {
         public bool Overwrite {
             get {
                 try {
-                    return obj.i();
+                    return obj.GetOverwrite();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.m(value);
+                    obj.SetOverwrite(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1573,7 +1573,7 @@ namespace nsoftware.InEDI {
         public string RemoteFile {
             get {
                 try {
-                    return obj.d();
+                    return obj.GetRemoteFile();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1581,7 +1581,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.w(value);
+                    obj.SetRemoteFile(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1597,7 +1597,7 @@ namespace nsoftware.InEDI {
         public string RemotePath {
             get {
                 try {
-                    return obj.y();
+                    return obj.GetRemotePath();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1605,7 +1605,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    obj.fx(value);
+                    obj.SetRemotePath(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1795,7 +1795,7 @@ namespace nsoftware.InEDI {
         public System.Int64 StartByte {
             get {
                 try {
-                    return obj.b();
+                    return obj.GetStartByte();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1805,7 +1805,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The long value selects the start byte overload, separate from the
                     // SSHPassword setter that takes a string.
-                    obj.d(value);
+                    obj.SetStartByte(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1821,7 +1821,7 @@ namespace nsoftware.InEDI {
         public int Timeout {
             get {
                 try {
-                    return ((ibe160C.Jt) (obj)).w();
+                    return ((ibe160C.Jt) (obj)).GetTimeout();
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);
@@ -1830,7 +1830,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // The value is the timeout in the core. The default is 60.
-                    obj.cO(value);
+                    obj.SetTimeout(value);
                 }
                 catch(ibe160C.PA ex) {
                     throw new InEDISftpException(ex);

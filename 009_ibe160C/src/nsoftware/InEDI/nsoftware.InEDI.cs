@@ -181,31 +181,28 @@ namespace nsoftware.InEDI {
 			try {
 				syncObj = new object();
 				obj = new As1SenderEngine(this, syncObj);
-				// Each setter call here matches a public property's DefaultValue attribute: q is
-				// CompressionFormat (cfNone), i is EncryptionAlgorithm, v is From, ((As2SenderEngine)obj).w is
-				// LogDirectory, d is MailServer, hr is MDNOptions, hP is MDNTo, hq is
-				// OriginalContentMIC, T is Password, P is SendTo, hF is SignatureAlgorithm, ww is
-				// SSLStartMode, Pr is Subject and G is User. Change a default in both places or
+				// Each setter call here matches a public property's DefaultValue attribute.
+				// Change a default in both places or
 				// the designer will serialize values that look like changes.
-				obj.q(0);
-				obj.i("3DES");
-				obj.v("");
-				((As2SenderEngine)obj).w("");
-				obj.d("");
+				obj.SetCompressionFormat(0);
+				obj.SetEncryptionAlgorithm("3DES");
+				obj.SetFrom("");
+				((As2SenderEngine)obj).SetLogDirectory("");
+				obj.SetMailServer("");
 				// This string must stay identical to the DefaultValue on MDNOptions; otherwise the
 				// designer treats the constructed value as non-default and writes it into
 				// generated code.
-				obj.hr("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
-				obj.hP("");
-				obj.hq("");
-				obj.T("");
-				obj.P("");
-				obj.hF("sha-256");
-				// ww is the SSLStartMode setter, so this raw value has to stay in step with the
-				// sslNone default declared on that property.
-				obj.ww(3);
-				obj.Pr("AS1 Message");
-				obj.G("");
+				obj.SetMDNOptions("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1");
+				obj.SetMDNTo("");
+				obj.SetOriginalContentMIC("");
+				obj.SetPassword("");
+				obj.SetSendTo("");
+				obj.SetSignatureAlgorithm("sha-256");
+				// This raw value has to stay in step with the
+				// sslNone default declared on the SSLStartMode property.
+				obj.SetSSLStartMode(3);
+				obj.SetSubject("AS1 Message");
+				obj.SetUser("");
 			} catch (PA) { }
 			// License handling has three exclusive paths: um.T() passing, an explicit runtime key,
 			// or LicenseManager validation. Only the last keeps a License object in lob.
@@ -363,7 +360,7 @@ namespace nsoftware.InEDI {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.Browsable(false)]
-		public Object SyncRoot { get { return ((um)obj).m(); } set { ((Jd)obj).T(value); } }
+		public Object SyncRoot { get { return ((um)obj).GetSyncRoot(); } set { ((Jd)obj).SetSyncRoot(value); } }
 	
 		#pragma warning restore 1591
 
@@ -377,7 +374,7 @@ namespace nsoftware.InEDI {
 				As1senderConnectionStatusEventArgs e = new As1senderConnectionStatusEventArgs();
 				// Charset is read when the event fires, so a Config change between events is
 				// reflected in the next one.
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -417,7 +414,7 @@ namespace nsoftware.InEDI {
 		public void FireEndTransfer(){
 			if (this.OnEndTransfer != null) {
 				As1senderEndTransferEventArgs e = new As1senderEndTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
 					  lock (syncObj) {
@@ -445,7 +442,7 @@ namespace nsoftware.InEDI {
 		public void FireError(int errorCode, string description){
 			if (this.OnError != null) {
 				As1senderErrorEventArgs e = new As1senderErrorEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -473,7 +470,7 @@ namespace nsoftware.InEDI {
 		public void FireHeader(string field, string value){
 			if (this.OnHeader != null) {
 				As1senderHeaderEventArgs e = new As1senderHeaderEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 				try {
@@ -503,7 +500,7 @@ namespace nsoftware.InEDI {
 		public void FireLog(string logType, byte[] logMessage){
 			if (this.OnLog != null) {
 				As1senderLogEventArgs e = new As1senderLogEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._LogType = logType;
 				// The log bytes are passed by reference, not copied, so a handler that changes the
 				// array changes what the caller holds.
@@ -535,7 +532,7 @@ namespace nsoftware.InEDI {
 		public void FirePITrail(int direction, string message){
 			if (this.OnPITrail != null) {
 				As1senderPITrailEventArgs e = new As1senderPITrailEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 				try {
@@ -565,7 +562,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept){
 			if (this.OnSSLServerAuthentication != null) {
 				As1senderSSLServerAuthenticationEventArgs e = new As1senderSSLServerAuthenticationEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -603,7 +600,7 @@ namespace nsoftware.InEDI {
 		public void FireSSLStatus(string message){
 			if (this.OnSSLStatus != null) {
 				As1senderSSLStatusEventArgs e = new As1senderSSLStatusEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -632,7 +629,7 @@ namespace nsoftware.InEDI {
 		public void FireStartTransfer(){
 			if (this.OnStartTransfer != null) {
 				As1senderStartTransferEventArgs e = new As1senderStartTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
 					  lock (syncObj) {
@@ -660,7 +657,7 @@ namespace nsoftware.InEDI {
 		public void FireTransfer(long bytesTransferred){
 			if (this.OnTransfer != null) {
 				As1senderTransferEventArgs e = new As1senderTransferEventArgs();
-				e._Charset = ((um)obj).S();
+				e._Charset = ((um)obj).GetCharset();
 				e._BytesTransferred = bytesTransferred;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -691,13 +688,13 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.dv(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.GetAttachments(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 	/// <summary>The EDI or other data to be sent.</summary>
 	[Description("The EDI or other data to be sent.")]
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
-	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).v(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).GetEDIData(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEDIData((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// The designer serializes EDIData only when it is non-null. The other ShouldSerialize methods
 	/// below follow the same rule for their properties.
@@ -713,7 +710,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Firewall Firewall { get { try { Yl retVal__ = obj.wM(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.K((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Firewall Firewall { get { try { Yl retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeFirewall() {
 		return (this.Firewall == null) ? false : true;
@@ -725,7 +722,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.F(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hw((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.GetMDNReceipt(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNReceipt((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeMDNReceipt() {
 		return (this.MDNReceipt == null) ? false : true;
@@ -738,7 +735,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).P(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hT((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeReceiptSignerCert() {
 		return (ReceiptSignerCert == null) ? false : true;
@@ -750,7 +747,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.y(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.GetRecipientCerts(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 
 	/// <summary>Contains the certificate to use when signing messages.</summary>
 	/// <remarks>Use this property to set the certificate to sign messages with. This is the private key for the certificate.</remarks>
@@ -759,7 +756,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Editor(typeof(nsoftware.InEDI.CertificateUITypeEditor), typeof(UITypeEditor))]
 	[Category("AS1Sender")]
-	public Certificate SigningCert { get { try { nq retVal__ = obj.dx(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hG((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SigningCert { get { try { nq retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSigningCert() {
 		return (SigningCert == null) ? false : true;
@@ -772,7 +769,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
 	[Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
-	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.wa(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.o((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLAcceptServerCert() {
 		return (SSLAcceptServerCert == null) ? false : true;
@@ -785,7 +782,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Description("The certificate to be used during SSL negotiation.")]
 	[Category("AS1Sender")]
-	public Certificate SSLCert { get { try { nq retVal__ = obj.wY(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.wX((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLCert { get { try { nq retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLCert() {
 		return (SSLCert == null) ? false : true;
@@ -798,7 +795,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate SSLServerCert { get { try { nq retVal__ = obj.wd(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLServerCert { get { try { nq retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// SSLServerCert is read-only and reflects the last connection, so it is never written to
 	/// designer code.
@@ -814,7 +811,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Description("The compression format (if any) to use.")]
 	[Category("AS1Sender")]
-	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).j(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.q((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).GetCompressionFormat(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetCompressionFormat((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Shows whether the component is connected.</summary>
 	/// <remarks>Set this property to True to create a connection to the mail server, using the connection parameters initially entered. Set this property to False to close the connection.</remarks>
 	[Description("Shows whether the component is connected.")]
@@ -822,21 +819,21 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[DefaultValue(false)]
 	[Browsable(false)]
-	public bool Connected { get { try { return obj.wT(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.l(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public bool Connected { get { try { return obj.IsConnected(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetConnected(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The algorithm used to encrypt the EDI data.</summary>
 	/// <remarks>Used to specify what encryption algorithm to use to encrypt this message.</remarks>
 	[DefaultValue("3DES")]
 	[Description("The algorithm used to encrypt the EDI data.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).w(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.i(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).GetEncryptionAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEncryptionAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the original message.</summary>
 	/// <remarks>Use this property to set the complete email address of the user sending the message. This may appear on the recipient's computer in the Inbox folder to indicate who the message is from.  Note that you may also prefix this with an optional free-form name of the user.</remarks>
 	[DefaultValue("")]
 	[Description("The sender of the original message.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string From { get { try { return obj.G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.v(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string From { get { try { return obj.GetFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFrom(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The name of the local host or user-assigned IP interface through which connections are initiated or accepted.</summary>
 	/// <remarks><para>Use this property to specify the local network interface for initiating connections.  This is particularly useful for machines with multiple IP addresses assigned to the same physical network interface.</para><para>Valid settings include any host or user-defined name that is capable of being resolved to a valid local IP interface, or a string representation of the IP address itself.</para></remarks>
 	[DefaultValue("")]
@@ -844,14 +841,14 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Browsable(true)]
 	[Description("The name of the local host or user-assigned IP interface through which connections are initiated or accepted.")]
-	public string LocalHost { get { try { return obj.Ec(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.cI(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LocalHost { get { try { return obj.GetLocalHost(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetLocalHost(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The path to a directory for logging.</summary>
 	/// <remarks><para>This property specifies the directory where log files will be placed. The name of the file written is available through the <code>LogFile</code> property.</para></remarks>
 	[Browsable(true)]
 	[Description("The path to a directory for logging.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string LogDirectory { get { try { return obj.S(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).w(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogDirectory { get { try { return obj.GetLogDirectory(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).SetLogDirectory(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The log file written.</summary>
 	/// <remarks>This property contains the name of the active log file.</remarks>
 	[Browsable(true)]
@@ -860,7 +857,7 @@ namespace nsoftware.InEDI {
 	[Description("The log file written.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string LogFile { get { try { return obj.e(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogFile { get { try { return obj.GetLogFile(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the Cc header of the mail message.</summary>
 	/// <remarks>The value of the Cc header of the mail message.</remarks>
 	[Description("The value of the Cc header of the mail message.")]
@@ -869,7 +866,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MailMessageCc { get { try { return obj.l(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageCc { get { try { return obj.GetMailMessageCc(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The number of messages waiting in the mailbox.</summary>
 	/// <remarks>Once a connection to the server is established, this property is automatically set to the number of messages waiting in the user's mailbox.</remarks>
 	[ReadOnly(true)]
@@ -878,7 +875,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue(0)]
-	public int MailMessageCount { get { try { return obj.d(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageCount { get { try { return obj.GetMailMessageCount(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message date for the currently selected message.</summary>
 	/// <remarks>The message date for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -887,7 +884,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageDate { get { try { return obj.K(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageDate { get { try { return obj.GetMailMessageDate(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the mail message.</summary>
 	/// <remarks>The sender of the mail message.</remarks>
 	[Description("The sender of the mail message.")]
@@ -896,7 +893,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string MailMessageFrom { get { try { return obj.o(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageFrom { get { try { return obj.GetMailMessageFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message headers for the currently selected message.</summary>
 	/// <remarks>The message headers for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -905,7 +902,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageHeaders { get { try { return obj.wX(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageHeaders { get { try { return obj.GetMailMessageHeaders(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message number on the incoming mail server.</summary>
 	/// <remarks>Use this property to select a new message from the mail server.</remarks>
 	[DefaultValue(0)]
@@ -913,7 +910,7 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public int MailMessageNumber { get { try { return obj.ww(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.b(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageNumber { get { try { return obj.GetMailMessageNumber(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailMessageNumber(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the ReplyTo header of the mail message.</summary>
 	/// <remarks>The value of the ReplyTo header of the mail message.</remarks>
 	[ReadOnly(true)]
@@ -922,7 +919,7 @@ namespace nsoftware.InEDI {
 	[Description("The value of the ReplyTo header of the mail message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string MailMessageReplyTo { get { try { return obj.wj(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageReplyTo { get { try { return obj.GetMailMessageReplyTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The size of the mail message.</summary>
 	/// <remarks>The size of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -931,7 +928,7 @@ namespace nsoftware.InEDI {
 	[Description("The size of the mail message.")]
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
-	public int MailMessageSize { get { try { return obj.wv(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageSize { get { try { return obj.GetMailMessageSize(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the mail message.</summary>
 	/// <remarks>The subject of the mail message.</remarks>
 	[DefaultValue("")]
@@ -940,7 +937,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Description("The subject of the mail message.")]
-	public string MailMessageSubject { get { try { return obj.wP(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageSubject { get { try { return obj.GetMailMessageSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The text of the mail message.</summary>
 	/// <remarks>The text of the mail message.</remarks>
 	[Description("The text of the mail message.")]
@@ -949,7 +946,7 @@ namespace nsoftware.InEDI {
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
 	[Browsable(true)]
-	public string MailMessageText { get { try { return obj.wb(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageText { get { try { return obj.GetMailMessageText(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the mail message.</summary>
 	/// <remarks>The recipient of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -958,7 +955,7 @@ namespace nsoftware.InEDI {
 	[Description("The recipient of the mail message.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailMessageTo { get { try { return obj.wf(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageTo { get { try { return obj.GetMailMessageTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The unique id of the mail message.</summary>
 	/// <remarks>The unique id of the mail message. Not supported by all servers.</remarks>
 	[Description("The unique id of the mail message.")]
@@ -967,28 +964,28 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageUID { get { try { return obj.wc(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageUID { get { try { return obj.GetMailMessageUID(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The address of your mail server.</summary>
 	/// <remarks><para>This property specifies the hostname or IP address of the mail server.</para><para>The <code>Connect</code> method will connect to this mail server.</para></remarks>
 	[Browsable(true)]
 	[Description("The address of your mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailServer { get { try { return obj.wI(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.d(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailServer { get { try { return obj.GetMailServer(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailServer(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Used to indicate the options requested for the MDN receipt.</summary>
 	/// <remarks>This property sets the values of the Disposition-Notification-Options header to return with the MDN receipt.</remarks>
 	[DefaultValue("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("Used to indicate the options requested for the MDN receipt.")]
-	public string MDNOptions { get { try { return obj.C(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hr(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNOptions { get { try { return obj.GetMDNOptions(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNOptions(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The system to which an MDN should be directed.</summary>
 	/// <remarks>Use this property to specify the address to which the Message Disposition Notification should be returned.</remarks>
 	[Description("The system to which an MDN should be directed.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MDNTo { get { try { return ((As2SenderEngine)obj).T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hP(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNTo { get { try { return ((As2SenderEngine)obj).GetMDNTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Id of the message.</summary>
 	/// <remarks>Used to set the Message ID for the Sent message. This is the unique identifier used when replying with a Message Disposition Notification (MDN).</remarks>
 	[Description("The Id of the message.")]
@@ -996,56 +993,56 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MessageId { get { try { return obj.Qk(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hx(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MessageId { get { try { return obj.GetMessageId(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMessageId(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Message Integrity Check(s) (one-way hash) of the outgoing message.</summary>
 	/// <remarks>Use this property to set the original content MIC from the outgoing message.</remarks>
 	[DefaultValue("")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("The Message Integrity Check(s) (one-way hash) of the outgoing message.")]
-	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).G(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hq(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).GetOriginalContentMIC(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetOriginalContentMIC(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The password for your incoming mail server.</summary>
 	/// <remarks>This property specifies the password associated with the <code>User</code>.</remarks>
 	[Browsable(true)]
 	[Description("The password for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string Password { get { try { return obj.wQ(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.T(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Password { get { try { return obj.GetPassword(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetPassword(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the message.</summary>
 	/// <remarks>Use this property to set the email address of the user to whom the email is to be sent. Note that you may also prefix this with a free-form name of the recipient.</remarks>
 	[Browsable(true)]
 	[Description("The recipient of the message.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string SendTo { get { try { return obj.T(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.P(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SendTo { get { try { return obj.GetSendTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSendTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Signature algorithm to be used in outgoing messages.</summary>
 	/// <remarks>Use this property to set the signature algorithm to be used in creating a signature to send with outgoing messages.</remarks>
 	[DefaultValue("sha-256")]
 	[Description("Signature algorithm to be used in outgoing messages.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string SignatureAlgorithm { get { try { return obj.Z(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.hF(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SignatureAlgorithm { get { try { return obj.GetSignatureAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSignatureAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Determines how the component starts the SSL negotiation. By default, SSL will not be used.</summary>
 	/// <remarks>This property determines how the component secures the connection to the mail server.</remarks>
 	[Category("AS1Sender")]
 	[Browsable(true)]
 	[Description("Determines how the component starts the SSL negotiation. By default, SSL will not be used.")]
 	[DefaultValue(As1senderSSLStartModes.sslNone)]
-	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.ws(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.ww((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.GetSSLStartMode(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLStartMode((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the message.</summary>
 	/// <remarks>Use this property to set the subject of the email message. This may appear on the recipient's computer in the Inbox folder next to the name of the message's author.</remarks>
 	[DefaultValue("AS1 Message")]
 	[Description("The subject of the message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string Subject { get { try { return obj.dj(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.Pr(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Subject { get { try { return obj.GetSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSubject(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The username for your incoming mail server.</summary>
 	/// <remarks>Set the <code>User</code> property with your username.</remarks>
 	[Browsable(true)]
 	[Description("The username for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string User { get { try { return obj.wE(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.G(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string User { get { try { return obj.GetUser(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetUser(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 		/// <summary>Returns information about the current component version, or assigns a user-defined string to the component.</summary>
 		/// <param name="configurationString">A configuration keyword.</param>
 		/// <returns>The value of the keyword.</returns>
@@ -1061,7 +1058,7 @@ namespace nsoftware.InEDI {
 		try {
 			// All other keywords, including unknown ones, go to obj, and its failures surface as
 			// InEDIAs1senderException.
-			return ((um)obj).F(configurationString);
+			return ((um)obj).Config(configurationString);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1074,7 +1071,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // Synchronous: returns only after the attempt has succeeded or failed. Failures are
 			 // rethrown as InEDIAs1senderException, like every method below.
-			 obj.wu();
+			 obj.Connect();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1087,7 +1084,7 @@ namespace nsoftware.InEDI {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
 			 // Acts on whichever message MailMessageNumber currently selects.
-			 obj.wh();
+			 obj.DeleteMessage();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1099,7 +1096,7 @@ namespace nsoftware.InEDI {
 	public void Disconnect() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.wG();
+			 obj.Disconnect();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1113,7 +1110,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // The directory is passed on unchanged; what counts as a valid path is decided by
 			 // obj.
-			 obj.j(directory);
+			 obj.ProcessQueue(directory);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1128,7 +1125,7 @@ namespace nsoftware.InEDI {
 		try {
 			 // Writes the current component state to a file in the directory instead of sending it
 			 // now; ProcessQueue handles it later.
-			 obj.w(directory);
+			 obj.Queue(directory);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1139,7 +1136,7 @@ namespace nsoftware.InEDI {
 	public void ReadReceipt() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.w();
+			 obj.ReadReceipt();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1163,7 +1160,7 @@ namespace nsoftware.InEDI {
 	public void Send() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.P();
+			 obj.Send();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1177,7 +1174,7 @@ namespace nsoftware.InEDI {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
 			 // The header applies to later requests, not to one already in progress.
-			 obj.d(headerName, headerValue);
+			 obj.SetRequestHeader(headerName, headerValue);
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
@@ -1188,7 +1185,7 @@ namespace nsoftware.InEDI {
 	public void VerifyReceipt() {
 		if (!rtk_pass) { n.s(95, typeof(nsoftware.InEDI.As1sender), rtk); rtk_pass = true;}
 		try {
-			 obj.dP();
+			 obj.VerifyReceipt();
 		}
 		catch (PA pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
