@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks raised while an archive is extracted.
 /// </summary>
-public interface ICQ
+public interface IArchiveReaderEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks raised while an archive is built.
 /// </summary>
-public interface ICN
+public interface IArchiveWriterEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>
