@@ -39,7 +39,7 @@ namespace talvilin
 		/// <summary>
 		///  The owner that receives the component's events.
 		/// </summary>
-		protected IbR fsa;
+		protected IXMLSignerEvents fsa;
 		/// <summary>
 		///  The actual XMLSigner object.
 		/// </summary>
@@ -641,8 +641,8 @@ namespace talvilin
 		}
 		protected virtual void Lp(object owner)
 		{
-			if (owner is IbR)
-				fsa = (IbR)owner;
+			if (owner is IXMLSignerEvents)
+				fsa = (IXMLSignerEvents)owner;
 		}
 		protected override void H(string operationId, string hashAlgorithm, string pars, string data, string[] signedData)
 		{

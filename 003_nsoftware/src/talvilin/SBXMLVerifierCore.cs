@@ -335,7 +335,7 @@ namespace talvilin
     [Oh("XMLDecryptor", 1801, "")]
     public class ICu : yZ
     {
-        protected ICv a;
+        protected IXMLDecryptorEvents a;
         protected SBXMLCore.TElXMLDOMDocument H;
         protected string u;
         protected string O;
@@ -680,9 +680,9 @@ namespace talvilin
         public ICu(Object owner, object context)
             : base(owner, context)
         {
-            // Only an ICv owner receives events. With any other owner, RequestDecryptionInfo
+            // Only an IXMLDecryptorEvents owner receives events. With any other owner, RequestDecryptionInfo
             // returns true and no events are fired.
-            if (owner is ICv) a = (ICv)owner;
+            if (owner is IXMLDecryptorEvents) a = (IXMLDecryptorEvents)owner;
             fqr = null;
             fqj = new ICs();
             // D and fqj are the same list object, so namespaces added by P show up through either

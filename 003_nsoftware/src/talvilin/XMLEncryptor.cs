@@ -12,7 +12,7 @@ public class XMLEncryptorCore
     : yZ
 {
 
-    protected Ibf formatEvents;
+    protected IXMLEncryptorEvents formatEvents;
     protected ICs knownNamespaces;
     protected ICs activeNamespaces;
     protected SBXMLCore.TElXMLDOMDocument document;
@@ -685,9 +685,9 @@ public class XMLEncryptorCore
     public XMLEncryptorCore(object d, object e)
         : base(d, e)
     {
-        if ((d is Ibf))
+        if ((d is IXMLEncryptorEvents))
         {
-            this.formatEvents = (Ibf)d;
+            this.formatEvents = (IXMLEncryptorEvents)d;
         }
 
         this.keyEncryptionCertificate = null;

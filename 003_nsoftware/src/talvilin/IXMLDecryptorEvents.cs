@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks raised during decryption.
 /// </summary>
-public interface ICv
+public interface IXMLDecryptorEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	void FireDecryptionInfoNeeded(bool[] skipDecryption);

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Formatting hooks that have no signing step.
 /// </summary>
-public interface Ibf
+public interface IXMLEncryptorEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>
