@@ -17,7 +17,7 @@ namespace talvilin {
   [Oh("KMIPClient", 4866, "")]
   public class IEa : IIp  {
 
-    protected IEh events;
+    protected IKMIPClientEvents events;
     protected SBKMIPClient.TElKMIPClient client;
     protected SBKMIPTransports.TElKMIPTransport transport;
     protected SBKMIPMessageEncoding.TElKMIPEncoder encoder;
@@ -1138,11 +1138,11 @@ namespace talvilin {
     }
 
     /// <summary>
-    /// An owner that implements IEh receives all events, and otherwise events stay null and every
+    /// An owner that implements IKMIPClientEvents receives all events, and otherwise events stay null and every
     /// Fire call is skipped. The helper objects must exist before Reset, which clears them.
     /// </summary>
     public IEa(object sbOwner, object sbProvider) : base(sbOwner, sbProvider)    {
-      if (sbOwner is IEh) events = (IEh) sbOwner;
+      if (sbOwner is IKMIPClientEvents) events = (IKMIPClientEvents) sbOwner;
       client = null;
       certificate = null;
       key = null;

@@ -3,7 +3,7 @@ namespace talvilin
     [Oh("KMIPServer", 4867, "")]
     public class IEu : talvilin.yZ
     {
-        protected talvilin.IEv events;
+        protected talvilin.IKMIPServerEvents events;
 
         protected talvilin.SBKMIPSimpleServer.TElKMIPSimpleServer server;
 
@@ -2642,8 +2642,8 @@ namespace talvilin
         /// </summary>
         public IEu(object owner, object context) : base(owner, context)
         {
-            if (owner is talvilin.IEv)
-                events = (talvilin.IEv)owner;
+            if (owner is talvilin.IKMIPServerEvents)
+                events = (talvilin.IKMIPServerEvents)owner;
             server = null;
             sessionPool = new talvilin.SBSessionPool.TElSessionPool();
             certStorage = new talvilin.SBCustomCertStorage.TElMemoryCertStorage((talvilin.SBBaseClasses.TSBComponentBase)null);

@@ -5,7 +5,7 @@ namespace talvilin
 /// <summary>
 /// Host callbacks for a TLS client that signs through an external key.
 /// </summary>
-public interface IEh
+public interface IKMIPClientEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>

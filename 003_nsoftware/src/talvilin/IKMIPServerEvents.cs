@@ -6,7 +6,7 @@ namespace talvilin
 /// Server-side callbacks for a key management service. Every event is tied to a connection or
 /// operation id so that concurrent sessions stay apart.
 /// </summary>
-public interface IEv
+public interface IKMIPServerEvents
 {
 	/// <summary>
 	/// The handler sets validCredentials[0] to report whether the supplied credentials are
