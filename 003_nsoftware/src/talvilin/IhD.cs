@@ -20,7 +20,7 @@ namespace talvilin
 	[Oh("WebDAVClient", 2049, "")]
 	public class IhD : IIp
 	{
-		protected IhE component;
+		protected IWebDAVClientEvents component;
 
 		protected SBWebDAVClient.TElWebDAVClient client = null;
 
@@ -948,9 +948,9 @@ namespace talvilin
 		public IhD(object owner, object context) : base(owner, context)
 		{
 			IhD @this = this;
-			if (owner is IhE)
+			if (owner is IWebDAVClientEvents)
 			{
-				this.component = (IhE)owner;
+				this.component = (IWebDAVClientEvents)owner;
 			}
 			this.httpsClient = null;
 			this.client = null;

@@ -286,7 +286,7 @@ public class IQI : SBThreading.TElThread
 {
   private SBWebSocketClient.TElWebSocketClient client;
   private SBSocket.TElSocket socket;
-  private IQN owner;
+  private IWebSocketClientEvents owner;
 
   /// <summary>
   /// The disconnect event is raised in finally, so the host gets it even when connect handling or
@@ -361,7 +361,7 @@ public class IQI : SBThreading.TElThread
   /// below are set. FreeOnTerminate makes the thread release itself when it finishes, so owners
   /// only drop their reference.
   /// </summary>
-  public IQI (SBWebSocketClient.TElWebSocketClient webSocketClient, SBSocket.TElSocket clientSocket, IQN notifier) : base (true)
+  public IQI (SBWebSocketClient.TElWebSocketClient webSocketClient, SBSocket.TElSocket clientSocket, IWebSocketClientEvents notifier) : base (true)
   {
     IQI self = null;
 
@@ -390,7 +390,7 @@ namespace talvilin
 /// </summary>
 public class IQQ : gk
 {
-  private IQN owner;
+  private IWebSocketClientEvents owner;
   protected SBWebSocketClient.TElWebSocketClient m;
   protected SBSocket.TElSocket ffb;
   protected IQI ffc;
@@ -553,7 +553,7 @@ public class IQQ : gk
 
   protected override void DG (object component, object context)
   {
-    if (component is IQN) this.owner = (IQN) component;
+    if (component is IWebSocketClientEvents) this.owner = (IWebSocketClientEvents) component;
   }
 
   /// <summary>
@@ -812,16 +812,16 @@ public class TelriRa : mg
 
   protected void DO (object sender, long connectionId)
   {
-    if (this.fcw != null) ((object) this.fcw as IQC).FireKeepAliveResponse (connectionId);
+    if (this.fcw != null) ((object) this.fcw as IWebSocketServerEvents).FireKeepAliveResponse (connectionId);
   }
 
   protected void P (object sender, long connectionId, string text, bool last)
   {
-    if (this.fcw != null) ((object) this.fcw as IQC).FireTextData (connectionId, text, last);
+    if (this.fcw != null) ((object) this.fcw as IWebSocketServerEvents).FireTextData (connectionId, text, last);
   }
   protected void B (object sender, long connectionId, byte[] data, bool last)
   {
-    if (this.fcw != null) ((object)this.fcw as IQC).FireBinaryData (connectionId, data, last);
+    if (this.fcw != null) ((object)this.fcw as IWebSocketServerEvents).FireBinaryData (connectionId, data, last);
   }
 
   /// <summary>
@@ -833,7 +833,7 @@ public class TelriRa : mg
     if (this.fcw != null)
       {
         this.fcw.FireNotification ("Open", "ConnectionId=" + Ol.IR (connectionId) + ";QueryString=" + webSocketServer.PeerQueryString + ";Key=" + webSocketServer.PeerKeyStr + ";SubProtocol=" + webSocketServer.PeerSubProtocolStr + ";Extensions=" + webSocketServer.PeerExtensionsStr);
-        ((object)this.fcw as IQC).FireWebSocketConnect (connectionId, webSocketServer.PeerQueryString, webSocketServer.PeerKeyStr, webSocketServer.PeerSubProtocolStr, webSocketServer.PeerExtensionsStr);
+        ((object)this.fcw as IWebSocketServerEvents).FireWebSocketConnect (connectionId, webSocketServer.PeerQueryString, webSocketServer.PeerKeyStr, webSocketServer.PeerSubProtocolStr, webSocketServer.PeerExtensionsStr);
       }
   }
 
@@ -842,7 +842,7 @@ public class TelriRa : mg
     if (this.fcw != null)
       {
         this.fcw.FireNotification ("Close", "ConnectionId=" + Ol.IR (connectionId));
-        ((object)this.fcw as IQC).FireWebSocketDisconnect (connectionId);
+        ((object)this.fcw as IWebSocketServerEvents).FireWebSocketDisconnect (connectionId);
       }
   }
 
@@ -859,7 +859,7 @@ public class TelriRa : mg
 
   protected override void DF (object component, object context)
   {
-    if (component is IQC) this.fcw = (IQC) component;
+    if (component is IWebSocketServerEvents) this.fcw = (IWebSocketServerEvents) component;
   }
 
   protected override void LQ ()
@@ -880,7 +880,7 @@ public class TelriRa : mg
   protected override void D (object sender, long connectionId, string httpMethod, string uri, string authMethod, string user, string password, ref bool allow)
   {
     bool[] allowRef = Ol.Ia (allow);
-    if (this.fcw != null) ((object) this.fcw as IQC).FireAuthAttempt (connectionId, httpMethod, uri, authMethod, user, password, allowRef);
+    if (this.fcw != null) ((object) this.fcw as IWebSocketServerEvents).FireAuthAttempt (connectionId, httpMethod, uri, authMethod, user, password, allowRef);
     allow = Ol.IC (allowRef);
   }
 
@@ -893,7 +893,7 @@ public class TelriRa : mg
     bool[] handledRef = Ol.Ia (handled);
     if (this.fcw != null)
       {
-        if ((int) requestParams.Method == 0) ((object) this.fcw as IQC).FireGetRequest (connectionId, requestParams.URL, handledRef);
+        if ((int) requestParams.Method == 0) ((object) this.fcw as IWebSocketServerEvents).FireGetRequest (connectionId, requestParams.URL, handledRef);
         else
           {
             responseParams.StatusCode = 405;

@@ -2,9 +2,9 @@ namespace talvilin
 {
 
 /// <summary>
-/// Server callbacks for WebSocket connections, built on IIl.
+/// Server callbacks for WebSocket connections, built on ITLSServerEvents.
 /// </summary>
-public interface IQC : IIl
+public interface IWebSocketServerEvents : ITLSServerEvents
 {
 	void FireAuthAttempt(long ConnectionID, string eventOrReq, string opName, string userInfo, string authInfo, string password, bool[] validCredentials);
 	void FireKeepAliveResponse(long ConnectionID);

@@ -11,7 +11,7 @@ using talvilin;
 /// Base set of callbacks for a connection-oriented server. Every per-connection event carries the
 /// id that FireConnect reported.
 /// </summary>
-public interface IIl
+public interface ITLSServerEvents
 {
 
 	/// <summary>

@@ -2,9 +2,9 @@ namespace talvilin
 {
 
 /// <summary>
-/// Client-side WebSocket callbacks, built on IIT.
+/// Client-side WebSocket callbacks, built on ITLSClientEvents.
 /// </summary>
-public interface IQN : IIT
+public interface IWebSocketClientEvents : ITLSClientEvents
 {
 	void  FireKeepAliveResponse();
 	/// <summary>

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Client callbacks in which errors carry flags for origin and severity.
 /// </summary>
-public interface IIT
+public interface ITLSClientEvents
 {
 	/// <summary>
 	/// clientError marks a local fault as opposed to a remote one, and criticalError marks a fault

@@ -2,10 +2,10 @@ namespace talvilin
 {
 
 /// <summary>
-/// WebDAV server callbacks built on IIl. Most operations come as Before, main and After calls, with
+/// WebDAV server callbacks built on ITLSServerEvents. Most operations come as Before, main and After calls, with
 /// a status code written to element zero.
 /// </summary>
-public interface Ihb : IIl
+public interface IWebDAVServerEvents : ITLSServerEvents
 {
 	void FireAuthAttempt(long ConnectionID, string eventOrReq, string opName, string userInfo, string authInfo, string password, bool[] validCredentials);
 	/// <summary>

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Client callbacks for file operations.
 /// </summary>
-public interface IhE
+public interface IWebDAVClientEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>
