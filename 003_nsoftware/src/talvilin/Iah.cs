@@ -9,7 +9,7 @@ namespace talvilin
 	/// </summary>
 	public class Iah : IIp
 	{
-		protected IaQ fmg;
+		protected ISMTPClientEvents fmg;
 		protected string fmh;
 		protected string fmi;
 		protected string fmj;
@@ -807,12 +807,12 @@ namespace talvilin
 		}
 		
 		/// <summary>
-		/// Events are raised only when the owner is an IaQ.
+		/// Events are raised only when the owner is an ISMTPClientEvents.
 		/// </summary>
 		public Iah(object a, object e) : base(a, e)
 		{
-			if (a is IaQ)
-				fmg = (IaQ) a;
+			if (a is ISMTPClientEvents)
+				fmg = (ISMTPClientEvents) a;
 			
 			fmy = null;
 			fmz = null;

@@ -2,7 +2,7 @@ namespace talvilin
 {
 
 /// <summary>
-/// Client callbacks for file transfer, the same in shape as IaQ.
+/// Client callbacks for file transfer, the same in shape as ISMTPClientEvents.
 /// </summary>
 public interface Iau
 {

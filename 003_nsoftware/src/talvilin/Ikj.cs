@@ -8,7 +8,7 @@ namespace talvilin {
 #pragma warning disable
 [Oh("OfficeEncryptor", 4357, "")]
 public class Ikv  : Ixm { 
-    protected Ikb component;
+    protected IOfficeEncryptorEvents component;
     protected string outputFile;
     protected Stream outputStream;
     protected byte[] outputBytes;
@@ -92,11 +92,11 @@ public class Ikv  : Ixm {
         else base.I(name, value); }
     protected override void aO() { Ikv self = this; base.aO(); self.ResetDefaults(); }
     /// <summary>
-    /// component is set only when the owner is an Ikb, so with any other owner no notifications
+    /// component is set only when the owner is an IOfficeEncryptorEvents, so with any other owner no notifications
     /// fire.
     /// </summary>
-    public Ikv (object owner, object context) : base(owner, context) { Ikv self = this; if (owner is Ikb)
-            component = (Ikb) (owner); self.ResetDefaults(); INZ.pN().Lz(); }
+    public Ikv (object owner, object context) : base(owner, context) { Ikv self = this; if (owner is IOfficeEncryptorEvents)
+            component = (IOfficeEncryptorEvents) (owner); self.ResetDefaults(); INZ.pN().Lz(); }
     public override void  av() { base.av(); }
     [Ov("Encrypt")]
     public void x() { Ikv self = this; if (!(Ol.h(outputFile)) ? !((object) (outputStream) == null) : false)
@@ -222,7 +222,7 @@ namespace talvilin {
 #pragma warning disable
 [Oh("OfficeDecryptor", 4358, "")]
 public class Ikj  : Ixm { 
-    protected Iku component;
+    protected IOfficeDecryptorEvents component;
     protected string outputFile;
     protected Stream outputStream;
     protected byte[] outputBytes;
@@ -278,11 +278,11 @@ public class Ikj  : Ixm {
     protected override void I(string name, string value) { base.I(name, value); }
     protected override void aO() { Ikj self = this; base.aO(); self.ResetDefaults(); }
     /// <summary>
-    /// component is set only when the owner is an Iku. With any other owner a wrong password fails
+    /// component is set only when the owner is an IOfficeDecryptorEvents. With any other owner a wrong password fails
     /// without a prompt.
     /// </summary>
-    public Ikj (object owner, object context) : base(owner, context) { Ikj self = this; if (owner is Iku)
-            component = (Iku) (owner); self.ResetDefaults(); INZ.pN().Lz(); }
+    public Ikj (object owner, object context) : base(owner, context) { Ikj self = this; if (owner is IOfficeDecryptorEvents)
+            component = (IOfficeDecryptorEvents) (owner); self.ResetDefaults(); INZ.pN().Lz(); }
     public override void  av() { base.av(); }
     [Ov("Decrypt")]
     public void E() { Ikj self = this; if (!(Ol.h(outputFile)) ? !((object) (outputStream) == null) : false)

@@ -11,7 +11,7 @@ namespace talvilin
 		
 		//  Fields
 		
-		protected Iuv owner;
+		protected ISOAPQuickSignerEvents owner;
 
 		protected SBXMLSOAPSecurity.TSBXMLWSSEmbedCertificate embedCertificateMethod;
 
@@ -77,9 +77,9 @@ namespace talvilin
 		{
 			Iuu self = this;
 			{
-				if (source is Iuv)
+				if (source is ISOAPQuickSignerEvents)
 				{
-					self.owner = ((Iuv)(source));
+					self.owner = ((ISOAPQuickSignerEvents)(source));
 				}
 			}
 		}
@@ -952,7 +952,7 @@ namespace talvilin
 				base(component, context)
 		{
 			Iuu self = this;
-			// Only an Iuv component becomes the owner. Otherwise owner stays null, and events go
+			// Only an ISOAPQuickSignerEvents component becomes the owner. Otherwise owner stays null, and events go
 			// only through elv.
 			AttachOwner(component);
 			self.elw = "SOAPSigner";

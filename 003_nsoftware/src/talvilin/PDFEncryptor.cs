@@ -17,7 +17,7 @@ namespace talvilin {
 		private const int AlgorithmAES256 = 28679;
 		private const int AlgorithmAES256GCM = 29956;
 
-		protected IvW eventSink;
+		protected IPDFEncryptorEvents eventSink;
 		protected int encryptionAlgorithm;
 		protected bool encryptMetadata;
 		protected string encryptionHandlerName;
@@ -216,8 +216,8 @@ namespace talvilin {
 
 		public PDFEncryptor(object owner, object context) : base(owner, context)
 		{
-			if (owner is IvW)
-				eventSink = (IvW)owner;
+			if (owner is IPDFEncryptorEvents)
+				eventSink = (IPDFEncryptorEvents)owner;
 			Ipg.Y();
 			encryptionCertificate = null;
 			ResetEncryptorState();

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Decryption callbacks with a password step.
 /// </summary>
-public interface Iku
+public interface IOfficeDecryptorEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	/// <summary>

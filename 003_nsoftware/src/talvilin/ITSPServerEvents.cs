@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Server callbacks for a timestamping service.
 /// </summary>
-public interface Ihg
+public interface ITSPServerEvents
 {
 	/// <summary>
 	/// validCredentials[0] decides whether authentication succeeds.

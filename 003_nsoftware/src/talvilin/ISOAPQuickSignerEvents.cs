@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks for a signer that formats references.
 /// </summary>
-public interface Iuv
+public interface ISOAPQuickSignerEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	void FireExternalSign(string keyId, string algorithm, string additionalInfo, string algorithmOID, string[] data);

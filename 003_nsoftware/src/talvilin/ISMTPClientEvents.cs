@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Client callbacks for file transfer.
 /// </summary>
-public interface IaQ
+public interface ISMTPClientEvents
 {
 	/// <summary>
 	/// rejections counts how many times authentication has failed so far. The client tries again

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Server callbacks for an OCSP responder.
 /// </summary>
-public interface IhW
+public interface IOCSPServerEvents
 {
 	/// <summary>
 	/// validCredentials[0] decides whether authentication succeeds.

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks for an SSH client session.
 /// </summary>
-public interface Ihs
+public interface ISSHClientEvents
 {
 	void  FireError(int errorCode, string errorMessage);
 	void  FireKnownKeyReceived(string fingerprint, int keyAlgorithm, string options);

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Error, notification and document-loaded callbacks.
 /// </summary>
-public interface IvW
+public interface IPDFEncryptorEvents
 {
 	void FireError(int errorCode, string errorMessage);
 	void FireNotification(string eventID, string eventParam);

@@ -4,7 +4,7 @@ namespace talvilin
 /// <summary>
 /// Callbacks for a remote signing service.
 /// </summary>
-public interface Ihf
+public interface IDCAuthEvents
 {
 	/// <summary>
 	/// The handler provides the key secret through password[0].
