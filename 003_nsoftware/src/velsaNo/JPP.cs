@@ -5,7 +5,7 @@ namespace velsaNo
 	[aU("KMIPClient", 4866, "")]
 	public class JPP : Jfw
 	{
-		protected JPk events;
+		protected IKMIPClientEvents events;
 
 		protected SBKMIPClient.TElKMIPClient client;
 
@@ -1570,9 +1570,9 @@ namespace velsaNo
 		/// </summary>
 		public JPP(object owner, object config) : base(owner, config)
 		{
-			if (owner is JPk)
+			if (owner is IKMIPClientEvents)
 			{
-				this.events = (JPk)owner;
+				this.events = (IKMIPClientEvents)owner;
 			}
 			this.client = null;
 			this.pinnedCert = null;

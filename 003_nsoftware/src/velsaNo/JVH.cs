@@ -12,7 +12,7 @@ namespace velsaNo
 	[aU("PDFEncryptor", 2053, "")]
 	public class JVH : JVe
 	{
-		protected JVs J;
+		protected IPDFEncryptorEvents J;
 
 		protected int I;
 
@@ -262,9 +262,9 @@ namespace velsaNo
 		public JVH(object owner, object context)
 			: base(owner, context)
 		{
-			if (owner is JVs)
+			if (owner is IPDFEncryptorEvents)
 			{
-				this.J = (JVs)owner;
+				this.J = (IPDFEncryptorEvents)owner;
 			}
 			JTa.uT();
 			this.L = null;

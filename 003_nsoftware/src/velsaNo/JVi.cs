@@ -15,7 +15,7 @@ namespace velsaNo
 	[aU("PDFDecryptor", 2054, "")]
 	public class JVi : JVe
 	{
-		protected JVV fqe;
+		protected IPDFDecryptorEvents fqe;
 
 		protected Jfe fqf;
 
@@ -358,9 +358,9 @@ namespace velsaNo
 		public JVi(object owner, object context)
 			: base(owner, context)
 		{
-			if (owner is JVV)
+			if (owner is IPDFDecryptorEvents)
 			{
-				this.fqe = (JVV)owner;
+				this.fqe = (IPDFDecryptorEvents)owner;
 			}
 			this.fqf = new Jfe();
 			this.fqh = null;

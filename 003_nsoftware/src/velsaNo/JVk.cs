@@ -11,7 +11,7 @@ namespace velsaNo {
     [aU("XMLDecryptor", 1801, "")]
     public class JVk : za {
         #region Fields
-        protected JVM parentComponent;
+        protected IXMLDecryptorEvents parentComponent;
         protected SBXMLCore.TElXMLDOMDocument document;
         protected string inputFile;
         protected string outputFile;
@@ -386,7 +386,7 @@ namespace velsaNo {
         /// </summary>
         /// <p>Creates an instance of the XMLDecryptor class.</p>
         public JVk(object owner, object context) : base(owner, context) {
-            if (owner is JVM) parentComponent = (JVM)owner;
+            if (owner is IXMLDecryptorEvents) parentComponent = (IXMLDecryptorEvents)owner;
             keyEncryptionCertificate = null;
             knownNamespaces = new JVz();
             // Both fields refer to the same list object, so a change made through either one shows

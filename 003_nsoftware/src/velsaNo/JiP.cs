@@ -131,7 +131,7 @@ public class JiP : za
 
     private const int ErrorElementNotFound = 39845896;
 
-    protected Jik ownerComponent;
+    protected IXMLEncryptorEvents ownerComponent;
 
     protected TElXMLDOMDocument document;
 
@@ -728,13 +728,13 @@ public class JiP : za
     }
 
     /// <summary>
-    /// The owner is remembered only when it is a Jik; otherwise no format events are forwarded.
+    /// The owner is remembered only when it is a IXMLEncryptorEvents; otherwise no format events are forwarded.
     /// </summary>
     public JiP(object h, object m) : base(h, m)
     {
-        if (h is Jik)
+        if (h is IXMLEncryptorEvents)
         {
-            ownerComponent = (Jik)h;
+            ownerComponent = (IXMLEncryptorEvents)h;
         }
         keyEncryptionCertificate = null;
         knownNamespaces = new JVz();

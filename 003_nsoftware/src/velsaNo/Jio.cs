@@ -3,7 +3,7 @@ namespace velsaNo {
 
     [aU("XMLSigner", 1794, "")]
     public class Jio : Jil {
-        protected JiG fsx;
+        protected IXMLSignerEvents fsx;
         protected SBXMLSig.TElXMLSigner f;
         protected string fsy;
         protected string F;
@@ -466,7 +466,7 @@ namespace velsaNo {
             else if (fsx != null) fsx.FireError(errorCode, description);
         }
         protected virtual void kx(object owner) {
-            if (owner is JiG) fsx = (JiG)owner;
+            if (owner is IXMLSignerEvents) fsx = (IXMLSignerEvents)owner;
         }
         protected virtual SBXMLSig.TElXMLSigner kZ() {
             Jic settings = (Jic)(this.eqd);

@@ -9,7 +9,7 @@ namespace velsaNo
   [aU("KMIPServer", 4867, "")]
   public class KMIPServerImpl : za
   {
-    protected JPc _fe;
+    protected IKMIPServerEvents _fe;
     protected SBKMIPSimpleServer.TElKMIPSimpleServer _server;
     protected SBSessionPool.TElSessionPool _prop_SessionPool;
     protected int _prop_BindPort;
@@ -2771,8 +2771,8 @@ namespace velsaNo
     {
       // Events reach the host only when the container is of the expected type. Otherwise every
       // handler leaves the library's values untouched.
-      if (Container is JPc)
-        _fe = (JPc)Container;
+      if (Container is IKMIPServerEvents)
+        _fe = (IKMIPServerEvents)Container;
 
       _server = null;
       _prop_SessionPool = new SBSessionPool.TElSessionPool();

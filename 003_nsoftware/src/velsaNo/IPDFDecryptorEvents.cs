@@ -1,5 +1,5 @@
 namespace velsaNo {
-  public interface JVV {
+  public interface IPDFDecryptorEvents {
     void FireError(int ErrorCode, string Description);
     /// <summary>
     /// Setting Cancel[0] stops processing. ProcessedDataIsIdentical reports whether the output

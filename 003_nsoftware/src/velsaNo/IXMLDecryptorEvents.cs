@@ -1,5 +1,5 @@
 namespace velsaNo {
-  public interface JVM {
+  public interface IXMLDecryptorEvents {
     void FireError(int ErrorCode, string Description);
     /// <summary>
     /// The handler sets Abort[0] to stop when decryption information is missing.

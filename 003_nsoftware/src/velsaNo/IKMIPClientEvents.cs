@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for a TLS-capable client. Single-element arrays return the handler's decision.
   /// </summary>
-  public interface JPk {
+  public interface IKMIPClientEvents {
     void FireError(int ErrorCode, string Description);
     void FireExternalSign(string Key, string HashAlgorithm, string PKeyAlgorithm, string Data, string[] Signature);
     void FireNotification(string EventId, string EventParam);

@@ -4,7 +4,7 @@ namespace velsaNo {
   /// belongs to. Array parameters of length one act as in/out slots: the caller reads element 0
   /// back after the call returns.
   /// </summary>
-  public interface JPc {
+  public interface IKMIPServerEvents {
     /// <summary>
     /// The handler sets cancel[0] to reject the authentication attempt for this connection.
     /// </summary>

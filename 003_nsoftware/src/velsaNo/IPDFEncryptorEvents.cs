@@ -1,5 +1,5 @@
 namespace velsaNo {
-  public interface JVs {
+  public interface IPDFEncryptorEvents {
     void FireError(int ErrorCode, string Description);
     void FireNotification(string EventID, string EventParam);
     /// <summary>
