@@ -9,19 +9,19 @@ namespace velsaNo {
 
     // Fires the KeepAliveResponse event.
     protected void K(object sender, long connectionId) {
-      // The owner is stored as the base type, so the cast to Jfz is needed to reach the
+      // The owner is stored as the base type, so the cast to IWebSocketServerEvents is needed to reach the
       // WebSocket-specific event methods.
-      if (fbs != null) ((Jfz) fbs).FireKeepAliveResponse(connectionId);
+      if (fbs != null) ((IWebSocketServerEvents) fbs).FireKeepAliveResponse(connectionId);
     }
 
     // Fires the TextData event.
     protected void U(object sender, long connectionId, string text, bool isLast) {
-      if (fbs != null) ((Jfz) fbs).FireTextData(connectionId, text, isLast);
+      if (fbs != null) ((IWebSocketServerEvents) fbs).FireTextData(connectionId, text, isLast);
     }
 
     // Fires the BinaryData event.
     protected void X(object sender, long connectionId, byte[] data, bool isLast) {
-      if (fbs != null) ((Jfz) fbs).FireBinaryData(connectionId, data, isLast);
+      if (fbs != null) ((IWebSocketServerEvents) fbs).FireBinaryData(connectionId, data, isLast);
     }
     
     // Fires the WebSocketConnect event.
@@ -30,7 +30,7 @@ namespace velsaNo {
         // The notification is sent before the typed event, so a handler of the typed event already
         // sees the Open notification as delivered.
         fbs.FireNotification("Open", "ConnectionId=" + aT.qj(connectionId) + ";QueryString=" + server.PeerQueryString + ";Key=" + server.PeerKeyStr + ";SubProtocol=" + server.PeerSubProtocolStr + ";Extensions=" + server.PeerExtensionsStr);
-        ((Jfz) fbs).FireWebSocketConnect(connectionId, server.PeerQueryString, server.PeerKeyStr, server.PeerSubProtocolStr, server.PeerExtensionsStr);
+        ((IWebSocketServerEvents) fbs).FireWebSocketConnect(connectionId, server.PeerQueryString, server.PeerKeyStr, server.PeerSubProtocolStr, server.PeerExtensionsStr);
       }
     }
     
@@ -40,7 +40,7 @@ namespace velsaNo {
         // The close notification carries only the connection id. The closedByPeer flag and close
         // code are not passed on to either event.
         fbs.FireNotification("Close", "ConnectionId=" + aT.qj(connectionId));
-        ((Jfz) fbs).FireWebSocketDisconnect(connectionId);
+        ((IWebSocketServerEvents) fbs).FireWebSocketDisconnect(connectionId);
       }
     }
     
@@ -53,9 +53,9 @@ namespace velsaNo {
     }
 
     protected override void Em(object owner, object context) {
-      // The owner is only stored when it is a Jfz. Any other owner leaves fbs unset, and every
+      // The owner is only stored when it is a IWebSocketServerEvents. Any other owner leaves fbs unset, and every
       // Fire call below is then skipped.
-      if (owner is Jfz) fbs = (Jfz) owner;
+      if (owner is IWebSocketServerEvents) fbs = (IWebSocketServerEvents) owner;
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ namespace velsaNo {
       // handler's value is copied back afterwards.
       bool[] allowed = aT.qg(allow);
 
-      if (fbs != null) ((Jfz) fbs).FireAuthAttempt(connectionId, method, uri, authMethod, userName, password, allowed);
+      if (fbs != null) ((IWebSocketServerEvents) fbs).FireAuthAttempt(connectionId, method, uri, authMethod, userName, password, allowed);
       
       allow = aT.qm(allowed);
     }
@@ -88,7 +88,7 @@ namespace velsaNo {
       
       // With no owner attached, nothing sets handled, so the incoming value is returned unchanged.
       if (fbs != null)
-        if (request.Method == 0) ((Jfz) fbs).FireGetRequest(connectionId, request.URL, isHandled);
+        if (request.Method == 0) ((IWebSocketServerEvents) fbs).FireGetRequest(connectionId, request.URL, isHandled);
         else {
           // Any other method is answered with 405 Method Not Allowed and marked handled, so no
           // other handler processes it.

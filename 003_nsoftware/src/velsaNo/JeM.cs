@@ -53,10 +53,10 @@ public class JeM : Jfq
 
     protected override void Em(object source, object context)
     {
-        // Events are raised only when the source is a Jei. Otherwise fbs keeps its previous value,
+        // Events are raised only when the source is a IWebDAVServerEvents. Otherwise fbs keeps its previous value,
         // and every handler skips the host when fbs is null.
-        if (source is Jei)
-            fbs = (Jei)source;
+        if (source is IWebDAVServerEvents)
+            fbs = (IWebDAVServerEvents)source;
     }
 
     protected virtual void AttachEventHandlers()
@@ -147,7 +147,7 @@ public class JeM : Jfq
         // value is read back after the event returns.
         bool[] allowRef = aT.qg(allow);
         if (fbs != null)
-            ((object)fbs as Jei).FireAuthAttempt(connectionId, httpMethod, uri, authMethod, username, password, allowRef);
+            ((object)fbs as IWebDAVServerEvents).FireAuthAttempt(connectionId, httpMethod, uri, authMethod, username, password, allowRef);
         allow = aT.qm(allowRef);
     }
 
@@ -158,7 +158,7 @@ public class JeM : Jfq
             // The quota values keep their incoming values when no host is attached.
             long[] availableRef = aT.qq(available);
             long[] usedRef = aT.qq(used);
-            ((object)fbs as Jei).FireQueryQuota(connectionId, user, availableRef, usedRef);
+            ((object)fbs as IWebDAVServerEvents).FireQueryQuota(connectionId, user, availableRef, usedRef);
             available = aT.qy(availableRef);
             used = aT.qy(usedRef);
         }
@@ -204,7 +204,7 @@ public class JeM : Jfq
                     break;
             }
 
-            ((object)fbs as Jei).FireBeforeRequest(connectionId, method, requestParams.URL, acceptRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeRequest(connectionId, method, requestParams.URL, acceptRef);
             accept = aT.qm(acceptRef);
             // When the host rejects the request, the response becomes 405 Method Not Allowed. If
             // the host accepts, the status values supplied by the server are kept.
@@ -219,7 +219,7 @@ public class JeM : Jfq
     protected virtual void HandlePreparedHeaders(object sender, long connectionId, TElStringList headers)
     {
         if (fbs != null)
-            ((object)fbs as Jei).FireHeadersPrepared(connectionId);
+            ((object)fbs as IWebDAVServerEvents).FireHeadersPrepared(connectionId);
     }
 
     protected void HandleBeforeCustomRequest(object sender, string method, string url, ref int status)
@@ -227,7 +227,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeCustomRequest(R(sender), method, url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeCustomRequest(R(sender), method, url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -237,7 +237,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireCustomRequest(R(sender), method, url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireCustomRequest(R(sender), method, url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -252,7 +252,7 @@ public class JeM : Jfq
             // statusRef.
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterCustomRequest(R(sender), method, url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterCustomRequest(R(sender), method, url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             // A user status of 0 means "not set", so 0 itself can never be forced through this
             // path. In that case the host's statusRef is merged with the server's original status.
@@ -267,7 +267,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeLockObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeLockObject(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -277,7 +277,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             string[] tokenRef = aT.qF(lockToken);
-            ((object)fbs as Jei).FireLockObject(R(sender), url, owner, (int)scope == 0, Jdi.L(depth), timeout, tokenRef);
+            ((object)fbs as IWebDAVServerEvents).FireLockObject(R(sender), url, owner, (int)scope == 0, Jdi.L(depth), timeout, tokenRef);
             lockToken = aT.qR(tokenRef);
         }
     }
@@ -288,7 +288,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterLockObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterLockObject(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -301,7 +301,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeRefreshLock(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeRefreshLock(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -311,7 +311,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             bool[] successRef = aT.qg(success);
-            ((object)fbs as Jei).FireRefreshLock(R(sender), url, lockToken, timeout, successRef);
+            ((object)fbs as IWebDAVServerEvents).FireRefreshLock(R(sender), url, lockToken, timeout, successRef);
             success = aT.qm(successRef);
         }
     }
@@ -322,7 +322,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterRefreshLock(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterRefreshLock(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -335,7 +335,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeUnlockObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeUnlockObject(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -345,7 +345,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             bool[] successRef = aT.qg(success);
-            ((object)fbs as Jei).FireUnlockObject(R(sender), url, lockToken, successRef);
+            ((object)fbs as IWebDAVServerEvents).FireUnlockObject(R(sender), url, lockToken, successRef);
             success = aT.qm(successRef);
         }
     }
@@ -356,7 +356,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterUnlockObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterUnlockObject(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -369,7 +369,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeCreateCollection(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeCreateCollection(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -379,7 +379,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireCreateCollection(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireCreateCollection(R(sender), url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -390,7 +390,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterCreateCollection(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterCreateCollection(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -403,7 +403,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeCreateCalendar(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeCreateCalendar(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -413,7 +413,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireCreateCalendar(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireCreateCalendar(R(sender), url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -424,7 +424,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterCreateCalendar(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterCreateCalendar(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -437,7 +437,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeRenameObject(R(sender), url, newUrl, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeRenameObject(R(sender), url, newUrl, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -447,7 +447,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireRenameObject(R(sender), url, newUrl, overwrite, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireRenameObject(R(sender), url, newUrl, overwrite, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -458,7 +458,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterRenameObject(R(sender), url, newUrl, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterRenameObject(R(sender), url, newUrl, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -471,7 +471,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeCopyObject(R(sender), url, destination, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeCopyObject(R(sender), url, destination, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -481,7 +481,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireCopyObject(R(sender), url, destination, overwrite, Jdi.L(depth), statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireCopyObject(R(sender), url, destination, overwrite, Jdi.L(depth), statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -492,7 +492,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterCopyObject(R(sender), url, destination, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterCopyObject(R(sender), url, destination, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -505,7 +505,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeRemoveObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeRemoveObject(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -515,7 +515,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireRemoveObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireRemoveObject(R(sender), url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -526,7 +526,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterRemoveObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterRemoveObject(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -539,7 +539,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeDownloadObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeDownloadObject(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -549,7 +549,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireDownloadObject(R(sender), url, offset, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireDownloadObject(R(sender), url, offset, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -562,7 +562,7 @@ public class JeM : Jfq
             int[] statusRef = aT.z(zq.kr(status));
             try
             {
-                ((object)fbs as Jei).FireReadObject(R(sender), maxCount, statusRef);
+                ((object)fbs as IWebDAVServerEvents).FireReadObject(R(sender), maxCount, statusRef);
                 // The host fills the client buffer for this connection during FireReadObject,
                 // through the SetClientBuffer entry point. Whatever is stored there after the
                 // event becomes this chunk's data. If nothing was stored, the count is 0.
@@ -586,7 +586,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireDownloadObjectCompleted(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireDownloadObjectCompleted(R(sender), url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -596,7 +596,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeUploadObject(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeUploadObject(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -609,7 +609,7 @@ public class JeM : Jfq
             // Only upload mode 2 sets the flag passed to the host. All other mode values give
             // false.
             bool modeFlag = mode == 2;
-            ((object)fbs as Jei).FireUploadObject(R(sender), url, offset, modeFlag, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireUploadObject(R(sender), url, offset, modeFlag, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -626,7 +626,7 @@ public class JeM : Jfq
             clientBuffers.f(R(sender), "", data, 0, length);
             try
             {
-                ((object)fbs as Jei).FireWriteObject(R(sender), statusRef);
+                ((object)fbs as IWebDAVServerEvents).FireWriteObject(R(sender), statusRef);
             }
             finally
             {
@@ -643,7 +643,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireUploadObjectCompleted(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireUploadObjectCompleted(R(sender), url, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -653,7 +653,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeBrowse(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeBrowse(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -664,7 +664,7 @@ public class JeM : Jfq
         {
             int[] statusRef = aT.z(zq.kr(status));
             string[] listRef = aT.qF("");
-            ((object)fbs as Jei).FireListSubObjects(R(sender), url, deep, listRef, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireListSubObjects(R(sender), url, deep, listRef, statusRef);
             int result = aT.qa(statusRef);
             // The host's list is used only when the status is 1. For any other result the
             // subresources stay untouched, even if the host filled the list.
@@ -687,7 +687,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             string[] listRef = aT.qF("");
-            ((object)fbs as Jei).FireListAttributes(R(sender), url, listRef);
+            ((object)fbs as IWebDAVServerEvents).FireListAttributes(R(sender), url, listRef);
             // Unlike the subresource listing, this one has no status gate, so whatever the host
             // returns is always added.
             string[] items = aT.d(aT.qR(listRef), euo, true);
@@ -703,7 +703,7 @@ public class JeM : Jfq
         {
             string[] valueRef = aT.qF("");
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireReadAttribute(R(sender), url, propertyNamespace, propertyName, valueRef, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireReadAttribute(R(sender), url, propertyNamespace, propertyName, valueRef, statusRef);
             value = aT.qR(valueRef);
             status = zq.kN(aT.qa(statusRef));
         }
@@ -715,7 +715,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterBrowse(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterBrowse(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else
@@ -728,7 +728,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(status);
-            ((object)fbs as Jei).FireBeforeSetAttributes(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireBeforeSetAttributes(R(sender), url, statusRef);
             status = aT.qa(statusRef);
         }
     }
@@ -738,7 +738,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireSetAttribute(R(sender), url, propertyNamespace, propertyName, value, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireSetAttribute(R(sender), url, propertyNamespace, propertyName, value, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -748,7 +748,7 @@ public class JeM : Jfq
         if (fbs != null)
         {
             int[] statusRef = aT.z(zq.kr(status));
-            ((object)fbs as Jei).FireClearAttribute(R(sender), url, propertyNamespace, propertyName, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireClearAttribute(R(sender), url, propertyNamespace, propertyName, statusRef);
             status = zq.kN(aT.qa(statusRef));
         }
     }
@@ -759,7 +759,7 @@ public class JeM : Jfq
         {
             SetUserStatusCode(sender, 0);
             int[] statusRef = aT.z(zq.kd(status));
-            ((object)fbs as Jei).FireAfterSetAttributes(R(sender), url, statusRef);
+            ((object)fbs as IWebDAVServerEvents).FireAfterSetAttributes(R(sender), url, statusRef);
             int userStatus = GetUserStatusCode(sender);
             if (userStatus != 0)
                 status = userStatus; else

@@ -6,7 +6,7 @@ namespace velsaNo
 	{
 		protected SBSSLServer.TElSimpleSSLServer fbq;
 		protected SBSessionPool.TElSessionPool fbr;
-		protected JfT fbs;
+		protected ITLSServerEvents fbs;
 		protected JJN fbt;
 		protected JJN fbu;
 		protected SBCustomCertStorage.TElMemoryCertStorage fbv;
@@ -417,9 +417,9 @@ namespace velsaNo
 		}
 		protected virtual void Em(object owner, object context)
 		{
-			if (owner is JfT)
+			if (owner is ITLSServerEvents)
 			{
-				fbs = (JfT)owner;
+				fbs = (ITLSServerEvents)owner;
 			}
 		}
 		/// <summary>

@@ -9,7 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace velsaNo {
 [aU("WebDAVClient", 2049, "")]
 public class Jdb : Jfw {
-protected Jdq ownerComponent;
+protected IWebDAVClientEvents ownerComponent;
 protected SBWebDAVClient.TElWebDAVClient webDavClient;
 protected SBHTTPSWebDAVClient.TElHTTPSWebDAVClient httpsClient;
 protected JdH currentEntry;
@@ -737,8 +737,8 @@ self.Initialize();
 /// </summary>
 public Jdb(object owner, object context) : base(owner, context) {
 Jdb self = this;
-if (owner is Jdq) {
-ownerComponent = (Jdq)owner;
+if (owner is IWebDAVClientEvents) {
+ownerComponent = (IWebDAVClientEvents)owner;
 };
 httpsClient = null;
 webDavClient = null;

@@ -646,7 +646,7 @@ namespace velsaNo
     public class JfG : Jfw
     {
         protected SBSimpleSSL.TElSimpleSSLClient fcj;
-        protected Jfl C;
+        protected ITLSClientEvents C;
         protected byte[] fck;
 
         /// <summary>
@@ -851,8 +851,8 @@ namespace velsaNo
         {
             JfG self = this;
 
-            if (owner is Jfl)
-                C = (Jfl)owner;
+            if (owner is ITLSClientEvents)
+                C = (ITLSClientEvents)owner;
             fcj = null;
             fbf.aX(U);
             fbf.aN(X);
@@ -1039,7 +1039,7 @@ namespace velsaNo
     {
         private SBWebSocketClient.TElWebSocketClient client;
         private SBSocket.TElSocket socket;
-        private Jfo component;
+        private IWebSocketClientEvents component;
 
         /// <summary>
         /// Raises connect, then polls every 50 ms while the socket state is 4 and the thread has
@@ -1108,7 +1108,7 @@ namespace velsaNo
             }
         }
 
-        public JfX(SBWebSocketClient.TElWebSocketClient client, SBSocket.TElSocket socket, Jfo component) : base(true)
+        public JfX(SBWebSocketClient.TElWebSocketClient client, SBSocket.TElSocket socket, IWebSocketClientEvents component) : base(true)
         {
             JfX self = this;
 
@@ -1141,7 +1141,7 @@ namespace velsaNo
 
     public class Jfa : bs
     {
-        private Jfo component;
+        private IWebSocketClientEvents component;
         protected SBWebSocketClient.TElWebSocketClient L;
         protected SBSocket.TElSocket fcl;
         protected JfX fcm;
@@ -1278,8 +1278,8 @@ namespace velsaNo
 
         protected override void EO(object owner, object parameters)
         {
-            if (owner is Jfo)
-                component = (Jfo)owner;
+            if (owner is IWebSocketClientEvents)
+                component = (IWebSocketClientEvents)owner;
         }
 
         protected override void ku()

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for a file-transfer client.
   /// </summary>
-  public interface Jdq {
+  public interface IWebDAVClientEvents {
     void FireError(int ErrorCode, string Description);
     /// <summary>
     /// Cancel[0] aborts the transfer. TotalBytes may be compared with BytesTransferred to compute a

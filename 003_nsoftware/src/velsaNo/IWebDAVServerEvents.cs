@@ -1,8 +1,8 @@
 namespace velsaNo {
   /// <summary>
-  /// Web-file server events, added on top of the base server callbacks in JfT.
+  /// Web-file server events, added on top of the base server callbacks in ITLSServerEvents.
   /// </summary>
-  public interface Jei : JfT {
+  public interface IWebDAVServerEvents : ITLSServerEvents {
     void FireAuthAttempt(long ConnectionID, string WebServerId, string UserName, string Password, string UserNameFormat, string UserID, bool[] Cancel);
     /// <summary>
     /// The handler returns the quota change through Delta[0] and DecreasedBy[0].

@@ -1,8 +1,8 @@
 namespace velsaNo {
   /// <summary>
-  /// Websocket server events, added on top of the JfT base.
+  /// Websocket server events, added on top of the ITLSServerEvents base.
   /// </summary>
-  public interface Jfz : JfT {
+  public interface IWebSocketServerEvents : ITLSServerEvents {
     void FireAuthAttempt(long ConnectionID, string WebServerId, string UserName, string Password, string UserNameFormat, string UserID, bool[] Cancel);
     void FireKeepAliveResponse(long ConnectionID);
     void FireTextData(long ConnectionID, string Text, bool Final);

@@ -1,8 +1,8 @@
 namespace velsaNo {
   /// <summary>
-  /// Websocket client events, added on top of the TLS events in Jfl.
+  /// Websocket client events, added on top of the TLS events in ITLSClientEvents.
   /// </summary>
-  public interface Jfo : Jfl {
+  public interface IWebSocketClientEvents : ITLSClientEvents {
     void FireKeepAliveResponse();
     /// <summary>
     /// Final marks the last fragment of a message.

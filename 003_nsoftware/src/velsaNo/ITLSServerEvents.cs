@@ -1,8 +1,8 @@
 namespace velsaNo {
   /// <summary>
-  /// Base server callbacks shared by Jei and Jfz.
+  /// Base server callbacks shared by IWebDAVServerEvents and IWebSocketServerEvents.
   /// </summary>
-  public interface JfT {
+  public interface ITLSServerEvents {
     void FireAccept(string Address, int Port, bool[] Accept);
     void FireError(long ConnectionID, int ErrorCode, bool Fatal, bool Remote, string Message);
     void FireConnect(long ConnectionID, string Address, int Port);

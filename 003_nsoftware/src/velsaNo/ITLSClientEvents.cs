@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Client error and TLS events. isFatal and isRemote classify each error.
   /// </summary>
-  public interface Jfl {
+  public interface ITLSClientEvents {
     void FireError(int ErrorCode, bool isFatal, bool isRemote, string Description);
     void FireExternalSign(string Certificate, string HashAlgorithm, string PKeyAlgorithm, string Data, string[] Signature);
     void FireTLSCertValidate(string ServerAddress, string ServerName, bool[] Accept);
