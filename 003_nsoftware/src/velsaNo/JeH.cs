@@ -15,8 +15,8 @@ namespace velsaNo {
 		///  The MailReader class parses a mime message.
 		/// </summary>
 		public JeH(Object owner, Object state) : base(owner, state) {
-			if (owner is Jes)
-				component = (Jes)owner;
+			if (owner is IMailReaderEvents)
+				component = (IMailReaderEvents)owner;
 			JTa.uN();
 			decryptionCertificate = null;
 			signingCertificate = null;
@@ -387,7 +387,7 @@ namespace velsaNo {
 			storedPath = value;
 		}
 
-		protected Jes component;
+		protected IMailReaderEvents component;
 		protected JfJ security;
 		protected JJP decryptionCertificate;
 		protected Jfe decryptionInfo;

@@ -27,7 +27,7 @@ namespace velsaNo
 
 public class JeN : za
 {
-  private JeP host;
+  private IDCAuthEvents host;
   protected TElDCStandardServer p;
   protected TElDCServerPKCS1RequestSignatureHandler ffm;
   protected TElDCServerPSKRequestSignatureHandler ffn;
@@ -1114,7 +1114,7 @@ public class JeN : za
 
   protected virtual void Z(object owner, object context)
   {
-    if (owner is JeP) host = (JeP)owner;
+    if (owner is IDCAuthEvents) host = (IDCAuthEvents)owner;
   }
 
   protected override string EQ(string name)

@@ -8,7 +8,7 @@ namespace velsaNo
 {
 	public class JeX : Jfw
 	{
-		protected sbx.Jeo eventSink; // Event Sink
+		protected sbx.IIMAPClientEvents eventSink; // Event Sink
 		protected string oauthToken; // String
 
 		protected bool messageInfosComplete; // Bool
@@ -1283,11 +1283,11 @@ namespace velsaNo
 
 		public JeX(object owner, object context) : base(owner, context)
 		{
-			if (owner is Jeo)
+			if (owner is IIMAPClientEvents)
 			{
-				// The owner receives events only when it implements Jeo; otherwise eventSink stays
+				// The owner receives events only when it implements IIMAPClientEvents; otherwise eventSink stays
 				// null and every Fire call below is skipped.
-				eventSink = (Jeo)owner;
+				eventSink = (IIMAPClientEvents)owner;
 			}
 			client = null;
 			sessionLogLines = null;

@@ -15,7 +15,7 @@ namespace velsaNo
     [aU("SSHClient", 1541, "")]
     public class Jez : za
     {
-        protected internal Jea u;
+        protected internal ISSHClientEvents u;
         protected internal SBSimpleSSH.TElSimpleSSHClient fje;
         protected internal SBSSHTerm.TElTerminalInfo fjf;
         protected internal JsJ J;
@@ -1217,10 +1217,10 @@ namespace velsaNo
         public Jez(object owner, object context) : base(owner, context)
         {
             Jez self = this;
-            // Events are fired only when the owner is a Jea. Otherwise u stays null and every Fire
+            // Events are fired only when the owner is a ISSHClientEvents. Otherwise u stays null and every Fire
             // call is skipped.
-            if (owner is Jea)
-                u = (Jea)owner;
+            if (owner is ISSHClientEvents)
+                u = (ISSHClientEvents)owner;
             L = new SBSSHKeyStorage.TElSSHMemoryKeyStorage((System.ComponentModel.Component)(null));
             fjf = null;
             fje = null;

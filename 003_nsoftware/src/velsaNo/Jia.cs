@@ -9,7 +9,7 @@ namespace velsaNo
 	/// </summary>
 	public class Jia : JPX
 	{
-		protected JiX sink;
+		protected ISAMLSPServerEvents sink;
 		protected SBDiskFSAdapter.TElDiskFileSystemAdapter diskAdapter;
 		protected zz resourceStore;
 		protected bool offlineMode;
@@ -2138,7 +2138,7 @@ namespace velsaNo
 		/// </summary>
 		public Jia(object owner, object data) : base(owner, data)
 		{
-			if (owner is JiX) sink = (JiX)owner;
+			if (owner is ISAMLSPServerEvents) sink = (ISAMLSPServerEvents)owner;
 			SBXMLSAMLCore.__Global.Initialize();
 			sessionManager = new SBXMLSAMLCommon.TElMemorySessionManager();
 			oneTimeUseCache = new SBSAMLServiceProvider.TElSAMLMemoryOneTimeUseCache();

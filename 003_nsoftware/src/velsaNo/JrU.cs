@@ -8,11 +8,11 @@ namespace velsaNo {
     /// <summary>
     /// Server-side SAML identity provider component. It owns an SBSAMLIdentityProvider server, its
     /// session manager, auth source and artifact storage, and relays each server callback to the
-    /// host's Jiz events object. Nearly every handler returns early when events is null, so without
+    /// host's ISAMLIdPServerEvents events object. Nearly every handler returns early when events is null, so without
     /// an event sink the server runs on its own defaults.
     /// </summary>
     public class JrU : JPX {
-        protected Jiz events;
+        protected ISAMLIdPServerEvents events;
         protected SBDiskFSAdapter.TElDiskFileSystemAdapter fileSystem;
         protected zz resourceBuffers;
         protected SBSAMLIdentityProvider.TElSimpleSAMLIdPServer server;
@@ -2528,15 +2528,15 @@ namespace velsaNo {
         }
 
         /// <summary>
-        /// If the owner implements Jiz, it becomes the event sink. Otherwise no events are raised.
+        /// If the owner implements ISAMLIdPServerEvents, it becomes the event sink. Otherwise no events are raised.
         /// SAML core is initialized before any SAML object is created. Every field must exist
         /// before Reset, because Reset clears and reuses them.
         /// </summary>
         public JrU(object owner, object context)
             : base(owner, context) {
             JrU self = this;
-            if (owner is Jiz)
-                events = (Jiz) owner;
+            if (owner is ISAMLIdPServerEvents)
+                events = (ISAMLIdPServerEvents) owner;
             SBXMLSAMLCore.__Global.Initialize();
             sessionManager = new SBXMLSAMLCommon.TElMemorySessionManager();
             authSource = new SBSAMLIdentityProvider.TElSAMLIDPPasswordMemoryAuthSource();

@@ -29,7 +29,7 @@ using SBX509;
 namespace velsaNo {
 
 public class Jec : oP {
-  protected Jew component;
+  protected IOCSPServerEvents component;
   protected JJP signingCert;
   protected TElMemoryCertStorage signingCertStorage;
   protected JJP caCert;
@@ -56,7 +56,7 @@ public class Jec : oP {
     updatePeriod = 86400;
   }// Reset
   protected override void Em(object target, object param){
-    if (target is Jew) component = (Jew)target;
+    if (target is IOCSPServerEvents) component = (IOCSPServerEvents)target;
   }// Em
   protected override TElSimpleSSLServer kA(){
     TElSimpleSSLServer server = new TElSimpleHTTPSServer();

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for decrypting and verifying signed mail.
   /// </summary>
-  public interface Jes {
+  public interface IMailReaderEvents {
     void FireChainValidated(string Subject, int ChainValidationResult, int ChainValidationDetails);
     /// <summary>
     /// Raised when a key is needed. The certificate and fingerprint identify the recipient.

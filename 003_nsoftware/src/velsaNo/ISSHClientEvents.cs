@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for an SSH client.
   /// </summary>
-  public interface Jea {
+  public interface ISSHClientEvents {
     void FireError(int ErrorCode, string Description);
     void FireKnownKeyReceived(string Fingerprint, int KeyType, string PublicPartBlob);
     /// <summary>

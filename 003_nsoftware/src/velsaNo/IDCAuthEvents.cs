@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for a remote signing service.
   /// </summary>
-  public interface JeP {
+  public interface IDCAuthEvents {
     /// <summary>
     /// The handler returns the secret for key ID in Secret[0].
     /// </summary>

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Callback contract for a certificate-status server.
   /// </summary>
-  public interface Jew {
+  public interface IOCSPServerEvents {
     void FireAuthAttempt(long ConnectionID, string RelyingPartyId, string ResponseID, string AssertionID, string UserNameFormat, string UserName, bool[] Cancel);
     void FireAccept(string Address, int Port, bool[] Accept);
     void FireError(long ConnectionID, int ErrorCode, bool Fatal, bool Remote, string Message);

@@ -3,7 +3,7 @@ namespace velsaNo {
   /// Single sign-on service-provider events. Every connection-scoped call also carries a
   /// ConnectionID.
   /// </summary>
-  public interface JiX {
+  public interface ISAMLSPServerEvents {
     void FireError(long ConnectionID, string ProviderId, int ErrorCode, bool Fatal, bool Remote, string ErrorDescription);
     void FireAccept(string Address, int Port, bool[] Accept);
     void FireConnect(long ConnectionID, string Address, int Port);

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for a mail client.
   /// </summary>
-  public interface Jeo {
+  public interface IIMAPClientEvents {
     /// <summary>
     /// RetryWithSameMethod[0] asks to try the same method again instead of moving to NextMethod.
     /// </summary>

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Single sign-on identity-provider events. Several outputs go through single-element arrays.
   /// </summary>
-  public interface Jiz {
+  public interface ISAMLIdPServerEvents {
     void FireError(long ConnectionID, string ProviderId, int ErrorCode, bool Fatal, bool Remote, string ErrorDescription);
     void FireAccept(string Address, int Port, bool[] Accept);
     void FireConnect(long ConnectionID, string Address, int Port);
