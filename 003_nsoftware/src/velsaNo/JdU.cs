@@ -53,7 +53,7 @@ namespace velsaNo {
     }
 
     protected override void Em(object owner, object context) {
-      // The owner is only stored when it is a IWebSocketServerEvents. Any other owner leaves fbs unset, and every
+      // The owner is only stored when it is an IWebSocketServerEvents. Any other owner leaves fbs unset, and every
       // Fire call below is then skipped.
       if (owner is IWebSocketServerEvents) fbs = (IWebSocketServerEvents) owner;
     }

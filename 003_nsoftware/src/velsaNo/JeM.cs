@@ -53,7 +53,7 @@ public class JeM : Jfq
 
     protected override void Em(object source, object context)
     {
-        // Events are raised only when the source is a IWebDAVServerEvents. Otherwise fbs keeps its previous value,
+        // Events are raised only when the source is an IWebDAVServerEvents. Otherwise fbs keeps its previous value,
         // and every handler skips the host when fbs is null.
         if (source is IWebDAVServerEvents)
             fbs = (IWebDAVServerEvents)source;

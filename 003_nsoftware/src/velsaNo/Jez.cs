@@ -1217,7 +1217,7 @@ namespace velsaNo
         public Jez(object owner, object context) : base(owner, context)
         {
             Jez self = this;
-            // Events are fired only when the owner is a ISSHClientEvents. Otherwise u stays null and every Fire
+            // Events are fired only when the owner is an ISSHClientEvents. Otherwise u stays null and every Fire
             // call is skipped.
             if (owner is ISSHClientEvents)
                 u = (ISSHClientEvents)owner;

@@ -728,7 +728,7 @@ public class JiP : za
     }
 
     /// <summary>
-    /// The owner is remembered only when it is a IXMLEncryptorEvents; otherwise no format events are forwarded.
+    /// The owner is remembered only when it is an IXMLEncryptorEvents; otherwise no format events are forwarded.
     /// </summary>
     public JiP(object h, object m) : base(h, m)
     {
