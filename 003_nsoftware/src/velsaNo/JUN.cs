@@ -34,7 +34,7 @@ namespace velsaNo {
         base.xS();
       }
     }
-    protected JUP owner;
+    protected IAuthenticodeSignerEvents owner;
     protected DateTime signingTime;
     protected String hashAlgorithm;
     protected String inputFile;
@@ -1023,7 +1023,7 @@ namespace velsaNo {
     /// </summary>
     public JUN(Object owner, Object parameter) : base(owner, parameter)
     {
-      if (owner is JUP) this.owner = (owner as JUP);
+      if (owner is IAuthenticodeSignerEvents) this.owner = (owner as IAuthenticodeSignerEvents);
       settings = null;
       signingCertificate = null;
       signingChain = new JJN();

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Events for certificate chain validation. Writable arrays return decisions to the validator.
   /// </summary>
-  public interface JUP {
+  public interface IAuthenticodeSignerEvents {
     void FireError(int ErrorCode, string Description);
     /// <summary>
     /// The handler sets OCSPAccessAllowed[0] to permit online status checks.

@@ -6,7 +6,7 @@ using talvilin;
 /// <summary>
 /// Callbacks for checking signed or encrypted messages.
 /// </summary>
-public interface IQl
+public interface IMailReaderEvents
 {
 	void FireChainValidated(string text, int num1, int num2);
 	void FireDecryptionInfoNeeded(string password, byte[] cert, byte[] keyId);
