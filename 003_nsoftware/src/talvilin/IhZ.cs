@@ -6,7 +6,7 @@ namespace talvilin
 	/// Wraps an SSH client's terminal settings; every accessor falls back to 0, an empty string or
 	/// false once the client is gone.
 	/// </summary>
-	public class IhZ : Op, IIj
+	public class IhZ : Op, ITerminalSettings
 	{
 		protected SBSimpleSSH.TElSimpleSSHClient P;
 		protected SBSSHTerm.TElTerminalInfo fmc;

@@ -7,12 +7,12 @@ using System.Collections;
 namespace velsaNo
 {
   /// <summary>
-  /// Mirrors settings held by an attached JUr terminal; it stores no values of its own.
+  /// Mirrors settings held by an attached ITerminalSettings terminal; it stores no values of its own.
   /// </summary>
   [aJ("SSHTerm", 2384, "")]
   public class SSHTerm : aw
   {
-    public JUr FTerminal;
+    public ITerminalSettings FTerminal;
     /// <summary>
     /// With no terminal attached, getters return 0, an empty string, false or aT.P(), and setters
     /// do nothing.
@@ -77,10 +77,10 @@ namespace velsaNo
     public void Attach(object terminal)
     {
       SSHTerm self = this;
-      // The previous terminal is always dropped first; an object that is not a JUr therefore
+      // The previous terminal is always dropped first; an object that is not a ITerminalSettings therefore
       // leaves the term with no terminal attached.
       self.Detach();
-      if(terminal is JUr) FTerminal = (JUr)terminal;
+      if(terminal is ITerminalSettings) FTerminal = (ITerminalSettings)terminal;
     }
     public void Detach()
     {

@@ -2,7 +2,7 @@ namespace velsaNo {
   /// <summary>
   /// Paired accessors: each k method reads a value and an x method of the same type sets it.
   /// </summary>
-  public interface JUr {
+  public interface ITerminalSettings {
     int kT();
     void xm(int value);
     int kH();

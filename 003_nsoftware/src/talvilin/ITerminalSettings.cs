@@ -11,7 +11,7 @@ using talvilin;
 /// Property accessors written as getter and setter method pairs. Each getter is listed directly
 /// above the setter for the same value.
 /// </summary>
-public interface IIj
+public interface ITerminalSettings
 {
 	#region Properties
 	/// <summary>
