@@ -1297,8 +1297,8 @@ namespace velsaNo
 			message = null;
 			messageInfos = new JeG();
 			messageInfosLock = new SBThreading.TElCriticalSection();
-			fbf.aX(new JUs(GetTotalBytesSent));
-			fbf.aN(new JUs(GetTotalBytesReceived));
+			fbf.aX(new TotalBytesHandler(GetTotalBytesSent));
+			fbf.aN(new TotalBytesHandler(GetTotalBytesReceived));
 			// Reset runs last because it clears messageInfos and serverInfo, which must already
 			// have been created above.
 			Reset();

@@ -1232,7 +1232,7 @@ namespace velsaNo
             fjh = new JUd();
             // Resources that must outlive ResetState are created here, before it runs, because
             // ResetState uses them.
-            fjh.OR(new JUf(f));
+            fjh.OR(new StatsHandler(f));
             fjj = new Jfe();
             // Two separate locks: fjv for the receive queues and fjw for the send queue, so that
             // reading and writing do not block each other.

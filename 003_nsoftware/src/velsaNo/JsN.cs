@@ -748,8 +748,8 @@ public class JsN : Jfw
 		currentMessage = null;
 		messageList = new Jsk();
 		serverInfo = new Jsi();
-		fbf.aX(new JUs(GetBytesSent));
-		fbf.aN(new JUs(GetBytesReceived));
+		fbf.aX(new TotalBytesHandler(GetBytesSent));
+		fbf.aN(new TotalBytesHandler(GetBytesReceived));
 		ResetState();
 	}
 	public override void xC()

@@ -15,7 +15,7 @@ namespace velsaNo
     /// <summary>
     /// Handler queried for the current traffic counters and close reason.
     /// </summary>
-    public JUf FStatsHandler;
+    public StatsHandler FStatsHandler;
     /// <summary>
     /// The encryption algorithm for server-to-client data.
     /// </summary>
@@ -637,11 +637,11 @@ namespace velsaNo
     /// Adds a handler queried for the current traffic counters and close reason.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
-    public void AddStatsHandler(JUf value)
+    public void AddStatsHandler(StatsHandler value)
     {
       // Combines with handlers already attached rather than replacing them; each getter then calls
       // every handler in order with the same ref fields.
-      FStatsHandler = System.Delegate.Combine((System.Delegate)FStatsHandler, (System.Delegate)value) as JUf;
+      FStatsHandler = System.Delegate.Combine((System.Delegate)FStatsHandler, (System.Delegate)value) as StatsHandler;
     }
   }
 
@@ -692,11 +692,11 @@ namespace velsaNo
     /// <summary>
     /// Handler queried for the number of bytes sent.
     /// </summary>
-    public JUs FTotalBytesSentHandler;
+    public TotalBytesHandler FTotalBytesSentHandler;
     /// <summary>
     /// Handler queried for the number of bytes received.
     /// </summary>
-    public JUs FTotalBytesReceivedHandler;
+    public TotalBytesHandler FTotalBytesReceivedHandler;
     /// <summary>
     /// The name of the current ciphersuite.
     /// </summary>
@@ -1621,17 +1621,17 @@ namespace velsaNo
     /// Adds a handler queried for the number of bytes sent.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
-    public void AddTotalBytesSentHandler(JUs value)
+    public void AddTotalBytesSentHandler(TotalBytesHandler value)
     {
-      FTotalBytesSentHandler = System.Delegate.Combine((System.Delegate)FTotalBytesSentHandler, (System.Delegate)value) as JUs;
+      FTotalBytesSentHandler = System.Delegate.Combine((System.Delegate)FTotalBytesSentHandler, (System.Delegate)value) as TotalBytesHandler;
     }
     /// <summary>
     /// Adds a handler queried for the number of bytes received.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
-    public void AddTotalBytesReceivedHandler(JUs value)
+    public void AddTotalBytesReceivedHandler(TotalBytesHandler value)
     {
-      FTotalBytesReceivedHandler = System.Delegate.Combine((System.Delegate)FTotalBytesReceivedHandler, (System.Delegate)value) as JUs;
+      FTotalBytesReceivedHandler = System.Delegate.Combine((System.Delegate)FTotalBytesReceivedHandler, (System.Delegate)value) as TotalBytesHandler;
     }
   }
 

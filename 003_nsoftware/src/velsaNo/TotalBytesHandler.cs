@@ -2,5 +2,5 @@ namespace velsaNo {
   /// <summary>
   /// Handler that returns a long computed for Sender.
   /// </summary>
-  public delegate long JUs(object Sender);
+  public delegate long TotalBytesHandler(object Sender);
 }
