@@ -13,7 +13,7 @@ namespace ZenviRio.Tests {
 			// The engine the Adjustinventory component creates, set as its AccountName, TransactionDate and Adjustments do.
 			InventoryAdjustment adjustment = new InventoryAdjustment(new Sink(), new object());
 			adjustment.SetConnectionString(string.Format(Connection, company));
-			adjustment.StripEnvelope("Inventory Adjustments");
+			adjustment.SetAccountFullName("Inventory Adjustments");
 			adjustment.SetTxnDate("2024-07-01");
 			new AdjustmentList(adjustment.GetLines(), false).Add(new Adjustment { ItemName = "Widget", NewQuantity = "8" });
 			adjustment.SendAdd();
@@ -21,9 +21,9 @@ namespace ZenviRio.Tests {
 
 			InventoryAdjustment reader = new InventoryAdjustment(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(adjustment.ParseConnectionString());
-			Assert.Equal("Inventory Adjustments", reader.GetMessageFooter());
-			Assert.Equal("2024-07-01", reader.GetResponseXml());
+			reader.SendGet(adjustment.GetTxnId());
+			Assert.Equal("Inventory Adjustments", reader.GetAccountFullName());
+			Assert.Equal("2024-07-01", reader.GetTransactionDate());
 			Assert.Equal("Widget", new AdjustmentList(reader.GetLines(), false)[0].ItemName);
 		}
 
@@ -42,17 +42,17 @@ namespace ZenviRio.Tests {
 			bill.SetConnectionString(string.Format(Connection, company));
 			((VendorTransaction)bill).SetVendorFullName("Bolt Hardware");
 			bill.SetTxnDate("2024-08-01");
-			bill.NoOp("2024-08-15");
-			new ExpenseLineList(((ExpenseTransactionBase)bill).IsDebugTrace(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
+			bill.SetDueDate("2024-08-15");
+			new ExpenseLineList(((ExpenseTransactionBase)bill).GetExpenseLines(), false).Add(new nsoftware.ZenviRio.ExpenseLine { AccountName = "Supplies", Amount = "40.00" });
 			bill.SendAdd();
 
 			BillTransaction reader = new BillTransaction(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(bill.SendQuery());
-			Assert.Equal("Bolt Hardware", reader.GetRequestMode());
-			Assert.Equal("2024-08-15", reader.IsBuildingRequest());
-			Assert.False(reader.AddCloseXml());
-			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).IsDebugTrace(), false)[0].AccountName);
+			reader.SendGet(bill.GetTxnId());
+			Assert.Equal("Bolt Hardware", reader.GetVendorFullName());
+			Assert.Equal("2024-08-15", reader.GetDueDate());
+			Assert.False(reader.GetIsPaid());
+			Assert.Equal("Supplies", new ExpenseLineList(((ExpenseTransactionBase)reader).GetExpenseLines(), false)[0].AccountName);
 		}
 	}
 }

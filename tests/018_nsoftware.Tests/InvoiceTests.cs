@@ -29,25 +29,25 @@ namespace ZenviRio.Tests {
 			AddCustomer(company, "Dana Cole");
 			Invoice invoice = NewInvoice(company);
 			invoice.SetCustomerName("Dana Cole");
-			invoice.ImportAcctSync("PO-7");
+			invoice.SetPONumber("PO-7");
 			// A line as the component's InvoiceItem sets it: ItemName, Quantity, Rate.
 			InvoiceLineLink line = new InvoiceLineLink();
 			((ItemLine2)line).SetItemName("Consulting");
-			((ItemLine2)line).SetDateValue("3");
+			((ItemLine2)line).SetQuantity("3");
 			line.SetRateByAmount("40.00");
 			invoice.GetLineItems().Add(line);
 			invoice.SendAdd();
-			string id = invoice.HasAuthenticationTicket();
+			string id = invoice.GetTxnId();
 			Assert.NotEqual("", id);
 
 			Invoice reader = NewInvoice(company);
 			reader.SendGet(id);
-			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
-			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetResponseXml());
-			Assert.Equal("120.00", reader.AddCloseXml());
-			Assert.False(reader.SendQuery());
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
+			Assert.Equal("PO-7", ((CustomerSalesDocument)reader).GetPONumber());
+			Assert.Equal("120.00", reader.GetBalanceRemaining());
+			Assert.False(reader.GetIsPaid());
 			Assert.Equal(1, reader.GetLineItems().Count());
-			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetDefaultMode());
+			Assert.Equal("Consulting", ((ItemLine2)reader.GetLineItems().GetAt(0)).GetItemName());
 		}
 
 		[Fact]
@@ -63,8 +63,8 @@ namespace ZenviRio.Tests {
 
 			SalesOrder reader = new SalesOrder(new Sink(), new object());
 			reader.SetConnectionString(string.Format(Connection, company));
-			reader.SendGet(order.HasAuthenticationTicket());
-			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetResponseXml());
+			reader.SendGet(order.GetTxnId());
+			Assert.Equal("Dana Cole", ((SalesDocument)reader).GetCustomerName());
 			nsoftware.ZenviRio.SalesOrderItem line = new nsoftware.ZenviRio.SalesOrderItemList(reader.GetLineItems(), false)[0];
 			Assert.Equal("Consulting", line.ItemName);
 			Assert.Equal("100.00", line.Amount);
@@ -85,7 +85,7 @@ namespace ZenviRio.Tests {
 		[Fact]
 		public void UnknownCustomerIsRejected() {
 			Invoice invoice = NewInvoice("invoices-" + Guid.NewGuid().ToString("N") + ".qbw");
-			invoice.SetCustomerFullName("80000099-1111111111");
+			invoice.SetCustomerId("80000099-1111111111");
 			// QuickBooks status 3140 (invalid reference) is reported as error 808.
 			NativeException error = Assert.ThrowsAny<NativeException>(() => invoice.SendAdd());
 			Assert.Equal(808, error.GetCode());

@@ -156,15 +156,15 @@ namespace App.Transactions {
 			this.SalesTaxPercentage.SetIncludeMode("EXCLUDE");
 		}
 		
-		public string HasAuthenticationTicket() {
+		public string GetTxnId() {
 			return this.TxnId.GetText();
 		}
 		
-		public string GetResponseXml() {
+		public string GetCustomerName() {
 			return this.Customer.GetFullName();
 		}
 		
-		public string IsBuildingRequest() {
+		public string GetCustomerId() {
 			return this.Customer.GetListId();
 		}
 		
@@ -172,11 +172,11 @@ namespace App.Transactions {
 			return this.RefNumber.GetText();
 		}
 		
-		public string IsQbposMode() {
+		public string GetTransactionDate() {
 			return this.TransactionDate.GetText();
 		}
 		
-		public string ParseConnectionString() {
+		public string GetShipDate() {
 			return this.ShipDate.GetText();
 		}
 		
@@ -184,35 +184,35 @@ namespace App.Transactions {
 			return this.ShipMethod.GetFullName();
 		}
 		
-		public string AddCloseXml() {
+		public string GetShipMethodId() {
 			return this.ShipMethod.GetListId();
 		}
 		
-		public string GetMessageFooter() {
+		public string GetDueDate() {
 			return this.DueDate.GetText();
 		}
 		
-		public string GetRequestXml2() {
+		public string GetShippingAddress() {
 			return this.ShippingAddress.GetAddressXml();
 		}
 		
-		public string ThrowHttpUnavailable() {
+		public string GetBillingAddress() {
 			return this.BillingAddress.GetAddressXml();
 		}
 		
-		public string ModCloseXml() {
+		public string GetSubtotal() {
 			return this.Subtotal.GetText();
 		}
 		
-		public string AddOpenXml() {
+		public string GetTaxItemName() {
 			return this.TaxItem.GetFullName();
 		}
 		
-		public string GetRequestMode() {
+		public string GetTaxItemId() {
 			return this.TaxItem.GetListId();
 		}
 		
-		public string GetDocumentText() {
+		public string GetSalesTaxTotal() {
 			return this.SalesTaxTotal.GetText();
 		}
 		
@@ -220,11 +220,11 @@ namespace App.Transactions {
 			return this.Memo.GetText();
 		}
 		
-		public string IsEnforceMaxLength() {
+		public string GetCustomerMessageName() {
 			return this.CustomerMessage.GetFullName();
 		}
 		
-		public string GetConnectionString() {
+		public string GetCustomerMessageId() {
 			return this.CustomerMessage.GetListId();
 		}
 		
@@ -240,7 +240,7 @@ namespace App.Transactions {
 			return this.SalesRep.GetFullName();
 		}
 		
-		public string GetSalesRepFullName() {
+		public string GetSalesRepId() {
 			return this.SalesRep.GetListId();
 		}
 		
@@ -248,19 +248,19 @@ namespace App.Transactions {
 			this.Customer.SetFullName(aa);
 		}
 		
-		public void SetCustomerFullName(string aa) {
+		public void SetCustomerId(string aa) {
 			this.Customer.SetListId(aa);
 		}
 		
-		public void ProcessResponse(string aa) {
+		public void SetRefNumber(string aa) {
 			this.RefNumber.AssignValue(aa);
 		}
 		
-		public void IsVersionSupported(string aa) {
+		public void SetTransactionDate(string aa) {
 			this.TransactionDate.AssignValue(aa);
 		}
 		
-		public void StripEnvelope(string aa) {
+		public void SetShipDate(string aa) {
 			this.ShipDate.AssignValue(aa);
 		}
 		
@@ -268,11 +268,11 @@ namespace App.Transactions {
 			this.ShipMethod.SetFullName(aa);
 		}
 		
-		public void ImportAcctSync(string aa) {
+		public void SetShipMethodId(string aa) {
 			this.ShipMethod.SetListId(aa);
 		}
 		
-		public void NoOp(string aa) {
+		public void SetDueDate(string aa) {
 			this.DueDate.AssignValue(aa);
 		}
 		
@@ -280,7 +280,7 @@ namespace App.Transactions {
 			this.ShippingAddress.SetAddress(aa);
 		}
 		
-		public void FindFieldIndex(string aa) {
+		public void SetBillingAddress(string aa) {
 			this.BillingAddress.SetAddress(aa);
 		}
 		
@@ -288,7 +288,7 @@ namespace App.Transactions {
 			this.TaxItem.SetFullName(aa);
 		}
 		
-		public void SetTaxItemFullName(string aa) {
+		public void SetTaxItemId(string aa) {
 			this.TaxItem.SetListId(aa);
 		}
 		
@@ -308,7 +308,7 @@ namespace App.Transactions {
 			this.IsToBeEmailed.SetFlag(aa);
 		}
 		
-		public void SetCustomerMessageFullName(string aa) {
+		public void SetCustomerMessageId(string aa) {
 			this.CustomerMessage.SetListId(aa);
 		}
 		
@@ -316,7 +316,7 @@ namespace App.Transactions {
 			this.SalesRep.SetFullName(aa);
 		}
 		
-		public void SetSalesRepFullName(string aa) {
+		public void SetSalesRepId(string aa) {
 			this.SalesRep.SetListId(aa);
 		}
 		
@@ -395,43 +395,43 @@ namespace App.Transactions {
 			this.IsPending3 = new BoolField2(this, false, "IsPending", "IsPending", 1, 1, 2);
 		}
 		
-		public string ParseConnectionString() {
+		public string GetARAccountName() {
 			return this.ArAccount.GetFullName();
 		}
 		
-		public string GetShipMethodName() {
+		public string GetARAccountId() {
 			return this.ArAccount.GetListId();
 		}
 		
-		public string GetResponseXml() {
+		public string GetPONumber() {
 			return this.PoNumber.GetText();
 		}
 		
-		public string GetQbxmlVersion() {
+		public string GetTermsId() {
 			return this.Terms.GetListId();
 		}
 		
-		public string GetRootElementName() {
+		public string GetTermsName() {
 			return this.Terms.GetFullName();
 		}
 		
-		public bool GetDocumentText() {
+		public bool GetIsPending() {
 			return this.IsPending3.GetFlag();
 		}
 		
-		public void SetTaxItemName(string aa) {
+		public void SetARAccountName(string aa) {
 			this.ArAccount.SetFullName(aa);
 		}
 		
-		public void IsVersionSupported(string aa) {
+		public void SetARAccountId(string aa) {
 			this.ArAccount.SetListId(aa);
 		}
 		
-		public void ImportAcctSync(string aa) {
+		public void SetPONumber(string aa) {
 			this.PoNumber.AssignValue(aa);
 		}
 		
-		public void SetShippingAddress(string aa) {
+		public void SetTermsId(string aa) {
 			this.Terms.SetListId(aa);
 		}
 		
@@ -545,7 +545,7 @@ namespace App.Transactions {
 			ResetState();
 		}
 		
-		public string ParseConnectionString() {
+		public string GetTotalAmount() {
 			return this.TotalAmount.GetText();
 		}
 		
@@ -553,7 +553,7 @@ namespace App.Transactions {
 			return this.CreditMemoLines.GetLines();
 		}
 		
-		public NativeList GetShipMethodName() {
+		public NativeList GetLinkedTransactions() {
 			return this.LinkedTxns.GetLines();
 		}
 		
@@ -579,10 +579,10 @@ namespace App.Transactions {
 				ab = aa.U();
 				ac = !aa.Q();
 				if (!ac) {
-					return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).IsFlagged();
+					return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetSiteId();
 				}
 				else {
-					((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSalesTaxCodeFullName(aa.F());
+					((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSiteId(aa.F());
 				}
 			}
 			else {
@@ -591,7 +591,7 @@ namespace App.Transactions {
 					ab = aa.U();
 					ac = !aa.Q();
 					if (!ac) {
-						return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetDateValue();
+						return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetSiteName();
 					}
 					else {
 						((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetSiteName(aa.F());
@@ -603,10 +603,10 @@ namespace App.Transactions {
 						ab = aa.U();
 						ac = !aa.Q();
 						if (!ac) {
-							return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationFullName();
+							return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationId();
 						}
 						else {
-							((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetAlternateValue(aa.F());
+							((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetInventorySiteLocationId(aa.F());
 						}
 					}
 					else {
@@ -618,7 +618,7 @@ namespace App.Transactions {
 								return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetInventorySiteLocationName();
 							}
 							else {
-								((ItemLine2)((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab)))).SetRequiredVersion(aa.F());
+								((ItemLine2)((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab)))).SetInventorySiteLocationName(aa.F());
 							}
 						}
 						else {
@@ -651,10 +651,10 @@ namespace App.Transactions {
 										ab = aa.U();
 										ac = !aa.Q();
 										if (!ac) {
-											return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).ClearPending();
+											return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetOverrideUOMSetName();
 										}
 										else {
-											((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetName(aa.F());
+											((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetOverrideUOMSetName(aa.F());
 										}
 									}
 									else {
@@ -663,10 +663,10 @@ namespace App.Transactions {
 											ab = aa.U();
 											ac = !aa.Q();
 											if (!ac) {
-												return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).OwnerAllowsRead();
+												return ((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).GetOverrideUOMSetId();
 											}
 											else {
-												((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetRequiredVersion(aa.F());
+												((CreditMemoLine)(this.CreditMemoLines.GetLines().i(ab))).SetOverrideUOMSetId(aa.F());
 											}
 										}
 										else {
@@ -800,8 +800,8 @@ namespace App.Transactions {
 		}
 		
 		protected internal override void InitFields() {
-			// The children are created without an owner. NoteID defaults to -1, which GetOwner and
-			// MarkPending treat as absent.
+			// The children are created without an owner. NoteID defaults to -1, which BuildNoteXml and
+			// BuildNoteIdXml treat as absent.
 			this.noteId = new IntField(null, -1, "NoteID", "NoteID", 2, 0, 2);
 			this.noteDate = new DateField(null, "", "Date", "Date", 2, 2, 0);
 			this.noteText = new TextField(null, "", "Note", "Note", 0, 0, 2);
@@ -834,7 +834,7 @@ namespace App.Transactions {
 		/// Builds only the children that hold a value: the id when it is not -1, and the date and
 		/// text when they are non-empty.
 		/// </summary>
-		public string GetOwner() {
+		public string BuildNoteXml() {
 			string d = "";
 			if ((this.noteId.GetNumber() != -1)) {
 				d = (d + this.noteId.BuildXml());
@@ -848,7 +848,7 @@ namespace App.Transactions {
 			return d;
 		}
 		
-		public string MarkPending() {
+		public string BuildNoteIdXml() {
 			if ((this.noteId.GetNumber() != -1)) {
 				return this.noteId.BuildXml();
 			}
@@ -891,10 +891,10 @@ namespace App.Transactions {
 				if (l.Included) {
 					v = l.BuildXml();
 					// When CurrentOperation is 1, the note's id is prepended if the built XML has
-					// no NoteID. MarkPending returns "" when there is no id.
+					// no NoteID. BuildNoteIdXml returns "" when there is no id.
 					if (((this.CurrentOperation == 1) 
 								&& (v.IndexOf("<NoteID>") < 0))) {
-						v = (l.MarkPending() + v);
+						v = (l.BuildNoteIdXml() + v);
 					}
 					// Bare XML is wrapped once. When CurrentOperation is 0 it gets the add tags,
 					// otherwise the modify tags. Output that already starts with either tag is
@@ -911,14 +911,14 @@ namespace App.Transactions {
 			return d;
 		}
 		
-		public int OwnerAllowsRead() {
+		public int GetNoteCount() {
 			return this.Lines.L();
 		}
 		
 		public void SetNoteCount(int d) {
 			// Same resizing rule as for ship-to addresses. Shrinking truncates the list to d, and
 			// growing appends blank notes gated to 12.0.
-			int h = (d - this.OwnerAllowsRead());
+			int h = (d - this.GetNoteCount());
 			if ((h < 0)) {
 				this.Lines.x(d);
 			}

@@ -58,37 +58,37 @@ namespace nsoftware.ZenviRio {
                 // Each call below takes an empty or default value. A NativeException from building
                 // obj or from any of these calls skips the remaining calls and is ignored. Any
                 // other exception type propagates out of the constructor.
-                obj.IsVersionSupported("");
-                ((CustomerSalesDocument)obj).SetTaxItemName("");
-                obj.FindFieldIndex("");
-                obj.SetCustomerFullName("");
-                obj.SetCustomerMessageFullName("");
+                obj.SetARAccountId("");
+                ((CustomerSalesDocument)obj).SetARAccountName("");
+                obj.SetBillingAddress("");
+                obj.SetCustomerId("");
+                obj.SetCustomerMessageId("");
                 obj.SetCustomerMessageName("");
                 obj.SetCustomerName("");
-                obj.NoOp("");
+                obj.SetDueDate("");
                 obj.SetFinanceCharge(0);
-                obj.SetQbposMode(false);
+                obj.SetIncludeLinkedTxns(false);
                 obj.SetIsPending(false);
                 obj.SetIsToBePrinted(false);
-                obj.SetShipMethodName("");
+                obj.SetLinkToTxnId("");
                 obj.SetMemo("");
-                obj.ImportAcctSync("");
+                obj.SetPONumber("");
                 obj.SetConnectionString("");
                 obj.SetRequestMode(0);
-                obj.ProcessResponse("");
-                obj.SetSalesRepFullName("");
+                obj.SetRefNumber("");
+                obj.SetSalesRepId("");
                 obj.SetSalesRepName("");
-                obj.StripEnvelope("");
-                ((SalesDocument)obj).ImportAcctSync("");
+                obj.SetShipDate("");
+                ((SalesDocument)obj).SetShipMethodId("");
                 ((SalesDocument)obj).SetShipMethodName("");
                 ((SalesDocument)obj).SetShippingAddress("");
-                ((SalesDocument)obj).SetTaxItemFullName("");
+                ((SalesDocument)obj).SetTaxItemId("");
                 ((SalesDocument)obj).SetTaxItemName("");
-                obj.SetTaxItemName("");
-                obj.SetTaxItemFullName("");
-                obj.SetShippingAddress("");
+                obj.SetTemplateName("");
+                obj.SetTemplateId("");
+                obj.SetTermsId("");
                 obj.SetTermsName("");
-                ((SalesDocument)obj).IsVersionSupported("");
+                ((SalesDocument)obj).SetTransactionDate("");
             } catch (NativeException) {} // ignore any exceptions at this point
 
             // The branches are tried in order and only the first match runs. Only the first two
@@ -559,7 +559,7 @@ namespace nsoftware.ZenviRio {
 		public LinkedTransactionList LinkedTxns  { 
 			get {
 				try {
-					return new LinkedTransactionList(obj.GetRequestXml(), true);
+					return new LinkedTransactionList(obj.GetLinkedTransactions(), true);
 				} catch (NativeException ex) {
 					throw new ZenviRioException(ex);
 				}
@@ -580,7 +580,7 @@ namespace nsoftware.ZenviRio {
 				try {
                     // This property is read-only and hidden from designer serialization, so the
                     // designer never writes it. Its value comes only from the inner object.
-                    return obj.IsEnforceMaxLength();
+                    return obj.GetAppliedAmount();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -603,14 +603,14 @@ namespace nsoftware.ZenviRio {
 				// only NativeException in ZenviRioInvoiceException. Any other exception type passes
 				// through unwrapped.
 				try {
-                    return obj.GetShipMethodName();
+                    return obj.GetARAccountId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.IsVersionSupported(value);
+                    obj.SetARAccountId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -630,14 +630,14 @@ namespace nsoftware.ZenviRio {
 		public string ARAccountName  { 
 			get { 
 				try {
-                    return obj.ParseConnectionString();
+                    return obj.GetARAccountName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((CustomerSalesDocument)obj).SetTaxItemName(value);
+                    ((CustomerSalesDocument)obj).SetARAccountName(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -656,7 +656,7 @@ namespace nsoftware.ZenviRio {
 		public string BalanceRemaining  { 
 			get { 
 				try {
-                    return obj.AddCloseXml();
+                    return obj.GetBalanceRemaining();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -672,14 +672,14 @@ namespace nsoftware.ZenviRio {
 		public string BillingAddress  { 
 			get { 
 				try {
-                    return obj.ThrowHttpUnavailable();
+                    return obj.GetBillingAddress();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.FindFieldIndex(value);
+                    obj.SetBillingAddress(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -699,14 +699,14 @@ namespace nsoftware.ZenviRio {
 		public string CustomerId  { 
 			get { 
 				try {
-                    return obj.IsBuildingRequest();
+                    return obj.GetCustomerId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetCustomerFullName(value);
+                    obj.SetCustomerId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -723,14 +723,14 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageId  { 
 			get { 
 				try {
-                    return obj.GetConnectionString();
+                    return obj.GetCustomerMessageId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetCustomerMessageFullName(value);
+                    obj.SetCustomerMessageId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -747,7 +747,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerMessageName  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).IsEnforceMaxLength();
+                    return ((SalesDocument)obj).GetCustomerMessageName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -776,7 +776,7 @@ namespace nsoftware.ZenviRio {
 		public string CustomerName  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).GetResponseXml();
+                    return ((SalesDocument)obj).GetCustomerName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -804,14 +804,14 @@ namespace nsoftware.ZenviRio {
 		public string DueDate  { 
 			get { 
 				try {
-                    return obj.GetMessageFooter();
+                    return obj.GetDueDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.NoOp(value);
+                    obj.SetDueDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -828,7 +828,7 @@ namespace nsoftware.ZenviRio {
 		public InvoiceFinanceCharges FinanceCharge  { 
 			get { 
 				try {
-                    return (InvoiceFinanceCharges)obj.GetResponseXml();
+                    return (InvoiceFinanceCharges)obj.GetFinanceCharge();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -854,14 +854,14 @@ namespace nsoftware.ZenviRio {
 		public bool IncludeLinkedTxns  { 
 			get { 
 				try {
-                    return ((TransactionOperation)obj).GetConnectionString();
+                    return ((TransactionOperation)obj).GetIncludeLinkedTxns();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetQbposMode(value);
+                    obj.SetIncludeLinkedTxns(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -880,7 +880,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPaid  { 
 			get { 
 				try {
-                    return obj.SendQuery();
+                    return obj.GetIsPaid();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -897,7 +897,7 @@ namespace nsoftware.ZenviRio {
 		public bool IsPending  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetDocumentText();
+                    return ((CustomerSalesDocument)obj).GetIsPending();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -948,14 +948,14 @@ namespace nsoftware.ZenviRio {
 		public string LinkToTxnId  { 
 			get { 
 				try {
-                    return obj.GetRootElementName();
+                    return obj.GetLinkToTxnId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetShipMethodName(value);
+                    obj.SetLinkToTxnId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -996,14 +996,14 @@ namespace nsoftware.ZenviRio {
 		public string PONumber  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetResponseXml();
+                    return ((CustomerSalesDocument)obj).GetPONumber();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.ImportAcctSync(value);
+                    obj.SetPONumber(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1184,7 +1184,7 @@ namespace nsoftware.ZenviRio {
 		public string RefId  { 
 			get { 
 				try {
-                    return obj.HasAuthenticationTicket();
+                    return obj.GetTxnId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1208,7 +1208,7 @@ namespace nsoftware.ZenviRio {
 			}
 			set { 
 				try {
-                    obj.ProcessResponse(value);
+                    obj.SetRefNumber(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1225,14 +1225,14 @@ namespace nsoftware.ZenviRio {
 		public string SalesRepId  { 
 			get { 
 				try {
-                    return obj.GetSalesRepFullName();
+                    return obj.GetSalesRepId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetSalesRepFullName(value);
+                    obj.SetSalesRepId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1275,7 +1275,7 @@ namespace nsoftware.ZenviRio {
 		public string SalesTaxTotal  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).GetDocumentText();
+                    return ((SalesDocument)obj).GetSalesTaxTotal();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1292,14 +1292,14 @@ namespace nsoftware.ZenviRio {
 		public string ShipDate  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).ParseConnectionString();
+                    return ((SalesDocument)obj).GetShipDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.StripEnvelope(value);
+                    obj.SetShipDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1316,14 +1316,14 @@ namespace nsoftware.ZenviRio {
 		public string ShipMethodId  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).AddCloseXml();
+                    return ((SalesDocument)obj).GetShipMethodId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).ImportAcctSync(value);
+                    ((SalesDocument)obj).SetShipMethodId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1364,7 +1364,7 @@ namespace nsoftware.ZenviRio {
 		public string ShippingAddress  { 
 			get { 
 				try {
-                    return obj.GetRequestXml2();
+                    return obj.GetShippingAddress();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1390,7 +1390,7 @@ namespace nsoftware.ZenviRio {
 		public string Subtotal  { 
 			get { 
 				try {
-                    return obj.ModCloseXml();
+                    return obj.GetSubtotal();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1407,14 +1407,14 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemId  { 
 			get { 
 				try {
-                    return obj.GetRequestMode();
+                    return obj.GetTaxItemId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).SetTaxItemFullName(value);
+                    ((SalesDocument)obj).SetTaxItemId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1431,7 +1431,7 @@ namespace nsoftware.ZenviRio {
 		public string TaxItemName  { 
 			get { 
 				try {
-                    return obj.AddOpenXml();
+                    return obj.GetTaxItemName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1455,14 +1455,14 @@ namespace nsoftware.ZenviRio {
 		public string TemplateId  { 
 			get { 
 				try {
-                    return obj.IsQbposMode();
+                    return obj.GetTemplateId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetTaxItemName(value);
+                    obj.SetTemplateName(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1479,14 +1479,14 @@ namespace nsoftware.ZenviRio {
 		public string TemplateName  { 
 			get { 
 				try {
-                    return obj.GetDocumentText();
+                    return obj.GetTemplateName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetTaxItemFullName(value);
+                    obj.SetTemplateId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1503,14 +1503,14 @@ namespace nsoftware.ZenviRio {
 		public string TermsId  { 
 			get { 
 				try {
-                    return obj.GetQbxmlVersion();
+                    return obj.GetTermsId();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    obj.SetShippingAddress(value);
+                    obj.SetTermsId(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1527,7 +1527,7 @@ namespace nsoftware.ZenviRio {
 		public string TermsName  { 
 			get { 
 				try {
-                    return ((CustomerSalesDocument)obj).GetRootElementName();
+                    return ((CustomerSalesDocument)obj).GetTermsName();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1551,14 +1551,14 @@ namespace nsoftware.ZenviRio {
 		public string TransactionDate  { 
 			get { 
 				try {
-                    return ((SalesDocument)obj).IsQbposMode();
+                    return ((SalesDocument)obj).GetTransactionDate();
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
 			}
 			set { 
 				try {
-                    ((SalesDocument)obj).IsVersionSupported(value);
+                    ((SalesDocument)obj).SetTransactionDate(value);
 				} catch (NativeException ex) {
 					throw new ZenviRioInvoiceException(ex);
 				}
@@ -1593,7 +1593,7 @@ namespace nsoftware.ZenviRio {
 		public void Cancel() {
 			if(!rtk_pass) { LicenseKeyGenerator.ValidateKey(38, typeof(Invoice), rtk); rtk_pass = true; }
 			try {
-				((TransactionOperation)obj).IsDebugTrace();
+				((TransactionOperation)obj).VoidTransaction();
 			} catch (NativeException ex) {
 				throw new ZenviRioInvoiceException(ex);
 			}

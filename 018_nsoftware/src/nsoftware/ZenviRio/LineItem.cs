@@ -49,7 +49,7 @@ using Microsoft.VisualBasic;
 				try {
 					// This cast succeeds only if the runtime type of obj derives from ValueField;
 					// otherwise it throws InvalidCastException, which is not translated.
-					return(((App.Transactions.ValueField)obj).GetDefaultMode());
+					return(((App.Transactions.ValueField)obj).GetAggregate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -68,7 +68,7 @@ using Microsoft.VisualBasic;
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetName(value);
+					((App.Transactions.ItemLine2)obj).SetAmount(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -95,12 +95,12 @@ using Microsoft.VisualBasic;
 		public string ClassId {
 			get {
 				try {
-					return(obj.GetClassFullName());
+					return(obj.GetClassId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetTagBase(value);
+					obj.SetClassId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -137,12 +137,12 @@ using Microsoft.VisualBasic;
 		public string CustomerId {
 			get {
 				try {
-					return(obj.GetCustomerFullName());
+					return(obj.GetCustomerId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetCustomerFullName(value);
+					obj.SetCustomerId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -165,7 +165,7 @@ using Microsoft.VisualBasic;
 		public string Description {
 			get {
 				try {
-					return(obj.IsPending());
+					return(obj.GetDescription());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -181,12 +181,12 @@ using Microsoft.VisualBasic;
 				try {
 					// Same precondition as the other ItemLine2 casts: obj must be of that type at
 					// runtime.
-					return(((App.Transactions.ItemLine2)obj).OwnerAllowsQuery());
+					return(((App.Transactions.ItemLine2)obj).GetItemId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetItemFullName(value);
+					obj.SetItemId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -195,7 +195,7 @@ using Microsoft.VisualBasic;
 		public string ItemName {
 			get {
 				try {
-					return(((App.Transactions.ItemLine2)obj).GetDefaultMode());
+					return(((App.Transactions.ItemLine2)obj).GetItemName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -229,7 +229,7 @@ using Microsoft.VisualBasic;
 		public ManuallyCloseds ManuallyClosed {
 			get {
 				try {
-					return (ManuallyCloseds)(obj.GetRatePercent());
+					return (ManuallyCloseds)(obj.GetIsManuallyClosed());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -243,12 +243,12 @@ using Microsoft.VisualBasic;
 		public string Other1 {
 			get {
 				try {
-					return(obj.GetInventorySiteName());
+					return(obj.GetOther1());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetDateValue(value);
+					obj.SetOther1(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -257,7 +257,7 @@ using Microsoft.VisualBasic;
 		public string Other2 {
 			get {
 				try {
-					return(obj.GetDefaultMode());
+					return(obj.GetOther2());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -271,12 +271,12 @@ using Microsoft.VisualBasic;
 		public string OverrideAccountId {
 			get {
 				try {
-					return(obj.GetOverrideItemAccountFullName());
+					return(obj.GetOverrideItemAccountId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetOverrideItemAccountFullName(value);
+					obj.SetOverrideItemAccountId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -299,7 +299,7 @@ using Microsoft.VisualBasic;
 		public string PriceLevelId {
 			get {
 				try {
-					return(obj.OwnerAllowsQuery());
+					return(obj.GetPriceLevelId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -313,7 +313,7 @@ using Microsoft.VisualBasic;
 		public string PriceLevelName {
 			get {
 				try {
-					return(obj.Subscriptions());
+					return(obj.GetPriceLevelName());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -327,12 +327,12 @@ using Microsoft.VisualBasic;
 		public string Quantity {
 			get {
 				try {
-					return(obj.MarkPending());
+					return(obj.GetQuantity());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetDateValue(value);
+					((App.Transactions.ItemLine2)obj).SetQuantity(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -341,7 +341,7 @@ using Microsoft.VisualBasic;
 		public string Rate {
 			get {
 				try {
-					return(obj.OwnerAllowsWrite());
+					return(obj.GetRate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
@@ -370,12 +370,12 @@ using Microsoft.VisualBasic;
 		public string ServiceDate {
 			get {
 				try {
-					return(obj.BuildAddOrMod());
+					return(obj.GetServiceDate());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetClassName(value);
+					obj.SetServiceDate(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -384,12 +384,12 @@ using Microsoft.VisualBasic;
 		public string TaxCodeId {
 			get {
 				try {
-					return(obj.GetSalesTaxCodeFullName());
+					return(obj.GetSalesTaxCodeId());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeFullName(value);
+					((App.Transactions.ItemLine2)obj).SetSalesTaxCodeId(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
@@ -412,12 +412,12 @@ using Microsoft.VisualBasic;
 		public string UnitOfMeasure {
 			get {
 				try {
-					return(((App.Transactions.ItemLine2)obj).ClearPending());
+					return(((App.Transactions.ItemLine2)obj).GetUnitOfMeasure());
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 			set {
 				try {
-					obj.SetElementName(value);
+					obj.SetUnitOfMeasure(value);
 				} catch(App.Transactions.NativeException e) { throw new ZenviRioException(e); }
 			}
 		}
