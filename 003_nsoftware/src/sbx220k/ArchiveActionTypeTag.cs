@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("ArchiveActionType")]
+	public class ArchiveActionTypeTag {
+		public ArchiveActionTypeTag() {}
+	}
+}

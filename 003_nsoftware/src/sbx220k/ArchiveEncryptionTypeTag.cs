@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("ArchiveEncryptionType")]
+	public class ArchiveEncryptionTypeTag {
+		public ArchiveEncryptionTypeTag() {}
+	}
+}

@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("ArchiveTypeEnum")]
+	public class ArchiveTypeTag {
+		public ArchiveTypeTag() {}
+	}
+}

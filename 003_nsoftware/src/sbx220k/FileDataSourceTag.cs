@@ -1,0 +1,6 @@
+namespace sbx220k {
+	[jL("FileDataSource")]
+	public class FileDataSourceTag {
+		public FileDataSourceTag() {}
+	}
+}

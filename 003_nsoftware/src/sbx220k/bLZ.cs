@@ -1,6 +1,0 @@
-namespace sbx220k {
-	[jL("FileDataSource")]
-	public class bLZ {
-		public bLZ() {}
-	}
-}

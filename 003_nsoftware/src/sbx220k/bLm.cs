@@ -1,6 +1,0 @@
-namespace sbx220k {
-	[jL("ArchiveTypeEnum")]
-	public class bLm {
-		public bLm() {}
-	}
-}

@@ -1,6 +1,0 @@
-namespace sbx220k {
-	[jL("ArchiveEncryptionType")]
-	public class bXb {
-		public bXb() {}
-	}
-}

@@ -1,6 +1,0 @@
-namespace sbx220k {
-	[jL("ArchiveActionType")]
-	public class bXq {
-		public bXq() {}
-	}
-}
