@@ -12,7 +12,7 @@ namespace sbx220k
 	[II("ArchiveWriter", 8706, "")]
 	public class ArchiveWriter : Hu
 	{
-		protected bXS owner;
+		protected IArchiveWriterEvents owner;
 
 		protected SBArcBase.TElBaseArchive archive;
 
@@ -1301,8 +1301,8 @@ namespace sbx220k
 		public ArchiveWriter(object ownerObject, object context)
 			: base(ownerObject, context)
 		{
-			if ( ownerObject is bXS )
-				owner = ownerObject as bXS;
+			if ( ownerObject is IArchiveWriterEvents )
+				owner = ownerObject as IArchiveWriterEvents;
 			archive = null;
 			archiveType = 0;
 			// Defaults: compression level 6 and compression algorithm 8; PAX and UStar headers are

@@ -21,7 +21,7 @@ public class bfY : bfq
 
 	override protected void w(int index, string name, string id, string details, bool valid)
 	{
-		// Every dispatch is a no-op when the owner was not a bfS, since t is then left null.
+		// Every dispatch is a no-op when the owner was not an ISOAPVerifierEvents, since t is then left null.
 		if (t != null)
 			t.FireReferenceValidated(index, name, id, details, valid);
 	}
@@ -163,10 +163,10 @@ public class bfY : bfq
 
 	public bfY(object owner, object parameter) : base(owner, parameter)
 	{
-		// Only a bfS owner receives events; any other owner leaves t null and silences all
+		// Only an ISOAPVerifierEvents owner receives events; any other owner leaves t null and silences all
 		// dispatch methods.
-		if (owner is bfS)
-			t = (bfS)owner;
+		if (owner is ISOAPVerifierEvents)
+			t = (ISOAPVerifierEvents)owner;
 		dsw = "SOAPVerifier";
 		dvf = true;
 	}
@@ -176,7 +176,7 @@ public class bfY : bfq
 		base.DG();
 	}
 
-	protected bfS t;
+	protected ISOAPVerifierEvents t;
 	
 	#region Methods
 
@@ -347,8 +347,8 @@ public class bfW : Hu
 
 	public bfW(object owner, object parameter) : base(owner, parameter)
 	{
-		if (owner is bfT)
-			y = (bfT)owner;
+		if (owner is IOTPClientEvents)
+			y = (IOTPClientEvents)owner;
 		// The secret starts empty, so generation fails until a key is assigned through b.
 		this.q = SBUtils.__Global.EmptyArray();
 		// Passwords default to 8 digits.
@@ -364,7 +364,7 @@ public class bfW : Hu
 		base.DG();
 	}
 
-	protected bfT y;
+	protected IOTPClientEvents y;
 	protected byte[] q;
 	protected int K;
 	protected DateTime fhp;

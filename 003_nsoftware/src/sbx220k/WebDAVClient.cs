@@ -37,7 +37,7 @@ namespace sbx220k {
 public class WebDAVClientImpl : bqY {
 
 #region Protected Instance Fields
- protected sbx220k.bbC owner;
+ protected sbx220k.IWebDAVClientEvents owner;
  protected SBWebDAVClient.TElWebDAVClient client;
  protected SBHTTPSWebDAVClient.TElHTTPSWebDAVClient httpsClient;
  protected sbx220k.bbq listEntry;
@@ -565,8 +565,8 @@ public class WebDAVClientImpl : bqY {
  /// </summary>
  public WebDAVClientImpl(object component, object context) : base(component, context) {
     WebDAVClientImpl self = this;
-    if (component is sbx220k.bbC)
-       owner = (sbx220k.bbC) component;
+    if (component is sbx220k.IWebDAVClientEvents)
+       owner = (sbx220k.IWebDAVClientEvents) component;
     httpsClient = new SBHTTPSWebDAVClient.TElHTTPSWebDAVClient();
     this.client = new SBWebDAVClient.TElWebDAVClient();
     // The WebDAV client must be given the HTTPS transport before the transport is configured, so

@@ -46,7 +46,7 @@ namespace sbx220k
     [II("ASiCSigner", 8193, "")]
     public class bVR : bVq
     {
-        protected bVb owner;
+        protected IASiCSignerEvents owner;
 
         protected SBDiskFSAdapter.TElDiskFileSystemAdapter fileSystemAdapter;
 
@@ -2029,11 +2029,11 @@ namespace sbx220k
         /// <param name="parameter">An additional object passed to the base class.</param>
         public bVR(object component, object parameter) : base(component, parameter)
         {
-            // When component is not a bVb, owner stays null and every Fire* forwarding below does
+            // When component is not an IASiCSignerEvents, owner stays null and every Fire* forwarding below does
             // nothing.
-            if (component is bVb)
+            if (component is IASiCSignerEvents)
             {
-                this.owner = (bVb)component;
+                this.owner = (IASiCSignerEvents)component;
             }
 
             inputFiles = new SBStringList.TElStringList();

@@ -8,7 +8,7 @@ namespace sbx220k
 	[II("ASiCVerifier", 8194, "")]
 	public class bVX : bVq
 	{
-		protected bVL q;
+		protected IASiCVerifierEvents q;
 		protected int fne;
 		protected string fnf;
 
@@ -395,12 +395,12 @@ namespace sbx220k
 		}
 
 		/// <summary>
-		/// When component is not a bVL, q stays null and every event below is skipped.
+		/// When component is not an IASiCVerifierEvents, q stays null and every event below is skipped.
 		/// </summary>
 		public bVX(object component, object context) : base(component, context)
 		{
-			if (component is bVL)
-				this.q = (bVL)component;
+			if (component is IASiCVerifierEvents)
+				this.q = (IASiCVerifierEvents)component;
 			fne = 0;
 			fnf = "";
 			fmg = false;

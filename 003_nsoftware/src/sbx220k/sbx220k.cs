@@ -45,12 +45,12 @@ namespace sbx220k
 	[II("XMLEncryptor", 1800,"")]
 	public class bYA : sbx220k.Hu
 	{
-		protected sbx220k.bYP K;
+		protected sbx220k.IXMLEncryptorEvents K;
 		
 		protected void d(System.Object owner)
 		{
-			if (owner is sbx220k.bYP)
-				K = (sbx220k.bYP) owner;
+			if (owner is sbx220k.IXMLEncryptorEvents)
+				K = (sbx220k.IXMLEncryptorEvents) owner;
 		}
 		
 		protected SBXMLCore.TElXMLDOMDocument exs;
@@ -901,11 +901,11 @@ namespace sbx220k
 	[sbx220k.II("XMLVerifier", 1796,"")]
 	public class bYe : sbx220k.bYj
 	{
-		protected sbx220k.bYu A; 
+		protected sbx220k.IXMLVerifierEvents A; 
 		protected virtual void Dm(System.Object owner)
 		{
-			if (owner is sbx220k.bYu)
-				this.A = (sbx220k.bYu) owner;
+			if (owner is sbx220k.IXMLVerifierEvents)
+				this.A = (sbx220k.IXMLVerifierEvents) owner;
 		}
 		
 		protected virtual void V(SBXMLCore.TElXMLNodeSet nodes)

@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Transfer-client contract with secure-connection events and per-operation errors.
 	/// </summary>
-	public interface bbC
+	public interface IWebDAVClientEvents
 	{
 		void FireError(int p0, string p1);
 		/// <summary>

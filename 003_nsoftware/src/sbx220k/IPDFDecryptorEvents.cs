@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Reduced contract for components that only load, decrypt and report.
 	/// </summary>
-	public interface bSk
+	public interface IPDFDecryptorEvents
 	{
 		void FireError(int p0, string p1);
 		void FireEncrypted(bool p0, string p1, byte[] p2, byte[] p3, bool p4, bool[] p5);

@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Archive-creation contract; array parameters are answers the handler writes back.
 	/// </summary>
-	public interface bXS
+	public interface IArchiveWriterEvents
 	{
 		void FireError(int p0, string p1);
 		void FirePrepareFile(string p0, long p1, int[] p2, string[] p3, int[] p4);

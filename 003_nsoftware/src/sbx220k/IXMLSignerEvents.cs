@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// XML formatting contract that also resolves references and signs externally.
 	/// </summary>
-	public interface bYH
+	public interface IXMLSignerEvents
 	{
 		void FireError(int p0, string p1);
 		void FireExternalSign(string p0, string p1, string p2, string p3, string[] p4);

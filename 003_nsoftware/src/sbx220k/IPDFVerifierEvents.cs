@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Same event set as the larger document contract, minus external signing and widget rendering.
 	/// </summary>
-	public interface bSY
+	public interface IPDFVerifierEvents
 	{
 		void FireError(int p0, string p1);
 		void FireDocumentLoaded(bool[] p0);

@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// XML signature verification contract with per-reference results.
 	/// </summary>
-	public interface bYu
+	public interface IXMLVerifierEvents
 	{
 		void FireError(int p0, string p1);
 		void FireReferenceValidated(int p0, string p1, string p2, string p3, bool p4);

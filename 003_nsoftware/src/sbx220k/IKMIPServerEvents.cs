@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Key-service contract; the long identifies the connection.
 	/// </summary>
-	public interface bkA
+	public interface IKMIPServerEvents
 	{
 		void FireError(int p0, string p1);
 		void FireAuthAttempt(long p0, string p1, string p2, bool[] p3);

@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Formatting-only subset: text and element hooks plus errors and notifications.
 	/// </summary>
-	public interface bYP
+	public interface IXMLEncryptorEvents
 	{
 		void FireError(int p0, string p1);
 		void FireFormatText(string[] p0, int p1, int p2, string p3);

@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Archive-extraction contract; per-file arrays let the handler adjust each extraction.
 	/// </summary>
-	public interface bXT
+	public interface IArchiveReaderEvents
 	{
 		void FireError(int p0, string p1);
 		/// <summary>

@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Signature callbacks here omit the leading index parameter other contracts pass.
 	/// </summary>
-	public interface bWu
+	public interface IXMLSignatureCheckEvents
 	{
 		void FireError(int p0, string p1);
 		void FireNotification(string p0, string p1);

@@ -4,7 +4,7 @@ namespace sbx220k
 	/// Server-side contract; the long first parameter identifies the connection each event belongs
 	/// to.
 	/// </summary>
-	public interface bTR
+	public interface ISAMLIdPServerEvents
 	{
 		void FireError(int p0, string p1);
 		void FireAccept(string p0, int p1, bool[] p2);

@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Extends the session contract with resource streaming and stage changes.
 	/// </summary>
-	public interface bTq
+	public interface ISAMLSPServerEvents
 	{
 		void FireError(int p0, string p1);
 		void FireAccept(string p0, int p1, bool[] p2);

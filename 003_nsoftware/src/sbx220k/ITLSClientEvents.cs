@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Client contract with full secure-connection events, including pre-shared keys.
 	/// </summary>
-	public interface bqP
+	public interface ITLSClientEvents
 	{
 		void FireError(int p0, string p1);
 		void FireExternalSign(string p0, string p1, string p2, string p3, string[] p4);

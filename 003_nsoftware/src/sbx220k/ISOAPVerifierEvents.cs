@@ -4,7 +4,7 @@ namespace sbx220k
 	/// <summary>
 	/// Verification contract that also resolves references.
 	/// </summary>
-	public interface bfS
+	public interface ISOAPVerifierEvents
 	{
 		void FireError(int p0, string p1);
 		void FireNotification(string p0, string p1);

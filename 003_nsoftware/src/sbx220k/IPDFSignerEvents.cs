@@ -4,7 +4,7 @@ namespace sbx220k
 	/// Callback contract a component uses to report events to the host; parameters are positional,
 	/// so implementers must keep this exact order and arity.
 	/// </summary>
-	public interface bSX
+	public interface IPDFSignerEvents
 	{
 		void FireError(int p0, string p1);
 		/// <summary>

@@ -3,7 +3,7 @@ namespace sbx220k
 	/// <summary>
 	/// Contract with a password request and no string context.
 	/// </summary>
-	public interface bkL
+	public interface IOfficeDecryptorEvents
 	{
 		void FireError(int p0, string p1);
 		/// <summary>
