@@ -6,9 +6,9 @@ namespace sbx220v
 	/// Marker type for the SOAP protocol version enumeration; it has no members.
 	/// </summary>
 	[ZF("SOAPProtocolVersion")]
-	public class dHa
+	public class SOAPProtocolVersionTag
 	{
-		public dHa()
+		public SOAPProtocolVersionTag()
 		{
 		}
 	}
@@ -17,9 +17,9 @@ namespace sbx220v
 	/// Marker type for the SOAP response type enumeration.
 	/// </summary>
 	[ZF("SOAPResponseTypeEnum")]
-	public class dHt
+	public class SOAPResponseTypeTag
 	{
-		public dHt()
+		public SOAPResponseTypeTag()
 		{
 		}
 	}

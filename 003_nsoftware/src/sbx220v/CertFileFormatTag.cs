@@ -1,15 +1,15 @@
 namespace sbx220v
 {
     /*
-     * Enumerates possible external signing modes.
+     * Specifies certificate format.
      */
-    [ZF("ExternalCryptoMode")]
-    public class dVV
+    [ZF("CertFileFormat")]
+    public class CertFileFormatTag
 	{
         /// <summary>
         /// Holds no state; only the ZF attribute gives it a role.
         /// </summary>
-        public dVV()
+        public CertFileFormatTag()
         {
         }
 	}

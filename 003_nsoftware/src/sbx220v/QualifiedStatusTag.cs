@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as QualifiedStatus; the class itself has no members.
     /// </summary>
     [ZF("QualifiedStatus")]
-    public class dVd
+    public class QualifiedStatusTag
 	{
-        public dVd()
+        public QualifiedStatusTag()
         {
         }
 	}

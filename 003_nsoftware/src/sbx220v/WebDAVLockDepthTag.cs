@@ -19,9 +19,9 @@ namespace sbx220v
 	/// Marker type named "WebDAVLockDepth" through the ZF attribute; it has no members.
 	/// </summary>
 	[ZF("WebDAVLockDepth")]
-	public class dkL
+	public class WebDAVLockDepthTag
 	{
-		public dkL()
+		public WebDAVLockDepthTag()
 		{
 		}
 	}

@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as WeakAlgorithmHandlingMode; the class itself has no members.
     /// </summary>
     [ZF("WeakAlgorithmHandlingMode")]
-    public class ddZ
+    public class WeakAlgorithmHandlingModeTag
 	{
-        public ddZ()
+        public WeakAlgorithmHandlingModeTag()
         {
         }
 	}

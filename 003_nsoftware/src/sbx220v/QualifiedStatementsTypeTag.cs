@@ -4,12 +4,12 @@ namespace sbx220v
      * Contains the description of QC statement types.
      */
     [ZF("QualifiedStatementsType")]
-    public class dVL
+    public class QualifiedStatementsTypeTag
 	{
         /// <summary>
         /// Holds no state; only the ZF attribute gives it a role.
         /// </summary>
-        public dVL()
+        public QualifiedStatementsTypeTag()
         {
         }
 	}

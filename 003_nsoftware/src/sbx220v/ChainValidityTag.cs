@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as ChainValidity; the class itself has no members.
     /// </summary>
     [ZF("ChainValidity")]
-    public class ddX
+    public class ChainValidityTag
 	{
-        public ddX()
+        public ChainValidityTag()
         {
         }
 	}

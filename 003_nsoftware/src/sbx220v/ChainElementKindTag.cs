@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as ChainElementKind; the class itself has no members.
     /// </summary>
     [ZF("ChainElementKind")]
-    public class ddC
+    public class ChainElementKindTag
 	{
-        public ddC()
+        public ChainElementKindTag()
         {
         }
 	}

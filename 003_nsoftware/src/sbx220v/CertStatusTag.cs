@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as CertStatus; the class itself has no members.
     /// </summary>
     [ZF("CertStatus")]
-    public class ddQ
+    public class CertStatusTag
 	{
-        public ddQ()
+        public CertStatusTag()
         {
         }
 	}

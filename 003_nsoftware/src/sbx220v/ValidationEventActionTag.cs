@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as ValidationEventAction; the class itself has no members.
     /// </summary>
     [ZF("ValidationEventAction")]
-    public class ddS
+    public class ValidationEventActionTag
 	{
-        public ddS()
+        public ValidationEventActionTag()
         {
         }
 	}

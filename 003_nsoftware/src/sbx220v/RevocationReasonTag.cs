@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as RevocationReason; the class itself has no members.
     /// </summary>
     [ZF("RevocationReason")]
-    public class ddM
+    public class RevocationReasonTag
 	{
-        public ddM()
+        public RevocationReasonTag()
         {
         }
 	}

@@ -19,9 +19,9 @@ namespace sbx220v
 	/// Marker type named "WebDAVFileOperation" through the ZF attribute; it has no members.
 	/// </summary>
 	[ZF("WebDAVFileOperation")]
-	public class dkV
+	public class WebDAVFileOperationTag
 	{
-		public dkV()
+		public WebDAVFileOperationTag()
 		{
 		}
 	}

@@ -4,9 +4,9 @@ namespace sbx220v
     /// Marked by ZF as CertExtState; the class itself has no members.
     /// </summary>
     [ZF("CertExtState")]
-    public class ddW
+    public class CertExtStateTag
 	{
-        public ddW()
+        public CertExtStateTag()
         {
         }
 	}

@@ -1,15 +1,15 @@
 namespace sbx220v
 {
     /*
-     * Describes PKCS#11 session modes.
+     * Enumerates possible external signing modes.
      */
-    [ZF("PKCS11SessionType")]
-    public class dVn
+    [ZF("ExternalCryptoMode")]
+    public class ExternalCryptoModeTag
 	{
         /// <summary>
         /// Holds no state; only the ZF attribute gives it a role.
         /// </summary>
-        public dVn()
+        public ExternalCryptoModeTag()
         {
         }
 	}

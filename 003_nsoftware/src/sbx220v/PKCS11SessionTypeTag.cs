@@ -1,15 +1,15 @@
 namespace sbx220v
 {
     /*
-     * Specifies certificate format.
+     * Describes PKCS#11 session modes.
      */
-    [ZF("CertFileFormat")]
-    public class ddB
+    [ZF("PKCS11SessionType")]
+    public class PKCS11SessionTypeTag
 	{
         /// <summary>
         /// Holds no state; only the ZF attribute gives it a role.
         /// </summary>
-        public ddB()
+        public PKCS11SessionTypeTag()
         {
         }
 	}
