@@ -3,9 +3,9 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("ErrorOriginType")]
-  public class Qyr
+  [zT("OperationStatusType")]
+  public class OperationStatusTypeTag
   {
-    public Qyr() {}
+    public OperationStatusTypeTag() {}
   }
 }

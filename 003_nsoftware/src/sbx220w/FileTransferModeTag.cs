@@ -1,11 +1,13 @@
+using SBTypes;
+
 namespace sbx220w
 {
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("SSLVersion")]
-  public class QyT
+  [zT("FileTransferMode")]
+  public class FileTransferModeTag
   {
-    public QyT() {}
+    public FileTransferModeTag() {}
   }
 }

@@ -5,8 +5,8 @@ namespace sbx220w {
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
   [zT("FileCopyMode")]
-  public class QyK
+  public class FileCopyModeTag
   {
-    public QyK() {}
+    public FileCopyModeTag() {}
   }
 }

@@ -3,10 +3,9 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("MessageEncoding")]
-  public class QyH
+  [zT("ErrorOriginType")]
+  public class ErrorOriginTypeTag
   {
-    public QyH() {}
-
+    public ErrorOriginTypeTag() {}
   }
 }

@@ -3,9 +3,9 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("ErrorSeverityType")]
-  public class Qyf
+  [zT("CaseConversionType")]
+  public class CaseConversionTypeTag
   {
-    public Qyf() {}
+    public CaseConversionTypeTag() {}
   }
 }

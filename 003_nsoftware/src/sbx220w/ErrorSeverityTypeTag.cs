@@ -3,9 +3,9 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("RevocationCheckOption")]
-  public class Qya
+  [zT("ErrorSeverityType")]
+  public class ErrorSeverityTypeTag
   {
-    public Qya() {}
+    public ErrorSeverityTypeTag() {}
   }
 }

@@ -1,13 +1,11 @@
-using SBTypes;
-
 namespace sbx220w
 {
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("FileTransferMode")]
-  public class QyU
+  [zT("SSLVersion")]
+  public class SSLVersionTag
   {
-    public QyU() {}
+    public SSLVersionTag() {}
   }
 }

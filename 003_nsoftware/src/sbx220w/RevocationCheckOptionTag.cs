@@ -3,9 +3,9 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("OperationStatusType")]
-  public class Qyv
+  [zT("RevocationCheckOption")]
+  public class RevocationCheckOptionTag
   {
-    public Qyv() {}
+    public RevocationCheckOptionTag() {}
   }
 }

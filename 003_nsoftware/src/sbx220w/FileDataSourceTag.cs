@@ -7,12 +7,12 @@ using sbx220w;
 
 namespace sbx220w {
 	/// <summary>
-	/// Marker type carrying the ArchiveTypeEnum name.
+	/// Marker type carrying the FileDataSource name.
 	/// </summary>
-	[zT("ArchiveTypeEnum")]
-	public class QfT {
+	[zT("FileDataSource")]
+	public class FileDataSourceTag {
 		
-		public QfT() {
+		public FileDataSourceTag() {
 		}
 	}
 }

@@ -7,12 +7,12 @@ using sbx220w;
 
 namespace sbx220w {
 	/// <summary>
-	/// Marker type carrying the FileDataSource name.
+	/// Marker type carrying the ArchiveEncryptionType name.
 	/// </summary>
-	[zT("FileDataSource")]
-	public class QfJ {
+	[zT("ArchiveEncryptionType")]
+	public class ArchiveEncryptionTypeTag {
 		
-		public QfJ() {
+		public ArchiveEncryptionTypeTag() {
 		}
 	}
 }

@@ -3,9 +3,10 @@ namespace sbx220w
   /// <summary>
   /// Empty marker type carrying only its zT attribute.
   /// </summary>
-  [zT("SecureTransportPredefinedConfiguration")]
-  public class QyJ
+  [zT("MessageEncoding")]
+  public class MessageEncodingTag
   {
-    public QyJ() {}
+    public MessageEncodingTag() {}
+
   }
 }

@@ -7,12 +7,12 @@ using sbx220w;
 
 namespace sbx220w {
 	/// <summary>
-	/// Marker type carrying the ArchiveActionType name.
+	/// Marker type carrying the ArchiveTypeEnum name.
 	/// </summary>
-	[zT("ArchiveActionType")]
-	public class Qfv {
+	[zT("ArchiveTypeEnum")]
+	public class ArchiveTypeTag {
 		
-		public Qfv() {
+		public ArchiveTypeTag() {
 		}
 	}
 }

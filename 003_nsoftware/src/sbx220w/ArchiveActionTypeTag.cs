@@ -7,12 +7,12 @@ using sbx220w;
 
 namespace sbx220w {
 	/// <summary>
-	/// Marker type carrying the ArchiveEncryptionType name.
+	/// Marker type carrying the ArchiveActionType name.
 	/// </summary>
-	[zT("ArchiveEncryptionType")]
-	public class Qfa {
+	[zT("ArchiveActionType")]
+	public class ArchiveActionTypeTag {
 		
-		public Qfa() {
+		public ArchiveActionTypeTag() {
 		}
 	}
 }
