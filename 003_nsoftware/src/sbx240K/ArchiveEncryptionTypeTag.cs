@@ -4,9 +4,9 @@ namespace sbx240K
 	/// Marker type registered under the name ArchiveEncryptionType; it holds no members.
 	/// </summary>
 	[aQ("ArchiveEncryptionType")]
-	public class dCX
+	public class ArchiveEncryptionTypeTag
 	{
-		public dCX()
+		public ArchiveEncryptionTypeTag()
 		{
 		}
 	}

@@ -4,12 +4,12 @@ namespace sbx240K
 	///  Represents a source of data stored in a local file.
 	/// </summary>
 	[aQ("FileDataSource")]
-	public class dCr
+	public class FileDataSourceTag
 	{
 		/// <summary>
 		/// Holds no members; only its registration name is used.
 		/// </summary>
-		public dCr()
+		public FileDataSourceTag()
 		{
 		}
 	}

@@ -4,9 +4,9 @@ namespace sbx240K
 	/// Marker type registered as ArchiveUserAction, without the "Type" suffix of its file name.
 	/// </summary>
 	[aQ("ArchiveUserAction")]
-	public class dCt
+	public class ArchiveUserActionTag
 	{
-		public dCt()
+		public ArchiveUserActionTag()
 		{
 		}
 	}

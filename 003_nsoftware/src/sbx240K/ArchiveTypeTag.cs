@@ -4,9 +4,9 @@ namespace sbx240K
 	/// Marker type registered under the name ArchiveTypeEnum; it holds no members.
 	/// </summary>
 	[aQ("ArchiveTypeEnum")]
-	public class dCG
+	public class ArchiveTypeTag
 	{
-		public dCG()
+		public ArchiveTypeTag()
 		{
 		}
 	}

@@ -4,9 +4,9 @@ namespace sbx240K
 	/// Marker type registered under the name ArchiveActionType; it holds no members.
 	/// </summary>
 	[aQ("ArchiveActionType")]
-	public class dCu
+	public class ArchiveActionTypeTag
 	{
-		public dCu()
+		public ArchiveActionTypeTag()
 		{
 		}
 	}
