@@ -5,8 +5,8 @@ namespace sbx200m
     /// Placeholder type bound to the ASiCExtractionMode name; it holds no members.
     /// </summary>
     [lC("ASiCExtractionMode")]
-    public class WOB
+    public class ASiCExtractionModeTag
     {
-        public WOB() { }
+        public ASiCExtractionModeTag() { }
     }
 }

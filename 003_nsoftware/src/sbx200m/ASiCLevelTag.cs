@@ -6,8 +6,8 @@ namespace sbx200m
     /// Placeholder type bound to the ASiCLevel name; it holds no members.
     /// </summary>
     [lC("ASiCLevel")]
-    public class WOO
+    public class ASiCLevelTag
     {
-        public WOO() { }
+        public ASiCLevelTag() { }
     }
 }

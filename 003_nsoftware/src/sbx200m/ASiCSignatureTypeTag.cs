@@ -5,8 +5,8 @@ namespace sbx200m
     /// Placeholder type bound to the ASiCSignatureType name; it holds no members.
     /// </summary>
     [lC("ASiCSignatureType")]
-    public class WOY
+    public class ASiCSignatureTypeTag
     {
-        public WOY() { }
+        public ASiCSignatureTypeTag() { }
     }
 }
