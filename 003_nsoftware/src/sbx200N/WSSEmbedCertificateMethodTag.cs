@@ -6,7 +6,7 @@ namespace sbx200N
 	/// Marker type for how a certificate is embedded in a signature, with no members.
 	/// </summary>
 	[DB("WSSEmbedCertificateMethod")]
-	public class vNE
+	public class WSSEmbedCertificateMethodTag
 	{
 	}
 }

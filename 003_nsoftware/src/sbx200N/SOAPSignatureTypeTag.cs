@@ -6,7 +6,7 @@ namespace sbx200N
 	/// Marker type for the SOAP signature kind setting, with no members.
 	/// </summary>
 	[DB("SOAPSignatureType")]
-	public class vNi
+	public class SOAPSignatureTypeTag
 	{
 	}
 }
