@@ -3,19 +3,19 @@ namespace sbx240G {
 	/// Marker types whose attributes name the KMIP enumeration sets.
 	/// </summary>
 	[YK("KMIPObjectState")]
-	public class hoL
+	public class KMIPObjectStateTag
 	{
 	}
 	
 	
 	[YK("KMIPObjectStatus")]
-	public class hoY
+	public class KMIPObjectStatusTag
 	{
 	}
 	
 	
 	[YK("KMIPKeyUsage")]
-	public class hKd
+	public class KMIPKeyUsageTag
 	{
 	}
 }

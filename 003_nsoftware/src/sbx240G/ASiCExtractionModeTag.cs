@@ -4,7 +4,7 @@ namespace sbx240G {
 	/// by the verifier's extraction-mode setter.
 	/// </summary>
 	[YK("ASiCExtractionMode")]
-	public class hoK
+	public class ASiCExtractionModeTag
 	{
 	}
 }
