@@ -4,9 +4,9 @@ using SBWebDAVCommon;
 namespace sbx240J
 {
 	[aF("WebDAVDepth")]
-	public class dxL
+	public class WebDAVDepthTag
 	{
-	public dxL()
+	public WebDAVDepthTag()
 	{
 	}
 	}
@@ -38,9 +38,9 @@ public dxN()
 }
 
 	[aF("OTPAlgorithm")]
-	public class dxR
+	public class OTPAlgorithmTag
 	{
-	public dxR()
+	public OTPAlgorithmTag()
 	{
 	}
 	}
