@@ -9,7 +9,7 @@ namespace sbx200m
 	/// Thread that generates key material of the given bit size, then reports completion back to
 	/// that material.
 	/// </summary>
-	internal sealed class WYY : SBThreading.TElThread
+	internal sealed class KeyGenerationThread : SBThreading.TElThread
 	{
 		#region Constants
 		#endregion
@@ -28,7 +28,7 @@ namespace sbx200m
 		/// </summary>
 		internal void HandleProgress(long total, long current, Object data, ref Boolean cancel)
 		{
-			WYY self = this;
+			KeyGenerationThread self = this;
 			cancel = self.Terminated;
 		}
 		protected internal override void Execute()
@@ -56,7 +56,7 @@ namespace sbx200m
 			// thread has ended.
 			keyMaterial.OnThreadTerminate(this);
 		}
-		public WYY(Boolean createSuspended)
+		public KeyGenerationThread(Boolean createSuspended)
 			: base(createSuspended)
 		{
 			succeeded = false;
@@ -65,7 +65,7 @@ namespace sbx200m
 			errorMessage = "";
 			keyMaterial = null;
 		}
-		public WYY(SBPublicKeyCrypto.TElPublicKeyMaterial material)
+		public KeyGenerationThread(SBPublicKeyCrypto.TElPublicKeyMaterial material)
 			: this(true)
 		{
 			keyMaterial = material;
@@ -99,14 +99,14 @@ namespace sbx200m
 		// Nested Classes
 		public sealed class lI : SBThreading.TElThread.MetaClass
 		{
-			internal static readonly WYY.lI Instance = new WYY.lI();
+			internal static readonly KeyGenerationThread.lI Instance = new KeyGenerationThread.lI();
 			public override Type ActualType()
 			{
-				return typeof(WYY);
+				return typeof(KeyGenerationThread);
 			}
 			public override Object @new(Boolean createSuspended)
 			{
-				return new WYY(createSuspended);
+				return new KeyGenerationThread(createSuspended);
 			}
 		}
 	}

@@ -10,7 +10,7 @@ namespace sbx200m
 	/// Thread that runs one public-key operation, either on buffers already held by crypto or on
 	/// the streams given here.
 	/// </summary>
-	internal sealed class WYB : SBThreading.TElThread
+	internal sealed class PublicKeyOperationThread : SBThreading.TElThread
 	{
 		#region Constants
 		#endregion
@@ -32,7 +32,7 @@ namespace sbx200m
 		#region Class Constructor, Destructor and Methods
 		internal void HandleProgress(long total, long current, Object data, ref Boolean cancel)
 		{
-			WYB self = this;
+			PublicKeyOperationThread self = this;
 			cancel = self.Terminated;
 		}
 		protected internal override void Execute()
@@ -93,7 +93,7 @@ namespace sbx200m
 			// thread ended.
 			crypto.OnThreadTerminate(this);
 		}
-		public WYB(Boolean createSuspended)
+		public PublicKeyOperationThread(Boolean createSuspended)
 			: base(createSuspended)
 		{
 			crypto = null;
@@ -104,7 +104,7 @@ namespace sbx200m
 			succeeded = false;
 			errorMessage = "";
 		}
-		public WYB(SBPublicKeyCrypto.TElPublicKeyCrypto cryptoObject)
+		public PublicKeyOperationThread(SBPublicKeyCrypto.TElPublicKeyCrypto cryptoObject)
 			: this(true)
 		{
 			crypto = cryptoObject;
@@ -162,14 +162,14 @@ namespace sbx200m
 		// Nested Classes
 		public sealed class ld : SBThreading.TElThread.MetaClass
 		{
-			internal static readonly WYB.ld Instance = new WYB.ld();
+			internal static readonly PublicKeyOperationThread.ld Instance = new PublicKeyOperationThread.ld();
 			public override Type ActualType()
 			{
-				return typeof(WYB);
+				return typeof(PublicKeyOperationThread);
 			}
 			public override Object @new(Boolean createSuspended)
 			{
-				return new WYB(createSuspended);
+				return new PublicKeyOperationThread(createSuspended);
 			}
 		}
 	}
