@@ -219,7 +219,7 @@ namespace nsoftware.SecureBlackbox {
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-			return new sbx220w.QyO(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
+			return new sbx220w.TransformingEnumerator(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
 		}
         
 		/// <summary>
@@ -512,7 +512,7 @@ namespace nsoftware.SecureBlackbox {
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-			return new sbx220w.QyO(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
+			return new sbx220w.TransformingEnumerator(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
 		}
         
 		/// <summary>

@@ -183,7 +183,7 @@ namespace nsoftware.SecureBlackbox {
         }
 
         IEnumerator IEnumerable.GetEnumerator() {
-            return new sbx220w.QyO(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
+            return new sbx220w.TransformingEnumerator(m_List.GetEnumerator(), new sbx220w.QyQ(Wrap));
         }
 
         #region ICloneable Members

@@ -199,7 +199,7 @@ namespace nsoftware.SecureBlackbox {
 
     // IList members
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-      return new sbx220w.QyO(m_List.GetEnumerator(), Wrap);
+      return new sbx220w.TransformingEnumerator(m_List.GetEnumerator(), Wrap);
     }
     public int Add(object value) {
       if (readOnly)

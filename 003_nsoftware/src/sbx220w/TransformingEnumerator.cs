@@ -6,7 +6,7 @@ namespace sbx220w
   /// Wraps an enumerator so that Current passes each element through macro; MoveNext and Reset go
   /// straight to the inner enumerator.
   /// </summary>
-  public class QyO:IEnumerator
+  public class TransformingEnumerator:IEnumerator
   {
     private IEnumerator iter;
     private Core.ObjectTransformEvent macro;
@@ -24,11 +24,11 @@ namespace sbx220w
 
     protected object C()
     {
-      QyO _this = this;
+      TransformingEnumerator _this = this;
       return _this.Q(iter.Current);
     }
 
-    public QyO(IEnumerator tuIterCtor, Core.ObjectTransformEvent tuMacroCtor)
+    public TransformingEnumerator(IEnumerator tuIterCtor, Core.ObjectTransformEvent tuMacroCtor)
     {
       iter = tuIterCtor;
       macro = tuMacroCtor;
@@ -48,7 +48,7 @@ namespace sbx220w
     {
       get
       {
-        QyO _this = this;
+        TransformingEnumerator _this = this;
         return _this.C();
       }
     }
