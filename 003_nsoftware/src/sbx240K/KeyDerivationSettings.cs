@@ -3,7 +3,7 @@ using SBUtils;
 
 namespace sbx240K
 {
-	internal sealed class diB
+	internal sealed class KeyDerivationSettings
 	{
 		protected internal byte[] l;
 		protected internal byte[] v;
@@ -143,7 +143,7 @@ namespace sbx240K
 			}
 			return buffer;
 		}
-		public diB()
+		public KeyDerivationSettings()
 		{
 			E();
 		}
@@ -162,7 +162,7 @@ namespace sbx240K
 		/// The arrays are shared with source, not copied, so changing their bytes affects both
 		/// objects.
 		/// </summary>
-		public void b(diB source)
+		public void b(KeyDerivationSettings source)
 		{
 			l = source.l;
 			v = source.v;
