@@ -7,7 +7,7 @@ namespace sbx240M
   /// Key-derivation settings: the algorithm identifier (M, with parameters u), and for PBKDF2 a
   /// salt d, a count Q, an optional length gjq and an HMAC algorithm gjr.
   /// </summary>
-  internal sealed class Thk
+  internal sealed class KeyDerivationSettings
   {
     protected internal byte[] M;
 
@@ -130,9 +130,9 @@ namespace sbx240M
       return buffer;
     }
 
-    public Thk()
+    public KeyDerivationSettings()
     {
-      Thk self = this;
+      KeyDerivationSettings self = this;
       self.k();
     }
 
@@ -150,7 +150,7 @@ namespace sbx240M
     /// <summary>
     /// The arrays are shared with source rather than copied.
     /// </summary>
-    public void k(Thk source)
+    public void k(KeyDerivationSettings source)
     {
       M = source.M;
       u = source.u;
@@ -162,7 +162,7 @@ namespace sbx240M
 
     public void J(SBASN1Tree.TElASN1ConstrainedTag tag)
     {
-      Thk self = this;
+      KeyDerivationSettings self = this;
       byte[] oid = null;
       byte[] parameters = null;
       self.k();
@@ -182,7 +182,7 @@ namespace sbx240M
     /// </summary>
     public void q(SBASN1Tree.TElASN1ConstrainedTag tag)
     {
-      Thk self = this;
+      KeyDerivationSettings self = this;
       if (SBBufferUtils.__Global.CompareContent(self.M, SBConstants.__Global.SB_OID_PBKDF2))
         self.u = self.G();
       SBPKCS7Utils.__Global.SaveAlgorithmIdentifier(tag, self.M, self.u, 0, true);
