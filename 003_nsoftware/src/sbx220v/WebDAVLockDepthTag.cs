@@ -1,0 +1,28 @@
+using SBWebDAVClient;
+using SBWebSocketClient;
+using SBWebSocketServer;
+using SBSMTPClient;
+using SBStrUtils;
+using SBUtils;
+using SBPGPKeys;
+using SBTSPClient;
+using SBX509;
+using SBJSON;
+using SBASN1Tree;
+using SBSocket;
+using SBRandom;
+using SBCryptoProv;
+
+namespace sbx220v
+{
+	/// <summary>
+	/// Marker type named "WebDAVLockDepth" through the ZF attribute; it has no members.
+	/// </summary>
+	[ZF("WebDAVLockDepth")]
+	public class WebDAVLockDepthTag
+	{
+		public WebDAVLockDepthTag()
+		{
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using SBTypes;
+
+namespace sbx220w
+{
+  /// <summary>
+  /// Empty marker type carrying only its zT attribute.
+  /// </summary>
+  [zT("FileTransferMode")]
+  public class FileTransferModeTag
+  {
+    public FileTransferModeTag() {}
+  }
+}
