@@ -3,16 +3,16 @@ using System;
 namespace ipw240x
 {
 /************************************************************************************************************************/
-internal sealed class sbP		/* Simple symbol table */
+internal sealed class SymbolTable		/* Simple symbol table */
 {
-	private sbP.Entry[] buckets;
+	private SymbolTable.Entry[] buckets;
 	private int count;
 	private int mask;
 	private int hashSeed;
 
-	public sbP() {
+	public SymbolTable() {
 		this.mask = 31;
-		buckets = new sbP.Entry[this.mask + 1];
+		buckets = new SymbolTable.Entry[this.mask + 1];
 		this.hashSeed = Environment.TickCount;
 	}
 
@@ -33,8 +33,8 @@ internal sealed class sbP		/* Simple symbol table */
 		seed -= (seed >> 11);
 		seed -= (seed >> 5);
 
-		for (sbP.Entry j = buckets[seed & this.mask];j != null;j = j.next) {
-			if (j.hash == seed && ipw240x.sbP.D(j.symbol, b, c, e)) {
+		for (SymbolTable.Entry j = buckets[seed & this.mask];j != null;j = j.next) {
+			if (j.hash == seed && ipw240x.SymbolTable.D(j.symbol, b, c, e)) {
 				return j.symbol;
 			}
 		}
@@ -44,7 +44,7 @@ internal sealed class sbP		/* Simple symbol table */
 
 	private string AddSymbol(string b, int c) {
 		int e = c & this.mask;
-		ipw240x.sbP.Entry f = new ipw240x.sbP.Entry(b, c, buckets[e]);
+		ipw240x.SymbolTable.Entry f = new ipw240x.SymbolTable.Entry(b, c, buckets[e]);
 		buckets[e] = f;
 		if (this.count++ == this.mask) {
 			this.Rehash();
@@ -54,13 +54,13 @@ internal sealed class sbP		/* Simple symbol table */
 
 	private void Rehash() {
 		int b = (this.mask << 1) + 1;
-		ipw240x.sbP.Entry[] c = new ipw240x.sbP.Entry[b + 1];
-		ipw240x.sbP.Entry[] e = buckets;
+		ipw240x.SymbolTable.Entry[] c = new ipw240x.SymbolTable.Entry[b + 1];
+		ipw240x.SymbolTable.Entry[] e = buckets;
 		for (int i = 0;i < e.Length;i++) {
-			ipw240x.sbP.Entry f = e[i];
+			ipw240x.SymbolTable.Entry f = e[i];
 			while (f != null) {
 				int g = f.hash & b;
-				ipw240x.sbP.Entry j = f.next;
+				ipw240x.SymbolTable.Entry j = f.next;
 				f.next = c[g];
 				c[g] = f;
 				f = j;
@@ -83,9 +83,9 @@ internal sealed class sbP		/* Simple symbol table */
 	{
 		public string symbol;
 		public int hash;
-		public sbP.Entry next;
+		public SymbolTable.Entry next;
 
-		public Entry(string b, int c, sbP.Entry e) {
+		public Entry(string b, int c, SymbolTable.Entry e) {
 			symbol = b;
 			hash = c;
 			this.next = e;
