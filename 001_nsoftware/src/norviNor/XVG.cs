@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Option-negotiation event contract that inherits the secure-channel events of XVs.
+  /// Option-negotiation event contract that inherits the secure-channel events of ISslClientEvents.
   /// </summary>
-  internal interface XVG : XVs {
+  internal interface XVG : ISslClientEvents {
     void FireCommand(int command);
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);

@@ -3,9 +3,9 @@ using System;
 namespace norviNor {
   /// <summary>
   /// Storage listing contract; it inherits the transfer events of XVX and the secure-channel events
-  /// of XVs.
+  /// of ISslClientEvents.
   /// </summary>
-  internal interface XVV : XVX, XVs {
+  internal interface XVV : XVX, ISslClientEvents {
     void FireBucketList(String status,String errorcode,String bucketname,String creationdate);
     void FireMetadataList(String metaname,String metadata);
     /// <summary>

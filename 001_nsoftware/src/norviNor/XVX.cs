@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Transfer event contract that inherits XVs.
+  /// Transfer event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVX : XVs {
+  internal interface XVX : ISslClientEvents {
     void FireEndTransfer(int direction);
     void FireError(int errorCode,String Description);
     void FireHeader(String field,String value);

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Mail-command event contract that inherits XVs.
+  /// Mail-command event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVd : XVs {
+  internal interface XVd : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     /// <summary>
     /// Each call reports one expanded record.

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// HTTP-style event contract that inherits XVs.
+  /// HTTP-style event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVe : XVs {
+  internal interface XVe : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

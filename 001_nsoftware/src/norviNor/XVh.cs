@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Web-storage event contract that inherits XVs.
+  /// Web-storage event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVh : XVs {
+  internal interface XVh : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Messaging event contract that inherits XVs.
+  /// Messaging event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVn : XVs {
+  internal interface XVn : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireConnected(int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// HTTP upload event contract that inherits XVs.
+  /// HTTP upload event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVr : XVs {
+  internal interface XVr : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

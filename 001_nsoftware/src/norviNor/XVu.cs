@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Feed event contract on top of HTTP events; inherits XVs.
+  /// Feed event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XVu : XVs {
+  internal interface XVu : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

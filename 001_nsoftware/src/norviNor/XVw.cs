@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Short-named callback contract that inherits XVs.
+  /// Short-named callback contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVw : XVs {
+  internal interface XVw : ISslClientEvents {
     void B(byte[] buffer,int offset,int len);
     void G(byte[] buffer,int offset,int len);
     void o();

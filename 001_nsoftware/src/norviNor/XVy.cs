@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Socket-style event contract with ping data; inherits XVs.
+  /// Socket-style event contract with ping data; inherits ISslClientEvents.
   /// </summary>
-  internal interface XVy : XVs {
+  internal interface XVy : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     /// <summary>

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Short-named secure-channel contract that extends XVa.
+  /// Short-named secure-channel contract that extends ISslServerEvents.
   /// </summary>
-  internal interface XVz : XVa {
+  internal interface XVz : ISslServerEvents {
     void x(String host,String certEncoded,String certSubject,String certIssuer,String[] certStore,String certStorePassword,String clientAuth,int[] ciphersuiteIds,String[] lookupHosts,String[] certSubjects,int[] certStoreTypes);
     void g(String hostName);
     void l(String address,int port,String message);

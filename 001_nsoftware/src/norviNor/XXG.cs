@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Authorization-flow event contract on top of HTTP events; inherits XVs.
+  /// Authorization-flow event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XXG : XVs {
+  internal interface XXG : ISslClientEvents {
     /// <summary>
     /// extraKeys and extraVals are parallel arrays; index i of one goes with index i of the other.
     /// </summary>

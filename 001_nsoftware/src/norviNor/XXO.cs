@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Event contract that inherits XVs; transfers are keyed by direction.
+  /// Event contract that inherits ISslClientEvents; transfers are keyed by direction.
   /// </summary>
-  internal interface XXO : XVs {
+  internal interface XXO : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireHeader(String field,String value);
     void FireMessageList(int certLength,String cert,int status);

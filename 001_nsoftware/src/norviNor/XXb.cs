@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Directory-change event contract on top of HTTP events; inherits XVs.
+  /// Directory-change event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XXb : XVs {
+  internal interface XXb : ISslClientEvents {
     void FireEntity(String securityIdentifier);
     /// <summary>
     /// Each entry event reports one changed attribute value for a distinguished name.

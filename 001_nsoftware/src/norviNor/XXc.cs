@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Combined HTTP and XML event contract that inherits XVs.
+  /// Combined HTTP and XML event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXc : XVs {
+  internal interface XXc : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Short-named contract that inherits XVs; several names are overloaded by parameter list.
+  /// Short-named contract that inherits ISslClientEvents; several names are overloaded by parameter list.
   /// </summary>
-  internal interface XXd : XVs {
+  internal interface XXd : ISslClientEvents {
     void m(int code,String text);
     void B(String name,int code,String text);
     void A(int code,String text);

@@ -3,9 +3,9 @@ using System.Threading.Tasks;
 
 namespace norviNor {
   /// <summary>
-  /// Short-named contract that inherits XVs; methods returning Task must be awaited.
+  /// Short-named contract that inherits ISslClientEvents; methods returning Task must be awaited.
   /// </summary>
-  internal interface XXe : XVs {
+  internal interface XXe : ISslClientEvents {
     Task eS(int code,String text);
     void ef(String name,int code,String text);
     Task ey(int code,String text);

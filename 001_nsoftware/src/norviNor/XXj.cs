@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Event contract that inherits XVs; transfers are keyed by transferId.
+  /// Event contract that inherits ISslClientEvents; transfers are keyed by transferId.
   /// </summary>
-  internal interface XXj : XVs {
+  internal interface XXj : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireGroupList(String groupDescription,long groupID,long gIDNumber,bool isAdmin);
     void FireGroupOverview(long groupID,String groupName,String url,String ownerName,String ownerURL,String time,long photoCount,long fileCount,String description);

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Mail event contract that inherits XVs.
+  /// Mail event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXu : XVs {
+  internal interface XXu : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireHeader(String field,String value);
     void FireMailboxACL(String mailboxName,String user,String rights);

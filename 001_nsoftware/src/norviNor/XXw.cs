@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Directory event contract that inherits XVs.
+  /// Directory event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXw : XVs {
+  internal interface XXw : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

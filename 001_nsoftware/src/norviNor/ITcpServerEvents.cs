@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Server-side contract keyed by remote address; it extends XVa.
+  /// Server-side contract keyed by remote address; it extends ISslServerEvents.
   /// </summary>
-  internal interface XXX : XVa {
+  internal interface ITcpServerEvents : ISslServerEvents {
     void FireConnected(String address,int port,String Description);
     /// <summary>
     /// accept is a one-element array written by the handler.

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Base secure-channel contract that many event contracts here inherit.
   /// </summary>
-  internal interface XVs {
+  internal interface ISslClientEvents {
     void FireSSLStatus(String state);
     /// <summary>
     /// accept is a one-element array; the handler writes to it and the raiser reads it back.

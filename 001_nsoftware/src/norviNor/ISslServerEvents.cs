@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Secure-channel contract for client authentication and connection requests.
   /// </summary>
-  internal interface XVa {
+  internal interface ISslServerEvents {
     void FireSSLClientAuthentication(String host,byte[] certEncoded,String certSubject,String certIssuer,String status,bool[] accept);
     void FireSSLStatus(String host,String message);
     /// <summary>

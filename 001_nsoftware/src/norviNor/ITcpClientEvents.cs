@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Single-connection data contract that inherits XVs.
+  /// Single-connection data contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXm : XVs {
+  internal interface ITcpClientEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDataIn(byte[] data,bool last);
