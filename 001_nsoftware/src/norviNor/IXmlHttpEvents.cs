@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Combined HTTP and XML event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXc : ISslClientEvents {
+  internal interface IXmlHttpEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

@@ -2,10 +2,10 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// Storage listing contract; it inherits the transfer events of XVX and the secure-channel events
+  /// Storage listing contract; it inherits the transfer events of IRestTransferEvents and the secure-channel events
   /// of ISslClientEvents.
   /// </summary>
-  internal interface XVV : XVX, ISslClientEvents {
+  internal interface IStorageEvents : IRestTransferEvents, ISslClientEvents {
     void FireBucketList(String status,String errorcode,String bucketname,String creationdate);
     void FireMetadataList(String metaname,String metadata);
     /// <summary>

@@ -2,9 +2,9 @@ using System;
 
 namespace norviNor {
   /// <summary>
-  /// HTTP-style event contract that inherits ISslClientEvents.
+  /// Feed event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XVf : ISslClientEvents {
+  internal interface IOpmlEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);
@@ -12,13 +12,15 @@ namespace norviNor {
     void FireRedirect(String location,bool[] accept);
     void FireSetCookie(String name,String value,String expires,String domain,String path,bool secure);
     void FireStatus(String httpVersion,int statusCode,String Description);
+    void FireLog(int logLevel,String message,String logType);
     void FireStartTransfer(int direction);
-    /// <summary>
-    /// This transfer event carries no payload, only counts and percentage.
-    /// </summary>
-    void FireTransfer(int direction,long bytesTransferred,int percentDone);
+    void FireTransfer(int direction,long bytesTransferred,int percentDone,byte[] text);
     void FireEndTransfer(int direction);
     void FireError(int errorCode,String Description);
-    void FireLog(int logLevel,String message,String logType);
+    void FireOPMLHeader(String title,String dateModified);
+    /// <summary>
+    /// Each outline call gives its nesting level; isComment is passed as a String, not a bool.
+    /// </summary>
+    void FireOPMLOutline(int level,String text,String type,String created,String description,String language,String title,String url,String xmlUrl,String isComment);
   }
 }

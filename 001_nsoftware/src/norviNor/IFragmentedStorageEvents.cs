@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Contract that adds part and fragment events to the storage and transfer contracts.
   /// </summary>
-  internal interface XVm : XVV, XVX, ISslClientEvents {
+  internal interface IFragmentedStorageEvents : IStorageEvents, IRestTransferEvents, ISslClientEvents {
     /// <summary>
     /// keep is a one-element array; the handler writes to it.
     /// </summary>

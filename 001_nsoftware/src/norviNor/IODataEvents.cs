@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Directory-change event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XXb : ISslClientEvents {
+  internal interface IODataEvents : ISslClientEvents {
     void FireEntity(String securityIdentifier);
     /// <summary>
     /// Each entry event reports one changed attribute value for a distinguished name.

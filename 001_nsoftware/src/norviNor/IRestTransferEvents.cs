@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Transfer event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVX : ISslClientEvents {
+  internal interface IRestTransferEvents : ISslClientEvents {
     void FireEndTransfer(int direction);
     void FireError(int errorCode,String Description);
     void FireHeader(String field,String value);
