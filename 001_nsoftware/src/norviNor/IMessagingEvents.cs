@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Messaging event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVn : ISslClientEvents {
+  internal interface IMessagingEvents : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireConnected(int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Directory event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXw : ISslClientEvents {
+  internal interface IDirectoryEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

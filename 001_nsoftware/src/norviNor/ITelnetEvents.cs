@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Option-negotiation event contract that inherits the secure-channel events of ISslClientEvents.
   /// </summary>
-  internal interface XVG : ISslClientEvents {
+  internal interface ITelnetEvents : ISslClientEvents {
     void FireCommand(int command);
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Mail-command event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVd : ISslClientEvents {
+  internal interface ISmtpEvents : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     /// <summary>
     /// Each call reports one expanded record.

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Event contract that inherits ISslClientEvents; transfers are keyed by direction.
   /// </summary>
-  internal interface XXO : ISslClientEvents {
+  internal interface IMailboxEvents : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireHeader(String field,String value);
     void FireMessageList(int certLength,String cert,int status);
