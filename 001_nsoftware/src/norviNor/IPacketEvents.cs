@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Packet and connection event contract where each connection event is keyed by address and port.
   /// </summary>
-  internal interface XVT {
+  internal interface IPacketEvents {
     void FireError(int errorCode,String Description);
     void FirePacketIn(int protocol,String ipVersion,int optionType,String fragment,String sourceAddress,String destinationAddress,String data,bool more,byte[] messageB,String tag,int len);
     void FireConnected(String address,int port,int statusCode,String Description);

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Contract with progress, error and header events.
   /// </summary>
-  internal interface XXa {
+  internal interface IMimeEvents {
     void FireProgress(int certLength);
     void FireError(int errorCode,String Description);
     /// <summary>

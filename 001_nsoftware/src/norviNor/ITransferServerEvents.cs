@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Multi-connection event contract; connectionId tells which connection an event concerns.
   /// </summary>
-  internal interface XVP {
+  internal interface ITransferServerEvents {
     void FireConnected(String connectionId,int statusCode,String Description);
     /// <summary>
     /// accept is a one-element array; the handler writes element 0 to admit or refuse the
