@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Mail event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XXu : ISslClientEvents {
+  internal interface IImapEvents : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireHeader(String field,String value);
     void FireMailboxACL(String mailboxName,String user,String rights);

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Socket-style event contract with ping data; inherits ISslClientEvents.
   /// </summary>
-  internal interface XVy : ISslClientEvents {
+  internal interface IWebSocketClientEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     /// <summary>

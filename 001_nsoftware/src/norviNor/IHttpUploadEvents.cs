@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// HTTP upload event contract that inherits ISslClientEvents.
   /// </summary>
-  internal interface XVr : ISslClientEvents {
+  internal interface IHttpUploadEvents : ISslClientEvents {
     void FireConnected(int statusCode,String Description);
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireDisconnected(int statusCode,String Description);

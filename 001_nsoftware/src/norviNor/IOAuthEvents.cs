@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Authorization-flow event contract on top of HTTP events; inherits ISslClientEvents.
   /// </summary>
-  internal interface XXG : ISslClientEvents {
+  internal interface IOAuthEvents : ISslClientEvents {
     /// <summary>
     /// extraKeys and extraVals are parallel arrays; index i of one goes with index i of the other.
     /// </summary>

@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Certificate event contract covering chains, lists, keys and stores.
   /// </summary>
-  internal interface Vwe {
+  internal interface ICertificateEvents {
     /// <summary>
     /// chainLength and chainErrorCode describe the chain this certificate belongs to.
     /// </summary>
