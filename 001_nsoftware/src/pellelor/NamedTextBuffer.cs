@@ -3,15 +3,15 @@ using HoU = TlsHandshake.ByteBuffer;
 using pellelor;
 
 namespace pellelor {
-    internal sealed class Hwc : Hop {
+    internal sealed class NamedTextBuffer : Hop {
         //public properties
         private string name;
         private string attributes;
-        public Hwc():this("","","") {}
+        public NamedTextBuffer():this("","","") {}
 
-        public Hwc(string name, string value):this(name, value, "") {}
+        public NamedTextBuffer(string name, string value):this(name, value, "") {}
         private HoU data = new HoU();
-        public Hwc(string name, string value, string attributes) {
+        public NamedTextBuffer(string name, string value, string attributes) {
             this.name = name;
             data.WithEncoding("UTF-8");
             data.SetText(value);
@@ -42,7 +42,7 @@ namespace pellelor {
             this.attributes = attributes;
         }
         public override object Clone() {
-            Hwc copy = (Hwc)MemberwiseClone();
+            NamedTextBuffer copy = (NamedTextBuffer)MemberwiseClone();
             copy.data = new HoU();
             copy.data.WithEncoding("UTF-8");
             copy.data.SetText(data.ToStringWithEncoding());
