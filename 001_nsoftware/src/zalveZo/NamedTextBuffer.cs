@@ -2,20 +2,20 @@ using Cpd = AeadCipher.CloneableBase;
 using Cpb = TlsHandshake.ByteBuffer;
 using System;
 namespace zalveZo {
-internal sealed class CKl : Cpd {
+internal sealed class NamedTextBuffer : Cpd {
 	private string name;
 	private string attribute;
-	public CKl() : this("", "", "") { }
-	public CKl(string name, string value) : this(name, value, "") { }
+	public NamedTextBuffer() : this("", "", "") { }
+	public NamedTextBuffer(string name, string value) : this(name, value, "") { }
 	private Cpb valueBuffer = new Cpb();
-	public CKl(string name, string value, string attribute) {
+	public NamedTextBuffer(string name, string value, string attribute) {
 		this.name = name; valueBuffer.WithEncoding("UTF-8"); valueBuffer.SetText(value); this.attribute = attribute;
 	}
 	/// <summary>
 	/// attribute is left null here, unlike the string constructors, which default it to an empty
 	/// string.
 	/// </summary>
-	public CKl(string name, byte[] data, int length) {
+	public NamedTextBuffer(string name, byte[] data, int length) {
 		this.name = name; valueBuffer.WithEncoding("UTF-8"); valueBuffer.SetContentBytes(data, length);
 	}
 	public string M() { return name; }
@@ -35,7 +35,7 @@ internal sealed class CKl : Cpd {
 	/// either one changes only that one's value.
 	/// </summary>
 	public override Object Clone() {
-		CKl copy = (CKl)MemberwiseClone(); copy.valueBuffer = new Cpb(); copy.valueBuffer.WithEncoding("UTF-8");
+		NamedTextBuffer copy = (NamedTextBuffer)MemberwiseClone(); copy.valueBuffer = new Cpb(); copy.valueBuffer.WithEncoding("UTF-8");
 		copy.valueBuffer.SetContentBytes(valueBuffer.GetRange(0, valueBuffer.GetLength()), valueBuffer.GetLength()); return copy;
 	}
 }
