@@ -10,7 +10,7 @@ namespace ipw240P {
 	/// <summary>
 	/// Encapsulates the credentials of a principal within an authentication domain.
 	/// </summary>
-	internal sealed class eMI : IDisposable {
+	internal sealed class SecurityCredentialsHandle : IDisposable {
         private int protocol;
         private bool isServer;
         private bool useMachineStore;
@@ -26,10 +26,10 @@ namespace ipw240P {
         /// Constructs a new instance of SecurityCredentialsHandle given a base SecHandle.
         /// </summary>
         /// <param name="handle">A base SecHandle to use for the SecurityCredentialsHandle.</param>
-        public eMI(SecHandle handle) {
+        public SecurityCredentialsHandle(SecHandle handle) {
             this.handle = handle;
         }
-        ~eMI() {
+        ~SecurityCredentialsHandle() {
             // The finalizer frees the handle without the managed path; Dispose frees it and
             // suppresses finalization.
             Release(false);
@@ -67,9 +67,9 @@ namespace ipw240P {
         }
         
         public override bool Equals(object obj) {
-            if (obj == null || !(obj is eMI)) return false;
+            if (obj == null || !(obj is SecurityCredentialsHandle)) return false;
             else {
-                eMI other = obj as eMI;
+                SecurityCredentialsHandle other = obj as SecurityCredentialsHandle;
                 // Two instances are equal only when both hold handles with the same lower and
                 // upper words; a null handle is never equal.
                 if (handle == null || other.k() == null) return false;
