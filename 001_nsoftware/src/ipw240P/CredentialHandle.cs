@@ -3,7 +3,7 @@ namespace ipw240p
 	using nsoftware.Sys.Internal.Public;
 	using System;
 	
-	internal sealed class dJd : IDisposable
+	internal sealed class CredentialHandle : IDisposable
 	{	
 		private int m_version;
 		private bool m_secure;
@@ -16,7 +16,7 @@ namespace ipw240p
 		private SecHandle m_credsHandle = null;
 		private bool m_bDisposed = false;
 
-		public dJd(SecHandle credsHandle) 
+		public CredentialHandle(SecHandle credsHandle) 
 		{
 			this.m_credsHandle = credsHandle;
 		}
@@ -24,7 +24,7 @@ namespace ipw240p
 		/// <summary>
 		/// The finalizer frees the SSPI credentials handle if Dispose was never called.
 		/// </summary>
-		~dJd() 
+		~CredentialHandle() 
 		{
 			Dispose(false);
 		}
@@ -65,10 +65,10 @@ namespace ipw240p
 		
 		public override bool Equals(Object obj) 
 		{
-			if ((obj == null) || !(obj is dJd)) 
+			if ((obj == null) || !(obj is CredentialHandle)) 
 				return false;  
 							
-			dJd cacheItem = obj as dJd;
+			CredentialHandle cacheItem = obj as CredentialHandle;
 			
 			// Two items with no handle are never equal, even when the item is compared with
 			// itself.
