@@ -6,14 +6,14 @@ namespace ipw240P {
     /// Holds two strings; the no-argument form starts both empty, so the null handling in g(Object)
     /// and h rests on these values.
     /// </summary>
-    internal sealed class MQQ {
+    internal sealed class StringPair {
 	private String first;
 	private String second;
 
-	public MQQ() : this("", "") {
+	public StringPair() : this("", "") {
 	}
 
-	public MQQ(String s1, String s2) {
+	public StringPair(String s1, String s2) {
 	    first = s1;
 	    second = s2;
 	}
@@ -27,15 +27,15 @@ namespace ipw240P {
 	}
 
 	/// <summary>
-	/// Returns null only for null input; any object that is not an MQQ gives an empty pair, not an
+	/// Returns null only for null input; any object that is not a StringPair gives an empty pair, not an
 	/// exception.
 	/// </summary>
-	public static MQQ g(Object obj) {
+	public static StringPair g(Object obj) {
 	    if (obj == null)
 		return null;
-	    MQQ out_obj = new MQQ();
-	    if (obj is MQQ) {
-		MQQ val = (MQQ)obj;
+	    StringPair out_obj = new StringPair();
+	    if (obj is StringPair) {
+		StringPair val = (StringPair)obj;
 		out_obj.first = val.first;
 		out_obj.second = val.second;
 	    }
@@ -47,8 +47,8 @@ namespace ipw240P {
 	/// another type throws on the cast.
 	/// </summary>
 	public static bool h(Object obj, Object y) {
-	    MQQ out_x = obj == null ? new MQQ() : (MQQ)obj;
-	    MQQ out_y = y == null ? new MQQ() : (MQQ)y;
+	    StringPair out_x = obj == null ? new StringPair() : (StringPair)obj;
+	    StringPair out_y = y == null ? new StringPair() : (StringPair)y;
 	    return out_x.first.Equals(out_y.first) && out_x.second.Equals(out_y.second);
 	}
     }
