@@ -6,18 +6,18 @@ namespace ipw240P {
     /// Three strings used for progress reporting; the two-argument constructor leaves the third one
     /// empty.
     /// </summary>
-    internal sealed class MQy {
+    internal sealed class StringTriplet {
 	private string first;
 	private string second;
 	private string third;
 
-	public MQy() : this("", "", "") {
+	public StringTriplet() : this("", "", "") {
 	}
 
-	public MQy(string s1, string s2) : this(s1, s2, "") {
+	public StringTriplet(string s1, string s2) : this(s1, s2, "") {
 	}
 
-	public MQy(string s1, string s2, string s3) {
+	public StringTriplet(string s1, string s2, string s3) {
 	    first = s1;
 	    second = s2;
 	    third = s3;
@@ -55,12 +55,12 @@ namespace ipw240P {
 	/// A null argument gives null, while an object of any other type gives a new all-empty
 	/// instance.
 	/// </summary>
-	public static MQy q(Object obj) {
+	public static StringTriplet q(Object obj) {
 	    if (obj == null)
 		return null;
-	    MQy out_obj = new MQy();
-	    if (obj is MQy) {
-		MQy val = (MQy)obj;
+	    StringTriplet out_obj = new StringTriplet();
+	    if (obj is StringTriplet) {
+		StringTriplet val = (StringTriplet)obj;
 		out_obj.first = val.first;
 		out_obj.second = val.second;
 		out_obj.third = val.third;
@@ -73,8 +73,8 @@ namespace ipw240P {
 	/// throws on the cast.
 	/// </summary>
 	public static bool s(Object obj, Object y) {
-	    MQy out_x = obj == null ? new MQy() : (MQy)obj;
-	    MQy out_y = y == null ? new MQy() : (MQy)y;
+	    StringTriplet out_x = obj == null ? new StringTriplet() : (StringTriplet)obj;
+	    StringTriplet out_y = y == null ? new StringTriplet() : (StringTriplet)y;
 	    return out_x.first.Equals(out_y.first) && out_x.second.Equals(out_y.second) &&
 		out_x.third.Equals(out_y.third);
 	}
