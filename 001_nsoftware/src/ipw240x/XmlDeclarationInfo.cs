@@ -4,11 +4,11 @@ using ipw240x;
 namespace ipw240x {
 /************************************************************************************************************************/
 
-internal sealed class ssC : Nk {
-	public ssC() {
+internal sealed class XmlDeclarationInfo : Nk {
+	public XmlDeclarationInfo() {
 	}
 
-	public ssC(string versionValue, string encodingValue, bool standaloneValue) {
+	public XmlDeclarationInfo(string versionValue, string encodingValue, bool standaloneValue) {
 		version = versionValue;
 		encoding = encodingValue;
 		standalone = standaloneValue;
