@@ -5,15 +5,15 @@ namespace ipw240P {
   /// <summary>
   /// Holds a text value and a number. Both can be changed after construction.
   /// </summary>
-  internal sealed class dVB : dxN {
+  internal sealed class TextNumberPair : dxN {
     private string text; // Type String
     private int number; //Type int
 
-    public dVB() : this("", 0) {}
+    public TextNumberPair() : this("", 0) {}
 
-    public dVB(string aValue) : this(aValue, 0) {}
+    public TextNumberPair(string aValue) : this(aValue, 0) {}
 
-    public dVB(string aValue, int aValue1) {
+    public TextNumberPair(string aValue, int aValue1) {
       this.text = aValue;
       number = aValue1;
     }
