@@ -3,19 +3,19 @@ using System;
 
 namespace priveRo
 {
-    internal sealed class jjV : jRU
+    internal sealed class HostInfo : jRU
     {
         string host;
         int port;
 
-        public jjV() : this("", 0) { }
+        public HostInfo() : this("", 0) { }
 
         /// <summary>
         /// Port defaults to zero when only a host is given.
         /// </summary>
-        public jjV(string host) : this(host, 0) { }
+        public HostInfo(string host) : this(host, 0) { }
 
-        public jjV(string host, int port)
+        public HostInfo(string host, int port)
         {
             this.host = host;
             this.port = port;
