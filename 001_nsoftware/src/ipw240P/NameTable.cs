@@ -8,10 +8,10 @@ using System.Text;
 #pragma warning disable 0169
 #pragma warning disable 0414
 
-// dFF (String Interning)
+// NameTable (String Interning)
 // -- A cache table for string objects.
 
-sealed class dFF {
+sealed class NameTable {
 
     /// <summary>
     /// Chain node. Hash is stored so a rehash never recomputes it.
@@ -35,7 +35,7 @@ sealed class dFF {
     /// </summary>
     private int seed;
 
-    public dFF() {
+    public NameTable() {
         // The table size is always mask + 1, a power of two, so hash & mask picks a bucket. It
         // starts at 32.
         mask = 31;
@@ -64,7 +64,7 @@ sealed class dFF {
             Entry entry = buckets[hash & mask];
             while ( entry != null ) {
                 // Checking the stored hash first skips most character comparisons.
-                if ( entry.Hash == hash && dFF.g( entry.Value, buffer, start, end ) ) {
+                if ( entry.Hash == hash && NameTable.g( entry.Value, buffer, start, end ) ) {
                     return entry.Value;
                 }
                 entry = entry.Next;
