@@ -2,11 +2,11 @@ using QQy = CertificateTools.ObjectTransform;
 using System.Collections;
 
 namespace ipw160s {
-sealed class QQm : IDictionaryEnumerator {
+sealed class ConvertingDictionaryEnumerator : IDictionaryEnumerator {
 	private QQy converter;
 	private IDictionaryEnumerator inner = null;
 
-	internal QQm(IDictionaryEnumerator innerEnumerator, QQy valueConverter) {
+	internal ConvertingDictionaryEnumerator(IDictionaryEnumerator innerEnumerator, QQy valueConverter) {
 		inner = innerEnumerator;
 		converter = valueConverter;
 	}
