@@ -4,12 +4,12 @@ using System.Collections;
 
 namespace talriBex
 {
-	internal sealed class MMa : IDictionaryEnumerator, IEnumerator
+	internal sealed class ConvertingDictionaryEnumerator : IDictionaryEnumerator, IEnumerator
 	{
 		private MMq converter;
 		private System.Collections.IDictionaryEnumerator inner = null;
 
-		internal MMa(System.Collections.IDictionaryEnumerator enumerator, MMq valueConverter)
+		internal ConvertingDictionaryEnumerator(System.Collections.IDictionaryEnumerator enumerator, MMq valueConverter)
 		{
 			inner = enumerator;
 			converter = valueConverter;
