@@ -4,7 +4,7 @@ using nsoftware.Sys.Internal.Public;
 
 namespace ipw240x
 {
-	sealed class skT	// Utility methods related to QOS extension
+	sealed class QosUtils	// Utility methods related to QOS extension
 	{
 		/// <summary>
 		/// Updates QOS only when a traffic type or flags are set; with both zero the socket and
