@@ -1222,7 +1222,7 @@ namespace ipw240P {
                     //for each FREEBUSY element, add to freebusy collection.
                     string val = oB.Wc();
                     string oL = oB.HO("FBTYPE");
-                    this.freeBusy.Add(new MQQ(oL, val));
+                    this.freeBusy.Add(new StringPair(oL, val));
                     this.V(oL, val);
                 }
                 else if (oB.WR().Equals("ATTENDEE") && oB.Wc().Length > 0) {
@@ -1359,7 +1359,7 @@ namespace ipw240P {
                 this.savedFreeBusy = new eaa();
                 this.savedAttributes = new eaa();
                 for (int p = 0; this.alarms != null && p < this.alarms.Count; p++) this.savedAlarms.Add(MQV.Wa(this.alarms[p]));
-                for (int p = 0; this.freeBusy != null && p < this.freeBusy.Count; p++) this.savedFreeBusy.Add(MQQ.g(this.freeBusy[p]));
+                for (int p = 0; this.freeBusy != null && p < this.freeBusy.Count; p++) this.savedFreeBusy.Add(StringPair.g(this.freeBusy[p]));
                 for (int p = 0; this.eventAttributes != null && p < this.eventAttributes.Count; p++) this.savedAttributes.Add(MQa.m(this.eventAttributes[p]));
                 this.savedTimeZones = MQo.CV(this.timeZones);
                 this.savedRecurrence = MQB.m((object)this.recurrence);
@@ -1401,7 +1401,7 @@ namespace ipw240P {
                 return false;
             }
             for (int p = 0; p < current.Count; p++) {
-                if (!MQQ.h(current[p], saved[p])) {
+                if (!StringPair.h(current[p], saved[p])) {
                     ClearSavedStream();
                     return false;
                 }

@@ -17,13 +17,13 @@ namespace ipw240P {
 		private eaa emails = new eaa();
 		private eaa languages = new eaa();
 		private eaa phoneNumbers = new eaa();
-		private MQy photo;
+		private StringTriplet photo;
 		private string rawData = "";
 		private string responseStatus;
 		private string addressLabels;
 		private string agent;
-		private MQy anniversary;
-		private MQy birthday;
+		private StringTriplet anniversary;
+		private StringTriplet birthday;
 		private string categories;
 		private string classification;
 		private string contactData;
@@ -142,7 +142,7 @@ namespace ipw240P {
 			return addressbooks;
 		}
 
-		public MQy e() {
+		public StringTriplet e() {
 			return anniversary;
 		}
 
@@ -150,16 +150,16 @@ namespace ipw240P {
 		/// Every field setter empties rawData so that a later save or export rebuilds the vCard
 		/// from the fields instead of resending the text that was parsed.
 		/// </summary>
-		public void  Wx(MQy value) {
+		public void  Wx(StringTriplet value) {
 			rawData = "";
 			anniversary = value;
 		}
 
-		public MQy X() {
+		public StringTriplet X() {
 			return this.birthday;
 		}
 
-		public void  Wv(MQy value) {
+		public void  Wv(StringTriplet value) {
 			rawData = "";
 			this.birthday = value;
 		}
@@ -287,11 +287,11 @@ namespace ipw240P {
 			return phoneNumbers;
 		}
 
-		public MQy Mt() {
+		public StringTriplet Mt() {
 			return photo;
 		}
 
-		public void  SN(MQy value) {
+		public void  SN(StringTriplet value) {
 			rawData = "";
 			photo = value;
 		}
@@ -299,7 +299,7 @@ namespace ipw240P {
 		public void  V(string propertyName, string propertyValue) {
 			rawData = "";
 			if (customProperties == null) customProperties = new eaa();
-			customProperties.Add((object)new MQy(propertyName, propertyValue));
+			customProperties.Add((object)new StringTriplet(propertyName, propertyValue));
 		}
 
 		public void  X(string url, string target) {
@@ -745,25 +745,25 @@ namespace ipw240P {
 
 			eaa list = MX();
 			for (int i = 0; i < list.Count; i++) {
-				MQy item = (MQy)list[ i ];
+				StringTriplet item = (StringTriplet)list[ i ];
 				q(builder, "ADR", item.X(), item.Y());
 			}
 
 			list = this.Md();
 			for (int i = 0; i < list.Count; i++) {
-				MQy item = (MQy)list[ i ];
+				StringTriplet item = (StringTriplet)list[ i ];
 				q(builder, "EMAIL", item.X(), item.Y());
 			}
 
 			list = MY();
 			for (int i = 0; i < list.Count; i++) {
-				MQy item = (MQy)list[ i ];
+				StringTriplet item = (StringTriplet)list[ i ];
 				q(builder, "LANG", item.X(), item.Y());
 			}
 
 			list = MR();
 			for (int i = 0; i < list.Count; i++) {
-				MQy item = (MQy)list[ i ];
+				StringTriplet item = (StringTriplet)list[ i ];
 				q(builder, "TEL", item.X(), item.Y());
 			}
 
@@ -778,7 +778,7 @@ namespace ipw240P {
 
 			// Custom properties are written last, under their own stored names.
 			for (int i = 0; i < customProperties.Count; i++) {
-				MQy item = (MQy)customProperties[ i ];
+				StringTriplet item = (StringTriplet)customProperties[ i ];
 				q(builder, item.g(), item.X(), item.Y());
 			}
 		}
@@ -860,7 +860,7 @@ namespace ipw240P {
 			} else {
 				customPropertiesSnapshot = new eaa();
 				for ( int i = 0; customProperties != null && i < customProperties.Count; i++ ) customPropertiesSnapshot.Add(
-					(object)MQy.q(customProperties [ i ] )
+					(object)StringTriplet.q(customProperties [ i ] )
 				);
 				rawData = data;
 			}
@@ -882,7 +882,7 @@ namespace ipw240P {
 					return false;
 				} else {
 					for (int i = 0; i < current.Count; i++) {
-						if (! MQy.s(current[i], snapshot[i])) {
+						if (! StringTriplet.s(current[i], snapshot[i])) {
 							ClearRawData();
 							return false;
 						}
@@ -1034,7 +1034,7 @@ namespace ipw240P {
 			xmlData = reader.o(xml, root, "/XML");
 			int count;
 			if (xml.GT(root + "/ANNIVERSARY")) {
-				MQy property = new MQy();
+				StringTriplet property = new StringTriplet();
 				property.V(xml.WR());
 				property.X(xml.Wc());
 				string parameters = "";
@@ -1046,7 +1046,7 @@ namespace ipw240P {
 				this.Wx(property);
 			}
 			if (xml.GT(root + "/BDAY")) {
-				MQy property = new MQy();
+				StringTriplet property = new StringTriplet();
 				property.V(xml.WR());
 				property.X(xml.Wc());
 				string parameters = "";
@@ -1058,7 +1058,7 @@ namespace ipw240P {
 				Wv(property);
 			}
 			if (xml.GT(root + "/PHOTO")) {
-				MQy property = new MQy();
+				StringTriplet property = new StringTriplet();
 				property.V(xml.WR());
 				property.X(xml.Wc());
 				string parameters = "";
@@ -1077,7 +1077,7 @@ namespace ipw240P {
 			for (int index = 1; !(index > count); index++) {
 				xml.GC(root + "/[" + index.ToString() + "]");
 				if (xml.WR().Equals("ADR")) {
-					MQy property = new MQy();
+					StringTriplet property = new StringTriplet();
 					property.V(xml.WR());
 					property.X(xml.Wc());
 					string parameters = "";
@@ -1088,7 +1088,7 @@ namespace ipw240P {
 					property.k(parameters);
 					MX().Add((object)property);
 				} else if (xml.WR().Equals("EMAIL")) {
-					MQy property = new MQy();
+					StringTriplet property = new StringTriplet();
 					property.V(xml.WR());
 					property.X(xml.Wc());
 					string parameters = "";
@@ -1099,7 +1099,7 @@ namespace ipw240P {
 					property.k(parameters);
 					this.Md().Add((object)property);
 				} else if (xml.WR().Equals("LANG")) {
-					MQy property = new MQy();
+					StringTriplet property = new StringTriplet();
 					property.V(xml.WR());
 					property.X(xml.Wc());
 					string parameters = "";
@@ -1110,7 +1110,7 @@ namespace ipw240P {
 					property.k(parameters);
 					MY().Add((object)property);
 				} else if (xml.WR().Equals("TEL")) {
-					MQy property = new MQy();
+					StringTriplet property = new StringTriplet();
 					property.V(xml.WR());
 					property.X(xml.Wc());
 					string parameters = "";
@@ -1121,7 +1121,7 @@ namespace ipw240P {
 					property.k(parameters);
 					MR().Add((object)property);
 				} else if (xml.WR().Equals("LABEL")) addressLabels = addressLabels + ((addressLabels).Length == 0 ? "" : "\n") + ReadRawProperty(xml); else if (xml.WR().Equals("IMPP")) impps = impps + ((impps).Length == 0 ? "" : "\n") + ReadRawProperty(xml); else if (xml.WR().Equals("MEMBER")) members = members + ((members).Length == 0 ? "" : "\n") + ReadRawProperty(xml); else if (xml.WR().Equals("RELATED")) related = related + ((related).Length == 0 ? "" : "\n") + ReadRawProperty(xml); else if (xml.WR().StartsWith("X-", System.StringComparison.Ordinal)) {
-					MQy property = new MQy();
+					StringTriplet property = new StringTriplet();
 					property.V(xml.WR());
 					property.X(xml.Wc());
 					string parameters = "";

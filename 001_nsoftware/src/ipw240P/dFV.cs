@@ -201,7 +201,7 @@ namespace ipw240P
         private byte[] A = lvd;
         private SemaphoreSlim lwr = new SemaphoreSlim(1, 1);
         private int lve = 0;
-        private dFF j = null;
+        private NameTable j = null;
         private string B = null;
         private string lvf = null;
         protected internal StringBuilder Q = null;
@@ -343,7 +343,7 @@ namespace ipw240P
             this.lvs = null;
             this.lvq.Clear();
             this.lvo.Clear();
-            this.j = new dFF();
+            this.j = new NameTable();
             this.Q = new StringBuilder();
             this.jM("utf-8");
             this.lwq = 0;

@@ -14,7 +14,7 @@ internal sealed class ssG : NN, EP, ssE {
 	private ssj parser;					//internal context
 	private sbR writer;
 	private bool overwrite;
-	private ssC declaration = new ssC();
+	private XmlDeclarationInfo declaration = new XmlDeclarationInfo();
 	private string inputText = "";
 	private System.Text.StringBuilder inputBuilder = new System.Text.StringBuilder();
 	private string inputFile = "";
@@ -188,11 +188,11 @@ internal sealed class ssG : NN, EP, ssE {
 		return parser.hS();
 	}
 
-	public ssC js() {
+	public XmlDeclarationInfo js() {
 		return declaration;
 	}
 
-	public void sb(ssC v) {
+	public void sb(XmlDeclarationInfo v) {
 		declaration = v;
 	}
 

@@ -106,7 +106,7 @@ namespace pellelor {
         }
         public string G(string name) {
             for (int index = 0; index <  this.parameters.Count; index++) {
-                Hwc param = ( Hwc)  this.parameters[index];
+                NamedTextBuffer param = ( NamedTextBuffer)  this.parameters[index];
                 if (param.lm().Equals(name)) {
                     return param.lg();
                 }
@@ -117,7 +117,7 @@ namespace pellelor {
             xml.Mh().Add(new HKj(namespaceUri, prefix));
         }
         public void E(string name, string value) {
-            parameters.Add(new Hwc(name, value));
+            parameters.Add(new NamedTextBuffer(name, value));
         }
         public override int gA() {
             return currentAction;
@@ -177,7 +177,7 @@ namespace pellelor {
             if (parameters.Count == 0) {
                 return "";
             }
-            Hwc first = ( Hwc)  this.parameters[0];
+            NamedTextBuffer first = ( NamedTextBuffer)  this.parameters[0];
             return (first != null) ? first.lg() : "";
         }
         public string lU() {
@@ -448,7 +448,7 @@ namespace pellelor {
             }
             tc.C(">");
             for (int i = 0; i < parameters.Count; i++) {
-                Hwc param = ( Hwc)  parameters[i];
+                NamedTextBuffer param = ( NamedTextBuffer)  parameters[i];
                 if (param != null) {
                     string paramName = param.lm();
                     if (paramName == null) {
@@ -526,7 +526,7 @@ namespace pellelor {
                     attributes.Ni(attribute.R()).Ni("=\"").Ni(attribute.Y()).Ni("\"");
                     first = false;
                 }
-                parameters.Add(new Hwc(xml.Mr(), xml.MT(), attributes.u()));
+                parameters.Add(new NamedTextBuffer(xml.Mr(), xml.MT(), attributes.u()));
             }
         }
         public string Xo() {
