@@ -14,15 +14,15 @@ namespace ipw240T
 	        // Only kinds 0 (object) and 1 (array) are pushed; any other kind is ignored and leaves
 	        // the current entry unchanged.
 	        if (kind == 0 || kind == 1) {
-	            entries.Add(new UHv(kind));
-	            current = (UHv) entries[entries.Count - 1];
+	            entries.Add(new Scope(kind));
+	            current = (Scope) entries[entries.Count - 1];
 	        }
 	    }
 
 	    public void Pop() {
 	        if (entries.Count <= 0) return;
 	        entries.RemoveAt(entries.Count - 1);
-	        current = entries.Count > 0 ? (UHv) entries[entries.Count - 1] : null;
+	        current = entries.Count > 0 ? (Scope) entries[entries.Count - 1] : null;
 	        // Popping the last container marks the root as finished, so a value can never follow
 	        // the closed top-level container.
 	        if (current == null) rootState = 4;
@@ -72,7 +72,7 @@ namespace ipw240T
 
 		// Fields
 	    private readonly XXw entries = new XXw();
-	    private UHv current = null;
+	    private Scope current = null;
 	    private int rootState = 0;
 	}
 }

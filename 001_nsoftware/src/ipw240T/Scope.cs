@@ -2,10 +2,10 @@ namespace ipw240T
 {
 #pragma warning disable
 
-	internal sealed class UHv
+	internal sealed class Scope
 	{
 	    // Constructors
-		public UHv(int kind) {
+		public Scope(int kind) {
 	        Kind = kind;
 		    if (kind == 1) {
 		        // An array entry starts in state 3, which accepts elements; an object keeps the
