@@ -4,7 +4,7 @@ namespace norviNor {
   /// <summary>
   /// Event contract that inherits ISslClientEvents; transfers are keyed by transferId.
   /// </summary>
-  internal interface XXj : ISslClientEvents {
+  internal interface INewsEvents : ISslClientEvents {
     void FireConnectionStatus(String connectionEvent,int statusCode,String Description);
     void FireGroupList(String groupDescription,long groupID,long gIDNumber,bool isAdmin);
     void FireGroupOverview(long groupID,String groupName,String url,String ownerName,String ownerURL,String time,long photoCount,long fileCount,String description);
