@@ -293,20 +293,20 @@ namespace ValteMex.PelvaRen.Data
 			{
 				lock (MaintenanceLock)
 				{
-					foreach (string path1 in Directory.GetFiles(path))
+					foreach (string filePath in Directory.GetFiles(path))
 					{
-						if (path1.EndsWith("sqlite", StringComparison.CurrentCultureIgnoreCase))
+						if (filePath.EndsWith("sqlite", StringComparison.CurrentCultureIgnoreCase))
 						{
-							string lower = Path.GetFileNameWithoutExtension(path1).ToLower();
+							string lower = Path.GetFileNameWithoutExtension(filePath).ToLower();
 							if (lower.StartsWith("event"))
 							{
-								string s = lower.Substring(5);
+								string suffix = lower.Substring(5);
 								// Accepts Event.sqlite and EventN.sqlite only; other names
 								// starting with "event" are skipped.
-								if (s.Length <= 0 || int.TryParse(s, out int _))
+								if (suffix.Length <= 0 || int.TryParse(suffix, out int _))
 								{
 									EventDbFile eventDbFile = new EventDbFile();
-									eventDbFile.Path = path1;
+									eventDbFile.Path = filePath;
 									_entries.Add(new EventDbEntry()
 									{
 										DbFile = eventDbFile,
@@ -425,18 +425,18 @@ namespace ValteMex.PelvaRen.Data
 				{
 					// The current file's MaxEID is frozen into its entry, and the new file's IDs
 					// continue from it. If the file ends at 5000, the new one seeds at 5001.
-					long num = _entries[0].DbFile.MaxEID;
-					_entries[0].MaxEID = num;
+					long lastEID = _entries[0].DbFile.MaxEID;
+					_entries[0].MaxEID = lastEID;
 					var eventDbFile = new EventDbFile()
 					{
-						Seed = num + 1L,
+						Seed = lastEID + 1L,
 						Path = GetNameForNewFile(_entries[0].DbFile.Path)
 					};
 					_entries.Insert(0, new EventDbEntry()
 					{
 						DbFile = eventDbFile,
-						MinEID = num + 1L,
-						MaxEID = num + 1L
+						MinEID = lastEID + 1L,
+						MaxEID = lastEID + 1L
 					});
 					// Only index 0 stays writable. The previous head becomes read-only so that no
 					// events land outside its frozen ID range.
@@ -458,13 +458,13 @@ namespace ValteMex.PelvaRen.Data
 				return Path.Combine(Folder, "Event1.sqlite");
 			// Numbering follows the previous head's suffix: Event7 gives Event8. An unparsable
 			// suffix is logged and falls back to Event1.
-			if (!int.TryParse(fileNameWithoutExtension.Substring("Event".Length), out int newNumber))
+			if (!int.TryParse(fileNameWithoutExtension.Substring("Event".Length), out int prevNumber))
 			{
-				newNumber = 0;
+				prevNumber = 0;
 				LogProxy.Logger.Write(this, Resources.Err_GetNewEventDbFileName + fileNameWithoutExtension,
 					LogType.Error);
 			}
-			return Path.Combine(Folder, "Event" + (newNumber + 1) + ".sqlite");
+			return Path.Combine(Folder, "Event" + (prevNumber + 1) + ".sqlite");
 		}
 
 		private void DeleteOldestFile()
@@ -486,12 +486,12 @@ namespace ValteMex.PelvaRen.Data
 					if (eventDbEntry.DbFile.Path.EndsWith("Event.sqlite", StringComparison.OrdinalIgnoreCase))
 					{
 						long size = eventDbEntry.DbFile.Size;
-						long num = Params.MaxFiles * Params.MaxFileSize;
+						long sizeLimit = Params.MaxFiles * Params.MaxFileSize;
 						// A user size limit counts only when it exceeds two files' worth;
 						// otherwise MaxFiles * MaxFileSize applies.
 						if (Params.MaxUserSetSize > Params.MaxFileSize * 2L)
-							num = Params.MaxUserSetSize;
-						if (Size - size < num)
+							sizeLimit = Params.MaxUserSetSize;
+						if (Size - size < sizeLimit)
 							return;
 					}
 					_entries.Remove(eventDbEntry);
