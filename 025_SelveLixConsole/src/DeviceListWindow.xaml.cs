@@ -20,9 +20,9 @@ namespace SelveLix.Console
 		/// </summary>
 		public bool? ShowDialog(ref string serial)
 		{
-			bool? dialog = base.ShowDialog();
+			bool? dialogResult = base.ShowDialog();
 			serial = this.listBox_Devices.SelectedValue as string;
-			return dialog;
+			return dialogResult;
 		}
 
 		private void btn_OK_Click(object sender, RoutedEventArgs e)
