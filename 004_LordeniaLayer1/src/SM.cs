@@ -22,9 +22,9 @@ namespace Lordenia.Layer1
 				{
 					Microsoft.Web.Administration.ServerManager mgr = new Microsoft.Web.Administration.ServerManager();
 
-					foreach (Microsoft.Web.Administration.ApplicationPool err in mgr.ApplicationPools)
+					foreach (Microsoft.Web.Administration.ApplicationPool pool in mgr.ApplicationPools)
 					{
-						pools.Add(err.Name); 
+						pools.Add(pool.Name); 
 					}
 
 					mgr.Dispose();
