@@ -93,8 +93,8 @@ namespace lisr {
                 }
 
                 ManagementClass CL;
-                ManagementScope MsgMask = new ManagementScope(Namespace);
-                MsgMask.Connect();
+                ManagementScope scope = new ManagementScope(Namespace);
+                scope.Connect();
                 CL = new ManagementClass(Classname);
                 CL.Get();
                 if (CL == null) { return false; }
