@@ -8,27 +8,27 @@ namespace WhoSignedThis
     {
         static void Main(string[] args)
         {
-            var asyncSender = new As2sender("YOUR_RUNTIME_LICENSE");
+            var as2Sender = new As2sender("YOUR_RUNTIME_LICENSE");
 
             // Only the first *.mdn file in the current folder is read; if there is none, indexing
             // throws before anything else runs.
-            asyncSender.MDNReceipt = new MDNReceipt("", File.ReadAllBytes(Directory.GetFiles(".", "*.mdn")[0]));
-            asyncSender.OriginalContentMIC = "whatever, sha1";
+            as2Sender.MDNReceipt = new MDNReceipt("", File.ReadAllBytes(Directory.GetFiles(".", "*.mdn")[0]));
+            as2Sender.OriginalContentMIC = "whatever, sha1";
 
             // Accepts a signer certificate that was not configured beforehand, so
             // ReceiptSignerCert can still be read after verification fails.
-            asyncSender.Config("AcceptAnySignerCert=true");
+            as2Sender.Config("AcceptAnySignerCert=true");
             try
             {
-                asyncSender.VerifyReceipt();
+                as2Sender.VerifyReceipt();
             }
             catch (InEDIAs2senderException ex)
             {
                 // An empty Encoded value means the receipt carried no signer certificate.
-                if (asyncSender.ReceiptSignerCert.Encoded != "")
+                if (as2Sender.ReceiptSignerCert.Encoded != "")
                 {
-                    File.WriteAllText(asyncSender.AS2To + ".cer", asyncSender.ReceiptSignerCert.Encoded);
-                    Console.WriteLine(asyncSender.AS2To + ".cer was used to sign this MDN.");
+                    File.WriteAllText(as2Sender.AS2To + ".cer", as2Sender.ReceiptSignerCert.Encoded);
+                    Console.WriteLine(as2Sender.AS2To + ".cer was used to sign this MDN.");
                 }
                 else Console.WriteLine("Could not verify signature: " + ex.Message);
             }
