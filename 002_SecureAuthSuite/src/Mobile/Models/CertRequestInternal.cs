@@ -64,7 +64,7 @@ namespace Secure.Auth.Suite.Mobile.Models
             FPublicKeyAlgorithmIdentifier = base.PublicKeyAlgorithmIdentifier;
             FKeyMaterial = base.KeyMaterial;
             bool preserveKeyMaterial = PreserveKeyMaterial;
-            byte[] Buble = null;
+            byte[] requestBytes = null;
             FData = new byte[0];
             aOldOptions = Options;
             SBUtils.__Global.CheckLicenseKey();
@@ -186,47 +186,47 @@ namespace Secure.Auth.Suite.Mobile.Models
                 FKeyMaterial.SaveParameters(FPublicKeyAlgorithmIdentifier);
                 base.SetupExtensions();
 
-                Buble = WriteCertificateRequest();
-                TElPublicKeyMaterial Buble2 = FKeyMaterial.Clone() as TElPublicKeyMaterial;
-                LoadFromBuffer(Buble);
+                requestBytes = WriteCertificateRequest();
+                TElPublicKeyMaterial keyMaterialCopy = FKeyMaterial.Clone() as TElPublicKeyMaterial;
+                LoadFromBuffer(requestBytes);
                 if (FKeyMaterial != null)
                 {
                     var tempKeyMaterial = (object)FKeyMaterial;
                     tempKeyMaterial.FreeAndNil();
                     FKeyMaterial = (TElPublicKeyMaterial)tempKeyMaterial;
                 }
-                FKeyMaterial = Buble2;
+                FKeyMaterial = keyMaterialCopy;
                 base.SetKeyMaterial(FKeyMaterial);
             }
             finally
             {
-                SBUtils.__Global.ReleaseArray(ref Buble);
+                SBUtils.__Global.ReleaseArray(ref requestBytes);
             }
         }
 
         protected byte[] WriteCertificateRequest()
         {
-            byte[][] buble3 = null;
-            SBUtils.__Global.SetLength(ref buble3, 3);
-            buble3[0] = WriteCertificationRequestInfo();
-            FSignature = Sign(buble3[0]);
-            buble3[1] = WriteSignatureAlgorithm();
-            buble3[2] = WriteSignature();
-            byte[] result = SBASN1.__Global.WriteArraySequence(buble3);
-            buble3 = null;
+            byte[][] parts = null;
+            SBUtils.__Global.SetLength(ref parts, 3);
+            parts[0] = WriteCertificationRequestInfo();
+            FSignature = Sign(parts[0]);
+            parts[1] = WriteSignatureAlgorithm();
+            parts[2] = WriteSignature();
+            byte[] result = SBASN1.__Global.WriteArraySequence(parts);
+            parts = null;
             return result;
         }
 
         protected byte[] WriteCertificationRequestInfo()
         {
-            byte[][] buble2 = null;
-            SBUtils.__Global.SetLength(ref buble2, 4);
-            buble2[0] = SBASN1.__Global.WriteInteger(Version, AsnIntegerTag);
-            buble2[1] = WriteName(Subject);
-            buble2[2] = WriteSubjectPublicKeyInfo();
-            buble2[3] = base.WriteAttributes();
-            byte[] result = SBASN1.__Global.WriteArraySequence(buble2);
-            buble2 = null;
+            byte[][] parts = null;
+            SBUtils.__Global.SetLength(ref parts, 4);
+            parts[0] = SBASN1.__Global.WriteInteger(Version, AsnIntegerTag);
+            parts[1] = WriteName(Subject);
+            parts[2] = WriteSubjectPublicKeyInfo();
+            parts[3] = base.WriteAttributes();
+            byte[] result = SBASN1.__Global.WriteArraySequence(parts);
+            parts = null;
             return result;
         }
 
@@ -239,15 +239,15 @@ namespace Secure.Auth.Suite.Mobile.Models
             else
             {
                 int Status = 0;
-                byte[] Writer = null;
-                FSignatureAlgorithmIdentifier.SaveToBuffer(ref Writer, ref Status);
-                SBUtils.__Global.SetLength(ref Writer, Status);
+                byte[] buffer = null;
+                FSignatureAlgorithmIdentifier.SaveToBuffer(ref buffer, ref Status);
+                SBUtils.__Global.SetLength(ref buffer, Status);
                 if (Status > 0)
                 {
-                    FSignatureAlgorithmIdentifier.SaveToBuffer(ref Writer, ref Status);
-                    SBUtils.__Global.SetLength(ref Writer, Status);
+                    FSignatureAlgorithmIdentifier.SaveToBuffer(ref buffer, ref Status);
+                    SBUtils.__Global.SetLength(ref buffer, Status);
                 }
-                return Writer;
+                return buffer;
             }
         }
 
@@ -262,11 +262,11 @@ namespace Secure.Auth.Suite.Mobile.Models
             TElASN1ConstrainedTag tmpTag;
             if ((Options & IA5EmailsOption) != 0)
             {
-                int SB_CERT_OID_EMAIL_LEN = Name.Count - 1;
+                int lastIndex = Name.Count - 1;
                 int CurRec = 0;
-                if (CurRec <= SB_CERT_OID_EMAIL_LEN)
+                if (CurRec <= lastIndex)
                 {
-                    SB_CERT_OID_EMAIL_LEN++;
+                    lastIndex++;
                     do
                     {
                         if (SBBufferUtils.__Global.CompareContent(Name.get_OIDs(CurRec), SBConstants.__Global.SB_CERT_OID_EMAIL))
@@ -279,7 +279,7 @@ namespace Secure.Auth.Suite.Mobile.Models
                         }
                         CurRec++;
                     }
-                    while (CurRec != SB_CERT_OID_EMAIL_LEN);
+                    while (CurRec != lastIndex);
                 }
             }
             result = SBUtils.__Global.EmptyArray();
@@ -310,9 +310,9 @@ namespace Secure.Auth.Suite.Mobile.Models
 
         protected byte[] WriteSubjectPublicKeyInfo()
         {
-            byte[][] Writer = null;
-            byte[] Writer2 = null;
-            byte[] Writer3 = null;
+            byte[][] parts = null;
+            byte[] publicKeyBits = null;
+            byte[] algorithmBytes = null;
             if (FPublicKeyAlgorithmIdentifier == null)
             {
                 return SBUtils.__Global.EmptyArray();
@@ -322,25 +322,25 @@ namespace Secure.Auth.Suite.Mobile.Models
                 if (FKeyMaterial is TElRSAKeyMaterial)
                     (FKeyMaterial as TElRSAKeyMaterial).RawPublicKey = true;
                 int Status = 0;
-                FKeyMaterial.SavePublic(ref Writer2, 0, ref Status);
-                SBUtils.__Global.SetLength(ref Writer2, Status);
-                FKeyMaterial.SavePublic(ref Writer2, 0, ref Status);
-                SBUtils.__Global.SetLength(ref Writer2, Status);
-                Writer2 = SBASN1.__Global.WriteBitString(Writer2);
+                FKeyMaterial.SavePublic(ref publicKeyBits, 0, ref Status);
+                SBUtils.__Global.SetLength(ref publicKeyBits, Status);
+                FKeyMaterial.SavePublic(ref publicKeyBits, 0, ref Status);
+                SBUtils.__Global.SetLength(ref publicKeyBits, Status);
+                publicKeyBits = SBASN1.__Global.WriteBitString(publicKeyBits);
                 Status = 0;
-                FPublicKeyAlgorithmIdentifier.SaveToBuffer(ref Writer3, ref Status);
-                SBUtils.__Global.SetLength(ref Writer3, Status);
-                FPublicKeyAlgorithmIdentifier.SaveToBuffer(ref Writer3, ref Status);
-                SBUtils.__Global.SetLength(ref Writer3, Status);
-                SBUtils.__Global.SetLength(ref Writer, 2);
-                Writer[0] = Writer3;
-                Writer[1] = Writer2;
-                return SBASN1.__Global.WriteArraySequence(Writer);
+                FPublicKeyAlgorithmIdentifier.SaveToBuffer(ref algorithmBytes, ref Status);
+                SBUtils.__Global.SetLength(ref algorithmBytes, Status);
+                FPublicKeyAlgorithmIdentifier.SaveToBuffer(ref algorithmBytes, ref Status);
+                SBUtils.__Global.SetLength(ref algorithmBytes, Status);
+                SBUtils.__Global.SetLength(ref parts, 2);
+                parts[0] = algorithmBytes;
+                parts[1] = publicKeyBits;
+                return SBASN1.__Global.WriteArraySequence(parts);
             }
             finally
             {
-                SBUtils.__Global.ReleaseArrays(ref Writer2, ref Writer3);
-                Writer = null;
+                SBUtils.__Global.ReleaseArrays(ref publicKeyBits, ref algorithmBytes);
+                parts = null;
             }
         }
 
