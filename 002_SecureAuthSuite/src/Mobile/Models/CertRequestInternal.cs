@@ -112,15 +112,15 @@ namespace Secure.Auth.Suite.Mobile.Models
                     {
                         FKeyMaterial = new TElECKeyMaterial();
                         if (Bits <= 192)
-                            (FKeyMaterial as TElECKeyMaterial).CurveOID = (byte[])SBConstants.__Global.SB_OID_EC_SECP192R1;
+                            (FKeyMaterial as TElECKeyMaterial).CurveOID = SBConstants.__Global.SB_OID_EC_SECP192R1;
                         else if (Bits <= 224)
-                            (FKeyMaterial as TElECKeyMaterial).CurveOID = (byte[])SBConstants.__Global.SB_OID_EC_SECP224R1;
+                            (FKeyMaterial as TElECKeyMaterial).CurveOID = SBConstants.__Global.SB_OID_EC_SECP224R1;
                         else if (Bits <= 256)
-                            (FKeyMaterial as TElECKeyMaterial).CurveOID = (byte[])SBConstants.__Global.SB_OID_EC_SECP256R1;
+                            (FKeyMaterial as TElECKeyMaterial).CurveOID = SBConstants.__Global.SB_OID_EC_SECP256R1;
                         else if (Bits <= 384)
-                            (FKeyMaterial as TElECKeyMaterial).CurveOID = (byte[])SBConstants.__Global.SB_OID_EC_SECP384R1;
+                            (FKeyMaterial as TElECKeyMaterial).CurveOID = SBConstants.__Global.SB_OID_EC_SECP384R1;
                         else
-                            (FKeyMaterial as TElECKeyMaterial).CurveOID = (byte[])SBConstants.__Global.SB_OID_EC_SECP521R1;
+                            (FKeyMaterial as TElECKeyMaterial).CurveOID = SBConstants.__Global.SB_OID_EC_SECP521R1;
                     }
                     else if (SBX509.__Global.IsEDDSAPublicKeyAlgorithm(PublicKeyAlgorithm))
                     {
