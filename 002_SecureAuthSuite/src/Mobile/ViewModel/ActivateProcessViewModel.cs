@@ -852,7 +852,7 @@ namespace Secure.Auth.Suite.Mobile.ViewModel
                     {
                         // The Wi-Fi handling gets the provisioning attributes returned with the
                         // certificate.
-                        ProcessWifiAuthCertificate(c.ProvisioningAttributes, xCert, 2024); 
+                        ProcessWifiAuthCertificate(c.ProvisioningAttributes, xCert, (int)RequestCode.INSTALL_WIFI_PROFILE); 
                     }
                     catch (Exception e)
                     {
