@@ -107,8 +107,8 @@ namespace NetworkAdapterHelpers {
 				RemoteAddr = IpInfo.AddressList[0];
 			}
 
-			int MaxMacLength = 32;
-			byte[] bPhysAddr = new byte[MaxMacLength];
+			int macLength = 32;
+			byte[] bPhysAddr = new byte[macLength];
 			int ret = 0;
 			// Versions above 5 use ResolveIpNetEntry2, which handles both IPv4 and IPv6. Older
 			// systems use SendARP, which takes IPv4 only.
@@ -168,8 +168,8 @@ namespace NetworkAdapterHelpers {
 				{
 					// The length is narrowed to the length actually reported, so only the real
 					// address bytes are formatted.
-					MaxMacLength = (int) netTable.PhysicalAddressLength();	//Real Mac Addr length
-					Array.Copy(netTable.PhysicalAddress(), bPhysAddr, MaxMacLength);
+					macLength = (int) netTable.PhysicalAddressLength();	//Real Mac Addr length
+					Array.Copy(netTable.PhysicalAddress(), bPhysAddr, macLength);
 				}
 			}
             else
@@ -181,14 +181,14 @@ namespace NetworkAdapterHelpers {
 				}			
                 // IPAddress.Address holds the IPv4 address in network byte order, and the int cast
                 // passes it to SendARP as that API expects.
-                int ip1 = (int)RemoteAddr.Address;
+                int destIp = (int)RemoteAddr.Address;
                 // A zero source address lets the system choose the local interface.
-                int ip2 = 0;
+                int srcIp = 0;
                 if ((LocalAddr != null))
                 {
-                    ip2 = (int)LocalAddr.Address;
+                    srcIp = (int)LocalAddr.Address;
                 }
-				ret = IpHelperStandIn.SendARP(ip1, ip2, bPhysAddr, ref MaxMacLength);
+				ret = IpHelperStandIn.SendARP(destIp, srcIp, bPhysAddr, ref macLength);
 			}
             
             if (ret != 0)
@@ -199,12 +199,12 @@ namespace NetworkAdapterHelpers {
 			//translate bytes into sting rep: "XX-XX-XX-XX-XX-XX"
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
             // A zero length gives an empty string rather than reading the buffer.
-            if (MaxMacLength > 0)
+            if (macLength > 0)
             {
 	            // Format {0:X} drops leading zeros, so bytes below 16 get a "0" prefix. For
 	            // example, 0x0A becomes "0A", giving the fixed "XX-XX" form.
 	            sb.Append(string.Format("{0}{1:X}", bPhysAddr[0] < 16 ? "0" : "", bPhysAddr[0]));
-	            for (int i = 1; i < MaxMacLength; i++)
+	            for (int i = 1; i < macLength; i++)
 	            {
 		            sb.Append(string.Format("-{0}{1:X}", bPhysAddr[i] < 16 ? "0" : "", bPhysAddr[i]));
 	            }
