@@ -5,7 +5,7 @@ namespace NativeWinApi {
 /// <summary>
 /// Opaque native block that CertStoreDetails.Details points at; it is only passed on, never read.
 /// </summary>
-internal struct _4e
+internal struct OpaqueDetailsBlock
 {
 }
 }

@@ -280,7 +280,7 @@ internal struct CertStoreDetails
   public uint Mode;
   public uint Status;
   public uint Options;
-  public unsafe _4e* Details;
+  public unsafe OpaqueDetailsBlock* Details;
 }
 
 [EditorBrowsable(EditorBrowsableState.Never)]
