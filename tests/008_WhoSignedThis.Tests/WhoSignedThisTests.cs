@@ -45,13 +45,13 @@ public class WhoSignedThisTests {
     }
 
     // Program.cs: new MDNReceipt("", File.ReadAllBytes(first *.mdn)), OriginalContentMIC, Config, VerifyReceipt.
-    private static As2SenderEngine Verify(string dir, out PA error) {
+    private static As2SenderEngine Verify(string dir, out EdiEngineException error) {
         var engine = new As2SenderEngine(null, new object());
         string[] files = Directory.GetFiles(dir, "*.mdn");
         if (files.Length > 0) engine.SetMDNReceipt(new MDNReceipt("", File.ReadAllBytes(files[0])).Unwrap());
         engine.SetOriginalContentMIC("whatever, sha1");
         ((um)engine).Config("AcceptAnySignerCert=true");
-        error = Record.Exception(() => engine.VerifyReceipt()) as PA;
+        error = Record.Exception(() => engine.VerifyReceipt()) as EdiEngineException;
         return engine;
     }
 
@@ -67,7 +67,7 @@ public class WhoSignedThisTests {
     [Fact]
     public void SignedReceiptReportsItsSigner() {
         X509Certificate2 cert = SelfSigned();
-        PA error;
+        EdiEngineException error;
         As2SenderEngine engine = Verify(Folder("signed", Encoding.ASCII.GetBytes(Signed(cert, Report))), out error);
         // The signature checks out; the MIC the program passes does not, so VerifyReceipt fails
         // and the program writes the signer's certificate to <AS2To>.cer.
@@ -79,7 +79,7 @@ public class WhoSignedThisTests {
 
     [Fact]
     public void AlteredReceiptFailsTheSignatureCheck() {
-        PA error;
+        EdiEngineException error;
         As2SenderEngine engine = Verify(Folder("altered", Encoding.ASCII.GetBytes(Signed(SelfSigned(), Report.Replace("processed", "processed ")))), out error);
         Assert.Equal(532, error.U());
         Assert.Null(engine.GetReceiptSignerCert());
@@ -87,7 +87,7 @@ public class WhoSignedThisTests {
 
     [Fact]
     public void UnsignedReceiptHasNoSigner() {
-        PA error;
+        EdiEngineException error;
         As2SenderEngine engine = Verify(Folder("unsigned", Encoding.ASCII.GetBytes(Parties + Report)), out error);
         Assert.Equal(531, error.U());
         Assert.Null(engine.GetReceiptSignerCert());
@@ -95,7 +95,7 @@ public class WhoSignedThisTests {
 
     [Fact]
     public void FolderWithoutReceipt() {
-        PA error;
+        EdiEngineException error;
         Verify(Folder("none", null), out error);
         Assert.Equal(533, error.U());
     }

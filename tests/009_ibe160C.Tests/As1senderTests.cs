@@ -75,7 +75,7 @@ public class As1senderTests {
         engine.SetTimeout(10);
         engine.SetMailServer("127.0.0.1");
         ((um)engine).Config("POPPort=" + pop);
-        var error = Assert.Throws<PA>(() => engine.Connect());
+        var error = Assert.Throws<EdiEngineException>(() => engine.Connect());
         Assert.Equal(770, error.U());
         Assert.Equal("USER \nPASS \n", asked.Result);
     }

@@ -75,7 +75,7 @@ public class As2ReceiverTests {
 
     [Fact]
     public void MessageSignedByAnotherKeyIsRefused() {
-        var error = Assert.ThrowsAny<PA>(() => Receive(SelfSigned("Mallory"), SelfSigned("PartnerA"), SelfSigned("PartnerB")));
+        var error = Assert.ThrowsAny<EdiEngineException>(() => Receive(SelfSigned("Mallory"), SelfSigned("PartnerA"), SelfSigned("PartnerB")));
         Assert.Equal(731, error.U());
     }
 }

@@ -39,7 +39,7 @@ public class As3receiverTests : System.IDisposable {
     [Fact]
     public void NoReceiptIsSentWhenNoneWasAskedFor() {
         var (engine, files, _) = Receive("");
-        Assert.Equal(1002, Assert.Throws<PA>(() => engine.SendResponse("out.mdn")).U());
+        Assert.Equal(1002, Assert.Throws<EdiEngineException>(() => engine.SendResponse("out.mdn")).U());
         engine.Logoff();
         Assert.False(files.ContainsKey("out.mdn"));
     }

@@ -76,7 +76,7 @@ public class As4clientTests {
     [Fact]
     public void AReceiptForAnotherMessageIsRefused() {
         var (port, peer) = Receiver(request => Receipt(request, "other@127.0.0.1"));
-        var error = Assert.Throws<PA>(() => Engine(port).SendFiles());
+        var error = Assert.Throws<EdiEngineException>(() => Engine(port).SendFiles());
         Assert.Equal(1214, error.U());
         peer.Wait();
     }

@@ -35,7 +35,7 @@ public class EdiwriterTests {
         try {
             var w = Writer();
             w.SetOutputFile(file);
-            Assert.Equal(306, Assert.Throws<PA>(() => w.StartInterchangeHeader("00401")).U());
+            Assert.Equal(306, Assert.Throws<EdiEngineException>(() => w.StartInterchangeHeader("00401")).U());
         } finally { File.Delete(file); }
     }
 }

@@ -99,7 +99,7 @@ public class FtpTests {
         var engine = Engine(new Owner(), port);
         engine.Logon();
         engine.SetRemoteFile("none.edi");
-        Assert.Equal(550, Assert.Throws<PA>(() => engine.Download()).U());
+        Assert.Equal(550, Assert.Throws<EdiEngineException>(() => engine.Download()).U());
         Assert.Equal("550 not found", engine.GetLastReply());
         engine.Logoff();
     }

@@ -42,7 +42,7 @@ public class GisbTests : IDisposable {
     }
 
     // Serves one POST: the receiver engine reads it (To: parse, unwrap, receipt) and its receipt is the answer.
-    private static (int, Task<PA>) Peer(GisbReceiverEngine receiver) {
+    private static (int, Task<EdiEngineException>) Peer(GisbReceiverEngine receiver) {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var peer = Task.Run(() => {
@@ -57,8 +57,8 @@ public class GisbTests : IDisposable {
                 for (int read = 0; read < length;) read += s.Read(body, read, length - read);
                 receiver.SetRequestHeaders(headers);
                 receiver.SetRequestB(body);
-                PA error = null;
-                try { receiver.ProcessRequest(); } catch (PA e) { error = e; }
+                EdiEngineException error = null;
+                try { receiver.ProcessRequest(); } catch (EdiEngineException e) { error = e; }
                 byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receiver.GetResponseHeaders().TrimEnd('\r', '\n') + "\r\nContent-Length: " + receiver.GetResponseB().Length + "\r\n\r\n").Concat(receiver.GetResponseB()).ToArray();
                 s.Write(answer, 0, answer.Length);
                 listener.Stop();
@@ -108,7 +108,7 @@ public class GisbTests : IDisposable {
         receiver.A(true);
         var (port, peer) = Peer(receiver);
         sender.SetURL("http://127.0.0.1:" + port + "/gisb");
-        var error = Assert.Throws<PA>(() => sender.Post());
+        var error = Assert.Throws<EdiEngineException>(() => sender.Post());
         Assert.Equal(666, peer.Result.U());
         Assert.Equal(662, error.U());
         Assert.Equal("EEDM602: File Not Encrypted.", sender.GetRequestStatus());

@@ -28,7 +28,7 @@ public class LicenceTests
     public void UnknownConfigurationSettingIsAnEngineError()
     {
         var engine = new um(new object());
-        var e = Assert.Throws<PA>(() => engine.Config("NoSuchSetting=1"));
+        var e = Assert.Throws<EdiEngineException>(() => engine.Config("NoSuchSetting=1"));
         Assert.Equal(101, e.U());
     }
 }

@@ -60,7 +60,7 @@ public class MllpTests
     {
         var (engine, peer) = Start(Nak, null);
         engine.SetInputDataB(Encoding.ASCII.GetBytes("MSH|x\r"));
-        var e = Assert.Throws<PA>(() => engine.Send());
+        var e = Assert.Throws<EdiEngineException>(() => engine.Send());
         Assert.Equal(670, e.U());
         Assert.Equal(Encoding.ASCII.GetBytes("\x0bMSH|x\r\x1c\r"), peer.Result);
         engine.ov();

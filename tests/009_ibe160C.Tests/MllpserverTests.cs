@@ -52,7 +52,7 @@ public class MllpserverTests {
     [Fact]
     public void RefusedMessageGetsANegativeAcknowledgement() {
         var owner = new Owner { Accept = false };
-        var e = Assert.Throws<PA>(() => { try { Exchange(owner).Wait(); } catch (System.AggregateException ex) { throw ex.InnerException; } });
+        var e = Assert.Throws<EdiEngineException>(() => { try { Exchange(owner).Wait(); } catch (System.AggregateException ex) { throw ex.InnerException; } });
         Assert.Equal(670, e.U());
     }
 }

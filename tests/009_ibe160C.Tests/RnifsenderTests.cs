@@ -72,7 +72,7 @@ public class RnifsenderTests {
         var (port, peer) = Peer();
         var engine = Engine(port);
         ((um)engine).Config("RequireSignature=true");
-        var error = Assert.Throws<PA>(() => engine.Post());
+        var error = Assert.Throws<EdiEngineException>(() => engine.Post());
         Assert.Contains("A signature was expected and not provided.", error.w());
         peer.Wait();
     }

@@ -151,6 +151,6 @@ public class SftpTests {
         var engine = Engine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sftp-" + Guid.NewGuid())).FullName);
         engine.SetLocalFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edi"));
         engine.SetRemoteFile("missing.edi");
-        Assert.Equal(1120, Assert.Throws<PA>(() => engine.Download()).U());
+        Assert.Equal(1120, Assert.Throws<EdiEngineException>(() => engine.Download()).U());
     }
 }

@@ -39,7 +39,7 @@ public class SmtpTests {
     public void RefusedRecipientFailsTheSend() {
         var (port, sent) = As1senderTests.Peer("220 hi", "250 hello", "250 ok", "550 no such user");
         var engine = Engine(new Owner(), port);
-        Assert.Equal(763, Assert.Throws<PA>(() => engine.Send()).U());
+        Assert.Equal(763, Assert.Throws<EdiEngineException>(() => engine.Send()).U());
         Assert.Equal("550 no such user", ((Jz)engine).H());
         Assert.False(engine.of());
     }

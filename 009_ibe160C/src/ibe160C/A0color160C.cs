@@ -103,7 +103,7 @@ namespace ibe160C {
         /// <summary>
         /// Normalises a hash name or OID to one canonical name, so "SHA256" and
         /// "2.16.840.1.101.3.4.2.1" both give "sha-256". Null or empty gives "", and anything else
-        /// throws PA 1099.
+        /// throws EdiEngineException 1099.
         /// </summary>
         public static string T(string algorithm) {
             string result=null;
@@ -129,7 +129,7 @@ namespace ibe160C {
                      algorithm.Equals("2.16.840.1.101.3.4.2.4")) {
                 result="sha-224";
             } else {
-                throw new PA(1099,
+                throw new EdiEngineException(1099,
                             "Unsupported hash algorithm.");
             }
             return result;
@@ -267,35 +267,35 @@ namespace ibe160C {
                 return false;
             }
         }
-        public static PA wX(string tag) {
-            return new PA(1004,
+        public static EdiEngineException wX(string tag) {
+            return new EdiEngineException(1004,
             "The segment with tag "+tag+" is not defined in the specified schema.");
         }
-        public static PA ww(string message) {
-            return new PA(1010, message);
+        public static EdiEngineException ww(string message) {
+            return new EdiEngineException(1010, message);
         }
-        public static PA K(string tag, int position) {
-            return new PA(1011, "Segment "+tag
+        public static EdiEngineException K(string tag, int position) {
+            return new EdiEngineException(1011, "Segment "+tag
             +" does not have an element at position "+position);
         }
-       public static PA m(string tag, int position) {
-            return new PA(1020, "Element at position "
+       public static EdiEngineException m(string tag, int position) {
+            return new EdiEngineException(1020, "Element at position "
             +position+" in segment "+tag+" is a composite structure.");
         }
-        public static PA F(string tag, int position) {
-            return new PA(1020, "Element at position "
+        public static EdiEngineException F(string tag, int position) {
+            return new EdiEngineException(1020, "Element at position "
             +position+" in segment "+tag+" is not a composite structure.");
         }   
-        public static PA TD(string element, int position) {
-            return new PA(1011, "Element "+element
+        public static EdiEngineException TD(string element, int position) {
+            return new EdiEngineException(1011, "Element "+element
             +" does not have a component at position "+position);
         }
-        public static PA TT(string tag, string field) {
-            return new PA(1011, "Segment "+tag
+        public static EdiEngineException TT(string tag, string field) {
+            return new EdiEngineException(1011, "Segment "+tag
             +" does not have a value for field "+field);
         }       
-        public static PA wj(string message) {
-            return new PA(1044, message);
+        public static EdiEngineException wj(string message) {
+            return new EdiEngineException(1044, message);
         }
         public static bool wv(string path) {
             return (new OE(path)).v();
@@ -307,13 +307,13 @@ namespace ibe160C {
             return (char.IsDigit(ch));
         }
         /// <summary>
-        /// Never returns. IO errors become PA 1000, and everything else becomes PA 1099.
+        /// Never returns. IO errors become EdiEngineException 1000, and everything else becomes EdiEngineException 1099.
         /// </summary>
-        public static PA wf(System.Exception error) {
+        public static EdiEngineException wf(System.Exception error) {
             if (error is System.IO.IOException) {
-                throw new PA((System.Exception) error, 1000, error.Message);
+                throw new EdiEngineException((System.Exception) error, 1000, error.Message);
             }
-            throw new PA((System.Exception) error, 1099, error.Message);
+            throw new EdiEngineException((System.Exception) error, 1099, error.Message);
         }
         public static void b(byte[] header, bool writeHeader, Cl input, byte[] data,
         string path) {
@@ -336,7 +336,7 @@ namespace ibe160C {
                     output.cz(data);
                 }
             } catch (System.Exception error) {
-                throw new PA(1000, PA.G(error));
+                throw new EdiEngineException(1000, EdiEngineException.G(error));
             } finally {
                 // Both streams are closed whatever happened. An IOException on close is ignored so
                 // that it cannot hide the original error.
@@ -368,9 +368,9 @@ namespace ibe160C {
                     output.cz(body);
                 }
             } catch (System.IO.FileNotFoundException error) {
-                throw new PA((System.Exception) error);
+                throw new EdiEngineException((System.Exception) error);
             } catch (System.IO.IOException error) {
-                throw new PA((System.Exception) error);
+                throw new EdiEngineException((System.Exception) error);
             } finally {
                 if (output != null) {
                     try {
@@ -499,7 +499,7 @@ namespace ibe160C {
         /// <summary>
         /// Collects characters until '&gt;' and then asks the reader to parse what has been
         /// collected. If the result is incomplete, the buffer is reset. If the reader reports an
-        /// error, PA 1099 is thrown.
+        /// error, EdiEngineException 1099 is thrown.
         /// </summary>
         public void r(char c,
         Iuv reader) {
@@ -515,7 +515,7 @@ namespace ibe160C {
                 } else if (incomplete[0] == true) {
                     buffer.H(0);
                 } else if (errors[0] != null && errors[0].Length > 0) {
-                    throw new PA(1099, errors[0]);
+                    throw new EdiEngineException(1099, errors[0]);
                 }
             }
         }
@@ -781,7 +781,7 @@ namespace ibe160C {
             try {
 	            hash.TransformFinalBlock(uO.r, 0, 0);
 			} catch (CryptographicException) {
-	           throw new PA(
+	           throw new EdiEngineException(
 	           751,
 	           "Could not compute hash.");
 	       } finally {
@@ -887,7 +887,7 @@ namespace ibe160C {
             if ("MSH".Equals(segment.T())) {
                 // Element index 11 is read, so at least 12 elements are required.
                 if (segment.i() < 12) {
-                    throw new PA(1102,
+                    throw new EdiEngineException(1102,
                     "Invalid segment: Missing elements in MSH or MSH too short.");
                 }
                 Ivm element = segment.Qu(11);
@@ -929,13 +929,13 @@ namespace ibe160C {
         public override IlJ QM(string text) {
             if (!text.StartsWith("FHS") && !text.StartsWith("BHS")
               && !text.StartsWith("MSH")) {
-                throw new PA(1003, 
+                throw new EdiEngineException(1003, 
                 "Did not find MSH segment.");
             }
             // QM reads text[3] through text[7] and the rest from index 8, so anything shorter than
             // 10 characters is rejected before indexing.
             if (text.Length < 10) {
-                throw new PA(1102,
+                throw new EdiEngineException(1102,
                 "Invalid segment: Missing elements in MSH or MSH too short.");
             }
             Iub delimiters = new Iub();

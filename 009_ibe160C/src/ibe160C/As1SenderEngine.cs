@@ -116,7 +116,7 @@ internal sealed class As1SenderEngine:
 		this.b();
 		this.ApplySmtpSettings();
 
-		PA failure;
+		EdiEngineException failure;
 		string errorText;
 		bool flag = cqz != null;
 		if (flag) {
@@ -129,7 +129,7 @@ internal sealed class As1SenderEngine:
 		try {
 			smtpClient.Send();
 		}
-		catch (PA ex) {
+		catch (EdiEngineException ex) {
 			failure = ex;
 		} finally {
 			flag = cqz != null;
@@ -204,7 +204,7 @@ internal sealed class As1SenderEngine:
 				}
 			}
 			catch (IOException ex) {
-				throw new PA(-1, "Error creating message: " + PA.G(ex));
+				throw new EdiEngineException(-1, "Error creating message: " + EdiEngineException.G(ex));
 			} finally {
 				if (this.X == null) {
 					this.X = this.cqn.S();
@@ -258,7 +258,7 @@ internal sealed class As1SenderEngine:
 			}
 
 		}
-		catch (PA ex) {
+		catch (EdiEngineException ex) {
 			W = W + "[AS1Sender] ERROR: " + ex.w() + "\r\n";
 #pragma warning disable 618
 			if (base.G(As2SenderEngine.cpt))
@@ -432,7 +432,7 @@ internal sealed class As1SenderEngine:
                                                                         W +="[AS1Sender, InSitu] Starting InSitu test.";
                                                                         if (cra == null)
                                                                         {
-                                                                            throw new PA(0, "InSituInfo is null.");
+                                                                            throw new EdiEngineException(0, "InSituInfo is null.");
                                                                         }
                                                                         return this.wK();
                                                                     } else {

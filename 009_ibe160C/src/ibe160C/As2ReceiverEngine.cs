@@ -245,7 +245,7 @@ namespace ibe160C {
 
         public void SetCertificate(nq value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "Certificate must have a private key.");
+                throw new EdiEngineException(223, "Certificate must have a private key.");
             }
             if (certificateType == 0) {
                 primaryCert = value;
@@ -264,7 +264,7 @@ namespace ibe160C {
 
         public void SetRolloverCertificate(nq value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "RolloverCertificate must have a private key.");
+                throw new EdiEngineException(223, "RolloverCertificate must have a private key.");
             }
             rolloverCert = value;
         }
@@ -275,7 +275,7 @@ namespace ibe160C {
 
         public void SetSSLCert(nq value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "SSLCert must have a private key.");
+                throw new EdiEngineException(223, "SSLCert must have a private key.");
             }
             sslCert = value;
         }
@@ -657,11 +657,11 @@ namespace ibe160C {
         public virtual void ReadRequest() {
             HttpContext context = httpContext;
             if (context == null) {
-                throw new PA(704, "There is not a current HTTP Context.");
+                throw new EdiEngineException(704, "There is not a current HTTP Context.");
             }
             HttpRequest request = context.Request;
             if (request == null) {
-                throw new PA(704, "There is no valid HTTP session from which to read a request.");
+                throw new EdiEngineException(704, "There is no valid HTTP session from which to read a request.");
             }
             debugInfo += "[AS2Receiver] Reading request.\r\n";
             try {
@@ -679,7 +679,7 @@ namespace ibe160C {
                     col.Add(new Yh(name, value));
                 }
             } catch (Exception ex) {
-                throw new PA(ex, 703, PA.G(ex));
+                throw new EdiEngineException(ex, 703, EdiEngineException.G(ex));
             }
             aT();
             debugInfo += "[AS2Receiver] Finished reading request.\r\n";
@@ -1146,13 +1146,13 @@ namespace ibe160C {
 
         public void SendAsyncMDN(string url, byte[] receipt, string headers) {
             if (url == null) {
-                throw new PA(772, "Could not send Async MDN: you must specify the URL.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the URL.");
             }
             if (receipt == null || receipt.Length == 0) {
-                throw new PA(772, "Could not send Async MDN: you must specify the receipt to be sent.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the receipt to be sent.");
             }
             if (headers == null || headers.Length == 0) {
-                throw new PA(772, "Could not send Async MDN: you must specify the receipt headers to be sent.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the receipt headers to be sent.");
             }
             if (url.ToLower().StartsWith("http")) {
                 try {
@@ -1176,19 +1176,19 @@ namespace ibe160C {
                     httpClient.km(headers);
                     httpClient.Pj(receipt);
                 } catch (Exception ex) {
-                    throw new PA(762, "Could not configure asynchronous post: " + PA.G(ex));
+                    throw new EdiEngineException(762, "Could not configure asynchronous post: " + EdiEngineException.G(ex));
                 }
                 try {
                     httpClient.y(url);
                 } catch (Exception ex) {
-                    throw new PA(762, "Unable to post asynchronous receipt: " + PA.G(ex));
+                    throw new EdiEngineException(762, "Unable to post asynchronous receipt: " + EdiEngineException.G(ex));
                 }
             } else if (url.StartsWith("mailto:")) {
                 if (smtpServer.Equals("")) {
-                    throw new PA(761, "Could not mail asynchronous receipt: you must specify a mail server.");
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: you must specify a mail server.");
                 }
                 if (smtpFrom.Equals("")) {
-                    throw new PA(761, "Could not mail asynchronous receipt: you must specify smtpFrom.");
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: you must specify smtpFrom.");
                 }
                 try {
                     string recipient = ibe160C.Pb.fE(url, 7);
@@ -1199,16 +1199,16 @@ namespace ibe160C {
                     mailer.SetMessageB(receipt);
                     mailer.SetSendTo(recipient);
                     mailer.Send();
-                } catch (PA ex) {
-                    throw new PA(761, "Could not mail asynchronous receipt: " + ex.w());
+                } catch (EdiEngineException ex) {
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: " + ex.w());
                 }
             } else {
-                throw new PA(702, "Unrecognized value for ReceiptDeliveryOption: " + z);
+                throw new EdiEngineException(702, "Unrecognized value for ReceiptDeliveryOption: " + z);
             }
         }
 
         public virtual void SendResponse() {
-            PA failure = null;
+            EdiEngineException failure = null;
             bool acknowledge = false;
             if (ibe160C.Pb.Dp(cnf)) {
                 if (e(cmp)) {
@@ -1237,14 +1237,14 @@ namespace ibe160C {
             if (!cnf.Equals("") && z.Equals("")) {
                 HttpContext context = httpContext;
                 if (context == null) {
-                    throw new PA(721, "There is no HTTP environment in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
                 }
                 HttpResponse response = context.Response;
                 if (response == null) {
-                    throw new PA(721, "There is no HTTP session in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
                 }
                 if (cnh == null) {
-                    throw new PA(705, "There is no receipt to send.");
+                    throw new EdiEngineException(705, "There is no receipt to send.");
                 }
                 try {
                     wz receiptHeaders = new wz();
@@ -1263,12 +1263,12 @@ namespace ibe160C {
                     }
                 } catch (Exception ex) {
                     if (warnOnMdnFailure) {
-                        if (e(cmq)) cng.e(".wrn", PA.G(ex));
-                    } else LogError(PA.G(ex));
-                    if (ex is PA) {
-                        failure = (PA)ex;
+                        if (e(cmq)) cng.e(".wrn", EdiEngineException.G(ex));
+                    } else LogError(EdiEngineException.G(ex));
+                    if (ex is EdiEngineException) {
+                        failure = (EdiEngineException)ex;
                     } else {
-                        failure = new PA(ex, 771, "Cannot send response: " + PA.G(ex));
+                        failure = new EdiEngineException(ex, 771, "Cannot send response: " + EdiEngineException.G(ex));
                     }
                 }
             } else if (!cnf.Equals("") && !z.Equals("")) {
@@ -1278,7 +1278,7 @@ namespace ibe160C {
                         cng.e(".log", "Asynchronous receipt delivered successfully.\r\n");
                     }
                 } catch (Exception ex) {
-                    string message = "FAILURE delivering asynchronous receipt: " + PA.G(ex);
+                    string message = "FAILURE delivering asynchronous receipt: " + EdiEngineException.G(ex);
                     if (e(cmp)) cng.e(".debug", debugInfo);
                     if (e(cmp)) cng.e(".debug", ex.StackTrace);
                     if (e(cmp)) {
@@ -1287,10 +1287,10 @@ namespace ibe160C {
                     if (e(cmq)) {
                         cng.e(warnOnMdnFailure ? ".wrn" : ".err", message);
                     }
-                    if (ex is PA) {
-                        failure = (PA)ex;
+                    if (ex is EdiEngineException) {
+                        failure = (EdiEngineException)ex;
                     } else {
-                        failure = new PA(ex, 771, "Exception: " + PA.G(ex));
+                        failure = new EdiEngineException(ex, 771, "Exception: " + EdiEngineException.G(ex));
                     }
                 }
             }
@@ -1323,7 +1323,7 @@ namespace ibe160C {
         private void SendContentLengthResponse(long length) {
             HttpContext context = httpContext;
             if (context == null) {
-                throw new PA(721, "There is no HTTP environment in which to send a response.");
+                throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
             }
             try {
                 context.Request.Headers.Remove("Accept-Encoding");
@@ -1331,7 +1331,7 @@ namespace ibe160C {
             }
             HttpResponse response = context.Response;
             if (response == null) {
-                throw new PA(721, "There is no HTTP session in which to send a response.");
+                throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
             }
             try {
                 response.StatusCode = 200;
@@ -1342,7 +1342,7 @@ namespace ibe160C {
                     LogError("Error in closing response: " + ex.Message);
                 }
             } catch (Exception ex) {
-                throw new PA(771, PA.G(ex));
+                throw new EdiEngineException(771, EdiEngineException.G(ex));
             }
         }
 
@@ -1460,11 +1460,11 @@ namespace ibe160C {
             if (!(cnf != null && cnf.Length > 0) || !z.Equals("")) {
                 HttpContext context = httpContext;
                 if (context == null) {
-                    throw new PA(721, "There is no HTTP environment in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
                 }
                 HttpResponse response = context.Response;
                 if (response == null) {
-                    throw new PA(721, "There is no HTTP session in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
                 }
                 if (e(cmp)) {
                     if (ibe160C.Pb.Dp(cnf)) {
@@ -1489,7 +1489,7 @@ namespace ibe160C {
                             LogError("Error in closing response: " + ex.Message);
                         }
                     } catch (Exception ex) {
-                        throw new PA(771, PA.G(ex));
+                        throw new EdiEngineException(771, EdiEngineException.G(ex));
                     }
                 } finally {
                     alreadyAcknowledged = true;
@@ -1524,7 +1524,7 @@ namespace ibe160C {
             securityProcessor.hR(acceptAnyHashAlgorithm);
             securityProcessor.hX(requiredSignatureAlgorithms);
             securityProcessor.kk(processChunkedEncoding);
-            PA failure = null;
+            EdiEngineException failure = null;
             try {
                 securityProcessor.o(GetRequestHeadersString(), cmh);
                 if (coq) {
@@ -1552,7 +1552,7 @@ namespace ibe160C {
                         }
                     }
                 }
-            } catch (PA ex) {
+            } catch (EdiEngineException ex) {
                 if (cmh is IJY) {
                     try {
                         byte[] buffer = new byte[262144];
@@ -1574,42 +1574,42 @@ namespace ibe160C {
                     if (code == 447) {
                         processingStatus |= 1;
                         if ((errorProcessingFlags & 1) == 0) {
-                            failure = new PA((Exception)ex, 712, "Unable to decrypt data: Missing data (check content-length).");
+                            failure = new EdiEngineException((Exception)ex, 712, "Unable to decrypt data: Missing data (check content-length).");
                         }
                     } else {
                         processingStatus |= 1;
-                        failure = new PA((Exception)ex, 712, message);
+                        failure = new EdiEngineException((Exception)ex, 712, message);
                     }
                 } else if (ex is tr) {
                     processingStatus |= 2;
-                    failure = new PA((Exception)ex, 712, message);
+                    failure = new EdiEngineException((Exception)ex, 712, message);
                 } else if (ex is tS) {
                     if (code == 201) {
                         processingStatus |= 8;
                         if ((errorProcessingFlags & 8) == 0) {
-                            failure = new PA((Exception)ex, 731, "Unable to authenticate signature: " + message);
+                            failure = new EdiEngineException((Exception)ex, 731, "Unable to authenticate signature: " + message);
                         }
                     } else if (code == 447) {
                         processingStatus |= 4;
                         if ((errorProcessingFlags & 4) == 0) {
-                            failure = new PA((Exception)ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
+                            failure = new EdiEngineException((Exception)ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
                         }
                     } else if (code == 304) {
                         processingStatus |= 2048;
                         if ((errorProcessingFlags & 2048) == 0) {
-                            failure = new PA((Exception)ex, 304, "Unable to write incoming file: " + message);
+                            failure = new EdiEngineException((Exception)ex, 304, "Unable to write incoming file: " + message);
                         }
                     } else {
                         processingStatus |= 4;
                         if ((errorProcessingFlags & 4) == 0) {
-                            failure = new PA((Exception)ex, 732, "Unable to verify content integrity: " + message);
+                            failure = new EdiEngineException((Exception)ex, 732, "Unable to verify content integrity: " + message);
                         }
                     }
                 } else if (ex is tb) {
                     failure = ex;
                 } else {
                     processingStatus |= 128;
-                    failure = new PA((Exception)ex);
+                    failure = new EdiEngineException((Exception)ex);
                 }
             }
             string encryptedContentType = securityProcessor.b();
@@ -1637,7 +1637,7 @@ namespace ibe160C {
                         } else {
                             processingStatus |= 128;
                             if (failure == null) {
-                                failure = new PA(731, "Unable to authenticate signature: a signature was found in the request and SignerCert was not specified.");
+                                failure = new EdiEngineException(731, "Unable to authenticate signature: a signature was found in the request and SignerCert was not specified.");
                             }
                         }
                     }
@@ -1701,7 +1701,7 @@ namespace ibe160C {
                 ReadRequest();
             }
             if (cmh == null) {
-                throw new PA(704, "No request present.");
+                throw new EdiEngineException(704, "No request present.");
             }
             if (col.j() == 0) {
                 Pf headerBuffer = new Pf();
@@ -1710,7 +1710,7 @@ namespace ibe160C {
                     while (true) {
                         int ch = cmh.Ep();
                         if (ch == -1 || headerBuffer.U() > 5000) {
-                            throw new PA(702, "Invalid headers: no message headers.");
+                            throw new EdiEngineException(702, "Invalid headers: no message headers.");
                         }
                         headerBuffer.i(ch);
                         if (ch == 13) {
@@ -1727,7 +1727,7 @@ namespace ibe160C {
                         atLineStart = false;
                     }
                 } catch (IOException ex) {
-                    throw new PA(703, "Cannot read request stream: " + PA.G(ex));
+                    throw new EdiEngineException(703, "Cannot read request stream: " + EdiEngineException.G(ex));
                 }
                 SetRequestHeadersString(headerBuffer.j());
             }
@@ -1795,23 +1795,23 @@ namespace ibe160C {
 
         private void CheckSecurityAndSaveAttachments() {
             if (!requiredAS2To.Equals("") && !cnc.Equals(requiredAS2To)) {
-                throw new PA(773, "Post to unkown trading partner " + cnc + ". Post was from " + cnb + ".");
+                throw new EdiEngineException(773, "Post to unkown trading partner " + cnc + ". Post was from " + cnb + ".");
             }
             if (requireSign && GetSignatureType().Equals("")) {
                 processingStatus |= 64;
-                throw new PA(773, "A signature was expected and not provided.");
+                throw new EdiEngineException(773, "A signature was expected and not provided.");
             }
             if (requireEncrypt && GetEncryptionType().Equals("")) {
                 processingStatus |= 64;
-                throw new PA(773, "Encryption was expected, and an unencrypted message was received.");
+                throw new EdiEngineException(773, "Encryption was expected, and an unencrypted message was received.");
             }
             if (requirePss && !"RSASSA-PSS".Equals(Qw)) {
                 processingStatus |= 64;
-                throw new PA(773, "RSASSA-PSS signature scheme was expected, and an " + (ibe160C.Pb.Dp(Qw) ? "unsigned" : Qw + " scheme") + " message was received.");
+                throw new EdiEngineException(773, "RSASSA-PSS signature scheme was expected, and an " + (ibe160C.Pb.Dp(Qw) ? "unsigned" : Qw + " scheme") + " message was received.");
             }
             if (requireOaep && !"RSAES-OAEP".Equals(encryptionPaddingScheme)) {
                 processingStatus |= 64;
-                throw new PA(773, "RSAES-OAEP encryption padding scheme was expected, and an " + (ibe160C.Pb.Dp(encryptionPaddingScheme) ? "unencrypted" : encryptionPaddingScheme + " scheme") + " message was received.");
+                throw new EdiEngineException(773, "RSAES-OAEP encryption padding scheme was expected, and an " + (ibe160C.Pb.Dp(encryptionPaddingScheme) ? "unencrypted" : encryptionPaddingScheme + " scheme") + " message was received.");
             }
             if (!incomingDirectory.Equals("")) {
                 int saved = 0;
@@ -1834,10 +1834,10 @@ namespace ibe160C {
                         }
                     }
                 } catch (Exception ex) {
-                    throw new PA(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + PA.G(ex));
+                    throw new EdiEngineException(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + EdiEngineException.G(ex));
                 }
                 if (saved != mimeParser.KU().j()) {
-                    throw new PA(774, "Unable to write incoming data.");
+                    throw new EdiEngineException(774, "Unable to write incoming data.");
                 }
                 if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
                     new OE(fileName).P();
@@ -1878,7 +1878,7 @@ namespace ibe160C {
                             SetLogDirectory(logDirectory.ww());
                         }
                     } catch (IOException) {
-                        throw new PA(701, "Uanble to access the log directory " + profile.C() + OE.o() + "Received.");
+                        throw new EdiEngineException(701, "Uanble to access the log directory " + profile.C() + OE.o() + "Received.");
                     }
                 }
                 if (profile.Pa()) {
@@ -1935,7 +1935,7 @@ namespace ibe160C {
                     cmh = new Kl(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
-                    throw new PA(751, PA.G(ex));
+                    throw new EdiEngineException(751, EdiEngineException.G(ex));
                 }
             }
             gw();
@@ -1970,7 +1970,7 @@ namespace ibe160C {
                                 restartWriter.T(rangeStart);
                             }
                         } catch (IOException ex) {
-                            throw new PA(775, "Unable to open restart log file " + restartFile.j() + ": " + PA.G(ex));
+                            throw new EdiEngineException(775, "Unable to open restart log file " + restartFile.j() + ": " + EdiEngineException.G(ex));
                         }
                         byte[] buffer = new byte[65536];
                         int read;
@@ -1978,14 +1978,14 @@ namespace ibe160C {
                             restartWriter.D(buffer, 0, read);
                         }
                     } catch (IOException ex) {
-                        throw new PA(701, "Unable to write log file " + restartFile.j() + ": " + PA.G(ex));
+                        throw new EdiEngineException(701, "Unable to write log file " + restartFile.j() + ": " + EdiEngineException.G(ex));
                     }
                 } finally {
                     if (ownsStream || cmh is IJY) {
                         try {
                             cmh.EV();
                         } catch (Exception) {
-                            throw new PA(304, "Logging file failed to close.");
+                            throw new EdiEngineException(304, "Logging file failed to close.");
                         }
                     }
                     if (restartWriter != null) {
@@ -2000,7 +2000,7 @@ namespace ibe160C {
                     cmh = new Kl(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
-                    throw new PA(751, PA.G(ex));
+                    throw new EdiEngineException(751, EdiEngineException.G(ex));
                 }
             } else if (detectDuplicates) {
                 if (CheckDuplicate(false) == 1) {
@@ -2009,7 +2009,7 @@ namespace ibe160C {
                     return;
                 }
             }
-            PA failure = null;
+            EdiEngineException failure = null;
             try {
                 try {
                     if (cpb != null) {
@@ -2030,13 +2030,13 @@ namespace ibe160C {
                     if (!ibe160C.Pb.Dp(QQ) && QQ.ToLower().IndexOf("pkcs7-signature") == -1) {
                         processingStatus |= 16;
                         if ((errorProcessingFlags & 16) == 0) {
-                            throw new PA(733, "Unsupported signature protocol " + QQ + " requested.");
+                            throw new EdiEngineException(733, "Unsupported signature protocol " + QQ + " requested.");
                         }
                     }
                     if (!ibe160C.Pb.Dp(Qp) && Qp.ToLower().IndexOf("sha1") == -1 && Qp.ToLower().IndexOf("sha-1") == -1 && Qp.ToLower().IndexOf("md5") == -1 && Qp.ToLower().IndexOf("sha-256") == -1 && Qp.ToLower().IndexOf("sha256") == -1 && Qp.ToLower().IndexOf("sha-384") == -1 && Qp.ToLower().IndexOf("sha384") == -1 && Qp.ToLower().IndexOf("sha-512") == -1 && Qp.ToLower().IndexOf("sha512") == -1 && Qp.ToLower().IndexOf("sha-224") == -1 && Qp.ToLower().IndexOf("sha224") == -1) {
                         processingStatus |= 32;
                         if ((errorProcessingFlags & 32) == 0) {
-                            throw new PA(734, "Unsupported MIC algorithm(s) requested.");
+                            throw new EdiEngineException(734, "Unsupported MIC algorithm(s) requested.");
                         }
                     }
                     string lowerContentType = contentType.ToLower();
@@ -2044,7 +2044,7 @@ namespace ibe160C {
                         StartRequestLogging(ownsStream);
                     }
                     if (lowerContentType.StartsWith("multipart/encrypted")) {
-                        throw new PA(711, "The AS2 message was encrypted with an unknown protocol.");
+                        throw new EdiEngineException(711, "The AS2 message was encrypted with an unknown protocol.");
                     }
                     if (lowerContentType.StartsWith("multipart/signed") || lowerContentType.StartsWith("application/pkcs7-mime") || requireEncrypt || requireSign) {
                         ProcessSecuredMessage(ediData.S());
@@ -2106,7 +2106,7 @@ namespace ibe160C {
                                             throw;
                                         }
                                     } catch (Exception ex) {
-                                        throw new PA(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + PA.G(ex));
+                                        throw new EdiEngineException(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + EdiEngineException.G(ex));
                                     }
                                 } else {
                                     ediData.v(firstPart.w());
@@ -2127,8 +2127,8 @@ namespace ibe160C {
                             payloadFileName = fileName;
                         }
                     }
-                } catch (PA ex) {
-                    LogError(PA.G(ex));
+                } catch (EdiEngineException ex) {
+                    LogError(EdiEngineException.G(ex));
                     failure = ex;
                 }
             } finally {
@@ -2142,7 +2142,7 @@ namespace ibe160C {
                         cmh.EV();
                     } catch (Exception) {
                         if (failure != null) {
-                            throw new PA(304, "Logging file failed to close.");
+                            throw new EdiEngineException(304, "Logging file failed to close.");
                         }
                     }
                 }
@@ -2247,7 +2247,7 @@ namespace ibe160C {
                     }
                     digest.EV();
                 } catch (Exception ex) {
-                    throw new PA(ex, 751, "Cannot calculate MIC: " + PA.G(ex));
+                    throw new EdiEngineException(ex, 751, "Cannot calculate MIC: " + EdiEngineException.G(ex));
                 }
                 mic = ibe160C.Pb.S(digest.S(), false);
                 fileName = decoder.q();
@@ -2258,12 +2258,12 @@ namespace ibe160C {
                 ediData.x(payloadFileName);
                 ediData.b(fileName);
             } catch (Exception ex) {
-                if (ex is PA && ((PA)ex).U() == 304) {
+                if (ex is EdiEngineException && ((EdiEngineException)ex).U() == 304) {
                     processingStatus |= 2048;
                 } else if (processingStatus == 0) {
                     processingStatus |= 128;
                 }
-                throw new PA(ex, PA.G(ex));
+                throw new EdiEngineException(ex, EdiEngineException.G(ex));
             }
         }
 
@@ -2281,7 +2281,7 @@ namespace ibe160C {
                 }
                 digest.EV();
             } catch (Exception ex) {
-                throw new PA(ex, 751, "Cannot calculate MIC: " + PA.G(ex));
+                throw new EdiEngineException(ex, 751, "Cannot calculate MIC: " + EdiEngineException.G(ex));
             }
             mic = ibe160C.Pb.S(digest.S(), false);
             return decoder.S();
@@ -2326,13 +2326,13 @@ namespace ibe160C {
                                 certPath = "";
                             }
                         } catch (IOException ex) {
-                            FireError(306, "Failed to create local certificate file \"" + certPath + "\": " + PA.G(ex));
+                            FireError(306, "Failed to create local certificate file \"" + certPath + "\": " + EdiEngineException.G(ex));
                             certPath = "";
                         }
                     }
                     try {
                         cemHandler.P(part.m(), part.w(), certPath);
-                    } catch (PA) {
+                    } catch (EdiEngineException) {
                         if (certPath.Length > 0) {
                             try {
                                 new OE(certPath).P();
@@ -2632,23 +2632,23 @@ namespace ibe160C {
             cnh = new Ilx(As2SenderEngine.Pw(headers), body, report, text, micText);
             protocol = GetReceiptSigningProtocol();
             if (ibe160C.Pb.fq(protocol, "pkcs7-signature") && primaryCert == null && typeOneCert == null) {
-                throw new PA(741, "The control has been configured to create a signed receipt, but a cert was not specified, or was not found.");
+                throw new EdiEngineException(741, "The control has been configured to create a signed receipt, but a cert was not specified, or was not found.");
             }
         }
 
         public virtual void ProcessRequest() {
             try {
                 ParseRequest();
-            } catch (PA ex) {
+            } catch (EdiEngineException ex) {
                 z(ex);
             }
             try {
                 CreateMDNReceipt("", "", "");
             } catch (Exception ex) {
-                if (ex is PA) {
+                if (ex is EdiEngineException) {
                     z(ex);
                 } else {
-                    z(new PA(801, PA.G(ex)));
+                    z(new EdiEngineException(801, EdiEngineException.G(ex)));
                 }
             }
             base.H();
@@ -2738,7 +2738,7 @@ namespace ibe160C {
             cmh = new IJw(cmh, (Cl)(Stream)stream, ownsStream);
         }
 
-        private void WriteInSituParseReport(PA failure) {
+        private void WriteInSituParseReport(EdiEngineException failure) {
             string message = "";
             if (failure != null) {
                 message = failure.w();
@@ -2856,7 +2856,7 @@ namespace ibe160C {
             return matches;
         }
 
-        protected void kl(PA failure) {
+        protected void kl(EdiEngineException failure) {
             bool sent = failure == null;
             string message = sent ? "" : failure.w();
             bool received = processingStatus == 0;

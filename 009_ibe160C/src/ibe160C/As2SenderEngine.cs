@@ -173,7 +173,7 @@ namespace ibe160C {
         }
         public void SetCompressionFormat(int value) {
             if (!(value == 0 ? true : value == 1)) {
-                throw new PA(511, "Unsupported compression format.");
+                throw new EdiEngineException(511, "Unsupported compression format.");
             }
             cqc = value;
         }
@@ -226,7 +226,7 @@ namespace ibe160C {
                         new OE(cqa).wc();
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ibe160C {
                                                 X = ibe160C.Pb.DS(ibe160C.Pb.W(line, 0, line.ToLower().IndexOf(", sha-224")));
                                             } else {
                                                 message = "Unrecognized or absent hashing algorithm name in MIC value " + line;
-                                                throw new PA(524, message);
+                                                throw new EdiEngineException(524, message);
                                             }
                                         }
                                     }
@@ -440,7 +440,7 @@ namespace ibe160C {
                 if (!skip) {
                     cpz.v();
                 }
-                message = "Could not parse incoming message as an MDN: " + PA.G(ex);
+                message = "Could not parse incoming message as an MDN: " + EdiEngineException.G(ex);
                 skip = !G(cpt);
                 if (!skip) {
                     cpz.e(".log", message);
@@ -455,7 +455,7 @@ namespace ibe160C {
                     cpz.o(".mdn", cpq.w());
                 }
                 error = "Message was not a valid Message Disposition Notification.";
-                throw new PA(611, error);
+                throw new EdiEngineException(611, error);
             }
             skip = D != null && !D.Equals("");
             if (!skip) {
@@ -478,7 +478,7 @@ namespace ibe160C {
                     cpz.o(".mdn", cpq.w());
                 }
                 error = "Was not able to find a MessageId.";
-                throw new PA(611, error);
+                throw new EdiEngineException(611, error);
             }
         }
         /// <summary>Certificates to use in message encryption.</summary>
@@ -492,8 +492,8 @@ namespace ibe160C {
         public void SetSignatureAlgorithm(string value) {
             try {
                 cpy = Iul.T(value);
-            } catch (PA) {
-                throw new PA(601, "Unsupported signature algorithm.");
+            } catch (EdiEngineException) {
+                throw new EdiEngineException(601, "Unsupported signature algorithm.");
             }
             if (cpy.Length > 0) {
                 this.SetMDNOptions(cpy);
@@ -508,13 +508,13 @@ namespace ibe160C {
         /// <summary>Cert to use for message signing.</summary>
         public void SetSigningCert(nq cert) {
             if (!(cert == null ? true : cert.pb())) {
-                throw new PA(223, "SigningCert must have a private key.");
+                throw new EdiEngineException(223, "SigningCert must have a private key.");
             }
             cqn.n(cert);
         }
         public void SetRolloverSigningCert(nq cert) {
             if (!(cert == null ? true : cert.pb())) {
-                throw new PA(223, "RolloverSigningCert must have a private key.");
+                throw new EdiEngineException(223, "RolloverSigningCert must have a private key.");
             }
             cqn.S(cert);
         }
@@ -717,7 +717,7 @@ namespace ibe160C {
                     skip = !(self.hi() == null);
                     if (!skip) {
                         message = "SSL cert specified, but SSL cert password omitted.";
-                        throw new PA(618, message);
+                        throw new EdiEngineException(618, message);
                     }
                     cR(self.hS());
                 }
@@ -756,7 +756,7 @@ namespace ibe160C {
                         skip = !(self.hT() == null);
                         if (!skip) {
                             message = "Async MDN requested, but url for Async MDN not specified.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                         this.SetMDNDeliveryOption(self.hT());
                     }
@@ -772,7 +772,7 @@ namespace ibe160C {
                     skip = !(encryptionCert == null);
                     if (!skip) {
                         message = "Encryption preferred, but partner's encryption cert not specified.";
-                        throw new PA(618, message);
+                        throw new EdiEngineException(618, message);
                     }
                     SetEncryptionAlgorithm("3DES");
                 } else {
@@ -790,7 +790,7 @@ namespace ibe160C {
                             SetReceiptSignerCert(encryptionCert);
                         } else {
                             message = "Requesting signed MDN, but partner's signing cert unknown.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                     }
                 }
@@ -807,7 +807,7 @@ namespace ibe160C {
                             SetSigningCert(fallbackCert);
                         } else {
                             message = "Preference to sign outgoing data, but neither signing nor encryption cert(is also used for signing if a separate signing cert is not configured) is specified.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                     }
                 }
@@ -1004,13 +1004,13 @@ namespace ibe160C {
                 detail = ibe160C.Pb.fE(disposition, failedIndex + 7);
                 skip = !ibe160C.Pb.fq(detail, "Failure: unsupported format");
                 if (!skip) {
-                    throw new PA(600, "MDN Error: Unsupported signing protocol");
+                    throw new EdiEngineException(600, "MDN Error: Unsupported signing protocol");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Failure: unsupported MIC-algorithms");
                 if (!skip) {
-                    throw new PA(601, "MDN Error: Unsupported MIC algorithms");
+                    throw new EdiEngineException(601, "MDN Error: Unsupported MIC algorithms");
                 }
-                throw new PA(602, "MDN Error: " + detail);
+                throw new EdiEngineException(602, "MDN Error: " + detail);
             }
             errorIndex = lower.IndexOf("processed/error");
             skip = errorIndex == -1;
@@ -1018,32 +1018,32 @@ namespace ibe160C {
                 detail = ibe160C.Pb.fE(disposition, errorIndex + 10);
                 skip = !ibe160C.Pb.fq(detail, "Error: decryption-failed");
                 if (!skip) {
-                    throw new PA(611, "MDN Error: Decryption failed.");
+                    throw new EdiEngineException(611, "MDN Error: Decryption failed.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: authentication-failed");
                 if (!skip) {
-                    throw new PA(612, "MDN Error: Authentication failed.");
+                    throw new EdiEngineException(612, "MDN Error: Authentication failed.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: integrity-check-failed");
                 if (!skip) {
-                    throw new PA(613, "MDN Error: Could not verify content integrity.");
+                    throw new EdiEngineException(613, "MDN Error: Could not verify content integrity.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: unexpected-processing-error");
                 if (!skip) {
-                    throw new PA(614, "MDN Error: Unexpected processing error.");
+                    throw new EdiEngineException(614, "MDN Error: Unexpected processing error.");
                 }
-                throw new PA(615, "MDN Error: " + detail);
+                throw new EdiEngineException(615, "MDN Error: " + detail);
             }
             failureIndex = lower.IndexOf("processed/failure");
             skip = failureIndex == -1;
             if (!skip) {
                 detail = ibe160C.Pb.fE(disposition, failureIndex + 10);
-                throw new PA(602, "MDN Error: " + detail);
+                throw new EdiEngineException(602, "MDN Error: " + detail);
             }
             processedIndex = lower.IndexOf("processed");
             skip = !(processedIndex == -1);
             if (!skip) {
-                throw new PA(611, "Unable to parse MDN. Disposition: " + disposition);
+                throw new EdiEngineException(611, "Unable to parse MDN. Disposition: " + disposition);
             }
             skip = !checkMic;
             if (!skip) {
@@ -1051,12 +1051,12 @@ namespace ibe160C {
                 skip = !micHeader.Equals("");
                 if (!skip) {
                     message = "A Message Integrity Check was requested, but not provided in the MDN.";
-                    throw new PA(521, message);
+                    throw new EdiEngineException(521, message);
                 }
                 commaIndex = micHeader.IndexOf(',');
                 skip = !(commaIndex == -1);
                 if (!skip) {
-                    throw new PA(523, "Unable to parse Message Integrity Check.");
+                    throw new EdiEngineException(523, "Unable to parse Message Integrity Check.");
                 }
                 algorithm = ibe160C.Pb.fE(micHeader, commaIndex + 1).Trim();
                 algorithm = algorithm.ToLower();
@@ -1067,7 +1067,7 @@ namespace ibe160C {
                     skip = X != null && micAlgorithm == 1;
                     if (!skip) {
                         message = "Unexpected SHA1 hashing algorithm used. (Check MDNOptions.)";
-                        throw new PA(524, message);
+                        throw new EdiEngineException(524, message);
                     }
                     expectedMic = ibe160C.Pb.Dj(X);
                 } else {
@@ -1076,7 +1076,7 @@ namespace ibe160C {
                         skip = X != null && micAlgorithm == 2;
                         if (!skip) {
                             message = "Unexpected MD5 hashing algorithm used. (Check MDNOptions.)";
-                            throw new PA(524, message);
+                            throw new EdiEngineException(524, message);
                         }
                         expectedMic = ibe160C.Pb.Dj(X);
                     } else {
@@ -1085,7 +1085,7 @@ namespace ibe160C {
                             skip = X != null && micAlgorithm == 4;
                             if (!skip) {
                                 message = "Unexpected SHA-256 hashing algorithm used. (Check MDNOptions.)";
-                                throw new PA(524, message);
+                                throw new EdiEngineException(524, message);
                             }
                             expectedMic = ibe160C.Pb.Dj(X);
                         } else {
@@ -1094,7 +1094,7 @@ namespace ibe160C {
                                 skip = X != null && micAlgorithm == 5;
                                 if (!skip) {
                                     message = "Unexpected SHA-384 hashing algorithm used. (Check MDNOptions.)";
-                                    throw new PA(524, message);
+                                    throw new EdiEngineException(524, message);
                                 }
                                 expectedMic = ibe160C.Pb.Dj(X);
                             } else {
@@ -1103,7 +1103,7 @@ namespace ibe160C {
                                     skip = X != null && micAlgorithm == 6;
                                     if (!skip) {
                                         message = "Unexpected SHA-512 hashing algorithm used. (Check MDNOptions.)";
-                                        throw new PA(524, message);
+                                        throw new EdiEngineException(524, message);
                                     }
                                     expectedMic = ibe160C.Pb.Dj(X);
                                 } else {
@@ -1112,12 +1112,12 @@ namespace ibe160C {
                                         skip = X != null && micAlgorithm == 3;
                                         if (!skip) {
                                             message = "Unexpected SHA-224 hashing algorithm used. (Check MDNOptions.)";
-                                            throw new PA(524, message);
+                                            throw new EdiEngineException(524, message);
                                         }
                                         expectedMic = ibe160C.Pb.Dj(X);
                                     } else {
                                         message = "Unsupported " + algorithm + " hashing algorithm used.";
-                                        throw new PA(524, message);
+                                        throw new EdiEngineException(524, message);
                                     }
                                 }
                             }
@@ -1127,7 +1127,7 @@ namespace ibe160C {
                 skip = expectedMic.Equals(receivedMic);
                 if (!skip) {
                     message = "The Message Integrity Check returned by the server is incorrect. Expected: " + expectedMic + "; Received : " + receivedMic;
-                    throw new PA(522, message);
+                    throw new EdiEngineException(522, message);
                 }
             }
             skip = !checkMessageId;
@@ -1144,7 +1144,7 @@ namespace ibe160C {
                 skip = originalId.Equals(D);
                 if (!skip) {
                     message = "The Message ID returned by the server does not match. Expected: " + D + "; Received: " + originalId;
-                    throw new PA(522, message);
+                    throw new EdiEngineException(522, message);
                 }
             }
             skip = allowMdnWarnings;
@@ -1158,9 +1158,9 @@ namespace ibe160C {
                         skip = !ibe160C.Pb.fq(detail, "Warning: authentication-failed, processing continued");
                         if (!skip) {
                             message = "MDN Warning: Authentication failed, processing continued by receiver.";
-                            throw new PA(621, message);
+                            throw new EdiEngineException(621, message);
                         }
-                        throw new PA(622, "MDN Warning: " + detail);
+                        throw new EdiEngineException(622, "MDN Warning: " + detail);
                     }
                 }
             }
@@ -1182,10 +1182,10 @@ namespace ibe160C {
                         data.o(buffer, 0, read);
                         read = input.ca(buffer);
                     }
-                } catch (PA) {
+                } catch (EdiEngineException) {
                     throw;
                 } catch (System.Exception ex) {
-                    throw new PA(305, "Failed to process MDN file (" + PA.G(ex) + ").");
+                    throw new EdiEngineException(305, "Failed to process MDN file (" + EdiEngineException.G(ex) + ").");
                 }
             } finally {
                 skip = input == null;
@@ -1204,14 +1204,14 @@ namespace ibe160C {
                 body = data.Kj(separator + um.Y.Length);
                 this.SetMDNReceipt(new Ilx(headers, body, false));
             } else {
-                throw new PA(305, "Can not find headers separator(CRLFCRLF) of MDN file.");
+                throw new EdiEngineException(305, "Can not find headers separator(CRLFCRLF) of MDN file.");
             }
         }
         private void VerifyMdn(bool verifying) {
             this.ProcessMdn(verifying, false);
         }
         private void ProcessMdn(bool verifying, bool ignoreMic) {
-            PA error = null;
+            EdiEngineException error = null;
             verifyingReceipt = verifying;
             bool expectMdn, expectSigned, checkMic;
             string contentType, message;
@@ -1233,7 +1233,7 @@ namespace ibe160C {
                 skip = ibe160C.Pb.fq(contentType, "application/pkcs7-signature") || ibe160C.Pb.fq(contentType, "application/x-pkcs7-signature");
                 if (!skip) {
                     message = "The receipt is signed with an unsupported signature format: " + cpq.e();
-                    throw new PA(502, message);
+                    throw new EdiEngineException(502, message);
                 }
                 try {
                     verifier = new tC((Kt)this, adf, (Cl)new KA(), true);
@@ -1259,18 +1259,18 @@ namespace ibe160C {
                     skip = !(M == null && rolloverReceiptSignerCert == null && verifier.w() == null) || acceptAnySignerCert;
                     if (!skip) {
                         message = "Signature could be verified using the certificate included in the response, but authenticity could not be established.";
-                        error = new PA(532, message);
+                        error = new EdiEngineException(532, message);
                     }
                     M = verifier.w();
-                } catch (PA ex) {
+                } catch (EdiEngineException ex) {
                     message = "The receipt signature could not be verified: " + ex.w();
-                    error = new PA((System.Exception)ex, 532, message);
+                    error = new EdiEngineException((System.Exception)ex, 532, message);
                 }
             } else {
                 skip = !expectSigned;
                 if (!skip) {
                     message = "The receipt was unsigned, and a signed receipt was expected.";
-                    error = new PA(531, message);
+                    error = new EdiEngineException(531, message);
                 }
             }
             skip = !(error == null);
@@ -1281,7 +1281,7 @@ namespace ibe160C {
                     if (!skip) {
                         try {
                             CheckDisposition(checkMic, true);
-                        } catch (PA ex) {
+                        } catch (EdiEngineException ex) {
                             error = ex;
                         }
                     }
@@ -1289,7 +1289,7 @@ namespace ibe160C {
                     skip = !expectMdn;
                     if (!skip) {
                         message = "An MDN was expected in the HTTP reply, but was not returned.";
-                        error = new PA(533, message);
+                        error = new EdiEngineException(533, message);
                     }
                 }
             }
@@ -1334,7 +1334,7 @@ namespace ibe160C {
             string mic, options, message;
             bool skip = !(cpq == null);
             if (!skip) {
-                throw new PA(533, "No MDN was specified.");
+                throw new EdiEngineException(533, "No MDN was specified.");
             }
             skip = cqa.Equals("");
             if (!skip) {
@@ -1368,10 +1368,10 @@ namespace ibe160C {
                         }
                     } else {
                         message = "The AysncMDNInfoDir was set, but the file corresponding to the incoming message could not be found. Please set the OriginalContentMIC and OriginalMDNOptions and try again.";
-                        throw new PA(615, message);
+                        throw new EdiEngineException(615, message);
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             }
             W += "[AS2Sender] VerifyReceipt called.\r\n";
@@ -1406,15 +1406,15 @@ namespace ibe160C {
             } catch (System.Exception ex) {
                 skip = !G(L);
                 if (!skip) {
-                    cpz.e(".err", "FAILURE: " + PA.G(ex));
+                    cpz.e(".err", "FAILURE: " + EdiEngineException.G(ex));
                 }
                 skip = !G(cpt);
                 if (!skip) {
-                    cpz.e(".log", "FAILURE: " + PA.G(ex));
+                    cpz.e(".log", "FAILURE: " + EdiEngineException.G(ex));
                 }
-                skip = !(ex is PA);
+                skip = !(ex is EdiEngineException);
                 if (!skip) {
-                    throw (PA)ex;
+                    throw (EdiEngineException)ex;
                 }
             }
         }
@@ -1426,7 +1426,7 @@ namespace ibe160C {
                 CI details = cemInfo.S();
                 for (int index = 0; index < details.j(); index++) {
                     Ivb detail = (Ivb)details.T(index);
-                    if (!detail.Km()) throw new PA(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
+                    if (!detail.Km()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
                 }
                 Cl request = dy();
                 SendRequest(request);
@@ -1439,14 +1439,14 @@ namespace ibe160C {
             Ivb detail;
             Cl request;
             bool skip = !ibe160C.Pb.Dp(requestId);
-            if (!skip) throw new PA(619, "Invalid request id.");
+            if (!skip) throw new EdiEngineException(619, "Invalid request id.");
             cemMode = 2;
             try {
                 cemInfo.C(requestId);
                 details = cemInfo.S();
                 for (int index = 0; index < details.j(); index++) {
                     detail = (Ivb)details.T(index);
-                    if (!detail.KO()) throw new PA(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
+                    if (!detail.KO()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
                 }
                 request = dy();
                 SendRequest(request);
@@ -1598,7 +1598,7 @@ namespace ibe160C {
             } else if (option.w("InSitu-Start")) {
                 W += "[AS2Sender, InSitu] Starting InSitu test.";
                 if (cra == null) {
-                    throw new PA(0, "InSituInfo is null.");
+                    throw new EdiEngineException(0, "InSituInfo is null.");
                 }
                 return cra.KB(this);
             } else if (option.w("InSitu-Status-Dir")) {
@@ -1756,7 +1756,7 @@ namespace ibe160C {
                 output.EV();
                 return new Kl(tempFile);
             } catch (System.IO.IOException ex) {
-                throw new PA(751, PA.G(ex));
+                throw new EdiEngineException(751, EdiEngineException.G(ex));
             } finally {
                 skip = output == null;
                 if (!skip) {
@@ -1787,7 +1787,7 @@ namespace ibe160C {
             int offset;
             bool skip = !(payload == null);
             if (!skip) {
-                throw new PA(613, "EDI Data not specified.");
+                throw new EdiEngineException(613, "EDI Data not specified.");
             }
             body = null;
             try {
@@ -1938,7 +1938,7 @@ namespace ibe160C {
                 byte[] digest = hash.ComputeHash(ibe160C.Pb.DS(value));
                 value = ibe160C.Pb.Dx(ibe160C.Pb.o(8, digest));
             } catch (System.Exception ex) {
-                throw new PA(ex);
+                throw new EdiEngineException(ex);
             }
             return value;
         }
@@ -1972,14 +1972,14 @@ namespace ibe160C {
             if (!skip) {
                 skip = !b.Equals("");
                 if (!skip) {
-                    throw new PA(651, "You must set AS2From before posting.");
+                    throw new EdiEngineException(651, "You must set AS2From before posting.");
                 }
             }
             skip = XT.Equals("");
             if (!skip) {
                 skip = !u.Equals("");
                 if (!skip) {
-                    throw new PA(651, "You must set AS2To before posting.");
+                    throw new EdiEngineException(651, "You must set AS2To before posting.");
                 }
             }
             skip = cqz == null;
@@ -2004,8 +2004,8 @@ namespace ibe160C {
                         try {
                             request = new Kl(cph.P());
                         } catch (System.IO.IOException ex) {
-                            message = "Could not open EDI data file: " + PA.G(ex);
-                            throw new PA((System.Exception)ex, 303, message);
+                            message = "Could not open EDI data file: " + EdiEngineException.G(ex);
+                            throw new EdiEngineException((System.Exception)ex, 303, message);
                         }
                     } else {
                         skip = cph.K() == null;
@@ -2187,7 +2187,7 @@ namespace ibe160C {
                         messageHeaders = base.i("POST");
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             } finally {
                 try {
@@ -2301,7 +2301,7 @@ namespace ibe160C {
                         bodyFile.P();
                         urlFile.P();
                         infoFile.P();
-                        throw new PA(614, PA.G(ex));
+                        throw new EdiEngineException(614, EdiEngineException.G(ex));
                     }
                 } finally {
                     skip = !(X == null);
@@ -2435,7 +2435,7 @@ namespace ibe160C {
                             base.SetURL(data.K());
                         }
                     } catch (System.Exception ex) {
-                        throw new PA(303, PA.G(ex));
+                        throw new EdiEngineException(303, EdiEngineException.G(ex));
                     }
                 } finally {
                     try {
@@ -2500,10 +2500,10 @@ namespace ibe160C {
                         body = new IJY(body, cpz, ".req", logHeadersToSeparateFile ? null : XC, true);
                     }
                     SendRequest(body);
-                } catch (PA) {
+                } catch (EdiEngineException) {
                     throw;
                 } catch (System.Exception ex) {
-                    throw new PA(303, PA.G(ex));
+                    throw new EdiEngineException(303, EdiEngineException.G(ex));
                 }
             } finally {
                 try {
@@ -2515,7 +2515,7 @@ namespace ibe160C {
         }
         private void SendRequest(Cl request) {
             bool statusWritten = false;
-            PA error;
+            EdiEngineException error;
             string message;
             bool skip = cqz == null;
             if (!skip) {
@@ -2571,7 +2571,7 @@ namespace ibe160C {
                         }
                     }
                 } catch (System.Exception ex) {
-                    error = new PA(ex);
+                    error = new EdiEngineException(ex);
                 }
             } finally {
                 this.A(null);
@@ -2631,7 +2631,7 @@ namespace ibe160C {
                 output.EX();
                 return new Kf(output.x());
             } catch (System.IO.IOException ex) {
-                throw new PA((System.Exception)ex, 751, "Error reading stream.");
+                throw new EdiEngineException((System.Exception)ex, 751, "Error reading stream.");
             }
         }
         public static bool m(byte[] data, string encoding, KA output) {
@@ -2651,12 +2651,12 @@ namespace ibe160C {
                         bool valid;
                         if (data[position++] == 31 && data[position++] == 139) valid = data[position++] == 8; else valid = false;
                         if (!valid) {
-                            throw new PA(102, "The GZIP header is invalid.");
+                            throw new EdiEngineException(102, "The GZIP header is invalid.");
                         }
                         flags = data[position++];
                         skip = (flags & 224) == 0;
                         if (!skip) {
-                            throw new PA(102, "The GZIP header is invalid.");
+                            throw new EdiEngineException(102, "The GZIP header is invalid.");
                         }
                         position += 4;
                         position++;

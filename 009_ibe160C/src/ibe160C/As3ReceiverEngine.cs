@@ -21,7 +21,7 @@ internal sealed class As3ReceiverEngine:
 		    Q.SetPassive(true);
 			Q.SetTransferMode(2);
 		}
-		catch (PA) {
+		catch (EdiEngineException) {
 		}
 		pX = "AS3-From";
 		pQ = "AS3-To";
@@ -55,7 +55,7 @@ internal sealed class As3ReceiverEngine:
 	public void ReadRequest(string fileName) {
 		bool flag = !fileName.Equals("");
 		if (!flag) {
-			throw new PA(1001, "You must set the request filename first.");
+			throw new EdiEngineException(1001, "You must set the request filename first.");
 		}
 		Q.SetRemoteFile(fileName);
 
@@ -77,7 +77,7 @@ internal sealed class As3ReceiverEngine:
 			col.Clear();
 		}
 		catch (IOException) {
-			throw new PA(305, "Could not read file.");
+			throw new EdiEngineException(305, "Could not read file.");
 		} finally {
 			flag = cmh != null;
 			if (flag) {
@@ -86,7 +86,7 @@ internal sealed class As3ReceiverEngine:
 					cmh = null;
 				}
 				catch (Exception) {
-					throw new PA(304, "Request file stream failed to close.");
+					throw new EdiEngineException(304, "Request file stream failed to close.");
 				}
 			}
 		}
@@ -100,7 +100,7 @@ internal sealed class As3ReceiverEngine:
 	public void SendResponse(string remoteFile) {
         bool flag = !remoteFile.Equals("");
 		if (!flag) {
-			throw new PA(903, "You must specify a remote file.");
+			throw new EdiEngineException(903, "You must specify a remote file.");
 		}
 		flag = cng.A() || cng.m();
 		if (!flag) {
@@ -121,7 +121,7 @@ internal sealed class As3ReceiverEngine:
 			output.Q(data, 0, data.Length);
 		}
 		catch (IOException) {
-			throw new PA(304, "Could not write file.");
+			throw new EdiEngineException(304, "Could not write file.");
 		} finally { 
 			try {
 				flag = output != null;
@@ -134,11 +134,11 @@ internal sealed class As3ReceiverEngine:
 		}
 		flag = GetMDNTo() != null && !GetMDNTo().Equals("");
 		if (!flag) {
-			throw new PA(1002, "A response was not requested or MDNTo was not specified.");
+			throw new EdiEngineException(1002, "A response was not requested or MDNTo was not specified.");
 		}
 		flag = Q.of();
 		if (!flag) {
-			throw new PA(0, "You must connect before.");
+			throw new EdiEngineException(0, "You must connect before.");
 		}
 		Q.SetLocalFile(localFile);
 		Q.SetRemoteFile(remoteFile);
@@ -215,7 +215,7 @@ internal sealed class As3ReceiverEngine:
 			Q.SetPassive(true);
 			Q.SetTransferMode(2);
 		}
-		catch (PA) {
+		catch (EdiEngineException) {
 		}
 		pX = "AS3-From";
 		pQ = "AS3-To";

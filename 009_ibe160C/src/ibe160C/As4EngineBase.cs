@@ -97,7 +97,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private bool allowWarnings = false;
     protected internal int M = 0;
     protected internal IEK ctj = null;
-    protected internal PA ctk = null;
+    protected internal EdiEngineException ctk = null;
     private int signingSecurityTokenFormat = 0;
     private int encryptionSecurityTokenFormat = 0;
     private bool buildInclusiveNamespaces = true;
@@ -479,7 +479,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         case 2:
             break;
         default:
-            throw new PA(1219, "Invalid profile value: " + profile);
+            throw new EdiEngineException(1219, "Invalid profile value: " + profile);
         }
         cse = profile;
         if (profile == 1)
@@ -671,7 +671,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                                     signatureAlgorithm = "SHA224";
                                 } else
                                 {
-                                    throw new PA(601, "Unsupported signature algorithm.");
+                                    throw new EdiEngineException(601, "Unsupported signature algorithm.");
                                 }
                             }
                         }
@@ -804,7 +804,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             if (ibe160C.Pb.Dp(receipt.m()))
             {
                 AddErrorForCode(1214);
-                throw new PA(1214, "RefToMessageId of the receipt is empty.");
+                throw new EdiEngineException(1214, "RefToMessageId of the receipt is empty.");
             }
             if (ibe160C.Pb.Dp(Nm) || ibe160C.Pb.Dp(NH))
             {
@@ -818,7 +818,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             m(0, "Original message was not found in the AsyncReceiptInfoDir: " + GetAsyncReceiptInfoDir());
                             AddErrorForCode(1214);
-                            throw new PA(1214, "Original message was not found in the AsyncReceiptInfoDir.");
+                            throw new EdiEngineException(1214, "Original message was not found in the AsyncReceiptInfoDir.");
                         }
                         qg originalParser = new qg(null, new object());
                         originalParser.Qr(true);
@@ -834,14 +834,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 if (ibe160C.Pb.Dp(Nm) || ibe160C.Pb.Dp(NH))
                 {
                     AddErrorForCode(1214);
-                    throw new PA(1214, "OriginalSOAPMessage is empty.");
+                    throw new EdiEngineException(1214, "OriginalSOAPMessage is empty.");
                 }
             }
             bool idsMatch = Nm.Equals(receipt.m());
             if (!idsMatch)
             {
                 AddErrorForCode(1214);
-                throw new PA(1214, "The message Id in the receipt does not match the original message Id.");
+                throw new EdiEngineException(1214, "The message Id in the receipt does not match the original message Id.");
             }
             qg receiptParser = new qg(this, adf);
             receiptParser.Qr(true);
@@ -856,7 +856,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 if (signedInfo == null)
                 {
                     AddErrorForCode(1214);
-                    throw new PA(1214, "The original message was not signed, but the receipt is signed.");
+                    throw new EdiEngineException(1214, "The original message was not signed, but the receipt is signed.");
                 }
                 for (int referenceIndex = 0;referenceIndex < signedInfo.T();referenceIndex++)
                 {
@@ -882,14 +882,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             if (!v(reference, "DigestValue", true).Equals(v(receiptReference, "DigestValue", true)))
                             {
                                 AddErrorForCode(1214);
-                                throw new PA(1214, "Receipt digest does not match (part " + uri + ").");
+                                throw new EdiEngineException(1214, "Receipt digest does not match (part " + uri + ").");
                             }
                         }
                     }
                     if (!found)
                     {
                         AddErrorForCode(1214);
-                        throw new PA(1214, "Receipt digest does not match (part " + uri + ").");
+                        throw new EdiEngineException(1214, "Receipt digest does not match (part " + uri + ").");
                     }
                 }
             } else
@@ -909,7 +909,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             if (!IEt.F(canonicalOriginal, receiptUserMessage))
                             {
                                 AddErrorForCode(1214);
-                                throw new PA(1214, "The UserMessage in the receipt does not match the original message.");
+                                throw new EdiEngineException(1214, "The UserMessage in the receipt does not match the original message.");
                             }
                         }
                     }
@@ -1314,7 +1314,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         string error = "Bad GZIP format.";
         m(0, error);
-        throw new PA(1220, error);
+        throw new EdiEngineException(1220, error);
     }
     protected internal virtual void sq()
     {
@@ -1359,7 +1359,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             if (ibe160C.Pb.Dp(part.P()))
                             {
-                                throw new PA(1245, "MIME type of the payload is required.");
+                                throw new EdiEngineException(1245, "MIME type of the payload is required.");
                             }
                             try
                             {
@@ -1372,7 +1372,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             }
                         } else
                         {
-                            throw new PA(1220, "Unsupported compression type: " + part.j());
+                            throw new EdiEngineException(1220, "Unsupported compression type: " + part.j());
                         }
                     }
                     byte[] buffer = new byte[4096];
@@ -1382,7 +1382,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         try
                         {
                             read = input.ca(buffer);
-                        } catch (PA ex)
+                        } catch (EdiEngineException ex)
                         {
                             if (ex.U() == 102 || ex.U() == 101)
                             {
@@ -1400,7 +1400,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     }
                 } else
                 {
-                    throw new PA(1204, "Invalid part href: " + href);
+                    throw new EdiEngineException(1204, "Invalid part href: " + href);
                 }
                 if (inMemory)
                 {
@@ -1409,8 +1409,8 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 part.Qr(partFlag);
             } catch (System.IO.IOException ex)
             {
-                m(0, "Error writing to stream: " + PA.G(ex));
-                throw new PA(774, "Error writing to stream: " + PA.G(ex));
+                m(0, "Error writing to stream: " + EdiEngineException.G(ex));
+                throw new EdiEngineException(774, "Error writing to stream: " + EdiEngineException.G(ex));
             } finally
             {
                 if (closeOutput && output != null)
@@ -1420,7 +1420,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         output.EV();
                     } catch (System.IO.IOException ex)
                     {
-                        m(0, "Error closing stream: " + PA.G(ex));
+                        m(0, "Error closing stream: " + EdiEngineException.G(ex));
                     }
                 }
             }
@@ -1501,7 +1501,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
             if (!ibe160C.Pb.Dp(errors))
             {
-                throw new PA(1213, errors);
+                throw new EdiEngineException(1213, errors);
             }
         }
     }
@@ -1642,9 +1642,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 BuildUserMessage(writer, message, refToMessageId);
             } catch (Exception ex)
             {
-                string error = "Could not build user message: " + PA.G(ex);
+                string error = "Could not build user message: " + EdiEngineException.G(ex);
                 m(0, error);
-                throw new PA(1206, error);
+                throw new EdiEngineException(1206, error);
             }
         }
         if (!ibe160C.Pb.Dp(receipt))
@@ -1773,16 +1773,16 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
             if (invalid)
             {
-                m(0, "Invalid eb message (Unexpected data). " + PA.G(ex));
+                m(0, "Invalid eb message (Unexpected data). " + EdiEngineException.G(ex));
                 AddErrorForCode(1201);
-                throw new PA(1201, "Invalid eb message (Unexpected data). " + PA.G(ex));
+                throw new EdiEngineException(1201, "Invalid eb message (Unexpected data). " + EdiEngineException.G(ex));
             }
         }
         try
         {
             ParseMessagingHeader();
             M = 1;
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             if (ex.U() == 1201)
             {
@@ -1790,7 +1790,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 ctk = ex;
             } else if (ex.U() == 1246 || ex.U() == 1247)
             {
-                throw new PA(1201, ex.w());
+                throw new EdiEngineException(1201, ex.w());
             } else
             {
                 throw ex;
@@ -1809,7 +1809,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             parser.Qe("<Header>" + header + "</Header>");
             if (!parser.QY("/Header/Messaging"))
             {
-                throw new PA(1201, "There is no ebXML Messaging element.");
+                throw new EdiEngineException(1201, "There is no ebXML Messaging element.");
             }
             parser.QD("/Header/Messaging");
             ebPrefix = parser.oi();
@@ -1847,7 +1847,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 error = "LogDirectory must be set if DetectDuplicates is enabled.";
                 m(0, error);
                 AddErrorForCode(1218);
-                throw new PA(1218, error);
+                throw new EdiEngineException(1218, error);
             }
             if (!ibe160C.Pb.Dp(W))
             {
@@ -1856,7 +1856,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + W;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(csh))
@@ -1866,7 +1866,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + csh;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(t))
@@ -1876,7 +1876,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + t;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
         }
@@ -1900,7 +1900,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 ParseMessagingHeader();
                 this.ctk = null;
             }
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             AddErrorForCode(ex.U());
             throw ex;
@@ -1929,21 +1929,21 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 error = "RequireSignature is set to 'True', but the message is not signed.";
                 m(0, error);
                 AddErrorForCode(1239);
-                throw new PA(1239, error);
+                throw new EdiEngineException(1239, error);
             }
             if (requireEncryption && !ctj.Vp())
             {
                 error = "RequireEncryption is set to 'True', but the message is not encrypted.";
                 m(0, error);
                 AddErrorForCode(1240);
-                throw new PA(1240, error);
+                throw new EdiEngineException(1240, error);
             }
         }
         M = 2;
         try
         {
             sq();
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             AddErrorForCode(ex.U());
             throw ex;
@@ -1998,7 +1998,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (MessageInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 messageInfo = child;
                 string messageId = v(child, "MessageId", true);
@@ -2020,7 +2020,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (PartyInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 partyInfo = child;
                 qO from = null;
@@ -2035,7 +2035,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             string error = "Invalid eb message (From element can only occur once).";
                             m(0, error);
                             AddErrorForCode(1201);
-                            throw new PA(1246, error);
+                            throw new EdiEngineException(1246, error);
                         }
                         from = party;
                         m(2, "Found From element in PartyInfo.");
@@ -2056,7 +2056,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             string error = "Invalid eb message (To element can only occur once).";
                             m(0, error);
                             AddErrorForCode(1201);
-                            throw new PA(1247, error);
+                            throw new EdiEngineException(1247, error);
                         }
                         to = party;
                         m(2, "Found To element in PartyInfo.");
@@ -2075,7 +2075,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         string error = "Invalid eb message (unexpected element: " + party.j() + ").";
                         m(0, error);
                         AddErrorForCode(1201);
-                        throw new PA(1201, error);
+                        throw new EdiEngineException(1201, error);
                     }
                 }
                 if (from == null)
@@ -2083,14 +2083,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (Can not find From element).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 if (to == null)
                 {
                     string error = "Invalid eb message (Can not find To element).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 RefreshLogDirectoryForFrom();
             } else if (child.q("CollaborationInfo"))
@@ -2101,7 +2101,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (CollaborationInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 collaborationInfo = child;
                 qO agreementRef = o(collaborationInfo, "AgreementRef", false);
@@ -2239,21 +2239,21 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             string error = "Invalid eb message (Can not find PartyInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
         if (messageInfo == null)
         {
             string error = "Invalid eb message (Can not find MessageInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
         if (collaborationInfo == null)
         {
             string error = "Invalid eb message (Can not find CollaborationInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
     }
     private void ParsePullRequest(qg parser, qO pullRequest)
@@ -2441,19 +2441,19 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             if (this.g == null || this.g.A() == 0 || ibe160C.Pb.Dp(this.g.C()))
             {
-                throw new PA(1210, "Id and Role of AS4From are required.");
+                throw new EdiEngineException(1210, "Id and Role of AS4From are required.");
             }
             if (csn == null || csn.A() == 0 || ibe160C.Pb.Dp(csn.C()))
             {
-                throw new PA(1210, "Id and Role of AS4To are required.");
+                throw new EdiEngineException(1210, "Id and Role of AS4To are required.");
             }
             if (ibe160C.Pb.Dp(Nv))
             {
-                throw new PA(1210, "Service is required.");
+                throw new EdiEngineException(1210, "Service is required.");
             }
             if (ibe160C.Pb.Dp(No))
             {
-                throw new PA(1210, "ServiceAction is required.");
+                throw new EdiEngineException(1210, "ServiceAction is required.");
             }
             writer.T(ebPrefix + ":UserMessage", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             if (!ibe160C.Pb.Dp(NQ))
@@ -2651,7 +2651,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             // this is thrown if the file does not exist
                             m(0, "Error opening file to compress.");
-                            throw new PA(1221, "Input file not found: " + part.S());
+                            throw new EdiEngineException(1221, "Input file not found: " + part.S());
                         }
                     } else
                     {
@@ -2679,9 +2679,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         try
                         {
                             mimePart.XY(part.K());
-                        } catch (PA )
+                        } catch (EdiEngineException )
                         {
-                            throw new PA(1224, "Error setting content for data at index " + (i) + " .");
+                            throw new EdiEngineException(1224, "Error setting content for data at index " + (i) + " .");
                         }
                     }
                 }
@@ -2734,7 +2734,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         } catch (System.IO.IOException )
                         {
                             m(0, "Error compressing file.");
-                            throw new PA(1222, "Error compressing file.");
+                            throw new EdiEngineException(1222, "Error compressing file.");
                         } finally
                         {
                             if (closeInput && input != null)
@@ -2815,7 +2815,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             if (userMessage == null)
             {
                 m(0, "Unknown orginal message.");
-                throw new PA(1205, "Unknown original message.");
+                throw new EdiEngineException(1205, "Unknown original message.");
             }
             if (this.K())
             {
@@ -2871,7 +2871,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         } catch (Exception ex)
         {
-            m(2, PA.G(ex));
+            m(2, EdiEngineException.G(ex));
         }
         return 2;
     }
@@ -3055,7 +3055,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             if (!IsInsideDirectory(asyncReceiptInfoDir, fileName))
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
             }
             OE directory = new OE(asyncReceiptInfoDir);
             if (!directory.wP())
@@ -3073,11 +3073,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             } catch (System.IO.FileNotFoundException )
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir (File not found).");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir (File not found).");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir (File not found).");
             } catch (System.IO.IOException )
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir.");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir.");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir.");
             } finally
             {
                 if (output != null)
@@ -3129,11 +3129,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         } catch (System.IO.FileNotFoundException )
         {
             m(0, "Error reading data from AsyncReceiptInfoDir (File not found).");
-            throw new PA(1216, "Error reading data from AsyncReceiptInfoDir (File not found).");
+            throw new EdiEngineException(1216, "Error reading data from AsyncReceiptInfoDir (File not found).");
         } catch (System.IO.IOException )
         {
             m(0, "Error reading data from AsyncReceiptInfoDir.");
-            throw new PA(1216, "Error reading data from AsyncReceiptInfoDir.");
+            throw new EdiEngineException(1216, "Error reading data from AsyncReceiptInfoDir.");
         } finally
         {
             if (input != null)
@@ -3222,7 +3222,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         qO element = parent.v(name);
         if (element == null && required)
         {
-            throw new PA(1201, "The " + name + " element is REQUIRED.");
+            throw new EdiEngineException(1201, "The " + name + " element is REQUIRED.");
         }
         return element;
     }
@@ -3239,7 +3239,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         if (attribute == null && required)
         {
-            throw new PA(1201, "The " + name + " attribute is REQUIRED.");
+            throw new EdiEngineException(1201, "The " + name + " attribute is REQUIRED.");
         }
         if (attribute == null)
             return "";
@@ -3444,7 +3444,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         if (!(level >= 0 && level <= 2))
         {
-            throw new PA(1223, "Only 0, 1 or 2 is valid for log level.");
+            throw new EdiEngineException(1223, "Only 0, 1 or 2 is valid for log level.");
         }
         logLevel = level;
         if (ctj != null)

@@ -36,7 +36,7 @@ namespace ibe160C {
         /// <summary>The RSA private key of the certificate.</summary>
         public static object F(nq cert) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(194, "The certificate's key is not an RSA key.");
+            if (rsa == null) throw new EdiEngineException(194, "The certificate's key is not an RSA key.");
             return rsa.ExportParameters(true);
         }
 

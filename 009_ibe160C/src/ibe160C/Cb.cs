@@ -25,7 +25,7 @@ namespace ibe160C {
         private string recordToFile = "";
         private string contentType = "";
         /// <summary>Error of an operation that ran on another thread.</summary>
-        protected internal PA adc;
+        protected internal EdiEngineException adc;
         /// <summary>The thread running the current operation.</summary>
         protected internal System.Threading.Thread aem;
         /// <summary>Second certificate the server may present.</summary>
@@ -168,7 +168,7 @@ namespace ibe160C {
         private static System.Uri Target(string address) {
             System.Uri target;
             if (!System.Uri.TryCreate(address ?? "", System.UriKind.Absolute, out target) || (target.Scheme != "http" && target.Scheme != "https"))
-                throw new PA(151, "Invalid URL: " + address);
+                throw new EdiEngineException(151, "Invalid URL: " + address);
             return target;
         }
 
@@ -216,7 +216,7 @@ namespace ibe160C {
             }
             if (errorOnStatus && (statusCode < 200 || statusCode >= 300)) {
                 string line = responseHeaders.Split('\n')[0].Trim();
-                throw new PA(151, "HTTP protocol error. " + line);
+                throw new EdiEngineException(151, "HTTP protocol error. " + line);
             }
         }
 
@@ -235,7 +235,7 @@ namespace ibe160C {
             try {
                 client.ReceiveTimeout = client.SendTimeout = GetTimeout() > 0 ? GetTimeout() * 1000 : 0;
                 System.IAsyncResult pending = client.BeginConnect(host, port, null, null);
-                if (GetTimeout() > 0 && !pending.AsyncWaitHandle.WaitOne(GetTimeout() * 1000)) throw new PA(301, "Timeout connecting to " + host + ".");
+                if (GetTimeout() > 0 && !pending.AsyncWaitHandle.WaitOne(GetTimeout() * 1000)) throw new EdiEngineException(301, "Timeout connecting to " + host + ".");
                 client.EndConnect(pending);
                 k(0, "Connected to " + host + ":" + port + ".");
                 System.IO.Stream stream = client.GetStream();
@@ -243,7 +243,7 @@ namespace ibe160C {
                     if (viaProxy) {
                         Write(stream, Pb.DS("CONNECT " + target.Host + ":" + target.Port + " HTTP/1.1\r\nHost: " + target.Host + ":" + target.Port + "\r\n\r\n"));
                         string reply = ReadHead(stream);
-                        if (reply.IndexOf(" 200") < 0) throw new PA(151, "Proxy refused the tunnel: " + reply.Split('\n')[0].Trim());
+                        if (reply.IndexOf(" 200") < 0) throw new EdiEngineException(151, "Proxy refused the tunnel: " + reply.Split('\n')[0].Trim());
                     }
                     System.Net.Security.SslStream tls = new System.Net.Security.SslStream(stream, false, Check);
                     System.Security.Cryptography.X509Certificates.X509CertificateCollection mine = new System.Security.Cryptography.X509Certificates.X509CertificateCollection();
@@ -299,10 +299,10 @@ namespace ibe160C {
                 }
                 responseBody = method == "HEAD" || statusCode == 204 || statusCode == 304 ? um.X : ReadBody(stream, fields);
                 V(0, "Disconnected.");
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 throw;
             } catch (System.Exception ex) {
-                throw new PA(ex, 151, "HTTP error: " + ex.Message);
+                throw new EdiEngineException(ex, 151, "HTTP error: " + ex.Message);
             } finally {
                 client.Close();
             }
@@ -327,7 +327,7 @@ namespace ibe160C {
                 int length = head.U();
                 if (length >= 4 && head.KP(length - 4) == 13 && head.KP(length - 3) == 10 && head.KP(length - 2) == 13 && head.KP(length - 1) == 10) break;
             }
-            if (head.U() == 0) throw new PA(151, "The server closed the connection without a response.");
+            if (head.U() == 0) throw new EdiEngineException(151, "The server closed the connection without a response.");
             return head.j();
         }
 

@@ -27,7 +27,7 @@ namespace ibe160C {
 				}
 			}
 			catch (CryptographicException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace ibe160C {
 				return Im.D(name);
 			}
 			catch (CryptographicException ex) {
-				throw new PA(101, ex.Message);
+				throw new EdiEngineException(101, ex.Message);
 			}
 		}
 

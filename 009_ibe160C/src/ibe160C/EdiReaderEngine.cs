@@ -263,7 +263,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (!SelectXPath(xpath))
             {
-                throw new PA(1012, "Invalid XPath.");
+                throw new EdiEngineException(1012, "Invalid XPath.");
             }
         }
     }
@@ -307,19 +307,19 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         String remaining = this.parser.r().Trim();
         if (remaining.Length > 0)
         {
-            throw new PA(1014, "Document contains incomplete segments.");
+            throw new EdiEngineException(1014, "Document contains incomplete segments.");
         }
         if ((envelopeState & 4) != 0)
         {
-            throw new PA(1015, "Document contains an open transaction set.");
+            throw new EdiEngineException(1015, "Document contains an open transaction set.");
         }
         if ((envelopeState & 2) != 0)
         {
-            throw new PA(1015, "Document contains an open functional group.");
+            throw new EdiEngineException(1015, "Document contains an open functional group.");
         }
         if ((envelopeState & 1) != 0)
         {
-            throw new PA(1015, "Document contains an open interchange.");
+            throw new EdiEngineException(1015, "Document contains an open interchange.");
         }
     }
 
@@ -579,7 +579,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
         catch (System.IO.IOException ex)
         {
-            throw new PA(ex, 303, "Could not parse EDI file: " + PA.G(ex));
+            throw new EdiEngineException(ex, 303, "Could not parse EDI file: " + EdiEngineException.G(ex));
         }
         finally
         {
@@ -637,7 +637,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             }
             catch (System.IO.IOException ex)
             {
-                throw new PA(ex, 303, PA.G(ex));
+                throw new EdiEngineException(ex, 303, EdiEngineException.G(ex));
             }
             finally
             {
@@ -652,7 +652,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetComponentDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().C(delimiter);
     }
@@ -664,7 +664,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetElementDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().P(delimiter);
     }
@@ -676,7 +676,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetSegmentDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().S(delimiter);
     }
@@ -688,7 +688,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetReleaseChar(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().T(delimiter);
     }
@@ -744,7 +744,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (domRoot == null)
             {
-                throw new PA(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
+                throw new EdiEngineException(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
             }
             Ivz visit_node = FindNode(path);
             if (visit_node != null)
@@ -775,7 +775,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (domRoot == null)
             {
-                throw new PA(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
+                throw new EdiEngineException(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
             }
             return (FindNode(path) != null);
         }
@@ -905,7 +905,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
         if (busy)
         {
-            throw new PA(1100, "Component is busy.");
+            throw new EdiEngineException(1100, "Component is busy.");
         }
     }
 
@@ -1115,7 +1115,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             icn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "IX End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);
@@ -1145,13 +1145,13 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             gcn = pEDI.QJ(element);
         }
-        catch (PA ex)
+        catch (EdiEngineException ex)
         {
             // Only error 1011 is turned into a warning. Any other parse error stops the group
             // start and is passed on to the caller.
             if (ex.U() == 1011)
             {
-                s(10, PA.G(ex), element.C(), element.T(), "024",
+                s(10, EdiEngineException.G(ex), element.C(), element.T(), "024",
                     "8", "1", element.i() + 1);
             }
             else
@@ -1179,7 +1179,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             gcn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "GS End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);
@@ -1226,7 +1226,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             tcn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "TX End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);

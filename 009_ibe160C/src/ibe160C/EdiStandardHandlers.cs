@@ -343,7 +343,7 @@ sealed class IEd : Stream
       HttpContext t = http;
       if (t == null)
       {
-        throw new PA(4002, "Cannot obtain HTTP request context;");
+        throw new EdiEngineException(4002, "Cannot obtain HTTP request context;");
       }
       
       return t.Request;
@@ -380,7 +380,7 @@ sealed class IEd : Stream
     }
     catch(IOException)
     {
-      throw new PA(4001, "Cannot obtain HTTP request input stream;");
+      throw new EdiEngineException(4001, "Cannot obtain HTTP request input stream;");
     }
   }
 
@@ -424,7 +424,7 @@ sealed class IEd : Stream
     }
     catch(IOException)
     {
-      throw new PA(305, "Cannot read data from HTTP request.");
+      throw new EdiEngineException(305, "Cannot read data from HTTP request.");
     }
 
   }
@@ -654,7 +654,7 @@ sealed class IEd : Stream
         {
           if (y() == '\0')
           {
-            throw new PA(0x44b, "A delimiter is present in the document (" + c + "), but no release character has been set, or this standard does not support it. If the standard allows for a release character, define it, or remove the delimiter (" + c + ") from the values to translate this document.");
+            throw new EdiEngineException(0x44b, "A delimiter is present in the document (" + c + "), but no release character has been set, or this standard does not support it. If the standard allows for a release character, define it, or remove the delimiter (" + c + ") from the values to translate this document.");
           }
           outputFile.hg(y());
         }
@@ -1202,7 +1202,7 @@ sealed class IEd : Stream
 
     private IlJ ReadInterchangeHeader(string t) {
       if (!t.StartsWith("UNB")) {
-        throw new PA(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
+        throw new EdiEngineException(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
       }
       // The syntax version is the single character after the first component separator, e.g.
       // "UNB+UNOA:3+..." gives 3. With no separator IndexOf returns -1 and index 0 is read instead.

@@ -178,7 +178,7 @@ namespace ibe160C
     /// </summary>
     public void StartInterchangeHeader(string version) {
         IuI syntax = base.F();
-        PA failure = null;
+        EdiEngineException failure = null;
         CloseLevelsAbove(0);
         try {
             PrepareOutput();
@@ -189,7 +189,7 @@ namespace ibe160C
                 // segments unseparated. This is allowed only when the syntax reports pL() > 0.
                 skip = !(this.l().m() == 0 && suffixMode == 0) || syntax.pL() > 0 ? true : false;
                 if (!skip) {
-                    throw new PA(1010, "Suffix is required when segment delimiter is empty.");
+                    throw new EdiEngineException(1010, "Suffix is required when segment delimiter is empty.");
                 }
             }
 
@@ -215,7 +215,7 @@ namespace ibe160C
             // Resets the group count, which later decides what the interchange trailer counts:
             // groups, or transactions when there are no groups.
             groupCount = 0;
-        } catch (PA ex) {
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -231,7 +231,7 @@ namespace ibe160C
     }
 
     public void StartFunctionalGroupHeader() {
-        PA failure = null;
+        EdiEngineException failure = null;
         IuI syntax = base.F();
         CloseLevelsAbove(1);
         try {
@@ -250,7 +250,7 @@ namespace ibe160C
             BeginSegment(groupHeader);
             transactionCount = 0;
             groupCount++;
-        } catch (PA ex) {
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -266,7 +266,7 @@ namespace ibe160C
     }
 
     public void StartTransactionHeader(string transactionId) {
-        PA failure = null;
+        EdiEngineException failure = null;
         IuI syntax = base.F();
         CloseLevelsAbove(2);
         string message;
@@ -320,7 +320,7 @@ namespace ibe160C
 
             transactionCount++;
             loopStack = new CI();
-        } catch (PA ex) {
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -616,7 +616,7 @@ namespace ibe160C
         elementSchema = currentSegment.QW(elementIndex);
         skip = elementSchema != null || currentSegment.w() == null ? true : false;
         if (!skip) {
-            throw new PA(1010, "Transaction schema does not include a data element at position " + elementIndex);
+            throw new EdiEngineException(1010, "Transaction schema does not include a data element at position " + elementIndex);
         }
 
         componentIndex = -1;
@@ -644,12 +644,12 @@ namespace ibe160C
         IuI syntax = base.F();
         Boolean supported = syntax.pQ() ? true : false;
         if (!supported) {
-            throw new PA(1010, "The current EDI standard/version does not support repeatable elements.");
+            throw new EdiEngineException(1010, "The current EDI standard/version does not support repeatable elements.");
         }
 
         supported = !(this.l().S() == 0) ? true : false;
         if (!supported) {
-            throw new PA(1010, "A RepeatDelimiter must be set before starting a new document if repeated elements are used.");
+            throw new EdiEngineException(1010, "A RepeatDelimiter must be set before starting a new document if repeated elements are used.");
         }
 
         if (!elementOpen) {
@@ -667,7 +667,7 @@ namespace ibe160C
         CheckSegmentStarted();
 
         if (!elementOpen) {
-            throw new PA(1010, "StartElement must be called before calling WriteComponentString.");
+            throw new EdiEngineException(1010, "StartElement must be called before calling WriteComponentString.");
         }
 
         // The pre-increment moves from -1 to component 0 on the first call. Each component also
@@ -680,7 +680,7 @@ namespace ibe160C
         CheckSegmentStarted();
 
         if (!elementOpen) {
-            throw new PA(1010, "StartElement must be called before calling WriteComponentString.");
+            throw new EdiEngineException(1010, "StartElement must be called before calling WriteComponentString.");
         }
 
         currentSegment.r(elementIndex, componentIndex, subComponentIndex = subComponentIndex + 1, value);
@@ -1211,7 +1211,7 @@ namespace ibe160C
         // file stream as append = (mode == 2), so mode 1 overwrites.
         skip = !(outputFile.Length > 0 && GetFileWriteMode() == 0) || !Iul.wv(outputFile) ? true : false;
         if (!skip) {
-            throw new PA(306, "File \"" + outputFile + "\" exists and FileWriteMode is not set to overwrite or append.");
+            throw new EdiEngineException(306, "File \"" + outputFile + "\" exists and FileWriteMode is not set to overwrite or append.");
         }
 
         ResetState();
@@ -1227,7 +1227,7 @@ namespace ibe160C
                 try {
                     outputStream = new KE(outputFile, GetFileWriteMode() == 2);
                 } catch (FileNotFoundException ex) {
-                    throw new PA(306, "An I/O exception has occurred: " + PA.G(ex));
+                    throw new EdiEngineException(306, "An I/O exception has occurred: " + EdiEngineException.G(ex));
                 }
             } else {
                 // Without a file or caller stream, output goes to an in-memory stream unless
@@ -1267,7 +1267,7 @@ namespace ibe160C
                 }
             }
         } catch (IOException) {
-            throw new PA(306, "Error writing data.");
+            throw new EdiEngineException(306, "Error writing data.");
         }
     }
 
@@ -1279,7 +1279,7 @@ namespace ibe160C
 
     private void CheckSegmentStarted() {
         if (currentSegment == null) {
-            throw new PA(1010, "A new segment must be started before writing elements or components to it.");
+            throw new EdiEngineException(1010, "A new segment must be started before writing elements or components to it.");
         }
     }
 

@@ -187,7 +187,7 @@ namespace ibe160C
 		{
 			if (!data.StartsWith("STX"))
 			{
-				throw new PA(1099, "Could not locate STX segment. Make sure the Encoding set matches the document encoding.");
+				throw new EdiEngineException(1099, "Could not locate STX segment. Make sure the Encoding set matches the document encoding.");
 			}
 
 			Iub delimiters = this.j();

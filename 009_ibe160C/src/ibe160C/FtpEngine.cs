@@ -71,7 +71,7 @@ namespace ibe160C {
                 if (code == 332) Command("ACCT " + account, 230, 202);
                 if (remotePath.Length > 0) Command("CWD " + remotePath, 250);
                 Type();
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 ov();
                 throw;
             }
@@ -118,7 +118,7 @@ namespace ibe160C {
         /// <summary>Downloads RemoteFile to LocalFile, the download stream, or (neither set) the Transfer event only.</summary>
         public void Download() {
             if (localFile.Length > 0 && System.IO.File.Exists(localFile) && !overwrite && startByte.Length == 0)
-                throw new PA(118, "Local file already exists and Overwrite is false.");
+                throw new EdiEngineException(118, "Local file already exists and Overwrite is false.");
             System.IO.Stream target = downloadStream != null ? (System.IO.Stream)downloadStream
                 : localFile.Length > 0 ? new System.IO.FileStream(localFile, startByte.Length > 0 ? System.IO.FileMode.Append : System.IO.FileMode.Create) : null;
             try {
@@ -197,8 +197,8 @@ namespace ibe160C {
                 data = null;
                 Reply(226, 250);
                 if (events != null) events.FireEndTransfer(direction);
-            } catch (System.Exception ex) when (!(ex is PA)) {
-                throw new PA(ex, 1120, "Data connection failed: " + ex.Message);
+            } catch (System.Exception ex) when (!(ex is EdiEngineException)) {
+                throw new EdiEngineException(ex, 1120, "Data connection failed: " + ex.Message);
             } finally {
                 if (data != null) data.Close();
                 if (listener != null) listener.Stop();
@@ -248,8 +248,8 @@ namespace ibe160C {
             }
             lastReply = line;
             int code;
-            if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code)) throw new PA(1120, "FTP server: " + line);
-            if (expected != null && System.Array.IndexOf(expected, code) < 0) throw new PA(code, "FTP server: " + line);
+            if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code)) throw new EdiEngineException(1120, "FTP server: " + line);
+            if (expected != null && System.Array.IndexOf(expected, code) < 0) throw new EdiEngineException(code, "FTP server: " + line);
             return line;
         }
 
@@ -265,8 +265,8 @@ namespace ibe160C {
                     if (events != null) events.FirePITrail(0, line);
                     return line;
                 }
-                if (!of()) throw new PA(1120, "FTP server closed the connection.");
-                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the FTP server.");
+                if (!of()) throw new EdiEngineException(1120, "FTP server closed the connection.");
+                if (Ov.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the FTP server.");
                 fp();
             }
         }

@@ -458,7 +458,7 @@ namespace ibe160C
 
 	    if(this._contentType.ToLower().Equals("multipart/form-data"))
 	      {
-	        throw new PA(703, "Post does not appear to be a valid GISB post.");	          
+	        throw new EdiEngineException(703, "Post does not appear to be a valid GISB post.");	          
 	      } // if
 	   } // CheckContentType
 	
@@ -476,7 +476,7 @@ namespace ibe160C
 	        httpCon = _httpContext;
 	        if(httpCon == null)
 	          {
-	            throw new PA(721, "There is no HTTP environment in which to send a response.");
+	            throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 	          } // if 
 
 	        httpRes = httpCon.Response;
@@ -485,7 +485,7 @@ namespace ibe160C
 
 	        if (this.s == null)
 	          {
-	            throw new PA(705, "There is no response to send.");
+	            throw new EdiEngineException(705, "There is no response to send.");
 	          } // if 
 
 	        wz hd = new wz();
@@ -505,12 +505,12 @@ namespace ibe160C
 	    catch(Exception ox)
 	      {
 	        // handle all unexpected exceptions here
-	        this.LogError(PA.G(ox));
+	        this.LogError(EdiEngineException.G(ox));
 	 	      
-	        if(ox is PA)
-	          throw (PA)ox;
+	        if(ox is EdiEngineException)
+	          throw (EdiEngineException)ox;
 
-	        throw new PA(771, "Exception: " + PA.G(ox));
+	        throw new EdiEngineException(771, "Exception: " + EdiEngineException.G(ox));
 	      } // try
 	  } // kw
 	
@@ -530,7 +530,7 @@ namespace ibe160C
 	     
 	    if (this.cyz == null)
 	      {
-	        throw new PA(704, "No message to process.");
+	        throw new EdiEngineException(704, "No message to process.");
 	      } // if 
 	    
 	    try
@@ -542,7 +542,7 @@ namespace ibe160C
 	      }
 	    catch(Exception)
 	      {
-	        throw new PA(702, "Request does not contain headers, or the headers could not be parsed.");
+	        throw new EdiEngineException(702, "Request does not contain headers, or the headers could not be parsed.");
 	      } // try
 	  } // SplitHeaders
 	  
@@ -575,7 +575,7 @@ namespace ibe160C
 
 	    if(this.cyz == null || this.cyz.Length == 0)
 	      {
-	        throw new PA(704, "No request specified.");
+	        throw new EdiEngineException(704, "No request specified.");
 	      } // if
 			} // EnsureRequest
 	
@@ -723,7 +723,7 @@ namespace ibe160C
         {
           V = "EEDM113: Invalid \"receipt-security-selection\"";
           string mesg = "Did not understand receipt-security-selection in request: " + _receiptSecuritySelection;	          
-          throw new PA(663, mesg);
+          throw new EdiEngineException(663, mesg);
         } // if
 
       cyn = "pgp-signature";
@@ -734,25 +734,25 @@ namespace ibe160C
   	  if (cyh.Equals(""))
   	    {
 	        V = "EEDM100: Missing \"from\" Common Code Identifier code";
-	        throw new PA(651, "From field not specified in message.");
+	        throw new EdiEngineException(651, "From field not specified in message.");
 	      } // if
 
   	  if (cyi.Equals(""))
   	    {
 	        V = "EEDM101: Missing \"to\" Common Code Identifier";
-	        throw new PA(651, "To field not specified in message.");
+	        throw new EdiEngineException(651, "To field not specified in message.");
 	      } // if
 
   	  if (_message.T().Equals(""))
   	    {
 	        V = "EEDM102: Missing input format";
-	        throw new PA(651, "Input format field not specified in message.");
+	        throw new EdiEngineException(651, "Input format field not specified in message.");
 	      } // if
 
   	  if (_inputData == null || _inputData.Length == 0)
   	    {
 	        V = "EEDM103: Missing data file";
-	        throw new PA(651, "Input data field not specified in message.");
+	        throw new EdiEngineException(651, "Input data field not specified in message.");
 	      } // if
   	} // ValidateFields
 
@@ -855,7 +855,7 @@ namespace ibe160C
 	          string mesg = "An asynchronous receipt was requested." +
 	            " This software only supports the" +
 	            " sending of synchronous receipts";	          
-	          throw new PA(771, mesg);
+	          throw new EdiEngineException(771, mesg);
 	        } // if
 	    } // for
 
@@ -871,7 +871,7 @@ namespace ibe160C
   /// </summary>
   private void ProcessPgp()
   	{
-  	  PA ex = null;
+  	  EdiEngineException ex = null;
 			this._pgp.b();
 			this._pgp.m(this._inputDataType);
 			this._pgp.w(this._inputData);
@@ -887,17 +887,17 @@ namespace ibe160C
 					bool verifySigRes = true;
 					try
 					{
-						// A PA thrown during verification is treated the same as a failed
+						// A EdiEngineException thrown during verification is treated the same as a failed
 						// verification, giving EEDM604 and 732.
 						verifySigRes = this._pgp.QF();
 					}
-					catch(PA)
+					catch(EdiEngineException)
 					{
 						verifySigRes = false;
 					}
 					if(!verifySigRes) {
 					  this.V = "EEDM604: The signature could not be verified.";
-					  ex = new PA(732, "The signature could not be validated.");
+					  ex = new EdiEngineException(732, "The signature could not be validated.");
 					  break;
 					}
 				}
@@ -907,7 +907,7 @@ namespace ibe160C
 					try 
 						{
 						  this._pgp.o();
-						} catch(PA _ex)
+						} catch(EdiEngineException _ex)
 						{
 							this.V = "EEDM699: Decryption Error";
 						  ex = _ex;
@@ -929,7 +929,7 @@ namespace ibe160C
 								this._pgp.o();
 							}
 						} 
-						catch(PA _ex)
+						catch(EdiEngineException _ex)
 						{
 							this.V = "EEDM699: Decryption Error";
 						  ex = _ex;
@@ -946,13 +946,13 @@ namespace ibe160C
 		      if(this.j() && this._wasEncrypted == false)
 		        {
 		          this.V = "EEDM602: File Not Encrypted.";
-		          ex = new PA(666, "The transmission was not encrypted.");
+		          ex = new EdiEngineException(666, "The transmission was not encrypted.");
 		        } // if
 
 		      if(this.r() && _wasSigned == false)
 		        {
 		          this.V = "EEDM604: The transmission was not signed.";
-		          ex = new PA(667, "The transmission was not signed.");
+		          ex = new EdiEngineException(667, "The transmission was not signed.");
 		        } // if
 		    } // if
 
@@ -983,11 +983,11 @@ namespace ibe160C
 	/// <summary>
 	/// The order matters here. First the request is read, then headers and form are parsed, the
 	/// request is logged, the PGP data is processed, the payload is logged, and last the payload is
-	/// written. Any PA is logged and then thrown again after the rest of the body is skipped.
+	/// written. Any EdiEngineException is logged and then thrown again after the rest of the body is skipped.
 	/// </summary>
 	public void ParseRequest()
 		{
-    		PA ex = null;
+    		EdiEngineException ex = null;
             bool newContainer;
 
 		newContainer = cyt.m();
@@ -1052,7 +1052,7 @@ namespace ibe160C
 		                  } 
 		                catch(IOException ioe)
 		                  {
-		                    throw new PA(751, PA.G(ioe));
+		                    throw new EdiEngineException(751, EdiEngineException.G(ioe));
 		                  }
 		              }
 		              finally 
@@ -1070,9 +1070,9 @@ namespace ibe160C
 		          } // if
 
 		      } 
-		    catch(PA pe)
+		    catch(EdiEngineException pe)
 		      {
-		        this.LogError(PA.G(pe));
+		        this.LogError(EdiEngineException.G(pe));
 		         
 		        ex = pe;
 		      } // try  
@@ -1283,12 +1283,12 @@ namespace ibe160C
   
   /// <summary>
   /// Runs processing and then always builds a receipt, even when processing failed, so the sender
-  /// gets the error status. A processing error takes priority over a receipt error. Non-PA receipt
+  /// gets the error status. A processing error takes priority over a receipt error. Non-EdiEngineException receipt
   /// errors are wrapped as 801.
   /// </summary>
   public void ProcessRequest()
     {
-      PA ex = null;
+      EdiEngineException ex = null;
 	    
 	    try
 	    {
@@ -1296,7 +1296,7 @@ namespace ibe160C
 	      {
 	        this.ParseRequest();
 	      }
-	      catch(PA pe)
+	      catch(EdiEngineException pe)
 	      {
 	        ex = pe;
 	      } // try
@@ -1312,13 +1312,13 @@ namespace ibe160C
 	        {
 	          if(ex == null)
 	            {
-                if(_ex is PA)
+                if(_ex is EdiEngineException)
                   {
-                    ex = (PA)_ex;
+                    ex = (EdiEngineException)_ex;
                   }
                 else
                   {
-                    ex = new PA(801, PA.G(_ex));
+                    ex = new EdiEngineException(801, EdiEngineException.G(_ex));
                   } // if
               }
 	        } // try

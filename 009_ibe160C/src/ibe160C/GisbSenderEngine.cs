@@ -722,7 +722,7 @@ namespace ibe160C
             } 
             catch (IOException e) 
             {				
-                throw new PA(751, PA.G(e));
+                throw new EdiEngineException(751, EdiEngineException.G(e));
 			}
         }
 
@@ -848,11 +848,11 @@ namespace ibe160C
 			// so a failed check leaves no partial request behind.
 			if (this.O.Equals(""))
 			{
-				throw new PA(651, "You must set DataFrom before posting.");
+				throw new EdiEngineException(651, "You must set DataFrom before posting.");
 			}
 			if (this.U.Equals(""))
 			{
-				throw new PA(651, "You must set DataTo before posting.");
+				throw new EdiEngineException(651, "You must set DataTo before posting.");
 			}
 			// The data is read from a stream or file only when no bytes are set yet, so bytes
 			// already supplied take priority over both sources.
@@ -862,7 +862,7 @@ namespace ibe160C
 			}
 			if (this.J.K().Length == 0)
 			{
-				throw new PA(651, "You must set GISBData before posting.");
+				throw new EdiEngineException(651, "You must set GISBData before posting.");
 			}
 			if (this.d(LogPayload))
 			{
@@ -959,7 +959,7 @@ namespace ibe160C
                 if (gs2.IndexOf("pgp-signature") == -1)
 				{
 					string message = "The receipt was signed with a protocol other than PGP.";
-					throw new PA(733, message);
+					throw new EdiEngineException(733, message);
 				}
 				this.a = "application/pgp-signature";
 				this.pgpMime.w(this.czm);
@@ -972,7 +972,7 @@ namespace ibe160C
 					}
 					if ((this.pgpMime.QF() == false))
 					{
-						throw new PA(732, "The signature could not be validated.");
+						throw new EdiEngineException(732, "The signature could not be validated.");
 					}
 				}
 				finally
@@ -991,7 +991,7 @@ namespace ibe160C
 			}
 			else if ((!this.M.Equals("") && !this.H.Equals("")))
             {
-				throw new PA(0, "A signed receipt was requested, but not provided.");
+				throw new EdiEngineException(0, "A signed receipt was requested, but not provided.");
             }
 
             // The parameters are read from the receipt body before the headers are prepended to
@@ -1007,7 +1007,7 @@ namespace ibe160C
 			// verified.
 			if (!this.W.ToLower().Equals("ok"))
 			{
-				throw new PA(662, "Bad request status reported by server: " + this.W);
+				throw new EdiEngineException(662, "Bad request status reported by server: " + this.W);
 			}
         }
 
@@ -1050,7 +1050,7 @@ namespace ibe160C
 				this.wY();
 				this.LogSuccess();
 			}
-			catch (PA ex) { 
+			catch (EdiEngineException ex) { 
                 this.czz += "[GISBSender] ERROR: " + ex.w() + "\r\n";
 				if (this.d(LogStatus))
 				{
@@ -1087,18 +1087,18 @@ namespace ibe160C
 			}
 			catch (Exception ex)
 			{
-				this.czz += "[GISBSender] ERROR: " + PA.G(ex) + "\r\n";
+				this.czz += "[GISBSender] ERROR: " + EdiEngineException.G(ex) + "\r\n";
 				if (this.d(LogStatus))
 				{
-					this.czp.e(".log", "\r\n\r\nFAILURE: " + PA.G(ex) + "\r\n");
+					this.czp.e(".log", "\r\n\r\nFAILURE: " + EdiEngineException.G(ex) + "\r\n");
 				}
 				if (this.d(LogErrors))
 				{
-					this.czp.e(".err", "FAILURE: " + PA.G(ex) + "\r\n");
+					this.czp.e(".err", "FAILURE: " + EdiEngineException.G(ex) + "\r\n");
 				}
 				// Any write failure is reported as code 1224; the writer is still closed in
 				// finally and errors while closing are ignored.
-				throw new PA(1224, PA.G(ex));
+				throw new EdiEngineException(1224, EdiEngineException.G(ex));
 			}
 			finally
 			{
@@ -1130,13 +1130,13 @@ namespace ibe160C
 					num = bytesReader.ca(buffer);
 				}
 			}
-			catch (PA ex)
+			catch (EdiEngineException ex)
 			{
                 throw ex;
 			}
 			catch (Exception ex)
 			{
-				throw new PA(305, "Failed to process Receipt file (" + PA.G(ex) + ").");
+				throw new EdiEngineException(305, "Failed to process Receipt file (" + EdiEngineException.G(ex) + ").");
 			}
 			finally 
             {
@@ -1162,7 +1162,7 @@ namespace ibe160C
 			}
 			else
 			{
-				throw new PA(305, "Can not find headers separator(CRLFCRLF) of Receipt file.");
+				throw new EdiEngineException(305, "Can not find headers separator(CRLFCRLF) of Receipt file.");
 			}
         }
 

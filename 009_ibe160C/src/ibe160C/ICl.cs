@@ -61,13 +61,13 @@ namespace ibe160C
 					}
 				}
 			}
-			catch (PA) 
+			catch (EdiEngineException) 
 			{
 				throw;
 			}
 			catch (System.Exception e) 
 			{
-				throw new PA(1000, "Error while parsing SEF file at line " + lineNum + ": " + PA.G(e));
+				throw new EdiEngineException(1000, "Error while parsing SEF file at line " + lineNum + ": " + EdiEngineException.G(e));
 			}
 			finally 
 			{

@@ -71,8 +71,8 @@ namespace ibe160C {
 
         /// <summary>Reads the ISA header: takes the delimiters from their fixed places and parses it.</summary>
         public override IlJ QM(string t) {
-            if (!t.StartsWith("ISA") || t.Length < 106) throw new PA(1099, "Could not locate a complete ISA segment.");
-            if (strict && t[103] != t[3]) throw new PA(1100, "Invalid ISA segment: fixed widths are not kept.");
+            if (!t.StartsWith("ISA") || t.Length < 106) throw new EdiEngineException(1099, "Could not locate a complete ISA segment.");
+            if (strict && t[103] != t[3]) throw new EdiEngineException(1100, "Invalid ISA segment: fixed widths are not kept.");
             Iub o = j();
             o.P(t[3]);
             o.C(t[104]);

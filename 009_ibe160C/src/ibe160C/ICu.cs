@@ -13,7 +13,7 @@ try {
 var loader = new ICl();
 schema = loader.G(source);
 } catch (System.IO.IOException e) {
-throw new PA(e);
+throw new EdiEngineException(e);
 }
 return T(schema);
 }
@@ -23,7 +23,7 @@ try {
 var loader = new ICl();
 schema = loader.y(source);
 } catch (System.IO.IOException e) {
-throw new PA(e);
+throw new EdiEngineException(e);
 }
 return T(schema);
 }
@@ -40,7 +40,7 @@ string name = (string) keys.Current;
 ICn set = (ICn) wx.M(sets, name);
 result[index++] = BuildSchema(set, schema);
 }
-if (result.Length == 0) throw new PA(1044, "Error while reading schema file.");
+if (result.Length == 0) throw new EdiEngineException(1044, "Error while reading schema file.");
 return result;
 }
 private Hashtable usedNames = new Hashtable();

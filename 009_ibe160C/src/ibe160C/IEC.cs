@@ -255,7 +255,7 @@ namespace ibe160C {
 					partnerName = parser.ox();
 				} else {
 					String message = "Invalid aggregate, the root element should either be MyInfo or PartnerInfo.";
-					throw new PA(607, message);
+					throw new EdiEngineException(607, message);
 				}
 			}
 			
@@ -285,8 +285,8 @@ namespace ibe160C {
 					this.LoadProfile(file.ww(), "MyInfo", true);
 				}
 			} catch (System.Exception ex) {
-				String message = "Cannot load self profile: " + PA.G(ex);
-				throw new PA(604, message);
+				String message = "Cannot load self profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(604, message);
 			}
 		}
 		
@@ -336,8 +336,8 @@ namespace ibe160C {
 				stream = new KE(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
-				String message = "Cannot save self profile: " + PA.G(ex);
-				throw new PA(603, message);
+				String message = "Cannot save self profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(603, message);
 			}
             finally
             {
@@ -362,10 +362,10 @@ namespace ibe160C {
 		/// </summary>
 		private void OpenProfile (String name, bool notify) {
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (name == null || name.Equals("")) {
-				throw new PA(606, "Partner name not specified.");
+				throw new EdiEngineException(606, "Partner name not specified.");
 			}
 			// Settings are replaced before the load, so keys from the previously open profile
 			// cannot leak into this one.
@@ -402,11 +402,11 @@ namespace ibe160C {
 					this.LoadProfile(file.ww(), "PartnerInfo", true);
 				} else {
 					string message = "No such partner. [" + name + "] Directory expected [" + x(name) + "]";
-					throw new PA(606, message);
+					throw new EdiEngineException(606, message);
 				}
 			} catch (System.Exception ex) {
-				string message = "Cannot load partner profile. " + PA.G(ex);
-				throw new PA(606, message);
+				string message = "Cannot load partner profile. " + EdiEngineException.G(ex);
+				throw new EdiEngineException(606, message);
 			}
 		}
 
@@ -457,7 +457,7 @@ namespace ibe160C {
                 if (!dir.wc())
                 {
                     System.String error = "Cannot save partner profile: cannot create the partner directory.";
-                    throw new PA(605, error);
+                    throw new EdiEngineException(605, error);
                 }
 				
                 // Create the folder structure of the new partner
@@ -487,7 +487,7 @@ namespace ibe160C {
                     if (!created)
                     {
                         System.String error = "Could not create partner directory structure.";
-                        throw new PA(605, error);
+                        throw new EdiEngineException(605, error);
                     }
 				}
 			}
@@ -500,8 +500,8 @@ namespace ibe160C {
 				stream = new KE(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
-				String message = "Cannot save partner profile: " + PA.G(ex);
-				throw new PA(605, message);
+				String message = "Cannot save partner profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(605, message);
 			}
             finally
             {
@@ -532,7 +532,7 @@ namespace ibe160C {
 					this.DeleteTree(new OE(dataDir + OE.o() + x(name)));
 				}
 			} catch (System.Exception) {
-				throw new PA(606, "Cannot load partner profile: no such partner.");
+				throw new EdiEngineException(606, "Cannot load partner profile: no such partner.");
 			}
 		}
 		
@@ -595,12 +595,12 @@ namespace ibe160C {
 				try {
 					OE dir = new OE(value);
 					if (! dir.wP()) {
-						throw new PA(601, "Cannot access data directory.");
+						throw new EdiEngineException(601, "Cannot access data directory.");
 					} else {
 						dataDir = value;
 					}
 				} catch (System.Exception) {
-					throw new PA(601, "Cannot access data directory.");
+					throw new EdiEngineException(601, "Cannot access data directory.");
 				}
 			}
 		}
@@ -880,7 +880,7 @@ namespace ibe160C {
 		public new void Ky(string name) {
 			partnerName = name;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (Pb.fq(name, "self")) {
 				this.SaveSelf();
@@ -892,7 +892,7 @@ namespace ibe160C {
 		public new void Kt(string name) {
 			partnerName = "";
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (Pb.fq(name, "self")) {
 				this.ResetSelf();
@@ -908,7 +908,7 @@ namespace ibe160C {
 		public new string KI(string name) {
 			string current = partnerName;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			string xml = "";
 			try {
@@ -936,8 +936,8 @@ namespace ibe160C {
 		public new void Ka(String aggregate) {
 			try {
 				this.LoadProfile(aggregate, null, false);
-			} catch (PA ex) {
-				throw new PA(607, "Invalid aggregate: " + PA.G(ex));
+			} catch (EdiEngineException ex) {
+				throw new EdiEngineException(607, "Invalid aggregate: " + EdiEngineException.G(ex));
 			}
 		}
 		
@@ -948,7 +948,7 @@ namespace ibe160C {
 		public new void PV() {
 			String current = partnerName;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			OE dir = new OE(dataDir);
 			try {
@@ -970,7 +970,7 @@ namespace ibe160C {
 						}
 					}
 				} else {
-					throw new PA(601, "Cannot access data directory.");
+					throw new EdiEngineException(601, "Cannot access data directory.");
 				}
 			} finally {
 				if (current != null && !current.Equals("")) {

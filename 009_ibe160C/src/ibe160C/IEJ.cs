@@ -24,7 +24,7 @@ namespace ibe160C {
 				this.l(0);
 				C("");
 			}
-			catch (ibe160C.PA) {
+			catch (ibe160C.EdiEngineException) {
 			}
 			finally {
 				base.OQ();
@@ -91,7 +91,7 @@ namespace ibe160C {
 				else {
 					// Reading rejects any usage value other than test or production, so a document
 					// written without the element cannot be read back in format 0.
-					throw new ibe160C.PA(3008,"Unknown value for GlobalUsageCode.");
+					throw new ibe160C.EdiEngineException(3008,"Unknown value for GlobalUsageCode.");
 				}
 			}
 		}

@@ -852,7 +852,7 @@ namespace ibe160C {
                             this.LogErrorStream(part.U(false, content));
                         }
                         catch (IOException ex) {
-                            this.LogError(("Not able to read transformed content." + PA.G(ex)));
+                            this.LogError(("Not able to read transformed content." + EdiEngineException.G(ex)));
                         }
                     }
                     this.Fail(1229, ((((((("Digest verification failed for: " + uri) + ", Expected: ") + digestValue) + ", but was: ") + actualDigest))));
@@ -875,7 +875,7 @@ namespace ibe160C {
                 validator.K(p);
                 int code = validator.U(this.pp());
                 if ((code != 0)) {
-                    throw (new PA (code, ("The signature value is ok, but the signer cert chain is not trusted. Code: " + code)));
+                    throw (new EdiEngineException (code, ("The signature value is ok, but the signer cert chain is not trusted. Code: " + code)));
                 }
             }
         }
@@ -976,7 +976,7 @@ namespace ibe160C {
                             }
                             this.decryptedKeys.x (key, index);
                         }
-                        catch (PA ex) {
+                        catch (EdiEngineException ex) {
                             string issuer = IEt.e(encryptedKey, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                             string serial = IEt.e(encryptedKey, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");
                             string message = "Cannot decrypt key. This may indicate the incorrect certificate is specified.";
@@ -1218,7 +1218,7 @@ namespace ibe160C {
                         this.DecryptAll((parentPath + "/EncryptedData"));
                         if( (this.parser.QY(this.requiredElement) == false) ) {
                             this.LogDebug(("Can not decrypt for " + (this.requiredElement + " node")));
-                            throw (new PA (1201, ("There is no " + (this.requiredElement + " element."))));
+                            throw (new EdiEngineException (1201, ("There is no " + (this.requiredElement + " element."))));
                         }
                     }
                 }
@@ -2008,7 +2008,7 @@ namespace ibe160C {
 
         private void Fail(int p,  string i) {
             this.LogError(i);
-            throw (new PA (p, i));
+            throw (new EdiEngineException (p, i));
         }
 
         private void Fail(int p,  Exception i) {

@@ -220,7 +220,7 @@ namespace ibe160C {
 				cB(usage, control + "GlobalUsageCode", true);
 				if (usage.A("test")) usageCode = 0;
 				else if (usage.A("production")) usageCode = 1;
-				else throw new PA(3008, "Unknown value for GlobalUsageCode.");
+				else throw new EdiEngineException(3008, "Unknown value for GlobalUsageCode.");
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace ibe160C {
 			if (attachmentEntity == null) return;
 			for (int a = 1; QY(manifest + "/Attachment[" + a + "]"); a++) {
 				int index = attachmentIndex + a - 1;
-				if (index >= attachmentEntity.KU().j()) throw new PA(3006, "Attachment " + a + " named in the manifest is missing.");
+				if (index >= attachmentEntity.KU().j()) throw new EdiEngineException(3006, "Attachment " + a + " named in the manifest is missing.");
 				IEq part = (IEq)attachmentEntity.Bm(index);
 				ut text = new ut();
 				cB(text, manifest + "/Attachment[" + a + "]/UniversalResourceIdentifier", false);

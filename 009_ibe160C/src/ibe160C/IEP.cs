@@ -134,7 +134,7 @@ namespace ibe160C {
 		public void P(string value) { serviceContent = value; }
 		public void S(int value) {
 			if ((value < 0) || (value >= 3)) {
-				throw new PA(3004, "Invalid encryption type value.");
+				throw new EdiEngineException(3004, "Invalid encryption type value.");
 			}
 			encryptionType = value;
 		}
@@ -151,7 +151,7 @@ namespace ibe160C {
 		/// </summary>
 		public void n(nq value) {
 			if (value != null && !value.pb()) {
-				throw new PA(223, "Certificate must have a private key.");
+				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			crypto.w(value);
 		}
@@ -255,7 +255,7 @@ namespace ibe160C {
 		}
 		private void CheckVersion() {
 			if ((rnifVersion < 0) || (rnifVersion >= 2)) {
-				throw new PA(3004, "Invalid RNIF version value.");
+				throw new EdiEngineException(3004, "Invalid RNIF version value.");
 			}
 		}
 		/// <summary>
@@ -361,20 +361,20 @@ namespace ibe160C {
 			string contentType = httpEntity.KW();
 			// With header checks off, a wrong outer type is accepted and parsing goes on
 			if (checkHeaders && !Pb.fq(contentType, "multipart/related")) {
-				throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+				throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 			}
 			string rawHeaders = httpEntity.Kv();
 			// The HTTP body must hold exactly one part: either the signed message or the plain
 			// message
 			if (httpEntity.KU().j() > 1) {
-				throw new PA(3005, "Too many parts in MIME entity.");
+				throw new EdiEngineException(3005, "Too many parts in MIME entity.");
 			}
 			string partType = httpEntity.Bm(0).x();
 			if (Pb.fq(partType, "multipart/signed")) {
 				// In strict mode the raw headers must also name multipart/signed, not just the
 				// parsed part
 				if (!relaxedContentType && rawHeaders.IndexOf("multipart/signed") < 0) {
-					throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+					throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 				}
 				crypto.A(httpEntity.Bm(0).i());
 				Kf input = new Kf(httpEntity.Bm(0).w());
@@ -393,7 +393,7 @@ namespace ibe160C {
 			contentType = messageEntity.KW();
 			if (checkHeaders) {
 				if (!Pb.fq(contentType, "multipart/related")) {
-					throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+					throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 				}
 				// Parts 0 and 1 are always the preamble and the delivery header, following the
 				// build order
@@ -409,7 +409,7 @@ namespace ibe160C {
 				crypto.i(false, true, false, requireSignature);
 			}
 			else if (requireSignature) {
-				throw new PA(1240, "A signature was expected and not provided.");
+				throw new EdiEngineException(1240, "A signature was expected and not provided.");
 			}
 			cryptoResult = crypto.ov();
 			// Payload parts start at 2, after the preamble and the delivery header
@@ -422,7 +422,7 @@ namespace ibe160C {
 			// requiring encryption must not have
 			if (Pb.fq(partType, "application/XML")) {
 				if (requireEncryption) {
-					throw new PA(1240, "Encryption was expected, and an unencrypted message was received.");
+					throw new EdiEngineException(1240, "Encryption was expected, and an unencrypted message was received.");
 				}
 				serviceHeaderXml = Pb.Dj(payloadEntity.Bm(index++).w());
 				partType = payloadEntity.Bm(index).x();
@@ -445,13 +445,13 @@ namespace ibe160C {
 				partType = payloadEntity.Bm(index).x();
 				if (!headerFound) {
 					if (!Pb.fq(partType, "application/XML")) {
-						throw new PA(3003, "Cannot find service header.");
+						throw new EdiEngineException(3003, "Cannot find service header.");
 					}
 					serviceHeaderXml = Pb.Dj(payloadEntity.Bm(index++).w());
 				}
 			}
 			if (!Pb.fq(partType, "application/XML")) {
-				throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+				throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 			}
 			P(Pb.Dj(payloadEntity.Bm(index++).w()));
 			try {
@@ -468,20 +468,20 @@ namespace ibe160C {
 			// Layout: 4-byte version, 4-byte content length, content, 4-byte signature length,
 			// signature; for example content 100 and signature 50 need at least 162 bytes
 			if (objectBytes == null || objectBytes.Length < 4 || Pb.fm(objectBytes, 0) != 0x00010100) {
-				throw new PA(3009, "Invalid version number.");
+				throw new EdiEngineException(3009, "Invalid version number.");
 			}
 			if (objectBytes.Length < 8) {
-				throw new PA(3010, "Unable get content length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Unable get content length: Bad RosettaNet Object format.");
 			}
 			int contentLength = Pb.fm(objectBytes, 4);
 			if (objectBytes.Length < (contentLength + 8)) {
-				throw new PA(3010, "Invalid content length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Invalid content length: Bad RosettaNet Object format.");
 			}
 			// The content is split at the first blank line into MIME headers and body
 			string content = base.U.K(objectBytes, 8, contentLength);
 			int headerEnd = content.IndexOf("\r\n\r\n");
 			if (headerEnd < 0) {
-				throw new PA(3005, "Cannot find mime header: Invalid MIME.");
+				throw new EdiEngineException(3005, "Cannot find mime header: Invalid MIME.");
 			}
 			wf entity = new wf(null, adf);
 			entity.K(Pb.W(content, 0, headerEnd));
@@ -492,11 +492,11 @@ namespace ibe160C {
 			serviceHeader.o(base.U.C(entity.Bm(1).w()), false);
 			P(base.U.C(entity.Bm(2).w()));
 			if (objectBytes.Length < (contentLength + 12)) {
-				throw new PA(3010, "Unable get signature length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Unable get signature length: Bad RosettaNet Object format.");
 			}
 			int signatureLength = Pb.fm(objectBytes, contentLength + 8);
 			if (objectBytes.Length < (signatureLength + contentLength + 12)) {
-				throw new PA(3010, "Invalid signature length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Invalid signature length: Bad RosettaNet Object format.");
 			}
 			// A signature length of zero means the object is unsigned, and no check is made
 			if (signatureLength > 0) {

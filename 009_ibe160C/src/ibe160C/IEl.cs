@@ -375,7 +375,7 @@ namespace ibe160C {
 					// is left behind.
 					if (!wx.W(file, file2)) {
 						file.P();
-						throw new PA(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
+						throw new EdiEngineException(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
 					}
 
 					file = file2;
@@ -386,7 +386,7 @@ namespace ibe160C {
 					file2 = new OE(Path.Combine(file.w(), name));
 					if (!wx.W(file, file2)) {
 						file.P();
-						throw new PA(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
+						throw new EdiEngineException(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
 					}
 
 					file = file2;

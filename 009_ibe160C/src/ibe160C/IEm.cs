@@ -161,7 +161,7 @@ namespace ibe160C
 				}
 				catch (IOException e)
 				{
-					throw new PA(e);
+					throw new EdiEngineException(e);
 				}
 			}
 		}
@@ -659,7 +659,7 @@ namespace ibe160C
 				// On failure the partial plaintext buffer is released before the error is
 				// rethrown.
 				decrypted.F();
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 			// With the Attachment-Complete type the plaintext holds MIME headers and then the
 			// body, so the headers are parsed back into this part before the body is read.
@@ -675,7 +675,7 @@ namespace ibe160C
 					PI headerList = new PI(false);
 					if (headers == null || !IEK.A(this, headers, headerList))
 					{
-						throw new PA(1224, "Can not parse the decrypted attachment heaaders.");
+						throw new EdiEngineException(1224, "Can not parse the decrypted attachment heaaders.");
 					}
 					try
 					{
@@ -690,7 +690,7 @@ namespace ibe160C
 					}
 					catch (IOException)
 					{
-						throw new PA(1224, "Can not parse the decrypted attachment content.");
+						throw new EdiEngineException(1224, "Can not parse the decrypted attachment content.");
 					}
 				}
 				finally

@@ -179,18 +179,18 @@ namespace ibe160C {
         /// <summary>Base64 RSA signature of the canonical SignedInfo with the certificate's private key.</summary>
         public static string T(string signedInfo, nq cert, string signatureMethod) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1230, "The signing certificate has no RSA private key.");
+            if (rsa == null) throw new EdiEngineException(1230, "The signing certificate has no RSA private key.");
             string hash = DigestName(signatureMethod).ToUpper();
             return System.Convert.ToBase64String(rsa.SignData(Pb.Dw(signedInfo), new System.Security.Cryptography.HashAlgorithmName(hash == "SHA1" ? "SHA1" : hash), System.Security.Cryptography.RSASignaturePadding.Pkcs1));
         }
 
         /// <summary>Checks a Base64 RSA signature of the canonical SignedInfo with the certificate's public key.</summary>
         public static void e(string signedInfo, nq cert, string signatureMethod, string signatureValue) {
-            if (cert == null || cert.Cert() == null) throw new PA(1231, "No certificate to verify the signature with.");
+            if (cert == null || cert.Cert() == null) throw new EdiEngineException(1231, "No certificate to verify the signature with.");
             System.Security.Cryptography.RSA rsa = cert.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
             string hash = DigestName(signatureMethod).ToUpper();
             if (rsa == null || !rsa.VerifyData(Pb.Dw(signedInfo), System.Convert.FromBase64String(signatureValue.Trim()), new System.Security.Cryptography.HashAlgorithmName(hash), System.Security.Cryptography.RSASignaturePadding.Pkcs1))
-                throw new PA(1232, "The signature is not valid.");
+                throw new EdiEngineException(1232, "The signature is not valid.");
         }
 
         /// <summary>A ds:Reference element.</summary>
@@ -283,7 +283,7 @@ namespace ibe160C {
             System.Security.Cryptography.SymmetricAlgorithm cipher;
             if (name.StartsWith("aes") && name.EndsWith("-cbc")) cipher = System.Security.Cryptography.Aes.Create();
             else if (name == "tripledes-cbc") cipher = System.Security.Cryptography.TripleDES.Create();
-            else throw new PA(1233, "Unsupported encryption algorithm: " + algorithm);
+            else throw new EdiEngineException(1233, "Unsupported encryption algorithm: " + algorithm);
             cipher.Mode = System.Security.Cryptography.CipherMode.CBC;
             cipher.Padding = System.Security.Cryptography.PaddingMode.ISO10126;
             if (key != null) cipher.Key = key;
@@ -294,7 +294,7 @@ namespace ibe160C {
             if (algorithm.IndexOf("aes128") >= 0) return 16;
             if (algorithm.IndexOf("aes192") >= 0 || algorithm.IndexOf("tripledes") >= 0) return 24;
             if (algorithm.IndexOf("aes256") >= 0) return 32;
-            throw new PA(1233, "Unsupported encryption algorithm: " + algorithm);
+            throw new EdiEngineException(1233, "Unsupported encryption algorithm: " + algorithm);
         }
 
         /// <summary>Makes a random key for the algorithm.</summary>
@@ -313,7 +313,7 @@ namespace ibe160C {
         private static byte[] Decrypt(byte[] data, string algorithm, byte[] key) {
             using (System.Security.Cryptography.SymmetricAlgorithm cipher = Cipher(algorithm, key)) {
                 int block = cipher.BlockSize / 8;
-                if (data.Length < block) throw new PA(1234, "The encrypted data is too short.");
+                if (data.Length < block) throw new EdiEngineException(1234, "The encrypted data is too short.");
                 cipher.IV = Pb.o(data, 0, block);
                 return cipher.CreateDecryptor().TransformFinalBlock(data, block, data.Length - block);
             }
@@ -348,14 +348,14 @@ namespace ibe160C {
         /// <summary>Base64 of the key encrypted for the recipient certificate.</summary>
         public static string j(ur key, string algorithm, string digest, string mgf, nq recipient, string oaepParams) {
             System.Security.Cryptography.RSA rsa = recipient.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1235, "The recipient certificate has no RSA key.");
+            if (rsa == null) throw new EdiEngineException(1235, "The recipient certificate has no RSA key.");
             return System.Convert.ToBase64String(rsa.Encrypt(key.m(), Padding(algorithm, digest)));
         }
 
         /// <summary>Decrypts a Base64 encrypted key with the certificate's private key into key.</summary>
         public static void w(string cipherValue, string digest, nq cert, string mgf, string oaepParams, ur key) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1235, "The decryption certificate has no RSA private key.");
+            if (rsa == null) throw new EdiEngineException(1235, "The decryption certificate has no RSA private key.");
             string algorithm = Pb.Dp(digest) && Pb.Dp(mgf) ? "rsa-1_5" : "rsa-oaep";
             key.v(rsa.Decrypt(System.Convert.FromBase64String(cipherValue.Trim()), Padding(algorithm, digest)));
         }

@@ -105,21 +105,21 @@ namespace ibe160C {
       }
       catch (System.Exception error) {
         while (error is TargetInvocationException)error = error.InnerException;
-        throw new ibe160C.PA(error,665,"Unable to load the PGP Provider");
+        throw new ibe160C.EdiEngineException(error,665,"Unable to load the PGP Provider");
       }
     }
     public string m() {
       return providerPath;
     }
     public void w(string name, string value) {
-      if ((name == null) || (name.Trim().Length == 0))throw new ibe160C.PA(665,"The PGP parameter name must not be empty.");
+      if ((name == null) || (name.Trim().Length == 0))throw new ibe160C.EdiEngineException(665,"The PGP parameter name must not be empty.");
       // Names are trimmed and lowercased before the check, so " HomeDir " and "homedir" are the
       // same parameter.
       name = name.ToLower().Trim();
       if (validateParamNames) {
         // Only these names are accepted while validation is on. With validation off, any name
         // passes and is forwarded to the provider in provider mode.
-        if (( (!name.Equals("asciiarmor")) && (!name.Equals("homedir")) && (!name.Equals("userid")) && (!name.Equals("recipient-userid")) && (!name.Equals("passphrase")) && (!name.Equals("compressionmethod")) && (!name.Equals("encryptingalgorithm")) && (!name.Equals("signingalgorithm")) && (!name.Equals("signature")) && (!name.Equals("autoselectdsasignaturehashalgorithm")) && (!name.Equals("ensurevaliddsasignaturehashalgorithm")) && (!name.Equals("timeout")) && (!name.Equals("usetempfile")) ) && !name.Equals("gpg-path"))throw new ibe160C.PA(665,"The PGP parameter name is invalid (" + name + ").");
+        if (( (!name.Equals("asciiarmor")) && (!name.Equals("homedir")) && (!name.Equals("userid")) && (!name.Equals("recipient-userid")) && (!name.Equals("passphrase")) && (!name.Equals("compressionmethod")) && (!name.Equals("encryptingalgorithm")) && (!name.Equals("signingalgorithm")) && (!name.Equals("signature")) && (!name.Equals("autoselectdsasignaturehashalgorithm")) && (!name.Equals("ensurevaliddsasignaturehashalgorithm")) && (!name.Equals("timeout")) && (!name.Equals("usetempfile")) ) && !name.Equals("gpg-path"))throw new ibe160C.EdiEngineException(665,"The PGP parameter name is invalid (" + name + ").");
       }
       if (this.g(name,"homedir") == 0)homeDir = value;
        else if (this.g(name,"passphrase") == 0)passphrase = value;
@@ -143,7 +143,7 @@ namespace ibe160C {
        else if (algorithm.Equals("pgp-md5"))this.signingAlgorithm = "pgp-md5";
        else if (algorithm.Equals("md5"))this.signingAlgorithm = "md5";
        else if (algorithm.Equals("sha256"))this.signingAlgorithm = "sha256";
-       else throw new ibe160C.PA(202,"Signing algorithm " + algorithm + " not recognized.");
+       else throw new ibe160C.EdiEngineException(202,"Signing algorithm " + algorithm + " not recognized.");
     }
     /// <summary>
     /// Strips the "pgp-" prefix for the built-in engine, so "pgp-sha1" becomes "sha1" and "sha256"
@@ -268,7 +268,7 @@ namespace ibe160C {
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
         // Checked before parsing, so unsigned input fails early with a clear message.
-        if (messageHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.PA(0,"Data is not PGP signed data.");
+        if (messageHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.EdiEngineException(0,"Data is not PGP signed data.");
         mime.K(messageHeaders);
         mime.A(messageData);
         mime.j();
@@ -278,7 +278,7 @@ namespace ibe160C {
         messageHeaders = mime.Bm(0).i();
         signature = mime.Bm(1).w();
         partHeaders = mime.Bm(1).x();
-        if (partHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.PA(0,"Unable to find PGP signature.");
+        if (partHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.EdiEngineException(0,"Unable to find PGP signature.");
         buffer = new Pf();
         // This must match the setting used when signing, or the reconstructed bytes differ and
         // verification fails.
@@ -293,8 +293,8 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to verify signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to verify signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
       // This sits outside the try, so provider or engine failures keep their own messages and are
       // not prefixed twice.
@@ -312,15 +312,15 @@ namespace ibe160C {
         result = (byte[])providerType.InvokeMember( (sign)?"SignAndEncrypt":"Encrypt",BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod,null,this.providerInstance,args);
         // An empty result is turned into an error here rather than producing an empty encrypted
         // part.
-        if ((result == null) || (result.Length == 0))throw new ibe160C.PA(665,prefix + "data returned from the provider was empty.");
+        if ((result == null) || (result.Length == 0))throw new ibe160C.EdiEngineException(665,prefix + "data returned from the provider was empty.");
         return result;
       }
       catch (Exception error) {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = prefix + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = prefix + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] ProviderSign(byte[] data) {
@@ -330,15 +330,15 @@ namespace ibe160C {
         System.Object[] args = new System.Object[1];
         args[0] = data;
         result = (byte[])providerType.InvokeMember("Sign",BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod,null,this.providerInstance,args);
-        if ((result == null) || (result.Length == 0))throw new ibe160C.PA(665,"Failure to sign message: data returned from the provider was empty.");
+        if ((result == null) || (result.Length == 0))throw new ibe160C.EdiEngineException(665,"Failure to sign message: data returned from the provider was empty.");
         return result;
       }
       catch (Exception error) {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to compute signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to compute signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] ProviderDecrypt(byte[] data) {
@@ -354,7 +354,7 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        throw new ibe160C.PA(error,665,"Unable to decrypt: " + ibe160C.PA.G(error));
+        throw new ibe160C.EdiEngineException(error,665,"Unable to decrypt: " + ibe160C.EdiEngineException.G(error));
       }
     }
     private bool ProviderVerify(byte[] signature, byte[] data) {
@@ -373,8 +373,8 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to verify signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to verify signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private void ProviderSetParam(string name, string value) {
@@ -389,14 +389,14 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Could not invoke the method SetParam of the PGP provider:" + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Could not invoke the method SetParam of the PGP provider:" + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private void CheckProvider(string message) {
       // The built-in engine needs no provider, so the check only applies in provider mode.
       if (providerMode != 0)return ;
-      if (providerType == null)throw new ibe160C.PA(665,message);
+      if (providerType == null)throw new ibe160C.EdiEngineException(665,message);
     }
     private void ConfigureEngine(OpenPgpEngine engine) {
       // The same engine instance is reused for decrypt and verify, so it is reset before keys are
@@ -435,8 +435,8 @@ namespace ibe160C {
         return engine.i();
       }
       catch (Exception error) {
-        string message = "Failure to " + ( (sign)?"sign and encrypt":"encrypt") + " message: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Failure to " + ( (sign)?"sign and encrypt":"encrypt") + " message: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] EngineSign(byte[] data) {
@@ -449,8 +449,8 @@ namespace ibe160C {
         return engine.i();
       }
       catch (Exception error) {
-        string message = "Unable to compute signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to compute signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] EngineDecrypt(byte[] data) {
@@ -461,8 +461,8 @@ namespace ibe160C {
         return pgpEngine.i();
       }
       catch (Exception error) {
-        string message = "Unable to decrypt: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to decrypt: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private bool EngineVerify(byte[] signature, byte[] data) {
@@ -480,8 +480,8 @@ namespace ibe160C {
         return true;
       }
       catch (Exception error) {
-        string message = "Unable to decrypt: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to decrypt: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     public void cI(string name, string value, string[] values) {

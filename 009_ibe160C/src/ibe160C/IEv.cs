@@ -99,7 +99,7 @@ namespace ibe160C {
 			}
 
 			if (cert.pC() != 0) {
-				throw new PA(690, "The certificate is expired.");
+				throw new EdiEngineException(690, "The certificate is expired.");
 			}
 			isTrustedAuthority(cert, trustedCAs);
 		}
@@ -125,12 +125,12 @@ namespace ibe160C {
 					// A string that looks like a plain path but names no existing file is reported
 					// as missing. Anything else falls through as a URL or inline data.
 					if (isPathValid(filenameOrLocation)) {
-						throw new PA(303, "Could not find file '" + filenameOrLocation + "'.");
+						throw new EdiEngineException(303, "Could not find file '" + filenameOrLocation + "'.");
 					}
 				}
 
 				if (Pb.Dp(filenameOrLocation)) {
-					throw new PA(0, "The trusted certificates data is empty.");
+					throw new EdiEngineException(0, "The trusted certificates data is empty.");
 				}
 
 				String text = Pb.W(filenameOrLocation, 0, 10).ToLower();
@@ -142,7 +142,7 @@ namespace ibe160C {
 				trustedList.T(filenameOrLocation);
 				trustedList.C(allCAList);
 			} catch (Exception e) {
-				throw new PA(e, 691, "Failed to import trusted certificates : " + PA.G(e));
+				throw new EdiEngineException(e, 691, "Failed to import trusted certificates : " + EdiEngineException.G(e));
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace ibe160C {
 				fileStream.cz(certBytes);
 				fileStream.EX();
 			} catch (IOException e) {
-				throw new PA((Exception)e);
+				throw new EdiEngineException((Exception)e);
 			} finally {
 				if (fileStream != null) {
 					try {
@@ -259,7 +259,7 @@ namespace ibe160C {
 				chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EndCertificateOnly;
 				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority | X509VerificationFlags.IgnoreEndRevocationUnknown;
 				if (!chain.Build(cert2)) {
-					throw new PA(690, "Failed to build certificate chain.");
+					throw new EdiEngineException(690, "Failed to build certificate chain.");
 				}
 
 				if (chain.ChainElements.Count > 0) {
@@ -276,13 +276,13 @@ namespace ibe160C {
 					}
 
 					if (!isTrusted) {
-						throw new PA(690, "Certificate chain verification failed. The root certificate is not trusted: \"" + root.Issuer + "\"");
+						throw new EdiEngineException(690, "Certificate chain verification failed. The root certificate is not trusted: \"" + root.Issuer + "\"");
 					}
 				}
 
 				return;
 			} catch (Exception e) {
-				throw new PA(690, e.Message);
+				throw new EdiEngineException(690, e.Message);
 			}
 		}
 

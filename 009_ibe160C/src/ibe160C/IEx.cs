@@ -603,7 +603,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ioe)
 			{
-				throw new PA(751, PA.G(ioe));
+				throw new EdiEngineException(751, EdiEngineException.G(ioe));
 			}
 
 		}
@@ -614,7 +614,7 @@ namespace ibe160C {
 		/// </summary>
 		public void FV() {
 			if (!request.P()) {
-				throw new PA(3001, "Must read HTTP request first.");
+				throw new EdiEngineException(3001, "Must read HTTP request first.");
 			}
 
 			// Reset the message first so that values from an earlier exchange do not carry over
@@ -641,7 +641,7 @@ namespace ibe160C {
 						}
 					}
 					if (missing) {
-						throw new PA(3003, "Missing x-RN-Version header in HTTP request.");
+						throw new EdiEngineException(3003, "Missing x-RN-Version header in HTTP request.");
 					}
 				}
 				else if (version.Equals("RosettaNet/V01.01")) {
@@ -651,7 +651,7 @@ namespace ibe160C {
 					rnifVersion = 1;
 				}
 				else {
-					throw new PA(3004, "Unknown x-RN-Version header value.");
+					throw new EdiEngineException(3004, "Unknown x-RN-Version header value.");
 				}
 			}
 			else if (expectedVersion == 1) {
@@ -661,7 +661,7 @@ namespace ibe160C {
 				rnifVersion = 1;
 			}
 			else {
-				throw new PA(3004, "Unknown ExpectedVersion config value.");
+				throw new EdiEngineException(3004, "Unknown ExpectedVersion config value.");
 			}
 
 			// The version must reach the message before the header and body are handed over below,
@@ -672,7 +672,7 @@ namespace ibe160C {
 			if (rnifVersion == 1) {
 				string type = headers.G("x-RN-Response-Type");
 				if (type == null || type.Equals("")) {
-					throw new PA(3003, "Missing x-RN-Response-Type header in HTTP request.");
+					throw new EdiEngineException(3003, "Missing x-RN-Response-Type header in HTTP request.");
 				}
 
 				if (type.Equals("sync")) {
@@ -682,7 +682,7 @@ namespace ibe160C {
 					responseType = 1;
 				}
 				else {
-					throw new PA(3004, "Unknown x-RN-Response-Type header value.");
+					throw new EdiEngineException(3004, "Unknown x-RN-Response-Type header value.");
 				}
 			}
 
@@ -697,7 +697,7 @@ namespace ibe160C {
 		/// </summary>
 		public void FH() {
 			if (!request.P()) {
-				throw new PA(3001, "Must read HTTP request first.");
+				throw new EdiEngineException(3001, "Must read HTTP request first.");
 			}
 			message.cr();
 			messageDigest = message.Z();
@@ -730,7 +730,7 @@ namespace ibe160C {
 		/// </summary>
 		public void Fl() {
 			if (!(rnifVersion != 0)) {
-				throw new PA(702, "This method is unavailable for version 1.1.");
+				throw new EdiEngineException(702, "This method is unavailable for version 1.1.");
 			}
 			// The reply must be built before its headers and body are read below.
 			message.cl();
@@ -740,7 +740,7 @@ namespace ibe160C {
 				// to write, so error 721 is raised.
 				if (httpContext == null) {
 					string error = "There is no HTTP environment in which to send a response.";
-					throw new PA(721, error);
+					throw new EdiEngineException(721, error);
 				}
 				System.Web.HttpResponse httpResponse = httpContext.Response;
 				httpResponse.StatusCode = statusCode;

@@ -14,7 +14,7 @@ namespace ibe160C
     private static Hashtable cache = new Hashtable();
 
     /// <summary>
-    /// Parses a schema file; IO failures are wrapped as PA. With no segments path, segments come
+    /// Parses a schema file; IO failures are wrapped as EdiEngineException. With no segments path, segments come
     /// from the schema's directory.
     /// </summary>
     public static IJl i(string schemaPath, string segmentsPath)
@@ -28,7 +28,7 @@ namespace ibe160C
       try {
         return ParseSchema(parser, file, segmentsPath);
       } catch (IOException ex) {
-        throw new PA(ex);
+        throw new EdiEngineException(ex);
       }
     }
 
@@ -49,12 +49,12 @@ namespace ibe160C
         result.C(release);
       }
       else {
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       }
       if (parser.q("/json/DocumentType"))
         result.v(parser.x());
       else
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       Hashtable segments;
       if ((segmentsPath == null) || (segmentsPath.Length <= 0)) {
         string directory = file.w() +
@@ -133,7 +133,7 @@ namespace ibe160C
           IJu qualifier = (IJu)wx.M(qualifiers, reference);
 
           if (qualifier == null) {
-            throw new PA(1044, "Invalid schema: Cannot find Qualifier \"" + reference + "\".");
+            throw new EdiEngineException(1044, "Invalid schema: Cannot find Qualifier \"" + reference + "\".");
           }
 
           element.Z(qualifier);
@@ -170,7 +170,7 @@ namespace ibe160C
           parser.K(Pb.F(buffer, 0, read));
       }
       catch (IOException ex) {
-        throw new PA(1000, "Could not parse file: " + PA.G(ex));
+        throw new EdiEngineException(1000, "Could not parse file: " + EdiEngineException.G(ex));
       } finally {
         if (stream != null)
           try { stream.EV();
@@ -208,7 +208,7 @@ namespace ibe160C
 
       Yd segmentsNode = parser.o("/json/Segments");
       if (segmentsNode == null) {
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       }
 
       node = segmentsNode.T();

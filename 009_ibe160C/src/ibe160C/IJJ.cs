@@ -36,7 +36,7 @@ internal sealed class IJJ : uK
             if(node == null) {
                 // A null node at an index below the reported count stops the whole conversion
                 // rather than leaving a gap in the tree.
-                throw new PA(1044, "Cannot find schema.");
+                throw new EdiEngineException(1044, "Cannot find schema.");
             }
 
             // Convert IJn to IlP

@@ -78,7 +78,7 @@ internal sealed class IJg : uK
                 H(path, jsonOption);
             }
             else {
-                throw new PA((int) 1044, "Invalid schema format.");
+                throw new EdiEngineException((int) 1044, "Invalid schema format.");
             }
             String fileName = path.Replace("\\", "/");
             // The stored file name is the last path part, upper-cased with '_' changed to '-';
@@ -90,7 +90,7 @@ internal sealed class IJg : uK
             while (fileNames.j() < schemas.j()) fileNames.Add((Object) fileName);
         }
         catch (System.IO.IOException ex) {
-            throw new PA((System.Exception) ex);
+            throw new EdiEngineException((System.Exception) ex);
         }
     }
 
@@ -189,7 +189,7 @@ internal sealed class IJg : uK
     public void q(Cl stream, int format) {
         if (format == 0) {
             // Auto-detection needs a file path, so stream loading requires an explicit format.
-            throw new PA((int) 1044, "Schema format (automatic) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (automatic) cannot be used with input stream.");
         }
         else if (format == 1) {
             G(stream);
@@ -201,16 +201,16 @@ internal sealed class IJg : uK
             Z(stream);
         }
         else if (format == 4) {
-            throw new PA((int) 1044, "Schema format (BOTS) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (BOTS) cannot be used with input stream.");
         }
         else if (format == 6) {
-            throw new PA((int) 1044, "Schema format (JSON) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (JSON) cannot be used with input stream.");
         }
         else if (format == 5) {
-            throw new PA((int) 1044, "Schema format (Altova) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (Altova) cannot be used with input stream.");
         }
         else {
-            throw new PA((int) 1044, "Invalid schema format.");
+            throw new EdiEngineException((int) 1044, "Invalid schema format.");
         }
         while (fileNames.j() < schemas.j()) fileNames.Add((Object) "");
     }
@@ -320,7 +320,7 @@ internal sealed class IJg : uK
             else if (header[0] == 7 && (header[1] == 1)) {
                 // Header 7,1 is a recognised binary schema that this edition rejects, rather than
                 // falling through to text loaders.
-                throw new PA((int) 1044, "Invalid binary schema format. This binary schema is not compatible with this edition. Please recompile the schema.");
+                throw new EdiEngineException((int) 1044, "Invalid binary schema format. This binary schema is not compatible with this edition. Please recompile the schema.");
             }
             else {
                 return false;

@@ -85,7 +85,7 @@ namespace ibe160C
           this.required = false;
         }
         else
-          throw new PA(202, "Error parsing boolean value.");
+          throw new EdiEngineException(202, "Error parsing boolean value.");
       }
     }
 

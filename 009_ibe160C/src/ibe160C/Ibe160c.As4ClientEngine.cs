@@ -37,7 +37,7 @@ namespace ibe160C {
 			// untouched.
 			if (ibe160C.Pb.Dp(this.GetURL())) {
 				this.m(0, "URL is required.");
-				throw new PA(1211, "URL is required.");
+				throw new EdiEngineException(1211, "URL is required.");
 			}
 			Nm = "";
 			this.J.F();
@@ -54,7 +54,7 @@ namespace ibe160C {
 				}
 				catch (System.Exception) {
 					this.m(0, "Could not build user message.");
-					throw new PA(1206, "Could not build user message.");
+					throw new EdiEngineException(1206, "Could not build user message.");
 				}
 			}
 			finally {
@@ -123,7 +123,7 @@ namespace ibe160C {
 			// A receipt refers to the earlier message held in J, so nothing can be built without
 			// it.
 			if (this.J == null) {
-				throw new PA(705, "There is no receipt to send.");
+				throw new EdiEngineException(705, "There is no receipt to send.");
 			}
 			builder = this.j("", this.J.m(), this.J.K(), false, false);
 			try {
@@ -194,11 +194,11 @@ namespace ibe160C {
 				}
 			}
 			catch (System.Exception ex) {
-				error = "Unable to post request: " + PA.G(ex);
+				error = "Unable to post request: " + EdiEngineException.G(ex);
 				this.m(0, error);
 				this.m(0, this.jn());
 				this.m(0, ibe160C.Pb.Dm(this.jA()));
-				throw new PA(1212, error);
+				throw new EdiEngineException(1212, error);
 			}
 			finally {
 				if (output != null) 
@@ -281,7 +281,7 @@ namespace ibe160C {
 							this.ProcessResponse();
 						}
 						catch (System.Exception ex) {
-							throw new PA(ex);
+							throw new EdiEngineException(ex);
 						}
 					}
 					finally {

@@ -54,7 +54,7 @@ namespace ibe160C {
 						this.csr = (true);
 					}
 					catch (System.IO.IOException ex) {
-						throw new PA(751, PA.G(ex));
+						throw new EdiEngineException(751, EdiEngineException.G(ex));
 					}
 				}
 				if (this.csx == null) {
@@ -64,11 +64,11 @@ namespace ibe160C {
 						context = HttpContext.Current;
 					}
 					if (context == null) {
-						throw new PA(704, "There is not a current HTTP Context.");
+						throw new EdiEngineException(704, "There is not a current HTTP Context.");
 					}
 					request = context.Request;
 					if (request == null) {
-						throw new PA(704, "There is no valid HTTP session from which to read a request.");
+						throw new EdiEngineException(704, "There is no valid HTTP session from which to read a request.");
 					}
 					this.m(1, "IP: " + request.UserHostAddress);
 					try {
@@ -83,7 +83,7 @@ namespace ibe160C {
 					}
 					catch (System.Exception ex) {
 						error = ex;
-						throw new PA(error, 703, PA.G(error));
+						throw new EdiEngineException(error, 703, EdiEngineException.G(error));
 					}
 				}
 				// Headers are collected only when none are held yet, so headers set through d()
@@ -106,7 +106,7 @@ namespace ibe160C {
 						}
 						catch (System.Exception ex) {
 							error = ex;
-							throw new PA(error);
+							throw new EdiEngineException(error);
 						}
 						this.d(headerText.ToString());
 					}
@@ -118,7 +118,7 @@ namespace ibe160C {
 								context = HttpContext.Current;
 							}
 							if (context == null) {
-								throw new PA(704, "There is not a current HTTP Context.");
+								throw new EdiEngineException(704, "There is not a current HTTP Context.");
 							}
 							request = context.Request;
 							headers = request.Headers;
@@ -131,7 +131,7 @@ namespace ibe160C {
 						}
 						catch (System.Exception ex) {
 							error = ex;
-							throw new PA(error, 703, PA.G(error));
+							throw new EdiEngineException(error, 703, EdiEngineException.G(error));
 						}
 					}
 				}
@@ -285,9 +285,9 @@ namespace ibe160C {
 				this.U(headers.ToString(), output);
 			}
 			catch (System.Exception ex) {
-				string message = "Could not send response: " + PA.G(ex);
+				string message = "Could not send response: " + EdiEngineException.G(ex);
 				this.m(0, message);
-				throw new PA(1206, message);
+				throw new EdiEngineException(1206, message);
 			}
 			finally {
 				if (builder != null) {
@@ -356,7 +356,7 @@ namespace ibe160C {
 		}
 		
 		protected internal void  U(string headers, IEr body) {
-			PA failure = null;
+			EdiEngineException failure = null;
 			if (!ibe160C.Pb.Dp(this.responseToFile)) {
 				Pf buffer = new Pf();
 				try {
@@ -364,7 +364,7 @@ namespace ibe160C {
 					Iul.F(headers, buffer.S(), this.responseToFile);
 				}
 				catch (System.Exception ex) {
-					throw new PA(ex);
+					throw new EdiEngineException(ex);
 				}
 			}
 			else if (this.responseToString) {
@@ -375,7 +375,7 @@ namespace ibe160C {
 					this.responseBody = ibe160C.Pb.Dj(buffer.S());
 				}
 				catch (System.Exception ex) {
-					throw new PA(ex);
+					throw new EdiEngineException(ex);
 				}
 			}
 			else {
@@ -384,11 +384,11 @@ namespace ibe160C {
 					context = HttpContext.Current;
 				}
 				if (context == null) {
-					throw new PA(721, "There is no HTTP environment in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 				}
 				HttpResponse response = context.Response;
 				if (response == null) {
-					throw new PA(721, "There is no HTTP session in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
 				}
 				try {
 					wz parsedHeaders = new wz();
@@ -436,16 +436,16 @@ namespace ibe160C {
 					}
 				}
 				catch (System.Exception ex) {
-					this.m(0, PA.G(ex));
-					if (ex is PA) {
-						failure = (PA) ex;
+					this.m(0, EdiEngineException.G(ex));
+					if (ex is EdiEngineException) {
+						failure = (EdiEngineException) ex;
 					}
 					else {
-						string message = "Cannot send response: " + PA.G(ex);
-						failure = new PA(ex, 771, message);
+						string message = "Cannot send response: " + EdiEngineException.G(ex);
+						failure = new EdiEngineException(ex, 771, message);
 					}
 				}
-				// Thrown after the catch so that both library and system errors leave as PA; other
+				// Thrown after the catch so that both library and system errors leave as EdiEngineException; other
 				// errors get code 771.
 				if (failure != null) {
 					throw failure;
@@ -470,11 +470,11 @@ namespace ibe160C {
 					context = HttpContext.Current;
 				}
 				if (context == null) {
-					throw new PA(721, "There is no HTTP environment in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 				}
 				HttpResponse response = context.Response;
 				if (response == null) {
-					throw new PA(721, "There is no HTTP session in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
 				}
 				try {
 					response.StatusCode = (200);
@@ -497,7 +497,7 @@ namespace ibe160C {
 					}
 				}
 				catch (System.Exception ex) {
-					throw new PA(771, PA.G(ex));
+					throw new EdiEngineException(771, EdiEngineException.G(ex));
 				}
 			}
 		}

@@ -53,7 +53,7 @@ namespace ibe160C
 			// Only sequences are read; a node without complexType/sequence raises error 1099.
 			if(element.o().Equals("element")) node = element.K("complexType/sequence");
 			if(node == null) {
-				throw new PA(1099, "Complex Types with xs:all or xs:choice are not supported at this time.");
+				throw new EdiEngineException(1099, "Complex Types with xs:all or xs:choice are not supported at this time.");
 			}
 			qO child = node.m();
 			while(child != null) {
@@ -386,7 +386,7 @@ namespace ibe160C
 					path = "/schema/element[@name='" + rootElement + "']";
 					schema.QD(path);
 				} catch(System.Exception) {
-					throw new PA(207, "Invalid XPath: " + path + ". Failed to find transaction set root element, try config 'XsdRootElement'");
+					throw new EdiEngineException(207, "Invalid XPath: " + path + ". Failed to find transaction set root element, try config 'XsdRootElement'");
 				}
 				return schema.c;
 			} else {
@@ -394,7 +394,7 @@ namespace ibe160C
 				try {
 					schema.QD(path);
 				} catch(System.Exception) {
-					throw new PA(207, "Invalid XPath: " + path + ". Failed to find transaction set root element, try config 'XsdRootElement'");
+					throw new EdiEngineException(207, "Invalid XPath: " + path + ". Failed to find transaction set root element, try config 'XsdRootElement'");
 				}
 				definition.o(schema.K("standards_version"));
 				definition.w(schema.K("document_type"));

@@ -81,7 +81,7 @@ namespace ibe160C
 				}
 				return readWord(first);
 			} catch(IOException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 

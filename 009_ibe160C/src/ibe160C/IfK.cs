@@ -94,7 +94,7 @@ namespace ibe160C {
 			// An empty name is rejected before any connection is made; a null name throws from
 			// Equals.
 			if(fileName.Equals("")) {
-				throw new PA(901, "You must specify a filename.");
+				throw new EdiEngineException(901, "You must specify a filename.");
 			}
 			http.SetRemoteFile(fileName);
 			// The session is opened only if one is not already open.
@@ -130,7 +130,7 @@ namespace ibe160C {
 				}
 			}
 			catch(System.IO.IOException) {
-				throw new PA(902, "Could not read temporary file.");
+				throw new EdiEngineException(902, "Could not read temporary file.");
 			}
 			finally {
 				try {
@@ -148,7 +148,7 @@ namespace ibe160C {
 
 		public void l(string remoteFile) {
 			if(remoteFile.Equals("")) {
-				throw new PA(903, "You must specify the remote filename.");
+				throw new EdiEngineException(903, "You must specify the remote filename.");
 			}
 			Cl message=null;
 			try {
@@ -218,7 +218,7 @@ namespace ibe160C {
 					message=null;
 				}
 				catch(System.IO.IOException) {
-					throw new PA(904, "Could not write temporary file.");
+					throw new EdiEngineException(904, "Could not write temporary file.");
 				}
 				if(http.of() == false && logonAfterProcessing) {
 					this.P();
@@ -234,7 +234,7 @@ namespace ibe160C {
 					new OE(tempFile).P();
 				}
 			}
-			catch(PA ex) {
+			catch(EdiEngineException ex) {
 				base.W=base.W + "[AS3Sender] ERROR: " + ex.w() + "\r\n";
 				if(G(As2SenderEngine.cpt)) cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
 				if(G(As2SenderEngine.L)) cpz.e(".err", "FAILURE: " + ex.w());

@@ -51,7 +51,7 @@ internal sealed class Ifh
         //populate the string and the byte[]
         bool flag = this.context == null;
 		if (flag) {
-			throw new PA(704, "There is not a current HTTP Context.");
+			throw new EdiEngineException(704, "There is not a current HTTP Context.");
 		}
 
 		try {
@@ -69,11 +69,11 @@ internal sealed class Ifh
 			C();
 		}
 		catch (Exception ex) {
-			flag = ex is PA;
+			flag = ex is EdiEngineException;
 			if (flag) {
-				throw (PA) ex;
+				throw (EdiEngineException) ex;
 			}
-			throw new PA(703, "System error: " + PA.G(ex));
+			throw new EdiEngineException(703, "System error: " + EdiEngineException.G(ex));
 		}
 		this.headers = null;
 

@@ -12,7 +12,7 @@ namespace ibe160C
 	{
 
 		/// <summary>
-		/// Wraps IO errors in PA and always closes the tokenizer, even when parsing fails.
+		/// Wraps IO errors in EdiEngineException and always closes the tokenizer, even when parsing fails.
 		/// </summary>
 		public static Iff m(string fileName)
 		{
@@ -23,7 +23,7 @@ namespace ibe160C
 				return Ifv.l(parser, file);
 			}
 			catch (System.IO.IOException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 			finally {
 				if (parser != null) parser.b();

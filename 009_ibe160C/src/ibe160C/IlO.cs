@@ -53,7 +53,7 @@ namespace ibe160C
 
 		public void K(int value)
 		{
-			if (!(value == 1 || value == 2)) throw new PA(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+			if (!(value == 1 || value == 2)) throw new EdiEngineException(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
 			this.version = value;
 		}
 		
@@ -176,7 +176,7 @@ namespace ibe160C
 		{
 			Ilm connection = (Ilm)this.q(connectionId);
 			if (connection == null)
-				throw new PA(126, "Invalid connection Id.");
+				throw new EdiEngineException(126, "Invalid connection Id.");
 			connection.o();
 		}
 

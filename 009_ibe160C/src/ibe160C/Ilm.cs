@@ -53,7 +53,7 @@ namespace ibe160C
 		public void o()
 		{
 			if (!base.of())
-				throw new PA(1117, "Action impossible while not connected.");
+				throw new EdiEngineException(1117, "Action impossible while not connected.");
 			// Flags are cleared before waiting, so an ACK left over from an earlier exchange
 			// cannot end this wait.
 			this.ackReceived = this.nakReceived = false;
@@ -90,13 +90,13 @@ namespace ibe160C
 					{
 						if (!this.of())
 						{
-							throw new PA(1120, "Connection dropped by remote host.");
+							throw new EdiEngineException(1120, "Connection dropped by remote host.");
 						}
 						this.fp();
 					}
 					this.server.x(base.b(), this.ackReceived ? "Received a positive commit acknowledgement (ACK)." : "Received a negative commit acknowledgement (NAK).");
 					if (this.nakReceived)
-						throw new PA(670, "Negative commit acknowledgement (NAK) received from client.");
+						throw new EdiEngineException(670, "Negative commit acknowledgement (NAK) received from client.");
 				}
 				this.server.x(base.b(), "Sent data successfully.");
 			}

@@ -24,7 +24,7 @@ namespace ibe160C {
                 case "sha384": return System.Security.Cryptography.SHA384.Create();
                 case "sha512": return System.Security.Cryptography.SHA512.Create();
             }
-            throw new PA(501, "Unsupported hash algorithm: " + name);
+            throw new EdiEngineException(501, "Unsupported hash algorithm: " + name);
         }
 
         /// <summary>The hash of the data given to the algorithm so far (its final block done).</summary>
@@ -40,7 +40,7 @@ namespace ibe160C {
                 case "rc2": return System.Security.Cryptography.RC2.Create();
                 case "aes": return System.Security.Cryptography.Aes.Create();
             }
-            throw new PA(501, "Unsupported encryption algorithm: " + name);
+            throw new EdiEngineException(501, "Unsupported encryption algorithm: " + name);
         }
 
         /// <summary>Sets the padding of the algorithm.</summary>
@@ -66,7 +66,7 @@ namespace ibe160C {
         /// <summary>Public-key algorithm by name (RSA, DSA, ECDsa).</summary>
         public static System.Security.Cryptography.AsymmetricAlgorithm D(string name) {
             System.Security.Cryptography.AsymmetricAlgorithm algorithm = System.Security.Cryptography.AsymmetricAlgorithm.Create(name);
-            if (algorithm == null) throw new PA(501, "Unsupported public-key algorithm: " + name);
+            if (algorithm == null) throw new EdiEngineException(501, "Unsupported public-key algorithm: " + name);
             return algorithm;
         }
     }

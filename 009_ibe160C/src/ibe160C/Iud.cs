@@ -436,21 +436,21 @@ namespace ibe160C
 
         this.syntax.QD(segment);
       }
-      catch (PA ex) {
+      catch (EdiEngineException ex) {
         // Known parse error codes are reported and processing goes on; code 1102 still tries to
         // report and announce the segment, then the exception is rethrown.
         if ((ex.U() == 1101) && (this.errorSink != null))
-          this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
+          this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
         else if ((ex.U() == 1103) && (this.errorSink != null))
-          this.errorSink.s(12, PA.G(ex), segment.C(), segment.T(), "014", "8", "8", segment.i() + 1);
+          this.errorSink.s(12, EdiEngineException.G(ex), segment.C(), segment.T(), "014", "8", "8", segment.i() + 1);
         else if ((ex.U() == 1104) && (this.errorSink != null))
-          this.errorSink.s(12, PA.G(ex), segment.C(), segment.T(), "015", "8", "9", segment.i() + 1);
+          this.errorSink.s(12, EdiEngineException.G(ex), segment.C(), segment.T(), "015", "8", "9", segment.i() + 1);
         else
         {
           if (ex.U() == 1102) {
             try {
               if (this.errorSink != null)
-                this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "022", "8", "1", segment.i() + 1);
+                this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "022", "8", "1", segment.i() + 1);
 
               Qs(segment);
             }
@@ -502,9 +502,9 @@ namespace ibe160C
         try {
           this.groupControlNumber = this.syntax.QJ(segment);
         }
-        catch (PA ex) {
+        catch (EdiEngineException ex) {
           if ((ex.U() == 1011) && (this.errorSink != null))
-            this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
+            this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
           else
             throw;
         }
@@ -736,7 +736,7 @@ namespace ibe160C
         message += " is not defined in the specified schema.";
       }
 
-      segment.Qf(new PA(1004, message));
+      segment.Qf(new EdiEngineException(1004, message));
     }
 
     public void Qs(IlJ segment)

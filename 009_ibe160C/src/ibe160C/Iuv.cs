@@ -538,7 +538,7 @@ namespace ibe160C {
 					}
 				}
 			}
-			catch (PA ex) {
+			catch (EdiEngineException ex) {
 				if (ex.U() == 201 && handler != null) {
 					int closeStart = xml.LastIndexOf("</");
 					int closeEnd = xml.LastIndexOf(">");

@@ -131,7 +131,7 @@ namespace ibe160C
 					return;
 				}
 			}
-			throw new PA(508, ("CEM Error: The certificate's ContentId cannot be found in the CEM XML. ContentId=" + contentId));
+			throw new EdiEngineException(508, ("CEM Error: The certificate's ContentId cannot be found in the CEM XML. ContentId=" + contentId));
 		}
 
 		// Methods (private)

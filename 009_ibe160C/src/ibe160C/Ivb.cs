@@ -135,7 +135,7 @@ namespace ibe160C
 			}
 			if (!found) {
 				string message = ("CEM Error: Cannot find the certificate (Serial=\"" + this.K() + ("\" Issuer=\"" + this.x()) + "\") in P7B file. P7B contains certificates: " + listed);
-				throw new PA(508, message);
+				throw new EdiEngineException(508, message);
 			}
 		}
 
@@ -356,7 +356,7 @@ namespace ibe160C
 			}
 			catch (Exception ex)
 			{
-				throw new PA(508, "Failed to initialize certificate information: " + PA.G(ex));
+				throw new EdiEngineException(508, "Failed to initialize certificate information: " + EdiEngineException.G(ex));
 			}
 			if (this.contentId.w() == 0)
 			{
@@ -385,7 +385,7 @@ namespace ibe160C
 			}
 			catch (Exception ex)
 			{
-				throw new PA(508, "Failed to initialize certificate information: " + PA.G(ex));
+				throw new EdiEngineException(508, "Failed to initialize certificate information: " + EdiEngineException.G(ex));
 			}
 			if (this.contentId.w() == 0)
 			{
@@ -453,7 +453,7 @@ namespace ibe160C
 			}
 			catch (Exception)
 			{
-				throw new PA(508, "Failed to convert hex string to decimal string (hex=" + hex + ").");
+				throw new EdiEngineException(508, "Failed to convert hex string to decimal string (hex=" + hex + ").");
 			}
 		}
 

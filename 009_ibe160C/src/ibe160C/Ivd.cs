@@ -80,8 +80,8 @@ internal sealed class Ivd : tz {
 			f.wc();
 		}
 		catch (Exception e) {
-			errmsg = "Cannot create log directory \"" + absDir + "\": " + PA.G(e);
-			throw new PA(701, errmsg);
+			errmsg = "Cannot create log directory \"" + absDir + "\": " + EdiEngineException.G(e);
+			throw new EdiEngineException(701, errmsg);
 		}
 		tempFile = this.fileNamePattern;
 		copyMatchSuffix = ((((tempFile != null && tempFile.Length > 0))) == true);
@@ -106,14 +106,14 @@ internal sealed class Ivd : tz {
 					copyMatchSuffix = ((found) == true);
 					if ((copyMatchSuffix) == false) {
 						errmsg = "Cannot create log file in directory \"" + absDir + "\": access denied or too many duplicate logs detected.";
-						throw new PA(701, errmsg);
+						throw new EdiEngineException(701, errmsg);
 					}
 					tempFile = tempFile + "-" + i;
 				}
 			}
 			catch (IOException e2) {
-				errmsg = "Cannot create log file in directory \"" + absDir + "\": " + PA.G(e2);
-				throw new PA(701, errmsg);
+				errmsg = "Cannot create log file in directory \"" + absDir + "\": " + EdiEngineException.G(e2);
+				throw new EdiEngineException(701, errmsg);
 			}
 		}
 		logFilePrefix = tempFile;
@@ -209,8 +209,8 @@ internal sealed class Ivd : tz {
 			fo.Q(data, offset, length);
 		}
 		catch (Exception ex) {
-			errmsg = "Unable to write log file " + logFilePrefix + ": " + PA.G(ex);
-			throw new PA(701, errmsg);
+			errmsg = "Unable to write log file " + logFilePrefix + ": " + EdiEngineException.G(ex);
+			throw new EdiEngineException(701, errmsg);
 		}
 		finally {
 			check = ((fo != null)) == true;

@@ -154,7 +154,7 @@ namespace ibe160C {
 		
 		/// <summary>
 		/// A component with no schema of its own takes the schema of the next slot. A simple parent
-		/// with composite children throws PA 1099.
+		/// with composite children throws EdiEngineException 1099.
 		/// </summary>
 		public void m(Ivg component) {
 			int count = base.e();
@@ -164,7 +164,7 @@ namespace ibe160C {
 					component.A(composite.w(count));
 				} else {
 					string message = "Schema says component " + this.F() + " is simple, but document contains composites.";
-					throw new PA(1099, message);
+					throw new EdiEngineException(1099, message);
 				}
 			}
 			this.F(component);

@@ -36,7 +36,7 @@ namespace ibe160C {
 
 		/// <summary>
 		/// Restores the defaults: secure transport on, both domains DUNS, everything else empty. A
-		/// PA thrown by a setter is swallowed, and base.OQ() still runs in the finally block.
+		/// EdiEngineException thrown by a setter is swallowed, and base.OQ() still runs in the finally block.
 		/// </summary>
 		protected internal void i() {
 			try {
@@ -49,7 +49,7 @@ namespace ibe160C {
 				this.U("");
 				this.o("");
 				this.v("");
-			} catch (PA) {
+			} catch (EdiEngineException) {
 			} finally {
 				base.OQ();
 			}
@@ -100,7 +100,7 @@ namespace ibe160C {
 		}
 
 		/// <summary>
-		/// Parses the header. Any domain other than DUNS fails with PA 3008, for the receiver first
+		/// Parses the header. Any domain other than DUNS fails with EdiEngineException 3008, for the receiver first
 		/// and then the sender.
 		/// </summary>
 		protected internal override void QN() {
@@ -109,12 +109,12 @@ namespace ibe160C {
 			this.ReadPartner("messageReceiverIdentification", this.receiverDomain, this.receiverIdentifier, this.receiverLocation);
 			bool known = this.receiverDomain.A("DUNS");
 			if (!known) {
-				throw new PA(3008, "Unknown value for message receiver domain.");
+				throw new EdiEngineException(3008, "Unknown value for message receiver domain.");
 			}
 			this.ReadPartner("messageSenderIdentification", this.senderDomain, this.senderIdentifier, this.senderLocation);
 			known = this.senderDomain.A("DUNS");
 			if (!known) {
-				throw new PA(3008, "Unknown value for message sender domain.");
+				throw new EdiEngineException(3008, "Unknown value for message sender domain.");
 			}
 			this.cB(this.trackingId, "/DeliveryHeader/messageTrackingID/InstanceIdentifier", true);
 		}

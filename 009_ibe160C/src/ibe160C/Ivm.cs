@@ -149,7 +149,7 @@ namespace ibe160C {
 		}
 		public void o(int index) {
 			// Moving to another repetition also resets the component cursor to 0.
-			if (index < 0 || index >= repeatCount) throw new PA(1022, "Invalid repeat index value.");
+			if (index < 0 || index >= repeatCount) throw new EdiEngineException(1022, "Invalid repeat index value.");
 			repeatIndex = index;
 			componentIndex = 0;
 		}
@@ -261,7 +261,7 @@ namespace ibe160C {
 				component.A(((Ivf)definition).w(index));
 			} else {
 				string message = "Schema says element " + e() + " is simple, but document contains composites.";
-				throw new PA(1099, message);
+				throw new EdiEngineException(1099, message);
 			}
 			components.F(component);
 		}

@@ -262,14 +262,14 @@ namespace ibe160C {
 		}
 		
 		/// <summary>
-		/// The strict level decides: 1 reports through c, 2 throws PA 1099, and 0 ignores the
+		/// The strict level decides: 1 reports through c, 2 throws EdiEngineException 1099, and 0 ignores the
 		/// issue.
 		/// </summary>
 		public void s(int code, string message, int segmentIndex, string segmentName, string elementReference, string dataType, string level, int position) {
 			if (this.GetStrictValidation() == 1) {
 				this.c(code, message, segmentIndex, segmentName, elementReference, dataType, level, position);
 			} else if (this.GetStrictValidation() == 2) {
-				throw new PA(1099, message);
+				throw new EdiEngineException(1099, message);
 			}
 		}
 		
@@ -352,7 +352,7 @@ namespace ibe160C {
 		
 		/// <summary>
 		/// A setting value must be exactly one character. An empty value becomes '\0' only when
-		/// allowEmpty is true, and anything else throws PA 0.
+		/// allowEmpty is true, and anything else throws EdiEngineException 0.
 		/// </summary>
 		internal char o(qz setting, bool allowEmpty) {
 			string text = setting.U();
@@ -362,7 +362,7 @@ namespace ibe160C {
 			if (allowEmpty && text.Length == 0) {
 				return '\0';
 			}
-			throw new PA(0, "Invalid value for property: " + setting.G());
+			throw new EdiEngineException(0, "Invalid value for property: " + setting.G());
 		}
 	}
 }

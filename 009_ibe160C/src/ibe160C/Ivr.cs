@@ -455,7 +455,7 @@ namespace ibe160C
 		// Checks if the component is busy, throws an exception if it is
 		private void CheckBusy()
 		{
-			if (this.busy) throw new PA(1100, "Component is busy.");
+			if (this.busy) throw new EdiEngineException(1100, "Component is busy.");
 		}
 
 		/// <summary>
@@ -498,7 +498,7 @@ namespace ibe160C
 			}
 			catch(IOException e)
 			{
-				throw new PA(e, 303, PA.G(e));
+				throw new EdiEngineException(e, 303, EdiEngineException.G(e));
 			}
 		}
 
@@ -526,8 +526,8 @@ namespace ibe160C
 			}
 			catch(IOException e)
 			{
-				throw new PA(e, 303, 
-				                   "Could not parse EDI file: " + PA.G(e));
+				throw new EdiEngineException(e, 303, 
+				                   "Could not parse EDI file: " + EdiEngineException.G(e));
 			}
 			finally
 			{
@@ -550,16 +550,16 @@ namespace ibe160C
 			// ended.
 			string sResidue = this.validator.r().Trim();
 			if (sResidue.Length > 0)
-				throw new PA(1014, "Document contains incomplete segments.");
+				throw new EdiEngineException(1014, "Document contains incomplete segments.");
 
 			// openBlocks bits: 1 is interchange, 2 is group, 4 is transaction set. The innermost
 			// open block is reported first.
 			if ((this.openBlocks & 4) != 0)
-				throw new PA(1015, "Document contains an open transaction set.");
+				throw new EdiEngineException(1015, "Document contains an open transaction set.");
 			if ((this.openBlocks & 2) != 0)
-				throw new PA(1015, "Document contains an open functional group.");
+				throw new EdiEngineException(1015, "Document contains an open functional group.");
 			if ((this.openBlocks & 1) != 0)
-				throw new PA(1015, "Document contains an open interchange.");
+				throw new EdiEngineException(1015, "Document contains an open interchange.");
 		}
 
 		////////// Translation preparation ///////////////////////////////////////
@@ -571,7 +571,7 @@ namespace ibe160C
 			
 			// Input type 2 or translation type 2 is refused with error 1105.
 			if (this.inputType == 2 || this.translationType == 2)
-				throw new PA(1105, 
+				throw new EdiEngineException(1105, 
 								"JSON support is not yet implemented.");
 
 			// Format the user data for whichever output we need
@@ -726,12 +726,12 @@ namespace ibe160C
 		private Cl CreateOutputStream(string sFileName)
 		{
 			if (Iul.w(sFileName))
-				throw new PA(1000, 
+				throw new EdiEngineException(1000, 
 								"The file name can not be empty.");
 
 			// An existing file throws error 304 unless overwrite is true.
 			if (!this.overwrite && Iul.wv(sFileName))
-				throw new PA(304, 
+				throw new EdiEngineException(304, 
 								"File exists and overwrite is set to false.");
 
 			Cl outStream = null;
@@ -741,7 +741,7 @@ namespace ibe160C
 			}
 			catch(Exception /* bind all errors */)
 			{
-				throw new PA(304, 
+				throw new EdiEngineException(304, 
 								"Failed to create output stream for the file '" + 
 								sFileName + "'.");
 			}
@@ -863,10 +863,10 @@ namespace ibe160C
 		
 		private void WriteElement(IlJ mc, bool bForceChildren)
 		{
-			// An element with no w() that holds a PA in y() rethrows that PA.
-			if (mc.w() == null && mc.y() != null && mc.y() is PA)
+			// An element with no w() that holds a EdiEngineException in y() rethrows that EdiEngineException.
+			if (mc.w() == null && mc.y() != null && mc.y() is EdiEngineException)
 			{
-				throw (PA)mc.y();
+				throw (EdiEngineException)mc.y();
 			}
 
 			// get this element name as the user wants it
@@ -969,7 +969,7 @@ namespace ibe160C
 			{
 				sCtlNum = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				// A missing end control number becomes error 10 and the event gets an empty
 				// number. The position reported is one past the last element.
@@ -999,7 +999,7 @@ namespace ibe160C
 			{
 				sCtlNum = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				this.s(10, "GS End Control Number is missing.", v.C(), 
 				v.T(), "000", "8", "1", v.i() + 1);
@@ -1042,7 +1042,7 @@ namespace ibe160C
 			{
 				sCtrl = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				this.s(10, "TX End Control Number is missing.", v.C(), 
 				v.T(), "000", "8", "1", v.i() + 1);
@@ -1114,7 +1114,7 @@ namespace ibe160C
 				}
 				catch(Exception)
 				{
-					throw new PA(1000, 
+					throw new EdiEngineException(1000, 
 					"Failed to write output data to output stream.");
 				}
 			}

@@ -52,7 +52,7 @@ namespace ibe160C
 		private void ValidateVersion() {
 			if (this.rnifVersion < 0 || this.rnifVersion >= 2)
 			{
-				throw new PA(3004, "Invalid RNIF version value.");
+				throw new EdiEngineException(3004, "Invalid RNIF version value.");
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace ibe160C
 					return false;
 				}
 				string message = this.headerName + " header is missing the required field \"" + path + "\".";
-				throw new PA(3007, message);
+				throw new EdiEngineException(3007, message);
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace ibe160C {
         public void BQ(string value) { remoteHost = value; }
         public int GetRemotePort() { return remotePort; }
         public void SetRemotePort(int value) {
-            if (value < 0 || value > 65535) throw new PA(1001, "Invalid port: " + value);
+            if (value < 0 || value > 65535) throw new EdiEngineException(1001, "Invalid port: " + value);
             remotePort = value;
         }
         public bool GetSSLEnabled() { return sslEnabled; }
@@ -75,7 +75,7 @@ namespace ibe160C {
 
         /// <summary>Connects to host:port.</summary>
         public void K(string host, int port) {
-            if (of()) throw new PA(1106, "Already connected.");
+            if (of()) throw new EdiEngineException(1106, "Already connected.");
             remoteHost = host;
             remotePort = port;
             try {
@@ -85,7 +85,7 @@ namespace ibe160C {
                 IAsyncResult pending = client.BeginConnect(host, port, null, null);
                 if (GetTimeout() > 0 && !pending.AsyncWaitHandle.WaitOne(GetTimeout() * 1000)) {
                     client.Close();
-                    throw new PA(1107, "Timeout while connecting to " + host + ":" + port + ".");
+                    throw new EdiEngineException(1107, "Timeout while connecting to " + host + ":" + port + ".");
                 }
                 client.EndConnect(pending);
                 client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, keepAlive);
@@ -95,13 +95,13 @@ namespace ibe160C {
                     ssl.AuthenticateAsClient(host);
                     stream = ssl;
                 }
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 client = null;
                 throw;
             } catch (Exception ex) {
                 client = null;
                 O("Connection failed", 1108, ex.Message, "");
-                throw new PA(ex, 1108, "Could not connect to " + host + ":" + port + ": " + ex.Message);
+                throw new EdiEngineException(ex, 1108, "Could not connect to " + host + ":" + port + ": " + ex.Message);
             }
             lastCheck = Ov.F();
             O("Connected", 0, "Connected to " + host + ":" + port + ".", "");
@@ -132,7 +132,7 @@ namespace ibe160C {
         public void fp() {
             if (interrupted) {
                 interrupted = false;
-                throw new PA(1118, "Operation interrupted.");
+                throw new EdiEngineException(1118, "Operation interrupted.");
             }
             Read(GetTimeout() > 0 ? System.Math.Min(GetTimeout() * 1000, 100) : 100);
         }
@@ -172,12 +172,12 @@ namespace ibe160C {
 
         /// <summary>Sends bytes.</summary>
         public void Bh(byte[] data) {
-            if (!of()) throw new PA(1117, "Action impossible while not connected.");
+            if (!of()) throw new EdiEngineException(1117, "Action impossible while not connected.");
             try {
                 stream.Write(data, 0, data.Length);
                 stream.Flush();
             } catch (Exception ex) {
-                throw new PA(ex, 1120, "Could not send: " + ex.Message);
+                throw new EdiEngineException(ex, 1120, "Could not send: " + ex.Message);
             }
         }
 
@@ -200,7 +200,7 @@ namespace ibe160C {
 
         /// <summary>Reports an error met while handling an event.</summary>
         public void z(Exception ex) {
-            FireError(ex is PA ? ((PA)ex).U() : -1, ex.Message);
+            FireError(ex is EdiEngineException ? ((EdiEngineException)ex).U() : -1, ex.Message);
         }
 
         /// <summary>Resets: disconnects and restores the settings' defaults.</summary>

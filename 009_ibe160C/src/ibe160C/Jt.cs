@@ -29,7 +29,7 @@ namespace ibe160C {
         public void ch(int code) {
             if (cancelled) {
                 cancelled = false;
-                throw new PA(code == 0 ? 302 : code, "Operation interrupted.");
+                throw new EdiEngineException(code == 0 ? 302 : code, "Operation interrupted.");
             }
         }
 
@@ -50,7 +50,7 @@ namespace ibe160C {
 
         /// <summary>Reports an error through FireError.</summary>
         public void z(System.Exception ex) {
-            FireError(ex is PA ? ((PA)ex).U() : 0, PA.G(ex));
+            FireError(ex is EdiEngineException ? ((EdiEngineException)ex).U() : 0, EdiEngineException.G(ex));
         }
     
         /// <summary>Setting the engines pass on to the clients they own.</summary>

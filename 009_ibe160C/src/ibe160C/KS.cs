@@ -37,12 +37,12 @@ namespace ibe160C {
 
         /// <summary>A PKCS#7 signature (detached or with the content inside) over content.</summary>
         public static byte[] Sign(byte[] content, bool attached, CI signers, int hash, bool signingTime, bool includeCerts) {
-            if (signers == null || signers.j() == 0) throw new PA(202, "No signing certificate specified.");
+            if (signers == null || signers.j() == 0) throw new EdiEngineException(202, "No signing certificate specified.");
             System.Security.Cryptography.Pkcs.SignedCms cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), !attached);
             for (int i = 0; i < signers.j(); i++) {
                 nq cert = signers.q(i) as nq;
                 if (cert == null || cert.Cert() == null) continue;
-                if (!cert.pb()) throw new PA(223, "The signing certificate has no private key.");
+                if (!cert.pb()) throw new EdiEngineException(223, "The signing certificate has no private key.");
                 System.Security.Cryptography.Pkcs.CmsSigner signer = new System.Security.Cryptography.Pkcs.CmsSigner(cert.Cert());
                 signer.DigestAlgorithm = new System.Security.Cryptography.Oid(Oid(hash));
                 signer.IncludeOption = includeCerts ? System.Security.Cryptography.X509Certificates.X509IncludeOption.EndCertOnly : System.Security.Cryptography.X509Certificates.X509IncludeOption.None;
@@ -50,7 +50,7 @@ namespace ibe160C {
                 try {
                     cms.ComputeSignature(signer, true);
                 } catch (System.Security.Cryptography.CryptographicException ex) {
-                    throw new PA(220, "Unable to sign: " + ex.Message);
+                    throw new EdiEngineException(220, "Unable to sign: " + ex.Message);
                 }
             }
             return cms.Encode();

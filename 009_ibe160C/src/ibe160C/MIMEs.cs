@@ -76,18 +76,18 @@ namespace ibe160C {
         }
     }
 namespace ibe160C {
-    internal sealed class CodeException : PA {
+    internal sealed class CodeException : EdiEngineException {
         internal CodeException(int code, string message) : base(code, message) {}
         }
     }
 namespace ibe160C {
-	internal sealed class WrappedCodeException : PA {
+	internal sealed class WrappedCodeException : EdiEngineException {
 		internal WrappedCodeException(int code, string message) : base(code, message) {}
 		internal WrappedCodeException(System.Exception e, int code, string message) : base(e, code, message) {}
 		}
 	}
 namespace ibe160C {
-    internal sealed class ChainedCodeException : PA {
+    internal sealed class ChainedCodeException : EdiEngineException {
         internal ChainedCodeException(int code, string message) : base(code, message) { }
         internal ChainedCodeException(System.Exception e, int code, string message) : base(e, code, message) { }
         }

@@ -236,13 +236,13 @@ namespace ibe160C
         /// Sets the MLLP version.
         /// </summary>
         /// <param name="aa">The new value for the <see cref="MllpClientEngine.version"/></param>
-        /// <exception cref="PA">The value specified is neither 1 nor 2.</exception>
+        /// <exception cref="EdiEngineException">The value specified is neither 1 nor 2.</exception>
         public void SetVersion(int aa)
         {
             // Rejects any version other than 1 or 2, and leaves the current value unchanged when
             // it does.
             if (!(aa == 1 || aa == 2))
-                throw new PA(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+                throw new EdiEngineException(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
             version = aa;
         }
         #endregion
@@ -455,7 +455,7 @@ namespace ibe160C
 
             connected = of();
             // Fails fast before anything is written.
-            if (!connected) throw new PA(1117, "Action impossible while not connected.");
+            if (!connected) throw new EdiEngineException(1117, "Action impossible while not connected.");
 
             // Both flags are cleared before sending so the wait below reacts only to the reply to
             // this block.
@@ -519,7 +519,7 @@ namespace ibe160C
                         connected = of();
                         if (!connected)
                         {
-                            throw new PA(1120, "Connection dropped by remote host.");
+                            throw new EdiEngineException(1120, "Connection dropped by remote host.");
                         }
                         fp();
                     }
@@ -530,7 +530,7 @@ namespace ibe160C
 
                     // Check for and report errors.
                     if (nakReceived)
-                        throw new PA(670, "Negative commit acknowledgement (NAK) received from server.");
+                        throw new EdiEngineException(670, "Negative commit acknowledgement (NAK) received from server.");
 
                 }
 

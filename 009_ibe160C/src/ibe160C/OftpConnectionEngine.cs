@@ -282,7 +282,7 @@ namespace ibe160C
 
 		public void l(int value)
 		{
-			if (value < 0 || value > 2) throw new PA(682, "Invalid receipt hash algorithm value. Valid values are 0 (SHA1), 1 (SHA256) and 2 (SHA512).");
+			if (value < 0 || value > 2) throw new EdiEngineException(682, "Invalid receipt hash algorithm value. Valid values are 0 (SHA1), 1 (SHA256) and 2 (SHA512).");
 			receiptHashAlgorithm = value;
 		}
 
@@ -450,15 +450,15 @@ namespace ibe160C
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "SecureAuthentication is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "SecureAuthentication is only supported when using OFTP version 2.0.");
 					}
 					if (K(1) == null && K(10) == null)
 					{
-						throw new PA(689, "Certificate must be set for secure authentication.");
+						throw new EdiEngineException(689, "Certificate must be set for secure authentication.");
 					}
 					if (authRecipientCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set for secure authentication.");
+						throw new EdiEngineException(689, "RecipientCert must be set for secure authentication.");
 					}
 				}
 			}
@@ -468,26 +468,26 @@ namespace ibe160C
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "SignedReceipt is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "SignedReceipt is only supported when using OFTP version 2.0.");
 					}
 					if (receiptVerifyCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set for receipt signature verification.");
+						throw new EdiEngineException(689, "RecipientCert must be set for receipt signature verification.");
 					}
 				}
 				if (securityLevel != 0 && !IsRelayedFile())
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "VirtualFileSecurityLevel is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "VirtualFileSecurityLevel is only supported when using OFTP version 2.0.");
 					}
 					if (UseFileSigning() && K(3) == null)
 					{
-						throw new PA(689, "Certificate must be set in order to sign the file.");
+						throw new EdiEngineException(689, "Certificate must be set in order to sign the file.");
 					}
 					if (UseFileEncryption() && fileEncryptCert == null && extraEncryptCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set in order to encrypt the file.");
+						throw new EdiEngineException(689, "RecipientCert must be set in order to encrypt the file.");
 					}
 				}
 			}
@@ -500,7 +500,7 @@ namespace ibe160C
 				DoEvents();
 			if (!i())
 			{
-				throw new PA(687, "The client is not ready to receive files.");
+				throw new EdiEngineException(687, "The client is not ready to receive files.");
 			}
 			this.originator = originator;
 			this.localFile = (localFile == null) ? "" : localFile;
@@ -647,7 +647,7 @@ namespace ibe160C
 					}
 					catch (Exception exc)
 					{
-						throw new PA(679, "Error encoding file: " + PA.G(exc));
+						throw new EdiEngineException(679, "Error encoding file: " + EdiEngineException.G(exc));
 					}
 					finally
 					{
@@ -792,7 +792,7 @@ namespace ibe160C
 								}
 								if (!sending)
 								{
-									throw new PA(671, "Unspecified OFTP protocol error. (Server interrupt.)");
+									throw new EdiEngineException(671, "Unspecified OFTP protocol error. (Server interrupt.)");
 								}
 							}
 							finally
@@ -813,7 +813,7 @@ namespace ibe160C
 							break;
 					}
 				}
-				catch (PA exc)
+				catch (EdiEngineException exc)
 				{
 					z(exc);
 				}
@@ -827,7 +827,7 @@ namespace ibe160C
 							{
 								base.P(false, true);
 							}
-							catch (PA)
+							catch (EdiEngineException)
 							{
 							}
 						}
@@ -898,7 +898,7 @@ namespace ibe160C
 					{
 						if (authRecipientCert == null)
 						{
-							throw new PA(671, "Authentication failed: session authentication certificate is not set.");
+							throw new EdiEngineException(671, "Authentication failed: session authentication certificate is not set.");
 						}
 						byte[] challenge = new byte[20];
 						Im.G(challenge);
@@ -967,7 +967,7 @@ namespace ibe160C
 						byte[] response = Pb.o(packetBuffer, 5, 20);
 						if (!Pf.G(response, challengeNonce))
 						{
-							throw new PA(671, "Authentication failed: Incorrect response data, possible incorrect session authentication certificate.");
+							throw new EdiEngineException(671, "Authentication failed: Incorrect response data, possible incorrect session authentication certificate.");
 						}
 						SendCommand(74);
 						break;
@@ -1030,7 +1030,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(688, "Failed to get the size of upload stream.(" + PA.G(exc) + ")");
+					FireError(688, "Failed to get the size of upload stream.(" + EdiEngineException.G(exc) + ")");
 					return 0;
 				}
 			}
@@ -1042,7 +1042,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(688, "Failed to get the size of sending file.(" + PA.G(exc) + ")");
+					FireError(688, "Failed to get the size of sending file.(" + EdiEngineException.G(exc) + ")");
 					return 0;
 				}
 			}
@@ -1078,13 +1078,13 @@ namespace ibe160C
 							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(1);
 							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(3);
 							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(5);
-							else throw new PA(682, "Invalid receipt hash algorithm.");
+							else throw new EdiEngineException(682, "Invalid receipt hash algorithm.");
 							break;
 						case 1:
 							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(2);
 							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(4);
 							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(6);
-							else throw new PA(682, "Invalid receipt hash algorithm.");
+							else throw new EdiEngineException(682, "Invalid receipt hash algorithm.");
 							break;
 					}
 				}
@@ -1134,7 +1134,7 @@ namespace ibe160C
 			{
 				if (K(3) == null)
 				{
-					throw new PA(686, "No certificate was specified.");
+					throw new EdiEngineException(686, "No certificate was specified.");
 				}
 				KE signedFile = new KE(basePath + ".signed");
 				tO signer = new tO(new SmimeErrorHandler(this), new object());
@@ -1182,7 +1182,7 @@ namespace ibe160C
 			{
 				if (fileEncryptCert == null && extraEncryptCert == null)
 				{
-					throw new PA(685, "No certificate was specified.");
+					throw new EdiEngineException(685, "No certificate was specified.");
 				}
 				KE encryptedFile = new KE(basePath + ".encrypted");
 				tO encryptor = new tO(new SmimeErrorHandler(this), new object());
@@ -1323,7 +1323,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					throw new PA(679, "Error sending files specified: " + PA.G(exc));
+					throw new EdiEngineException(679, "Error sending files specified: " + EdiEngineException.G(exc));
 				}
 			}
 			finally
@@ -1374,7 +1374,7 @@ namespace ibe160C
 		{
 			if (command == 78 && protocolVersion < 2)
 			{
-				throw new PA(688, "NERPs are unsupported in protocol version 1.2 and 1.3.");
+				throw new EdiEngineException(688, "NERPs are unsupported in protocol version 1.2 and 1.3.");
 			}
 			OftpPacket packet = new OftpPacket(true);
 			try
@@ -1471,7 +1471,7 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				throw new PA(678, "Error building packet to send: " + PA.G(exc));
+				throw new EdiEngineException(678, "Error building packet to send: " + EdiEngineException.G(exc));
 			}
 		}
 
@@ -1491,7 +1491,7 @@ namespace ibe160C
 			localSession.SetRestart(remoteSession.GetRestart());
 			if (remoteSession.GetCredit() > 999)
 			{
-				throw new PA(671, "OFTP protocol error.");
+				throw new EdiEngineException(671, "OFTP protocol error.");
 			}
 			Ka(remoteSession.GetCredit());
 			if (protocolVersion == 3)
@@ -1515,8 +1515,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(671, "Authentication failed: " + PA.G(exc));
-				throw new PA(671, "Authentication failed: " + PA.G(exc));
+				FireError(671, "Authentication failed: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(671, "Authentication failed: " + EdiEngineException.G(exc));
 			}
 			OftpPacket response = new OftpPacket(true);
 			response.WriteString("S");
@@ -1595,7 +1595,7 @@ namespace ibe160C
 			string baseDir = Path.GetFullPath(downloadDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
 			if (!Path.GetFullPath(path).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
 			{
-				throw new PA(671, "Virtual file name resolves to a location outside the download directory.");
+				throw new EdiEngineException(671, "Virtual file name resolves to a location outside the download directory.");
 			}
 			return path;
 		}
@@ -1614,12 +1614,12 @@ namespace ibe160C
 				if (textLength > 0)
 				{
 					string reasonText = textLength > 0 ? Pb.U(packetBuffer, 11, textLength) : "";
-					throw new PA(671, reasonCode + ": " + reasonText);
+					throw new EdiEngineException(671, reasonCode + ": " + reasonText);
 				}
 			}
 			string message = IEl.QN(reasonCode);
 			if (reasonCode == 13) message = "File exists and overwrite is set to false.";
-			throw new PA(671, message);
+			throw new EdiEngineException(671, message);
 		}
 
 		private void ProcessEndFilePositive()
@@ -1663,7 +1663,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(683, PA.G(exc));
+					FireError(683, EdiEngineException.G(exc));
 				}
 			}
 		}
@@ -1695,7 +1695,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(683, PA.G(exc));
+					FireError(683, EdiEngineException.G(exc));
 				}
 			}
 			if (!IsRelayedFile())
@@ -1816,7 +1816,7 @@ namespace ibe160C
 			{
 				if (!overwrite && localFiles[0].Length > 0 && new OE(localFiles[0]).v())
 				{
-					throw new PA(681, "Local file exists and overwrite is set to false.");
+					throw new EdiEngineException(681, "Local file exists and overwrite is set to false.");
 				}
 			}
 			creditCounter++;
@@ -1857,7 +1857,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					throw new PA(678, "Error sending packet: " + PA.G(exc));
+					throw new EdiEngineException(678, "Error sending packet: " + EdiEngineException.G(exc));
 				}
 			}
 		}
@@ -1882,8 +1882,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error closing file: " + PA.G(exc));
-				throw new PA(679, "Error closing file: " + PA.G(exc));
+				FireError(679, "Error closing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error closing file: " + EdiEngineException.G(exc));
 			}
 			sendReceipt = true;
 			bool[] receipt = new bool[] { sendReceipt };
@@ -1928,7 +1928,7 @@ namespace ibe160C
 					{
 						outgoingReceipt.SetReasonCode(33);
 						outgoingReceipt.SetReasonText(IEl.Qf(33));
-						FireError(671, 33 + ":" + IEl.Qf(33) + " (" + PA.G(exc) + ")");
+						FireError(671, 33 + ":" + IEl.Qf(33) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -1961,7 +1961,7 @@ namespace ibe160C
 					{
 						outgoingReceipt.SetReasonCode(32);
 						outgoingReceipt.SetReasonText(IEl.Qf(32));
-						FireError(671, 32 + ":" + IEl.Qf(32) + " (" + PA.G(exc) + ")");
+						FireError(671, 32 + ":" + IEl.Qf(32) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -2017,7 +2017,7 @@ namespace ibe160C
 					{
 						outgoingReceipt.SetReasonCode(31);
 						outgoingReceipt.SetReasonText(IEl.Qf(31));
-						FireError(671, 31 + ":" + IEl.Qf(31) + " (" + PA.G(exc) + ")");
+						FireError(671, 31 + ":" + IEl.Qf(31) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -2060,15 +2060,15 @@ namespace ibe160C
 						if (!wx.W(new OE(sourceFile), new OE(targetFile)))
 						{
 							FireError(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
-							throw new PA(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
+							throw new EdiEngineException(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
 						}
 					}
 				}
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error processing file: " + PA.G(exc));
-				throw new PA(679, "Error processing file: " + PA.G(exc));
+				FireError(679, "Error processing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error processing file: " + EdiEngineException.G(exc));
 			}
 			return targetFile;
 		}
@@ -2105,8 +2105,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error writing data to file: " + PA.G(exc));
-				throw new PA(679, "Error writing data to file: " + PA.G(exc));
+				FireError(679, "Error writing data to file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error writing data to file: " + EdiEngineException.G(exc));
 			}
 		}
 
@@ -2153,8 +2153,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				PA protocolError = exc as PA;
-				z(protocolError ?? new PA(exc));
+				EdiEngineException protocolError = exc as EdiEngineException;
+				z(protocolError ?? new EdiEngineException(exc));
 				string message = exc.Message;
 				try
 				{
@@ -2181,8 +2181,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error closing file: " + PA.G(exc));
-				throw new PA(679, "Error closing file: " + PA.G(exc));
+				FireError(679, "Error closing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error closing file: " + EdiEngineException.G(exc));
 			}
 			base.V(code, description);
 		}

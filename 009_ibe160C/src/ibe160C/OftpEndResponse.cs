@@ -246,7 +246,7 @@ namespace ibe160C
         {
             if (length < 0 || offset < 0 || offset > bytes.Length - length)
             {
-                throw new PA(0, "Packet too short.");
+                throw new EdiEngineException(0, "Packet too short.");
             }
         }
 

@@ -131,7 +131,7 @@ namespace ibe160C
             //If the string is bigger than max field then error.
             if (Value.Length > Size)
             {
-                throw new PA(202, FieldName + " is too long.  Must be no larger than " + Size + " characters.");
+                throw new EdiEngineException(202, FieldName + " is too long.  Must be no larger than " + Size + " characters.");
             }
 
             //Right pad with spaces.
@@ -154,7 +154,7 @@ namespace ibe160C
             //If the number is bigger than max field then error.
             if (sNumber.Length > Size)
             {
-                throw new PA(202, FieldName + " value is too large.");
+                throw new EdiEngineException(202, FieldName + " value is too large.");
             }
 
             //Left pad with 0s.
@@ -233,7 +233,7 @@ namespace ibe160C
         {
             if (this.position + n > this.size)
             {
-                throw new PA(0, "Packet too short.");
+                throw new EdiEngineException(0, "Packet too short.");
             }
         }
 

@@ -57,8 +57,8 @@ namespace ibe160C {
         public void U(nq cert) {
             try {
                 IEv.U(cert, trustedCerts);
-            } catch (PA ex) {
-                if (failOnUntrustedCert) throw new PA(690, ex.w());
+            } catch (EdiEngineException ex) {
+                if (failOnUntrustedCert) throw new EdiEngineException(690, ex.w());
                 FireError(690, ex.w());
             }
         }
@@ -75,8 +75,8 @@ namespace ibe160C {
         public bool De() { return friendlyLogFormat; }
 
         public override void Ec(bool value) {
-            if (value && serverSSIDCode.Trim().Length == 0) throw new PA(672, "ServerSSIDCode must be set before Listening is set to true.");
-            if (value && useSSL) throw new PA(1131, "SSL connections (UseSSL) are not supported.");
+            if (value && serverSSIDCode.Trim().Length == 0) throw new EdiEngineException(672, "ServerSSIDCode must be set before Listening is set to true.");
+            if (value && useSSL) throw new EdiEngineException(1131, "SSL connections (UseSSL) are not supported.");
             base.Ec(value);
         }
 

@@ -456,7 +456,7 @@ namespace ibe160C
             }
             catch (Exception e)
             {
-                throw new PA(220, "Unknown crypto error: " + PA.G(e));
+                throw new EdiEngineException(220, "Unknown crypto error: " + EdiEngineException.G(e));
             }
         }
 
@@ -493,7 +493,7 @@ namespace ibe160C
             }
             catch (Exception)
             {
-                throw new PA(680, "Invalid date timestamp.");
+                throw new EdiEngineException(680, "Invalid date timestamp.");
             }
         }
 

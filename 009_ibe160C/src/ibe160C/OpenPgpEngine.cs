@@ -71,7 +71,7 @@ namespace ibe160C {
     }
 
     private static zv First(CI list, string message) {
-      if (list.j() == 0) throw new PA(665, message);
+      if (list.j() == 0) throw new EdiEngineException(665, message);
       return (zv)list.T(0);
     }
 
@@ -102,7 +102,7 @@ namespace ibe160C {
     }
 
     private void Encrypt(PgpSignatureGenerator signer) {
-      if (recipientKeys.j() == 0) throw new PA(665, "No recipient key has been specified.");
+      if (recipientKeys.j() == 0) throw new EdiEngineException(665, "No recipient key has been specified.");
       MemoryStream inner = new MemoryStream();
       WriteMessage(inner, signer);
       byte[] body = inner.ToArray();
@@ -150,7 +150,7 @@ namespace ibe160C {
       PgpObjectFactory factory = new PgpObjectFactory(PgpUtilities.GetDecoderStream(new MemoryStream(input)));
       PgpEncryptedDataList list = null;
       for (PgpObject item = factory.NextPgpObject(); item != null && list == null; item = (list == null ? factory.NextPgpObject() : null)) list = item as PgpEncryptedDataList;
-      if (list == null) throw new PA(665, "The data is not PGP encrypted data.");
+      if (list == null) throw new EdiEngineException(665, "The data is not PGP encrypted data.");
       zv key = First(keys, "No key to decrypt with has been specified.");
       PgpSecretKeyRingBundle ring = key.SecretRing();
       foreach (PgpEncryptedData item in list.GetEncryptedDataObjects()) {
@@ -160,10 +160,10 @@ namespace ibe160C {
         PgpPrivateKey privateKey = key.Open(secret);
         if (events != null) events.Es(zv.UserOf(ring.GetSecretKeyRing(data.KeyId).GetPublicKey()), data.KeyId.ToString("X16"));
         output = ReadMessage(data.GetDataStream(privateKey));
-        if (data.IsIntegrityProtected() && !data.Verify()) throw new PA(665, "The message failed its integrity check.");
+        if (data.IsIntegrityProtected() && !data.Verify()) throw new EdiEngineException(665, "The message failed its integrity check.");
         return;
       }
-      throw new PA(665, "No secret key found to decrypt the message.");
+      throw new EdiEngineException(665, "No secret key found to decrypt the message.");
     }
 
     private byte[] ReadMessage(Stream packets) {
@@ -181,14 +181,14 @@ namespace ibe160C {
         item = factory.NextPgpObject();
       }
       PgpLiteralData literal = item as PgpLiteralData;
-      if (literal == null) throw new PA(665, "No literal data found in the message.");
+      if (literal == null) throw new EdiEngineException(665, "No literal data found in the message.");
       MemoryStream data = new MemoryStream();
       literal.GetInputStream().CopyTo(data);
       byte[] result = data.ToArray();
       if (onePass != null) {
         onePass.Update(result);
         PgpSignature signature = ((PgpSignatureList)factory.NextPgpObject())[0];
-        if (!onePass.Verify(signature)) throw new PA(665, "The signature is not valid.");
+        if (!onePass.Verify(signature)) throw new EdiEngineException(665, "The signature is not valid.");
         Signed(signerUser, signature);
       }
       return result;
@@ -197,17 +197,17 @@ namespace ibe160C {
     /// <summary>Verify (NG) the detached signature (DetachedSignatureData) of the data.</summary>
     public void NG() {
       Status("Verifying signature.");
-      if (detachedSignature == null) throw new PA(665, "No detached signature has been specified.");
+      if (detachedSignature == null) throw new EdiEngineException(665, "No detached signature has been specified.");
       PgpObjectFactory factory = new PgpObjectFactory(PgpUtilities.GetDecoderStream(new MemoryStream(detachedSignature)));
       PgpObject item = factory.NextPgpObject();
       if (item is PgpCompressedData) item = new PgpObjectFactory(((PgpCompressedData)item).GetDataStream()).NextPgpObject();
       PgpSignatureList list = item as PgpSignatureList;
-      if (list == null) throw new PA(665, "The detached signature holds no signature.");
+      if (list == null) throw new EdiEngineException(665, "The detached signature holds no signature.");
       PgpSignature signature = list[0];
       string signerUser;
       signature.InitVerify(SignerKey(signature.KeyId, out signerUser));
       signature.Update(input);
-      if (!signature.Verify()) throw new PA(665, "The signature is not valid.");
+      if (!signature.Verify()) throw new EdiEngineException(665, "The signature is not valid.");
       Signed(signerUser, signature);
       output = input;
     }
@@ -224,7 +224,7 @@ namespace ibe160C {
         user = zv.UserOf(ring.GetPublicKeyRing(keyId).GetPublicKey());
         return found;
       }
-      throw new PA(665, "No public key found to verify the signature (key id " + keyId.ToString("X16") + ").");
+      throw new EdiEngineException(665, "No public key found to verify the signature (key id " + keyId.ToString("X16") + ").");
     }
 
     private HashAlgorithmTag HashTag(PgpPublicKey key) {
@@ -242,7 +242,7 @@ namespace ibe160C {
         case "sha512": return HashAlgorithmTag.Sha512;
         case "ripemd160": return HashAlgorithmTag.RipeMD160;
       }
-      throw new PA(665, "Unknown signing algorithm: " + hash);
+      throw new EdiEngineException(665, "Unknown signing algorithm: " + hash);
     }
 
     private SymmetricKeyAlgorithmTag CipherTag() {
@@ -256,7 +256,7 @@ namespace ibe160C {
         case "twofish": return SymmetricKeyAlgorithmTag.Twofish;
         case "idea": return SymmetricKeyAlgorithmTag.Idea;
       }
-      throw new PA(665, "Unknown encrypting algorithm: " + cipher);
+      throw new EdiEngineException(665, "Unknown encrypting algorithm: " + cipher);
     }
 
     private CompressionAlgorithmTag CompressionTag() {
@@ -266,7 +266,7 @@ namespace ibe160C {
         case "bzip2": return CompressionAlgorithmTag.BZip2;
         case "none": case "uncompressed": return CompressionAlgorithmTag.Uncompressed;
       }
-      throw new PA(665, "Unknown compression method: " + compression);
+      throw new EdiEngineException(665, "Unknown compression method: " + compression);
     }
   }
 }

@@ -129,7 +129,7 @@ namespace ibe160C {
 
         /// <summary>The bytes encoded in the format given (8: hex, lower case), as bytes.</summary>
         public static byte[] o(int format, byte[] data) {
-            if (format != 8) throw new PA(101, "Unsupported encoding format: " + format);
+            if (format != 8) throw new EdiEngineException(101, "Unsupported encoding format: " + format);
             return DS(DB(data).ToLower());
         }
 

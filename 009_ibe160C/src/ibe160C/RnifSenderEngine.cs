@@ -57,13 +57,13 @@ namespace ibe160C {
 		public RnifSenderEngine(object host, object settings): base(host, settings) {
 			message = new IEP(settings);
 			response = new IEP(settings);
-			// Runs the same reset as ca. A PA thrown during construction is ignored, so the object
+			// Runs the same reset as ca. A EdiEngineException thrown during construction is ignored, so the object
 			// is still created.
 			try
 			{
 				ca();
 			}
-			catch (PA)
+			catch (EdiEngineException)
 			{
 			}
 
@@ -286,7 +286,7 @@ namespace ibe160C {
 		/// </summary>
 		public void SetResponseType(int value) {
 			if (!(value < 0 ? false : value < 2)) {
-				throw new PA(3004, "Invalid response type value.");
+				throw new EdiEngineException(3004, "Invalid response type value.");
 			}
 			responseType = value;
 		}
@@ -297,7 +297,7 @@ namespace ibe160C {
 		/// </summary>
 		public void SetRNIFVersion(int value) {
 			if (!(value < 0 ? false : value < 2)) {
-				throw new PA(3004, "Invalid RNIF version value.");
+				throw new EdiEngineException(3004, "Invalid RNIF version value.");
 			}
 			rnifVersion = value;
 			message.v(value);
@@ -313,7 +313,7 @@ namespace ibe160C {
 		/// </summary>
 		public void SetCertificate(nq value) {
 			if (!(value == null ? true : value.pb())) {
-				throw new PA(223, "Certificate must have a private key.");
+				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			certificate = value;
 		}
@@ -328,7 +328,7 @@ namespace ibe160C {
 
 		public void SetSignerCert(nq value) {
 			if (!(value == null ? true : value.pb())) {
-				throw new PA(223, "SignerCert must have a private key.");
+				throw new EdiEngineException(223, "SignerCert must have a private key.");
 			}
 			signerCert = value;
 		}
@@ -720,8 +720,8 @@ namespace ibe160C {
 							response.uG(false);
 						}
 					}
-					catch (PA ex) {
-						throw new PA(ex, "Unable to parse response: " + ex.w());
+					catch (EdiEngineException ex) {
+						throw new EdiEngineException(ex, "Unable to parse response: " + ex.w());
 					}
 				}
 			}

@@ -25,7 +25,7 @@ namespace ibe160C {
         }
 
         private Renci.SshNet.SftpClient Sftp() {
-            if (!of()) throw new PA(1110, "Not logged on.");
+            if (!of()) throw new EdiEngineException(1110, "Not logged on.");
             return (Renci.SshNet.SftpClient)ssh;
         }
 
@@ -66,14 +66,14 @@ namespace ibe160C {
         private void Run(System.Action action, string file) {
             try {
                 action();
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 throw;
             } catch (Renci.SshNet.Common.SftpPathNotFoundException ex) {
-                throw new PA(ex, 1120, "No such file: " + file);
+                throw new EdiEngineException(ex, 1120, "No such file: " + file);
             } catch (Renci.SshNet.Common.SftpPermissionDeniedException ex) {
-                throw new PA(ex, 1121, "Permission denied: " + file);
+                throw new EdiEngineException(ex, 1121, "Permission denied: " + file);
             } catch (System.Exception ex) {
-                throw new PA(ex, 1122, "SFTP error: " + ex.Message);
+                throw new EdiEngineException(ex, 1122, "SFTP error: " + ex.Message);
             }
         }
 
@@ -95,9 +95,9 @@ namespace ibe160C {
 
         private void Upload(string local, string remote, bool append) {
             Renci.SshNet.SftpClient sftp = Sftp();
-            if (Pb.Dp(remote)) throw new PA(1111, "RemoteFile is required.");
+            if (Pb.Dp(remote)) throw new EdiEngineException(1111, "RemoteFile is required.");
             System.IO.Stream source = uploadStream != null ? (System.IO.Stream)uploadStream : null;
-            if (source == null && Pb.Dp(local)) throw new PA(1112, "LocalFile or an upload stream is required.");
+            if (source == null && Pb.Dp(local)) throw new EdiEngineException(1112, "LocalFile or an upload stream is required.");
             busy = true;
             try {
                 Run(() => {
@@ -117,9 +117,9 @@ namespace ibe160C {
 
         private void Download(string local, string remote) {
             Renci.SshNet.SftpClient sftp = Sftp();
-            if (Pb.Dp(remote)) throw new PA(1111, "RemoteFile is required.");
-            if (downloadStream == null && Pb.Dp(local)) throw new PA(1112, "LocalFile or a download stream is required.");
-            if (downloadStream == null && startByte == 0 && !overwrite && System.IO.File.Exists(local)) throw new PA(1113, "Local file already exists: " + local);
+            if (Pb.Dp(remote)) throw new EdiEngineException(1111, "RemoteFile is required.");
+            if (downloadStream == null && Pb.Dp(local)) throw new EdiEngineException(1112, "LocalFile or a download stream is required.");
+            if (downloadStream == null && startByte == 0 && !overwrite && System.IO.File.Exists(local)) throw new EdiEngineException(1113, "Local file already exists: " + local);
             busy = true;
             System.IO.Stream target = downloadStream;
             try {
@@ -146,7 +146,7 @@ namespace ibe160C {
                 done += read;
                 bool[] cancel = { false };
                 if (events != null) events.FireTransfer(direction, local, remote, done, length > 0 ? (int)(done * 100 / length) : 0, Pb.o(buffer, 0, read), cancel);
-                if (cancel[0]) throw new PA(1114, "Transfer canceled.");
+                if (cancel[0]) throw new EdiEngineException(1114, "Transfer canceled.");
             }
             target.Flush();
             if (events != null) events.FireEndTransfer(direction, local, remote);
@@ -202,7 +202,7 @@ namespace ibe160C {
         /// <summary>Applies the attributes set with SetFileAttributes to RemoteFile.</summary>
         public void UpdateFileAttributes() {
             Renci.SshNet.SftpClient sftp = Sftp();
-            if (fileAttributes == null) throw new PA(1115, "No file attributes are set.");
+            if (fileAttributes == null) throw new EdiEngineException(1115, "No file attributes are set.");
             Run(() => {
                 Renci.SshNet.Sftp.SftpFileAttributes attributes = sftp.GetAttributes(Remote(remoteFile));
                 fileAttributes.ApplyTo(attributes);
@@ -218,8 +218,8 @@ namespace ibe160C {
         public byte[] GetSSHParamBytes(byte[] payload, string field) { throw RawPackets(); }
         public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) { throw RawPackets(); }
 
-        private static PA RawPackets() {
-            return new PA(1116, "SSH packets are handled by the SSH library and cannot be read or built here.");
+        private static EdiEngineException RawPackets() {
+            return new EdiEngineException(1116, "SSH packets are handled by the SSH library and cannot be read or built here.");
         }
 
         public override void ca() {

@@ -201,7 +201,7 @@ namespace ibe160C {
                 if (events != null) events.FireTransfer(0, data.Length, 100);
                 Reply(250);
                 if (!connected) Disconnect();
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 if (!connected) ov();
                 throw;
             } finally {
@@ -296,7 +296,7 @@ namespace ibe160C {
             lastReply = line;
             int code;
             if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code) || expected != null && System.Array.IndexOf(expected, code) < 0)
-                throw new PA(763, "SMTP server: " + line);
+                throw new EdiEngineException(763, "SMTP server: " + line);
             return lines.ToArray();
         }
 
@@ -313,8 +313,8 @@ namespace ibe160C {
                     if (events != null) events.FirePITrail(0, line);
                     return line;
                 }
-                if (!of()) throw new PA(763, "SMTP server closed the connection.");
-                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the SMTP server.");
+                if (!of()) throw new EdiEngineException(763, "SMTP server closed the connection.");
+                if (Ov.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the SMTP server.");
                 fp();
             }
         }

@@ -336,7 +336,7 @@ namespace ibe160C
 				return KS.J(signData, signerCerts, ejHashValue, signOption1, signOption2, signOption3, signOption4, certOption, signOption5);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -362,7 +362,7 @@ namespace ibe160C
 				bbk = 3;
 			}			
 			else {
-				throw new PA(194, "Unrecognized hash algorithm.");
+				throw new EdiEngineException(194, "Unrecognized hash algorithm.");
 			}
 			return bbk;
 		}
@@ -406,7 +406,7 @@ namespace ibe160C
 				byteArray.C(1);
 				byteArray.KX(2);
 			}
-			catch (PA) {
+			catch (EdiEngineException) {
 			}
 			return "boundary" + Pb.Dx(byteArray.T());
 		}

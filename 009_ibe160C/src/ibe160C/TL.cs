@@ -58,13 +58,13 @@ namespace ibe160C
 			wx.M(bmt, "2.5.4.17", "PostalCode");
 
 			if (!(cert != null && cert.pb())) {
-				throw new PA(222, "No digital id was specified.");
+				throw new EdiEngineException(222, "No digital id was specified.");
 			}
 
 			string rid = cert.xa();
 
 			if ((recipientCert == null || recipientCert.Length == 0) && (recipientCertAlt == null || recipientCertAlt.Length == 0) && (rid == null || rid.Length == 0)) {
-				throw new PA(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
+				throw new EdiEngineException(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
 			}
 		}
 		public void b(nq cert) {
@@ -219,22 +219,22 @@ namespace ibe160C
 						if (ridNoMatch) ridNoMatch = recip.pY() == null || recip.pY().Length == 0;
 					}
 					if (snNoMatch && ridNoMatch) {
-						throw new PA(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
+						throw new EdiEngineException(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
 					}
 				}
 
 				if (!(parser.e.x is xJ)) {
-					throw new PA(193, "Data is not encrypted data!");
+					throw new EdiEngineException(193, "Data is not encrypted data!");
 				}
 
 				xJ envelopedData = (xJ)parser.e.x;
 				if (envelopedData.v.x.p.Equals("1.2.840.113549.1.7.1") == false) {
-					throw new PA(193, "Unrecognized encrypted content type.");
+					throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 				}
 
 				encryptionAlgorithm = envelopedData.v.bdg.X.p;
 				if (!(encryptionAlgorithm.Equals("1.2.840.113549.3.2") || encryptionAlgorithm.Equals("1.2.840.113549.3.4") || encryptionAlgorithm.Equals("1.3.14.3.2.7") || encryptionAlgorithm.Equals("1.2.840.113549.3.7") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.22") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.42"))) {
-					throw new PA(194, "Unrecognized encryption algorithm.");
+					throw new EdiEngineException(194, "Unrecognized encryption algorithm.");
 				}
 				JE algorithmParams = envelopedData.v.bdg.bdf;
 				byte[] iv = null;
@@ -252,14 +252,14 @@ namespace ibe160C
 				}
 
 				if (encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1") && iv.Length != 16) {
-					throw new PA(192, "Length of initialization vector must be 16.");
+					throw new EdiEngineException(192, "Length of initialization vector must be 16.");
 				}
 				else if (!encryptionAlgorithm.Equals("1.2.840.113549.3.4") && !encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1") && iv.Length != 8) {
-					throw new PA(192, "Length of initialization vector must be 8.");
+					throw new EdiEngineException(192, "Length of initialization vector must be 8.");
 				}
 
 				if (envelopedData.a.m() == 0) {
-					throw new PA(192, "No RecipientInfos specified!");
+					throw new EdiEngineException(192, "No RecipientInfos specified!");
 				}
 
 				xv keyTransRID = null;
@@ -346,7 +346,7 @@ namespace ibe160C
 					if (component != null) {
 						component.FireError(201, errMessage);
 					}
-					throw new PA(201, "This certificate cannot be used to decrypt this message. Check the error event for more detailed information.");
+					throw new EdiEngineException(201, "This certificate cannot be used to decrypt this message. Check the error event for more detailed information.");
 				}
 
 				byte[] encKey = keyTransRID.m.adp;
@@ -364,7 +364,7 @@ namespace ibe160C
 					useOAEP = true;
 				}
 				else {
-					throw new PA(194, "Unrecognized secret key encryption algorithm (OID: " + keyTransRID.F.X.p + "). Please use RSA.");
+					throw new EdiEngineException(194, "Unrecognized secret key encryption algorithm (OID: " + keyTransRID.F.X.p + "). Please use RSA.");
 				}
 
 				if (!(useKeyDecrypt && !useOAEP)) {
@@ -388,7 +388,7 @@ namespace ibe160C
 						}
 					}
 					else if (this.requireOaep) {
-						throw new PA(192, "S/MIME message was not encrypted with RSAES-OAEP.");
+						throw new EdiEngineException(192, "S/MIME message was not encrypted with RSAES-OAEP.");
 					}
 					try {						
 						decryptKey = Im.Q(rsaParams, encKey, useOAEP, label, hashName, maskHashName);
@@ -410,7 +410,7 @@ namespace ibe160C
                     }
 				}
 				else {
-					if (this.requireOaep) throw new PA(192, "S/MIME message was not encrypted with RSAES-OAEP.");
+					if (this.requireOaep) throw new EdiEngineException(192, "S/MIME message was not encrypted with RSAES-OAEP.");
                     
 					try {
 						decryptKey = th.j(encKey, keyInfo.xL(), keyInfo.xT());
@@ -453,9 +453,9 @@ namespace ibe160C
 				decryptor = sa.CreateDecryptor(decryptKey, iv);
 				remainder = new byte[decryptor.InputBlockSize];
 			} catch (Exception ex) {
-				String msg = "Unable to decrypt message: " + PA.G(ex);
-				if (ex is PA) {
-					msg = msg + " (Code " + ((PA)ex).U() + ")";
+				String msg = "Unable to decrypt message: " + EdiEngineException.G(ex);
+				if (ex is EdiEngineException) {
+					msg = msg + " (Code " + ((EdiEngineException)ex).U() + ")";
 				}
 
 				throw new tt(192, msg);
@@ -504,7 +504,7 @@ namespace ibe160C
 			try {
 				decs = decryptor.TransformBlock(blockBuffer.S(), 0, eLess, dec, 0);
 			} catch (Exception ex) {
-				throw new tt(220, "Unknown crypto error: " + PA.G(ex));
+				throw new tt(220, "Unknown crypto error: " + EdiEngineException.G(ex));
 			}
 			output.Y(dec, 0, decs, false);
 		}

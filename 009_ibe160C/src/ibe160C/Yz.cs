@@ -32,7 +32,7 @@ namespace ibe160C {
                 root = new Yd("json");
                 Read(source, ref pos, root);
                 Skip(source, ref pos);
-                if (strict && pos < source.Length) throw new PA(1044, "Invalid JSON: text after the document.");
+                if (strict && pos < source.Length) throw new EdiEngineException(1044, "Invalid JSON: text after the document.");
             }
             return root;
         }
@@ -64,7 +64,7 @@ namespace ibe160C {
         // Reads one value into node (object members and array items become its children).
         private static void Read(string s, ref int pos, Yd node) {
             Skip(s, ref pos);
-            if (pos >= s.Length) throw new PA(1044, "Invalid JSON: unexpected end.");
+            if (pos >= s.Length) throw new EdiEngineException(1044, "Invalid JSON: unexpected end.");
             char c = s[pos];
             if (c == '{') {
                 pos++;
@@ -102,12 +102,12 @@ namespace ibe160C {
             int start = pos;
             while (pos < s.Length && ",}] \t\r\n".IndexOf(s[pos]) < 0) pos++;
             string literal = s.Substring(start, pos - start);
-            if (literal.Length == 0) throw new PA(1044, "Invalid JSON at " + start + ".");
+            if (literal.Length == 0) throw new EdiEngineException(1044, "Invalid JSON at " + start + ".");
             node.Value(literal == "null" ? "" : literal);
         }
 
         private static void Expect(string s, ref int pos, char c) {
-            if (pos >= s.Length || s[pos] != c) throw new PA(1044, "Invalid JSON: '" + c + "' expected at " + pos + ".");
+            if (pos >= s.Length || s[pos] != c) throw new EdiEngineException(1044, "Invalid JSON: '" + c + "' expected at " + pos + ".");
             pos++;
         }
 

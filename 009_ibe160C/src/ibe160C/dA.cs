@@ -13,7 +13,7 @@ namespace ibe160C {
             if (inflater != null) return;
             int[] fixedPart = new int[10];
             for (int i = 0; i < fixedPart.Length; i++) fixedPart[i] = Next();
-            if (fixedPart[0] != 0x1F || fixedPart[1] != 0x8B || fixedPart[2] != 8) throw new PA(102, "Bad GZIP header.");
+            if (fixedPart[0] != 0x1F || fixedPart[1] != 0x8B || fixedPart[2] != 8) throw new EdiEngineException(102, "Bad GZIP header.");
             int flags = fixedPart[3];
             if ((flags & 4) != 0) {
                 int length = Next() | (Next() << 8);
@@ -22,13 +22,13 @@ namespace ibe160C {
             string fileName = (flags & 8) != 0 ? Zero() : "";
             if ((flags & 16) != 0) Zero();
             if ((flags & 2) != 0) { Next(); Next(); }
-            if (!Pb.Dp(name) && name != fileName) throw new PA(102, "The GZIP data holds " + fileName + ", not " + name + ".");
+            if (!Pb.Dp(name) && name != fileName) throw new EdiEngineException(102, "The GZIP data holds " + fileName + ", not " + name + ".");
             inflater = new System.IO.Compression.DeflateStream(source, System.IO.Compression.CompressionMode.Decompress, true);
         }
 
         private int Next() {
             int value = source.Ep();
-            if (value < 0) throw new PA(102, "The GZIP data ends early.");
+            if (value < 0) throw new EdiEngineException(102, "The GZIP data ends early.");
             return value;
         }
 
@@ -49,7 +49,7 @@ namespace ibe160C {
                 int count = inflater.Read(d, a, l);
                 return count == 0 && l > 0 ? -1 : count;
             } catch (System.IO.InvalidDataException ex) {
-                throw new PA(ex, 102, "Bad GZIP data: " + ex.Message);
+                throw new EdiEngineException(ex, 102, "Bad GZIP data: " + ex.Message);
             }
         }
 

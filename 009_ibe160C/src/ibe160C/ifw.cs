@@ -30,7 +30,7 @@ namespace ibe160C
 			try {
 				popClient.TJ(3);
 				smtpClient.SetSSLStartMode(3);
-			} catch (PA) { }
+			} catch (EdiEngineException) { }
 			
 			pX = "";
 			pQ = "";
@@ -79,7 +79,7 @@ namespace ibe160C
 		} // PrepareSmtp
 
 		public override void SendResponse() {
-			PA error = null;
+			EdiEngineException error = null;
 			bool flag;
 			try {
 				flag = K();
@@ -87,7 +87,7 @@ namespace ibe160C
 					PrepareSmtp();
 					smtpClient.Send();
 				}
-			} catch(PA caught) {
+			} catch(EdiEngineException caught) {
 				error = caught;
 			}
 			flag = (cpa != null);
@@ -146,7 +146,7 @@ namespace ibe160C
 				}
 				return true;
 			}
-			catch (PA error) {
+			catch (EdiEngineException error) {
 				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag)  cng.e(".log", ("\r\n\r\nFAILURE: " + error.w()));
 				flag = (!base.e(As2ReceiverEngine.cmq));
@@ -423,7 +423,7 @@ namespace ibe160C
 			try {
 				popClient.TJ(3);
 				smtpClient.SetSSLStartMode(3);
-			} catch (PA) { }
+			} catch (EdiEngineException) { }
 			
 			pX = "";
 			pQ = "";

@@ -46,7 +46,7 @@ internal sealed class Ilu : uK {
 									return new IlE(name);
 								}
 								else {
-									throw new PA(1099, "Invalid EDINode type.");
+									throw new EdiEngineException(1099, "Invalid EDINode type.");
 								}
 							}
 						}

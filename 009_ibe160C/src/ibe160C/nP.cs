@@ -16,7 +16,7 @@ namespace ibe160C {
         /// <summary>The connection's id.</summary>
         public string b() { return amd; }
         /// <summary>The error of the current operation.</summary>
-        protected internal PA adc;
+        protected internal EdiEngineException adc;
 
         public nP(nz server, System.Net.Sockets.Socket socket, object sync, string localHost) : base(server, sync) {
             this.server = server;
@@ -59,12 +59,12 @@ namespace ibe160C {
 
         /// <summary>Sends bytes (the second argument, 1, sends them at once).</summary>
         public void n(byte[] data, int flush) {
-            if (!of()) throw new PA(1117, "Action impossible while not connected.");
+            if (!of()) throw new EdiEngineException(1117, "Action impossible while not connected.");
             try {
                 stream.Write(data, 0, data.Length);
                 if (flush != 0) stream.Flush();
             } catch (System.Exception ex) {
-                throw new PA(ex, 1120, "Could not send: " + ex.Message);
+                throw new EdiEngineException(ex, 1120, "Could not send: " + ex.Message);
             }
         }
 
@@ -81,14 +81,14 @@ namespace ibe160C {
 
         /// <summary>Throws the error the operation met, if any.</summary>
         public new void H() {
-            PA error = adc;
+            EdiEngineException error = adc;
             adc = null;
             if (error != null) throw error;
         }
 
         /// <summary>Keeps the error for the operation's end and reports it.</summary>
         public new void z(System.Exception ex) {
-            adc = ex as PA ?? new PA(ex);
+            adc = ex as EdiEngineException ?? new EdiEngineException(ex);
             FireError(adc.U(), adc.w());
         }
 
@@ -98,8 +98,8 @@ namespace ibe160C {
 
         /// <summary>Waits briefly for this connection's data and processes it; past Timeout without data it fails (201).</summary>
         public new void fp() {
-            if (!of()) throw new PA(1117, "The connection is closed.");
-            if (!ReadWaiting(100) && GetTimeout() > 0 && System.Environment.TickCount - lastData > GetTimeout() * 1000L) throw new PA(201, "Timeout.");
+            if (!of()) throw new EdiEngineException(1117, "The connection is closed.");
+            if (!ReadWaiting(100) && GetTimeout() > 0 && System.Environment.TickCount - lastData > GetTimeout() * 1000L) throw new EdiEngineException(201, "Timeout.");
         }
 
         /// <summary>Reads what has arrived (waiting up to waitMs for it) and hands it on; whether anything came.</summary>

@@ -54,13 +54,13 @@ namespace ibe160C {
                         foreach (byte[] der in Blobs(data)) found.Import(der);
                         break;
                 }
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 throw;
             } catch (System.Exception ex) {
-                throw new PA(271, "Cannot open certificate store: " + ex.Message);
+                throw new EdiEngineException(271, "Cannot open certificate store: " + ex.Message);
             }
             Load(found);
-            if (cert == null && all.Length > 0) throw new PA(271, "Certificate not found: " + subject);
+            if (cert == null && all.Length > 0) throw new EdiEngineException(271, "Certificate not found: " + subject);
             encoded = cert == null ? um.X : cert.RawData;
         }
 
@@ -178,7 +178,7 @@ namespace ibe160C {
 
         /// <summary>The private key.</summary>
         public System.Security.Cryptography.AsymmetricAlgorithm xL() {
-            if (!pb()) throw new PA(223, "The certificate has no private key.");
+            if (!pb()) throw new EdiEngineException(223, "The certificate has no private key.");
             return cert.PrivateKey;
         }
 

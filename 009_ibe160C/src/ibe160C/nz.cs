@@ -34,7 +34,7 @@ namespace ibe160C {
 
         protected nP Connection(string id) {
             nP connection;
-            if (id == null || !connections.TryGetValue(id, out connection)) throw new PA(1130, "No such connection: " + id);
+            if (id == null || !connections.TryGetValue(id, out connection)) throw new EdiEngineException(1130, "No such connection: " + id);
             return connection;
         }
 
@@ -51,7 +51,7 @@ namespace ibe160C {
                 listener.Start(backlog);
             } catch (System.Exception ex) {
                 listener = null;
-                throw new PA(ex, 1108, "Cannot listen on port " + base.GetLocalPort() + ": " + ex.Message);
+                throw new EdiEngineException(ex, 1108, "Cannot listen on port " + base.GetLocalPort() + ": " + ex.Message);
             }
         }
 
@@ -80,7 +80,7 @@ namespace ibe160C {
                 foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) {
                     try {
                         connection.ReadWaiting(0);
-                    } catch (PA ex) {
+                    } catch (EdiEngineException ex) {
                         ConnectionError(connection.amd, ex.U(), ex.w());
                     }
                 }
@@ -102,7 +102,7 @@ namespace ibe160C {
             t(id, 0, "Connected.");
             try {
                 connection.Eg();
-            } catch (PA ex) {
+            } catch (EdiEngineException ex) {
                 ConnectionError(id, ex.U(), ex.w());
             }
         }

@@ -58,7 +58,7 @@ namespace ibe160C {
 
         /// <summary>Writes an attribute of the element just started.</summary>
         public void W(string name, string ns, string value) {
-            if (!tagOpen) throw new PA(104, "No element is open for the attribute " + name + ".");
+            if (!tagOpen) throw new EdiEngineException(104, "No element is open for the attribute " + name + ".");
             int colon = name.IndexOf(':');
             string prefix = colon < 0 ? "" : name.Substring(0, colon);
             if (prefix == "xmlns") declared.Peek().Add(name.Substring(colon + 1));

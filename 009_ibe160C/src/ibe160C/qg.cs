@@ -105,7 +105,7 @@ namespace ibe160C {
             try {
                 Parse(System.IO.File.ReadAllText(path));
             } catch (System.IO.IOException ex) {
-                throw new PA(101, "Cannot read XML file: " + ex.Message);
+                throw new EdiEngineException(101, "Cannot read XML file: " + ex.Message);
             }
         }
 
@@ -118,7 +118,7 @@ namespace ibe160C {
         /// <summary>Moves to the element at path.</summary>
         public void QD(string path) {
             qO node = Find(path);
-            if (node == null) throw new PA(102, "XPath not found: " + path);
+            if (node == null) throw new EdiEngineException(102, "XPath not found: " + path);
             current = node;
             currentPath = path;
         }
@@ -186,7 +186,7 @@ namespace ibe160C {
         }
 
         private qO Current() {
-            if (current == null) throw new PA(102, "No current element.");
+            if (current == null) throw new EdiEngineException(102, "No current element.");
             return current;
         }
 
@@ -248,7 +248,7 @@ namespace ibe160C {
                     pos = close < 0 ? length : close + 3;
                 } else if (string.CompareOrdinal(source, lt, "<![CDATA[", 0, 9) == 0) {
                     int close = source.IndexOf("]]>", lt + 9);
-                    if (close < 0) throw new PA(103, "Unterminated CDATA section.");
+                    if (close < 0) throw new EdiEngineException(103, "Unterminated CDATA section.");
                     open.QX(open.QX() + source.Substring(lt + 9, close - lt - 9));
                     pos = close + 3;
                 } else if (lt + 1 < length && (source[lt + 1] == '?' || source[lt + 1] == '!')) {
@@ -256,9 +256,9 @@ namespace ibe160C {
                     pos = close < 0 ? length : close + 1;
                 } else if (lt + 1 < length && source[lt + 1] == '/') {
                     int close = source.IndexOf('>', lt);
-                    if (close < 0) throw new PA(103, "Unterminated end tag.");
+                    if (close < 0) throw new EdiEngineException(103, "Unterminated end tag.");
                     string name = source.Substring(lt + 2, close - lt - 2).Trim();
-                    if (open == document || open.j() != name) throw new PA(103, "Mismatched end tag: " + name);
+                    if (open == document || open.j() != name) throw new EdiEngineException(103, "Mismatched end tag: " + name);
                     t(open.A(), qO.Local(name), name, false);
                     open.bby = lt;
                     open.bbw = close + 1;
@@ -272,7 +272,7 @@ namespace ibe160C {
                     element.bbv = lt;
                     element.bbx = close + 1;
                     if (open == document) {
-                        if (document.T() > 0) throw new PA(103, "More than one root element.");
+                        if (document.T() > 0) throw new EdiEngineException(103, "More than one root element.");
                         element.Path("/" + qO.Local(element.j()) + "[1]");
                         document.y(element);
                     } else open.y(element);
@@ -288,8 +288,8 @@ namespace ibe160C {
                     } else open = element;
                 }
             }
-            if (open != document) throw new PA(103, "Unclosed element: " + open.j());
-            if (document.T() == 0) throw new PA(103, "No root element.");
+            if (open != document) throw new EdiEngineException(103, "Unclosed element: " + open.j());
+            if (document.T() == 0) throw new EdiEngineException(103, "No root element.");
             current = document.d(0);
         }
 
@@ -301,7 +301,7 @@ namespace ibe160C {
                 else if (c == '"' || c == '\'') quote = c;
                 else if (c == '>') return i;
             }
-            throw new PA(103, "Unterminated start tag.");
+            throw new EdiEngineException(103, "Unterminated start tag.");
         }
 
         private static qO ReadTag(string inside) {
@@ -318,7 +318,7 @@ namespace ibe160C {
                 if (q >= inside.Length) break;
                 char quote = inside[q];
                 int end = inside.IndexOf(quote, q + 1);
-                if (end < 0) throw new PA(103, "Unterminated attribute value.");
+                if (end < 0) throw new EdiEngineException(103, "Unterminated attribute value.");
                 string value = Unescape(inside.Substring(q + 1, end - q - 1));
                 if (name == "xmlns") element.bbt.Add(new qK("", value));
                 else if (name.StartsWith("xmlns:")) element.bbt.Add(new qK(name.Substring(6), value));

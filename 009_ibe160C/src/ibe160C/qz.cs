@@ -49,7 +49,7 @@ namespace ibe160C {
             try {
                 return int.Parse(value.Trim());
             } catch (System.Exception) {
-                throw new PA(101, "Invalid value for " + name + ": " + value);
+                throw new EdiEngineException(101, "Invalid value for " + name + ": " + value);
             }
         }
 
@@ -58,7 +58,7 @@ namespace ibe160C {
             string v = value == null ? "" : value.Trim().ToLower();
             if (v == "true" || v == "1") return true;
             if (v == "false" || v == "0") return false;
-            throw new PA(101, "Invalid value for " + name + ": " + value);
+            throw new EdiEngineException(101, "Invalid value for " + name + ": " + value);
         }
 
         /// <summary>The index given in brackets, -1 when none.</summary>

@@ -25,7 +25,7 @@ namespace ibe160C {
             System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
             foreach (string name in allowed.Split(',')) names.Add(name.Trim());
             foreach (string name in new System.Collections.Generic.List<string>(algorithms.Keys)) if (!names.Contains(name)) algorithms.Remove(name);
-            if (algorithms.Count == 0) throw new PA(1001, "None of the " + kind + " algorithms allowed is supported: " + allowed);
+            if (algorithms.Count == 0) throw new EdiEngineException(1001, "None of the " + kind + " algorithms allowed is supported: " + allowed);
         }
     }
 }

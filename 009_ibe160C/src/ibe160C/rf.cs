@@ -46,9 +46,9 @@ namespace ibe160C {
 
         /// <summary>Logs on to the SSH server.</summary>
         public void A(string host, int port) {
-            if (of()) throw new PA(1101, "Already logged on.");
-            if (Pb.Dp(host)) throw new PA(1102, "SSHHost is required.");
-            if (authMode != 2) throw new PA(1103, "SSHAuthMode " + authMode + " is not supported: only password authentication (2) is.");
+            if (of()) throw new EdiEngineException(1101, "Already logged on.");
+            if (Pb.Dp(host)) throw new EdiEngineException(1102, "SSHHost is required.");
+            if (authMode != 2) throw new EdiEngineException(1103, "SSHAuthMode " + authMode + " is not supported: only password authentication (2) is.");
             e(host);
             o(port);
             Renci.SshNet.ConnectionInfo connection = new Renci.SshNet.ConnectionInfo(host, port, user, new Renci.SshNet.PasswordAuthenticationMethod(user, password));
@@ -62,10 +62,10 @@ namespace ibe160C {
                 client.Connect();
             } catch (Renci.SshNet.Common.SshAuthenticationException ex) {
                 client.Dispose();
-                throw new PA(ex, 1104, "SSH authentication failed: " + ex.Message);
+                throw new EdiEngineException(ex, 1104, "SSH authentication failed: " + ex.Message);
             } catch (System.Exception ex) {
                 client.Dispose();
-                throw new PA(ex, 1105, "SSH logon failed: " + ex.Message);
+                throw new EdiEngineException(ex, 1105, "SSH logon failed: " + ex.Message);
             }
             ssh = client;
             Status("Logged on as " + user + ".");

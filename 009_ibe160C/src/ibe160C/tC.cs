@@ -367,7 +367,7 @@ namespace ibe160C
 			else
 			{   // an unencrypted message was received
 				if (expectingEncrypted)
-					throw new PA(773, "Encryption was expected, and an unencrypted message was received.");
+					throw new EdiEngineException(773, "Encryption was expected, and an unencrypted message was received.");
 			}
 
 			Write(".input", "\r\n\r\n==Input Content==\r\n");
@@ -442,7 +442,7 @@ namespace ibe160C
 					}
 					catch (IOException e)
 					{
-						throw new PA(304, "Error writing data (" + PA.U(e, true) + ").");
+						throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(e, true) + ").");
 					}
 				}
 			}
@@ -451,9 +451,9 @@ namespace ibe160C
 				// An empty exception message is replaced by the full exception text.
 				if (Pb.Dp(ex.Message))
 				{
-					throw new PA(ex, ex.ToString());
+					throw new EdiEngineException(ex, ex.ToString());
 				}
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -535,7 +535,7 @@ namespace ibe160C
 					// Thrown on the first block that reaches this point without a verifier, so a
 					// missing signature fails early.
 					if (expectingSigned)
-						throw new PA(773, "A signature was expected and not provided.");
+						throw new EdiEngineException(773, "A signature was expected and not provided.");
 				}
 			}
 
@@ -655,7 +655,7 @@ namespace ibe160C
 			}
 			catch (IOException ex)
 			{
-				throw new PA(304, "Error writing data (" + PA.U(ex, true) + ").");
+				throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(ex, true) + ").");
 			}
 		}
 
@@ -669,7 +669,7 @@ namespace ibe160C
 				}
 				catch (IOException ex)
 				{
-					throw new PA(304, "Error writing data (" + PA.U(ex, true) + ").");
+					throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(ex, true) + ").");
 				}
 			}
 		}
@@ -703,7 +703,7 @@ namespace ibe160C
 			}
 			catch (Exception e)
 			{
-				throw new PA(220, "Unknown crypto error: " + PA.G(e));
+				throw new EdiEngineException(220, "Unknown crypto error: " + EdiEngineException.G(e));
 			}
 		}
 
@@ -928,7 +928,7 @@ namespace ibe160C
 
 				if (!match)
 				{
-					throw new PA(194, "The required signature algorithms are: " + requiredDigestAlgs + " , but the signature algorithms is: " + digestAlgOID);
+					throw new EdiEngineException(194, "The required signature algorithms are: " + requiredDigestAlgs + " , but the signature algorithms is: " + digestAlgOID);
 				}
 			}
 		}

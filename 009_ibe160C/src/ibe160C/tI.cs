@@ -21,8 +21,8 @@ namespace ibe160C {
         }
 
         protected override byte[] Make() {
-            if (count == 0) throw new PA(203, "No recipient certificate specified.");
-            if (oaep) throw new PA(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
+            if (count == 0) throw new EdiEngineException(203, "No recipient certificate specified.");
+            if (oaep) throw new EdiEngineException(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
             Pf entity = new Pf(Pb.DS(headers));
             entity.d(ReadAll(source));
             string oid = tK.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
@@ -35,7 +35,7 @@ namespace ibe160C {
             try {
                 cms.Encrypt(new System.Security.Cryptography.Pkcs.CmsRecipientCollection(System.Security.Cryptography.Pkcs.SubjectIdentifierType.IssuerAndSerialNumber, certs));
             } catch (System.Security.Cryptography.CryptographicException ex) {
-                throw new PA(220, "Unable to encrypt: " + ex.Message);
+                throw new EdiEngineException(220, "Unable to encrypt: " + ex.Message);
             }
             return cms.Encode();
         }

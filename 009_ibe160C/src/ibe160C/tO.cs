@@ -175,7 +175,7 @@ namespace ibe160C {
 				flag = base.l();
 				if (!flag)
 				{
-					throw new PA(204, "Generating timestamps is not configurable when using the Crypto API.");
+					throw new EdiEngineException(204, "Generating timestamps is not configurable when using the Crypto API.");
 				}
 				flag = setting.r();
 				if (!flag)
@@ -516,7 +516,7 @@ namespace ibe160C {
 																		{
 																			parts = Pb.T(setting.U(), ",", true);
 																			flag = parts.Length == 2;
-																			if (!flag) throw new PA(0, "Invalid input parameters.");
+																			if (!flag) throw new EdiEngineException(0, "Invalid input parameters.");
 																			signatureData = Pb.j(parts[0]);
 																			contentData = Pb.j(parts[1]);
 																			x(signatureData, contentData);
@@ -548,7 +548,7 @@ namespace ibe160C {
 																			flag = !base.l();
 																			if (!flag)
 																			{
-																				throw new PA(204, "Getting the CSP is not available when not using the Crypto API.");
+																				throw new EdiEngineException(204, "Getting the CSP is not available when not using the Crypto API.");
 																			}
 																			flag = setting.r();
 																			if (!flag)
@@ -1021,7 +1021,7 @@ namespace ibe160C {
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)
 			{
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -1099,7 +1099,7 @@ namespace ibe160C {
 						break;
 				}
 			}
-			catch (PA ex)
+			catch (EdiEngineException ex)
 			{
 				flag = !UseExternalProvider();
 				if (!flag)
@@ -1189,7 +1189,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1249,7 +1249,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1315,7 +1315,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1359,7 +1359,7 @@ namespace ibe160C {
 					R = decoder.e();
 					flag = !decoder.F();
 
-					if (!flag) throw new PA(192, "Unable to decrypt message.");
+					if (!flag) throw new EdiEngineException(192, "Unable to decrypt message.");
 				}
 			}
 		}
@@ -1397,18 +1397,18 @@ namespace ibe160C {
 				}
 				catch (System.Exception ex)
 				{
-					flag = !(ex is PA);
+					flag = !(ex is EdiEngineException);
 					if (!flag)
 					{
-						code = ((PA)ex).U();
+						code = ((EdiEngineException)ex).U();
 						flag = code == 201;
 						if (!flag)
 						{
 							code = 196;
 						}
-						throw new tS(ex, code, "Unable to verify signature: " + PA.G(ex));
+						throw new tS(ex, code, "Unable to verify signature: " + EdiEngineException.G(ex));
 					}
-					throw new tS(ex, 196, "Unable to verify signature: " + PA.G(ex));
+					throw new tS(ex, 196, "Unable to verify signature: " + EdiEngineException.G(ex));
 				}
 				finally
 				{
@@ -1434,19 +1434,19 @@ namespace ibe160C {
 			catch (System.Exception ex)
 			{
 				int code;
-				bool flag = !(ex is PA);
+				bool flag = !(ex is EdiEngineException);
 
 				if (!flag)
 				{
-					code = ((PA)ex).U();
+					code = ((EdiEngineException)ex).U();
 					flag = code == 201;
 					if (!flag)
 					{
 						code = 196;
 					}
-					throw new tS(ex, code, "Unable to verify signature: " + PA.G(ex));
+					throw new tS(ex, code, "Unable to verify signature: " + EdiEngineException.G(ex));
 				}
-				throw new tS(ex, 196, "Unable to verify signature: " + PA.G(ex));
+				throw new tS(ex, 196, "Unable to verify signature: " + EdiEngineException.G(ex));
 			}
 		}
 
@@ -1541,7 +1541,7 @@ namespace ibe160C {
 					brh = decoder.n();
 					flag = !decoder.F();
 
-					if (!flag) throw new PA(192, "Unable to decrypt message.");
+					if (!flag) throw new EdiEngineException(192, "Unable to decrypt message.");
 				}
 			}
 		}
@@ -1574,7 +1574,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error reading data:" + PA.G(ex));
+				throw new EdiEngineException(0, "Error reading data:" + EdiEngineException.G(ex));
 			}
 		}
 
@@ -1618,7 +1618,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error reading data:" + PA.G(ex));
+				throw new EdiEngineException(0, "Error reading data:" + EdiEngineException.G(ex));
 			}
 		}
 
@@ -1646,7 +1646,7 @@ namespace ibe160C {
 					try {
 						inputStream = new Ow(new Kl(inputFile));
 					} catch (System.IO.FileNotFoundException ex) {
-						throw new PA(ex);
+						throw new EdiEngineException(ex);
 					}
 				} else {
 					inputStream = new Kf(inputData);
@@ -1663,7 +1663,7 @@ namespace ibe160C {
 					try {
 						outputStream = new Oq(new KE(outputFile));
 					} catch (System.IO.FileNotFoundException ex) {
-						throw new PA((System.Exception)ex);
+						throw new EdiEngineException((System.Exception)ex);
 					}
 				} else {
 					outputStream = new KA();
@@ -1723,7 +1723,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error writing data (" + PA.U((System.Exception)ex, true) + ").");
+				throw new EdiEngineException(0, "Error writing data (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 			}
 		}
 
@@ -1731,7 +1731,7 @@ namespace ibe160C {
 		{
 			if (!(M == null ? false : M.pb()))
 			{
-				throw new PA(222, "No digital id was specified.");
+				throw new EdiEngineException(222, "No digital id was specified.");
 			}
 		}
 
@@ -1770,7 +1770,7 @@ namespace ibe160C {
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new PA(220, "Unable to encrypt stream(" + PA.U((System.Exception)ex, true) + ").");
+					throw new EdiEngineException(220, "Unable to encrypt stream(" + EdiEngineException.U((System.Exception)ex, true) + ").");
 				}
 			}
 			finally
@@ -1835,7 +1835,7 @@ namespace ibe160C {
 			flag = !(count == 0);
 			if (!flag)
 			{
-				throw new PA(199, "An encryption certificate was not specified.");
+				throw new EdiEngineException(199, "An encryption certificate was not specified.");
 			}
 		}
 

@@ -76,7 +76,7 @@ using System.IO;
                             // Once the footer is being collected, anything longer than the END
                             // marker means data follows it, so the PEM framing is rejected.
                             if (_pemBuffer.U() > _AscDMEND.Length)
-                                throw new PA(10000, "Invalid PEM data.");
+                                throw new EdiEngineException(10000, "Invalid PEM data.");
                         }
                         else {
                             // Find the index where _AscDMEND may begin
@@ -117,7 +117,7 @@ using System.IO;
                 }
             }
             catch (IOException e) {
-                throw new PA(e);
+                throw new EdiEngineException(e);
             }
         }
 
@@ -125,10 +125,10 @@ using System.IO;
             try {
                 xJ envelope = (xJ)_p.e.x;
                 if (!envelope.v.x.p.Equals(@"1.2.840.113549.1.7.1"))
-                    throw new PA(193, "Unrecognized encrypted content type.");
+                    throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 
                 if (envelope.a.m() == 0)
-                    throw new PA(192, "No RecipientInfos specified!");
+                    throw new EdiEngineException(192, "No RecipientInfos specified!");
 
                 for (int i = 0; i < envelope.a.m(); i++) {
                     // Extract the recipient's issuer name & SN - get hex-string cert ref.
@@ -180,8 +180,8 @@ using System.IO;
             catch (Exception e) {
                 // Every failure, including the coded ones thrown above, is rethrown as code 192,
                 // with the inner code appended to the message.
-                String eMsg = "Unable to decrypt message: get recipient info - " + PA.G(e);
-                if (e is PA) eMsg += " (Code " + ((PA)e).U() + ")";
+                String eMsg = "Unable to decrypt message: get recipient info - " + EdiEngineException.G(e);
+                if (e is EdiEngineException) eMsg += " (Code " + ((EdiEngineException)e).U() + ")";
                 throw new tt(192, eMsg);
             }
         }

@@ -52,7 +52,7 @@ namespace ibe160C
 			if (PEMendPartMarkerFound)
 			{
 				if (!(Pf.G(leftover_data.S(), s)))
-					throw new PA(10000, "Invalid PEM data.");
+					throw new EdiEngineException(10000, "Invalid PEM data.");
 			}
 
 			if ((PEMdecodingAttachment) && (!PEMendPartMarkerFound))
@@ -158,7 +158,7 @@ namespace ibe160C
 						for (int i = 0; i < lookAt.Length; i++)
 						{
 							if (!(lookAt[i] == ((byte)' ') || lookAt[i] == ((byte)'\t') || lookAt[i] == 13 || lookAt[i] == 10))
-								throw new PA(10000, "Invalid PEM data.");
+								throw new EdiEngineException(10000, "Invalid PEM data.");
 						}
 						leftover_data.C(tY.s.Length);
 					}
@@ -184,7 +184,7 @@ namespace ibe160C
 							for (int j = 0; j < lookAt.Length; j++)
 							{
 								if (!(lookAt[j] == ((byte)' ') || lookAt[j] == ((byte)'\t') || lookAt[j] == 13 || lookAt[j] == 10))
-									throw new PA(10000, "Invalid PEM data.");
+									throw new EdiEngineException(10000, "Invalid PEM data.");
 							}
 							leftover_data.C(tY.s.Length);
 						}

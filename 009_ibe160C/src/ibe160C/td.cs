@@ -10,7 +10,7 @@ namespace ibe160C {
         }
 
         private static void Unavailable() {
-            throw new PA(204, "The outside crypto API is not available here; use the internal security API (UseInternalSecurityAPI=true).");
+            throw new EdiEngineException(204, "The outside crypto API is not available here; use the internal security API (UseInternalSecurityAPI=true).");
         }
 
         /// <summary>Starts an operation.</summary>

@@ -86,7 +86,7 @@ namespace ibe160C {
                 parser.K(headers);
                 parser.A(data);
                 parser.j();
-                if (parser.KU().j() < 2) throw new PA(196, "Unable to verify signature: the signed message has no signature part.");
+                if (parser.KU().j() < 2) throw new EdiEngineException(196, "Unable to verify signature: the signed message has no signature part.");
                 YA signed = parser.Bm(0);
                 content = signed.raw;
                 byte[] signature = parser.Bm(1).w();
@@ -120,12 +120,12 @@ namespace ibe160C {
             try {
                 cms.Decode(signature);
             } catch (System.Exception ex) {
-                throw new PA(196, "Unable to decode the signature: " + ex.Message);
+                throw new EdiEngineException(196, "Unable to decode the signature: " + ex.Message);
             }
         }
 
         private void Check(System.Security.Cryptography.Pkcs.SignedCms cms, byte[] content) {
-            if (cms.SignerInfos.Count == 0) throw new PA(196, "The signature has no signer.");
+            if (cms.SignerInfos.Count == 0) throw new EdiEngineException(196, "The signature has no signer.");
             System.Security.Cryptography.Pkcs.SignerInfo info = cms.SignerInfos[0];
             digestOid = info.DigestAlgorithm.Value;
             signatureOid = cms.SignerInfos[0].SignatureAlgorithm == null ? "" : cms.SignerInfos[0].SignatureAlgorithm.Value;
@@ -149,8 +149,8 @@ namespace ibe160C {
                 else if (extra.Count > 0) {
                     info.CheckSignature(extra, true);
                     certificate = extra[0];
-                } else throw new PA(201, "The signer's certificate is not in the message and none was given.");
-            } catch (PA) {
+                } else throw new EdiEngineException(201, "The signer's certificate is not in the message and none was given.");
+            } catch (EdiEngineException) {
                 throw;
             } catch (System.Exception ex) {
                 if (certificate != null) signer = new nq(certificate.RawData);
@@ -160,7 +160,7 @@ namespace ibe160C {
             if (!skipFlip) {
                 try {
                     digest = Im.h(gw.w(digestOid)).ComputeHash(content);
-                } catch (PA) {
+                } catch (EdiEngineException) {
                     digest = um.X;
                 }
             }

@@ -88,7 +88,7 @@ namespace ibe160C {
 
         /// <summary>Handles one configuration setting; the engines override it and pass on the rest.</summary>
         protected internal virtual string cs(qz setting) {
-            throw new PA(101, "Unknown configuration setting: " + setting.N());
+            throw new EdiEngineException(101, "Unknown configuration setting: " + setting.N());
         }
     }
 }

@@ -146,7 +146,7 @@ namespace ibe160C {
                 while (start < data.Length && data[start] != 10) start++;
                 start++;
                 int next = Find(data, delimiter, start);
-                if (next < 0) throw new PA(400, "Invalid MIME message: missing closing boundary.");
+                if (next < 0) throw new EdiEngineException(400, "Invalid MIME message: missing closing boundary.");
                 int end = next;
                 if (end > start && data[end - 1] == 10) end--;
                 if (end > start && data[end - 1] == 13) end--;

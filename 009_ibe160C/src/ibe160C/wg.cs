@@ -114,7 +114,7 @@ namespace ibe160C {
 
         private string Reply() {
             string line = Line();
-            if (!line.StartsWith("+OK")) throw new PA(770, "POP server: " + line);
+            if (!line.StartsWith("+OK")) throw new EdiEngineException(770, "POP server: " + line);
             return line;
         }
 
@@ -138,8 +138,8 @@ namespace ibe160C {
                     if (events != null) events.FirePITrail(0, line);
                     return line;
                 }
-                if (!of()) throw new PA(770, "POP server closed the connection.");
-                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the POP server.");
+                if (!of()) throw new EdiEngineException(770, "POP server closed the connection.");
+                if (Ov.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the POP server.");
                 fp();
             }
         }

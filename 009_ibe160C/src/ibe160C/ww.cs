@@ -56,7 +56,7 @@ namespace ibe160C {
                 case 3: return Pb.DS(System.Uri.EscapeDataString(Pb.Dj(data)));
                 case 4: return Pb.DS(Pb.DB(data));
             }
-            throw new PA(101, "Unsupported encoding format: " + format);
+            throw new EdiEngineException(101, "Unsupported encoding format: " + format);
         }
 
         private byte[] Decode(byte[] data) {
@@ -66,7 +66,7 @@ namespace ibe160C {
                 case 3: return Pb.DS(System.Uri.UnescapeDataString(Pb.Dj(data)));
                 case 4: return Pb.DG(Pb.Dj(data));
             }
-            throw new PA(101, "Unsupported encoding format: " + format);
+            throw new EdiEngineException(101, "Unsupported encoding format: " + format);
         }
 
         /// <summary>Quoted-printable encoding of the bytes (lines of at most 76 characters).</summary>

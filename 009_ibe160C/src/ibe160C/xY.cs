@@ -23,7 +23,7 @@ namespace ibe160C {
         public void x(byte[] data) {
             buffer.P(data);
             Parse();
-            if (!G) throw new PA(193, "Invalid CMS data.");
+            if (!G) throw new EdiEngineException(193, "Invalid CMS data.");
         }
 
         /// <summary>Takes the next piece from offset; returns the bytes taken (all of them).</summary>

@@ -30,7 +30,7 @@ namespace ibe160C {
 
     private string Ring(string name) {
       string path = Path.Combine(homeDir, name);
-      if (!File.Exists(path)) throw new PA(665, "Keyring not found: " + path);
+      if (!File.Exists(path)) throw new EdiEngineException(665, "Keyring not found: " + path);
       return path;
     }
 
@@ -49,7 +49,7 @@ namespace ibe160C {
           if (key.IsEncryptionKey && !key.IsRevoked()) return key;
         }
       }
-      throw new PA(665, "No encryption key found for " + userId + ".");
+      throw new EdiEngineException(665, "No encryption key found for " + userId + ".");
     }
 
     /// <summary>The secret key to sign with: the first signing key of the ring named by the user id.</summary>
@@ -59,7 +59,7 @@ namespace ibe160C {
           if (key.IsSigningKey && !key.IsPrivateKeyEmpty) return key;
         }
       }
-      throw new PA(665, "No signing key found for " + userId + ".");
+      throw new EdiEngineException(665, "No signing key found for " + userId + ".");
     }
 
     /// <summary>The private part of a secret key, opened with the passphrase.</summary>
@@ -67,7 +67,7 @@ namespace ibe160C {
       try {
         return key.ExtractPrivateKey(passphrase.ToCharArray());
       } catch (PgpException ex) {
-        throw new PA(ex, 665, "Unable to open the secret key (bad passphrase?).");
+        throw new EdiEngineException(ex, 665, "Unable to open the secret key (bad passphrase?).");
       }
     }
 

@@ -47,7 +47,7 @@ namespace nsoftware.InEDI {
                 container.Add(this);
             }
 
-            // Failures of type PA while applying defaults are swallowed, so the constructor always
+            // Failures of type EdiEngineException while applying defaults are swallowed, so the constructor always
             // completes. Any defaults after the failing one are then left unset.
             try {
                 syncObj = new object();
@@ -69,7 +69,7 @@ namespace nsoftware.InEDI {
                 obj.SetTimeout(60);
                 obj.SetUser("");
             }
-            catch (ibe160C.PA) { }
+            catch (ibe160C.EdiEngineException) { }
 
             //verify licensing
             if (ibe160C.um.T()) {
@@ -316,7 +316,7 @@ namespace nsoftware.InEDI {
 			    // A handler exception is wrapped with error code -1 and reported through OnError.
 			    // That call runs directly on the current thread, not through InvokeThrough. The
 			    // wrapped exception is then handed to obj.z, so it is not lost.
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -350,7 +350,7 @@ namespace nsoftware.InEDI {
                 else OnDirList(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -380,7 +380,7 @@ namespace nsoftware.InEDI {
                 else OnEndTransfer(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -413,7 +413,7 @@ namespace nsoftware.InEDI {
             catch (System.Exception ex) {
 			    // This catch does not raise OnError again. That keeps a failing error handler from
 			    // recursing into itself.
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                 obj.z(ipex);
             }
         }
@@ -438,7 +438,7 @@ namespace nsoftware.InEDI {
                 else OnLog(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -469,7 +469,7 @@ namespace nsoftware.InEDI {
                 else OnPITrail(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -500,7 +500,7 @@ namespace nsoftware.InEDI {
                 else OnSignerCertInfo(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -536,7 +536,7 @@ namespace nsoftware.InEDI {
                 else OnSSLServerAuthentication(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -570,7 +570,7 @@ namespace nsoftware.InEDI {
                 else OnSSLStatus(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -600,7 +600,7 @@ namespace nsoftware.InEDI {
                 else OnStartTransfer(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -633,7 +633,7 @@ namespace nsoftware.InEDI {
                 else OnTransfer(this, e);
             }
             catch (System.Exception ex) {
-			    PA ipex = new PA(ex, -1, "External application error: " + ex.Message);
+			    EdiEngineException ipex = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 			    if (OnError != null) {
 				    As3receiverErrorEventArgs errorev = new As3receiverErrorEventArgs();
 				    errorev._ErrorCode = ipex.U();
@@ -660,7 +660,7 @@ namespace nsoftware.InEDI {
                 // later messages.
                 return new EDIAttachmentList(obj.GetAttachments(), true);
               }
-              catch (ibe160C.PA e) {
+              catch (ibe160C.EdiEngineException e) {
                 throw new InEDIException(e);
               }
             }
@@ -681,7 +681,7 @@ namespace nsoftware.InEDI {
                     // Certificate.
                     return val == null ? null : new Certificate(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -691,7 +691,7 @@ namespace nsoftware.InEDI {
                     // Assigning null passes null through to obj, which clears the certificate.
                     obj.SetCertificate((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -715,7 +715,7 @@ namespace nsoftware.InEDI {
                     ibe160C.Ivx val = (ibe160C.Ivx) obj.GetEDIData();
                     return val == null ? null : new EDIData(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -740,7 +740,7 @@ namespace nsoftware.InEDI {
                     ibe160C.Yl val = (ibe160C.Yl) obj.GetFirewall();
                     return val == null ? null : new Firewall(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -749,7 +749,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetFirewall((ibe160C.Yl)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -771,7 +771,7 @@ namespace nsoftware.InEDI {
                     ibe160C.Ilx val = (ibe160C.Ilx) obj.GetMDNReceipt();
                     return val == null ? null : new MDNReceipt(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -780,7 +780,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetMDNReceipt((ibe160C.Ilx)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -802,7 +802,7 @@ namespace nsoftware.InEDI {
                 // A new header list wrapper is built on every read.
                 return new HeaderList(obj.GetRequestHeaders(), false);
               }
-              catch (ibe160C.PA e) {
+              catch (ibe160C.EdiEngineException e) {
                 throw new InEDIException(e);
               }
             }
@@ -821,7 +821,7 @@ namespace nsoftware.InEDI {
                     ibe160C.nq val = (ibe160C.nq) obj.GetSignerCert();
                     return val == null ? null : new Certificate(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -830,7 +830,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetSignerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -853,7 +853,7 @@ namespace nsoftware.InEDI {
                     ibe160C.nq val = (ibe160C.nq) obj.GetSSLAcceptServerCert();
                     return val == null ? null : new Certificate(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -862,7 +862,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetSSLAcceptServerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -885,7 +885,7 @@ namespace nsoftware.InEDI {
                     ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).GetSSLCert();
                     return val == null ? null : new Certificate(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -894,7 +894,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetSSLCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -917,7 +917,7 @@ namespace nsoftware.InEDI {
                     ibe160C.nq val = (ibe160C.nq) obj.GetSSLServerCert();
                     return val == null ? null : new Certificate(val);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -943,7 +943,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetAS3From();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -962,7 +962,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetAS3To();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -981,7 +981,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetAS3VersionIncoming();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -998,7 +998,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetAS3VersionOutgoing();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1007,7 +1007,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetAS3VersionOutgoing(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1025,7 +1025,7 @@ namespace nsoftware.InEDI {
                 try {
                     return (As3receiverCompressionFormats)((ibe160C.As2ReceiverEngine)obj).GetCompressionFormat();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1043,7 +1043,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.IsConnected();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1054,7 +1054,7 @@ namespace nsoftware.InEDI {
                     // storing a flag.
                     obj.SetConnected(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI {
                     // the command through obj.
                     return "";
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1082,7 +1082,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetFTPCommand(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1100,7 +1100,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetFTPLastReply();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1118,7 +1118,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLocalHost();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1127,7 +1127,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetLocalHost(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1143,7 +1143,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLogDirectory();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1152,7 +1152,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetLogDirectory(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1170,7 +1170,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLogFile();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1187,7 +1187,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetMDNTo();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1196,7 +1196,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetMDNTo(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1214,7 +1214,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetMessageId();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1231,7 +1231,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.IsPassive();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1240,7 +1240,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetPassive(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1257,7 +1257,7 @@ namespace nsoftware.InEDI {
                     // The password is returned as plain text from obj.
                     return obj.GetPassword();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1266,7 +1266,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetPassword(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1282,7 +1282,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetRemoteHost();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1291,7 +1291,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetRemoteHost(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1307,7 +1307,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetRemotePath();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1316,7 +1316,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetRemotePath(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1335,7 +1335,7 @@ namespace nsoftware.InEDI {
                     // the property grid.
                     return obj.GetRemotePort();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1344,7 +1344,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetRemotePort(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1360,7 +1360,7 @@ namespace nsoftware.InEDI {
                 try {
                     return (byte[]) obj.GetRequestB();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1371,7 +1371,7 @@ namespace nsoftware.InEDI {
                     // stored request. Null is passed through as null.
                     obj.SetRequestB((byte[])(value == null ? null : value.Clone()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1389,7 +1389,7 @@ namespace nsoftware.InEDI {
                     // between a set and a get can give back a different string.
                     return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).GetCharset());
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1399,7 +1399,7 @@ namespace nsoftware.InEDI {
                     // The string is encoded with the current charset before it is stored as bytes.
                     obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1410,7 +1410,7 @@ namespace nsoftware.InEDI {
                 // offset 4 with length 10 keeps bytes 4 to 13.
                 obj.SetRequestB(ibe160C.Pb.o((byte[]) value, offset, length));
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1425,7 +1425,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetRequestHeadersString();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1436,7 +1436,7 @@ namespace nsoftware.InEDI {
                     // through Request, RequestB or SetRequest.
                     obj.SetRequestHeadersString(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1455,7 +1455,7 @@ namespace nsoftware.InEDI {
                     // Holds the result of the last ParseRequest call and reads 0 by default.
                     return obj.GetScanResult();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1472,7 +1472,7 @@ namespace nsoftware.InEDI {
                 try {
                     return (As3receiverSSLStartModes)obj.GetSSLStartMode();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1483,7 +1483,7 @@ namespace nsoftware.InEDI {
                     // value with no enum member therefore reads back as that raw number.
                     obj.SetSSLStartMode((int)value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1499,7 +1499,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetTimeout();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1509,7 +1509,7 @@ namespace nsoftware.InEDI {
                     // Timeout starts at 60.
                     obj.SetTimeout(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1525,7 +1525,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetUser();
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1534,7 +1534,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetUser(value);
                 }
-                catch (ibe160C.PA e) {
+                catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
                 }
             }
@@ -1555,11 +1555,11 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                // Abort goes to obj like every other method. Its PA failures surface as
+                // Abort goes to obj like every other method. Its EdiEngineException failures surface as
                 // InEDIAs3receiverException, the same as the other calls.
                 obj.Abort();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1578,7 +1578,7 @@ namespace nsoftware.InEDI {
             try {
                 return ((ibe160C.um)obj).Config(configurationString);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1594,7 +1594,7 @@ namespace nsoftware.InEDI {
                 // receipt is then read from MDNReceipt.
                 obj.CreateMDNReceipt(headers, MDN, message);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1608,7 +1608,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.DeleteFile(fileName);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1624,7 +1624,7 @@ namespace nsoftware.InEDI {
                 // fills in.
                 obj.GetFileSize(fileName);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1640,7 +1640,7 @@ namespace nsoftware.InEDI {
                 // fills in.
                 obj.GetFileTime(fileName);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1656,7 +1656,7 @@ namespace nsoftware.InEDI {
                 // return value.
                 obj.ListDirectory(filesToList);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1671,7 +1671,7 @@ namespace nsoftware.InEDI {
                 // Entries arrive through OnDirList, like ListDirectory.
                 obj.ListDirectoryLong(filesToList);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1685,7 +1685,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.Logoff();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1699,7 +1699,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.Logon();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1714,7 +1714,7 @@ namespace nsoftware.InEDI {
                 // The outcome of parsing is read afterwards from ScanResult.
                 obj.ParseRequest();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1728,7 +1728,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.ProcessRequest();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1744,7 +1744,7 @@ namespace nsoftware.InEDI {
                 // or SetRequest held.
                 obj.ReadRequest(filename);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1760,7 +1760,7 @@ namespace nsoftware.InEDI {
                 // and are not touched here.
                 obj.Reset();
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }
@@ -1775,7 +1775,7 @@ namespace nsoftware.InEDI {
                 // The filename is passed to obj unchanged.
                 obj.SendResponse(filename);
             }
-            catch (ibe160C.PA e) {
+            catch (ibe160C.EdiEngineException e) {
                 throw new InEDIAs3receiverException(e);
             }
         }

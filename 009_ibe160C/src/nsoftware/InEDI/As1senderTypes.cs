@@ -11,7 +11,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>Error raised by As1sender.</summary>
   public class InEDIAs1senderException : InEDIException {
-    internal InEDIAs1senderException(ibe160C.PA e) : base(e) {
+    internal InEDIAs1senderException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 }

@@ -50,13 +50,13 @@ namespace nsoftware.InEDI {
 				syncObj = new Object();
 				obj = new As2ReceiverEngine(this, syncObj);
 				// Empty values set the incoming, log and restart directories and the raw header
-				// string to a known starting state. A PA thrown while building obj is swallowed,
+				// string to a known starting state. A EdiEngineException thrown while building obj is swallowed,
 				// so obj can be null afterwards and later calls would fail on it.
 				obj.SetIncomingDirectory("");
 				obj.SetLogDirectory("");
 				obj.SetRequestHeadersString("");
 				obj.SetRestartDirectory("");
-			} catch (PA) {}
+			} catch (EdiEngineException) {}
 			// In design mode no license check is made and the check on later method calls is
 			// marked as done.
 			if (um.T()) { //designmode
@@ -276,7 +276,7 @@ namespace nsoftware.InEDI {
 					else OnCEMRequest(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -312,7 +312,7 @@ namespace nsoftware.InEDI {
 					else OnCEMResponse(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -354,7 +354,7 @@ namespace nsoftware.InEDI {
 					else OnEDIDataInfo(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -397,7 +397,7 @@ namespace nsoftware.InEDI {
 					else OnError(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					obj.z(pex);
 				}
         	}
@@ -427,7 +427,7 @@ namespace nsoftware.InEDI {
 					else OnLog(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -464,7 +464,7 @@ namespace nsoftware.InEDI {
 					else OnRecipientInfo(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -500,7 +500,7 @@ namespace nsoftware.InEDI {
 					else OnSignerCertInfo(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -543,7 +543,7 @@ namespace nsoftware.InEDI {
 					else OnSSLServerAuthentication(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -579,7 +579,7 @@ namespace nsoftware.InEDI {
 					else OnSSLStatus(this, arg);
 				}
 				catch (Exception ec) {
-					PA pex = new PA(ec, -1, "External application error: " + ec.Message);
+					EdiEngineException pex = new EdiEngineException(ec, -1, "External application error: " + ec.Message);
 					if(OnError != null) {
 						As2receiverErrorEventArgs errarg = new As2receiverErrorEventArgs();
 						errarg._ErrorCode = pex.U();
@@ -599,7 +599,7 @@ namespace nsoftware.InEDI {
 					// instead of reading the property in a loop.
 					return new EDIAttachmentList(obj.GetAttachments(), true);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIException(e);
 				}
 			}
@@ -611,7 +611,7 @@ namespace nsoftware.InEDI {
 				try {
 					return new CEMDetailList(obj.GetCEMDetails(), false);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIException(e);
 				}
 			}
@@ -624,7 +624,7 @@ namespace nsoftware.InEDI {
 					ibe160C.nq temp = obj.GetCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -632,7 +632,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetCertificate((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -654,7 +654,7 @@ namespace nsoftware.InEDI {
 					ibe160C.Ivx temp = obj.GetEDIData();
 					return (temp != null) ? new EDIData(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -675,7 +675,7 @@ namespace nsoftware.InEDI {
 					ibe160C.Yl temp = obj.GetFirewall();
 					return (temp != null) ? new Firewall(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -683,7 +683,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetFirewall((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -701,7 +701,7 @@ namespace nsoftware.InEDI {
 					ibe160C.Ilx temp = obj.GetMDNReceipt();
 					return (temp != null) ? new MDNReceipt(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -709,7 +709,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMDNReceipt((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -726,7 +726,7 @@ namespace nsoftware.InEDI {
 				try {
 					return new HeaderList(obj.GetRequestHeaders(), false);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIException(e);
 				}
 			}
@@ -739,7 +739,7 @@ namespace nsoftware.InEDI {
 					ibe160C.nq temp = obj.GetRolloverCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -747,7 +747,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetRolloverCertificate((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -765,7 +765,7 @@ namespace nsoftware.InEDI {
 					ibe160C.nq temp = obj.GetSignerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -773,7 +773,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignerCert((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -791,7 +791,7 @@ namespace nsoftware.InEDI {
 					ibe160C.nq temp = obj.GetSSLAcceptServerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -799,7 +799,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSSLAcceptServerCert((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -817,7 +817,7 @@ namespace nsoftware.InEDI {
 					ibe160C.nq temp = obj.GetSSLCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -825,7 +825,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSSLCert((value != null) ? value.Unwrap(): null);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -842,7 +842,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetAS2From();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -854,7 +854,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetAS2To();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -866,7 +866,7 @@ namespace nsoftware.InEDI {
 				try {
 					return (As2receiverCompressionFormats) obj.GetCompressionFormat();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -878,7 +878,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetIncomingDirectory();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -886,7 +886,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetIncomingDirectory( value);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -898,7 +898,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetLocalHost();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -906,7 +906,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetLocalHost( value);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -918,7 +918,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetLogDirectory();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -926,7 +926,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetLogDirectory( value);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -938,7 +938,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetLogFile();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -950,7 +950,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetMDNTo();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -962,7 +962,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetMessageId();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -974,7 +974,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetReceiptDeliveryOption();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -986,7 +986,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetRequestB();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -996,7 +996,7 @@ namespace nsoftware.InEDI {
 					// the stored request. The getter returns obj's array directly.
 					obj.SetRequestB(((value == null) ? (byte[])null : (byte[])value.Clone()));
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1011,7 +1011,7 @@ namespace nsoftware.InEDI {
 					// cannot represent every character.
 					return ibe160C.Kb.U(obj.GetRequestB(), obj.GetAS2From());
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1020,7 +1020,7 @@ namespace nsoftware.InEDI {
 					
 		            obj.SetRequestB(ibe160C.Kb.b(value, obj.GetAS2From()));
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1034,7 +1034,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.SetRequestB(ibe160C.Pb.o(value, offset, length));
             }
-			catch (PA e) {
+			catch (EdiEngineException e) {
 				throw new InEDIAs2receiverException(e);
 			}
         }
@@ -1045,7 +1045,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetRequestHeadersString();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1053,7 +1053,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetRequestHeadersString( value);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1065,7 +1065,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetRestartDirectory();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetRestartDirectory( value);
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1085,7 +1085,7 @@ namespace nsoftware.InEDI {
 				try {
 					return obj.GetScanResult();
 				}
-				catch (PA e) {
+				catch (EdiEngineException e) {
 					throw new InEDIAs2receiverException(e);
 				}
 			}
@@ -1102,7 +1102,7 @@ public void AckRequest() {
 	try {
 		obj.AckRequest();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1116,7 +1116,7 @@ public string Config(string configurationString) {
 	try {
 		return ((um)obj).Config(configurationString);
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1126,7 +1126,7 @@ public void CreateMDNReceipt(string headers, string MDN, string message) {
 	try {
 		obj.CreateMDNReceipt(headers, MDN, message);
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1136,7 +1136,7 @@ public void ParseRequest() {
 	try {
 		obj.ParseRequest();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1146,7 +1146,7 @@ public void ProcessRequest() {
 	try {
 		obj.ProcessRequest();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1156,7 +1156,7 @@ public void ProcessRestartRequest() {
 	try {
 		obj.ProcessRestartRequest();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1166,7 +1166,7 @@ public void ReadRequest() {
 	try {
 		obj.ReadRequest();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1176,7 +1176,7 @@ public void Reset() {
 	try {
 		obj.Reset();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1190,7 +1190,7 @@ public void SendAsyncMDN(string remoteURL, byte[] MDNReceipt, string MDNReceiptH
 	try {
 		obj.SendAsyncMDN(remoteURL, MDNReceipt, MDNReceiptHeaders);
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1200,7 +1200,7 @@ public void SendResponse() {
 	try {
 		obj.SendResponse();
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1213,7 +1213,7 @@ public void SetRequestStream(System.IO.Stream inputStream) {
 	try {
 		obj.SetRequestStream(inputStream);
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }
@@ -1223,7 +1223,7 @@ public void SetTPInfo(string profile) {
 	try {
 		obj.SetTPInfo(profile);
 	}
-	catch (PA e) {
+	catch (EdiEngineException e) {
 		throw new InEDIAs2receiverException(e);
 	}
 }

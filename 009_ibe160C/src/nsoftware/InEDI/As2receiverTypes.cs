@@ -6,7 +6,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>Error raised by As2receiver.</summary>
     public class InEDIAs2receiverException : InEDIException {
-        internal InEDIAs2receiverException(ibe160C.PA e) : base(e) {
+        internal InEDIAs2receiverException(ibe160C.EdiEngineException e) : base(e) {
         }
     }
 

@@ -82,7 +82,7 @@ namespace nsoftware.InEDI {
         ((ibe160C.Cb)obj).SetURL("");
         obj.SetUserAgent("EDI Integrator AS2Sender Component - www.nsoftware.com");
       }
-      catch (PA) {
+      catch (EdiEngineException) {
       }
 
       // There are four licensing paths, tried in order. If um.T() is true, validation is skipped.
@@ -224,7 +224,7 @@ namespace nsoftware.InEDI {
           // A handler's exception is wrapped with code -1 and an "External application error"
           // prefix. It is reported through OnError, if anyone subscribes, and then handed to obj.
           // Every Fire method except FireError handles handler exceptions this way.
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -265,7 +265,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -304,7 +304,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -348,7 +348,7 @@ namespace nsoftware.InEDI {
           // This is the same wrapping as in the other Fire methods, except that OnError is not
           // raised again here. That keeps a failing error handler from calling itself over and
           // over.
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           obj.z(cpException);
         }
       }
@@ -383,7 +383,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -424,7 +424,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -473,7 +473,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -522,7 +522,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -564,7 +564,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -603,7 +603,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -648,7 +648,7 @@ namespace nsoftware.InEDI {
           }
         }
         catch (Exception ex) {
-          PA cpException = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException cpException = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As2senderErrorEventArgs errorArgs = new As2senderErrorEventArgs();
             errorArgs._ErrorCode = cpException.U();
@@ -699,11 +699,11 @@ namespace nsoftware.InEDI {
       get {
         try {
           // Each get returns a new list wrapper over obj's collection, so changes made through the
-          // wrapper go to the component. The collection getters rethrow PA as InEDIException, not
+          // wrapper go to the component. The collection getters rethrow EdiEngineException as InEDIException, not
           // InEDIAs2senderException.
           return new EDIAttachmentList(obj.GetAttachments(), false);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIException(e);
         }
       }
@@ -723,7 +723,7 @@ namespace nsoftware.InEDI {
         try {
           return new CEMDetailList(obj.GetCEMDetails(), false);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIException(e);
         }
       }
@@ -743,7 +743,7 @@ namespace nsoftware.InEDI {
         try {
           return new HTTPCookieList(obj.GetCookies(), false);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIException(e);
         }
       }
@@ -766,7 +766,7 @@ namespace nsoftware.InEDI {
           // than unwrapping it.
           return val != null ? new EDIData(val) : (EDIData)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -774,7 +774,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetEDIData((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -803,7 +803,7 @@ namespace nsoftware.InEDI {
           Yl val = obj.oo();
           return val != null ? new Firewall(val) : (Firewall)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -811,7 +811,7 @@ namespace nsoftware.InEDI {
         try {
           obj.Bx((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -836,7 +836,7 @@ namespace nsoftware.InEDI {
           Ilx val = obj.GetMDNReceipt();
           return val != null ? new MDNReceipt(val) : (MDNReceipt)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -844,7 +844,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetMDNReceipt((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -869,7 +869,7 @@ namespace nsoftware.InEDI {
           wO val = obj.GetProxy();
           return val != null ? new Proxy(val) : (Proxy)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -877,7 +877,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetProxy((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -903,7 +903,7 @@ namespace nsoftware.InEDI {
           nq val = obj.GetReceiptSignerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -911,7 +911,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetReceiptSignerCert((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -935,7 +935,7 @@ namespace nsoftware.InEDI {
         try {
           return new CertificateList(obj.GetRecipientCerts(), false);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIException(e);
         }
       }
@@ -957,7 +957,7 @@ namespace nsoftware.InEDI {
           nq val = obj.GetRolloverSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -965,7 +965,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetRolloverSigningCert((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -991,7 +991,7 @@ namespace nsoftware.InEDI {
           nq val = obj.GetSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -999,7 +999,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSigningCert((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1025,7 +1025,7 @@ namespace nsoftware.InEDI {
           nq val = obj.GetSSLAcceptServerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1033,7 +1033,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSSLAcceptServerCert((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1059,7 +1059,7 @@ namespace nsoftware.InEDI {
           nq val = obj.cW();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1067,7 +1067,7 @@ namespace nsoftware.InEDI {
         try {
           obj.cR((value == null) ? null : (value.Unwrap()));
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1093,7 +1093,7 @@ namespace nsoftware.InEDI {
           nq val = obj.vQ();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1121,7 +1121,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetAS2From();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1129,7 +1129,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetAS2From(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1148,7 +1148,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetAS2To();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1156,7 +1156,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetAS2To(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1180,7 +1180,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetAS2Version();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1200,7 +1200,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetAsyncMDNInfoDir();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1208,7 +1208,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetAsyncMDNInfoDir(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1227,7 +1227,7 @@ namespace nsoftware.InEDI {
         try {
           return (As2senderCompressionFormats)obj.GetCompressionFormat();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1235,7 +1235,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetCompressionFormat((int)value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1254,7 +1254,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetEncryptionAlgorithm();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1262,7 +1262,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetEncryptionAlgorithm(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1281,7 +1281,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetEtag();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1289,7 +1289,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetEtag(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1309,7 +1309,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.jo();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1317,7 +1317,7 @@ namespace nsoftware.InEDI {
         try {
           obj.Pz(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1337,7 +1337,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetLocalHost();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1345,7 +1345,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetLocalHost(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1364,7 +1364,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetLogDirectory();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1372,7 +1372,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetLogDirectory(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1393,7 +1393,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetLogFile();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1413,7 +1413,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetMDNDeliveryOption();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1421,7 +1421,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetMDNDeliveryOption(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1440,7 +1440,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetMDNOptions();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1448,7 +1448,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetMDNOptions(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1467,7 +1467,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetMDNTo();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1475,7 +1475,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetMDNTo(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1495,7 +1495,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetMessageId();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1503,7 +1503,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetMessageId(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1522,7 +1522,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetOriginalContentMIC();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1530,7 +1530,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetOriginalContentMIC(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1549,7 +1549,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetRestartDirectory();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1557,7 +1557,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetRestartDirectory(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1576,7 +1576,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetSignatureAlgorithm();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1584,7 +1584,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSignatureAlgorithm(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1603,7 +1603,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetSubject();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1611,7 +1611,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSubject(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1632,7 +1632,7 @@ namespace nsoftware.InEDI {
           // through obj.SetTimeout. Both must keep referring to the same value.
           return ((ibe160C.Jt)obj).GetTimeout();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1640,7 +1640,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetTimeout(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1661,7 +1661,7 @@ namespace nsoftware.InEDI {
           // the same way.
           return ((ibe160C.Cb)obj).GetURL();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1669,7 +1669,7 @@ namespace nsoftware.InEDI {
         try {
           ((ibe160C.Cb)obj).SetURL(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1688,7 +1688,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetUserAgent();
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1696,7 +1696,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetUserAgent(value);
         }
-        catch(PA e) {
+        catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
         }
       }
@@ -1723,11 +1723,11 @@ namespace nsoftware.InEDI {
       // "NodeID" is handled here and never reaches obj's configuration handler.
       if(configurationString == "NodeID") { return ibe160C.J.m(); }
       try {
-        // Errors of type PA from obj are rethrown as InEDIAs2senderException, as in every property
+        // Errors of type EdiEngineException from obj are rethrown as InEDIAs2senderException, as in every property
         // and method below.
         return ((um)obj).Config(configurationString);
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1740,7 +1740,7 @@ namespace nsoftware.InEDI {
       try {
         obj.DoEvents();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1754,7 +1754,7 @@ namespace nsoftware.InEDI {
       try {
         obj.cI();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1768,7 +1768,7 @@ namespace nsoftware.InEDI {
       try {
         obj.Post();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1782,7 +1782,7 @@ namespace nsoftware.InEDI {
       try {
         obj.ReadAsyncReceipt();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1796,7 +1796,7 @@ namespace nsoftware.InEDI {
       try {
         obj.ca();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1810,7 +1810,7 @@ namespace nsoftware.InEDI {
       try {
         obj.Restart();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1824,7 +1824,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SendCEMRequest(requestId);
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1838,7 +1838,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SendCEMResponse(requestId);
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1852,7 +1852,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SetRequestHeader(headerName, headerValue);
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1866,7 +1866,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SetTPInfo(profile);
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }
@@ -1880,7 +1880,7 @@ namespace nsoftware.InEDI {
       try {
         obj.VerifyReceipt();
       }
-      catch(PA e) {
+      catch(EdiEngineException e) {
         throw new InEDIAs2senderException(e);
       }
     }

@@ -7,7 +7,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>Error raised by As3receiver.</summary>
   public class InEDIAs3receiverException : InEDIException {
-    internal InEDIAs3receiverException(ibe160C.PA e) : base(e) {
+    internal InEDIAs3receiverException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 }

@@ -71,7 +71,7 @@ try {
         obj.SetTokenPasswordType(0);
         obj.SetTokenUser("");
         obj.SetURL("");
-      } catch (PA) { }
+      } catch (EdiEngineException) { }
 	  
       // License checks run after the inner object exists. The first branch that applies marks the
       // key as checked, so later method calls skip the check.
@@ -281,7 +281,7 @@ try {
           // Exceptions thrown by user handlers are wrapped with error code -1 and an "External
           // application error" prefix. They are reported through OnError and then handed to the
           // inner object rather than thrown to the caller of this method.
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           // OnError is checked separately because the failing handler may belong to another event
           // while no error handler is attached.
           if (OnError != null) {
@@ -313,7 +313,7 @@ try {
           } else
             OnDisconnected(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -342,7 +342,7 @@ try {
           } else
             OnEndTransfer(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -374,7 +374,7 @@ try {
         } catch (Exception ex) {
           // This method does not raise OnError again, because a throwing error handler would
           // otherwise recurse into itself.
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           obj.z(ev2);
         }
       }
@@ -398,7 +398,7 @@ try {
           } else
             OnHeader(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -428,7 +428,7 @@ try {
           } else
             OnLog(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -460,7 +460,7 @@ try {
           } else
             OnRecipientInfo(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -494,7 +494,7 @@ try {
           } else
             OnSetCookie(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -525,7 +525,7 @@ try {
           } else
             OnSignerCertInfo(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -560,7 +560,7 @@ try {
           } else
             OnSSLServerAuthentication(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -593,7 +593,7 @@ try {
           } else
             OnSSLStatus(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -622,7 +622,7 @@ try {
           } else
             OnStartTransfer(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -654,7 +654,7 @@ try {
           } else
             OnTransfer(this, e);
         } catch (Exception ex) {
-          PA ev2 = new PA(ex, -1, "External application error: " + ex.Message);
+          EdiEngineException ev2 = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             As4clientErrorEventArgs errArgs2 = new As4clientErrorEventArgs();
             errArgs2._ErrorCode = ev2.U();
@@ -681,12 +681,12 @@ try {
           // gives null.
           IvJ retVal = obj.GetAS4From();
           return retVal == null ? null : new EBPartyInfo(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         // Assigning null passes null through to clear the value, not an empty party.
         try {obj.SetAS4From(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -710,11 +710,11 @@ try {
         try {
           IvJ retVal = obj.GetAS4To();
           return retVal == null ? null : new EBPartyInfo(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetAS4To(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -734,11 +734,11 @@ try {
         try {
           nq retVal = obj.GetCertificate();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetCertificate(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -760,7 +760,7 @@ try {
           // reference comparison between two reads fails. Failures here throw the general
           // InEDIException, not the component-specific one.
           return new HTTPCookieList(obj.GetCookies(), false);
-        }catch (PA e) { throw new InEDIException(e); }
+        }catch (EdiEngineException e) { throw new InEDIException(e); }
     }
     }
 
@@ -774,7 +774,7 @@ try {
       get {
         try {
           return new EBDataList(obj.GetEDIData(), false);
-        }catch (PA e) { throw new InEDIException(e); }
+        }catch (EdiEngineException e) { throw new InEDIException(e); }
     }
     }
 
@@ -788,7 +788,7 @@ try {
       get {
         try {
           return new EBErrorList(obj.GetErrors(), false);
-        }catch (PA e) { throw new InEDIException(e); }
+        }catch (EdiEngineException e) { throw new InEDIException(e); }
     }
     }
 
@@ -803,11 +803,11 @@ try {
         try {
           Yl retVal = obj.oo();
           return retVal == null ? null : new Firewall(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.Bx(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -826,7 +826,7 @@ try {
       get {
         try {
           return new EBPropertyList(obj.GetMessageProperties(), false);
-        }catch (PA e) { throw new InEDIException(e); }
+        }catch (EdiEngineException e) { throw new InEDIException(e); }
     }
     }
 
@@ -841,11 +841,11 @@ try {
         try {
           wO retVal = obj.GetProxy();
           return retVal == null ? null : new Proxy(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetProxy(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -865,11 +865,11 @@ try {
         try {
           Ivn retVal = obj.GetReceipt();
           return retVal == null ? null : new EBReceipt(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetReceipt(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -888,7 +888,7 @@ try {
       get {
         try {
           return new CertificateList(obj.GetRecipientCerts(), false);
-        }catch (PA e) { throw new InEDIException(e); }
+        }catch (EdiEngineException e) { throw new InEDIException(e); }
     }
     }
 
@@ -903,11 +903,11 @@ try {
         try {
           nq retVal = obj.GetSignerCert();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetSignerCert(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -927,11 +927,11 @@ try {
         try {
           nq retVal = obj.GetSigningCert();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.SetSigningCert(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -951,11 +951,11 @@ try {
         try {
           nq retVal = obj.vm();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.Tm(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -975,11 +975,11 @@ try {
         try {
           nq retVal = obj.cW();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try {obj.cR(value == null ? null : value.Unwrap());}
-        catch (PA e){ throw new InEDIAs4clientException(e);}
+        catch (EdiEngineException e){ throw new InEDIAs4clientException(e);}
       }
     }
 
@@ -1000,7 +1000,7 @@ try {
         try {
           nq retVal = obj.vQ();
           return retVal == null ? null : new Certificate(retVal);
-        }catch (PA e) { throw new InEDIAs4clientException(e); }
+        }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1021,11 +1021,11 @@ try {
     public string AgreementRef {
       get {
         try { return obj.GetAgreementRef(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetAgreementRef(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1038,11 +1038,11 @@ try {
     public string AsyncReceiptInfoDir {
       get {
         try { return obj.GetAsyncReceiptInfoDir(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetAsyncReceiptInfoDir(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1057,10 +1057,10 @@ try {
         // The stored integer is cast without a range check, so an unexpected inner value gives an
         // undefined enum member instead of an error.
         try { return (As4clientCompressionFormats) obj.GetCompressionFormat(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       } set {
         try { obj.SetCompressionFormat((int)value); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1073,11 +1073,11 @@ try {
     public string ConversationId {
       get {
         try { return obj.GetConversationId(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetConversationId(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1090,11 +1090,11 @@ try {
     public string EncryptionAlgorithm {
       get {
         try { return obj.GetEncryptionAlgorithm(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetEncryptionAlgorithm(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1107,11 +1107,11 @@ try {
     public string IncomingDirectory {
       get {
         try { return obj.GetIncomingDirectory(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetIncomingDirectory(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1124,11 +1124,11 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string LocalHost {
       get {
         try { return obj.GetLocalHost(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetLocalHost(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1141,11 +1141,11 @@ try {
     public string LogDirectory {
       get {
         try { return obj.GetLogDirectory(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetLogDirectory(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1159,7 +1159,7 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string LogFile {
       get {
         try { return obj.GetLogFile(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1172,11 +1172,11 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string MessageId {
       get {
         try { return obj.GetMessageId(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.Ih(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1189,11 +1189,11 @@ try {
     public string MPC {
       get {
         try { return obj.GetMPC(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetMPC(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1206,11 +1206,11 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string OriginalSOAPMessage {
       get {
         try { return obj.GetOriginalSOAPMessage(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetOriginalSOAPMessage(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1223,11 +1223,11 @@ try {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]    public string OriginalSOAPMessageId {
       get {
         try { return obj.GetOriginalSOAPMessageId(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetOriginalSOAPMessageId(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1240,10 +1240,10 @@ try {
     public As4clientProfiles Profile{
       get {
         try { return (As4clientProfiles) obj.GetProfile(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       } set {
         try { obj.SetProfile((int)value); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1256,10 +1256,10 @@ try {
     public As4clientReceiptReplyModes ReceiptReplyMode{
       get {
         try { return (As4clientReceiptReplyModes) obj.GetReceiptReplyMode(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       } set {
         try { obj.SetReceiptReplyMode((int)value); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1272,11 +1272,11 @@ try {
     public string RefToMessageId {
       get {
         try { return obj.GetRefToMessageId(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetRefToMessageId(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1289,11 +1289,11 @@ try {
     public string Service {
       get {
         try { return obj.GetService(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetService(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1306,11 +1306,11 @@ try {
     public string ServiceAction {
       get {
         try { return obj.GetServiceAction(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetServiceAction(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1323,11 +1323,11 @@ try {
     public string ServiceType {
       get {
         try { return obj.GetServiceType(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetServiceType(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1340,11 +1340,11 @@ try {
     public string SignatureAlgorithm {
       get {
         try { return obj.GetSignatureAlgorithm(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetSignatureAlgorithm(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1358,11 +1358,11 @@ try {
       get {
         // Reads through an interface cast while the setter calls the inner object directly.
         try { return ((Jt)obj).GetTimeout(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetTimeout(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1375,11 +1375,11 @@ try {
     public string TokenPassword {
       get {
         try { return obj.GetTokenPassword(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetTokenPassword(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1392,10 +1392,10 @@ try {
     public As4clientTokenPasswordTypes TokenPasswordType{
       get {
         try { return (As4clientTokenPasswordTypes) obj.GetTokenPasswordType(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       } set {
         try { obj.SetTokenPasswordType((int)value); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1408,11 +1408,11 @@ try {
     public string TokenUser {
       get {
         try { return obj.GetTokenUser(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetTokenUser(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1425,11 +1425,11 @@ try {
     public string URL {
       get {
         try { return obj.GetURL(); }
-        catch (PA e) { throw new InEDIAs4clientException(e); }
+        catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
       set {
         try { obj.SetURL(value); }
-        catch(PA e) { throw new InEDIAs4clientException(e); }
+        catch(EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
     }
 
@@ -1449,7 +1449,7 @@ try {
         // Other configuration strings are passed to the inner object unchanged, and its errors are
         // rethrown as the component exception type.
         return ((um)obj).Config(configurationString);
-      }catch (PA e) { throw new InEDIAs4clientException(e); }
+      }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Processes events from the internal message queue.
@@ -1462,7 +1462,7 @@ try {
 	// Inner errors from every method are rethrown as InEDIAs4clientException so callers catch a
 	// single type.
 	try {obj.DoEvents();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Cancels the current method.
@@ -1475,7 +1475,7 @@ try {
 	// Intended to be called from another thread or from an event handler while a send or receive
 	// is running.
 	try {obj.cI();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Receives a SOAP with attachments message.
@@ -1486,7 +1486,7 @@ try {
         this.rtk_pass = true;
       }
 	try {obj.ReceiveFiles();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Reset the component.
@@ -1498,7 +1498,7 @@ try {
       }
 	// Returns the inner state to its defaults, which may drop data set earlier through properties.
 	try {obj.ca();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Sends the EDI data in a SOAP with attachments message.
@@ -1509,7 +1509,7 @@ try {
         this.rtk_pass = true;
       }
 	try {obj.SendFiles();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     /// <summary> Sends a receipt.
@@ -1520,7 +1520,7 @@ try {
         this.rtk_pass = true;
       }
 	try {obj.SendReceipt();}
-      catch (PA e) { throw new InEDIAs4clientException(e); }
+      catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
     }
 
     }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace nsoftware.InEDI {
   /// <summary>Error raised by As4client; carries the engine error's code and text.</summary>
   public class InEDIAs4clientException : InEDIException {
-    internal InEDIAs4clientException(ibe160C.PA e) : base(e) {
+    internal InEDIAs4clientException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 
@@ -91,7 +91,7 @@ namespace nsoftware.InEDI {
 
 namespace nsoftware.InEDI.EdiCore {
   /// <summary>The engine's error as the item wrappers of InEDI.cs catch it.</summary>
-  internal class CoreException : ibe160C.PA {
+  internal class CoreException : ibe160C.EdiEngineException {
     public CoreException(int code, string message) : base(code, message) {
     }
   }

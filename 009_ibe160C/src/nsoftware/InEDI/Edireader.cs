@@ -109,7 +109,7 @@ namespace nsoftware.InEDI {
         obj.SetInputData("");
         obj.SetSchemaFormat(0);
         obj.SetXPath("");
-      } catch (ibe160C.PA) {
+      } catch (ibe160C.EdiEngineException) {
         // Ignore exceptions when setting initial state
       }      if (ibe160C.um.T()) {
         rtk_pass = true;
@@ -657,7 +657,7 @@ namespace nsoftware.InEDI {
         catch (Exception oException) {
           // Any exception from a caller's handler is wrapped with code -1 and the prefix "External
           // application error: " so it is reported the same way as the parser's own errors.
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           // OnError is raised directly here, not through FireError, so this report never goes
           // through the invoking control.
           if (OnError != null) {
@@ -706,7 +706,7 @@ namespace nsoftware.InEDI {
             OnEndInterchange(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -745,7 +745,7 @@ namespace nsoftware.InEDI {
             OnEndLoop(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -792,7 +792,7 @@ namespace nsoftware.InEDI {
             OnEndTransaction(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -837,7 +837,7 @@ namespace nsoftware.InEDI {
         catch (Exception oException) {
           // Unlike the other firing methods, a failure inside the OnError handler itself is not
           // reported again through OnError, which would recurse; it only goes to the inner parser.
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           obj.z(ex);
         }
       }
@@ -873,7 +873,7 @@ namespace nsoftware.InEDI {
             OnResolveSchema(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -919,7 +919,7 @@ namespace nsoftware.InEDI {
             OnSegment(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -963,7 +963,7 @@ namespace nsoftware.InEDI {
             OnStartFunctionalGroup(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -1008,7 +1008,7 @@ namespace nsoftware.InEDI {
             OnStartInterchange(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -1049,7 +1049,7 @@ namespace nsoftware.InEDI {
             OnStartLoop(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -1095,7 +1095,7 @@ namespace nsoftware.InEDI {
             OnStartTransaction(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -1149,7 +1149,7 @@ namespace nsoftware.InEDI {
             OnWarning(this, e);
         }
         catch (Exception oException) {
-          ibe160C.PA ex = new ibe160C.PA(oException, -1, "External application error: " + oException.Message);
+          ibe160C.EdiEngineException ex = new ibe160C.EdiEngineException(oException, -1, "External application error: " + oException.Message);
           if (OnError != null) {
             EdireaderErrorEventArgs f = new EdireaderErrorEventArgs();
             f._ErrorCode = ex.U();
@@ -1181,7 +1181,7 @@ namespace nsoftware.InEDI {
           // properties throw InEDIEdireaderException.
           return new EDIElementList(obj.GetXElements(), true);
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIException(e);
         }
     }
@@ -1208,7 +1208,7 @@ namespace nsoftware.InEDI {
           // that has no named member still comes back as that number.
           return (EdireaderBuildDOMs) obj.GetBuildDOM();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1218,7 +1218,7 @@ namespace nsoftware.InEDI {
           // the enum members must match what the inner object expects.
           obj.SetBuildDOM((int) value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1250,7 +1250,7 @@ namespace nsoftware.InEDI {
           // directly.
           return (EdireaderEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1258,7 +1258,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetEDIStandard((int) value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1281,7 +1281,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetEDIStandardVersion();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1306,7 +1306,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetExtraData();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1327,7 +1327,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetInputData();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1335,7 +1335,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetInputData(value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1359,7 +1359,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetInputFile();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1367,7 +1367,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetInputFile(value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1391,7 +1391,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetOffset();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1414,7 +1414,7 @@ namespace nsoftware.InEDI {
         try {
           return (EdireaderSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1422,7 +1422,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSchemaFormat((int) value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1445,7 +1445,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXChildren();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1471,7 +1471,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXPath();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1481,7 +1481,7 @@ namespace nsoftware.InEDI {
           // order in which XPath is assigned.
           obj.SetXPath(value);
         }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1504,7 +1504,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXSegment();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1527,7 +1527,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXSegmentNumber();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1550,7 +1550,7 @@ namespace nsoftware.InEDI {
         try {
           return (EdireaderXSegmentTypes) obj.GetXSegmentType();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1573,7 +1573,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXTag();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1596,7 +1596,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetXTransactionCode();
     }
-        catch (ibe160C.PA e) {
+        catch (ibe160C.EdiEngineException e) {
           throw new InEDIEdireaderException(e);
         }
     }
@@ -1626,7 +1626,7 @@ namespace nsoftware.InEDI {
         // second.
         obj.CompileSchema(xsdSchema, binSchema);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1653,7 +1653,7 @@ namespace nsoftware.InEDI {
       try {
         return obj.Config(configurationString);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1678,7 +1678,7 @@ namespace nsoftware.InEDI {
       try {
         return ((ibe160C.Ivq) obj).DisplaySchemaInfo();
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1695,7 +1695,7 @@ namespace nsoftware.InEDI {
       try {
         return obj.DisplayXMLInfo();
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1716,7 +1716,7 @@ namespace nsoftware.InEDI {
       try {
         obj.Flush();
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1737,7 +1737,7 @@ namespace nsoftware.InEDI {
       try {
         return obj.HasXPath(XPath);
     }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1759,7 +1759,7 @@ namespace nsoftware.InEDI {
       try {
         obj.LoadSchema(fileName);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1782,10 +1782,10 @@ namespace nsoftware.InEDI {
       try {
         // The stream is cast straight to the inner stream type; a stream of another type makes the
         // cast throw InvalidCastException, which the catch below does not handle because it only
-        // catches PA.
+        // catches EdiEngineException.
         obj.LoadSchemaStream((ibe160C.Cl)schemaStream);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1811,7 +1811,7 @@ namespace nsoftware.InEDI {
         // this call, on this thread unless InvokeThrough is set.
         obj.Parse();
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1834,7 +1834,7 @@ namespace nsoftware.InEDI {
         // cleared.
         obj.Reset();
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1858,7 +1858,7 @@ namespace nsoftware.InEDI {
         // type are accepted without an InvalidCastException.
         obj.SetInputStream((ibe160C.Cl)inputStream);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }
@@ -1881,7 +1881,7 @@ namespace nsoftware.InEDI {
         // X-properties read afterwards describe the new segment.
         return obj.TryXPath(xpath);
       }
-      catch (ibe160C.PA e) {
+      catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
       }
     }

@@ -41,7 +41,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>Error raised by Edireader.</summary>
     public class InEDIEdireaderException : InEDIException {
-        internal InEDIEdireaderException(ibe160C.PA e) : base(e) {
+        internal InEDIEdireaderException(ibe160C.EdiEngineException e) : base(e) {
         }
     }
 

@@ -17,7 +17,7 @@ namespace nsoftware.InEDI {
 
         /// <summary>
         /// Every property and method forwards to this object, so it must be non-null after
-        /// construction. The constructor swallows PA failures during setup, which can leave it
+        /// construction. The constructor swallows EdiEngineException failures during setup, which can leave it
         /// partly initialised.
         /// </summary>
         private FtpEngine obj;
@@ -100,7 +100,7 @@ namespace nsoftware.InEDI {
                 obj.SetTimeout(60);
                 obj.SetTransferMode(0);
                 obj.SetUser("");
-            } catch (PA) {}
+            } catch (EdiEngineException) {}
 
 
             // The license paths are tried in order, and the first one that applies wins. First
@@ -319,7 +319,7 @@ namespace nsoftware.InEDI {
                     // A handler's exception is wrapped with code -1 and the prefix "External
                     // application error: ". For example, a handler throwing "disk full" is
                     // reported as "External application error: disk full".
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     // OnError is raised directly here, not through FireError and not through the
                     // invoker. It therefore runs on the current thread even when InvokeThrough is
@@ -361,7 +361,7 @@ namespace nsoftware.InEDI {
                         OnDirList(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -395,7 +395,7 @@ namespace nsoftware.InEDI {
                         OnEndTransfer(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -431,7 +431,7 @@ namespace nsoftware.InEDI {
                         OnError(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
                     obj.z(ipe);
                 } 
             }
@@ -457,7 +457,7 @@ namespace nsoftware.InEDI {
                         OnPITrail(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -496,7 +496,7 @@ namespace nsoftware.InEDI {
                         OnSSLServerAuthentication(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -532,7 +532,7 @@ namespace nsoftware.InEDI {
                         OnSSLStatus(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -565,7 +565,7 @@ namespace nsoftware.InEDI {
                         OnStartTransfer(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -601,7 +601,7 @@ namespace nsoftware.InEDI {
                         OnTransfer(this, e);
                     }
                 } catch (Exception e1){
-                    PA ipe = new PA(e1, -1, "External application error: " + e1.Message);
+                    EdiEngineException ipe = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 
                     if (OnError != null) {
                         FtpErrorEventArgs errorArgs = new FtpErrorEventArgs();
@@ -629,7 +629,7 @@ namespace nsoftware.InEDI {
                     // in a variable instead of reading the property repeatedly in a loop.
                     DirEntryList col = new DirEntryList(obj.GetDirList(), true);
                     return col;
-                } catch (PA ipe) {
+                } catch (EdiEngineException ipe) {
                     throw new InEDIException(ipe);
                 }
             }
@@ -649,7 +649,7 @@ namespace nsoftware.InEDI {
                     // Each read returns a new Firewall object, so changes to an earlier instance
                     // are not reliable unless it is assigned back.
                     return ((Jd) obj).oo()==null ? null : new Firewall( ((Jd) obj).oo() );
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
@@ -657,13 +657,13 @@ namespace nsoftware.InEDI {
                     // it is stored.
                     obj.Bx(value == null ? null : value.Unwrap());
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
         /// <summary>
         /// The designer serialises Firewall only when one is set. The getter is called here, so a
-        /// PA failure surfaces as InEDIFtpException during serialisation.
+        /// EdiEngineException failure surfaces as InEDIFtpException during serialisation.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         private bool ShouldSerializeFirewall()
@@ -684,13 +684,13 @@ namespace nsoftware.InEDI {
                     // This returns a new Certificate wrapper on each read, or null when none is
                     // set.
                     return obj.vm()==null ? null : new Certificate( obj.vm() );
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.Tm(value == null ? null : value.Unwrap());
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -711,13 +711,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.cW()==null ? null : new Certificate( obj.cW() );
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.cR(value == null ? null : value.Unwrap());
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -738,7 +738,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.vQ()==null ? null : new Certificate( obj.vQ() );
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -763,13 +763,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetAccount();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.@if(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -786,13 +786,13 @@ namespace nsoftware.InEDI {
                     // Command is write-only in effect: reads always return an empty string, and
                     // the value is sent through obj.@in on assignment.
                     return "";
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.@in(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -807,7 +807,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.of();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             // Writing this property calls obj.@is, so setting Connected can act as a connect or
             // disconnect request, not only a flag change.
@@ -815,7 +815,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.@is(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -831,7 +831,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetFileExists();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -847,7 +847,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetFileSize();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -863,7 +863,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetFileTime();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -879,7 +879,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.IsIdle();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -895,7 +895,7 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetLastReply();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -909,13 +909,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetLocalFile();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetLocalFile(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -930,13 +930,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetLocalHost();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetLocalHost(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -950,13 +950,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetOverwrite();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetOverwrite(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -970,13 +970,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.IsPassive();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetPassive(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -990,13 +990,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetPassword();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetPassword(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1010,13 +1010,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetRemoteFile();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetRemoteFile(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1030,13 +1030,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return ((Jd) obj).GetRemoteHost();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetRemoteHost(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1050,13 +1050,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetRemotePath();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetRemotePath(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1071,13 +1071,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetRemotePort();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetRemotePort(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1092,13 +1092,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetSSLEnabled();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetSSLEnabled(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1114,13 +1114,13 @@ namespace nsoftware.InEDI {
                     // The int from obj is cast without checking, so a value outside
                     // FtpSSLStartModes comes back as an undefined enum value.
                     return (FtpSSLStartModes) obj.GetSSLStartMode();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetSSLStartMode((int) value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1137,13 +1137,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetStartByte();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetStartByte(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1157,13 +1157,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetTimeout();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetTimeout(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1179,13 +1179,13 @@ namespace nsoftware.InEDI {
                     // This is cast like SSLStartMode. 0 stands for tmDefault, which keeps the
                     // server's initial mode.
                     return (FtpTransferModes) obj.GetTransferMode();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetTransferMode((int) value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1199,13 +1199,13 @@ namespace nsoftware.InEDI {
             get { 
                 try {
                     return obj.GetUser();
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
                 try {
                     obj.SetUser(value);
                     
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1222,7 +1222,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.Abort();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Uploads LocalFile , appending to RemoteFile at the server.</summary>
@@ -1234,7 +1234,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.Append();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Queries or sets underlying properties of the control.</summary>
@@ -1252,7 +1252,7 @@ namespace nsoftware.InEDI {
             else {
                 try {
                     return ((um) obj).Config(configurationString);
-                } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+                } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
         }
 
@@ -1265,7 +1265,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.DeleteFile(fileName);
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Processes events from the internal message queue.</summary>
@@ -1277,7 +1277,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.DoEvents();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Downloads RemoteFile to LocalFile, overwriting if LocalFile already exists.</summary>
@@ -1300,7 +1300,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.Download();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Sends current status message to server.</summary>
@@ -1312,7 +1312,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.cI();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Returns a listing of filenames of the <i>RemotePath</i>.</summary>
@@ -1324,7 +1324,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.ListDirectory();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Returns a directory listing.</summary>
@@ -1336,7 +1336,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.ListDirectoryLong();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Logs the user off.</summary>
@@ -1348,7 +1348,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.Logoff();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Logs the user into the specified host.</summary>
@@ -1360,7 +1360,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.Logon();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Creates a new directory.</summary>
@@ -1372,7 +1372,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.MakeDirectory(newDir);
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Removes a directory.</summary>
@@ -1384,7 +1384,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.RemoveDirectory(dirName);
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Renames a remote file.</summary>
@@ -1396,7 +1396,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.RenameFile(newName);
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Resets state and configuration properties.</summary>
@@ -1408,7 +1408,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.ca();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Sets an existing Stream object (downloadStream) as where to store the downloaded data.</summary>
@@ -1427,12 +1427,12 @@ namespace nsoftware.InEDI {
             }
             try {
                 // The stream is cast to Cl before the call. A Stream that is not a Cl throws
-                // InvalidCastException, which is not one of the PA errors converted to
+                // InvalidCastException, which is not one of the EdiEngineException errors converted to
                 // InEDIFtpException. Per the remarks, the stream must be writable and data is
                 // appended at its end.
                 obj.SetDownloadStream((Cl) downloadStream);
                 
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Sets an existing Stream (uploadStream) for upload.</summary>
@@ -1452,7 +1452,7 @@ namespace nsoftware.InEDI {
                 // rewound to the start, and is used only when LocalFile does not exist.
                 obj.SetUploadStream((Cl) uploadStream);
                 
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Uploads LocalFile , storing it as a unique file at the server.</summary>
@@ -1464,7 +1464,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.StoreUnique();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>Uploads LocalFile to RemoteFile, overwriting if RemoteFile already exists</summary>
@@ -1481,7 +1481,7 @@ namespace nsoftware.InEDI {
                 // Per the remarks, LocalFile takes precedence over an upload stream set earlier,
                 // and an existing RemoteFile is overwritten.
                 obj.Upload();
-            } catch(PA ipe) {throw new InEDIFtpException(ipe);}
+            } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
 
         /// <summary>The client has received information about a directory entry.</summary>

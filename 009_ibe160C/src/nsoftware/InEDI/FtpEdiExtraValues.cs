@@ -80,10 +80,10 @@ InEDIEdiwriterException : InEDIException {
 		base.GetObjectData(info, context); }
 
     /// <summary>
-    /// Wraps the internal error type so public callers never catch ibe160C.PA directly.
+    /// Wraps the internal error type so public callers never catch ibe160C.EdiEngineException directly.
     /// </summary>
     internal
-    InEDIEdiwriterException(ibe160C.PA e) : base(e) { }
+    InEDIEdiwriterException(ibe160C.EdiEngineException e) : base(e) { }
 }
 
 public class
@@ -195,7 +195,7 @@ Ediwriter
 		if(container != null)
 			container.Add(this);
 		// Seeds the default settings: the standard, write mode and schema format are 0 and the
-		// output file is empty. A PA thrown here is swallowed, so obj can be set but only partly
+		// output file is empty. A EdiEngineException thrown here is swallowed, so obj can be set but only partly
 		// initialised, or stay null if the EdiWriterEngine constructor itself throws.
 		try {
 			syncObj = new System.Object();
@@ -204,7 +204,7 @@ Ediwriter
 			obj.SetFileWriteMode(0);
 			obj.SetOutputFile("");
 			obj.SetSchemaFormat(0); }
-		catch(ibe160C.PA) {
+		catch(ibe160C.EdiEngineException) {
 			}
 		// License resolution runs in order. A global check from ibe160C.um.T wins first. Next
 		// comes an explicit key passed by the caller. When GetHttpContext returns non-null at
@@ -393,7 +393,7 @@ Ediwriter
 				// A handler exception is never thrown back to the caller here. It is wrapped with
 				// code -1 and passed to obj.z. OnError is not raised again for it, so a failing
 				// error handler cannot recurse.
-				ibe160C.PA error = new ibe160C.PA(ex, -1, "External application error: " + ex.Message); 
+				ibe160C.EdiEngineException error = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message); 
 				obj.z(error); } } } 
     
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -416,7 +416,7 @@ Ediwriter
 				// Unlike FireError, a failing output handler is first reported through OnError and
 				// then handed to obj.z. The OnError call is direct, without InvokeThrough
 				// marshalling, and is not guarded, so an exception from it leaves this catch.
-				ibe160C.PA error = new ibe160C.PA(ex, -1, "External application error: " + ex.Message); 
+				ibe160C.EdiEngineException error = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message); 
 				if(onErrorHandler != null) {
 					// Charset stays null on this argument object, unlike the one built in
 					// FireError.
@@ -451,7 +451,7 @@ Ediwriter
 			catch (Exception ex) {
 				// Same reporting path as FireOutput: OnError is raised directly on the current
 				// thread with the wrapped code and text, and then obj.z receives the error.
-				ibe160C.PA error = new ibe160C.PA(ex, -1, "External application error: " + ex.Message); 
+				ibe160C.EdiEngineException error = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message); 
 				if(onErrorHandler != null) {
 					EdiwriterErrorEventArgs e2 = new EdiwriterErrorEventArgs();
 					e2._ErrorCode = error.U();
@@ -467,17 +467,17 @@ Ediwriter
 	public EdiwriterEDIStandards EDIStandard  {
         get {
 			try {
-	    		// Each property wraps the worker's PA in InEDIEdiwriterException, so callers see
+	    		// Each property wraps the worker's EdiEngineException in InEDIEdiwriterException, so callers see
 	    		// one exception type. The integer from the worker is cast to the enum unchecked,
 	    		// so values outside it pass through.
 	    		return (EdiwriterEDIStandards) ((ibe160C.Ivq) obj).GetEDIStandard(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				// The enum is passed as its integer value and is not range-checked here.
 				obj.SetEDIStandard((int)value); }
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
     [System.ComponentModel.DefaultValue(EdiwriterFileWriteModes.fwmCreate)]
@@ -488,12 +488,12 @@ Ediwriter
         get {
 			try {
 	    		return (EdiwriterFileWriteModes) obj.GetFileWriteMode(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				obj.SetFileWriteMode((int)value); }
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
     [System.ComponentModel.Category("EDIWriter")]
@@ -507,7 +507,7 @@ Ediwriter
 	    		// The return value is cast, not copied, so the caller sees whatever array the
 	    		// worker returns.
 	    		return (byte[]) obj.GetOutputDataB(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
     [System.ComponentModel.Browsable(true)]
@@ -521,7 +521,7 @@ Ediwriter
 	    		// Decodes the worker's current output bytes with the worker's charset on every
 	    		// read.
 	    		return (String) ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um) obj).GetCharset()); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
 
@@ -533,12 +533,12 @@ Ediwriter
         get {
 			try {
 	    		return (String) obj.GetOutputFile(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				obj.SetOutputFile((String) value); }
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
     [System.ComponentModel.Description("The format of the schema file.")]
@@ -549,12 +549,12 @@ Ediwriter
         get {
 			try {
 	    		return (EdiwriterSchemaFormats) ((ibe160C.Ivq) obj).GetSchemaFormat(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				obj.SetSchemaFormat((int)value); }
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
     [System.ComponentModel.Description("What to append after each segment delimiter.")]
@@ -566,12 +566,12 @@ Ediwriter
         get {
 			try {
 	    		return (EdiwriterSuffixes) obj.GetSuffix(); } 
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } 
         set {
 			try {
 				obj.SetSuffix((int)value); }
-			catch(ibe160C.PA pae) {
+			catch(ibe160C.EdiEngineException pae) {
 		    	throw new InEDIEdiwriterException(pae); } } } 
 
 public void
@@ -580,7 +580,7 @@ public void
 		// Later calls skip this. The same guard opens every public method.
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.CompileSchema(xsdSchema, binSchema); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public String
@@ -591,63 +591,63 @@ public String
 		if(configurationString == "NodeID") return ibe160C.J.m();
 		try {
 			return obj.Config(configurationString); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateFunctionalGroupFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.CreateFunctionalGroupFooter(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateInterchangeFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.CreateInterchangeFooter(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	CreateTransactionFooter() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.CreateTransactionFooter(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public String
 	DisplaySchemaInfo() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			return obj.DisplaySchemaInfo(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	EndElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.EndElement(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	EndSegment() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.EndSegment(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Flush() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.Flush(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	LoadSchema(String fileName) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.LoadSchema(fileName); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
@@ -656,21 +656,21 @@ public void
 			// A cast from Stream to ibe160C.Cl. A stream that is not that type throws
 			// InvalidCastException, which is not wrapped in InEDIEdiwriterException.
 			obj.LoadSchemaStream((ibe160C.Cl) schemaStream); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	RepeatElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.RepeatElement(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	Reset() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.DoReset(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
@@ -679,77 +679,77 @@ public void
 			// Same cast as LoadSchemaStream. Only Cl instances are accepted without an
 			// InvalidCastException.
 			obj.SetOutputStream((ibe160C.Cl) outputStream); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipComponent() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.SkipComponent(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	SkipElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.SkipElement(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartElement() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.StartElement(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartFunctionalGroupHeader() {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.StartFunctionalGroupHeader(); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartInterchangeHeader(String version) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.StartInterchangeHeader(version); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartSegment(String segmentType) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.StartSegment(segmentType); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	StartTransactionHeader(String code) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.StartTransactionHeader(code); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteComponentString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.WriteComponentString(value); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteElementString(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.WriteElementString(value); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
 public void
 	WriteTransaction(String value) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
 			obj.WriteTransaction(value); } 
-		catch(ibe160C.PA pae) {
+		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } } 
 
 
@@ -822,7 +822,7 @@ InEDIFtpException : InEDIException {
 		base.GetObjectData(info, context); }
 
     internal
-    InEDIFtpException(ibe160C.PA e) : base(e) { }
+    InEDIFtpException(ibe160C.EdiEngineException e) : base(e) { }
 }
 
 public class

@@ -34,7 +34,7 @@ namespace nsoftware.InEDI {
   }
 
   public class InEDIGisbsenderException : InEDIException {
-    internal InEDIGisbsenderException(ibe160C.PA e) : base(e) {
+    internal InEDIGisbsenderException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 

@@ -166,7 +166,7 @@ namespace nsoftware.InEDI
 				obj.SetServerId(""); // ServerId
 				obj.SetTransactionId(""); // TransactionId
 			}
-			catch (ibe160C.PA e) {}
+			catch (ibe160C.EdiEngineException e) {}
 
 			// Licensing takes one of four paths, in order. An inner check can pass outright. An
 			// explicit key can be registered. An HTTP context can exist at runtime, in which case
@@ -435,7 +435,7 @@ namespace nsoftware.InEDI
 				{
 					// A handler exception is wrapped with code -1 and passed to the inner object,
 					// rather than propagating to the caller.
-					ibe160C.PA _ex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message); obj.z(_ex);
+					ibe160C.EdiEngineException _ex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message); obj.z(_ex);
 				}
 
 			}
@@ -480,7 +480,7 @@ namespace nsoftware.InEDI
 				{
 					// The error args built here have no Charset. The handler is invoked directly,
 					// not through InvokeThrough.
-					ibe160C.PA _ex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message); if (dvn != null) { GisbreceiverErrorEventArgs ev = new GisbreceiverErrorEventArgs(); ev._ErrorCode = _ex.U(); ev._Description = _ex.w(); dvn(this, ev); } obj.z(_ex);
+					ibe160C.EdiEngineException _ex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message); if (dvn != null) { GisbreceiverErrorEventArgs ev = new GisbreceiverErrorEventArgs(); ev._ErrorCode = _ex.U(); ev._Description = _ex.w(); dvn(this, ev); } obj.z(_ex);
 				}
 
 			}
@@ -509,7 +509,7 @@ namespace nsoftware.InEDI
 					// as given.
 					return new GISBElementList(obj.GetDataElements(), false);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					// This getter wraps failures in the general InEDIException, not the
 					// receiver-specific type used elsewhere.
@@ -538,7 +538,7 @@ namespace nsoftware.InEDI
                     // Returns null when no payload has been parsed, instead of an empty object.
                     return (v != null ? new GISBData(v) : null);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -574,7 +574,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetDataFrom();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -600,7 +600,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetDataTo();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -626,7 +626,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetEncryptionType();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -652,7 +652,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetErrorMessage();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -678,7 +678,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetGISBVersion();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -702,7 +702,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetLogDirectory();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -713,7 +713,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetLogDirectory(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -739,7 +739,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetLogFile();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -763,7 +763,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetPGPProvider();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -774,7 +774,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetPGPProvider(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -798,7 +798,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetReceiptSigningProtocol();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -809,7 +809,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetReceiptSigningProtocol(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -835,7 +835,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetReceiptType();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -859,7 +859,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetRequestB();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -872,7 +872,7 @@ namespace nsoftware.InEDI
 					// request. Null is passed through.
 					obj.SetRequestB(value != null ? (byte[])value.Clone() : null);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -899,7 +899,7 @@ namespace nsoftware.InEDI
 					// current charset, so the two views always agree.
 					return ibe160C.Kb.U(obj.GetRequestB(), ((ibe160C.um)obj).GetCharset());
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -912,7 +912,7 @@ namespace nsoftware.InEDI
 					// charset afterward changes what Request returns.
 					obj.SetRequestB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -927,7 +927,7 @@ namespace nsoftware.InEDI
 	        {
                 obj.SetRequestB(ibe160C.Pb.o(value, offset, length));
             }
-	        catch (ibe160C.PA e)
+	        catch (ibe160C.EdiEngineException e)
 	        {
 	              throw new InEDIGisbreceiverException(e);
 	        }
@@ -950,7 +950,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetRequestHeaders();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -961,7 +961,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetRequestHeaders(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -985,7 +985,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetRequestStatus();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -996,7 +996,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetRequestStatus(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1021,7 +1021,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetResponseB();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1047,7 +1047,7 @@ namespace nsoftware.InEDI
 				{
 					return ibe160C.Kb.U(obj.GetResponseB(), ((ibe160C.um)obj).GetCharset());
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetResponseHeaders();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1097,7 +1097,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetServerId();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1108,7 +1108,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetServerId(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1134,7 +1134,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetSignatureType();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1158,7 +1158,7 @@ namespace nsoftware.InEDI
 				{
 					return obj.GetTransactionId();
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1169,7 +1169,7 @@ namespace nsoftware.InEDI
 				{
 					obj.SetTransactionId(value);
 				}
-				catch(ibe160C.PA e)
+				catch(ibe160C.EdiEngineException e)
 				{
 					throw new InEDIGisbreceiverException(e);
 				}
@@ -1198,7 +1198,7 @@ namespace nsoftware.InEDI
 			{
 				return obj.Config(configurationString);
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1217,7 +1217,7 @@ namespace nsoftware.InEDI
 			{
 				obj.CreateResponse();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1233,7 +1233,7 @@ namespace nsoftware.InEDI
 			{
 				obj.ParseFormData();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1249,7 +1249,7 @@ namespace nsoftware.InEDI
 			{
 				obj.ParseRequest();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1265,7 +1265,7 @@ namespace nsoftware.InEDI
 			{
 				obj.ProcessRequest();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1282,7 +1282,7 @@ namespace nsoftware.InEDI
 			{
 				obj.ReadRequest();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1299,7 +1299,7 @@ namespace nsoftware.InEDI
 			{
 				obj.Reset();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1317,7 +1317,7 @@ namespace nsoftware.InEDI
 			{
 				obj.SendResponse();
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}
@@ -1333,7 +1333,7 @@ namespace nsoftware.InEDI
 			{
 				obj.SetPGPParam(name, value);
 			}
-			catch(ibe160C.PA e)
+			catch(ibe160C.EdiEngineException e)
 			{
 				throw new InEDIGisbreceiverException(e);
 			}

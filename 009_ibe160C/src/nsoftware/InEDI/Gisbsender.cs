@@ -88,7 +88,7 @@ namespace nsoftware.InEDI {
 				obj.SetTimeout(60);
 				obj.SetURL("");
 				obj.SetUserAgent("EDI Integrator GISBSender Component - www.nsoftware.com");
-			} catch (PA) {}
+			} catch (EdiEngineException) {}
 			// Only one of these branches runs. When a runtime key string is passed, it is handed
 			// to n.s and the deferred check in the public methods is skipped.
 			if (ibe160C.um.T()) { rtk_pass = true; }
@@ -279,7 +279,7 @@ namespace nsoftware.InEDI {
 					OnConnected(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -314,7 +314,7 @@ namespace nsoftware.InEDI {
 					OnDisconnected(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -348,7 +348,7 @@ namespace nsoftware.InEDI {
 					OnEndTransfer(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -383,7 +383,7 @@ namespace nsoftware.InEDI {
 					OnError(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				obj.z(ie);
 			}
 		}
@@ -412,7 +412,7 @@ namespace nsoftware.InEDI {
 					OnHeader(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -447,7 +447,7 @@ namespace nsoftware.InEDI {
 					OnLog(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -486,7 +486,7 @@ namespace nsoftware.InEDI {
 					OnSetCookie(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -526,7 +526,7 @@ namespace nsoftware.InEDI {
 					OnSSLServerAuthentication(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -563,7 +563,7 @@ namespace nsoftware.InEDI {
 					OnSSLStatus(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -597,7 +597,7 @@ namespace nsoftware.InEDI {
 					OnStartTransfer(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -634,7 +634,7 @@ namespace nsoftware.InEDI {
 					OnTransfer(this, e);
 				}
 			} catch (System.Exception ex) {
-				PA ie = new PA(ex, -1, "External application error: " + ex.Message);
+				EdiEngineException ie = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
 				if (OnError != null) {
 					GisbsenderErrorEventArgs ee = new GisbsenderErrorEventArgs();
 					ee._ErrorCode = ie.U();
@@ -658,7 +658,7 @@ namespace nsoftware.InEDI {
 					// Each read builds a new list wrapper over obj's collection, so callers should
 					// not compare instances by reference.
 					return new HTTPCookieList(obj.GetCookies(), false); 
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIException(e);
 				}
 			}
@@ -672,7 +672,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return new GISBElementList(obj.GetDataElements(), false); 
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIException(e);
 				}
 			}
@@ -688,14 +688,14 @@ namespace nsoftware.InEDI {
 				// ShouldSerializeFirewall depends on that to skip designer serialization.
 				try { Yl v = obj.oo();
 					return v == null ? null : new Firewall(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				// Assigning null passes null through, which clears the setting in obj.
 				try { obj.Bx(value == null ? null : value.Unwrap());}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -713,13 +713,13 @@ namespace nsoftware.InEDI {
 			get {
 				try { Iln v = obj.GetGISBData();
 					return v == null ? null : new GISBData(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try { obj.SetGISBData(value == null ? null : value.Unwrap());}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -737,13 +737,13 @@ namespace nsoftware.InEDI {
 			get {
 				try { wO v = obj.GetProxy();
 					return v == null ? null : new Proxy(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try { obj.SetProxy(value == null ? null : value.Unwrap());}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -762,13 +762,13 @@ namespace nsoftware.InEDI {
 			get {
 				try { nq v = obj.vm();
 					return v == null ? null : new Certificate(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try { obj.Tm(value == null ? null : value.Unwrap());}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -787,13 +787,13 @@ namespace nsoftware.InEDI {
 			get {
 				try { nq v = obj.cW();
 					return v == null ? null : new Certificate(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
 			set {
 				try { obj.cR(value == null ? null : value.Unwrap());}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -812,7 +812,7 @@ namespace nsoftware.InEDI {
 			get {
 				try { nq v = obj.vQ();
 					return v == null ? null : new Certificate(v);
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -834,7 +834,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetDataFrom();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -842,7 +842,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetDataFrom(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -856,7 +856,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetDataTo();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -864,7 +864,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetDataTo(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -878,7 +878,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetEncryptData();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -886,7 +886,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetEncryptData(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -900,7 +900,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetGISBVersion();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -908,7 +908,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetGISBVersion(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -923,7 +923,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetLocalHost();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -931,7 +931,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetLocalHost(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -945,7 +945,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetLogDirectory();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -953,7 +953,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetLogDirectory(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -969,7 +969,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetLogFile();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -983,7 +983,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPGPProvider();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -991,7 +991,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPGPProvider(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1005,7 +1005,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReceiptSecurity();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1013,7 +1013,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetReceiptSecurity(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1029,7 +1029,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReceiptSigningProtocol();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1043,7 +1043,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReceiptTo();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1051,7 +1051,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetReceiptTo(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1065,7 +1065,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReceiptType();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetReceiptType(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1089,7 +1089,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReplyHeaders();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1105,7 +1105,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetRequestStatus();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1120,7 +1120,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetResponseContentB();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1137,7 +1137,7 @@ namespace nsoftware.InEDI {
 					// The bytes are decoded with the current Charset on every read. The same bytes
 					// are available undecoded through ResponseContentB.
 					return Kb.U(obj.GetResponseContentB(), ((um)obj).GetCharset());
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1151,7 +1151,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetSignData();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1159,7 +1159,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignData(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1173,7 +1173,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetSubject();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1181,7 +1181,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSubject(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1197,7 +1197,7 @@ namespace nsoftware.InEDI {
 					// The getter reads through the Jt interface, while the setter calls SetTimeout
 					// directly on obj. Both must refer to the same stored value.
 					return ((Jt)obj).GetTimeout();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1205,7 +1205,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetTimeout(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1221,7 +1221,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetTransactionId();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1235,7 +1235,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetURL();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1243,7 +1243,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetURL(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1257,7 +1257,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetUserAgent();
-				} catch(PA e) {
+				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1265,7 +1265,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetUserAgent(value);
 				}
-				catch(PA e) {
+				catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
 				}
 			}
@@ -1288,7 +1288,7 @@ namespace nsoftware.InEDI {
 			}
 			try {
 				return ((um)obj).Config(configurationString);
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}
@@ -1300,7 +1300,7 @@ namespace nsoftware.InEDI {
 			}
 			try {
 				obj.DoEvents();
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}
@@ -1314,7 +1314,7 @@ namespace nsoftware.InEDI {
 				// Post runs synchronously on the calling thread, and all events fire from inside
 				// this call.
 				obj.Post();
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}
@@ -1326,7 +1326,7 @@ namespace nsoftware.InEDI {
 			}
 			try {
 				obj.ca();
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}
@@ -1338,7 +1338,7 @@ namespace nsoftware.InEDI {
 			}
 			try {
 				obj.SetPGPParam(name, value);
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}
@@ -1350,9 +1350,9 @@ namespace nsoftware.InEDI {
 			}
 			try {
 				// The direct cast throws InvalidCastException for a stream that is not a Cl. That
-				// exception is not a PA, so it is not wrapped and reaches the caller unchanged.
+				// exception is not a EdiEngineException, so it is not wrapped and reaches the caller unchanged.
 				obj.GetGISBData().T((Cl)uploadStream);
-			} catch (PA ex) {
+			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}
 		}

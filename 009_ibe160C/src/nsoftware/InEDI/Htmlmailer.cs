@@ -124,7 +124,7 @@ namespace nsoftware.InEDI {
                 obj.SetSSLStartMode(3);
                 obj.SetSubject(System.String.Empty);
                 obj.SetTimeout(60);
-            } catch (ibe160C.PA e) {}
+            } catch (ibe160C.EdiEngineException e) {}
             // The license checks are tried in order, and only the first matching branch runs.
             // rtk_pass records that no deferred registration is needed on the first method call.
             if (ibe160C.um.T()) {
@@ -341,7 +341,7 @@ namespace nsoftware.InEDI {
                     // application error" prefix. It is reported through OnError, which is raised
                     // directly on the current thread and not through InvokeThrough. It is then
                     // passed to the inner object.
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -373,7 +373,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -406,7 +406,7 @@ namespace nsoftware.InEDI {
                 } catch (Exception ex) {
                     // OnError is not raised again here, because an exception thrown from an
                     // OnError handler would otherwise re-enter this path.
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // A failure in the OnError handler itself goes only to the inner object.
                     obj.z(pdex);
                 };
@@ -432,7 +432,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -468,7 +468,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -502,7 +502,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -532,7 +532,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -564,7 +564,7 @@ namespace nsoftware.InEDI {
                         }
                     }
                 } catch (Exception ex) {
-                    ibe160C.PA pdex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+                    ibe160C.EdiEngineException pdex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     if (OnError != null) {
                         HtmlmailerErrorEventArgs args2 = new HtmlmailerErrorEventArgs();
                         args2._ErrorCode = pdex.U();
@@ -597,7 +597,7 @@ namespace nsoftware.InEDI {
                     // Each read builds a new wrapper over the inner list. Cache the result instead
                     // of re-reading it in a loop.
                     return new FileAttachmentList(obj.GetAttachments(), false);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIException(ex);
                 }
             }
@@ -618,14 +618,14 @@ namespace nsoftware.InEDI {
                     // A null inner value maps to a null Firewall, and setting null passes null
                     // through.
                     return val != null ? new Firewall(val) : null;
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
             set {
                 try {
                     obj.Bx(value != null ? value.Unwrap() : null);
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
@@ -656,7 +656,7 @@ namespace nsoftware.InEDI {
                     // Entries here are meant to describe files already added with AddAttachment.
                     // Set ContentID and ContentType after adding the file.
                     return new HTMLImageList(obj.GetImages(), false);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIException(ex);
                 }
             }
@@ -675,7 +675,7 @@ namespace nsoftware.InEDI {
                 try {
                     // This returns a new wrapper on each read, like Attachments.
                     return new MessageRecipientList(obj.GetMessageRecipients(), false);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIException(ex);
                 }
             }
@@ -694,14 +694,14 @@ namespace nsoftware.InEDI {
                 try {
                     ibe160C.nq val = obj.vm();
                     return val != null ? new Certificate(val) : null;
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
             set {
                 try {
                     obj.Tm(value != null ? value.Unwrap() : null);
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
@@ -722,14 +722,14 @@ namespace nsoftware.InEDI {
                 try {
                     ibe160C.nq val = obj.cW();
                     return val != null ? new Certificate(val) : null;
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
             set {
                 try {
                     obj.cR(value != null ? value.Unwrap() : null);
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
@@ -750,7 +750,7 @@ namespace nsoftware.InEDI {
                 try {
                     ibe160C.nq val = obj.vQ();
                     return val != null ? new Certificate(val) : null;
-                } catch (ibe160C.PA e) {
+                } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
                 }
             }
@@ -770,14 +770,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return (HtmlmailerAuthMechanisms)((ibe160C.Jz)obj).d();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetAuthMechanism((int)value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -794,14 +794,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetBCc();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetBCc(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -818,14 +818,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetCc();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetCc(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -844,14 +844,14 @@ namespace nsoftware.InEDI {
                     // Command is write-only in effect. Reading it always returns an empty string,
                     // whatever was sent.
                     return System.String.Empty;
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetCommand(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -868,7 +868,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.of();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -876,7 +876,7 @@ namespace nsoftware.InEDI {
                 try {
                     // Assigning true connects and false disconnects, through the inner object.
                     obj.SetConnected(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -896,14 +896,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetDeliveryNotificationTo();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetDeliveryNotificationTo(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -920,14 +920,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetFrom();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetFrom(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -944,14 +944,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetHTMLFile();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetHTMLFile(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -968,7 +968,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.IsIdle();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -985,14 +985,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return (HtmlmailerImportances)obj.GetImportance();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetImportance((int)value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1009,7 +1009,7 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return ((ibe160C.Jz)obj).H();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1027,14 +1027,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetLocalHost();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetLocalHost(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1051,14 +1051,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMailPort();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMailPort(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1076,14 +1076,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMailServer();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMailServer(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1101,14 +1101,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMessageDate();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMessageDate(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1125,14 +1125,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMessageHTML();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMessageHTML(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1150,14 +1150,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMessageId();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMessageId(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1175,14 +1175,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetMessageText();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetMessageText(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1200,14 +1200,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetOtherHeaders();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetOtherHeaders(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1224,14 +1224,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetParseHTML();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetParseHTML(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1248,14 +1248,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetPassword();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetPassword(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1272,14 +1272,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return (HtmlmailerPriorities)obj.GetPriority();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetPriority((int)value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1298,14 +1298,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetReadReceiptTo();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetReadReceiptTo(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1322,14 +1322,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetReplyTo();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetReplyTo(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1346,14 +1346,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetSendTo();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetSendTo(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1370,14 +1370,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return (HtmlmailerSensitivities)obj.GetSensitivity();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetSensitivity((int)value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1395,14 +1395,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetSSLEnabled();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetSSLEnabled(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1419,14 +1419,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return (HtmlmailerSSLStartModes)obj.GetSSLStartMode();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetSSLStartMode((int)value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1443,14 +1443,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetSubject();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetSubject(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1469,14 +1469,14 @@ namespace nsoftware.InEDI {
                     // Timeout is in seconds. The constructor sets it to 60 to match its
                     // DefaultValue.
                     return ((ibe160C.Jt)obj).GetTimeout();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetTimeout(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1493,14 +1493,14 @@ namespace nsoftware.InEDI {
             get {
                 try {
                     return obj.GetUser();
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
             set {
                 try {
                     obj.SetUser(value);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1530,7 +1530,7 @@ namespace nsoftware.InEDI {
                 // The path is handed on as given. Errors for a bad path surface from the inner
                 // object as InEDIHtmlmailerException.
                 obj.AddAttachment(fileName);
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1558,7 +1558,7 @@ namespace nsoftware.InEDI {
                     // Passing "Name=Value" sets a setting, while a bare name reads it. Inner
                     // errors surface as InEDIHtmlmailerException.
                     return ((ibe160C.um)obj).Config(configurationString);
-                } catch (ibe160C.PA ex) {
+                } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
                 }
             }
@@ -1580,7 +1580,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 ((ibe160C.SmtpEngine)obj).Connect();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1601,7 +1601,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 ((ibe160C.SmtpEngine)obj).Disconnect();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1620,7 +1620,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.DoEvents();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1641,7 +1641,7 @@ namespace nsoftware.InEDI {
             try {
                 // Interrupt resets the component and closes the connection without raising events.
                 obj.DoInterrupt();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1660,7 +1660,7 @@ namespace nsoftware.InEDI {
             try {
                 // This sends messages previously written by Queue into the same directory.
                 obj.ProcessQueue(queueDir);
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1681,7 +1681,7 @@ namespace nsoftware.InEDI {
             try {
                 // The return value is the path of the file the inner object created in queueDir.
                 return obj.Queue(queueDir);
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1699,7 +1699,7 @@ namespace nsoftware.InEDI {
             }
             try {
                 obj.ca();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1720,7 +1720,7 @@ namespace nsoftware.InEDI {
                 // Unlike Reset, this clears only message headers, recipients, attachments and
                 // images.
                 obj.ResetHeaders();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1740,7 +1740,7 @@ namespace nsoftware.InEDI {
                 // Send uses the bodies, headers, recipients and attachments set at the time of the
                 // call. A stream given to SetMessageHTMLStream must still be readable here.
                 obj.Send();
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }
@@ -1766,7 +1766,7 @@ namespace nsoftware.InEDI {
                 // throws InvalidCastException, which is not wrapped because only the inner
                 // exception type is caught.
                 obj.SetMessageHTMLStream((ibe160C.Cl)messageStream);
-            } catch (ibe160C.PA ex) {
+            } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }
         }

@@ -127,7 +127,7 @@ namespace nsoftware.InEDI {
 namespace nsoftware.InEDI {
   /// <summary>Error raised by Htmlmailer.</summary>
   public class InEDIHtmlmailerException : InEDIException {
-    internal InEDIHtmlmailerException(ibe160C.PA e) : base(e) {
+    internal InEDIHtmlmailerException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 }

@@ -12,7 +12,7 @@ namespace nsoftware.InEDI {
     public InEDIException(string msg, Exception e) : base(msg, e) { }
     protected InEDIException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 
-    internal InEDIException(ibe160C.PA e) : base(e.Message, e) {
+    internal InEDIException(ibe160C.EdiEngineException e) : base(e.Message, e) {
       code = e.U();
     }
 

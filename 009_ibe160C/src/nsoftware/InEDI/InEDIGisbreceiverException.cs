@@ -40,6 +40,6 @@ namespace nsoftware.InEDI
 		/// <summary>
 		/// Creates a new instance of this exception class with a given internal error.
 		/// </summary>
-		internal InEDIGisbreceiverException(ibe160C.PA e) : base(e) {}
+		internal InEDIGisbreceiverException(ibe160C.EdiEngineException e) : base(e) {}
 	}
 }

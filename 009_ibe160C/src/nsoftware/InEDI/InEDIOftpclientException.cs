@@ -21,7 +21,7 @@ namespace nsoftware.InEDI {
 		/// Internal wrap used when the core raises its own error type, so callers only ever see
 		/// this public exception.
 		/// </summary>
-		internal InEDIOftpclientException(ibe160C.PA e) : base(e) {}
+		internal InEDIOftpclientException(ibe160C.EdiEngineException e) : base(e) {}
 	}
 
 }

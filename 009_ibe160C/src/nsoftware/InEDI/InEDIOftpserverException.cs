@@ -23,9 +23,9 @@ namespace nsoftware.InEDI {
     }
 
     /// <summary>
-    /// Internal so only code within this assembly can wrap an ibe160C.PA error.
+    /// Internal so only code within this assembly can wrap an ibe160C.EdiEngineException error.
     /// </summary>
-    internal InEDIOftpserverException (ibe160C.PA e) : base(e) {
+    internal InEDIOftpserverException (ibe160C.EdiEngineException e) : base(e) {
     }
   }
 }

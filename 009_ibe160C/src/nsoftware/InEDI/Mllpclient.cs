@@ -158,7 +158,7 @@ namespace nsoftware.InEDI {
         container.Add(this);
 
      // These are the initial values behind the DefaultValue attributes: KeepAlive false, LocalPort
-     // 0, RemoteHost empty, RemotePort 0 and Timeout 60. A PA thrown here is swallowed so
+     // 0, RemoteHost empty, RemotePort 0 and Timeout 60. A EdiEngineException thrown here is swallowed so
      // construction can still reach the license check.
      try {
       syncObj = new object();
@@ -168,7 +168,7 @@ namespace nsoftware.InEDI {
       obj.BQ("");
       obj.SetRemotePort(0);
       obj.SetTimeout(60);
-     } catch (ibe160C.PA) {
+     } catch (ibe160C.EdiEngineException) {
      }
 
       // License resolution is tried in order: first um.T(), then an explicit runtime key, then the
@@ -286,7 +286,7 @@ namespace nsoftware.InEDI {
           // Exceptions thrown by user handlers are wrapped with error code -1. They are reported
           // through OnError, called directly on this thread rather than through InvokeThrough, and
           // then handed to obj.z.
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -320,7 +320,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -356,7 +356,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -390,7 +390,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -423,7 +423,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -454,7 +454,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -489,7 +489,7 @@ namespace nsoftware.InEDI {
         catch(System.Exception ex) {
           // OnError is not raised again here, so a handler that throws from OnError cannot recurse
           // into itself.
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           obj.z(iberr);
         }
@@ -517,7 +517,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -553,7 +553,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -588,7 +588,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -619,7 +619,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -652,7 +652,7 @@ namespace nsoftware.InEDI {
         }
         // user code exception
         catch(System.Exception ex) {
-          ibe160C.PA iberr = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException iberr = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
 
           if(this.OnError != null) {
             MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
@@ -683,7 +683,7 @@ namespace nsoftware.InEDI {
           // instance.
           return (val == null) ? null : new Firewall(val);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -692,7 +692,7 @@ namespace nsoftware.InEDI {
           // Null clears the setting. Otherwise the wrapped inner object is passed.
           obj.Bx( value == null ? null : value.Unwrap());
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -716,7 +716,7 @@ namespace nsoftware.InEDI {
           ibe160C.nq val = obj.vm();
           return (val == null) ? null : new Certificate(val);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -724,7 +724,7 @@ namespace nsoftware.InEDI {
         try {
           obj.Tm( value == null ? null : value.Unwrap());
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -746,7 +746,7 @@ namespace nsoftware.InEDI {
           ibe160C.nq val = obj.cW();
           return (val == null) ? null : new Certificate(val);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -754,7 +754,7 @@ namespace nsoftware.InEDI {
         try {
           obj.cR( value == null ? null : value.Unwrap());
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -776,7 +776,7 @@ namespace nsoftware.InEDI {
           ibe160C.nq val = obj.vQ();
           return (val == null) ? null : new Certificate(val);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -799,7 +799,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.of();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
           // runtime key, registered just above.
           obj.BC(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -833,7 +833,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetInputDataB();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -843,7 +843,7 @@ namespace nsoftware.InEDI {
           // the data to be sent. Null is passed through as null.
           obj.SetInputDataB(value == null ? null : (byte[])(value.Clone()));
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -862,7 +862,7 @@ namespace nsoftware.InEDI {
           return ibe160C.Kb.U(obj.GetInputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -873,7 +873,7 @@ namespace nsoftware.InEDI {
           obj.SetInputDataB(ibe160C.Kb.b(value, ((ibe160C.um)obj).GetCharset()));
 
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -885,7 +885,7 @@ namespace nsoftware.InEDI {
         // treated depends on Pb.o.
         obj.SetInputDataB(ibe160C.Pb.o(value, offset, length));
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -900,7 +900,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetInputFilename();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -908,7 +908,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetInputFilename(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -923,7 +923,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetKeepAlive();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -931,7 +931,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetKeepAlive(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -949,7 +949,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetLocalHost();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -957,7 +957,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetLocalHost(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -972,7 +972,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetLocalPort();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -980,7 +980,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetLocalPort(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -996,7 +996,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetOutputDataB();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1015,7 +1015,7 @@ namespace nsoftware.InEDI {
           return ibe160C.Kb.U(obj.GetOutputDataB(), ((ibe160C.um)obj).GetCharset());
 
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1031,7 +1031,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetOutputFilename();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1039,7 +1039,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetOutputFilename(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1054,7 +1054,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetRemoteHost();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1062,7 +1062,7 @@ namespace nsoftware.InEDI {
         try {
           obj.BQ(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1077,7 +1077,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetRemotePort();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1085,7 +1085,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetRemotePort(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1101,7 +1101,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetSSLEnabled();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1109,7 +1109,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetSSLEnabled(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1124,7 +1124,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetTimeout();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1132,7 +1132,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetTimeout(value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1150,7 +1150,7 @@ namespace nsoftware.InEDI {
           // comes back as an undefined enum value.
           return (MllpclientVersions)obj.GetVersion();
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1158,7 +1158,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetVersion((int)value);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1171,7 +1171,7 @@ namespace nsoftware.InEDI {
       }
 
       // "NodeID" is answered before reaching the inner object and does not go through the
-      // PA-to-exception wrapping.
+      // EdiEngineException-to-exception wrapping.
       if (configurationString == "NodeID") {
         return ibe160C.J.m();
       } else {
@@ -1180,7 +1180,7 @@ namespace nsoftware.InEDI {
           // as the inner object gives it.
           return ((ibe160C.um)obj).Config(configurationString);
         }
-        catch(ibe160C.PA e) {
+        catch(ibe160C.EdiEngineException e) {
           throw new InEDIMllpclientException(e);
         }
       }
@@ -1198,7 +1198,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>
     /// Connect, like every method below, registers the runtime key on first use. Each one turns the
-    /// inner PA exception into InEDIMllpclientException.
+    /// inner EdiEngineException exception into InEDIMllpclientException.
     /// </summary>
     public void Connect(string host, int port) {
       if (!rtk_pass) {
@@ -1209,7 +1209,7 @@ namespace nsoftware.InEDI {
       try {
         obj.K(host, port);
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1223,7 +1223,7 @@ namespace nsoftware.InEDI {
       try {
         obj.ov();
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1237,7 +1237,7 @@ namespace nsoftware.InEDI {
       try {
         obj.DoEvents();
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1251,7 +1251,7 @@ namespace nsoftware.InEDI {
       try {
         obj.cI();
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1265,7 +1265,7 @@ namespace nsoftware.InEDI {
       try {
         obj.Reset();
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1279,7 +1279,7 @@ namespace nsoftware.InEDI {
       try {
         obj.Send();
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1293,7 +1293,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SetInputStream(inputStream);
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1307,7 +1307,7 @@ namespace nsoftware.InEDI {
       try {
         obj.SetOutputStream(outputStream);
       }
-      catch(ibe160C.PA e) {
+      catch(ibe160C.EdiEngineException e) {
         throw new InEDIMllpclientException(e);
       }
     }
@@ -1324,9 +1324,9 @@ namespace nsoftware.InEDI {
     public InEDIMllpclientException() : base("Operation Aborted") {}
     public InEDIMllpclientException(string message) : base(message) {}
     /// <summary>
-    /// Only the message is kept. The error code carried by PA is not copied onto this exception.
+    /// Only the message is kept. The error code carried by EdiEngineException is not copied onto this exception.
     /// </summary>
-    internal InEDIMllpclientException(ibe160C.PA e) : base(e.Message) {}
+    internal InEDIMllpclientException(ibe160C.EdiEngineException e) : base(e.Message) {}
   }
 }
 

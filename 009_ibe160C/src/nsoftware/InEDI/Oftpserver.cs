@@ -67,7 +67,7 @@ namespace nsoftware.InEDI {
         obj.SetServerSFIDCode("");
         obj.SetServerSSIDCode("");
         obj.SetSSLAuthenticateClients(false);
-      } catch (ibe160C.PA ) { }
+      } catch (ibe160C.EdiEngineException ) { }
       if ((ibe160C.um.T())) {
         rtk_pass = true;
       } else if (rtk != null) {
@@ -406,7 +406,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else acceptConnectionHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           // OnError is raised directly, not through InvokeThrough, so its handler can run on the
           // worker thread even when other events are marshalled.
           if (errorHandler != null) {
@@ -451,7 +451,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else acceptFileHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -488,7 +488,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else certificateReceivedHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -518,7 +518,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else connectedHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -548,7 +548,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else connectionRequestHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -581,7 +581,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else disconnectedHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -619,7 +619,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else endResponseHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -660,7 +660,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else endTransferHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -693,7 +693,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else errorHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           // A failure in the error handler is still wrapped with code -1 and passed to the inner
           // object.
           obj.z(runex);
@@ -721,7 +721,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else piTrailHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -749,7 +749,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else readyToSendHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -782,7 +782,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else sslClientAuthenticationHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -814,7 +814,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else sslStatusHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -848,7 +848,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else startTransferHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -887,7 +887,7 @@ namespace nsoftware.InEDI {
           } //invoke
           else transferHandler(this, e);
         } catch (Exception ex) {
-          ibe160C.PA runex = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);
+          ibe160C.EdiEngineException runex = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);
           if (errorHandler != null) {
             OftpserverErrorEventArgs errorArgs = new OftpserverErrorEventArgs();
             errorArgs._ErrorCode = runex.U();
@@ -914,7 +914,7 @@ namespace nsoftware.InEDI {
           // Each get builds a new wrapper.
           return iobj != null ? new Certificate(iobj) : null;
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           // Inner-object errors surface as InEDIOftpserverException across all these properties.
           throw new InEDIOftpserverException(ex);
         }
@@ -924,7 +924,7 @@ namespace nsoftware.InEDI {
           // Null is passed through so that assigning null clears the certificate.
           obj.SetCertificate(value != null ? value.Unwrap() : null);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -948,7 +948,7 @@ namespace nsoftware.InEDI {
           // InEDIException, not the Oftpserver-specific type.
           return new OFTPConnectionMap(obj.q());
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIException(ex);
         }
       }
@@ -967,7 +967,7 @@ namespace nsoftware.InEDI {
           // wrapper.
           return iobj != null ? new Certificate(iobj) : null;
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -976,7 +976,7 @@ namespace nsoftware.InEDI {
           // Null is passed through so the SSL certificate can be cleared.
           obj.cR(value != null ? value.Unwrap() : null);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -999,7 +999,7 @@ namespace nsoftware.InEDI {
           // InEDIException.
           return new CertificateList(obj.GetTrustedCerts(), false);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIException(ex);
         }
       }
@@ -1020,7 +1020,7 @@ namespace nsoftware.InEDI {
           // DefaultValue attribute states 5.
           return ((ibe160C.nz) obj).w();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1028,7 +1028,7 @@ namespace nsoftware.InEDI {
         try {
           obj.U(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1048,7 +1048,7 @@ namespace nsoftware.InEDI {
           // at the DefaultValue shown.
           return ((ibe160C.YO) obj).G();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1056,7 +1056,7 @@ namespace nsoftware.InEDI {
         try {
           obj.b(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1075,7 +1075,7 @@ namespace nsoftware.InEDI {
         try {
           return ((ibe160C.nz) obj).n();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1089,7 +1089,7 @@ namespace nsoftware.InEDI {
         try {
           obj.Ec(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1110,7 +1110,7 @@ namespace nsoftware.InEDI {
           // its starting value comes from the inner object.
           return obj.GetLocalHost();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1118,7 +1118,7 @@ namespace nsoftware.InEDI {
         try {
           obj.SetLocalHost(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1136,7 +1136,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.EE();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1146,7 +1146,7 @@ namespace nsoftware.InEDI {
           // attribute.
           obj.SetLocalPort(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1164,7 +1164,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetServerPassword();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1174,7 +1174,7 @@ namespace nsoftware.InEDI {
           // is "" and not null.
           obj.SetServerPassword(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1192,7 +1192,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetServerSFIDCode();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1201,7 +1201,7 @@ namespace nsoftware.InEDI {
           // This starts empty through the same call in the constructor.
           obj.SetServerSFIDCode(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1219,7 +1219,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetServerSSIDCode();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1228,7 +1228,7 @@ namespace nsoftware.InEDI {
           // This starts empty through the same call in the constructor.
           obj.SetServerSSIDCode(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1246,7 +1246,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetSSLAuthenticateClients();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1256,7 +1256,7 @@ namespace nsoftware.InEDI {
           // requested unless this is set.
           obj.SetSSLAuthenticateClients(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1275,7 +1275,7 @@ namespace nsoftware.InEDI {
         try {
           return obj.GetUseSSL();
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1285,7 +1285,7 @@ namespace nsoftware.InEDI {
           // The DefaultValue attribute states false.
           obj.SetUseSSL(value);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1314,7 +1314,7 @@ namespace nsoftware.InEDI {
         try {
           return ((ibe160C.um) obj).Config(configurationString);
         }
-        catch(ibe160C.PA ex) {
+        catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
         }
       }
@@ -1332,7 +1332,7 @@ namespace nsoftware.InEDI {
       }
       try {
         ((ibe160C.YO) obj).v(connectionId);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1349,7 +1349,7 @@ namespace nsoftware.InEDI {
         // This must be called by a host that pumps events itself. Handlers fire on the calling
         // thread unless InvokeThrough applies.
         obj.fl();
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1366,7 +1366,7 @@ namespace nsoftware.InEDI {
         // certificateExchangeType is passed through unchanged. It is the same value later reported
         // in OnCertificateReceived.
         obj.ExchangeCertificate(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1383,7 +1383,7 @@ namespace nsoftware.InEDI {
         // This fills the list exposed by TrustedCerts, so it should run before signatures are
         // verified.
         obj.ImportTrustedCerts();
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1398,7 +1398,7 @@ namespace nsoftware.InEDI {
       }
       try {
         ((ibe160C.YO) obj).C(connectionId);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1413,7 +1413,7 @@ namespace nsoftware.InEDI {
       }
       try {
         obj.Logoff(connectionId);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1430,7 +1430,7 @@ namespace nsoftware.InEDI {
         // This is a full reset through the inner object. Defaults applied by the constructor may
         // not be reapplied here.
         obj.ca();
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1447,7 +1447,7 @@ namespace nsoftware.InEDI {
         // The arguments mirror the fields of OftpserverEndResponseEventArgs, so values taken from
         // OnEndTransfer can be passed straight through.
         obj.SendEndResponse(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1464,7 +1464,7 @@ namespace nsoftware.InEDI {
         // fileName is the local path and virtualFileName is the name negotiated with the partner;
         // both are passed through unchanged.
         obj.SendFile(connectionId, clientSFIDCode, fileName, virtualFileName);
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }
@@ -1479,7 +1479,7 @@ namespace nsoftware.InEDI {
       }
       try {
         ((ibe160C.YO) obj).w();
-      } catch(ibe160C.PA ex) {
+      } catch(ibe160C.EdiEngineException ex) {
         throw new InEDIOftpserverException(ex);
       }
     }

@@ -290,7 +290,7 @@ namespace nsoftware.InEDI {
 	}
 
 	public class InEDIRnifsenderException : InEDIException {
-		internal InEDIRnifsenderException(ibe160C.PA e) : base(e) {
+		internal InEDIRnifsenderException(ibe160C.EdiEngineException e) : base(e) {
 		}
 	}
 

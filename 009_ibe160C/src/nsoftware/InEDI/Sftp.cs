@@ -124,7 +124,7 @@ namespace nsoftware.InEDI {
                     obj.SetTimeout(60);
                 }
             }
-            catch (ibe160C.PA ex) {
+            catch (ibe160C.EdiEngineException ex) {
             }
 
             // The license is settled once here. It may come from an existing check, from an
@@ -352,7 +352,7 @@ namespace nsoftware.InEDI {
         /// <summary>
         /// All Fire methods share one pattern. They do nothing when no handler is attached. They
         /// build the args with the core's charset. They marshal to the InvokeThrough control when
-        /// its thread differs. A handler exception is turned into a PA with code -1, shown to
+        /// its thread differs. A handler exception is turned into a EdiEngineException with code -1, shown to
         /// OnError, and passed to the core.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -386,7 +386,7 @@ namespace nsoftware.InEDI {
                 catch (Exception ex) {
                     // Code -1 marks the error as coming from user handler code, not from the
                     // connection.
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -431,7 +431,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -474,7 +474,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -514,7 +514,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -555,7 +555,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -603,7 +603,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     obj.z(exm);
                 }
             }
@@ -632,7 +632,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -677,7 +677,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -727,7 +727,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch(Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -768,7 +768,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -809,7 +809,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -856,7 +856,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch(Exception ex) {
-                    PA exm = new PA(ex, -1, "External application error: " + ex.Message);
+                    EdiEngineException exm = new EdiEngineException(ex, -1, "External application error: " + ex.Message);
                     // fire the Error event.
                     // Note: if the user's error handler also throws an unexpected exception, it's ok to not catch it again.
                     if (OnError != null) {
@@ -891,7 +891,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.Append();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 // Core exceptions are wrapped in InEDISftpException, so callers catch one public
                 // type.
                 throw new InEDISftpException(ex);
@@ -912,7 +912,7 @@ namespace nsoftware.InEDI {
             try {
                 return ((ibe160C.um)(obj)).Config(configurationString);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -925,7 +925,7 @@ namespace nsoftware.InEDI {
             try {
                 return obj.DecodePacket(encodedPacket);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -942,7 +942,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.DeleteFile(fileName);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -958,7 +958,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.DoEvents();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -975,7 +975,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.Download();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -988,7 +988,7 @@ namespace nsoftware.InEDI {
             try {
                 return obj.EncodePacket(packet);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1001,7 +1001,7 @@ namespace nsoftware.InEDI {
             try {
                 return obj.GetSSHParam(payload, field);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1014,7 +1014,7 @@ namespace nsoftware.InEDI {
             try {
                 return obj.GetSSHParamBytes(payload, field);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1030,7 +1030,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.cI();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1047,7 +1047,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.ListDirectory();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1060,7 +1060,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.MakeDirectory(newDir);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1076,7 +1076,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.QueueFile(localFile, remoteFile);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1089,7 +1089,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.RemoveDirectory(dirName);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1105,7 +1105,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.RenameFile(newName);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1118,7 +1118,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.ca();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1131,7 +1131,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.ResetQueue();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1146,7 +1146,7 @@ namespace nsoftware.InEDI {
                 // throw InvalidCastException before the core sees them.
                 obj.SetDownloadStream((ibe160C.Cl) downloadStream);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1159,7 +1159,7 @@ namespace nsoftware.InEDI {
             try {
                 return obj.SetSSHParam(payload, fieldType, fieldValue);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1174,7 +1174,7 @@ namespace nsoftware.InEDI {
                 // type.
                 obj.SetUploadStream((ibe160C.Cl) uploadStream);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1187,7 +1187,7 @@ namespace nsoftware.InEDI {
             try {
                 ((ibe160C.rf)(obj)).kk();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1204,7 +1204,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.A(SSHHost, SSHPort);
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1217,7 +1217,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.UpdateFileAttributes();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1234,7 +1234,7 @@ namespace nsoftware.InEDI {
             try {
                 obj.Upload();
             }
-            catch(ibe160C.PA ex) {
+            catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
             }
         }
@@ -1255,7 +1255,7 @@ namespace nsoftware.InEDI {
                     // expect it to update after later listings.
                     return new DirEntryList(obj.GetDirList(), true);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     // This getter wraps errors in InEDIException and not InEDISftpException as the
                     // other properties do. Callers catching only the SFTP type will miss it.
                     throw new InEDIException(ex);
@@ -1277,7 +1277,7 @@ namespace nsoftware.InEDI {
                     // read.
                     return __retVal == null ? null : new SFTPFileAttributes(__retVal) ;
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1287,7 +1287,7 @@ namespace nsoftware.InEDI {
                     // is passed through.
                     obj.SetFileAttributes(value == null ? null : value.Unwrap());
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1314,7 +1314,7 @@ namespace nsoftware.InEDI {
 					
                     return __retVal == null ? null : new Firewall(__retVal) ;
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1322,7 +1322,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.Bx(value == null ? null : value.Unwrap());
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1346,7 +1346,7 @@ namespace nsoftware.InEDI {
                     // Each read returns a new Certificate wrapper around the core's key object.
                     return __retVal == null ? null : new Certificate(__retVal) ;
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1355,7 +1355,7 @@ namespace nsoftware.InEDI {
                     // Passing null removes any pinned host key from the core.
                     obj.o(value == null ? null : value.Unwrap());
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1378,7 +1378,7 @@ namespace nsoftware.InEDI {
 					
                     return __retVal == null ? null : new Certificate(__retVal) ;
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1387,7 +1387,7 @@ namespace nsoftware.InEDI {
                     // Passing null clears the client key used for key-based login.
                     obj.DD(value == null ? null : value.Unwrap());
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1410,7 +1410,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.of();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1423,7 +1423,7 @@ namespace nsoftware.InEDI {
                     // True connects and false disconnects, through the core.
                     obj.l(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1442,7 +1442,7 @@ namespace nsoftware.InEDI {
                     // Each read asks the core about the current RemoteFile.
                     return obj.GetFileExists();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1460,7 +1460,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.IsIdle();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1476,7 +1476,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLocalFile();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1484,7 +1484,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetLocalFile(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1501,7 +1501,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLocalHost();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1509,7 +1509,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetLocalHost(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1525,7 +1525,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetLocalPort();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1535,7 +1535,7 @@ namespace nsoftware.InEDI {
                     // attribute.
                     obj.SetLocalPort(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1551,7 +1551,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetOverwrite();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1559,7 +1559,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetOverwrite(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1575,7 +1575,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetRemoteFile();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1583,7 +1583,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetRemoteFile(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1599,7 +1599,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetRemotePath();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1607,7 +1607,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.SetRemotePath(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1625,7 +1625,7 @@ namespace nsoftware.InEDI {
                     // member still come back as numbers.
                     return (SftpSSHAuthModes) obj.hz();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1635,7 +1635,7 @@ namespace nsoftware.InEDI {
                     // default set in the constructor.
                     obj.C((int) value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1653,7 +1653,7 @@ namespace nsoftware.InEDI {
                     // interfaces on the same core object.
                     return ((ibe160C.rA) (obj)).r();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1661,7 +1661,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.U(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1677,7 +1677,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.v();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1685,7 +1685,7 @@ namespace nsoftware.InEDI {
                 try {
                     ((ibe160C.rA) (obj)).w(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1701,7 +1701,7 @@ namespace nsoftware.InEDI {
                 try {
                     return ((ibe160C.rA) (obj)).q();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1709,7 +1709,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.e(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1725,7 +1725,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.ha();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1733,7 +1733,7 @@ namespace nsoftware.InEDI {
                 try {
                     obj.d(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1749,7 +1749,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.e();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1757,7 +1757,7 @@ namespace nsoftware.InEDI {
                 try {
                     ((ibe160C.rA) (obj)).o(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1773,7 +1773,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.hW();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1781,7 +1781,7 @@ namespace nsoftware.InEDI {
                 try {
                     ((ibe160C.rf) (obj)).v(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1797,7 +1797,7 @@ namespace nsoftware.InEDI {
                 try {
                     return obj.GetStartByte();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1807,7 +1807,7 @@ namespace nsoftware.InEDI {
                     // SSHPassword setter that takes a string.
                     obj.SetStartByte(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1823,7 +1823,7 @@ namespace nsoftware.InEDI {
                 try {
                     return ((ibe160C.Jt) (obj)).GetTimeout();
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }
@@ -1832,7 +1832,7 @@ namespace nsoftware.InEDI {
                     // The value is the timeout in the core. The default is 60.
                     obj.SetTimeout(value);
                 }
-                catch(ibe160C.PA ex) {
+                catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
                 }
             }

@@ -146,7 +146,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>Error raised by Sftp; carries the engine error's code and text.</summary>
   public class InEDISftpException : InEDIException {
-    internal InEDISftpException(ibe160C.PA e) : base(e) {
+    internal InEDISftpException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 

@@ -115,7 +115,7 @@ namespace nsoftware.InEDI {
             // component whose initialisation later partly failed.
             if (container != null)
                 container.Add((System.ComponentModel.IComponent)this);
-            // Initial property values are pushed into obj here. A PA raised by any setter is
+            // Initial property values are pushed into obj here. A EdiEngineException raised by any setter is
             // swallowed, so the remaining setters after the failing one are skipped without any
             // error reaching the caller.
             try
@@ -143,7 +143,7 @@ namespace nsoftware.InEDI {
                 obj.SetSubject("");
                 obj.SetTimeout(60);
             }
-            catch (PA) { }
+            catch (EdiEngineException) { }
 
             // At design time the component counts as licensed and returns at once, so a key passed
             // to the constructor is neither stored nor registered, and no LicenseManager check
@@ -402,7 +402,7 @@ namespace nsoftware.InEDI {
                     // A handler's exception is wrapped with code -1 and a prefixed message. It is
                     // reported to OnError directly on the current thread, without InvokeThrough,
                     // and then handed to obj.z. It does not propagate out of this method.
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -435,7 +435,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -470,7 +470,7 @@ namespace nsoftware.InEDI {
                 catch (Exception e2) {
                     // Unlike the other Fire methods, a failure in the OnError handler is passed
                     // only to obj.z and is not raised again as OnError, which prevents recursion.
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     obj.z(e3);
                 }
@@ -497,7 +497,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -530,7 +530,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -567,7 +567,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -604,7 +604,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -637,7 +637,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -670,7 +670,7 @@ namespace nsoftware.InEDI {
                     }
                 }
                 catch (Exception e2) {
-                    PA e3 = new PA(e2, -1, "External application error: " + e2.Message);
+                    EdiEngineException e3 = new EdiEngineException(e2, -1, "External application error: " + e2.Message);
                     
                     if (errorHandler != null) {
                     	SmtpErrorEventArgs e4 = new SmtpErrorEventArgs();
@@ -700,7 +700,7 @@ namespace nsoftware.InEDI {
     						return new Firewall(ret);
     					return null;
     				}
-                            catch (PA ex) { throw new InEDISmtpException(ex); }
+                            catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try {
@@ -708,7 +708,7 @@ namespace nsoftware.InEDI {
     					// unwrapped object, not the wrapper, is handed to obj.
     					obj.Bx(value == null ? null : value.Unwrap());
     				}
-                            catch (PA ex) { throw new InEDISmtpException(ex); }
+                            catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     		}
     		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -729,7 +729,7 @@ namespace nsoftware.InEDI {
                     // A new HeaderList view is built over obj on each read. Errors surface as
                     // InEDIException here, not as InEDISmtpException.
                     try { return new HeaderList(obj.GetMessageHeaders(), true); }
-                    catch (PA ex) { throw new InEDIException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDIException(ex); }
                 }
             }
     /// <summary>
@@ -745,7 +745,7 @@ namespace nsoftware.InEDI {
     		// A new list view is built on each read. Like MessageHeaders, this property throws
     		// InEDIException rather than InEDISmtpException.
     		try { return new MessageRecipientList(obj.GetMessageRecipients(), false); }
-    		catch (PA ex) { throw new InEDIException(ex); }
+    		catch (EdiEngineException ex) { throw new InEDIException(ex); }
     	}
     }
 
@@ -767,7 +767,7 @@ namespace nsoftware.InEDI {
             					return new Certificate(ret);
             				return null;
     				}
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try {
@@ -775,7 +775,7 @@ namespace nsoftware.InEDI {
     					// certificate object is passed to obj.
     					obj.Tm(value == null ? null : value.Unwrap());
     				}
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     		}
     		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -800,13 +800,13 @@ namespace nsoftware.InEDI {
             					return new Certificate(ret);
             				return null;
     				}
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try {
     					obj.cR(value == null ? null : value.Unwrap());
     				}
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     		}
     		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -831,7 +831,7 @@ namespace nsoftware.InEDI {
             					return new Certificate(ret);
             				return null;
     				}
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     		}
     		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -851,11 +851,11 @@ namespace nsoftware.InEDI {
             public bool AllowExtensions {
                 get {
                     try { return obj.GetAllowExtensions(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetAllowExtensions(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -872,11 +872,11 @@ namespace nsoftware.InEDI {
     				// The value comes from obj through its Jz view, while the setter goes through
     				// SetAuthMechanism. Both sides convert by the enum's integer value with no range check.
     				try { return (SmtpAuthMechanisms) ((Jz) obj).d(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetAuthMechanism((int) value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -891,11 +891,11 @@ namespace nsoftware.InEDI {
             public string BCc {
                 get {
                     try { return obj.GetBCc(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetBCc(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -911,11 +911,11 @@ namespace nsoftware.InEDI {
             public string Cc {
                 get {
                     try { return obj.GetCc(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetCc(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -932,11 +932,11 @@ namespace nsoftware.InEDI {
                     // The getter always returns an empty string. Only the setter reaches obj, so
                     // reading back never shows the last command.
                     try { return ""; }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetCommand(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -951,11 +951,11 @@ namespace nsoftware.InEDI {
             public bool Connected {
     			get {
     				try { return obj.of(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetConnected(value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -969,11 +969,11 @@ namespace nsoftware.InEDI {
             public string DeliveryNotificationTo {
                 get {
                     try { return obj.GetDeliveryNotificationTo(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetDeliveryNotificationTo(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -988,11 +988,11 @@ namespace nsoftware.InEDI {
             public string From {
                 get {
                     try { return obj.GetFrom(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetFrom(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1009,7 +1009,7 @@ namespace nsoftware.InEDI {
             public bool Idle {
     			get {
     				try { return obj.IsIdle(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
         	/// <summary>
@@ -1023,11 +1023,11 @@ namespace nsoftware.InEDI {
             public SmtpImportances Importance {
     			get {
     				try { return (SmtpImportances) obj.GetImportance(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetImportance((int) value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             
@@ -1046,7 +1046,7 @@ namespace nsoftware.InEDI {
             public string LastReply {
     			get {
     				try { return ((Jz) obj).H(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1061,11 +1061,11 @@ namespace nsoftware.InEDI {
             public string LocalHost {
                 get {
                     try { return obj.GetLocalHost(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetLocalHost(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1081,11 +1081,11 @@ namespace nsoftware.InEDI {
             public int MailPort {
     			get {
     				try { return obj.GetMailPort(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetMailPort(value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1099,11 +1099,11 @@ namespace nsoftware.InEDI {
             public string MailServer {
                 get {
                     try { return obj.GetMailServer(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetMailServer(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
         	/// <summary>
@@ -1117,13 +1117,13 @@ namespace nsoftware.InEDI {
             public byte[] MessageB {
     			get {
     				try { return obj.GetMessageB(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				// The array is cloned, so later changes by the caller to its own array do not
     				// affect the stored message. Null is passed through unchanged.
     				try { obj.SetMessageB(value == null ? null : (byte[]) value.Clone()); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1141,11 +1141,11 @@ namespace nsoftware.InEDI {
                     // obj currently reports, so changing that charset between a set and a get can
                     // change the text read back.
                     try { return Kb.U(obj.GetMessageB(), ((um)obj).GetCharset()); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetMessageB(Kb.b(value, ((um)obj).GetCharset())); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1155,7 +1155,7 @@ namespace nsoftware.InEDI {
         		public void SetMessage(byte[] value, int offset, int length) {
         			// Only bytes from offset to offset+length of value are stored, copied by Pb.o.
         			try { obj.SetMessageB(Pb.o(value, offset, length)); }
-        			catch (PA ex) { throw new InEDISmtpException(ex); }
+        			catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
         		}
             /// <summary>
             ///  Date of the mail message (optional).
@@ -1169,11 +1169,11 @@ namespace nsoftware.InEDI {
             public string MessageDate {
                 get {
                     try { return obj.GetMessageDate(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetMessageDate(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1189,7 +1189,7 @@ namespace nsoftware.InEDI {
             public string MessageHeadersString {
     			get {
     				try { return obj.GetMessageHeadersString(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1204,11 +1204,11 @@ namespace nsoftware.InEDI {
             public string MessageId {
                 get {
                     try { return obj.GetMessageId(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetMessageId(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1223,11 +1223,11 @@ namespace nsoftware.InEDI {
             public string MessageText {
                 get {
                     try { return obj.GetMessageText(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetMessageText(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1244,11 +1244,11 @@ namespace nsoftware.InEDI {
             public string OtherHeaders {
                 get {
                     try { return obj.GetOtherHeaders(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetOtherHeaders(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1264,11 +1264,11 @@ namespace nsoftware.InEDI {
             public string Password {
                 get {
                     try { return obj.GetPassword(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetPassword(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1283,11 +1283,11 @@ namespace nsoftware.InEDI {
             public SmtpPriorities Priority {
     			get {
     				try { return (SmtpPriorities) obj.GetPriority(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetPriority((int) value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1301,11 +1301,11 @@ namespace nsoftware.InEDI {
             public string ReadReceiptTo {
                 get {
                     try { return obj.GetReadReceiptTo(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetReadReceiptTo(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1320,11 +1320,11 @@ namespace nsoftware.InEDI {
             public string ReplyTo {
                 get {
                     try { return obj.GetReplyTo(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetReplyTo(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1339,11 +1339,11 @@ namespace nsoftware.InEDI {
             public string ReturnPath {
                 get {
                     try { return obj.GetReturnPath(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetReturnPath(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1358,11 +1358,11 @@ namespace nsoftware.InEDI {
             public string SendTo {
                 get {
                     try { return obj.GetSendTo(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetSendTo(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1377,11 +1377,11 @@ namespace nsoftware.InEDI {
             public SmtpSensitivities Sensitivity {
                 get {
                     try { return (SmtpSensitivities) obj.GetSensitivity(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetSensitivity((int) value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
             /// <summary>
@@ -1395,11 +1395,11 @@ namespace nsoftware.InEDI {
             public bool SSLEnabled {
             	get {
             		try { return obj.GetSSLEnabled(); }
-            		catch (PA ex) { throw new InEDISmtpException(ex); }
+            		catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             	}
             	set {
             		try { obj.SetSSLEnabled(value); }
-            		catch (PA ex) { throw new InEDISmtpException(ex); }
+            		catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             	}
             }
         	/// <summary>
@@ -1413,11 +1413,11 @@ namespace nsoftware.InEDI {
             public SmtpSSLStartModes SSLStartMode {
     			get {
     				try { return (SmtpSSLStartModes) obj.GetSSLStartMode(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetSSLStartMode((int) value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             
@@ -1432,11 +1432,11 @@ namespace nsoftware.InEDI {
             public string Subject {
                 get {
                     try { return obj.GetSubject(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetSubject(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
         	/// <summary>
@@ -1452,11 +1452,11 @@ namespace nsoftware.InEDI {
     				// The value is read through obj's Jt view and written through SetTimeout. The
     				// constructor sets 60, which matches the declared default.
     				try { return ((Jt) obj).GetTimeout(); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
     			set {
     				try { obj.SetTimeout(value); }
-    				catch (PA ex) { throw new InEDISmtpException(ex); }
+    				catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
     			}
             }
             /// <summary>
@@ -1471,11 +1471,11 @@ namespace nsoftware.InEDI {
             public string User {
                 get {
                     try { return obj.GetUser(); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
                 set {
                     try { obj.SetUser(value); }
-                    catch (PA ex) { throw new InEDISmtpException(ex); }
+                    catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
                 }
             }
 
@@ -1503,7 +1503,7 @@ namespace nsoftware.InEDI {
                 }
 
                 try { return ((um)obj).Config(configurationString); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>
             /// Connects to the MailServer  (optional).
@@ -1513,10 +1513,10 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                // All work is done by obj. Its PA errors are rethrown as InEDISmtpException, with
+                // All work is done by obj. Its EdiEngineException errors are rethrown as InEDISmtpException, with
                 // the original kept as the inner cause by the constructor argument.
                 try { obj.Connect(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1528,7 +1528,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.Disconnect(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1540,7 +1540,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.DoEvents(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1552,7 +1552,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.Expand(emailAddress); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1564,7 +1564,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.cI(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1576,7 +1576,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.ProcessQueue(queueDir); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1588,7 +1588,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { return obj.Queue(queueDir); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1600,7 +1600,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.ca(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1612,7 +1612,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.ResetHeaders(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1626,7 +1626,7 @@ namespace nsoftware.InEDI {
                 // Send uses whatever properties were set beforehand; Reset clears them, so calling
                 // Reset first sends an empty message.
                 try { obj.Send(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1638,7 +1638,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.SendToTerminalAndEmail(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1650,7 +1650,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.SendToTerminalOnly(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             /// <summary>
@@ -1662,7 +1662,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.SendToTerminalOrEmail(); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>
             /// Sets the message to send through a stream.
@@ -1673,10 +1673,10 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 // The stream is cast to Cl before it is passed on. Any stream that is not a Cl
-                // fails the cast with InvalidCastException, which the PA handler does not catch. A
+                // fails the cast with InvalidCastException, which the EdiEngineException handler does not catch. A
                 // null stream passes the cast as null.
                 try { obj.SetMessageStream((Cl) messageStream); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>
             /// Verifies the given email address is valid and reachable.
@@ -1687,7 +1687,7 @@ namespace nsoftware.InEDI {
                     rtk_pass = true;
                 }
                 try { obj.Verify(emailAddress); }
-                catch (PA ex) { throw new InEDISmtpException(ex); }
+                catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
 
             

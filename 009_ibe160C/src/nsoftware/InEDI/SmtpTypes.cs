@@ -146,7 +146,7 @@ namespace nsoftware.InEDI {
 namespace nsoftware.InEDI {
   /// <summary>Error raised by Smtp.</summary>
   public class InEDISmtpException : InEDIException {
-    internal InEDISmtpException(ibe160C.PA e) : base(e) {
+    internal InEDISmtpException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 }

@@ -203,7 +203,7 @@ namespace nsoftware.InEDI {
 				obj.SetSSLStartMode(3);
 				obj.SetSubject("AS1 Message");
 				obj.SetUser("");
-			} catch (PA) { }
+			} catch (EdiEngineException) { }
 			// License handling has three exclusive paths: um.T() passing, an explicit runtime key,
 			// or LicenseManager validation. Only the last keeps a License object in lob.
 			if (um.T()) {
@@ -396,7 +396,7 @@ namespace nsoftware.InEDI {
 					// A handler exception is wrapped with code -1 and its message prefixed,
 					// reported through OnError if attached, and then passed to obj.z. It does not
 					// propagate out of this method directly.
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						// OnError is called directly here, not through the invoker, so it runs on
@@ -426,7 +426,7 @@ namespace nsoftware.InEDI {
 						this.OnEndTransfer(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -458,7 +458,7 @@ namespace nsoftware.InEDI {
 				} catch (Exception e1) {
 					// FireError's own catch does not raise OnError again, so a throwing error
 					// handler cannot re-enter itself; the failure only reaches obj.z.
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					obj.z(e2);
 				}
 				
@@ -484,7 +484,7 @@ namespace nsoftware.InEDI {
 						this.OnHeader(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -516,7 +516,7 @@ namespace nsoftware.InEDI {
 						this.OnLog(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -546,7 +546,7 @@ namespace nsoftware.InEDI {
 						this.OnPITrail(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -581,7 +581,7 @@ namespace nsoftware.InEDI {
 						this.OnSSLServerAuthentication(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -613,7 +613,7 @@ namespace nsoftware.InEDI {
 						this.OnSSLStatus(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -641,7 +641,7 @@ namespace nsoftware.InEDI {
 						this.OnStartTransfer(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -670,7 +670,7 @@ namespace nsoftware.InEDI {
 						this.OnTransfer(this, e);
 					}
 				} catch (Exception e1) {
-					PA e2 = new PA(e1, -1, "External application error: " + e1.Message);
+					EdiEngineException e2 = new EdiEngineException(e1, -1, "External application error: " + e1.Message);
 					if (this.OnError != null) {
 						As1senderErrorEventArgs e3 = new As1senderErrorEventArgs();
 						e3._ErrorCode = e2.U(); e3._Description = e2.w(); this.OnError(this, e3);
@@ -688,13 +688,13 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.GetAttachments(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public EDIAttachmentList Attachments { get { try { return new EDIAttachmentList(obj.GetAttachments(), false); } catch (EdiEngineException e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 	/// <summary>The EDI or other data to be sent.</summary>
 	[Description("The EDI or other data to be sent.")]
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
-	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).GetEDIData(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEDIData((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public EDIData EDIData { get { try { Ivx retVal__ = ((As2SenderEngine)obj).GetEDIData(); return (retVal__ == null) ? null : (new EDIData(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEDIData((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// The designer serializes EDIData only when it is non-null. The other ShouldSerialize methods
 	/// below follow the same rule for their properties.
@@ -710,7 +710,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Firewall Firewall { get { try { Yl retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Firewall Firewall { get { try { Yl retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeFirewall() {
 		return (this.Firewall == null) ? false : true;
@@ -722,7 +722,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.GetMDNReceipt(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNReceipt((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public MDNReceipt MDNReceipt { get { try { Ilx retVal__ = obj.GetMDNReceipt(); return (retVal__ == null) ? null : (new MDNReceipt(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNReceipt((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeMDNReceipt() {
 		return (this.MDNReceipt == null) ? false : true;
@@ -735,7 +735,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeReceiptSignerCert() {
 		return (ReceiptSignerCert == null) ? false : true;
@@ -747,7 +747,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[System.ComponentModel.Browsable(false)]
 	[Category("AS1Sender")]
-	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.GetRecipientCerts(), false); } catch (PA e) { throw new nsoftware.InEDI.InEDIException(e); } } }
+	public CertificateList RecipientCerts { get { try { return new CertificateList(obj.GetRecipientCerts(), false); } catch (EdiEngineException e) { throw new nsoftware.InEDI.InEDIException(e); } } }
 
 	/// <summary>Contains the certificate to use when signing messages.</summary>
 	/// <remarks>Use this property to set the certificate to sign messages with. This is the private key for the certificate.</remarks>
@@ -756,7 +756,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Editor(typeof(nsoftware.InEDI.CertificateUITypeEditor), typeof(UITypeEditor))]
 	[Category("AS1Sender")]
-	public Certificate SigningCert { get { try { nq retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SigningCert { get { try { nq retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSigningCert() {
 		return (SigningCert == null) ? false : true;
@@ -769,7 +769,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
 	[Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
-	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLAcceptServerCert() {
 		return (SSLAcceptServerCert == null) ? false : true;
@@ -782,7 +782,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Description("The certificate to be used during SSL negotiation.")]
 	[Category("AS1Sender")]
-	public Certificate SSLCert { get { try { nq retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLCert { get { try { nq retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLCert() {
 		return (SSLCert == null) ? false : true;
@@ -795,7 +795,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate SSLServerCert { get { try { nq retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLServerCert { get { try { nq retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// SSLServerCert is read-only and reflects the last connection, so it is never written to
 	/// designer code.
@@ -811,7 +811,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Description("The compression format (if any) to use.")]
 	[Category("AS1Sender")]
-	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).GetCompressionFormat(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetCompressionFormat((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderCompressionFormats CompressionFormat { get { try { return (As1senderCompressionFormats)((As2SenderEngine)obj).GetCompressionFormat(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetCompressionFormat((int)value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Shows whether the component is connected.</summary>
 	/// <remarks>Set this property to True to create a connection to the mail server, using the connection parameters initially entered. Set this property to False to close the connection.</remarks>
 	[Description("Shows whether the component is connected.")]
@@ -819,21 +819,21 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[DefaultValue(false)]
 	[Browsable(false)]
-	public bool Connected { get { try { return obj.IsConnected(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetConnected(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public bool Connected { get { try { return obj.IsConnected(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetConnected(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The algorithm used to encrypt the EDI data.</summary>
 	/// <remarks>Used to specify what encryption algorithm to use to encrypt this message.</remarks>
 	[DefaultValue("3DES")]
 	[Description("The algorithm used to encrypt the EDI data.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).GetEncryptionAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEncryptionAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string EncryptionAlgorithm { get { try { return ((As2SenderEngine)obj).GetEncryptionAlgorithm(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetEncryptionAlgorithm(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the original message.</summary>
 	/// <remarks>Use this property to set the complete email address of the user sending the message. This may appear on the recipient's computer in the Inbox folder to indicate who the message is from.  Note that you may also prefix this with an optional free-form name of the user.</remarks>
 	[DefaultValue("")]
 	[Description("The sender of the original message.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string From { get { try { return obj.GetFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFrom(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string From { get { try { return obj.GetFrom(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFrom(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The name of the local host or user-assigned IP interface through which connections are initiated or accepted.</summary>
 	/// <remarks><para>Use this property to specify the local network interface for initiating connections.  This is particularly useful for machines with multiple IP addresses assigned to the same physical network interface.</para><para>Valid settings include any host or user-defined name that is capable of being resolved to a valid local IP interface, or a string representation of the IP address itself.</para></remarks>
 	[DefaultValue("")]
@@ -841,14 +841,14 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Browsable(true)]
 	[Description("The name of the local host or user-assigned IP interface through which connections are initiated or accepted.")]
-	public string LocalHost { get { try { return obj.GetLocalHost(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetLocalHost(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LocalHost { get { try { return obj.GetLocalHost(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetLocalHost(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The path to a directory for logging.</summary>
 	/// <remarks><para>This property specifies the directory where log files will be placed. The name of the file written is available through the <code>LogFile</code> property.</para></remarks>
 	[Browsable(true)]
 	[Description("The path to a directory for logging.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string LogDirectory { get { try { return obj.GetLogDirectory(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).SetLogDirectory(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogDirectory { get { try { return obj.GetLogDirectory(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { ((As2SenderEngine)obj).SetLogDirectory(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The log file written.</summary>
 	/// <remarks>This property contains the name of the active log file.</remarks>
 	[Browsable(true)]
@@ -857,7 +857,7 @@ namespace nsoftware.InEDI {
 	[Description("The log file written.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string LogFile { get { try { return obj.GetLogFile(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string LogFile { get { try { return obj.GetLogFile(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the Cc header of the mail message.</summary>
 	/// <remarks>The value of the Cc header of the mail message.</remarks>
 	[Description("The value of the Cc header of the mail message.")]
@@ -866,7 +866,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MailMessageCc { get { try { return obj.GetMailMessageCc(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageCc { get { try { return obj.GetMailMessageCc(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The number of messages waiting in the mailbox.</summary>
 	/// <remarks>Once a connection to the server is established, this property is automatically set to the number of messages waiting in the user's mailbox.</remarks>
 	[ReadOnly(true)]
@@ -875,7 +875,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue(0)]
-	public int MailMessageCount { get { try { return obj.GetMailMessageCount(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageCount { get { try { return obj.GetMailMessageCount(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message date for the currently selected message.</summary>
 	/// <remarks>The message date for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -884,7 +884,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageDate { get { try { return obj.GetMailMessageDate(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageDate { get { try { return obj.GetMailMessageDate(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The sender of the mail message.</summary>
 	/// <remarks>The sender of the mail message.</remarks>
 	[Description("The sender of the mail message.")]
@@ -893,7 +893,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Category("AS1Sender")]
-	public string MailMessageFrom { get { try { return obj.GetMailMessageFrom(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageFrom { get { try { return obj.GetMailMessageFrom(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message headers for the currently selected message.</summary>
 	/// <remarks>The message headers for the currently selected message.</remarks>
 	[DefaultValue("")]
@@ -902,7 +902,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageHeaders { get { try { return obj.GetMailMessageHeaders(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageHeaders { get { try { return obj.GetMailMessageHeaders(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The message number on the incoming mail server.</summary>
 	/// <remarks>Use this property to select a new message from the mail server.</remarks>
 	[DefaultValue(0)]
@@ -910,7 +910,7 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[Category("AS1Sender")]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public int MailMessageNumber { get { try { return obj.GetMailMessageNumber(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailMessageNumber(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageNumber { get { try { return obj.GetMailMessageNumber(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailMessageNumber(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The value of the ReplyTo header of the mail message.</summary>
 	/// <remarks>The value of the ReplyTo header of the mail message.</remarks>
 	[ReadOnly(true)]
@@ -919,7 +919,7 @@ namespace nsoftware.InEDI {
 	[Description("The value of the ReplyTo header of the mail message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string MailMessageReplyTo { get { try { return obj.GetMailMessageReplyTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageReplyTo { get { try { return obj.GetMailMessageReplyTo(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The size of the mail message.</summary>
 	/// <remarks>The size of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -928,7 +928,7 @@ namespace nsoftware.InEDI {
 	[Description("The size of the mail message.")]
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
-	public int MailMessageSize { get { try { return obj.GetMailMessageSize(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public int MailMessageSize { get { try { return obj.GetMailMessageSize(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the mail message.</summary>
 	/// <remarks>The subject of the mail message.</remarks>
 	[DefaultValue("")]
@@ -937,7 +937,7 @@ namespace nsoftware.InEDI {
 	[ReadOnly(true)]
 	[Browsable(true)]
 	[Description("The subject of the mail message.")]
-	public string MailMessageSubject { get { try { return obj.GetMailMessageSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageSubject { get { try { return obj.GetMailMessageSubject(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The text of the mail message.</summary>
 	/// <remarks>The text of the mail message.</remarks>
 	[Description("The text of the mail message.")]
@@ -946,7 +946,7 @@ namespace nsoftware.InEDI {
 	[Category("AS1Sender")]
 	[ReadOnly(true)]
 	[Browsable(true)]
-	public string MailMessageText { get { try { return obj.GetMailMessageText(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageText { get { try { return obj.GetMailMessageText(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the mail message.</summary>
 	/// <remarks>The recipient of the mail message.</remarks>
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -955,7 +955,7 @@ namespace nsoftware.InEDI {
 	[Description("The recipient of the mail message.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailMessageTo { get { try { return obj.GetMailMessageTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageTo { get { try { return obj.GetMailMessageTo(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The unique id of the mail message.</summary>
 	/// <remarks>The unique id of the mail message. Not supported by all servers.</remarks>
 	[Description("The unique id of the mail message.")]
@@ -964,28 +964,28 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[ReadOnly(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public string MailMessageUID { get { try { return obj.GetMailMessageUID(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailMessageUID { get { try { return obj.GetMailMessageUID(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The address of your mail server.</summary>
 	/// <remarks><para>This property specifies the hostname or IP address of the mail server.</para><para>The <code>Connect</code> method will connect to this mail server.</para></remarks>
 	[Browsable(true)]
 	[Description("The address of your mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MailServer { get { try { return obj.GetMailServer(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailServer(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MailServer { get { try { return obj.GetMailServer(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMailServer(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Used to indicate the options requested for the MDN receipt.</summary>
 	/// <remarks>This property sets the values of the Disposition-Notification-Options header to return with the MDN receipt.</remarks>
 	[DefaultValue("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("Used to indicate the options requested for the MDN receipt.")]
-	public string MDNOptions { get { try { return obj.GetMDNOptions(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNOptions(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNOptions { get { try { return obj.GetMDNOptions(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNOptions(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The system to which an MDN should be directed.</summary>
 	/// <remarks>Use this property to specify the address to which the Message Disposition Notification should be returned.</remarks>
 	[Description("The system to which an MDN should be directed.")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string MDNTo { get { try { return ((As2SenderEngine)obj).GetMDNTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MDNTo { get { try { return ((As2SenderEngine)obj).GetMDNTo(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMDNTo(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Id of the message.</summary>
 	/// <remarks>Used to set the Message ID for the Sent message. This is the unique identifier used when replying with a Message Disposition Notification (MDN).</remarks>
 	[Description("The Id of the message.")]
@@ -993,56 +993,56 @@ namespace nsoftware.InEDI {
 	[Browsable(false)]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string MessageId { get { try { return obj.GetMessageId(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMessageId(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string MessageId { get { try { return obj.GetMessageId(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetMessageId(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The Message Integrity Check(s) (one-way hash) of the outgoing message.</summary>
 	/// <remarks>Use this property to set the original content MIC from the outgoing message.</remarks>
 	[DefaultValue("")]
 	[Browsable(true)]
 	[Category("AS1Sender")]
 	[Description("The Message Integrity Check(s) (one-way hash) of the outgoing message.")]
-	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).GetOriginalContentMIC(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetOriginalContentMIC(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string OriginalContentMIC { get { try { return ((As2SenderEngine)obj).GetOriginalContentMIC(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetOriginalContentMIC(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The password for your incoming mail server.</summary>
 	/// <remarks>This property specifies the password associated with the <code>User</code>.</remarks>
 	[Browsable(true)]
 	[Description("The password for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string Password { get { try { return obj.GetPassword(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetPassword(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Password { get { try { return obj.GetPassword(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetPassword(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The recipient of the message.</summary>
 	/// <remarks>Use this property to set the email address of the user to whom the email is to be sent. Note that you may also prefix this with a free-form name of the recipient.</remarks>
 	[Browsable(true)]
 	[Description("The recipient of the message.")]
 	[Category("AS1Sender")]
 	[DefaultValue("")]
-	public string SendTo { get { try { return obj.GetSendTo(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSendTo(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SendTo { get { try { return obj.GetSendTo(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSendTo(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Signature algorithm to be used in outgoing messages.</summary>
 	/// <remarks>Use this property to set the signature algorithm to be used in creating a signature to send with outgoing messages.</remarks>
 	[DefaultValue("sha-256")]
 	[Description("Signature algorithm to be used in outgoing messages.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string SignatureAlgorithm { get { try { return obj.GetSignatureAlgorithm(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSignatureAlgorithm(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string SignatureAlgorithm { get { try { return obj.GetSignatureAlgorithm(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSignatureAlgorithm(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>Determines how the component starts the SSL negotiation. By default, SSL will not be used.</summary>
 	/// <remarks>This property determines how the component secures the connection to the mail server.</remarks>
 	[Category("AS1Sender")]
 	[Browsable(true)]
 	[Description("Determines how the component starts the SSL negotiation. By default, SSL will not be used.")]
 	[DefaultValue(As1senderSSLStartModes.sslNone)]
-	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.GetSSLStartMode(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLStartMode((int)value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public As1senderSSLStartModes SSLStartMode { get { try { return (As1senderSSLStartModes)obj.GetSSLStartMode(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLStartMode((int)value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The subject of the message.</summary>
 	/// <remarks>Use this property to set the subject of the email message. This may appear on the recipient's computer in the Inbox folder next to the name of the message's author.</remarks>
 	[DefaultValue("AS1 Message")]
 	[Description("The subject of the message.")]
 	[Category("AS1Sender")]
 	[Browsable(true)]
-	public string Subject { get { try { return obj.GetSubject(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSubject(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string Subject { get { try { return obj.GetSubject(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSubject(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>The username for your incoming mail server.</summary>
 	/// <remarks>Set the <code>User</code> property with your username.</remarks>
 	[Browsable(true)]
 	[Description("The username for your incoming mail server.")]
 	[DefaultValue("")]
 	[Category("AS1Sender")]
-	public string User { get { try { return obj.GetUser(); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetUser(value); } catch (PA e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public string User { get { try { return obj.GetUser(); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetUser(value); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 		/// <summary>Returns information about the current component version, or assigns a user-defined string to the component.</summary>
 		/// <param name="configurationString">A configuration keyword.</param>
 		/// <returns>The value of the keyword.</returns>
@@ -1060,7 +1060,7 @@ namespace nsoftware.InEDI {
 			// InEDIAs1senderException.
 			return ((um)obj).Config(configurationString);
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI {
 			 // rethrown as InEDIAs1senderException, like every method below.
 			 obj.Connect();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1086,7 +1086,7 @@ namespace nsoftware.InEDI {
 			 // Acts on whichever message MailMessageNumber currently selects.
 			 obj.DeleteMessage();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1098,7 +1098,7 @@ namespace nsoftware.InEDI {
 		try {
 			 obj.Disconnect();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1112,7 +1112,7 @@ namespace nsoftware.InEDI {
 			 // obj.
 			 obj.ProcessQueue(directory);
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1127,7 +1127,7 @@ namespace nsoftware.InEDI {
 			 // now; ProcessQueue handles it later.
 			 obj.Queue(directory);
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1138,7 +1138,7 @@ namespace nsoftware.InEDI {
 		try {
 			 obj.ReadReceipt();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1151,7 +1151,7 @@ namespace nsoftware.InEDI {
 			 // it restores, or a reset component will differ from a new one.
 			 obj.ca();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1162,7 +1162,7 @@ namespace nsoftware.InEDI {
 		try {
 			 obj.Send();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1176,7 +1176,7 @@ namespace nsoftware.InEDI {
 			 // The header applies to later requests, not to one already in progress.
 			 obj.SetRequestHeader(headerName, headerValue);
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}
@@ -1187,7 +1187,7 @@ namespace nsoftware.InEDI {
 		try {
 			 obj.VerifyReceipt();
 		}
-		catch (PA pae) {
+		catch (EdiEngineException pae) {
 			throw new nsoftware.InEDI.InEDIAs1senderException(pae);
 		}
 	}

@@ -151,7 +151,7 @@ namespace nsoftware.InEDI {
 		obj.SetToRole("");
 		obj.SetToService("");
 		obj.SetURL("");
-		} catch (ibe160C.PA) {
+		} catch (ibe160C.EdiEngineException) {
 		}
 		// Each of the three branches below ends with rtk_pass set or with a license validated.
 		// Methods that check rtk_pass skip their own check afterwards.
@@ -337,7 +337,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnConnected(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					// If no OnError handler is attached, the wrapped exception goes only to obj.z.
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
@@ -370,7 +370,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnDisconnected(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -401,7 +401,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnEndTransfer(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -437,7 +437,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnError(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					obj.z(ex2);
 				}
 			}
@@ -463,7 +463,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnHeader(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -501,7 +501,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnRedirect(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -541,7 +541,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnSetCookie(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -580,7 +580,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnSSLServerAuthentication(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -615,7 +615,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnSSLStatus(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -646,7 +646,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnStartTransfer(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -684,7 +684,7 @@ namespace nsoftware.InEDI {
 						}
 					} else OnTransfer(this, e);
 				} catch (Exception ex) {
-					ibe160C.PA ex2 = new ibe160C.PA(ex, -1, "External application error: " + ex.Message);  
+					ibe160C.EdiEngineException ex2 = new ibe160C.EdiEngineException(ex, -1, "External application error: " + ex.Message);  
 					if (OnError != null) {
 						RnifsenderErrorEventArgs err = new RnifsenderErrorEventArgs();
 						err._ErrorCode = ex2.U();
@@ -715,7 +715,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return new RNIFAttachmentList(obj.GetAttachments(), false);
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIException(ex);
 				}
 			}
@@ -741,7 +741,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.GetCertificate();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -751,7 +751,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetCertificate(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -782,7 +782,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return new HTTPCookieList(obj.GetCookies(), false);
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIException(ex);
 				}
 			}
@@ -806,7 +806,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.Yl val = obj.oo();
 					return val != null ? new Firewall(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -814,7 +814,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.Bx(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -840,7 +840,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.wO val = obj.GetProxy();
 					return val != null ? new Proxy(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -848,7 +848,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetProxy(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -875,7 +875,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return new QOSSpecificationList(obj.GetQOSSpecifications(), false);
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIException(ex);
 				}
 			}
@@ -899,7 +899,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.GetReceiptSignerCert();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -907,7 +907,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetReceiptSignerCert(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -934,7 +934,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.GetRecipientCert();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -942,7 +942,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetRecipientCert(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -969,7 +969,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.GetSignerCert();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -977,7 +977,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignerCert(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1010,7 +1010,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.vm();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1018,7 +1018,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.Tm(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1048,7 +1048,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.cW();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1056,7 +1056,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.cR(value != null ? value.Unwrap() : null);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1083,7 +1083,7 @@ namespace nsoftware.InEDI {
 				try {
 					ibe160C.nq val = obj.vQ();
 					return val != null ? new Certificate(val) : null;
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1112,7 +1112,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetActionCode();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1120,7 +1120,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetActionCode(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1140,7 +1140,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.IsActionMessage();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1148,7 +1148,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetActionMessage(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1168,7 +1168,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetActionMessageStandardName();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1176,7 +1176,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetActionMessageStandardName(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1196,7 +1196,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetActionMessageStandardVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1204,7 +1204,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetActionMessageStandardVersion(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1224,7 +1224,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetBusinessActivity();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1232,7 +1232,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetBusinessActivity(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1252,7 +1252,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetDeliveryHeaderXML();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1260,7 +1260,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetDeliveryHeaderXML(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1310,7 +1310,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetEncryptionAlgorithm();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1318,7 +1318,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetEncryptionAlgorithm(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1351,7 +1351,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return(RnifsenderEncryptionTypes) obj.GetEncryptionType();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1359,7 +1359,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetEncryptionType((int) value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1379,7 +1379,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetFromRole();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1387,7 +1387,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetFromRole(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1407,7 +1407,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetFromService();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1415,7 +1415,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetFromService(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1446,7 +1446,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return(RnifsenderGlobalUsageCodes) obj.GetGlobalUsageCode();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1454,7 +1454,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetGlobalUsageCode((int) value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1475,7 +1475,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetLocalHost();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1483,7 +1483,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetLocalHost(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1503,7 +1503,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageDateTime();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1511,7 +1511,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageDateTime(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1531,7 +1531,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageReceiverId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1539,7 +1539,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageReceiverId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1559,7 +1559,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageReceiverLocation();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1567,7 +1567,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageReceiverLocation(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1587,7 +1587,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageSenderId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1595,7 +1595,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageSenderId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1615,7 +1615,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageSenderLocation();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1623,7 +1623,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageSenderLocation(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1643,7 +1643,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetMessageTrackingId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1651,7 +1651,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetMessageTrackingId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1671,7 +1671,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetOriginalActionCode();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1679,7 +1679,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetOriginalActionCode(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1699,7 +1699,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetOriginalMessageStandardName();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1707,7 +1707,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetOriginalMessageStandardName(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1727,7 +1727,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetOriginalMessageStandardVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1735,7 +1735,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetOriginalMessageStandardVersion(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1755,7 +1755,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetOriginalMessageTrackingId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1763,7 +1763,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetOriginalMessageTrackingId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1783,7 +1783,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPartnerId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1791,7 +1791,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPartnerId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1811,7 +1811,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.IsPartnerKnown();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1819,7 +1819,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPartnerKnown(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1839,7 +1839,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPartnerLocation();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1847,7 +1847,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPartnerLocation(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1867,7 +1867,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPartnerPIPBindingId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1875,7 +1875,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPartnerPIPBindingId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1895,7 +1895,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPartnerURL();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1903,7 +1903,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPartnerURL(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1923,7 +1923,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPIPCode();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1931,7 +1931,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPIPCode(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1951,7 +1951,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPIPInstanceId();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1959,7 +1959,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPIPInstanceId(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1979,7 +1979,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPIPVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -1987,7 +1987,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPIPVersion(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2007,7 +2007,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetPreambleHeaderXML();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2015,7 +2015,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetPreambleHeaderXML(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2036,7 +2036,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReplyDataB();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 
@@ -2061,7 +2061,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return ibe160C.Kb.U(obj.GetReplyDataB(), ((ibe160C.um) obj).GetCharset());
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 
@@ -2085,7 +2085,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetReplyHeaders();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2104,7 +2104,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.IsReplyMessage();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2112,7 +2112,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetReplyMessage(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2143,7 +2143,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return(RnifsenderResponseTypes) obj.GetResponseType();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2151,7 +2151,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetResponseType((int) value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2173,7 +2173,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return(RnifsenderRNIFVersions) obj.GetRNIFVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2181,7 +2181,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetRNIFVersion((int) value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2201,7 +2201,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.IsSecureTransportRequired();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2209,7 +2209,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSecureTransportRequired(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 
@@ -2231,7 +2231,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetServiceContent();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2239,7 +2239,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetServiceContent(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2259,7 +2259,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetServiceHeaderXML();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2267,7 +2267,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetServiceHeaderXML(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2287,7 +2287,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetSignalCode();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2295,7 +2295,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignalCode(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2315,7 +2315,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.IsSignalMessage();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2323,7 +2323,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignalMessage(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2343,7 +2343,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetSignalVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2351,7 +2351,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignalVersion(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2371,7 +2371,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetSignatureAlgorithm();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2379,7 +2379,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetSignatureAlgorithm(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2399,7 +2399,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetStandardName();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2407,7 +2407,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetStandardName(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2427,7 +2427,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetStandardVersion();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2435,7 +2435,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetStandardVersion(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2463,7 +2463,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return ((ibe160C.Jt) obj).GetTimeout();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2471,7 +2471,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetTimeout(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2491,7 +2491,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetToRole();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2499,7 +2499,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetToRole(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2519,7 +2519,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetToService();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2527,7 +2527,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetToService(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2547,7 +2547,7 @@ namespace nsoftware.InEDI {
 			get {
 				try {
 					return obj.GetURL();
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2555,7 +2555,7 @@ namespace nsoftware.InEDI {
 				try {
 					obj.SetURL(value);
 		
-				} catch (ibe160C.PA ex) {
+				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
 				}
 			}
@@ -2584,7 +2584,7 @@ namespace nsoftware.InEDI {
 				// Every other setting name is passed to the inner object. Its errors are rethrown
 				// as InEDIRnifsenderException.
 				return ((ibe160C.um) obj).Config(configurationString);
-			} catch (ibe160C.PA ex) {
+			} catch (ibe160C.EdiEngineException ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
 		}
@@ -2603,7 +2603,7 @@ namespace nsoftware.InEDI {
 				// The call blocks the caller. Events raised during the post fire on this thread,
 				// or are marshalled through InvokeThrough.
 				obj.Post();
-			} catch (ibe160C.PA ex) {
+			} catch (ibe160C.EdiEngineException ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
 		}
@@ -2623,7 +2623,7 @@ namespace nsoftware.InEDI {
 				// Reset and ResetHeaders call different inner members, so clearing headers does
 				// not clear the rest of the message state.
 				obj.ca();
-			} catch (ibe160C.PA ex) {
+			} catch (ibe160C.EdiEngineException ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
 		}
@@ -2641,7 +2641,7 @@ namespace nsoftware.InEDI {
 		  }
 			try {
 				obj.ResetHeaders();
-			} catch (ibe160C.PA ex) {
+			} catch (ibe160C.EdiEngineException ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
 		}
@@ -2667,7 +2667,7 @@ namespace nsoftware.InEDI {
 				// header replaces the earlier value or adds another one depends on the inner
 				// object.
 				obj.SetRequestHeader(header, value);
-			} catch (ibe160C.PA ex) {
+			} catch (ibe160C.EdiEngineException ex) {
 				throw new InEDIRnifsenderException(ex);
 			}
 		}

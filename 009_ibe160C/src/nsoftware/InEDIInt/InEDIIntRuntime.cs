@@ -1,8 +1,8 @@
 // The small runtime Oftpclient is written against (namespace nsoftware.InEDIInt), joined to this
-// part's runtime: errors are ibe160C.PA, licences go through ibe160C.n (which refuses every key),
+// part's runtime: errors are ibe160C.EdiEngineException, licences go through ibe160C.n (which refuses every key),
 // certificates and firewall settings are the engine objects behind the public wrappers.
 namespace nsoftware.InEDIInt {
-  internal class InEDIException : ibe160C.PA {
+  internal class InEDIException : ibe160C.EdiEngineException {
     public InEDIException(int code, string message) : base(code, message) { }
     public InEDIException(System.Exception cause, int code, string message) : base(cause, code, message) { }
     public int get_ErrorCode() { return U(); }

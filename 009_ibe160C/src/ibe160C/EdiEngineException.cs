@@ -1,18 +1,18 @@
 namespace ibe160C {
     // Engine error: a code and a text; the components wrap it in their public exceptions.
-    internal class PA : System.Exception {
+    internal class EdiEngineException : System.Exception {
         private int code;
 
-        public PA(int code, string message) : base(message) {
+        public EdiEngineException(int code, string message) : base(message) {
             this.code = code;
         }
 
-        public PA(System.Exception cause, int code, string message) : base(message, cause) {
+        public EdiEngineException(System.Exception cause, int code, string message) : base(message, cause) {
             this.code = code;
         }
 
-        public PA(System.Exception cause) : base(G(cause), cause) {
-            this.code = cause is PA ? ((PA)cause).code : 0;
+        public EdiEngineException(System.Exception cause) : base(G(cause), cause) {
+            this.code = cause is EdiEngineException ? ((EdiEngineException)cause).code : 0;
         }
 
         /// <summary>Error code.</summary>
@@ -30,14 +30,14 @@ namespace ibe160C {
             return e == null ? "" : e.Message;
         }
     
-        public PA(System.Exception cause, string message) : base(message, cause) {
-            this.code = cause is PA ? ((PA)cause).code : 0;
+        public EdiEngineException(System.Exception cause, string message) : base(message, cause) {
+            this.code = cause is EdiEngineException ? ((EdiEngineException)cause).code : 0;
         }
 
         /// <summary>The text of any exception, with its type when asked.</summary>
         public static string U(System.Exception e, bool withType) {
             if (e == null) return "";
-            return withType && !(e is PA) ? e.GetType().Name + ": " + e.Message : e.Message;
+            return withType && !(e is EdiEngineException) ? e.GetType().Name + ": " + e.Message : e.Message;
         }
     }
 }
