@@ -315,7 +315,7 @@ namespace ibe160C {
             }
             throw new EdiEngineException((System.Exception) error, 1099, error.Message);
         }
-        public static void b(byte[] header, bool writeHeader, Cl input, byte[] data,
+        public static void b(byte[] header, bool writeHeader, EngineStream input, byte[] data,
         string path) {
             KE output = null;
             try {
@@ -353,7 +353,7 @@ namespace ibe160C {
             }
         }
         public static void F(string headers, byte[] body, string path) {
-            Cl output = null;
+            EngineStream output = null;
             try {
                 output = new KE(path);
                 if (!Pb.Dp(headers)) {
@@ -743,16 +743,16 @@ namespace ibe160C {
     /// <summary>
     /// INTERNAL CLASS.
     /// </summary>
-    internal sealed class IuJ : Cl {
+    internal sealed class IuJ : EngineStream {
         internal IuJ(string algorithm,
-        Cl inner)
+        EngineStream inner)
         : this(HashAlgorithm.Create(algorithm), inner) {
         }
         private HashAlgorithm hash = null;
-        private Cl inner = null;
+        private EngineStream inner = null;
         private bool finished = false;
         internal IuJ(HashAlgorithm algorithm,
-        Cl output) {
+        EngineStream output) {
             hash = algorithm;
             inner = output;
         }

@@ -194,7 +194,7 @@ internal sealed class As1SenderEngine:
 			this.j();
 			this.cqi = true;
 			KA output = new KA();
-			Cl input = this.dy();
+			EngineStream input = this.dy();
 
 			try {
 				int read = 0;

@@ -22,8 +22,8 @@ namespace ibe160C {
         private string mdnMessageId = null;
         private string requiredAS2To = "";
         private string restartDirectory = "";
-        protected internal Cl cmh = null;
-        protected internal Cl o = null;
+        protected internal EngineStream cmh = null;
+        protected internal EngineStream o = null;
         protected internal bool c = false;
         private bool asyncMdnClientAuth = false;
         private string user = "";
@@ -650,7 +650,7 @@ namespace ibe160C {
             }
         }
 
-        public void SetRequestStream(Cl value) {
+        public void SetRequestStream(EngineStream value) {
             cmh = value;
         }
 
@@ -666,9 +666,9 @@ namespace ibe160C {
             debugInfo += "[AS2Receiver] Reading request.\r\n";
             try {
                 if (Z) {
-                    cmh = (Cl)request.InputStream;
+                    cmh = (EngineStream)request.InputStream;
                 } else {
-                    cmh = (Cl)(Stream)new Ifx(request);
+                    cmh = (EngineStream)(Stream)new Ifx(request);
                 }
                 col.Clear();
                 NameValueCollection headers = request.Headers;
@@ -1504,7 +1504,7 @@ namespace ibe160C {
             securityProcessor.ha(certs);
         }
 
-        private void ProcessSecuredMessage(Cl output) {
+        private void ProcessSecuredMessage(EngineStream output) {
             securityProcessor = new tC((Kt)this, adf, output, true, requireEncrypt, requireSign);
             securityProcessor.a(cp());
             string micAlgorithm = GetMicAlgorithm();
@@ -2169,7 +2169,7 @@ namespace ibe160C {
                 if (Eg(path, "MessageId")) {
                     OE markerFile = new OE(path.H());
                     if (markerFile.v()) {
-                        Cl input = null;
+                        EngineStream input = null;
                         try {
                             input = new Kl(markerFile);
                             byte[] buffer = new byte[256];
@@ -2190,7 +2190,7 @@ namespace ibe160C {
                         return 1;
                     }
                     if (record && markerFile.wX()) {
-                        Cl output = null;
+                        EngineStream output = null;
                         try {
                             if (mic != null && mic.Length > 0) {
                                 output = new KE(markerFile);
@@ -2232,14 +2232,14 @@ namespace ibe160C {
 
         private void ProcessPlainMessage() {
             try {
-                Cl payloadLog = null;
+                EngineStream payloadLog = null;
                 if (e(cms)) payloadLog = new tw(null, cng, ".dat");
                 Kd decoder = new Kd(decodeTempDirectory.Length > 0 ? decodeTempDirectory : incomingDirectory, GetRequestHeadersString(), false, payloadLog, ediData.S(), (Kt)this);
                 IuJ digest = null;
                 string algorithm = GetMicAlgorithm();
                 if (ibe160C.Pb.Dp(algorithm)) algorithm = "sha1";
                 try {
-                    digest = new IuJ(algorithm, (Cl)decoder);
+                    digest = new IuJ(algorithm, (EngineStream)decoder);
                     byte[] buffer = new byte[4096];
                     int read;
                     while ((read = cmh.ca(buffer)) > 0) {
@@ -2267,13 +2267,13 @@ namespace ibe160C {
             }
         }
 
-        private byte[] ReadCertExchangePayload(Cl input) {
-            Cl payloadLog = null;
+        private byte[] ReadCertExchangePayload(EngineStream input) {
+            EngineStream payloadLog = null;
             if (e(cms)) payloadLog = new tw(null, cng, ".dat");
-            Kd decoder = new Kd("", GetRequestHeadersString(), false, payloadLog, (Cl)null, (Kt)this);
+            Kd decoder = new Kd("", GetRequestHeadersString(), false, payloadLog, (EngineStream)null, (Kt)this);
             IuJ digest = null;
             try {
-                digest = new IuJ("SHA1", (Cl)decoder);
+                digest = new IuJ("SHA1", (EngineStream)decoder);
                 byte[] buffer = new byte[4096];
                 int read;
                 while ((read = input.ca(buffer)) > 0) {
@@ -2735,7 +2735,7 @@ namespace ibe160C {
             byte[] headerBytes = ibe160C.Pb.Dy(GetRequestHeadersString());
             stream.Write(headerBytes, 0, headerBytes.Length);
             stream.Write(um.acy, 0, 2);
-            cmh = new IJw(cmh, (Cl)(Stream)stream, ownsStream);
+            cmh = new IJw(cmh, (EngineStream)(Stream)stream, ownsStream);
         }
 
         private void WriteInSituParseReport(EdiEngineException failure) {

@@ -1166,7 +1166,7 @@ namespace ibe160C {
             }
         }
         private void LoadMdnFile(string fileName) {
-            Cl input = null;
+            EngineStream input = null;
             Pf data = new Pf();
             byte[] buffer;
             int read, separator;
@@ -1236,7 +1236,7 @@ namespace ibe160C {
                     throw new EdiEngineException(502, message);
                 }
                 try {
-                    verifier = new tC((Kt)this, adf, (Cl)new KA(), true);
+                    verifier = new tC((Kt)this, adf, (EngineStream)new KA(), true);
                     verifier.a(cp());
                     verifier.hz(normalizeMic);
                     verifier.hR(acceptAnyHashAlgorithm);
@@ -1428,7 +1428,7 @@ namespace ibe160C {
                     Ivb detail = (Ivb)details.T(index);
                     if (!detail.Km()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
                 }
-                Cl request = dy();
+                EngineStream request = dy();
                 SendRequest(request);
             } finally {
                 cemMode = 0;
@@ -1437,7 +1437,7 @@ namespace ibe160C {
         public void SendCEMResponse(string requestId) {
             CI details;
             Ivb detail;
-            Cl request;
+            EngineStream request;
             bool skip = !ibe160C.Pb.Dp(requestId);
             if (!skip) throw new EdiEngineException(619, "Invalid request id.");
             cemMode = 2;
@@ -1726,9 +1726,9 @@ namespace ibe160C {
             }
             return "";
         }
-        private Cl BufferRequest(Cl source) {
+        private EngineStream BufferRequest(EngineStream source) {
             tempFile = null;
-            Cl output = null;
+            EngineStream output = null;
             int read = 0;
             encodedLength = 0L;
             Pf memory;
@@ -1776,7 +1776,7 @@ namespace ibe160C {
                 }
             }
         }
-        private Cl BuildMultipartBody(Cl payload) {
+        private EngineStream BuildMultipartBody(EngineStream payload) {
             byte[] body;
             YA mainPart;
             CI parts;
@@ -1856,7 +1856,7 @@ namespace ibe160C {
             }
             return new Kf(body, offset, body.Length - offset);
         }
-        private Cl BuildCemRequest(string[] boundary) {
+        private EngineStream BuildCemRequest(string[] boundary) {
             bool isRequest = cemMode == 1;
             CI details = cemInfo.S();
             cemInfo.F(b);
@@ -1943,17 +1943,17 @@ namespace ibe160C {
             return value;
         }
         /// <summary>Constructs the AS2 HTTP POST request.</summary>
-        public Cl dy() {
+        public EngineStream dy() {
             return this.BuildRequest(true);
         }
-        private Cl BuildRequest(bool logRequest) {
+        private EngineStream BuildRequest(bool logRequest) {
             X = null;
             base.Pa(null);
             W += "[ --- CAS2Sender --- ]\r\n";
             W = W + " AS2From = " + b + "\r\n";
             W = W + " AS2To = " + u + "\r\n";
             W = W + " URL: " + base.GetURL() + "\r\n";
-            Cl request;
+            EngineStream request;
             string[] boundary;
             string message;
             bool encrypt, sign, compress;
@@ -2090,7 +2090,7 @@ namespace ibe160C {
                     }
                     part.IA(encoder);
                     writer.KU().K(part);
-                    writer.v((Cl)output);
+                    writer.v((EngineStream)output);
                     XC += writer.KO();
                     micAlgorithm = 1;
                     X = ibe160C.Pb.S(encoder.e(), false);
@@ -2156,7 +2156,7 @@ namespace ibe160C {
             return request;
         }
         private void PostToFile(string fileName) {
-            Cl request = dy();
+            EngineStream request = dy();
             KE output = null;
             OE target;
             byte[] buffer;
@@ -2217,7 +2217,7 @@ namespace ibe160C {
                 etag = "";
                 this.Restart();
             } else {
-                Cl request = dy();
+                EngineStream request = dy();
                 SendRequest(request);
             }
         }
@@ -2232,7 +2232,7 @@ namespace ibe160C {
         public string Restart() {
             string headers = "";
             OE dir, urlFile, headersFile, bodyFile, infoFile;
-            Cl request;
+            EngineStream request;
             KE bodyOut, headersOut, urlOut, infoOut;
             byte[] buffer;
             int read;
@@ -2250,7 +2250,7 @@ namespace ibe160C {
             CI responseHeaders;
             long offset;
             string contentLength;
-            Cl body;
+            EngineStream body;
             OE savedBody;
             long length, lastByte;
             bool skip = !(etag.Length == 0);
@@ -2513,7 +2513,7 @@ namespace ibe160C {
             }
             return etag;
         }
-        private void SendRequest(Cl request) {
+        private void SendRequest(EngineStream request) {
             bool statusWritten = false;
             EdiEngineException error;
             string message;
@@ -2626,7 +2626,7 @@ namespace ibe160C {
                 if (!skip) throw error;
             }
         }
-        public Cl Pz(KA output) {
+        public EngineStream Pz(KA output) {
             try {
                 output.EX();
                 return new Kf(output.x());

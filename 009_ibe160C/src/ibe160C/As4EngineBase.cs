@@ -78,7 +78,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private string logOptions = "all";
     protected internal Ivd X = null;
     private int logLevel = 1;
-    protected internal Cl csx = null;
+    protected internal EngineStream csx = null;
     private byte[] inputData = um.X;
     protected internal CI csz = new CI();
     protected internal bool cta = true;
@@ -1323,7 +1323,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             IvE part = (IvE) csp.T(i);
             bool partFlag = part.KR();
             bool closeOutput = false;
-            Cl output = part.d();
+            EngineStream output = part.d();
             if (output == null && !ibe160C.Pb.Dp(GetIncomingDirectory()))
             {
                 OE directory = new OE(dataDirectory);
@@ -1352,7 +1352,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     IEm attachment = ctj.fR(ibe160C.Pb.fE(href, 4));
                     IEr content = attachment.T();
                     content.K();
-                    Cl input = content.d();
+                    EngineStream input = content.d();
                     if (!ibe160C.Pb.Dp(part.j()))
                     {
                         if (ibe160C.Pb.fq(part.j(), "application/gzip"))
@@ -2634,7 +2634,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     continue;
                 }
                 IEm mimePart = null;
-                Cl input = null;
+                EngineStream input = null;
                 bool closeInput = false;
                 if (!ibe160C.Pb.Dp(part.S()))
                 {
@@ -2848,7 +2848,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
                 if (create && file.wX())
                 {
-                    Cl output = null;
+                    EngineStream output = null;
                     try
                     {
                         if (content != null && content.Length > 0)
@@ -3284,7 +3284,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             return "";
         }
     }
-    protected internal static string At(Cl input)
+    protected internal static string At(EngineStream input)
     {
         System.Text.StringBuilder line = new System.Text.StringBuilder();
         int ch = input.Ep();

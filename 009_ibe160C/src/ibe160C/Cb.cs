@@ -11,7 +11,7 @@ namespace ibe160C {
         private int followRedirects;
         private string otherHeaders = "";
         private byte[] postData;
-        private Cl postStream;
+        private EngineStream postStream;
         private string attachedFile;
         private int bufferSize = 65536;
         private long startByte;
@@ -104,7 +104,7 @@ namespace ibe160C {
         public void Pj(byte[] value) { postData = value; }
         /// <summary>The request body set with Pj.</summary>
         public byte[] jj() { return postData; }
-        public void A(Cl value) { postStream = value; }
+        public void A(EngineStream value) { postStream = value; }
         public void Pa(string file) { attachedFile = file; }
         public void kS(long value) { startByte = value; }
         public void Pe(bool value) { errorOnStatus = value; }

@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Input stream whose bytes are made in one go from its source when first read (the S/MIME
     // writers: entity, signer, compressor, encryptor, Base64 encoder).
-    internal abstract class ClPull : Cl {
+    internal abstract class ClPull : EngineStream {
         private System.IO.MemoryStream made;
 
         /// <summary>Makes the stream's bytes.</summary>
@@ -13,7 +13,7 @@ namespace ibe160C {
         }
 
         /// <summary>All bytes of a source stream.</summary>
-        protected static byte[] ReadAll(Cl source) {
+        protected static byte[] ReadAll(EngineStream source) {
             KA all = new KA();
             byte[] chunk = new byte[65536];
             int read;

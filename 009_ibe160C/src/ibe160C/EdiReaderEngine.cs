@@ -31,7 +31,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private bool preserveWhitespace;
     private bool allowShortISA;
     private Ium owner;
-    private Cl inputStream = null;
+    private EngineStream inputStream = null;
     /// <summary> internal: use this formHandle when creating this object to enable visual events </summary>
     public EdiReaderEngine(object formHandle, object runtimeKey) : base(runtimeKey)
     {
@@ -323,7 +323,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public void SetInputStream(Cl stream)
+    public void SetInputStream(EngineStream stream)
     {
         inputStream = stream;
     }
@@ -543,7 +543,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     protected internal void Z(string path)
     {
-        Cl file = null;
+        EngineStream file = null;
         TextReader sr = null;
         CheckBusy();
         // Per-parse state is reset before busy is set, because ResetParse itself clears busy.
@@ -604,7 +604,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// The caller's stream is wrapped but never closed here, so the caller keeps ownership of it.
     /// An unknown encoding name makes GetEncoding throw before any parsing starts.
     /// </summary>
-    public void De(Cl strm)
+    public void De(EngineStream strm)
     {
         CheckBusy();
         ResetParse();

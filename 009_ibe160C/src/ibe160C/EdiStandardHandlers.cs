@@ -203,10 +203,10 @@ sealed class IEd : Stream
 {
 
   private tz fileSC;
-  private Cl txStream;
+  private EngineStream txStream;
   private string _Name = "";
 
-  public IEd(Cl s, tz fsc, string n, string c)
+  public IEd(EngineStream s, tz fsc, string n, string c)
   {
     txStream = s;
     fileSC = fsc;
@@ -363,18 +363,18 @@ sealed class IEd : Stream
     return headersSent;
   }
 
-  public Cl j()
+  public EngineStream j()
   {
     try
     {
       if (useSendReceiveStream)
       {
-        // The cast to Cl must succeed for the send-receive wrapper to be used.
-        return new IEw((Cl)req.InputStream);
+        // The cast to EngineStream must succeed for the send-receive wrapper to be used.
+        return new IEw((EngineStream)req.InputStream);
       }
       else
       {
-        return new Cl(req.InputStream);
+        return new EngineStream(req.InputStream);
       }
 
     }
@@ -410,7 +410,7 @@ sealed class IEd : Stream
     {
       Pf os = new Pf();
 
-      Cl i = this.j();
+      EngineStream i = this.j();
       byte[] buf = new byte[4096];
 
       int read = 0;

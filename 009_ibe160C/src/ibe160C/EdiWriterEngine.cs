@@ -707,7 +707,7 @@ namespace ibe160C
       }
     }
 
-    public void SetOutputStream(Cl stream) {
+    public void SetOutputStream(EngineStream stream) {
         outputStream = stream;
         this.serviceStringWritten = false;
     }
@@ -1513,7 +1513,7 @@ namespace ibe160C
       private Boolean serviceStringWritten = false;
       private ut outputData = new ut();
       private IlC segmentFactory = new IlC();
-      private Cl outputStream = null;
+      private EngineStream outputStream = null;
       private Boolean ownsStream = false;
       private string outputFile = "";
       private Ivt events = null;

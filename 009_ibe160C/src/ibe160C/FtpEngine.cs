@@ -8,7 +8,7 @@ namespace ibe160C {
         private string account = "", user = "", password = "", localFile = "", remoteFile = "", remotePath = "", startByte = "", lastReply = "";
         private bool overwrite, passive = true, maskSensitive = true, busy;
         private int transferMode, sslStartMode = 3;
-        private Cl downloadStream, uploadStream;
+        private EngineStream downloadStream, uploadStream;
         private CI dirList = new CI();
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
@@ -43,8 +43,8 @@ namespace ibe160C {
         public new string GetLastReply() { return lastReply; }
         public bool IsIdle() { return !busy; }
         public CI GetDirList() { return dirList; }
-        public void SetDownloadStream(Cl stream) { downloadStream = stream; }
-        public void SetUploadStream(Cl stream) { uploadStream = stream; }
+        public void SetDownloadStream(EngineStream stream) { downloadStream = stream; }
+        public void SetUploadStream(EngineStream stream) { uploadStream = stream; }
 
         /// <summary>Sets the remote path; when logged on, changes to it.</summary>
         public void SetRemotePath(string value) {

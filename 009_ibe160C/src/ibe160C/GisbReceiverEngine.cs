@@ -1038,7 +1038,7 @@ namespace ibe160C
 		        // write out the edi data
 		        if(this._message.S() != null || this._message.P().Length > 0)
 		          {
-		            Cl os = this._message.S();
+		            EngineStream os = this._message.S();
 		            try 
 		              {
 		                try 

@@ -701,7 +701,7 @@ namespace ibe160C
 				byte[] buffer = new byte[4096];
 				int num = 0;
 
-                Cl bytesReader = this.J.j();
+                EngineStream bytesReader = this.J.j();
                 if ((bytesReader == null)) {
 					bytesReader = new Kl(this.J.P());
 				}
@@ -1117,7 +1117,7 @@ namespace ibe160C
 
         private void LoadReceiptFile(string fileName)
 		{
-            Cl bytesReader = null;
+            EngineStream bytesReader = null;
 			Pf bytesArrayList = new Pf();
 			try
 			{

@@ -38,7 +38,7 @@ namespace ibe160C {
         public string GetHTMLFile() { return htmlFile; }
 
         /// <summary>Takes the HTML body from a stream.</summary>
-        public void SetMessageHTMLStream(Cl stream) {
+        public void SetMessageHTMLStream(EngineStream stream) {
             System.IO.MemoryStream data = new System.IO.MemoryStream();
             ((System.IO.Stream)stream).CopyTo(data);
             SetMessageHTML(Kb.U(data.ToArray(), base.GetCharset()));

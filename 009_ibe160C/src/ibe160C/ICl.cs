@@ -23,11 +23,11 @@ namespace ibe160C
         {
             // Streams opened here from a file name are closed after parsing; streams passed in by
             // the caller are left open.
-            TextReader tr = new StreamReader((Stream)(Cl) new Kl(fileName));
+            TextReader tr = new StreamReader((Stream)(EngineStream) new Kl(fileName));
 		    return (validate(tr, true));
         }
         
-		public ICb y(Cl sourceFileStream) 
+		public ICb y(EngineStream sourceFileStream) 
 		{
 			TextReader tr = new StreamReader((Stream) sourceFileStream);
 			return (validate(tr, false));

@@ -17,7 +17,7 @@ throw new EdiEngineException(e);
 }
 return T(schema);
 }
-public ICx[] F(Cl source) {
+public ICx[] F(EngineStream source) {
 ICb schema = null;
 try {
 var loader = new ICl();

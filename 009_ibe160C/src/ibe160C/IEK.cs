@@ -14,9 +14,9 @@ namespace ibe160C {
         private string charset = "UTF-8";
         private IEm rootPart = null;
         private CI attachments = new CI();
-        private Cl inputStream = null;
+        private EngineStream inputStream = null;
         private wl partReader = null;
-        private Cl outputStream = null;
+        private EngineStream outputStream = null;
         private ut headers = new ut();
         private ut startId = new ut();
         private ut boundary = new ut();
@@ -251,11 +251,11 @@ namespace ibe160C {
             this.keyEncryptionAlgorithm = p;
         }
 
-        public void fB(Cl p) {
+        public void fB(EngineStream p) {
             this.inputStream = p;
         }
 
-        public void fc(Cl p) {
+        public void fc(EngineStream p) {
             this.outputStream = p;
         }
 
@@ -487,7 +487,7 @@ namespace ibe160C {
         }
 
         public void pY() {
-            Cl input = this.inputStream;
+            EngineStream input = this.inputStream;
             if ((this.Si("Incoming") == true)) {
                 input = new tu(input, this.messageLog, ".in", this.headers.x());
             }
@@ -1853,7 +1853,7 @@ namespace ibe160C {
             this.BuildRootSoap(null, null, null, null, null);
             this.rootPart.XY(this.rootSoap.S());
             string p = ("--" + this.boundary.x());
-            Cl i = this.outputStream;
+            EngineStream i = this.outputStream;
             if( (this.Si("Outgoing")) ) {
                 i = new IEd(i, this.messageLog, ".out", this.headers.x());
             }
@@ -1877,7 +1877,7 @@ namespace ibe160C {
             i.cz(um.acy);
         }
 
-        public Cl Vk() {
+        public EngineStream Vk() {
             this.rootPart = new IEm();
             this.rootPart.T(this.tempPath.x());
             this.rootPart.F("<" + (this.startId.x() + ">"));
@@ -1984,7 +1984,7 @@ namespace ibe160C {
             this.FireLog("ERROR", p);
         }
 
-        private void LogErrorStream(Cl p) {
+        private void LogErrorStream(EngineStream p) {
             if( (this.logLevel < 0) ) {
                 return;
             }

@@ -322,8 +322,8 @@ namespace ibe160C {
 				// These headers describe the plaintext payload, so the decrypted part is read as
 				// multipart/related with the right boundary and start
 				crypto.j(payloadHeaders);
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				crypto.J(false, false, true, 0);
 				YA payloadPart = new YA(crypto.oo() + description, 3, output.x());
 				message.KU().K(payloadPart);
@@ -340,8 +340,8 @@ namespace ibe160C {
 				Kf signInput = new Kf(message.Ks());
 				KA signOutput = new KA();
 				crypto.j("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n");
-				crypto.m((Cl)signInput);
-				crypto.F((Cl)signOutput);
+				crypto.m((EngineStream)signInput);
+				crypto.F((EngineStream)signOutput);
 				crypto.J(false, true, false, 1);
 				// Saved so the caller can read the signing result through Z()
 				cryptoResult = crypto.ov();
@@ -379,8 +379,8 @@ namespace ibe160C {
 				crypto.A(httpEntity.Bm(0).i());
 				Kf input = new Kf(httpEntity.Bm(0).w());
 				KA output = new KA();
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				// The signed content replaces the HTTP entity so the message below is read from
 				// inside the signature
 				httpEntity.K(httpEntity.Bm(0).i());
@@ -432,8 +432,8 @@ namespace ibe160C {
 				crypto.A(messageEntity.Bm(index).i());
 				Kf input = new Kf(messageEntity.Bm(index).w());
 				KA output = new KA();
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				crypto.i(true, false, requireEncryption, false);
 				payloadEntity = new IEg(adf);
 				payloadEntity.x(crypto.op());

@@ -40,7 +40,7 @@ namespace ibe160C
 
 		private IEr encodedContent = null;
 
-		private Cl sourceStream = null;
+		private EngineStream sourceStream = null;
 
 		private bool closeSource = true;
 
@@ -56,7 +56,7 @@ namespace ibe160C
 
 		private long readPosition = 0L;
 
-		private Cl readStream = null;
+		private EngineStream readStream = null;
 
 		private bool initialized = false;
 
@@ -300,14 +300,14 @@ namespace ibe160C
 		/// XML content types are parsed and re-serialized with exclusive canonicalization, and the
 		/// buffer is replaced, so the digest is taken over canonical bytes.
 		/// </summary>
-		public Cl U(bool loadSource, Pf document)
+		public EngineStream U(bool loadSource, Pf document)
 		{
 			IEr buffer = T();
 			if (loadSource && UW() != null && content.H())
 			{
 				LoadSourceIntoContent();
 			}
-			Cl stream = buffer.d();
+			EngineStream stream = buffer.d();
 			buffer.K();
 			if (Xa(contentType.x()))
 			{
@@ -332,7 +332,7 @@ namespace ibe160C
 				BuildHeaders();
 			}
 			Pf document = new Pf();
-			Cl stream = U(loadSource, document);
+			EngineStream stream = U(loadSource, document);
 			HashAlgorithm hash = null;
 			HashAlgorithm canonicalHash = null;
 			try
@@ -457,7 +457,7 @@ namespace ibe160C
 		/// </summary>
 		private void EncodeContent()
 		{
-			Cl input = null;
+			EngineStream input = null;
 			IEr encrypted = GetEncryptedContent();
 			if (!encrypted.H())
 			{
@@ -473,7 +473,7 @@ namespace ibe160C
 				content.K();
 				input = content.d();
 			}
-			Cl output = encodedContent.T();
+			EngineStream output = encodedContent.T();
 			encodedContent.m();
 			ww encoder = new ww(null, new object());
 			encoder.H(input);
@@ -497,8 +497,8 @@ namespace ibe160C
 		public void r()
 		{
 			encodedContent.K();
-			Cl input = encodedContent.d();
-			Cl output = T().T();
+			EngineStream input = encodedContent.d();
+			EngineStream output = T().T();
 			content.m();
 			ww decoder = new ww(null, new object());
 			decoder.H(input);
@@ -592,14 +592,14 @@ namespace ibe160C
 			return encodedContent;
 		}
 
-		public void XS(Cl output)
+		public void XS(EngineStream output)
 		{
 			BuildHeaders();
 			output.cz(headerBytes.e());
 			IEr encoded = GetEncodedContent(true);
 			byte[] chunk = new byte[4096];
 			encoded.K();
-			Cl input = encoded.d();
+			EngineStream input = encoded.d();
 			int read;
 			while ((read = input.ca(chunk)) > 0)
 			{
@@ -714,8 +714,8 @@ namespace ibe160C
 				LoadSourceIntoContent();
 			}
 			content.K();
-			Cl input = content.d();
-			Cl output = GetEncryptedContent().T();
+			EngineStream input = content.d();
+			EngineStream output = GetEncryptedContent().T();
 			IEt.w(input, output, algorithm, encryptor);
 		}
 
@@ -739,12 +739,12 @@ namespace ibe160C
 			option = value;
 		}
 
-		public Cl UW()
+		public EngineStream UW()
 		{
 			return sourceStream;
 		}
 
-		public void XJ(Cl value)
+		public void XJ(EngineStream value)
 		{
 			sourceStream = value;
 		}

@@ -58,12 +58,12 @@ namespace ibe160C {
 		}
 		public void C(string value) { contentId = value; }
 		public string v() { return contentId; }
-		public void w(Cl stream) { IA(stream); }
-		public Cl l() { return kT(); }
+		public void w(EngineStream stream) { IA(stream); }
+		public EngineStream l() { return kT(); }
 		public void F(string value) { q(value); }
 		public string C() { return x(); }
 		public void y(string value) { targetDirectory = value; }
-		public void v(Cl stream) { If(stream); }
-		public Cl n() { return ku(); }
+		public void v(EngineStream stream) { If(stream); }
+		public EngineStream n() { return ku(); }
 	}
 }

@@ -39,7 +39,7 @@ namespace ibe160C {
         public bool H() { return Content().Length == 0; }
 
         /// <summary>A stream to write the content to (appended to what is held).</summary>
-        public Cl T() {
+        public EngineStream T() {
             if (written == null) {
                 byte[] held = Content();
                 written = new KA();
@@ -51,7 +51,7 @@ namespace ibe160C {
         }
 
         /// <summary>A stream that reads the content.</summary>
-        public Cl d() { return new Kf(Content()); }
+        public EngineStream d() { return new Kf(Content()); }
 
         /// <summary>Empties the buffer (a stream open for writing stays open, emptied).</summary>
         public void m() { content = um.X; path = ""; if (written != null) written.b.SetLength(0); }

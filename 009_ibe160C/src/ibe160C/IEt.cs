@@ -325,7 +325,7 @@ namespace ibe160C {
         /// <summary>The plain bytes of a Base64 cipher value.</summary>
         public static byte[] l(string cipherValue, string algorithm, ur key) { return Decrypt(System.Convert.FromBase64String(cipherValue.Trim()), algorithm, key.m()); }
 
-        private static byte[] All(Cl input) {
+        private static byte[] All(EngineStream input) {
             KA all = new KA();
             byte[] chunk = new byte[8192];
             int read;
@@ -334,10 +334,10 @@ namespace ibe160C {
         }
 
         /// <summary>Encrypts the input stream into the output stream (IV first).</summary>
-        public static void w(Cl input, Cl output, string algorithm, ur key) { output.cz(Encrypt(All(input), algorithm, key.m())); }
+        public static void w(EngineStream input, EngineStream output, string algorithm, ur key) { output.cz(Encrypt(All(input), algorithm, key.m())); }
 
         /// <summary>Decrypts the input stream (IV first) into the output stream.</summary>
-        public static void C(Cl input, Cl output, string algorithm, ur key) { output.cz(Decrypt(All(input), algorithm, key.m())); }
+        public static void C(EngineStream input, EngineStream output, string algorithm, ur key) { output.cz(Decrypt(All(input), algorithm, key.m())); }
 
         private static System.Security.Cryptography.RSAEncryptionPadding Padding(string algorithm, string digest) {
             if (algorithm.EndsWith("rsa-1_5")) return System.Security.Cryptography.RSAEncryptionPadding.Pkcs1;
@@ -361,6 +361,6 @@ namespace ibe160C {
         }
 
         /// <summary>Reads a document from a stream into the byte buffer.</summary>
-        public static void C(Cl input, Pf document) { document.d(All(input)); }
+        public static void C(EngineStream input, Pf document) { document.d(All(input)); }
     }
 }

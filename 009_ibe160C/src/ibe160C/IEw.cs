@@ -1,8 +1,8 @@
 namespace ibe160C {
 	// Reads the underlying stream with every line break turned into a 13-10 pair
-	internal sealed class IEw: Cl {
+	internal sealed class IEw: EngineStream {
 		// The underlying stream being read
-		private Cl inner = null;
+		private EngineStream inner = null;
 		// The line break character read last, while its 10 is still to be returned
 		private int pending = -1;
 		/// <summary>
@@ -10,7 +10,7 @@ namespace ibe160C {
 		/// dropped instead of making a second line break
 		/// </summary>
 		private bool skipNextLineFeed = false;
-		internal IEw(Cl source) : base() {
+		internal IEw(EngineStream source) : base() {
 			inner = source;
 		}
 		public override int Ep() {

@@ -589,7 +589,7 @@ namespace ibe160C {
 		/// Reads the stream in 4096-byte chunks until a read returns 0, then stores the whole body
 		/// as the request data. An I/O failure is rethrown as error 751.
 		/// </summary>
-		public void ju(Cl input) {
+		public void ju(EngineStream input) {
 			try
 			{
 				Pf buffer = new Pf();

@@ -159,7 +159,7 @@ namespace ibe160C
 
     private static void ReadFile(Yz parser, string path)
     {
-      Cl stream = null;
+      EngineStream stream = null;
       try {
         stream = new Kl(path);
         // Reads in 10000-byte chunks, feeding each to the parser; close errors are ignored so they

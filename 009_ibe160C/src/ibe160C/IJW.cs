@@ -5,15 +5,15 @@ namespace ibe160C {
 /// <summary>
 /// Duplicates the input stream.
 /// </summary>
-internal sealed class IJw : Cl {
+internal sealed class IJw : EngineStream {
     // Output stream to duplicate input to.
-    Cl output = null;
+    EngineStream output = null;
 
     // Input stream to duplicate.
-    Cl input = null;
+    EngineStream input = null;
     bool closeInput = true;
 
-    public IJw(Cl input,Cl output,bool closeInput) {
+    public IJw(EngineStream input,EngineStream output,bool closeInput) {
         this.input = input;
         this.output = output;
         this.closeInput = closeInput;

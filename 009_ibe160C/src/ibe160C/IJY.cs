@@ -5,21 +5,21 @@ namespace ibe160C {
 /// <summary>
 /// Input stream that updates schemas as records are read.
 /// </summary>
-internal sealed class IJY : Cl
+internal sealed class IJY : EngineStream
 {
 /// <summary>
 /// Convenience form with no initial text that closes the wrapped stream when this one is closed.
 /// </summary>
-public IJY(Cl input, Ivd listener, String key) : this(input, listener, key, null, true) {
+public IJY(EngineStream input, Ivd listener, String key) : this(input, listener, key, null, true) {
 }
 
 String key = "";
 Ivd listener = null;
-Cl inner = null;
+EngineStream inner = null;
 bool closeInner = true;
 byte[] singleByte = new byte[1];
 
-public IJY(Cl input, Ivd listener, String key, String initial, bool closeInner) {
+public IJY(EngineStream input, Ivd listener, String key, String initial, bool closeInner) {
     inner = input;
     this.listener = listener;
     // A null key becomes empty so the listener always receives a non-null key.

@@ -186,7 +186,7 @@ internal sealed class IJg : uK
         AddKey(schema);
     }
 
-    public void q(Cl stream, int format) {
+    public void q(EngineStream stream, int format) {
         if (format == 0) {
             // Auto-detection needs a file path, so stream loading requires an explicit format.
             throw new EdiEngineException((int) 1044, "Schema format (automatic) cannot be used with input stream.");
@@ -215,7 +215,7 @@ internal sealed class IJg : uK
         while (fileNames.j() < schemas.j()) fileNames.Add((Object) "");
     }
 
-    public void G(Cl stream){
+    public void G(EngineStream stream){
         Ifb loader = new Ifb();
         ICx schema = loader.A(stream);
         // Stream loaders add the key before the schema; path loaders do the reverse. Either way,
@@ -224,7 +224,7 @@ internal sealed class IJg : uK
         schemas.Add((Object) schema);
     }
 
-    public void T(Cl stream){
+    public void T(EngineStream stream){
         IfC loader = new IfC();
         loader.T(loopPrefix);
         loader.b(xsdOption);
@@ -233,7 +233,7 @@ internal sealed class IJg : uK
         schemas.Add((Object) schema);
     }
 
-    public void Z(Cl stream){
+    public void Z(EngineStream stream){
         ICu loader = new ICu();
         ICx[] loaded = loader.F(stream);
         for(int index = 0; index < loaded.Length; index++){
@@ -306,7 +306,7 @@ internal sealed class IJg : uK
     private bool IsBinary(String path) {
         // Opens the file at the path, reads the first two bytes
         // and determines whether they are 7 and 1 or 2.
-        Cl stream = null;
+        EngineStream stream = null;
         try {
             stream = new Kl(path);
             byte[] header = new byte[2];

@@ -159,7 +159,7 @@ namespace ibe160C {
 		private void  PostRequest(IEK builder) {
 			ut headers = new ut();
 			IEr output = null;
-			Cl body;
+			EngineStream body;
 			string error;
 			try {
 				builder.SS(headers);
@@ -207,7 +207,7 @@ namespace ibe160C {
 		}
 
 		protected internal override string cs(qz setting) {
-			Cl stream;
+			EngineStream stream;
 			string line;
 			if (setting.w("AuthScheme")) {
 				if (setting.r()) {

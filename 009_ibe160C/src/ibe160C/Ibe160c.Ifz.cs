@@ -5,7 +5,7 @@ using System.Web;
 
 namespace ibe160C {
 	/// <summary>
-	/// Server side of the exchange. The request comes from RequestFile, a stream given to x(Cl), or
+	/// Server side of the exchange. The request comes from RequestFile, a stream given to x(EngineStream), or
 	/// the current HTTP request; the answer goes to responseToFile, to string properties, or to the
 	/// HTTP response, tried in that order.
 	/// </summary>
@@ -75,10 +75,10 @@ namespace ibe160C {
 						// cta picks between the raw input stream and the Ifx wrapper around the
 						// request.
 						if (this.cta) {
-							this.csx = (Cl) request.InputStream;
+							this.csx = (EngineStream) request.InputStream;
 						}
 						else {
-							this.csx = (Cl) (System.IO.Stream) new Ifx(request);
+							this.csx = (EngineStream) (System.IO.Stream) new Ifx(request);
 						}
 					}
 					catch (System.Exception ex) {
@@ -178,7 +178,7 @@ namespace ibe160C {
 			this.AC(this.csq);
 		}
 		
-		public void  x(Cl stream) {
+		public void  x(EngineStream stream) {
 			this.csx = stream;
 		}
 		

@@ -35,7 +35,7 @@ namespace ibe160C
 			return definition;
 		}
 
-		public ICx m(Cl input)
+		public ICx m(EngineStream input)
 		{
 			schema = new qg(null, new object());
 			schema.Qr(true);

@@ -38,7 +38,7 @@ namespace ibe160C
 			peeked = '\0';
 		}
 
-		public IfJ(Cl input) : base()
+		public IfJ(EngineStream input) : base()
 		{
 			reader = new StreamReader((Stream) input);
 			column = -1;

@@ -150,7 +150,7 @@ namespace ibe160C {
 			if(remoteFile.Equals("")) {
 				throw new EdiEngineException(903, "You must specify the remote filename.");
 			}
-			Cl message=null;
+			EngineStream message=null;
 			try {
 				message=dy();
 				// The header block must end with a blank line so the body written after it starts

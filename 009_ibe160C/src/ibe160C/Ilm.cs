@@ -14,10 +14,10 @@ namespace ibe160C
 		/// whose first bytes are not an ACK or NAK.
 		/// </summary>
 		private string outputFile = "";
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		private ur outputData = new ur();
 		private IlO server = null;
-		private Cl outputFileStream = null;
+		private EngineStream outputFileStream = null;
 		/// <summary>
 		/// Absolute time in milliseconds from Ov.F(); -1 means no receive timeout is running.
 		/// </summary>
@@ -30,7 +30,7 @@ namespace ibe160C
 		/// </summary>
 		private int state = 0;
 		private string inputFile = "";
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		private byte[] inputData = um.X;
 
 		private bool ackReceived = false;
@@ -380,12 +380,12 @@ namespace ibe160C
 			this.outputFile = value;
 		}
 
-		public Cl F()
+		public EngineStream F()
 		{
 			return this.outputStream;
 		}
 
-		public void w(Cl value)
+		public void w(EngineStream value)
 		{
 			this.outputStream = value;
 		}
@@ -405,12 +405,12 @@ namespace ibe160C
 			this.inputFile = value;
 		}
 
-		public Cl y()
+		public EngineStream y()
 		{
 			return this.inputStream;
 		}
 
-		public void x(Cl value)
+		public void x(EngineStream value)
 		{
 			this.inputStream = value;
 		}

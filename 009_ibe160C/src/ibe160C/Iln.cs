@@ -8,8 +8,8 @@ namespace ibe160C {
     private string inputFormat = "";
     private string filePath = "";
     private string fileName = "";
-    private Cl inputStream = null;
-    private Cl outputStream = null;
+    private EngineStream inputStream = null;
+    private EngineStream outputStream = null;
 
     public byte[] K() {
       return data;
@@ -31,15 +31,15 @@ namespace ibe160C {
       return filePath;
     }
 
-    public Cl j() {
+    public EngineStream j() {
       return inputStream;
     }
 
-    public void T(Cl value) {
+    public void T(EngineStream value) {
       inputStream = value;
     }
 
-    public Cl S() {
+    public EngineStream S() {
       return outputStream;
     }
 

@@ -38,9 +38,9 @@ namespace ibe160C {
 		
 		private string label = "";
 		
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		
 		private bool processed = false;
 		
@@ -135,20 +135,20 @@ namespace ibe160C {
 			this.partName = value;
 		}
 		
-		public Cl y() {
+		public EngineStream y() {
 			return this.inputStream;
 		}
 		
-		public void v(Cl stream) {
+		public void v(EngineStream stream) {
 			this.Qr(true);
 			this.inputStream = stream;
 		}
 		
-		public Cl d() {
+		public EngineStream d() {
 			return this.outputStream;
 		}
 		
-		public void QM(Cl stream) {
+		public void QM(EngineStream stream) {
 			this.outputStream = stream;
 		}
 		

@@ -31,11 +31,11 @@ namespace ibe160C {
 			return this.w();
 		}
 		
-		public Cl G() {
+		public EngineStream G() {
 			return this.kT();
 		}
 		
-		public Cl P() {
+		public EngineStream P() {
 			return this.ku();
 		}
 		
@@ -47,11 +47,11 @@ namespace ibe160C {
 			this.N(content, offset, length);
 		}
 		
-		public void o(Cl stream) {
+		public void o(EngineStream stream) {
 			this.IA(stream);
 		}
 		
-		public void x(Cl stream) {
+		public void x(EngineStream stream) {
 			this.If(stream);
 		}
 	}

@@ -176,7 +176,7 @@ namespace ibe160C {
 			return this.PrintSchemas();
 		}
 		
-		public virtual void LoadSchemaStream(Cl stream) {
+		public virtual void LoadSchemaStream(EngineStream stream) {
 			this.schemas.w(this.xsdLoopIdentifier);
 			this.schemas.m(this.xsdRootElement);
 			this.schemas.q(stream, this.schemaFormat);

@@ -48,8 +48,8 @@ namespace ibe160C
 		private ut buffer = new ut();
 
 		// Variables used for output
-		private Cl inputStream = null;
-		private Cl outputStream = null;
+		private EngineStream inputStream = null;
+		private EngineStream outputStream = null;
 		
 		/// <summary>
 		/// Events are kept only if the object implements IuO. Otherwise every Fire method and
@@ -270,7 +270,7 @@ namespace ibe160C
 			this.writer.kM(g);
 		}
 
-		public override void LoadSchemaStream(Cl s)
+		public override void LoadSchemaStream(EngineStream s)
 		{
 			base.LoadSchemaStream(s);
 			// The writer gets the formatter that base.T() returns after the base class has taken
@@ -474,7 +474,7 @@ namespace ibe160C
 		/// The stream is read in chunks of 10000 characters with this.encoding, and ch(0) runs
 		/// after each chunk. The stream is not closed here; i() decides that.
 		/// </summary>
-		private void ParseStream(Cl iStream)
+		private void ParseStream(EngineStream iStream)
 		{
 			StreamReader s = null;
 			try
@@ -723,7 +723,7 @@ namespace ibe160C
 			return s;
 		}
 
-		private Cl CreateOutputStream(string sFileName)
+		private EngineStream CreateOutputStream(string sFileName)
 		{
 			if (Iul.w(sFileName))
 				throw new EdiEngineException(1000, 
@@ -734,7 +734,7 @@ namespace ibe160C
 				throw new EdiEngineException(304, 
 								"File exists and overwrite is set to false.");
 
-			Cl outStream = null;
+			EngineStream outStream = null;
 			try
 			{
 				outStream = new KE(sFileName);	

@@ -17,9 +17,9 @@ namespace ibe160C {
 		
 		private string charset = null;
 		
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		
 		public Ivx() {
 		}
@@ -87,19 +87,19 @@ namespace ibe160C {
 			this.partName = value;
 		}
 		
-		public Cl j() {
+		public EngineStream j() {
 			return this.inputStream;
 		}
 		
-		public void T(Cl stream) {
+		public void T(EngineStream stream) {
 			this.inputStream = stream;
 		}
 		
-		public Cl S() {
+		public EngineStream S() {
 			return this.outputStream;
 		}
 		
-		public void F(Cl stream) {
+		public void F(EngineStream stream) {
 			this.outputStream = stream;
 		}
 		

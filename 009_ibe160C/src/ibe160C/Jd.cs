@@ -187,7 +187,7 @@ namespace ibe160C {
         }
 
         /// <summary>Sends what the stream holds, to its end.</summary>
-        public void Bg(Cl source) {
+        public void Bg(EngineStream source) {
             byte[] buffer = new byte[8192];
             int count;
             while ((count = source.k(buffer, 0, buffer.Length)) > 0) Bh(Pb.o(buffer, 0, count));

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Output stream into memory; x() hands out what was written.
-    internal sealed class KA : Cl {
+    internal sealed class KA : EngineStream {
         public KA() : base(new System.IO.MemoryStream()) {
         }
 

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Output file stream of the engines: creates (or replaces, or appends to) the named file.
-    internal sealed class KE : Cl {
+    internal sealed class KE : EngineStream {
         public KE(string path) : this(path, false) {
         }
 

@@ -1,9 +1,9 @@
 namespace ibe160C {
     // Base64 encoder stream (76-character lines) over a source stream.
     internal sealed class KK : ClPull {
-        private Cl source;
+        private EngineStream source;
 
-        public KK(Cl source) {
+        public KK(EngineStream source) {
             this.source = source;
         }
 

@@ -2,18 +2,18 @@ namespace ibe160C {
     // Output end of a decoded message: takes the content of a MIME entity whose headers are given,
     // undoes its transfer encoding when it ends (EX), and passes it to the data stream, or saves it
     // in the folder given (under the entity's file name).
-    internal sealed class Kd : Cl {
+    internal sealed class Kd : EngineStream {
         private string folder;
         private string headers;
-        private Cl log;
-        private Cl data;
+        private EngineStream log;
+        private EngineStream data;
         private Kt owner;
         private Pf content = new Pf();
         private byte[] decoded;
         private string fileName = "";
         private CI fields = new CI();
 
-        public Kd(string folder, string headers, bool saveToFile, Cl log, Cl data, Kt owner) {
+        public Kd(string folder, string headers, bool saveToFile, EngineStream log, EngineStream data, Kt owner) {
             this.folder = folder ?? "";
             this.headers = headers ?? "";
             this.log = log;
@@ -22,7 +22,7 @@ namespace ibe160C {
             wz.F(fields, this.headers);
         }
 
-        public Kd(string algorithm, string headers, bool saveToFile, Cl log, Cl data, Kt owner, string outerHeaders, int maxLineLength) : this("", headers, saveToFile, log, data, owner) {
+        public Kd(string algorithm, string headers, bool saveToFile, EngineStream log, EngineStream data, Kt owner, string outerHeaders, int maxLineLength) : this("", headers, saveToFile, log, data, owner) {
         }
 
         public override void Q(byte[] d, int s, int len) {

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Input stream over bytes in memory.
-    internal sealed class Kf : Cl {
+    internal sealed class Kf : EngineStream {
         public Kf(byte[] data) : this(data, 0, data.Length) {
         }
 

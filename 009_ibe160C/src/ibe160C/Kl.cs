@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Input file stream of the engines.
-    internal sealed class Kl : Cl {
+    internal sealed class Kl : EngineStream {
         public Kl(string path) : base(new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read)) {
         }
 

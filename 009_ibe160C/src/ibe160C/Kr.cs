@@ -2,10 +2,10 @@ namespace ibe160C {
     // application/pkcs7-mime compressed-data (RFC 3274): the headers and content of the source,
     // zlib-compressed inside a CMS CompressedData.
     internal sealed class Kr : ClPull {
-        private Cl source;
+        private EngineStream source;
         private string headers;
 
-        public Kr(Cl source, string headers) {
+        public Kr(EngineStream source, string headers) {
             this.source = source;
             this.headers = headers ?? "";
         }

@@ -11,13 +11,13 @@ namespace ibe160C
         private string outputFile = "";
 
         /// <summary>Output stream.</summary>
-        private Cl outputStream = null;
+        private EngineStream outputStream = null;
 
         /// <summary>Output data buffer.</summary>
         private ur outputData = new ur();
 
         /// <summary>Output file stream of the current incoming transfer.</summary>
-        private Cl outputFileStream = null;
+        private EngineStream outputFileStream = null;
 
         /// <summary>Work buffer.</summary>
         private ur workBuffer = new ur();
@@ -26,7 +26,7 @@ namespace ibe160C
         private string inputFile = "";
 
         /// <summary>Input data stream.</summary>
-        private Cl inputStream = null;
+        private EngineStream inputStream = null;
 
         /// <summary>Input data.</summary>
         private byte[] inputData = um.X;
@@ -136,7 +136,7 @@ namespace ibe160C
         /// Gets the output stream.
         /// </summary>
         /// <value>The stream that receives incoming data.</value>
-        public Cl K()
+        public EngineStream K()
         {
             return outputStream;
         }
@@ -145,7 +145,7 @@ namespace ibe160C
         /// Sets the output stream.
         /// </summary>
         /// <param name="aa"></param>
-        public void o(Cl aa)
+        public void o(EngineStream aa)
         {
             outputStream = aa;
         }
@@ -187,7 +187,7 @@ namespace ibe160C
         /// Gets the input stream.
         /// </summary>
         /// <value>The stream to be used for the next outgoing transfer.</value>
-        public Cl T()
+        public EngineStream T()
         {
             return inputStream;
         }
@@ -196,7 +196,7 @@ namespace ibe160C
         /// Sets the input stream.
         /// </summary>
         /// <param name="aa"></param>
-        public void C(Cl aa)
+        public void C(EngineStream aa)
         {
             inputStream = aa;
         }
@@ -432,14 +432,14 @@ namespace ibe160C
         #endregion
 
         #region SetInputStream(Stream InputStream)
-        public void SetInputStream(Cl InputStream)
+        public void SetInputStream(EngineStream InputStream)
         {
             C(InputStream);
         }
         #endregion
 
         #region SetOutputStream(Stream OutputStream)
-        public void SetOutputStream(Cl OutputStream)
+        public void SetOutputStream(EngineStream OutputStream)
         {
             o(OutputStream);
         }

@@ -96,7 +96,7 @@ namespace ibe160C
 		private bool retryIndicator = false;
 		private bool partnerRetry = false;
 		private int state = 0;
-		private Cl uploadStream = null;
+		private EngineStream uploadStream = null;
 		private byte[] uploadData = null;
 		private byte[] recipientCertStore = um.X;
 		private string recipientCertStorePassword = "";
@@ -113,7 +113,7 @@ namespace ibe160C
 			ca();
 		}
 
-		public override void Es(Cl stream)
+		public override void Es(EngineStream stream)
 		{
 			uploadStream = stream;
 		}
@@ -639,7 +639,7 @@ namespace ibe160C
 				if (!field.r())
 				{
 					string fileName = field.j();
-					Cl fileStream = null;
+					EngineStream fileStream = null;
 					try
 					{
 						fileStream = new Kl(fileName);
@@ -1113,13 +1113,13 @@ namespace ibe160C
 			UpdatePacketState(1, packet.GetBytes());
 		}
 
-		private Cl PrepareOutgoingStream(Cl inputStream)
+		private EngineStream PrepareOutgoingStream(EngineStream inputStream)
 		{
 			if (IsRelayedFile()) return inputStream;
 			return ProcessOutgoingFile(inputStream, "", false);
 		}
 
-		private Cl ProcessOutgoingFile(Cl inputStream, string fileName, bool saveResult)
+		private EngineStream ProcessOutgoingFile(EngineStream inputStream, string fileName, bool saveResult)
 		{
 			string basePath = "";
 			string currentFile = "";
@@ -1159,7 +1159,7 @@ namespace ibe160C
 			// Compress the file.
 			if (UseCompression())
 			{
-				Cl compressedFile = new KE(basePath + ".compressed");
+				EngineStream compressedFile = new KE(basePath + ".compressed");
 				inputStream = new Kr(inputStream, "");
 				int count;
 				byte[] chunk = new byte[65536];
@@ -1235,7 +1235,7 @@ namespace ibe160C
 			bytesSent = 0L;
 			string dateTime = ti();
 			b(1, new string[] { localFile }, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator());
-			Cl input = uploadStream;
+			EngineStream input = uploadStream;
 			try
 			{
 				try

@@ -1,16 +1,16 @@
 namespace ibe160C {
     // Buffered output over another engine stream.
-    internal sealed class Oq : Cl {
-        private Cl inner;
+    internal sealed class Oq : EngineStream {
+        private EngineStream inner;
 
-        public Oq(Cl inner) : base(new System.IO.BufferedStream(new StreamOver(inner))) {
+        public Oq(EngineStream inner) : base(new System.IO.BufferedStream(new StreamOver(inner))) {
             this.inner = inner;
         }
 
         // .NET view of an engine stream, for the buffer to write into.
         private sealed class StreamOver : System.IO.Stream {
-            private Cl target;
-            public StreamOver(Cl target) { this.target = target; }
+            private EngineStream target;
+            public StreamOver(EngineStream target) { this.target = target; }
             public override bool CanRead { get { return false; } }
             public override bool CanSeek { get { return false; } }
             public override bool CanWrite { get { return true; } }

@@ -1,11 +1,11 @@
 namespace ibe160C {
     // Buffered input over another engine stream.
-    internal sealed class Ow : Cl {
-        private Cl inner;
+    internal sealed class Ow : EngineStream {
+        private EngineStream inner;
         private byte[] buffer = new byte[8192];
         private int position, count;
 
-        public Ow(Cl inner) {
+        public Ow(EngineStream inner) {
             this.inner = inner;
         }
 

@@ -726,7 +726,7 @@ namespace ibe160C {
 				}
 			}
 			else {
-				Iul.b(Pb.DS(base.n("POST")), includeHeaders, (Cl)null, jj(), postToFile);
+				Iul.b(Pb.DS(base.n("POST")), includeHeaders, (EngineStream)null, jj(), postToFile);
 			}
 		}
 

@@ -71,7 +71,7 @@ namespace ibe160C {
     // Loader of schemas in the specification XML form (SpecificationCompiler.cs).
     internal sealed partial class Ifb {
         public ICx b(string input) { return Compile(input); }
-        public ICx A(Cl input) { return Compile(input); }
+        public ICx A(EngineStream input) { return Compile(input); }
     }
 
     // Settings object the schema XML parsers are created with.

@@ -9,7 +9,7 @@ namespace ibe160C {
         private string remotePath = "";
         private bool overwrite;
         private long startByte;
-        private Cl uploadStream, downloadStream;
+        private EngineStream uploadStream, downloadStream;
         private rP fileAttributes;
         private CI dirList = new CI();
         private CI queue = new CI();
@@ -47,8 +47,8 @@ namespace ibe160C {
         public void SetStartByte(long value) { startByte = value; }
         public bool IsIdle() { return !busy; }
         public CI GetDirList() { return dirList; }
-        public void SetDownloadStream(Cl stream) { downloadStream = stream; }
-        public void SetUploadStream(Cl stream) { uploadStream = stream; }
+        public void SetDownloadStream(EngineStream stream) { downloadStream = stream; }
+        public void SetUploadStream(EngineStream stream) { uploadStream = stream; }
 
         /// <summary>The remote folder: the server's working folder once logged on.</summary>
         public string GetRemotePath() { return of() ? Sftp().WorkingDirectory : remotePath; }

@@ -10,7 +10,7 @@ namespace ibe160C {
         private string from = "", sendTo = "", cc = "", bcc = "", subject = "", messageId = "", date = "";
         private string replyTo = "", returnPath = "", deliveryNotificationTo = "", readReceiptTo = "", headers = "";
         private byte[] body = um.X;
-        private Cl bodyStream;
+        private EngineStream bodyStream;
         private CI recipients = new CI();
         private string user = "", password = "", lastReply = "";
         private int authMechanism, sslStartMode = 3, importance, priority, sensitivity;
@@ -86,7 +86,7 @@ namespace ibe160C {
         public string GetMessageText() { return Kb.U(body, GetCharset()); }
 
         /// <summary>Takes the message body from a stream when the message is sent.</summary>
-        public void SetMessageStream(Cl stream) { bodyStream = stream; }
+        public void SetMessageStream(EngineStream stream) { bodyStream = stream; }
 
         /// <summary>The recipients (addresses of SendTo, Cc and BCc).</summary>
         public CI GetMessageRecipients() { return recipients; }
@@ -141,7 +141,7 @@ namespace ibe160C {
             return Pb.DS(GetMessageHeadersString() + "\r\n" + Pb.Dj(text));
         }
 
-        private static byte[] Read(Cl stream) {
+        private static byte[] Read(EngineStream stream) {
             System.IO.MemoryStream data = new System.IO.MemoryStream();
             byte[] buffer = new byte[8192];
             int count;

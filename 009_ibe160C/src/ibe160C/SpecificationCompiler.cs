@@ -19,7 +19,7 @@ namespace ibe160C {
 		}
 
 		// Parse from a stream
-		public ICx Compile(Cl input)
+		public ICx Compile(EngineStream input)
 		{
 			qg parser = new qg(null, new YY());
 			parser.QQ(input);

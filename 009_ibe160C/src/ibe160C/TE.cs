@@ -236,8 +236,8 @@ namespace ibe160C
 			return signOption5;
 		}
 
-		public Cl O(Cl s, bool encReg, bool compOrig, bool signReg, String partHeader, bool forWrite, int hashValue) {
-			Cl strm = s;
+		public EngineStream O(EngineStream s, bool encReg, bool compOrig, bool signReg, String partHeader, bool forWrite, int hashValue) {
+			EngineStream strm = s;
 			bool forEver = forWrite;
 
 			encryptRequested = encReg;
@@ -412,12 +412,12 @@ namespace ibe160C
 		}
     }
 
-    internal sealed class tu : Cl {
+    internal sealed class tu : EngineStream {
 		private String prefix = "";
 		private tz logger = null;
-        private Cl inner = null;
+        private EngineStream inner = null;
 
-		public tu(Cl s, tz logger, String prefix, String header) {
+		public tu(EngineStream s, tz logger, String prefix, String header) {
 			inner = s;
 			this.logger = logger;
 			if (prefix == null) prefix = "";

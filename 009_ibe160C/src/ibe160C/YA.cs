@@ -15,8 +15,8 @@ namespace ibe160C {
         private string savedPath = "";
         private int encoding = -1;
         private byte[] data;
-        private Cl input;
-        private Cl output;
+        private EngineStream input;
+        private EngineStream output;
         protected wf owner;
 
         /// <summary>The part's bytes as they stood in the parsed message (headers and content).</summary>
@@ -43,7 +43,7 @@ namespace ibe160C {
         }
 
         /// <summary>A part whose content is read from the stream.</summary>
-        public YA(Cl content) {
+        public YA(EngineStream content) {
             input = content;
         }
 
@@ -175,19 +175,19 @@ namespace ibe160C {
         public void N(byte[] content, int offset, int length) { Ib(Pb.o(content, offset, length)); }
 
         /// <summary>Takes the content from a stream, read when the part is written.</summary>
-        public void IA(Cl content) { input = content; data = null; sourcePath = ""; }
+        public void IA(EngineStream content) { input = content; data = null; sourcePath = ""; }
 
         /// <summary>Sends the content to a stream as soon as it is known.</summary>
-        public void If(Cl target) {
+        public void If(EngineStream target) {
             output = target;
             if (output != null && data != null) output.cz(data);
         }
 
         /// <summary>A stream over the content.</summary>
-        public Cl kT() { return new Kf(w()); }
+        public EngineStream kT() { return new Kf(w()); }
 
         /// <summary>The stream the content was taken from; null when none.</summary>
-        public Cl ku() { return input; }
+        public EngineStream ku() { return input; }
 
         /// <summary>The decoded content.</summary>
         public byte[] w() {

@@ -1,10 +1,10 @@
 namespace ibe160C {
     // Gzip input stream (RFC 1952): reads the header, then inflates the data of one member.
-    internal sealed class dA : Cl {
-        private Cl source;
+    internal sealed class dA : EngineStream {
+        private EngineStream source;
         private System.IO.Compression.DeflateStream inflater;
 
-        public dA(Cl source) {
+        public dA(EngineStream source) {
             this.source = source;
         }
 

@@ -50,7 +50,7 @@ namespace ibe160C {
         }
 
         /// <summary>The stream to send from (the OFTP connection takes it).</summary>
-        public virtual void Es(Cl upload) {
+        public virtual void Es(EngineStream upload) {
         }
 
         /// <summary>The connection was accepted and announced.</summary>

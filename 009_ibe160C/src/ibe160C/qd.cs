@@ -2,7 +2,7 @@ namespace ibe160C {
     // XML writer of the engines: declaration, elements (declaring their namespace), attributes,
     // raw XML, written to a stream.
     internal sealed class qd {
-        private Cl output;
+        private EngineStream output;
         private System.Text.StringBuilder xml = new System.Text.StringBuilder();
         private System.Collections.Generic.Stack<string> open = new System.Collections.Generic.Stack<string>();
         private System.Collections.Generic.Stack<System.Collections.Generic.HashSet<string>> declared = new System.Collections.Generic.Stack<System.Collections.Generic.HashSet<string>>();
@@ -21,7 +21,7 @@ namespace ibe160C {
         public void x(string value) { indent = value ?? ""; }
 
         /// <summary>Sets the stream to write to.</summary>
-        public void m(Cl stream) { output = stream; xml.Length = 0; open.Clear(); declared.Clear(); tagOpen = false; }
+        public void m(EngineStream stream) { output = stream; xml.Length = 0; open.Clear(); declared.Clear(); tagOpen = false; }
 
         /// <summary>Writes the XML declaration.</summary>
         public void D(string version, bool withEncoding, bool standalone) {

@@ -38,7 +38,7 @@ namespace ibe160C {
         }
 
         /// <summary>Parses the XML read from the stream.</summary>
-        public void QQ(Cl input) {
+        public void QQ(EngineStream input) {
             KA all = new KA();
             byte[] chunk = new byte[8192];
             int read;
@@ -47,7 +47,7 @@ namespace ibe160C {
         }
 
         /// <summary>Parses the XML read from the stream.</summary>
-        public void b(Cl input) { QQ(input); }
+        public void b(EngineStream input) { QQ(input); }
 
         /// <summary>Writes the document to the file at path.</summary>
         public void QF(string path) {

@@ -3,13 +3,13 @@ namespace ibe160C {
     // added with o: then a multipart/mixed entity); it keeps the MIC (digest of the entity's bytes)
     // with the hash chosen (1 SHA-1, 2 MD5, 3 SHA-224, 4 SHA-256, 5 SHA-384, 6 SHA-512).
     internal sealed class tA : ClPull {
-        private Cl source;
+        private EngineStream source;
         private string headers;
         private int hash;
         private byte[] digest = um.X;
         private CI attachments = new CI();
 
-        public tA(Cl source, string headers, int hash) {
+        public tA(EngineStream source, string headers, int hash) {
             this.source = source;
             this.headers = headers ?? "";
             this.hash = hash;

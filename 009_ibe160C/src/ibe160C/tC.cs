@@ -16,11 +16,11 @@ namespace ibe160C
 	/// </summary>
 	internal sealed class tC : Jt, tJ
 	{
-		internal tC(Kt tp, object baseObject, Cl d) : this(tp, baseObject, d, false, false, false)
+		internal tC(Kt tp, object baseObject, EngineStream d) : this(tp, baseObject, d, false, false, false)
 		{
 		}
 
-		internal tC(Kt tp, object baseObject, Cl d, bool _communicator) : this(tp, baseObject, d, _communicator, false, false)
+		internal tC(Kt tp, object baseObject, EngineStream d, bool _communicator) : this(tp, baseObject, d, _communicator, false, false)
 		{
 		}
 
@@ -60,7 +60,7 @@ namespace ibe160C
 		private string verifierResult = "";
 
 		private Pf decryptParser = null;
-		private Cl out_sink = null; // final sink for entire decoded message
+		private EngineStream out_sink = null; // final sink for entire decoded message
 
 		private nq recipCert = null; // recipient certificate for decryption
 		private CI digestAlgs = null;
@@ -84,14 +84,14 @@ namespace ibe160C
 		private bool includeBase64Attributes = true;
 		private int maxLineLength = 0;
 		private Kt tppClient = null;
-		private Cl signatureSink = null;
+		private EngineStream signatureSink = null;
 		private string requiredDigestAlgs = "";
 
 		/// <summary>
 		/// Every other constructor chains here; out_sink may be null, in which case the final write
 		/// in f would throw.
 		/// </summary>
-		internal tC(Kt tp, object baseObject, Cl d, bool _communicator, bool _expectingEncrypted, bool _expectingSigned) : base(baseObject)
+		internal tC(Kt tp, object baseObject, EngineStream d, bool _communicator, bool _expectingEncrypted, bool _expectingSigned) : base(baseObject)
 		{
 			tppClient = tp;
 			out_sink = d;
@@ -327,7 +327,7 @@ namespace ibe160C
 		/// Entry point: reads the whole body from finalSink and pushes it through the chain. The
 		/// headers are matched in lower case, so the checks below ignore case.
 		/// </summary>
-		public void o(string headerParam, Cl finalSink)
+		public void o(string headerParam, EngineStream finalSink)
 		{
 			headers = headerParam;
 
@@ -645,7 +645,7 @@ namespace ibe160C
 				// Cleared first so the out_sink wrapper is built only once, around the previous
 				// sink.
 				wrapOutput = false;
-				Cl dataSink = (metadataSink != null) ? new tw(null, metadataSink, ".dat") : null;
+				EngineStream dataSink = (metadataSink != null) ? new tw(null, metadataSink, ".dat") : null;
 				out_sink = new Kd(TIEncryptAlgOID, origHeaders, output_attachment, dataSink, out_sink, tppClient, headers, maxLineLength);
 			}
 

@@ -2,7 +2,7 @@ namespace ibe160C {
     // application/pkcs7-mime enveloped-data: the headers and content of the source encrypted for the
     // recipient certificates (EnvelopedCms, RSA key transport with PKCS#1 v1.5).
     internal sealed class tI : ClPull {
-        private Cl source;
+        private EngineStream source;
         private string headers;
         private byte[][] recipients;
         private int count;
@@ -10,7 +10,7 @@ namespace ibe160C {
         private int keyLength;
         private bool oaep;
 
-        public tI(Cl source, string headers, byte[][] recipients, int count, string algorithm, int keyLength, bool oaep, bool option, string hash, string setting1, string setting2) {
+        public tI(EngineStream source, string headers, byte[][] recipients, int count, string algorithm, int keyLength, bool oaep, bool option, string hash, string setting1, string setting2) {
             this.source = source;
             this.headers = headers ?? "";
             this.recipients = recipients;

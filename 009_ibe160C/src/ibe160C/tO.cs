@@ -97,9 +97,9 @@ namespace ibe160C {
 
 		protected internal byte[] bro = um.X;
 
-		protected internal Cl brp = null;
+		protected internal EngineStream brp = null;
 
-		protected internal Cl brq = null;
+		protected internal EngineStream brq = null;
 
 		protected internal nq M = null;
 
@@ -123,9 +123,9 @@ namespace ibe160C {
 
 		private byte[] outputData = null;
 
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 
 		private bool closeInputStream = false;
 
@@ -603,12 +603,12 @@ namespace ibe160C {
 			}
 		}
 
-		public void m(Cl stream)
+		public void m(EngineStream stream)
 		{
 			brp = stream;
 		}
 
-		public void F(Cl stream)
+		public void F(EngineStream stream)
 		{
 			brq = stream;
 		}
@@ -1143,7 +1143,7 @@ namespace ibe160C {
 		public void oT()
 		{
 			tE encoder;
-			Cl encrypted;
+			EngineStream encrypted;
 			int count;
 			byte[] buffer;
 
@@ -1198,7 +1198,7 @@ namespace ibe160C {
 		public void ol()
 		{
 			tE encoder;
-			Cl signed;
+			EngineStream signed;
 			int count;
 			byte[] buffer;
 
@@ -1258,7 +1258,7 @@ namespace ibe160C {
 		public void oa()
 		{
 			tE encoder;
-			Cl encoded;
+			EngineStream encoded;
 			int count;
 			byte[] buffer;
 
@@ -1755,7 +1755,7 @@ namespace ibe160C {
 				encoder.bb(a);
 				encoder.bQ(this.Y);
 				encoder.bS(N);
-				Cl encoded = encoder.O(inputStream, encrypt, extra, sign, brl, p, flags);
+				EngineStream encoded = encoder.O(inputStream, encrypt, extra, sign, brl, p, flags);
 				try
 				{
 					int count = 0;

@@ -32,7 +32,7 @@ using System.IO;
         private bool _pem = false;
         private Pf _pemBuffer = new Pf();
 
-        public void x(string password, Cl secMime) {
+        public void x(string password, EngineStream secMime) {
             tn decoder = null;
 
             bool MAYBE_BASE64 = true;

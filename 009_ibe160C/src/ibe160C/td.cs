@@ -19,11 +19,11 @@ namespace ibe160C {
         /// <summary>Ends an operation.</summary>
         public void x() { }
 
-        public void T(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
-        public void b(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
-        public void u(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
-        public void C(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
-        public void m(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
-        public void P(Cl input, Cl output, CI headers, CI parameters) { Unavailable(); }
+        public void T(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void b(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void u(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void C(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void m(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void P(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
     }
 }

@@ -1,11 +1,11 @@
 namespace ibe160C {
     // Input stream that can put bytes back: what x() puts back is read again first.
-    internal sealed class tf : Cl {
-        private Cl inner;
+    internal sealed class tf : EngineStream {
+        private EngineStream inner;
         private byte[] back = um.X;
         private int position;
 
-        public tf(Cl inner) {
+        public tf(EngineStream inner) {
             this.inner = inner;
         }
 

@@ -10,7 +10,7 @@ namespace ibe160C {
         private string headers;
         private bool skipFlip;
         private bool useInnerHash;
-        private Cl signatureSink;
+        private EngineStream signatureSink;
         private tz logger;
         private Pf body = new Pf();
         private nq signer;
@@ -40,7 +40,7 @@ namespace ibe160C {
         public void v(bool value) { useInnerHash = value; }
 
         /// <summary>Sets a stream that gets the signature bytes.</summary>
-        public void d(Cl sink) { signatureSink = sink; }
+        public void d(EngineStream sink) { signatureSink = sink; }
 
         /// <summary>Sets the message logger.</summary>
         public void C(tz sink) { logger = sink; }

@@ -8,9 +8,9 @@ namespace ibe160C
 	/// Reads an HTTP chunked body from myIn as a byte stream. It returns -1 after the zero-length
 	/// chunk or at end of input.
 	/// </summary>
-	internal sealed class tq : Cl
+	internal sealed class tq : EngineStream
 	{
-		Cl myIn = null;
+		EngineStream myIn = null;
 		private long expectedLength = 0;
 		private long numRead = 0;
 		private bool finished = false;
@@ -20,7 +20,7 @@ namespace ibe160C
 
 		private const int maxLookAheadLength = 262144;
 
-		public tq(Cl in_sink)
+		public tq(EngineStream in_sink)
 		{
 			myIn = in_sink;
 		}

@@ -6,20 +6,20 @@ namespace ibe160C
 	/// Tee sink that writes each block to the next sink, if set, and copies it to a metadata
 	/// channel.
 	/// </summary>
-	internal sealed class tw : Cl
+	internal sealed class tw : EngineStream
 	{
 		private tz myMetadataSink = null;
 		private string myChannelLabel = null;
 		private byte[] singleByteArray = new byte[1];
 
-		public tw(Cl in_sink, tz _metadataSink, string _channelLabel)
+		public tw(EngineStream in_sink, tz _metadataSink, string _channelLabel)
 		{
 			myMetadataSink = _metadataSink;
 			myChannelLabel = _channelLabel;
 			out_sink = in_sink;
 		}
 
-		Cl out_sink = null;
+		EngineStream out_sink = null;
 
 		public override void cz(int d)
 		{

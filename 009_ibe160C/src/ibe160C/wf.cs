@@ -232,7 +232,7 @@ namespace ibe160C {
         }
 
         /// <summary>Writes the parts into a message and its body into the stream.</summary>
-        public void v(Cl target) {
+        public void v(EngineStream target) {
             l();
             target.cz(encoded);
         }

@@ -3,7 +3,7 @@ namespace ibe160C {
     // the delimiter taken), C() all bytes up to it. With G(true) a delimiter counts only at the
     // start of a line (MIME boundaries). An empty delimiter reads to the end.
     internal sealed class wl {
-        private Cl input;
+        private EngineStream input;
         private byte[] delimiter;
         private bool lineStart;
         private PI codec;
@@ -13,7 +13,7 @@ namespace ibe160C {
         private bool atDelimiter;
         private bool previousWasLineEnd = true;
 
-        public wl(Cl input, byte[] delimiter) {
+        public wl(EngineStream input, byte[] delimiter) {
             this.input = input;
             this.delimiter = delimiter ?? um.X;
         }

@@ -5,8 +5,8 @@ namespace ibe160C {
         private int format = 1;
         private byte[] input = um.X;
         private byte[] result = um.X;
-        private Cl source;
-        private Cl target;
+        private EngineStream source;
+        private EngineStream target;
 
         public ww(object owner, object context) {
         }
@@ -30,10 +30,10 @@ namespace ibe160C {
         public byte[] x() { return result; }
 
         /// <summary>Sets the stream to read from.</summary>
-        public void H(Cl stream) { source = stream; }
+        public void H(EngineStream stream) { source = stream; }
 
         /// <summary>Sets the stream to write to.</summary>
-        public void P(Cl stream) { target = stream; }
+        public void P(EngineStream stream) { target = stream; }
 
         /// <summary>Encodes the whole source stream into the target stream.</summary>
         public void b() { target.cz(Encode(ReadAll())); }

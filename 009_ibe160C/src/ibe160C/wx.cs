@@ -50,7 +50,7 @@ namespace ibe160C {
         }
     
         /// <summary>A text reader over the stream in the named character set.</summary>
-        public static System.IO.StreamReader cs(Cl stream, string encoding) {
+        public static System.IO.StreamReader cs(EngineStream stream, string encoding) {
             return new System.IO.StreamReader((System.IO.Stream)stream, string.IsNullOrEmpty(encoding) ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(encoding));
         }
     }

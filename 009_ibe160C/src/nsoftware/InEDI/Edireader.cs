@@ -1783,7 +1783,7 @@ namespace nsoftware.InEDI {
         // The stream is cast straight to the inner stream type; a stream of another type makes the
         // cast throw InvalidCastException, which the catch below does not handle because it only
         // catches EdiEngineException.
-        obj.LoadSchemaStream((ibe160C.Cl)schemaStream);
+        obj.LoadSchemaStream((ibe160C.EngineStream)schemaStream);
       }
       catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);
@@ -1856,7 +1856,7 @@ namespace nsoftware.InEDI {
       try {
         // The same direct cast as in LoadSchemaStream applies: only streams of the inner stream
         // type are accepted without an InvalidCastException.
-        obj.SetInputStream((ibe160C.Cl)inputStream);
+        obj.SetInputStream((ibe160C.EngineStream)inputStream);
       }
       catch (ibe160C.EdiEngineException e) {
         throw new InEDIEdireaderException(e);

@@ -1426,11 +1426,11 @@ namespace nsoftware.InEDI {
                 rtk_pass = true;
             }
             try {
-                // The stream is cast to Cl before the call. A Stream that is not a Cl throws
+                // The stream is cast to EngineStream before the call. A Stream that is not a EngineStream throws
                 // InvalidCastException, which is not one of the EdiEngineException errors converted to
                 // InEDIFtpException. Per the remarks, the stream must be writable and data is
                 // appended at its end.
-                obj.SetDownloadStream((Cl) downloadStream);
+                obj.SetDownloadStream((EngineStream) downloadStream);
                 
             } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }
@@ -1450,7 +1450,7 @@ namespace nsoftware.InEDI {
             try {
                 // The same cast applies here. Per the remarks, the stream must be readable, is
                 // rewound to the start, and is used only when LocalFile does not exist.
-                obj.SetUploadStream((Cl) uploadStream);
+                obj.SetUploadStream((EngineStream) uploadStream);
                 
             } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
         }

@@ -653,9 +653,9 @@ public void
 public void
 	LoadSchemaStream(System.IO.Stream schemaStream) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			// A cast from Stream to ibe160C.Cl. A stream that is not that type throws
+			// A cast from Stream to ibe160C.EngineStream. A stream that is not that type throws
 			// InvalidCastException, which is not wrapped in InEDIEdiwriterException.
-			obj.LoadSchemaStream((ibe160C.Cl) schemaStream); } 
+			obj.LoadSchemaStream((ibe160C.EngineStream) schemaStream); } 
 		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 
@@ -676,9 +676,9 @@ public void
 public void
 	SetOutputStream(System.IO.Stream outputStream) {
 		if(!rtk_pass) { ibe160C.n.s(19,  typeof(Ediwriter), rtk); rtk_pass = true; }		try {
-			// Same cast as LoadSchemaStream. Only Cl instances are accepted without an
+			// Same cast as LoadSchemaStream. Only EngineStream instances are accepted without an
 			// InvalidCastException.
-			obj.SetOutputStream((ibe160C.Cl) outputStream); } 
+			obj.SetOutputStream((ibe160C.EngineStream) outputStream); } 
 		catch(ibe160C.EdiEngineException pae) {
 		    throw new InEDIEdiwriterException(pae); } } 
 

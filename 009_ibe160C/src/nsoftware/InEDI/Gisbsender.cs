@@ -1349,9 +1349,9 @@ namespace nsoftware.InEDI {
 				rtk_pass = true;
 			}
 			try {
-				// The direct cast throws InvalidCastException for a stream that is not a Cl. That
+				// The direct cast throws InvalidCastException for a stream that is not a EngineStream. That
 				// exception is not a EdiEngineException, so it is not wrapped and reaches the caller unchanged.
-				obj.GetGISBData().T((Cl)uploadStream);
+				obj.GetGISBData().T((EngineStream)uploadStream);
 			} catch (EdiEngineException ex) {
 				throw new InEDIGisbsenderException(ex);
 			}

@@ -1765,7 +1765,7 @@ namespace nsoftware.InEDI {
                 // The stream is cast directly to the inner stream type. A stream of another type
                 // throws InvalidCastException, which is not wrapped because only the inner
                 // exception type is caught.
-                obj.SetMessageHTMLStream((ibe160C.Cl)messageStream);
+                obj.SetMessageHTMLStream((ibe160C.EngineStream)messageStream);
             } catch (ibe160C.EdiEngineException ex) {
     throw new InEDIHtmlmailerException(ex);
             }

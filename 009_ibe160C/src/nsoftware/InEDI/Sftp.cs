@@ -1144,7 +1144,7 @@ namespace nsoftware.InEDI {
             try {
                 // The Stream is cast directly to the core's stream type. Streams of any other type
                 // throw InvalidCastException before the core sees them.
-                obj.SetDownloadStream((ibe160C.Cl) downloadStream);
+                obj.SetDownloadStream((ibe160C.EngineStream) downloadStream);
             }
             catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);
@@ -1172,7 +1172,7 @@ namespace nsoftware.InEDI {
             try {
                 // The upload stream gets the same direct cast, with the same rule on the stream
                 // type.
-                obj.SetUploadStream((ibe160C.Cl) uploadStream);
+                obj.SetUploadStream((ibe160C.EngineStream) uploadStream);
             }
             catch(ibe160C.EdiEngineException ex) {
                 throw new InEDISftpException(ex);

@@ -1672,10 +1672,10 @@ namespace nsoftware.InEDI {
                     n.s(23, typeof(Smtp), rtk);
                     rtk_pass = true;
                 }
-                // The stream is cast to Cl before it is passed on. Any stream that is not a Cl
+                // The stream is cast to EngineStream before it is passed on. Any stream that is not a EngineStream
                 // fails the cast with InvalidCastException, which the EdiEngineException handler does not catch. A
                 // null stream passes the cast as null.
-                try { obj.SetMessageStream((Cl) messageStream); }
+                try { obj.SetMessageStream((EngineStream) messageStream); }
                 catch (EdiEngineException ex) { throw new InEDISmtpException(ex); }
             }
             /// <summary>

@@ -1,30 +1,30 @@
 namespace ibe160C {
     // Byte stream of the engines (available, read a byte, read a block, write, close) over a .NET
     // stream; a .NET stream handed to an engine is taken as one.
-    internal class Cl {
+    internal class EngineStream {
         /// <summary>The .NET stream underneath; null for streams that only pass data on.</summary>
         protected internal System.IO.Stream b;
 
-        protected Cl() {
+        protected EngineStream() {
         }
 
-        public Cl(System.IO.Stream inner) {
+        public EngineStream(System.IO.Stream inner) {
             this.b = inner;
         }
 
-        public static implicit operator Cl(System.IO.Stream stream) {
-            return stream == null ? null : new Cl(stream);
+        public static implicit operator EngineStream(System.IO.Stream stream) {
+            return stream == null ? null : new EngineStream(stream);
         }
 
         /// <summary>The .NET stream underneath, or a .NET view of this stream.</summary>
-        public static implicit operator System.IO.Stream(Cl stream) {
+        public static implicit operator System.IO.Stream(EngineStream stream) {
             return stream == null ? null : stream.b ?? new View(stream);
         }
 
         // Read/write .NET view of a stream that has no .NET stream underneath.
         private sealed class View : System.IO.Stream {
-            private Cl inner;
-            public View(Cl inner) { this.inner = inner; }
+            private EngineStream inner;
+            public View(EngineStream inner) { this.inner = inner; }
             public override bool CanRead { get { return true; } }
             public override bool CanSeek { get { return false; } }
             public override bool CanWrite { get { return true; } }
