@@ -57,8 +57,8 @@ namespace ibe160C {
         public string Qw = "";
         protected internal Ivd cng = null;
         protected internal Ilx cnh = null;
-        private CI mdnHeaderNames = new CI();
-        private CI mdnHeaderValues = new CI();
+        private EngineArrayList mdnHeaderNames = new EngineArrayList();
+        private EngineArrayList mdnHeaderValues = new EngineArrayList();
         private string mdnWarning = "";
         private string mdnReportingUA = "";
         private string mdnDisposition = "";
@@ -106,7 +106,7 @@ namespace ibe160C {
         private string inSituStatusDir = "";
         private string inSituArchiveDir = "";
         private string inSituPayloadDir = "";
-        protected internal CI col = new CI();
+        protected internal EngineArrayList col = new EngineArrayList();
         protected internal byte[] com = um.X;
         private bool alreadyAcknowledged = false;
         private bool useCryptoApi = false;
@@ -114,7 +114,7 @@ namespace ibe160C {
         protected internal string pQ = "AS2-To";
         protected internal string pp = "AS2-Version";
         protected internal string pY = "EDIINT-Features";
-        private CI signerCACerts = new CI();
+        private EngineArrayList signerCACerts = new EngineArrayList();
         protected internal bool coq = true;
         protected internal bool Z = true;
         private Yl transportSettings = new Yl();
@@ -455,7 +455,7 @@ namespace ibe160C {
                 signerCert = value;
             }
             if (securityProcessor != null) {
-                CI certs = new CI();
+                EngineArrayList certs = new EngineArrayList();
                 if (signerCert != null) certs.Add(signerCert);
                 if (signerCertSecondary != null) certs.Add(signerCertSecondary);
                 securityProcessor.ha(certs);
@@ -491,11 +491,11 @@ namespace ibe160C {
             }
         }
 
-        public CI GetRequestHeaders() {
+        public EngineArrayList GetRequestHeaders() {
             return col;
         }
 
-        public void Pm(CI value) {
+        public void Pm(EngineArrayList value) {
             col = value;
             aT();
         }
@@ -526,11 +526,11 @@ namespace ibe160C {
             return signatureType;
         }
 
-        public CI GetAttachments() {
+        public EngineArrayList GetAttachments() {
             return mimeParser.KU();
         }
 
-        public CI GetCEMDetails() {
+        public EngineArrayList GetCEMDetails() {
             return cemHandler.S();
         }
 
@@ -1396,8 +1396,8 @@ namespace ibe160C {
             cng.U("");
             cng.o("");
             cnh = null;
-            mdnHeaderNames = new CI();
-            mdnHeaderValues = new CI();
+            mdnHeaderNames = new EngineArrayList();
+            mdnHeaderValues = new EngineArrayList();
             mdnWarning = "";
             mdnReportingUA = "";
             errorProcessingFlags = 0;
@@ -1436,7 +1436,7 @@ namespace ibe160C {
             inSituStatusDir = "";
             inSituArchiveDir = "";
             inSituPayloadDir = "";
-            col = new CI();
+            col = new EngineArrayList();
             com = um.X;
             alreadyAcknowledged = false;
             useCryptoApi = false;
@@ -1498,7 +1498,7 @@ namespace ibe160C {
         }
 
         private void UpdateSignerCerts() {
-            CI certs = new CI();
+            EngineArrayList certs = new EngineArrayList();
             if (signerCert != null) certs.Add(signerCert);
             if (signerCertSecondary != null) certs.Add(signerCertSecondary);
             securityProcessor.ha(certs);
@@ -1647,7 +1647,7 @@ namespace ibe160C {
                 throw failure;
             }
             mic = securityProcessor.P();
-            CI innerHeaders = new CI();
+            EngineArrayList innerHeaders = new EngineArrayList();
             wz.F(innerHeaders, securityProcessor.G());
             string innerContentType = tO.S(innerHeaders, "Content-Type");
             if (innerContentType.ToLower().IndexOf("multipart/related") != -1) {
@@ -1816,7 +1816,7 @@ namespace ibe160C {
             if (!incomingDirectory.Equals("")) {
                 int saved = 0;
                 try {
-                    CI attachments = mimeParser.KU();
+                    EngineArrayList attachments = mimeParser.KU();
                     for (int i = 0; i < attachments.j(); i++) {
                         YA attachment = (YA)attachments.q(i);
                         string sourcePath = attachment.F();
@@ -2080,7 +2080,7 @@ namespace ibe160C {
                                 mimeParser.A(ediData.K());
                                 mimeParser.j();
                             }
-                            CI parts = mimeParser.KU();
+                            EngineArrayList parts = mimeParser.KU();
                             if (parts.j() > 0) {
                                 IvY firstPart = (IvY)parts.q(0);
                                 parts.y(0);
@@ -2226,7 +2226,7 @@ namespace ibe160C {
             if (index > 0) {
                 disposition = ibe160C.Pb.fE(disposition, index + 1);
             }
-            CI parameters = Ym.v(disposition);
+            EngineArrayList parameters = Ym.v(disposition);
             return Ym.u(parameters, "filename");
         }
 
@@ -2292,7 +2292,7 @@ namespace ibe160C {
             mimeParser.K(headers);
             mimeParser.A(data);
             mimeParser.j();
-            CI parts = mimeParser.KU();
+            EngineArrayList parts = mimeParser.KU();
             int requestKind = 0;
             for (int i = 0; i < parts.j(); i++) {
                 IvY part = (IvY)parts.T(i);

@@ -24,7 +24,7 @@ namespace ibe160C {
         public string cqa = "";
         public string cqb = "";
         public int cqc = 0;
-        private CI attachments = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
         public nq M = null;
         private nq rolloverReceiptSignerCert = null;
         private int receiptSignerCertType = 0;
@@ -35,8 +35,8 @@ namespace ibe160C {
         private bool quoteEncodedMessageId = true;
         protected internal bool c = false;
         private bool binarySignature = false;
-        private CI headerNames = new CI();
-        private CI headerValues = new CI();
+        private EngineArrayList headerNames = new EngineArrayList();
+        private EngineArrayList headerValues = new EngineArrayList();
         public string E = "";
         protected internal string W = "";
         protected internal string z = "AS2-From";
@@ -136,8 +136,8 @@ namespace ibe160C {
             base.Pa(null);
             selfProfile = "";
             partnerProfile = "";
-            headerNames = new CI();
-            headerValues = new CI();
+            headerNames = new EngineArrayList();
+            headerValues = new EngineArrayList();
             mimeWriter.Kx();
             sendContentTransferEncoding = false;
             includeHeaders = true;
@@ -418,11 +418,11 @@ namespace ibe160C {
         }
         public void SetMDNReceipt(Ilx mdn) {
             cpq = mdn;
-            CI headers;
+            EngineArrayList headers;
             string message, error;
             bool skip;
             try {
-                headers = new CI();
+                headers = new EngineArrayList();
                 wz.F(headers, cpq.A());
                 u = PY(tO.S(headers, z));
                 b = PY(tO.S(headers, XT));
@@ -482,7 +482,7 @@ namespace ibe160C {
             }
         }
         /// <summary>Certificates to use in message encryption.</summary>
-        public CI GetRecipientCerts() {
+        public EngineArrayList GetRecipientCerts() {
             return cqn.n();
         }
         /// <summary>Signature algorithm.</summary>
@@ -531,10 +531,10 @@ namespace ibe160C {
         public void SetSubject(string value) {
             E = value;
         }
-        public CI GetAttachments() {
+        public EngineArrayList GetAttachments() {
             return this.attachments;
         }
-        public CI GetCEMDetails() {
+        public EngineArrayList GetCEMDetails() {
             return cemInfo.S();
         }
         public string GetEtag() {
@@ -987,7 +987,7 @@ namespace ibe160C {
             return System.DateTime.UtcNow.ToString("r", System.Globalization.DateTimeFormatInfo.InvariantInfo);
         }
         private void CheckDisposition(bool checkMic, bool checkMessageId) {
-            CI headers = new CI();
+            EngineArrayList headers = new EngineArrayList();
             wz.F(headers, cpq.m());
             string disposition = tO.S(headers, "Disposition");
             cpq.H(disposition);
@@ -1216,7 +1216,7 @@ namespace ibe160C {
             bool expectMdn, expectSigned, checkMic;
             string contentType, message;
             tC verifier;
-            CI certs;
+            EngineArrayList certs;
             string errorText;
             bool skip = !G(Y);
             if (!skip) {
@@ -1241,7 +1241,7 @@ namespace ibe160C {
                     verifier.hz(normalizeMic);
                     verifier.hR(acceptAnyHashAlgorithm);
                     verifier.hX(requiredSignatureAlgorithms);
-                    certs = new CI();
+                    certs = new EngineArrayList();
                     skip = M == null && rolloverReceiptSignerCert == null;
                     if (!skip) {
                         skip = M == null;
@@ -1423,7 +1423,7 @@ namespace ibe160C {
             cemMode = 1;
             try {
                 cemInfo.C(requestId);
-                CI details = cemInfo.S();
+                EngineArrayList details = cemInfo.S();
                 for (int index = 0; index < details.j(); index++) {
                     Ivb detail = (Ivb)details.T(index);
                     if (!detail.Km()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
@@ -1435,7 +1435,7 @@ namespace ibe160C {
             }
         }
         public void SendCEMResponse(string requestId) {
-            CI details;
+            EngineArrayList details;
             Ivb detail;
             EngineStream request;
             bool skip = !ibe160C.Pb.Dp(requestId);
@@ -1779,7 +1779,7 @@ namespace ibe160C {
         private EngineStream BuildMultipartBody(EngineStream payload) {
             byte[] body;
             YA mainPart;
-            CI parts;
+            EngineArrayList parts;
             int index;
             IvY attachment;
             YA part;
@@ -1858,11 +1858,11 @@ namespace ibe160C {
         }
         private EngineStream BuildCemRequest(string[] boundary) {
             bool isRequest = cemMode == 1;
-            CI details = cemInfo.S();
+            EngineArrayList details = cemInfo.S();
             cemInfo.F(b);
             string xml = isRequest ? cemInfo.l() : cemInfo.q();
             wf writer = new wf(null, new object());
-            CI parts = writer.KU();
+            EngineArrayList parts = writer.KU();
             writer.Bc(false);
             YA xmlPart = new YA();
             xmlPart.Ib(ibe160C.Pb.Dw(xml));
@@ -2247,7 +2247,7 @@ namespace ibe160C {
             byte[] readBuffer;
             int count;
             bool savedSetting;
-            CI responseHeaders;
+            EngineArrayList responseHeaders;
             long offset;
             string contentLength;
             EngineStream body;
@@ -2459,7 +2459,7 @@ namespace ibe160C {
             } finally {
                 Pe(savedSetting);
             }
-            responseHeaders = new CI();
+            responseHeaders = new EngineArrayList();
             wz.F(responseHeaders, jn());
             offset = 0L;
             contentLength = tO.S(responseHeaders, "Content-Length");

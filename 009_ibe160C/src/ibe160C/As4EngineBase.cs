@@ -62,9 +62,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     protected internal string No = "";
     protected internal string Nu = "";
     protected internal string NQ = "";
-    protected internal CI cso = new CI();
-    protected internal CI csp = new CI();
-    protected internal CI O = new CI();
+    protected internal EngineArrayList cso = new EngineArrayList();
+    protected internal EngineArrayList csp = new EngineArrayList();
+    protected internal EngineArrayList O = new EngineArrayList();
     protected internal Ivn J = new Ivn();
     protected internal Ivn csq = new Ivn();
     protected internal bool csr = false;
@@ -72,7 +72,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private string signatureAlgorithm = "SHA256";
     private nq partyCertificate = null;
     private nq signerCertificate = null;
-    private CI additionalItems = new CI();
+    private EngineArrayList additionalItems = new EngineArrayList();
     private bool hasUserMessage = false;
     private bool closeStreamAfterProcessing = true;
     private string logOptions = "all";
@@ -80,7 +80,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private int logLevel = 1;
     protected internal EngineStream csx = null;
     private byte[] inputData = um.X;
-    protected internal CI csz = new CI();
+    protected internal EngineArrayList csz = new EngineArrayList();
     protected internal bool cta = true;
     protected internal bool ctb = false;
     protected internal bool ctc = false;
@@ -105,11 +105,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private bool normalizeIssuerSubject = true;
     private bool forceSigningCert = false;
     private bool quoteFilename = true;
-    private CI wsseHeaderPayloadNodes = new CI();
+    private EngineArrayList wsseHeaderPayloadNodes = new EngineArrayList();
     private int contentTransferEncoding = 4;
-    private CI signerCACerts = new CI();
+    private EngineArrayList signerCACerts = new EngineArrayList();
     private bool verifySignerCertChain = false;
-    private CI debugSettings = new CI();
+    private EngineArrayList debugSettings = new EngineArrayList();
 
     public As4EngineBase(string name, object owner, object context) : base(owner, context)
     {
@@ -385,7 +385,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return this.oaepParams;
     }
-    public CI GetRecipientCerts()
+    public EngineArrayList GetRecipientCerts()
     {
         return this.additionalItems;
     }
@@ -518,14 +518,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
   /**
    * <summary>Returns the collection of payload items.</summary>
    **/
-    public CI GetEDIData()
+    public EngineArrayList GetEDIData()
     {
         return this.csp;
     }
   /**
    * <summary>Returns the collection of ErrorInfo items.</summary>
    **/
-    public CI GetErrors()
+    public EngineArrayList GetErrors()
     {
         return this.O;
     }
@@ -552,7 +552,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
   /**
    * <summary>Returns the collection of message properties.</summary>
    **/
-    public CI GetMessageProperties()
+    public EngineArrayList GetMessageProperties()
     {
         return this.cso;
     }
@@ -1817,7 +1817,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 ebPrefix = "eb3";
             }
-            CI children = parser.oo();
+            EngineArrayList children = parser.oo();
             for (int signalCount = 0, i = 0;i < children.j();i++)
             {
                 qO child = (qO) children.T(i);
@@ -2587,7 +2587,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     writer.W("href", "", "cid:" + part.m());
                 }
                 writer.T(ebPrefix + ":PartProperties", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
-                CI properties = new CI();
+                EngineArrayList properties = new EngineArrayList();
                 if (GetCompressionFormat() == 1)
                 {
                     if (!(IEm.Xa(part.T()) && !this.compressXmlPayloads))

@@ -21,7 +21,7 @@ namespace ibe160C {
         private string responseHeaders = "";
         private byte[] responseBody = um.X;
         private int statusCode;
-        private CI cookies = new CI();
+        private EngineArrayList cookies = new EngineArrayList();
         private string recordToFile = "";
         private string contentType = "";
         /// <summary>Error of an operation that ran on another thread.</summary>
@@ -112,7 +112,7 @@ namespace ibe160C {
         public bool jf() { return errorOnStatus; }
         public wO GetProxy() { return proxy; }
         public void SetProxy(wO value) { proxy = value ?? new wO(); }
-        public CI GetCookies() { return cookies; }
+        public EngineArrayList GetCookies() { return cookies; }
         /// <summary>Whether the request body may be sent as it is read (HTTP/1.1 chunked); else it is buffered first.</summary>
         public bool jm() { return httpVersion == "1.1"; }
         /// <summary>Headers of the last response.</summary>
@@ -220,8 +220,8 @@ namespace ibe160C {
             }
         }
 
-        private CI Fields() {
-            CI fields = new CI();
+        private EngineArrayList Fields() {
+            EngineArrayList fields = new EngineArrayList();
             int lineEnd = responseHeaders.IndexOf("\r\n");
             wz.F(fields, lineEnd < 0 ? "" : responseHeaders.Substring(lineEnd + 2));
             return fields;
@@ -274,7 +274,7 @@ namespace ibe160C {
                 responseHeaders = ReadHead(stream);
                 string[] status = responseHeaders.Split('\n')[0].Trim().Split(' ');
                 statusCode = status.Length > 1 ? int.Parse(status[1]) : 0;
-                CI fields = Fields();
+                EngineArrayList fields = Fields();
                 for (int f = 0; f < fields.j(); f++) {
                     Yh field = (Yh)fields.q(f);
                     FireHeader(field.v(), field.C());
@@ -331,7 +331,7 @@ namespace ibe160C {
             return head.j();
         }
 
-        private byte[] ReadBody(System.IO.Stream stream, CI fields) {
+        private byte[] ReadBody(System.IO.Stream stream, EngineArrayList fields) {
             Pf body = new Pf();
             FireStartTransfer(1);
             if (Pb.fq(wz.d(fields, "Transfer-Encoding"), "chunked")) {

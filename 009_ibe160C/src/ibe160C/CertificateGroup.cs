@@ -6,7 +6,7 @@ namespace ibe160C
     internal sealed class CertificateGroup
     {
         private String type;
-        private CI certificates;
+        private EngineArrayList certificates;
 
         public CertificateGroup()
         {
@@ -16,7 +16,7 @@ namespace ibe160C
         public void Reset()
         {
             type = "";
-            certificates = new CI();
+            certificates = new EngineArrayList();
         }
 
         public void SetType(string type)

@@ -8,7 +8,7 @@ namespace ibe160C
         private String tag;
         private String ecn;
         private String descriptionName;
-        private CI groups;
+        private EngineArrayList groups;
 
         public CertificateGroupList()
         {
@@ -20,7 +20,7 @@ namespace ibe160C
             tag = "";
             ecn = "";
             descriptionName = "";
-            groups = new CI();
+            groups = new EngineArrayList();
         }
 
         public void SetTag(string tag)

@@ -35,7 +35,7 @@ namespace ibe160C
 		public override void R(string nsUri, string localName, string qualifiedName, bool isEmpty)
 		{
 			if (Pb.fq(localName, "Field")) {
-				codes = new CI();
+				codes = new EngineArrayList();
 				fieldName = K("Name");
 			} else if (Pb.fq(localName, "Value")) {
 				// Assumes a Value appears only inside a Field; otherwise codes is null here.
@@ -59,7 +59,7 @@ namespace ibe160C
 		#region Attributes
 
 		private EdiSchema schema;
-		private CI codes = null;
+		private EngineArrayList codes = null;
 		private string fieldName = null;
 
 		#endregion

@@ -11,9 +11,9 @@ namespace ibe160C
 		/// constructor that takes one is used.
 		/// </summary>
 		private string name = "";
-		private CI items = new CI();
-		private CI qualifiers = new CI();
-		private CI references = new CI();
+		private EngineArrayList items = new EngineArrayList();
+		private EngineArrayList qualifiers = new EngineArrayList();
+		private EngineArrayList references = new EngineArrayList();
 
 		public ICJ()
 		{
@@ -29,17 +29,17 @@ namespace ibe160C
 			return name;
 		}
 
-		public CI GetItems()
+		public EngineArrayList GetItems()
 		{
 			return items;
 		}
 
-		public CI GetQualifiers()
+		public EngineArrayList GetQualifiers()
 		{
 			return qualifiers;
 		}
 
-		public CI GetReferences()
+		public EngineArrayList GetReferences()
 		{
 			return references;
 		}

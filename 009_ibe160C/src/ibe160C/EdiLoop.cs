@@ -10,7 +10,7 @@ namespace ibe160C
 		/// is used.
 		/// </summary>
 		public string identifier = "";
-		public CI segments = new CI();
+		public EngineArrayList segments = new EngineArrayList();
 
 		public ICn()
 		{
@@ -26,7 +26,7 @@ namespace ibe160C
 			return identifier;
 		}
 
-		public CI GetSegments()
+		public EngineArrayList GetSegments()
 		{
 			return segments;
 		}

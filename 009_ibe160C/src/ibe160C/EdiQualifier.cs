@@ -13,7 +13,7 @@ namespace ibe160C
 		private int kind;
 
 		// Lists
-		private CI values = new CI();
+		private EngineArrayList values = new EngineArrayList();
 
 		public ICY()
 		{

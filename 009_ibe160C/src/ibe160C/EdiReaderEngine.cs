@@ -16,7 +16,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private long charsParsed;
     private int envelopeState;
     private bool resolveXPathOnSet;
-    private static CI emptyAttributes = new CI();
+    private static EngineArrayList emptyAttributes = new EngineArrayList();
     private bool busy;
     private string inputData;
     private string inputFile;
@@ -268,11 +268,11 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
     }
 
-    public CI GetXElements()
+    public EngineArrayList GetXElements()
     {
         // The current element is found by Py(), which applies the same tree-or-element rule as the
         // readers above.
-        CI result = null;
+        EngineArrayList result = null;
         if (Py() != null)
         {
             result = Py().v();
@@ -281,7 +281,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             result = currentElement.v();
         }
-        // When there is no element, the shared empty CI instance is returned, so a caller always
+        // When there is no element, the shared empty EngineArrayList instance is returned, so a caller always
         // gets a non-null attribute list.
         if (result == null)
         {

@@ -60,17 +60,17 @@ namespace ibe160C {
 			return (SchemaNode) wx.M(segments, name);
 		}
 
-		public void AddCodeList(string name, CI codes)
+		public void AddCodeList(string name, EngineArrayList codes)
 		{
 			wx.M(codeLists, name, codes);
 		}
 
-		public CI GetCodeList(string name)
+		public EngineArrayList GetCodeList(string name)
 		{
-			return (CI) wx.M(codeLists, name);
+			return (EngineArrayList) wx.M(codeLists, name);
 		}
 
-		public CI GetParts()
+		public EngineArrayList GetParts()
 		{
 			return parts; 
 		}
@@ -85,7 +85,7 @@ namespace ibe160C {
 		private Hashtable elements = new Hashtable();
 		private Hashtable segments = new Hashtable();
 		private Hashtable codeLists = new Hashtable();
-		private CI parts = new CI();
+		private EngineArrayList parts = new EngineArrayList();
 		private int agency;
 		private string version;
 		private string messageType;

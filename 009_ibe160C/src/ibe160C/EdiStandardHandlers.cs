@@ -485,7 +485,7 @@ sealed class IEd : Stream
   /// <summary>
   /// Replaces all headers; a null collection leaves the header set empty.
   /// </summary>
-  public void n(CI h)
+  public void n(EngineArrayList h)
   {
     if (req != null) Reset();
 
@@ -503,10 +503,10 @@ sealed class IEd : Stream
     headersSent = ((rawpostdata != null) && (rawpostdata.Length > 0) && (headers.U().j() > 0));
   }
 
-  public CI U()
+  public EngineArrayList U()
   {
-    CI h = new CI();
-    CI m = headers.U();
+    EngineArrayList h = new EngineArrayList();
+    EngineArrayList m = headers.U();
 
     for (int z = 0; z < m.j(); z++)
     {

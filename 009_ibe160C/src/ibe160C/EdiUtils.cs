@@ -89,7 +89,7 @@ namespace ibe160C
 		/// Adds every value from first to last inclusive, one position at a time; e.g. "A8:B1"
 		/// gives A8, A9, B0, B1. Bounds of different length add nothing.
 		/// </summary>
-		public static void ExpandRange(string range, CI result)
+		public static void ExpandRange(string range, EngineArrayList result)
 		{
 			int separator = range.IndexOf(':');
 			string first = Pb.W(range, 0, separator);

@@ -319,7 +319,7 @@ namespace ibe160C
             }
 
             transactionCount++;
-            loopStack = new CI();
+            loopStack = new EngineArrayList();
         } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
@@ -1495,7 +1495,7 @@ namespace ibe160C
       private int componentIndex;
       private int subComponentIndex;
       private Boolean elementOpen;
-      private CI loopStack;
+      private EngineArrayList loopStack;
       private IlJ currentSegment;
       private IlJ interchangeHeader;
       private IlJ groupHeader;

@@ -80,7 +80,7 @@ namespace ibe160C
 
 		public override qO pc()
 		{
-			CI attributes = new CI();
+			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("name", base.o()));
 			attributes.Add(IfI.r("docType", GetDocType()));
 			attributes.Add(IfI.r("specName", GetSpecName()));

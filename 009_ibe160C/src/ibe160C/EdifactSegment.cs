@@ -6,8 +6,8 @@ namespace ibe160C
 	internal sealed partial class ICP : IlP
 	{
 		private string tag = "";
-		private CI elements = new CI();
-		private CI rules = new CI();
+		private EngineArrayList elements = new EngineArrayList();
+		private EngineArrayList rules = new EngineArrayList();
 
 		public ICP()
 		{
@@ -147,7 +147,7 @@ namespace ibe160C
 		/// </summary>
 		public override qO pc()
 		{
-			CI attributes = new CI();
+			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("tag", ps()));
 			attributes.Add(IfI.r("name", base.o()));
 			attributes.Add(IfI.P("minOccurs", base.v()));

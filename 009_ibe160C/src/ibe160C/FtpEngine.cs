@@ -9,7 +9,7 @@ namespace ibe160C {
         private bool overwrite, passive = true, maskSensitive = true, busy;
         private int transferMode, sslStartMode = 3;
         private EngineStream downloadStream, uploadStream;
-        private CI dirList = new CI();
+        private EngineArrayList dirList = new EngineArrayList();
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
         public FtpEngine(object owner, object context) : base(owner, context) {
@@ -42,7 +42,7 @@ namespace ibe160C {
         public bool vY() { return maskSensitive; }
         public new string GetLastReply() { return lastReply; }
         public bool IsIdle() { return !busy; }
-        public CI GetDirList() { return dirList; }
+        public EngineArrayList GetDirList() { return dirList; }
         public void SetDownloadStream(EngineStream stream) { downloadStream = stream; }
         public void SetUploadStream(EngineStream stream) { uploadStream = stream; }
 
@@ -150,7 +150,7 @@ namespace ibe160C {
         private void List(string verb, bool longForm) {
             System.IO.MemoryStream text = new System.IO.MemoryStream();
             Transfer(verb + (remoteFile.Length > 0 ? " " + remoteFile : ""), 1, null, text);
-            dirList = new CI();
+            dirList = new EngineArrayList();
             foreach (string line in Pb.Dj(text.ToArray()).Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 string[] parts = line.Split(new char[] { ' ' }, 9, System.StringSplitOptions.RemoveEmptyEntries);
                 bool unix = longForm && parts.Length == 9;
@@ -219,7 +219,7 @@ namespace ibe160C {
             passive = true;
             transferMode = 0;
             downloadStream = uploadStream = null;
-            dirList = new CI();
+            dirList = new EngineArrayList();
             SetRemotePort(21);
         }
 

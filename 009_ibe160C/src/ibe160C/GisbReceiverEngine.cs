@@ -23,7 +23,7 @@ namespace ibe160C
 	private string _trace = "";
 	public string D = "";
 	
-	private CI _parameters = new CI();
+	private EngineArrayList _parameters = new EngineArrayList();
 	// From request
 	private byte[] _inputData = um.X;
 	// From outgoing response
@@ -257,7 +257,7 @@ namespace ibe160C
 	      D = value;
 	    }
 	
-	public CI GetDataElements()
+	public EngineArrayList GetDataElements()
 									    {
 									      return _parameters;
 									    }
@@ -440,9 +440,9 @@ namespace ibe160C
 	
 	private string GetHeader(string headerName, bool transportOnly)
 	  {
-	    CI headers = new CI();
+	    EngineArrayList headers = new EngineArrayList();
 
-	    // convert raw headers to CI structure of headers
+	    // convert raw headers to EngineArrayList structure of headers
 	    wz.F(headers, this.cyy);
 
 	    return tO.S(headers, headerName);
@@ -650,7 +650,7 @@ namespace ibe160C
 	    V = "";
 	    _trace = "";
 	    D = "";
-			_parameters = new CI();
+			_parameters = new EngineArrayList();
 	    _inputData = um.X;
 	    s = um.X;
 	    cyq = "";
@@ -1234,7 +1234,7 @@ namespace ibe160C
   /// </summary>
   public void CreateResponse()
     {
-      CI ed;
+      EngineArrayList ed;
       Yh headerBody;
       Pf entity;
 
@@ -1263,7 +1263,7 @@ namespace ibe160C
       // the body, and the HTTP header is changed to text/plain.
       if(this._contentTypeInPayload)
         {
-          ed = new CI();
+          ed = new EngineArrayList();
           wz.F(ed, this.cyq);
           headerBody = wz.P(ed, "content-type");
           if(headerBody != null)

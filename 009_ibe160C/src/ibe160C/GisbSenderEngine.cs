@@ -365,7 +365,7 @@ namespace ibe160C
 	    	this.L = value;
 	    }	    
 
-	    public CI GetDataElements()
+	    public EngineArrayList GetDataElements()
 	    {
 	    	return this.otherFields;
 	    }
@@ -768,8 +768,8 @@ namespace ibe160C
             multipartForm.Bc(false);
 			multipartForm.y(this.dontQuoteBoundary);
 			multipartForm.m(this.dontFoldHeaders);
-			this.fieldNames = new CI();
-			this.fieldValues = new CI();
+			this.fieldNames = new EngineArrayList();
+			this.fieldValues = new EngineArrayList();
 			this.AddField("from", this.O);
 			this.AddField("to", this.U);
 			// Version "1.4" sends no version field and no receipt fields, so receipt requests are
@@ -928,7 +928,7 @@ namespace ibe160C
 					if (obj.Equals("content-type"))
 					{
 						string gs = wz.T(wz.C(text));
-						CI ci = new CI();
+						EngineArrayList ci = new EngineArrayList();
 						wz.F(ci, this.s);
 						Yh af;
 						if ((af = wz.P(ci, "content-type")) != null)
@@ -1232,11 +1232,11 @@ namespace ibe160C
 
 		private bool extractResponse = false;
 
-		private CI otherFields = new CI();
+		private EngineArrayList otherFields = new EngineArrayList();
 
-		private CI otherHeaderNames = new CI();
+		private EngineArrayList otherHeaderNames = new EngineArrayList();
 
-		private CI otherHeaderValues = new CI();
+		private EngineArrayList otherHeaderValues = new EngineArrayList();
 
 		public string L = "";
 
@@ -1258,9 +1258,9 @@ namespace ibe160C
 
         private Pf responseCapture = null;
 
-		private CI fieldNames = null;
+		private EngineArrayList fieldNames = null;
 
-		private CI fieldValues = null;
+		private EngineArrayList fieldValues = null;
 
 		protected internal byte[] dai = null;
 

@@ -7,8 +7,8 @@ namespace ibe160C {
     internal sealed class HtmlMailerEngine : SmtpEngine {
         private string html = "", text = "", htmlFile = "";
         private bool parseHtml = true;
-        private CI attachments = new CI();
-        private CI images = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
+        private EngineArrayList images = new EngineArrayList();
 
         public HtmlMailerEngine(object owner, object context) : base(owner, context) {
         }
@@ -16,7 +16,7 @@ namespace ibe160C {
         /// <summary>Sets the HTML body; with ParseHTML on, its text becomes the plain-text body.</summary>
         public void SetMessageHTML(string value) {
             html = value ?? "";
-            images = new CI();
+            images = new EngineArrayList();
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(html, "src=\"([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 if (System.IO.File.Exists(m.Groups[1].Value) && !images.Contains(m.Groups[1].Value)) images.Add(m.Groups[1].Value);
             if (parseHtml) text = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(
@@ -45,13 +45,13 @@ namespace ibe160C {
         }
 
         /// <summary>The files to attach.</summary>
-        public new CI GetAttachments() { return attachments; }
+        public new EngineArrayList GetAttachments() { return attachments; }
 
         /// <summary>Adds a file to attach.</summary>
         public void AddAttachment(string fileName) { attachments.Add(fileName); }
 
         /// <summary>The images of the HTML body.</summary>
-        public new CI GetImages() { return images; }
+        public new EngineArrayList GetImages() { return images; }
 
         /// <summary>Interrupts the operation in progress.</summary>
         public new void DoInterrupt() { cI(); }
@@ -68,8 +68,8 @@ namespace ibe160C {
             base.ca();
             html = text = htmlFile = "";
             parseHtml = true;
-            attachments = new CI();
-            images = new CI();
+            attachments = new EngineArrayList();
+            images = new EngineArrayList();
         }
 
         // The HTML part; with local images it is a multipart/related part whose images the HTML names by Content-ID.

@@ -272,15 +272,15 @@ return null;
 /// Reads components until a token that is neither '[' nor '{'. That token is left in token[0] for
 /// the caller. "{n ...}" appends the enclosed components n times, so n=0 drops them.
 /// </summary>
-public static void x(ICw reader, CI list, string[] token, int[] ordinal) {
-CI repeated;
+public static void x(ICw reader, EngineArrayList list, string[] token, int[] ordinal) {
+EngineArrayList repeated;
 int count, i, k;
 while (true) {
 token[0] = reader.v();
 if (reader.x(token[0], "[")) {
 list.Add(C(reader, ordinal));
 } else if (reader.x(token[0], "{")) {
-repeated = new CI();
+repeated = new EngineArrayList();
 token[0] = reader.v();
 count = Iul.v(token[0]);
 x(reader, repeated, token, ordinal);
@@ -297,7 +297,7 @@ break;
 public static IJS b(ICw reader) {
 string number;
 IJS composite;
-CI components;
+EngineArrayList components;
 string[] token = new string[1];
 int[] ordinal, buffer;
 ICY rule;
@@ -356,7 +356,7 @@ return null;
 public static ICJ i(ICw reader) {
 string number;
 ICJ segment;
-CI components;
+EngineArrayList components;
 string[] token = new string[1];
 int[] ordinal, buffer;
 ICY rule;
@@ -455,7 +455,7 @@ return null;
 /// and "+n"/"-n" change it), so positions run 10, 20, 30 by default. '}' or end of input closes the
 /// current level.
 /// </summary>
-public static void W(ICw reader, CI list, string[] token, int[] position, int[] step, int[] ordinal) {
+public static void W(ICw reader, EngineArrayList list, string[] token, int[] position, int[] step, int[] ordinal) {
 ICf loop;
 ICC segment;
 while (true) {
@@ -506,7 +506,7 @@ public static ICn m(ICw reader) {
 string name;
 ICn set;
 int[] position, step, ordinal;
-CI list;
+EngineArrayList list;
 string[] token;
 name = reader.v();
 reader.S(name, "Set Name");
@@ -521,8 +521,8 @@ token = new string[1];
 W(reader, list, token, position, step, ordinal);
 return (set);
 }
-public static CI H(string text) {
-CI list = new CI();
+public static EngineArrayList H(string text) {
+EngineArrayList list = new EngineArrayList();
 ICw reader = new ICw(text);
 while (true) {
 ICv usage = ParseUsage(reader);
@@ -584,7 +584,7 @@ ICI note = new ICI();
 note.T(kind);
 note.o(text);
 note.j(Iul.v(value));
-CI parts = new CI();
+EngineArrayList parts = new EngineArrayList();
 Split(location, "~", parts);
 int count = parts.j();
 switch (kind) {
@@ -702,7 +702,7 @@ break;
 }
 return (note);
 }
-private static void Split(string text, string separator, CI parts) {
+private static void Split(string text, string separator, EngineArrayList parts) {
 Jb tokenizer = new Jb(text, separator, (false));
 while (tokenizer.T() == true) parts.Add(tokenizer.S().Trim());
 }

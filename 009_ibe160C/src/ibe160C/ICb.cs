@@ -12,7 +12,7 @@ namespace ibe160C
 		private System.Collections.Hashtable segRules = new System.Collections.Hashtable();
 		private System.Collections.Hashtable sdInfoList = new System.Collections.Hashtable();
 		private System.Collections.Hashtable deValueList = new System.Collections.Hashtable();
-		private CI exclusions = new CI();
+		private EngineArrayList exclusions = new EngineArrayList();
 		private int envType = 0; // 0 = X12, 1 = EDIFACT
 		private string dictVersionNumber;
 

@@ -5,7 +5,7 @@ namespace ibe160C
 	internal sealed class ICf : ICA 
 	{
 		private int recordType = 1; // record type specification
-		private CI nodeList = new CI();
+		private EngineArrayList nodeList = new EngineArrayList();
 		
 		public ICf() 
 		{
@@ -26,7 +26,7 @@ namespace ibe160C
 		}
 
 		//Readonly property.
-		public CI j() 
+		public EngineArrayList j() 
 		{
 			return nodeList;
 		}

@@ -47,7 +47,7 @@ private Hashtable usedNames = new Hashtable();
 private ICx BuildSchema(ICn set, ICb schema) {
 int index;
 string name;
-CI items;
+EngineArrayList items;
 object item;
 // Generated names stay unique only within one set, so the name table restarts per set.
 usedNames.Clear();
@@ -75,7 +75,7 @@ object item;
 IJq loop = new IJq();
 loop.QN(loopRef.w());
 loop.QY(1);
-CI items = loopRef.j();
+EngineArrayList items = loopRef.j();
 for (index = 0; index < items.j(); ++index) {
 item = items.T(index);
 if (item is ICf) {
@@ -96,7 +96,7 @@ return (loop);
 }
 private IlP CreateSegment(ICC segmentRef, ICb schema) {
 int index;
-CI usages;
+EngineArrayList usages;
 IvA element;
 this.currentSegment = segmentRef;
 ICP segment = new ICP();
@@ -111,7 +111,7 @@ segment.QN(segmentRef.P());
 segment.QB(HasDotRequirement(segmentRef));
 segment.Qf(segmentRef.A());
 usages = GetUsageList(definition.K(), segmentRef.C());
-CI components = definition.U();
+EngineArrayList components = definition.U();
 for (index = 0; index < components.j(); ++index) {
 IJz component = (IJz) components.T(index);
 IJd elementDefinition = schema.n(component.C());
@@ -123,7 +123,7 @@ element = this.CreateElement(Iul.e(segment.ps(), index + 1), elementDefinition, 
 ApplyUsage(element, component, usages, index, schema);
 segment.d(element);
 }
-CI rules = definition.F();
+EngineArrayList rules = definition.F();
 for (index = 0; index < rules.j(); ++index) {
 ICY rule = (ICY) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, segment.ps());
@@ -131,7 +131,7 @@ segment.m(condition);
 }
 return (segment);
 }
-private void ApplyUsage(IvA element, IJz component, CI usages, int index, ICb schema) {
+private void ApplyUsage(IvA element, IJz component, EngineArrayList usages, int index, ICb schema) {
 if (index >= usages.j()) {
 return;
 }
@@ -174,7 +174,7 @@ if (component == null) {
 return;
 }
 IJS definition = schema.H(component.C());
-CI usages = GetUsageList(definition.F(), usageIndex);
+EngineArrayList usages = GetUsageList(definition.F(), usageIndex);
 if (usages != null) {
 for (int index = 0; index < composite.b(); ++index) {
 ApplyUsage((IJO) composite.w(index), null, usages, index, schema);
@@ -182,7 +182,7 @@ ApplyUsage((IJO) composite.w(index), null, usages, index, schema);
 }
 }
 private void SelectCodeSet(IJO element, IJz component, IJK codes) {
-CI codeSets = codes.v();
+EngineArrayList codeSets = codes.v();
 if (codeSets.j() == 0) {
 return;
 }
@@ -205,7 +205,7 @@ return;
 }
 }
 }
-private CI GetUsageList(CI lists, int index) {
+private EngineArrayList GetUsageList(EngineArrayList lists, int index) {
 // The usage index is 1-based. An out-of-range or empty entry yields the shared empty list, which
 // must not be modified.
 if (index > 0 && lists.j() >= index) {
@@ -283,12 +283,12 @@ Ivf composite = new Ivf();
 composite.b(component.C());
 composite.y(component.F());
 composite.S(G(component, definition) ? 1 : 0);
-CI parts = definition.x();
+EngineArrayList parts = definition.x();
 for (index = 0; index < parts.j(); ++index) {
 IJz part = (IJz) parts.T(index);
 composite.m((IJO) this.CreateElement(Iul.e(composite.K(), index + 1), schema.n(part.C()), part, schema));
 }
-CI rules = definition.S();
+EngineArrayList rules = definition.S();
 for (index = 0; index < rules.j(); ++index) {
 ICY rule = (ICY) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, component.C());
@@ -354,7 +354,7 @@ return (false);
 private ICn currentSet;
 private ICC currentSegment;
 private IJz currentComposite;
-private static CI emptyUsages = new CI();
+private static EngineArrayList emptyUsages = new EngineArrayList();
 }
 #endregion ICu
 }

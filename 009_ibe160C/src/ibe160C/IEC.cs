@@ -260,7 +260,7 @@ namespace ibe160C {
 			}
 			
 			parser.QD("/" + root);
-			CI children = parser.oo();
+			EngineArrayList children = parser.oo();
 			count = children.j();
 			for (int index = 0; index < count; index++) {
 				qO child = (qO)children.q(index);

@@ -13,7 +13,7 @@ namespace ibe160C {
         private Pf rootSoap = new Pf();
         private string charset = "UTF-8";
         private IEm rootPart = null;
-        private CI attachments = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
         private EngineStream inputStream = null;
         private wl partReader = null;
         private EngineStream outputStream = null;
@@ -30,14 +30,14 @@ namespace ibe160C {
         private bool transformBodyPayload = false;
         private ut securityPath = new ut();
         private ut usernameTokenPath = new ut();
-        private CI encryptedKeyIds = new CI();
-        private CI encryptedKeyPaths = new CI();
-        private CI decryptedKeys = new CI();
-        private CI debugKeyIds = new CI();
-        private CI debugKeys = new CI();
-        private CI tokenIds = new CI();
-        private CI tokenValueTypes = new CI();
-        private CI tokenValues = new CI();
+        private EngineArrayList encryptedKeyIds = new EngineArrayList();
+        private EngineArrayList encryptedKeyPaths = new EngineArrayList();
+        private EngineArrayList decryptedKeys = new EngineArrayList();
+        private EngineArrayList debugKeyIds = new EngineArrayList();
+        private EngineArrayList debugKeys = new EngineArrayList();
+        private EngineArrayList tokenIds = new EngineArrayList();
+        private EngineArrayList tokenValueTypes = new EngineArrayList();
+        private EngineArrayList tokenValues = new EngineArrayList();
         private qg parser = null;
         private qd writer = null;
         private ut actor = new ut();
@@ -67,14 +67,14 @@ namespace ibe160C {
         private int encryptionTokenFormat = 0;
         private bool useInclusivePrefixes = true;
         private bool normalizeIssuerSubject = false;
-        private CI headerElements = new CI();
+        private EngineArrayList headerElements = new EngineArrayList();
         private int partEncoding = 4;
-        private CI signerCACerts = new CI();
+        private EngineArrayList signerCACerts = new EngineArrayList();
         private bool verifySignerCertChain = false;
         private int timestampExpiry = 0;
         private string requiredElement = "";
         private bool skipCertFallback = false;
-        private CI recipientCerts = new CI();
+        private EngineArrayList recipientCerts = new EngineArrayList();
         private Ivd messageLog = null;
         private string logFilter = "all";
         private Ifr owner = null;
@@ -100,7 +100,7 @@ namespace ibe160C {
             this.verifySignerCertChain = p;
         }
 
-        public void i(CI p) {
+        public void i(EngineArrayList p) {
             this.signerCACerts.Clear();
             this.signerCACerts.H (p);
         }
@@ -178,7 +178,7 @@ namespace ibe160C {
             this.signerCert = p;
         }
 
-        public void fx(CI p) {
+        public void fx(EngineArrayList p) {
             this.recipientCerts = p;
         }
 
@@ -364,7 +364,7 @@ namespace ibe160C {
             return "";
         }
 
-        public CI pX() {
+        public EngineArrayList pX() {
             return this.attachments;
         }
 
@@ -439,7 +439,7 @@ namespace ibe160C {
             return this.rootSoap.K ();
         }
 
-        public CI pI() {
+        public EngineArrayList pI() {
             return this.attachments;
         }
 
@@ -462,7 +462,7 @@ namespace ibe160C {
                 A(part, this.headerBytes, base.U);
                 ut contentType = new ut ();
                 part.Xk(contentType);
-                CI parameters = Ym.v(contentType.x());
+                EngineArrayList parameters = Ym.v(contentType.x());
                 int i = 0;
                 while ((i < parameters.j())) {
                     Ym parameter = ((Ym) (parameters.q(i)));
@@ -609,7 +609,7 @@ namespace ibe160C {
                 else {
                     string path = "/Envelope/Header";
                     this.parser.QD(path);
-                    CI children = this.parser.oo();
+                    EngineArrayList children = this.parser.oo();
                     int securityCount = 0;
                     bool securityFound = false;
                     int i = 0;
@@ -755,7 +755,7 @@ namespace ibe160C {
 
         public static bool A(IEm p, byte[] i, PI ie) {
             string text = ie.C(i);
-            CI fields = new CI ();
+            EngineArrayList fields = new EngineArrayList ();
             wz.F(fields, text);
             int index = 0;
             while ((index < fields.j())) {
@@ -789,7 +789,7 @@ namespace ibe160C {
                 this.Fail(1227, ex);
             }
             qO envelope = this.parser.QJ("/Envelope");
-            CI references = IEt.x(p, "Reference", "http://www.w3.org/2000/09/xmldsig#");
+            EngineArrayList references = IEt.x(p, "Reference", "http://www.w3.org/2000/09/xmldsig#");
             int index = 0;
             while ((index < references.j())) {
                 qO reference = ((qO) (references.T(index)));
@@ -862,7 +862,7 @@ namespace ibe160C {
         }
 
         private void VerifySignerChain() {
-            CI p = new CI ();
+            EngineArrayList p = new EngineArrayList ();
             int i = 0;
             while ((i < this.signerCACerts.j())) {
                 string certText = ((string) (this.signerCACerts.T(i)));
@@ -1179,7 +1179,7 @@ namespace ibe160C {
             this.tokenIds.Clear();
             this.tokenValueTypes.Clear();
             this.tokenValues.Clear();
-            CI tokens = IEt.x(this.parser.QJ(this.securityPath.x()), "BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
+            EngineArrayList tokens = IEt.x(this.parser.QJ(this.securityPath.x()), "BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             int index = 0;
             while( (index < tokens.j())) {
                 qO token = ((qO) (tokens.T(index)));
@@ -1191,7 +1191,7 @@ namespace ibe160C {
             this.encryptedKeyIds.Clear();
             this.decryptedKeys.Clear();
             this.encryptedKeyPaths.Clear();
-            CI keys = IEt.x(this.parser.QJ(this.securityPath.x()), "EncryptedKey", "http://www.w3.org/2001/04/xmlenc#");
+            EngineArrayList keys = IEt.x(this.parser.QJ(this.securityPath.x()), "EncryptedKey", "http://www.w3.org/2001/04/xmlenc#");
             index = 0;
             while( (index < keys.j())) {
                 qO keyNode = ((qO) (keys.T(index)));
@@ -1576,7 +1576,7 @@ namespace ibe160C {
             this.tokenValueTypes.Clear();
             this.tokenValues.Clear();
             string signature = null;
-            CI references = new CI ();
+            EngineArrayList references = new EngineArrayList ();
             int signingTokenIndex = -1;
             if( (certificate != null) ) {
                 string c14n = "http://www.w3.org/2001/10/xml-exc-c14n#";
@@ -1670,9 +1670,9 @@ namespace ibe160C {
                 }
                 signature = IEt.v(signedInfoId, "http://www.w3.org/2001/10/xml-exc-c14n#", signaturePrefixes, this.signatureAlgorithm, references, "", keyInfo);
             }
-            CI encryptedKeys = new CI ();
-            CI attachmentRefs = new CI ();
-            CI encryptionTokenIndexes = new CI ();
+            EngineArrayList encryptedKeys = new EngineArrayList ();
+            EngineArrayList attachmentRefs = new EngineArrayList ();
+            EngineArrayList encryptionTokenIndexes = new EngineArrayList ();
             string encryptedHeader = null;
             string encryptedBody = null;
             if( (this.recipientCerts != null && this.recipientCerts.j() > 0) ) {
@@ -1711,7 +1711,7 @@ namespace ibe160C {
                 }
                 if( (encrypted) ) {
                     string keyId = IEt.b();
-                    CI dataRefs = new CI ();
+                    EngineArrayList dataRefs = new EngineArrayList ();
                     if( (Pb.Dp(encryptedHeader) == false) ) {
                         string headerDataId = IEt.b();
                         encryptedHeader = IEt.l(headerDataId, this.encryptionAlgorithm, ("#" + keyId), encryptedHeader, this.wssePrefix);

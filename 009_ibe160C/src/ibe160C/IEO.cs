@@ -39,8 +39,8 @@ namespace ibe160C {
 		private ut partnerUrl = new ut();
 		private int usageCode = 0;
 		private bool includeProlog = true;
-		private CI attachments = new CI();
-		private CI qos = new CI();
+		private EngineArrayList attachments = new EngineArrayList();
+		private EngineArrayList qos = new EngineArrayList();
 		private IEg attachmentEntity;
 		private int attachmentIndex;
 		private string attachmentDirectory = "";
@@ -275,8 +275,8 @@ namespace ibe160C {
 			attachmentDirectory = directory ?? "";
 		}
 
-		public CI bA() { return attachments; }
-		public CI bm() { return qos; }
+		public EngineArrayList bA() { return attachments; }
+		public EngineArrayList bm() { return qos; }
 		public void ox(bool value) { includeProlog = value; cun = true; }
 		public string y() { return domainAttribute.x(); }
 		public void P(string value) { S(domainAttribute, value); }

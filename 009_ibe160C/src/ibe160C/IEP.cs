@@ -45,7 +45,7 @@ namespace ibe160C {
 			try { xT(); }
 			catch (Exception) { }
 		}
-		public CI T() { return serviceHeader.bA(); }
+		public EngineArrayList T() { return serviceHeader.bA(); }
 		public string q() { return serviceContent; }
 		public int x() { return encryptionType; }
 		public bool P() { return angleContentIds; }
@@ -126,7 +126,7 @@ namespace ibe160C {
 		public string OA() { return serviceHeader.by(); }
 		public string On() { return serviceHeader.bo(); }
 		public string Ol() { return serviceHeader.bL(); }
-		public CI Or() { return serviceHeader.bm(); }
+		public EngineArrayList Or() { return serviceHeader.bm(); }
 		public bool OZ() { return serviceHeader.bw(); }
 		public string cT() { return serviceHeader.bd(); }
 		public string cq() { return serviceHeader.br(); }
@@ -293,7 +293,7 @@ namespace ibe160C {
 				message.KU().K(headerPart);
 			}
 			payload.KU().K(contentPart);
-			CI attachments = serviceHeader.bA();
+			EngineArrayList attachments = serviceHeader.bA();
 			int index = 0;
 			while (index < attachments.j()) {
 				IEq attachment = (IEq)attachments.q(index);

@@ -12,7 +12,7 @@ namespace ibe160C
     internal sealed class IEY
     {
         private Hashtable headers = new Hashtable();
-        private CI names = new CI();
+        private EngineArrayList names = new EngineArrayList();
         
         public IEY()
         {
@@ -27,25 +27,25 @@ namespace ibe160C
         public void v(String name, String value)
         {
             name = name.ToLower();
-            CI values = this.F(name);
+            EngineArrayList values = this.F(name);
             if (values == null)
             {
-                values = new CI();
+                values = new EngineArrayList();
                 this.headers[name] = values;
                 this.names.Add(name);
             }
             values.Add(value);
         }
         
-        public CI U()
+        public EngineArrayList U()
         {
             return this.names;
         }
         
-        public CI F(String name)
+        public EngineArrayList F(String name)
         {
             name = name.ToLower();
-            return (CI) headers[name];
+            return (EngineArrayList) headers[name];
         }
         
         /// <summary>
@@ -53,7 +53,7 @@ namespace ibe160C
         /// </summary>
         public string G(String name)
         {
-            CI values = F(name);
+            EngineArrayList values = F(name);
             if (!(values == null ? false : !(values.j() == 0)))
                 return null;
             return (String) values.q(0);
@@ -69,7 +69,7 @@ namespace ibe160C
             for (IEnumerator keys = wx.A(headers); keys.MoveNext(); )
             {
                 String name = (String) keys.Current;
-                CI values = F(name);
+                EngineArrayList values = F(name);
                 for (int i = 0; i < values.j(); i++)
                 {
                     builder.hg(name + ": " + (String) values.q(i) + "\r\n");

@@ -2,7 +2,7 @@ namespace ibe160C {
     // A trust service provider of a trusted list (IEv): its name, trade name, address and services.
     internal sealed class IEf {
         private string name = "", tradeName = "", address = "";
-        private CI services = new CI();
+        private EngineArrayList services = new EngineArrayList();
 
         public void A(string value) { name = value ?? ""; }
         public void w(string value) { tradeName = value ?? ""; }

@@ -24,7 +24,7 @@ namespace ibe160C {
         /// <summary>format with {0} to {4}.</summary>
         public static string Q(string format, string a0, string a1, string a2, string a3, string a4) { return y(format, a0, a1, a2).Replace("{3}", a3).Replace("{4}", a4); }
 
-        private static void Descendants(qO node, string name, CI found) {
+        private static void Descendants(qO node, string name, EngineArrayList found) {
             for (int i = 0; i < node.T(); i++) {
                 qO child = node.d(i);
                 if (child.q(name)) found.Add(child);
@@ -33,15 +33,15 @@ namespace ibe160C {
         }
 
         /// <summary>Elements under node with the local name.</summary>
-        public static CI x(qO node, string name, string ns) {
-            CI found = new CI();
+        public static EngineArrayList x(qO node, string name, string ns) {
+            EngineArrayList found = new EngineArrayList();
             if (node != null) Descendants(node, name, found);
             return found;
         }
 
         /// <summary>The first element under node with the local name; null when none.</summary>
         public static qO C(qO node, string name, string ns) {
-            CI found = x(node, name, ns);
+            EngineArrayList found = x(node, name, ns);
             return found.j() == 0 ? null : (qO)found.q(0);
         }
 
@@ -201,7 +201,7 @@ namespace ibe160C {
         }
 
         /// <summary>The ds:SignedInfo of a signature.</summary>
-        private static string SignedInfo(string id, string c14n, string prefixes, string signatureMethod, CI references) {
+        private static string SignedInfo(string id, string c14n, string prefixes, string signatureMethod, EngineArrayList references) {
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.Append("<ds:SignedInfo").Append(Pb.Dp(id) ? "" : " Id=\"" + id + "\"").Append(" xmlns:ds=\"").Append(DsNs).Append("\"><ds:CanonicalizationMethod Algorithm=\"").Append(c14n).Append("\">");
             if (!Pb.Dp(prefixes)) xml.Append("<ec:InclusiveNamespaces xmlns:ec=\"http://www.w3.org/2001/10/xml-exc-c14n#\" PrefixList=\"").Append(prefixes).Append("\"/>");
@@ -211,7 +211,7 @@ namespace ibe160C {
         }
 
         /// <summary>A ds:Signature element.</summary>
-        public static string v(string signedInfoId, string c14n, string prefixes, string signatureMethod, CI references, string signatureValue, string keyInfo) {
+        public static string v(string signedInfoId, string c14n, string prefixes, string signatureMethod, EngineArrayList references, string signatureValue, string keyInfo) {
             return "<ds:Signature xmlns:ds=\"" + DsNs + "\">" + SignedInfo(signedInfoId, c14n, prefixes, signatureMethod, references)
                 + "<ds:SignatureValue>" + signatureValue + "</ds:SignatureValue>" + keyInfo + "</ds:Signature>";
         }
@@ -267,7 +267,7 @@ namespace ibe160C {
         }
 
         /// <summary>An xenc:EncryptedKey element.</summary>
-        public static string H(string id, string algorithm, string digest, string mgf, string cipherValue, CI dataReferences, string oaepParams, string keyInfo) {
+        public static string H(string id, string algorithm, string digest, string mgf, string cipherValue, EngineArrayList dataReferences, string oaepParams, string keyInfo) {
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.Append("<xenc:EncryptedKey xmlns:xenc=\"").Append(EncNs).Append("\" Id=\"").Append(id).Append("\"><xenc:EncryptionMethod Algorithm=\"").Append(algorithm).Append("\">");
             if (!Pb.Dp(digest)) xml.Append("<ds:DigestMethod xmlns:ds=\"").Append(DsNs).Append("\" Algorithm=\"").Append(digest).Append("\"/>");

@@ -9,7 +9,7 @@ namespace ibe160C {
 	/// </summary>
 	internal sealed class IEv {
 		private String pathOrLocation;
-		private CI trustedTSPs;
+		private EngineArrayList trustedTSPs;
 
 		public IEv() {
 			this.b();
@@ -21,7 +21,7 @@ namespace ibe160C {
 		/// </summary>
 		public void b() {
 			this.pathOrLocation = "";
-			this.trustedTSPs = new CI();
+			this.trustedTSPs = new EngineArrayList();
 		}
 
 		public void T(string pathOrLocation) {
@@ -37,7 +37,7 @@ namespace ibe160C {
 		/// identities. Every certificate goes into both its service and allCAList. Positions are
 		/// 1-based and the counts come from oR, so an empty node makes its loop run zero times.
 		/// </summary>
-		public void C(CI allCAList) {
+		public void C(EngineArrayList allCAList) {
 			qg xmlElem = new qg(null, new object());
 			xmlElem.Qr(true);
 			xmlElem.Qe(this.pathOrLocation);
@@ -89,7 +89,7 @@ namespace ibe160C {
 		/// failing. Otherwise expiry is checked before the chain, so an expired certificate never
 		/// reaches the chain build.
 		/// </summary>
-		public static void U(nq cert, CI trustedCAs) {
+		public static void U(nq cert, EngineArrayList trustedCAs) {
 			if (cert == null) {
 				return;
 			} else {
@@ -109,7 +109,7 @@ namespace ibe160C {
 		/// first, so a file whose content is a URL is then downloaded. A blank charset falls back
 		/// to ISO-8859-1, and every failure is rethrown as error 691.
 		/// </summary>
-		public static void i(string filenameOrLocation, CI allCAList, string charset, int revocationCheck) {
+		public static void i(string filenameOrLocation, EngineArrayList allCAList, string charset, int revocationCheck) {
 			if (filenameOrLocation == null || filenameOrLocation.Trim().Length == 0) {
 				return;
 			}
@@ -244,11 +244,11 @@ namespace ibe160C {
 		/// thumbprints as a separate step. Every failure, including the ones thrown here, is
 		/// rewrapped as error 690 with only the message kept.
 		/// </summary>
-		private static void isTrustedAuthority(nq cert, CI trustedCAs) {
+		private static void isTrustedAuthority(nq cert, EngineArrayList trustedCAs) {
 			try {
 				X509Certificate2 cert2 = getX509Cert(cert);
 				X509Chain chain = new X509Chain(false);
-				CI allCAList = new CI();
+				EngineArrayList allCAList = new EngineArrayList();
 				for (int i = 0; i < trustedCAs.Count; i++) {
 					X509Certificate2 tc = getX509Cert((nq)trustedCAs.T(i));
 					chain.ChainPolicy.ExtraStore.Add(tc);

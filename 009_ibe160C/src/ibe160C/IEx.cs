@@ -62,7 +62,7 @@ namespace ibe160C {
 			}
 		}
 
-		public CI b() {
+		public EngineArrayList b() {
 			return message.T();
 		}
 
@@ -238,7 +238,7 @@ namespace ibe160C {
 			return message.On();
 		}
 
-		public CI Fb() {
+		public EngineArrayList Fb() {
 			return message.Or();
 		}
 
@@ -442,11 +442,11 @@ namespace ibe160C {
 			return request.i();
 		}
 
-		public void jE(CI value) {
+		public void jE(EngineArrayList value) {
 			request.n(value);
 		}
 
-		public CI Fm() {
+		public EngineArrayList Fm() {
 			return request.U();
 		}
 
@@ -455,7 +455,7 @@ namespace ibe160C {
 		/// does the reverse conversion.
 		/// </summary>
 		public void jQ(string value) {
-			CI items = new CI();
+			EngineArrayList items = new EngineArrayList();
 			ibe160C.wz.F(items, value);
 			jE(items);
 		}

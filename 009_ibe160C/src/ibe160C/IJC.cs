@@ -19,7 +19,7 @@ internal sealed class IJC : uK
         return this.name;
     }
 
-    CI elements = new CI();
+    EngineArrayList elements = new EngineArrayList();
     public int d() {
         return elements.j();
     }

@@ -264,9 +264,9 @@ namespace ibe160C
       return segment;
     }
 
-    private static CI ParseTransactionSet(Yd node)
+    private static EngineArrayList ParseTransactionSet(Yd node)
     {
-      CI loops = new CI();
+      EngineArrayList loops = new EngineArrayList();
       Yd first = node;
       for (Yd current = first; current != null; current =
         current.l())

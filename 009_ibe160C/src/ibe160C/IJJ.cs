@@ -65,7 +65,7 @@ internal sealed class IJJ : uK
 
             container.QN(node.F());
             container.QY(node.m());
-            CI children = node.P();
+            EngineArrayList children = node.P();
             for(int index = 0; index < children.j(); index++){
                 IJn child = (IJn) children.T(index);
                 // Recursion follows the source nesting, so deep JSON nesting gives equally deep

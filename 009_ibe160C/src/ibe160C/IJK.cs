@@ -6,9 +6,9 @@ namespace ibe160C
 	internal sealed class IJK : uK
 	{
 		private string name;
-		private CI placeholders = new CI();
-		private CI names = null;
-		private CI dataElems = new CI();
+		private EngineArrayList placeholders = new EngineArrayList();
+		private EngineArrayList names = null;
+		private EngineArrayList dataElems = new EngineArrayList();
 		
 		public IJK(string name) : base() 
 		{
@@ -31,11 +31,11 @@ namespace ibe160C
 		}
 
 		//Returns list of names of the elements in their positions
-		public CI j() 
+		public EngineArrayList j() 
 		{
 			if (this.names == null) 
 			{
-				this.names = new CI();
+				this.names = new EngineArrayList();
 				for (int ix=0; ix < placeholders.j(); ix++) 
 				{
 					string pho = (string) placeholders.T(ix);
@@ -65,7 +65,7 @@ namespace ibe160C
 		}
 
 		//returns the member list
-		public CI v() 
+		public EngineArrayList v() 
 		{
 			return dataElems;
 		}

@@ -8,7 +8,7 @@ namespace ibe160C
 	//restrictions pertaining to the element such as minLen, maxLen, codes etc.
 	internal sealed class IJO : IvA
 	{
-		private CI codes;
+		private EngineArrayList codes;
 		private System.Collections.Hashtable text;
 		private int type = 0;
 		private int minLen = 0;
@@ -64,7 +64,7 @@ namespace ibe160C
 		}
 		
 		//sets the codes list. List of String codes
-		public void d(CI codes) 
+		public void d(EngineArrayList codes) 
 		{
 			this.codes = codes;
 		}
@@ -73,7 +73,7 @@ namespace ibe160C
 		public void H(string code) 
 		{
 			if (this.codes == null)	//no codes were added so far
-				this.codes = new CI();
+				this.codes = new EngineArrayList();
 
 			this.codes.Add(code);
 		}
@@ -159,7 +159,7 @@ namespace ibe160C
 		public override bool ku(IvA member)
 		{
 			IJO o;
-			CI thisCodes, thatCodes;
+			EngineArrayList thisCodes, thatCodes;
 		
 			if (member.QR() != 1)
 				return false;
@@ -175,10 +175,10 @@ namespace ibe160C
 				
 			// A missing code list is treated as empty, so null and no codes compare equal.
 			if (thisCodes == null)
-				thisCodes = new CI();
+				thisCodes = new EngineArrayList();
 				
 			if (thatCodes == null)
-				thatCodes = new CI();
+				thatCodes = new EngineArrayList();
 					
 			return ((type == o.type) && (minLen == o.minLen) && (maxLen == o.maxLen) && (thisCodes.j() == thatCodes.j()));
 		}
@@ -187,7 +187,7 @@ namespace ibe160C
 		//Returns the IBEDataElement as an XML DOM element
 		public override qO QL() 
 		{
-			CI children = new CI();
+			EngineArrayList children = new EngineArrayList();
 			
 			children.Add(IfI.r("name", K()));
 			children.Add(IfI.P("type", U()));

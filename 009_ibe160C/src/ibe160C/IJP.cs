@@ -23,7 +23,7 @@ public void A(int type) {
     ruleType = type;
 }
 
-CI subjects = new CI();
+EngineArrayList subjects = new EngineArrayList();
 
 public string U() {
     // The first subject is the trigger for conditional rules. It throws when no subjects exist,
@@ -69,7 +69,7 @@ public void U(Ivh container, int index, String tag, int position, Ivw handler) {
 }
 
 public qO F() {
-    CI attributes = new CI();
+    EngineArrayList attributes = new EngineArrayList();
     attributes.Add((Object) IfI.P("valType", b()));
     String list = "";
     int index = 0;
@@ -88,7 +88,7 @@ public qO F() {
 }
 
 private void CheckOneOrNone(Ivh container, int index, String tag, int position, Ivw handler) {
-    CI present = new CI();
+    EngineArrayList present = new EngineArrayList();
     int i = 0;
     for(i = 0; i < subjects.j(); i++){
         String subject = (String) subjects.T(i);

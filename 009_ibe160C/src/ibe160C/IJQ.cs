@@ -30,7 +30,7 @@ internal sealed class IJq : IlP
     }
 
     public override qO pc() {
-        CI attributes = new CI();
+        EngineArrayList attributes = new EngineArrayList();
         // Written as a "loop" element with its name and occurrence bounds as attributes, then its
         // children are added.
         attributes.Add((Object) IfI.r("name", o()));

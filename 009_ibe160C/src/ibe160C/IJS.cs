@@ -8,9 +8,9 @@ namespace ibe160C
 		/// The segment name defaults to "" when the default constructor is used.
 		/// </summary>
 		private string segName = "";
-		private CI elemList = new CI();
-		private CI parents = new CI();
-        private CI members = new CI();
+		private EngineArrayList elemList = new EngineArrayList();
+		private EngineArrayList parents = new EngineArrayList();
+        private EngineArrayList members = new EngineArrayList();
 
 		/// <summary>IBEDataSegment default constructor</summary>
 		public IJS() : base() 
@@ -31,19 +31,19 @@ namespace ibe160C
 		}
 
 		/// <summary>Returns the element list of the segment</summary>
-		public CI x() 
+		public EngineArrayList x() 
 		{
 			return elemList;
 		}
 		
         /// <summary>Returns the list of members appended to the segment</summary>
-        public CI S()
+        public EngineArrayList S()
         {
             return members;
         }
 
         /// <summary>Returns the list of composite names in the segment</summary>
-        public CI F()
+        public EngineArrayList F()
         {
             return parents;
         }

@@ -7,9 +7,9 @@ namespace ibe160C {
 /// </summary>
 internal sealed class IJg : uK
 {
-    CI keys = new CI();
-    CI fileNames = new CI();
-    CI schemas = new CI();
+    EngineArrayList keys = new EngineArrayList();
+    EngineArrayList fileNames = new EngineArrayList();
+    EngineArrayList schemas = new EngineArrayList();
 
     String loopPrefix = "";
     String xsdOption = "";
@@ -29,7 +29,7 @@ internal sealed class IJg : uK
     public void F(String value) {defaultType = value;}
     public void n(String value) {jsonOption = value;}
 
-    public CI T() {
+    public EngineArrayList T() {
         return schemas;
     }
 

@@ -11,7 +11,7 @@ namespace ibe160C
     private Hashtable segments;
     private string documentType = "";
     private string release = "";
-    private CI transactionSets = new CI();
+    private EngineArrayList transactionSets = new EngineArrayList();
 
     public string T()
     {
@@ -43,7 +43,7 @@ namespace ibe160C
       return this.transactionSets.j();
     }
 
-    public void b(CI value)
+    public void b(EngineArrayList value)
     {
       this.transactionSets = value;
     }

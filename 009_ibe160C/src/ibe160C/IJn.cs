@@ -52,9 +52,9 @@ internal sealed class IJn : uK
         this.flag = value;
     }
 
-    CI children = new CI();
+    EngineArrayList children = new EngineArrayList();
 
-    public CI P() {
+    public EngineArrayList P() {
         return children;
     }
 

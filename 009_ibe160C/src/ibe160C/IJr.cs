@@ -10,13 +10,13 @@ namespace ibe160C
 		private int pos = 0;
 		private int rule = 0;
 		private bool mandatory = false;
-		private CI values = new CI();
-		private CI exclusives = new CI();
-		private CI subLoops = new CI();
-		private CI loops = new CI();
+		private EngineArrayList values = new EngineArrayList();
+		private EngineArrayList exclusives = new EngineArrayList();
+		private EngineArrayList subLoops = new EngineArrayList();
+		private EngineArrayList loops = new EngineArrayList();
 
 		//local list containing all set/clr values
-		private CI valueList = null;
+		private EngineArrayList valueList = null;
 		
 		public IJr() 
 		{
@@ -62,11 +62,11 @@ namespace ibe160C
 		/// The value list is built once and cached, so values added after the first call are not
 		/// picked up.
 		/// </summary>
-		public CI m() 
+		public EngineArrayList m() 
 		{
 			if (valueList == null) 
 			{
-				valueList = new CI();
+				valueList = new EngineArrayList();
 				
 				if (mandatory && (parent_ != null)) 
 				{	//the parent's placeholders are removed from the list
@@ -119,7 +119,7 @@ namespace ibe160C
 		
 		
 		//merges the values into the list, expanding the names that stand for a list of names when asked to.
-		private void SetListArray(CI mergeTo, CI values, bool expand) 
+		private void SetListArray(EngineArrayList mergeTo, EngineArrayList values, bool expand) 
 		{
 			int ix;
 			
@@ -141,7 +141,7 @@ namespace ibe160C
 		}
 
 		//removes the first occurrence of each of the values from the list.
-		private void RemoveListArray(CI removeFrom, CI values) 
+		private void RemoveListArray(EngineArrayList removeFrom, EngineArrayList values) 
 		{
 			for (int ix=0; ix < values.j(); ix++) 
 			{

@@ -8,9 +8,9 @@ namespace ibe160C
   {
     private string name = "";
 
-    private CI codes = new CI();
+    private EngineArrayList codes = new EngineArrayList();
 
-    private CI descriptions = new CI();
+    private EngineArrayList descriptions = new EngineArrayList();
 
     public string F()
     {

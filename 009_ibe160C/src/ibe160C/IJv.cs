@@ -15,8 +15,8 @@ namespace ibe160C
     private string name = "";
     private string description = "";
     private string dataType = "";
-    private CI qualifiers = new CI();
-    private CI components = new CI();
+    private EngineArrayList qualifiers = new EngineArrayList();
+    private EngineArrayList components = new EngineArrayList();
 
     public IJv()
     {

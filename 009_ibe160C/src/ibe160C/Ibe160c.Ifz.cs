@@ -182,7 +182,7 @@ namespace ibe160C {
 			this.csx = stream;
 		}
 		
-		public CI w() {
+		public EngineArrayList w() {
 			return this.csz;
 		}
 		

@@ -34,7 +34,7 @@ namespace ibe160C
 
 		private string dataType = null;
 
-		private CI children = null;
+		private EngineArrayList children = null;
 
 		// ***************************************************************************
 
@@ -73,11 +73,11 @@ namespace ibe160C
 		/// </summary>
 		public bool w() {return children != null && children.j() > 0;}
 
-		public CI e() {return children;}
+		public EngineArrayList e() {return children;}
 
 		public void j(IfA child)
 		{
-			if (children == null) children = new CI();
+			if (children == null) children = new EngineArrayList();
 			children.Add(child);
 			// An element with children becomes a composite, so its data type is cleared to an
 			// empty string.

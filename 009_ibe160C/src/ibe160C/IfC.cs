@@ -417,7 +417,7 @@ namespace ibe160C
 
 		private string attribute(qO node, string name)
 		{
-			CI attributes = node.bbs;
+			EngineArrayList attributes = node.bbs;
 			for(int index = 0;index < attributes.j();index++) {
 				qx item = (qx) attributes.q(index);
 				if(item.v().Equals(name)) {

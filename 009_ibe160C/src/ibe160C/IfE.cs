@@ -22,7 +22,7 @@ namespace ibe160C
 		/// Elements in the order they appear in the record block; composite component positions
 		/// follow this order.
 		/// </summary>
-		private CI elements = new CI();
+		private EngineArrayList elements = new EngineArrayList();
 
 		// ***************************************************************************
 
@@ -38,7 +38,7 @@ namespace ibe160C
 
 		public string i() {return name;}
 
-		public CI K() {return elements;}
+		public EngineArrayList K() {return elements;}
 
 		public void o(IfA element) {elements.Add(element);}
 	}

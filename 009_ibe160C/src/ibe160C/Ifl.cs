@@ -60,7 +60,7 @@ namespace ibe160C
 			addElements(segment, record);
 
 			parent.QD(segment);
-			CI children = root.q();
+			EngineArrayList children = root.q();
 			// The last child is handled apart from the rest; with no children, q() is null and
 			// this loop throws.
 			for(int index = 0;index < children.j() - 1;index++)
@@ -104,7 +104,7 @@ namespace ibe160C
 			parent.QD(segment);
 			if(node.e())
 			{
-				CI children = node.q();
+				EngineArrayList children = node.q();
 				for(int index = 0;index < children.j();index++)
 				{
 					Ifu child = (Ifu)children.T(index);
@@ -118,7 +118,7 @@ namespace ibe160C
 		 */
 		private void addElements(ICP segment, IfE record)
 		{
-			CI elements = record.K();
+			EngineArrayList elements = record.K();
 			for(int index = 0;index < elements.j();index++)
 			{
 				IfA element = (IfA)elements.T(index);
@@ -145,7 +145,7 @@ namespace ibe160C
 			Ivf composite = new Ivf();
 			composite.b(this.toId(element.x()));
 			composite.S(this.requirement(element.d()));
-			CI children = element.e();
+			EngineArrayList children = element.e();
 			for(int index = 0;index < children.j();index++)
 			{
 				IfA child = (IfA)children.T(index);

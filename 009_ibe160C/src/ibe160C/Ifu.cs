@@ -25,7 +25,7 @@ namespace ibe160C
 
 		private int maxOccurs = 0;
 
-		private CI children = null;
+		private EngineArrayList children = null;
 
 		// ***************************************************************************
 
@@ -49,12 +49,12 @@ namespace ibe160C
 		/// <summary>
 		/// Null until a child is added, so callers must check e() before walking it.
 		/// </summary>
-		public CI q() {return children;}
+		public EngineArrayList q() {return children;}
 
 		public void U(Ifu child)
 		{
 			if(children == null) {
-				children = new CI();
+				children = new EngineArrayList();
 			}
 			children.Add(child);
 		}

@@ -32,7 +32,7 @@ namespace ibe160C {
         public void r(int index, int component, int subComponent, string value) { SetSubComponentValue(index, component, subComponent, value); }
         public void pO(int index) { EnsureElement(index); }
         public void Z() { ResetRepetitions(); }
-        public CI v() { return GetElements(); }
+        public EngineArrayList v() { return GetElements(); }
         public void Qf(object value) { SetUserData(value); }
         public object y() { return GetUserData(); }
         public void P(Iub delimiters, int start, bool full, KI output) { Write(delimiters, start, full, output); }

@@ -9,7 +9,7 @@ internal sealed partial class IlJ : Ivh {
     private ICP schema;
     private string reference;
     private Object userData;
-    private CI elements = new CI();
+    private EngineArrayList elements = new EngineArrayList();
     
     public IlJ() {
         schema = null;
@@ -35,7 +35,7 @@ internal sealed partial class IlJ : Ivh {
         userData = null;
     }
     
-    public CI GetElements() {
+    public EngineArrayList GetElements() {
         return elements;
     }
     

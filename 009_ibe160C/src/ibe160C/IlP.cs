@@ -15,7 +15,7 @@ namespace ibe160C
         private int itemType;
         private bool used;
         private int balance;
-        private CI children = new CI();
+        private EngineArrayList children = new EngineArrayList();
         private string name = "";
         private string xmlNamespace = "";
 

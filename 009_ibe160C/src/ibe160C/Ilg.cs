@@ -53,7 +53,7 @@ namespace ibe160C
         public override qO pc()
         {
             // The attributes are added in a fixed order: name, minOccurs, maxOccurs.
-            CI oaAttributes = new CI();
+            EngineArrayList oaAttributes = new EngineArrayList();
             oaAttributes.Add(IfI.r("name", this.o()));
             oaAttributes.Add(IfI.P("minOccurs", this.v()));
             oaAttributes.Add(IfI.P("maxOccurs", this.C()));

@@ -24,7 +24,7 @@ namespace ibe160C
         private string extraValue = "";
         private bool isSigned = false;
         private string protocol = "";
-        private CI attachments = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
         private int currentAttachment = 0;
 
         #region Ilx()
@@ -61,7 +61,7 @@ namespace ibe160C
             if (bDecodeData && Pb.Dp(strMimeMessage) == false)
             {
                 // Parse the headers of the MIME message.
-                CI oaAttributes = new CI();
+                EngineArrayList oaAttributes = new EngineArrayList();
                 // The headers are parsed only when decoding is requested and the message text is
                 // not empty.
                 wz.F(oaAttributes, strMimeMessage);
@@ -111,13 +111,13 @@ namespace ibe160C
             {
                 // Find the signature protocol in the Content-Type parameters.
                 this.protocol = "";
-                CI oaHeaders = new CI();
+                EngineArrayList oaHeaders = new EngineArrayList();
                 wz.F(oaHeaders, this.mimeMessage);
                 string contentType = tO.S(oaHeaders, "Content-Type");
                 // Keeps what follows the first ';'. If there is no ';', IndexOf gives -1, the
                 // start becomes 0 and the whole value is parsed.
                 contentType = Pb.fE(contentType, contentType.IndexOf(";") + 1);
-                CI oaParameters = Ym.v(contentType);
+                EngineArrayList oaParameters = Ym.v(contentType);
                 for (int i = 0; i < oaParameters.j(); i++)
                 {
                     Ym parameter = (Ym)oaParameters.q(i);
@@ -156,7 +156,7 @@ namespace ibe160C
             }
 
             // Read the fields of the disposition notification.
-            CI oaFields = new CI();
+            EngineArrayList oaFields = new EngineArrayList();
             // When no notification part was found, an empty string is parsed and both fields below
             // come back from an empty list.
             wz.F(oaFields, this.dispositionNotification);

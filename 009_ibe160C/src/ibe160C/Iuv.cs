@@ -1227,6 +1227,6 @@ namespace ibe160C {
 		private int descriptionMode = 0;
 		private bool elementNameFlag = false;
 		private bool parserFlag = false;
-		private CI loopStack = new CI();
+		private EngineArrayList loopStack = new EngineArrayList();
 	}
 }

@@ -44,7 +44,7 @@ namespace ibe160C {
 		
 		private bool processed = false;
 		
-		protected internal CI D = new CI();
+		protected internal EngineArrayList D = new EngineArrayList();
 		
 		public IvE() {
 		}
@@ -85,7 +85,7 @@ namespace ibe160C {
 		public void r(string type) {
 			this.Qr(true);
 			this.contentType = type;
-			CI parameters = Ym.v(type);
+			EngineArrayList parameters = Ym.v(type);
 			for (int index = 0; index < parameters.j(); index++) {
 				Ym parameter = (Ym)parameters.q(index);
 				if (parameter.b("charset")) {
@@ -270,7 +270,7 @@ namespace ibe160C {
 			this.D.Add(header);
 		}
 		
-		public CI Kj() {
+		public EngineArrayList Kj() {
 			return this.D;
 		}
 		

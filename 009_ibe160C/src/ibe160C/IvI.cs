@@ -8,7 +8,7 @@ namespace ibe160C
 			this.requestId = new ut();
 			this.partnerName = new ut();
 			this.messageOriginated = new ut();
-			this.trustItems = new CI();
+			this.trustItems = new EngineArrayList();
 			this.normalizeNames = true;
 		}
 
@@ -16,7 +16,7 @@ namespace ibe160C
 		private ut requestId;
 		private ut partnerName;
 		private ut messageOriginated;
-		private CI trustItems;
+		private EngineArrayList trustItems;
 		private bool normalizeNames;
 
 		// Methods (public)
@@ -28,7 +28,7 @@ namespace ibe160C
 			return this.requestId.x();
 		}
 
-		public CI S() {
+		public EngineArrayList S() {
 			return this.trustItems;
 		}
 

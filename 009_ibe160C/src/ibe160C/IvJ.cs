@@ -4,9 +4,9 @@ namespace ibe160C {
 	/// with index i in the other.
 	/// </summary>
 	internal sealed class IvJ : uK {
-		private CI partyIds = new CI();
+		private EngineArrayList partyIds = new EngineArrayList();
 		
-		private CI partyTypes = new CI();
+		private EngineArrayList partyTypes = new EngineArrayList();
 		
 		private string role = "";
 		

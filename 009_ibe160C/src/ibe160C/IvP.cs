@@ -3,7 +3,7 @@ namespace ibe160C {
 	/// An ordered list of Ivg components.
 	/// </summary>
 	internal class IvP : uK {
-		private CI items = new CI();
+		private EngineArrayList items = new EngineArrayList();
 		
 		public IvP() {
 		}

@@ -4,13 +4,13 @@ namespace ibe160C
 	{
 		public Ivf()
 		{
-			this.components = new CI();
-			this.rules = new CI();
+			this.components = new EngineArrayList();
+			this.rules = new EngineArrayList();
 		}
 
 		// Fields
-		private CI components;
-		private CI rules;
+		private EngineArrayList components;
+		private EngineArrayList rules;
 
 		// Methods (public)
 		public override int QR()
@@ -88,15 +88,15 @@ namespace ibe160C
 			else
 			{
 				Ivf otherComposite = (Ivf)other;
-				CI mine = this.components;
-				CI theirs = otherComposite.components;
+				EngineArrayList mine = this.components;
+				EngineArrayList theirs = otherComposite.components;
 				if (mine == null)
 				{
-					mine = new CI();
+					mine = new EngineArrayList();
 				}
 				if (theirs == null)
 				{
-					theirs = new CI();
+					theirs = new EngineArrayList();
 				}
 				if (mine.j() != theirs.j())
 				{
@@ -121,7 +121,7 @@ namespace ibe160C
 		}
 
 		public override qO QL() {
-			CI attributes = new CI();
+			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("name", this.K()));
 			attributes.Add(IfI.P("minOccurs", this.F()));
 			attributes.Add(IfI.P("maxOccurs", this.U()));

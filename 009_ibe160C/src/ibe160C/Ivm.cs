@@ -10,7 +10,7 @@ namespace ibe160C {
 		private int componentIndex, repeatCount, repeatIndex;
 		private string elementName = "", alternateName = "";
 		private List<string> values = new List<string>();
-		private CI repetitions = new CI();
+		private EngineArrayList repetitions = new EngineArrayList();
 		private bool useAlternateName;
 		/// <summary>
 		/// A new element always has one empty repetition, so values and repetitions start aligned

@@ -282,7 +282,7 @@ namespace ibe160C {
 		/// </summary>
 		private string PrintSchemas() {
 			KI output = new KI();
-			CI loaded = this.schemas.T();
+			EngineArrayList loaded = this.schemas.T();
 			for (int index = 0; index < loaded.j(); index++) {
 				object item = loaded.T(index);
 				if (item is ICx) {

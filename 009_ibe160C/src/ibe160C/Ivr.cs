@@ -40,11 +40,11 @@ namespace ibe160C
 		private bool busy = false;
 		private Iud validator;
 		private EdiWriterEngine writer;
-		private CI frames = new CI();
-		private CI renameFrom = new CI();
-		private CI renameTo = new CI();
-		private CI cache = new CI();
-		private CI pending = new CI();
+		private EngineArrayList frames = new EngineArrayList();
+		private EngineArrayList renameFrom = new EngineArrayList();
+		private EngineArrayList renameTo = new EngineArrayList();
+		private EngineArrayList cache = new EngineArrayList();
+		private EngineArrayList pending = new EngineArrayList();
 		private ut buffer = new ut();
 
 		// Variables used for output

@@ -61,7 +61,7 @@ namespace ibe160C {
 		
 		public void C(string type) {
 			this.contentType = type;
-			CI parameters = Ym.v(type);
+			EngineArrayList parameters = Ym.v(type);
 			for (int index = 0; index < parameters.j(); index++) {
 				Ym parameter = (Ym)parameters.q(index);
 				if (parameter.b("charset")) {

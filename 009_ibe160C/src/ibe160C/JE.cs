@@ -11,7 +11,7 @@ namespace ibe160C {
         /// <summary>Content bytes (for constructed strings, the children's bytes joined).</summary>
         public byte[] adp = um.X;
         /// <summary>Child values.</summary>
-        public CI adt = new CI();
+        public EngineArrayList adt = new EngineArrayList();
         /// <summary>Whether the whole value was read.</summary>
         public bool G;
         /// <summary>The OID text when the value is an OBJECT IDENTIFIER.</summary>

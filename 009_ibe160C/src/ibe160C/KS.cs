@@ -5,12 +5,12 @@ namespace ibe160C {
         private tA source;
         private string boundary;
         private int hash;
-        private CI signers;
+        private EngineArrayList signers;
         private bool signingTime;
         private bool includeCerts;
         private bool binary;
 
-        public KS(tA source, string boundary, bool multipart, bool signingTime, bool option2, bool option3, int hash, CI signers, bool option4, bool includeCerts, bool option5) {
+        public KS(tA source, string boundary, bool multipart, bool signingTime, bool option2, bool option3, int hash, EngineArrayList signers, bool option4, bool includeCerts, bool option5) {
             this.source = source;
             this.boundary = boundary;
             this.hash = hash;
@@ -36,7 +36,7 @@ namespace ibe160C {
         }
 
         /// <summary>A PKCS#7 signature (detached or with the content inside) over content.</summary>
-        public static byte[] Sign(byte[] content, bool attached, CI signers, int hash, bool signingTime, bool includeCerts) {
+        public static byte[] Sign(byte[] content, bool attached, EngineArrayList signers, int hash, bool signingTime, bool includeCerts) {
             if (signers == null || signers.j() == 0) throw new EdiEngineException(202, "No signing certificate specified.");
             System.Security.Cryptography.Pkcs.SignedCms cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), !attached);
             for (int i = 0; i < signers.j(); i++) {
@@ -69,7 +69,7 @@ namespace ibe160C {
         }
 
         /// <summary>A PKCS#7 signature over data, as sent for a precomputed content (the bytes given are signed as the content).</summary>
-        public static byte[] J(byte[] data, CI signers, int hash, bool signingTime, bool option2, bool option3, bool option4, bool includeCerts, bool option5) {
+        public static byte[] J(byte[] data, EngineArrayList signers, int hash, bool signingTime, bool option2, bool option3, bool option4, bool includeCerts, bool option5) {
             return Sign(data, false, signers, hash, signingTime, includeCerts);
         }
     }

@@ -11,7 +11,7 @@ namespace ibe160C {
         private Pf content = new Pf();
         private byte[] decoded;
         private string fileName = "";
-        private CI fields = new CI();
+        private EngineArrayList fields = new EngineArrayList();
 
         public Kd(string folder, string headers, bool saveToFile, EngineStream log, EngineStream data, Kt owner) {
             this.folder = folder ?? "";

@@ -1,10 +1,10 @@
 namespace ibe160C {
     // Checks a certificate against the CA certificates given (paths or Base64/PEM texts).
     internal sealed class Kx {
-        private CI authorities = new CI();
+        private EngineArrayList authorities = new EngineArrayList();
 
         /// <summary>Sets the CA certificates.</summary>
-        public void K(CI certificates) { authorities = certificates ?? new CI(); }
+        public void K(EngineArrayList certificates) { authorities = certificates ?? new EngineArrayList(); }
 
         /// <summary>0 when the certificate chains to one of the CA certificates (or none were given), else an error code.</summary>
         public int U(nq cert) {

@@ -18,7 +18,7 @@ namespace ibe160C {
         private int exchangeCertStoreType = 8;
         private string exchangeCertSubject = "*";
         private readonly System.Collections.Generic.Dictionary<int, nq> certificates = new System.Collections.Generic.Dictionary<int, nq>();
-        private CI trustedCerts = new CI();
+        private EngineArrayList trustedCerts = new EngineArrayList();
         /// <summary>Whether a stream a connection sends from is closed once sent.</summary>
         protected internal bool afs = true;
 
@@ -36,7 +36,7 @@ namespace ibe160C {
         public void SetUseSSL(bool value) { useSSL = value; }
         public bool GetSSLAuthenticateClients() { return sslAuthenticateClients; }
         public void SetSSLAuthenticateClients(bool value) { sslAuthenticateClients = value; }
-        public CI GetTrustedCerts() { return trustedCerts; }
+        public EngineArrayList GetTrustedCerts() { return trustedCerts; }
 
         /// <summary>The certificate of the current CertificateType (0: the one for every use).</summary>
         public nq GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }

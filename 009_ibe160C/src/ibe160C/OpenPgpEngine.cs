@@ -12,7 +12,7 @@ namespace ibe160C {
   /// </summary>
   internal sealed class OpenPgpEngine : um {
     private zY events;
-    private CI keys = new CI(), recipientKeys = new CI(), signerKeys = new CI();
+    private EngineArrayList keys = new EngineArrayList(), recipientKeys = new EngineArrayList(), signerKeys = new EngineArrayList();
     private byte[] input = um.X, output = um.X, detachedSignature = null;
     private bool armor, oldPackets, detached, autoSelectDsaHash;
     private int logLevel = 1;
@@ -39,9 +39,9 @@ namespace ibe160C {
     }
 
     public void DD(int level) { logLevel = level; }
-    public CI P() { return keys; }
-    public CI j() { return recipientKeys; }
-    public CI A() { return signerKeys; }
+    public EngineArrayList P() { return keys; }
+    public EngineArrayList j() { return recipientKeys; }
+    public EngineArrayList A() { return signerKeys; }
     public void e(bool value) { armor = value; }
     // Whether old-format packets are allowed; BouncyCastle reads both formats, so it is only kept.
     public void l(bool value) { oldPackets = value; }
@@ -70,7 +70,7 @@ namespace ibe160C {
       if (events != null && logLevel >= 2) events.Ec(message, 2);
     }
 
-    private static zv First(CI list, string message) {
+    private static zv First(EngineArrayList list, string message) {
       if (list.j() == 0) throw new EdiEngineException(665, message);
       return (zv)list.T(0);
     }

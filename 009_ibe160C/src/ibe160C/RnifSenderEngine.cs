@@ -22,9 +22,9 @@ namespace ibe160C {
 		/// Extra headers, kept in two parallel lists that share one index. Names are unique, and
 		/// setting an existing name again replaces its value in place.
 		/// </summary>
-		private CI headerNames = new CI();
+		private EngineArrayList headerNames = new EngineArrayList();
 
-		private CI headerValues = new CI();
+		private EngineArrayList headerValues = new EngineArrayList();
 
 		private IEP message = null;
 
@@ -72,7 +72,7 @@ namespace ibe160C {
 			}
 		}
 
-		public CI GetAttachments() {
+		public EngineArrayList GetAttachments() {
 			return message.T();
 		}
 
@@ -252,7 +252,7 @@ namespace ibe160C {
 			return message.On();
 		}
 
-		public CI GetQOSSpecifications() {
+		public EngineArrayList GetQOSSpecifications() {
 			return message.Or();
 		}
 
@@ -636,7 +636,7 @@ namespace ibe160C {
 
 		/// <summary>
 		/// Adds a header or replaces the value of an existing one. Name matching follows
-		/// CI.IndexOf. Order of first insertion is kept.
+		/// EngineArrayList.IndexOf. Order of first insertion is kept.
 		/// </summary>
 		public void SetRequestHeader(string name, string value) {
 			int index = headerNames.IndexOf(name);

@@ -19,7 +19,7 @@ namespace ibe160C {
     // Loop (set) of an SEF schema (EdiLoop.cs).
     internal sealed partial class ICn {
         public string o() { return GetIdentifier(); }
-        public CI x() { return GetSegments(); }
+        public EngineArrayList x() { return GetSegments(); }
     }
 
     // Rule of an SEF segment (EdiQualifier.cs).
@@ -34,9 +34,9 @@ namespace ibe160C {
     internal sealed partial class ICJ {
         public string b() { return GetName(); }
         public void A(ICY rule) { AddQualifier(rule); }
-        public CI F() { return GetQualifiers(); }
-        public CI U() { return GetItems(); }
-        public CI K() { return GetReferences(); }
+        public EngineArrayList F() { return GetQualifiers(); }
+        public EngineArrayList U() { return GetItems(); }
+        public EngineArrayList K() { return GetReferences(); }
         public void w(string note) { AddReference(note); }
     }
 
@@ -60,7 +60,7 @@ namespace ibe160C {
     // Code ranges of SEF code sets (EdiUtils.cs).
     internal sealed partial class ICq {
         public static bool x(string value) { return IsRange(value); }
-        public static void x(string range, CI result) { ExpandRange(range, result); }
+        public static void x(string range, EngineArrayList result) { ExpandRange(range, result); }
     }
 
     // Loader of XML schemas with Include'd segment and code list files (SchemaCompiler.cs).

@@ -31,7 +31,7 @@ namespace ibe160C {
 			return result;
 		}
 
-		private void AddParts(IlP parent, EdiSchema schema, CI nodes)
+		private void AddParts(IlP parent, EdiSchema schema, EngineArrayList nodes)
 		{
 			for (int index = 0; index < nodes.j(); index++) {
 				SchemaNode node = (SchemaNode) nodes.T(index);
@@ -60,7 +60,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void AddElements(ICP segment, EdiSchema schema, CI nodes)
+		private void AddElements(ICP segment, EdiSchema schema, EngineArrayList nodes)
 		{
 			int position = 0;
 			for (int index = 0; index < nodes.j(); index++) {
@@ -102,7 +102,7 @@ namespace ibe160C {
 			composite.y(node.GetMaxOccurs());
 
 			int componentPosition = 0;
-			CI components = definition.GetChildren();
+			EngineArrayList components = definition.GetChildren();
 			for (int index = 0; index < components.j(); index++) {
 				SchemaNode component = (SchemaNode) components.T(index);
 				// A component with no ref is its own definition.
@@ -132,7 +132,7 @@ namespace ibe160C {
 			simple.w(definition.GetMinLength());
 			simple.A(definition.GetMaxLength());
 			simple.m(this.GetDataType(definition.GetDataType()));
-			CI codes = schema.GetCodeList(definition.GetName());
+			EngineArrayList codes = schema.GetCodeList(definition.GetName());
 			if (codes != null) {
 				simple.d(codes);
 			}

@@ -97,7 +97,7 @@ namespace ibe160C {
 			mergedEntries = value;
 		}
 
-		public CI GetChildren()
+		public EngineArrayList GetChildren()
 		{
 			return children; 
 		}
@@ -115,7 +115,7 @@ namespace ibe160C {
 		public void AddChild(SchemaNode child)
 		{
 			if (children == null) {
-				children = new CI();
+				children = new EngineArrayList();
 			}
 			children.Add(child);
 		}
@@ -163,7 +163,7 @@ namespace ibe160C {
 		private int mergedEntries = 1;
 
 		private string dataType;
-		private CI children;
+		private EngineArrayList children;
 		private string info;
 		#endregion
 	}

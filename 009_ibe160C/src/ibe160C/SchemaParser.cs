@@ -210,7 +210,7 @@ namespace ibe160C
 
 		#region Attributes
 
-		private CI groups = new CI();
+		private EngineArrayList groups = new EngineArrayList();
 
 		private EdiSchema schema;
 

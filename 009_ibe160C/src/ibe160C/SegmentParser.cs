@@ -163,9 +163,9 @@ namespace ibe160C {
 
 		#region Attributes
 
-		private CI stack = new CI();
+		private EngineArrayList stack = new EngineArrayList();
 
-		private CI nodes = new CI();
+		private EngineArrayList nodes = new EngineArrayList();
 
 		private EdiSchema schema;
 

@@ -11,8 +11,8 @@ namespace ibe160C {
         private long startByte;
         private EngineStream uploadStream, downloadStream;
         private rP fileAttributes;
-        private CI dirList = new CI();
-        private CI queue = new CI();
+        private EngineArrayList dirList = new EngineArrayList();
+        private EngineArrayList queue = new EngineArrayList();
         private bool busy;
         private rx events;
 
@@ -46,7 +46,7 @@ namespace ibe160C {
         public long GetStartByte() { return startByte; }
         public void SetStartByte(long value) { startByte = value; }
         public bool IsIdle() { return !busy; }
-        public CI GetDirList() { return dirList; }
+        public EngineArrayList GetDirList() { return dirList; }
         public void SetDownloadStream(EngineStream stream) { downloadStream = stream; }
         public void SetUploadStream(EngineStream stream) { uploadStream = stream; }
 

@@ -11,7 +11,7 @@ namespace ibe160C {
         private string replyTo = "", returnPath = "", deliveryNotificationTo = "", readReceiptTo = "", headers = "";
         private byte[] body = um.X;
         private EngineStream bodyStream;
-        private CI recipients = new CI();
+        private EngineArrayList recipients = new EngineArrayList();
         private string user = "", password = "", lastReply = "";
         private int authMechanism, sslStartMode = 3, importance, priority, sensitivity;
         private bool acceptAnyServerCert, allowExtensions = true, busy;
@@ -89,10 +89,10 @@ namespace ibe160C {
         public void SetMessageStream(EngineStream stream) { bodyStream = stream; }
 
         /// <summary>The recipients (addresses of SendTo, Cc and BCc).</summary>
-        public CI GetMessageRecipients() { return recipients; }
+        public EngineArrayList GetMessageRecipients() { return recipients; }
 
         private void Recipients() {
-            recipients = new CI();
+            recipients = new EngineArrayList();
             foreach (string list in new string[] { sendTo, cc, bcc })
                 foreach (string address in list.Split(','))
                     if (address.Trim().Length > 0) recipients.Add(address.Trim().StartsWith("mailto:") ? address.Trim().Substring(7) : address.Trim());
@@ -120,8 +120,8 @@ namespace ibe160C {
         }
 
         /// <summary>The message headers as fields.</summary>
-        public CI GetMessageHeaders() {
-            CI fields = new CI();
+        public EngineArrayList GetMessageHeaders() {
+            EngineArrayList fields = new EngineArrayList();
             foreach (string line in GetMessageHeadersString().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 int colon = line.IndexOf(':');
                 if (colon > 0) fields.Add(new Yh(line.Substring(0, colon), line.Substring(colon + 1).Trim()));

@@ -165,7 +165,7 @@ namespace ibe160C {
 		// Get value of an attribute specified by its name
 		private string GetAttribute(qO node, string name)
 		{
-			CI attributes = node.bbs; // attributes
+			EngineArrayList attributes = node.bbs; // attributes
 			for (int index = 0; index < attributes.j(); index++) {
 				qx attribute = (qx) attributes.q(index);
 				if (attribute.v().Equals(name)) {

@@ -29,8 +29,8 @@ namespace ibe160C
 		private String encryptionAlgorithm = "";
 		private int keyLength = 0;
         private String signingHashAlgorithm = "";
-        private CI recipientCerts = new CI();
-		private CI signerCerts = new CI();
+        private EngineArrayList recipientCerts = new EngineArrayList();
+		private EngineArrayList signerCerts = new EngineArrayList();
 		private int signingMode = 0;
 		private tA sourceStream = null;
         private tz messageLogger = null;
@@ -59,7 +59,7 @@ namespace ibe160C
 			encryptionAlgorithm = "";
 			keyLength = 0;
 			signingHashAlgorithm = "";
-            recipientCerts = new CI();
+            recipientCerts = new EngineArrayList();
             signerCerts.Clear();
             sourceStream = null;
             messageLogger = null;
@@ -69,11 +69,11 @@ namespace ibe160C
 			return sourceStream.r();
 		}
 
-		public CI n() {
+		public EngineArrayList n() {
 			return recipientCerts;
 		}
 
-		public void b(CI recipCert) {
+		public void b(EngineArrayList recipCert) {
 			recipientCerts = recipCert;
 		}
 

@@ -10,7 +10,7 @@ namespace ibe160C
 	{
 		private Kt component = null;
 		private tJ output = null;
-		private CI certificates = new CI();
+		private EngineArrayList certificates = new EngineArrayList();
 		private xY parser = null;
 		private ICryptoTransform decryptor = null;
 		protected internal Hashtable bmt = new Hashtable();
@@ -160,10 +160,10 @@ namespace ibe160C
 
 		private static bool MatchIssuer(string recipeint, gt sd, Hashtable names, string[] dn) {
 			bool foundDN = false;
-			CI rdns = sd.x.v.adt;
+			EngineArrayList rdns = sd.x.v.adt;
 			for (int j = 0; j < rdns.j(); j++) {
 				gh rdn = (gh)rdns.T(j);
-				CI tavs = rdn.adt;
+				EngineArrayList tavs = rdn.adt;
 				bool allMatch = tavs.j() > 0;
 				for (int k = 0; k < tavs.j(); k++) {
 					gP tav = (gP)tavs.T(k);

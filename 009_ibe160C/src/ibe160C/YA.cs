@@ -23,7 +23,7 @@ namespace ibe160C {
         protected internal byte[] raw = um.X;
 
         /// <summary>The header fields of the part (Yh), as parsed.</summary>
-        public CI M = new CI();
+        public EngineArrayList M = new EngineArrayList();
 
         /// <summary>The flag the part was made with (YA(bool, wf)).</summary>
         protected internal bool O;
@@ -75,7 +75,7 @@ namespace ibe160C {
         }
 
         /// <summary>Sets the header fields from a list of Yh.</summary>
-        public void H(CI fields, bool replace, bool keepOthers) {
+        public void H(EngineArrayList fields, bool replace, bool keepOthers) {
             z(wz.G(fields));
         }
 

@@ -16,8 +16,8 @@ namespace ibe160C {
         public string S() { return value; }
 
         /// <summary>Parameters of a header value: the part before the first ';' is skipped.</summary>
-        public static CI v(string headerValue) {
-            CI parameters = new CI();
+        public static EngineArrayList v(string headerValue) {
+            EngineArrayList parameters = new EngineArrayList();
             if (headerValue == null) return parameters;
             System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
             System.Text.StringBuilder current = new System.Text.StringBuilder();
@@ -39,7 +39,7 @@ namespace ibe160C {
         }
 
         /// <summary>Value of the named parameter; "" when absent.</summary>
-        public static string u(CI parameters, string name) {
+        public static string u(EngineArrayList parameters, string name) {
             for (int i = 0; i < parameters.j(); i++) {
                 Ym parameter = (Ym)parameters.q(i);
                 if (parameter.b(name)) return parameter.S();

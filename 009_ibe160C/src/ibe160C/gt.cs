@@ -15,7 +15,7 @@ namespace ibe160C {
 
             public Name(JE node) : base(node) {
                 v = new JE();
-                v.adt = new CI();
+                v.adt = new EngineArrayList();
                 for (int i = 0; i < m(); i++) v.adt.Add(new gh(r(i)));
             }
         }

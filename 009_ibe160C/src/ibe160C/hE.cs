@@ -12,7 +12,7 @@ namespace ibe160C {
                 else if (field.ado == 17 && i == m() - 1) signers = field;
             }
             O = signers ?? new JE();
-            CI infos = new CI();
+            EngineArrayList infos = new EngineArrayList();
             for (int i = 0; signers != null && i < signers.m(); i++) infos.Add(new xz(signers.r(i), certificates));
             O.adt = infos;
         }

@@ -3,7 +3,7 @@ namespace ibe160C {
     // the source text (bbv start tag, bbx content start, bby content end, bbw end).
     internal sealed class qO {
         private string name;
-        private CI children = new CI();
+        private EngineArrayList children = new EngineArrayList();
         private qO parent;
         private string path = "";
 
@@ -11,9 +11,9 @@ namespace ibe160C {
         public string bbu = "";
 
         /// <summary>Attributes (qx).</summary>
-        public CI bbs = new CI();
+        public EngineArrayList bbs = new EngineArrayList();
         /// <summary>Namespace declarations on the element (qK).</summary>
-        public CI bbt = new CI();
+        public EngineArrayList bbt = new EngineArrayList();
         public int bbv, bbw, bbx, bby;
 
         public qO(string name) {
@@ -21,7 +21,7 @@ namespace ibe160C {
         }
 
         /// <summary>An element with its parent, prefix, local name, namespace, name, attributes, children and source offsets.</summary>
-        public qO(qO parent, string prefix, string localName, string ns, string name, CI attributes, CI children, int start, int end) {
+        public qO(qO parent, string prefix, string localName, string ns, string name, EngineArrayList attributes, EngineArrayList children, int start, int end) {
             this.name = name ?? localName ?? "";
             if (attributes != null) bbs = attributes;
             if (!string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(ns)) bbt.Add(new qK(prefix, ns));

@@ -11,7 +11,7 @@ namespace ibe160C {
         private qO reported;
 
         /// <summary>Attributes (qx) of the element being reported to R.</summary>
-        protected internal CI bap = new CI();
+        protected internal EngineArrayList bap = new EngineArrayList();
 
         /// <summary>The current element.</summary>
         public qO c { get { return current; } }
@@ -157,9 +157,9 @@ namespace ibe160C {
         public string oL() { qO node = Current(); return q(node.bbv, node.bbw); }
 
         /// <summary>Child elements of the current element.</summary>
-        public CI oo() {
+        public EngineArrayList oo() {
             qO node = Current();
-            CI list = new CI();
+            EngineArrayList list = new EngineArrayList();
             for (int i = 0; i < node.T(); i++) list.Add(node.d(i));
             return list;
         }
@@ -168,7 +168,7 @@ namespace ibe160C {
         public int oR() { return Current().T(); }
 
         /// <summary>Namespace declarations of the current element (qK).</summary>
-        public CI oY() { return Current().bbt; }
+        public EngineArrayList oY() { return Current().bbt; }
 
         /// <summary>Value of the attribute of the current element; "" when absent.</summary>
         public string H(string name) { return Current().Attribute(name) ?? ""; }

@@ -7,7 +7,7 @@ namespace ibe160C {
         private string headers;
         private int hash;
         private byte[] digest = um.X;
-        private CI attachments = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
 
         public tA(EngineStream source, string headers, int hash) {
             this.source = source;

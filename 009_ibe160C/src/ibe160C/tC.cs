@@ -63,10 +63,10 @@ namespace ibe160C
 		private EngineStream out_sink = null; // final sink for entire decoded message
 
 		private nq recipCert = null; // recipient certificate for decryption
-		private CI digestAlgs = null;
+		private EngineArrayList digestAlgs = null;
 
 		private nq recipRolloverCert = null;
-		private CI addedDigestAlgs = null;
+		private EngineArrayList addedDigestAlgs = null;
 		private Pl hashFlipper = null;
 		private tl decryptor = null;
 		private tv decompressor = null;
@@ -256,7 +256,7 @@ namespace ibe160C
 		/// Forwarded to an existing verifier too, because the verifier may already have been
 		/// created by the time this is set.
 		/// </summary>
-		public void ha(CI ciDigestAlgs)
+		public void ha(EngineArrayList ciDigestAlgs)
 		{
 			digestAlgs = ciDigestAlgs;
 			if (verifier != null)
@@ -273,7 +273,7 @@ namespace ibe160C
 			return compressAlgOID;
 		}
 
-		public CI n()
+		public EngineArrayList n()
 		{
 			return addedDigestAlgs;
 		}
@@ -857,7 +857,7 @@ namespace ibe160C
 			else
 				guessEnc = Pb.Dx(hornOfPlenty);
 
-			CI lines = new CI();
+			EngineArrayList lines = new EngineArrayList();
 			string[] errors = new string[1];
 			wz.v(lines, guessEnc, errors);
 			if (errors[0] != null || lines.j() == 0)

@@ -57,15 +57,15 @@ namespace ibe160C {
 
 		private string oaepParams = "";
 
-		protected internal CI brc = new CI();
+		protected internal EngineArrayList brc = new EngineArrayList();
 
-		protected internal CI brd = new CI();
+		protected internal EngineArrayList brd = new EngineArrayList();
 
-		protected internal CI brg = new CI();
+		protected internal EngineArrayList brg = new EngineArrayList();
 
-		protected internal CI brh = new CI();
+		protected internal EngineArrayList brh = new EngineArrayList();
 
-		protected internal CI brv = new CI();
+		protected internal EngineArrayList brv = new EngineArrayList();
 
 		protected internal string bre = "";
 
@@ -673,7 +673,7 @@ namespace ibe160C {
 		}
 
 
-		public CI T()
+		public EngineArrayList T()
 		{
 			return brv;
 		}
@@ -778,12 +778,12 @@ namespace ibe160C {
 			wz.F(brc, headers);
 		}
 
-		public CI op()
+		public EngineArrayList op()
 		{
 			return brd;
 		}
 
-		public string x(CI headers)
+		public string x(EngineArrayList headers)
 		{
 			string result = "";
 
@@ -835,7 +835,7 @@ namespace ibe160C {
 			return false;
 		}
 
-		public CI oE()
+		public EngineArrayList oE()
 		{
 			return brg;
 		}
@@ -888,7 +888,7 @@ namespace ibe160C {
 			t = csp;
 		}
 
-		public string BF(CI headers)
+		public string BF(EngineArrayList headers)
 		{
 			string result = "";
 
@@ -1485,9 +1485,9 @@ namespace ibe160C {
 			}
 			return builder.H();
 		}
-		private CI GetSignerCerts()
+		private EngineArrayList GetSignerCerts()
 		{
-			CI certs = new CI();
+			EngineArrayList certs = new EngineArrayList();
 			bool flag = brv == null || !(brv.j() > 0);
 
 			if (!flag)
@@ -1874,7 +1874,7 @@ namespace ibe160C {
 			return w(name, value, int.MaxValue);
 		}
 
-		public static string S(CI headers, string name)
+		public static string S(EngineArrayList headers, string name)
 		{
 			return PI.P(wz.T(wz.d(headers, name)));
 		}
@@ -1901,7 +1901,7 @@ namespace ibe160C {
 
 		private void PrepareHeaders(int operation)
 		{
-			CI headers = (CI)brc.Clone();
+			EngineArrayList headers = (EngineArrayList)brc.Clone();
 			int typeIndex;
 			int encodingIndex;
 
@@ -1965,7 +1965,7 @@ namespace ibe160C {
 			brl = BF(headers);
 		}
 
-		private int FindHeader(CI headers, string name)
+		private int FindHeader(EngineArrayList headers, string name)
 		{
 			int index = 0;
 			while (index < headers.j())

@@ -138,13 +138,13 @@ using System.IO;
                     // bytes, e.g. "ABC" becomes "0ABC".
                     certref = certref.Length % 2 == 1 ? "0" + certref : certref;  // just to be sure this is the right length
 
-                    CI rdn = ((xv)envelope.a.r(i)).x.x.v.adt;
+                    EngineArrayList rdn = ((xv)envelope.a.r(i)).x.x.v.adt;
                     string DN = "";
 
                     // Build DistinguishedName string according to extracted info from CertID
                     for (int j = 0; j < rdn.j(); j++) {
                         gh seq = (gh)rdn.T(j);
-                        CI set = seq.adt;
+                        EngineArrayList set = seq.adt;
 
                         for (int k = 0; k < set.j(); k++) {
                             gP attribute = (gP)set.T(k);

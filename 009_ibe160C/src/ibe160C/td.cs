@@ -19,11 +19,11 @@ namespace ibe160C {
         /// <summary>Ends an operation.</summary>
         public void x() { }
 
-        public void T(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
-        public void b(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
-        public void u(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
-        public void C(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
-        public void m(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
-        public void P(EngineStream input, EngineStream output, CI headers, CI parameters) { Unavailable(); }
+        public void T(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
+        public void b(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
+        public void u(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
+        public void C(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
+        public void m(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
+        public void P(EngineStream input, EngineStream output, EngineArrayList headers, EngineArrayList parameters) { Unavailable(); }
     }
 }

@@ -6,7 +6,7 @@ namespace ibe160C {
     internal sealed class tg {
         private Kt client;
         private tC decoder;
-        private CI certs;
+        private EngineArrayList certs;
         private string headers;
         private bool skipFlip;
         private bool useInnerHash;
@@ -17,17 +17,17 @@ namespace ibe160C {
         private string digestOid = "";
         private string signatureOid = "";
         private byte[] digest = um.X;
-        private CI digestAlgs = new CI();
+        private EngineArrayList digestAlgs = new EngineArrayList();
         private string result = "";
 
-        public tg(Kt client, tC decoder, CI certs, string headers, bool flipFromPrependedHash, bool addSigningTime, bool addFileHeaders) {
+        public tg(Kt client, tC decoder, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime, bool addFileHeaders) {
             this.client = client;
             this.decoder = decoder;
             this.certs = certs;
             this.headers = headers ?? "";
         }
 
-        public tg(Kt client, tJ owner, CI certs, string headers, bool flipFromPrependedHash, bool addSigningTime) {
+        public tg(Kt client, tJ owner, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime) {
             this.client = client;
             this.certs = certs;
             this.headers = headers ?? "";
@@ -46,7 +46,7 @@ namespace ibe160C {
         public void C(tz sink) { logger = sink; }
 
         /// <summary>Sets the certificates the signer may be (used when the message carries none).</summary>
-        public void o(CI value) { certs = value; }
+        public void o(EngineArrayList value) { certs = value; }
 
         /// <summary>Takes body bytes.</summary>
         public void b(byte[] d, int s, int len) { body.w(d, s, len); }
@@ -64,7 +64,7 @@ namespace ibe160C {
         public byte[] v() { return digest; }
 
         /// <summary>Digest algorithms announced by the signature.</summary>
-        public CI x() { return digestAlgs; }
+        public EngineArrayList x() { return digestAlgs; }
 
         /// <summary>Text of the check's result.</summary>
         public string A() { return result; }
@@ -76,7 +76,7 @@ namespace ibe160C {
         public void j() {
             byte[] data = body.S();
             string type = "";
-            CI fields = new CI();
+            EngineArrayList fields = new EngineArrayList();
             wz.F(fields, headers);
             type = wz.d(fields, "Content-Type");
             byte[] content;
@@ -129,7 +129,7 @@ namespace ibe160C {
             System.Security.Cryptography.Pkcs.SignerInfo info = cms.SignerInfos[0];
             digestOid = info.DigestAlgorithm.Value;
             signatureOid = cms.SignerInfos[0].SignatureAlgorithm == null ? "" : cms.SignerInfos[0].SignatureAlgorithm.Value;
-            digestAlgs = new CI();
+            digestAlgs = new EngineArrayList();
             foreach (System.Security.Cryptography.Pkcs.SignerInfo each in cms.SignerInfos) digestAlgs.Add(each.DigestAlgorithm.Value);
             System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = info.Certificate;
             System.Security.Cryptography.X509Certificates.X509Certificate2Collection extra = new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();

@@ -3,11 +3,11 @@ namespace ibe160C {
     internal sealed class tm : ClPull {
         private tA source;
         private int hash;
-        private CI signers;
+        private EngineArrayList signers;
         private bool signingTime;
         private bool includeCerts;
 
-        public tm(tA source, bool signingTime, bool option2, bool option3, int hash, CI signers, bool option4, bool includeCerts, bool option5) {
+        public tm(tA source, bool signingTime, bool option2, bool option3, int hash, EngineArrayList signers, bool option4, bool includeCerts, bool option5) {
             this.source = source;
             this.hash = hash;
             this.signers = signers;

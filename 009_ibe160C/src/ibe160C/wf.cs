@@ -5,7 +5,7 @@ namespace ibe160C {
         private string headers = "";
         private byte[] body = um.X;
         private bool bodyIsPath;
-        private CI parts = new CI();
+        private EngineArrayList parts = new EngineArrayList();
         private string boundary = "";
         private string boundaryBase = "";
         private byte[] encoded = um.X;
@@ -31,7 +31,7 @@ namespace ibe160C {
             headers = "";
             body = um.X;
             bodyIsPath = false;
-            parts = new CI();
+            parts = new EngineArrayList();
             boundary = "";
             encoded = um.X;
             encodedHeaders = "";
@@ -45,13 +45,13 @@ namespace ibe160C {
         /// <summary>Sets the message header text.</summary>
         public void K(string value) { headers = value ?? ""; }
         /// <summary>Sets the message headers from header fields (Yh).</summary>
-        public void x(CI fields) {
+        public void x(EngineArrayList fields) {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             for (int f = 0; f < fields.j(); f++) text.Append(((Yh)fields.q(f)).v()).Append(": ").Append(((Yh)fields.q(f)).C()).Append("\r\n");
             K(text.ToString());
         }
-        private CI Fields() {
-            CI fields = new CI();
+        private EngineArrayList Fields() {
+            EngineArrayList fields = new EngineArrayList();
             wz.F(fields, headers);
             return fields;
         }
@@ -98,7 +98,7 @@ namespace ibe160C {
         public void r(string value) { boundaryBase = value ?? ""; }
 
         /// <summary>The parts.</summary>
-        public CI KU() { return parts; }
+        public EngineArrayList KU() { return parts; }
 
         /// <summary>Part i.</summary>
         public YA Bm(int i) { return (YA)parts.q(i); }
@@ -113,8 +113,8 @@ namespace ibe160C {
         public byte[] Ks() { return encoded; }
 
         /// <summary>The attachments: file name and media type (Yh) of each part that has a file name.</summary>
-        public CI Km() {
-            CI list = new CI();
+        public EngineArrayList Km() {
+            EngineArrayList list = new EngineArrayList();
             for (int i = 0; i < parts.j(); i++) {
                 YA part = Bm(i);
                 if (part.EN().Length > 0) list.Add(new Yh(part.EN(), part.x()));
@@ -125,8 +125,8 @@ namespace ibe160C {
         /// <summary>Parses the message set with K and A into parts.</summary>
         public void j() {
             byte[] data = bodyIsPath ? System.IO.File.ReadAllBytes(Pb.Dj(body)) : body;
-            parts = new CI();
-            CI fields = new CI();
+            parts = new EngineArrayList();
+            EngineArrayList fields = new EngineArrayList();
             wz.F(fields, headers);
             string type = wz.d(fields, "Content-Type");
             string mark = Ym.u(Ym.v(type), "boundary");

@@ -3,7 +3,7 @@ namespace ibe160C {
     // writes them back.
     internal sealed class wz {
         private string text = "";
-        private CI fields = new CI();
+        private EngineArrayList fields = new EngineArrayList();
 
         /// <summary>Sets the header text to parse.</summary>
         public void m(string headers) { text = headers ?? ""; }
@@ -21,13 +21,13 @@ namespace ibe160C {
         public string H(int i) { return ((Yh)fields.q(i)).C(); }
 
         /// <summary>Parses header text into fields, added to the list.</summary>
-        public static void F(CI list, string headers) {
+        public static void F(EngineArrayList list, string headers) {
             string[] errors = new string[1];
             v(list, headers, errors);
         }
 
         /// <summary>Parses header text into fields, added to the list; errors[0] tells of a line that is no field.</summary>
-        public static void v(CI list, string headers, string[] errors) {
+        public static void v(EngineArrayList list, string headers, string[] errors) {
             Yh last = null;
             foreach (string line in (headers ?? "").Replace("\r\n", "\n").Split('\n')) {
                 if (line.Length == 0) continue;
@@ -46,7 +46,7 @@ namespace ibe160C {
         }
 
         /// <summary>The first field with the name; null when absent.</summary>
-        public static Yh P(CI list, string name) {
+        public static Yh P(EngineArrayList list, string name) {
             for (int i = 0; i < list.j(); i++) {
                 Yh field = (Yh)list.q(i);
                 if (Pb.fq(field.v(), name)) return field;
@@ -55,16 +55,16 @@ namespace ibe160C {
         }
 
         /// <summary>Value of the first field with the name; "" when absent.</summary>
-        public static string d(CI list, string name) {
+        public static string d(EngineArrayList list, string name) {
             Yh field = P(list, name);
             return field == null ? "" : field.C();
         }
 
         /// <summary>Whether a field with the name is in the list.</summary>
-        public static bool G(CI list, string name) { return P(list, name) != null; }
+        public static bool G(EngineArrayList list, string name) { return P(list, name) != null; }
 
         /// <summary>The fields as header text, each line ended by CRLF.</summary>
-        public static string G(CI list) {
+        public static string G(EngineArrayList list) {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             for (int i = 0; i < list.j(); i++) {
                 Yh field = (Yh)list.q(i);

@@ -10,7 +10,7 @@ namespace ibe160C {
             if (next != null && next.tagClass == 0x80 && next.ado == 0) next = At(++index);
             if (next != null) {
                 a = next;
-                CI infos = new CI();
+                EngineArrayList infos = new EngineArrayList();
                 for (int i = 0; i < next.m(); i++) infos.Add(new xv(next.r(i)));
                 a.adt = infos;
             }

@@ -25,7 +25,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>HTTP headers (a view over the engine's list).</summary>
     public sealed class HeaderList : System.Collections.ObjectModel.Collection<Header> {
-        internal HeaderList(ibe160C.CI list, bool readOnly)
+        internal HeaderList(ibe160C.EngineArrayList list, bool readOnly)
             : base(new EngineList<Header>(list, readOnly, item => new Header((ibe160C.Yh)item), header => header.Unwrap())) {
         }
     }

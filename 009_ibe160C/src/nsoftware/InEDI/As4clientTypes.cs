@@ -65,7 +65,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The payloads of a message (a view over the engine's list).</summary>
   public sealed class EBDataList : System.Collections.ObjectModel.Collection<EBData> {
-    internal EBDataList(ibe160C.CI list, bool readOnly)
+    internal EBDataList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<EBData>(list, readOnly, item => new EBData((ibe160C.IvE)item), data => data.Unwrap())) {
     }
   }
@@ -120,8 +120,8 @@ namespace nsoftware.InEDI.EdiCore {
     public void Reset() { inner.Reset(); }
   }
 
-  /// <summary>An engine list (the engines' CI).</summary>
-  internal sealed class ObjectList : ibe160C.CI {
+  /// <summary>An engine list (the engines' EngineArrayList).</summary>
+  internal sealed class ObjectList : ibe160C.EngineArrayList {
   }
 }
 

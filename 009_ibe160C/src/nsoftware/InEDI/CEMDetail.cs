@@ -14,7 +14,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>The CEM details of a message (a view over the component's list).</summary>
     public sealed class CEMDetailList : System.Collections.ObjectModel.Collection<CEMDetail> {
-        internal CEMDetailList(ibe160C.CI list, bool readOnly)
+        internal CEMDetailList(ibe160C.EngineArrayList list, bool readOnly)
             : base(new EngineList<CEMDetail>(list, readOnly, item => new CEMDetail((ibe160C.Ivb)item), detail => detail.Unwrap())) {
         }
     }

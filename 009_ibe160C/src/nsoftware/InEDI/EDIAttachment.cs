@@ -14,7 +14,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>The files attached to a message (a view over the component's list).</summary>
     public sealed class EDIAttachmentList : System.Collections.ObjectModel.Collection<EDIAttachment> {
-        internal EDIAttachmentList(ibe160C.CI list, bool readOnly)
+        internal EDIAttachmentList(ibe160C.EngineArrayList list, bool readOnly)
             : base(new EngineList<EDIAttachment>(list, readOnly, item => new EDIAttachment((ibe160C.IvY)item), attachment => attachment.Unwrap())) {
         }
     }

@@ -60,7 +60,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>The elements of the current segment (a view over the engine's list).</summary>
     public sealed class EDIElementList : System.Collections.ObjectModel.Collection<EDIElement> {
-        internal EDIElementList(ibe160C.CI list, bool readOnly)
+        internal EDIElementList(ibe160C.EngineArrayList list, bool readOnly)
             : base(new EngineList<EDIElement>(list, readOnly, item => new EDIElement((ibe160C.Ivm)item), element => element.Unwrap())) {
         }
     }

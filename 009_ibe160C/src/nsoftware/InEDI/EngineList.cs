@@ -1,14 +1,14 @@
 namespace nsoftware.InEDI {
-    // List view over an engine's list (CI): items are wrapped on the way out and unwrapped on the way
+    // List view over an engine's list (EngineArrayList): items are wrapped on the way out and unwrapped on the way
     // in, so changes go to the engine. Read-only views refuse changes.
     internal sealed class EngineList<T> : System.Collections.Generic.IList<T> {
-        private ibe160C.CI inner;
+        private ibe160C.EngineArrayList inner;
         private bool readOnly;
         private System.Func<object, T> wrap;
         private System.Func<T, object> unwrap;
 
-        public EngineList(ibe160C.CI inner, bool readOnly, System.Func<object, T> wrap, System.Func<T, object> unwrap) {
-            this.inner = inner ?? new ibe160C.CI();
+        public EngineList(ibe160C.EngineArrayList inner, bool readOnly, System.Func<object, T> wrap, System.Func<T, object> unwrap) {
+            this.inner = inner ?? new ibe160C.EngineArrayList();
             this.readOnly = readOnly;
             this.wrap = wrap;
             this.unwrap = unwrap;

@@ -100,7 +100,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The last directory listing (a view over the engine's list).</summary>
   public sealed class DirEntryList : System.Collections.ObjectModel.Collection<DirEntry> {
-    internal DirEntryList(ibe160C.CI list, bool readOnly)
+    internal DirEntryList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<DirEntry>(list, readOnly, item => new DirEntry(item), entry => entry.Unwrap())) {
     }
   }

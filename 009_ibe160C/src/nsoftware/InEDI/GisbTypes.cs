@@ -28,7 +28,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The extra form fields of a GISB post (a view over the component's list).</summary>
   public sealed class GISBElementList : System.Collections.ObjectModel.Collection<GISBElement> {
-    internal GISBElementList(ibe160C.CI list, bool readOnly)
+    internal GISBElementList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<GISBElement>(list, readOnly, item => new GISBElement((ibe160C.IlY)item), element => element.Unwrap())) {
     }
   }

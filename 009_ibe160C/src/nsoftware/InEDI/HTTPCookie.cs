@@ -14,7 +14,7 @@ namespace nsoftware.InEDI {
 
     /// <summary>The cookies of the HTTP connection (a view over the component's list).</summary>
     public sealed class HTTPCookieList : System.Collections.ObjectModel.Collection<HTTPCookie> {
-        internal HTTPCookieList(ibe160C.CI list, bool readOnly)
+        internal HTTPCookieList(ibe160C.EngineArrayList list, bool readOnly)
             : base(new EngineList<HTTPCookie>(list, readOnly, item => new HTTPCookie((ibe160C.Yh)item), cookie => cookie.Unwrap())) {
         }
     }

@@ -104,7 +104,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The files to attach (a view over the engine's list).</summary>
   public sealed class FileAttachmentList : System.Collections.ObjectModel.Collection<FileAttachment> {
-    internal FileAttachmentList(ibe160C.CI list, bool readOnly)
+    internal FileAttachmentList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<FileAttachment>(list, readOnly, item => new FileAttachment(item), file => file.Unwrap())) {
     }
   }
@@ -118,7 +118,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The images of the HTML body (a view over the engine's list).</summary>
   public sealed class HTMLImageList : System.Collections.ObjectModel.Collection<HTMLImage> {
-    internal HTMLImageList(ibe160C.CI list, bool readOnly)
+    internal HTMLImageList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<HTMLImage>(list, readOnly, item => new HTMLImage(item), image => image.Unwrap())) {
     }
   }

@@ -264,7 +264,7 @@ namespace nsoftware.InEDI {
 
 	/// <summary>The attachments of the message (a view over the engine's list).</summary>
 	public sealed class RNIFAttachmentList : System.Collections.ObjectModel.Collection<RNIFAttachment> {
-		internal RNIFAttachmentList(ibe160C.CI list, bool readOnly)
+		internal RNIFAttachmentList(ibe160C.EngineArrayList list, bool readOnly)
 			: base(new EngineList<RNIFAttachment>(list, readOnly, item => new RNIFAttachment((ibe160C.IEq)item), a => a.Unwrap())) {
 		}
 	}
@@ -284,7 +284,7 @@ namespace nsoftware.InEDI {
 
 	/// <summary>The QOS constraints of the message (a view over the engine's list).</summary>
 	public sealed class QOSSpecificationList : System.Collections.ObjectModel.Collection<QOSSpecification> {
-		internal QOSSpecificationList(ibe160C.CI list, bool readOnly)
+		internal QOSSpecificationList(ibe160C.EngineArrayList list, bool readOnly)
 			: base(new EngineList<QOSSpecification>(list, readOnly, item => new QOSSpecification((ibe160C.IJA)item), q => q.Unwrap())) {
 		}
 	}

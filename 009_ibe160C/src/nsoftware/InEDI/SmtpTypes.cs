@@ -111,7 +111,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The message's recipients (a view over the engine's list).</summary>
   public sealed class MessageRecipientList : System.Collections.ObjectModel.Collection<MessageRecipient> {
-    internal MessageRecipientList(ibe160C.CI list, bool readOnly)
+    internal MessageRecipientList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<MessageRecipient>(list, readOnly, item => new MessageRecipient(item), recipient => recipient.Unwrap())) {
     }
   }

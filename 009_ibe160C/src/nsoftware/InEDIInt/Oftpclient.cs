@@ -23,13 +23,13 @@ namespace nsoftware.InEDIInt {
     private bool compress, overwrite, secureAuthentication, signedReceipt, useSSL;
     private ibe160C.nq certificate, recipientCert, sslAcceptServerCert, sslCert;
     private Firewall firewall;
-    private ibe160C.CI trustedCerts = new ibe160C.CI();
+    private ibe160C.EngineArrayList trustedCerts = new ibe160C.EngineArrayList();
     private Stream uploadStream;
     private System.Net.Sockets.TcpClient client;
     private Stream stream;
     private bool speaker;
     private int bufferSize = 2048, credit = 99, creditLeft = 99;
-    private readonly ibe160C.CI pendingResponses = new ibe160C.CI();
+    private readonly ibe160C.EngineArrayList pendingResponses = new ibe160C.EngineArrayList();
 
     public Oftpclient(object owner, object syncRoot) {
       sink = owner as IEventSink;
@@ -95,7 +95,7 @@ namespace nsoftware.InEDIInt {
     public void set_SSLAcceptServerCert(ibe160C.nq value) { sslAcceptServerCert = Certificate.Of(value); }
     public Certificate get_SSLCert() { return Certificate.To(sslCert); }
     public void set_SSLCert(ibe160C.nq value) { sslCert = Certificate.Of(value); }
-    public ibe160C.CI get_TrustedCerts() { return trustedCerts; }
+    public ibe160C.EngineArrayList get_TrustedCerts() { return trustedCerts; }
 
     /// <summary>No settings are known besides the component's NodeID.</summary>
     public string Config(string setting) {

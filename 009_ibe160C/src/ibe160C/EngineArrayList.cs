@@ -1,10 +1,10 @@
 namespace ibe160C {
     // Growable list of the engines (an ArrayList with the engines' short names).
-    internal class CI : System.Collections.ArrayList {
-        public CI() {
+    internal class EngineArrayList : System.Collections.ArrayList {
+        public EngineArrayList() {
         }
 
-        public CI(System.Collections.ICollection items) : base(items) {
+        public EngineArrayList(System.Collections.ICollection items) : base(items) {
         }
 
         /// <summary>Number of items.</summary>
@@ -26,7 +26,7 @@ namespace ibe160C {
         public void P(object item) { Add(item); }
 
         /// <summary>Appends all items of another list.</summary>
-        public void H(CI items) { if (items != null) AddRange(items); }
+        public void H(EngineArrayList items) { if (items != null) AddRange(items); }
 
         /// <summary>Replaces the item at index.</summary>
         public void x(object item, int index) { this[index] = item; }
@@ -40,6 +40,6 @@ namespace ibe160C {
             while (Count < size) Add(null);
         }
 
-        public override object Clone() { return new CI(this); }
+        public override object Clone() { return new EngineArrayList(this); }
     }
 }
