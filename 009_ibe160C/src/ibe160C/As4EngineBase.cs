@@ -1452,7 +1452,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (hasUserMessage && receiptReplyMode != 2 && (this.J == null || this.J.H()))
         {
             string originalMessage = ctj.pL();
-            ut securityPath = new ut();
+            TextValue securityPath = new TextValue();
             ctj.fg(securityPath);
             this.m(W, originalMessage, securityPath.x());
         }
@@ -2201,7 +2201,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             if (!hasMimeType)
                             {
-                                ut mimeType = new ut();
+                                TextValue mimeType = new TextValue();
                                 source.H(mimeType);
                                 if (mimeType.w() > 0)
                                 {
@@ -2210,9 +2210,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             }
                             if (!hasFileName)
                             {
-                                ut fileName = new ut();
+                                TextValue fileName = new TextValue();
                                 source.XH(fileName);
-                                ut name = new ut();
+                                TextValue name = new TextValue();
                                 source.Xn(name);
                                 if (fileName.w() <= 0)
                                 {
@@ -3117,7 +3117,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             input = new Kl(file);
             byte[] chunk = new byte[4096];
-            ut buffer = new ut();
+            TextValue buffer = new TextValue();
             while (input.EQ() > 0)
             {
                 int read = input.ca(chunk);

@@ -6,7 +6,7 @@ namespace ibe160C {
 	// internal class that implements utility methods
 	internal sealed partial class IAh
 	{
-		public static void AppendRandomBytes(ut buffer, int count)
+		public static void AppendRandomBytes(TextValue buffer, int count)
 		{
 			buffer.q(Im.e(count));
 		}
@@ -15,7 +15,7 @@ namespace ibe160C {
 		/// Intermediate blocks only feed the hash; the digest is added to result only on the final
 		/// block.
 		/// </summary>
-		public static void HashBlock(HashAlgorithm hash, byte[] data, int length, bool isFinal, ut result)
+		public static void HashBlock(HashAlgorithm hash, byte[] data, int length, bool isFinal, TextValue result)
 		{
 			try {
 				if (isFinal) {
@@ -75,7 +75,7 @@ namespace ibe160C {
 			}
 		}
 
-		public static void AppendHex(byte[] data, int length, ut result)
+		public static void AppendHex(byte[] data, int length, TextValue result)
 		{
 			result.T(Pb.Dj(Pb.D(8, data, 0, length, true)));
 		}
@@ -91,7 +91,7 @@ namespace ibe160C {
 		/// <summary>
 		/// Input with an odd length is ignored without any error, and result stays unchanged.
 		/// </summary>
-		public static void DecodeHex(string hex, ut result)
+		public static void DecodeHex(string hex, TextValue result)
 		{
 			if ((hex.Length %2) != 0) return;
 
@@ -125,7 +125,7 @@ namespace ibe160C {
 			}
 		}
 
-		public static void AppendHexBytes(byte[] data, int offset, int count, ut result)
+		public static void AppendHexBytes(byte[] data, int offset, int count, TextValue result)
 		{
 			result.q(Pb.m(8, data, offset, count));
 		}

@@ -1511,7 +1511,7 @@ namespace ibe160C
       private Boolean skipMemoryOutput;
 
       private Boolean serviceStringWritten = false;
-      private ut outputData = new ut();
+      private TextValue outputData = new TextValue();
       private IlC segmentFactory = new IlC();
       private EngineStream outputStream = null;
       private Boolean ownsStream = false;

@@ -10,8 +10,8 @@ using System.Security.Cryptography.X509Certificates;
 namespace ibe160C
 {
 	internal class IAP : IAu {
-		// ut object for holding the cipher's mode string.
-		protected internal ut O = new ut(); // Note: Need to directly deal with this (as opposed to properties) so that derived classes can directly modify.
+		// TextValue object for holding the cipher's mode string.
+		protected internal TextValue O = new TextValue(); // Note: Need to directly deal with this (as opposed to properties) so that derived classes can directly modify.
 		
 		public IAP(Object owner, Object context) : base(owner, context) { 
 		}

@@ -3,9 +3,9 @@ namespace ibe160C
 	internal class IAu : qg 
 	{
 		protected internal IAq KeyCallback;
-		private ut workStr = new ut();
-		protected internal ut StackContent = new ut();
-		protected internal ut Algorithm = new ut();
+		private TextValue workStr = new TextValue();
+		protected internal TextValue StackContent = new TextValue();
+		protected internal TextValue Algorithm = new TextValue();
 
 		public IAu()
 			: base(null, new object())
@@ -17,7 +17,7 @@ namespace ibe160C
             this.KeyCallback = null;
         }
         
-        public void CanonicalizationMethodAlgorithm(string sTransform, ut sAlg)
+        public void CanonicalizationMethodAlgorithm(string sTransform, TextValue sAlg)
 		{
 			if (IAu.equalsUp(sTransform, "http://www.w3.org/2000/09/xmldsig#enveloped-signature")) 
 				sAlg.H("ENVELOPED");
@@ -39,7 +39,7 @@ namespace ibe160C
 				sAlg.H(sTransform);
 		}
 
-		public void MGFAlgorithm(string sTransform, ut sAlg)
+		public void MGFAlgorithm(string sTransform, TextValue sAlg)
 		{
 			if (IAu.equalsUp(sTransform, "http://www.w3.org/2009/xmlenc11#mgf1sha1")) 
 				sAlg.H("SHA1");
@@ -53,7 +53,7 @@ namespace ibe160C
 				sAlg.H("SHA512");
 		}
 
-		public void DigestMethodAlgorithm(string sTransform, ut sAlg)
+		public void DigestMethodAlgorithm(string sTransform, TextValue sAlg)
 		{
 			if (IAu.equalsUp(sTransform, "SHA1")) 
 				sAlg.H("");
@@ -69,7 +69,7 @@ namespace ibe160C
 				sAlg.H("");
 		}
 
-		public void SignatureMethodAlgorithm(string sTransform, ut sAlg)
+		public void SignatureMethodAlgorithm(string sTransform, TextValue sAlg)
 		{
 			if (IAu.equalsUp(sTransform, "SHA1")) 
 				sAlg.H("");
@@ -85,7 +85,7 @@ namespace ibe160C
 				sAlg.H("");
 		}
 
-		public static void HMACminLen(string sTransform, ut sAlg)
+		public static void HMACminLen(string sTransform, TextValue sAlg)
 		{
 			if (IAu.equalsUp(sTransform, "SHA224")) 
 				sAlg.H("");
@@ -144,7 +144,7 @@ namespace ibe160C
 			return "3DES";
 		}
 
-		public void SplitURI(string sTransform, ut URI, ut Algorithm)
+		public void SplitURI(string sTransform, TextValue URI, TextValue Algorithm)
 		{
 			Algorithm.H(sTransform);
 			URI.H(sTransform);
@@ -168,7 +168,7 @@ namespace ibe160C
 
 		public void TokenizeList(string sTransform, string Delims, uS List)
 		{
-			ut cs = new ut();
+			TextValue cs = new TextValue();
 			Jb st = new Jb();
 			List.b();
 			st.U(sTransform, Delims);
@@ -184,13 +184,13 @@ namespace ibe160C
         }
 		
         public static bool equalsUp(string str1, string str2) {
-            ut tstr1 = new ut();
+            TextValue tstr1 = new TextValue();
             tstr1.H(str1);
             return tstr1.A(str2);
         }
 
         public bool equalsExact(string str1, string str2) {
-            ut tstr1 = new ut();
+            TextValue tstr1 = new TextValue();
             tstr1.H(str1);
             return tstr1.K(str2);
         }
@@ -237,7 +237,7 @@ namespace ibe160C
         }
 
         public string format(string str, int value) {
-            ut tmps = new ut();
+            TextValue tmps = new TextValue();
             tmps.x(value);
             return format(str, tmps.x());
         }

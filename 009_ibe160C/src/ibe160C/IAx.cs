@@ -2,7 +2,7 @@ namespace ibe160C {
     // Names of XML security algorithms and their URIs.
     internal sealed class IAx {
         /// <summary>Puts the URI of the digest algorithm named (SHA1, SHA256, SHA384, SHA512, MD5) into uri.</summary>
-        public void j(string name, ut uri) {
+        public void j(string name, TextValue uri) {
             switch (Pb.e(name ?? "").ToUpper()) {
                 case "SHA1": uri.H("http://www.w3.org/2000/09/xmldsig#sha1"); break;
                 case "SHA256": uri.H("http://www.w3.org/2001/04/xmlenc#sha256"); break;
@@ -14,7 +14,7 @@ namespace ibe160C {
         }
 
         /// <summary>Puts the URI of the RSA signature algorithm with the digest named into uri.</summary>
-        public void w(string name, ut uri) {
+        public void w(string name, TextValue uri) {
             switch (Pb.e(name ?? "").ToUpper()) {
                 case "SHA1": case "RSASHA1": uri.H("http://www.w3.org/2000/09/xmldsig#rsa-sha1"); break;
                 case "SHA256": case "RSASHA256": uri.H("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256"); break;

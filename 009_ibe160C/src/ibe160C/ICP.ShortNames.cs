@@ -40,6 +40,6 @@ namespace ibe160C {
 
     // The short name of the crypto helpers' AppendHex.
     internal sealed partial class IAh {
-        public static void d(byte[] data, int length, ut result) { AppendHex(data, length, result); }
+        public static void d(byte[] data, int length, TextValue result) { AppendHex(data, length, result); }
     }
 }

@@ -3,10 +3,10 @@ using System;
 
 namespace ibe160C {
 	internal sealed class IEJ:Ivv{
-		private ut authorityCode = new ut();
-		private ut versionId = new ut();
+		private TextValue authorityCode = new TextValue();
+		private TextValue versionId = new TextValue();
 		private int usageCode = 0;
-		private ut timestamp = new ut();
+		private TextValue timestamp = new TextValue();
 		private bool writeProlog = true;
 		/// <summary>
 		/// Every new instance starts from the reset state below.
@@ -31,7 +31,7 @@ namespace ibe160C {
 			}
 		}
 		protected internal override string QY() {
-			ut xml=new ut();
+			TextValue xml=new TextValue();
 			// The prolog and doctype are optional. Turning them off still emits the element tree.
 			if (writeProlog) {
 				xml.T("<?xml version=\"1.0\" encoding=\"UTF-8\" ?>\r\n");
@@ -69,7 +69,7 @@ namespace ibe160C {
 			return xml.x();
 		}
 		protected internal override void QN() {
-			ut usage;
+			TextValue usage;
 			if (w() == 1) {
 				cB(authorityCode,"/Preamble/standardName/GlobalAdministeringAuthorityCode",true);
 				cB(versionId,"/Preamble/standardVersion/VersionIdentifier",true);
@@ -80,7 +80,7 @@ namespace ibe160C {
 				cB(versionId,"/Preamble/VersionIdentifier",true);
 				cB(timestamp,"/Preamble/DateTimeStamp",true);
 				cB(authorityCode,"/Preamble/GlobalAdministeringAuthorityCode",true);
-				usage=new ut();
+				usage=new TextValue();
 				cB(usage,"/Preamble/GlobalUsageCode",true);
 				if (usage.A("test")) {
 					usageCode=0;

@@ -17,19 +17,19 @@ namespace ibe160C {
         private EngineStream inputStream = null;
         private wl partReader = null;
         private EngineStream outputStream = null;
-        private ut headers = new ut();
-        private ut startId = new ut();
-        private ut boundary = new ut();
+        private TextValue headers = new TextValue();
+        private TextValue startId = new TextValue();
+        private TextValue boundary = new TextValue();
         private Pf headerPayload = new Pf();
-        private ut headerPayloadId = new ut();
+        private TextValue headerPayloadId = new TextValue();
         private bool encryptHeaderPayload = false;
         private bool signHeaderPayload = true;
         private bool transformHeaderPayload = false;
         private Pf bodyPayload = new Pf();
         private bool encryptBodyPayload = true;
         private bool transformBodyPayload = false;
-        private ut securityPath = new ut();
-        private ut usernameTokenPath = new ut();
+        private TextValue securityPath = new TextValue();
+        private TextValue usernameTokenPath = new TextValue();
         private EngineArrayList encryptedKeyIds = new EngineArrayList();
         private EngineArrayList encryptedKeyPaths = new EngineArrayList();
         private EngineArrayList decryptedKeys = new EngineArrayList();
@@ -40,7 +40,7 @@ namespace ibe160C {
         private EngineArrayList tokenValues = new EngineArrayList();
         private qg parser = null;
         private qd writer = null;
-        private ut actor = new ut();
+        private TextValue actor = new TextValue();
         private int soapVersion = 2;
         private string soapPrefix = "soapenv";
         private string wssePrefix = "wsse";
@@ -52,7 +52,7 @@ namespace ibe160C {
         private string oaepParams = "";
         private string digestAlgorithm = "http://www.w3.org/2001/04/xmlenc#sha256";
         private string signatureAlgorithm = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
-        private ut tempPath = new ut();
+        private TextValue tempPath = new TextValue();
         private bool wasDecrypted = false;
         private bool signatureVerified = false;
         private string userName = "";
@@ -61,7 +61,7 @@ namespace ibe160C {
         private bool useUsernameToken = false;
         private int passwordType = 0;
         private bool useNonce = true;
-        private ut pendingData = new ut();
+        private TextValue pendingData = new TextValue();
         private string inclusivePrefixes = "";
         private int signingTokenFormat = 0;
         private int encryptionTokenFormat = 0;
@@ -460,7 +460,7 @@ namespace ibe160C {
                     this.Fail(1224, ex);
                 }
                 A(part, this.headerBytes, base.U);
-                ut contentType = new ut ();
+                TextValue contentType = new TextValue ();
                 part.Xk(contentType);
                 EngineArrayList parameters = Ym.v(contentType.x());
                 int i = 0;
@@ -686,7 +686,7 @@ namespace ibe160C {
             }
         }
 
-        public static bool b(IEm p,  wl i,  ut ie) {
+        public static bool b(IEm p,  wl i,  TextValue ie) {
             i.G(false);
             i.y(um.Y);
             i.G(true);
@@ -801,7 +801,7 @@ namespace ibe160C {
                 string refPrefixList = IEt.F(reference, "InclusiveNamespaces", "http://www.w3.org/2001/10/xml-exc-c14n#", "PrefixList");
                 IEm part = null;
                 string actualDigest = "";
-                ut rawDigest = new ut ();
+                TextValue rawDigest = new TextValue ();
                 if (uri.StartsWith("#")) {
                     string refId = Pb.fE(uri, 1);
                     actualDigest = this.DigestReference(this.rootSoap.K(), refId, transform,
@@ -817,7 +817,7 @@ namespace ibe160C {
                         string hashName = Pb.fE(digestMethod, (digestMethod.IndexOf('#') + 1));
                         part.XX(hashName);
                         part.Xb(transform);
-                        ut digestOut = new ut ();
+                        TextValue digestOut = new TextValue ();
                         try {
                             part.q(digestOut, false, rawDigest);
                         }
@@ -843,7 +843,7 @@ namespace ibe160C {
                     if ((part != null)) {
                         this.LogError(("Attachment Uri:" + uri));
                         this.LogError(("Attachment transform:" + part.m()));
-                        ut transformedHeaders = new ut ();
+                        TextValue transformedHeaders = new TextValue ();
                         part.o(transformedHeaders);
                         this.LogError(("Attachment transformed headers:" + transformedHeaders.x()));
                         this.LogError("Attachment transformed content:");
@@ -915,7 +915,7 @@ namespace ibe160C {
                         string keyAlgorithm = IEt.r(method, "Algorithm");
                         this.LogDebug(("Algorithm: " + keyAlgorithm));
                         string oaep = IEt.e(method, "OAEPparams", "http://www.w3.org/2001/04/xmlenc#");
-                        ut oaepValue = new ut ();
+                        TextValue oaepValue = new TextValue ();
                         if ((Pb.Dp(oaep) == false)) {
                             this.LogDebug(("OAEPparaams: " + oaep));
                             oaepValue.H(oaep);
@@ -1088,7 +1088,7 @@ namespace ibe160C {
             string message = "UsernameToken not accepted.";
             if( (Pb.fq(passwordKind, "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordDigest") == true) ) {
                 string created = IEt.e(token, "Created", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd");
-                ut digest = new ut ();
+                TextValue digest = new TextValue ();
                 try {
                     ComputePasswordDigest(nonce, created, passwords [0], digest);
                 }
@@ -1334,7 +1334,7 @@ namespace ibe160C {
             this.bodyPayload.P(p);
         }
 
-        public void fg(ut p) {
+        public void fg(TextValue p) {
             p.qO(this.securityPath);
         }
 
@@ -1371,7 +1371,7 @@ namespace ibe160C {
                 this.digestAlgorithm = p;
             }
             else {
-                ut i = new ut ();
+                TextValue i = new TextValue ();
                 IAu ie = new IAu(null, new object());
                 ie.j(p, i);
                 this.digestAlgorithm = i.x();
@@ -1383,7 +1383,7 @@ namespace ibe160C {
                 this.signatureAlgorithm = p;
             }
             else {
-                ut i = new ut ();
+                TextValue i = new TextValue ();
                 IAu ie = new IAu(null,  new object());
                 ie.w(p, i);
                 this.signatureAlgorithm = i.x();
@@ -1446,15 +1446,15 @@ namespace ibe160C {
             }
         }
 
-        private static void ComputePasswordDigest(byte[] p, string i, string ie, ut ib) {
-            ut data = new ut ();
+        private static void ComputePasswordDigest(byte[] p, string i, string ie, TextValue ib) {
+            TextValue data = new TextValue ();
             data.q(p);
             data.q(Pb.Dw(i));
             data.q(Pb.Dw(ie));
             ib.H (IEt.S(data.e(), "SHA1"));
         }
 
-        private void WriteUsernameToken(ut p) {
+        private void WriteUsernameToken(TextValue p) {
             p.T (IEt.y("<{0}:UsernameToken {1}:Id=\"{2}\">", this.wssePrefix, this.wsuPrefix, IEt.b()));
             if( (Pb.Dp(this.VX()) == false) ) {
                 p.T (IEt.m ("<{0}:Username>{1}</{0}:Username>", this.wssePrefix, this.VX()));
@@ -1473,7 +1473,7 @@ namespace ibe160C {
                 string created = IEt.A();
                 p.T(IEt.m("<{0}:Created>{1}</{0}:Created>", this.wsuPrefix, created));
                 try {
-                    ut digest = new ut ();
+                    TextValue digest = new TextValue ();
                     IEK.ComputePasswordDigest(nonce, created, passwordValue, digest);
                     passwordValue = digest.x();
                 }
@@ -1599,10 +1599,10 @@ namespace ibe160C {
                 while( (index < this.attachments.j())) {
                     IEm part = ((IEm) (this.attachments.T(index)));
                     if( (part.Z()) ) {
-                        ut contentId = new ut ();
+                        TextValue contentId = new TextValue ();
                         part.S(contentId);
                         part.XX(Pb.fE(this.digestAlgorithm, (this.digestAlgorithm.IndexOf("#") + 1)));
-                        ut digestOut = new ut ();
+                        TextValue digestOut = new TextValue ();
                         try {
                             part.T(this.tempPath.x());
                             part.q(digestOut, true, null);
@@ -1726,10 +1726,10 @@ namespace ibe160C {
                     while( (index < this.attachments.j())) {
                         IEm part = ((IEm) (this.attachments.T(index)));
                         if( (part.j()) ) {
-                            ut contentId = new ut ();
+                            TextValue contentId = new TextValue ();
                             part.S(contentId);
                             string attachmentDataId = IEt.b();
-                            ut cipherValue = new ut ();
+                            TextValue cipherValue = new TextValue ();
                             part.H(cipherValue);
                             string encryptedData = IEt.D(attachmentDataId, this.encryptionAlgorithm, ("#" + keyId), cipherValue.x(), ("cid:" + contentId.x()), "http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Ciphertext-Transform", this.wssePrefix);
                             part.r("application/octet-stream");
@@ -1739,7 +1739,7 @@ namespace ibe160C {
                         index = (index + 1);
                     }
                     nq recipientCert = ((nq)(this.recipientCerts.T(0)));
-                    ut digestUri = new ut ();
+                    TextValue digestUri = new TextValue ();
                     new IAx().j(this.keyEncryptionDigest, digestUri);
                     if( (digestUri.w() == 0) ) {
                         digestUri.H ("");
@@ -1762,12 +1762,12 @@ namespace ibe160C {
                     encryptedKeys.Add (IEt.H(keyId, this.keyEncryptionAlgorithm, digestUri.x(), this.keyEncryptionMgf, encryptedKey, dataRefs, this.oaepParams, keyInfoText));
                 }
             }
-            ut usernameSection = new ut ();
+            TextValue usernameSection = new TextValue ();
             if( (this.Vt()) ) {
                 if( (Pb.Dp(this.VR())) ) {
                     this.Fail(1241, "Password is empty.");
                 }
-                ut usernameToken = new ut ();
+                TextValue usernameToken = new TextValue ();
                 this.WriteUsernameToken(usernameToken);
                 if( (usernameToken.w() > 0) ) {
                     usernameSection.T(securityStart);
@@ -1775,7 +1775,7 @@ namespace ibe160C {
                     usernameSection.T(securityEnd);
                 }
             }
-            ut security = new ut ();
+            TextValue security = new TextValue ();
             bool hasContent = false;
             security.T(securityStartNoRole);
             if( (this.timestampExpiry > 0) ) {
@@ -1831,7 +1831,7 @@ namespace ibe160C {
             this.tokenValues.Add (Pb.Dx(Pb.S(encoded, false)));
         }
 
-        public void SS(ut p) {
+        public void SS(TextValue p) {
             this.startId.H (IEt.b());
             if( (this.boundary.w() == 0) ) {
                 this.boundary.H ("NSMIMEBoundary_" + IEt.b());
@@ -2016,7 +2016,7 @@ namespace ibe160C {
         }
 
         public void C(int p,  string i) {
-            ut message = new ut ();
+            TextValue message = new TextValue ();
             message.H("Error[");
             message.x(p);
             message.T("]: ");
@@ -2042,7 +2042,7 @@ namespace ibe160C {
             if( (encodingType.Equals("http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary") == false) ) {
                 this.Fail(1244, ("KeyIdentifier encoding type not supported:" + encodingType));
             }
-            ut result = new ut ();
+            TextValue result = new TextValue ();
             byte[] data = Pb.j(value);
             IAh.d(data, data.Length, result);
             return result.x();

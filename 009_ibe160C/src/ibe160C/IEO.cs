@@ -3,40 +3,40 @@ namespace ibe160C {
 	// the action or signal, the message it replies to, and the attachments (IEq) named in it.
 	// i() and K() of Ivv give the XML; the i()/K() declared here are header fields.
 	internal sealed class IEO : Ivv {
-		private ut domainAttribute = new ut();
-		private ut receiverId = new ut();
-		private ut senderId = new ut();
-		private ut trackingId = new ut();
-		private ut globalProcessCode = new ut();
-		private ut fromPartnerClass = new ut();
-		private ut toPartnerClass = new ut();
-		private ut transactionCode = new ut();
-		private ut transactionId = new ut();
-		private ut actionMessage = new ut();
-		private ut actionCode = new ut();
-		private ut actionStandardName = new ut();
-		private ut actionStandardVersion = new ut();
-		private ut businessActivity = new ut();
-		private ut signalMessage = new ut();
-		private ut signalCode = new ut();
-		private ut signalVersion = new ut();
-		private ut fromRole = new ut();
-		private ut fromService = new ut();
-		private ut toRole = new ut();
-		private ut toService = new ut();
-		private ut replyMessage = new ut();
-		private ut originalActionCode = new ut();
-		private ut originalStandardName = new ut();
-		private ut originalStandardVersion = new ut();
-		private ut originalTrackingId = new ut();
-		private ut pipBindingId = new ut();
-		private ut pipCode = new ut();
-		private ut pipInstanceId = new ut();
-		private ut pipVersion = new ut();
-		private ut partnerKnown = new ut();
-		private ut partnerId = new ut();
-		private ut partnerLocation = new ut();
-		private ut partnerUrl = new ut();
+		private TextValue domainAttribute = new TextValue();
+		private TextValue receiverId = new TextValue();
+		private TextValue senderId = new TextValue();
+		private TextValue trackingId = new TextValue();
+		private TextValue globalProcessCode = new TextValue();
+		private TextValue fromPartnerClass = new TextValue();
+		private TextValue toPartnerClass = new TextValue();
+		private TextValue transactionCode = new TextValue();
+		private TextValue transactionId = new TextValue();
+		private TextValue actionMessage = new TextValue();
+		private TextValue actionCode = new TextValue();
+		private TextValue actionStandardName = new TextValue();
+		private TextValue actionStandardVersion = new TextValue();
+		private TextValue businessActivity = new TextValue();
+		private TextValue signalMessage = new TextValue();
+		private TextValue signalCode = new TextValue();
+		private TextValue signalVersion = new TextValue();
+		private TextValue fromRole = new TextValue();
+		private TextValue fromService = new TextValue();
+		private TextValue toRole = new TextValue();
+		private TextValue toService = new TextValue();
+		private TextValue replyMessage = new TextValue();
+		private TextValue originalActionCode = new TextValue();
+		private TextValue originalStandardName = new TextValue();
+		private TextValue originalStandardVersion = new TextValue();
+		private TextValue originalTrackingId = new TextValue();
+		private TextValue pipBindingId = new TextValue();
+		private TextValue pipCode = new TextValue();
+		private TextValue pipInstanceId = new TextValue();
+		private TextValue pipVersion = new TextValue();
+		private TextValue partnerKnown = new TextValue();
+		private TextValue partnerId = new TextValue();
+		private TextValue partnerLocation = new TextValue();
+		private TextValue partnerUrl = new TextValue();
 		private int usageCode = 0;
 		private bool includeProlog = true;
 		private EngineArrayList attachments = new EngineArrayList();
@@ -54,7 +54,7 @@ namespace ibe160C {
 		}
 
 		protected internal override string QY() {
-			ut xml = new ut();
+			TextValue xml = new TextValue();
 			bool v2 = base.w() == 1;
 			if (includeProlog) {
 				xml.T("<?xml version=\"1.0\" encoding=\"UTF-8\" ?>\r\n");
@@ -69,7 +69,7 @@ namespace ibe160C {
 				if (partnerKnown.K("Yes")) {
 					K(xml, "KnownInitiatingPartner", 2, true);
 					K(xml, "PartnerIdentification", 3, true);
-					ut duns = new ut();
+					TextValue duns = new TextValue();
 					duns.H("DUNS");
 					T(xml, "domain", "FreeFormText", domainAttribute.x(), duns, 4);
 					P(xml, "GlobalBusinessIdentifier", partnerId, 4);
@@ -156,7 +156,7 @@ namespace ibe160C {
 			return xml.x();
 		}
 
-		private void WriteRole1(string element, ut role, ut partner, ut partnerClass, ut xml) {
+		private void WriteRole1(string element, TextValue role, TextValue partner, TextValue partnerClass, TextValue xml) {
 			K(xml, element, 3, true);
 			P(xml, "GlobalPartnerRoleClassificationCode", role, 4);
 			P(xml, "GlobalBusinessIdentifier", partner, 4);
@@ -164,7 +164,7 @@ namespace ibe160C {
 			cf(xml, element, 3);
 		}
 
-		private void WriteManifest(ut xml, int indent) {
+		private void WriteManifest(TextValue xml, int indent) {
 			if (attachments.j() == 0) return;
 			K(xml, "Manifest", indent, true);
 			q(xml, "numberOfAttachments", attachments.j().ToString(), indent + 1);
@@ -216,7 +216,7 @@ namespace ibe160C {
 				ReadControl(control);
 				cB(trackingId, control + "messageTrackingID/InstanceIdentifier", true);
 				ReadReply(control + "inReplyTo/");
-				ut usage = new ut();
+				TextValue usage = new TextValue();
 				cB(usage, control + "GlobalUsageCode", true);
 				if (usage.A("test")) usageCode = 0;
 				else if (usage.A("production")) usageCode = 1;
@@ -258,7 +258,7 @@ namespace ibe160C {
 				int index = attachmentIndex + a - 1;
 				if (index >= attachmentEntity.KU().j()) throw new EdiEngineException(3006, "Attachment " + a + " named in the manifest is missing.");
 				IEq part = (IEq)attachmentEntity.Bm(index);
-				ut text = new ut();
+				TextValue text = new TextValue();
 				cB(text, manifest + "/Attachment[" + a + "]/UniversalResourceIdentifier", false);
 				part.C(text.x());
 				cB(text, manifest + "/Attachment[" + a + "]/FreeFormText", false);

@@ -6,33 +6,33 @@ namespace ibe160C
 {
 	internal sealed class IEm : uK
 	{
-		private ut description = new ut();
+		private TextValue description = new TextValue();
 
-		private ut disposition = new ut();
+		private TextValue disposition = new TextValue();
 
-		private ut contentId = new ut();
+		private TextValue contentId = new TextValue();
 
-		private ut location = new ut();
+		private TextValue location = new TextValue();
 
-		private ut contentType = new ut();
+		private TextValue contentType = new TextValue();
 
-		private ut name = new ut();
+		private TextValue name = new TextValue();
 
-		private ut fileName = new ut();
+		private TextValue fileName = new TextValue();
 
-		private ut partInfo = new ut();
+		private TextValue partInfo = new TextValue();
 
 		private int transferEncoding = -1;
 
-		private ut digestAlgorithm = new ut();
+		private TextValue digestAlgorithm = new TextValue();
 
-		private ut signatureTransform = new ut();
+		private TextValue signatureTransform = new TextValue();
 
-		private ut encryptionType = new ut();
+		private TextValue encryptionType = new TextValue();
 
 		private bool selected = false;
 
-		private ut tempDirectory = new ut();
+		private TextValue tempDirectory = new TextValue();
 
 		private IEr content = null;
 
@@ -50,9 +50,9 @@ namespace ibe160C
 
 		private bool option = false;
 
-		private ut fileSource = new ut();
+		private TextValue fileSource = new TextValue();
 
-		private ut headerBytes = new ut();
+		private TextValue headerBytes = new TextValue();
 
 		private long readPosition = 0L;
 
@@ -108,22 +108,22 @@ namespace ibe160C
 			quoteParameters = value;
 		}
 
-		public void C(ut value)
+		public void C(TextValue value)
 		{
 			value.qO(description);
 		}
 
-		public void m(ut value)
+		public void m(TextValue value)
 		{
 			value.qO(disposition);
 		}
 
-		public void P(ut value)
+		public void P(TextValue value)
 		{
 			value.qO(this.location);
 		}
 
-		public void S(ut value)
+		public void S(TextValue value)
 		{
 			value.qO(contentId);
 		}
@@ -133,7 +133,7 @@ namespace ibe160C
 			contentId.H(value);
 		}
 
-		public void H(ut value)
+		public void H(TextValue value)
 		{
 			value.qO(contentType);
 		}
@@ -193,9 +193,9 @@ namespace ibe160C
 			return Pb.fq(ownId, id);
 		}
 
-		public void o(ut headers)
+		public void o(TextValue headers)
 		{
-			ut descriptionValue = new ut();
+			TextValue descriptionValue = new TextValue();
 			C(descriptionValue);
 			// The description is run through wz.T before it is written.
 			descriptionValue.H(wz.T(descriptionValue.x()));
@@ -205,7 +205,7 @@ namespace ibe160C
 				headers.q(descriptionValue.e());
 				headers.q(uO.a);
 			}
-			ut dispositionValue = new ut();
+			TextValue dispositionValue = new TextValue();
 			this.m(dispositionValue);
 			if (dispositionValue.w() > 0)
 			{
@@ -213,7 +213,7 @@ namespace ibe160C
 				headers.q(dispositionValue.e());
 				headers.q(uO.a);
 			}
-			ut idValue = new ut();
+			TextValue idValue = new TextValue();
 			this.S(idValue);
 			if (idValue.w() > 0)
 			{
@@ -221,7 +221,7 @@ namespace ibe160C
 				// bracket is written as given.
 				if (!idValue.l("<") && !idValue.n(">"))
 				{
-					ut wrapped = new ut();
+					TextValue wrapped = new TextValue();
 					wrapped.T("<");
 					wrapped.T(idValue.x());
 					wrapped.T(">");
@@ -231,7 +231,7 @@ namespace ibe160C
 				headers.q(idValue.e());
 				headers.q(uO.a);
 			}
-			ut locationValue = new ut();
+			TextValue locationValue = new TextValue();
 			this.P(locationValue);
 			if (locationValue.w() > 0)
 			{
@@ -240,7 +240,7 @@ namespace ibe160C
 				headers.q(locationValue.e());
 				headers.q(uO.a);
 			}
-			ut typeValue = new ut();
+			TextValue typeValue = new TextValue();
 			H(typeValue);
 			if (typeValue.w() > 0)
 			{
@@ -324,7 +324,7 @@ namespace ibe160C
 		/// Returns false rather than throwing when the hash algorithm is unavailable or hashing
 		/// fails. A canonical digest is produced only when the content parsed as an XML document.
 		/// </summary>
-		public bool q(ut digest, bool loadSource, ut canonicalDigest)
+		public bool q(TextValue digest, bool loadSource, TextValue canonicalDigest)
 		{
 			// Header bytes are built only on a loading pass, before the content is read.
 			if (loadSource)
@@ -345,7 +345,7 @@ namespace ibe160C
 				// The complete transform covers the MIME headers as well as the body.
 				if (signatureTransform.K("http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Complete-Signature-Transform"))
 				{
-					ut headers = new ut();
+					TextValue headers = new TextValue();
 					o(headers);
 					byte[] headerData = headers.e();
 					hash.TransformBlock(headerData, 0, headerData.Length, null, 0);
@@ -404,7 +404,7 @@ namespace ibe160C
 			fileName.H(part.EN());
 		}
 
-		public void Xk(ut value)
+		public void Xk(TextValue value)
 		{
 			value.qO(this.partInfo);
 		}
@@ -639,7 +639,7 @@ namespace ibe160C
 			return -1;
 		}
 
-		public void x(ur decryptor, string algorithm, ut result)
+		public void x(ur decryptor, string algorithm, TextValue result)
 		{
 			if (encryptedContent != null)
 			{
@@ -804,7 +804,7 @@ namespace ibe160C
 			UU();
 		}
 
-		public void XH(ut value)
+		public void XH(TextValue value)
 		{
 			value.qO(name);
 		}
@@ -814,7 +814,7 @@ namespace ibe160C
 			name.H(value);
 		}
 
-		public void Xn(ut value)
+		public void Xn(TextValue value)
 		{
 			value.qO(fileName);
 		}

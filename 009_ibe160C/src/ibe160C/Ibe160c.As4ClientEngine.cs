@@ -157,7 +157,7 @@ namespace ibe160C {
 		/// diagnostics and rethrown as 1212.
 		/// </summary>
 		private void  PostRequest(IEK builder) {
-			ut headers = new ut();
+			TextValue headers = new TextValue();
 			IEr output = null;
 			EngineStream body;
 			string error;

@@ -273,7 +273,7 @@ namespace ibe160C {
 			builder = this.j(this.csf, refToMessageId, refContent, false, found);
 			output = null;
 			try {
-				ut headers = new ut();
+				TextValue headers = new TextValue();
 				builder.SS(headers);
 				output = new IEr(this.Nf, "");
 				builder.fc(output.T());

@@ -5,17 +5,17 @@ namespace ibe160C
 	internal sealed class IvI
 	{
 		public IvI() {
-			this.requestId = new ut();
-			this.partnerName = new ut();
-			this.messageOriginated = new ut();
+			this.requestId = new TextValue();
+			this.partnerName = new TextValue();
+			this.messageOriginated = new TextValue();
 			this.trustItems = new EngineArrayList();
 			this.normalizeNames = true;
 		}
 
 		// Fields
-		private ut requestId;
-		private ut partnerName;
-		private ut messageOriginated;
+		private TextValue requestId;
+		private TextValue partnerName;
+		private TextValue messageOriginated;
 		private EngineArrayList trustItems;
 		private bool normalizeNames;
 

@@ -7,15 +7,15 @@ namespace ibe160C
 		public Ivb() : this(true) {}
 
 		// Fields
-		private ut issuerName;
-		private ut serialNumber;
+		private TextValue issuerName;
+		private TextValue serialNumber;
 		private byte[] certificateData;
-		private ut contentId;
-		private ut respondByDate;
-		private ut responseUrl;
+		private TextValue contentId;
+		private TextValue respondByDate;
+		private TextValue responseUrl;
 		private int certUsage;
 		private int certStatus;
-		private ut rejectionReason;
+		private TextValue rejectionReason;
 		private int certStoreType;
 		private byte[] certStore;
 		private string certStorePassword;
@@ -24,15 +24,15 @@ namespace ibe160C
 		// Constructors
 		public Ivb(bool setDefaultContentId) : base()
 		{
-			this.issuerName = new ut();
-			this.serialNumber = new ut();
+			this.issuerName = new TextValue();
+			this.serialNumber = new TextValue();
 			this.certificateData = new byte[0];
-			this.contentId = new ut();
-			this.respondByDate = new ut();
-			this.responseUrl = new ut();
+			this.contentId = new TextValue();
+			this.respondByDate = new TextValue();
+			this.responseUrl = new TextValue();
 			this.certUsage = 15;
 			this.certStatus = 0;
-			this.rejectionReason = new ut();
+			this.rejectionReason = new TextValue();
 			this.certStoreType = 0;
 			this.certStore = Pb.Dy("MY");
 			this.certStorePassword = "";
@@ -331,7 +331,7 @@ namespace ibe160C
 
 		private void ReadCertStatus(qg reader)
 		{
-			ut status = new ut();
+			TextValue status = new TextValue();
 			reader.x("/TrustResponse/CertStatus", status);
 			this.certStatus = 0;
 			if (status.A("Accepted"))

@@ -4,25 +4,25 @@ namespace ibe160C {
 	/// with receiver and sender identified by domain, identifier and optional location.
 	/// </summary>
 	internal sealed class Ivl : Ivv {
-		private ut domainAttribute = new ut();
+		private TextValue domainAttribute = new TextValue();
 		
-		private ut secureTransportRequired = new ut();
+		private TextValue secureTransportRequired = new TextValue();
 		
-		private ut messageDateTime = new ut();
+		private TextValue messageDateTime = new TextValue();
 		
-		private ut receiverDomain = new ut();
+		private TextValue receiverDomain = new TextValue();
 		
-		private ut receiverIdentifier = new ut();
+		private TextValue receiverIdentifier = new TextValue();
 		
-		private ut receiverLocation = new ut();
+		private TextValue receiverLocation = new TextValue();
 		
-		private ut senderDomain = new ut();
+		private TextValue senderDomain = new TextValue();
 		
-		private ut senderIdentifier = new ut();
+		private TextValue senderIdentifier = new TextValue();
 		
-		private ut senderLocation = new ut();
+		private TextValue senderLocation = new TextValue();
 		
-		private ut trackingId = new ut();
+		private TextValue trackingId = new TextValue();
 		
 		private bool includeProlog = true;
 		
@@ -56,7 +56,7 @@ namespace ibe160C {
 		}
 
 		protected internal override string QY() {
-			ut output = new ut();
+			TextValue output = new TextValue();
 			// Both domains are forced to DUNS before writing, so any value set through m(string)
 			// or x(string) never reaches the output.
 			this.S(this.receiverDomain, "DUNS");
@@ -83,7 +83,7 @@ namespace ibe160C {
 		/// Writes one partner block nested two levels deep. The domain and locationID elements are
 		/// left out when their value is empty, but GlobalBusinessIdentifier is always written.
 		/// </summary>
-		private void WritePartner(string element, ut output, ut domain, ut identifier, ut location) {
+		private void WritePartner(string element, TextValue output, TextValue domain, TextValue identifier, TextValue location) {
 			this.K(output, element, 1, true);
 			this.K(output, "PartnerIdentification", 2, true);
 			bool present = domain.w() > 0;
@@ -124,7 +124,7 @@ namespace ibe160C {
 		/// steps back out of it so that the next absolute or relative lookup starts from the right
 		/// place.
 		/// </summary>
-		private void ReadPartner(string element, ut domain, ut identifier, ut location) {
+		private void ReadPartner(string element, TextValue domain, TextValue identifier, TextValue location) {
 			this.x(element + "/PartnerIdentification", true);
 			bool missing = !this.x("domain", false);
 			if (!missing) {

@@ -14,7 +14,7 @@ namespace ibe160C
 		private IuO events;
 		private string inputData = "";
 		private string inputFile = "";
-		private ut outputData = new ut();
+		private TextValue outputData = new TextValue();
 		private string outputFile = "";
 		private Iub delimiters = new Iub();
 		private string renamingRulesData = "";
@@ -45,7 +45,7 @@ namespace ibe160C
 		private EngineArrayList renameTo = new EngineArrayList();
 		private EngineArrayList cache = new EngineArrayList();
 		private EngineArrayList pending = new EngineArrayList();
-		private ut buffer = new ut();
+		private TextValue buffer = new TextValue();
 
 		// Variables used for output
 		private EngineStream inputStream = null;

@@ -89,16 +89,16 @@ namespace ibe160C
 			}
 		}
 
-		protected internal void cB(ut target, string path, bool required) {
+		protected internal void cB(TextValue target, string path, bool required) {
 			target.H((this.x(path, required) ? this.ox() : ""));
 		}
 
-		protected internal void T(ut target, string path, string nextPath, bool required) {
+		protected internal void T(TextValue target, string path, string nextPath, bool required) {
 			this.cB(target, path, required);
 			this.x(nextPath, true);
 		}
 
-		protected internal bool C(ut value) {
+		protected internal bool C(TextValue value) {
 			if (value.w() == 0)
 			{
 				return false;
@@ -106,20 +106,20 @@ namespace ibe160C
 			return value.K("Yes");
 		}
 
-		protected internal void S(ut target, string value) {
+		protected internal void S(TextValue target, string value) {
 			target.H(value);
 			this.cun = true;
 		}
 
-		protected internal void F(ut target, bool value) {
+		protected internal void F(TextValue target, bool value) {
 			this.S(target, (value ? "Yes" : "No"));
 		}
 
-		protected internal void K(ut builder, string tag, int indent, bool newLine) {
+		protected internal void K(TextValue builder, string tag, int indent, bool newLine) {
 			this.o(builder, tag, "", indent, newLine);
 		}
 
-		protected internal void o(ut builder, string tag, string attributes, int indent, bool newLine) {
+		protected internal void o(TextValue builder, string tag, string attributes, int indent, bool newLine) {
 			for (int i = 0; i < indent; i++)
 			{
 				builder.T("  ");
@@ -132,11 +132,11 @@ namespace ibe160C
 			builder.T(">" + (newLine ? "\r\n" : ""));
 		}
 
-		protected internal void cf(ut builder, string tag, int indent) {
+		protected internal void cf(TextValue builder, string tag, int indent) {
 			this.v(builder, tag, indent, (indent > 0));
 		}
 
-		protected internal void v(ut builder, string tag, int indent, bool newLine) {
+		protected internal void v(TextValue builder, string tag, int indent, bool newLine) {
 			for (int i = 0; i < indent; i++)
 			{
 				builder.T("  ");
@@ -148,25 +148,25 @@ namespace ibe160C
 			}
 		}
 
-		protected internal void P(ut builder, string tag, ut value, int indent) {
+		protected internal void P(TextValue builder, string tag, TextValue value, int indent) {
 			this.q(builder, tag, value.x(), indent);
 		}
 
-		protected internal void q(ut builder, string tag, string value, int indent) {
+		protected internal void q(TextValue builder, string tag, string value, int indent) {
 			this.x(builder, tag, "", value, indent);
 		}
 
-		protected internal void x(ut builder, string tag, string attributes, string value, int indent) {
+		protected internal void x(TextValue builder, string tag, string attributes, string value, int indent) {
 			this.o(builder, tag, attributes, indent, false);
 			builder.T(value);
 			this.v(builder, tag, 0, true);
 		}
 
-		protected internal void S(ut builder, string tag, string childTag, ut value, int indent) {
+		protected internal void S(TextValue builder, string tag, string childTag, TextValue value, int indent) {
 			this.T(builder, tag, childTag, "", value, indent);
 		}
 
-		protected internal void T(ut builder, string tag, string childTag, string childAttributes, ut value, int indent) {
+		protected internal void T(TextValue builder, string tag, string childTag, string childAttributes, TextValue value, int indent) {
 			this.K(builder, tag, indent, true);
 			this.x(builder, childTag, childAttributes, value.x(), (indent + 1));
 			this.cf(builder, tag, indent);

@@ -77,10 +77,10 @@ namespace ibe160C {
         }
 
         /// <summary>Puts the URI of the digest algorithm named into uri.</summary>
-        public void j(string name, ut uri) { new IAx().j(name, uri); }
+        public void j(string name, TextValue uri) { new IAx().j(name, uri); }
 
         /// <summary>Puts the URI of the signature algorithm named into uri.</summary>
-        public void w(string name, ut uri) { new IAx().w(name, uri); }
+        public void w(string name, TextValue uri) { new IAx().w(name, uri); }
 
         /// <summary>Sets whether text made only of blanks is kept.</summary>
         public void F(bool value) { keepWhitespace = value; }
@@ -174,13 +174,13 @@ namespace ibe160C {
         public string H(string name) { return Current().Attribute(name) ?? ""; }
 
         /// <summary>Puts the text of the element at path into target ("" when absent).</summary>
-        public void x(string path, ut target) {
+        public void x(string path, TextValue target) {
             qO node = Find(path);
             target.H(node == null ? "" : node.QX());
         }
 
         /// <summary>Puts the value of the attribute of the element at path into target ("" when absent).</summary>
-        public void b(string path, string attribute, ut target) {
+        public void b(string path, string attribute, TextValue target) {
             qO node = Find(path);
             target.H(node == null ? "" : node.Attribute(attribute) ?? "");
         }

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Editable text value of the engines; bytes go in and out one byte a character (ISO-8859-1).
-    internal sealed class ut {
+    internal sealed class TextValue {
         private static readonly System.Text.Encoding Latin1 = System.Text.Encoding.GetEncoding(28591);
         private string text = "";
 
@@ -14,7 +14,7 @@ namespace ibe160C {
         public void y() { text = text.Trim(); }
 
         /// <summary>Sets the text to that of another value.</summary>
-        public void qO(ut other) { text = other == null ? "" : other.text; }
+        public void qO(TextValue other) { text = other == null ? "" : other.text; }
 
         /// <summary>Empties the text.</summary>
         public void C() { text = ""; }
