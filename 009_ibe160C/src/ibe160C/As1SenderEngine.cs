@@ -120,11 +120,11 @@ internal sealed class As1SenderEngine:
 		string errorText;
 		bool flag = cqz != null;
 		if (flag) {
-			this.cqx = new Pf();
+			this.cqx = new ByteBuffer();
 			this.cqx.d(System.Text.Encoding.ASCII.GetBytes(XC + "\r\n"));
 			this.cqx.d(this.messageData);
 		}
-		this.cqy = new Pf();
+		this.cqy = new ByteBuffer();
 		failure = null;
 		try {
 			smtpClient.Send();

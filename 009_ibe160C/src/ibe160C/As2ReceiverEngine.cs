@@ -1704,7 +1704,7 @@ namespace ibe160C {
                 throw new EdiEngineException(704, "No request present.");
             }
             if (col.j() == 0) {
-                Pf headerBuffer = new Pf();
+                ByteBuffer headerBuffer = new ByteBuffer();
                 try {
                     bool atLineStart = false;
                     while (true) {
@@ -2173,7 +2173,7 @@ namespace ibe160C {
                         try {
                             input = new Kl(markerFile);
                             byte[] buffer = new byte[256];
-                            Pf content = new Pf();
+                            ByteBuffer content = new ByteBuffer();
                             int read = input.k(buffer, 0, buffer.Length);
                             while (read > 0) {
                                 content.o(buffer, 0, read);

@@ -68,8 +68,8 @@ namespace ibe160C {
         private string mgf1HashAlgorithm = "";
         private string oaepParams = "";
         private int micAlgorithm = 0;
-        protected internal Pf cqx = null;
-        protected internal Pf cqy = null;
+        protected internal ByteBuffer cqx = null;
+        protected internal ByteBuffer cqy = null;
         protected internal string XJ = "";
         protected internal string XY = "";
         protected internal string XF = "";
@@ -1167,7 +1167,7 @@ namespace ibe160C {
         }
         private void LoadMdnFile(string fileName) {
             EngineStream input = null;
-            Pf data = new Pf();
+            ByteBuffer data = new ByteBuffer();
             byte[] buffer;
             int read, separator;
             string headers;
@@ -1731,13 +1731,13 @@ namespace ibe160C {
             EngineStream output = null;
             int read = 0;
             encodedLength = 0L;
-            Pf memory;
+            ByteBuffer memory;
             byte[] buffer;
             bool skip;
             try {
                 skip = encodeToTempDir != null && encodeToTempDir.Length != 0;
                 if (!skip) {
-                    memory = new Pf();
+                    memory = new ByteBuffer();
                     buffer = new byte[65536];
                     while ((read = source.k(buffer, 0, buffer.Length)) > 0) {
                         memory.o(buffer, 0, read);
@@ -2243,7 +2243,7 @@ namespace ibe160C {
             qg reader;
             string mic, options, mdnTo, messageId;
             Kl headersIn, urlIn;
-            Pf data;
+            ByteBuffer data;
             byte[] readBuffer;
             int count;
             bool savedSetting;
@@ -2419,7 +2419,7 @@ namespace ibe160C {
                 try {
                     try {
                         headersIn = new Kl(System.IO.Path.Combine(cqb, etag + ".headers"));
-                        data = new Pf();
+                        data = new ByteBuffer();
                         readBuffer = new byte[4096];
                         while ((count = headersIn.ca(readBuffer)) > 0) {
                             data.o(readBuffer, 0, count);
@@ -2519,9 +2519,9 @@ namespace ibe160C {
             string message;
             bool skip = cqz == null;
             if (!skip) {
-                cqx = new Pf();
+                cqx = new ByteBuffer();
             }
-            cqy = new Pf();
+            cqy = new ByteBuffer();
             error = null;
             try {
                 try {
@@ -2707,7 +2707,7 @@ namespace ibe160C {
             int index;
             string fileName;
             System.IO.FileStream stream;
-            Pf buffer;
+            ByteBuffer buffer;
             bool skip = !(step.G == ICO.v);
             if (!skip) {
                 skip = !errorText.Equals("");
@@ -2779,7 +2779,7 @@ namespace ibe160C {
                 } else {
                     skip = !((object)step is ICt && isStatus) || !verifyingReceipt;
                     if (!skip) {
-                        buffer = new Pf();
+                        buffer = new ByteBuffer();
                         skip = !(((ICt)(object)step).U == ICO.x);
                         if (!skip) {
                             buffer.d(ibe160C.Pb.Dy(cpq.A() + "\r\n"));

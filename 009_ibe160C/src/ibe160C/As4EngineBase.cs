@@ -2691,7 +2691,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 mimePart.XL((this.additionalItems.j() > 0));
                 if (object.ReferenceEquals(part, bodyPart))
                 {
-                    Pf body = new Pf();
+                    ByteBuffer body = new ByteBuffer();
                     mimePart.n(body);
                     message.fm(body.S());
                     if ((closeInput || closeStreamAfterProcessing) && input != null)

@@ -320,7 +320,7 @@ namespace ibe160C {
         }
 
         private static string ReadHead(System.IO.Stream stream) {
-            Pf head = new Pf();
+            ByteBuffer head = new ByteBuffer();
             int c;
             while ((c = stream.ReadByte()) >= 0) {
                 head.i(c);
@@ -332,7 +332,7 @@ namespace ibe160C {
         }
 
         private byte[] ReadBody(System.IO.Stream stream, EngineArrayList fields) {
-            Pf body = new Pf();
+            ByteBuffer body = new ByteBuffer();
             FireStartTransfer(1);
             if (Pb.fq(wz.d(fields, "Transfer-Encoding"), "chunked")) {
                 while (true) {
@@ -351,7 +351,7 @@ namespace ibe160C {
             return body.S();
         }
 
-        private void Receive(System.IO.Stream stream, long count, Pf body) {
+        private void Receive(System.IO.Stream stream, long count, ByteBuffer body) {
             byte[] chunk = new byte[bufferSize];
             while (count > 0) {
                 int read = stream.Read(chunk, 0, (int)System.Math.Min(chunk.Length, count));

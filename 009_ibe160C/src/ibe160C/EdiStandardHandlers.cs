@@ -408,7 +408,7 @@ sealed class IEd : Stream
   {
     try
     {
-      Pf os = new Pf();
+      ByteBuffer os = new ByteBuffer();
 
       EngineStream i = this.j();
       byte[] buf = new byte[4096];

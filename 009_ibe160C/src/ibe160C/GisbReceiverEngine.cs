@@ -1236,7 +1236,7 @@ namespace ibe160C
     {
       EngineArrayList ed;
       Yh headerBody;
-      Pf entity;
+      ByteBuffer entity;
 
       if(this.cyj.Equals("1.4"))
         {
@@ -1268,7 +1268,7 @@ namespace ibe160C
           headerBody = wz.P(ed, "content-type");
           if(headerBody != null)
             {
-              entity = new Pf(headerBody.v() + ": " 
+              entity = new ByteBuffer(headerBody.v() + ": " 
                 + headerBody.C());
               entity.d(um.acy).d(um.acy);
 

@@ -697,7 +697,7 @@ namespace ibe160C
 		{
 			try 
             {
-				Pf bytesArrayList = new Pf();
+				ByteBuffer bytesArrayList = new ByteBuffer();
 				byte[] buffer = new byte[4096];
 				int num = 0;
 
@@ -919,7 +919,7 @@ namespace ibe160C
 			// type.
 			if (this.contentTypeInReceiptPayload)
 			{
-				Pf pf = new Pf(this.czm);
+				ByteBuffer pf = new ByteBuffer(this.czm);
 				int num = pf.KK(um.Y);
                 while (num > 0)
 				{
@@ -945,7 +945,7 @@ namespace ibe160C
 						// body with no such line keeps its original bytes.
 						break;
 					}
-					pf = new Pf(pf.Kj(num + um.Y.Length));
+					pf = new ByteBuffer(pf.Kj(num + um.Y.Length));
 					num = pf.KK(um.Y);
 				}
 			}
@@ -997,7 +997,7 @@ namespace ibe160C
             // The parameters are read from the receipt body before the headers are prepended to
             // it, so after this step czm holds the header text followed by the body.
             string gs3 = ibe160C.Pb.Dj(this.czm);
-			byte[] array = new Pf().d(ibe160C.Pb.Dy(text2)).d(this.czm).S();
+			byte[] array = new ByteBuffer().d(ibe160C.Pb.Dy(text2)).d(this.czm).S();
 			this.czm = array;
 
 			this.W = this.GetParameter(gs3, "request-status");
@@ -1118,7 +1118,7 @@ namespace ibe160C
         private void LoadReceiptFile(string fileName)
 		{
             EngineStream bytesReader = null;
-			Pf bytesArrayList = new Pf();
+			ByteBuffer bytesArrayList = new ByteBuffer();
 			try
 			{
 				bytesReader = new Kl(fileName);
@@ -1254,9 +1254,9 @@ namespace ibe160C
 
 		private string messageHeaders = "";
 
-		private Pf requestCapture = null;
+		private ByteBuffer requestCapture = null;
 
-        private Pf responseCapture = null;
+        private ByteBuffer responseCapture = null;
 
 		private EngineArrayList fieldNames = null;
 

@@ -10,7 +10,7 @@ namespace ibe160C {
         private int state;
         private int logLevel = 1;
         private byte[] headerBytes = um.X;
-        private Pf rootSoap = new Pf();
+        private ByteBuffer rootSoap = new ByteBuffer();
         private string charset = "UTF-8";
         private IEm rootPart = null;
         private EngineArrayList attachments = new EngineArrayList();
@@ -20,12 +20,12 @@ namespace ibe160C {
         private TextValue headers = new TextValue();
         private TextValue startId = new TextValue();
         private TextValue boundary = new TextValue();
-        private Pf headerPayload = new Pf();
+        private ByteBuffer headerPayload = new ByteBuffer();
         private TextValue headerPayloadId = new TextValue();
         private bool encryptHeaderPayload = false;
         private bool signHeaderPayload = true;
         private bool transformHeaderPayload = false;
-        private Pf bodyPayload = new Pf();
+        private ByteBuffer bodyPayload = new ByteBuffer();
         private bool encryptBodyPayload = true;
         private bool transformBodyPayload = false;
         private TextValue securityPath = new TextValue();
@@ -494,7 +494,7 @@ namespace ibe160C {
             this.partReader = new wl(input, um.Y);
             wl reader = this.partReader;
             if ((this.headerBytes.Length == 0)) {
-                Pf firstLine = new Pf ();
+                ByteBuffer firstLine = new ByteBuffer ();
                 firstLine.P(reader.C ());
                 firstLine.d(um.acy);
                 this.headerBytes = firstLine.S();
@@ -732,17 +732,17 @@ namespace ibe160C {
             byte[] i = p.C();
             if ((((i.Length == 0) && (this.AllowsLeadingBlankLine() == true)))) {
                 i = p.C();
-                if ((((i.Length > 0) && (Pf.n(i, Pb.Dy("--")) == false)) && (Pf.n(i, um.acy) == false))) {
-                    Pf prefixed = new Pf (um.acy);
+                if ((((i.Length > 0) && (ByteBuffer.n(i, Pb.Dy("--")) == false)) && (ByteBuffer.n(i, um.acy) == false))) {
+                    ByteBuffer prefixed = new ByteBuffer (um.acy);
                     prefixed.d(i);
                     i = prefixed.S();
                 }
             }
-            if ((Pf.n(i, Pb.Dy("--")) == true)) {
+            if ((ByteBuffer.n(i, Pb.Dy("--")) == true)) {
                 return false;
             }
-            if ((Pf.n(i, um.acy) == true)) {
-                Pf headerData = new Pf ();
+            if ((ByteBuffer.n(i, um.acy) == true)) {
+                ByteBuffer headerData = new ByteBuffer ();
                 headerData.w(i, 2, (i.Length - 2));
                 headerData.d(um.acy);
                 this.headerBytes = headerData.S();
@@ -848,7 +848,7 @@ namespace ibe160C {
                         this.LogError(("Attachment transformed headers:" + transformedHeaders.x()));
                         this.LogError("Attachment transformed content:");
                         try {
-                            Pf content = new Pf ();
+                            ByteBuffer content = new ByteBuffer ();
                             this.LogErrorStream(part.U(false, content));
                         }
                         catch (IOException ex) {
@@ -1553,7 +1553,7 @@ namespace ibe160C {
                     }
                     string signatureValue = this.TransformSignedInfo("http://www.w3.org/2001/10/xml-exc-c14n#", prefixes, signaturePath, this.signatureAlgorithm, certificate);
                     qO valueNode = this.parser.QJ((signaturePath + "/SignatureValue"));
-                    Pf signedSoap = new Pf ();
+                    ByteBuffer signedSoap = new ByteBuffer ();
                     signedSoap.K(this.charset);
                     signedSoap.j(this.parser.q(0, valueNode.bbx));
                     signedSoap.y(signatureValue);

@@ -505,7 +505,7 @@ namespace ibe160C {
 			}
 		}
 		private void BuildObject() {
-			Pf writer = new Pf();
+			ByteBuffer writer = new ByteBuffer();
 			wf message = new wf(null, adf);
 			YA preamblePart = new YA("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
 			YA headerPart = new YA("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
@@ -523,7 +523,7 @@ namespace ibe160C {
 			writer.y(message.KO());
 			writer.d(message.Ks());
 			if (A() != null) {
-				Pf signData = new Pf();
+				ByteBuffer signData = new ByteBuffer();
 				signData.y(message.KO());
 				signData.d(message.Ks());
 				// The signature covers the same header-plus-body bytes that were written as the

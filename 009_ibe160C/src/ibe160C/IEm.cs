@@ -146,7 +146,7 @@ namespace ibe160C
 			headerBytes.C();
 		}
 
-		public void n(Pf document)
+		public void n(ByteBuffer document)
 		{
 			// A source stream takes precedence over the stored content.
 			if (sourceStream != null)
@@ -300,7 +300,7 @@ namespace ibe160C
 		/// XML content types are parsed and re-serialized with exclusive canonicalization, and the
 		/// buffer is replaced, so the digest is taken over canonical bytes.
 		/// </summary>
-		public EngineStream U(bool loadSource, Pf document)
+		public EngineStream U(bool loadSource, ByteBuffer document)
 		{
 			IEr buffer = T();
 			if (loadSource && UW() != null && content.H())
@@ -331,7 +331,7 @@ namespace ibe160C
 			{
 				BuildHeaders();
 			}
-			Pf document = new Pf();
+			ByteBuffer document = new ByteBuffer();
 			EngineStream stream = U(loadSource, document);
 			HashAlgorithm hash = null;
 			HashAlgorithm canonicalHash = null;
@@ -437,7 +437,7 @@ namespace ibe160C
 
 		private void LoadSourceIntoContent()
 		{
-			Pf document = new Pf();
+			ByteBuffer document = new ByteBuffer();
 			IEt.C(UW(), document);
 			content.S(document.S());
 		}
@@ -754,7 +754,7 @@ namespace ibe160C
 			T().S(data);
 		}
 
-		public void XF(Pf document)
+		public void XF(ByteBuffer document)
 		{
 			T().x(document);
 		}

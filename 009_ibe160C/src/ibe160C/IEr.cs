@@ -60,7 +60,7 @@ namespace ibe160C {
         public void S(byte[] data) { written = null; content = data ?? um.X; path = ""; }
 
         /// <summary>Copies the content into the byte buffer.</summary>
-        public void x(Pf target) { target.d(Content()); }
+        public void x(ByteBuffer target) { target.d(Content()); }
 
         /// <summary>Releases the buffer.</summary>
         public void F() { written = null; content = null; }

@@ -304,7 +304,7 @@ namespace ibe160C {
             using (System.Security.Cryptography.SymmetricAlgorithm cipher = Cipher(algorithm, key)) {
                 cipher.GenerateIV();
                 byte[] encrypted = cipher.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
-                Pf output = new Pf(cipher.IV);
+                ByteBuffer output = new ByteBuffer(cipher.IV);
                 output.d(encrypted);
                 return output.S();
             }
@@ -361,6 +361,6 @@ namespace ibe160C {
         }
 
         /// <summary>Reads a document from a stream into the byte buffer.</summary>
-        public static void C(EngineStream input, Pf document) { document.d(All(input)); }
+        public static void C(EngineStream input, ByteBuffer document) { document.d(All(input)); }
     }
 }

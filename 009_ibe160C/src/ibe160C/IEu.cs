@@ -156,7 +156,7 @@ namespace ibe160C {
       return algorithm;
     }
     protected internal void i() {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       buffer.P(messageData);
       // A result of -1 means no header separator was found. The whole buffer is then treated as
       // body with empty headers.
@@ -173,7 +173,7 @@ namespace ibe160C {
       messageHeaders = "";
     }
     public void S(bool asMime, bool sign) {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       byte[] plain, encrypted;
       wf multipart;
       // Headers are only protected in MIME mode. Raw output covers the data alone.
@@ -207,7 +207,7 @@ namespace ibe160C {
       }
     }
     public void tk(bool asMime) {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       byte[] content, signature;
       wf multipart;
       if (includeHeadersInSignature && asMime) {
@@ -263,7 +263,7 @@ namespace ibe160C {
       try {
         wf mime;
         string partHeaders;
-        Pf buffer;
+        ByteBuffer buffer;
         mime = new wf(null,this);
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
@@ -279,7 +279,7 @@ namespace ibe160C {
         signature = mime.Bm(1).w();
         partHeaders = mime.Bm(1).x();
         if (partHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.EdiEngineException(0,"Unable to find PGP signature.");
-        buffer = new Pf();
+        buffer = new ByteBuffer();
         // This must match the setting used when signing, or the reconstructed bytes differ and
         // verification fails.
         if (includeHeadersInVerification) {

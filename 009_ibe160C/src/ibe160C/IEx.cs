@@ -592,7 +592,7 @@ namespace ibe160C {
 		public void ju(EngineStream input) {
 			try
 			{
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				byte[] bytes = new byte[4096];
 				int count = 0;
 				while ((count = input.k(bytes, 0, bytes.Length)) > 0)

@@ -358,7 +358,7 @@ namespace ibe160C {
 		protected internal void  U(string headers, IEr body) {
 			EdiEngineException failure = null;
 			if (!ibe160C.Pb.Dp(this.responseToFile)) {
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				try {
 					body.x(buffer);
 					Iul.F(headers, buffer.S(), this.responseToFile);
@@ -369,7 +369,7 @@ namespace ibe160C {
 			}
 			else if (this.responseToString) {
 				this.responseHeaders = headers;
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				try {
 					body.x(buffer);
 					this.responseBody = ibe160C.Pb.Dj(buffer.S());

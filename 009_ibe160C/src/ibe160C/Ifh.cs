@@ -59,7 +59,7 @@ internal sealed class Ifh
 			HttpRequest request = current.Request;
 			headers = request.Headers;
             Stream input = request.InputStream;
-			Pf buffer = new Pf();
+			ByteBuffer buffer = new ByteBuffer();
 			int read = 0;
 			byte[] chunk = new byte[4096];
 			while ((read = input.Read(chunk, 0, chunk.Length)) > 0) {

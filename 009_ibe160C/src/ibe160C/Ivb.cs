@@ -434,7 +434,7 @@ namespace ibe160C
 				{
 					hex = "0" + hex;
 				}
-				Pf bytes = new Pf();
+				ByteBuffer bytes = new ByteBuffer();
 				byte[] value = new byte[1];
 				while (hex.Length > 0)
 				{

@@ -74,7 +74,7 @@ namespace ibe160C {
                 if (truncated) limit = end;
                 bool complete = false;
                 bool octets = true;
-                Pf joined = new Pf();
+                ByteBuffer joined = new ByteBuffer();
                 while (true) {
                     if (length < 0) {
                         if (pos + 1 < end && data[pos] == 0 && data[pos + 1] == 0) { pos += 2; complete = true; break; }

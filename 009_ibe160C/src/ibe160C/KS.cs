@@ -25,7 +25,7 @@ namespace ibe160C {
         protected override byte[] Make() {
             byte[] entity = ReadAll(source);
             byte[] signature = Sign(entity, false, signers, hash, signingTime, includeCerts);
-            Pf body = new Pf();
+            ByteBuffer body = new ByteBuffer();
             body.d(Pb.DS("--" + boundary + "\r\n"));
             body.d(entity);
             body.d(Pb.DS("\r\n--" + boundary + "\r\nContent-Type: application/pkcs7-signature; name=\"smime.p7s\"\r\nContent-Transfer-Encoding: " + (binary ? "binary" : "base64")

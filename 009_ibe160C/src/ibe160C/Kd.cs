@@ -8,7 +8,7 @@ namespace ibe160C {
         private EngineStream log;
         private EngineStream data;
         private Kt owner;
-        private Pf content = new Pf();
+        private ByteBuffer content = new ByteBuffer();
         private byte[] decoded;
         private string fileName = "";
         private EngineArrayList fields = new EngineArrayList();

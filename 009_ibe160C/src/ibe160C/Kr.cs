@@ -11,7 +11,7 @@ namespace ibe160C {
         }
 
         protected override byte[] Make() {
-            Pf entity = new Pf(Pb.DS(headers));
+            ByteBuffer entity = new ByteBuffer(Pb.DS(headers));
             entity.d(ReadAll(source));
             byte[] plain = entity.S();
             System.IO.MemoryStream zlib = new System.IO.MemoryStream();
@@ -33,14 +33,14 @@ namespace ibe160C {
         }
 
         private static byte[] Join(byte[] a, byte[] b) {
-            Pf both = new Pf(a);
+            ByteBuffer both = new ByteBuffer(a);
             both.d(b);
             return both.S();
         }
 
         /// <summary>DER encoding of one value: tag, length, content.</summary>
         private static byte[] Der(int tag, byte[] content) {
-            Pf value = new Pf();
+            ByteBuffer value = new ByteBuffer();
             value.i(tag);
             int length = content.Length;
             if (length < 0x80) value.i(length);

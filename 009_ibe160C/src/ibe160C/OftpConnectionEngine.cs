@@ -36,7 +36,7 @@ namespace ibe160C
 		private string downloadDirectory = ".";
 		private string[] localFiles = new string[1];
 		private string tempReceiveFile = "";
-		private Pf sendDigest = new Pf();
+		private ByteBuffer sendDigest = new ByteBuffer();
 		private string fileDescription = "";
 		private string localFile = "";
 		private string virtualFileName = "";
@@ -965,7 +965,7 @@ namespace ibe160C
 				case 83:
 					{
 						byte[] response = Pb.o(packetBuffer, 5, 20);
-						if (!Pf.G(response, challengeNonce))
+						if (!ByteBuffer.G(response, challengeNonce))
 						{
 							throw new EdiEngineException(671, "Authentication failed: Incorrect response data, possible incorrect session authentication certificate.");
 						}
@@ -1648,7 +1648,7 @@ namespace ibe160C
 			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
+				if (!ByteBuffer.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}
@@ -1680,7 +1680,7 @@ namespace ibe160C
 			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
+				if (!ByteBuffer.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}

@@ -20,7 +20,7 @@ namespace ibe160C
 		private int bufferedLength = 0;
 		private byte[] buffer = new byte[65536];
 		private bool checkEncoding = true;
-		private Pf headBuffer = new Pf();
+		private ByteBuffer headBuffer = new ByteBuffer();
 		private string encryptionAlgorithm = null;
 		private string recipientCertAlt = "";
 		private string keyEncryptionAlgorithm = null;
@@ -31,7 +31,7 @@ namespace ibe160C
 		private bool randomKeyOnFailure = true;
 		private bool usedRandomKey = false;
 		private bool requireOaep = false;
-		private Pf blockBuffer = new Pf();
+		private ByteBuffer blockBuffer = new ByteBuffer();
 
 		internal tl(Kt component, tJ output, nq cert, string recipientCert, string recipientCertAlt, bool useKeyDecrypt) 
 		{

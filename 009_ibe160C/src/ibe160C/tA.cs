@@ -21,7 +21,7 @@ namespace ibe160C {
         }
 
         protected override byte[] Make() {
-            Pf entity = new Pf();
+            ByteBuffer entity = new ByteBuffer();
             byte[] content = ReadAll(source);
             if (attachments.j() == 0) {
                 entity.d(Pb.DS(headers));

@@ -59,7 +59,7 @@ namespace ibe160C
 		private string signAlgOID = "";
 		private string verifierResult = "";
 
-		private Pf decryptParser = null;
+		private ByteBuffer decryptParser = null;
 		private EngineStream out_sink = null; // final sink for entire decoded message
 
 		private nq recipCert = null; // recipient certificate for decryption
@@ -757,7 +757,7 @@ namespace ibe160C
 		private byte[] PreHandlingChecksForDecryption(byte[] d, int s, int len, bool isFinal)
 		{
 			if (decryptParser == null)
-				decryptParser = new Pf();
+				decryptParser = new ByteBuffer();
 
 			decryptParser.o(d, s, len);
 
@@ -829,7 +829,7 @@ namespace ibe160C
 		{
 			if (!wasChecked)
 			{
-				int index = Pf.d(hornOfPlenty, um.acy);
+				int index = ByteBuffer.d(hornOfPlenty, um.acy);
 				if (index < 0)
 					return false;
 				hornOfPlenty = Pb.o(hornOfPlenty, 0, index);

@@ -23,7 +23,7 @@ namespace ibe160C {
         protected override byte[] Make() {
             if (count == 0) throw new EdiEngineException(203, "No recipient certificate specified.");
             if (oaep) throw new EdiEngineException(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
-            Pf entity = new Pf(Pb.DS(headers));
+            ByteBuffer entity = new ByteBuffer(Pb.DS(headers));
             entity.d(ReadAll(source));
             string oid = tK.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
             System.Security.Cryptography.Pkcs.AlgorithmIdentifier cipher = keyLength > 0 && oid == "1.2.840.113549.3.2"

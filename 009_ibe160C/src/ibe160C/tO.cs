@@ -1554,13 +1554,13 @@ namespace ibe160C {
 				tf reader = new tf(inputStream);
 				byte[] buffer = new byte[4096];
 				int count = reader.ca(buffer);
-				Pf bytes;
+				ByteBuffer bytes;
 				int position;
 				bool flag = count <= 0;
 
 				if (!flag)
 				{
-					bytes = new Pf(buffer, 0, count);
+					bytes = new ByteBuffer(buffer, 0, count);
 					position = bytes.KK(um.Y);
 
 					flag = position < 0 || !tC.x(bytes.e(0, position), true);
@@ -1582,7 +1582,7 @@ namespace ibe160C {
 		{
 			try
 			{
-				Pf headers = new Pf();
+				ByteBuffer headers = new ByteBuffer();
 				int value = 0;
 				while ((value = inputStream.Ep()) > -1)
 				{

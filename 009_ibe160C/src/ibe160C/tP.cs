@@ -30,7 +30,7 @@ using System.IO;
 
         private bool _blank = true;
         private bool _pem = false;
-        private Pf _pemBuffer = new Pf();
+        private ByteBuffer _pemBuffer = new ByteBuffer();
 
         public void x(string password, EngineStream secMime) {
             tn decoder = null;

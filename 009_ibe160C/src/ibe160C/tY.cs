@@ -18,7 +18,7 @@ namespace ibe160C
 		private byte[] output_data = null;
 		private int output_data_s = 0;
 		private int output_data_len = 0;
-		private Pf leftover_data = new Pf();
+		private ByteBuffer leftover_data = new ByteBuffer();
 
 		static public byte[] M = System.Text.ASCIIEncoding.ASCII.GetBytes("-----BEGIN CMS-----");
 		static public byte[] s = System.Text.ASCIIEncoding.ASCII.GetBytes("-----END CMS-----");
@@ -51,7 +51,7 @@ namespace ibe160C
 		{
 			if (PEMendPartMarkerFound)
 			{
-				if (!(Pf.G(leftover_data.S(), s)))
+				if (!(ByteBuffer.G(leftover_data.S(), s)))
 					throw new EdiEngineException(10000, "Invalid PEM data.");
 			}
 
@@ -93,7 +93,7 @@ namespace ibe160C
 					tempLen = len;
 				leftover_data.o(d, s, s + tempLen);
 
-				if (Pf.n(M, leftover_data.S()))
+				if (ByteBuffer.n(M, leftover_data.S()))
 				{   // found starting delimiter
 					if (leftover_data.U() == M.Length)
 					{   // all were matched

@@ -12,7 +12,7 @@ namespace ibe160C {
         private bool useInnerHash;
         private EngineStream signatureSink;
         private tz logger;
-        private Pf body = new Pf();
+        private ByteBuffer body = new ByteBuffer();
         private nq signer;
         private string digestOid = "";
         private string signatureOid = "";

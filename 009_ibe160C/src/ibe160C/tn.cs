@@ -161,7 +161,7 @@ namespace ibe160C
 		{
 			int orig_len = len + s;
 
-			Pf outputATArray = new Pf();
+			ByteBuffer outputATArray = new ByteBuffer();
 
 			int i = s;
 			while (i < orig_len)

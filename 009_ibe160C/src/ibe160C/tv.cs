@@ -5,7 +5,7 @@ namespace ibe160C {
         private tC decoder;
         private string headers;
         private bool afterVerify;
-        private Pf body = new Pf();
+        private ByteBuffer body = new ByteBuffer();
 
         public tv(tC decoder, string headers, bool afterVerify) {
             this.decoder = decoder;

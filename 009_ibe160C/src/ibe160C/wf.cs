@@ -202,7 +202,7 @@ namespace ibe160C {
 
         /// <summary>Writes the parts into a message: KO() gives its headers, Ks() its body.</summary>
         public void l() {
-            Pf output = new Pf();
+            ByteBuffer output = new ByteBuffer();
             string given = Ym.u(Ym.v(wz.d(Fields(), "Content-Type")), "boundary");
             if (KW().ToLower().StartsWith("multipart/") && given.Length > 0) {
                 // Headers set with K that name a multipart type and boundary: the parts are

@@ -87,7 +87,7 @@ namespace ibe160C {
 
         /// <summary>All bytes up to the delimiter (the delimiter taken).</summary>
         public byte[] C() {
-            Pf all = new Pf();
+            ByteBuffer all = new ByteBuffer();
             byte[] chunk = new byte[4096];
             atDelimiter = false;
             int read;

@@ -85,7 +85,7 @@ namespace ibe160C {
         }
 
         private static byte[] QDecode(byte[] data) {
-            Pf output = new Pf();
+            ByteBuffer output = new ByteBuffer();
             for (int i = 0; i < data.Length; i++) {
                 if (data[i] == '=' && i + 2 < data.Length) {
                     if (data[i + 1] == 13 && data[i + 2] == 10) { i += 2; continue; }

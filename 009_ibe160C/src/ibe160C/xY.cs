@@ -3,7 +3,7 @@ namespace ibe160C {
     // hands the encrypted content of an EnvelopedData to the receiver once it is complete.
     internal sealed class xY {
         private PE receiver;
-        private Pf buffer = new Pf();
+        private ByteBuffer buffer = new ByteBuffer();
         private bool delivered;
 
         /// <summary>The ContentInfo read so far.</summary>

@@ -13,7 +13,7 @@ namespace nsoftware.InEDI {
             string headers = mdnHeaders ?? "";
             byte[] content = mdnContent ?? new byte[0];
             if (headers.Length == 0) {
-                int separator = ibe160C.Pf.d(content, ibe160C.um.Y);
+                int separator = ibe160C.ByteBuffer.d(content, ibe160C.um.Y);
                 if (separator > 0) {
                     headers = ibe160C.Pb.Dx(ibe160C.Pb.o(content, 0, separator));
                     content = ibe160C.Pb.o(content, separator + 4, content.Length - separator - 4);

@@ -1,20 +1,20 @@
 namespace ibe160C {
     // Growable byte buffer of the engines; text goes in and out with the buffer's character set.
-    internal sealed class Pf {
+    internal sealed class ByteBuffer {
         private static readonly System.Text.Encoding Latin1 = System.Text.Encoding.GetEncoding(28591);
         private byte[] data = new byte[256];
         private int count;
         private string charset;
 
-        public Pf() {
+        public ByteBuffer() {
         }
 
-        public Pf(byte[] bytes) { d(bytes); }
+        public ByteBuffer(byte[] bytes) { d(bytes); }
 
         /// <summary>A buffer holding the text, one byte a character.</summary>
-        public Pf(string text) { d(Pb.DS(text)); }
+        public ByteBuffer(string text) { d(Pb.DS(text)); }
 
-        public Pf(byte[] bytes, int offset, int length) { w(bytes, offset, length); }
+        public ByteBuffer(byte[] bytes, int offset, int length) { w(bytes, offset, length); }
 
         private System.Text.Encoding Encoding() {
             return string.IsNullOrEmpty(charset) ? Latin1 : System.Text.Encoding.GetEncoding(charset);
@@ -39,7 +39,7 @@ namespace ibe160C {
         public void o(byte[] bytes, int start, int end) { w(bytes, start, end - start); }
 
         /// <summary>Appends bytes.</summary>
-        public Pf d(byte[] bytes) { if (bytes != null) w(bytes, 0, bytes.Length); return this; }
+        public ByteBuffer d(byte[] bytes) { if (bytes != null) w(bytes, 0, bytes.Length); return this; }
         /// <summary>Appends the number as count bytes, big-endian.</summary>
         public void m(int value, int count) { for (int n = count - 1; n >= 0; n--) i((value >> (8 * n)) & 0xff); }
 
