@@ -394,7 +394,7 @@ namespace ibe160C {
         private bool escaped;
         private ICP schema;
         private IvO handler;
-        private KI buffer = new KI();
+        private TextBuilder buffer = new TextBuilder();
         private Iub delimiters = new Iub();
         private IlC factory = new IlC();
         public IuE() {

@@ -554,7 +554,7 @@ namespace ibe160C {
             return false;
         }
 
-        public virtual bool Eg(KI writer, string name) {
+        public virtual bool Eg(TextBuilder writer, string name) {
             if (ibe160C.Pb.fq(name, "AS2From")) {
                 writer.hg(cnb);
             } else if (ibe160C.Pb.fq(name, "MessageId")) {
@@ -2164,7 +2164,7 @@ namespace ibe160C {
                 string folder = GetLogDirectory().Trim();
                 if (!ibe160C.Pb.Dp(detectDuplicatesFolder)) folder = detectDuplicatesFolder;
                 if (folder.EndsWith("\\") || folder.EndsWith("/")) folder = ibe160C.Pb.W(folder, 0, folder.Length - 1);
-                KI path = new KI();
+                TextBuilder path = new TextBuilder();
                 path.hg(folder + OE.o());
                 if (Eg(path, "MessageId")) {
                     OE markerFile = new OE(path.H());
@@ -2352,7 +2352,7 @@ namespace ibe160C {
             }
         }
 
-        private bool AppendCustomMdnHeader(string name, KI report, bool[] written) {
+        private bool AppendCustomMdnHeader(string name, TextBuilder report, bool[] written) {
             int index = mdnHeaderNames.IndexOf(name);
             if (index != -1) {
                 report.hg(name + ": " + (string)mdnHeaderValues.q(index) + "\r\n");
@@ -2525,7 +2525,7 @@ namespace ibe160C {
         }
 
         private string BuildMdnReport() {
-            KI report = new KI();
+            TextBuilder report = new TextBuilder();
             bool[] written = new bool[mdnHeaderNames.j()];
             if (!AppendCustomMdnHeader("Reporting-UA", report, written)) {
                 if (mdnReportingUA != null && !mdnReportingUA.Equals("")) {

@@ -1883,7 +1883,7 @@ namespace ibe160C {
             boundary[0] = writer.KF();
             return new Kf(writer.Ks());
         }
-        public virtual bool Eg(KI output, string name) {
+        public virtual bool Eg(TextBuilder output, string name) {
             string id;
             int start, end;
             bool skip = !ibe160C.Pb.fq(name, "AS2To");
@@ -2236,7 +2236,7 @@ namespace ibe160C {
             KE bodyOut, headersOut, urlOut, infoOut;
             byte[] buffer;
             int read;
-            KI info;
+            TextBuilder info;
             string random;
             string basePath;
             OE urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
@@ -2283,7 +2283,7 @@ namespace ibe160C {
                         urlOut.cz(ibe160C.Pb.DS(base.GetURL()));
                         skip = !(X == null);
                         if (!skip) X = cqn.S();
-                        info = new KI();
+                        info = new TextBuilder();
                         info.hg("<RestartMDNVerificationData>\n");
                         info.hg("<MessageId>" + D + "</MessageId>\n");
                         info.hg("<MDNTo>" + cpm + "</MDNTo>\n");

@@ -2837,7 +2837,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 directory = ibe160C.Pb.W(directory, 0, directory.Length - 1);
             }
-            KI path = new KI();
+            TextBuilder path = new TextBuilder();
             path.hg(directory + OE.o());
             if (this.Eg(path, idName))
             {
@@ -3352,7 +3352,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return X.l();
     }
-    public virtual bool Eg(KI path, string idName)
+    public virtual bool Eg(TextBuilder path, string idName)
     {
         if (ibe160C.Pb.fq(idName, "AS4From"))
         {

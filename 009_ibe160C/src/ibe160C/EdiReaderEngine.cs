@@ -1013,7 +1013,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// </summary>
     private string PrintNode(Ivz node, int spaceIndex)
     {
-        KI output = new KI();
+        TextBuilder output = new TextBuilder();
         String spaces = "";
         for (int x = 0; x < spaceIndex; x++)
         {

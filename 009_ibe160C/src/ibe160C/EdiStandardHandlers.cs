@@ -640,7 +640,7 @@ sealed class IEd : Stream
     /// Writes s with each delimiter preceded by the release character. A delimiter with no release
     /// character set is an error rather than silent corruption.
     /// </summary>
-    public void x(string s, KI outputFile) {
+    public void x(string s, TextBuilder outputFile) {
       
       if (s == null)
         return;
@@ -914,7 +914,7 @@ sealed class IEd : Stream
     /// space-pads, mode 4 zero-pads after any leading minus. For example, "-5" with width 4 gives
     /// "-005".
     /// </summary>
-    public static void v(IJO cw, string fld, Iub iub, KI kio)
+    public static void v(IJO cw, string fld, Iub iub, TextBuilder kio)
     {
       string t;
 
@@ -962,7 +962,7 @@ sealed class IEd : Stream
       }
     }
 
-    public static void A(int length, char c, KI outputFile) {
+    public static void A(int length, char c, TextBuilder outputFile) {
       while (length-- > 0) {
         outputFile.hg(c);
       }

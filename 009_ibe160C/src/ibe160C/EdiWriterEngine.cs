@@ -1306,7 +1306,7 @@ namespace ibe160C
     /// trailers and counts are known only now.
     /// </summary>
     private void FlushSegment() {
-        var writer = new KI();
+        var writer = new TextBuilder();
         string lineEnding = "";
         Iuv xmlSyntax = null;
         int headerFlag = 0;

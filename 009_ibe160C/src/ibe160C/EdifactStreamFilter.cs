@@ -114,7 +114,7 @@ namespace ibe160C
 						}
 						else
 						{
-							KI builder = new KI(part);
+							TextBuilder builder = new TextBuilder(part);
 							IuI.A(elementSpec.Qt() - part.Length, ' ', builder);
 							part = builder.H();
 							remaining = "";

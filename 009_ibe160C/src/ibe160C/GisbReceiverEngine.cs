@@ -288,7 +288,7 @@ namespace ibe160C
 	#endregion
 	
 
-	public bool Eg( KI thisElem, string attr )
+	public bool Eg( TextBuilder thisElem, string attr )
 	    {
 	      if (Pb.fq(attr, "TransactionId"))
 	        {

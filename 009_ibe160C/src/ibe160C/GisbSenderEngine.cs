@@ -632,7 +632,7 @@ namespace ibe160C
 			}
         }
 
-        public bool Eg(KI target, string name)
+        public bool Eg(TextBuilder target, string name)
         {
             // Only "TransactionId" is handled; any other name returns false.
             if (ibe160C.Pb.fq(name, "TransactionId")) {

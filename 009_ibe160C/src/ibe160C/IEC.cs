@@ -44,7 +44,7 @@ namespace ibe160C {
 			encoder.C(3);
 			encoder.KX(2);
 			String encoded = Pb.Dj(encoder.T());
-			KI result = new KI();
+			TextBuilder result = new TextBuilder();
 			for (i = 0; i < encoded.Length; i++) {
 				char ch = encoded[i];
 				if (ch == '*') {
@@ -120,7 +120,7 @@ namespace ibe160C {
 		/// For example, a folder "A B" is fed to the decoder as "A%20B".
 		/// </summary>
 		private String DecodeName(string folder) {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 
 			for (int i = 0; i < folder.Length; i++) {
 				char ch = folder[i];
@@ -151,7 +151,7 @@ namespace ibe160C {
 			if (text == null) {
 				return null;
 			} else {
-				KI builder = new KI(text.Length);
+				TextBuilder builder = new TextBuilder(text.Length);
 				for (int i = 0; i < text.Length; i++) {
                     char ch = text[i];
                     if (ch > 127) {
@@ -294,8 +294,8 @@ namespace ibe160C {
 		/// Settings with null or empty values are left out. Keys are
 		/// written without escaping, so each key must already be a valid element name.
 		/// </summary>
-		private KI BuildProfile (string root, bool withDataDir) {
-			KI builder = new KI();
+		private TextBuilder BuildProfile (string root, bool withDataDir) {
+			TextBuilder builder = new TextBuilder();
 
 			builder.hg("<" + XmlEncode(root) + ">\n");
 			
@@ -328,7 +328,7 @@ namespace ibe160C {
 		}
 
 		private void SaveSelf () {
-			KI xml = BuildProfile ("MyInfo", false);
+			TextBuilder xml = BuildProfile ("MyInfo", false);
 			byte[] data = Pb.Dy(xml.H());
 			String path = dataDir + OE.o() + "me.cfg";
 			KE stream = null;
@@ -492,7 +492,7 @@ namespace ibe160C {
 				}
 			}
 			
-			KI xml = BuildProfile("PartnerInfo", false);
+			TextBuilder xml = BuildProfile("PartnerInfo", false);
 			byte[] data = Pb.Dy(xml.H());
 			String path = dataDir+OE.o()+folder+OE.o()+"partner.cfg";
 			KE stream = null;
@@ -914,10 +914,10 @@ namespace ibe160C {
 			try {
 				this.OpenProfile(name, true);
 				if (name.Equals("self")) {
-					KI builder = BuildProfile("MyInfo", true);
+					TextBuilder builder = BuildProfile("MyInfo", true);
 					xml = builder.H();
 				} else {
-					KI builder = BuildProfile("PartnerInfo", true);
+					TextBuilder builder = BuildProfile("PartnerInfo", true);
 					xml = builder.H();	
 				}
 			}

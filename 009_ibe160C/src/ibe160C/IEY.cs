@@ -65,7 +65,7 @@ namespace ibe160C
         /// </summary>
         public override string ToString()
         {
-            KI builder = new KI();
+            TextBuilder builder = new TextBuilder();
             for (IEnumerator keys = wx.A(headers); keys.MoveNext(); )
             {
                 String name = (String) keys.Current;

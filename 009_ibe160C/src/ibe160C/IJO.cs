@@ -113,7 +113,7 @@ namespace ibe160C
 			if (this.codes == null)
 				return "";
 
-			KI list = new KI();
+			TextBuilder list = new TextBuilder();
 			// Each code is followed by the separator, including the last one, e.g. codes A and B
 			// with ',' give "A,B,".
 			for (int ix=0; ix < this.codes.j(); ix++) 

@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Owner of a message logger (Ivd): fills in log names and takes logged data.
     internal interface Ifn {
-        bool Eg(KI output, string name);
+        bool Eg(TextBuilder output, string name);
         void Eh(string logType, byte[] data);
     }
 }

@@ -35,7 +35,7 @@ namespace ibe160C {
         public EngineArrayList v() { return GetElements(); }
         public void Qf(object value) { SetUserData(value); }
         public object y() { return GetUserData(); }
-        public void P(Iub delimiters, int start, bool full, KI output) { Write(delimiters, start, full, output); }
+        public void P(Iub delimiters, int start, bool full, TextBuilder output) { Write(delimiters, start, full, output); }
         public void S(Ivw validator, bool ignoreTrailing) { Validate(validator, ignoreTrailing); }
         public void m(ICP schema, Ivw validator) { ValidateAgainstSchema(schema, validator); }
         public void pg(Ivw validator) { ValidateRules(validator); }

@@ -271,7 +271,7 @@ internal sealed partial class IlJ : Ivh {
             );
             // Serializes the last element in full with the given delimiters and stores that text
             // back as the element's own value.
-            KI output = new KI();
+            TextBuilder output = new TextBuilder();
             last.l( delimiters, true, output );
             last.T( output.H() );
         }
@@ -284,7 +284,7 @@ internal sealed partial class IlJ : Ivh {
             IvP components = last.C();
             if( components != null && components.e() > 0 ) {
                 Ivg lastComponent = components.q( components.e() - 1 );
-                KI output = new KI();
+                TextBuilder output = new TextBuilder();
                 lastComponent.A( delimiters, true, output );
                 lastComponent.K( output.H() );
             }
@@ -324,7 +324,7 @@ internal sealed partial class IlJ : Ivh {
         return this.GetName();
     }
 
-    public void Write( Iub delimiters, int start, bool full, KI output ) {
+    public void Write( Iub delimiters, int start, bool full, TextBuilder output ) {
         output.hg( GetTag() );
         int end;
         // Full output writes every element with QM() repetitions. Otherwise trailing elements are

@@ -25,8 +25,8 @@ namespace ibe160C
     private IJh schemaNode;
     private Ivw errorSink;
     private int validationLevel;
-    private KI headerBuffer = new KI();
-    private KI segmentBuffer = new KI();
+    private TextBuilder headerBuffer = new TextBuilder();
+    private TextBuilder segmentBuffer = new TextBuilder();
     /// <summary>
     /// Counter slots: 0 counts segments in the current transaction, 1 counts transactions in the
     /// current group, 2 counts groups in the interchange.

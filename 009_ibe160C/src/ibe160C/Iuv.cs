@@ -576,7 +576,7 @@ namespace ibe160C {
 			return null;
 		}
 
-		public void P(IlJ segment, string lineEnd, bool all, bool codeValues, KI output) {
+		public void P(IlJ segment, string lineEnd, bool all, bool codeValues, TextBuilder output) {
 			bool inMeta = false;
 			string tag = segment.T();
 			string segmentTag = tag;
@@ -747,7 +747,7 @@ namespace ibe160C {
 			};
 		}
 
-		private void WriteComment(string text, string lineEnd, KI output) {
+		private void WriteComment(string text, string lineEnd, TextBuilder output) {
 			if (text != null && text.Length > 0) {
 				output.hg("<!--");
 				EscapeXml(text, output);
@@ -756,7 +756,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void WriteCodeValue(string code, string value, bool codeValues, KI output) {
+		private void WriteCodeValue(string code, string value, bool codeValues, TextBuilder output) {
 			if (descriptionMode == 1) {
 				WriteComment(value, "", output);
 			}
@@ -781,7 +781,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void WriteDescription(string text, KI output) {
+		private void WriteDescription(string text, TextBuilder output) {
 			if (text != null && text.Length > 0) {
 				output.hg(" ");
 				output.hg("desc");
@@ -880,7 +880,7 @@ namespace ibe160C {
 			return segment;
 		}
 
-		private void WriteComposite(KI output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool all, bool codeValues) {
+		private void WriteComposite(TextBuilder output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool all, bool codeValues) {
 			IvA schema = element.v();
 			element.n(elementNameFlag);
 			string name = Iul.o(element.e());
@@ -946,7 +946,7 @@ namespace ibe160C {
 				}
 
 				output.hg(">");
-				KI value = new KI();
+				TextBuilder value = new TextBuilder();
 				if (!isComposite) {
 					EscapeXml(component.l(), value);
 					if (componentSchema != null && (descriptionMode == 1 || codeValues)) {
@@ -983,7 +983,7 @@ namespace ibe160C {
 						}
 
 						output.hg(">");
-						KI subValue = new KI();
+						TextBuilder subValue = new TextBuilder();
 						EscapeXml(subComponent.l(), subValue);
 						if (subSchema != null && (descriptionMode == 1 || codeValues)) {
 							string description = subSchema.n(subComponent.l());
@@ -1014,10 +1014,10 @@ namespace ibe160C {
 			output.hg(lineEnd);
 		}
 
-		private void WriteElement(KI output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool codeValues) {
+		private void WriteElement(TextBuilder output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool codeValues) {
 			IJO schema;
 			string name;
-			KI value;
+			TextBuilder value;
 			string description;
 			if (repeat != -1) {
 				element.o(repeat);
@@ -1047,7 +1047,7 @@ namespace ibe160C {
 				WriteDescription(schema.j(), output);
 			}
 
-			value = new KI();
+			value = new TextBuilder();
 			EscapeXml(element.i(), value);
 			if (value.U() <= 0) {
 				output.hg(schema != null && schema.m() && schema.b() > 0 ? " xsi:nil=\"true\"/>" : "/>");
@@ -1071,7 +1071,7 @@ namespace ibe160C {
 			output.hg(lineEnd);
 		}
 
-		private void WriteDelimiters(KI output) {
+		private void WriteDelimiters(TextBuilder output) {
 			Iub delimiters = j();
 			char release, repetition;
 			string text;
@@ -1117,7 +1117,7 @@ namespace ibe160C {
 			else return name;
 		}
 
-		private static void EscapeXml(string text, KI output) {
+		private static void EscapeXml(string text, TextBuilder output) {
 			int start = 0;
 			int index;
 			for (index = 0; index < text.Length; index++) {
@@ -1156,7 +1156,7 @@ namespace ibe160C {
 		}
 
 		private static string UnescapeXml(string text) {
-			KI output = new KI();
+			TextBuilder output = new TextBuilder();
 			int start = 0;
 			int index;
 			for (index = 0; index < text.Length; index++) {

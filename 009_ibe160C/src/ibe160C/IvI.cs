@@ -49,7 +49,7 @@ namespace ibe160C
 		}
 
 		public string l() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("<?xml version=\"1.0\" standalone=\"yes\"?>\r\n");
 			builder.hg("<EDIINTCertificateExchangeRequest\r\n");
 			builder.hg("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
@@ -73,7 +73,7 @@ namespace ibe160C
 		}
 
 		public string q() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("<?xml version=\"1.0\"?>\r\n");
 			builder.hg("<EDIINTCertificateExchangeResponse\r\n");
 			builder.hg("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");

@@ -194,7 +194,7 @@ namespace ibe160C
 
 		public string pp(bool normalizeIssuer) {
 			this.LoadCertificateInfo(normalizeIssuer);
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("  <TrustRequest>\r\n");
 			builder.hg(this.BuildCertUsage());
 			builder.hg(("    <RespondByDate>" + this.respondByDate.x() + "</RespondByDate>\r\n"));
@@ -213,7 +213,7 @@ namespace ibe160C
 		}
 
 		public string px(bool normalizeIssuer) {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			this.LoadMissingCertificateInfo(normalizeIssuer);
 			builder.hg("  <TrustResponse>\r\n");
 			builder.hg(this.BuildCertStatus());
@@ -249,7 +249,7 @@ namespace ibe160C
 
 		private string BuildCertUsage()
 		{
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			if ((this.certUsage & 1) == 1)
 			{
 				builder.hg("    <CertUsage>tlsClient</CertUsage>\r\n");
@@ -271,7 +271,7 @@ namespace ibe160C
 
 		private string BuildCertStatus()
 		{
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			if (this.certStatus == 0)
 			{
 				builder.hg("    <CertStatus></CertStatus>\r\n");
@@ -396,7 +396,7 @@ namespace ibe160C
 		private string NormalizeDistinguishedName(string name)
 		{
 			string[] parts = Pb.P(name, ",", true, false);
-			var builder = new KI();
+			var builder = new TextBuilder();
 			for (int i = 0; i < parts.Length; i++)
 			{
 				if (i > 0)

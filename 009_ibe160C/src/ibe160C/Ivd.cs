@@ -127,7 +127,7 @@ internal sealed class Ivd : tz {
 		}
 	}
 	private	string ExpandPattern(Ifn owner, string pattern) {
-		KI sb = new KI(), lbuf = new KI();
+		TextBuilder sb = new TextBuilder(), lbuf = new TextBuilder();
 		bool inpct;
 		char[] cbuf;
 		int pos;

@@ -281,7 +281,7 @@ namespace ibe160C {
 		/// line between schemas.
 		/// </summary>
 		private string PrintSchemas() {
-			KI output = new KI();
+			TextBuilder output = new TextBuilder();
 			EngineArrayList loaded = this.schemas.T();
 			for (int index = 0; index < loaded.j(); index++) {
 				object item = loaded.T(index);
@@ -305,7 +305,7 @@ namespace ibe160C {
 			return output.H();
 		}
 		
-		private void PrintNode(int indent, IlP node, KI output) {
+		private void PrintNode(int indent, IlP node, TextBuilder output) {
 			for (int i = 0; i < indent; i++) {
 				output.hg(" ");
 			}

@@ -657,7 +657,7 @@ namespace ibe160C {
 		/// gives "a: 1\r\n". No headers gives an empty string.
 		/// </summary>
 		private string FormatHeaders() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			for (int i = 0; i < headerNames.j(); i++)
 			{
 				builder.hg(headerNames.q(i) + ": " + headerValues.q(i) + "\r\n");

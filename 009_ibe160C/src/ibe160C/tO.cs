@@ -1455,7 +1455,7 @@ namespace ibe160C {
 			xY reader = new xY();
 			reader.x(data);
 			hE signedData = (hE)reader.e.x;
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			int index = 0;
 			while (index < signedData.O.m())
 			{

@@ -1,22 +1,22 @@
 namespace ibe160C {
     // String builder of the engines.
-    internal sealed class KI {
+    internal sealed class TextBuilder {
         private System.Text.StringBuilder text;
 
-        public KI() { text = new System.Text.StringBuilder(); }
+        public TextBuilder() { text = new System.Text.StringBuilder(); }
 
-        public KI(int capacity) { text = new System.Text.StringBuilder(capacity); }
+        public TextBuilder(int capacity) { text = new System.Text.StringBuilder(capacity); }
 
-        public KI(string initial) { text = new System.Text.StringBuilder(initial); }
+        public TextBuilder(string initial) { text = new System.Text.StringBuilder(initial); }
 
         /// <summary>Appends text.</summary>
-        public KI hg(string value) { text.Append(value); return this; }
+        public TextBuilder hg(string value) { text.Append(value); return this; }
 
         /// <summary>Appends a character.</summary>
-        public KI hg(char value) { text.Append(value); return this; }
+        public TextBuilder hg(char value) { text.Append(value); return this; }
 
         /// <summary>Appends the text of an object.</summary>
-        public KI hg(object value) { text.Append(value); return this; }
+        public TextBuilder hg(object value) { text.Append(value); return this; }
 
         /// <summary>The text built.</summary>
         public string H() { return text.ToString(); }
