@@ -39,8 +39,8 @@ public class As2ReceiverTests {
             "Content-Type: multipart/signed; protocol=\"application/pkcs7-signature\"; micalg=sha1; boundary=\"sig\"\r\nDisposition-Notification-To: a@partnera\r\n" +
             "Disposition-Notification-Options: signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha1\r\n");
         engine.SetRequestB(Encoding.ASCII.GetBytes(body));
-        engine.SetSignerCert(new nq(partner.RawData));
-        engine.SetCertificate(new nq(3, receiver.Export(X509ContentType.Pfx, "pw"), "pw", "*"));
+        engine.SetSignerCert(new CertificateObject(partner.RawData));
+        engine.SetCertificate(new CertificateObject(3, receiver.Export(X509ContentType.Pfx, "pw"), "pw", "*"));
         engine.ParseRequest();
         return engine;
     }

@@ -32,9 +32,9 @@ namespace EngineInternal {
 
     /// <summary>A certificate handed between a component and its engine.</summary>
     internal sealed class EngineCertificate {
-        private readonly ibe160C.nq cert;
-        public EngineCertificate(ibe160C.nq cert) { this.cert = cert; }
-        public static implicit operator ibe160C.nq(EngineCertificate value) { return value == null ? null : value.cert; }
+        private readonly ibe160C.CertificateObject cert;
+        public EngineCertificate(ibe160C.CertificateObject cert) { this.cert = cert; }
+        public static implicit operator ibe160C.CertificateObject(EngineCertificate value) { return value == null ? null : value.cert; }
     }
 
     /// <summary>The settings every engine shares: the sync object and the text charset; licensing is never skipped.</summary>

@@ -19,7 +19,7 @@ namespace EngineInternal {
         private string localHost = "";
         private int localPort, timeout, version = 2, nextId;
         private bool keepAlive, sslEnabled, sslAuthenticateClients;
-        private ibe160C.nq sslCert;
+        private ibe160C.CertificateObject sslCert;
 
         public Mllpserver_ex(object owner, object syncRoot) {
             events = owner as IComponentEvents;
@@ -40,7 +40,7 @@ namespace EngineInternal {
         public bool get_SSLEnabled() { return sslEnabled; }
         public void set_SSLEnabled(bool value) { sslEnabled = value; }
         public EngineCertificate get_SSLCert() { return sslCert == null ? null : new EngineCertificate(sslCert); }
-        public void set_SSLCert(ibe160C.nq value) { sslCert = value; }
+        public void set_SSLCert(ibe160C.CertificateObject value) { sslCert = value; }
         public int get_Version() { return version; }
         public void set_Version(int value) {
             if (value != 1 && value != 2) throw new EngineException(1001, "Invalid MLLP version: " + value);

@@ -682,25 +682,25 @@ internal sealed class As1SenderEngine:
         }
     }
 
-	public void SetSSLAcceptServerCert(nq value) {
+	public void SetSSLAcceptServerCert(CertificateObject value) {
         popClient.Tm(value);
 		smtpClient.Tm(value);
     }
 
-	public nq GetSSLAcceptServerCert() {
+	public CertificateObject GetSSLAcceptServerCert() {
         return popClient.vm();
     }
 
-	public void SetSSLCert(nq value) {
+	public void SetSSLCert(CertificateObject value) {
         smtpClient.cR(value); 
 		popClient.cR(value);
     }
 
-	public nq GetSSLCert() {
+	public CertificateObject GetSSLCert() {
         return popClient.cW();
     }
 
-	public nq GetSSLServerCert() {
+	public CertificateObject GetSSLServerCert() {
         return popClient.vQ();
     }
 
@@ -750,7 +750,7 @@ internal sealed class As1SenderEngine:
 
             if (tc1.N)
             {
-                nq oCookie = new nq(2, cra.L, cra.n, cra.B);
+                CertificateObject oCookie = new CertificateObject(2, cra.L, cra.n, cra.B);
                 SetSigningCert(oCookie);
             }
 
@@ -761,7 +761,7 @@ internal sealed class As1SenderEngine:
             else
             {
                 cqn.n().Clear();
-                cqn.n().Add(new nq(Path.Combine(cra.s, tc1.B)));
+                cqn.n().Add(new CertificateObject(Path.Combine(cra.s, tc1.B)));
             }
 
             if (tc1.l)
@@ -773,7 +773,7 @@ internal sealed class As1SenderEngine:
                 }
                 else
                 {
-                    SetReceiptSignerCert(new nq(Path.Combine(cra.s, tc1.v)));
+                    SetReceiptSignerCert(new CertificateObject(Path.Combine(cra.s, tc1.v)));
                 }
             }
             W += "[InSitu.cs] Set all InSitu configuration.";

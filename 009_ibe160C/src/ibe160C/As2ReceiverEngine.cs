@@ -67,16 +67,16 @@ namespace ibe160C {
         private int processingStatus = 32768;
         private bool processChunkedEncoding = false;
         private bool acceptAnySignerCert = false;
-        private nq rolloverCert = null;
-        private nq primaryCert = null;
-        private nq secondaryCert = null;
-        private nq signerCert = null;
-        private nq signerCertSecondary = null;
-        private nq typeOneCert = null;
-        private nq typeTwoCert = null;
-        private nq sslCert = null;
-        private nq sslAcceptServerCert = null;
-        private nq sslAcceptServerCertAlt = null;
+        private CertificateObject rolloverCert = null;
+        private CertificateObject primaryCert = null;
+        private CertificateObject secondaryCert = null;
+        private CertificateObject signerCert = null;
+        private CertificateObject signerCertSecondary = null;
+        private CertificateObject typeOneCert = null;
+        private CertificateObject typeTwoCert = null;
+        private CertificateObject sslCert = null;
+        private CertificateObject sslAcceptServerCert = null;
+        private CertificateObject sslAcceptServerCertAlt = null;
         private int signerCertType = 0;
         private int certificateType = 0;
         private int sslAcceptServerCertType = 0;
@@ -231,7 +231,7 @@ namespace ibe160C {
             errorReportingFlags = value;
         }
 
-        public nq GetCertificate() {
+        public CertificateObject GetCertificate() {
             if (certificateType == 0) {
                 return primaryCert;
             } else if (certificateType == 1) {
@@ -243,7 +243,7 @@ namespace ibe160C {
             }
         }
 
-        public void SetCertificate(nq value) {
+        public void SetCertificate(CertificateObject value) {
             if (!(value == null || value.pb())) {
                 throw new EdiEngineException(223, "Certificate must have a private key.");
             }
@@ -258,22 +258,22 @@ namespace ibe160C {
             }
         }
 
-        public nq GetRolloverCertificate() {
+        public CertificateObject GetRolloverCertificate() {
             return rolloverCert;
         }
 
-        public void SetRolloverCertificate(nq value) {
+        public void SetRolloverCertificate(CertificateObject value) {
             if (!(value == null || value.pb())) {
                 throw new EdiEngineException(223, "RolloverCertificate must have a private key.");
             }
             rolloverCert = value;
         }
 
-        public nq GetSSLCert() {
+        public CertificateObject GetSSLCert() {
             return sslCert;
         }
 
-        public void SetSSLCert(nq value) {
+        public void SetSSLCert(CertificateObject value) {
             if (!(value == null || value.pb())) {
                 throw new EdiEngineException(223, "SSLCert must have a private key.");
             }
@@ -440,7 +440,7 @@ namespace ibe160C {
             return Qw;
         }
 
-        public nq GetSignerCert() {
+        public CertificateObject GetSignerCert() {
             if (signerCertType == 1) {
                 return signerCertSecondary;
             } else {
@@ -448,7 +448,7 @@ namespace ibe160C {
             }
         }
 
-        public void SetSignerCert(nq value) {
+        public void SetSignerCert(CertificateObject value) {
             if (signerCertType == 1) {
                 signerCertSecondary = value;
             } else {
@@ -978,7 +978,7 @@ namespace ibe160C {
             return "";
         }
 
-        public void SetSSLAcceptServerCert(nq value) {
+        public void SetSSLAcceptServerCert(CertificateObject value) {
             if (sslAcceptServerCertType == 1) {
                 sslAcceptServerCertAlt = value;
             } else {
@@ -986,7 +986,7 @@ namespace ibe160C {
             }
         }
 
-        public nq GetSSLAcceptServerCert() {
+        public CertificateObject GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return sslAcceptServerCertAlt;
             } else {
@@ -1661,13 +1661,13 @@ namespace ibe160C {
             }
         }
 
-        private bool IsTrustedSigner(nq cert) {
+        private bool IsTrustedSigner(CertificateObject cert) {
             if (signerCACerts == null || cert == null) {
                 return false;
             }
             for (int i = 0; i < signerCACerts.j(); i++) {
                 string caPath = (string)signerCACerts.T(i);
-                nq caCert = new nq(7, caPath, "", "*");
+                CertificateObject caCert = new CertificateObject(7, caPath, "", "*");
                 try {
                     if (CJ.i(cert.pm(), caCert.pm())) {
                         return true;
@@ -2023,7 +2023,7 @@ namespace ibe160C {
                         if (cpa != null) {
                             StartInSituCapture(ownsStream);
                             if (cpa.n != null && cpa.n != "") {
-                                signerCert = new nq(Path.Combine(inSituRequestDir, cpa.n));
+                                signerCert = new CertificateObject(Path.Combine(inSituRequestDir, cpa.n));
                             }
                         }
                     }

@@ -25,8 +25,8 @@ namespace ibe160C {
         public string cqb = "";
         public int cqc = 0;
         private EngineArrayList attachments = new EngineArrayList();
-        public nq M = null;
-        private nq rolloverReceiptSignerCert = null;
+        public CertificateObject M = null;
+        private CertificateObject rolloverReceiptSignerCert = null;
         private int receiptSignerCertType = 0;
         private string lastMessageId = "";
         public string o = "";
@@ -388,24 +388,24 @@ namespace ibe160C {
             }
             return result;
         }
-        public nq GetReceiptSignerCert() {
+        public CertificateObject GetReceiptSignerCert() {
             if (receiptSignerCertType == 1) {
                 return rolloverReceiptSignerCert;
             } else return M;
         }
-        public void SetReceiptSignerCert(nq cert) {
+        public void SetReceiptSignerCert(CertificateObject cert) {
             if (receiptSignerCertType == 1) {
                 rolloverReceiptSignerCert = cert;
             } else M = cert;
         }
-        public void SetSSLAcceptServerCert(nq cert) {
+        public void SetSSLAcceptServerCert(CertificateObject cert) {
             if (sslAcceptServerCertType == 1) {
                 ags = cert;
             } else {
                 Tm(cert);
             }
         }
-        public nq GetSSLAcceptServerCert() {
+        public CertificateObject GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return ags;
             } else {
@@ -499,20 +499,20 @@ namespace ibe160C {
                 this.SetMDNOptions(cpy);
             }
         }
-        public nq GetSigningCert() {
+        public CertificateObject GetSigningCert() {
             return cqn.T();
         }
-        public nq GetRolloverSigningCert() {
+        public CertificateObject GetRolloverSigningCert() {
             return cqn.F();
         }
         /// <summary>Cert to use for message signing.</summary>
-        public void SetSigningCert(nq cert) {
+        public void SetSigningCert(CertificateObject cert) {
             if (!(cert == null ? true : cert.pb())) {
                 throw new EdiEngineException(223, "SigningCert must have a private key.");
             }
             cqn.n(cert);
         }
-        public void SetRolloverSigningCert(nq cert) {
+        public void SetRolloverSigningCert(CertificateObject cert) {
             if (!(cert == null ? true : cert.pb())) {
                 throw new EdiEngineException(223, "RolloverSigningCert must have a private key.");
             }
@@ -699,7 +699,7 @@ namespace ibe160C {
             IEC partner = new IEC(null, this);
             string message;
             OE sentDir;
-            nq encryptionCert, receiptCert, signingCert, fallbackCert;
+            CertificateObject encryptionCert, receiptCert, signingCert, fallbackCert;
             bool skip = !selfProfile.Equals("") && !partnerProfile.Equals("");
             if (skip) {
                 self.Ka(selfProfile);
@@ -1475,7 +1475,7 @@ namespace ibe160C {
                 W += "[AS2Sender, InSitu] Found an InSitu test request.\r\n";
                 skip = cqz.v == null || !(cqz.v != "");
                 if (!skip) {
-                    M = new nq(System.IO.Path.Combine(XF, cqz.v));
+                    M = new CertificateObject(System.IO.Path.Combine(XF, cqz.v));
                 }
             }
         }

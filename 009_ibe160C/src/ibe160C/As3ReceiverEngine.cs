@@ -444,19 +444,19 @@ internal sealed class As3ReceiverEngine:
         return Q.IsPassive();
     }
 
-	public void SetSSLAcceptServerCert(nq value) {
+	public void SetSSLAcceptServerCert(CertificateObject value) {
         Q.Tm(value);
     }
 
-	public nq GetSSLAcceptServerCert() {
+	public CertificateObject GetSSLAcceptServerCert() {
         return Q.vm();
     }
 
-	public void SetSSLCert(nq value) {
+	public void SetSSLCert(CertificateObject value) {
         Q.cR(value);
     }
 
-	public nq GetSSLServerCert() {
+	public CertificateObject GetSSLServerCert() {
         return Q.vQ();
     }
 

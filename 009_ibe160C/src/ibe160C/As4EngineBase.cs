@@ -68,10 +68,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     protected internal Ivn J = new Ivn();
     protected internal Ivn csq = new Ivn();
     protected internal bool csr = false;
-    private nq certificate = null;
+    private CertificateObject certificate = null;
     private string signatureAlgorithm = "SHA256";
-    private nq partyCertificate = null;
-    private nq signerCertificate = null;
+    private CertificateObject partyCertificate = null;
+    private CertificateObject signerCertificate = null;
     private EngineArrayList additionalItems = new EngineArrayList();
     private bool hasUserMessage = false;
     private bool closeStreamAfterProcessing = true;
@@ -389,11 +389,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return this.additionalItems;
     }
-    public nq GetSigningCert()
+    public CertificateObject GetSigningCert()
     {
         return certificate;
     }
-    public void SetSigningCert(nq value)
+    public void SetSigningCert(CertificateObject value)
     {
         certificate = value;
     }
@@ -448,11 +448,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         this.csn = value;
     }
-    public nq GetCertificate()
+    public CertificateObject GetCertificate()
     {
         return partyCertificate;
     }
-    public void SetCertificate(nq value)
+    public void SetCertificate(CertificateObject value)
     {
         partyCertificate = value;
     }
@@ -680,11 +680,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    public void SetSignerCert(nq value)
+    public void SetSignerCert(CertificateObject value)
     {
         signerCertificate = value;
     }
-    public nq GetSignerCert()
+    public CertificateObject GetSignerCert()
     {
         return signerCertificate;
     }

@@ -18,7 +18,7 @@ namespace ibe160C {
         }
 
         /// <summary>The certificate's DER bytes.</summary>
-        public static byte[] bJ(nq cert) {
+        public static byte[] bJ(CertificateObject cert) {
             return cert.pm();
         }
 
@@ -34,7 +34,7 @@ namespace ibe160C {
         }
 
         /// <summary>The RSA private key of the certificate.</summary>
-        public static object F(nq cert) {
+        public static object F(CertificateObject cert) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
             if (rsa == null) throw new EdiEngineException(194, "The certificate's key is not an RSA key.");
             return rsa.ExportParameters(true);

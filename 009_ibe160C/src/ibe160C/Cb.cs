@@ -29,7 +29,7 @@ namespace ibe160C {
         /// <summary>The thread running the current operation.</summary>
         protected internal System.Threading.Thread aem;
         /// <summary>Second certificate the server may present.</summary>
-        protected internal nq ags;
+        protected internal CertificateObject ags;
         /// <summary>The head of the last request sent.</summary>
         protected internal byte[] ajz = um.X;
         /// <summary>Whether a stream handed in is closed once read (nothing in the built code sets it).</summary>

@@ -24,7 +24,7 @@ namespace ibe160C
             this.type = type;
         }
 
-        public void Add(nq val)
+        public void Add(CertificateObject val)
         {
             certificates.Add(val);
         }

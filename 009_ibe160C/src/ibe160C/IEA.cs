@@ -5,6 +5,6 @@ namespace ibe160C {
         private EngineArrayList certificates = new EngineArrayList();
 
         public void P(string value) { name = value ?? ""; }
-        public void y(nq cert) { certificates.Add(cert); }
+        public void y(CertificateObject cert) { certificates.Add(cert); }
     }
 }

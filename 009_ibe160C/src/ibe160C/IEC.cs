@@ -68,7 +68,7 @@ namespace ibe160C {
 		/// whether the store names an existing file and whether a password is given: file with
 		/// password 2, other with password 3, file without password 8, other without password 9.
 		/// </summary>
-		private nq MakeCert(String storeType, String store, String password, String subject) {
+		private CertificateObject MakeCert(String storeType, String store, String password, String subject) {
 			if (store == null) {
 				return null;
 			} else {
@@ -111,7 +111,7 @@ namespace ibe160C {
 					subject = "*";
 				}
 				
-				return new nq(type, store, password, subject);
+				return new CertificateObject(type, store, password, subject);
 			}
 		}
 
@@ -734,7 +734,7 @@ namespace ibe160C {
 			wx.M(settings, "Organization", value);
 		}
 
-		public nq hG() {
+		public CertificateObject hG() {
 			string storeType = (string)wx.M(settings, "EncryptionCertStoreType");
 			string subject = (string)wx.M(settings, "EncryptionCertSubject");
 			string store = (string)wx.M(settings, "EncryptionCert");
@@ -749,14 +749,14 @@ namespace ibe160C {
 		/// <summary>
 		/// The store type is saved as its integer text, so MakeCert can parse it back on load.
 		/// </summary>
-		public void Kv(nq cert) {
+		public void Kv(CertificateObject cert) {
 			wx.M(settings, "EncryptionCertStoreType", "" + cert.r());
 			wx.M(settings, "EncryptionCert", Pb.Dj(cert.T()));
 			wx.M(settings, "EncryptionCertPassword", cert.b());
 			wx.M(settings, "EncryptionCertSubject", cert.pT());
 		}
 
-		public nq hC() {
+		public CertificateObject hC() {
 			string storeType = (string)wx.M(settings, "SigningCertStoreType");
 			string subject = (string)wx.M(settings, "SigningCertSubject");
 			string store = (string)wx.M(settings, "SigningCert");
@@ -768,14 +768,14 @@ namespace ibe160C {
 			}
 		}
 		
-		public void Ks(nq cert) {
+		public void Ks(CertificateObject cert) {
 			wx.M(settings, "SigningCertStoreType", "" + cert.r());
 			wx.M(settings, "SigningCert", Pb.Dj(cert.T()));
 			wx.M(settings, "SigningCertPassword", cert.b());
 			wx.M(settings, "SigningCertSubject", cert.pT());
 		}
 		
-		public nq hS() {
+		public CertificateObject hS() {
 			string storeType = (string)wx.M(settings, "SSLCertStoreType");
 			string subject = (string)wx.M(settings, "SSLCertSubject");
 			string store = (string)wx.M(settings, "SSLCert");
@@ -786,7 +786,7 @@ namespace ibe160C {
 				return MakeCert(storeType, store, password, subject);
 			}
 		}
-		public void Km(nq cert) {
+		public void Km(CertificateObject cert) {
 			wx.M(settings, "SSLCertStoreType", "" + cert.r());
 			wx.M(settings, "SSLCert", Pb.Dj(cert.T()));
 			wx.M(settings, "SSLCertPassword", cert.b());

@@ -4,9 +4,9 @@ namespace ibe160C {
     using System.Security.Cryptography;
 
     internal sealed class IEK : um {
-        private nq signerCert;
-        private nq decryptionCert;
-        private nq signingCert;
+        private CertificateObject signerCert;
+        private CertificateObject decryptionCert;
+        private CertificateObject signingCert;
         private int state;
         private int logLevel = 1;
         private byte[] headerBytes = um.X;
@@ -162,19 +162,19 @@ namespace ibe160C {
             this.encryptionTokenFormat = p;
         }
 
-        public nq pQ() {
+        public CertificateObject pQ() {
             return this.decryptionCert;
         }
 
-        public void d(nq p) {
+        public void d(CertificateObject p) {
             this.decryptionCert = p;
         }
 
-        public nq pp() {
+        public CertificateObject pp() {
             return this.signerCert;
         }
 
-        public void Z(nq p) {
+        public void Z(CertificateObject p) {
             this.signerCert = p;
         }
 
@@ -717,8 +717,8 @@ namespace ibe160C {
             return false;
         }
 
-        private nq GetSigningCert() {
-            nq p = this.VE();
+        private CertificateObject GetSigningCert() {
+            CertificateObject p = this.VE();
             if (((p == null) && (this.pV() == false))) {
                 p = this.pQ();
             }
@@ -866,7 +866,7 @@ namespace ibe160C {
             int i = 0;
             while ((i < this.signerCACerts.j())) {
                 string certText = ((string) (this.signerCACerts.T(i)));
-                nq cert = new nq(7, certText, "", "*");
+                CertificateObject cert = new CertificateObject(7, certText, "", "*");
                 p.Add (cert);
                 i = (i + 1);
             }
@@ -981,7 +981,7 @@ namespace ibe160C {
                             string serial = IEt.e(encryptedKey, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");
                             string message = "Cannot decrypt key. This may indicate the incorrect certificate is specified.";
                             if( (Pb.Dp(issuer) == false) ) {
-                                nq cert = this.pQ();
+                                CertificateObject cert = this.pQ();
                                 if( (issuer.Equals(cert.pI()) == false) ) {
                                     message = (message + (" The required certificate\'s issuer is: \'" + (issuer + ("\' but the specified certificate\'s issuer is \'" + (cert.pI() + "\'.")))));
                                 }
@@ -1390,11 +1390,11 @@ namespace ibe160C {
             }
         }
 
-        public nq VE() {
+        public CertificateObject VE() {
             return this.signingCert;
         }
 
-        public void Sx(nq p) {
+        public void Sx(CertificateObject p) {
             this.signingCert = p;
         }
 
@@ -1426,7 +1426,7 @@ namespace ibe160C {
             return hash;
         }
 
-        private string TransformSignedInfo(string p,  string i,  string ie,  string ib,  nq ic) {
+        private string TransformSignedInfo(string p,  string i,  string ie,  string ib,  CertificateObject ic) {
             this.LogDebug(("TransformSignature, transform=" + p));
             this.LogDebug(("TransformSignature, pref=" + i));
             string transformed = null;
@@ -1538,7 +1538,7 @@ namespace ibe160C {
             this.rootSoap.K (this.charset);
             partWriter.x(this.rootSoap);
             partWriter.F();
-            nq certificate = this.GetSigningCert();
+            CertificateObject certificate = this.GetSigningCert();
             if( (firstPass == false) ) {
                 this.parser.OQ();
                 this.parser.Qr(true);
@@ -1738,7 +1738,7 @@ namespace ibe160C {
                         }
                         index = (index + 1);
                     }
-                    nq recipientCert = ((nq)(this.recipientCerts.T(0)));
+                    CertificateObject recipientCert = ((CertificateObject)(this.recipientCerts.T(0)));
                     TextValue digestUri = new TextValue ();
                     new IAx().j(this.keyEncryptionDigest, digestUri);
                     if( (digestUri.w() == 0) ) {
@@ -1821,7 +1821,7 @@ namespace ibe160C {
             this.BuildRootSoap(security.ToString(), encryptedHeader, encryptedBody, ib, ic);
         }
 
-        private void AddBinaryToken(string p,  string i,  nq ie) {
+        private void AddBinaryToken(string p,  string i,  CertificateObject ie) {
             this.tokenIds.Add (p);
             this.tokenValueTypes.Add (i);
             byte[] encoded = ie.pm();
@@ -2048,7 +2048,7 @@ namespace ibe160C {
             return result.x();
         }
 
-        private nq FindReferencedCert(qO p) {
+        private CertificateObject FindReferencedCert(qO p) {
             qO reference = IEt.C(p, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             if( (reference == null) ) {
                 return null;
@@ -2088,10 +2088,10 @@ namespace ibe160C {
             }
             byte[] data = Pb.j(tokenValue);
             if( ("http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509PKIPathv1".Equals(valueType) == true) ) {
-                nq pathCert = new nq(7, CJ.bg(data), "", "*");
+                CertificateObject pathCert = new CertificateObject(7, CJ.bg(data), "", "*");
                 return pathCert;
             }
-            nq cert = new nq(data);
+            CertificateObject cert = new CertificateObject(data);
             return cert;
         }
 
@@ -2100,7 +2100,7 @@ namespace ibe160C {
             qO keyInfo = IEt.C(encryptedKey, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             this.LogDebug("Recipient Key info:");
             this.LogDebug(this.parser.q(keyInfo.bbv, keyInfo.bbw));
-            nq cert = this.FindReferencedCert(keyInfo);
+            CertificateObject cert = this.FindReferencedCert(keyInfo);
             if( (this.owner != null) ) {
                 string issuer = IEt.e(keyInfo, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                 string serial = IEt.e(keyInfo, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");
@@ -2115,7 +2115,7 @@ namespace ibe160C {
         private void NotifySignerInfo(qO p) {
             this.LogDebug("Signer Key info:");
             this.LogDebug(this.parser.q(p.bbv, p.bbw));
-            nq cert = this.FindReferencedCert(p);
+            CertificateObject cert = this.FindReferencedCert(p);
             if( (this.owner != null) ) {
                 string issuer = IEt.e(p, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                 string serial = IEt.e(p, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");

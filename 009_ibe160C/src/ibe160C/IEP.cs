@@ -76,9 +76,9 @@ namespace ibe160C {
 		public bool i() { return requireSignature; }
 		public void m(bool value) { requireSignature = value; }
 		public string v() { return crypto.F(); }
-		public nq K() { if (crypto.oE().j() == 0) return null; else return (nq)crypto.oE().q(0); }
-		public nq A() { return crypto.m(); }
-		public nq n() { return crypto.i(); }
+		public CertificateObject K() { if (crypto.oE().j() == 0) return null; else return (CertificateObject)crypto.oE().q(0); }
+		public CertificateObject A() { return crypto.m(); }
+		public CertificateObject n() { return crypto.i(); }
 		public string l() { return crypto.og(); }
 		public bool r() { return crypto.oX(); }
 		public void x(bool value) { crypto.Z(value); }
@@ -139,7 +139,7 @@ namespace ibe160C {
 			encryptionType = value;
 		}
 		public void o(string value) { crypto.d(value); }
-		public void H(nq value) {
+		public void H(CertificateObject value) {
 			crypto.oE().Clear();
 			if (value != null) {
 				crypto.oE().K(value);
@@ -149,13 +149,13 @@ namespace ibe160C {
 		/// A signing certificate must carry a private key; null is allowed and turns signing off,
 		/// since the build steps sign only when A() is not null
 		/// </summary>
-		public void n(nq value) {
+		public void n(CertificateObject value) {
 			if (value != null && !value.pb()) {
 				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			crypto.w(value);
 		}
-		public void i(nq value) { crypto.v(value); }
+		public void i(CertificateObject value) { crypto.v(value); }
 		public void F(string value) { crypto.y(value); }
 		public void w(string value) {
 			if (!Pb.Dp(value))
@@ -602,9 +602,9 @@ namespace ibe160C {
 			httpEntity.U();
 			messageEntity.U();
 			crypto.C();
-			n((nq)null);
-			i((nq)null);
-			H((nq)null);
+			n((CertificateObject)null);
+			i((CertificateObject)null);
+			H((CertificateObject)null);
 			preambleHeader.OQ();
 			deliveryHeader.OQ();
 			serviceHeader.OQ();

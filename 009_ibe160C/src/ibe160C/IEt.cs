@@ -177,7 +177,7 @@ namespace ibe160C {
         }
 
         /// <summary>Base64 RSA signature of the canonical SignedInfo with the certificate's private key.</summary>
-        public static string T(string signedInfo, nq cert, string signatureMethod) {
+        public static string T(string signedInfo, CertificateObject cert, string signatureMethod) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
             if (rsa == null) throw new EdiEngineException(1230, "The signing certificate has no RSA private key.");
             string hash = DigestName(signatureMethod).ToUpper();
@@ -185,7 +185,7 @@ namespace ibe160C {
         }
 
         /// <summary>Checks a Base64 RSA signature of the canonical SignedInfo with the certificate's public key.</summary>
-        public static void e(string signedInfo, nq cert, string signatureMethod, string signatureValue) {
+        public static void e(string signedInfo, CertificateObject cert, string signatureMethod, string signatureValue) {
             if (cert == null || cert.Cert() == null) throw new EdiEngineException(1231, "No certificate to verify the signature with.");
             System.Security.Cryptography.RSA rsa = cert.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
             string hash = DigestName(signatureMethod).ToUpper();
@@ -228,7 +228,7 @@ namespace ibe160C {
         }
 
         /// <summary>A wsse:KeyInfo with a SecurityTokenReference (1: the issuer and serial, 2: the key identifier, else: a direct reference).</summary>
-        public static string Q(int type, string signatureId, string strId, string wssePrefix, string wsuPrefix, nq cert, string tokenReference, bool normalize) {
+        public static string Q(int type, string signatureId, string strId, string wssePrefix, string wsuPrefix, CertificateObject cert, string tokenReference, bool normalize) {
             string reference;
             if (type == 1) reference = "<ds:X509Data><ds:X509IssuerSerial><ds:X509IssuerName>" + System.Security.SecurityElement.Escape(cert.pI()) + "</ds:X509IssuerName><ds:X509SerialNumber>"
                 + new EA(1, Pb.DG(cert.xa())).ToString() + "</ds:X509SerialNumber></ds:X509IssuerSerial></ds:X509Data>";
@@ -346,14 +346,14 @@ namespace ibe160C {
         }
 
         /// <summary>Base64 of the key encrypted for the recipient certificate.</summary>
-        public static string j(ur key, string algorithm, string digest, string mgf, nq recipient, string oaepParams) {
+        public static string j(ur key, string algorithm, string digest, string mgf, CertificateObject recipient, string oaepParams) {
             System.Security.Cryptography.RSA rsa = recipient.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
             if (rsa == null) throw new EdiEngineException(1235, "The recipient certificate has no RSA key.");
             return System.Convert.ToBase64String(rsa.Encrypt(key.m(), Padding(algorithm, digest)));
         }
 
         /// <summary>Decrypts a Base64 encrypted key with the certificate's private key into key.</summary>
-        public static void w(string cipherValue, string digest, nq cert, string mgf, string oaepParams, ur key) {
+        public static void w(string cipherValue, string digest, CertificateObject cert, string mgf, string oaepParams, ur key) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
             if (rsa == null) throw new EdiEngineException(1235, "The decryption certificate has no RSA private key.");
             string algorithm = Pb.Dp(digest) && Pb.Dp(mgf) ? "rsa-1_5" : "rsa-oaep";

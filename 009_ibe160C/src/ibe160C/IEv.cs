@@ -71,7 +71,7 @@ namespace ibe160C {
 						// certificate object. For example, "MIIB..." becomes a BEGIN CERTIFICATE
 						// line, "MIIB..." and an END CERTIFICATE line.
 						certData = "-----BEGIN CERTIFICATE-----\r\n" + certData + "\r\n-----END CERTIFICATE-----";
-						nq cert = new nq(9, certData, "", "*");
+						CertificateObject cert = new CertificateObject(9, certData, "", "*");
 						tspService.y(cert);
 						allCAList.Add(cert);
 						certPos++;
@@ -89,7 +89,7 @@ namespace ibe160C {
 		/// failing. Otherwise expiry is checked before the chain, so an expired certificate never
 		/// reaches the chain build.
 		/// </summary>
-		public static void U(nq cert, EngineArrayList trustedCAs) {
+		public static void U(CertificateObject cert, EngineArrayList trustedCAs) {
 			if (cert == null) {
 				return;
 			} else {
@@ -156,7 +156,7 @@ namespace ibe160C {
 				requestedBy = "*";
 			}
 
-			nq x509 = new nq(certType, cert, "", requestedBy);
+			CertificateObject x509 = new CertificateObject(certType, cert, "", requestedBy);
 			byte[] certBytes = x509.pm();
 			string filename = "";
 			if (certType == 8) {
@@ -244,13 +244,13 @@ namespace ibe160C {
 		/// thumbprints as a separate step. Every failure, including the ones thrown here, is
 		/// rewrapped as error 690 with only the message kept.
 		/// </summary>
-		private static void isTrustedAuthority(nq cert, EngineArrayList trustedCAs) {
+		private static void isTrustedAuthority(CertificateObject cert, EngineArrayList trustedCAs) {
 			try {
 				X509Certificate2 cert2 = getX509Cert(cert);
 				X509Chain chain = new X509Chain(false);
 				EngineArrayList allCAList = new EngineArrayList();
 				for (int i = 0; i < trustedCAs.Count; i++) {
-					X509Certificate2 tc = getX509Cert((nq)trustedCAs.T(i));
+					X509Certificate2 tc = getX509Cert((CertificateObject)trustedCAs.T(i));
 					chain.ChainPolicy.ExtraStore.Add(tc);
 					allCAList.Add(tc.Thumbprint);
 				}
@@ -291,7 +291,7 @@ namespace ibe160C {
 		/// listed types are converted with Pb.Dj before loading, and all other types are loaded as
 		/// raw bytes.
 		/// </summary>
-		private static X509Certificate2 getX509Cert(nq cert) {
+		private static X509Certificate2 getX509Cert(CertificateObject cert) {
 			IntPtr handle = IntPtr.Zero;
 			try {
 				handle = cert.xI();

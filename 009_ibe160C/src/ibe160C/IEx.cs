@@ -86,7 +86,7 @@ namespace ibe160C {
 			return message.v();
 		}
 
-		public nq m() {
+		public CertificateObject m() {
 			return message.n();
 		}
 
@@ -94,11 +94,11 @@ namespace ibe160C {
 			return tK.H(message.l());
 		}
 
-		public nq H() {
+		public CertificateObject H() {
 			return message.A();
 		}
 
-		public nq P() {
+		public CertificateObject P() {
 			return message.K();
 		}
 
@@ -270,15 +270,15 @@ namespace ibe160C {
 			message.o(value);
 		}
 
-		public void P(nq value) {
+		public void P(CertificateObject value) {
 			message.i(value);
 		}
 
-		public void b(nq value) {
+		public void b(CertificateObject value) {
 			message.n(value);
 		}
 
-		public void G(nq value) {
+		public void G(CertificateObject value) {
 			message.H(value);
 		}
 

@@ -483,19 +483,19 @@ namespace ibe160C {
 			return http.IsPassive();
 		}
 
-		public void TQ(nq value) {
+		public void TQ(CertificateObject value) {
 			http.Tm(value);
 		}
 
-		public nq kT() {
+		public CertificateObject kT() {
 			return http.vm();
 		}
 
-		public void TV(nq value) {
+		public void TV(CertificateObject value) {
 			http.cR(value);
 		}
 
-		public nq kG() {
+		public CertificateObject kG() {
 			return http.cW();
 		}
 

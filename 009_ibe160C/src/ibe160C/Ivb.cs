@@ -112,8 +112,8 @@ namespace ibe160C
 			this.certStore = this.certificateData;
 			this.certStoreType = 12;
 			this.certStorePassword = "";
-			nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
-			nq[] certs = cert.o();
+			CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+			CertificateObject[] certs = cert.o();
 			bool found = false;
 			string listed = "";
 			for (int index = 0; index < certs.Length; index++)
@@ -124,7 +124,7 @@ namespace ibe160C
 				if (this.SerialNumbersMatch(serial, this.K()) && this.DistinguishedNamesMatch(issuer, this.x())) {
 					found = true;
 					this.certSubject = certs[index].pT();
-					cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+					cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					if (this.TryStoreCertificate(storeName, cert.pm())) {
 						this.certStoreType = 8;
 						this.certStore = Pb.Dy(storeName);
@@ -349,7 +349,7 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+				CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 				this.certificateData = cert.px();
 				this.issuerName.H((normalizeIssuer ? this.NormalizeDistinguishedName(cert.pI()) : cert.pI()));
 				this.serialNumber.H(Ivb.pj(cert.xa()));
@@ -368,17 +368,17 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = null;
+				CertificateObject cert = null;
 				if (this.issuerName.w() == 0)
 				{
-					cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+					cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					this.issuerName.H((normalizeIssuer ? this.NormalizeDistinguishedName(cert.pI()) : cert.pI()));
 				}
 				if (this.serialNumber.w() == 0)
 				{
 					if (cert == null)
 					{
-						cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+						cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					}
 					this.serialNumber.H(Ivb.pj(cert.xa()));
 				}
@@ -561,7 +561,7 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+				CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 				return cert.px().Length > 0;
 			}
 			catch (Exception)

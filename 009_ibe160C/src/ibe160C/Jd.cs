@@ -16,9 +16,9 @@ namespace ibe160C {
         private int remotePort = 0;
         private bool sslEnabled = false;
         private Yl firewall = null;
-        private nq sslAcceptServerCert = null;
-        private nq sslCert = null;
-        private nq sslServerCert = null;
+        private CertificateObject sslAcceptServerCert = null;
+        private CertificateObject sslCert = null;
+        private CertificateObject sslServerCert = null;
         private TcpClient client = null;
         private System.IO.Stream stream = null;
         private bool interrupted = false;
@@ -48,11 +48,11 @@ namespace ibe160C {
         public void SetSSLEnabled(bool value) { sslEnabled = value; }
         public Yl oo() { return firewall; }
         public void Bx(Yl value) { firewall = value; }
-        public nq vm() { return sslAcceptServerCert; }
-        public void Tm(nq value) { sslAcceptServerCert = value; }
-        public nq cW() { return sslCert; }
-        public void cR(nq value) { sslCert = value; }
-        public nq vQ() { return sslServerCert; }
+        public CertificateObject vm() { return sslAcceptServerCert; }
+        public void Tm(CertificateObject value) { sslAcceptServerCert = value; }
+        public CertificateObject cW() { return sslCert; }
+        public void cR(CertificateObject value) { sslCert = value; }
+        public CertificateObject vQ() { return sslServerCert; }
 
         /// <summary>The object sends and events synchronize on.</summary>
         public object adf() { return base.adf; }
@@ -109,7 +109,7 @@ namespace ibe160C {
         }
 
         private bool AcceptServerCert(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors errors) {
-            sslServerCert = new nq(cert.GetRawCertData());
+            sslServerCert = new CertificateObject(cert.GetRawCertData());
             if (errors == SslPolicyErrors.None) return true;
             return sslAcceptServerCert != null && sslAcceptServerCert.R() == sslServerCert.R();
         }

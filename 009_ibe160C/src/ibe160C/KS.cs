@@ -40,7 +40,7 @@ namespace ibe160C {
             if (signers == null || signers.j() == 0) throw new EdiEngineException(202, "No signing certificate specified.");
             System.Security.Cryptography.Pkcs.SignedCms cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), !attached);
             for (int i = 0; i < signers.j(); i++) {
-                nq cert = signers.q(i) as nq;
+                CertificateObject cert = signers.q(i) as CertificateObject;
                 if (cert == null || cert.Cert() == null) continue;
                 if (!cert.pb()) throw new EdiEngineException(223, "The signing certificate has no private key.");
                 System.Security.Cryptography.Pkcs.CmsSigner signer = new System.Security.Cryptography.Pkcs.CmsSigner(cert.Cert());

@@ -7,13 +7,13 @@ namespace ibe160C {
         public void K(EngineArrayList certificates) { authorities = certificates ?? new EngineArrayList(); }
 
         /// <summary>0 when the certificate chains to one of the CA certificates (or none were given), else an error code.</summary>
-        public int U(nq cert) {
+        public int U(CertificateObject cert) {
             if (cert == null || cert.Cert() == null) return 1;
             if (authorities.j() == 0) return 0;
             for (int i = 0; i < authorities.j(); i++) {
                 try {
                     object item = authorities.q(i);
-                    nq ca = item as nq ?? new nq(7, item.ToString(), "", "*");
+                    CertificateObject ca = item as CertificateObject ?? new CertificateObject(7, item.ToString(), "", "*");
                     if (CJ.i(cert.pm(), ca.pm())) return 0;
                 } catch (System.Exception) {
                 }

@@ -50,12 +50,12 @@ namespace ibe160C
 		private KE outputFile = null;
 
 		// Partner certificates.
-		private nq fileEncryptCert = null;
-		private nq fileVerifyCert = null;
-		private nq receiptVerifyCert = null;
-		private nq authRecipientCert = null;
-		private nq extraEncryptCert = null;
-		private nq extraVerifyCert = null;
+		private CertificateObject fileEncryptCert = null;
+		private CertificateObject fileVerifyCert = null;
+		private CertificateObject receiptVerifyCert = null;
+		private CertificateObject authRecipientCert = null;
+		private CertificateObject extraEncryptCert = null;
+		private CertificateObject extraVerifyCert = null;
 
 		// Local certificate stores.
 		private string decryptCertStore = null;
@@ -124,28 +124,28 @@ namespace ibe160C
 		public int d() { return certIndex; }
 		public void x(int index) { certIndex = index; }
 
-		public nq K(int index)
+		public CertificateObject K(int index)
 		{
-			nq cert = null;
+			CertificateObject cert = null;
 			switch (index)
 			{
 				case 0:
-					if (authCertStore != null) cert = new nq(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
+					if (authCertStore != null) cert = new CertificateObject(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
 					break;
 				case 1:
-					if (authCertStore != null) cert = new nq(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
+					if (authCertStore != null) cert = new CertificateObject(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
 					break;
 				case 2:
-					if (decryptCertStore != null) cert = new nq(decryptCertStoreType, decryptCertStore, decryptCertStorePassword, decryptCertSubject);
+					if (decryptCertStore != null) cert = new CertificateObject(decryptCertStoreType, decryptCertStore, decryptCertStorePassword, decryptCertSubject);
 					break;
 				case 3:
-					if (signCertStore != null) cert = new nq(signCertStoreType, signCertStore, signCertStorePassword, signCertSubject);
+					if (signCertStore != null) cert = new CertificateObject(signCertStoreType, signCertStore, signCertStorePassword, signCertSubject);
 					break;
 				case 4:
-					if (receiptCertStore != null) cert = new nq(receiptCertStoreType, receiptCertStore, receiptCertStorePassword, receiptCertSubject);
+					if (receiptCertStore != null) cert = new CertificateObject(receiptCertStoreType, receiptCertStore, receiptCertStorePassword, receiptCertSubject);
 					break;
 				case 10:
-					if (extraCertStore != null) cert = new nq(extraCertStoreType, extraCertStore, extraCertStorePassword, extraCertSubject);
+					if (extraCertStore != null) cert = new CertificateObject(extraCertStoreType, extraCertStore, extraCertStorePassword, extraCertSubject);
 					break;
 			}
 
@@ -294,7 +294,7 @@ namespace ibe160C
 
 		public bool i() { return isSpeaker && state == 2; }
 
-		public void KF(nq cert)
+		public void KF(CertificateObject cert)
 		{
 			if (parentClass == null) return;
 			parentClass.U(cert);
@@ -329,7 +329,7 @@ namespace ibe160C
 		public void KW(string subject)
 		{
 			recipientCertSubject = subject;
-			nq cert = new nq(recipientCertStoreType, recipientCertStore, recipientCertStorePassword, recipientCertSubject);
+			CertificateObject cert = new CertificateObject(recipientCertStoreType, recipientCertStore, recipientCertStorePassword, recipientCertSubject);
 			KF(cert);
 			recipientCertSubject = cert.pT();
 		}
@@ -1453,13 +1453,13 @@ namespace ibe160C
 						break;
 					case 69:
 						{
-							nq receiptCert = UseSignedReceipt() ? K(4) : null;
+							CertificateObject receiptCert = UseSignedReceipt() ? K(4) : null;
 							outgoingReceipt.WriteEerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}
 					case 78:
 						{
-							nq receiptCert = UseSignedReceipt() ? K(4) : null;
+							CertificateObject receiptCert = UseSignedReceipt() ? K(4) : null;
 							outgoingReceipt.WriteNerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}

@@ -300,7 +300,7 @@ namespace ibe160C
             fileHash = startFile.GetFileHash();
         }
 
-        public void WriteEerp(OftpPacket pkt, int level, nq esid, Object encrypter, bool isSigner)
+        public void WriteEerp(OftpPacket pkt, int level, CertificateObject esid, Object encrypter, bool isSigner)
         {
             pkt.WriteString("E");
             pkt.WriteField(virtualFileName, 26, "Virtual File Name");
@@ -374,7 +374,7 @@ namespace ibe160C
         /// <summary>
         /// Writes a negative end response to the packet.
         /// </summary>
-        public void WriteNerp(OftpPacket pkt, int level, nq esid, Object encrypter, bool isSigner)
+        public void WriteNerp(OftpPacket pkt, int level, CertificateObject esid, Object encrypter, bool isSigner)
         {
             if (creator.Length == 0)
                 creator = originator;

@@ -17,7 +17,7 @@ namespace ibe160C {
         private int certificateType, recipientCertificateType, followRedirects;
         private int exchangeCertStoreType = 8;
         private string exchangeCertSubject = "*";
-        private readonly System.Collections.Generic.Dictionary<int, nq> certificates = new System.Collections.Generic.Dictionary<int, nq>();
+        private readonly System.Collections.Generic.Dictionary<int, CertificateObject> certificates = new System.Collections.Generic.Dictionary<int, CertificateObject>();
         private EngineArrayList trustedCerts = new EngineArrayList();
         /// <summary>Whether a stream a connection sends from is closed once sent.</summary>
         protected internal bool afs = true;
@@ -39,22 +39,22 @@ namespace ibe160C {
         public EngineArrayList GetTrustedCerts() { return trustedCerts; }
 
         /// <summary>The certificate of the current CertificateType (0: the one for every use).</summary>
-        public nq GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }
+        public CertificateObject GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }
 
-        public void SetCertificate(nq value) {
+        public void SetCertificate(CertificateObject value) {
             if (value != null) U(value);
             if (certificateType == 0) foreach (int type in new int[] { 1, 2, 3, 4 }) certificates[type] = value;
             else certificates[certificateType] = value;
         }
 
         /// <summary>The certificate for a use (1 authentication, 2 decryption, 3 signing, 4 receipts, 10 extra).</summary>
-        public nq o(int type) {
-            nq cert;
+        public CertificateObject o(int type) {
+            CertificateObject cert;
             return certificates.TryGetValue(type == 0 ? 1 : type, out cert) ? cert : null;
         }
 
         /// <summary>Checks a certificate against TrustedCerts (none: any passes); an untrusted one fails (690) or is reported.</summary>
-        public void U(nq cert) {
+        public void U(CertificateObject cert) {
             try {
                 IEv.U(cert, trustedCerts);
             } catch (EdiEngineException ex) {

@@ -34,11 +34,11 @@ namespace ibe160C {
 		/// </summary>
 		private IEP response = null;
 
-		private nq certificate = null;
+		private CertificateObject certificate = null;
 
-		private nq signerCert = null;
+		private CertificateObject signerCert = null;
 
-		private nq responseCert = null;
+		private CertificateObject responseCert = null;
 
 		/// <summary>
 		/// When true, Post signs with signerCert. When false, it uses certificate, which is also the
@@ -96,19 +96,19 @@ namespace ibe160C {
 			return message.v();
 		}
 
-		public nq GetCertificate() {
+		public CertificateObject GetCertificate() {
 			return certificate;
 		}
 
-		public nq GetRecipientCert() {
+		public CertificateObject GetRecipientCert() {
 			return message.K();
 		}
 
-		public nq GetReceiptSignerCert() {
+		public CertificateObject GetReceiptSignerCert() {
 			return responseCert;
 		}
 
-		public nq GetSignerCert() {
+		public CertificateObject GetSignerCert() {
 			return signerCert;
 		}
 
@@ -311,22 +311,22 @@ namespace ibe160C {
 		/// Null is allowed and clears the certificate. A non-null certificate must have a private
 		/// key (error 223), because it is used to decrypt and possibly to sign.
 		/// </summary>
-		public void SetCertificate(nq value) {
+		public void SetCertificate(CertificateObject value) {
 			if (!(value == null ? true : value.pb())) {
 				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			certificate = value;
 		}
 
-		public void SetRecipientCert(nq value) {
+		public void SetRecipientCert(CertificateObject value) {
 			message.H(value);
 		}
 
-		public void SetReceiptSignerCert(nq value) {
+		public void SetReceiptSignerCert(CertificateObject value) {
 			responseCert = value;
 		}
 
-		public void SetSignerCert(nq value) {
+		public void SetSignerCert(CertificateObject value) {
 			if (!(value == null ? true : value.pb())) {
 				throw new EdiEngineException(223, "SignerCert must have a private key.");
 			}

@@ -77,15 +77,15 @@ namespace ibe160C
 			recipientCerts = recipCert;
 		}
 
-		public nq T() {
-			return signerCerts.j() > 0 ? (nq)signerCerts.T(0) : null;
+		public CertificateObject T() {
+			return signerCerts.j() > 0 ? (CertificateObject)signerCerts.T(0) : null;
 		}
 
-		public nq F() {
-			return signerCerts.j() > 1 ? (nq)signerCerts.T(1) : null;
+		public CertificateObject F() {
+			return signerCerts.j() > 1 ? (CertificateObject)signerCerts.T(1) : null;
 		}
 
-		public void S(nq senderCert) {
+		public void S(CertificateObject senderCert) {
 			if (senderCert != null) {
 				while (signerCerts.j() < 2) {
 					signerCerts.Add(null);
@@ -94,7 +94,7 @@ namespace ibe160C
 			}
 		}
 
-		public void n(nq senderCert) {
+		public void n(CertificateObject senderCert) {
 			if (senderCert != null) {
 				if (signerCerts.j() == 0) signerCerts.Add(senderCert); else signerCerts.x(senderCert, 0);
 			}
@@ -312,7 +312,7 @@ namespace ibe160C
 			if (encReg) {
 				byte[][] certs = new byte[recipientCerts.j()][];
 				for (int j = 0; j < recipientCerts.j(); j++) {
-					certs[j] = ((nq)recipientCerts.q(j)).pm();
+					certs[j] = ((CertificateObject)recipientCerts.q(j)).pm();
 				}
 				strm = new tI(strm, outerHeaders, certs, recipientCerts.j(), encryptionAlgorithm, keyLength, encryptOption, certOption, encryptionHash, encryptionSetting1, encryptionSetting2);
 

@@ -33,7 +33,7 @@ namespace ibe160C
 		private bool requireOaep = false;
 		private ByteBuffer blockBuffer = new ByteBuffer();
 
-		internal tl(Kt component, tJ output, nq cert, string recipientCert, string recipientCertAlt, bool useKeyDecrypt) 
+		internal tl(Kt component, tJ output, CertificateObject cert, string recipientCert, string recipientCertAlt, bool useKeyDecrypt) 
 		{
 			this.component = component;
 			this.output = output;
@@ -67,7 +67,7 @@ namespace ibe160C
 				throw new EdiEngineException(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
 			}
 		}
-		public void b(nq cert) {
+		public void b(CertificateObject cert) {
 			certificates.Add(cert);
 		}
 
@@ -196,17 +196,17 @@ namespace ibe160C
 			String cn = "";
 			byte[] sn = null;
 			byte[] rid = null;
-			nq recip;
+			CertificateObject recip;
 
 			try {
 				if (this.recipientCert != null && this.recipientCert.Length > 0) {
-					recip = new nq(7, this.recipientCert, "", "*");
+					recip = new CertificateObject(7, this.recipientCert, "", "*");
 					cn = recip.pI();
 					sn = Pb.DG(recip.xa());
 					rid = recip.pY();
 				}
 				else if (this.recipientCertAlt != null && this.recipientCertAlt.Length > 0) {
-					recip = new nq(6, this.recipientCertAlt, "", "*");
+					recip = new CertificateObject(6, this.recipientCertAlt, "", "*");
 					cn = recip.pI();
 					sn = Pb.DG(recip.xa());
 					rid = recip.pY();
@@ -214,7 +214,7 @@ namespace ibe160C
 					bool snNoMatch = true;
 					bool ridNoMatch = true;
 					for (int i = 0; i < this.certificates.j(); i++) {
-						recip = (nq)this.certificates.T(i);
+						recip = (CertificateObject)this.certificates.T(i);
 						if (snNoMatch) snNoMatch = Pb.Dp(recip.xa());
 						if (ridNoMatch) ridNoMatch = recip.pY() == null || recip.pY().Length == 0;
 					}
@@ -290,7 +290,7 @@ namespace ibe160C
 						keyIndex = certificates.j()-1;
 					} else {
 						for (int j = 0; j < this.certificates.j(); j++) {
-							nq rcp = (nq)this.certificates.T(j);
+							CertificateObject rcp = (CertificateObject)this.certificates.T(j);
 
 							String recipientSN = rcp.xa();
 							recipientSN = recipientSN.Length % 2 == 1 ? "0" + recipientSN : recipientSN;
@@ -351,7 +351,7 @@ namespace ibe160C
 
 				byte[] encKey = keyTransRID.m.adp;
 
-				nq keyInfo = (nq)certificates.T(keyIndex);
+				CertificateObject keyInfo = (CertificateObject)certificates.T(keyIndex);
 				byte[] decryptKey = null;
 
 				keyEncryptionAlgorithm = gw.v(keyTransRID.F.X.p);

@@ -538,16 +538,16 @@ namespace ibe160C
 			return null;
 		}
 		
-		public void K(nq value) {
+		public void K(CertificateObject value) {
 			popClient.Tm(value);
 			smtpClient.Tm(value);
 		}
 		
-		public nq il() {
+		public CertificateObject il() {
 			return popClient.vm();
 		}
 
-		public nq iR() {
+		public CertificateObject iR() {
 			return popClient.vQ();
 		}
 

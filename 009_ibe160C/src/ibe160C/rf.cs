@@ -6,8 +6,8 @@ namespace ibe160C {
         private string user = "";
         private string password = "";
         private int authMode = 2;
-        private nq sshCert;
-        private nq acceptHostKey;
+        private CertificateObject sshCert;
+        private CertificateObject acceptHostKey;
         private rg events;
         protected internal Renci.SshNet.BaseClient ssh;
 
@@ -21,10 +21,10 @@ namespace ibe160C {
         public void d(string value) { password = value ?? ""; }
         public int hz() { return authMode; }
         public void C(int value) { authMode = value; }
-        public nq T() { return sshCert; }
-        public void DD(nq value) { sshCert = value; }
-        public nq hD() { return acceptHostKey; }
-        public void o(nq value) { acceptHostKey = value; }
+        public CertificateObject T() { return sshCert; }
+        public void DD(CertificateObject value) { sshCert = value; }
+        public CertificateObject hD() { return acceptHostKey; }
+        public void o(CertificateObject value) { acceptHostKey = value; }
 
         /// <summary>Whether logged on.</summary>
         public new bool of() { return ssh != null && ssh.IsConnected; }

@@ -62,10 +62,10 @@ namespace ibe160C
 		private ByteBuffer decryptParser = null;
 		private EngineStream out_sink = null; // final sink for entire decoded message
 
-		private nq recipCert = null; // recipient certificate for decryption
+		private CertificateObject recipCert = null; // recipient certificate for decryption
 		private EngineArrayList digestAlgs = null;
 
-		private nq recipRolloverCert = null;
+		private CertificateObject recipRolloverCert = null;
 		private EngineArrayList addedDigestAlgs = null;
 		private Pl hashFlipper = null;
 		private tl decryptor = null;
@@ -129,12 +129,12 @@ namespace ibe160C
 			fEncNonCompression = v;
 		}
 
-		public void hL(nq v)
+		public void hL(CertificateObject v)
 		{   // Set recipCert
 			recipCert = v;
 		}
 
-		public void hI(nq v)
+		public void hI(CertificateObject v)
 		{   // Set recipRolloverCert
 			recipRolloverCert = v;
 		}
@@ -247,7 +247,7 @@ namespace ibe160C
 			signingStarted = b;
 		}
 
-		public nq w()
+		public CertificateObject w()
 		{
 			return (verifier != null) ? verifier.o() : null;
 		}

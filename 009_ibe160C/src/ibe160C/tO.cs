@@ -101,13 +101,13 @@ namespace ibe160C {
 
 		protected internal EngineStream brq = null;
 
-		protected internal nq M = null;
+		protected internal CertificateObject M = null;
 
-		protected internal nq brs = null;
+		protected internal CertificateObject brs = null;
 
-		protected internal nq brt = null;
+		protected internal CertificateObject brt = null;
 
-		protected internal nq bru = null;
+		protected internal CertificateObject bru = null;
 
 		protected internal wf brr = null;
 
@@ -638,27 +638,27 @@ namespace ibe160C {
 			BE(1);
 		}
 
-		public void w(nq cert)
+		public void w(CertificateObject cert)
 		{
 			M = cert;
 		}
 
-		public nq m()
+		public CertificateObject m()
 		{
 			return M;
 		}
 
-		public void P(nq cert)
+		public void P(CertificateObject cert)
 		{
 			bru = cert;
 		}
 
-		public void q(nq cert)
+		public void q(CertificateObject cert)
 		{
 			brt = cert;
 		}
 
-		public void v(nq cert)
+		public void v(CertificateObject cert)
 		{
 			brs = cert;
 			if (activeVerifier != null)
@@ -667,7 +667,7 @@ namespace ibe160C {
 			}
 		}
 
-		public nq i()
+		public CertificateObject i()
 		{
 			return brs;
 		}
@@ -1460,18 +1460,18 @@ namespace ibe160C {
 			while (index < signedData.O.m())
 			{
 				xz signer = (xz)signedData.O.r(index);
-				nq cert = null;
+				CertificateObject cert = null;
 				bool flag = signer.J == null;
 				if (!flag)
 				{
-					cert = new nq(signer.J.C());
+					cert = new CertificateObject(signer.J.C());
 				}
 				else
 				{
 					flag = signer.M == null;
 					if (!flag)
 					{
-						cert = new nq(signer.M.W.y.C());
+						cert = new CertificateObject(signer.M.W.y.C());
 					}
 				}
 				flag = cert == null;
@@ -1828,7 +1828,7 @@ namespace ibe160C {
 			bool flag;
 			while (index < brg.j())
 			{
-				flag = ((nq)brg.q(index)).pW().Length <= 0;
+				flag = ((CertificateObject)brg.q(index)).pW().Length <= 0;
 				if (!flag) count++;
 				index++;
 			}

@@ -13,7 +13,7 @@ namespace ibe160C {
         private EngineStream signatureSink;
         private tz logger;
         private ByteBuffer body = new ByteBuffer();
-        private nq signer;
+        private CertificateObject signer;
         private string digestOid = "";
         private string signatureOid = "";
         private byte[] digest = um.X;
@@ -70,7 +70,7 @@ namespace ibe160C {
         public string A() { return result; }
 
         /// <summary>The signer's certificate; null before the check.</summary>
-        public nq o() { return signer; }
+        public CertificateObject o() { return signer; }
 
         /// <summary>Checks the signature over the body taken and passes the signed content on.</summary>
         public void j() {
@@ -135,7 +135,7 @@ namespace ibe160C {
             System.Security.Cryptography.X509Certificates.X509Certificate2Collection extra = new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
             if (certs != null) {
                 for (int i = 0; i < certs.j(); i++) {
-                    nq candidate = certs.q(i) as nq;
+                    CertificateObject candidate = certs.q(i) as CertificateObject;
                     if (candidate != null && candidate.Cert() != null) extra.Add(candidate.Cert());
                 }
             }
@@ -153,10 +153,10 @@ namespace ibe160C {
             } catch (EdiEngineException) {
                 throw;
             } catch (System.Exception ex) {
-                if (certificate != null) signer = new nq(certificate.RawData);
+                if (certificate != null) signer = new CertificateObject(certificate.RawData);
                 throw new tS(ex, 197, "The signature does not match the content: " + ex.Message);
             }
-            signer = new nq(certificate.RawData);
+            signer = new CertificateObject(certificate.RawData);
             if (!skipFlip) {
                 try {
                     digest = Im.h(gw.w(digestOid)).ComputeHash(content);

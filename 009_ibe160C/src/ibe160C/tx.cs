@@ -2,7 +2,7 @@ namespace ibe160C {
     // Result of a detached signature check.
     internal sealed class tx {
         /// <summary>The signer's certificate.</summary>
-        public nq Q;
+        public CertificateObject Q;
         /// <summary>Name of the digest algorithm.</summary>
         public string M = "";
         /// <summary>The digest of the content.</summary>

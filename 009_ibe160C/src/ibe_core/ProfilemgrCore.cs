@@ -22,7 +22,7 @@ namespace ibe_core {
         private string profileDir = "";
         private System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
         private System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
-        private System.Collections.Generic.Dictionary<string, ibe160C.nq> certificates = new System.Collections.Generic.Dictionary<string, ibe160C.nq>(System.StringComparer.OrdinalIgnoreCase);
+        private System.Collections.Generic.Dictionary<string, ibe160C.CertificateObject> certificates = new System.Collections.Generic.Dictionary<string, ibe160C.CertificateObject>(System.StringComparer.OrdinalIgnoreCase);
 
         public ProfilemgrCore(object owner, object context) : base(context) {
             events = owner as IProfilemgrEvents;
@@ -75,15 +75,15 @@ namespace ibe_core {
         public bool GetRequireSign() { return Flag("RequireSign"); }
         public void SetRequireSign(bool value) { Flag("RequireSign", value); }
 
-        public ibe160C.nq GetEncryptionCert() { return Cert("EncryptionCert"); }
-        public void SetEncryptionCert(ibe160C.nq value) { certificates["EncryptionCert"] = value; }
-        public ibe160C.nq GetSigningCert() { return Cert("SigningCert"); }
-        public void SetSigningCert(ibe160C.nq value) { certificates["SigningCert"] = value; }
-        public ibe160C.nq GetSSLCert() { return Cert("SSLCert"); }
-        public void SetSSLCert(ibe160C.nq value) { certificates["SSLCert"] = value; }
+        public ibe160C.CertificateObject GetEncryptionCert() { return Cert("EncryptionCert"); }
+        public void SetEncryptionCert(ibe160C.CertificateObject value) { certificates["EncryptionCert"] = value; }
+        public ibe160C.CertificateObject GetSigningCert() { return Cert("SigningCert"); }
+        public void SetSigningCert(ibe160C.CertificateObject value) { certificates["SigningCert"] = value; }
+        public ibe160C.CertificateObject GetSSLCert() { return Cert("SSLCert"); }
+        public void SetSSLCert(ibe160C.CertificateObject value) { certificates["SSLCert"] = value; }
 
-        private ibe160C.nq Cert(string name) {
-            ibe160C.nq cert;
+        private ibe160C.CertificateObject Cert(string name) {
+            ibe160C.CertificateObject cert;
             return certificates.TryGetValue(name, out cert) ? cert : null;
         }
 
@@ -123,7 +123,7 @@ namespace ibe_core {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             foreach (string name in names) text.Append(name).Append('=').Append(values[name]).Append("\r\n");
             foreach (string name in Certificates) {
-                ibe160C.nq cert = Cert(name);
+                ibe160C.CertificateObject cert = Cert(name);
                 if (cert == null) continue;
                 text.Append(name).Append("StoreType=").Append(cert.r()).Append("\r\n");
                 text.Append(name).Append("Store=").Append(System.Convert.ToBase64String(cert.T())).Append("\r\n");
@@ -158,7 +158,7 @@ namespace ibe_core {
                 string password, subject;
                 stored.TryGetValue(name + "StorePassword", out password);
                 stored.TryGetValue(name + "Subject", out subject);
-                certificates[name] = new ibe160C.nq(int.Parse(type), System.Convert.FromBase64String(store), password ?? "", subject ?? "*");
+                certificates[name] = new ibe160C.CertificateObject(int.Parse(type), System.Convert.FromBase64String(store), password ?? "", subject ?? "*");
             }
             profileDir = folder;
         }

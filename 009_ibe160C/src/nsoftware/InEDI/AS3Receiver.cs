@@ -676,7 +676,7 @@ namespace nsoftware.InEDI {
         public Certificate Certificate {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.GetCertificate();
+                    ibe160C.CertificateObject val = (ibe160C.CertificateObject) obj.GetCertificate();
                     // A null certificate from obj reads as null rather than as an empty
                     // Certificate.
                     return val == null ? null : new Certificate(val);
@@ -689,7 +689,7 @@ namespace nsoftware.InEDI {
             set {
                 try {
                     // Assigning null passes null through to obj, which clears the certificate.
-                    obj.SetCertificate((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetCertificate((ibe160C.CertificateObject)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
@@ -818,7 +818,7 @@ namespace nsoftware.InEDI {
         public Certificate SignerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.GetSignerCert();
+                    ibe160C.CertificateObject val = (ibe160C.CertificateObject) obj.GetSignerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.EdiEngineException e) {
@@ -828,7 +828,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.SetSignerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSignerCert((ibe160C.CertificateObject)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
@@ -850,7 +850,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLAcceptServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLAcceptServerCert();
+                    ibe160C.CertificateObject val = (ibe160C.CertificateObject) obj.GetSSLAcceptServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.EdiEngineException e) {
@@ -860,7 +860,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.SetSSLAcceptServerCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLAcceptServerCert((ibe160C.CertificateObject)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
@@ -882,7 +882,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) ((ibe160C.As2ReceiverEngine)this.obj).GetSSLCert();
+                    ibe160C.CertificateObject val = (ibe160C.CertificateObject) ((ibe160C.As2ReceiverEngine)this.obj).GetSSLCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.EdiEngineException e) {
@@ -892,7 +892,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.SetSSLCert((ibe160C.nq)(value == null ? null : value.Unwrap()));
+                    obj.SetSSLCert((ibe160C.CertificateObject)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);
@@ -914,7 +914,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLServerCert {
             get {
                 try {
-                    ibe160C.nq val = (ibe160C.nq) obj.GetSSLServerCert();
+                    ibe160C.CertificateObject val = (ibe160C.CertificateObject) obj.GetSSLServerCert();
                     return val == null ? null : new Certificate(val);
                 }
                 catch (ibe160C.EdiEngineException e) {

@@ -621,7 +621,7 @@ namespace nsoftware.InEDI {
 		public Certificate Certificate {
 			get {
 				try {
-					ibe160C.nq temp = obj.GetCertificate();
+					ibe160C.CertificateObject temp = obj.GetCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (EdiEngineException e) {
@@ -736,7 +736,7 @@ namespace nsoftware.InEDI {
 		public Certificate RolloverCertificate {
 			get {
 				try {
-					ibe160C.nq temp = obj.GetRolloverCertificate();
+					ibe160C.CertificateObject temp = obj.GetRolloverCertificate();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (EdiEngineException e) {
@@ -762,7 +762,7 @@ namespace nsoftware.InEDI {
 		public Certificate SignerCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.GetSignerCert();
+					ibe160C.CertificateObject temp = obj.GetSignerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (EdiEngineException e) {
@@ -788,7 +788,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.GetSSLAcceptServerCert();
+					ibe160C.CertificateObject temp = obj.GetSSLAcceptServerCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (EdiEngineException e) {
@@ -814,7 +814,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLCert {
 			get {
 				try {
-					ibe160C.nq temp = obj.GetSSLCert();
+					ibe160C.CertificateObject temp = obj.GetSSLCert();
 					return (temp != null) ? new Certificate(temp) : null;
 				}
 				catch (EdiEngineException e) {

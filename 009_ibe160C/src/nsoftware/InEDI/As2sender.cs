@@ -900,7 +900,7 @@ namespace nsoftware.InEDI {
     public Certificate ReceiptSignerCert {
       get {
         try {
-          nq val = obj.GetReceiptSignerCert();
+          CertificateObject val = obj.GetReceiptSignerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {
@@ -954,7 +954,7 @@ namespace nsoftware.InEDI {
     public Certificate RolloverSigningCert {
       get {
         try {
-          nq val = obj.GetRolloverSigningCert();
+          CertificateObject val = obj.GetRolloverSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {
@@ -988,7 +988,7 @@ namespace nsoftware.InEDI {
     public Certificate SigningCert {
       get {
         try {
-          nq val = obj.GetSigningCert();
+          CertificateObject val = obj.GetSigningCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {
@@ -1022,7 +1022,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          nq val = obj.GetSSLAcceptServerCert();
+          CertificateObject val = obj.GetSSLAcceptServerCert();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {
@@ -1056,7 +1056,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLCert {
       get {
         try {
-          nq val = obj.cW();
+          CertificateObject val = obj.cW();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {
@@ -1090,7 +1090,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLServerCert {
       get {
         try {
-          nq val = obj.vQ();
+          CertificateObject val = obj.vQ();
           return val != null ? new Certificate(val) : (Certificate)null;
         }
         catch(EdiEngineException e) {

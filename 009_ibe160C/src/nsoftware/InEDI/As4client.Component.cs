@@ -732,7 +732,7 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate Certificate {
       get {
         try {
-          nq retVal = obj.GetCertificate();
+          CertificateObject retVal = obj.GetCertificate();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
@@ -901,7 +901,7 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SignerCert {
       get {
         try {
-          nq retVal = obj.GetSignerCert();
+          CertificateObject retVal = obj.GetSignerCert();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
@@ -925,7 +925,7 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SigningCert {
       get {
         try {
-          nq retVal = obj.GetSigningCert();
+          CertificateObject retVal = obj.GetSigningCert();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
@@ -949,7 +949,7 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SSLAcceptServerCert {
       get {
         try {
-          nq retVal = obj.vm();
+          CertificateObject retVal = obj.vm();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
@@ -973,7 +973,7 @@ try {
     [Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]    public Certificate SSLCert {
       get {
         try {
-          nq retVal = obj.cW();
+          CertificateObject retVal = obj.cW();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }
@@ -998,7 +998,7 @@ try {
     public Certificate SSLServerCert {
       get {
         try {
-          nq retVal = obj.vQ();
+          CertificateObject retVal = obj.vQ();
           return retVal == null ? null : new Certificate(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }

@@ -1,13 +1,13 @@
 namespace nsoftware.InEDI {
-  /// <summary>A public key certificate; wraps the certificate engine object nq.</summary>
+  /// <summary>A public key certificate; wraps the certificate engine object CertificateObject.</summary>
   public class Certificate {
-    private ibe160C.nq obj;
+    private ibe160C.CertificateObject obj;
 
-    internal Certificate(ibe160C.nq obj) {
+    internal Certificate(ibe160C.CertificateObject obj) {
       this.obj = obj;
     }
 
-    internal ibe160C.nq Unwrap() {
+    internal ibe160C.CertificateObject Unwrap() {
       return obj;
     }
 

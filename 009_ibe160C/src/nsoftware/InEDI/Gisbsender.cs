@@ -760,7 +760,7 @@ namespace nsoftware.InEDI {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public Certificate SSLAcceptServerCert {
 			get {
-				try { nq v = obj.vm();
+				try { CertificateObject v = obj.vm();
 					return v == null ? null : new Certificate(v);
 				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
@@ -785,7 +785,7 @@ namespace nsoftware.InEDI {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public Certificate SSLCert {
 			get {
-				try { nq v = obj.cW();
+				try { CertificateObject v = obj.cW();
 					return v == null ? null : new Certificate(v);
 				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);
@@ -810,7 +810,7 @@ namespace nsoftware.InEDI {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public Certificate SSLServerCert {
 			get {
-				try { nq v = obj.vQ();
+				try { CertificateObject v = obj.vQ();
 					return v == null ? null : new Certificate(v);
 				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);

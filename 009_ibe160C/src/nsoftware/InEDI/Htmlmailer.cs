@@ -692,7 +692,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLAcceptServerCert {
             get {
                 try {
-                    ibe160C.nq val = obj.vm();
+                    ibe160C.CertificateObject val = obj.vm();
                     return val != null ? new Certificate(val) : null;
                 } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
@@ -720,7 +720,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLCert {
             get {
                 try {
-                    ibe160C.nq val = obj.cW();
+                    ibe160C.CertificateObject val = obj.cW();
                     return val != null ? new Certificate(val) : null;
                 } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);
@@ -748,7 +748,7 @@ namespace nsoftware.InEDI {
         public Certificate SSLServerCert {
             get {
                 try {
-                    ibe160C.nq val = obj.vQ();
+                    ibe160C.CertificateObject val = obj.vQ();
                     return val != null ? new Certificate(val) : null;
                 } catch (ibe160C.EdiEngineException e) {
     throw new InEDIHtmlmailerException(e);

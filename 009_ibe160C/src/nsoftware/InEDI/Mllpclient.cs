@@ -713,7 +713,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          ibe160C.nq val = obj.vm();
+          ibe160C.CertificateObject val = obj.vm();
           return (val == null) ? null : new Certificate(val);
         }
         catch(ibe160C.EdiEngineException e) {
@@ -743,7 +743,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLCert {
       get {
         try {
-          ibe160C.nq val = obj.cW();
+          ibe160C.CertificateObject val = obj.cW();
           return (val == null) ? null : new Certificate(val);
         }
         catch(ibe160C.EdiEngineException e) {
@@ -773,7 +773,7 @@ namespace nsoftware.InEDI {
     public Certificate SSLServerCert {
       get {
         try {
-          ibe160C.nq val = obj.vQ();
+          ibe160C.CertificateObject val = obj.vQ();
           return (val == null) ? null : new Certificate(val);
         }
         catch(ibe160C.EdiEngineException e) {

@@ -909,7 +909,7 @@ namespace nsoftware.InEDI {
      public Certificate Certificate {
       get {
         try {
-          ibe160C.nq iobj = obj.GetCertificate();
+          ibe160C.CertificateObject iobj = obj.GetCertificate();
           // A null from the inner object becomes a null Certificate rather than an empty wrapper.
           // Each get builds a new wrapper.
           return iobj != null ? new Certificate(iobj) : null;
@@ -962,7 +962,7 @@ namespace nsoftware.InEDI {
      public Certificate SSLCert {
       get {
         try {
-          ibe160C.nq iobj = obj.cW();
+          ibe160C.CertificateObject iobj = obj.cW();
           // As with Certificate, a null inner value becomes null, and each get returns a new
           // wrapper.
           return iobj != null ? new Certificate(iobj) : null;

@@ -283,7 +283,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for encryption or decryption."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate EncryptionCert {
 		get {
-			try { ibe160C.nq a = obj.GetEncryptionCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.CertificateObject a = obj.GetEncryptionCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetEncryptionCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
@@ -296,7 +296,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for signing or signature validation."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate SigningCert {
 		get {
-			try { ibe160C.nq a = obj.GetSigningCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.CertificateObject a = obj.GetSigningCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetSigningCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
@@ -309,7 +309,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true), Category("ProfileMgr"), DesignerSerializationVisibility(DesignerSerializationVisibility.Content), Description("Certificate used for secure communication over SSL."), Editor(typeof(CertificateUITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 	public Certificate SSLCert {
 		get {
-			try { ibe160C.nq a = obj.GetSSLCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
+			try { ibe160C.CertificateObject a = obj.GetSSLCert(); return a == null ? null : new Certificate(a); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }
 		}
 		set {
 			try { obj.SetSSLCert(value == null ? null : value.Unwrap()); } catch (InEDIException e) { throw new InEDIProfilemgrException(e); }

@@ -1341,7 +1341,7 @@ namespace nsoftware.InEDI {
         public Certificate SSHAcceptServerHostKey {
             get {
                 try {
-                    ibe160C.nq __retVal = obj.hD();
+                    ibe160C.CertificateObject __retVal = obj.hD();
 					
                     // Each read returns a new Certificate wrapper around the core's key object.
                     return __retVal == null ? null : new Certificate(__retVal) ;
@@ -1374,7 +1374,7 @@ namespace nsoftware.InEDI {
         public Certificate SSHCert {
             get {
                 try {
-                    ibe160C.nq __retVal = obj.T();
+                    ibe160C.CertificateObject __retVal = obj.T();
 					
                     return __retVal == null ? null : new Certificate(__retVal) ;
                 }

@@ -762,7 +762,7 @@ namespace nsoftware.InEDI {
     		public Certificate SSLAcceptServerCert{
     			get {
     				try {
-    					nq ret = (nq) obj.vm();
+    					CertificateObject ret = (CertificateObject) obj.vm();
             				if (ret != null)
             					return new Certificate(ret);
             				return null;
@@ -795,7 +795,7 @@ namespace nsoftware.InEDI {
     		public Certificate SSLCert{
     			get {
     				try {
-    					nq ret = (nq) obj.cW();
+    					CertificateObject ret = (CertificateObject) obj.cW();
             				if (ret != null)
             					return new Certificate(ret);
             				return null;
@@ -826,7 +826,7 @@ namespace nsoftware.InEDI {
     		public Certificate SSLServerCert {
     			get {
     				try {
-    					nq ret = (nq) obj.vQ();
+    					CertificateObject ret = (CertificateObject) obj.vQ();
             				if (ret != null)
             					return new Certificate(ret);
             				return null;

@@ -735,7 +735,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate ReceiptSignerCert { get { try { nq retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate ReceiptSignerCert { get { try { CertificateObject retVal__ = ((As2SenderEngine)obj).GetReceiptSignerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetReceiptSignerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeReceiptSignerCert() {
 		return (ReceiptSignerCert == null) ? false : true;
@@ -756,7 +756,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Editor(typeof(nsoftware.InEDI.CertificateUITypeEditor), typeof(UITypeEditor))]
 	[Category("AS1Sender")]
-	public Certificate SigningCert { get { try { nq retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SigningCert { get { try { CertificateObject retVal__ = obj.GetSigningCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSigningCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSigningCert() {
 		return (SigningCert == null) ? false : true;
@@ -769,7 +769,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
 	[Description("Instructs the component to unconditionally accept the server certificate that matches the supplied certificate.")]
-	public Certificate SSLAcceptServerCert { get { try { nq retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLAcceptServerCert { get { try { CertificateObject retVal__ = obj.GetSSLAcceptServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLAcceptServerCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLAcceptServerCert() {
 		return (SSLAcceptServerCert == null) ? false : true;
@@ -782,7 +782,7 @@ namespace nsoftware.InEDI {
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Description("The certificate to be used during SSL negotiation.")]
 	[Category("AS1Sender")]
-	public Certificate SSLCert { get { try { nq retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLCert { get { try { CertificateObject retVal__ = obj.GetSSLCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetSSLCert((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeSSLCert() {
 		return (SSLCert == null) ? false : true;
@@ -795,7 +795,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Certificate SSLServerCert { get { try { nq retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Certificate SSLServerCert { get { try { CertificateObject retVal__ = obj.GetSSLServerCert(); return (retVal__ == null) ? null : (new Certificate(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	/// <summary>
 	/// SSLServerCert is read-only and reflects the last connection, so it is never written to
 	/// designer code.

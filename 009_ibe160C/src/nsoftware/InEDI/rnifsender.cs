@@ -739,7 +739,7 @@ namespace nsoftware.InEDI {
 			// null, and anything else is wrapped in a new Certificate on every read.
 			get {
 				try {
-					ibe160C.nq val = obj.GetCertificate();
+					ibe160C.CertificateObject val = obj.GetCertificate();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -897,7 +897,7 @@ namespace nsoftware.InEDI {
 		public Certificate ReceiptSignerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.GetReceiptSignerCert();
+					ibe160C.CertificateObject val = obj.GetReceiptSignerCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -932,7 +932,7 @@ namespace nsoftware.InEDI {
 		public Certificate RecipientCert {
 			get {
 				try {
-					ibe160C.nq val = obj.GetRecipientCert();
+					ibe160C.CertificateObject val = obj.GetRecipientCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -967,7 +967,7 @@ namespace nsoftware.InEDI {
 		public Certificate SignerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.GetSignerCert();
+					ibe160C.CertificateObject val = obj.GetSignerCert();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1008,7 +1008,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.vm();
+					ibe160C.CertificateObject val = obj.vm();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1046,7 +1046,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLCert {
 			get {
 				try {
-					ibe160C.nq val = obj.cW();
+					ibe160C.CertificateObject val = obj.cW();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);
@@ -1081,7 +1081,7 @@ namespace nsoftware.InEDI {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					ibe160C.nq val = obj.vQ();
+					ibe160C.CertificateObject val = obj.vQ();
 					return val != null ? new Certificate(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);

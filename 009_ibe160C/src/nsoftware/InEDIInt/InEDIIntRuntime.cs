@@ -26,11 +26,11 @@ namespace nsoftware.InEDIInt {
   }
 
   /// <summary>A certificate handed out by the engine; keeps the engine object it came from.</summary>
-  internal sealed class Certificate : ibe160C.nq {
-    internal readonly ibe160C.nq Source;
-    public Certificate(ibe160C.nq source) : base(source.pm()) { Source = source; }
-    internal static ibe160C.nq Of(ibe160C.nq value) { return value is Certificate ? ((Certificate)value).Source : value; }
-    internal static Certificate To(ibe160C.nq value) { return value == null ? null : value as Certificate ?? new Certificate(value); }
+  internal sealed class Certificate : ibe160C.CertificateObject {
+    internal readonly ibe160C.CertificateObject Source;
+    public Certificate(ibe160C.CertificateObject source) : base(source.pm()) { Source = source; }
+    internal static ibe160C.CertificateObject Of(ibe160C.CertificateObject value) { return value is Certificate ? ((Certificate)value).Source : value; }
+    internal static Certificate To(ibe160C.CertificateObject value) { return value == null ? null : value as Certificate ?? new Certificate(value); }
   }
 
   internal sealed class Firewall : ibe160C.Yl {

@@ -21,7 +21,7 @@ namespace nsoftware.InEDIInt {
     private int remotePort = 3305, maxRecordSize, timeout = 60, version = 3, encryptionAlgorithm;
     private int virtualFileFormat = 2, virtualFileSecurityLevel;
     private bool compress, overwrite, secureAuthentication, signedReceipt, useSSL;
-    private ibe160C.nq certificate, recipientCert, sslAcceptServerCert, sslCert;
+    private ibe160C.CertificateObject certificate, recipientCert, sslAcceptServerCert, sslCert;
     private Firewall firewall;
     private ibe160C.EngineArrayList trustedCerts = new ibe160C.EngineArrayList();
     private Stream uploadStream;
@@ -88,13 +88,13 @@ namespace nsoftware.InEDIInt {
     public int get_VirtualFileSecurityLevel() { return virtualFileSecurityLevel; }
     public void set_VirtualFileSecurityLevel(int value) { virtualFileSecurityLevel = value; }
     public Certificate get_Certificate() { return Certificate.To(certificate); }
-    public void set_Certificate(ibe160C.nq value) { certificate = Certificate.Of(value); }
+    public void set_Certificate(ibe160C.CertificateObject value) { certificate = Certificate.Of(value); }
     public Certificate get_RecipientCert() { return Certificate.To(recipientCert); }
-    public void set_RecipientCert(ibe160C.nq value) { recipientCert = Certificate.Of(value); }
+    public void set_RecipientCert(ibe160C.CertificateObject value) { recipientCert = Certificate.Of(value); }
     public Certificate get_SSLAcceptServerCert() { return Certificate.To(sslAcceptServerCert); }
-    public void set_SSLAcceptServerCert(ibe160C.nq value) { sslAcceptServerCert = Certificate.Of(value); }
+    public void set_SSLAcceptServerCert(ibe160C.CertificateObject value) { sslAcceptServerCert = Certificate.Of(value); }
     public Certificate get_SSLCert() { return Certificate.To(sslCert); }
-    public void set_SSLCert(ibe160C.nq value) { sslCert = Certificate.Of(value); }
+    public void set_SSLCert(ibe160C.CertificateObject value) { sslCert = Certificate.Of(value); }
     public ibe160C.EngineArrayList get_TrustedCerts() { return trustedCerts; }
 
     /// <summary>No settings are known besides the component's NodeID.</summary>

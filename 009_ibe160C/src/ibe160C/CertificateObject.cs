@@ -3,16 +3,16 @@ namespace ibe160C {
     // 0/1 user/machine system store (named by the store bytes), 2/3 PFX file/blob, 6/7 PEM file/blob,
     // 8/9 certificate file/blob, 12 blob of one or more certificates (DER, PEM or PKCS#7); a subject
     // of "*" (or empty) takes the first certificate, others match the subject's CN or whole text.
-    internal class nq : uK {
+    internal class CertificateObject : uK {
         private byte[] encoded;
         private System.Security.Cryptography.X509Certificates.X509Certificate2 cert;
         private int storeType;
         private byte[] store = um.X;
         private string password = "";
         private string subject = "";
-        private nq[] all = new nq[0];
+        private CertificateObject[] all = new CertificateObject[0];
 
-        public nq(byte[] encoded) {
+        public CertificateObject(byte[] encoded) {
             this.encoded = encoded == null ? um.X : encoded;
             storeType = 9;
             store = this.encoded;
@@ -20,13 +20,13 @@ namespace ibe160C {
         }
 
         /// <summary>The certificate in a file (DER or PEM).</summary>
-        public nq(string path) : this(8, Pb.Dy(path), "", "*") {
+        public CertificateObject(string path) : this(8, Pb.Dy(path), "", "*") {
         }
 
-        public nq(int storeType, string store, string password, string subject) : this(storeType, Pb.Dy(store ?? ""), password, subject) {
+        public CertificateObject(int storeType, string store, string password, string subject) : this(storeType, Pb.Dy(store ?? ""), password, subject) {
         }
 
-        public nq(int storeType, byte[] store, string password, string subject) {
+        public CertificateObject(int storeType, byte[] store, string password, string subject) {
             this.storeType = storeType;
             this.store = store ?? um.X;
             this.password = password ?? "";
@@ -82,8 +82,8 @@ namespace ibe160C {
         }
 
         private void Load(System.Security.Cryptography.X509Certificates.X509Certificate2Collection found) {
-            all = new nq[found.Count];
-            for (int i = 0; i < found.Count; i++) all[i] = new nq(found[i]);
+            all = new CertificateObject[found.Count];
+            for (int i = 0; i < found.Count; i++) all[i] = new CertificateObject(found[i]);
             foreach (System.Security.Cryptography.X509Certificates.X509Certificate2 candidate in found) {
                 if (subject == "" || subject == "*" || candidate.Subject == subject || candidate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false) == subject
                     || candidate.Subject.IndexOf(subject, System.StringComparison.OrdinalIgnoreCase) >= 0) {
@@ -93,7 +93,7 @@ namespace ibe160C {
             }
         }
 
-        private nq(System.Security.Cryptography.X509Certificates.X509Certificate2 cert) {
+        private CertificateObject(System.Security.Cryptography.X509Certificates.X509Certificate2 cert) {
             this.cert = cert;
             encoded = cert.RawData;
             storeType = 9;
@@ -186,6 +186,6 @@ namespace ibe160C {
         public string xT() { return cert == null ? "" : cert.PublicKey.Oid.Value; }
 
         /// <summary>All certificates of the store.</summary>
-        public nq[] o() { return all; }
+        public CertificateObject[] o() { return all; }
     }
 }
