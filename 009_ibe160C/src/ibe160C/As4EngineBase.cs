@@ -826,7 +826,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         string userMessagePath = "/Envelope/Header/Messaging/UserMessage";
                         if (originalParser.QY(userMessagePath))
                         {
-                            qO userMessage = originalParser.QJ(userMessagePath);
+                            XmlElementNode userMessage = originalParser.QJ(userMessagePath);
                             Nm = IEt.e(userMessage, "MessageId", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
                         }
                     }
@@ -851,8 +851,8 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             originalMessageParser.Qe(NH);
             if (receiptParser.QY("/Receipt/NonRepudiationInformation"))
             {
-                qO nonRepudiationInfo = receiptParser.QJ("/Receipt/NonRepudiationInformation");
-                qO signedInfo = originalMessageParser.QJ("/Envelope/Header/Security/Signature/SignedInfo");
+                XmlElementNode nonRepudiationInfo = receiptParser.QJ("/Receipt/NonRepudiationInformation");
+                XmlElementNode signedInfo = originalMessageParser.QJ("/Envelope/Header/Security/Signature/SignedInfo");
                 if (signedInfo == null)
                 {
                     AddErrorForCode(1214);
@@ -860,7 +860,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
                 for (int referenceIndex = 0;referenceIndex < signedInfo.T();referenceIndex++)
                 {
-                    qO reference = signedInfo.d(referenceIndex);
+                    XmlElementNode reference = signedInfo.d(referenceIndex);
                     if (!reference.q("Reference"))
                     {
                         continue;
@@ -869,12 +869,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     bool found = false;
                     for (int partIndex = 0;partIndex < nonRepudiationInfo.T();partIndex++)
                     {
-                        qO partInfo = nonRepudiationInfo.d(partIndex);
+                        XmlElementNode partInfo = nonRepudiationInfo.d(partIndex);
                         if (!partInfo.q("MessagePartNRInformation"))
                         {
                             continue;
                         }
-                        qO receiptReference = o(partInfo, "Reference", true);
+                        XmlElementNode receiptReference = o(partInfo, "Reference", true);
                         string receiptUri = r(receiptReference, "URI", true);
                         if (uri.Equals(receiptUri))
                         {
@@ -894,7 +894,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
             } else
             {
-                qO originalUserMessage = o(originalMessageParser.QJ("/Envelope/Header/Messaging"), "UserMessage", true);
+                XmlElementNode originalUserMessage = o(originalMessageParser.QJ("/Envelope/Header/Messaging"), "UserMessage", true);
                 string receiptUserMessage = IEt.x(receipt.K(), "/Receipt/UserMessage", "http://www.w3.org/2001/10/xml-exc-c14n#", "");
                 string originalText = originalMessageParser.q(originalUserMessage.bbv, originalUserMessage.bbw);
                 if (!receiptUserMessage.Equals(originalText) && !receiptUserMessage.Equals(originalText.Replace("\r\n", "\n")))
@@ -1820,7 +1820,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             EngineArrayList children = parser.oo();
             for (int signalCount = 0, i = 0;i < children.j();i++)
             {
-                qO child = (qO) children.T(i);
+                XmlElementNode child = (XmlElementNode) children.T(i);
                 if (child.q("UserMessage"))
                 {
                     ParseUserMessage(parser, child);
@@ -1964,7 +1964,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             X.w();
         }
     }
-    private void ParseUserMessage(qg parser, qO userMessage)
+    private void ParseUserMessage(qg parser, XmlElementNode userMessage)
     {
         if (userMessage == null)
         {
@@ -1984,12 +1984,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 this.SetMPC(mpc);
             }
         }
-        qO partyInfo = null;
-        qO messageInfo = null;
-        qO collaborationInfo = null;
+        XmlElementNode partyInfo = null;
+        XmlElementNode messageInfo = null;
+        XmlElementNode collaborationInfo = null;
         for (int i = 0;i < userMessage.T();i++)
         {
-            qO child = userMessage.d(i);
+            XmlElementNode child = userMessage.d(i);
             if (child.q("MessageInfo"))
             {
                 m(2, "Found MessageInfo element.");
@@ -2023,11 +2023,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     throw new EdiEngineException(1201, error);
                 }
                 partyInfo = child;
-                qO from = null;
-                qO to = null;
+                XmlElementNode from = null;
+                XmlElementNode to = null;
                 for (int partyIndex = 0;partyIndex < partyInfo.T();partyIndex++)
                 {
-                    qO party = partyInfo.d(partyIndex);
+                    XmlElementNode party = partyInfo.d(partyIndex);
                     if (party.q("From"))
                     {
                         if (from != null)
@@ -2042,7 +2042,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         this.g.x(v(from, "Role", true));
                         for (int idIndex = 0;idIndex < from.T();idIndex++)
                         {
-                            qO partyId = from.d(idIndex);
+                            XmlElementNode partyId = from.d(idIndex);
                             if (partyId.q("PartyId"))
                             {
                                 this.g.K(partyId.QX(), r(partyId, "type", false));
@@ -2063,7 +2063,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         this.csn.x(v(to, "Role", true));
                         for (int idIndex = 0;idIndex < to.T();idIndex++)
                         {
-                            qO partyId = to.d(idIndex);
+                            XmlElementNode partyId = to.d(idIndex);
                             if (partyId.q("PartyId"))
                             {
                                 this.csn.K(partyId.QX(), r(partyId, "type", false));
@@ -2104,7 +2104,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     throw new EdiEngineException(1201, error);
                 }
                 collaborationInfo = child;
-                qO agreementRef = o(collaborationInfo, "AgreementRef", false);
+                XmlElementNode agreementRef = o(collaborationInfo, "AgreementRef", false);
                 if (agreementRef != null)
                 {
                     m(2, "Found AgreementRef element.");
@@ -2113,7 +2113,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     this.Nb = r(agreementRef, "pmode", false);
                     m(2, "\tAgreementRef: " + NG + ", @type: " + NS + ", @pmode: " + Nb);
                 }
-                qO service = o(child, "Service", true);
+                XmlElementNode service = o(child, "Service", true);
                 m(2, "Found Service element.");
                 this.Nv = service.QX();
                 this.Ne = r(service, "type", false);
@@ -2129,7 +2129,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 m(2, "Found MessageProperties element.");
                 for (int propertyIndex = 0;propertyIndex < child.T();propertyIndex++)
                 {
-                    qO property = child.d(propertyIndex);
+                    XmlElementNode property = child.d(propertyIndex);
                     if (property.q("Property"))
                     {
                         m(2, "Found Property element.");
@@ -2143,7 +2143,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 m(2, "Found PayloadInfo element.");
                 for (int partIndex = 0;partIndex < child.T();partIndex++)
                 {
-                    qO partInfo = child.d(partIndex);
+                    XmlElementNode partInfo = child.d(partIndex);
                     if (partInfo.q("PartInfo"))
                     {
                         m(2, "Found PartInfo element.");
@@ -2154,14 +2154,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         csp.Add(part);
                         bool hasMimeType = false;
                         bool hasFileName = false;
-                        qO partProperties;
+                        XmlElementNode partProperties;
                         partProperties = o(partInfo, "PartProperties", false);
                         if (partProperties != null)
                         {
                             m(2, "Found PartProperties element.");
                             for (int propertyIndex = 0;propertyIndex < partProperties.T();propertyIndex++)
                             {
-                                qO property = partProperties.d(propertyIndex);
+                                XmlElementNode property = partProperties.d(propertyIndex);
                                 if (property.q("Property"))
                                 {
                                     m(2, "Found Property element.");
@@ -2256,12 +2256,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             throw new EdiEngineException(1201, error);
         }
     }
-    private void ParsePullRequest(qg parser, qO pullRequest)
+    private void ParsePullRequest(qg parser, XmlElementNode pullRequest)
     {
         NQ = IEt.r(pullRequest, "mpc");
         for (int i = 0;i < pullRequest.T();i++)
         {
-            qO child = pullRequest.d(i);
+            XmlElementNode child = pullRequest.d(i);
             if (child.q("RefToMessageId"))
             {
                 csj = child.QX();
@@ -2281,7 +2281,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    protected internal virtual Ivn cO(qg parser, qO receipt, int signalIndex, int receiptIndex)
+    protected internal virtual Ivn cO(qg parser, XmlElementNode receipt, int signalIndex, int receiptIndex)
     {
         csq = new Ivn();
         if (this.K())
@@ -2293,7 +2293,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         return csq;
     }
-    private Ivu ParseError(qO errorElement)
+    private Ivu ParseError(XmlElementNode errorElement)
     {
         Ivu error = new Ivu();
         error.C(r(errorElement, "origin", false));
@@ -2786,9 +2786,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         string referencePath = securityPath + "/Signature/SignedInfo/Reference";
         if (!ibe160C.Pb.Dp(securityPath) && parser.QY(referencePath))
         {
-            qO reference = parser.QJ(referencePath);
+            XmlElementNode reference = parser.QJ(referencePath);
             writer.T("ebbp:NonRepudiationInformation", "http://docs.oasis-open.org/ebxml-bp/ebbp-signals-2.0");
-            qO signedInfo = reference.l();
+            XmlElementNode signedInfo = reference.l();
             int referenceCount = 0;
             for (int i = 0;i < signedInfo.T();i++)
             {
@@ -2811,7 +2811,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             writer.C();
         } else
         {
-            qO userMessage = parser.QJ("/Envelope/Header/Messaging/UserMessage");
+            XmlElementNode userMessage = parser.QJ("/Envelope/Header/Messaging/UserMessage");
             if (userMessage == null)
             {
                 m(0, "Unknown orginal message.");
@@ -2942,7 +2942,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             return;
         RefreshLogDirectory();
     }
-    private void ParseSignalMessage(qg parser, qO signal, int signalIndex)
+    private void ParseSignalMessage(qg parser, XmlElementNode signal, int signalIndex)
     {
         if (signal == null)
             return;
@@ -2956,7 +2956,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         Ivn receiptInfo = null;
         for (int i = 0;i < signal.T();i++)
         {
-            qO child = signal.d(i);
+            XmlElementNode child = signal.d(i);
             if (child.q("MessageInfo"))
             {
                 m(2, "Found MessageInfo element.");
@@ -3195,7 +3195,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             string userMessagePath = "/Envelope/Header/Messaging/UserMessage";
             if (parser.QY(userMessagePath))
             {
-                qO userMessage = parser.QJ(userMessagePath);
+                XmlElementNode userMessage = parser.QJ(userMessagePath);
                 string messageId = IEt.e(userMessage, "MessageId", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
                 SaveAsyncReceiptInfo(messageId + ".msg", message);
             }
@@ -3212,21 +3212,21 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             this.Eh(Am(level), "[" + this.componentName + "]" + text);
         }
     }
-    protected internal string v(qO parent, string name, bool required)
+    protected internal string v(XmlElementNode parent, string name, bool required)
     {
-        qO element = o(parent, name, required);
+        XmlElementNode element = o(parent, name, required);
         return element != null ? element.QX() : "";
     }
-    protected internal qO o(qO parent, string name, bool required)
+    protected internal XmlElementNode o(XmlElementNode parent, string name, bool required)
     {
-        qO element = parent.v(name);
+        XmlElementNode element = parent.v(name);
         if (element == null && required)
         {
             throw new EdiEngineException(1201, "The " + name + " element is REQUIRED.");
         }
         return element;
     }
-    protected internal string r(qO element, string name, bool required)
+    protected internal string r(XmlElementNode element, string name, bool required)
     {
         qx attribute = null;
         for (int i = 0;i < element.bbs.j();i++)

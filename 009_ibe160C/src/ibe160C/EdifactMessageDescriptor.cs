@@ -78,14 +78,14 @@ namespace ibe160C
 			return schema;
 		}
 
-		public override qO pc()
+		public override XmlElementNode pc()
 		{
 			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("name", base.o()));
 			attributes.Add(IfI.r("docType", GetDocType()));
 			attributes.Add(IfI.r("specName", GetSpecName()));
 			attributes.Add(IfI.r("version", GetVersion()));
-			qO node = IfI.K("ts", attributes, "");
+			XmlElementNode node = IfI.K("ts", attributes, "");
 			this.pE(node);
 			return node;
 		}

@@ -145,14 +145,14 @@ namespace ibe160C
 		/// Builds the "seg" node with the segment's attributes, then the element nodes and finally
 		/// the rule nodes.
 		/// </summary>
-		public override qO pc()
+		public override XmlElementNode pc()
 		{
 			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("tag", ps()));
 			attributes.Add(IfI.r("name", base.o()));
 			attributes.Add(IfI.P("minOccurs", base.v()));
 			attributes.Add(IfI.P("maxOccurs", C()));
-			qO node = IfI.K("seg", attributes, "");
+			XmlElementNode node = IfI.K("seg", attributes, "");
 			for (int i = 0; i < GetElementCount(); i++)
 			{
 				IvA element = GetElement(i);

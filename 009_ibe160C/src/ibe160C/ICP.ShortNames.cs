@@ -35,7 +35,7 @@ namespace ibe160C {
     internal sealed partial class IfI {
         public static qx r(string name, string value) { return CreateAttribute(name, value); }
         public static qx P(string name, int value) { return CreateAttribute(name, value); }
-        public static qO K(string name, EngineArrayList attributes, string text) { return CreateElement(name, attributes, text); }
+        public static XmlElementNode K(string name, EngineArrayList attributes, string text) { return CreateElement(name, attributes, text); }
     }
 
     // The short name of the crypto helpers' AppendHex.

@@ -57,13 +57,13 @@ namespace ibe160C {
         public ICd Km(string path) {
             qg reader = new qg(null, null);
             reader.o(path);
-            qO root = reader.oH();
+            XmlElementNode root = reader.oH();
             ICd test = new ICd();
             test.Path = path;
             k = "Parsing " + path + "\r\n";
             for (int i = 0; i < root.T(); i++) {
-                qO node = root.d(i);
-                string name = qO.Local(node.j());
+                XmlElementNode node = root.d(i);
+                string name = XmlElementNode.Local(node.j());
                 string text = node.QX().Trim();
                 bool flag = Pb.fq(text, "true") || text == "1";
                 switch (name) {
@@ -110,14 +110,14 @@ namespace ibe160C {
             return text == "report-failures" ? ICO.v : text == "exchanged" ? ICO.x : ICO.w;
         }
 
-        private static ICK Step(qO node) {
+        private static ICK Step(XmlElementNode node) {
             ICK step = new ICK();
             step.X = node.Attribute("Id") ?? node.QX().Trim();
             step.G = Kind(node.Attribute("Kind") ?? "");
             return step;
         }
 
-        private static ICt Data(qO node) {
+        private static ICt Data(XmlElementNode node) {
             ICt step = new ICt();
             step.X = node.Attribute("Id") ?? node.QX().Trim();
             step.G = Kind(node.Attribute("Kind") ?? "");

@@ -263,7 +263,7 @@ namespace ibe160C {
 			EngineArrayList children = parser.oo();
 			count = children.j();
 			for (int index = 0; index < count; index++) {
-				qO child = (qO)children.q(index);
+				XmlElementNode child = (XmlElementNode)children.q(index);
 				String key = child.j();
 				String text = child.QX();
 				// DataDir is not kept as a setting. It goes through j, so a directory that cannot

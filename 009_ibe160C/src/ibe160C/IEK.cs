@@ -614,7 +614,7 @@ namespace ibe160C {
                     bool securityFound = false;
                     int i = 0;
                     while ((i < children.j())) {
-                        qO node = ((qO) (children.T(i)));
+                        XmlElementNode node = ((XmlElementNode) (children.T(i)));
                         if ((node.q("Security") == true)) {
                             foundSecurity = true;
                             securityCount = (securityCount + 1);
@@ -769,13 +769,13 @@ namespace ibe160C {
             return true;
         }
 
-        private void VerifySignature(qO p,  string i) {
-            qO canonicalization = IEt.C(p, "CanonicalizationMethod", "http://www.w3.org/2000/09/xmldsig#");
+        private void VerifySignature(XmlElementNode p,  string i) {
+            XmlElementNode canonicalization = IEt.C(p, "CanonicalizationMethod", "http://www.w3.org/2000/09/xmldsig#");
             string canonicalizationAlgorithm = IEt.r(canonicalization, "Algorithm");
             string signatureMethod = IEt.F(p, "SignatureMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
             string signatureValue = IEt.e(p, "SignatureValue", "http://www.w3.org/2000/09/xmldsig#");
             string prefixList = IEt.F(canonicalization, "InclusiveNamespaces", "http://www.w3.org/2001/10/xml-exc-c14n#", "PrefixList");
-            qO keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             bool noSignerCert = (this.pp() == null);
             this.NotifySignerInfo(keyInfo);
             string signedInfo = this.TransformSignedInfo(canonicalizationAlgorithm, prefixList, i, "", null);
@@ -788,11 +788,11 @@ namespace ibe160C {
             catch (Exception ex) {
                 this.Fail(1227, ex);
             }
-            qO envelope = this.parser.QJ("/Envelope");
+            XmlElementNode envelope = this.parser.QJ("/Envelope");
             EngineArrayList references = IEt.x(p, "Reference", "http://www.w3.org/2000/09/xmldsig#");
             int index = 0;
             while ((index < references.j())) {
-                qO reference = ((qO) (references.T(index)));
+                XmlElementNode reference = ((XmlElementNode) (references.T(index)));
                 string uri = IEt.r(reference, "URI");
                 this.LogDebug(("Verify ref uri=" + uri));
                 string digestMethod = IEt.F(reference, "DigestMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
@@ -880,13 +880,13 @@ namespace ibe160C {
             }
         }
 
-        private string DecryptData(qO p) {
+        private string DecryptData(XmlElementNode p) {
             string dataId = IEt.r(p, "Id");
             string mimeType = IEt.r(p, "MimeType");
             string dataType = IEt.r(p, "Type");
             string algorithm = IEt.F(p, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#", "Algorithm");
             string keyId = "";
-            qO keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             if (keyInfo != null) {
                 keyId = IEt.F(keyInfo, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd", "URI");
                 if (Pb.Dp(keyId)) {
@@ -910,8 +910,8 @@ namespace ibe160C {
                     key = ((ur) (this.decryptedKeys.T(index)));
                     if ((key == null)) {
                         this.LogDebug(("Decrypting Key: " + keyId));
-                        qO encryptedKey = this.parser.QJ (this.encryptedKeyPaths.T(index).ToString());
-                        qO method = IEt.C(encryptedKey, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#");
+                        XmlElementNode encryptedKey = this.parser.QJ (this.encryptedKeyPaths.T(index).ToString());
+                        XmlElementNode method = IEt.C(encryptedKey, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#");
                         string keyAlgorithm = IEt.r(method, "Algorithm");
                         this.LogDebug(("Algorithm: " + keyAlgorithm));
                         string oaep = IEt.e(method, "OAEPparams", "http://www.w3.org/2001/04/xmlenc#");
@@ -931,7 +931,7 @@ namespace ibe160C {
                         }
                         string keyDigest = IEt.F(method, "DigestMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
                         this.LogDebug(("DigestMethod: " + keyDigest));
-                        qO cipherNode = IEt.C(encryptedKey, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
+                        XmlElementNode cipherNode = IEt.C(encryptedKey, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
                         string cipherText = IEt.e(cipherNode, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
                         this.LogDebug(("CipherValue: " + cipherText));
                         this.NotifyRecipientInfo(index, algorithm);
@@ -1009,9 +1009,9 @@ namespace ibe160C {
                     this.Fail(1230, "Cannot find key for id: " + keyId);
                 }
             }
-            qO cipherData = IEt.C(p, "CipherData", "http://www.w3.org/2001/04/xmlenc#"
+            XmlElementNode cipherData = IEt.C(p, "CipherData", "http://www.w3.org/2001/04/xmlenc#"
                             );
-            qO cipherReference = IEt.C(cipherData, "CipherReference", "http://www.w3.org/2001/04/xmlenc#");
+            XmlElementNode cipherReference = IEt.C(cipherData, "CipherReference", "http://www.w3.org/2001/04/xmlenc#");
             string cipherValue = IEt.e(cipherData, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
             if( (cipherReference == null && Pb.Dp(cipherValue)) ) {
                 this.Fail(1231, ("No CipherReference or CipherValue node found in: " + dataId));
@@ -1051,7 +1051,7 @@ namespace ibe160C {
                 return;
             }
             string ns = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
-            qO token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
+            XmlElementNode token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
             if( (token == null) ) {
                 ns = "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd";
                 token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
@@ -1060,11 +1060,11 @@ namespace ibe160C {
                 this.Fail(1201, "UsernameToken not found.");
             }
             string user = IEt.e(token, "Username", ns);
-            qO passwordNode = IEt.C(token, "Password", ns);
+            XmlElementNode passwordNode = IEt.C(token, "Password", ns);
             if( (passwordNode == null) ) {
                 this.Fail(1201, "Password node not found.");
             }
-            qO nonceNode = IEt.C(token, "Nonce", ns);
+            XmlElementNode nonceNode = IEt.C(token, "Nonce", ns);
             byte[] nonce = um.X;
             if( (nonceNode != null) ) {
                 string nonceText = IEt.e(token, "Nonce", ns);
@@ -1114,7 +1114,7 @@ namespace ibe160C {
                 this.parser.QD(p);
                 int index = 0;
                 while ((index < this.parser.oR())) {
-                    qO node = ((qO) (this.parser.oo().T(index)));
+                    XmlElementNode node = ((XmlElementNode) (this.parser.oo().T(index)));
                     if( (node.q("EncryptedData")) ) {
                         if( (this.logLevel >= 2) ) {
                             this.LogDebug(("Found:" + node.v()));
@@ -1159,7 +1159,7 @@ namespace ibe160C {
 
         private void DecryptAll(string p) {
             while ((this.parser.QY(p) == true)) {
-                qO node = this.parser.QJ(p);
+                XmlElementNode node = this.parser.QJ(p);
                 this.LogDebug(("Decrypt " + node.v()));
                 string plain = this.DecryptData(node);
                 string soap = this.rootSoap.K().Replace(this.parser.q(node.bbv, node.bbw), plain);
@@ -1182,7 +1182,7 @@ namespace ibe160C {
             EngineArrayList tokens = IEt.x(this.parser.QJ(this.securityPath.x()), "BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             int index = 0;
             while( (index < tokens.j())) {
-                qO token = ((qO) (tokens.T(index)));
+                XmlElementNode token = ((XmlElementNode) (tokens.T(index)));
                 this.tokenIds.Add (IEt.r(token, "Id", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"));
                 this.tokenValueTypes.Add (IEt.r(token, "ValueType"));
                 this.tokenValues.Add(token.QX());
@@ -1194,7 +1194,7 @@ namespace ibe160C {
             EngineArrayList keys = IEt.x(this.parser.QJ(this.securityPath.x()), "EncryptedKey", "http://www.w3.org/2001/04/xmlenc#");
             index = 0;
             while( (index < keys.j())) {
-                qO keyNode = ((qO) (keys.T(index)));
+                XmlElementNode keyNode = ((XmlElementNode) (keys.T(index)));
                 string keyPath = (this.securityPath.x() + ("/EncryptedKey[" + ((index + 1) + "]")));
                 this.encryptedKeyPaths.Add (keyPath);
                 this.encryptedKeyIds.Add(IEt.r(keyNode, "Id"));
@@ -1237,7 +1237,7 @@ namespace ibe160C {
             this.headerElements.Clear();
             int signatureCount = 0;
             for (index = 0; (index < this.parser.oR()); index += 1) {
-                qO node = ((qO) (this.parser.oo().T(index)));
+                XmlElementNode node = ((XmlElementNode) (this.parser.oo().T(index)));
                 if( (node.q("Signature")) ) {
                     signatureCount = (signatureCount + 1);
                     string signaturePath = (this.securityPath.x() + ("/Signature[" + (signatureCount + "]")));
@@ -1552,7 +1552,7 @@ namespace ibe160C {
                         prefixes = "";
                     }
                     string signatureValue = this.TransformSignedInfo("http://www.w3.org/2001/10/xml-exc-c14n#", prefixes, signaturePath, this.signatureAlgorithm, certificate);
-                    qO valueNode = this.parser.QJ((signaturePath + "/SignatureValue"));
+                    XmlElementNode valueNode = this.parser.QJ((signaturePath + "/SignatureValue"));
                     ByteBuffer signedSoap = new ByteBuffer ();
                     signedSoap.K(this.charset);
                     signedSoap.j(this.parser.q(0, valueNode.bbx));
@@ -2025,12 +2025,12 @@ namespace ibe160C {
             FireError(p, i);
         }
 
-        private string GetKeyIdentifier(qO p) {
+        private string GetKeyIdentifier(XmlElementNode p) {
             string i = "";
             if( (p == null) ) {
                 return i;
             }
-            qO identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd");
+            XmlElementNode identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd");
             if( (identifier == null) ) {
                 identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             }
@@ -2048,8 +2048,8 @@ namespace ibe160C {
             return result.x();
         }
 
-        private CertificateObject FindReferencedCert(qO p) {
-            qO reference = IEt.C(p, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
+        private CertificateObject FindReferencedCert(XmlElementNode p) {
+            XmlElementNode reference = IEt.C(p, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             if( (reference == null) ) {
                 return null;
             }
@@ -2096,8 +2096,8 @@ namespace ibe160C {
         }
 
         private void NotifyRecipientInfo(int p,  string i) {
-            qO encryptedKey = this.parser.QJ(this.encryptedKeyPaths.T(p).ToString());
-            qO keyInfo = IEt.C(encryptedKey, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode encryptedKey = this.parser.QJ(this.encryptedKeyPaths.T(p).ToString());
+            XmlElementNode keyInfo = IEt.C(encryptedKey, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             this.LogDebug("Recipient Key info:");
             this.LogDebug(this.parser.q(keyInfo.bbv, keyInfo.bbw));
             CertificateObject cert = this.FindReferencedCert(keyInfo);
@@ -2112,7 +2112,7 @@ namespace ibe160C {
             }
         }
 
-        private void NotifySignerInfo(qO p) {
+        private void NotifySignerInfo(XmlElementNode p) {
             this.LogDebug("Signer Key info:");
             this.LogDebug(this.parser.q(p.bbv, p.bbw));
             CertificateObject cert = this.FindReferencedCert(p);

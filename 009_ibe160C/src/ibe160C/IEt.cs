@@ -24,44 +24,44 @@ namespace ibe160C {
         /// <summary>format with {0} to {4}.</summary>
         public static string Q(string format, string a0, string a1, string a2, string a3, string a4) { return y(format, a0, a1, a2).Replace("{3}", a3).Replace("{4}", a4); }
 
-        private static void Descendants(qO node, string name, EngineArrayList found) {
+        private static void Descendants(XmlElementNode node, string name, EngineArrayList found) {
             for (int i = 0; i < node.T(); i++) {
-                qO child = node.d(i);
+                XmlElementNode child = node.d(i);
                 if (child.q(name)) found.Add(child);
                 Descendants(child, name, found);
             }
         }
 
         /// <summary>Elements under node with the local name.</summary>
-        public static EngineArrayList x(qO node, string name, string ns) {
+        public static EngineArrayList x(XmlElementNode node, string name, string ns) {
             EngineArrayList found = new EngineArrayList();
             if (node != null) Descendants(node, name, found);
             return found;
         }
 
         /// <summary>The first element under node with the local name; null when none.</summary>
-        public static qO C(qO node, string name, string ns) {
+        public static XmlElementNode C(XmlElementNode node, string name, string ns) {
             EngineArrayList found = x(node, name, ns);
-            return found.j() == 0 ? null : (qO)found.q(0);
+            return found.j() == 0 ? null : (XmlElementNode)found.q(0);
         }
 
         /// <summary>Text of the first element under node with the local name; "" when none.</summary>
-        public static string e(qO node, string name, string ns) {
-            qO found = C(node, name, ns);
+        public static string e(XmlElementNode node, string name, string ns) {
+            XmlElementNode found = C(node, name, ns);
             return found == null ? "" : found.QX().Trim();
         }
 
         /// <summary>Attribute of the first element under node with the local name; "" when none.</summary>
-        public static string F(qO node, string name, string ns, string attribute) {
-            qO found = C(node, name, ns);
+        public static string F(XmlElementNode node, string name, string ns, string attribute) {
+            XmlElementNode found = C(node, name, ns);
             return found == null ? "" : found.Attribute(attribute) ?? "";
         }
 
         /// <summary>Attribute of the element; "" when absent.</summary>
-        public static string r(qO node, string attribute) { return node == null ? "" : node.Attribute(attribute) ?? ""; }
+        public static string r(XmlElementNode node, string attribute) { return node == null ? "" : node.Attribute(attribute) ?? ""; }
 
         /// <summary>Attribute of the element; "" when absent.</summary>
-        public static string r(qO node, string attribute, string ns) { return r(node, attribute); }
+        public static string r(XmlElementNode node, string attribute, string ns) { return r(node, attribute); }
 
         private static System.Xml.XmlDocument Load(string xml) {
             System.Xml.XmlDocument document = new System.Xml.XmlDocument();

@@ -185,7 +185,7 @@ namespace ibe160C
 
 		
 		//Returns the IBEDataElement as an XML DOM element
-		public override qO QL() 
+		public override XmlElementNode QL() 
 		{
 			EngineArrayList children = new EngineArrayList();
 			

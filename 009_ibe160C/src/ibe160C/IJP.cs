@@ -68,7 +68,7 @@ public void U(Ivh container, int index, String tag, int position, Ivw handler) {
     }
 }
 
-public qO F() {
+public XmlElementNode F() {
     EngineArrayList attributes = new EngineArrayList();
     attributes.Add((Object) IfI.P("valType", b()));
     String list = "";

@@ -29,14 +29,14 @@ internal sealed class IJq : IlP
         return "{ " + ps() + "[" + this.v() + "," + C() + "] }";
     }
 
-    public override qO pc() {
+    public override XmlElementNode pc() {
         EngineArrayList attributes = new EngineArrayList();
         // Written as a "loop" element with its name and occurrence bounds as attributes, then its
         // children are added.
         attributes.Add((Object) IfI.r("name", o()));
         attributes.Add((Object) IfI.P("minOccurs", this.v()));
         attributes.Add((Object) IfI.P("maxOccurs", C()));
-        qO node = IfI.K("loop", attributes, "");
+        XmlElementNode node = IfI.K("loop", attributes, "");
         pE(node);
         return node;
     }

@@ -29,7 +29,7 @@ namespace ibe160C
 			schema = new qg(null, new object());
 			schema.Qr(true);
 			schema.o(fileName);
-			qO root = findRoot(definition);
+			XmlElementNode root = findRoot(definition);
 			definition.QI(attribute(root, "name"));
 			addChildren((IlP) definition, root);
 			return definition;
@@ -41,21 +41,21 @@ namespace ibe160C
 			schema.Qr(true);
 			schema.b(input);
 			ICx definition = new ICx();
-			qO root = findRoot(definition);
+			XmlElementNode root = findRoot(definition);
 			definition.QI(attribute(root, "name"));
 			addChildren((IlP) definition, root);
 			return definition;
 		}
 
-		private void addChildren(IlP parent, qO node)
+		private void addChildren(IlP parent, XmlElementNode node)
 		{
-			qO element = node;
+			XmlElementNode element = node;
 			// Only sequences are read; a node without complexType/sequence raises error 1099.
 			if(element.o().Equals("element")) node = element.K("complexType/sequence");
 			if(node == null) {
 				throw new EdiEngineException(1099, "Complex Types with xs:all or xs:choice are not supported at this time.");
 			}
-			qO child = node.m();
+			XmlElementNode child = node.m();
 			while(child != null) {
 				if(child.o().Equals("element")) {
 					// A ref points at a top-level element; the referring node's occurrences and
@@ -70,12 +70,12 @@ namespace ibe160C
 			}
 		}
 
-		private void addReference(IlP parent, qO node)
+		private void addReference(IlP parent, XmlElementNode node)
 		{
 			string reference = attribute(node, "ref");
 			string path = "/schema/element[@name='" + reference + "']";
 			schema.QD(path);
-			qO target = schema.c;
+			XmlElementNode target = schema.c;
 			IlP added = this.addNode(parent, target);
 			added.QY(minOccurs(node));
 			added.QN(maxOccurs(node));
@@ -83,7 +83,7 @@ namespace ibe160C
 			if(!Pb.Dp(text)) added.QJ(text);
 		}
 
-		private IlP addNode(IlP parent, qO node)
+		private IlP addNode(IlP parent, XmlElementNode node)
 		{
 			string name = attribute(node, "name");
 			if(isLoop(name)) {
@@ -96,7 +96,7 @@ namespace ibe160C
 			}
 		}
 
-		private IlP addLoop(IlP parent, qO node)
+		private IlP addLoop(IlP parent, XmlElementNode node)
 		{
 			IJq loop = new IJq();
 			loop.QI(attribute(node, "name"));
@@ -108,17 +108,17 @@ namespace ibe160C
 			return loop;
 		}
 
-		private ICP addSegment(IlP parent, qO node)
+		private ICP addSegment(IlP parent, XmlElementNode node)
 		{
 			ICP segment = new ICP();
 			segment.QI(attribute(node, "name"));
 			segment.QY(minOccurs(node));
 			segment.QN(maxOccurs(node));
 			segment.QJ(notes(node));
-			qO sequence = node.K("complexType/sequence");
+			XmlElementNode sequence = node.K("complexType/sequence");
 			// Segments are expected to have a complexType/sequence; its absence is not checked
 			// here.
-			qO child = sequence.m();
+			XmlElementNode child = sequence.m();
 			while(child != null) {
 				if(child.o().Equals("element")) {
 					segment.d(buildElement(child));
@@ -133,11 +133,11 @@ namespace ibe160C
 		/**
 		 * Adds the rules of a segment.
 		 */
-		private void addSegmentRules(ICP segment, qO node)
+		private void addSegmentRules(ICP segment, XmlElementNode node)
 		{
-			qO info = this.findRecordInfo(node);
+			XmlElementNode info = this.findRecordInfo(node);
 			if(info == null) return;
-			qO child = info.m();
+			XmlElementNode child = info.m();
 			while(child != null) {
 				if(child.o().Equals("Rule")) {
 					segment.m(this.buildRule(child));
@@ -149,19 +149,19 @@ namespace ibe160C
 		/**
 		 * Location of element rules.
 		 */
-		private qO findRecordInfo(qO node)
+		private XmlElementNode findRecordInfo(XmlElementNode node)
 		{
 			OJ path = new OJ("annotation/appinfo/recordInfo", "/");
 			return node.H(path);
 		}
 
-		private IJP buildRule(qO node)
+		private IJP buildRule(XmlElementNode node)
 		{
 			IJP rule = new IJP();
 			string subjects = attribute(node, "subjects");
 			rule.A(ruleType(subjects));
 			rule.w(attribute(node, "qualifier"));
-			qO child = node.m();
+			XmlElementNode child = node.m();
 			while(child != null) {
 				if(child.o().Equals("Subject")) {
 					rule.w(attribute(child, "name"));
@@ -191,7 +191,7 @@ namespace ibe160C
 			return 0;
 		}
 
-		private IvA buildElement(qO node)
+		private IvA buildElement(XmlElementNode node)
 		{
 			if((object) attribute(node, "ref") != null) {
 				return this.buildReferencedElement(node);
@@ -202,7 +202,7 @@ namespace ibe160C
 			}
 		}
 
-		private IvA buildTypedElement(qO node)
+		private IvA buildTypedElement(XmlElementNode node)
 		{
 			string type = attribute(node, "type");
 			IvA element = null;
@@ -229,10 +229,10 @@ namespace ibe160C
 			return element;
 		}
 
-		private IvA buildInlineElement(qO node)
+		private IvA buildInlineElement(XmlElementNode node)
 		{
 			IvA element = null;
-			qO complexType = node.K("complexType");
+			XmlElementNode complexType = node.K("complexType");
 			if(complexType != null) {
 				element = buildComposite(complexType);
 				addCompositeRules((Ivf) element, node);
@@ -247,12 +247,12 @@ namespace ibe160C
 			return element;
 		}
 
-		private IvA buildReferencedElement(qO node)
+		private IvA buildReferencedElement(XmlElementNode node)
 		{
 			string reference = attribute(node, "ref");
 			string path = "/schema/element[@name='" + reference + "']";
 			schema.QD(path);
-			qO target = schema.c;
+			XmlElementNode target = schema.c;
 			IvA element = buildElement(target);
 			element.S(minOccurs(node));
 			element.y(maxOccurs(node));
@@ -261,15 +261,15 @@ namespace ibe160C
 			return element;
 		}
 
-		private Ivf buildComposite(qO node)
+		private Ivf buildComposite(XmlElementNode node)
 		{
 			Ivf composite = new Ivf();
 			composite.b(attribute(node, "name"));
 			composite.S(minOccurs(node));
 			composite.y(maxOccurs(node));
-			qO sequence = node.K("sequence");
+			XmlElementNode sequence = node.K("sequence");
 			if(sequence != null) {
-				qO child = sequence.m();
+				XmlElementNode child = sequence.m();
 				while(child != null) {
 					if(child.o().Equals("element")) {
 						composite.m((IJO) (buildElement(child)));
@@ -280,11 +280,11 @@ namespace ibe160C
 			return composite;
 		}
 
-		private void addCompositeRules(Ivf composite, qO node)
+		private void addCompositeRules(Ivf composite, XmlElementNode node)
 		{
-			qO info = this.findRecordInfo(node);
+			XmlElementNode info = this.findRecordInfo(node);
 			if(info == null) return;
-			qO child = info.m();
+			XmlElementNode child = info.m();
 			while(child != null) {
 				if(child.o().Equals("Rule")) {
 					composite.o(this.buildRule(child));
@@ -293,17 +293,17 @@ namespace ibe160C
 			}
 		}
 
-		private IJO buildSimpleElement(qO node, qO annotation)
+		private IJO buildSimpleElement(XmlElementNode node, XmlElementNode annotation)
 		{
 			IJO element = new IJO();
-			qO restriction = node.K("restriction");
+			XmlElementNode restriction = node.K("restriction");
 			addRestrictions(element, restriction);
 			string baseType = attribute(restriction, "base");
 			int type = dataType(baseType);
 			// When the base type gives no known code, the STD_Info DataType annotation is used as
 			// a fallback.
 			if(annotation != null && type == 0) {
-				qO info = annotation.K("appinfo/STD_Info");
+				XmlElementNode info = annotation.K("appinfo/STD_Info");
 				if(info != null) {
 					baseType = attribute(info, "DataType");
 					type = dataType(baseType);
@@ -318,21 +318,21 @@ namespace ibe160C
 		/**
 		 * @return notes attribute of the record or field info, or "" if not found
 		 */
-		private string notes(qO node)
+		private string notes(XmlElementNode node)
 		{
 			if(node != null) {
-				qO recordInfo = node.K("annotation/appinfo/recordInfo");
+				XmlElementNode recordInfo = node.K("annotation/appinfo/recordInfo");
 				// Segment notes take priority over field notes.
 				if(recordInfo != null) return attribute(recordInfo, "notes");
-				qO fieldInfo = node.K("annotation/appinfo/fieldInfo");
+				XmlElementNode fieldInfo = node.K("annotation/appinfo/fieldInfo");
 				if(fieldInfo != null) return attribute(fieldInfo, "notes");
 			}
 			return "";
 		}
 
-		private void addRestrictions(IJO element, qO restriction)
+		private void addRestrictions(IJO element, XmlElementNode restriction)
 		{
-			qO facet = restriction.m();
+			XmlElementNode facet = restriction.m();
 			while(facet != null) {
 				string name = facet.o();
 				if(name.Equals("enumeration")) {
@@ -360,7 +360,7 @@ namespace ibe160C
 			return name;
 		}
 
-		private int minOccurs(qO node)
+		private int minOccurs(XmlElementNode node)
 		{
 			string value = attribute(node, "minOccurs");
 			// Missing or empty occurrence values default to 1, as in XML Schema.
@@ -368,7 +368,7 @@ namespace ibe160C
 			return int.Parse(value);
 		}
 
-		private int maxOccurs(qO node)
+		private int maxOccurs(XmlElementNode node)
 		{
 			string value = attribute(node, "maxOccurs");
 			if(value == null || value.Length == 0) return 1;
@@ -377,7 +377,7 @@ namespace ibe160C
 			return int.Parse(value);
 		}
 
-		private qO findRoot(ICx definition)
+		private XmlElementNode findRoot(ICx definition)
 		{
 			string path = "";
 			// A configured root element overrides the schema's own EDI annotation.
@@ -415,7 +415,7 @@ namespace ibe160C
 			}
 		}
 
-		private string attribute(qO node, string name)
+		private string attribute(XmlElementNode node, string name)
 		{
 			EngineArrayList attributes = node.bbs;
 			for(int index = 0;index < attributes.j();index++) {

@@ -366,14 +366,14 @@ namespace ibe160C
         /// <summary>
         /// Serializes this item into an XML element.
         /// </summary>
-        /// <returns>An <see cref="qO"/> value; possibly null.</returns>
-        public virtual qO pc() { return null; }
+        /// <returns>An <see cref="XmlElementNode"/> value; possibly null.</returns>
+        public virtual XmlElementNode pc() { return null; }
 
         /// <summary>
         /// Serializes all the child items into an XML element.
         /// </summary>
         /// <param name="parentElement">The XML element that will receive the child items.</param>
-        protected internal void pE(qO parentElement)
+        protected internal void pE(XmlElementNode parentElement)
         {
             // Children are written in list order, so the XML keeps the schema order.
             for (int i = 0; i < this.S(); i++)

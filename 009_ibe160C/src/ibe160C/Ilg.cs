@@ -49,15 +49,15 @@ namespace ibe160C
         /// <summary>
         /// Serializes this item into an XML element.
         /// </summary>
-        /// <returns>An <see cref="qO"/> value; possibly null.</returns>
-        public override qO pc()
+        /// <returns>An <see cref="XmlElementNode"/> value; possibly null.</returns>
+        public override XmlElementNode pc()
         {
             // The attributes are added in a fixed order: name, minOccurs, maxOccurs.
             EngineArrayList oaAttributes = new EngineArrayList();
             oaAttributes.Add(IfI.r("name", this.o()));
             oaAttributes.Add(IfI.P("minOccurs", this.v()));
             oaAttributes.Add(IfI.P("maxOccurs", this.C()));
-            qO result = IfI.K("loop", oaAttributes, "");
+            XmlElementNode result = IfI.K("loop", oaAttributes, "");
             // ...the sub-items.
             this.pE(result);
             return result;

@@ -364,11 +364,11 @@ namespace ibe160C {
 				reader.Qr(true);
 				reader.F(parserFlag);
 				reader.m(xml);
-				qO root = reader.oH();
+				XmlElementNode root = reader.oH();
 				if (root == null) return null;
 				string name = StripPrefix(root.j());
 				string type = GetAttribute(root, "type");
-				qO meta;
+				XmlElementNode meta;
 				string metaXml;
 				string headerXml;
 
@@ -396,7 +396,7 @@ namespace ibe160C {
 					metaXml = "";
 					if (meta != null && meta.bbw > meta.bbv && StripPrefix(meta.j()).Equals("Meta")) {
 						metaXml = reader.q(meta.bbx, meta.bby);
-						qO first = meta.d(0);
+						XmlElementNode first = meta.d(0);
 						if (first == null) {
 							if (handler != null && handler.pg() == 5) {
 								name = "FHS";
@@ -475,7 +475,7 @@ namespace ibe160C {
 
 					if (meta != null && meta.bbw > meta.bbv && StripPrefix(meta.j()).Equals("Meta")) {
 						metaXml = reader.q(meta.bbx, meta.bby);
-						qO first = meta.d(0);
+						XmlElementNode first = meta.d(0);
 						if (first == null) return null;
 						if (handler != null && StripPrefix(first.j()).StartsWith(handler.y())) {
 							headerXml = "<" + handler.y() + ">" + metaXml + "</" + handler.y() + ">";
@@ -791,7 +791,7 @@ namespace ibe160C {
 			}
 		}
 
-		private string GetAttribute(qO node, string name) {
+		private string GetAttribute(XmlElementNode node, string name) {
 			for (int index = 0; index < node.bbs.j(); index++) {
 				qx attribute = (qx) node.bbs.q(index);
 				if (attribute.v().Equals(name)) {
@@ -821,7 +821,7 @@ namespace ibe160C {
 			string previousName = "";
 			bool previousComposite = false;
 			for (int index = 1; index <= childCount; index++) {
-				qO node = reader.QJ(rootPath + "/[" + index + "]");
+				XmlElementNode node = reader.QJ(rootPath + "/[" + index + "]");
 				Ivm element;
 				string name = StripPrefix(node.j());
 				bool composite = Iul.U(GetAttribute(node, "type"), "Composite") || node.T() > 0 && (!(node.T() == 2 && "Code".Equals(node.d(0).j())) || !"Value".Equals(node.d(1).j()));
@@ -842,13 +842,13 @@ namespace ibe160C {
 
 				if (composite) {
 					for (int componentIndex = 0; componentIndex < node.T(); componentIndex++) {
-						qO child = node.d(componentIndex);
+						XmlElementNode child = node.d(componentIndex);
 						Ivg component = new Ivg();
 						component.U(StripPrefix(child.j()));
 						bool childComposite = Iul.U(GetAttribute(child, "type"), "Composite") || child.T() > 0 && (!(child.T() == 2 && "Code".Equals(child.d(0).j())) || !"Value".Equals(child.d(1).j()));
 						if (childComposite) {
 							for (int subIndex = 0; subIndex < child.T(); subIndex++) {
-								qO subNode = child.d(subIndex);
+								XmlElementNode subNode = child.d(subIndex);
 								Ivg subComponent = new Ivg();
 								subComponent.U(StripPrefix(subNode.j()));
 								subComponent.K(subNode.QX());

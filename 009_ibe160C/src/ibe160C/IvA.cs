@@ -84,7 +84,7 @@ namespace ibe160C
 
 		public abstract int QR();
 
-		public virtual qO QL() {
+		public virtual XmlElementNode QL() {
 			return null;
 		}
 

@@ -147,7 +147,7 @@ namespace ibe160C
 				int index = 0;
 				while (index < count)
 				{
-					qO element = (qO)reader.oo().T(index);
+					XmlElementNode element = (XmlElementNode)reader.oo().T(index);
 					string elementName = element.j();
 					if (Pb.fq(elementName, "TrustRequest"))
 					{
@@ -174,7 +174,7 @@ namespace ibe160C
 				int index = 0;
 				while (index < count)
 				{
-					qO element = (qO)reader.oo().T(index);
+					XmlElementNode element = (XmlElementNode)reader.oo().T(index);
 					string elementName = element.j();
 					if (Pb.fq(elementName, "TrustResponse"))
 					{

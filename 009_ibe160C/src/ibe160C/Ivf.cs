@@ -120,12 +120,12 @@ namespace ibe160C
 			return result;
 		}
 
-		public override qO QL() {
+		public override XmlElementNode QL() {
 			EngineArrayList attributes = new EngineArrayList();
 			attributes.Add(IfI.r("name", this.K()));
 			attributes.Add(IfI.P("minOccurs", this.F()));
 			attributes.Add(IfI.P("maxOccurs", this.U()));
-			qO element = IfI.K("cde", attributes, "");
+			XmlElementNode element = IfI.K("cde", attributes, "");
 			int i = 0;
 			while (i < this.b())
 			{

@@ -29,7 +29,7 @@ namespace ibe160C {
 		}
 
 		// Build the schema from the root element
-		private ICx ReadSchema(qO root)
+		private ICx ReadSchema(XmlElementNode root)
 		{
 			ICx schema = new ICx();
 			schema.QI(GetAttribute(root, "name"));
@@ -38,7 +38,7 @@ namespace ibe160C {
 			schema.o(GetAttribute(root, "version"));
 
 			// Children go in document order. Elements other than seg and loop give null parts.
-			for (qO child = root.m(); child != null; child = child.H()) {
+			for (XmlElementNode child = root.m(); child != null; child = child.H()) {
 				schema.QD(this.ReadPart(child));
 			}
 
@@ -46,7 +46,7 @@ namespace ibe160C {
 		}
 
 		// Process one element
-		private IlP ReadPart(qO node)
+		private IlP ReadPart(XmlElementNode node)
 		{
 			string name = node.j();
 			if ("seg".Equals(name)) {
@@ -57,7 +57,7 @@ namespace ibe160C {
 		}
 
 		// Process segment
-		private IlP ReadSegment(qO node)
+		private IlP ReadSegment(XmlElementNode node)
 		{
 			ICP segment = new ICP();
 			segment.QI(GetAttribute(node, "name"));
@@ -65,7 +65,7 @@ namespace ibe160C {
 			segment.QY(GetIntAttribute(node, "minOccurs"));
 			segment.QN(GetIntAttribute(node, "maxOccurs"));
 
-			for (qO child = node.m(); child != null; child = child.H()) {
+			for (XmlElementNode child = node.m(); child != null; child = child.H()) {
 				if ("relVal".Equals(child.j())) {
 					segment.m(this.ReadRelation(child));
 				} else {
@@ -79,7 +79,7 @@ namespace ibe160C {
 		}
 
 		// Process relational value
-		private IJP ReadRelation(qO node)
+		private IJP ReadRelation(XmlElementNode node)
 		{
 			IJP relation = new IJP();
 			relation.A(GetIntAttribute(node, "valType"));
@@ -101,7 +101,7 @@ namespace ibe160C {
 		}
 
 		// Process data
-		private IvA ReadData(qO node)
+		private IvA ReadData(XmlElementNode node)
 		{
 			string name = node.j();
 			if ("sde".Equals(name)) {
@@ -112,7 +112,7 @@ namespace ibe160C {
 		}
 
 		// Process simple data elements
-		private IJO ReadSimpleElement(qO node)
+		private IJO ReadSimpleElement(XmlElementNode node)
 		{
 			IJO element = new IJO();
 			((IvA) element).b(GetAttribute(node, "name"));
@@ -129,14 +129,14 @@ namespace ibe160C {
 		}
 
 		// Process composite data elements
-		private Ivf ReadCompositeElement(qO node)
+		private Ivf ReadCompositeElement(XmlElementNode node)
 		{
 			Ivf element = new Ivf();
 			element.b(GetAttribute(node, "name"));
 			element.S(GetIntAttribute(node, "minOccurs"));
 			element.y(GetIntAttribute(node, "maxOccurs"));
 
-			for (qO child = node.m(); child != null; child = child.H()) {
+			for (XmlElementNode child = node.m(); child != null; child = child.H()) {
 				if ("relVal".Equals(child.j())) {
 					element.o(this.ReadRelation(child));
 				} else {
@@ -148,14 +148,14 @@ namespace ibe160C {
 		}
 
 		// Process loop
-		private IlP ReadLoop(qO node)
+		private IlP ReadLoop(XmlElementNode node)
 		{
 			IJq loop = new IJq();
 			loop.QI(GetAttribute(node, "name"));
 			loop.QY(GetIntAttribute(node, "minOccurs"));
 			loop.QN(GetIntAttribute(node, "maxOccurs"));
 
-			for (qO child = node.m(); child != null; child = child.H()) {
+			for (XmlElementNode child = node.m(); child != null; child = child.H()) {
 				loop.QD(this.ReadPart(child));
 			}
 
@@ -163,7 +163,7 @@ namespace ibe160C {
 		}
 
 		// Get value of an attribute specified by its name
-		private string GetAttribute(qO node, string name)
+		private string GetAttribute(XmlElementNode node, string name)
 		{
 			EngineArrayList attributes = node.bbs; // attributes
 			for (int index = 0; index < attributes.j(); index++) {
@@ -178,7 +178,7 @@ namespace ibe160C {
 		}
 
 		// Get integer value of an attribute specified by its name
-		private int GetIntAttribute(qO node, string name)
+		private int GetIntAttribute(XmlElementNode node, string name)
 		{
 			return Iul.v(GetAttribute(node, name));
 		}

@@ -15,10 +15,10 @@ namespace ibe160C {
 			return new qx(name, "", "", "" + value); 
 		}
 
-		public static qO CreateElement(string name, EngineArrayList attributes, string text)
+		public static XmlElementNode CreateElement(string name, EngineArrayList attributes, string text)
 		{
 			// Builds a detached element with no namespace or prefix and an empty child list.
-			qO node = new qO(null, "", name, "", name, attributes, new EngineArrayList(), 0, 0);
+			XmlElementNode node = new XmlElementNode(null, "", name, "", name, attributes, new EngineArrayList(), 0, 0);
 			node.bbu = text;
 			return node;
 		}

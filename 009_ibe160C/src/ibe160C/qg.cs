@@ -1,20 +1,20 @@
 namespace ibe160C {
-    // XML reader of the engines: parses a document (text or file) into qO elements that keep their
+    // XML reader of the engines: parses a document (text or file) into XmlElementNode elements that keep their
     // place in the source text, and moves to elements by path: "/Root/Child", "/Root/Child[2]",
     // "/[1]" (the root), "/Root/[3]" (the third child); names match with or without prefix.
     internal class qg {
         private string source = "";
-        private qO document;
-        private qO current;
+        private XmlElementNode document;
+        private XmlElementNode current;
         private string currentPath = "/";
         private bool keepWhitespace;
-        private qO reported;
+        private XmlElementNode reported;
 
         /// <summary>Attributes (qx) of the element being reported to R.</summary>
         protected internal EngineArrayList bap = new EngineArrayList();
 
         /// <summary>The current element.</summary>
-        public qO c { get { return current; } }
+        public XmlElementNode c { get { return current; } }
 
         /// <summary>Start of an element, reported while parsing.</summary>
         public virtual void R(string nsUri, string localName, string qualifiedName, bool isEmpty) { }
@@ -27,7 +27,7 @@ namespace ibe160C {
 
         /// <summary>Value of the attribute of the element being reported (or of the current element); null when absent.</summary>
         public string K(string name) {
-            qO node = reported ?? current;
+            XmlElementNode node = reported ?? current;
             return node == null ? null : node.Attribute(name);
         }
 
@@ -65,11 +65,11 @@ namespace ibe160C {
         }
 
         /// <summary>The root element of a tree built in memory (set: the reader reads that tree).</summary>
-        public qO s {
+        public XmlElementNode s {
             get { return oH(); }
             set {
                 Ok();
-                document = new qO("");
+                document = new XmlElementNode("");
                 if (value != null) document.y(value);
                 current = value;
                 source = value == null ? "" : value.Xml();
@@ -113,11 +113,11 @@ namespace ibe160C {
         public string q(int start, int end) { return source.Substring(start, System.Math.Max(0, end - start)); }
 
         /// <summary>The root element; null when nothing was parsed.</summary>
-        public qO oH() { return document == null ? null : document.d(0); }
+        public XmlElementNode oH() { return document == null ? null : document.d(0); }
 
         /// <summary>Moves to the element at path.</summary>
         public void QD(string path) {
-            qO node = Find(path);
+            XmlElementNode node = Find(path);
             if (node == null) throw new EdiEngineException(102, "XPath not found: " + path);
             current = node;
             currentPath = path;
@@ -128,7 +128,7 @@ namespace ibe160C {
 
         /// <summary>Moves to the element at path when there is one; whether there was.</summary>
         public bool QV(string path) {
-            qO node = Find(path);
+            XmlElementNode node = Find(path);
             if (node == null) return false;
             current = node;
             currentPath = path;
@@ -136,7 +136,7 @@ namespace ibe160C {
         }
 
         /// <summary>The element at path; null when none.</summary>
-        public qO QJ(string path) { return Find(path); }
+        public XmlElementNode QJ(string path) { return Find(path); }
 
         /// <summary>The current path.</summary>
         public string oJ() { return currentPath; }
@@ -151,14 +151,14 @@ namespace ibe160C {
         public string ox() { return current == null ? null : current.QX(); }
 
         /// <summary>Source text inside the current element.</summary>
-        public string ot() { qO node = Current(); return q(node.bbx, node.bby); }
+        public string ot() { XmlElementNode node = Current(); return q(node.bbx, node.bby); }
 
         /// <summary>Source text of the current element.</summary>
-        public string oL() { qO node = Current(); return q(node.bbv, node.bbw); }
+        public string oL() { XmlElementNode node = Current(); return q(node.bbv, node.bbw); }
 
         /// <summary>Child elements of the current element.</summary>
         public EngineArrayList oo() {
-            qO node = Current();
+            XmlElementNode node = Current();
             EngineArrayList list = new EngineArrayList();
             for (int i = 0; i < node.T(); i++) list.Add(node.d(i));
             return list;
@@ -175,27 +175,27 @@ namespace ibe160C {
 
         /// <summary>Puts the text of the element at path into target ("" when absent).</summary>
         public void x(string path, TextValue target) {
-            qO node = Find(path);
+            XmlElementNode node = Find(path);
             target.H(node == null ? "" : node.QX());
         }
 
         /// <summary>Puts the value of the attribute of the element at path into target ("" when absent).</summary>
         public void b(string path, string attribute, TextValue target) {
-            qO node = Find(path);
+            XmlElementNode node = Find(path);
             target.H(node == null ? "" : node.Attribute(attribute) ?? "");
         }
 
-        private qO Current() {
+        private XmlElementNode Current() {
             if (current == null) throw new EdiEngineException(102, "No current element.");
             return current;
         }
 
-        private qO Find(string path) {
+        private XmlElementNode Find(string path) {
             if (document == null || path == null) return null;
             string[] steps = path.Trim().Trim('/').Split('/');
             // A path without a leading "/" starts at the current element; ".." is its parent.
             bool relative = !path.Trim().StartsWith("/") && current != null;
-            qO node = relative ? current : document;
+            XmlElementNode node = relative ? current : document;
             if (!relative && path.Trim().Trim('/').Length == 0) return document.d(0);
             foreach (string raw in steps) {
                 string step = raw.Trim();
@@ -218,10 +218,10 @@ namespace ibe160C {
                         wanted = inside.Substring(eq + 1).Trim('\'', '"');
                     } else index = int.Parse(inside);
                 }
-                qO found = null;
+                XmlElementNode found = null;
                 int seen = 0;
                 for (int i = 0; i < node.T() && found == null; i++) {
-                    qO child = node.d(i);
+                    XmlElementNode child = node.d(i);
                     if ((name.Length == 0 || name == "*" || child.q(name)) && (attribute == null || child.Attribute(attribute) == wanted) && ++seen == index) found = child;
                 }
                 if (found == null) return null;
@@ -232,10 +232,10 @@ namespace ibe160C {
 
         private void Parse(string xml) {
             source = xml ?? "";
-            document = new qO("");
+            document = new XmlElementNode("");
             current = null;
             currentPath = "/";
-            qO open = document;
+            XmlElementNode open = document;
             int pos = 0;
             int length = source.Length;
             while (pos < length) {
@@ -259,7 +259,7 @@ namespace ibe160C {
                     if (close < 0) throw new EdiEngineException(103, "Unterminated end tag.");
                     string name = source.Substring(lt + 2, close - lt - 2).Trim();
                     if (open == document || open.j() != name) throw new EdiEngineException(103, "Mismatched end tag: " + name);
-                    t(open.A(), qO.Local(name), name, false);
+                    t(open.A(), XmlElementNode.Local(name), name, false);
                     open.bby = lt;
                     open.bbw = close + 1;
                     open = open.l() ?? document;
@@ -268,20 +268,20 @@ namespace ibe160C {
                     int close = TagEnd(lt);
                     bool empty = source[close - 1] == '/';
                     string inside = source.Substring(lt + 1, close - lt - (empty ? 2 : 1));
-                    qO element = ReadTag(inside);
+                    XmlElementNode element = ReadTag(inside);
                     element.bbv = lt;
                     element.bbx = close + 1;
                     if (open == document) {
                         if (document.T() > 0) throw new EdiEngineException(103, "More than one root element.");
-                        element.Path("/" + qO.Local(element.j()) + "[1]");
+                        element.Path("/" + XmlElementNode.Local(element.j()) + "[1]");
                         document.y(element);
                     } else open.y(element);
                     pos = close + 1;
                     reported = element;
                     bap = element.bbs;
-                    R(element.A(), qO.Local(element.j()), element.j(), empty);
+                    R(element.A(), XmlElementNode.Local(element.j()), element.j(), empty);
                     reported = null;
-                    if (empty) t(element.A(), qO.Local(element.j()), element.j(), true);
+                    if (empty) t(element.A(), XmlElementNode.Local(element.j()), element.j(), true);
                     if (empty) {
                         element.bby = element.bbx = close + 1;
                         element.bbw = close + 1;
@@ -304,10 +304,10 @@ namespace ibe160C {
             throw new EdiEngineException(103, "Unterminated start tag.");
         }
 
-        private static qO ReadTag(string inside) {
+        private static XmlElementNode ReadTag(string inside) {
             int i = 0;
             while (i < inside.Length && !char.IsWhiteSpace(inside[i])) i++;
-            qO element = new qO(inside.Substring(0, i));
+            XmlElementNode element = new XmlElementNode(inside.Substring(0, i));
             while (i < inside.Length) {
                 while (i < inside.Length && char.IsWhiteSpace(inside[i])) i++;
                 int eq = inside.IndexOf('=', i);
@@ -328,7 +328,7 @@ namespace ibe160C {
             return element;
         }
 
-        private void AddText(qO element, string text) {
+        private void AddText(XmlElementNode element, string text) {
             if (!keepWhitespace && text.Trim().Length == 0) return;
             EJ(Unescape(text));
             element.QX(element.QX() + Unescape(text));

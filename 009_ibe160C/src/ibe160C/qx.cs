@@ -22,6 +22,6 @@ namespace ibe160C {
         public string G() { return value; }
 
         /// <summary>Whether the attribute's local name (or whole name) is the one given.</summary>
-        public bool l(string localName) { return name == localName || qO.Local(name) == localName; }
+        public bool l(string localName) { return name == localName || XmlElementNode.Local(name) == localName; }
     }
 }

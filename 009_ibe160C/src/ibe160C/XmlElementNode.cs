@@ -1,10 +1,10 @@
 namespace ibe160C {
     // One XML element: name, attributes (bbs, of qx), text, child elements, and where it stands in
     // the source text (bbv start tag, bbx content start, bby content end, bbw end).
-    internal sealed class qO {
+    internal sealed class XmlElementNode {
         private string name;
         private EngineArrayList children = new EngineArrayList();
-        private qO parent;
+        private XmlElementNode parent;
         private string path = "";
 
         /// <summary>The element's text.</summary>
@@ -16,18 +16,18 @@ namespace ibe160C {
         public EngineArrayList bbt = new EngineArrayList();
         public int bbv, bbw, bbx, bby;
 
-        public qO(string name) {
+        public XmlElementNode(string name) {
             this.name = name ?? "";
         }
 
         /// <summary>An element with its parent, prefix, local name, namespace, name, attributes, children and source offsets.</summary>
-        public qO(qO parent, string prefix, string localName, string ns, string name, EngineArrayList attributes, EngineArrayList children, int start, int end) {
+        public XmlElementNode(XmlElementNode parent, string prefix, string localName, string ns, string name, EngineArrayList attributes, EngineArrayList children, int start, int end) {
             this.name = name ?? localName ?? "";
             if (attributes != null) bbs = attributes;
             if (!string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(ns)) bbt.Add(new qK(prefix, ns));
             bbv = start;
             bbw = end;
-            if (children != null) foreach (object child in children) y((qO)child);
+            if (children != null) foreach (object child in children) y((XmlElementNode)child);
             if (parent != null) parent.y(this);
         }
 
@@ -50,11 +50,11 @@ namespace ibe160C {
         public int T() { return children.j(); }
 
         /// <summary>Child element i; null when there is none.</summary>
-        public qO d(int i) { return i >= 0 && i < children.j() ? (qO)children.q(i) : null; }
+        public XmlElementNode d(int i) { return i >= 0 && i < children.j() ? (XmlElementNode)children.q(i) : null; }
 
         /// <summary>The first child element with the local name; null when none.</summary>
-        public qO v(string localName) {
-            for (int i = 0; i < children.j(); i++) if (((qO)children.q(i)).q(localName)) return (qO)children.q(i);
+        public XmlElementNode v(string localName) {
+            for (int i = 0; i < children.j(); i++) if (((XmlElementNode)children.q(i)).q(localName)) return (XmlElementNode)children.q(i);
             return null;
         }
 
@@ -62,7 +62,7 @@ namespace ibe160C {
         public bool q(string localName) { return name == localName || Local(name) == localName; }
 
         /// <summary>Appends a child element.</summary>
-        public void y(qO child) {
+        public void y(XmlElementNode child) {
             if (child == null) return;
             child.parent = this;
             child.path = path + "/" + Local(child.name) + "[" + (Count(Local(child.name)) + 1) + "]";
@@ -71,7 +71,7 @@ namespace ibe160C {
 
         private int Count(string localName) {
             int count = 0;
-            for (int i = 0; i < children.j(); i++) if (((qO)children.q(i)).q(localName)) count++;
+            for (int i = 0; i < children.j(); i++) if (((XmlElementNode)children.q(i)).q(localName)) count++;
             return count;
         }
 
@@ -79,29 +79,29 @@ namespace ibe160C {
         public string o() { return Local(name); }
 
         /// <summary>The first child element; null when none.</summary>
-        public qO m() { return d(0); }
+        public XmlElementNode m() { return d(0); }
 
         /// <summary>The next sibling element; null when none.</summary>
-        public qO H() {
+        public XmlElementNode H() {
             if (parent == null) return null;
             int index = parent.children.IndexOf(this);
             return parent.d(index + 1);
         }
 
         /// <summary>The element at the relative path of local names ("a/b"); null when none.</summary>
-        public qO K(string path) {
+        public XmlElementNode K(string path) {
             return H(new OJ(path, "/"));
         }
 
         /// <summary>The element at the relative path the tokenizer gives; null when none.</summary>
-        public qO H(OJ path) {
-            qO node = this;
+        public XmlElementNode H(OJ path) {
+            XmlElementNode node = this;
             while (node != null && path.K()) node = node.v(path.H());
             return node;
         }
 
         /// <summary>The parent element; null for the root.</summary>
-        public qO l() { return parent; }
+        public XmlElementNode l() { return parent; }
 
         /// <summary>The element's path from the root ("/Envelope[1]/Header[1]").</summary>
         public string v() { return path; }
@@ -118,7 +118,7 @@ namespace ibe160C {
         /// <summary>The element's namespace URI (declared on it or an ancestor).</summary>
         public string A() {
             string prefix = n();
-            for (qO node = this; node != null; node = node.parent) {
+            for (XmlElementNode node = this; node != null; node = node.parent) {
                 for (int i = 0; i < node.bbt.j(); i++) if (((qK)node.bbt.q(i)).S() == prefix) return ((qK)node.bbt.q(i)).x();
             }
             return "";
@@ -141,7 +141,7 @@ namespace ibe160C {
             for (int i = 0; i < bbs.j(); i++) xml.Append(' ').Append(((qx)bbs.q(i)).v()).Append("=\"").Append(System.Security.SecurityElement.Escape(((qx)bbs.q(i)).G())).Append('"');
             if (children.j() == 0 && bbu.Length == 0) return xml.Append("/>").ToString();
             xml.Append('>').Append(System.Security.SecurityElement.Escape(bbu));
-            for (int i = 0; i < children.j(); i++) xml.Append(((qO)children.q(i)).Xml());
+            for (int i = 0; i < children.j(); i++) xml.Append(((XmlElementNode)children.q(i)).Xml());
             return xml.Append("</").Append(name).Append('>').ToString();
         }
     }
