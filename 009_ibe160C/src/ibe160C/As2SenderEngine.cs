@@ -1330,7 +1330,7 @@ namespace ibe160C {
         /// <summary>Verifies a previously received MDN.</summary>
         public void VerifyReceipt() {
             OE infoFile;
-            qg reader;
+            XmlDocumentReader reader;
             string mic, options, message;
             bool skip = !(cpq == null);
             if (!skip) {
@@ -1347,7 +1347,7 @@ namespace ibe160C {
                     infoFile = new OE(cqa, o);
                     skip = !IsWithinDir(cqa, infoFile.ww()) || !infoFile.v();
                     if (!skip) {
-                        reader = new qg(null, this);
+                        reader = new XmlDocumentReader(null, this);
                         reader.Qr(true);
                         reader.o(infoFile.ww());
                         skip = !reader.QV("/AsyncMDNVerificationData/CustomData");
@@ -2240,7 +2240,7 @@ namespace ibe160C {
             string random;
             string basePath;
             OE urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
-            qg reader;
+            XmlDocumentReader reader;
             string mic, options, mdnTo, messageId;
             Kl headersIn, urlIn;
             ByteBuffer data;
@@ -2374,7 +2374,7 @@ namespace ibe160C {
                 try {
                     skip = !savedInfo.v();
                     if (!skip) {
-                        reader = new qg(null, this);
+                        reader = new XmlDocumentReader(null, this);
                         reader.Qr(true);
                         reader.o(savedInfo.ww());
                         skip = !reader.QV("/RestartMDNVerificationData/CustomData");

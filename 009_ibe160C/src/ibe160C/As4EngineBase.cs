@@ -404,7 +404,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     public void SetOriginalSOAPMessage(string value)
     {
         NH = value;
-        qg parser = new qg(null, GetSyncRoot());
+        XmlDocumentReader parser = new XmlDocumentReader(null, GetSyncRoot());
         parser.Qr(true);
         parser.Qe(NH);
         if (parser.QY("/Envelope/Header/Messaging/UserMessage/MessageInfo/MessageId"))
@@ -820,7 +820,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             AddErrorForCode(1214);
                             throw new EdiEngineException(1214, "Original message was not found in the AsyncReceiptInfoDir.");
                         }
-                        qg originalParser = new qg(null, new object());
+                        XmlDocumentReader originalParser = new XmlDocumentReader(null, new object());
                         originalParser.Qr(true);
                         originalParser.Qe(NH);
                         string userMessagePath = "/Envelope/Header/Messaging/UserMessage";
@@ -843,10 +843,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 AddErrorForCode(1214);
                 throw new EdiEngineException(1214, "The message Id in the receipt does not match the original message Id.");
             }
-            qg receiptParser = new qg(this, adf);
+            XmlDocumentReader receiptParser = new XmlDocumentReader(this, adf);
             receiptParser.Qr(true);
             receiptParser.Qe(receipt.K());
-            qg originalMessageParser = new qg(this, adf);
+            XmlDocumentReader originalMessageParser = new XmlDocumentReader(this, adf);
             originalMessageParser.Qr(true);
             originalMessageParser.Qe(NH);
             if (receiptParser.QY("/Receipt/NonRepudiationInformation"))
@@ -1804,7 +1804,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (header.Length > 0)
         {
             QX();
-            qg parser = new qg(this, adf);
+            XmlDocumentReader parser = new XmlDocumentReader(this, adf);
             parser.Qr(true);
             parser.Qe("<Header>" + header + "</Header>");
             if (!parser.QY("/Header/Messaging"))
@@ -1964,7 +1964,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             X.w();
         }
     }
-    private void ParseUserMessage(qg parser, XmlElementNode userMessage)
+    private void ParseUserMessage(XmlDocumentReader parser, XmlElementNode userMessage)
     {
         if (userMessage == null)
         {
@@ -2256,7 +2256,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             throw new EdiEngineException(1201, error);
         }
     }
-    private void ParsePullRequest(qg parser, XmlElementNode pullRequest)
+    private void ParsePullRequest(XmlDocumentReader parser, XmlElementNode pullRequest)
     {
         NQ = IEt.r(pullRequest, "mpc");
         for (int i = 0;i < pullRequest.T();i++)
@@ -2281,7 +2281,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    protected internal virtual Ivn cO(qg parser, XmlElementNode receipt, int signalIndex, int receiptIndex)
+    protected internal virtual Ivn cO(XmlDocumentReader parser, XmlElementNode receipt, int signalIndex, int receiptIndex)
     {
         csq = new Ivn();
         if (this.K())
@@ -2773,7 +2773,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         writer.K("");
         writer.x("");
         writer.T(this.ebPrefix + ":Receipt", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
-        qg parser = new qg(this, adf);
+        XmlDocumentReader parser = new XmlDocumentReader(this, adf);
         parser.Qr(true);
         parser.Qe(originalMessage);
         if (ibe160C.Pb.Dp(securityPath))
@@ -2942,7 +2942,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             return;
         RefreshLogDirectory();
     }
-    private void ParseSignalMessage(qg parser, XmlElementNode signal, int signalIndex)
+    private void ParseSignalMessage(XmlDocumentReader parser, XmlElementNode signal, int signalIndex)
     {
         if (signal == null)
             return;
@@ -3189,7 +3189,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         if (!ibe160C.Pb.Dp(GetAsyncReceiptInfoDir()))
         {
-            qg parser = new qg(null, new object());
+            XmlDocumentReader parser = new XmlDocumentReader(null, new object());
             parser.Qr(true);
             parser.Qe(message);
             string userMessagePath = "/Envelope/Header/Messaging/UserMessage";

@@ -4,7 +4,7 @@ namespace ibe160C
 	#region CodeListParser
 
 	// The parser to extract X12 code list
-	internal sealed class CodeListParser : qg
+	internal sealed class CodeListParser : XmlDocumentReader
 	{
 		#region External
 

@@ -70,9 +70,9 @@ namespace ibe160C
 			return null;
 		}
 
-		public qg ToSchema()
+		public XmlDocumentReader ToSchema()
 		{
-			qg schema = new qg(null, new object());
+			XmlDocumentReader schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.s = pc();
 			return schema;

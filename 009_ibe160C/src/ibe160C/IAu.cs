@@ -1,6 +1,6 @@
 namespace ibe160C
 {
-	internal class IAu : qg 
+	internal class IAu : XmlDocumentReader 
 	{
 		protected internal IAq KeyCallback;
 		private TextValue workStr = new TextValue();

@@ -22,7 +22,7 @@ namespace ibe160C {
         public void m(string standard) { SetSpecName(standard); }
         public void w(string documentType) { SetDocType(documentType); }
         public void o(string version) { SetVersion(version); }
-        public qg e() { return ToSchema(); }
+        public XmlDocumentReader e() { return ToSchema(); }
         /// <summary>The key of the message schema: version and document type.</summary>
         public new string T() { return GetFullName(); }
         /// <summary>The standard's name.</summary>

@@ -55,7 +55,7 @@ namespace ibe160C {
 
         /// <summary>Reads the test request in the file.</summary>
         public ICd Km(string path) {
-            qg reader = new qg(null, null);
+            XmlDocumentReader reader = new XmlDocumentReader(null, null);
             reader.o(path);
             XmlElementNode root = reader.oH();
             ICd test = new ICd();

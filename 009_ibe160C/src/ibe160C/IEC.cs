@@ -16,7 +16,7 @@ namespace ibe160C {
 		private String			partnerName = "";
 		private bool			createFolders = true;
 		private Hashtable		settings = new Hashtable();
-		qg 			 			parser = null;
+		XmlDocumentReader 			 			parser = null;
 		IJI					owner = null;
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace ibe160C {
 				owner = (IJI)host;
 			}
 			
-			parser = new qg(this, config);
+			parser = new XmlDocumentReader(this, config);
             this.PE();
 		}		
 		

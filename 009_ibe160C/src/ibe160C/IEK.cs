@@ -38,7 +38,7 @@ namespace ibe160C {
         private EngineArrayList tokenIds = new EngineArrayList();
         private EngineArrayList tokenValueTypes = new EngineArrayList();
         private EngineArrayList tokenValues = new EngineArrayList();
-        private qg parser = null;
+        private XmlDocumentReader parser = null;
         private qd writer = null;
         private TextValue actor = new TextValue();
         private int soapVersion = 2;
@@ -86,7 +86,7 @@ namespace ibe160C {
             if (p is Ifr) {
                 this.owner = (Ifr) p;
             }
-            this.parser = new qg(p, i);
+            this.parser = new XmlDocumentReader(p, i);
             this.writer = new qd(p, i);
             this.writer.K ("");
             this.writer.x ("");
@@ -649,7 +649,7 @@ namespace ibe160C {
                         else {
                             if ((this.transformHeaderPayload == true)) {
                                 string transformed = IEt.x(this.rootSoap.K(), this.parser.oJ(), "http://www.w3.org/2001/10/xml-exc-c14n#", "");
-                                qg payloadParser = new qg(null, new object());
+                                XmlDocumentReader payloadParser = new XmlDocumentReader(null, new object());
                                 payloadParser.Qr(true);
                                 payloadParser.Qe(transformed);
                                 payloadParser.QD("/Header/");
@@ -674,7 +674,7 @@ namespace ibe160C {
                 this.parser.QD("/Envelope/Body");
                 if( (this.transformBodyPayload == true)) {
                     string transformed = IEt.x(this.rootSoap.K(), this.parser.oJ(), "http://www.w3.org/2001/10/xml-exc-c14n#", "");
-                    qg payloadParser = new qg(null, new object());
+                    XmlDocumentReader payloadParser = new XmlDocumentReader(null, new object());
                     payloadParser.Qr(true);
                     payloadParser.Qe(transformed);
                     payloadParser.QD("/Body/");
@@ -1306,7 +1306,7 @@ namespace ibe160C {
             this.headerPayload.K (this.charset);
             this.headerPayload.j(p);
             if( (Pb.Dp(p) == false) ) {
-                qg i = new qg(null, new object());
+                XmlDocumentReader i = new XmlDocumentReader(null, new object());
                 i.Qr(true);
                 i.Qe(p);
                 string id = IEt.r(i.QJ("/"), "Id");
@@ -1619,7 +1619,7 @@ namespace ibe160C {
                 while( (index < this.headerElements.j())) {
                     string element = ((string) (this.headerElements.T(index)));
                     if( (Pb.Dp(element) == false) ) {
-                        qg elementParser = new qg(null, adf);
+                        XmlDocumentReader elementParser = new XmlDocumentReader(null, adf);
                         elementParser.Qr(true);
                         elementParser.Qe(element);
                         string elementId = IEt.r(elementParser.QJ("/"), "Id");

@@ -38,7 +38,7 @@ namespace ibe160C {
 		/// 1-based and the counts come from oR, so an empty node makes its loop run zero times.
 		/// </summary>
 		public void C(EngineArrayList allCAList) {
-			qg xmlElem = new qg(null, new object());
+			XmlDocumentReader xmlElem = new XmlDocumentReader(null, new object());
 			xmlElem.Qr(true);
 			xmlElem.Qe(this.pathOrLocation);
 			String tspListPath = "/TrustServiceStatusList/TrustServiceProviderList/";

@@ -25,7 +25,7 @@ namespace ibe160C {
 		/// Keeps the built result in J so the send methods that follow can read its identifiers and
 		/// reset it.
 		/// </summary>
-		protected internal override Ivn cO(qg message, XmlElementNode options, int index, int flags) {
+		protected internal override Ivn cO(XmlDocumentReader message, XmlElementNode options, int index, int flags) {
 			this.J = base.cO(message, options, index, flags);
 			return this.J;
 		}

@@ -10,7 +10,7 @@ namespace ibe160C
 	sealed class IfC : uK
 	{
 
-		private qg schema = null;
+		private XmlDocumentReader schema = null;
 
 		private string loopName = "Loop";
 
@@ -26,7 +26,7 @@ namespace ibe160C
 		public ICx C(string fileName)
 		{
 			ICx definition = new ICx();
-			schema = new qg(null, new object());
+			schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.o(fileName);
 			XmlElementNode root = findRoot(definition);
@@ -37,7 +37,7 @@ namespace ibe160C
 
 		public ICx m(EngineStream input)
 		{
-			schema = new qg(null, new object());
+			schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.b(input);
 			ICx definition = new ICx();

@@ -359,7 +359,7 @@ namespace ibe160C {
 				return null;
 			}
 
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			try {
 				reader.Qr(true);
 				reader.F(parserFlag);
@@ -804,7 +804,7 @@ namespace ibe160C {
 
 		private IlJ ParseSegment(string xml) {
 			IlJ segment = new IlJ();
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			string rootPath = "/[1]";
 			reader.Qr(true);
 			reader.F(parserFlag);

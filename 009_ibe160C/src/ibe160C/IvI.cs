@@ -97,7 +97,7 @@ namespace ibe160C
 		}
 
 		public int y(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			if (reader.QY("/EDIINTCertificateExchangeRequest"))
@@ -135,7 +135,7 @@ namespace ibe160C
 		}
 
 		// Methods (private)
-		private void ReadRequest(qg reader) {
+		private void ReadRequest(XmlDocumentReader reader) {
 			reader.b("/EDIINTCertificateExchangeRequest", "requestId", this.requestId);
 			reader.x("/EDIINTCertificateExchangeRequest/TradingPartnerInfo/Name", this.partnerName);
 			reader.x("/EDIINTCertificateExchangeRequest/TradingPartnerInfo/MessageOriginated", this.messageOriginated);
@@ -161,7 +161,7 @@ namespace ibe160C
 			}
 		}
 
-		private void ReadResponse(qg reader)
+		private void ReadResponse(XmlDocumentReader reader)
 		{
 			reader.b("/EDIINTCertificateExchangeResponse", "requestId", this.requestId);
 			reader.x("/EDIINTCertificateExchangeResponse/TradingPartnerInfo/Name", this.partnerName);

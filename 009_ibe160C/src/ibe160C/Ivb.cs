@@ -226,7 +226,7 @@ namespace ibe160C
 		}
 
 		public void pa(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			this.ReadCertUsage(reader);
@@ -238,7 +238,7 @@ namespace ibe160C
 		}
 
 		public void pm(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			this.ReadCertStatus(reader);
@@ -292,7 +292,7 @@ namespace ibe160C
 		}
 
 		// Methods (private)
-		private void ReadCertUsage(qg reader) {
+		private void ReadCertUsage(XmlDocumentReader reader) {
 			string path = "/TrustRequest";
 			this.certUsage = 0;
 			if (reader.QY(path))
@@ -329,7 +329,7 @@ namespace ibe160C
 			}
 		}
 
-		private void ReadCertStatus(qg reader)
+		private void ReadCertStatus(XmlDocumentReader reader)
 		{
 			TextValue status = new TextValue();
 			reader.x("/TrustResponse/CertStatus", status);

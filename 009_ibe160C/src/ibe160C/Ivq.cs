@@ -168,7 +168,7 @@ namespace ibe160C {
 			loader.T(this.xsdLoopIdentifier);
 			loader.b(this.xsdRootElement);
 			ICx schema = loader.C(file);
-			qg root = schema.e();
+			XmlDocumentReader root = schema.e();
 			root.QF(value);
 		}
 		

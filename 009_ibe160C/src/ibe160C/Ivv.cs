@@ -1,6 +1,6 @@
 namespace ibe160C
 {
-	internal abstract class Ivv : qg
+	internal abstract class Ivv : XmlDocumentReader
 	{
 		public Ivv(object syncRoot, string headerName) : base(null, syncRoot) {
 			this.O = "";

@@ -5,7 +5,7 @@ namespace ibe160C
 	#region SchemaParser
 
 	// The parser to extract EDI schema
-	internal sealed class SchemaParser : qg
+	internal sealed class SchemaParser : XmlDocumentReader
 	{
 		#region External
 

@@ -4,7 +4,7 @@ namespace ibe160C {
 	#region SegmentParser
 
 	// internal class to parse EDI schema segment file
-	internal sealed class SegmentParser : qg
+	internal sealed class SegmentParser : XmlDocumentReader
 	{
 		public SegmentParser(EdiSchema target) : base(null, new YY())
 		{

@@ -11,7 +11,7 @@ namespace ibe160C {
 		// Parse from a string
 		public ICx Compile(string input)
 		{
-			qg parser = new qg(null, new YY());
+			XmlDocumentReader parser = new XmlDocumentReader(null, new YY());
 			parser.Qt(input);
 			ICx result = this.ReadSchema(parser.s);
 
@@ -21,7 +21,7 @@ namespace ibe160C {
 		// Parse from a stream
 		public ICx Compile(EngineStream input)
 		{
-			qg parser = new qg(null, new YY());
+			XmlDocumentReader parser = new XmlDocumentReader(null, new YY());
 			parser.QQ(input);
 			ICx result = this.ReadSchema(parser.s);
 

@@ -2,7 +2,7 @@ namespace ibe160C {
     // XML reader of the engines: parses a document (text or file) into XmlElementNode elements that keep their
     // place in the source text, and moves to elements by path: "/Root/Child", "/Root/Child[2]",
     // "/[1]" (the root), "/Root/[3]" (the third child); names match with or without prefix.
-    internal class qg {
+    internal class XmlDocumentReader {
         private string source = "";
         private XmlElementNode document;
         private XmlElementNode current;
@@ -60,7 +60,7 @@ namespace ibe160C {
         /// <summary>Length of the text (0 for null).</summary>
         protected internal int v(string text) { return text == null ? 0 : text.Length; }
 
-        public qg(object owner, object context) {
+        public XmlDocumentReader(object owner, object context) {
             adf = context ?? this;
         }
 
