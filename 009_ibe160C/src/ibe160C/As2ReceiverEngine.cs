@@ -1818,7 +1818,7 @@ namespace ibe160C {
                 try {
                     EngineArrayList attachments = mimeParser.KU();
                     for (int i = 0; i < attachments.j(); i++) {
-                        YA attachment = (YA)attachments.q(i);
+                        MimePart attachment = (MimePart)attachments.q(i);
                         string sourcePath = attachment.F();
                         string attachmentName = attachment.EN();
                         try {
@@ -2092,7 +2092,7 @@ namespace ibe160C {
                                     firstPart.If(ediData.S());
                                 } else if (incomingDirectory.Length > 0) {
                                     try {
-                                        string partPath = ((YA)firstPart).F();
+                                        string partPath = ((MimePart)firstPart).F();
                                         string partName = firstPart.EN();
                                         try {
                                             lock (syncRoot) {
@@ -2305,7 +2305,7 @@ namespace ibe160C {
             for (int i = 0; i < parts.j(); i++) {
                 IvY part = (IvY)parts.T(i);
                 string partType = part.x();
-                if (partType.IndexOf("application/pkcs7-mime") >= 0 && ((YA)part).P().IndexOf("certs-only") >= 0) {
+                if (partType.IndexOf("application/pkcs7-mime") >= 0 && ((MimePart)part).P().IndexOf("certs-only") >= 0) {
                     string certPath = "";
                     if (cemCertDir.Length > 0) {
                         string certFileName = SanitizeFileName(cemHandler.w() + "_" + part.m(), true) + ".cer";
@@ -2594,8 +2594,8 @@ namespace ibe160C {
             }
             wf receiptMime = new wf(null, adf);
             receiptMime.m(true);
-            receiptMime.KU().K(new YA("Content-Type: text/plain", ibe160C.Pb.Dy(text)));
-            receiptMime.KU().K(new YA("Content-Type: message/disposition-notification", ibe160C.Pb.Dy(report)));
+            receiptMime.KU().K(new MimePart("Content-Type: text/plain", ibe160C.Pb.Dy(text)));
+            receiptMime.KU().K(new MimePart("Content-Type: message/disposition-notification", ibe160C.Pb.Dy(report)));
             receiptMime.r("MDNBoundary");
             receiptMime.l();
             string contentHeader = "Content-Type: multipart/report; report-type=disposition-notification; boundary=\"" + receiptMime.KF() + "\"\r\n";
@@ -2771,7 +2771,7 @@ namespace ibe160C {
                         ICt item = (ICt)spec.dqt[i];
                         if (ShouldReport(item, succeeded)) {
                             string targetPath = statusDir + item.X + ".uld";
-                            File.Move(((YA)mimeParser.KU().q(i - 1)).F(), targetPath);
+                            File.Move(((MimePart)mimeParser.KU().q(i - 1)).F(), targetPath);
                         }
                     }
                 }

@@ -1778,11 +1778,11 @@ namespace ibe160C {
         }
         private EngineStream BuildMultipartBody(EngineStream payload) {
             byte[] body;
-            YA mainPart;
+            MimePart mainPart;
             EngineArrayList parts;
             int index;
             IvY attachment;
-            YA part;
+            MimePart part;
             string contentType;
             int offset;
             bool skip = !(payload == null);
@@ -1791,7 +1791,7 @@ namespace ibe160C {
             }
             body = null;
             try {
-                mainPart = new YA(payload);
+                mainPart = new MimePart(payload);
                 mainPart.v("attachment; name=\"" + cph.y() + "\"; filename=\"" + cph.y() + "\"");
                 skip = cph.T() == null || cph.T().Equals("");
                 if (!skip) {
@@ -1804,7 +1804,7 @@ namespace ibe160C {
                 parts.K(mainPart);
                 for (index = 0; index < this.attachments.j(); index++) {
                     attachment = (IvY)this.attachments.q(index);
-                    part = new YA();
+                    part = new MimePart();
                     skip = attachment.G() == null;
                     if (!skip) {
                         part.IA(attachment.G());
@@ -1829,7 +1829,7 @@ namespace ibe160C {
                     parts.K(part);
                 }
                 for (index = 0; index < parts.j(); index++) {
-                    part = (YA)parts.q(index);
+                    part = (MimePart)parts.q(index);
                     part.P("");
                     part.w("<mime-part-" + index + ">");
                     skip = !cqi;
@@ -1864,7 +1864,7 @@ namespace ibe160C {
             wf writer = new wf(null, new object());
             EngineArrayList parts = writer.KU();
             writer.Bc(false);
-            YA xmlPart = new YA();
+            MimePart xmlPart = new MimePart();
             xmlPart.Ib(ibe160C.Pb.Dw(xml));
             xmlPart.q("application/ediint-cert-exchange+xml");
             xmlPart.w("<" + IvI.b() + ".xml>");
@@ -1872,7 +1872,7 @@ namespace ibe160C {
             parts.Add(xmlPart);
             for (int index = 0; isRequest && index < details.j(); index++) {
                 Ivb detail = (Ivb)details.T(index);
-                YA certPart = new YA();
+                MimePart certPart = new MimePart();
                 certPart.Ib(detail.F());
                 certPart.q("application/pkcs7-mime; smime-type=certs-only");
                 certPart.w("<" + detail.v() + ">");
@@ -1960,7 +1960,7 @@ namespace ibe160C {
             tA encoder;
             KA output;
             wf writer;
-            YA part;
+            MimePart part;
             string headers;
             bool skip = cpz.m();
             if (!skip) {
@@ -2080,7 +2080,7 @@ namespace ibe160C {
                     encoder = new tA(request, "", 1);
                     output = new KA();
                     writer = new wf(null, adf);
-                    part = new YA();
+                    part = new MimePart();
                     part.x(2);
                     skip = !cpp.Equals("");
                     if (!skip) {

@@ -1152,7 +1152,7 @@ namespace ibe160C
   public void TP()
     {
       wf tempEntity = new wf(null, this);
-      YA part1 = new YA();
+      MimePart part1 = new MimePart();
       string msg;
       
       part1.q("text/html");
@@ -1182,7 +1182,7 @@ namespace ibe160C
       tempEntity.KU().Clear();
       tempEntity.KU().K(part1);
       
-      YA part2 = new YA();      
+      MimePart part2 = new MimePart();      
       part2.q("text/plain");
       part2.Ib(Pb.Dy(this.BuildReceiptContent()));
 

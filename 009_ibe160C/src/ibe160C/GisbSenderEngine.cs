@@ -789,7 +789,7 @@ namespace ibe160C
 			for (int i = 0; i < num; i++) {
 				string headers = "Content-Disposition: form-data; name=\"" + ((string)this.fieldNames.T(i)) + "\"\r\n";
 				byte[] databytes = ibe160C.Pb.Dy((string)this.fieldValues.T(i));
-				YA data = new YA(headers, 0, databytes);
+				MimePart data = new MimePart(headers, 0, databytes);
 				multipartForm.KU().K(data);
 			}
 			// The name and value lists are cleared before reuse, so the fields built before the
@@ -800,7 +800,7 @@ namespace ibe160C
 			string dataFile = this.J.y();
 			string headers2 = "Content-Disposition: form-data; name=\"input-data\"; filename=\"" + ((dataFile.Length > 0) ? dataFile : "edi.dat") + "\"\r\n" + this.pgpMime.S();
 			byte[] databytes2 = this.pgpMime.l();
-			YA data2 = new YA(headers2, 0, databytes2);
+			MimePart data2 = new MimePart(headers2, 0, databytes2);
 			multipartForm.KU().K(data2);
 			// The receipt security field and any extra fields are added after the input-data part,
 			// so in the form they always follow the payload.
@@ -817,7 +817,7 @@ namespace ibe160C
 			for (int i = 0; i < num; i++) {
 				string headers = "Content-Disposition: form-data; name=\"" + ((string)this.fieldNames.T(i)) + "\"\r\n";
 				byte[] databytes = ibe160C.Pb.Dy((string)this.fieldValues.T(i));
-				YA data = new YA(headers, 0, databytes);
+				MimePart data = new MimePart(headers, 0, databytes);
 				multipartForm.KU().K(data);
 			}
 			multipartForm.l();

@@ -763,7 +763,7 @@ namespace ibe160C {
                 field.w(ie.H(field.C()));
                 index = (index + 1);
             }
-            YA headerList = new YA ();
+            MimePart headerList = new MimePart ();
             headerList.H(fields, true, false);
             p.Xm(headerList);
             return true;

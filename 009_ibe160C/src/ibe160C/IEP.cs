@@ -266,10 +266,10 @@ namespace ibe160C {
 			wf message = new wf(null, adf);
 			string headerId = CreateContentId("service-headers");
 			string contentId = CreateContentId("service-content");
-			YA preamblePart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Preamble\r\n" + "Content-Description: RosettaNet-Preamble-Header\r\n" + "Content-ID: " + CreateContentId("preamble"), 3, preambleHeader.K());
-			YA deliveryPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Delivery-Header\r\n" + "Content-Description: RosettaNet-Delivery-Header\r\n" + "Content-ID: " + CreateContentId("delivery-header"), 3, ((Ivv)deliveryHeader).K());
-			YA headerPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Header\r\n" + "Content-Description: RosettaNet-Service-Header\r\n" + "Content-ID: " + headerId, 3, ((Ivv)serviceHeader).K());
-			YA contentPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Content\r\n" + "Content-Description: RosettaNet-Service-Content\r\n" + "Content-ID: " + contentId, 3, Pb.Dy(serviceContent));
+			MimePart preamblePart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Preamble\r\n" + "Content-Description: RosettaNet-Preamble-Header\r\n" + "Content-ID: " + CreateContentId("preamble"), 3, preambleHeader.K());
+			MimePart deliveryPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Delivery-Header\r\n" + "Content-Description: RosettaNet-Delivery-Header\r\n" + "Content-ID: " + CreateContentId("delivery-header"), 3, ((Ivv)deliveryHeader).K());
+			MimePart headerPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Header\r\n" + "Content-Description: RosettaNet-Service-Header\r\n" + "Content-ID: " + headerId, 3, ((Ivv)serviceHeader).K());
+			MimePart contentPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Content\r\n" + "Content-Description: RosettaNet-Service-Content\r\n" + "Content-ID: " + contentId, 3, Pb.Dy(serviceContent));
 			message.KU().K(preamblePart);
 			message.KU().K(deliveryPart);
 			string startId = "";
@@ -325,7 +325,7 @@ namespace ibe160C {
 				crypto.m((EngineStream)input);
 				crypto.F((EngineStream)output);
 				crypto.J(false, false, true, 0);
-				YA payloadPart = new YA(crypto.oo() + description, 3, output.x());
+				MimePart payloadPart = new MimePart(crypto.oo() + description, 3, output.x());
 				message.KU().K(payloadPart);
 			}
 			message.r("boundary-IPWRNIF-Msg");
@@ -345,11 +345,11 @@ namespace ibe160C {
 				crypto.J(false, true, false, 1);
 				// Saved so the caller can read the signing result through Z()
 				cryptoResult = crypto.ov();
-				httpEntity.KU().K(new YA(crypto.oo() + "Content-Description: This is a Signed RosettaNet Business Message.\r\n", 3, signOutput.x()));
+				httpEntity.KU().K(new MimePart(crypto.oo() + "Content-Description: This is a Signed RosettaNet Business Message.\r\n", 3, signOutput.x()));
 				httpEntity.K("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related; " + "boundary=\"boundary-IPWRNIF-HTTP-Body\"; " + "type=\"multipart/signed\"");
 			}
 			else {
-				httpEntity.KU().K(new YA("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n" + "Content-Description: This is the RosettaNet Business Message.\r\n", 3, message.Ks()));
+				httpEntity.KU().K(new MimePart("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n" + "Content-Description: This is the RosettaNet Business Message.\r\n", 3, message.Ks()));
 				httpEntity.K("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related; " + "boundary=\"boundary-IPWRNIF-HTTP-Body\"; " + "type=\"multipart/related\"");
 			}
 			// Must be set before the final build so the option takes effect in the output
@@ -507,9 +507,9 @@ namespace ibe160C {
 		private void BuildObject() {
 			ByteBuffer writer = new ByteBuffer();
 			wf message = new wf(null, adf);
-			YA preamblePart = new YA("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
-			YA headerPart = new YA("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
-			YA contentPart = new YA("Content-Type: Application/XML; RNSubType=\"service-content\"\r\n" + "Content-Description: Service content of business message", 3, Pb.Dy(serviceContent));
+			MimePart preamblePart = new MimePart("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
+			MimePart headerPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
+			MimePart contentPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-content\"\r\n" + "Content-Description: Service content of business message", 3, Pb.Dy(serviceContent));
 			message.KU().K(preamblePart);
 			message.KU().K(headerPart);
 			message.KU().K(contentPart);

@@ -10,7 +10,7 @@ namespace ibe160C {
 		/// Called for each new part while parsing; the part is marked as parsed and owned by this
 		/// entity
 		/// </summary>
-		protected internal override YA Ez() {
+		protected internal override MimePart Ez() {
 			return new IEq(false, (wf)this);
 		}
 	}

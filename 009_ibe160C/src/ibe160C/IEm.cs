@@ -381,7 +381,7 @@ namespace ibe160C
 			return true;
 		}
 
-		public void Xm(YA part)
+		public void Xm(MimePart part)
 		{
 			contentType.H(part.x());
 			contentId.H(part.m());

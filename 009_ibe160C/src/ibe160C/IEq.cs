@@ -1,6 +1,6 @@
 using System.Drawing.Imaging;
 namespace ibe160C {
-	internal sealed class IEq: YA {
+	internal sealed class IEq: MimePart {
 		private string description = "";
 		private string contentId = "";
 		private string targetDirectory = "";

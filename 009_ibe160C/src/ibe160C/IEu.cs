@@ -192,8 +192,8 @@ namespace ibe160C {
         multipart.Z(headerOption);
         // Part 0 is the version control part and part 1 holds the ciphertext. Decryption reads
         // part 1 by index, so this order must stay.
-        multipart.KU().K(new YA("Content-Type: application/pgp-encrypted",0,ibe160C.Pb.Dy("Version: 1\r\n")));
-        multipart.KU().K(new YA("Content-Type: application/octet-stream",0,encrypted));
+        multipart.KU().K(new MimePart("Content-Type: application/pgp-encrypted",0,ibe160C.Pb.Dy("Version: 1\r\n")));
+        multipart.KU().K(new MimePart("Content-Type: application/octet-stream",0,encrypted));
         multipart.l();
         messageData = multipart.Ks();
         // The boundary is quoted exactly when the multipart writer was told to quote it, so the
@@ -224,8 +224,8 @@ namespace ibe160C {
         multipart.Z(headerOption);
         // The first part carries the original headers and data, which were captured before
         // messageData is replaced below. Verification re-reads them from part 0.
-        multipart.KU().K(new YA(messageHeaders,0,messageData));
-        multipart.KU().K(new YA("Content-Type: application/pgp-signature",0,signature));
+        multipart.KU().K(new MimePart(messageHeaders,0,messageData));
+        multipart.KU().K(new MimePart("Content-Type: application/pgp-signature",0,signature));
         multipart.l();
         messageData = multipart.Ks();
         // Unlike the encrypted header, this one ends with a line break.

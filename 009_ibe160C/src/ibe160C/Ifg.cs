@@ -7,7 +7,7 @@ internal sealed class Ifg:
     }
 
     // Returns a new queue item.
-    override protected internal YA Ez() {
+    override protected internal MimePart Ez() {
 		return new IvY(false, this);
     }
 }

@@ -125,7 +125,7 @@ namespace ibe160C
                     if (parameter.b("protocol")) { this.protocol = parameter.S(); }
                 }
                 // Continue with the signed content.
-                YA signedPart = mimeParser.Bm(0);
+                MimePart signedPart = mimeParser.Bm(0);
                 // The parser is reloaded with part 0, so the searches below run over the signed
                 // content rather than the outer multipart.
                 mimeParser.K(signedPart.i());

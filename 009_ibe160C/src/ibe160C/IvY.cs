@@ -3,7 +3,7 @@ namespace ibe160C {
 	/// Text payload wrapper. The contentType argument is applied only when it is non-empty, which
 	/// keeps the base default otherwise.
 	/// </summary>
-	internal sealed class IvY : YA {
+	internal sealed class IvY : MimePart {
 		public IvY(bool flag, wf settings) : base(flag, settings) {
 		}
 		

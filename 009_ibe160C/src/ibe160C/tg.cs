@@ -87,7 +87,7 @@ namespace ibe160C {
                 parser.A(data);
                 parser.j();
                 if (parser.KU().j() < 2) throw new EdiEngineException(196, "Unable to verify signature: the signed message has no signature part.");
-                YA signed = parser.Bm(0);
+                MimePart signed = parser.Bm(0);
                 content = signed.raw;
                 byte[] signature = parser.Bm(1).w();
                 if (signatureSink != null) signatureSink.cz(signature);

@@ -22,8 +22,8 @@ namespace ibe160C {
         }
 
         /// <summary>A new part for the parser to fill.</summary>
-        protected internal virtual YA Ez() {
-            return new YA(true, this);
+        protected internal virtual MimePart Ez() {
+            return new MimePart(true, this);
         }
 
         /// <summary>Starts over.</summary>
@@ -101,7 +101,7 @@ namespace ibe160C {
         public EngineArrayList KU() { return parts; }
 
         /// <summary>Part i.</summary>
-        public YA Bm(int i) { return (YA)parts.q(i); }
+        public MimePart Bm(int i) { return (MimePart)parts.q(i); }
 
         /// <summary>The message header text.</summary>
         public string KO() { return encodedHeaders.Length > 0 ? encodedHeaders : headers; }
@@ -116,7 +116,7 @@ namespace ibe160C {
         public EngineArrayList Km() {
             EngineArrayList list = new EngineArrayList();
             for (int i = 0; i < parts.j(); i++) {
-                YA part = Bm(i);
+                MimePart part = Bm(i);
                 if (part.EN().Length > 0) list.Add(new Yh(part.EN(), part.x()));
             }
             return list;
@@ -131,7 +131,7 @@ namespace ibe160C {
             string type = wz.d(fields, "Content-Type");
             string mark = Ym.u(Ym.v(type), "boundary");
             if (!type.ToLower().StartsWith("multipart/") || mark.Length == 0) {
-                YA single = Ez();
+                MimePart single = Ez();
                 single.z(headers);
                 single.Parsed(Decode(data, single.EncodingName()));
                 parts.Add(single);
@@ -157,7 +157,7 @@ namespace ibe160C {
         }
 
         private void ParsePart(byte[] data, int start, int end) {
-            if (start >= end) { YA empty = Ez(); parts.Add(empty); return; }
+            if (start >= end) { MimePart empty = Ez(); parts.Add(empty); return; }
             if (blankLineBeforeHeaders) while (start + 1 < end && data[start] == 13 && data[start + 1] == 10) start += 2;
             int headerEnd = start, bodyStart = start;
             if (data[start] == 13 && start + 1 < end && data[start + 1] == 10) bodyStart = start + 2;
@@ -170,7 +170,7 @@ namespace ibe160C {
                     if (i + 3 < end && data[i] == 13 && data[i + 1] == 10 && data[i + 2] == 13 && data[i + 3] == 10) { headerEnd = i; bodyStart = i + 4; break; }
                 }
             }
-            YA part = Ez();
+            MimePart part = Ez();
             part.raw = Pb.o(data, start, end - start);
             part.z(Pb.Dj(Pb.o(data, start, headerEnd - start)));
             part.Parsed(Decode(Pb.o(data, bodyStart, end - bodyStart), part.EncodingName()));
@@ -215,14 +215,14 @@ namespace ibe160C {
                 }
                 output.d(Pb.DS("\r\n--" + boundary + "--\r\n"));
             } else if (parts.j() == 1) {
-                YA single = Bm(0);
+                MimePart single = Bm(0);
                 encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + single.Build();
                 output.d(single.Encoded());
             } else {
                 boundary = boundaryBase.Length > 0 ? boundaryBase : "boundary" + Pb.P();
                 encodedHeaders = (mimeVersion ? "MIME-Version: 1.0\r\n" : "") + "Content-Type: " + multipartType + (typeParameters.Length > 0 ? "; " + typeParameters : "") + "; boundary=" + (unquotedBoundary ? boundary : "\"" + boundary + "\"") + "\r\n";
                 for (int i = 0; i < parts.j(); i++) {
-                    YA part = Bm(i);
+                    MimePart part = Bm(i);
                     output.d(Pb.DS("\r\n--" + boundary + "\r\n" + part.Build() + "\r\n"));
                     output.d(part.Encoded());
                 }

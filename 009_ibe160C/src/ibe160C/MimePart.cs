@@ -2,7 +2,7 @@ namespace ibe160C {
     // One MIME part: its header fields and its content (bytes in memory, a file, or a stream read
     // when the part is written). Transfer encodings: 0 7bit, 1 quoted-printable, 2 base64, 3 8bit,
     // 4 binary.
-    internal class YA : uK {
+    internal class MimePart : uK {
         private string headers = "";
         private string contentType = "";
         private string disposition = "";
@@ -25,7 +25,7 @@ namespace ibe160C {
         /// <summary>The header fields of the part (Yh), as parsed.</summary>
         public EngineArrayList M = new EngineArrayList();
 
-        /// <summary>The flag the part was made with (YA(bool, wf)).</summary>
+        /// <summary>The flag the part was made with (MimePart(bool, wf)).</summary>
         protected internal bool O;
 
         /// <summary>The file name of the part.</summary>
@@ -34,27 +34,27 @@ namespace ibe160C {
         /// <summary>Takes the content from the file at path; read at once when load is set.</summary>
         public void D(string path, bool load) { d(path); if (load) w(); }
 
-        public YA() {
+        public MimePart() {
         }
 
-        public YA(bool parsed, wf owner) {
+        public MimePart(bool parsed, wf owner) {
             O = parsed;
             this.owner = owner;
         }
 
         /// <summary>A part whose content is read from the stream.</summary>
-        public YA(EngineStream content) {
+        public MimePart(EngineStream content) {
             input = content;
         }
 
         /// <summary>A part with the header text given and the content bytes.</summary>
-        public YA(string headerText, byte[] content) {
+        public MimePart(string headerText, byte[] content) {
             z(headerText);
             data = content;
         }
 
         /// <summary>A part with the header text given, the transfer encoding and the content bytes.</summary>
-        public YA(string headerText, int transferEncoding, byte[] content) : this(headerText, content) {
+        public MimePart(string headerText, int transferEncoding, byte[] content) : this(headerText, content) {
             encoding = transferEncoding;
         }
 
