@@ -501,11 +501,11 @@ namespace ibe160C {
         }
 
         public string GetRequestHeadersString() {
-            return wz.G(col);
+            return MimeHeaders.G(col);
         }
 
         public void SetRequestHeadersString(string value) {
-            wz.F(col, value);
+            MimeHeaders.F(col, value);
             processingStatus = 32768;
             aT();
         }
@@ -690,7 +690,7 @@ namespace ibe160C {
         }
 
         private bool HasHeader(string name) {
-            return wz.G(col, name);
+            return MimeHeaders.G(col, name);
         }
 
         protected internal void aT() {
@@ -1247,7 +1247,7 @@ namespace ibe160C {
                     throw new EdiEngineException(705, "There is no receipt to send.");
                 }
                 try {
-                    wz receiptHeaders = new wz();
+                    MimeHeaders receiptHeaders = new MimeHeaders();
                     receiptHeaders.m(cnh.A());
                     receiptHeaders.K();
                     for (int i = 0; i < receiptHeaders.x(); i++) {
@@ -1648,7 +1648,7 @@ namespace ibe160C {
             }
             mic = securityProcessor.P();
             EngineArrayList innerHeaders = new EngineArrayList();
-            wz.F(innerHeaders, securityProcessor.G());
+            MimeHeaders.F(innerHeaders, securityProcessor.G());
             string innerContentType = tO.S(innerHeaders, "Content-Type");
             if (innerContentType.ToLower().IndexOf("multipart/related") != -1) {
                 isMultipartRelated = true;

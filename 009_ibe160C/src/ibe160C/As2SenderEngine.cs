@@ -423,7 +423,7 @@ namespace ibe160C {
             bool skip;
             try {
                 headers = new EngineArrayList();
-                wz.F(headers, cpq.A());
+                MimeHeaders.F(headers, cpq.A());
                 u = PY(tO.S(headers, z));
                 b = PY(tO.S(headers, XT));
                 skip = XJ == null || !(XJ.Length > 0);
@@ -988,7 +988,7 @@ namespace ibe160C {
         }
         private void CheckDisposition(bool checkMic, bool checkMessageId) {
             EngineArrayList headers = new EngineArrayList();
-            wz.F(headers, cpq.m());
+            MimeHeaders.F(headers, cpq.m());
             string disposition = tO.S(headers, "Disposition");
             cpq.H(disposition);
             string lower = disposition.ToLower();
@@ -2460,7 +2460,7 @@ namespace ibe160C {
                 Pe(savedSetting);
             }
             responseHeaders = new EngineArrayList();
-            wz.F(responseHeaders, jn());
+            MimeHeaders.F(responseHeaders, jn());
             offset = 0L;
             contentLength = tO.S(responseHeaders, "Content-Length");
             skip = contentLength == null || contentLength.Equals("");

@@ -703,11 +703,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     public string sN()
     {
-        return wz.G(csz);
+        return MimeHeaders.G(csz);
     }
     public void Af(string value)
     {
-        wz.F(csz, value);
+        MimeHeaders.F(csz, value);
     }
   /**
    * <summary>Gets the value of the MessageType property.</summary>

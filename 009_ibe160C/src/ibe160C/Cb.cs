@@ -204,7 +204,7 @@ namespace ibe160C {
             for (int hops = 0; ; hops++) {
                 System.Uri target = Target(url);
                 Exchange(method, target, body);
-                string location = wz.d(Fields(), "Location");
+                string location = MimeHeaders.d(Fields(), "Location");
                 bool redirect = statusCode >= 301 && statusCode <= 308 && statusCode != 304 && location.Length > 0;
                 bool[] follow = { redirect && hops < 10 && (followRedirects == 1 || (followRedirects == 2 && new System.Uri(target, location).Scheme == target.Scheme)) };
                 if (redirect) t(location, follow);
@@ -223,7 +223,7 @@ namespace ibe160C {
         private EngineArrayList Fields() {
             EngineArrayList fields = new EngineArrayList();
             int lineEnd = responseHeaders.IndexOf("\r\n");
-            wz.F(fields, lineEnd < 0 ? "" : responseHeaders.Substring(lineEnd + 2));
+            MimeHeaders.F(fields, lineEnd < 0 ? "" : responseHeaders.Substring(lineEnd + 2));
             return fields;
         }
 
@@ -334,7 +334,7 @@ namespace ibe160C {
         private byte[] ReadBody(System.IO.Stream stream, EngineArrayList fields) {
             ByteBuffer body = new ByteBuffer();
             FireStartTransfer(1);
-            if (Pb.fq(wz.d(fields, "Transfer-Encoding"), "chunked")) {
+            if (Pb.fq(MimeHeaders.d(fields, "Transfer-Encoding"), "chunked")) {
                 while (true) {
                     string size = ReadLine(stream);
                     int semicolon = size.IndexOf(';');
@@ -344,7 +344,7 @@ namespace ibe160C {
                     ReadLine(stream);
                 }
             } else {
-                string length = wz.d(fields, "Content-Length");
+                string length = MimeHeaders.d(fields, "Content-Length");
                 Receive(stream, length.Length > 0 ? long.Parse(length) : long.MaxValue, body);
             }
             FireEndTransfer(1);

@@ -443,7 +443,7 @@ namespace ibe160C
 	    EngineArrayList headers = new EngineArrayList();
 
 	    // convert raw headers to EngineArrayList structure of headers
-	    wz.F(headers, this.cyy);
+	    MimeHeaders.F(headers, this.cyy);
 
 	    return tO.S(headers, headerName);
 	  } // GetHeader
@@ -488,7 +488,7 @@ namespace ibe160C
 	            throw new EdiEngineException(705, "There is no response to send.");
 	          } // if 
 
-	        wz hd = new wz();
+	        MimeHeaders hd = new MimeHeaders();
 	        hd.m(this.cyq);
 	        hd.K();
 
@@ -1264,8 +1264,8 @@ namespace ibe160C
       if(this._contentTypeInPayload)
         {
           ed = new EngineArrayList();
-          wz.F(ed, this.cyq);
-          headerBody = wz.P(ed, "content-type");
+          MimeHeaders.F(ed, this.cyq);
+          headerBody = MimeHeaders.P(ed, "content-type");
           if(headerBody != null)
             {
               entity = new ByteBuffer(headerBody.v() + ": " 
@@ -1276,7 +1276,7 @@ namespace ibe160C
 
               this.s = entity.S();
               headerBody.w("text/plain");
-              this.cyq = wz.G(ed);
+              this.cyq = MimeHeaders.G(ed);
             } // if
         } // if
     } // TS

@@ -924,14 +924,14 @@ namespace ibe160C
                 while (num > 0)
 				{
 					string text = pf.T(0, num);
-					string obj = wz.P(text).ToLower();
+					string obj = MimeHeaders.P(text).ToLower();
 					if (obj.Equals("content-type"))
 					{
-						string gs = wz.T(wz.C(text));
+						string gs = MimeHeaders.T(MimeHeaders.C(text));
 						EngineArrayList ci = new EngineArrayList();
-						wz.F(ci, this.s);
+						MimeHeaders.F(ci, this.s);
 						Yh af;
-						if ((af = wz.P(ci, "content-type")) != null)
+						if ((af = MimeHeaders.P(ci, "content-type")) != null)
 						{
 							af.w(gs);
 						}
@@ -939,7 +939,7 @@ namespace ibe160C
 						{
 							ci.Add(new Yh(obj, gs));
 						}
-						this.s = wz.G(ci);
+						this.s = MimeHeaders.G(ci);
 						this.czm = pf.Kj(num + um.Y.Length);
 						// Only the first Content-Type line is used; the scan stops there, and a
 						// body with no such line keeps its original bytes.

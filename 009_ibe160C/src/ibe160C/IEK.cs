@@ -467,7 +467,7 @@ namespace ibe160C {
                 while ((i < parameters.j())) {
                     Ym parameter = ((Ym) (parameters.q(i)));
                     if (parameter.b("start")) {
-                        this.startId.H (wz.T(parameter.S()));
+                        this.startId.H (MimeHeaders.T(parameter.S()));
                         if ((this.startId.l ("<") && this.startId.n (">"))) {
                             this.startId.v (1);
                             this.startId.qd((this.startId.w() - 1));
@@ -756,7 +756,7 @@ namespace ibe160C {
         public static bool A(IEm p, byte[] i, PI ie) {
             string text = ie.C(i);
             EngineArrayList fields = new EngineArrayList ();
-            wz.F(fields, text);
+            MimeHeaders.F(fields, text);
             int index = 0;
             while ((index < fields.j())) {
                 Yh field = ((Yh) (fields.q(index)));

@@ -197,8 +197,8 @@ namespace ibe160C
 		{
 			TextValue descriptionValue = new TextValue();
 			C(descriptionValue);
-			// The description is run through wz.T before it is written.
-			descriptionValue.H(wz.T(descriptionValue.x()));
+			// The description is run through MimeHeaders.T before it is written.
+			descriptionValue.H(MimeHeaders.T(descriptionValue.x()));
 			if (descriptionValue.w() > 0)
 			{
 				headers.T("Content-Description: ");
@@ -235,7 +235,7 @@ namespace ibe160C
 			this.P(locationValue);
 			if (locationValue.w() > 0)
 			{
-				locationValue.H(wz.T(locationValue.x()));
+				locationValue.H(MimeHeaders.T(locationValue.x()));
 				headers.T("Content-Location: ");
 				headers.q(locationValue.e());
 				headers.q(uO.a);

@@ -456,12 +456,12 @@ namespace ibe160C {
 		/// </summary>
 		public void jQ(string value) {
 			EngineArrayList items = new EngineArrayList();
-			ibe160C.wz.F(items, value);
+			ibe160C.MimeHeaders.F(items, value);
 			jE(items);
 		}
 
 		public string Fi() {
-			return ibe160C.wz.G(Fm());
+			return ibe160C.MimeHeaders.G(Fm());
 		}
 
 		/// <summary>
@@ -746,7 +746,7 @@ namespace ibe160C {
 				httpResponse.StatusCode = statusCode;
 				// The built headers are a single block of text. This splits them into name/value
 				// pairs so each one can be added to the HTTP response.
-				wz headerList = new wz();
+				MimeHeaders headerList = new MimeHeaders();
 				headerList.m(message.cH());
 				headerList.K();
 				for (int i = 0; i < headerList.x(); i++) {

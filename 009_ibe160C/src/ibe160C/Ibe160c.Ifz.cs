@@ -391,7 +391,7 @@ namespace ibe160C {
 					throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
 				}
 				try {
-					wz parsedHeaders = new wz();
+					MimeHeaders parsedHeaders = new MimeHeaders();
 					parsedHeaders.m(headers);
 					parsedHeaders.K();
 					int i;

@@ -64,9 +64,9 @@ namespace ibe160C
                 EngineArrayList oaAttributes = new EngineArrayList();
                 // The headers are parsed only when decoding is requested and the message text is
                 // not empty.
-                wz.F(oaAttributes, strMimeMessage);
+                MimeHeaders.F(oaAttributes, strMimeMessage);
                 // Check whether the data is encoded (compressed).
-                Yh contentEncoding = wz.P(oaAttributes, "Content-Encoding");
+                Yh contentEncoding = MimeHeaders.P(oaAttributes, "Content-Encoding");
                 if (contentEncoding != null)
                 {
                     KA oDecoder = new KA();
@@ -80,11 +80,11 @@ namespace ibe160C
                         // The Content-Encoding header has been removed above, so the rebuilt
                         // headers no longer ask for decoding. Content-Length gets the decoded
                         // size; for example, 100 compressed bytes that expand to 400 give "400".
-                        Yh contentLength = wz.P(oaAttributes, "Content-Length");
+                        Yh contentLength = MimeHeaders.P(oaAttributes, "Content-Length");
                         if (contentLength != null) { contentLength.w("" + oaMessageData.Length); }
                         // The header text is rebuilt from the edited list, so the parser below
                         // sees the decoded length.
-                        strMimeMessage = wz.G(oaAttributes);
+                        strMimeMessage = MimeHeaders.G(oaAttributes);
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace ibe160C
                 // Find the signature protocol in the Content-Type parameters.
                 this.protocol = "";
                 EngineArrayList oaHeaders = new EngineArrayList();
-                wz.F(oaHeaders, this.mimeMessage);
+                MimeHeaders.F(oaHeaders, this.mimeMessage);
                 string contentType = tO.S(oaHeaders, "Content-Type");
                 // Keeps what follows the first ';'. If there is no ';', IndexOf gives -1, the
                 // start becomes 0 and the whole value is parsed.
@@ -159,7 +159,7 @@ namespace ibe160C
             EngineArrayList oaFields = new EngineArrayList();
             // When no notification part was found, an empty string is parsed and both fields below
             // come back from an empty list.
-            wz.F(oaFields, this.dispositionNotification);
+            MimeHeaders.F(oaFields, this.dispositionNotification);
             this.receivedContentMic = tO.S(oaFields, "Received-Content-MIC");
             string messageId = tO.S(oaFields, "Original-Message-ID");
             int start = 0;
@@ -397,7 +397,7 @@ namespace ibe160C
             attachments.Clear();
             // An empty message leaves the attachment list empty.
             if (Pb.Dp(mimeMessage)) { return; }
-            wz.F(attachments, mimeMessage);
+            MimeHeaders.F(attachments, mimeMessage);
         }
         #endregion
     }

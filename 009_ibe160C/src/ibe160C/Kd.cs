@@ -19,7 +19,7 @@ namespace ibe160C {
             this.log = log;
             this.data = data;
             this.owner = owner;
-            wz.F(fields, this.headers);
+            MimeHeaders.F(fields, this.headers);
         }
 
         public Kd(string algorithm, string headers, bool saveToFile, EngineStream log, EngineStream data, Kt owner, string outerHeaders, int maxLineLength) : this("", headers, saveToFile, log, data, owner) {
@@ -36,7 +36,7 @@ namespace ibe160C {
                 data.cz(decoded);
                 data.EX();
             } else if (folder.Length > 0 && System.IO.Directory.Exists(folder)) {
-                string name = i().Length > 0 ? Ym.u(Ym.v(wz.d(fields, "Content-Disposition")), "filename") : "";
+                string name = i().Length > 0 ? Ym.u(Ym.v(MimeHeaders.d(fields, "Content-Disposition")), "filename") : "";
                 if (name.Length == 0) name = Pb.P() + ".dat";
                 fileName = System.IO.Path.Combine(folder, System.IO.Path.GetFileName(name));
                 System.IO.File.WriteAllBytes(fileName, decoded);
@@ -51,7 +51,7 @@ namespace ibe160C {
         /// <summary>The decoded content.</summary>
         public byte[] S() {
             if (decoded == null) {
-                string transfer = wz.d(fields, "Content-Transfer-Encoding").ToLower();
+                string transfer = MimeHeaders.d(fields, "Content-Transfer-Encoding").ToLower();
                 byte[] raw = content.S();
                 decoded = transfer == "base64" ? Pb.U(raw) : raw;
                 if (transfer == "quoted-printable") {
@@ -66,7 +66,7 @@ namespace ibe160C {
         }
 
         /// <summary>Media type of the content.</summary>
-        public string i() { return wz.d(fields, "Content-Type"); }
+        public string i() { return MimeHeaders.d(fields, "Content-Type"); }
 
         /// <summary>The entity's header text.</summary>
         public string l() { return headers; }

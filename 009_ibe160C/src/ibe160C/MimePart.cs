@@ -62,13 +62,13 @@ namespace ibe160C {
         protected internal void z(string headerText) {
             headers = headerText ?? "";
             M.Clear();
-            wz.F(M, headers);
-            string type = wz.d(M, "Content-Type");
+            MimeHeaders.F(M, headers);
+            string type = MimeHeaders.d(M, "Content-Type");
             if (type.Length > 0) contentType = type;
-            disposition = wz.d(M, "Content-Disposition");
-            contentId = wz.d(M, "Content-ID");
-            description = wz.d(M, "Content-Description");
-            string transfer = wz.d(M, "Content-Transfer-Encoding").ToLower();
+            disposition = MimeHeaders.d(M, "Content-Disposition");
+            contentId = MimeHeaders.d(M, "Content-ID");
+            description = MimeHeaders.d(M, "Content-Description");
+            string transfer = MimeHeaders.d(M, "Content-Transfer-Encoding").ToLower();
             encoding = transfer == "base64" ? 2 : transfer == "quoted-printable" ? 1 : transfer == "8bit" ? 3 : transfer == "binary" ? 4 : transfer == "7bit" ? 0 : -1;
             fileName = Ym.u(Ym.v(disposition), "filename");
             name = Ym.u(Ym.v(contentType), "name");
@@ -76,7 +76,7 @@ namespace ibe160C {
 
         /// <summary>Sets the header fields from a list of Yh.</summary>
         public void H(EngineArrayList fields, bool replace, bool keepOthers) {
-            z(wz.G(fields));
+            z(MimeHeaders.G(fields));
         }
 
         /// <summary>The part's header text (as parsed, or as it will be written).</summary>

@@ -859,7 +859,7 @@ namespace ibe160C
 
 			EngineArrayList lines = new EngineArrayList();
 			string[] errors = new string[1];
-			wz.v(lines, guessEnc, errors);
+			MimeHeaders.v(lines, guessEnc, errors);
 			if (errors[0] != null || lines.j() == 0)
 				return false;
 

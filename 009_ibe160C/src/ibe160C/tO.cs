@@ -775,7 +775,7 @@ namespace ibe160C {
 
 		public void A(string headers)
 		{
-			wz.F(brc, headers);
+			MimeHeaders.F(brc, headers);
 		}
 
 		public EngineArrayList op()
@@ -803,7 +803,7 @@ namespace ibe160C {
 
 		public void K(string headers)
 		{
-			wz.F(brd, headers);
+			MimeHeaders.F(brd, headers);
 		}
 
 		public string oo()
@@ -1876,7 +1876,7 @@ namespace ibe160C {
 
 		public static string S(EngineArrayList headers, string name)
 		{
-			return PI.P(wz.T(wz.d(headers, name)));
+			return PI.P(MimeHeaders.T(MimeHeaders.d(headers, name)));
 		}
 
 		public void BI(string file)

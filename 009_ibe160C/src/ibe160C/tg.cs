@@ -77,8 +77,8 @@ namespace ibe160C {
             byte[] data = body.S();
             string type = "";
             EngineArrayList fields = new EngineArrayList();
-            wz.F(fields, headers);
-            type = wz.d(fields, "Content-Type");
+            MimeHeaders.F(fields, headers);
+            type = MimeHeaders.d(fields, "Content-Type");
             byte[] content;
             System.Security.Cryptography.Pkcs.SignedCms cms;
             if (type.ToLower().IndexOf("multipart/signed") >= 0) {
@@ -94,7 +94,7 @@ namespace ibe160C {
                 cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), true);
                 Decode(cms, signature);
             } else {
-                byte[] signature = wz.d(fields, "Content-Transfer-Encoding").ToLower() == "base64" ? Pb.U(data) : data;
+                byte[] signature = MimeHeaders.d(fields, "Content-Transfer-Encoding").ToLower() == "base64" ? Pb.U(data) : data;
                 cms = new System.Security.Cryptography.Pkcs.SignedCms();
                 Decode(cms, signature);
                 content = cms.ContentInfo.Content;

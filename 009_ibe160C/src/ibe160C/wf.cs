@@ -52,14 +52,14 @@ namespace ibe160C {
         }
         private EngineArrayList Fields() {
             EngineArrayList fields = new EngineArrayList();
-            wz.F(fields, headers);
+            MimeHeaders.F(fields, headers);
             return fields;
         }
 
         /// <summary>The message headers as set.</summary>
         public string Kv() { return headers; }
         /// <summary>The media type of the message (Content-Type without its parameters).</summary>
-        public string KW() { return wz.d(Fields(), "Content-Type").Split(';')[0].Trim(); }
+        public string KW() { return MimeHeaders.d(Fields(), "Content-Type").Split(';')[0].Trim(); }
 
         /// <summary>Sets the message body (or, after y(), the path of the file that holds it).</summary>
         public void A(byte[] value) { body = value ?? um.X; }
@@ -127,8 +127,8 @@ namespace ibe160C {
             byte[] data = bodyIsPath ? System.IO.File.ReadAllBytes(Pb.Dj(body)) : body;
             parts = new EngineArrayList();
             EngineArrayList fields = new EngineArrayList();
-            wz.F(fields, headers);
-            string type = wz.d(fields, "Content-Type");
+            MimeHeaders.F(fields, headers);
+            string type = MimeHeaders.d(fields, "Content-Type");
             string mark = Ym.u(Ym.v(type), "boundary");
             if (!type.ToLower().StartsWith("multipart/") || mark.Length == 0) {
                 MimePart single = Ez();
@@ -203,7 +203,7 @@ namespace ibe160C {
         /// <summary>Writes the parts into a message: KO() gives its headers, Ks() its body.</summary>
         public void l() {
             ByteBuffer output = new ByteBuffer();
-            string given = Ym.u(Ym.v(wz.d(Fields(), "Content-Type")), "boundary");
+            string given = Ym.u(Ym.v(MimeHeaders.d(Fields(), "Content-Type")), "boundary");
             if (KW().ToLower().StartsWith("multipart/") && given.Length > 0) {
                 // Headers set with K that name a multipart type and boundary: the parts are
                 // written under that boundary and the headers are kept as set.

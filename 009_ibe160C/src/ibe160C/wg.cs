@@ -31,7 +31,7 @@ namespace ibe160C {
         public int Ug() { return messageNumber; }
         public string Uk() { return headers; }
         /// <summary>The header fields of the message retrieved.</summary>
-        public EngineArrayList UN() { EngineArrayList fields = new EngineArrayList(); wz.F(fields, headers); return fields; }
+        public EngineArrayList UN() { EngineArrayList fields = new EngineArrayList(); MimeHeaders.F(fields, headers); return fields; }
         public byte[] UV() { return body; }
         public string Ui() { return text; }
         public int Uq() { return messageSize; }

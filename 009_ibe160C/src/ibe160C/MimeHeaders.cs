@@ -1,7 +1,7 @@
 namespace ibe160C {
     // MIME header block: parses "Name: value" lines (with folded continuations) into Yh fields and
     // writes them back.
-    internal sealed class wz {
+    internal sealed class MimeHeaders {
         private string text = "";
         private EngineArrayList fields = new EngineArrayList();
 
