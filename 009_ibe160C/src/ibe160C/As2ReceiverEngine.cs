@@ -676,7 +676,7 @@ namespace ibe160C {
                 for (int i = 0; i < names.Length; i++) {
                     string name = names[i];
                     string value = headers.Get(name);
-                    col.Add(new Yh(name, value));
+                    col.Add(new HeaderField(name, value));
                 }
             } catch (Exception ex) {
                 throw new EdiEngineException(ex, 703, EdiEngineException.G(ex));

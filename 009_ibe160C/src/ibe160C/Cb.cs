@@ -151,7 +151,7 @@ namespace ibe160C {
             if (user.Length > 0 && authScheme == 0) headers.Append("Authorization: Basic ").Append(System.Convert.ToBase64String(Pb.DS(user + ":" + password))).Append("\r\n");
             if (cookies.j() > 0) {
                 headers.Append("Cookie: ");
-                for (int c = 0; c < cookies.j(); c++) headers.Append(c > 0 ? "; " : "").Append(((Yh)cookies.q(c)).v()).Append('=').Append(((Yh)cookies.q(c)).C());
+                for (int c = 0; c < cookies.j(); c++) headers.Append(c > 0 ? "; " : "").Append(((HeaderField)cookies.q(c)).v()).Append('=').Append(((HeaderField)cookies.q(c)).C());
                 headers.Append("\r\n");
             }
             string extra = otherHeaders.Trim('\r', '\n');
@@ -276,13 +276,13 @@ namespace ibe160C {
                 statusCode = status.Length > 1 ? int.Parse(status[1]) : 0;
                 EngineArrayList fields = Fields();
                 for (int f = 0; f < fields.j(); f++) {
-                    Yh field = (Yh)fields.q(f);
+                    HeaderField field = (HeaderField)fields.q(f);
                     FireHeader(field.v(), field.C());
                     if (Pb.fq(field.v(), "Set-Cookie")) {
                         string pair = field.C().Split(';')[0];
                         int eq = pair.IndexOf('=');
                         if (eq > 0) {
-                            cookies.Add(new Yh(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim()));
+                            cookies.Add(new HeaderField(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim()));
                             string expires = "", domain = "", path = "";
                             bool secure = false;
                             foreach (string attribute in field.C().Split(';')) {

@@ -495,7 +495,7 @@ sealed class IEd : Stream
     {
       for (int z = 0; ((z < h.j()) && (true)); z++)
       {
-        Yh a = (Yh)h.T(z);
+        HeaderField a = (HeaderField)h.T(z);
         headers.v(a.v(), a.C());
       }
     }
@@ -512,7 +512,7 @@ sealed class IEd : Stream
     {
       string a = (string)m.T(z);
 
-      h.Add(new Yh(a, headers.G(a)));
+      h.Add(new HeaderField(a, headers.G(a)));
     }
     return h;
   }

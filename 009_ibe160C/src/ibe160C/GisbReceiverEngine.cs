@@ -1235,7 +1235,7 @@ namespace ibe160C
   public void CreateResponse()
     {
       EngineArrayList ed;
-      Yh headerBody;
+      HeaderField headerBody;
       ByteBuffer entity;
 
       if(this.cyj.Equals("1.4"))

@@ -930,14 +930,14 @@ namespace ibe160C
 						string gs = MimeHeaders.T(MimeHeaders.C(text));
 						EngineArrayList ci = new EngineArrayList();
 						MimeHeaders.F(ci, this.s);
-						Yh af;
+						HeaderField af;
 						if ((af = MimeHeaders.P(ci, "content-type")) != null)
 						{
 							af.w(gs);
 						}
 						else
 						{
-							ci.Add(new Yh(obj, gs));
+							ci.Add(new HeaderField(obj, gs));
 						}
 						this.s = MimeHeaders.G(ci);
 						this.czm = pf.Kj(num + um.Y.Length);

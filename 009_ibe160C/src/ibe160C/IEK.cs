@@ -759,7 +759,7 @@ namespace ibe160C {
             MimeHeaders.F(fields, text);
             int index = 0;
             while ((index < fields.j())) {
-                Yh field = ((Yh) (fields.q(index)));
+                HeaderField field = ((HeaderField) (fields.q(index)));
                 field.w(ie.H(field.C()));
                 index = (index + 1);
             }

@@ -388,7 +388,7 @@ namespace ibe160C
 			disposition.H(part.v());
 			for (int i = 0; i < part.M.j(); i++)
 			{
-				Yh header = (Yh)part.M.T(i);
+				HeaderField header = (HeaderField)part.M.T(i);
 				if (header.v().Equals("Content-Location"))
 				{
 					this.location.H(header.C());

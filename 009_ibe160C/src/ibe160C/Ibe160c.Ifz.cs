@@ -126,7 +126,7 @@ namespace ibe160C {
 							for (int i = 0; i < keys.Length; i++) {
 								name = keys[i];
 								value = headers.Get(name);
-								this.csz.Add(new ibe160C.Yh(name, value));
+								this.csz.Add(new ibe160C.HeaderField(name, value));
 							}
 						}
 						catch (System.Exception ex) {

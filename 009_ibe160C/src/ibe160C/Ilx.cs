@@ -66,7 +66,7 @@ namespace ibe160C
                 // not empty.
                 MimeHeaders.F(oaAttributes, strMimeMessage);
                 // Check whether the data is encoded (compressed).
-                Yh contentEncoding = MimeHeaders.P(oaAttributes, "Content-Encoding");
+                HeaderField contentEncoding = MimeHeaders.P(oaAttributes, "Content-Encoding");
                 if (contentEncoding != null)
                 {
                     KA oDecoder = new KA();
@@ -80,7 +80,7 @@ namespace ibe160C
                         // The Content-Encoding header has been removed above, so the rebuilt
                         // headers no longer ask for decoding. Content-Length gets the decoded
                         // size; for example, 100 compressed bytes that expand to 400 give "400".
-                        Yh contentLength = MimeHeaders.P(oaAttributes, "Content-Length");
+                        HeaderField contentLength = MimeHeaders.P(oaAttributes, "Content-Length");
                         if (contentLength != null) { contentLength.w("" + oaMessageData.Length); }
                         // The header text is rebuilt from the edited list, so the parser below
                         // sees the decoded length.
@@ -370,7 +370,7 @@ namespace ibe160C
             {
                 return "";
             }
-            return ((Yh)this.attachments.T(this.currentAttachment)).v();
+            return ((HeaderField)this.attachments.T(this.currentAttachment)).v();
         }
         #endregion
 
@@ -386,7 +386,7 @@ namespace ibe160C
             {
                 return "";
             }
-            return ((Yh)this.attachments.T(this.currentAttachment)).C();
+            return ((HeaderField)this.attachments.T(this.currentAttachment)).C();
         }
         #endregion
 

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // MIME header block: parses "Name: value" lines (with folded continuations) into Yh fields and
+    // MIME header block: parses "Name: value" lines (with folded continuations) into HeaderField fields and
     // writes them back.
     internal sealed class MimeHeaders {
         private string text = "";
@@ -15,10 +15,10 @@ namespace ibe160C {
         public int x() { return fields.j(); }
 
         /// <summary>Name of field i.</summary>
-        public string F(int i) { return ((Yh)fields.q(i)).v(); }
+        public string F(int i) { return ((HeaderField)fields.q(i)).v(); }
 
         /// <summary>Value of field i.</summary>
-        public string H(int i) { return ((Yh)fields.q(i)).C(); }
+        public string H(int i) { return ((HeaderField)fields.q(i)).C(); }
 
         /// <summary>Parses header text into fields, added to the list.</summary>
         public static void F(EngineArrayList list, string headers) {
@@ -28,7 +28,7 @@ namespace ibe160C {
 
         /// <summary>Parses header text into fields, added to the list; errors[0] tells of a line that is no field.</summary>
         public static void v(EngineArrayList list, string headers, string[] errors) {
-            Yh last = null;
+            HeaderField last = null;
             foreach (string line in (headers ?? "").Replace("\r\n", "\n").Split('\n')) {
                 if (line.Length == 0) continue;
                 if ((line[0] == ' ' || line[0] == '\t') && last != null) {
@@ -40,15 +40,15 @@ namespace ibe160C {
                     if (errors != null && errors[0] == null) errors[0] = "Invalid header line: " + line;
                     continue;
                 }
-                last = new Yh(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
+                last = new HeaderField(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
                 list.Add(last);
             }
         }
 
         /// <summary>The first field with the name; null when absent.</summary>
-        public static Yh P(EngineArrayList list, string name) {
+        public static HeaderField P(EngineArrayList list, string name) {
             for (int i = 0; i < list.j(); i++) {
-                Yh field = (Yh)list.q(i);
+                HeaderField field = (HeaderField)list.q(i);
                 if (Pb.fq(field.v(), name)) return field;
             }
             return null;
@@ -56,7 +56,7 @@ namespace ibe160C {
 
         /// <summary>Value of the first field with the name; "" when absent.</summary>
         public static string d(EngineArrayList list, string name) {
-            Yh field = P(list, name);
+            HeaderField field = P(list, name);
             return field == null ? "" : field.C();
         }
 
@@ -67,7 +67,7 @@ namespace ibe160C {
         public static string G(EngineArrayList list) {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             for (int i = 0; i < list.j(); i++) {
-                Yh field = (Yh)list.q(i);
+                HeaderField field = (HeaderField)list.q(i);
                 text.Append(field.v()).Append(": ").Append(field.C()).Append("\r\n");
             }
             return text.ToString();

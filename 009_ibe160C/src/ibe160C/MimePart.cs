@@ -22,7 +22,7 @@ namespace ibe160C {
         /// <summary>The part's bytes as they stood in the parsed message (headers and content).</summary>
         protected internal byte[] raw = um.X;
 
-        /// <summary>The header fields of the part (Yh), as parsed.</summary>
+        /// <summary>The header fields of the part (HeaderField), as parsed.</summary>
         public EngineArrayList M = new EngineArrayList();
 
         /// <summary>The flag the part was made with (MimePart(bool, wf)).</summary>
@@ -74,7 +74,7 @@ namespace ibe160C {
             name = Ym.u(Ym.v(contentType), "name");
         }
 
-        /// <summary>Sets the header fields from a list of Yh.</summary>
+        /// <summary>Sets the header fields from a list of HeaderField.</summary>
         public void H(EngineArrayList fields, bool replace, bool keepOthers) {
             z(MimeHeaders.G(fields));
         }

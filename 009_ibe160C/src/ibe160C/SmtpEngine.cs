@@ -124,7 +124,7 @@ namespace ibe160C {
             EngineArrayList fields = new EngineArrayList();
             foreach (string line in GetMessageHeadersString().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 int colon = line.IndexOf(':');
-                if (colon > 0) fields.Add(new Yh(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
+                if (colon > 0) fields.Add(new HeaderField(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
             }
             return fields;
         }

@@ -866,7 +866,7 @@ namespace ibe160C
 			i = 0;
 			for (; i < lines.j(); i++)
 			{
-				string testString = ((Yh)lines.q(i)).v();
+				string testString = ((HeaderField)lines.q(i)).v();
 				int j = 0;
 				for (; j < testString.Length; j++)
 				{

@@ -790,12 +790,12 @@ namespace ibe160C {
 			int index = 0;
 			while (index < headers.j())
 			{
-				bool flag = ((Yh)headers.q(index)).v().Length <= 0;
+				bool flag = ((HeaderField)headers.q(index)).v().Length <= 0;
 				if (!flag)
 				{
-					result = result + ((Yh)headers.q(index)).v() + ":";
+					result = result + ((HeaderField)headers.q(index)).v() + ":";
 				}
-				result = result + " " + ((Yh)headers.q(index)).C() + "\r\n";
+				result = result + " " + ((HeaderField)headers.q(index)).C() + "\r\n";
 				index++;
 			}
 			return result;
@@ -895,7 +895,7 @@ namespace ibe160C {
 			int index = 0;
 			while (index < headers.j())
 			{
-				Yh header = (Yh)headers.q(index);
+				HeaderField header = (HeaderField)headers.q(index);
 				bool flag = header.v().Length <= 0;
 				if (!flag)
 				{
@@ -1912,8 +1912,8 @@ namespace ibe160C {
 					flag = !(headers.j() == 0);
 					if (!flag)
 					{
-						headers.Add(new Yh("Content-Type", "text/plain; charset=\"iso-8859-1\""));
-						headers.Add(new Yh("Content-Transfer-Encoding", "8bit"));
+						headers.Add(new HeaderField("Content-Type", "text/plain; charset=\"iso-8859-1\""));
+						headers.Add(new HeaderField("Content-Transfer-Encoding", "8bit"));
 					}
 					break;
 				case 3:
@@ -1921,15 +1921,15 @@ namespace ibe160C {
 					flag = !(headers.j() == 0);
 					if (!flag)
 					{
-						headers.Add(new Yh("Content-Type", "text/plain; charset=\"iso-8859-1\""));
-						headers.Add(new Yh("Content-Transfer-Encoding", "7bit"));
+						headers.Add(new HeaderField("Content-Type", "text/plain; charset=\"iso-8859-1\""));
+						headers.Add(new HeaderField("Content-Transfer-Encoding", "7bit"));
 					}
 					else
 					{
 						flag = FindHeader(headers, "Content-Transfer-Encoding") >= 0;
 						if (!flag)
 						{
-							headers.Add(new Yh("Content-Transfer-Encoding", "8bit"));
+							headers.Add(new HeaderField("Content-Transfer-Encoding", "8bit"));
 						}
 					}
 					break;
@@ -1942,11 +1942,11 @@ namespace ibe160C {
 				flag = typeIndex >= 0;
 				if (!flag)
 				{
-					headers.Add(new Yh("Content-Type", bre));
+					headers.Add(new HeaderField("Content-Type", bre));
 				}
 				else
 				{
-					((Yh)headers.T(typeIndex)).w(bre);
+					((HeaderField)headers.T(typeIndex)).w(bre);
 				}
 			}
 			flag = Pb.Dp(brf);
@@ -1955,11 +1955,11 @@ namespace ibe160C {
 				flag = encodingIndex >= 0;
 				if (!flag)
 				{
-					headers.Add(new Yh("Content-Transfer-Encoding", brf));
+					headers.Add(new HeaderField("Content-Transfer-Encoding", brf));
 				}
 				else
 				{
-					((Yh)headers.T(encodingIndex)).w(brf);
+					((HeaderField)headers.T(encodingIndex)).w(brf);
 				}
 			}
 			brl = BF(headers);
@@ -1970,7 +1970,7 @@ namespace ibe160C {
 			int index = 0;
 			while (index < headers.j())
 			{
-				Yh header = (Yh)headers.q(index);
+				HeaderField header = (HeaderField)headers.q(index);
 				bool flag = header == null || Pb.ft(header.v().ToLower(), name.ToLower()) != 0;
 				if (!flag) return index;
 				index++;

@@ -44,10 +44,10 @@ namespace ibe160C {
 
         /// <summary>Sets the message header text.</summary>
         public void K(string value) { headers = value ?? ""; }
-        /// <summary>Sets the message headers from header fields (Yh).</summary>
+        /// <summary>Sets the message headers from header fields (HeaderField).</summary>
         public void x(EngineArrayList fields) {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
-            for (int f = 0; f < fields.j(); f++) text.Append(((Yh)fields.q(f)).v()).Append(": ").Append(((Yh)fields.q(f)).C()).Append("\r\n");
+            for (int f = 0; f < fields.j(); f++) text.Append(((HeaderField)fields.q(f)).v()).Append(": ").Append(((HeaderField)fields.q(f)).C()).Append("\r\n");
             K(text.ToString());
         }
         private EngineArrayList Fields() {
@@ -112,12 +112,12 @@ namespace ibe160C {
         /// <summary>The message body written.</summary>
         public byte[] Ks() { return encoded; }
 
-        /// <summary>The attachments: file name and media type (Yh) of each part that has a file name.</summary>
+        /// <summary>The attachments: file name and media type (HeaderField) of each part that has a file name.</summary>
         public EngineArrayList Km() {
             EngineArrayList list = new EngineArrayList();
             for (int i = 0; i < parts.j(); i++) {
                 MimePart part = Bm(i);
-                if (part.EN().Length > 0) list.Add(new Yh(part.EN(), part.x()));
+                if (part.EN().Length > 0) list.Add(new HeaderField(part.EN(), part.x()));
             }
             return list;
         }

@@ -12,13 +12,13 @@ namespace nsoftware.InEDI {
 
     /// <summary>An HTTP header (field and value); wraps the engine's header field object.</summary>
     public sealed class Header {
-        private ibe160C.Yh obj;
+        private ibe160C.HeaderField obj;
 
-        internal Header(ibe160C.Yh obj) {
+        internal Header(ibe160C.HeaderField obj) {
             this.obj = obj;
         }
 
-        internal ibe160C.Yh Unwrap() {
+        internal ibe160C.HeaderField Unwrap() {
             return obj;
         }
     }
@@ -26,7 +26,7 @@ namespace nsoftware.InEDI {
     /// <summary>HTTP headers (a view over the engine's list).</summary>
     public sealed class HeaderList : System.Collections.ObjectModel.Collection<Header> {
         internal HeaderList(ibe160C.EngineArrayList list, bool readOnly)
-            : base(new EngineList<Header>(list, readOnly, item => new Header((ibe160C.Yh)item), header => header.Unwrap())) {
+            : base(new EngineList<Header>(list, readOnly, item => new Header((ibe160C.HeaderField)item), header => header.Unwrap())) {
         }
     }
 }

@@ -1,13 +1,13 @@
 namespace ibe160C {
     // One MIME header field: a name and a value.
-    internal sealed class Yh {
+    internal sealed class HeaderField {
         private string name;
         private string value;
 
-        public Yh() : this("", "") {
+        public HeaderField() : this("", "") {
         }
 
-        public Yh(string name, string value) {
+        public HeaderField(string name, string value) {
             this.name = name ?? "";
             this.value = value ?? "";
         }
