@@ -392,7 +392,7 @@ namespace ibe160C {
         private IlJ segment;
         private IlJ lastSegment;
         private bool escaped;
-        private ICP schema;
+        private EdifactSegment schema;
         private IvO handler;
         private TextBuilder buffer = new TextBuilder();
         private Iub delimiters = new Iub();
@@ -416,7 +416,7 @@ namespace ibe160C {
         public void r(Iub value) {
             delimiters.cc(value);
         }
-        public virtual void pO(ICP value) {
+        public virtual void pO(EdifactSegment value) {
             schema = value;
         }
         public IlJ K() {
@@ -590,7 +590,7 @@ namespace ibe160C {
         protected internal int C() {
             return state;
         }
-        protected internal ICP G() {
+        protected internal EdifactSegment G() {
             return schema;
         }
         /// <summary>
@@ -687,7 +687,7 @@ namespace ibe160C {
             tagLength = owner.pL();
             segmentLength = -1;
         }
-        public override void pO(ICP value) {
+        public override void pO(EdifactSegment value) {
             base.pO(value);
             if (value != null) {
                 // Only a non-null schema sets the fixed segment length. Passing null keeps the
@@ -817,12 +817,12 @@ namespace ibe160C {
     /// </summary>
     internal sealed class IuC : IuI {
         private IuE parser = new IuE();
-        private ICP fileHeader = new ICP();
-        private ICP batchHeader = new ICP();
-        private ICP messageHeader = new ICP();
-        private ICP txeTrailer = new ICP();
-        private ICP batchTrailer = new ICP();
-        private ICP fileTrailer = new ICP();
+        private EdifactSegment fileHeader = new EdifactSegment();
+        private EdifactSegment batchHeader = new EdifactSegment();
+        private EdifactSegment messageHeader = new EdifactSegment();
+        private EdifactSegment txeTrailer = new EdifactSegment();
+        private EdifactSegment batchTrailer = new EdifactSegment();
+        private EdifactSegment fileTrailer = new EdifactSegment();
         private string firstTag = "";
         public IuC() {
             InitTags();
@@ -978,7 +978,7 @@ namespace ibe160C {
             element.T(encoding);
             return segment;
         }
-        public override ICP QW(string tag) {
+        public override EdifactSegment QW(string tag) {
             if ("FHS".Equals(tag)) {
                 return fileHeader;
             } else if ("BHS".Equals(tag)) {
@@ -1032,7 +1032,7 @@ namespace ibe160C {
         /// Adds an element to the schema. When m() is true, its description is also attached to the
         /// newly added definition.
         /// </summary>
-        private void AddElement(ICP schema, string reference, int type, int minLength, int maxLength, bool optional,
+        private void AddElement(EdifactSegment schema, string reference, int type, int minLength, int maxLength, bool optional,
         string description) {
             schema.X(reference, type, minLength, maxLength, optional, description);
             if (m()) { Iuf.P(0, (IJO)schema.G(schema.j() - 1), description); }
@@ -1042,7 +1042,7 @@ namespace ibe160C {
             composite.T(type, minLength, maxLength, optional, description);
             if (m()) { Iuf.P(1, (IJO)composite.w(composite.b() - 1), description); }
         }
-        private void AddComposite(ICP schema, string reference, bool optional, string description, string compositeType) {
+        private void AddComposite(EdifactSegment schema, string reference, bool optional, string description, string compositeType) {
             schema.x(compositeType, optional, description);
             Ivf composite = schema.P(schema.j() - 1);
             // Compares case-sensitively. A type name that is not listed produces a composite
@@ -1095,7 +1095,7 @@ namespace ibe160C {
             DefineSegment("BTS", batchTrailer);
             DefineSegment("FTS", fileTrailer);
         }
-        private void DefineSegment(string tag, ICP schema) {
+        private void DefineSegment(string tag, EdifactSegment schema) {
             schema.QI(tag);
             schema.F(tag);
             if (Iul.T(tag, "FHS")) {

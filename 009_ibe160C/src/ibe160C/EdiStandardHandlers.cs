@@ -699,7 +699,7 @@ sealed class IEd : Stream
 
     public abstract IlJ QM(string t);
 
-    public abstract ICP QW(string t);
+    public abstract EdifactSegment QW(string t);
 
     public abstract string ph();
 
@@ -879,7 +879,7 @@ sealed class IEd : Stream
 
       if (bf != null)
       {
-        ICP ob = bf.F(p[0x3]);
+        EdifactSegment ob = bf.F(p[0x3]);
         if (ob != null)
         {
           moci.QL(ob);
@@ -973,14 +973,14 @@ sealed class IEd : Stream
     private int versionNumber;
     private string releaseNumber;
     private IuE headerParser = new IuE();
-    private ICP unbSyntax3 = new ICP();
-    private ICP ungSyntax3 = new ICP();
-    private ICP uneSyntax3 = new ICP();
-    private ICP unzSyntax3 = new ICP();
-    private ICP unbSyntax4 = new ICP();
-    private ICP ungSyntax4 = new ICP();
-    private ICP uneSyntax4 = new ICP();
-    private ICP unzSyntax4 = new ICP();
+    private EdifactSegment unbSyntax3 = new EdifactSegment();
+    private EdifactSegment ungSyntax3 = new EdifactSegment();
+    private EdifactSegment uneSyntax3 = new EdifactSegment();
+    private EdifactSegment unzSyntax3 = new EdifactSegment();
+    private EdifactSegment unbSyntax4 = new EdifactSegment();
+    private EdifactSegment ungSyntax4 = new EdifactSegment();
+    private EdifactSegment uneSyntax4 = new EdifactSegment();
+    private EdifactSegment unzSyntax4 = new EdifactSegment();
     
     public IuA() {
       versionNumber = 1;
@@ -1102,7 +1102,7 @@ sealed class IEd : Stream
       }
     }
 
-    public override ICP QW(string t) {
+    public override EdifactSegment QW(string t) {
       if ("UNB".Equals(t)) {
         return (versionNumber < 4) ? unbSyntax3 : unbSyntax4;
       }
@@ -1222,7 +1222,7 @@ sealed class IEd : Stream
     /// Syntax 4 starts from the common layout, then appends UNB composite elements and widens the
     /// date in UNB4/UNG4 to 8 characters (CCYYMMDD instead of YYMMDD).
     /// </summary>
-    private void AddSyntax4Elements(string ep, ICP p) {
+    private void AddSyntax4Elements(string ep, EdifactSegment p) {
       DefineSegment(ep, p);
 
       if ("UNB".Equals(ep)) {
@@ -1249,7 +1249,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void AddSyntax3Elements(string s, ICP dp) {
+    private void AddSyntax3Elements(string s, EdifactSegment dp) {
       DefineSegment(s, dp);
 
       if ("UNB".Equals(s)) {
@@ -1260,7 +1260,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void DefineSegment(string ep, ICP p) {
+    private void DefineSegment(string ep, EdifactSegment p) {
       p.QI(ep);
       p.F(ep);
 
@@ -1325,7 +1325,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void AddElement(ICP p, string n, int a, int b, int c, bool qm, string nv) {
+    private void AddElement(EdifactSegment p, string n, int a, int b, int c, bool qm, string nv) {
       p.X(n, a, b, c, qm, nv);
       if (base.m()) {
         Iuf.P(1, (IJO)p.G(p.j() - 1), nv);

@@ -346,7 +346,7 @@ namespace ibe160C
     /// schema exists.
     /// </summary>
     public void x(string segmentId, string displayName, string qualifier, Boolean allowOutsideTransaction) {
-        ICP segmentSchema = null;
+        EdifactSegment segmentSchema = null;
         IlJ segment = null;
 
         Boolean allowed = !segmentId.Equals("TA1") ? true : false;

@@ -1,4 +1,3 @@
-using EdifactSegment = ibe160C.ICP;
 using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {

@@ -3,13 +3,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTTS.
 	/// </summary>
-	internal sealed partial class ICP : IlP
+	internal sealed partial class EdifactSegment : IlP
 	{
 		private string tag = "";
 		private EngineArrayList elements = new EngineArrayList();
 		private EngineArrayList rules = new EngineArrayList();
 
-		public ICP()
+		public EdifactSegment()
 		{
 			QL(1);
 		}

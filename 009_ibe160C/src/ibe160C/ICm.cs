@@ -6,10 +6,10 @@ namespace ibe160C {
         private bool repetitionSeparator = true;
         private bool strict;
         private IuE headerParser = new IuE();
-        private ICP isa = new ICP();
-        private ICP gs = new ICP();
-        private ICP ge = new ICP();
-        private ICP iea = new ICP();
+        private EdifactSegment isa = new EdifactSegment();
+        private EdifactSegment gs = new EdifactSegment();
+        private EdifactSegment ge = new EdifactSegment();
+        private EdifactSegment iea = new EdifactSegment();
 
         public ICm() {
             p = new string[] { "ISA", "GS", "ST", "SE", "GE", "IEA" };
@@ -59,7 +59,7 @@ namespace ibe160C {
             if ("ST".Equals(t.T()) && t.QD(2)) QL(t.QM(2));
         }
 
-        public override ICP QW(string t) {
+        public override EdifactSegment QW(string t) {
             switch (t) {
                 case "ISA": return isa;
                 case "GS": return gs;
@@ -116,7 +116,7 @@ namespace ibe160C {
             if ("ST".Equals(t.T()) && !t.QD(1)) throw Iul.TT(t.x(), "Control Number");
         }
 
-        private void Simple(ICP segment, string name, int type, int min, int max, string description) {
+        private void Simple(EdifactSegment segment, string name, int type, int min, int max, string description) {
             segment.X(name, type, min, max, false, description);
         }
 

@@ -99,7 +99,7 @@ int index;
 EngineArrayList usages;
 IvA element;
 this.currentSegment = segmentRef;
-ICP segment = new ICP();
+EdifactSegment segment = new EdifactSegment();
 segment.F(((ICA) segmentRef).b());
 segment.QI(Iul.e(usedNames, ((ICA) segmentRef).b(), false));
 ICJ definition = schema.S(((ICA) segmentRef).b());

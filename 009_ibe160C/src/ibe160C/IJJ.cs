@@ -74,7 +74,7 @@ internal sealed class IJJ : uK
             }
         }
         else {
-            ICP segment = new ICP();
+            EdifactSegment segment = new EdifactSegment();
             parent.QD(segment);
 
             segment.F(node.K());
@@ -93,7 +93,7 @@ internal sealed class IJJ : uK
         }
     }
 
-    private void AddElements(ICP segment, IJC definition) {
+    private void AddElements(EdifactSegment segment, IJC definition) {
         int index = 0;
         int position = 0;
 

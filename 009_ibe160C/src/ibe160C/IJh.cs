@@ -105,7 +105,7 @@ public bool r() {
 }
 
 // The underlying node
-public ICP U() {
+public EdifactSegment U() {
     if (position >= 0 && position < this.node.S()) {
         return this.node.QW(position);
     }
@@ -262,13 +262,13 @@ private static int FindMatch(IJh cursor,int level,IlJ segment) {
 private int CountErrors(int index,IlJ segment) {
     IlP child = this.node.QM(index);
     IJx counter = new IJx();
-    ICP definition = null;
+    EdifactSegment definition = null;
     if (child.T() == 2) {
         IJq loop = (IJq) child;
         definition = loop.QW(0);
     }
     else if (child.T() == 1) {
-        definition = (ICP) child;
+        definition = (EdifactSegment) child;
     }
     if (definition != null) {
         segment.m(definition,counter);

@@ -89,7 +89,7 @@ namespace ibe160C
 			if(isLoop(name)) {
 				return addLoop(parent, node);
 			} else {
-				ICP segment = addSegment(parent, node);
+				EdifactSegment segment = addSegment(parent, node);
 				// The segment tag is the name up to the first '_', e.g. "N1_Name" gives "N1".
 				segment.F(segmentTag(((IlP) segment).o()));
 				return segment;
@@ -108,9 +108,9 @@ namespace ibe160C
 			return loop;
 		}
 
-		private ICP addSegment(IlP parent, XmlElementNode node)
+		private EdifactSegment addSegment(IlP parent, XmlElementNode node)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			segment.QI(attribute(node, "name"));
 			segment.QY(minOccurs(node));
 			segment.QN(maxOccurs(node));
@@ -133,7 +133,7 @@ namespace ibe160C
 		/**
 		 * Adds the rules of a segment.
 		 */
-		private void addSegmentRules(ICP segment, XmlElementNode node)
+		private void addSegmentRules(EdifactSegment segment, XmlElementNode node)
 		{
 			XmlElementNode info = this.findRecordInfo(node);
 			if(info == null) return;

@@ -43,7 +43,7 @@ namespace ibe160C
 		 */
 		private void addRoot(IlP parent, Iff definition, Ifu root)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			// Names go through the shared names table, so repeated tags may get distinct generated
 			// names.
 			segment.QI(Iul.e(names, root.P(), false));
@@ -74,7 +74,7 @@ namespace ibe160C
 
 		private void addSegment(IlP parent, Iff definition, Ifu node)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			segment.QY(node.m());
 			segment.QN(node.C());
 			segment.F(node.P());
@@ -116,7 +116,7 @@ namespace ibe160C
 		/*
 		 * Builds the element list of a segment.
 		 */
-		private void addElements(ICP segment, IfE record)
+		private void addElements(EdifactSegment segment, IfE record)
 		{
 			EngineArrayList elements = record.K();
 			for(int index = 0;index < elements.j();index++)

@@ -1,9 +1,9 @@
 namespace ibe160C {
     // The short names the engines call IlJ (the EDI segment) by, on its members in IlJ.cs.
     internal sealed partial class IlJ {
-        public void QL(ICP schema) { Reset(schema); }
-        public void QY(ICP schema) { SetSchema(schema); }
-        public ICP w() { return GetSchema(); }
+        public void QL(EdifactSegment schema) { Reset(schema); }
+        public void QY(EdifactSegment schema) { SetSchema(schema); }
+        public EdifactSegment w() { return GetSchema(); }
         public int C() { return GetPosition(); }
         public string T() { return GetTag(); }
         public void QN(string tag) { SetTag(tag); }
@@ -37,7 +37,7 @@ namespace ibe160C {
         public object y() { return GetUserData(); }
         public void P(Iub delimiters, int start, bool full, TextBuilder output) { Write(delimiters, start, full, output); }
         public void S(Ivw validator, bool ignoreTrailing) { Validate(validator, ignoreTrailing); }
-        public void m(ICP schema, Ivw validator) { ValidateAgainstSchema(schema, validator); }
+        public void m(EdifactSegment schema, Ivw validator) { ValidateAgainstSchema(schema, validator); }
         public void pg(Ivw validator) { ValidateRules(validator); }
         public static void M(IlJ segment, Ivw validator, Ivf composite, int position, IvP components) { ValidateComposite(segment, validator, composite, position, components); }
         public static void e(IlJ segment, Ivw validator, IJO schema, string value, int position, int component) { ValidateElementValue(segment, validator, schema, value, position, component); }

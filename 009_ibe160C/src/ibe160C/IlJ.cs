@@ -6,7 +6,7 @@ internal sealed partial class IlJ : Ivh {
 
     private int position;
     private string tag;
-    private ICP schema;
+    private EdifactSegment schema;
     private string reference;
     private Object userData;
     private EngineArrayList elements = new EngineArrayList();
@@ -21,7 +21,7 @@ internal sealed partial class IlJ : Ivh {
     /// Clears every piece of state, so the same instance can be reused for a new segment. The tag
     /// comes from the schema, or is null when there is no schema.
     /// </summary>
-    public void Reset( ICP newSchema ) {
+    public void Reset( EdifactSegment newSchema ) {
         schema = newSchema;
         position = 0;
         if( schema != null ) {
@@ -47,11 +47,11 @@ internal sealed partial class IlJ : Ivh {
         position = value;
     }
     
-    public ICP GetSchema() {
+    public EdifactSegment GetSchema() {
         return schema;
     }
     
-    public void SetSchema( ICP newSchema ) {
+    public void SetSchema( EdifactSegment newSchema ) {
         schema = newSchema;
         if( schema == null ) {
             return;
@@ -418,7 +418,7 @@ internal sealed partial class IlJ : Ivh {
         }
     }
     
-    public void ValidateAgainstSchema( ICP segmentSchema, Ivw validator ) {
+    public void ValidateAgainstSchema( EdifactSegment segmentSchema, Ivw validator ) {
         if( segmentSchema == null || validator == null ) {
             return;
         }

@@ -242,12 +242,12 @@ namespace ibe160C
         /// Gets a sub-item (loop or segment) at a specified index.
         /// </summary>
         /// <param name="index">The index of the sub-item to retrieve.</param>
-        /// <returns>A <see cref="ICP"/> value.</returns>
-        public ICP QW(int index)
+        /// <returns>A <see cref="EdifactSegment"/> value.</returns>
+        public EdifactSegment QW(int index)
         {
             // The cast goes through object so the compiler accepts a conversion to an unrelated
             // type. If the item is not of that type, it throws InvalidCastException at run time.
-            return (ICP)(object)QM(index);
+            return (EdifactSegment)(object)QM(index);
         }
 
         /// <summary>

@@ -406,7 +406,7 @@ namespace ibe160C
         else
           this.schemaNode = match;
       }
-      ICP definition = this.schemaNode.U();
+      EdifactSegment definition = this.schemaNode.U();
       // The segment position is temporarily set to the next segment number so validation errors
       // report the right position, then restored.
       int position = segment.C();
@@ -826,7 +826,7 @@ namespace ibe160C
         this.headerBuffer.hg(delimiters.i());
         this.state = 0;
       } else {
-        ICP definition = this.syntax.QW(tag);
+        EdifactSegment definition = this.syntax.QW(tag);
         if (definition != null) {
           this.tokenizer.pO(definition);
         }

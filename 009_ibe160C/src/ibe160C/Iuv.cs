@@ -163,7 +163,7 @@ namespace ibe160C {
 			base.QL(value);
 		}
 
-		public override ICP QW(string name) {
+		public override EdifactSegment QW(string name) {
 			if (handler != null) return handler.QW(name);
 			else return null;
 		}
@@ -657,7 +657,7 @@ namespace ibe160C {
 					inMeta = true;
 				}
 				else {
-					ICP schema = segment.w();
+					EdifactSegment schema = segment.w();
 					if (schema != null && descriptionMode == 1) {
 						WriteComment(schema.b(), lineEnd, output);
 					}

@@ -45,7 +45,7 @@ namespace ibe160C {
 					AddParts(loop, schema, node.GetChildren());
 					parent.QD(loop);
 				} else {
-					ICP segment = new ICP();
+					EdifactSegment segment = new EdifactSegment();
 					segment.QY(node.GetMinOccurs());
 					segment.QN(node.GetMaxOccurs());
 					segment.F(node.GetTag());
@@ -60,7 +60,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void AddElements(ICP segment, EdiSchema schema, EngineArrayList nodes)
+		private void AddElements(EdifactSegment segment, EdiSchema schema, EngineArrayList nodes)
 		{
 			int position = 0;
 			for (int index = 0; index < nodes.j(); index++) {

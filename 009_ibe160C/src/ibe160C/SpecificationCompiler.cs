@@ -59,7 +59,7 @@ namespace ibe160C {
 		// Process segment
 		private IlP ReadSegment(XmlElementNode node)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			segment.QI(GetAttribute(node, "name"));
 			segment.F(GetAttribute(node, "tag"));
 			segment.QY(GetIntAttribute(node, "minOccurs"));

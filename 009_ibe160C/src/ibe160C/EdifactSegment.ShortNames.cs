@@ -1,6 +1,6 @@
 namespace ibe160C {
-    // The short names the engines call ICP (the segment schema) by, on its members in EdifactSegment.cs.
-    internal sealed partial class ICP {
+    // The short names the engines call EdifactSegment (the segment schema) by, on its members in EdifactSegment.cs.
+    internal sealed partial class EdifactSegment {
         /// <summary>Starts the schema over.</summary>
         public new void o() { Reset(); }
         /// <summary>Width of a fixed-width record of the segment.</summary>
@@ -18,7 +18,7 @@ namespace ibe160C {
 
     // The short name the engines call ICx (the message schema) by.
     internal sealed partial class ICx {
-        public ICP F(string path) { return FindSegment(path); }
+        public EdifactSegment F(string path) { return FindSegment(path); }
         public void m(string standard) { SetSpecName(standard); }
         public void w(string documentType) { SetDocType(documentType); }
         public void o(string version) { SetVersion(version); }
