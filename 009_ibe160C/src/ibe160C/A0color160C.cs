@@ -1004,13 +1004,13 @@ namespace ibe160C {
         public override void Qz(IlJ segment) {
             segment.QL(batchHeader);
         }
-        public override void cB(ICx transaction,
+        public override void cB(EdifactMessageDescriptor transaction,
         String name,
         IlJ segment) {
             segment.QL(messageHeader);
             messageHeader.Qu(transaction);
         }
-        public override void cg(ICx transaction,
+        public override void cg(EdifactMessageDescriptor transaction,
         IlJ header,
         IlJ segment,
         int count) {

@@ -1290,7 +1290,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
         // When the schema is not loaded yet, the host is asked to resolve it through the event,
         // and the lookup is then tried once more. The parser may still receive null.
-        ICx pSchema = j(envelope_path);
+        EdifactMessageDescriptor pSchema = j(envelope_path);
         if (pSchema == null)
         {
             Ek(envelope_path, GetEDIStandardVersion());

@@ -707,7 +707,7 @@ sealed class IEd : Stream
 
     public abstract void Qz(IlJ t);
 
-    public abstract void cB(ICx bf, string t, IlJ o);
+    public abstract void cB(EdifactMessageDescriptor bf, string t, IlJ o);
 
     public abstract void ps(IlJ t);
 
@@ -874,7 +874,7 @@ sealed class IEd : Stream
     /// Uses the segment layout from bf when it has one for tag p[3], otherwise starts a bare
     /// segment with that tag.
     /// </summary>
-    public virtual void cg(ICx bf, IlJ a, IlJ moci, int nc) {
+    public virtual void cg(EdifactMessageDescriptor bf, IlJ a, IlJ moci, int nc) {
       bool g = false;
 
       if (bf != null)
@@ -1150,7 +1150,7 @@ sealed class IEd : Stream
       t.QL(QW("UNG"));
     }
 
-    public override void cB(ICx bf, string t, IlJ o) {
+    public override void cB(EdifactMessageDescriptor bf, string t, IlJ o) {
       string rn;
       if (bf != null) {
         o.QL(bf.QW(0));

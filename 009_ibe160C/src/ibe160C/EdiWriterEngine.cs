@@ -1500,7 +1500,7 @@ namespace ibe160C
       private IlJ interchangeHeader;
       private IlJ groupHeader;
       private IlJ transactionHeader;
-      private ICx transactionSchema;
+      private EdifactMessageDescriptor transactionSchema;
       private Boolean includeServiceString;
       private Boolean transactionOnly;
       private Boolean includeEmptyElements;

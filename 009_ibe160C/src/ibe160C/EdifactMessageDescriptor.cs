@@ -1,4 +1,3 @@
-using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -6,13 +5,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTMessageDescriptor.
 	/// </summary>
-	internal sealed partial class ICx : IlP
+	internal sealed partial class EdifactMessageDescriptor : IlP
 	{
 		private string specName = "";
 		private string version = "";
 		private string docType = "";
 
-		public ICx()
+		public EdifactMessageDescriptor()
 		{
 			QL(0);
 		}

@@ -16,8 +16,8 @@ namespace ibe160C {
         public void m(IJP rule) { AddRule(rule); }
     }
 
-    // The short name the engines call ICx (the message schema) by.
-    internal sealed partial class ICx {
+    // The short name the engines call EdifactMessageDescriptor (the message schema) by.
+    internal sealed partial class EdifactMessageDescriptor {
         public EdifactSegment F(string path) { return FindSegment(path); }
         public void m(string standard) { SetSpecName(standard); }
         public void w(string documentType) { SetDocType(documentType); }

@@ -1,4 +1,3 @@
-using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;

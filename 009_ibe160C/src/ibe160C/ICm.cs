@@ -103,7 +103,7 @@ namespace ibe160C {
         public override void Qz(IlJ t) { t.QL(gs); }
 
         /// <summary>Starts a transaction set header (ST) for the transaction named.</summary>
-        public override void cB(ICx bf, string t, IlJ o) {
+        public override void cB(EdifactMessageDescriptor bf, string t, IlJ o) {
             if (bf != null) o.QL(bf.QW(0));
             else o.QN("ST");
             o.y(0, t);

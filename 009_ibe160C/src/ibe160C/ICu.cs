@@ -7,7 +7,7 @@ currentSet = null;
 currentSegment = null;
 currentComposite = null;
 }
-public ICx[] C(string source) {
+public EdifactMessageDescriptor[] C(string source) {
 ICb schema;
 try {
 var loader = new ICl();
@@ -17,7 +17,7 @@ throw new EdiEngineException(e);
 }
 return T(schema);
 }
-public ICx[] F(EngineStream source) {
+public EdifactMessageDescriptor[] F(EngineStream source) {
 ICb schema = null;
 try {
 var loader = new ICl();
@@ -27,11 +27,11 @@ throw new EdiEngineException(e);
 }
 return T(schema);
 }
-public ICx[] T(ICb schema) {
+public EdifactMessageDescriptor[] T(ICb schema) {
 Hashtable sets = schema.Vs();
 // The result is sized from the set count and filled in enumeration order. An empty schema is an
 // error.
-ICx[] result = new ICx[wx.l(sets)];
+EdifactMessageDescriptor[] result = new EdifactMessageDescriptor[wx.l(sets)];
 usedNames.Clear();
 int index = 0;
 IEnumerator keys = wx.A(sets);
@@ -44,7 +44,7 @@ if (result.Length == 0) throw new EdiEngineException(1044, "Error while reading 
 return result;
 }
 private Hashtable usedNames = new Hashtable();
-private ICx BuildSchema(ICn set, ICb schema) {
+private EdifactMessageDescriptor BuildSchema(ICn set, ICb schema) {
 int index;
 string name;
 EngineArrayList items;
@@ -52,7 +52,7 @@ object item;
 // Generated names stay unique only within one set, so the name table restarts per set.
 usedNames.Clear();
 currentSet = set;
-ICx result = new ICx();
+EdifactMessageDescriptor result = new EdifactMessageDescriptor();
 result.m(this.GetStandardName(schema.pa()));
 result.w(set.o());
 result.o(schema.pz());

@@ -8,11 +8,11 @@ namespace ibe160C {
 /// </summary>
 internal sealed class IJJ : uK
 {
-    public ICx e(string schemaPath, string option) {
+    public EdifactMessageDescriptor e(string schemaPath, string option) {
         IJl source = IJE.i(schemaPath, option);
 
-        // Convert the IJl schema to an ICx schema
-        ICx schema = new ICx();
+        // Convert the IJl schema to an EdifactMessageDescriptor schema
+        EdifactMessageDescriptor schema = new EdifactMessageDescriptor();
         // The format label is set before the name is built, because the name is assembled from the
         // schema's own getters.
         schema.m("JSON");

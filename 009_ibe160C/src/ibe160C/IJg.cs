@@ -94,7 +94,7 @@ internal sealed class IJg : uK
         }
     }
 
-    public ICx K(IuI document, String type) {
+    public EdifactMessageDescriptor K(IuI document, String type) {
         String key = document.pO();
         // Key is up to 5 characters of the version, then '-' and the type, upper-cased; for
         // example "004010" and "850" give "00401-850".
@@ -106,7 +106,7 @@ internal sealed class IJg : uK
         count = this.keys.j();
         for(index = 0; index < count; index++){
             if (key.Equals(this.keys.T(index))) {
-                return (ICx)schemas.T(index);
+                return (EdifactMessageDescriptor)schemas.T(index);
             }
         }
         int standard = document.pg();
@@ -121,7 +121,7 @@ internal sealed class IJg : uK
             for(index = 0; index < count; index++){
                 key = (String) this.keys.T(index);
                 if (key.EndsWith("CONTRL")){
-                    return (ICx)schemas.T(index);
+                    return (EdifactMessageDescriptor)schemas.T(index);
                 }
             }
         }
@@ -132,7 +132,7 @@ internal sealed class IJg : uK
                 // key here is still the composed version-type key, matched as a substring of
                 // stored file names.
                 if(fileName.IndexOf(key) >= 0) {
-                    return (ICx)schemas.T(index);
+                    return (EdifactMessageDescriptor)schemas.T(index);
                 }
             }
         }
@@ -142,7 +142,7 @@ internal sealed class IJg : uK
     
     public void v(String path){
         Ifb loader = new Ifb();
-        ICx schema = loader.b(path);
+        EdifactMessageDescriptor schema = loader.b(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
@@ -151,28 +151,28 @@ internal sealed class IJg : uK
         IfC loader = new IfC();
         loader.T(loopPrefix);
         loader.b(xsdOption);
-        ICx schema = loader.C(path);
+        EdifactMessageDescriptor schema = loader.C(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void x(String path){
         Ifl loader = new Ifl();
-        ICx schema = loader.K(path);
+        EdifactMessageDescriptor schema = loader.K(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void d(String path){
         IAd loader = new IAd();
-        ICx schema = loader.P(path);
+        EdifactMessageDescriptor schema = loader.P(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void e(String path){
         ICu loader = new ICu();
-        ICx[] loaded = loader.C(path);
+        EdifactMessageDescriptor[] loaded = loader.C(path);
         for(int index = 0; index < loaded.Length; index++){
             schemas.Add((Object) loaded[index]);
             AddKey(loaded[index]);
@@ -181,7 +181,7 @@ internal sealed class IJg : uK
 
     public void H(String path, String option){
         IJJ loader = new IJJ();
-        ICx schema = loader.e(path, option);
+        EdifactMessageDescriptor schema = loader.e(path, option);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
@@ -217,7 +217,7 @@ internal sealed class IJg : uK
 
     public void G(EngineStream stream){
         Ifb loader = new Ifb();
-        ICx schema = loader.A(stream);
+        EdifactMessageDescriptor schema = loader.A(stream);
         // Stream loaders add the key before the schema; path loaders do the reverse. Either way,
         // both lists stay aligned.
         AddKey(schema);
@@ -228,14 +228,14 @@ internal sealed class IJg : uK
         IfC loader = new IfC();
         loader.T(loopPrefix);
         loader.b(xsdOption);
-        ICx schema = loader.m(stream);
+        EdifactMessageDescriptor schema = loader.m(stream);
         AddKey(schema);
         schemas.Add((Object) schema);
     }
 
     public void Z(EngineStream stream){
         ICu loader = new ICu();
-        ICx[] loaded = loader.F(stream);
+        EdifactMessageDescriptor[] loaded = loader.F(stream);
         for(int index = 0; index < loaded.Length; index++){
             AddKey(loaded[index]);
             schemas.Add((Object) loaded[index]);
@@ -267,7 +267,7 @@ internal sealed class IJg : uK
     }
 
     // Private methods.
-    private void AddKey(ICx schema){
+    private void AddKey(EdifactMessageDescriptor schema){
         String key = schema.T();
         // An empty or "-" key takes the defaults, but only when both default version and type are
         // set; otherwise it stays as is.

@@ -4,8 +4,8 @@ using System;
 namespace ibe160C
 {
 	/**
-	 * Scans an XSD file and builds ICx structure.
-	 * @see ICx
+	 * Scans an XSD file and builds EdifactMessageDescriptor structure.
+	 * @see EdifactMessageDescriptor
 	 */
 	sealed class IfC : uK
 	{
@@ -23,9 +23,9 @@ namespace ibe160C
 
 		public void b(string value) {rootElement = value;}
 
-		public ICx C(string fileName)
+		public EdifactMessageDescriptor C(string fileName)
 		{
-			ICx definition = new ICx();
+			EdifactMessageDescriptor definition = new EdifactMessageDescriptor();
 			schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.o(fileName);
@@ -35,12 +35,12 @@ namespace ibe160C
 			return definition;
 		}
 
-		public ICx m(EngineStream input)
+		public EdifactMessageDescriptor m(EngineStream input)
 		{
 			schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.b(input);
-			ICx definition = new ICx();
+			EdifactMessageDescriptor definition = new EdifactMessageDescriptor();
 			XmlElementNode root = findRoot(definition);
 			definition.QI(attribute(root, "name"));
 			addChildren((IlP) definition, root);
@@ -377,7 +377,7 @@ namespace ibe160C
 			return int.Parse(value);
 		}
 
-		private XmlElementNode findRoot(ICx definition)
+		private XmlElementNode findRoot(EdifactMessageDescriptor definition)
 		{
 			string path = "";
 			// A configured root element overrides the schema's own EDI annotation.

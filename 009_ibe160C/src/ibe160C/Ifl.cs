@@ -5,7 +5,7 @@ using System.Collections;
 namespace ibe160C
 {
 	/**
-	 * Scans a Record Definition file and builds an ICx definition.
+	 * Scans a Record Definition file and builds an EdifactMessageDescriptor definition.
 	 */
 	sealed class Ifl : uK
 	{
@@ -15,11 +15,11 @@ namespace ibe160C
 		public Ifl() {}
 		// ***************************************************************************
 
-		public ICx K(string fileName)
+		public EdifactMessageDescriptor K(string fileName)
 		{
 			// Standard 1 gives "EFACT", 0 gives "X12"; any other value leaves the standard unset.
 			Iff definition = Ifv.m(fileName);
-			ICx structure = new ICx();
+			EdifactMessageDescriptor structure = new EdifactMessageDescriptor();
 			switch (definition.P())
 			{
 				case 1 :

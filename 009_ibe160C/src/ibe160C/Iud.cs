@@ -21,7 +21,7 @@ namespace ibe160C
     private bool allowShortHeader;
     private bool validateElements;
     private IuI syntax;
-    private ICx schema;
+    private EdifactMessageDescriptor schema;
     private IJh schemaNode;
     private Ivw errorSink;
     private int validationLevel;
@@ -82,7 +82,7 @@ namespace ibe160C
       this.tokenizer.e(this);
     }
 
-    public void C(ICx schema)
+    public void C(EdifactMessageDescriptor schema)
     {
       this.schema = schema;
     }

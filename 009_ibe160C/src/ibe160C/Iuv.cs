@@ -211,7 +211,7 @@ namespace ibe160C {
 			segment.QN(y());
 		}
 
-		public override void cB(ICx schema, string value, IlJ header) {
+		public override void cB(EdifactMessageDescriptor schema, string value, IlJ header) {
 			if (handler != null) {
 				handler.cB(schema, value, header);
 			}
@@ -238,7 +238,7 @@ namespace ibe160C {
 			trailer.QN(o());
 		}
 
-		public override void cg(ICx schema, IlJ header, IlJ trailer, int count) {
+		public override void cg(EdifactMessageDescriptor schema, IlJ header, IlJ trailer, int count) {
 			if (handler != null) {
 				handler.cg(schema, header, trailer, count);
 			}
@@ -1100,7 +1100,7 @@ namespace ibe160C {
 		private string GetTransactionTag(IlP schema) {
 			while (schema != null) {
 				if (schema.T() == 0) {
-					return Mf((ICx) schema);
+					return Mf((EdifactMessageDescriptor) schema);
 				}
 
 				schema = schema.F();
@@ -1206,7 +1206,7 @@ namespace ibe160C {
 			}
 		}
 
-		public static string Mf(ICx schema) {
+		public static string Mf(EdifactMessageDescriptor schema) {
 			return "TX-" + schema.T();
 		}
 

@@ -167,7 +167,7 @@ namespace ibe160C {
 			IfC loader = new IfC();
 			loader.T(this.xsdLoopIdentifier);
 			loader.b(this.xsdRootElement);
-			ICx schema = loader.C(file);
+			EdifactMessageDescriptor schema = loader.C(file);
 			XmlDocumentReader root = schema.e();
 			root.QF(value);
 		}
@@ -285,8 +285,8 @@ namespace ibe160C {
 			EngineArrayList loaded = this.schemas.T();
 			for (int index = 0; index < loaded.j(); index++) {
 				object item = loaded.T(index);
-				if (item is ICx) {
-					ICx schema = (ICx)item;
+				if (item is EdifactMessageDescriptor) {
+					EdifactMessageDescriptor schema = (EdifactMessageDescriptor)item;
 					int indent = 0;
 					if (index > 0) {
 						output.hg("\r\n------------------------------------------\r\n");
@@ -342,7 +342,7 @@ namespace ibe160C {
 			}
 		}
 		
-		internal ICx j(string name) {
+		internal EdifactMessageDescriptor j(string name) {
 			return this.schemas.K(this.F(), name);
 		}
 		

@@ -1089,7 +1089,7 @@ namespace ibe160C
 		////////// core event methods ////////////////////////////////////////////
 		public void Ek(IuI am, string s)
 		{
-			ICx anoden2 = this.j(s);
+			EdifactMessageDescriptor anoden2 = this.j(s);
 			// If no entry is found, Ek(s, GetEDIStandardVersion()) is called and the lookup is retried. The result may
 			// still be null.
 			if(anoden2 == null) // Not found

@@ -65,13 +65,13 @@ namespace ibe160C {
 
     // Loader of XML schemas with Include'd segment and code list files (SchemaCompiler.cs).
     internal sealed partial class IAd {
-        public ICx P(string fileName) { return Compile(fileName); }
+        public EdifactMessageDescriptor P(string fileName) { return Compile(fileName); }
     }
 
     // Loader of schemas in the specification XML form (SpecificationCompiler.cs).
     internal sealed partial class Ifb {
-        public ICx b(string input) { return Compile(input); }
-        public ICx A(EngineStream input) { return Compile(input); }
+        public EdifactMessageDescriptor b(string input) { return Compile(input); }
+        public EdifactMessageDescriptor A(EngineStream input) { return Compile(input); }
     }
 
     // Settings object the schema XML parsers are created with.

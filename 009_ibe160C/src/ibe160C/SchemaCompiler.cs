@@ -7,13 +7,13 @@ namespace ibe160C {
 	// internal class to interpret an XML document to EDIPart object hierarchy
 	internal sealed partial class IAd : uK
 	{
-		public ICx Compile(string fileName)
+		public EdifactMessageDescriptor Compile(string fileName)
 		{
 			EdiSchema schema = new EdiSchema();
 			SchemaParser parser = new SchemaParser(schema);
 			parser.Parse(fileName);
 
-			ICx result = new ICx();
+			EdifactMessageDescriptor result = new EdifactMessageDescriptor();
 			switch (schema.GetAgency()) {
 				case 1:
 					result.m("EFACT");

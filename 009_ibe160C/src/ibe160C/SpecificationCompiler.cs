@@ -9,29 +9,29 @@ namespace ibe160C {
 	internal sealed partial class Ifb : uK
 	{
 		// Parse from a string
-		public ICx Compile(string input)
+		public EdifactMessageDescriptor Compile(string input)
 		{
 			XmlDocumentReader parser = new XmlDocumentReader(null, new YY());
 			parser.Qt(input);
-			ICx result = this.ReadSchema(parser.s);
+			EdifactMessageDescriptor result = this.ReadSchema(parser.s);
 
 			return result;
 		}
 
 		// Parse from a stream
-		public ICx Compile(EngineStream input)
+		public EdifactMessageDescriptor Compile(EngineStream input)
 		{
 			XmlDocumentReader parser = new XmlDocumentReader(null, new YY());
 			parser.QQ(input);
-			ICx result = this.ReadSchema(parser.s);
+			EdifactMessageDescriptor result = this.ReadSchema(parser.s);
 
 			return result;
 		}
 
 		// Build the schema from the root element
-		private ICx ReadSchema(XmlElementNode root)
+		private EdifactMessageDescriptor ReadSchema(XmlElementNode root)
 		{
-			ICx schema = new ICx();
+			EdifactMessageDescriptor schema = new EdifactMessageDescriptor();
 			schema.QI(GetAttribute(root, "name"));
 			schema.w(GetAttribute(root, "docType"));
 			schema.m(GetAttribute(root, "specName"));
