@@ -389,8 +389,8 @@ namespace ibe160C {
         protected internal const int StateFieldStart = 2;
         protected internal const int StateQualifierStart = 3;
         private int state;
-        private IlJ segment;
-        private IlJ lastSegment;
+        private EdiSegment segment;
+        private EdiSegment lastSegment;
         private bool escaped;
         private EdifactSegment schema;
         private IvO handler;
@@ -419,7 +419,7 @@ namespace ibe160C {
         public virtual void pO(EdifactSegment value) {
             schema = value;
         }
-        public IlJ K() {
+        public EdiSegment K() {
             return lastSegment;
         }
         public void m() {
@@ -507,7 +507,7 @@ namespace ibe160C {
             if (c == '>') {
                 bool[] incomplete = new bool[1];
                 string[] errors = new string[1];
-                IlJ parsed = reader.b(buffer.H(), incomplete, errors);
+                EdiSegment parsed = reader.b(buffer.H(), incomplete, errors);
                 if (parsed != null) {
                     segment = parsed;
                     Qr(segment);
@@ -660,7 +660,7 @@ namespace ibe160C {
         /// Records the segment as the last one and notifies the handler twice, through QV and then
         /// QQ.
         /// </summary>
-        protected internal void Qr(IlJ value) {
+        protected internal void Qr(EdiSegment value) {
             lastSegment = value;
             if (handler != null) {
                 handler.QV(value);
@@ -848,7 +848,7 @@ namespace ibe160C {
             firstTag = "";
         }
         
-        public override string Qf(IlJ segment) {
+        public override string Qf(EdiSegment segment) {
             // Element index 10 is read only when the segment has more than 10 elements. Otherwise
             // an empty string is returned.
             if (segment.i() > 10) {
@@ -856,23 +856,23 @@ namespace ibe160C {
             }
             return "";
         }
-        public override string QJ(IlJ segment) {
+        public override string QJ(EdiSegment segment) {
             if (segment.i() > 10) {
                 return segment.QM(10);
             }
             return "";
         }
-        public override string Qu(IlJ segment) {
+        public override string Qu(EdiSegment segment) {
             return segment.QM(9);
         }
-        public override string pc(IlJ segment) {
+        public override string pc(EdiSegment segment) {
             return "";
         }
         /// <summary>
         /// Joins the first two components of element index 8 with an underscore, so "ADT" and "A01"
         /// give "ADT_A01". A single component is returned alone, and no components give "".
         /// </summary>
-        public override string QB(IlJ segment) {
+        public override string QB(EdiSegment segment) {
             Ivm element=segment.Qu(8);
             string result="";
             if(element.Qr() > 0) {
@@ -883,7 +883,7 @@ namespace ibe160C {
             }
             return result;
         }
-        public override void QD(IlJ segment) {
+        public override void QD(EdiSegment segment) {
             if ("MSH".Equals(segment.T())) {
                 // Element index 11 is read, so at least 12 elements are required.
                 if (segment.i() < 12) {
@@ -909,7 +909,7 @@ namespace ibe160C {
         public override bool pR() {
             return false;
         }
-        public override bool pE(IlJ segment) {
+        public override bool pE(EdiSegment segment) {
             // Any segment with at least one element passes.
             return (segment.i() > 0);
         }
@@ -926,7 +926,7 @@ namespace ibe160C {
         /// "MSH|^~\&amp;|..." gives the same delimiters as the defaults, and a header written with
         /// other characters is still split with its own.
         /// </summary>
-        public override IlJ QM(string text) {
+        public override EdiSegment QM(string text) {
             if (!text.StartsWith("FHS") && !text.StartsWith("BHS")
               && !text.StartsWith("MSH")) {
                 throw new EdiEngineException(1003, 
@@ -968,7 +968,7 @@ namespace ibe160C {
             // segment just parsed.
             parser.pY();
             QI(delimiters);
-            IlJ segment = parser.K();
+            EdiSegment segment = parser.K();
             // Elements 0 and 1 are overwritten with the separator and the encoding characters,
             // because parsing could not produce their literal values.
             Ivm element = segment.Qu(0);
@@ -998,35 +998,35 @@ namespace ibe160C {
         public override string ph() {
             return "";
         }
-        public override void Qa(IlJ segment) {
+        public override void Qa(EdiSegment segment) {
             segment.QL(fileHeader);
         }
-        public override void Qz(IlJ segment) {
+        public override void Qz(EdiSegment segment) {
             segment.QL(batchHeader);
         }
         public override void cB(EdifactMessageDescriptor transaction,
         String name,
-        IlJ segment) {
+        EdiSegment segment) {
             segment.QL(messageHeader);
             messageHeader.Qu(transaction);
         }
         public override void cg(EdifactMessageDescriptor transaction,
-        IlJ header,
-        IlJ segment,
+        EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QL(txeTrailer);
         }
-        public override void cJ(IlJ header,
-        IlJ segment,
+        public override void cJ(EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QY(batchTrailer);
         }
-        public override void cf(IlJ header,
-        IlJ segment,
+        public override void cf(EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QY(fileTrailer);
         }
-        public override void ps(IlJ segment) {
+        public override void ps(EdiSegment segment) {
         }
         /// <summary>
         /// Adds an element to the schema. When m() is true, its description is also attached to the

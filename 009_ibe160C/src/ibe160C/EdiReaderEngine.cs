@@ -22,7 +22,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private string inputFile;
     private string currentXPath;
     private Iud parser;
-    private IlJ currentElement;
+    private EdiSegment currentElement;
     private Ivz domRoot;
     private Ivz currentNode;
     private Ivz buildNode;
@@ -206,7 +206,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
         if (currentNode != null)
         {
-            IlJ attributes = currentNode.Qa();
+            EdiSegment attributes = currentNode.Qa();
             if (attributes != null)
                 return attributes.C();
         }
@@ -693,7 +693,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         base.l().T(delimiter);
     }
 
-    protected internal IlJ Py()
+    protected internal EdiSegment Py()
     {
         if (currentNode != null)
         {
@@ -751,7 +751,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             {
                 currentNode = visit_node;
                 // Z() is called on the selected node's element whenever the position changes.
-                IlJ elm_Parent = currentNode.Qa();
+                EdiSegment elm_Parent = currentNode.Qa();
                 if (elm_Parent != null)
                 {
                     elm_Parent.Z();
@@ -864,7 +864,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// Returns the integer value of the trailer's first element, or 0 when the trailer has no
     /// elements.
     /// </summary>
-    private int GetEnvelopeCount(IlJ envelope)
+    private int GetEnvelopeCount(EdiSegment envelope)
     {
         if (!(envelope.i() > 0)) return 0;
         Ivm first = envelope.Qu(0);
@@ -937,7 +937,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return 0;
     }
 
-    private int GetElementType(IlJ element)
+    private int GetElementType(EdiSegment element)
     {
         String tag = element.T();
         IuI pEDI = base.F();
@@ -1028,7 +1028,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             output.hg(node.QM());
             output.hg("\"");
         }
-        IlJ attributes;
+        EdiSegment attributes;
         attributes = node.Qa();
         if (attributes != null)
         {
@@ -1065,7 +1065,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: start interchange </summary>
     /// <param name="element"> the interchange envelope </param>
-    public void Qs(IlJ element)
+    public void Qs(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 1;
@@ -1098,7 +1098,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: end interchange</summary>
     /// <param name="element"> the interchange envelope</param>
-    public void Qc(IlJ element)
+    public void Qc(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~1;
@@ -1126,7 +1126,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: start functional group</summary>
     /// <param name="element"> the functional group envelope</param>
-    public void QE(IlJ element)
+    public void QE(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 2;
@@ -1164,7 +1164,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: end functional group</summary>
     /// <param name="element"> the functional group envelope</param>
-    public void QO(IlJ element)
+    public void QO(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~2;
@@ -1190,7 +1190,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: start transaction</summary>
     /// <param name="element"> the transaction envelope</param>
-    public void Qg(IlJ element)
+    public void Qg(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 4;
@@ -1211,7 +1211,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: end transaction</summary>
     /// <param name="element"> the transaction envelope</param>
-    public void Qh(IlJ element)
+    public void Qh(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~4;
@@ -1264,7 +1264,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: segment parsed</summary>
     /// <param name="element"> the segment details</param>
-    public void QQ(IlJ element)
+    public void QQ(EdiSegment element)
     {
         currentElement = element;
         if (IsBuildingDom())
@@ -1279,7 +1279,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
     }
 
-    public void QV(IlJ element)
+    public void QV(EdiSegment element)
     {
     }
 

@@ -687,29 +687,29 @@ sealed class IEd : Stream
 
     public abstract void QN(Iub o);
 
-    public abstract string QB(IlJ t);
+    public abstract string QB(EdiSegment t);
 
-    public abstract string Qf(IlJ t);
+    public abstract string Qf(EdiSegment t);
 
-    public abstract string QJ(IlJ t);
+    public abstract string QJ(EdiSegment t);
 
-    public abstract string Qu(IlJ t);
+    public abstract string Qu(EdiSegment t);
 
-    public abstract void QD(IlJ t);
+    public abstract void QD(EdiSegment t);
 
-    public abstract IlJ QM(string t);
+    public abstract EdiSegment QM(string t);
 
     public abstract EdifactSegment QW(string t);
 
     public abstract string ph();
 
-    public abstract void Qa(IlJ t);
+    public abstract void Qa(EdiSegment t);
 
-    public abstract void Qz(IlJ t);
+    public abstract void Qz(EdiSegment t);
 
-    public abstract void cB(EdifactMessageDescriptor bf, string t, IlJ o);
+    public abstract void cB(EdifactMessageDescriptor bf, string t, EdiSegment o);
 
-    public abstract void ps(IlJ t);
+    public abstract void ps(EdiSegment t);
 
     public IuI() {
       QN(dat);
@@ -812,7 +812,7 @@ sealed class IEd : Stream
       QY(false);
     }
 
-    public virtual string pc(IlJ s) {
+    public virtual string pc(EdiSegment s) {
       return s.QM(1);
     }
 
@@ -836,7 +836,7 @@ sealed class IEd : Stream
     return true;
     }
 
-    public virtual bool pE(IlJ s) {
+    public virtual bool pE(EdiSegment s) {
     return false;
     }
 
@@ -852,7 +852,7 @@ sealed class IEd : Stream
       return null;
     }
 
-    public virtual void cf(IlJ o, IlJ a, int nc) {
+    public virtual void cf(EdiSegment o, EdiSegment a, int nc) {
       a.QL(QW(p[5]));
       string fc = Qf(o);
       a.H(0, nc);
@@ -861,7 +861,7 @@ sealed class IEd : Stream
       }
     }
 
-    public virtual void cJ(IlJ o, IlJ a, int nc) {
+    public virtual void cJ(EdiSegment o, EdiSegment a, int nc) {
       a.QL(QW(p[4]));
       string fc = QJ(o);
       a.H(0, nc);
@@ -874,7 +874,7 @@ sealed class IEd : Stream
     /// Uses the segment layout from bf when it has one for tag p[3], otherwise starts a bare
     /// segment with that tag.
     /// </summary>
-    public virtual void cg(EdifactMessageDescriptor bf, IlJ a, IlJ moci, int nc) {
+    public virtual void cg(EdifactMessageDescriptor bf, EdiSegment a, EdiSegment moci, int nc) {
       bool g = false;
 
       if (bf != null)
@@ -1048,19 +1048,19 @@ sealed class IEd : Stream
       o.T('?');
     }
 
-    public override string Qf(IlJ t) {
+    public override string Qf(EdiSegment t) {
       return t.QM(4);
     }
 
-    public override string QJ(IlJ t) {
+    public override string QJ(EdiSegment t) {
       return t.QM(4);
     }
 
-    public override string Qu(IlJ t) {
+    public override string Qu(EdiSegment t) {
       return t.QM(0);
     }
 
-    public override string QB(IlJ t) {
+    public override string QB(EdiSegment t) {
       Ivm seg = t.Qu(1);
 
       if (seg.Qr() > 0) {
@@ -1078,7 +1078,7 @@ sealed class IEd : Stream
       headerParser.F();
     }
 
-    public override void QD(IlJ t) {
+    public override void QD(EdiSegment t) {
       Ivm seg;
       int len;
       Ivg rc;
@@ -1119,7 +1119,7 @@ sealed class IEd : Stream
       return null;
     }
 
-    public override IlJ QM(string t) {
+    public override EdiSegment QM(string t) {
       if (t.StartsWith("UNA")) {
         return ReadServiceStringAdvice(t);
       }
@@ -1142,15 +1142,15 @@ sealed class IEd : Stream
       return cn;
     }
 
-    public override void Qa(IlJ t) {
+    public override void Qa(EdiSegment t) {
       t.QL(QW("UNB"));
     }
 
-    public override void Qz(IlJ t) {
+    public override void Qz(EdiSegment t) {
       t.QL(QW("UNG"));
     }
 
-    public override void cB(EdifactMessageDescriptor bf, string t, IlJ o) {
+    public override void cB(EdifactMessageDescriptor bf, string t, EdiSegment o) {
       string rn;
       if (bf != null) {
         o.QL(bf.QW(0));
@@ -1175,7 +1175,7 @@ sealed class IEd : Stream
     /// UNB and UNG hold their control reference in element 4 (0-based), UNH in element 0; a missing
     /// value raises an error naming the segment.
     /// </summary>
-    public override void ps(IlJ t) {
+    public override void ps(EdiSegment t) {
       if (base.S(t.T())) {
         if (!t.QD(4)) {
           throw Iul.TT(t.x(), "Control Number");
@@ -1193,14 +1193,14 @@ sealed class IEd : Stream
       }
     }
 
-    private IlJ ReadServiceStringAdvice(string t) {
+    private EdiSegment ReadServiceStringAdvice(string t) {
       Iub o = j();
       m(t, o);
       QI(o);
       return null;
     }
 
-    private IlJ ReadInterchangeHeader(string t) {
+    private EdiSegment ReadInterchangeHeader(string t) {
       if (!t.StartsWith("UNB")) {
         throw new EdiEngineException(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
       }

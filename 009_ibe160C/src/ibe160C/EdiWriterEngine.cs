@@ -347,7 +347,7 @@ namespace ibe160C
     /// </summary>
     public void x(string segmentId, string displayName, string qualifier, Boolean allowOutsideTransaction) {
         EdifactSegment segmentSchema = null;
-        IlJ segment = null;
+        EdiSegment segment = null;
 
         Boolean allowed = !segmentId.Equals("TA1") ? true : false;
         if (!allowed) {
@@ -1402,7 +1402,7 @@ namespace ibe160C
     /// Sequence numbers rise across the whole output and are reset only by ResetState. The cursor
     /// starts at element 0 with no component open.
     /// </summary>
-    private void BeginSegment(IlJ segment) {
+    private void BeginSegment(EdiSegment segment) {
         currentSegment = segment;
         subComponentIndex = -1;
         componentIndex = -1;
@@ -1496,10 +1496,10 @@ namespace ibe160C
       private int subComponentIndex;
       private Boolean elementOpen;
       private EngineArrayList loopStack;
-      private IlJ currentSegment;
-      private IlJ interchangeHeader;
-      private IlJ groupHeader;
-      private IlJ transactionHeader;
+      private EdiSegment currentSegment;
+      private EdiSegment interchangeHeader;
+      private EdiSegment groupHeader;
+      private EdiSegment transactionHeader;
       private EdifactMessageDescriptor transactionSchema;
       private Boolean includeServiceString;
       private Boolean transactionOnly;

@@ -59,17 +59,17 @@ namespace ibe160C
 			delimiters.F('=');
 		}
 
-		public override string Qf(IlJ segment)
+		public override string Qf(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string QJ(IlJ segment)
+		public override string QJ(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string Qu(IlJ segment)
+		public override string Qu(EdiSegment segment)
 		{
 			return segment.QM(0);
 		}
@@ -77,7 +77,7 @@ namespace ibe160C
 		/// <summary>
 		/// Uses the whole element when it has no components, else its first component.
 		/// </summary>
-		public override string QB(IlJ segment)
+		public override string QB(EdiSegment segment)
 		{
 			Ivm element = segment.Qu(1);
 			if (element.Qr() <= 0)
@@ -91,7 +91,7 @@ namespace ibe160C
 		/// <summary>
 		/// Only MHD changes state, and only when its second element has two or more components.
 		/// </summary>
-		public override void QD(IlJ segment)
+		public override void QD(EdiSegment segment)
 		{
 			string tag = segment.T();
 			if ("MHD".Equals(tag))
@@ -109,7 +109,7 @@ namespace ibe160C
             return "";
         }
 
-		public override IlJ QM(string data)
+		public override EdiSegment QM(string data)
 		{
 			return this.ParseHeader(data);
 		}
@@ -139,7 +139,7 @@ namespace ibe160C
 			return null;
 		}
 
-		public override string pc(IlJ segment)
+		public override string pc(EdiSegment segment)
 		{
 			return "";
 		}
@@ -149,19 +149,19 @@ namespace ibe160C
 			return false;
 		}
 
-		public override void Qa(IlJ segment)
+		public override void Qa(EdiSegment segment)
 		{
 			EdifactSegment spec = QW("STX");
 			segment.QL(spec);
 		}
 
-		public override void Qz(IlJ segment)
+		public override void Qz(EdiSegment segment)
 		{
 			EdifactSegment spec = QW("BAT");
 			segment.QL(spec);
 		}
 
-		public override void cB(EdifactMessageDescriptor descriptor, string name, IlJ segment)
+		public override void cB(EdifactMessageDescriptor descriptor, string name, EdiSegment segment)
 		{
 			if (descriptor != null)
 			{
@@ -174,14 +174,14 @@ namespace ibe160C
 			}
 		}
 
-		public override void ps(IlJ segment)
+		public override void ps(EdiSegment segment)
 		{
 		}
 
 		/// <summary>
 		/// The data must begin with the literal "STX"; otherwise error 1099 is thrown.
 		/// </summary>
-		private IlJ ParseHeader(string data)
+		private EdiSegment ParseHeader(string data)
 		{
 			if (!data.StartsWith("STX"))
 			{

@@ -40,32 +40,32 @@ namespace ibe160C
 			delimiters.T('\0');
 		}
 
-		public override string Qf(IlJ segment)
+		public override string Qf(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string QJ(IlJ segment)
+		public override string QJ(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string Qu(IlJ segment)
+		public override string Qu(EdiSegment segment)
 		{
 			return segment.QM(2);
 		}
 
-		public override string pc(IlJ segment)
+		public override string pc(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string QB(IlJ segment)
+		public override string QB(EdiSegment segment)
 		{
 			return segment.Qu(0).i();
 		}
 
-		public override void QD(IlJ segment)
+		public override void QD(EdiSegment segment)
 		{
 			string tag = segment.T();
 			if ("TXS".Equals(tag))
@@ -159,7 +159,7 @@ namespace ibe160C
 			return 3;
 		}
 
-		public override IlJ QM(string data)
+		public override EdiSegment QM(string data)
 		{
 			return null;
 		}
@@ -194,16 +194,16 @@ namespace ibe160C
 			return "";
 		}
 
-		public override void Qa(IlJ segment)
+		public override void Qa(EdiSegment segment)
 		{
 			segment.QL(interchangeStart);
 		}
 
-		public override void Qz(IlJ segment)
+		public override void Qz(EdiSegment segment)
 		{
 		}
 
-		public override void cB(EdifactMessageDescriptor descriptor, string name, IlJ segment)
+		public override void cB(EdifactMessageDescriptor descriptor, string name, EdiSegment segment)
 		{
 			if (segment.i() == 1)
 			{
@@ -249,17 +249,17 @@ namespace ibe160C
 			messageStart.Qu(descriptor);
 		}
 
-		public override void cg(EdifactMessageDescriptor descriptor, IlJ header, IlJ segment, int count)
+		public override void cg(EdifactMessageDescriptor descriptor, EdiSegment header, EdiSegment segment, int count)
 		{
 			segment.QL(messageEnd);
 		}
 
-		public override void cf(IlJ header, IlJ segment, int count)
+		public override void cf(EdiSegment header, EdiSegment segment, int count)
 		{
 			segment.QL(interchangeEnd);
 		}
 
-		public override void ps(IlJ segment)
+		public override void ps(EdiSegment segment)
 		{
 		}
 

@@ -42,19 +42,19 @@ namespace ibe160C {
         }
 
         /// <summary>Interchange control number (ISA13).</summary>
-        public override string Qf(IlJ t) { return t.QM(12); }
+        public override string Qf(EdiSegment t) { return t.QM(12); }
 
         /// <summary>Group control number (GS06).</summary>
-        public override string QJ(IlJ t) { return t.QM(5); }
+        public override string QJ(EdiSegment t) { return t.QM(5); }
 
         /// <summary>Transaction set control number (ST02).</summary>
-        public override string Qu(IlJ t) { return t.QM(1); }
+        public override string Qu(EdiSegment t) { return t.QM(1); }
 
         /// <summary>Transaction set identifier code (ST01).</summary>
-        public override string QB(IlJ t) { return t.QM(0); }
+        public override string QB(EdiSegment t) { return t.QM(0); }
 
         /// <summary>Keeps the version of the group (GS08), or the one a transaction set names (ST03), as the control version.</summary>
-        public override void QD(IlJ t) {
+        public override void QD(EdiSegment t) {
             if ("GS".Equals(t.T()) && t.QD(7)) QL(t.QM(7));
             if ("ST".Equals(t.T()) && t.QD(2)) QL(t.QM(2));
         }
@@ -70,7 +70,7 @@ namespace ibe160C {
         }
 
         /// <summary>Reads the ISA header: takes the delimiters from their fixed places and parses it.</summary>
-        public override IlJ QM(string t) {
+        public override EdiSegment QM(string t) {
             if (!t.StartsWith("ISA") || t.Length < 106) throw new EdiEngineException(1099, "Could not locate a complete ISA segment.");
             if (strict && t[103] != t[3]) throw new EdiEngineException(1100, "Invalid ISA segment: fixed widths are not kept.");
             Iub o = j();
@@ -98,19 +98,19 @@ namespace ibe160C {
         /// <summary>The ISA header has no separate delimiter advice.</summary>
         public override string ph() { return ""; }
 
-        public override void Qa(IlJ t) { t.QL(isa); }
+        public override void Qa(EdiSegment t) { t.QL(isa); }
 
-        public override void Qz(IlJ t) { t.QL(gs); }
+        public override void Qz(EdiSegment t) { t.QL(gs); }
 
         /// <summary>Starts a transaction set header (ST) for the transaction named.</summary>
-        public override void cB(EdifactMessageDescriptor bf, string t, IlJ o) {
+        public override void cB(EdifactMessageDescriptor bf, string t, EdiSegment o) {
             if (bf != null) o.QL(bf.QW(0));
             else o.QN("ST");
             o.y(0, t);
         }
 
         /// <summary>ISA13, GS06 and ST02 must be there.</summary>
-        public override void ps(IlJ t) {
+        public override void ps(EdiSegment t) {
             if ("ISA".Equals(t.T()) && !t.QD(12)) throw Iul.TT(t.x(), "Control Number");
             if ("GS".Equals(t.T()) && !t.QD(5)) throw Iul.TT(t.x(), "Control Number");
             if ("ST".Equals(t.T()) && !t.QD(1)) throw Iul.TT(t.x(), "Control Number");

@@ -126,7 +126,7 @@ public void e(Ivw handler,int index,string tag) {
     }
 }
 
-public void r(Ivw handler, int index,IlJ segment) {
+public void r(Ivw handler, int index,EdiSegment segment) {
     if (position >= 0 && position < this.node.S()) {
         IlP child = this.node.QM(position);
         // Reports a missing child only when it is not optional and has not matched at all at this
@@ -180,7 +180,7 @@ public bool Hy() {
     }
 }
 
-public bool K(IlJ segment) {
+public bool K(EdiSegment segment) {
     if (!(position >= 0 && position < this.node.S())) return false;
     if (count > 0 && this.node.T() == 3) return false;
 
@@ -216,7 +216,7 @@ public bool K(IlJ segment) {
 }
 
 // Finds the location of the child with the correct name and search algorithm validation.
-private static int FindMatch(IJh cursor,int level,IlJ segment) {
+private static int FindMatch(IJh cursor,int level,EdiSegment segment) {
     // Tries the current position first, then scans forward and backward over children with the
     // same level, stopping at any level change.
     if (!(cursor.position >= 0 && cursor.position < cursor.node.S())) return -1;
@@ -259,7 +259,7 @@ private static int FindMatch(IJh cursor,int level,IlJ segment) {
 }
 
 // Returns the number of validation errors of the segment against the child.
-private int CountErrors(int index,IlJ segment) {
+private int CountErrors(int index,EdiSegment segment) {
     IlP child = this.node.QM(index);
     IJx counter = new IJx();
     EdifactSegment definition = null;

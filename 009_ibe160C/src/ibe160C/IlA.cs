@@ -1,8 +1,8 @@
 using System.IO.Compression;
 namespace ibe160C {
 internal sealed class IlA : Ilb {
-	private IlJ item;
-	public IlA(IlJ value) {
+	private EdiSegment item;
+	public IlA(EdiSegment value) {
 		item = value;
 	}
 	public override string QD() {
@@ -14,10 +14,10 @@ internal sealed class IlA : Ilb {
 	public override int QW() {
 		return 3;
 	}
-	public override IlJ Qa() {
+	public override EdiSegment Qa() {
 		return item;
 	}
-	public override IlJ Qz() {
+	public override EdiSegment Qz() {
 		return item;
 	}
 }

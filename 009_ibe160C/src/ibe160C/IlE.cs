@@ -15,7 +15,7 @@ internal sealed class IlE : Ilb {
 	public override int QW() {
 		return 2;
 	}
-	public override IlJ Qz() {
+	public override EdiSegment Qz() {
 		Ill child = (Ill)(QJ());
 		return child != null ? child.Qa() : null;
 	}

@@ -1,8 +1,8 @@
 using System.IO.Compression;
 namespace ibe160C {
 internal sealed class Ilf : Ilb {
-	private IlJ item;
-	public Ilf(IlJ value) {
+	private EdiSegment item;
+	public Ilf(EdiSegment value) {
 		item = value;
 	}
 	public override string QD() {
@@ -14,10 +14,10 @@ internal sealed class Ilf : Ilb {
 	public override int QW() {
 		return 4;
 	}
-	public override IlJ Qa() {
+	public override EdiSegment Qa() {
 		return item;
 	}
-	public override IlJ Qz() {
+	public override EdiSegment Qz() {
 		return item;
 	}
 }

@@ -11,7 +11,7 @@ internal sealed class IlI : Ilb {
 	public override int QW() {
 		return 6;
 	}
-	public override IlJ Qa() {
+	public override EdiSegment Qa() {
 		return null;
 	}
 	public override bool Qt(string name) {

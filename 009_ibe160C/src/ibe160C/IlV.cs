@@ -1,8 +1,8 @@
 using System.IO.Compression;
 namespace ibe160C {
 internal sealed class Ilv : Ilb {
-	private IlJ item;
-	public Ilv(IlJ value) {
+	private EdiSegment item;
+	public Ilv(EdiSegment value) {
 		item = value;
 	}
 	public override string QD() {
@@ -14,10 +14,10 @@ internal sealed class Ilv : Ilb {
 	public override int QW() {
 		return 5;
 	}
-	public override IlJ Qa() {
+	public override EdiSegment Qa() {
 		return item;
 	}
-	public override IlJ Qz() {
+	public override EdiSegment Qz() {
 		return item;
 	}
 }

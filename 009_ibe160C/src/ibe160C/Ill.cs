@@ -1,8 +1,8 @@
 using System.IO.Compression;
 namespace ibe160C {
 internal sealed class Ill : Ivz {
-	private IlJ item;
-	public Ill(IlJ value) {
+	private EdiSegment item;
+	public Ill(EdiSegment value) {
 		item = value;
 	}
 	public override string QD() {
@@ -14,7 +14,7 @@ internal sealed class Ill : Ivz {
 	public override int QW() {
 		return 1;
 	}
-	public override IlJ Qa() {
+	public override EdiSegment Qa() {
 		return item;
 	}
 }

@@ -35,7 +35,7 @@ namespace ibe160C
     private IuE tokenizer = new IuE();
     private IvO listener = null;
     private IJm nodeFactory = new IJm();
-    private IlJ probeSegment = new IlJ();
+    private EdiSegment probeSegment = new EdiSegment();
 
     public Iud(IvO listener)
     {
@@ -259,7 +259,7 @@ namespace ibe160C
           Iub delimiters = this.syntax.j();
           if (delimiters.v(c))
           {
-            IlJ segment = this.syntax.QM(this.headerBuffer.H());
+            EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
             HandleSegment(segment);
 
             this.tokenizer.r(this.syntax.j());
@@ -292,7 +292,7 @@ namespace ibe160C
         // character, so escaped delimiters stay in the data.
         if ((delimiters.v(c)) && (previous != 0) && (!delimiters.o(previous)))
         {
-          IlJ segment = this.syntax.QM(this.headerBuffer.H());
+          EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
           HandleSegment(segment);
 
           this.tokenizer.r(this.syntax.j());
@@ -307,7 +307,7 @@ namespace ibe160C
         // is open and this segment is not itself a header.
         if (c == '\r')
         {
-          IlJ segment = this.syntax.QM(this.headerBuffer.H());
+          EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
           if (!(this.inInterchange || this.syntax.S(segment.T())))
             InsertInterchangeHeader();
 
@@ -323,7 +323,7 @@ namespace ibe160C
       }
       else if (c == '>')
       {
-        IlJ segment = this.syntax.QM(this.headerBuffer.H());
+        EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
         if (segment != null)
         {
           Iuv xmlSyntax = (Iuv)this.syntax;
@@ -339,12 +339,12 @@ namespace ibe160C
 
     private void ProcessHeader()
     {
-      IlJ segment = this.syntax.QM(this.headerBuffer.H());
+      EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
       HandleSegment(segment);
       this.tokenizer.r(this.syntax.j());
     }
 
-    private void LoadTransactionSchema(IlJ segment)
+    private void LoadTransactionSchema(EdiSegment segment)
     {
       this.schema = null;
       string schemaId = this.syntax.QB(segment);
@@ -356,7 +356,7 @@ namespace ibe160C
     /// reporting skipped required nodes and closing loops on the way; if the tree runs out, the
     /// segment is marked unknown.
     /// </summary>
-    private void LocateInSchema(IlJ segment)
+    private void LocateInSchema(EdiSegment segment)
     {
       if (this.schemaNode == null) return;
       IJh match = null;
@@ -424,7 +424,7 @@ namespace ibe160C
     /// Central dispatch for one complete segment. The segment number is assigned before parsing so
     /// any error refers to it.
     /// </summary>
-    private void HandleSegment(IlJ segment)
+    private void HandleSegment(EdiSegment segment)
     {
       if (segment == null)
         return;
@@ -570,7 +570,7 @@ namespace ibe160C
         // transaction header to be generated from the buffered text first.
         if ((!this.inTransaction) && (!this.syntax.pX()))
         {
-          IlJ generated = new IlJ();
+          EdiSegment generated = new EdiSegment();
           generated.y(0, this.segmentBuffer.H());
           this.syntax.cB(null, segment.T(), generated);
           generated.QN(this.syntax.q());
@@ -628,7 +628,7 @@ namespace ibe160C
     /// Compares the first element of a trailer with a counter; a trailer with no elements is not
     /// checked.
     /// </summary>
-    private void CheckCount(int errorCode, IlJ segment, int counterIndex)
+    private void CheckCount(int errorCode, EdiSegment segment, int counterIndex)
     {
       if (segment.i() <= 0)
         return;
@@ -647,7 +647,7 @@ namespace ibe160C
     /// Failures to read the control number are swallowed, leaving an empty value so the mismatch is
     /// still reported.
     /// </summary>
-    private void CheckControlNumber(int errorCode, IlJ segment, string expected)
+    private void CheckControlNumber(int errorCode, EdiSegment segment, string expected)
     {
       IuI settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
       if (!settings.pt())
@@ -666,7 +666,7 @@ namespace ibe160C
       }
     }
 
-    private void ReportError(int errorCode, IlJ segment, string message, string code1, string code2, string code3)
+    private void ReportError(int errorCode, EdiSegment segment, string message, string code1, string code2, string code3)
     {
       if (this.errorSink != null)
         this.errorSink.s(errorCode, message, segment.C(), segment.T(), code1, code2, code3, 0);
@@ -679,7 +679,7 @@ namespace ibe160C
 
     private void InsertTransactionTrailer()
     {
-      IlJ trailer = new IlJ();
+      EdiSegment trailer = new EdiSegment();
       this.syntax.cg(null, trailer, trailer, GetCounter(0));
       trailer.QN(this.syntax.S());
       HandleSegment(trailer);
@@ -687,7 +687,7 @@ namespace ibe160C
 
     private void InsertInterchangeHeader()
     {
-      IlJ header = new IlJ();
+      EdiSegment header = new EdiSegment();
       this.syntax.Qa(header);
       header.QN(this.syntax.G());
       HandleSegment(header);
@@ -695,14 +695,14 @@ namespace ibe160C
 
     private void InsertInterchangeTrailer()
     {
-      IlJ trailer = new IlJ();
+      EdiSegment trailer = new EdiSegment();
       // The interchange trailer counts groups, or transactions when no group was counted.
       this.syntax.cf(trailer, trailer, GetCounter(2) == 0 ? GetCounter(1) : GetCounter(2));
       trailer.QN(this.syntax.e());
       HandleSegment(trailer);
     }
 
-    private void ReportUnknownSegment(IlJ segment)
+    private void ReportUnknownSegment(EdiSegment segment)
     {
       // Position is one past the handled count because the unknown segment has not been numbered
       // yet.
@@ -739,34 +739,34 @@ namespace ibe160C
       segment.Qf(new EdiEngineException(1004, message));
     }
 
-    public void Qs(IlJ segment)
+    public void Qs(EdiSegment segment)
     {
       if (this.listener != null)
         this.listener.Qs(segment);
     }
 
-    public void Qc(IlJ segment) {
+    public void Qc(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qc(segment);
     }
 
-    public void QE(IlJ segment) {
+    public void QE(EdiSegment segment) {
       if (this.listener != null)
         this.listener.QE(segment);
     }
 
-    public void QO(IlJ segment)
+    public void QO(EdiSegment segment)
     {
       if (this.listener != null)
         this.listener.QO(segment);
     }
 
-    public void Qg(IlJ segment) {
+    public void Qg(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qg(segment);
     }
 
-    public void Qh(IlJ segment) {
+    public void Qh(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qh(segment);
     }
@@ -781,12 +781,12 @@ namespace ibe160C
         this.listener.QB();
     }
 
-    public void gr(IlJ segment) {
+    public void gr(EdiSegment segment) {
       if (this.listener != null)
         this.listener.QQ(segment);
     }
 
-    public void QQ(IlJ segment)
+    public void QQ(EdiSegment segment)
     {
       HandleSegment(segment);
     }
@@ -841,7 +841,7 @@ namespace ibe160C
       }
     }
 
-    public void QV(IlJ segment)
+    public void QV(EdiSegment segment)
     {
       if (segment.w() == null)
         LocateInSchema(segment);

@@ -120,28 +120,28 @@ namespace ibe160C {
 			delimiters.T('\0');
 		}
 
-		public override string Qf(IlJ segment) {
+		public override string Qf(EdiSegment segment) {
 			if (handler != null) {
 				return handler.Qf(segment);
 			}
 			else return "";
 		}
 
-		public override string QJ(IlJ segment) {
+		public override string QJ(EdiSegment segment) {
 			if (handler != null) {
 				return handler.QJ(segment);
 			}
 			else return "";
 		}
 
-		public override string Qu(IlJ segment) {
+		public override string Qu(EdiSegment segment) {
 			if (handler != null) {
 				return handler.Qu(segment);
 			}
 			else return "";
 		}
 
-		public override string QB(IlJ segment) {
+		public override string QB(EdiSegment segment) {
 			if (handler != null) {
 				return handler.QB(segment);
 			}
@@ -168,7 +168,7 @@ namespace ibe160C {
 			else return null;
 		}
 
-		public override string pc(IlJ segment) {
+		public override string pc(EdiSegment segment) {
 			if (handler != null) return handler.pc(segment);
 			else return base.pc(segment);
 		}
@@ -181,13 +181,13 @@ namespace ibe160C {
 			return handler;
 		}
 
-		public override void QD(IlJ segment) {
+		public override void QD(EdiSegment segment) {
 			if (handler != null) {
 				handler.QD(segment);
 			}
 		}
 
-		public override IlJ QM(string xml) {
+		public override EdiSegment QM(string xml) {
 			return b(xml, new bool[1], null);
 		}
 
@@ -195,7 +195,7 @@ namespace ibe160C {
 			return "";
 		}
 
-		public override void Qa(IlJ segment) {
+		public override void Qa(EdiSegment segment) {
 			if (handler != null) {
 				handler.Qa(segment);
 			}
@@ -203,7 +203,7 @@ namespace ibe160C {
 			segment.QN(G());
 		}
 
-		public override void Qz(IlJ segment) {
+		public override void Qz(EdiSegment segment) {
 			if (handler != null) {
 				handler.Qz(segment);
 			}
@@ -211,7 +211,7 @@ namespace ibe160C {
 			segment.QN(y());
 		}
 
-		public override void cB(EdifactMessageDescriptor schema, string value, IlJ header) {
+		public override void cB(EdifactMessageDescriptor schema, string value, EdiSegment header) {
 			if (handler != null) {
 				handler.cB(schema, value, header);
 			}
@@ -219,10 +219,10 @@ namespace ibe160C {
 			header.QN(q());
 		}
 
-		public override void ps(IlJ segment) {
+		public override void ps(EdiSegment segment) {
 		}
 
-		public override void cf(IlJ header, IlJ trailer, int count) {
+		public override void cf(EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cf(header, trailer, count);
 			}
@@ -230,7 +230,7 @@ namespace ibe160C {
 			trailer.QN(e());
 		}
 
-		public override void cJ(IlJ header, IlJ trailer, int count) {
+		public override void cJ(EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cJ(header, trailer, count);
 			}
@@ -238,7 +238,7 @@ namespace ibe160C {
 			trailer.QN(o());
 		}
 
-		public override void cg(EdifactMessageDescriptor schema, IlJ header, IlJ trailer, int count) {
+		public override void cg(EdifactMessageDescriptor schema, EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cg(schema, header, trailer, count);
 			}
@@ -303,7 +303,7 @@ namespace ibe160C {
 			}
 		}
 
-		public IlJ b(string xml, bool[] skipped, string[] errors) {
+		public EdiSegment b(string xml, bool[] skipped, string[] errors) {
 			int start = xml.IndexOf("<");
 			int end = xml.IndexOf(">", start + 1);
 			bool accepted = false;
@@ -524,7 +524,7 @@ namespace ibe160C {
 
 					if (root.bbw > root.bbv && (Iul.w(type) || Iul.U(type, "Segment"))) {
 						pendingTrailer = null;
-						IlJ segment = ParseSegment(xml);
+						EdiSegment segment = ParseSegment(xml);
 						segmentCount++;
 						return segment;
 					}
@@ -546,7 +546,7 @@ namespace ibe160C {
 					string closeName = Pb.W(xml, closeStart + 2, closeEnd).Trim();
 					closeName = StripPrefix(closeName);
 					string endTag = "/" + closeName;
-					IlJ trailer;
+					EdiSegment trailer;
 					if (endTag.Equals("/Interchange")) {
 						trailer = TakePending(e());
 						handler.cf(interchangeHeader, trailer, groupCount == 0 ? transactionCount : groupCount);
@@ -576,7 +576,7 @@ namespace ibe160C {
 			return null;
 		}
 
-		public void P(IlJ segment, string lineEnd, bool all, bool codeValues, TextBuilder output) {
+		public void P(EdiSegment segment, string lineEnd, bool all, bool codeValues, TextBuilder output) {
 			bool inMeta = false;
 			string tag = segment.T();
 			string segmentTag = tag;
@@ -730,11 +730,11 @@ namespace ibe160C {
 			}
 		}
 
-		private IlJ TakePending(string name) {
-			IlJ trailer = pendingTrailer;
+		private EdiSegment TakePending(string name) {
+			EdiSegment trailer = pendingTrailer;
 			pendingTrailer = null;
 			if (!(trailer == null ? false : Iul.T(trailer.T(), name))) {
-				trailer = new IlJ();
+				trailer = new EdiSegment();
 				trailer.QN(name);
 			}
 
@@ -802,8 +802,8 @@ namespace ibe160C {
 			return "";
 		}
 
-		private IlJ ParseSegment(string xml) {
-			IlJ segment = new IlJ();
+		private EdiSegment ParseSegment(string xml) {
+			EdiSegment segment = new EdiSegment();
 			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			string rootPath = "/[1]";
 			reader.Qr(true);
@@ -1215,10 +1215,10 @@ namespace ibe160C {
 		private int transactionCount;
 		private int groupCount;
 		private bool hasDelimiters;
-		private IlJ interchangeHeader;
-		private IlJ groupHeader;
-		private IlJ transactionHeader;
-		private IlJ pendingTrailer;
+		private EdiSegment interchangeHeader;
+		private EdiSegment groupHeader;
+		private EdiSegment transactionHeader;
+		private EdiSegment pendingTrailer;
 		private string openTransactionTag = "";
 		private string interchangeMeta = "";
 		private string groupMeta = "";

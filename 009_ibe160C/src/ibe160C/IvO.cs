@@ -3,14 +3,14 @@ namespace ibe160C {
     internal interface IvO {
         void Ek(IuI standard, string envelopePath);
         void Qp(string tag);
-        void QQ(IlJ segment);
-        void QV(IlJ segment);
-        void Qs(IlJ segment);
-        void Qc(IlJ segment);
-        void QE(IlJ segment);
-        void QO(IlJ segment);
-        void Qg(IlJ segment);
-        void Qh(IlJ segment);
+        void QQ(EdiSegment segment);
+        void QV(EdiSegment segment);
+        void Qs(EdiSegment segment);
+        void Qc(EdiSegment segment);
+        void QE(EdiSegment segment);
+        void QO(EdiSegment segment);
+        void Qg(EdiSegment segment);
+        void Qh(EdiSegment segment);
         void Qk(string loopName);
         void QB();
     }

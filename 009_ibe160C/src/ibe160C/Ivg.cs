@@ -190,11 +190,11 @@ namespace ibe160C {
 			}
 		}
 		
-		public void w(IlJ segment, int position, Ivw handler) {
+		public void w(EdiSegment segment, int position, Ivw handler) {
 			if (this.A()) {
 				this.ValidateComponents(segment, position, handler);
 			} else {
-				IlJ.e(segment, handler, (IJO)this.schemaItem, this.l(), position, 0);
+				EdiSegment.e(segment, handler, (IJO)this.schemaItem, this.l(), position, 0);
 			}
 		}
 		
@@ -258,7 +258,7 @@ namespace ibe160C {
 			}
 		}
 		
-		private void ReportError(Ivw handler, int code, string message, IlJ segment, string level, int position) {
+		private void ReportError(Ivw handler, int code, string message, EdiSegment segment, string level, int position) {
 			handler.s(code, message, segment.C(), segment.T(), "000", "8", level, position);
 		}
 		
@@ -267,7 +267,7 @@ namespace ibe160C {
 		/// each child is checked, with 1-based positions, and only the first missing slot is
 		/// reported if it is required.
 		/// </summary>
-		private void ValidateComponents(IlJ segment, int position, Ivw handler) {
+		private void ValidateComponents(EdiSegment segment, int position, Ivw handler) {
 			if (handler == null) {
 				return;
 			}

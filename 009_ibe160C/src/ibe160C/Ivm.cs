@@ -280,7 +280,7 @@ namespace ibe160C {
 				IuI.v((IJO)definition, A(), delimiters, output);
 			}
 		}
-		public void S(IlJ segment, int position, Ivw validator) {
+		public void S(EdiSegment segment, int position, Ivw validator) {
 			if (definition == null || validator == null) return;
 			if (repeatCount > definition.U()) {
 				string message = "Field " + e() + " has " + repeatCount + 
@@ -295,12 +295,12 @@ namespace ibe160C {
 				if (Qe()) {
 					ValidateComposite(segment, position, validator);
 				} else {
-					IlJ.e(segment, validator, (IJO)definition, A(), position, 0);
+					EdiSegment.e(segment, validator, (IJO)definition, A(), position, 0);
 				}
 			}
 			o(0);
 		}
-		public void b(IvA element, int position, IlJ segment, Ivw validator) {
+		public void b(IvA element, int position, EdiSegment segment, Ivw validator) {
 			if (null == element || validator == null) return;
 			if (repeatCount > element.U()) {
 				string message = "Field " + e() + " has " + repeatCount +
@@ -310,10 +310,10 @@ namespace ibe160C {
 			for (int i = 0; i < repeatCount; ++i) {
 				o(i);
 				if (element.H()) { 
-					IlJ.M(segment, validator, (Ivf)element, position, PrepareComponents()); 
+					EdiSegment.M(segment, validator, (Ivf)element, position, PrepareComponents()); 
 				}
 				else{
-					IlJ.e(segment, validator, (IJO)element, A(), position, 0);
+					EdiSegment.e(segment, validator, (IJO)element, A(), position, 0);
 				}
 			}
 			o(0);
@@ -367,7 +367,7 @@ namespace ibe160C {
 		private void AssignDefinition(Ivg component, Ivf composite, int index) {
 			if (null != composite) component.b(composite.w(index));
 		}
-		private void ValidateComposite(IlJ segment, int position, Ivw validator) {
+		private void ValidateComposite(EdiSegment segment, int position, Ivw validator) {
 			FillMissingComponents();
 			if (null == validator) return;
 			Ivg component = null;
@@ -394,7 +394,7 @@ namespace ibe160C {
 				}
 			}
 		}
-		private void ReportError(Ivw validator, int code, string message, IlJ segment, string level, int position) {
+		private void ReportError(Ivw validator, int code, string message, EdiSegment segment, string level, int position) {
 			validator.s(code, message, segment.C(), segment.T(), "000", "8", level, position);
 		}
 		private IvP PrepareComponents() {

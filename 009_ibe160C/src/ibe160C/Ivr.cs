@@ -443,7 +443,7 @@ namespace ibe160C
 		/// Returns the count held in the first element of the trailer segment. A segment with no
 		/// elements gives 0.
 		/// </summary>
-		private int GetCount(IlJ v)
+		private int GetCount(EdiSegment v)
 		{
 			if (v.i() <= 0) return 0;
 			
@@ -750,7 +750,7 @@ namespace ibe160C
 		}
 
         // called at an outbound interchange header
-		private void WriteInterchangeStart(IlJ mc)
+		private void WriteInterchangeStart(EdiSegment mc)
 		{
             IuI outFormatter = ((Ivq)this.writer).F();
 
@@ -782,7 +782,7 @@ namespace ibe160C
 			}
 		}
 		// called at an interchange trailer
-        private void WriteInterchangeEnd(IlJ mc)
+        private void WriteInterchangeEnd(EdiSegment mc)
 		{
 			// Interchange, group and transaction trailers are written when footers are on and the
 			// translation is type 0, or when the input formatter asks for them. The transaction
@@ -803,13 +803,13 @@ namespace ibe160C
 			this.writer.e(false);
 		}
 		// called at a group header
-        private void WriteGroupStart(IlJ anodei)
+        private void WriteGroupStart(EdiSegment anodei)
 		{
 			this.writer.StartFunctionalGroupHeader();
 			this.WriteElements(anodei);
 		}
 		// called at a group trailer
-        private void WriteGroupEnd(IlJ mc)
+        private void WriteGroupEnd(EdiSegment mc)
 		{
 			IuI cmf = base.F();
             IuI inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
@@ -822,7 +822,7 @@ namespace ibe160C
 			this.writer.CreateFunctionalGroupFooter();
 		}
 		// called at a transaction set header
-        private void WriteTransactionStart(IlJ mc)
+        private void WriteTransactionStart(EdiSegment mc)
 		{
 			IuI cmf = base.F();
 			IuI tlp = ((Ivq)this.writer).F(); // outbound component data
@@ -835,7 +835,7 @@ namespace ibe160C
 			}
 		}
 		// called at a transaction set trailer
-        private void WriteTransactionEnd(IlJ mc)
+        private void WriteTransactionEnd(EdiSegment mc)
 		{
 			IuI cmf = base.F();
 			if (((cmf.pR() && this.includeFooters && 
@@ -856,12 +856,12 @@ namespace ibe160C
 			this.writer.dx();
 		}
 
-        private void WriteSegment(IlJ mc)
+        private void WriteSegment(EdiSegment mc)
 		{
 			this.WriteElement(mc, false);
 		}
 		
-		private void WriteElement(IlJ mc, bool bForceChildren)
+		private void WriteElement(EdiSegment mc, bool bForceChildren)
 		{
 			// An element with no w() that holds a EdiEngineException in y() rethrows that EdiEngineException.
 			if (mc.w() == null && mc.y() != null && mc.y() is EdiEngineException)
@@ -909,7 +909,7 @@ namespace ibe160C
         /// An exception on any element stops the rest of this segment's elements, and the exception
         /// is discarded.
         /// </summary>
-        private void WriteElements(IlJ mc)
+        private void WriteElements(EdiSegment mc)
 		{
 			try
 			{
@@ -933,7 +933,7 @@ namespace ibe160C
 		////////// Major translation methods /////////////////////////////////////
 		// ISA
         #region Methods
-        public void Qs(IlJ v)
+        public void Qs(EdiSegment v)
 		{
 			// The bits set here are cleared by the matching end handlers. CheckComplete reads
 			// them.
@@ -960,7 +960,7 @@ namespace ibe160C
 			this.WriteInterchangeStart(v);
 		}
 		// IEA
-		public void Qc(IlJ v)
+		public void Qc(EdiSegment v)
 		{
 			this.openBlocks &= ~1;	// clear the interchange bit
 			IuI cmf = base.F();
@@ -980,7 +980,7 @@ namespace ibe160C
 			this.WriteInterchangeEnd(v);
 		}
 		// GS
-		public void QE(IlJ v)
+		public void QE(EdiSegment v)
 		{
 			this.openBlocks |= 2;	// set the group bit
 			IuI cmf = base.F();
@@ -990,7 +990,7 @@ namespace ibe160C
 			this.WriteGroupStart(v);
 		}
 		// GE
-		public void QO(IlJ v)
+		public void QO(EdiSegment v)
 		{
 			this.openBlocks &= ~2;	// clear the group bit
 			IuI cmf = base.F();
@@ -1008,7 +1008,7 @@ namespace ibe160C
 			this.WriteGroupEnd(v);
 		}
 		// ST
-		public void Qg(IlJ v)
+		public void Qg(EdiSegment v)
 		{
 			this.openBlocks |= 4;	// set the transaction bit
 			IuI cmf = base.F();
@@ -1033,7 +1033,7 @@ namespace ibe160C
 			this.WriteTransactionStart(v);
 		}
 		// SE
-		public void Qh(IlJ v)
+		public void Qh(EdiSegment v)
 		{
 			this.openBlocks &= ~4;	// clear the transaction bit
 			IuI cmf = base.F();
@@ -1069,7 +1069,7 @@ namespace ibe160C
 		}
 
 		// body or footer
-        public void QQ(IlJ v)
+        public void QQ(EdiSegment v)
 		{
 			this.w(v.T(), v.x(), v.b(), this.validator.r());
 			this.WriteSegment(v);
@@ -1079,7 +1079,7 @@ namespace ibe160C
 		{
 		}
 
-		public void QV(IlJ V)
+		public void QV(EdiSegment V)
 		{
 		}
 

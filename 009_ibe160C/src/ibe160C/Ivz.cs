@@ -50,14 +50,14 @@ internal class Ivz : uK {
 	public virtual void EQ(Ivz node, int position) {
 		;
 	}
-	public virtual IlJ Qa() {
+	public virtual EdiSegment Qa() {
 		return null;
 	}
-	public virtual IlJ Qz() {
+	public virtual EdiSegment Qz() {
 		return null;
 	}
 	public bool j(string name, string value) {
-		IlJ item = Qz();
+		EdiSegment item = Qz();
 		bool check = ((item == null)) == true;
 		if ((check) == true) return false;
 		Ivm field = item.QJ(name);
@@ -66,7 +66,7 @@ internal class Ivz : uK {
 		else return Pb.fq(value, field.A());
 	}
 	public bool C(string name, string value) {
-		IlJ item = Qz();
+		EdiSegment item = Qz();
 		bool check = ((item == null)) == true;
 		if ((check) == true) return false;
 		Ivm field = item.QJ(name);

@@ -7,10 +7,10 @@ internal sealed class Ilu : uK {
 	public Ivz w(int type, string name) {
 		return T(type, null, name);
 	}
-	public Ivz j(int type, IlJ item) {
+	public Ivz j(int type, EdiSegment item) {
 		return T(type, item, "");
 	}
-	public Ivz T(int type, IlJ item, string name) {
+	public Ivz T(int type, EdiSegment item, string name) {
 		bool check = ((type == 0)) == true;
 		if ((check) == true) {
 			return new Ilb();

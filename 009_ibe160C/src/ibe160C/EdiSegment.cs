@@ -1,8 +1,7 @@
-using EdiSegment = ibe160C.IlJ;
 using System;
 
 namespace ibe160C {
-internal sealed partial class IlJ : Ivh {
+internal sealed partial class EdiSegment : Ivh {
 
     private int position;
     private string tag;
@@ -11,7 +10,7 @@ internal sealed partial class IlJ : Ivh {
     private Object userData;
     private EngineArrayList elements = new EngineArrayList();
     
-    public IlJ() {
+    public EdiSegment() {
         schema = null;
         userData = null;
         position = 0;

@@ -1,6 +1,6 @@
 namespace ibe160C {
-    // The short names the engines call IlJ (the EDI segment) by, on its members in IlJ.cs.
-    internal sealed partial class IlJ {
+    // The short names the engines call EdiSegment (the EDI segment) by, on its members in EdiSegment.cs.
+    internal sealed partial class EdiSegment {
         public void QL(EdifactSegment schema) { Reset(schema); }
         public void QY(EdifactSegment schema) { SetSchema(schema); }
         public EdifactSegment w() { return GetSchema(); }
@@ -39,12 +39,12 @@ namespace ibe160C {
         public void S(Ivw validator, bool ignoreTrailing) { Validate(validator, ignoreTrailing); }
         public void m(EdifactSegment schema, Ivw validator) { ValidateAgainstSchema(schema, validator); }
         public void pg(Ivw validator) { ValidateRules(validator); }
-        public static void M(IlJ segment, Ivw validator, Ivf composite, int position, IvP components) { ValidateComposite(segment, validator, composite, position, components); }
-        public static void e(IlJ segment, Ivw validator, IJO schema, string value, int position, int component) { ValidateElementValue(segment, validator, schema, value, position, component); }
+        public static void M(EdiSegment segment, Ivw validator, Ivf composite, int position, IvP components) { ValidateComposite(segment, validator, composite, position, components); }
+        public static void e(EdiSegment segment, Ivw validator, IJO schema, string value, int position, int component) { ValidateElementValue(segment, validator, schema, value, position, component); }
     }
 
     // The short name of the segment factory's Create.
     internal sealed partial class IlC {
-        public IlJ x() { return Create(); }
+        public EdiSegment x() { return Create(); }
     }
 }
