@@ -395,7 +395,7 @@ namespace ibe160C {
         private EdifactSegment schema;
         private IvO handler;
         private TextBuilder buffer = new TextBuilder();
-        private Iub delimiters = new Iub();
+        private EdiDelimiters delimiters = new EdiDelimiters();
         private IlC factory = new IlC();
         public IuE() {
             this.F();
@@ -413,7 +413,7 @@ namespace ibe160C {
             lastSegment = null;
             schema = null;
         }
-        public void r(Iub value) {
+        public void r(EdiDelimiters value) {
             delimiters.cc(value);
         }
         public virtual void pO(EdifactSegment value) {
@@ -834,7 +834,7 @@ namespace ibe160C {
         public override int pg() {
             return 5;
         }
-        public override void QN(Iub delimiters) {
+        public override void QN(EdiDelimiters delimiters) {
             delimiters.S('\r');
             delimiters.P('|');
             delimiters.C('^');
@@ -916,7 +916,7 @@ namespace ibe160C {
         public override bool pt() {
             return false;
         }
-        protected internal override void QI(Iub delimiters) {
+        protected internal override void QI(EdiDelimiters delimiters) {
             delimiters.S('\r');
             base.QI(delimiters);
         }
@@ -938,7 +938,7 @@ namespace ibe160C {
                 throw new EdiEngineException(1102,
                 "Invalid segment: Missing elements in MSH or MSH too short.");
             }
-            Iub delimiters = new Iub();
+            EdiDelimiters delimiters = new EdiDelimiters();
             delimiters.cc(j());
             // Segments are always terminated by '\r', whatever the header contains.
             delimiters.S('\r');

@@ -24,8 +24,8 @@ namespace ibe160C {
         public void Qz(Ivg component) { AddComponentToLastElement(component); }
         public void ps(Ivg subComponent) { AddSubComponentToLastComponent(subComponent); }
         public void d() { FinishLastElement(); }
-        public void pc(Iub delimiters) { RebuildLastElementValue(delimiters); }
-        public void pE(Iub delimiters) { RebuildLastComponentValue(delimiters); }
+        public void pc(EdiDelimiters delimiters) { RebuildLastElementValue(delimiters); }
+        public void pE(EdiDelimiters delimiters) { RebuildLastComponentValue(delimiters); }
         public string b() { return GetParentName(); }
         public void QI(int position) { SetPosition(position); }
         public Ivm QJ(string name) { return FindElement(name); }
@@ -35,7 +35,7 @@ namespace ibe160C {
         public EngineArrayList v() { return GetElements(); }
         public void Qf(object value) { SetUserData(value); }
         public object y() { return GetUserData(); }
-        public void P(Iub delimiters, int start, bool full, TextBuilder output) { Write(delimiters, start, full, output); }
+        public void P(EdiDelimiters delimiters, int start, bool full, TextBuilder output) { Write(delimiters, start, full, output); }
         public void S(Ivw validator, bool ignoreTrailing) { Validate(validator, ignoreTrailing); }
         public void m(EdifactSegment schema, Ivw validator) { ValidateAgainstSchema(schema, validator); }
         public void pg(Ivw validator) { ValidateRules(validator); }

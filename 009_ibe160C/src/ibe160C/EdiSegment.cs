@@ -264,7 +264,7 @@ internal sealed partial class EdiSegment : Ivh {
         }
     }
     
-    public void RebuildLastElementValue( Iub delimiters ) {
+    public void RebuildLastElementValue( EdiDelimiters delimiters ) {
         if( elements.j() > 0 ) {
             Ivm last = ((Ivm)(elements.T( elements.j() - 1 ))
             );
@@ -276,7 +276,7 @@ internal sealed partial class EdiSegment : Ivh {
         }
     }
     
-    public void RebuildLastComponentValue( Iub delimiters ) {
+    public void RebuildLastComponentValue( EdiDelimiters delimiters ) {
         if( elements.j() > 0 ) {
             Ivm last = ((Ivm)(elements.T( elements.j() - 1 ))
             );
@@ -323,7 +323,7 @@ internal sealed partial class EdiSegment : Ivh {
         return this.GetName();
     }
 
-    public void Write( Iub delimiters, int start, bool full, TextBuilder output ) {
+    public void Write( EdiDelimiters delimiters, int start, bool full, TextBuilder output ) {
         output.hg( GetTag() );
         int end;
         // Full output writes every element with QM() repetitions. Otherwise trailing elements are

@@ -519,7 +519,7 @@ sealed class IEd : Stream
 
 }
 
-  sealed internal class Iub : uK {
+  sealed internal class EdiDelimiters : uK {
     private char segmentTerminator;
     private char elementSeparator;
     private char componentSeparator;
@@ -528,7 +528,7 @@ sealed class IEd : Stream
     private char releaseChar;
     private char secondaryElementSeparator;
     
-    public Iub() {
+    public EdiDelimiters() {
       segmentTerminator = '\0';
       elementSeparator = '\0';
       componentSeparator = '\0';
@@ -663,7 +663,7 @@ sealed class IEd : Stream
     }
 
 
-    public void cc(Iub other) {
+    public void cc(EdiDelimiters other) {
       base.cc(other);
       segmentTerminator = other.segmentTerminator;
       elementSeparator = other.elementSeparator;
@@ -677,7 +677,7 @@ sealed class IEd : Stream
   }
 
   abstract internal class IuI : uK {
-    private Iub dat = new Iub();
+    private EdiDelimiters dat = new EdiDelimiters();
     protected internal string[] p;
     private string cn = "";
     private string co = "http://www.nsoftware.com";
@@ -685,7 +685,7 @@ sealed class IEd : Stream
 
     public abstract int pg();
 
-    public abstract void QN(Iub o);
+    public abstract void QN(EdiDelimiters o);
 
     public abstract string QB(EdiSegment t);
 
@@ -733,11 +733,11 @@ sealed class IEd : Stream
     }
 
 
-    public Iub j() {
+    public EdiDelimiters j() {
       return dat;
     }
 
-    protected internal virtual void QI(Iub c) {
+    protected internal virtual void QI(EdiDelimiters c) {
       dat.cc(c);
     }
 
@@ -914,7 +914,7 @@ sealed class IEd : Stream
     /// space-pads, mode 4 zero-pads after any leading minus. For example, "-5" with width 4 gives
     /// "-005".
     /// </summary>
-    public static void v(IJO cw, string fld, Iub iub, TextBuilder kio)
+    public static void v(IJO cw, string fld, EdiDelimiters iub, TextBuilder kio)
     {
       string t;
 
@@ -1020,7 +1020,7 @@ sealed class IEd : Stream
     /// The repetition separator is normalised first so a space from the UNA header becomes '\0'
     /// before it is copied into the active set.
     /// </summary>
-    protected internal override void QI(Iub c) {
+    protected internal override void QI(EdiDelimiters c) {
       SetRepetitionSeparator(c, c.S());
       base.QI(c);
     }
@@ -1040,7 +1040,7 @@ sealed class IEd : Stream
     /// Default EDIFACT delimiters; the secondary element separator and sub-component separator stay
     /// unset.
     /// </summary>
-    public override void QN(Iub o) {
+    public override void QN(EdiDelimiters o) {
       o.P('+');
       o.S('\'');
       o.C(':');
@@ -1129,7 +1129,7 @@ sealed class IEd : Stream
     }
 
     public override string ph() {
-      Iub o = j();
+      EdiDelimiters o = j();
       // Builds the UNA header in the same order m() reads it; '.' is always written as the decimal
       // mark.
       string cn = "UNA" + o.b() + o.i() + '.' + o.y() + RepetitionOrSpace(o);
@@ -1194,7 +1194,7 @@ sealed class IEd : Stream
     }
 
     private EdiSegment ReadServiceStringAdvice(string t) {
-      Iub o = j();
+      EdiDelimiters o = j();
       m(t, o);
       QI(o);
       return null;
@@ -1374,7 +1374,7 @@ sealed class IEd : Stream
     /// Inverse of SetRepetitionSeparator: an unset repetition separator is written back as a space
     /// so the UNA header keeps its fixed width.
     /// </summary>
-    private static char RepetitionOrSpace(Iub iub) {
+    private static char RepetitionOrSpace(EdiDelimiters iub) {
       return iub.S() == 0 ? ' ' : iub.S();
     }
 
@@ -1383,7 +1383,7 @@ sealed class IEd : Stream
     /// A space in the repetition position means "none", stored as '\0' so Xb and H never match a
     /// space as a delimiter.
     /// </summary>
-    private static void SetRepetitionSeparator(Iub o, char v) {
+    private static void SetRepetitionSeparator(EdiDelimiters o, char v) {
       if (v != ' ') {
         o.b(v);
       }
@@ -1398,7 +1398,7 @@ sealed class IEd : Stream
     /// For "UNA:+.? '" this gives ':' '+' '?', no repetition separator (space) and '\'' as
     /// terminator. The string must hold at least 8 characters or indexing throws.
     /// </summary>
-    public static void m(string s, Iub o) {
+    public static void m(string s, EdiDelimiters o) {
       int i = 3;
       o.C(s[i++]);
       o.P(s[i++]);

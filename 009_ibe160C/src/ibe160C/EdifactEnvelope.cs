@@ -49,7 +49,7 @@ namespace ibe160C
 		/// Element separator '+', segment terminator apostrophe, component ':', release '?' and
 		/// '='.
 		/// </summary>
-		public override void QN(Iub delimiters)
+		public override void QN(EdiDelimiters delimiters)
 		{
 			delimiters.P('+');
 			delimiters.S('\'');
@@ -188,7 +188,7 @@ namespace ibe160C
 				throw new EdiEngineException(1099, "Could not locate STX segment. Make sure the Encoding set matches the document encoding.");
 			}
 
-			Iub delimiters = this.j();
+			EdiDelimiters delimiters = this.j();
 			// The shared parser is reset and given the current delimiters before each header is
 			// read.
 			headerParser.m();

@@ -31,7 +31,7 @@ namespace ibe160C
 		/// <summary>
 		/// All delimiters are cleared because records are split by width, not by separators.
 		/// </summary>
-		public override void QN(Iub delimiters)
+		public override void QN(EdiDelimiters delimiters)
 		{
 			delimiters.P('\0');
 			delimiters.S('\0');

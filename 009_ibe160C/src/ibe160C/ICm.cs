@@ -34,7 +34,7 @@ namespace ibe160C {
 
         public override int pg() { return 0; }
 
-        public override void QN(Iub o) {
+        public override void QN(EdiDelimiters o) {
             o.P('*');
             o.S('~');
             o.C(':');
@@ -73,7 +73,7 @@ namespace ibe160C {
         public override EdiSegment QM(string t) {
             if (!t.StartsWith("ISA") || t.Length < 106) throw new EdiEngineException(1099, "Could not locate a complete ISA segment.");
             if (strict && t[103] != t[3]) throw new EdiEngineException(1100, "Invalid ISA segment: fixed widths are not kept.");
-            Iub o = j();
+            EdiDelimiters o = j();
             o.P(t[3]);
             o.C(t[104]);
             char terminator = t[105];
@@ -84,7 +84,7 @@ namespace ibe160C {
             QI(o);
             headerParser.m();
             // ISA11 and ISA16 hold the repetition and component separators themselves, so the header is read without them.
-            Iub header = new Iub();
+            EdiDelimiters header = new EdiDelimiters();
             header.cc(o);
             header.C('\0');
             header.b('\0');

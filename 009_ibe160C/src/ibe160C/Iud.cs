@@ -256,7 +256,7 @@ namespace ibe160C
       {
         if (this.delimitersKnown)
         {
-          Iub delimiters = this.syntax.j();
+          EdiDelimiters delimiters = this.syntax.j();
           if (delimiters.v(c))
           {
             EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
@@ -287,7 +287,7 @@ namespace ibe160C
       else if (this.syntax.pg() == 3)
       {
         char previous = this.headerBuffer.U() < 2 ? '\0' : this.headerBuffer.K(this.headerBuffer.U() - 2);
-        Iub delimiters = this.syntax.j();
+        EdiDelimiters delimiters = this.syntax.j();
         // A delimiter ends the header only when the preceding character is not the release
         // character, so escaped delimiters stay in the data.
         if ((delimiters.v(c)) && (previous != 0) && (!delimiters.o(previous)))
@@ -819,7 +819,7 @@ namespace ibe160C
     {
       if ((this.syntax.pg() == 5) && ((Iul.T(tag, "FHS")) || (Iul.T(tag, "BHS")) || (Iul.T(tag, "MSH"))))
       {
-        Iub delimiters = this.syntax.j();
+        EdiDelimiters delimiters = this.syntax.j();
         this.segmentBuffer.H(0);
         this.headerBuffer.H(0);
         this.headerBuffer.hg(tag);

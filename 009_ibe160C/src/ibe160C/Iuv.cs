@@ -112,7 +112,7 @@ namespace ibe160C {
 			return 2;
 		}
 
-		public override void QN(Iub delimiters) {
+		public override void QN(EdiDelimiters delimiters) {
 			delimiters.P('\0');
 			delimiters.S('\0');
 			delimiters.C('\0');
@@ -377,7 +377,7 @@ namespace ibe160C {
 					if (root.bbs.j() == 1 && ((qx) root.bbs.T(0)).v().Equals("Delimiters")) {
 						string una = "UNA" + UnescapeXml(((qx) root.bbs.T(0)).G());
 						if (una.Length >= 8) {
-							Iub delimiters = j();
+							EdiDelimiters delimiters = j();
 							IuA.m(una, delimiters);
 							QI(delimiters);
 							hasDelimiters = true;
@@ -413,7 +413,7 @@ namespace ibe160C {
 							q(0);
 							base.p = handler.p;
 							if (hasDelimiters) {
-								Iub delimiters = new Iub();
+								EdiDelimiters delimiters = new EdiDelimiters();
 								delimiters.cc(j());
 								delimiters.T('\0');
 								QI(delimiters);
@@ -1072,7 +1072,7 @@ namespace ibe160C {
 		}
 
 		private void WriteDelimiters(TextBuilder output) {
-			Iub delimiters = j();
+			EdiDelimiters delimiters = j();
 			char release, repetition;
 			string text;
 			char terminator;

@@ -174,7 +174,7 @@ namespace ibe160C {
 		/// includeEmpty writes every component. Otherwise trailing empty optionals are trimmed. An
 		/// empty optional simple value writes nothing.
 		/// </summary>
-		public void A(Iub delimiters, bool includeEmpty, TextBuilder output) {
+		public void A(EdiDelimiters delimiters, bool includeEmpty, TextBuilder output) {
 			if (!this.A()) {
 				if (!(this.C() && this.H())) {
 					IuI.v((IJO)this.schemaItem, this.l(), delimiters, output);

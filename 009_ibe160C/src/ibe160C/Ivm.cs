@@ -265,7 +265,7 @@ namespace ibe160C {
 			}
 			components.F(component);
 		}
-		public void l(Iub delimiters, bool full, TextBuilder output) {
+		public void l(EdiDelimiters delimiters, bool full, TextBuilder output) {
 			if (Qe()) {
 				// Full output writes every component; otherwise trailing droppable components are
 				// left out. Separators go only between components, not after the last.

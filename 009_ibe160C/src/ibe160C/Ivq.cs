@@ -138,11 +138,11 @@ namespace ibe160C {
 			this.schemas = value;
 		}
 		
-		protected internal Iub l() {
+		protected internal EdiDelimiters l() {
 			return this.parser.j();
 		}
 		
-		protected internal void P(Iub delimiters) {
+		protected internal void P(EdiDelimiters delimiters) {
 			this.parser.QI(delimiters);
 		}
 		

@@ -16,7 +16,7 @@ namespace ibe160C
 		private string inputFile = "";
 		private TextValue outputData = new TextValue();
 		private string outputFile = "";
-		private Iub delimiters = new Iub();
+		private EdiDelimiters delimiters = new EdiDelimiters();
 		private string renamingRulesData = "";
 		private string encoding = "ASCII";
 		private string outputEncoding = "";
