@@ -597,7 +597,7 @@ namespace ibe160C {
         /// Passes the segment's tag to the handler. If the handler supplied a schema, it is applied
         /// again to the current segment.
         /// </summary>
-        protected internal void H(IuI value) { 
+        protected internal void H(EdiStandardHandler value) { 
             if (handler != null) {
                 handler.Ek(value, segment.T());
                  if (schema != null) {
@@ -679,8 +679,8 @@ namespace ibe160C {
     internal sealed class Iuu : IuE {
         private int tagLength;
         private int segmentLength;
-        private IuI owner;
-        public Iuu(IuI value) {
+        private EdiStandardHandler owner;
+        public Iuu(EdiStandardHandler value) {
             owner = value;
             // The tag length comes from the owner. A segment length of -1 means no fixed length is
             // known yet, so the base delimiter test applies.
@@ -815,7 +815,7 @@ namespace ibe160C {
     /// <summary>
     /// INTERNAL CLASS.
     /// </summary>
-    internal sealed class IuC : IuI {
+    internal sealed class IuC : EdiStandardHandler {
         private IuE parser = new IuE();
         private EdifactSegment fileHeader = new EdifactSegment();
         private EdifactSegment batchHeader = new EdifactSegment();

@@ -84,7 +84,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         base.SetEDIStandard(tm);
         // The dialect from the base is read again after base.SetEDIStandard so the parser receives the one
         // just selected.
-        IuI edi = base.F();
+        EdiStandardHandler edi = base.F();
         // Only a dialect whose pg() returns 2 is cast to Iuv and given the whitespace flag; any
         // other dialect ignores PreserveWhitespace.
         if (edi.pg() == 2) { 
@@ -172,7 +172,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         if (currentNode != null)
         {
             Ivz visit_node = currentNode;
-            IuI pEdi = base.F();
+            EdiStandardHandler pEdi = base.F();
             while (visit_node != null)
             {
                 if (visit_node.QW() == NodeTransaction)
@@ -940,7 +940,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private int GetElementType(EdiSegment element)
     {
         String tag = element.T();
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         // Without a dialect, every element is reported as a segment (7).
         if (pEDI == null) return 7;
         if (pEDI.S(tag))
@@ -1082,7 +1082,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
 
         string icn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             icn = pEDI.Qf(element);
@@ -1110,7 +1110,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string icn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             icn = pEDI.pc(element);
@@ -1140,7 +1140,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
 
         string gcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             gcn = pEDI.QJ(element);
@@ -1174,7 +1174,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string gcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             gcn = pEDI.pc(element);
@@ -1202,7 +1202,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = node;
         }
 
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         // Unlike the other envelopes, errors reading the transaction control number or identifier
         // are not caught here and propagate to the caller.
         string scn = pEDI.Qu(element);
@@ -1221,7 +1221,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string tcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             tcn = pEDI.pc(element);
@@ -1286,7 +1286,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// <summary> Resolves the schema for an envelope.</summary>
     /// <param name="pEdi"> the parent object</param>
     /// <param name="envelope_path"> the envelope path</param>
-    public void Ek(IuI pEdi, String envelope_path)
+    public void Ek(EdiStandardHandler pEdi, String envelope_path)
     {
         // When the schema is not loaded yet, the host is asked to resolve it through the event,
         // and the lookup is then tried once more. The parser may still receive null.

@@ -676,7 +676,7 @@ sealed class IEd : Stream
 
   }
 
-  abstract internal class IuI : uK {
+  abstract internal class EdiStandardHandler : uK {
     private EdiDelimiters dat = new EdiDelimiters();
     protected internal string[] p;
     private string cn = "";
@@ -711,7 +711,7 @@ sealed class IEd : Stream
 
     public abstract void ps(EdiSegment t);
 
-    public IuI() {
+    public EdiStandardHandler() {
       QN(dat);
       co = "http://www.nsoftware.com";
       cr = false;
@@ -848,7 +848,7 @@ sealed class IEd : Stream
       return -1;
     }
 
-    public virtual IuI pI() {
+    public virtual EdiStandardHandler pI() {
       return null;
     }
 
@@ -969,7 +969,7 @@ sealed class IEd : Stream
     }
   }
 
-  sealed internal class IuA : IuI {
+  sealed internal class IuA : EdiStandardHandler {
     private int versionNumber;
     private string releaseNumber;
     private IuE headerParser = new IuE();

@@ -177,7 +177,7 @@ namespace ibe160C
     /// error is reported through the error event and is also rethrown.
     /// </summary>
     public void StartInterchangeHeader(string version) {
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         EdiEngineException failure = null;
         CloseLevelsAbove(0);
         try {
@@ -232,7 +232,7 @@ namespace ibe160C
 
     public void StartFunctionalGroupHeader() {
         EdiEngineException failure = null;
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         CloseLevelsAbove(1);
         try {
             PrepareOutput();
@@ -267,7 +267,7 @@ namespace ibe160C
 
     public void StartTransactionHeader(string transactionId) {
         EdiEngineException failure = null;
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         CloseLevelsAbove(2);
         string message;
         try {
@@ -421,7 +421,7 @@ namespace ibe160C
     public void CreateTransactionFooter() {
         FlushSegment();
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         Boolean skip = currentLevel != 3 || !syntax.pR() ? true : false;
         if (!skip) {
             segmentCount++;
@@ -460,7 +460,7 @@ namespace ibe160C
             throw Iul.ww("There is no open functional group");
         }
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         skip = syntax.pg() == 5 ? true : false;
         if (!skip) {
             currentSegment = segmentFactory.x();
@@ -494,7 +494,7 @@ namespace ibe160C
             }
         }
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         skip = currentLevel != 1 || !syntax.pV() ? true : false;
         if (!skip) {
             currentSegment = segmentFactory.x();
@@ -641,7 +641,7 @@ namespace ibe160C
     public void RepeatElement() {
         CheckSegmentStarted();
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         Boolean supported = syntax.pQ() ? true : false;
         if (!supported) {
             throw new EdiEngineException(1010, "The current EDI standard/version does not support repeatable elements.");

@@ -6,7 +6,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTEnvelope.
 	/// </summary>
-	internal sealed class ICg : IuI
+	internal sealed class ICg : EdiStandardHandler
 	{
 		private IuE headerParser = new IuE();
 		private EdifactSegment headerSegment = new EdifactSegment();

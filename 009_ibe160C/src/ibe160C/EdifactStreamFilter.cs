@@ -5,7 +5,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTStreamFilter.
 	/// </summary>
-	internal sealed class ICh : IuI
+	internal sealed class ICh : EdiStandardHandler
 	{
 		private EdifactSegment interchangeStart = new EdifactSegment();
 		private EdifactSegment messageStart = new EdifactSegment();
@@ -113,7 +113,7 @@ namespace ibe160C
 						else
 						{
 							TextBuilder builder = new TextBuilder(part);
-							IuI.A(elementSpec.Qt() - part.Length, ' ', builder);
+							EdiStandardHandler.A(elementSpec.Qt() - part.Length, ' ', builder);
 							part = builder.H();
 							remaining = "";
 						}

@@ -94,7 +94,7 @@ internal sealed class IJg : uK
         }
     }
 
-    public EdifactMessageDescriptor K(IuI document, String type) {
+    public EdifactMessageDescriptor K(EdiStandardHandler document, String type) {
         String key = document.pO();
         // Key is up to 5 characters of the version, then '-' and the type, upper-cased; for
         // example "004010" and "850" give "00401-850".
@@ -110,7 +110,7 @@ internal sealed class IJg : uK
             }
         }
         int standard = document.pg();
-        IuI parentDocument = document.pI();
+        EdiStandardHandler parentDocument = document.pI();
         if (parentDocument != null) {
             standard = parentDocument.pg();
         }

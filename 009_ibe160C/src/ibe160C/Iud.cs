@@ -20,7 +20,7 @@ namespace ibe160C
     private bool validateSegmentDetail;
     private bool allowShortHeader;
     private bool validateElements;
-    private IuI syntax;
+    private EdiStandardHandler syntax;
     private EdifactMessageDescriptor schema;
     private IJh schemaNode;
     private Ivw errorSink;
@@ -72,7 +72,7 @@ namespace ibe160C
     /// The tokenizer is rebuilt here because the schema-aware and plain tokenizers differ; it must
     /// be re-bound to this instance after replacement.
     /// </summary>
-    public void r(IuI syntax)
+    public void r(EdiStandardHandler syntax)
     {
       this.syntax = syntax;
       if (UsesSchema())
@@ -534,7 +534,7 @@ namespace ibe160C
         Qg(segment);
         ResetCounter(0);
         IncrementCounter(1);
-        IuI settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
+        EdiStandardHandler settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
         if (settings.pX())
           IncrementCounter(0);
 
@@ -649,7 +649,7 @@ namespace ibe160C
     /// </summary>
     private void CheckControlNumber(int errorCode, EdiSegment segment, string expected)
     {
-      IuI settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
+      EdiStandardHandler settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
       if (!settings.pt())
         return;
       string actual = "";
@@ -795,7 +795,7 @@ namespace ibe160C
     /// A new schema restarts schema navigation at the root; outside a transaction the schema id is
     /// probed so the tokenizer gets the definition early.
     /// </summary>
-    public void Ek(IuI source, string schemaId)
+    public void Ek(EdiStandardHandler source, string schemaId)
     {
       if (this.listener != null)
         this.listener.Ek(source, schemaId);

@@ -1,7 +1,7 @@
 using System;
 
 namespace ibe160C {
-	internal sealed class Iuv: IuI {
+	internal sealed class Iuv: EdiStandardHandler {
 		public Iuv() : base() {
 			InitTags();
 			this.P(false);
@@ -177,7 +177,7 @@ namespace ibe160C {
 			return handler != null ? handler.pt() : base.pt();
 		}
 
-		public override IuI pI() {
+		public override EdiStandardHandler pI() {
 			return handler;
 		}
 
@@ -1210,7 +1210,7 @@ namespace ibe160C {
 			return "TX-" + schema.T();
 		}
 
-		private IuI handler;
+		private EdiStandardHandler handler;
 		private int segmentCount;
 		private int transactionCount;
 		private int groupCount;

@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Receiver of the segments the EDI parser reads.
     internal interface IvO {
-        void Ek(IuI standard, string envelopePath);
+        void Ek(EdiStandardHandler standard, string envelopePath);
         void Qp(string tag);
         void QQ(EdiSegment segment);
         void QV(EdiSegment segment);

@@ -177,7 +177,7 @@ namespace ibe160C {
 		public void A(EdiDelimiters delimiters, bool includeEmpty, TextBuilder output) {
 			if (!this.A()) {
 				if (!(this.C() && this.H())) {
-					IuI.v((IJO)this.schemaItem, this.l(), delimiters, output);
+					EdiStandardHandler.v((IJO)this.schemaItem, this.l(), delimiters, output);
 				}
 			} else {
 				int count = includeEmpty ? this.r() : this.e();

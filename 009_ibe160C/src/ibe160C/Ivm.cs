@@ -277,7 +277,7 @@ namespace ibe160C {
 					}
 				}
 			} else if (!QC() || !QA()) {
-				IuI.v((IJO)definition, A(), delimiters, output);
+				EdiStandardHandler.v((IJO)definition, A(), delimiters, output);
 			}
 		}
 		public void S(EdiSegment segment, int position, Ivw validator) {

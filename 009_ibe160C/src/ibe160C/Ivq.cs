@@ -30,7 +30,7 @@ namespace ibe160C {
 		
 		private IJg schemas = new IJg();
 		
-		private IuI parser = new ICm();
+		private EdiStandardHandler parser = new ICm();
 		
 		public Ivq(object owner) : base(owner) {
 		}
@@ -146,7 +146,7 @@ namespace ibe160C {
 			this.parser.QI(delimiters);
 		}
 		
-		protected internal IuI F() {
+		protected internal EdiStandardHandler F() {
 			return this.parser;
 		}
 		

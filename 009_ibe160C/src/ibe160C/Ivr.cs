@@ -174,7 +174,7 @@ namespace ibe160C
 			}
 			G(j);
             base.SetEDIStandard(i);
-			IuI u = base.F();
+			EdiStandardHandler u = base.F();
 			// Only formatters of kind 2 take the metadata XML, the UseXMLComments value from base.GetUseXMLComments() and the
 			// whitespace flag.
 			if (u.pg() == 2)
@@ -752,7 +752,7 @@ namespace ibe160C
         // called at an outbound interchange header
 		private void WriteInterchangeStart(EdiSegment mc)
 		{
-            IuI outFormatter = ((Ivq)this.writer).F();
+            EdiStandardHandler outFormatter = ((Ivq)this.writer).F();
 
 			// This path runs when the validator reports F() and the writer reports GetIncludeUNA(). With no
 			// user delimiters, the output delimiters are copied from the input formatter.
@@ -763,7 +763,7 @@ namespace ibe160C
 
 				if (!this.delimitersSet)
 				{
-					IuI inFormatter = base.F();
+					EdiStandardHandler inFormatter = base.F();
 					outFormatter.QI(inFormatter.j());	// set based on input
 				}
 				this.writer.StartInterchangeHeader("");
@@ -792,8 +792,8 @@ namespace ibe160C
 				this.validator.e(false);
 			}
 
-			IuI cmf = base.F();
-            IuI inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
+			EdiStandardHandler cmf = base.F();
+            EdiStandardHandler inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
 			if ((cmf.pV() && this.includeFooters && this.translationType == 0) ||
 				(inFormatter.pE(mc)))
 			{
@@ -811,8 +811,8 @@ namespace ibe160C
 		// called at a group trailer
         private void WriteGroupEnd(EdiSegment mc)
 		{
-			IuI cmf = base.F();
-            IuI inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
+			EdiStandardHandler cmf = base.F();
+            EdiStandardHandler inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
 			if ((this.includeFooters && this.translationType == 0) ||
 				(inFormatter.pE(mc)))
 			{
@@ -824,8 +824,8 @@ namespace ibe160C
 		// called at a transaction set header
         private void WriteTransactionStart(EdiSegment mc)
 		{
-			IuI cmf = base.F();
-			IuI tlp = ((Ivq)this.writer).F(); // outbound component data
+			EdiStandardHandler cmf = base.F();
+			EdiStandardHandler tlp = ((Ivq)this.writer).F(); // outbound component data
 			string sPrefix = cmf.QB(mc);
 			tlp.QL(cmf.pO());
 			this.writer.StartTransactionHeader(sPrefix);
@@ -837,7 +837,7 @@ namespace ibe160C
 		// called at a transaction set trailer
         private void WriteTransactionEnd(EdiSegment mc)
 		{
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			if (((cmf.pR() && this.includeFooters && 
 					this.translationType == 0)))
 			{
@@ -938,8 +938,8 @@ namespace ibe160C
 			// The bits set here are cleared by the matching end handlers. CheckComplete reads
 			// them.
 			this.openBlocks |= 1;	// set the interchange bit
-			IuI cmf = ((Ivq)this.writer).F();
-			IuI hj = base.F();
+			EdiStandardHandler cmf = ((Ivq)this.writer).F();
+			EdiStandardHandler hj = base.F();
 
 			// Settings are carried across when one side is formatter kind 2 and the other is kind
 			// 1, in either direction.
@@ -963,7 +963,7 @@ namespace ibe160C
 		public void Qc(EdiSegment v)
 		{
 			this.openBlocks &= ~1;	// clear the interchange bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtlNum ="";
 			try
 			{
@@ -983,7 +983,7 @@ namespace ibe160C
 		public void QE(EdiSegment v)
 		{
 			this.openBlocks |= 2;	// set the group bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			// The group start has no catch, so an exception from QJ stops the translation.
 			string sCtlNum = cmf.QJ(v);
 			this.P(v.T(), sCtlNum, this.validator.r());
@@ -993,7 +993,7 @@ namespace ibe160C
 		public void QO(EdiSegment v)
 		{
 			this.openBlocks &= ~2;	// clear the group bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtlNum ="";
 			try
 			{
@@ -1011,7 +1011,7 @@ namespace ibe160C
 		public void Qg(EdiSegment v)
 		{
 			this.openBlocks |= 4;	// set the transaction bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			// For EDIFACT UNH, the writer's value is reset to empty. It is then taken from the
 			// fourth component (index 3) of the second element, when present.
 			if ("UNH".Equals(v.T()))
@@ -1036,7 +1036,7 @@ namespace ibe160C
 		public void Qh(EdiSegment v)
 		{
 			this.openBlocks &= ~4;	// clear the transaction bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtrl = "";
 			try
 			{
@@ -1087,7 +1087,7 @@ namespace ibe160C
 		#region Old Methods
 
 		////////// core event methods ////////////////////////////////////////////
-		public void Ek(IuI am, string s)
+		public void Ek(EdiStandardHandler am, string s)
 		{
 			EdifactMessageDescriptor anoden2 = this.j(s);
 			// If no entry is found, Ek(s, GetEDIStandardVersion()) is called and the lookup is retried. The result may
