@@ -969,7 +969,7 @@ sealed class IEd : Stream
     }
   }
 
-  sealed internal class IuA : EdiStandardHandler {
+  sealed internal class EdifactStandardHandler : EdiStandardHandler {
     private int versionNumber;
     private string releaseNumber;
     private IuE headerParser = new IuE();
@@ -982,7 +982,7 @@ sealed class IEd : Stream
     private EdifactSegment uneSyntax4 = new EdifactSegment();
     private EdifactSegment unzSyntax4 = new EdifactSegment();
     
-    public IuA() {
+    public EdifactStandardHandler() {
       versionNumber = 1;
       releaseNumber = "UN";
       headerParser.e(null);
@@ -1340,7 +1340,7 @@ sealed class IEd : Stream
     }
 
     private void InitSegmentTags() {
-      IuA a = this;
+      EdifactStandardHandler a = this;
       // Order matters: indexes 0 to 5 back G, y, q, S, o, e and p[3]/p[4]/p[5] lookups in the base
       // class.
       string[] ap = {"UNB","UNG","UNH","UNT","UNE","UNZ"};

@@ -300,7 +300,7 @@ namespace ibe160C
                 transactionHeader = segmentFactory.x();
                 skip = !(syntax.pg() == 1) ? true : false;
                 if (!skip) {
-                    ((IuA)(object)syntax).S(GetUNH2ControllingAgency());
+                    ((EdifactStandardHandler)(object)syntax).S(GetUNH2ControllingAgency());
                 } else {
                     skip = !(syntax.pg() == 2) ? true : false;
                     if (!skip) {
@@ -1185,14 +1185,14 @@ namespace ibe160C
 
     private int GetSyntaxVersion() {
         if (base.GetEDIStandard() == 1) {
-            return ((IuA)(object)base.F()).U();
+            return ((EdifactStandardHandler)(object)base.F()).U();
         }
         return 0;
     }
 
     private void SetSyntaxVersion(int value) {
         if (base.GetEDIStandard() == 1) {
-            ((IuA)(object)base.F()).w(value);
+            ((EdifactStandardHandler)(object)base.F()).w(value);
         }
     }
 

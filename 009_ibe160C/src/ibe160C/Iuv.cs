@@ -88,14 +88,14 @@ namespace ibe160C {
 
 		public void S(int value) {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				edifactHandler.w(value);
 			}
 		}
 
 		public int m() {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				return edifactHandler.U();
 			}
 			else return 1;
@@ -103,7 +103,7 @@ namespace ibe160C {
 
 		public void r(string value) {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				edifactHandler.S(value);
 			}
 		}
@@ -276,7 +276,7 @@ namespace ibe160C {
 			else {
 				notMatched = !(type == 1);
 				if (!notMatched) {
-					handler = new IuA();
+					handler = new EdifactStandardHandler();
 					handler.QY(base.m());
 				}
 				else {
@@ -378,7 +378,7 @@ namespace ibe160C {
 						string una = "UNA" + UnescapeXml(((qx) root.bbs.T(0)).G());
 						if (una.Length >= 8) {
 							EdiDelimiters delimiters = j();
-							IuA.m(una, delimiters);
+							EdifactStandardHandler.m(una, delimiters);
 							QI(delimiters);
 							hasDelimiters = true;
 						}
@@ -451,11 +451,11 @@ namespace ibe160C {
 					headerXml = "<" + handler.G() + ">" + metaXml + "</" + handler.G() + ">";
 					interchangeHeader = ParseSegment(headerXml);
 					pendingTrailer = null;
-					if (handler is IuA) {
+					if (handler is EdifactStandardHandler) {
 						Ivm versionElement = interchangeHeader.Qu(0);
 						if (versionElement != null && versionElement.Qe()) {
 							string version = versionElement.m(1).l();
-							if (!Pb.Dp(version)) ((IuA) handler).w(Iul.v(version));
+							if (!Pb.Dp(version)) ((EdifactStandardHandler) handler).w(Iul.v(version));
 						}
 					}
 

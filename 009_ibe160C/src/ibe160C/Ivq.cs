@@ -56,7 +56,7 @@ namespace ibe160C {
 				this.parser.QY(this.checkQualifiers);
 				break;
 			case 1:
-				this.parser = new IuA();
+				this.parser = new EdifactStandardHandler();
 				this.parser.QY(this.checkQualifiers);
 				break;
 			case 2:

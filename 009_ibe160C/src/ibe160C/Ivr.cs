@@ -424,7 +424,7 @@ namespace ibe160C
 			this.delimitersSet = false;
 			if (this.componentType == 0)		// standard
 			{
-                IuA st = new IuA();
+                EdifactStandardHandler st = new EdifactStandardHandler();
 				st.QN(this.delimiters);
 			}
 			else if (this.componentType == 1)	// interchange
@@ -946,12 +946,12 @@ namespace ibe160C
 			if (cmf.pg() == 2 && hj.pg() == 1)
 			{
 				Iuv a = (Iuv)cmf;
-				IuA jgc = (IuA)hj;
+				EdifactStandardHandler jgc = (EdifactStandardHandler)hj;
 				a.S(jgc.U());
 			}
 			else if (cmf.pg() == 1 && hj.pg() == 2)
 			{
-				IuA hgd = (IuA)cmf;
+				EdifactStandardHandler hgd = (EdifactStandardHandler)cmf;
 				Iuv jj = (Iuv)hj;
 				hgd.w(jj.m());
 			}
