@@ -5,7 +5,7 @@ using System.Web;
 
 namespace ibe160C
 {
-sealed class IES : Stream
+sealed class MultipartBodyStream : Stream
 {
   private IEm elementObj = null;
   private int elementIndex = -1;
@@ -14,7 +14,7 @@ sealed class IES : Stream
   private string elementBottom = null;
   private int pos = 0;
 
-  public IES(IEK sendReceiveObj)
+  public MultipartBodyStream(IEK sendReceiveObj)
   {
     this.sendReceiveObj = sendReceiveObj;
     this.elementObj = this.sendReceiveObj.VV();

@@ -1886,9 +1886,9 @@ namespace ibe160C {
             this.BuildRootSoap(null, null, null, null, null);
             this.rootPart.XY(this.rootSoap.S());
             if( (this.Si("Outgoing")) ) {
-                return new tu(new IES(this), this.messageLog, ".out", this.headers.x());
+                return new tu(new MultipartBodyStream(this), this.messageLog, ".out", this.headers.x());
             }
-            return new IES(this);
+            return new MultipartBodyStream(this);
         }
 
         public bool Si(string p) {
