@@ -199,14 +199,14 @@ sealed class MultipartBodyStream : Stream
   }
 }
 
-sealed class IEd : Stream
+sealed class LoggingWriteStream : Stream
 {
 
   private tz fileSC;
   private EngineStream txStream;
   private string _Name = "";
 
-  public IEd(EngineStream s, tz fsc, string n, string c)
+  public LoggingWriteStream(EngineStream s, tz fsc, string n, string c)
   {
     txStream = s;
     fileSC = fsc;

@@ -1855,7 +1855,7 @@ namespace ibe160C {
             string p = ("--" + this.boundary.x());
             EngineStream i = this.outputStream;
             if( (this.Si("Outgoing")) ) {
-                i = new IEd(i, this.messageLog, ".out", this.headers.x());
+                i = new LoggingWriteStream(i, this.messageLog, ".out", this.headers.x());
             }
             i.cz(Pb.Dy(p));
             i.cz(um.acy);
