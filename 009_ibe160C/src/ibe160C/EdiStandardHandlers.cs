@@ -308,7 +308,7 @@ sealed class LoggingWriteStream : Stream
 }
 
 
-  sealed internal class IEz
+  sealed internal class HttpContextRequest
   {
     private HttpContext http = HttpContext.Current;
     private HttpRequest req = null;

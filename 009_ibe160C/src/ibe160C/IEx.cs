@@ -22,7 +22,7 @@ namespace ibe160C {
 
 		private int statusCode = 200;
 
-		private IEz request = null;
+		private HttpContextRequest request = null;
 
 		/// <summary>
 		/// Holds um.X until FH succeeds. After that it holds the digest taken from the parsed
@@ -55,7 +55,7 @@ namespace ibe160C {
 		private System.Web.HttpContext currentContext = System.Web.HttpContext.Current;
 
 		public IEx(object host, object settings): base(settings) {
-			request = new IEz();
+			request = new HttpContextRequest();
 			message = new IEP(settings);
 			if (host is IJA) {
 				owner = (IJA)host;
