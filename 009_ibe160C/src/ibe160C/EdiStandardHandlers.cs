@@ -312,7 +312,7 @@ sealed class LoggingWriteStream : Stream
   {
     private HttpContext http = HttpContext.Current;
     private HttpRequest req = null;
-    private IEY headers = new IEY();
+    private HeaderStore headers = new HeaderStore();
     private byte[] rawpostdata = null;
     private string path = "";
     private bool headersSent = false;
@@ -453,7 +453,7 @@ sealed class LoggingWriteStream : Stream
   }
 
 
-  public IEY m()
+  public HeaderStore m()
   {
     return headers;
   }

@@ -621,7 +621,7 @@ namespace ibe160C {
 			// into this one.
 			message.xT();
 			message.uB(request.d());
-			IEY headers = request.m();
+			HeaderStore headers = request.m();
 			// Auto-detect the version. "RosettaNet/V01.01" means 1.1 and "RosettaNet/V02.00" means
 			// 2.0; any other non-empty value raises error 3004. If the header is missing, the
 			// Content-type decides. For example, "application/x-rosettanet-agent; version=1.0" is

@@ -9,12 +9,12 @@ namespace ibe160C
     /// keeps all its values in the order they were added. names remembers the order in which names
     /// were first seen.
     /// </summary>
-    internal sealed class IEY
+    internal sealed class HeaderStore
     {
         private Hashtable headers = new Hashtable();
         private EngineArrayList names = new EngineArrayList();
         
-        public IEY()
+        public HeaderStore()
         {
         }
         
