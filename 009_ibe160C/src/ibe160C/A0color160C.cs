@@ -317,10 +317,10 @@ namespace ibe160C {
         }
         public static void b(byte[] header, bool writeHeader, EngineStream input, byte[] data,
         string path) {
-            KE output = null;
+            FileOutputStream output = null;
             try {
                 OE file=new OE(path);
-                output = new KE(file);
+                output = new FileOutputStream(file);
                 if (writeHeader == true) {
                     output.cz(header);
                 }
@@ -355,7 +355,7 @@ namespace ibe160C {
         public static void F(string headers, byte[] body, string path) {
             EngineStream output = null;
             try {
-                output = new KE(path);
+                output = new FileOutputStream(path);
                 if (!Pb.Dp(headers)) {
                     output.cz(Pb.Dy(headers));
                     output.cz(uO.a);

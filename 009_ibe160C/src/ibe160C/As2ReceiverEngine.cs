@@ -2193,7 +2193,7 @@ namespace ibe160C {
                         EngineStream output = null;
                         try {
                             if (mic != null && mic.Length > 0) {
-                                output = new KE(markerFile);
+                                output = new FileOutputStream(markerFile);
                                 output.cz(mic);
                                 output.EX();
                                 output.EV();

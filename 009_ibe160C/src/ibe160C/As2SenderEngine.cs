@@ -1746,7 +1746,7 @@ namespace ibe160C {
                     return new Kf(memory.S());
                 }
                 tempFile = OE.A(encodeToTempDir);
-                output = new KE(tempFile, false);
+                output = new FileOutputStream(tempFile, false);
                 buffer = new byte[4096];
                 while ((read = source.k(buffer, 0, buffer.Length)) > 0) {
                     output.Q(buffer, 0, read);
@@ -2157,7 +2157,7 @@ namespace ibe160C {
         }
         private void PostToFile(string fileName) {
             EngineStream request = dy();
-            KE output = null;
+            FileOutputStream output = null;
             OE target;
             byte[] buffer;
             int read;
@@ -2166,7 +2166,7 @@ namespace ibe160C {
             try {
                 try {
                     target = new OE(fileName);
-                    output = new KE(target);
+                    output = new FileOutputStream(target);
                     skip = !includeHeaders;
                     if (!skip) {
                         request = BufferRequest(request);
@@ -2233,7 +2233,7 @@ namespace ibe160C {
             string headers = "";
             OE dir, urlFile, headersFile, bodyFile, infoFile;
             EngineStream request;
-            KE bodyOut, headersOut, urlOut, infoOut;
+            FileOutputStream bodyOut, headersOut, urlOut, infoOut;
             byte[] buffer;
             int read;
             TextBuilder info;
@@ -2271,15 +2271,15 @@ namespace ibe160C {
                 infoOut = null;
                 try {
                     try {
-                        bodyOut = new KE(bodyFile);
+                        bodyOut = new FileOutputStream(bodyFile);
                         buffer = new byte[4096];
                         while ((read = request.k(buffer, 0, buffer.Length)) > 0) {
                             bodyOut.Q(buffer, 0, read);
                         }
-                        headersOut = new KE(headersFile);
+                        headersOut = new FileOutputStream(headersFile);
                         headers = XC;
                         headersOut.cz(ibe160C.Pb.DS(headers));
-                        urlOut = new KE(urlFile);
+                        urlOut = new FileOutputStream(urlFile);
                         urlOut.cz(ibe160C.Pb.DS(base.GetURL()));
                         skip = !(X == null);
                         if (!skip) X = cqn.S();
@@ -2294,7 +2294,7 @@ namespace ibe160C {
                             info.hg("<CustomData>" + customData + "</CustomData>\n");
                         }
                         info.hg("</RestartMDNVerificationData>\n");
-                        infoOut = new KE(infoFile);
+                        infoOut = new FileOutputStream(infoFile);
                         infoOut.cz(ibe160C.Pb.Dy(info.H()));
                     } catch (System.Exception ex) {
                         headersFile.P();

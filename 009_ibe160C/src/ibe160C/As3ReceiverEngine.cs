@@ -108,10 +108,10 @@ internal sealed class As3ReceiverEngine:
 			cng.v();
 		}
 		string localFile = "";
-		KE output = null;
+		FileOutputStream output = null;
 		try { //write the MDN to a local file.
 			localFile = cng.v(".as3-mdn");
-			output = new KE(localFile);
+			output = new FileOutputStream(localFile);
 			byte[] data = ibe160C.Pb.Dy(cnh.A());
 			output.Q(data, 0, data.Length);
 

@@ -1330,7 +1330,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 directory.wc();
                 string fileName = As2ReceiverEngine.cf(dataDirectory, part.i(), "edi.data");
                 part.H(fileName);
-                output = new KE(fileName);
+                output = new FileOutputStream(fileName);
                 closeOutput = true;
             }
             bool inMemory = false;
@@ -2853,7 +2853,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     {
                         if (content != null && content.Length > 0)
                         {
-                            output = new KE(file);
+                            output = new FileOutputStream(file);
                             output.cz(ibe160C.Pb.Dw(file.j()));
                             output.EX();
                             output.EV();
@@ -3063,10 +3063,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 directory.wc();
             }
             OE file = new OE(directory.ww(), fileName);
-            KE output = null;
+            FileOutputStream output = null;
             try
             {
-                output = new KE(file, false);
+                output = new FileOutputStream(file, false);
                 output.cz(ibe160C.Pb.Dw(data));
                 output.EX();
                 output.EV();

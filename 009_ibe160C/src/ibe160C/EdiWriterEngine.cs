@@ -1225,7 +1225,7 @@ namespace ibe160C
             skip = outputFile.Length <= 0 ? true : false;
             if (!skip) {
                 try {
-                    outputStream = new KE(outputFile, GetFileWriteMode() == 2);
+                    outputStream = new FileOutputStream(outputFile, GetFileWriteMode() == 2);
                 } catch (FileNotFoundException ex) {
                     throw new EdiEngineException(306, "An I/O exception has occurred: " + EdiEngineException.G(ex));
                 }

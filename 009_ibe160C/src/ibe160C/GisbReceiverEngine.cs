@@ -1045,7 +1045,7 @@ namespace ibe160C
 		                  {
 		                    if(os == null) 
 		                      {
-		                        os = new KE(this._message.P());
+		                        os = new FileOutputStream(this._message.P());
 		                      }
 		                      
 		                    os.cz(this._message.K());

@@ -1070,10 +1070,10 @@ namespace ibe160C
         private void PostToFile(string fileName)
 		{
 			this.wa();
-            KE writer = null;
+            FileOutputStream writer = null;
 			try
 			{
-				writer = new KE(new OE(fileName));
+				writer = new FileOutputStream(new OE(fileName));
 				if (this.includeHeaders)
 				{
 					writer.cz(base.n("POST"));

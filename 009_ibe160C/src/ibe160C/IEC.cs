@@ -331,9 +331,9 @@ namespace ibe160C {
 			TextBuilder xml = BuildProfile ("MyInfo", false);
 			byte[] data = Pb.Dy(xml.H());
 			String path = dataDir + OE.o() + "me.cfg";
-			KE stream = null;
+			FileOutputStream stream = null;
 			try {
-				stream = new KE(path, false);
+				stream = new FileOutputStream(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
 				String message = "Cannot save self profile: " + EdiEngineException.G(ex);
@@ -495,9 +495,9 @@ namespace ibe160C {
 			TextBuilder xml = BuildProfile("PartnerInfo", false);
 			byte[] data = Pb.Dy(xml.H());
 			String path = dataDir+OE.o()+folder+OE.o()+"partner.cfg";
-			KE stream = null;
+			FileOutputStream stream = null;
 			try {
-				stream = new KE(path, false);
+				stream = new FileOutputStream(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
 				String message = "Cannot save partner profile: " + EdiEngineException.G(ex);

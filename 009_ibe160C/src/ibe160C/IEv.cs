@@ -165,9 +165,9 @@ namespace ibe160C {
 				filename = IEl.o(tmpPath, "", tmpDirMutex);
 			}
 
-			KE fileStream = null;
+			FileOutputStream fileStream = null;
 			try {
-				fileStream = new KE(filename);
+				fileStream = new FileOutputStream(filename);
 				fileStream.cz(certBytes);
 				fileStream.EX();
 			} catch (IOException e) {

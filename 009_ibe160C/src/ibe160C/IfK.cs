@@ -183,7 +183,7 @@ namespace ibe160C {
 				}
 				string tempFile=cpz.v(".as3");
 				try {
-					KE writer= new KE(tempFile);
+					FileOutputStream writer= new FileOutputStream(tempFile);
 					writer.cz(Dy(XC));
 					// The message is copied in 64 KB blocks, so memory use stays flat for large
 					// messages.

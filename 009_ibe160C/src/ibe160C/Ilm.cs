@@ -196,7 +196,7 @@ namespace ibe160C
 								this.server.H(base.b());
 								if (this.S().Length > 0)
 								{
-									this.outputFileStream = new KE(this.S());
+									this.outputFileStream = new FileOutputStream(this.S());
 								}
 								// Steps over only the start block byte, so a data frame whose body
 								// begins like an ACK or NAK is still kept whole as data.

@@ -530,10 +530,10 @@ namespace ibe160C
 
 		private bool TryStoreCertificate(string storeName, byte[] certificate)
 		{
-			KE store = null;
+			FileOutputStream store = null;
 			try
 			{
-				store = new KE(storeName);
+				store = new FileOutputStream(storeName);
 				store.cz(certificate);
 				store.EX();
 				store.EV();

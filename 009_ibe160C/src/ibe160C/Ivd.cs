@@ -202,10 +202,10 @@ internal sealed class Ivd : tz {
 	private void WriteToFile(string suffix, byte[] data, int offset, int length) {
 		bool check = (((logFilePrefix.Length == 0))) == true;
 		if ((check) == true) return;
-		KE fo = null;
+		FileOutputStream fo = null;
 		string errmsg;
 		try {
-			fo = new KE(logFilePrefix + suffix, true);
+			fo = new FileOutputStream(logFilePrefix + suffix, true);
 			fo.Q(data, offset, length);
 		}
 		catch (Exception ex) {

@@ -737,7 +737,7 @@ namespace ibe160C
 			EngineStream outStream = null;
 			try
 			{
-				outStream = new KE(sFileName);	
+				outStream = new FileOutputStream(sFileName);	
 			}
 			catch(Exception /* bind all errors */)
 			{

@@ -700,7 +700,7 @@ namespace ibe160C
                         if (GetOutputFilename().Length > 0)
                         {
                             if (outputFileStream != null) { try { outputFileStream.EV(); } catch (System.Exception) { } }
-                            outputFileStream = new KE(GetOutputFilename());
+                            outputFileStream = new FileOutputStream(GetOutputFilename());
                         }
                         // Skips the start character so it does not become part of the message
                         // text.

@@ -47,7 +47,7 @@ namespace ibe160C
 		private int recordFormat = 0;
 		private long bytesSent = 0L;
 		private long bytesReceived = 0L;
-		private KE outputFile = null;
+		private FileOutputStream outputFile = null;
 
 		// Partner certificates.
 		private CertificateObject fileEncryptCert = null;
@@ -1136,7 +1136,7 @@ namespace ibe160C
 				{
 					throw new EdiEngineException(686, "No certificate was specified.");
 				}
-				KE signedFile = new KE(basePath + ".signed");
+				FileOutputStream signedFile = new FileOutputStream(basePath + ".signed");
 				tO signer = new tO(new SmimeErrorHandler(this), new object());
 				signer.Z(false);
 				signer.Config("IncludeHeaders=false");
@@ -1159,7 +1159,7 @@ namespace ibe160C
 			// Compress the file.
 			if (UseCompression())
 			{
-				EngineStream compressedFile = new KE(basePath + ".compressed");
+				EngineStream compressedFile = new FileOutputStream(basePath + ".compressed");
 				inputStream = new Kr(inputStream, "");
 				int count;
 				byte[] chunk = new byte[65536];
@@ -1184,7 +1184,7 @@ namespace ibe160C
 				{
 					throw new EdiEngineException(685, "No certificate was specified.");
 				}
-				KE encryptedFile = new KE(basePath + ".encrypted");
+				FileOutputStream encryptedFile = new FileOutputStream(basePath + ".encrypted");
 				tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 				encryptor.Z(false);
 				encryptor.Config("IncludeHeaders=false");
@@ -1902,7 +1902,7 @@ namespace ibe160C
 		private string DecodeReceivedFile(string targetFile, string sourceFile)
 		{
 			Kl input = null;
-			KE output = null;
+			FileOutputStream output = null;
 			bool failed = false;
 			string decryptedFile = "";
 			string decompressedFile = "";
@@ -1943,7 +1943,7 @@ namespace ibe160C
 					{
 						decompressedFile = IEl.o(tempPath, targetFile + ".decompressed", adf);
 						input = new Kl(sourceFile);
-						output = new KE(decompressedFile);
+						output = new FileOutputStream(decompressedFile);
 						tC decompressor = new tC((Kt)null, adf, output);
 						decompressor.a(cp());
 						decompressor.hf(false);
@@ -1998,7 +1998,7 @@ namespace ibe160C
 					{
 						verifiedFile = IEl.o(tempPath, targetFile + ".verified", adf);
 						input = new Kl(sourceFile);
-						output = new KE(verifiedFile);
+						output = new FileOutputStream(verifiedFile);
 						tO verifier = new tO(new SmimeErrorHandler(this), new object());
 						if (fileVerifyCert != null) verifier.v(fileVerifyCert);
 						if (extraVerifyCert != null) verifier.v(extraVerifyCert);
@@ -2090,7 +2090,7 @@ namespace ibe160C
 					{
 						tempReceiveFile = "";
 					}
-					outputFile = new KE(fileName);
+					outputFile = new FileOutputStream(fileName);
 				}
 				bytesReceived += length;
 				string currentFile = (tempReceiveFile.Length > 0) ? tempReceiveFile : localFiles[0];
