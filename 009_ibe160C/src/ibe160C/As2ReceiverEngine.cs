@@ -1932,7 +1932,7 @@ namespace ibe160C {
             bool ownsStream = false;
             if (!ibe160C.Pb.Dp(cmn)) {
                 try {
-                    cmh = new Kl(cmn);
+                    cmh = new FileInputStream(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
                     throw new EdiEngineException(751, EdiEngineException.G(ex));
@@ -1997,7 +1997,7 @@ namespace ibe160C {
                 }
                 cmn = restartFile.wv();
                 try {
-                    cmh = new Kl(cmn);
+                    cmh = new FileInputStream(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
                     throw new EdiEngineException(751, EdiEngineException.G(ex));
@@ -2171,7 +2171,7 @@ namespace ibe160C {
                     if (markerFile.v()) {
                         EngineStream input = null;
                         try {
-                            input = new Kl(markerFile);
+                            input = new FileInputStream(markerFile);
                             byte[] buffer = new byte[256];
                             ByteBuffer content = new ByteBuffer();
                             int read = input.k(buffer, 0, buffer.Length);

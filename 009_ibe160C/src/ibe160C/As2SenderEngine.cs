@@ -1175,7 +1175,7 @@ namespace ibe160C {
             bool skip;
             try {
                 try {
-                    input = new Kl(fileName);
+                    input = new FileInputStream(fileName);
                     buffer = new byte[4096];
                     read = input.ca(buffer);
                     while (read > 0) {
@@ -1754,7 +1754,7 @@ namespace ibe160C {
                 }
                 output.EX();
                 output.EV();
-                return new Kl(tempFile);
+                return new FileInputStream(tempFile);
             } catch (System.IO.IOException ex) {
                 throw new EdiEngineException(751, EdiEngineException.G(ex));
             } finally {
@@ -2002,7 +2002,7 @@ namespace ibe160C {
                     skip = cph.P() == null || !(cph.P().Length > 0);
                     if (!skip) {
                         try {
-                            request = new Kl(cph.P());
+                            request = new FileInputStream(cph.P());
                         } catch (System.IO.IOException ex) {
                             message = "Could not open EDI data file: " + EdiEngineException.G(ex);
                             throw new EdiEngineException((System.Exception)ex, 303, message);
@@ -2242,7 +2242,7 @@ namespace ibe160C {
             OE urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
             XmlDocumentReader reader;
             string mic, options, mdnTo, messageId;
-            Kl headersIn, urlIn;
+            FileInputStream headersIn, urlIn;
             ByteBuffer data;
             byte[] readBuffer;
             int count;
@@ -2418,7 +2418,7 @@ namespace ibe160C {
                 urlIn = null;
                 try {
                     try {
-                        headersIn = new Kl(System.IO.Path.Combine(cqb, etag + ".headers"));
+                        headersIn = new FileInputStream(System.IO.Path.Combine(cqb, etag + ".headers"));
                         data = new ByteBuffer();
                         readBuffer = new byte[4096];
                         while ((count = headersIn.ca(readBuffer)) > 0) {
@@ -2427,7 +2427,7 @@ namespace ibe160C {
                         headers = data.K();
                         skip = !(base.GetURL().Length == 0);
                         if (!skip) {
-                            urlIn = new Kl(System.IO.Path.Combine(cqb, etag + ".url"));
+                            urlIn = new FileInputStream(System.IO.Path.Combine(cqb, etag + ".url"));
                             data.x();
                             while ((count = urlIn.ca(readBuffer)) > 0) {
                                 data.o(readBuffer, 0, count);
@@ -2486,7 +2486,7 @@ namespace ibe160C {
                         offset = 0L;
                         lastByte = 0L;
                     }
-                    body = new Kl(savedBody);
+                    body = new FileInputStream(savedBody);
                     headers = tO.m("Content-Range", "bytes " + offset + "-" + lastByte + "/" + length) + headers;
                     skip = offset <= 0L;
                     if (!skip) {

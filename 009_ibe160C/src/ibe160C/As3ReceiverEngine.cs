@@ -71,7 +71,7 @@ internal sealed class As3ReceiverEngine:
 		Q.Download();
 		try {
 			cmn = Q.GetLocalFile();
-			cmh = new Kl(Q.GetLocalFile());
+			cmh = new FileInputStream(Q.GetLocalFile());
 
 			this.gw();
 			col.Clear();

@@ -2646,7 +2646,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         closeInput = true;
                         try
                         {
-                            input = new Kl(part.S());
+                            input = new FileInputStream(part.S());
                         } catch (System.IO.FileNotFoundException )
                         {
                             // this is thrown if the file does not exist
@@ -3112,10 +3112,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             return "";
         }
-        Kl input = null;
+        FileInputStream input = null;
         try
         {
-            input = new Kl(file);
+            input = new FileInputStream(file);
             byte[] chunk = new byte[4096];
             TextValue buffer = new TextValue();
             while (input.EQ() > 0)

@@ -551,7 +551,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         busy = true;
         try
         {
-            file = new Kl(path);
+            file = new FileInputStream(path);
             sr = wx.cs(file, encoding);
             char[] buf = new char[10000];
             int count = 0;

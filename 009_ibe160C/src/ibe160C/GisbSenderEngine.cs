@@ -703,7 +703,7 @@ namespace ibe160C
 
                 EngineStream bytesReader = this.J.j();
                 if ((bytesReader == null)) {
-					bytesReader = new Kl(this.J.P());
+					bytesReader = new FileInputStream(this.J.P());
 				}
 
                 while ((num = bytesReader.ca(buffer)) > 0) {
@@ -1121,7 +1121,7 @@ namespace ibe160C
 			ByteBuffer bytesArrayList = new ByteBuffer();
 			try
 			{
-				bytesReader = new Kl(fileName);
+				bytesReader = new FileInputStream(fileName);
 				byte[] buffer = new byte[4096];
 				int num = bytesReader.ca(buffer);
 				while (num > 0)

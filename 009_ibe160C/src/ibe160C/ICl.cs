@@ -23,7 +23,7 @@ namespace ibe160C
         {
             // Streams opened here from a file name are closed after parsing; streams passed in by
             // the caller are left open.
-            TextReader tr = new StreamReader((Stream)(EngineStream) new Kl(fileName));
+            TextReader tr = new StreamReader((Stream)(EngineStream) new FileInputStream(fileName));
 		    return (validate(tr, true));
         }
         

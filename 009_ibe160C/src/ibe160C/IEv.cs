@@ -185,10 +185,10 @@ namespace ibe160C {
 		}
 
 		private static string readFileAsText(string filename, string charset) {
-			Kl fis = null;
+			FileInputStream fis = null;
 			try {
 				OE file = new OE(filename);
-				fis = new Kl(filename);
+				fis = new FileInputStream(filename);
 				Byte[] data = new Byte[file.b()];
 				fis.ca(data);
 				return System.Text.Encoding.GetEncoding(charset).GetString(data, 0, data.Length);

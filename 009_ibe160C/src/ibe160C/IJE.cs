@@ -161,7 +161,7 @@ namespace ibe160C
     {
       EngineStream stream = null;
       try {
-        stream = new Kl(path);
+        stream = new FileInputStream(path);
         // Reads in 10000-byte chunks, feeding each to the parser; close errors are ignored so they
         // cannot hide the read result.
         byte[] buffer = new byte[10000];

@@ -308,7 +308,7 @@ internal sealed class IJg : uK
         // and determines whether they are 7 and 1 or 2.
         EngineStream stream = null;
         try {
-            stream = new Kl(path);
+            stream = new FileInputStream(path);
             byte[] header = new byte[2];
             // The read count is not checked, so a file shorter than two bytes is tested against
             // zero-filled header bytes.

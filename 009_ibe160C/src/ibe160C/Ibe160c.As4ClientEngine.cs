@@ -263,7 +263,7 @@ namespace ibe160C {
 							// Headers run up to the first empty line unless ResponseHeaders was
 							// set beforehand, in which case those are used and the file is read
 							// only as body.
-							stream = new Kl(this.responseFile);
+							stream = new FileInputStream(this.responseFile);
 							if (ibe160C.Pb.Dp(this.responseHeaders)) {
 								this.responseHeaders = "";
 								do {

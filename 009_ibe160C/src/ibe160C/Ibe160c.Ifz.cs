@@ -48,7 +48,7 @@ namespace ibe160C {
 				this.csr = (false);
 				if (!ibe160C.Pb.Dp(this.requestFile)) {
 					try {
-						this.csx = new Kl(this.requestFile);
+						this.csx = new FileInputStream(this.requestFile);
 						// Records that the request came from a file, so the headers must be taken
 						// from the stream rather than from the HTTP request.
 						this.csr = (true);

@@ -115,10 +115,10 @@ namespace ibe160C {
 			http.SetLocalFile(tempFile);
 			http.Download();
 			byte[] content=null;
-			Kl reader=null;
+			FileInputStream reader=null;
 			try {
 				OE file= new OE(tempFile);
-				reader=new Kl(file);
+				reader=new FileInputStream(file);
 				// The buffer is sized from the file length cast to int, so receipts must be under
 				// 2 GB.
 				content=new byte[(int) file.b()];

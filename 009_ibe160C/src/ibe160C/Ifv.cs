@@ -19,7 +19,7 @@ namespace ibe160C
 			OE file = new OE(fileName);
 			IfJ parser = null;
 			try {
-				parser = new IfJ((EngineStream) new Kl(file));
+				parser = new IfJ((EngineStream) new FileInputStream(file));
 				return Ifv.l(parser, file);
 			}
 			catch (System.IO.IOException ex) {
@@ -97,7 +97,7 @@ namespace ibe160C
 
 		public static System.Collections.Hashtable w(OE file)
 		{
-			IfJ parser = new IfJ((EngineStream) new Kl(file));
+			IfJ parser = new IfJ((EngineStream) new FileInputStream(file));
 			try {
 				return Ifv.P(parser);
 			}

@@ -511,7 +511,7 @@ namespace ibe160C
 			TextReader s = null;
 			try
 			{
-				s = wx.cs(new Kl(sFileName), this.encoding);
+				s = wx.cs(new FileInputStream(sFileName), this.encoding);
 
 				Char[] bufc = new Char[10000];
 				int num_read = 0;

@@ -642,7 +642,7 @@ namespace ibe160C
 					EngineStream fileStream = null;
 					try
 					{
-						fileStream = new Kl(fileName);
+						fileStream = new FileInputStream(fileName);
 						ProcessOutgoingFile(fileStream, fileName, true);
 					}
 					catch (Exception exc)
@@ -1153,7 +1153,7 @@ namespace ibe160C
 					new OE(currentFile).P();
 				}
 				currentFile = basePath + ".signed";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Compress the file.
@@ -1174,7 +1174,7 @@ namespace ibe160C
 					new OE(currentFile).P();
 				}
 				currentFile = basePath + ".compressed";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Encrypt the file.
@@ -1210,7 +1210,7 @@ namespace ibe160C
 					new OE(currentFile).P();
 				}
 				currentFile = basePath + ".encrypted";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Save the file.
@@ -1246,7 +1246,7 @@ namespace ibe160C
 					}
 					else if (input == null && uploadData == null)
 					{
-						input = new Kl(localFile);
+						input = new FileInputStream(localFile);
 					}
 
 					if (UseSignedReceipt() && !IsRelayedFile())
@@ -1901,7 +1901,7 @@ namespace ibe160C
 
 		private string DecodeReceivedFile(string targetFile, string sourceFile)
 		{
-			Kl input = null;
+			FileInputStream input = null;
 			FileOutputStream output = null;
 			bool failed = false;
 			string decryptedFile = "";
@@ -1942,7 +1942,7 @@ namespace ibe160C
 					try
 					{
 						decompressedFile = IEl.o(tempPath, targetFile + ".decompressed", adf);
-						input = new Kl(sourceFile);
+						input = new FileInputStream(sourceFile);
 						output = new FileOutputStream(decompressedFile);
 						tC decompressor = new tC((Kt)null, adf, output);
 						decompressor.a(cp());
@@ -1997,7 +1997,7 @@ namespace ibe160C
 					try
 					{
 						verifiedFile = IEl.o(tempPath, targetFile + ".verified", adf);
-						input = new Kl(sourceFile);
+						input = new FileInputStream(sourceFile);
 						output = new FileOutputStream(verifiedFile);
 						tO verifier = new tO(new SmimeErrorHandler(this), new object());
 						if (fileVerifyCert != null) verifier.v(fileVerifyCert);
