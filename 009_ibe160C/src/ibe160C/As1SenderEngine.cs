@@ -193,7 +193,7 @@ internal sealed class As1SenderEngine:
         try {
 			this.j();
 			this.cqi = true;
-			KA output = new KA();
+			MemoryOutputStream output = new MemoryOutputStream();
 			EngineStream input = this.dy();
 
 			try {

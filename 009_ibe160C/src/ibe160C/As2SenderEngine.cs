@@ -1236,7 +1236,7 @@ namespace ibe160C {
                     throw new EdiEngineException(502, message);
                 }
                 try {
-                    verifier = new tC((Kt)this, adf, (EngineStream)new KA(), true);
+                    verifier = new tC((Kt)this, adf, (EngineStream)new MemoryOutputStream(), true);
                     verifier.a(cp());
                     verifier.hz(normalizeMic);
                     verifier.hR(acceptAnyHashAlgorithm);
@@ -1958,7 +1958,7 @@ namespace ibe160C {
             string message;
             bool encrypt, sign, compress;
             tA encoder;
-            KA output;
+            MemoryOutputStream output;
             wf writer;
             MimePart part;
             string headers;
@@ -2078,7 +2078,7 @@ namespace ibe160C {
                 skip = !cqi;
                 if (!skip) {
                     encoder = new tA(request, "", 1);
-                    output = new KA();
+                    output = new MemoryOutputStream();
                     writer = new wf(null, adf);
                     part = new MimePart();
                     part.x(2);
@@ -2626,7 +2626,7 @@ namespace ibe160C {
                 if (!skip) throw error;
             }
         }
-        public EngineStream Pz(KA output) {
+        public EngineStream Pz(MemoryOutputStream output) {
             try {
                 output.EX();
                 return new Kf(output.x());
@@ -2634,7 +2634,7 @@ namespace ibe160C {
                 throw new EdiEngineException((System.Exception)ex, 751, "Error reading stream.");
             }
         }
-        public static bool m(byte[] data, string encoding, KA output) {
+        public static bool m(byte[] data, string encoding, MemoryOutputStream output) {
             int position;
             int flags, extraLength;
             dv inflater;

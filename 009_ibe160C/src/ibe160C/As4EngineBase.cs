@@ -1336,7 +1336,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             bool inMemory = false;
             if (output == null)
             {
-                output = new KA();
+                output = new MemoryOutputStream();
                 closeOutput = true;
                 inMemory = true;
             }
@@ -1404,7 +1404,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 }
                 if (inMemory)
                 {
-                    part.e(((KA) output).x());
+                    part.e(((MemoryOutputStream) output).x());
                 }
                 part.Qr(partFlag);
             } catch (System.IO.IOException ex)
@@ -1658,7 +1658,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             qd pullWriter = new qd(null, new object());
             pullWriter.x("");
             pullWriter.K("");
-            KA pullBuffer = new KA();
+            MemoryOutputStream pullBuffer = new MemoryOutputStream();
             pullWriter.m(pullBuffer);
             pullWriter.T(ebPrefix + ":PullRequest", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             if (!ibe160C.Pb.Dp(NQ))

@@ -177,7 +177,7 @@ namespace ibe160C {
             SetURL(address);
             byte[] body = postData;
             if (body == null && postStream != null) {
-                KA all = new KA();
+                MemoryOutputStream all = new MemoryOutputStream();
                 byte[] chunk = new byte[bufferSize];
                 int read;
                 while ((read = postStream.k(chunk, 0, chunk.Length)) > 0) all.Q(chunk, 0, read);

@@ -14,7 +14,7 @@ namespace ibe160C {
 
         /// <summary>All bytes of a source stream.</summary>
         protected static byte[] ReadAll(EngineStream source) {
-            KA all = new KA();
+            MemoryOutputStream all = new MemoryOutputStream();
             byte[] chunk = new byte[65536];
             int read;
             while ((read = source.k(chunk, 0, chunk.Length)) > 0) all.Q(chunk, 0, read);

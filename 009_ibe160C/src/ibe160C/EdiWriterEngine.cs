@@ -131,8 +131,8 @@ namespace ibe160C
     /// copied into outputData first.
     /// </summary>
     public byte[] GetOutputDataB() {
-        if (!(outputStream == null || !((object)outputStream is KA))) {
-            outputData.d(((KA)(object)outputStream).x());
+        if (!(outputStream == null || !((object)outputStream is MemoryOutputStream))) {
+            outputData.d(((MemoryOutputStream)(object)outputStream).x());
         }
         return outputData.e();
     }
@@ -1234,7 +1234,7 @@ namespace ibe160C
                 // memory output is skipped. In that case the bytes reach only the output event.
                 skip = skipMemoryOutput;
                 if (!skip) {
-                    outputStream = new KA();
+                    outputStream = new MemoryOutputStream();
                 }
             }
             ownsStream = true;
@@ -1257,9 +1257,9 @@ namespace ibe160C
                 outputStream.EX();
                 skip = !ownsStream ? true : false;
                 if (!skip) {
-                    skip = !((object)outputStream is KA) ? true : false;
+                    skip = !((object)outputStream is MemoryOutputStream) ? true : false;
                     if (!skip) {
-                        outputData.d(((KA)(object)outputStream).x());
+                        outputData.d(((MemoryOutputStream)(object)outputStream).x());
                     }
 
                     outputStream.EV();

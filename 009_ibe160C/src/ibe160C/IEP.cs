@@ -318,7 +318,7 @@ namespace ibe160C {
 				payload.l();
 				string payloadHeaders = "Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/XML\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Payload\";\r\n" + "\tstart=\"" + startId + "\"";
 				Kf input = new Kf(payload.Ks());
-				KA output = new KA();
+				MemoryOutputStream output = new MemoryOutputStream();
 				// These headers describe the plaintext payload, so the decrypted part is read as
 				// multipart/related with the right boundary and start
 				crypto.j(payloadHeaders);
@@ -338,7 +338,7 @@ namespace ibe160C {
 			if (A() != null) {
 				crypto.o(true);
 				Kf signInput = new Kf(message.Ks());
-				KA signOutput = new KA();
+				MemoryOutputStream signOutput = new MemoryOutputStream();
 				crypto.j("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n");
 				crypto.m((EngineStream)signInput);
 				crypto.F((EngineStream)signOutput);
@@ -378,7 +378,7 @@ namespace ibe160C {
 				}
 				crypto.A(httpEntity.Bm(0).i());
 				Kf input = new Kf(httpEntity.Bm(0).w());
-				KA output = new KA();
+				MemoryOutputStream output = new MemoryOutputStream();
 				crypto.m((EngineStream)input);
 				crypto.F((EngineStream)output);
 				// The signed content replaces the HTTP entity so the message below is read from
@@ -431,7 +431,7 @@ namespace ibe160C {
 			if (Pb.fq(partType, "application/pkcs7-mime")) {
 				crypto.A(messageEntity.Bm(index).i());
 				Kf input = new Kf(messageEntity.Bm(index).w());
-				KA output = new KA();
+				MemoryOutputStream output = new MemoryOutputStream();
 				crypto.m((EngineStream)input);
 				crypto.F((EngineStream)output);
 				crypto.i(true, false, requireEncryption, false);

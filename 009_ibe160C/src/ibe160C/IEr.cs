@@ -4,7 +4,7 @@ namespace ibe160C {
     internal sealed class IEr {
         private string folder = "";
         private string path = "";
-        private KA written;
+        private MemoryOutputStream written;
         private byte[] content;
 
         public IEr(string path) {
@@ -42,7 +42,7 @@ namespace ibe160C {
         public EngineStream T() {
             if (written == null) {
                 byte[] held = Content();
-                written = new KA();
+                written = new MemoryOutputStream();
                 written.Q(held, 0, held.Length);
                 content = null;
                 path = "";

@@ -326,7 +326,7 @@ namespace ibe160C {
         public static byte[] l(string cipherValue, string algorithm, ur key) { return Decrypt(System.Convert.FromBase64String(cipherValue.Trim()), algorithm, key.m()); }
 
         private static byte[] All(EngineStream input) {
-            KA all = new KA();
+            MemoryOutputStream all = new MemoryOutputStream();
             byte[] chunk = new byte[8192];
             int read;
             while ((read = input.ca(chunk)) > 0) all.Q(chunk, 0, read);

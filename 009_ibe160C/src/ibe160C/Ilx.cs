@@ -69,7 +69,7 @@ namespace ibe160C
                 HeaderField contentEncoding = MimeHeaders.P(oaAttributes, "Content-Encoding");
                 if (contentEncoding != null)
                 {
-                    KA oDecoder = new KA();
+                    MemoryOutputStream oDecoder = new MemoryOutputStream();
                     // The data is replaced only when decoding succeeds. Otherwise both the data
                     // and the headers stay exactly as passed in.
                     if (As2SenderEngine.m(oaMessageData, contentEncoding.C(), oDecoder) == true)

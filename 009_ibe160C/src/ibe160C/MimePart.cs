@@ -194,7 +194,7 @@ namespace ibe160C {
             if (data != null) return data;
             if (sourcePath.Length > 0) return data = System.IO.File.ReadAllBytes(sourcePath);
             if (input != null) {
-                KA buffer = new KA();
+                MemoryOutputStream buffer = new MemoryOutputStream();
                 byte[] chunk = new byte[8192];
                 int read;
                 while ((read = input.ca(chunk)) > 0) buffer.Q(chunk, 0, read);

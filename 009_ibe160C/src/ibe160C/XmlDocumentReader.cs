@@ -39,7 +39,7 @@ namespace ibe160C {
 
         /// <summary>Parses the XML read from the stream.</summary>
         public void QQ(EngineStream input) {
-            KA all = new KA();
+            MemoryOutputStream all = new MemoryOutputStream();
             byte[] chunk = new byte[8192];
             int read;
             while ((read = input.k(chunk, 0, chunk.Length)) > 0) all.Q(chunk, 0, read);

@@ -1666,7 +1666,7 @@ namespace ibe160C {
 						throw new EdiEngineException((System.Exception)ex);
 					}
 				} else {
-					outputStream = new KA();
+					outputStream = new MemoryOutputStream();
 				}
 				B = true;
 			}
@@ -1707,10 +1707,10 @@ namespace ibe160C {
 								outputData = ((System.IO.MemoryStream)stream).ToArray();
 							}
 						}
-						flag = !(outputStream is KA);
+						flag = !(outputStream is MemoryOutputStream);
 						if (!flag)
 						{
-							outputData = ((KA)outputStream).x();
+							outputData = ((MemoryOutputStream)outputStream).x();
 						}
 					}
 				}

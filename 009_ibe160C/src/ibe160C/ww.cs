@@ -42,7 +42,7 @@ namespace ibe160C {
         public void w() { target.cz(Decode(ReadAll())); }
 
         private byte[] ReadAll() {
-            KA all = new KA();
+            MemoryOutputStream all = new MemoryOutputStream();
             byte[] chunk = new byte[4096];
             int read;
             while ((read = source.ca(chunk)) > 0) all.Q(chunk, 0, read);

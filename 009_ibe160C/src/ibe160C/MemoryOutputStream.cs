@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Output stream into memory; x() hands out what was written.
-    internal sealed class KA : EngineStream {
-        public KA() : base(new System.IO.MemoryStream()) {
+    internal sealed class MemoryOutputStream : EngineStream {
+        public MemoryOutputStream() : base(new System.IO.MemoryStream()) {
         }
 
         /// <summary>The bytes written so far.</summary>
