@@ -487,7 +487,7 @@ namespace ibe160C {
             cmh = null;
             com = value != null ? value : um.X;
             if (com.Length > 0) {
-                cmh = new Kf(value);
+                cmh = new MemoryInputStream(value);
             }
         }
 

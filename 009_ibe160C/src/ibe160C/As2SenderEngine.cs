@@ -1255,7 +1255,7 @@ namespace ibe160C {
                         }
                     }
                     verifier.ha(certs);
-                    verifier.o(cpq.A(), new Kf(cpq.w()));
+                    verifier.o(cpq.A(), new MemoryInputStream(cpq.w()));
                     skip = !(M == null && rolloverReceiptSignerCert == null && verifier.w() == null) || acceptAnySignerCert;
                     if (!skip) {
                         message = "Signature could be verified using the certificate included in the response, but authenticity could not be established.";
@@ -1743,7 +1743,7 @@ namespace ibe160C {
                         memory.o(buffer, 0, read);
                         encodedLength += read;
                     }
-                    return new Kf(memory.S());
+                    return new MemoryInputStream(memory.S());
                 }
                 tempFile = OE.A(encodeToTempDir);
                 output = new FileOutputStream(tempFile, false);
@@ -1854,7 +1854,7 @@ namespace ibe160C {
             if (!skip) {
                 offset = 2;
             }
-            return new Kf(body, offset, body.Length - offset);
+            return new MemoryInputStream(body, offset, body.Length - offset);
         }
         private EngineStream BuildCemRequest(string[] boundary) {
             bool isRequest = cemMode == 1;
@@ -1881,7 +1881,7 @@ namespace ibe160C {
             }
             writer.l();
             boundary[0] = writer.KF();
-            return new Kf(writer.Ks());
+            return new MemoryInputStream(writer.Ks());
         }
         public virtual bool Eg(TextBuilder output, string name) {
             string id;
@@ -2010,7 +2010,7 @@ namespace ibe160C {
                     } else {
                         skip = cph.K() == null;
                         if (!skip) {
-                            request = new Kf(cph.K());
+                            request = new MemoryInputStream(cph.K());
                         }
                     }
                 }
@@ -2629,7 +2629,7 @@ namespace ibe160C {
         public EngineStream Pz(MemoryOutputStream output) {
             try {
                 output.EX();
-                return new Kf(output.x());
+                return new MemoryInputStream(output.x());
             } catch (System.IO.IOException ex) {
                 throw new EdiEngineException((System.Exception)ex, 751, "Error reading stream.");
             }

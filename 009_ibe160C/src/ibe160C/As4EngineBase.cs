@@ -698,7 +698,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         value = value != null ? value : new byte[0];
         if (value.Length > 0)
         {
-            csx = new Kf(value);
+            csx = new MemoryInputStream(value);
         }
     }
     public string sN()
@@ -2715,7 +2715,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         IEr compressed = new IEr(Nf, "");
                         if (input == null)
                         {
-                            input = new Kf(part.K());
+                            input = new MemoryInputStream(part.K());
                         }
                         df gzip = new df(compressed.T());
                         try

@@ -317,7 +317,7 @@ namespace ibe160C {
 				payload.r("boundary-IPWRNIF-Payload");
 				payload.l();
 				string payloadHeaders = "Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/XML\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Payload\";\r\n" + "\tstart=\"" + startId + "\"";
-				Kf input = new Kf(payload.Ks());
+				MemoryInputStream input = new MemoryInputStream(payload.Ks());
 				MemoryOutputStream output = new MemoryOutputStream();
 				// These headers describe the plaintext payload, so the decrypted part is read as
 				// multipart/related with the right boundary and start
@@ -337,7 +337,7 @@ namespace ibe160C {
 			// multipart/signed; without a signer it stays multipart/related
 			if (A() != null) {
 				crypto.o(true);
-				Kf signInput = new Kf(message.Ks());
+				MemoryInputStream signInput = new MemoryInputStream(message.Ks());
 				MemoryOutputStream signOutput = new MemoryOutputStream();
 				crypto.j("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n");
 				crypto.m((EngineStream)signInput);
@@ -377,7 +377,7 @@ namespace ibe160C {
 					throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 				}
 				crypto.A(httpEntity.Bm(0).i());
-				Kf input = new Kf(httpEntity.Bm(0).w());
+				MemoryInputStream input = new MemoryInputStream(httpEntity.Bm(0).w());
 				MemoryOutputStream output = new MemoryOutputStream();
 				crypto.m((EngineStream)input);
 				crypto.F((EngineStream)output);
@@ -430,7 +430,7 @@ namespace ibe160C {
 			}
 			if (Pb.fq(partType, "application/pkcs7-mime")) {
 				crypto.A(messageEntity.Bm(index).i());
-				Kf input = new Kf(messageEntity.Bm(index).w());
+				MemoryInputStream input = new MemoryInputStream(messageEntity.Bm(index).w());
 				MemoryOutputStream output = new MemoryOutputStream();
 				crypto.m((EngineStream)input);
 				crypto.F((EngineStream)output);

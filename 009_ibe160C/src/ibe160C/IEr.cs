@@ -51,7 +51,7 @@ namespace ibe160C {
         }
 
         /// <summary>A stream that reads the content.</summary>
-        public EngineStream d() { return new Kf(Content()); }
+        public EngineStream d() { return new MemoryInputStream(Content()); }
 
         /// <summary>Empties the buffer (a stream open for writing stays open, emptied).</summary>
         public void m() { content = um.X; path = ""; if (written != null) written.b.SetLength(0); }

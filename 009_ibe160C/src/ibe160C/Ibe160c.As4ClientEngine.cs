@@ -67,7 +67,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.sp();
 				// The reply is parsed further only when the state after sp() is 1.
@@ -102,7 +102,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.ProcessResponse();
 			}
@@ -138,7 +138,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.sp();
 				if (base.M == 1) {

@@ -184,7 +184,7 @@ namespace ibe160C {
         }
 
         /// <summary>A stream over the content.</summary>
-        public EngineStream kT() { return new Kf(w()); }
+        public EngineStream kT() { return new MemoryInputStream(w()); }
 
         /// <summary>The stream the content was taken from; null when none.</summary>
         public EngineStream ku() { return input; }

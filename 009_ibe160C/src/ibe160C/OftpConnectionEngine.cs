@@ -1242,7 +1242,7 @@ namespace ibe160C
 				{
 					if (input == null && uploadData != null)
 					{
-						input = new Kf(uploadData);
+						input = new MemoryInputStream(uploadData);
 					}
 					else if (input == null && uploadData == null)
 					{

@@ -47,7 +47,7 @@ namespace ibe160C
 
 		public override void ReadRequest() {
 			popClient.b();
-			cmh = new Kf(popClient.UV());
+			cmh = new MemoryInputStream(popClient.UV());
 			Pm(popClient.UN());
 			G = popClient.UO();
 			this.P = popClient.fW();

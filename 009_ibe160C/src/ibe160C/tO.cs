@@ -1649,7 +1649,7 @@ namespace ibe160C {
 						throw new EdiEngineException(ex);
 					}
 				} else {
-					inputStream = new Kf(inputData);
+					inputStream = new MemoryInputStream(inputData);
 				}
 				bqs = true;
 			}
