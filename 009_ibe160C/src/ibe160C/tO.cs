@@ -1661,7 +1661,7 @@ namespace ibe160C {
 				flag = Pb.Dp(outputFile);
 				if (!flag) {
 					try {
-						outputStream = new Oq(new FileOutputStream(outputFile));
+						outputStream = new BufferedOutputStream(new FileOutputStream(outputFile));
 					} catch (System.IO.FileNotFoundException ex) {
 						throw new EdiEngineException((System.Exception)ex);
 					}

@@ -1,9 +1,9 @@
 namespace ibe160C {
     // Buffered output over another engine stream.
-    internal sealed class Oq : EngineStream {
+    internal sealed class BufferedOutputStream : EngineStream {
         private EngineStream inner;
 
-        public Oq(EngineStream inner) : base(new System.IO.BufferedStream(new StreamOver(inner))) {
+        public BufferedOutputStream(EngineStream inner) : base(new System.IO.BufferedStream(new StreamOver(inner))) {
             this.inner = inner;
         }
 
