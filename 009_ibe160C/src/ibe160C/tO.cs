@@ -1644,7 +1644,7 @@ namespace ibe160C {
 				flag = Pb.Dp(inputFile);
 				if (!flag) {
 					try {
-						inputStream = new Ow(new FileInputStream(inputFile));
+						inputStream = new BufferedInputStream(new FileInputStream(inputFile));
 					} catch (System.IO.FileNotFoundException ex) {
 						throw new EdiEngineException(ex);
 					}

@@ -1,11 +1,11 @@
 namespace ibe160C {
     // Buffered input over another engine stream.
-    internal sealed class Ow : EngineStream {
+    internal sealed class BufferedInputStream : EngineStream {
         private EngineStream inner;
         private byte[] buffer = new byte[8192];
         private int position, count;
 
-        public Ow(EngineStream inner) {
+        public BufferedInputStream(EngineStream inner) {
             this.inner = inner;
         }
 
