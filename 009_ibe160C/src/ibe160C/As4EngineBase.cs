@@ -1363,7 +1363,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             }
                             try
                             {
-                                dA gzip = new dA(input);
+                                GzipInputStream gzip = new GzipInputStream(input);
                                 gzip.F("");
                                 input = gzip;
                             } catch (Exception )

@@ -1,10 +1,10 @@
 namespace ibe160C {
     // Gzip input stream (RFC 1952): reads the header, then inflates the data of one member.
-    internal sealed class dA : EngineStream {
+    internal sealed class GzipInputStream : EngineStream {
         private EngineStream source;
         private System.IO.Compression.DeflateStream inflater;
 
-        public dA(EngineStream source) {
+        public GzipInputStream(EngineStream source) {
             this.source = source;
         }
 
