@@ -2717,7 +2717,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             input = new MemoryInputStream(part.K());
                         }
-                        df gzip = new df(compressed.T());
+                        GzipOutputStream gzip = new GzipOutputStream(compressed.T());
                         try
                         {
                             byte[] buffer = new byte[4096];
