@@ -1551,7 +1551,7 @@ namespace ibe160C {
 			try
 			{
 				bool found = false;
-				tf reader = new tf(inputStream);
+				PushbackInputStream reader = new PushbackInputStream(inputStream);
 				byte[] buffer = new byte[4096];
 				int count = reader.ca(buffer);
 				ByteBuffer bytes;

@@ -1,11 +1,11 @@
 namespace ibe160C {
     // Input stream that can put bytes back: what x() puts back is read again first.
-    internal sealed class tf : EngineStream {
+    internal sealed class PushbackInputStream : EngineStream {
         private EngineStream inner;
         private byte[] back = um.X;
         private int position;
 
-        public tf(EngineStream inner) {
+        public PushbackInputStream(EngineStream inner) {
             this.inner = inner;
         }
 
