@@ -336,7 +336,7 @@ namespace ibe160C
 			bool skipSink = (chunkedInput && headers.ToLower().Contains("\r\ntransfer-encoding: chunked\r\n")) ? true : false;
 
 			if (skipSink)
-				finalSink = new tq(finalSink);
+				finalSink = new ChunkedInputStream(finalSink);
 
 			origHeaders = headerParam;
 

@@ -8,7 +8,7 @@ namespace ibe160C
 	/// Reads an HTTP chunked body from myIn as a byte stream. It returns -1 after the zero-length
 	/// chunk or at end of input.
 	/// </summary>
-	internal sealed class tq : EngineStream
+	internal sealed class ChunkedInputStream : EngineStream
 	{
 		EngineStream myIn = null;
 		private long expectedLength = 0;
@@ -20,7 +20,7 @@ namespace ibe160C
 
 		private const int maxLookAheadLength = 262144;
 
-		public tq(EngineStream in_sink)
+		public ChunkedInputStream(EngineStream in_sink)
 		{
 			myIn = in_sink;
 		}
