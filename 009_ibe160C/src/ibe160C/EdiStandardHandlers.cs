@@ -370,7 +370,7 @@ sealed class LoggingWriteStream : Stream
       if (useSendReceiveStream)
       {
         // The cast to EngineStream must succeed for the send-receive wrapper to be used.
-        return new IEw((EngineStream)req.InputStream);
+        return new CrLfNormalizingStream((EngineStream)req.InputStream);
       }
       else
       {

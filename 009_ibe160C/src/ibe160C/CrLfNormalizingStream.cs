@@ -1,6 +1,6 @@
 namespace ibe160C {
 	// Reads the underlying stream with every line break turned into a 13-10 pair
-	internal sealed class IEw: EngineStream {
+	internal sealed class CrLfNormalizingStream: EngineStream {
 		// The underlying stream being read
 		private EngineStream inner = null;
 		// The line break character read last, while its 10 is still to be returned
@@ -10,7 +10,7 @@ namespace ibe160C {
 		/// dropped instead of making a second line break
 		/// </summary>
 		private bool skipNextLineFeed = false;
-		internal IEw(EngineStream source) : base() {
+		internal CrLfNormalizingStream(EngineStream source) : base() {
 			inner = source;
 		}
 		public override int Ep() {
