@@ -1262,7 +1262,7 @@ namespace ibe160C
 
 					int recordSize = IEl.x(recordFormat, UseCompression() || UseFileSecurity(), maxRecordSize);
 					byte[] record = (recordSize > 0) ? new byte[recordSize] : new byte[4096];
-					CE recordReader = new CE(input);
+					OftpRecordReader recordReader = new OftpRecordReader(input);
 					input = recordReader;
 					OftpPacket dataBuild = new OftpPacket(true);
 					dataBuild.WriteString("D");

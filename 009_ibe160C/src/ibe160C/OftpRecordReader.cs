@@ -1,11 +1,11 @@
 namespace ibe160C {
     // Record reader of the OFTP engine: each read fills the buffer as far as the source allows
     // (so fixed records come whole), and T() tells whether more data follows the last read.
-    internal sealed class CE : EngineStream {
+    internal sealed class OftpRecordReader : EngineStream {
         private EngineStream source;
         private int next = -2;
 
-        public CE(EngineStream source) {
+        public OftpRecordReader(EngineStream source) {
             this.source = source;
         }
 
