@@ -298,7 +298,7 @@ namespace ibe160C {
             return new EdiEngineException(1044, message);
         }
         public static bool wv(string path) {
-            return (new OE(path)).v();
+            return (new FilePath(path)).v();
         }
         public static bool wP(char ch) {
             return (char.IsLetter(ch));
@@ -319,7 +319,7 @@ namespace ibe160C {
         string path) {
             FileOutputStream output = null;
             try {
-                OE file=new OE(path);
+                FilePath file=new FilePath(path);
                 output = new FileOutputStream(file);
                 if (writeHeader == true) {
                     output.cz(header);

@@ -1566,7 +1566,7 @@ namespace ibe160C {
                 } catch (Exception) {
                 }
                 if ((decodeTempDirectory.Length > 0 || incomingDirectory.Length > 0) && securityProcessor.S().Length > 0) {
-                    new OE(securityProcessor.S()).P();
+                    new FilePath(securityProcessor.S()).P();
                 }
                 string message = ex.w();
                 int code = ex.U();
@@ -1785,10 +1785,10 @@ namespace ibe160C {
 
         private static string MakeUniqueFileName(string basePath, string extension) {
             string path = basePath + extension;
-            OE file = new OE(path);
+            FilePath file = new FilePath(path);
             for (int i = 1; file.v() && i <= 1000; i++) {
                 path = basePath + "-duplicate-" + i + extension;
-                file = new OE(path);
+                file = new FilePath(path);
             }
             return path;
         }
@@ -1824,8 +1824,8 @@ namespace ibe160C {
                         try {
                             lock (syncRoot) {
                                 string targetPath = cf(incomingDirectory, attachmentName, "_attachment.dat");
-                                OE sourceFile = new OE(sourcePath);
-                                OE targetFile = new OE(targetPath);
+                                FilePath sourceFile = new FilePath(sourcePath);
+                                FilePath targetFile = new FilePath(targetPath);
                                 attachment.EO(targetFile.j());
                                 wx.W(sourceFile, targetFile);
                             }
@@ -1840,7 +1840,7 @@ namespace ibe160C {
                     throw new EdiEngineException(774, "Unable to write incoming data.");
                 }
                 if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
-                    new OE(fileName).P();
+                    new FilePath(fileName).P();
                 }
             }
         }
@@ -1870,7 +1870,7 @@ namespace ibe160C {
                 }
                 if (profile.C() != null) {
                     try {
-                        OE logDirectory = new OE(profile.C(), "Received");
+                        FilePath logDirectory = new FilePath(profile.C(), "Received");
                         if (!logDirectory.v()) {
                             logDirectory.wc();
                         }
@@ -1878,7 +1878,7 @@ namespace ibe160C {
                             SetLogDirectory(logDirectory.ww());
                         }
                     } catch (IOException) {
-                        throw new EdiEngineException(701, "Uanble to access the log directory " + profile.C() + OE.o() + "Received.");
+                        throw new EdiEngineException(701, "Uanble to access the log directory " + profile.C() + FilePath.o() + "Received.");
                     }
                 }
                 if (profile.Pa()) {
@@ -1898,7 +1898,7 @@ namespace ibe160C {
             StartLogging();
             string etag = GetETag();
             if (etag.Length > 0) {
-                OE restartFile = new OE(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
+                FilePath restartFile = new FilePath(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
                 long length = 0L;
                 if (restartFile.v()) {
                     length = restartFile.b();
@@ -1952,11 +1952,11 @@ namespace ibe160C {
                     int dash = contentRange.LastIndexOf("-");
                     rangeStart = ibe160C.Pb.Dr(ibe160C.Pb.W(contentRange, startIndex, dash).Trim());
                 }
-                OE restartFile = new OE(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
+                FilePath restartFile = new FilePath(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
                 wd restartWriter = null;
                 try {
                     try {
-                        OE directory = new OE(restartDirectory);
+                        FilePath directory = new FilePath(restartDirectory);
                         if (!directory.v()) {
                             directory.wc();
                         }
@@ -2070,8 +2070,8 @@ namespace ibe160C {
                         if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
                             mimeParser.K(headers);
                             if (payloadFileName.Length > 0) {
-                                OE sourceFile = new OE(fileName);
-                                OE mimeFile = new OE(fileName + ".mime");
+                                FilePath sourceFile = new FilePath(fileName);
+                                FilePath mimeFile = new FilePath(fileName + ".mime");
                                 wx.W(sourceFile, mimeFile);
                                 fileName = mimeFile.wv();
                                 mimeParser.A(ibe160C.Pb.DS(fileName));
@@ -2097,8 +2097,8 @@ namespace ibe160C {
                                         try {
                                             lock (syncRoot) {
                                                 string targetPath = cf(incomingDirectory, partName, "edi.data");
-                                                OE sourceFile = new OE(partPath);
-                                                OE targetFile = new OE(targetPath);
+                                                FilePath sourceFile = new FilePath(partPath);
+                                                FilePath targetFile = new FilePath(targetPath);
                                                 ediData.w(targetPath);
                                                 wx.W(sourceFile, targetFile);
                                             }
@@ -2116,9 +2116,9 @@ namespace ibe160C {
                         } else {
                             if (decodeTempDirectory.Length > 0 && !decodeTempDirectory.Equals(incomingDirectory)) {
                                 lock (syncRoot) {
-                                    OE sourceFile = new OE(fileName);
+                                    FilePath sourceFile = new FilePath(fileName);
                                     string originalName = StripDuplicateSuffix(sourceFile.j());
-                                    OE targetFile = new OE(cf(incomingDirectory, originalName, "edi.data"));
+                                    FilePath targetFile = new FilePath(cf(incomingDirectory, originalName, "edi.data"));
                                     ediData.w(targetFile.wv());
                                     wx.W(sourceFile, targetFile);
                                 }
@@ -2165,9 +2165,9 @@ namespace ibe160C {
                 if (!ibe160C.Pb.Dp(detectDuplicatesFolder)) folder = detectDuplicatesFolder;
                 if (folder.EndsWith("\\") || folder.EndsWith("/")) folder = ibe160C.Pb.W(folder, 0, folder.Length - 1);
                 TextBuilder path = new TextBuilder();
-                path.hg(folder + OE.o());
+                path.hg(folder + FilePath.o());
                 if (Eg(path, "MessageId")) {
-                    OE markerFile = new OE(path.H());
+                    FilePath markerFile = new FilePath(path.H());
                     if (markerFile.v()) {
                         EngineStream input = null;
                         try {
@@ -2311,7 +2311,7 @@ namespace ibe160C {
                         string certFileName = SanitizeFileName(cemHandler.w() + "_" + part.m(), true) + ".cer";
                         certPath = Path.Combine(cemCertDir, certFileName);
                         try {
-                            OE certFile = new OE(certPath);
+                            FilePath certFile = new FilePath(certPath);
                             try {
                                 certPath = certFile.wv();
                             } catch (Exception) {
@@ -2335,7 +2335,7 @@ namespace ibe160C {
                     } catch (EdiEngineException) {
                         if (certPath.Length > 0) {
                             try {
-                                new OE(certPath).P();
+                                new FilePath(certPath).P();
                             } catch (Exception) {
                             }
                         }

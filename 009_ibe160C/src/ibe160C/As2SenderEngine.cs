@@ -53,7 +53,7 @@ namespace ibe160C {
         private wf mimeWriter = null;
         protected internal tE cqn = null;
         private string encodeToTempDir = "";
-        private OE tempFile = null;
+        private FilePath tempFile = null;
         private bool sendContentTransferEncoding = true;
         private long encodedLength = 0;
         private bool includeHeaders = true;
@@ -216,14 +216,14 @@ namespace ibe160C {
             bool skip = !dir.Equals("");
             if (skip) {
                 try {
-                    cqa = new OE(dir).ww();
-                    skip = cqa.EndsWith("" + OE.wu());
+                    cqa = new FilePath(dir).ww();
+                    skip = cqa.EndsWith("" + FilePath.wu());
                     if (!skip) {
-                        cqa = cqa + OE.wu();
+                        cqa = cqa + FilePath.wu();
                     }
-                    skip = new OE(cqa).v();
+                    skip = new FilePath(cqa).v();
                     if (!skip) {
-                        new OE(cqa).wc();
+                        new FilePath(cqa).wc();
                     }
                 } catch (System.Exception ex) {
                     throw new EdiEngineException(614, EdiEngineException.G(ex));
@@ -698,7 +698,7 @@ namespace ibe160C {
             IEC self = new IEC(null, this);
             IEC partner = new IEC(null, this);
             string message;
-            OE sentDir;
+            FilePath sentDir;
             CertificateObject encryptionCert, receiptCert, signingCert, fallbackCert;
             bool skip = !selfProfile.Equals("") && !partnerProfile.Equals("");
             if (skip) {
@@ -724,7 +724,7 @@ namespace ibe160C {
                 skip = partner.C() == null;
                 if (!skip) {
                     try {
-                        sentDir = new OE(partner.C(), "Sent");
+                        sentDir = new FilePath(partner.C(), "Sent");
                         skip = sentDir.v();
                         if (!skip) {
                             sentDir.wc();
@@ -1329,7 +1329,7 @@ namespace ibe160C {
         }
         /// <summary>Verifies a previously received MDN.</summary>
         public void VerifyReceipt() {
-            OE infoFile;
+            FilePath infoFile;
             XmlDocumentReader reader;
             string mic, options, message;
             bool skip = !(cpq == null);
@@ -1344,7 +1344,7 @@ namespace ibe160C {
                     if (!skip) {
                         o = PG(o);
                     }
-                    infoFile = new OE(cqa, o);
+                    infoFile = new FilePath(cqa, o);
                     skip = !IsWithinDir(cqa, infoFile.ww()) || !infoFile.v();
                     if (!skip) {
                         reader = new XmlDocumentReader(null, this);
@@ -1745,7 +1745,7 @@ namespace ibe160C {
                     }
                     return new MemoryInputStream(memory.S());
                 }
-                tempFile = OE.A(encodeToTempDir);
+                tempFile = FilePath.A(encodeToTempDir);
                 output = new FileOutputStream(tempFile, false);
                 buffer = new byte[4096];
                 while ((read = source.k(buffer, 0, buffer.Length)) > 0) {
@@ -2158,14 +2158,14 @@ namespace ibe160C {
         private void PostToFile(string fileName) {
             EngineStream request = dy();
             FileOutputStream output = null;
-            OE target;
+            FilePath target;
             byte[] buffer;
             int read;
             long total;
             bool skip;
             try {
                 try {
-                    target = new OE(fileName);
+                    target = new FilePath(fileName);
                     output = new FileOutputStream(target);
                     skip = !includeHeaders;
                     if (!skip) {
@@ -2231,7 +2231,7 @@ namespace ibe160C {
         /// <summary>Sends the message so that an interrupted transfer can be resumed later.</summary>
         public string Restart() {
             string headers = "";
-            OE dir, urlFile, headersFile, bodyFile, infoFile;
+            FilePath dir, urlFile, headersFile, bodyFile, infoFile;
             EngineStream request;
             FileOutputStream bodyOut, headersOut, urlOut, infoOut;
             byte[] buffer;
@@ -2239,7 +2239,7 @@ namespace ibe160C {
             TextBuilder info;
             string random;
             string basePath;
-            OE urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
+            FilePath urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
             XmlDocumentReader reader;
             string mic, options, mdnTo, messageId;
             FileInputStream headersIn, urlIn;
@@ -2251,19 +2251,19 @@ namespace ibe160C {
             long offset;
             string contentLength;
             EngineStream body;
-            OE savedBody;
+            FilePath savedBody;
             long length, lastByte;
             bool skip = !(etag.Length == 0);
             if (!skip) {
-                dir = new OE(cqb);
+                dir = new FilePath(cqb);
                 skip = dir.v();
                 if (!skip) {
                     dir.wc();
                 }
-                urlFile = OE.A(cqb);
-                headersFile = OE.A(cqb);
-                bodyFile = OE.A(cqb);
-                infoFile = OE.A(cqb);
+                urlFile = FilePath.A(cqb);
+                headersFile = FilePath.A(cqb);
+                bodyFile = FilePath.A(cqb);
+                infoFile = FilePath.A(cqb);
                 request = this.BuildRequest(false);
                 bodyOut = null;
                 headersOut = null;
@@ -2344,25 +2344,25 @@ namespace ibe160C {
                         cpz.o(".etag", ibe160C.Pb.DS(etag));
                     }
                     basePath = System.IO.Path.Combine(cqb, etag);
-                    urlTarget = new OE(basePath + ".url");
+                    urlTarget = new FilePath(basePath + ".url");
                     skip = !urlTarget.v();
                     if (!skip) {
                         urlTarget.P();
                     }
                     wx.W(urlFile, urlTarget);
-                    headersTarget = new OE(basePath + ".headers");
+                    headersTarget = new FilePath(basePath + ".headers");
                     skip = !headersTarget.v();
                     if (!skip) {
                         headersTarget.P();
                     }
                     wx.W(headersFile, headersTarget);
-                    bodyTarget = new OE(basePath + ".body");
+                    bodyTarget = new FilePath(basePath + ".body");
                     skip = !bodyTarget.v();
                     if (!skip) {
                         bodyTarget.P();
                     }
                     wx.W(bodyFile, bodyTarget);
-                    infoTarget = new OE(basePath + ".info");
+                    infoTarget = new FilePath(basePath + ".info");
                     skip = !infoTarget.v();
                     if (!skip) {
                         infoTarget.P();
@@ -2370,7 +2370,7 @@ namespace ibe160C {
                     wx.W(infoFile, infoTarget);
                 }
             } else {
-                savedInfo = new OE(System.IO.Path.Combine(cqb, etag + ".info"));
+                savedInfo = new FilePath(System.IO.Path.Combine(cqb, etag + ".info"));
                 try {
                     skip = !savedInfo.v();
                     if (!skip) {
@@ -2474,7 +2474,7 @@ namespace ibe160C {
             body = null;
             try {
                 try {
-                    savedBody = new OE(System.IO.Path.Combine(cqb, etag + ".body"));
+                    savedBody = new FilePath(System.IO.Path.Combine(cqb, etag + ".body"));
                     length = savedBody.b();
                     lastByte = length - 1L;
                     skip = offset < length;

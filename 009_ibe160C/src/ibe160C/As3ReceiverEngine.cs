@@ -145,7 +145,7 @@ internal sealed class As3ReceiverEngine:
 		Q.Upload();
 		flag = cng.A();
 		if (!flag) {
-			new OE(localFile).P();
+			new FilePath(localFile).P();
 		}
     }
 

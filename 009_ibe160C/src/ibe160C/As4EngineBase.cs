@@ -1326,7 +1326,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             EngineStream output = part.d();
             if (output == null && !ibe160C.Pb.Dp(GetIncomingDirectory()))
             {
-                OE directory = new OE(dataDirectory);
+                FilePath directory = new FilePath(dataDirectory);
                 directory.wc();
                 string fileName = As2ReceiverEngine.cf(dataDirectory, part.i(), "edi.data");
                 part.H(fileName);
@@ -2838,10 +2838,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 directory = ibe160C.Pb.W(directory, 0, directory.Length - 1);
             }
             TextBuilder path = new TextBuilder();
-            path.hg(directory + OE.o());
+            path.hg(directory + FilePath.o());
             if (this.Eg(path, idName))
             {
-                OE file = new OE(path.H());
+                FilePath file = new FilePath(path.H());
                 if (file.v())
                 {
                     return 1;
@@ -2911,15 +2911,15 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (!oldLogName.Equals(GetLogFile()))
         {
             // The log directory has changed.
-            OE newLog = new OE(GetLogFile());
+            FilePath newLog = new FilePath(GetLogFile());
             string newLogName = newLog.j();
-            OE oldDir = new OE(oldDirectory);
-            OE[] files = oldDir.wQ();
+            FilePath oldDir = new FilePath(oldDirectory);
+            FilePath[] files = oldDir.wQ();
             for (int i = 0;i < files.Length;i++)
             {
                 string fileName = files[i].j();
                 string extension = ibe160C.Pb.fE(fileName, fileName.IndexOf('.'));
-                OE target = new OE(GetLogDirectory(), newLogName + extension);
+                FilePath target = new FilePath(GetLogDirectory(), newLogName + extension);
                 if (target.j().Equals(fileName))
                 {
                     continue;
@@ -3057,12 +3057,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 m(0, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
                 throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
             }
-            OE directory = new OE(asyncReceiptInfoDir);
+            FilePath directory = new FilePath(asyncReceiptInfoDir);
             if (!directory.wP())
             {
                 directory.wc();
             }
-            OE file = new OE(directory.ww(), fileName);
+            FilePath file = new FilePath(directory.ww(), fileName);
             FileOutputStream output = null;
             try
             {
@@ -3102,12 +3102,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             return "";
         }
-        OE directory = new OE(asyncReceiptInfoDir);
+        FilePath directory = new FilePath(asyncReceiptInfoDir);
         if (!directory.wP())
         {
             return "";
         }
-        OE file = new OE(directory.ww(), fileName);
+        FilePath file = new FilePath(directory.ww(), fileName);
         if (!file.v())
         {
             return "";
@@ -3162,12 +3162,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             return;
         }
-        OE directory = new OE(asyncReceiptInfoDir);
+        FilePath directory = new FilePath(asyncReceiptInfoDir);
         if (!directory.wP())
         {
             return;
         }
-        OE file = new OE(directory.ww(), fileName);
+        FilePath file = new FilePath(directory.ww(), fileName);
         if (!file.v())
         {
             return;

@@ -33,7 +33,7 @@ namespace ibe160C {
 
 		public static bool Exists(string path)
 		{
-			return new OE(path).v();
+			return new FilePath(path).v();
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace ibe160C {
 
 		public static long GetLength(string path)
 		{
-			OE file = new OE(path);
+			FilePath file = new FilePath(path);
 			return file.b();
 		}
 	}

@@ -4,7 +4,7 @@ namespace ibe160C {
         public FileInputStream(string path) : base(new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read)) {
         }
 
-        public FileInputStream(OE file) : this(file.ww()) {
+        public FileInputStream(FilePath file) : this(file.ww()) {
         }
     }
 }

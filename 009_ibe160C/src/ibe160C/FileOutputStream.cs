@@ -12,10 +12,10 @@ namespace ibe160C {
             cz(Pb.DS(text));
         }
 
-        public FileOutputStream(OE file) : this(file.ww(), false) {
+        public FileOutputStream(FilePath file) : this(file.ww(), false) {
         }
 
-        public FileOutputStream(OE file, bool append) : this(file.ww(), append) {
+        public FileOutputStream(FilePath file, bool append) : this(file.ww(), append) {
         }
     }
 }

@@ -1073,7 +1073,7 @@ namespace ibe160C
             FileOutputStream writer = null;
 			try
 			{
-				writer = new FileOutputStream(new OE(fileName));
+				writer = new FileOutputStream(new FilePath(fileName));
 				if (this.includeHeaders)
 				{
 					writer.cz(base.n("POST"));

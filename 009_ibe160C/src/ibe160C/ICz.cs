@@ -50,7 +50,7 @@ namespace ibe160C {
         public string l() { return current == null ? "" : current.o; }
 
         private static string Folder(string path) {
-            return path.Length == 0 || path.EndsWith(OE.o()) ? path : path + OE.o();
+            return path.Length == 0 || path.EndsWith(FilePath.o()) ? path : path + FilePath.o();
         }
 
         /// <summary>Reads the test request in the file.</summary>

@@ -75,11 +75,11 @@ namespace ibe160C {
 				int type = 0;
 				
 				if (storeType == null) {
-					OE file = new OE(store);
+					FilePath file = new FilePath(store);
 					// A store that is neither an existing file nor a directory is tried again
 					// relative to the data directory.
 					if (!file.v() && !file.wf()) {
-						file = new OE(dataDir + OE.wu() + store);
+						file = new FilePath(dataDir + FilePath.wu() + store);
 						if (file.v()) {
 							store = file.ww();
 						}
@@ -190,14 +190,14 @@ namespace ibe160C {
 		/// stops at the first child that fails and returns false, which leaves the tree partly
 		/// deleted.
 		/// </summary>
-		private bool DeleteTree(OE file) {
+		private bool DeleteTree(FilePath file) {
 			if (file.wP()) {
 				String[] entries = file.wE();
 				for (int i = 0; i < entries.Length; i++) {
 					bool deleted = false;
 					
 					try {
-						deleted = this.DeleteTree(new OE(file.ww(), entries[i]));
+						deleted = this.DeleteTree(new FilePath(file.ww(), entries[i]));
 					}
 					catch (System.Exception) {
 					}
@@ -280,7 +280,7 @@ namespace ibe160C {
 			try {
 				// The self profile is kept in me.cfg directly under the data directory. A missing
 				// file leaves the settings empty without an error.
-				OE file = new OE(dataDir + OE.o() + "me.cfg");
+				FilePath file = new FilePath(dataDir + FilePath.o() + "me.cfg");
 				if (file.v()) {
 					this.LoadProfile(file.ww(), "MyInfo", true);
 				}
@@ -311,7 +311,7 @@ namespace ibe160C {
 			if (withDataDir) {
 				String dir = "";
 				try {
-					OE folder = new OE(dataDir);
+					FilePath folder = new FilePath(dataDir);
 					if (folder.wP()) {
 						dir = folder.ww();
 					}
@@ -330,7 +330,7 @@ namespace ibe160C {
 		private void SaveSelf () {
 			TextBuilder xml = BuildProfile ("MyInfo", false);
 			byte[] data = Pb.Dy(xml.H());
-			String path = dataDir + OE.o() + "me.cfg";
+			String path = dataDir + FilePath.o() + "me.cfg";
 			FileOutputStream stream = null;
 			try {
 				stream = new FileOutputStream(path, false);
@@ -390,14 +390,14 @@ namespace ibe160C {
 		private void LoadPartner(string name, bool notify) {
 			try {
 				string[] directory = new string[1];
-				directory[0] = dataDir + OE.o() + x(name);
+				directory[0] = dataDir + FilePath.o() + x(name);
 				
 				if (notify && owner != null) {
 					owner.FirePartnerDirectory(name, directory);
 				}
 				
 				String path = directory[0];
-				OE file = new OE(path + OE.o() + "partner.cfg");
+				FilePath file = new FilePath(path + FilePath.o() + "partner.cfg");
 				if (file.v()) {
 					this.LoadProfile(file.ww(), "PartnerInfo", true);
 				} else {
@@ -417,7 +417,7 @@ namespace ibe160C {
 		/// </summary>
 		private void SavePartner(string name) {
 			String folder = x(name);
-			OE dir = new OE(dataDir + OE.o() + folder);
+			FilePath dir = new FilePath(dataDir + FilePath.o() + folder);
 			wx.M(settings, "Organization", name);
 			if (wx.M(settings, "RequestMDNSigned") == null) {
 				wx.M(settings, "RequestMDNSigned", "true");
@@ -466,22 +466,22 @@ namespace ibe160C {
 					// created keeps only the result of the last attempted creation. A failure in
 					// an earlier folder is hidden when a later creation succeeds.
 					bool created = true;
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Incoming");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Incoming");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Logs");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Logs");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Outgoing");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Outgoing");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Pending");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Pending");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "PendingInfo");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "PendingInfo");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Sent");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Sent");
                     if (!dir.v())
                         created = dir.wc();
                     if (!created)
@@ -494,7 +494,7 @@ namespace ibe160C {
 			
 			TextBuilder xml = BuildProfile("PartnerInfo", false);
 			byte[] data = Pb.Dy(xml.H());
-			String path = dataDir+OE.o()+folder+OE.o()+"partner.cfg";
+			String path = dataDir+FilePath.o()+folder+FilePath.o()+"partner.cfg";
 			FileOutputStream stream = null;
 			try {
 				stream = new FileOutputStream(path, false);
@@ -525,11 +525,11 @@ namespace ibe160C {
 		private void RemovePartner(string name) {
 			settings = new Hashtable();
 			try {
-				String path = dataDir+OE.o()+x(name)+OE.o()+"partner.cfg";
-				OE file = new OE(path);
+				String path = dataDir+FilePath.o()+x(name)+FilePath.o()+"partner.cfg";
+				FilePath file = new FilePath(path);
 				if (file.v())
 				{
-					this.DeleteTree(new OE(dataDir + OE.o() + x(name)));
+					this.DeleteTree(new FilePath(dataDir + FilePath.o() + x(name)));
 				}
 			} catch (System.Exception) {
 				throw new EdiEngineException(606, "Cannot load partner profile: no such partner.");
@@ -556,12 +556,12 @@ namespace ibe160C {
 			} else {
 				string current = partnerName;
 				try {
-					OE dir = new OE(dataDir);
+					FilePath dir = new FilePath(dataDir);
 					if (dir.wP()) {
 						string[] entries = dir.wE();
 						for (int index = 0; index < entries.Length; index++) {
 							try {
-								OE entry = new OE(dir.ww(), entries[index]);
+								FilePath entry = new FilePath(dir.ww(), entries[index]);
 								if (entry.wP()) {
 									this.OpenProfile(this.DecodeName(entries[index]), false);
 									// This check drops folders whose stored Organization differs
@@ -593,7 +593,7 @@ namespace ibe160C {
 				dataDir = value;
 			} else {
 				try {
-					OE dir = new OE(value);
+					FilePath dir = new FilePath(value);
 					if (! dir.wP()) {
 						throw new EdiEngineException(601, "Cannot access data directory.");
 					} else {
@@ -624,7 +624,7 @@ namespace ibe160C {
 		public string F() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Deleted");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Deleted");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -635,7 +635,7 @@ namespace ibe160C {
 		public string G() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Incoming");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Incoming");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -646,7 +646,7 @@ namespace ibe160C {
 		public string C() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Logs");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Logs");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -657,7 +657,7 @@ namespace ibe160C {
 		public string S() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Outgoing");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Outgoing");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -668,7 +668,7 @@ namespace ibe160C {
 		public string hr() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Pending");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Pending");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -679,7 +679,7 @@ namespace ibe160C {
 		public string hP() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"PendingInfo");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"PendingInfo");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -690,7 +690,7 @@ namespace ibe160C {
 		public string hx() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Sent");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Sent");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -950,14 +950,14 @@ namespace ibe160C {
 			if (dataDir == null || dataDir.Length == 0) {
 				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
-			OE dir = new OE(dataDir);
+			FilePath dir = new FilePath(dataDir);
 			try {
 				if (dir.wP()) {
 					String[] entries = dir.wE();
 					if (entries != null) {
 						for (int index = 0; index < entries.Length; index++) {
 							try {
-								OE entry = new OE(dir.ww(), entries[index]);
+								FilePath entry = new FilePath(dir.ww(), entries[index]);
 								if (entry.wP()) {
 									this.OpenProfile(this.DecodeName(entries[index]), false);
 									String organization = hF();

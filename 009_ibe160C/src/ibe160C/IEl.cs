@@ -365,12 +365,12 @@ namespace ibe160C {
 		/// suffix is appended so different calls get different paths.
 		/// </summary>
 		public static string o(String tmpDir, String name, Object mutex) {
-			OE file;
-			OE file2;
+			FilePath file;
+			FilePath file2;
 			lock (mutex) {
-				file = OE.o("ipw", "tmp");
+				file = FilePath.o("ipw", "tmp");
 				if (tmpDir.Length > 0) {
-					file2 = new OE(Path.Combine(tmpDir, file.j()));
+					file2 = new FilePath(Path.Combine(tmpDir, file.j()));
 					// On a failed move the original placeholder is deleted so that no stray file
 					// is left behind.
 					if (!wx.W(file, file2)) {
@@ -382,8 +382,8 @@ namespace ibe160C {
 				}
 
 				if (name.Length > 0) {
-					name = new OE(name).j();
-					file2 = new OE(Path.Combine(file.w(), name));
+					name = new FilePath(name).j();
+					file2 = new FilePath(Path.Combine(file.w(), name));
 					if (!wx.W(file, file2)) {
 						file.P();
 						throw new EdiEngineException(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
@@ -423,7 +423,7 @@ namespace ibe160C {
 		/// </summary>
 		public static void QM(String filename) {
 			try {
-				new OE(filename).P();
+				new FilePath(filename).P();
 			} catch (System.Exception e) {
 			}
 		}

@@ -41,15 +41,15 @@ namespace ibe160C {
 		/// </summary>
 		public override string EN() {
 			string sourcePath;
-			OE source, target;
+			FilePath source, target;
 			if (!O) {
 				sourcePath = F();
 				if (c.Length == 0) {
 					c = sourcePath;
 				}
 				if (targetDirectory.Length > 0) {
-					source = new OE(sourcePath);
-					target = new OE(System.IO.Path.Combine(targetDirectory, new OE(c).j()));
+					source = new FilePath(sourcePath);
+					target = new FilePath(System.IO.Path.Combine(targetDirectory, new FilePath(c).j()));
 					wx.W(source, target);
 					c = target.wv();
 				}

@@ -119,7 +119,7 @@ namespace ibe160C {
 			}
 
 			try {
-				if (new OE(filenameOrLocation).v()) {
+				if (new FilePath(filenameOrLocation).v()) {
 					filenameOrLocation = readFileAsText(filenameOrLocation, charset);
 				} else {
 					// A string that looks like a plain path but names no existing file is reported
@@ -187,7 +187,7 @@ namespace ibe160C {
 		private static string readFileAsText(string filename, string charset) {
 			FileInputStream fis = null;
 			try {
-				OE file = new OE(filename);
+				FilePath file = new FilePath(filename);
 				fis = new FileInputStream(filename);
 				Byte[] data = new Byte[file.b()];
 				fis.ca(data);

@@ -19,7 +19,7 @@ namespace ibe160C
     /// </summary>
     public static IJl i(string schemaPath, string segmentsPath)
     {
-      OE file = new OE(schemaPath);
+      FilePath file = new FilePath(schemaPath);
       Yz parser = new Yz(null, new object());
       parser.x(true);
       parser.F(true);
@@ -38,7 +38,7 @@ namespace ibe160C
       }
     }
 
-    private static IJl ParseSchema(Yz parser, OE file, string segmentsPath) {
+    private static IJl ParseSchema(Yz parser, FilePath file, string segmentsPath) {
       IJl result = new IJl();
 
       ReadFile(parser, file.wv());

@@ -117,7 +117,7 @@ namespace ibe160C {
 			byte[] content=null;
 			FileInputStream reader=null;
 			try {
-				OE file= new OE(tempFile);
+				FilePath file= new FilePath(tempFile);
 				reader=new FileInputStream(file);
 				// The buffer is sized from the file length cast to int, so receipts must be under
 				// 2 GB.
@@ -126,7 +126,7 @@ namespace ibe160C {
 				if(cpz.A()) {
 				}
 				else {
-					new OE(tempFile).P();
+					new FilePath(tempFile).P();
 				}
 			}
 			catch(System.IO.IOException) {
@@ -165,7 +165,7 @@ namespace ibe160C {
 						// When only a file path is set, the size is taken from that file on disk;
 						// otherwise the message reports its own length.
 						if(cph.j() == null && cph.P() != null && cph.P().Length > 0) {
-							totalLength=new OE(cph.P()).b();
+							totalLength=new FilePath(cph.P()).b();
 						}
 						else {
 							totalLength=message.EQ();
@@ -231,7 +231,7 @@ namespace ibe160C {
 				if(cpz.A()) {
 				}
 				else {
-					new OE(tempFile).P();
+					new FilePath(tempFile).P();
 				}
 			}
 			catch(EdiEngineException ex) {

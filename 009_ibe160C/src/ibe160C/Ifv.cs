@@ -16,7 +16,7 @@ namespace ibe160C
 		/// </summary>
 		public static Iff m(string fileName)
 		{
-			OE file = new OE(fileName);
+			FilePath file = new FilePath(fileName);
 			IfJ parser = null;
 			try {
 				parser = new IfJ((EngineStream) new FileInputStream(file));
@@ -95,7 +95,7 @@ namespace ibe160C
 			}
 		}
 
-		public static System.Collections.Hashtable w(OE file)
+		public static System.Collections.Hashtable w(FilePath file)
 		{
 			IfJ parser = new IfJ((EngineStream) new FileInputStream(file));
 			try {
@@ -234,7 +234,7 @@ namespace ibe160C
 		/// <summary>
 		/// The file name sets standard, document type and version before any token is read.
 		/// </summary>
-		private static Iff l(IfJ parser, OE file)
+		private static Iff l(IfJ parser, FilePath file)
 		{
 			string token = null;
 			Iff definition = new Iff();
@@ -248,7 +248,7 @@ namespace ibe160C
 				if(parser.A("from", token)) {
 					token = parser.A("import file name");
 					if(token.StartsWith("records")) {
-						OE recordsFile = new OE(file.w(), token + ".py");
+						FilePath recordsFile = new FilePath(file.w(), token + ".py");
 						definition.H(Ifv.w(recordsFile));
 						isFound = true;
 						break;

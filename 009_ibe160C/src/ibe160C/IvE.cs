@@ -116,13 +116,13 @@ namespace ibe160C {
 		}
 		
 		/// <summary>
-		/// Setting the path also derives the file name from it through OE. H(string) sets the path
+		/// Setting the path also derives the file name from it through FilePath. H(string) sets the path
 		/// without touching the name.
 		/// </summary>
 		public void x(string path) {
 			this.Qr(true);
 			this.filePath = path;
-			this.QQ(new OE(path).j());
+			this.QQ(new FilePath(path).j());
 		}
 		
 		public void H(string path) {

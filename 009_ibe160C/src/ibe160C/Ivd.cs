@@ -65,18 +65,18 @@ internal sealed class Ivd : tz {
 	public void v() {
 		resolvedDirectory = ExpandPattern(listener, logDirectory);
 		string absDir = resolvedDirectory;
-		OE f;
+		FilePath f;
 		string errmsg, tempFile;
-		OE f2;
+		FilePath f2;
 		int i;
 		bool found, copyMatchSuffix;
 		try {
-			absDir = new OE(absDir).ww();
-			copyMatchSuffix = (absDir.EndsWith("" + OE.wu()) == true);
+			absDir = new FilePath(absDir).ww();
+			copyMatchSuffix = (absDir.EndsWith("" + FilePath.wu()) == true);
 			if ((copyMatchSuffix) == false) {
-				absDir = absDir + OE.wu();
+				absDir = absDir + FilePath.wu();
 			}
-			f = new OE(absDir);
+			f = new FilePath(absDir);
 			f.wc();
 		}
 		catch (Exception e) {
@@ -88,14 +88,14 @@ internal sealed class Ivd : tz {
 		if ((copyMatchSuffix) == false) tempFile = "%Timestamp%";
 		tempFile = absDir + ExpandPattern(listener, tempFile);
 		lock (Ivd.syncRoot) {
-			f2 = new OE(tempFile + ".log");
+			f2 = new FilePath(tempFile + ".log");
 			try {
 				copyMatchSuffix = ((((!f2.v() && f2.wX())))) == true;
 				if ((copyMatchSuffix) == false) {
 					i = 2;
 					found = false;
 					while (!(i > 2000)) {
-						f2 = new OE(tempFile + "-" + i + ".log");
+						f2 = new FilePath(tempFile + "-" + i + ".log");
 						copyMatchSuffix = ((f2.v() || !f2.wX()));
 						if ((copyMatchSuffix) == false) {
 							found = true;

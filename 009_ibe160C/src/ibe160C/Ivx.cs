@@ -76,7 +76,7 @@ namespace ibe160C {
 		
 		public void w(string path) {
 			this.filePath = path;
-			this.y(new OE(path).j());
+			this.y(new FilePath(path).j());
 		}
 		
 		public void b(string path) {

@@ -504,7 +504,7 @@ namespace ibe160C
 			}
 			this.originator = originator;
 			this.localFile = (localFile == null) ? "" : localFile;
-			string defaultName = String.IsNullOrEmpty(localFile) ? "" : new OE(localFile).j();
+			string defaultName = String.IsNullOrEmpty(localFile) ? "" : new FilePath(localFile).j();
 			virtualFileName = (virtualFile.Length == 0) ? defaultName : virtualFile;
 
 			if (fileDateTime == null)
@@ -1038,7 +1038,7 @@ namespace ibe160C
 			{
 				try
 				{
-					return (int)(new OE(localFile).b() / 1024L);
+					return (int)(new FilePath(localFile).b() / 1024L);
 				}
 				catch (Exception exc)
 				{
@@ -1150,7 +1150,7 @@ namespace ibe160C
 				signedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".signed";
 				inputStream = new FileInputStream(currentFile);
@@ -1171,7 +1171,7 @@ namespace ibe160C
 				compressedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".compressed";
 				inputStream = new FileInputStream(currentFile);
@@ -1207,7 +1207,7 @@ namespace ibe160C
 				encryptedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".encrypted";
 				inputStream = new FileInputStream(currentFile);
@@ -1217,8 +1217,8 @@ namespace ibe160C
 			if (saveResult)
 			{
 				inputStream.EV();
-				OE resultFile = new OE(currentFile);
-				wx.W(resultFile, new OE(Path.Combine(resultFile.w(), fileName + ".processed")));
+				FilePath resultFile = new FilePath(currentFile);
+				wx.W(resultFile, new FilePath(Path.Combine(resultFile.w(), fileName + ".processed")));
 				encodedFile = resultFile.wv();
 				inputStream = null;
 			}
@@ -1334,7 +1334,7 @@ namespace ibe160C
 					{
 						input.EV();
 						// Processed files are temporary.
-						if (v(processedFile) > 0) new OE(processedFile).P();
+						if (v(processedFile) > 0) new FilePath(processedFile).P();
 					}
 					catch (IOException)
 					{
@@ -1571,7 +1571,7 @@ namespace ibe160C
 					answerReasonText = IEl.QY(answerReasonCode);
 				}
 			}
-			else if (!overwriteFile[0] && new OE(localFiles[0]).v())
+			else if (!overwriteFile[0] && new FilePath(localFiles[0]).v())
 			{
 				answerReasonCode = "13";
 				answerReasonText = "File exists and overwrite is set to false.";
@@ -1814,7 +1814,7 @@ namespace ibe160C
 
 			if (outputFile == null)
 			{
-				if (!overwrite && localFiles[0].Length > 0 && new OE(localFiles[0]).v())
+				if (!overwrite && localFiles[0].Length > 0 && new FilePath(localFiles[0]).v())
 				{
 					throw new EdiEngineException(681, "Local file exists and overwrite is set to false.");
 				}
@@ -1921,7 +1921,7 @@ namespace ibe160C
 						decryptor.BI(sourceFile);
 						decryptor.Bs(decryptedFile);
 						decryptor.v();
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = decryptedFile;
 					}
 					catch (Exception exc)
@@ -1954,7 +1954,7 @@ namespace ibe160C
 						input = null;
 						output.EV();
 						output = null;
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = decompressedFile;
 					}
 					catch (Exception exc)
@@ -2010,7 +2010,7 @@ namespace ibe160C
 						input = null;
 						output.EV();
 						output = null;
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = verifiedFile;
 					}
 					catch (Exception exc)
@@ -2052,12 +2052,12 @@ namespace ibe160C
 				{
 					if (failed)
 					{
-						if (parentClass.DQ()) new OE(sourceFile).P();
+						if (parentClass.DQ()) new FilePath(sourceFile).P();
 					}
 					else
 					{
-						if (overwrite) new OE(targetFile).P();
-						if (!wx.W(new OE(sourceFile), new OE(targetFile)))
+						if (overwrite) new FilePath(targetFile).P();
+						if (!wx.W(new FilePath(sourceFile), new FilePath(targetFile)))
 						{
 							FireError(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
 							throw new EdiEngineException(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
@@ -2177,7 +2177,7 @@ namespace ibe160C
 					outputFile.EV();
 				}
 				outputFile = null;
-				if (tempReceiveFile.Length > 0) new OE(tempReceiveFile).P();
+				if (tempReceiveFile.Length > 0) new FilePath(tempReceiveFile).P();
 			}
 			catch (Exception exc)
 			{

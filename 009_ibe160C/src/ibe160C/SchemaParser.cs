@@ -45,7 +45,7 @@ namespace ibe160C
 		private void Include(string href)
 		{
 			// An include path is resolved relative to the directory of the schema file.
-			OE file = new OE(new OE(fileName).w(), href);
+			FilePath file = new FilePath(new FilePath(fileName).w(), href);
 			string name = Iul.j(href);
 			if (name.EndsWith(".segment")) {
 				segmentParser.Parse(file.wv());

@@ -3,7 +3,7 @@ namespace ibe160C {
     internal sealed class wd {
         private System.IO.FileStream file;
 
-        public wd(OE target, string mode) {
+        public wd(FilePath target, string mode) {
             file = new System.IO.FileStream(target.ww(), mode.IndexOf('w') >= 0 ? System.IO.FileMode.OpenOrCreate : System.IO.FileMode.Open,
                 mode.IndexOf('w') >= 0 ? System.IO.FileAccess.ReadWrite : System.IO.FileAccess.Read);
         }

@@ -34,7 +34,7 @@ namespace ibe160C {
         }
 
         /// <summary>Moves a file (replacing the target); whether it was moved.</summary>
-        public static bool W(OE source, OE target) {
+        public static bool W(FilePath source, FilePath target) {
             try {
                 if (System.IO.File.Exists(target.ww())) System.IO.File.Delete(target.ww());
                 System.IO.File.Move(source.ww(), target.ww());

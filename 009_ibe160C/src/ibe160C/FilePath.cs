@@ -1,13 +1,13 @@
 namespace ibe160C {
     // A file or folder path of the engines.
-    internal sealed class OE {
+    internal sealed class FilePath {
         private string path;
 
-        public OE(string path) {
+        public FilePath(string path) {
             this.path = path;
         }
 
-        public OE(string folder, string name) {
+        public FilePath(string folder, string name) {
             this.path = System.IO.Path.Combine(folder ?? "", name);
         }
 
@@ -18,18 +18,18 @@ namespace ibe160C {
         public static char wu() { return System.IO.Path.DirectorySeparatorChar; }
 
         /// <summary>Creates a new empty temporary file in the folder (the system's when none is given).</summary>
-        public static OE A(string folder) {
-            if (string.IsNullOrEmpty(folder)) return new OE(System.IO.Path.GetTempFileName());
+        public static FilePath A(string folder) {
+            if (string.IsNullOrEmpty(folder)) return new FilePath(System.IO.Path.GetTempFileName());
             string file = System.IO.Path.Combine(folder, "tmp" + System.Guid.NewGuid().ToString("N") + ".tmp");
             System.IO.File.WriteAllBytes(file, um.X);
-            return new OE(file);
+            return new FilePath(file);
         }
 
         /// <summary>Creates a new empty file prefix*.suffix in the system's temporary folder.</summary>
-        public static OE o(string prefix, string suffix) {
+        public static FilePath o(string prefix, string suffix) {
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), prefix + System.Guid.NewGuid().ToString("N") + "." + suffix);
             System.IO.File.WriteAllBytes(file, um.X);
-            return new OE(file);
+            return new FilePath(file);
         }
 
         /// <summary>The path as given.</summary>
@@ -88,10 +88,10 @@ namespace ibe160C {
         }
 
         /// <summary>The files of the folder.</summary>
-        public OE[] wQ() {
+        public FilePath[] wQ() {
             string[] files = System.IO.Directory.Exists(path) ? System.IO.Directory.GetFiles(path) : new string[0];
-            OE[] entries = new OE[files.Length];
-            for (int i = 0; i < files.Length; i++) entries[i] = new OE(files[i]);
+            FilePath[] entries = new FilePath[files.Length];
+            for (int i = 0; i < files.Length; i++) entries[i] = new FilePath(files[i]);
             return entries;
         }
 
