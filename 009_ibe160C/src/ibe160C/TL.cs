@@ -236,7 +236,7 @@ namespace ibe160C
 				if (!(encryptionAlgorithm.Equals("1.2.840.113549.3.2") || encryptionAlgorithm.Equals("1.2.840.113549.3.4") || encryptionAlgorithm.Equals("1.3.14.3.2.7") || encryptionAlgorithm.Equals("1.2.840.113549.3.7") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.22") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.42"))) {
 					throw new EdiEngineException(194, "Unrecognized encryption algorithm.");
 				}
-				JE algorithmParams = envelopedData.v.bdg.bdf;
+				Asn1Value algorithmParams = envelopedData.v.bdg.bdf;
 				byte[] iv = null;
 				
 				int keyLenInBits = 0;

@@ -1,14 +1,14 @@
 namespace ibe160C {
     // RSAES-OAEP parameters: hash (e), mask generation (r, whose X is the hash of MGF1) and label source (D).
-    internal sealed class gS : JE {
+    internal sealed class gS : Asn1Value {
         public Alg e;
         public Mask r;
         public Alg D;
 
-        public gS(JE node) : base(node) {
+        public gS(Asn1Value node) : base(node) {
             for (int i = 0; i < m(); i++) {
-                JE field = r(i);
-                JE inner = field.At(0);
+                Asn1Value field = r(i);
+                Asn1Value inner = field.At(0);
                 if (inner == null) continue;
                 if (field.ado == 0) e = new Alg(inner);
                 else if (field.ado == 1) r = new Mask(inner);
@@ -17,10 +17,10 @@ namespace ibe160C {
         }
 
         // Mask generation function: MGF1 with its hash algorithm (X).
-        internal sealed class Mask : JE {
+        internal sealed class Mask : Asn1Value {
             public Alg X;
 
-            public Mask(JE node) : base(node) {
+            public Mask(Asn1Value node) : base(node) {
                 if (At(1) != null) X = new Alg(At(1));
             }
         }

@@ -1,16 +1,16 @@
 namespace ibe160C {
     // RC2-CBC parameters: the version (effective key bits) and the IV (M).
     internal sealed class gr {
-        public JE M;
+        public Asn1Value M;
         private int version = -1;
 
         /// <summary>Parses the parameters.</summary>
         public void x(byte[] data) {
             int pos = 0;
-            JE node = JE.Read(data, ref pos, data.Length);
+            Asn1Value node = Asn1Value.Read(data, ref pos, data.Length);
             if (node.ado == 4) { M = node; return; }
             if (node.m() > 1) {
-                JE v = node.r(0);
+                Asn1Value v = node.r(0);
                 version = 0;
                 foreach (byte b in v.adp) version = (version << 8) | b;
                 M = node.r(1);

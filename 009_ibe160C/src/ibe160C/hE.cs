@@ -1,17 +1,17 @@
 namespace ibe160C {
     // CMS SignedData: its signer infos (O, of xz), each with the certificate that matches it.
-    internal sealed class hE : JE {
-        public JE O;
+    internal sealed class hE : Asn1Value {
+        public Asn1Value O;
 
-        public hE(JE node) : base(node) {
-            JE certificates = null;
-            JE signers = null;
+        public hE(Asn1Value node) : base(node) {
+            Asn1Value certificates = null;
+            Asn1Value signers = null;
             for (int i = 0; i < m(); i++) {
-                JE field = r(i);
+                Asn1Value field = r(i);
                 if (field.tagClass == 0x80 && field.ado == 0) certificates = field;
                 else if (field.ado == 17 && i == m() - 1) signers = field;
             }
-            O = signers ?? new JE();
+            O = signers ?? new Asn1Value();
             EngineArrayList infos = new EngineArrayList();
             for (int i = 0; signers != null && i < signers.m(); i++) infos.Add(new xz(signers.r(i), certificates));
             O.adt = infos;

@@ -110,7 +110,7 @@ using System.IO;
 
                     // Reading stops once the recipient information is parsed, so any later stream
                     // content is never read.
-                    if ((_p.e.x is xJ) && ((JE)((xJ)_p.e.x).a).G) {
+                    if ((_p.e.x is xJ) && ((Asn1Value)((xJ)_p.e.x).a).G) {
                         x();
                         break;
                     }

@@ -21,10 +21,10 @@ namespace ibe160C {
             byte[] data = body.S();
             if (headers.ToLower().Contains("content-transfer-encoding: base64") || (data.Length > 0 && data[0] != 0x30 && tC.K(data, 0, data.Length))) data = Pb.U(data);
             int pos = 0;
-            JE root = JE.Read(data, ref pos, data.Length);
-            JE compressed = root.At(1) == null ? null : root.At(1).At(0);
-            JE encapsulated = compressed == null ? null : compressed.At(2);
-            JE octets = encapsulated == null || encapsulated.At(1) == null ? null : encapsulated.At(1).At(0) ?? encapsulated.At(1);
+            Asn1Value root = Asn1Value.Read(data, ref pos, data.Length);
+            Asn1Value compressed = root.At(1) == null ? null : root.At(1).At(0);
+            Asn1Value encapsulated = compressed == null ? null : compressed.At(2);
+            Asn1Value octets = encapsulated == null || encapsulated.At(1) == null ? null : encapsulated.At(1).At(0) ?? encapsulated.At(1);
             if (!root.G || octets == null) throw new tr(195, "Unable to decompress message: invalid compressed data.");
             byte[] zlib = octets.adp;
             if (zlib.Length < 2) throw new tr(195, "Unable to decompress message: no data.");

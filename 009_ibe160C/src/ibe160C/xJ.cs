@@ -1,12 +1,12 @@
 namespace ibe160C {
     // CMS EnvelopedData: recipient infos (a, of xv) and the encrypted content info (v).
-    internal sealed class xJ : JE {
-        public JE a;
+    internal sealed class xJ : Asn1Value {
+        public Asn1Value a;
         public Content v;
 
-        public xJ(JE node) : base(node) {
+        public xJ(Asn1Value node) : base(node) {
             int index = 1;
-            JE next = At(index);
+            Asn1Value next = At(index);
             if (next != null && next.tagClass == 0x80 && next.ado == 0) next = At(++index);
             if (next != null) {
                 a = next;
@@ -14,17 +14,17 @@ namespace ibe160C {
                 for (int i = 0; i < next.m(); i++) infos.Add(new xv(next.r(i)));
                 a.adt = infos;
             }
-            JE content = At(index + 1);
+            Asn1Value content = At(index + 1);
             if (content != null) v = new Content(content);
         }
 
         // EncryptedContentInfo: content type (x), algorithm (bdg) and the encrypted octets.
-        internal sealed class Content : JE {
-            public JE x;
+        internal sealed class Content : Asn1Value {
+            public Asn1Value x;
             public Alg bdg;
-            public JE content;
+            public Asn1Value content;
 
-            public Content(JE node) : base(node) {
+            public Content(Asn1Value node) : base(node) {
                 x = At(0);
                 if (At(1) != null) bdg = new Alg(At(1));
                 content = At(2);

@@ -36,7 +36,7 @@ namespace ibe160C {
         private void Parse() {
             byte[] data = buffer.S();
             int pos = 0;
-            JE root = JE.Read(data, ref pos, data.Length);
+            Asn1Value root = Asn1Value.Read(data, ref pos, data.Length);
             e = new Info(root);
             G = root.G;
             xJ enveloped = e.x as xJ;
@@ -48,14 +48,14 @@ namespace ibe160C {
         }
 
         // ContentInfo: the content type and the content (EnvelopedData xJ, SignedData hE or a plain value).
-        internal sealed class Info : JE {
-            public JE type;
-            public JE x;
+        internal sealed class Info : Asn1Value {
+            public Asn1Value type;
+            public Asn1Value x;
 
-            public Info(JE node) : base(node) {
+            public Info(Asn1Value node) : base(node) {
                 type = At(0);
-                JE wrapped = At(1);
-                JE inner = wrapped == null ? null : wrapped.At(0);
+                Asn1Value wrapped = At(1);
+                Asn1Value inner = wrapped == null ? null : wrapped.At(0);
                 if (inner == null) return;
                 if (type.p == "1.2.840.113549.1.7.3") x = new xJ(inner);
                 else if (type.p == "1.2.840.113549.1.7.2") x = new hE(inner);

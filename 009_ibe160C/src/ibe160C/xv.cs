@@ -1,14 +1,14 @@
 namespace ibe160C {
     // CMS KeyTransRecipientInfo: recipient by issuer and serial (x) or subject key id (a), the key
     // encryption algorithm (F) and the encrypted key (m).
-    internal sealed class xv : JE {
+    internal sealed class xv : Asn1Value {
         public gt x;
-        public JE a;
+        public Asn1Value a;
         public Alg F;
-        public JE m;
+        public Asn1Value m;
 
-        public xv(JE node) : base(node) {
-            JE rid = At(1);
+        public xv(Asn1Value node) : base(node) {
+            Asn1Value rid = At(1);
             if (rid != null) {
                 if (rid.tagClass == 0x80) a = rid;
                 else x = new gt(rid);

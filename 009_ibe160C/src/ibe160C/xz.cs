@@ -1,18 +1,18 @@
 namespace ibe160C {
     // CMS SignerInfo with the signer's certificate (J) found among the SignedData certificates by
     // issuer and serial number; M stays null (no other certificate reference is read).
-    internal sealed class xz : JE {
-        public JE J;
+    internal sealed class xz : Asn1Value {
+        public Asn1Value J;
         public Other M;
 
-        public xz(JE node, JE certificates) : base(node) {
-            JE sid = At(1);
+        public xz(Asn1Value node, Asn1Value certificates) : base(node) {
+            Asn1Value sid = At(1);
             if (sid == null || certificates == null) return;
             for (int i = 0; i < certificates.m(); i++) {
-                JE cert = certificates.r(i);
+                Asn1Value cert = certificates.r(i);
                 try {
                     System.Security.Cryptography.X509Certificates.X509Certificate2 x509 = new System.Security.Cryptography.X509Certificates.X509Certificate2(cert.C());
-                    JE serial = sid.At(1);
+                    Asn1Value serial = sid.At(1);
                     if (serial != null && CJ.bw(serial.adp, Pb.DG(x509.SerialNumber))) { J = cert; return; }
                     if (sid.tagClass == 0x80 && Pb.fx(Pb.DG(SubjectKeyId(x509)), sid.adp)) { J = cert; return; }
                 } catch (System.Exception) {
@@ -34,7 +34,7 @@ namespace ibe160C {
         }
 
         internal sealed class Ref {
-            public JE y;
+            public Asn1Value y;
         }
     }
 }

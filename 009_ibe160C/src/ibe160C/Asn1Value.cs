@@ -1,7 +1,7 @@
 namespace ibe160C {
     // One ASN.1 (BER/DER) value: tag, content bytes (primitive) or child values (constructed).
     // Read never fails on short data: it returns what is there with G false.
-    internal class JE {
+    internal class Asn1Value {
         /// <summary>Tag number (universal tags: 2 INTEGER, 4 OCTET STRING, 6 OID, 16 SEQUENCE, 17 SET, 30 BMPString...).</summary>
         public int ado;
         /// <summary>Tag class bits (0x00 universal, 0x80 context).</summary>
@@ -19,11 +19,11 @@ namespace ibe160C {
         /// <summary>The value's own encoding as read.</summary>
         protected internal byte[] encoding = um.X;
 
-        public JE() {
+        public Asn1Value() {
         }
 
         /// <summary>A typed view of a value read: takes over its fields.</summary>
-        protected JE(JE node) {
+        protected Asn1Value(Asn1Value node) {
             if (node == null) return;
             ado = node.ado; tagClass = node.tagClass; constructed = node.constructed; adp = node.adp; adt = node.adt; G = node.G; p = node.p; encoding = node.encoding;
         }
@@ -35,14 +35,14 @@ namespace ibe160C {
         public int m() { return adt.j(); }
 
         /// <summary>Child value i.</summary>
-        public JE r(int i) { return (JE)adt.q(i); }
+        public Asn1Value r(int i) { return (Asn1Value)adt.q(i); }
 
         /// <summary>Child value i; null when there is none.</summary>
-        public JE At(int i) { return i < adt.j() ? (JE)adt.q(i) : null; }
+        public Asn1Value At(int i) { return i < adt.j() ? (Asn1Value)adt.q(i) : null; }
 
         /// <summary>Reads one value at pos; pos moves past what was read.</summary>
-        public static JE Read(byte[] data, ref int pos, int end) {
-            JE node = new JE();
+        public static Asn1Value Read(byte[] data, ref int pos, int end) {
+            Asn1Value node = new Asn1Value();
             int start = pos;
             if (pos >= end) return node;
             int first = data[pos++];
@@ -83,7 +83,7 @@ namespace ibe160C {
                         complete = !truncated;
                         break;
                     }
-                    JE child = Read(data, ref pos, limit);
+                    Asn1Value child = Read(data, ref pos, limit);
                     node.adt.Add(child);
                     if (!child.G) break;
                     octets = octets && child.ado == 4 && child.tagClass == 0;
@@ -110,11 +110,11 @@ namespace ibe160C {
         }
 
         /// <summary>An algorithm identifier: the algorithm OID and its parameters.</summary>
-        internal sealed class Alg : JE {
-            public JE X;
-            public JE bdf;
+        internal sealed class Alg : Asn1Value {
+            public Asn1Value X;
+            public Asn1Value bdf;
 
-            public Alg(JE node) : base(node) {
+            public Alg(Asn1Value node) : base(node) {
                 X = At(0);
                 bdf = At(1);
             }
