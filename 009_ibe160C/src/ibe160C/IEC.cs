@@ -39,7 +39,7 @@ namespace ibe160C {
 		/// </summary>
 		public static string x(string name) {
 			int i;
-			ww encoder = new ww(null, new Object());
+			DataCodec encoder = new DataCodec(null, new Object());
 			encoder.m(Pb.Dy(name));
 			encoder.C(3);
 			encoder.KX(2);
@@ -134,7 +134,7 @@ namespace ibe160C {
 				}
 			}
 			
-			ww decoder = new ww(null, this);
+			DataCodec decoder = new DataCodec(null, this);
 			decoder.F(Pb.Dy(builder.H()));
 			decoder.C(3);
 			decoder.KX(1);

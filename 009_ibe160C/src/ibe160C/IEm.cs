@@ -475,7 +475,7 @@ namespace ibe160C
 			}
 			EngineStream output = encodedContent.T();
 			encodedContent.m();
-			ww encoder = new ww(null, new object());
+			DataCodec encoder = new DataCodec(null, new object());
 			encoder.H(input);
 			encoder.P(output);
 			// Transfer encoding 2 means base64 through the encoder; every other value copies the
@@ -500,7 +500,7 @@ namespace ibe160C
 			EngineStream input = encodedContent.d();
 			EngineStream output = T().T();
 			content.m();
-			ww decoder = new ww(null, new object());
+			DataCodec decoder = new DataCodec(null, new object());
 			decoder.H(input);
 			decoder.P(output);
 			// Mirrors EncodeContent: 2 is base64-decoded, anything else is copied as is.

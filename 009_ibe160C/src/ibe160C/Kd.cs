@@ -55,7 +55,7 @@ namespace ibe160C {
                 byte[] raw = content.S();
                 decoded = transfer == "base64" ? Pb.U(raw) : raw;
                 if (transfer == "quoted-printable") {
-                    ww decoder = new ww(null, null);
+                    DataCodec decoder = new DataCodec(null, null);
                     decoder.C(2);
                     decoder.F(raw);
                     decoder.KX(1);

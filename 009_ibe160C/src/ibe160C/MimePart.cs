@@ -224,7 +224,7 @@ namespace ibe160C {
         protected internal byte[] Encoded() {
             byte[] content = w();
             if (encoding == 2) return Pb.S(content, true);
-            if (encoding == 1) return ww.Q(content);
+            if (encoding == 1) return DataCodec.Q(content);
             return content;
         }
     }

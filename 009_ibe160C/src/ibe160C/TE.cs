@@ -400,7 +400,7 @@ namespace ibe160C
 
 		private String CreateBoundary() {
 			byte[] b = Pb.n(this.GetHashCode());
-			ww byteArray = new ww(null, new object());
+			DataCodec byteArray = new DataCodec(null, new object());
 			byteArray.m(b);
 			try {
 				byteArray.C(1);

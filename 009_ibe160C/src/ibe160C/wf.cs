@@ -181,7 +181,7 @@ namespace ibe160C {
             switch (transferEncoding) {
                 case "base64": return Pb.U(data);
                 case "quoted-printable":
-                    ww decoder = new ww(null, null);
+                    DataCodec decoder = new DataCodec(null, null);
                     decoder.C(2);
                     decoder.F(data);
                     decoder.KX(1);

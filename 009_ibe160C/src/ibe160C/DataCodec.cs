@@ -1,14 +1,14 @@
 namespace ibe160C {
     // Encoder/decoder of the engines. Formats (C): 1 Base64, 2 quoted-printable, 3 URL encoding,
     // 4 hex. Actions (KX): 1 decode, 2 encode. Data in and out as bytes (m/F, T/x) or streams (H, P).
-    internal sealed class ww {
+    internal sealed class DataCodec {
         private int format = 1;
         private byte[] input = um.X;
         private byte[] result = um.X;
         private EngineStream source;
         private EngineStream target;
 
-        public ww(object owner, object context) {
+        public DataCodec(object owner, object context) {
         }
 
         /// <summary>Sets the format.</summary>
