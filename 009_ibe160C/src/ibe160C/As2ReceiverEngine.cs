@@ -2592,7 +2592,7 @@ namespace ibe160C {
             if (headers == null) {
                 headers = "";
             }
-            wf receiptMime = new wf(null, adf);
+            MimeMessage receiptMime = new MimeMessage(null, adf);
             receiptMime.m(true);
             receiptMime.KU().K(new MimePart("Content-Type: text/plain", ibe160C.Pb.Dy(text)));
             receiptMime.KU().K(new MimePart("Content-Type: message/disposition-notification", ibe160C.Pb.Dy(report)));

@@ -50,7 +50,7 @@ namespace ibe160C {
         private string etag = "";
         private bool acceptAnySignerCert = false;
         private int sslAcceptServerCertType = 0;
-        private wf mimeWriter = null;
+        private MimeMessage mimeWriter = null;
         protected internal tE cqn = null;
         private string encodeToTempDir = "";
         private FilePath tempFile = null;
@@ -85,7 +85,7 @@ namespace ibe160C {
                 component = (Iuq)owner;
             }
             cpz = new Ivd(this);
-            mimeWriter = new wf(null, context);
+            mimeWriter = new MimeMessage(null, context);
             cqn = new tE(context);
             NewMessageId();
             Qh();
@@ -1861,7 +1861,7 @@ namespace ibe160C {
             EngineArrayList details = cemInfo.S();
             cemInfo.F(b);
             string xml = isRequest ? cemInfo.l() : cemInfo.q();
-            wf writer = new wf(null, new object());
+            MimeMessage writer = new MimeMessage(null, new object());
             EngineArrayList parts = writer.KU();
             writer.Bc(false);
             MimePart xmlPart = new MimePart();
@@ -1959,7 +1959,7 @@ namespace ibe160C {
             bool encrypt, sign, compress;
             tA encoder;
             MemoryOutputStream output;
-            wf writer;
+            MimeMessage writer;
             MimePart part;
             string headers;
             bool skip = cpz.m();
@@ -2079,7 +2079,7 @@ namespace ibe160C {
                 if (!skip) {
                     encoder = new tA(request, "", 1);
                     output = new MemoryOutputStream();
-                    writer = new wf(null, adf);
+                    writer = new MimeMessage(null, adf);
                     part = new MimePart();
                     part.x(2);
                     skip = !cpp.Equals("");

@@ -763,13 +763,13 @@ namespace ibe160C
   /// </summary>
   public void ParseFormData()
   	{
-			wf headerSet;
+			MimeMessage headerSet;
 
   		this.kr();
 
     		this.ResetRequestState();
 
-		headerSet = new wf(null, new object());
+		headerSet = new MimeMessage(null, new object());
 		headerSet.K(this.cyy);
 		headerSet.A(this.cyz);
 		headerSet.j();
@@ -1151,7 +1151,7 @@ namespace ibe160C
   
   public void TP()
     {
-      wf tempEntity = new wf(null, this);
+      MimeMessage tempEntity = new MimeMessage(null, this);
       MimePart part1 = new MimePart();
       string msg;
       

@@ -764,7 +764,7 @@ namespace ibe160C
 
 		private void BuildMultipartForm()
 		{
-			wf multipartForm = new wf(null, new object());
+			MimeMessage multipartForm = new MimeMessage(null, new object());
             multipartForm.Bc(false);
 			multipartForm.y(this.dontQuoteBoundary);
 			multipartForm.m(this.dontFoldHeaders);

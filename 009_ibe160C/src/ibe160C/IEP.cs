@@ -10,7 +10,7 @@ namespace ibe160C {
 		private Ivl deliveryHeader = null;
 		private IEO serviceHeader = null;
 		private tO crypto = null;
-		private wf httpEntity = null;
+		private MimeMessage httpEntity = null;
 		private IEg messageEntity = null;
 		private IEg payloadEntity = null;
 		private byte[] cryptoResult = um.X;
@@ -36,7 +36,7 @@ namespace ibe160C {
 			crypto = new tO(null, owner);
 			crypto.Bm(true);
 			crypto.y("sha-256");
-			httpEntity = new wf(null, owner);
+			httpEntity = new MimeMessage(null, owner);
 			httpEntity.m(true);
 			messageEntity = new IEg(owner);
 			messageEntity.m(true);
@@ -263,7 +263,7 @@ namespace ibe160C {
 		/// the parser reads parts by these positions
 		/// </summary>
 		private void BuildMultipartMessage() {
-			wf message = new wf(null, adf);
+			MimeMessage message = new MimeMessage(null, adf);
 			string headerId = CreateContentId("service-headers");
 			string contentId = CreateContentId("service-content");
 			MimePart preamblePart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Preamble\r\n" + "Content-Description: RosettaNet-Preamble-Header\r\n" + "Content-ID: " + CreateContentId("preamble"), 3, preambleHeader.K());
@@ -274,11 +274,11 @@ namespace ibe160C {
 			message.KU().K(deliveryPart);
 			string startId = "";
 			string description = "";
-			wf payload = message;
+			MimeMessage payload = message;
 			// With encryption on, the service parts go into a separate entity that is encrypted
 			// and then added as one part
 			if (encryptionType != 0) {
-				payload = new wf(null, adf);
+				payload = new MimeMessage(null, adf);
 			}
 			// The start parameter points at the first part of the payload container: the service
 			// header when the type is 2, otherwise the content ID
@@ -483,7 +483,7 @@ namespace ibe160C {
 			if (headerEnd < 0) {
 				throw new EdiEngineException(3005, "Cannot find mime header: Invalid MIME.");
 			}
-			wf entity = new wf(null, adf);
+			MimeMessage entity = new MimeMessage(null, adf);
 			entity.K(Pb.W(content, 0, headerEnd));
 			entity.A(Pb.fo(Pb.fE(content, headerEnd + 4), base.U.d()));
 			entity.j();
@@ -506,7 +506,7 @@ namespace ibe160C {
 		}
 		private void BuildObject() {
 			ByteBuffer writer = new ByteBuffer();
-			wf message = new wf(null, adf);
+			MimeMessage message = new MimeMessage(null, adf);
 			MimePart preamblePart = new MimePart("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
 			MimePart headerPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
 			MimePart contentPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-content\"\r\n" + "Content-Description: Service content of business message", 3, Pb.Dy(serviceContent));

@@ -1,6 +1,6 @@
 namespace ibe160C {
 	// MIME entity whose parts are created as attachment parts
-	internal sealed class IEg: wf {
+	internal sealed class IEg: MimeMessage {
 		/// <summary>
 		/// Parts made while parsing become attachment objects, so the service header can read them
 		/// as attachments
@@ -11,7 +11,7 @@ namespace ibe160C {
 		/// entity
 		/// </summary>
 		protected internal override MimePart Ez() {
-			return new IEq(false, (wf)this);
+			return new IEq(false, (MimeMessage)this);
 		}
 	}
 }

@@ -4,7 +4,7 @@ namespace ibe160C {
 		private string description = "";
 		private string contentId = "";
 		private string targetDirectory = "";
-		public IEq(bool parsed, wf owner): base(parsed, owner) { }
+		public IEq(bool parsed, MimeMessage owner): base(parsed, owner) { }
 		/// <summary>
 		/// Each shorter constructor passes empty strings for the missing fields, so an empty
 		/// description, content ID or type is the default

@@ -175,7 +175,7 @@ namespace ibe160C {
     public void S(bool asMime, bool sign) {
       ByteBuffer buffer = new ByteBuffer();
       byte[] plain, encrypted;
-      wf multipart;
+      MimeMessage multipart;
       // Headers are only protected in MIME mode. Raw output covers the data alone.
       if (includeHeadersInEncryption && asMime) {
         buffer.d(ibe160C.Pb.DS(messageHeaders));
@@ -186,7 +186,7 @@ namespace ibe160C {
       // Mode 0 routes through the reflected provider. Any other value uses the built-in engine.
       encrypted = (providerMode == 0?ProviderEncrypt(plain,sign):EngineEncrypt(plain,sign));
       if (asMime) {
-        multipart = new wf(null,this);
+        multipart = new MimeMessage(null,this);
         multipart.Bc(false);
         multipart.y(omitBoundaryQuotes);
         multipart.Z(headerOption);
@@ -209,7 +209,7 @@ namespace ibe160C {
     public void tk(bool asMime) {
       ByteBuffer buffer = new ByteBuffer();
       byte[] content, signature;
-      wf multipart;
+      MimeMessage multipart;
       if (includeHeadersInSignature && asMime) {
         buffer.d(ibe160C.Pb.DS(messageHeaders));
         buffer.d(ibe160C.um.acy);
@@ -218,7 +218,7 @@ namespace ibe160C {
       content = buffer.S();
       signature = (providerMode == 0?this.ProviderSign(content):this.EngineSign(content));
       if (asMime) {
-        multipart = new wf(null,this);
+        multipart = new MimeMessage(null,this);
         multipart.Bc(false);
         multipart.y(omitBoundaryQuotes);
         multipart.Z(headerOption);
@@ -243,7 +243,7 @@ namespace ibe160C {
         encrypted = messageData;
       }
        else {
-        wf mime = new wf(null,this);
+        MimeMessage mime = new MimeMessage(null,this);
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
         mime.K(messageHeaders);
@@ -261,10 +261,10 @@ namespace ibe160C {
       byte[] signature = null;
       byte[] signedContent = null;
       try {
-        wf mime;
+        MimeMessage mime;
         string partHeaders;
         ByteBuffer buffer;
-        mime = new wf(null,this);
+        mime = new MimeMessage(null,this);
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
         // Checked before parsing, so unsigned input fails early with a clear message.

@@ -1,6 +1,6 @@
 namespace ibe160C {
 internal sealed class Ifg:
-	wf    
+	MimeMessage    
 {
     public Ifg(object license): base(null, license)
     {

@@ -93,7 +93,7 @@ namespace ibe160C
             this.messageData = oaMessageData;
 
             // Parse the MIME structure.
-            wf mimeParser = new wf(null, new object());
+            MimeMessage mimeParser = new MimeMessage(null, new object());
             // The parser's own rendering replaces the stored message text after parsing.
             mimeParser.K(this.mimeMessage);
             mimeParser.A(this.messageData);

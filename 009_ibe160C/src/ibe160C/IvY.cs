@@ -4,7 +4,7 @@ namespace ibe160C {
 	/// keeps the base default otherwise.
 	/// </summary>
 	internal sealed class IvY : MimePart {
-		public IvY(bool flag, wf settings) : base(flag, settings) {
+		public IvY(bool flag, MimeMessage settings) : base(flag, settings) {
 		}
 		
 		public IvY() : this("", "", "") {

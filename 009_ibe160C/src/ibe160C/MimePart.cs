@@ -17,7 +17,7 @@ namespace ibe160C {
         private byte[] data;
         private EngineStream input;
         private EngineStream output;
-        protected wf owner;
+        protected MimeMessage owner;
 
         /// <summary>The part's bytes as they stood in the parsed message (headers and content).</summary>
         protected internal byte[] raw = um.X;
@@ -25,7 +25,7 @@ namespace ibe160C {
         /// <summary>The header fields of the part (HeaderField), as parsed.</summary>
         public EngineArrayList M = new EngineArrayList();
 
-        /// <summary>The flag the part was made with (MimePart(bool, wf)).</summary>
+        /// <summary>The flag the part was made with (MimePart(bool, MimeMessage)).</summary>
         protected internal bool O;
 
         /// <summary>The file name of the part.</summary>
@@ -37,7 +37,7 @@ namespace ibe160C {
         public MimePart() {
         }
 
-        public MimePart(bool parsed, wf owner) {
+        public MimePart(bool parsed, MimeMessage owner) {
             O = parsed;
             this.owner = owner;
         }

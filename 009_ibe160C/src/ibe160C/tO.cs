@@ -109,7 +109,7 @@ namespace ibe160C {
 
 		protected internal CertificateObject bru = null;
 
-		protected internal wf brr = null;
+		protected internal MimeMessage brr = null;
 
 		protected internal System.Collections.Hashtable brw = new System.Collections.Hashtable();
 
@@ -144,7 +144,7 @@ namespace ibe160C {
 				owner = (Kt)parent;
 			}
 
-			brr = new wf(null, settings);
+			brr = new MimeMessage(null, settings);
 			om();
 			wx.M(brw, "1.2.840.113549.1.9.1", "E");
 			wx.M(brw, "2.5.4.3", "CN");

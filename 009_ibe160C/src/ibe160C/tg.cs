@@ -82,7 +82,7 @@ namespace ibe160C {
             byte[] content;
             System.Security.Cryptography.Pkcs.SignedCms cms;
             if (type.ToLower().IndexOf("multipart/signed") >= 0) {
-                wf parser = new wf(null, null);
+                MimeMessage parser = new MimeMessage(null, null);
                 parser.K(headers);
                 parser.A(data);
                 parser.j();

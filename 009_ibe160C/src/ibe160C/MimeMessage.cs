@@ -1,7 +1,7 @@
 namespace ibe160C {
     // MIME message: parses a message (headers + body) into its parts, and writes parts into a
     // message (one part: the part itself; more: multipart/mixed with a boundary).
-    internal class wf : um {
+    internal class MimeMessage : um {
         private string headers = "";
         private byte[] body = um.X;
         private bool bodyIsPath;
@@ -18,7 +18,7 @@ namespace ibe160C {
         private string multipartType = "multipart/mixed";
         private string typeParameters = "";
 
-        public wf(object owner, object context) : base(context) {
+        public MimeMessage(object owner, object context) : base(context) {
         }
 
         /// <summary>A new part for the parser to fill.</summary>
