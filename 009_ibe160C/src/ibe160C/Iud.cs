@@ -243,7 +243,7 @@ namespace ibe160C
         if ((this.S()) && ((c == '\r') || (c == '\n')))
         {
           if (this.syntax.pg() == 0)
-            ((ICm)this.syntax).i(true);
+            ((X12StandardHandler)this.syntax).i(true);
 
           // Drops the line break itself so it is not parsed as part of the header.
           this.headerBuffer.H(this.headerBuffer.U() - 1);

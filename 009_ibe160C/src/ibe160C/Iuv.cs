@@ -264,13 +264,13 @@ namespace ibe160C {
 		}
 
 		public void q(int type) {
-			ICm x12Handler;
+			X12StandardHandler x12Handler;
 			bool notMatched;
 			notMatched = !(type == 0);
 			if (!notMatched) {
-				handler = new ICm(x12Flag);
+				handler = new X12StandardHandler(x12Flag);
 				handler.QY(base.m());
-				x12Handler = (ICm) handler;
+				x12Handler = (X12StandardHandler) handler;
 				x12Handler.S(false);
 			}
 			else {

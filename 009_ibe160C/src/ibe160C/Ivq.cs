@@ -30,7 +30,7 @@ namespace ibe160C {
 		
 		private IJg schemas = new IJg();
 		
-		private EdiStandardHandler parser = new ICm();
+		private EdiStandardHandler parser = new X12StandardHandler();
 		
 		public Ivq(object owner) : base(owner) {
 		}
@@ -52,7 +52,7 @@ namespace ibe160C {
 			this.ediStandard = standard;
 			switch (this.ediStandard) {
 			case 0:
-				this.parser = new ICm(this.repetitionSeparator);
+				this.parser = new X12StandardHandler(this.repetitionSeparator);
 				this.parser.QY(this.checkQualifiers);
 				break;
 			case 1:
@@ -102,7 +102,7 @@ namespace ibe160C {
 		public void SetRepetitionSeparator(bool value) {
 			this.repetitionSeparator = value;
 			if (this.ediStandard == 0) {
-				ICm x12Parser = (ICm)this.parser;
+				X12StandardHandler x12Parser = (X12StandardHandler)this.parser;
 				x12Parser.w(value);
 			}
 			if (this.ediStandard == 2) {

@@ -429,7 +429,7 @@ namespace ibe160C
 			}
 			else if (this.componentType == 1)	// interchange
 			{
-                ICm x = new ICm();
+                X12StandardHandler x = new X12StandardHandler();
 				x.QN(this.delimiters);
 			}
 			else if (this.componentType == 2)	// schema

@@ -2,7 +2,7 @@ namespace ibe160C {
     // X12 standard of the EDI parser: ISA/GS/ST envelopes. The ISA header has fixed widths, so its
     // delimiters are read by position: element separator at 3, repetition separator (ISA11, from
     // version 00402 on) at 82, component separator at 104 and segment terminator at 105.
-    internal sealed class ICm : EdiStandardHandler {
+    internal sealed class X12StandardHandler : EdiStandardHandler {
         private bool repetitionSeparator = true;
         private bool strict;
         private IuE headerParser = new IuE();
@@ -11,13 +11,13 @@ namespace ibe160C {
         private EdifactSegment ge = new EdifactSegment();
         private EdifactSegment iea = new EdifactSegment();
 
-        public ICm() {
+        public X12StandardHandler() {
             p = new string[] { "ISA", "GS", "ST", "SE", "GE", "IEA" };
             headerParser.e(null);
             BuildSegments();
         }
 
-        public ICm(bool repetitionSeparator) : this() {
+        public X12StandardHandler(bool repetitionSeparator) : this() {
             this.repetitionSeparator = repetitionSeparator;
         }
 
