@@ -79,11 +79,11 @@ namespace ibe160C
 		public override XmlElementNode pc()
 		{
 			EngineArrayList attributes = new EngineArrayList();
-			attributes.Add(IfI.r("name", base.o()));
-			attributes.Add(IfI.r("docType", GetDocType()));
-			attributes.Add(IfI.r("specName", GetSpecName()));
-			attributes.Add(IfI.r("version", GetVersion()));
-			XmlElementNode node = IfI.K("ts", attributes, "");
+			attributes.Add(XmlNodeFactory.r("name", base.o()));
+			attributes.Add(XmlNodeFactory.r("docType", GetDocType()));
+			attributes.Add(XmlNodeFactory.r("specName", GetSpecName()));
+			attributes.Add(XmlNodeFactory.r("version", GetVersion()));
+			XmlElementNode node = XmlNodeFactory.K("ts", attributes, "");
 			this.pE(node);
 			return node;
 		}

@@ -148,11 +148,11 @@ namespace ibe160C
 		public override XmlElementNode pc()
 		{
 			EngineArrayList attributes = new EngineArrayList();
-			attributes.Add(IfI.r("tag", ps()));
-			attributes.Add(IfI.r("name", base.o()));
-			attributes.Add(IfI.P("minOccurs", base.v()));
-			attributes.Add(IfI.P("maxOccurs", C()));
-			XmlElementNode node = IfI.K("seg", attributes, "");
+			attributes.Add(XmlNodeFactory.r("tag", ps()));
+			attributes.Add(XmlNodeFactory.r("name", base.o()));
+			attributes.Add(XmlNodeFactory.P("minOccurs", base.v()));
+			attributes.Add(XmlNodeFactory.P("maxOccurs", C()));
+			XmlElementNode node = XmlNodeFactory.K("seg", attributes, "");
 			for (int i = 0; i < GetElementCount(); i++)
 			{
 				IvA element = GetElement(i);

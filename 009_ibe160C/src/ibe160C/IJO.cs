@@ -189,16 +189,16 @@ namespace ibe160C
 		{
 			EngineArrayList children = new EngineArrayList();
 			
-			children.Add(IfI.r("name", K()));
-			children.Add(IfI.P("type", U()));
-			children.Add(IfI.P("minLen", b()));
-			children.Add(IfI.P("maxLen", Qt()));
-			children.Add(IfI.P("minOccurs", base.F()));
-			children.Add(IfI.P("maxOccurs", base.U()));
+			children.Add(XmlNodeFactory.r("name", K()));
+			children.Add(XmlNodeFactory.P("type", U()));
+			children.Add(XmlNodeFactory.P("minLen", b()));
+			children.Add(XmlNodeFactory.P("maxLen", Qt()));
+			children.Add(XmlNodeFactory.P("minOccurs", base.F()));
+			children.Add(XmlNodeFactory.P("maxOccurs", base.U()));
 			// The codes are joined with '\0', matching the separator b(string) splits on.
-			children.Add(IfI.r("enum", G('\0')));
+			children.Add(XmlNodeFactory.r("enum", G('\0')));
 
-			return IfI.K("sde", children, "");		
+			return XmlNodeFactory.K("sde", children, "");		
 		}
 	}
 }

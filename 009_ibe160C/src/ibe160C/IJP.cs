@@ -70,7 +70,7 @@ public void U(Ivh container, int index, String tag, int position, Ivw handler) {
 
 public XmlElementNode F() {
     EngineArrayList attributes = new EngineArrayList();
-    attributes.Add((Object) IfI.P("valType", b()));
+    attributes.Add((Object) XmlNodeFactory.P("valType", b()));
     String list = "";
     int index = 0;
     for(index = 0; index < subjects.j(); index++){
@@ -81,10 +81,10 @@ public XmlElementNode F() {
             list = list + ",";
         }
     }
-    attributes.Add((Object) IfI.r("subjects", list));
+    attributes.Add((Object) XmlNodeFactory.r("subjects", list));
 
     // Create XML object
-    return IfI.K("relVal", attributes, "");
+    return XmlNodeFactory.K("relVal", attributes, "");
 }
 
 private void CheckOneOrNone(Ivh container, int index, String tag, int position, Ivw handler) {

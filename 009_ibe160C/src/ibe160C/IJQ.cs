@@ -33,10 +33,10 @@ internal sealed class IJq : IlP
         EngineArrayList attributes = new EngineArrayList();
         // Written as a "loop" element with its name and occurrence bounds as attributes, then its
         // children are added.
-        attributes.Add((Object) IfI.r("name", o()));
-        attributes.Add((Object) IfI.P("minOccurs", this.v()));
-        attributes.Add((Object) IfI.P("maxOccurs", C()));
-        XmlElementNode node = IfI.K("loop", attributes, "");
+        attributes.Add((Object) XmlNodeFactory.r("name", o()));
+        attributes.Add((Object) XmlNodeFactory.P("minOccurs", this.v()));
+        attributes.Add((Object) XmlNodeFactory.P("maxOccurs", C()));
+        XmlElementNode node = XmlNodeFactory.K("loop", attributes, "");
         pE(node);
         return node;
     }

@@ -54,10 +54,10 @@ namespace ibe160C
         {
             // The attributes are added in a fixed order: name, minOccurs, maxOccurs.
             EngineArrayList oaAttributes = new EngineArrayList();
-            oaAttributes.Add(IfI.r("name", this.o()));
-            oaAttributes.Add(IfI.P("minOccurs", this.v()));
-            oaAttributes.Add(IfI.P("maxOccurs", this.C()));
-            XmlElementNode result = IfI.K("loop", oaAttributes, "");
+            oaAttributes.Add(XmlNodeFactory.r("name", this.o()));
+            oaAttributes.Add(XmlNodeFactory.P("minOccurs", this.v()));
+            oaAttributes.Add(XmlNodeFactory.P("maxOccurs", this.C()));
+            XmlElementNode result = XmlNodeFactory.K("loop", oaAttributes, "");
             // ...the sub-items.
             this.pE(result);
             return result;

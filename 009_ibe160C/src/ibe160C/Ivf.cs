@@ -122,10 +122,10 @@ namespace ibe160C
 
 		public override XmlElementNode QL() {
 			EngineArrayList attributes = new EngineArrayList();
-			attributes.Add(IfI.r("name", this.K()));
-			attributes.Add(IfI.P("minOccurs", this.F()));
-			attributes.Add(IfI.P("maxOccurs", this.U()));
-			XmlElementNode element = IfI.K("cde", attributes, "");
+			attributes.Add(XmlNodeFactory.r("name", this.K()));
+			attributes.Add(XmlNodeFactory.P("minOccurs", this.F()));
+			attributes.Add(XmlNodeFactory.P("maxOccurs", this.U()));
+			XmlElementNode element = XmlNodeFactory.K("cde", attributes, "");
 			int i = 0;
 			while (i < this.b())
 			{

@@ -2,7 +2,7 @@ namespace ibe160C {
 	#region XmlNodeFactory
 
 	// Internal library for shortcuts
-	internal sealed partial class IfI
+	internal sealed partial class XmlNodeFactory
 	{
 		public static qx CreateAttribute(string name, string value)
 		{
