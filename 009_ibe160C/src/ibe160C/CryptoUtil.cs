@@ -4,7 +4,7 @@ namespace ibe160C {
 	#region CryptoUtil
 
 	// internal class that implements utility methods
-	internal sealed partial class IAh
+	internal sealed partial class CryptoUtil
 	{
 		public static void AppendRandomBytes(TextValue buffer, int count)
 		{

@@ -39,7 +39,7 @@ namespace ibe160C {
     }
 
     // The short name of the crypto helpers' AppendHex.
-    internal sealed partial class IAh {
+    internal sealed partial class CryptoUtil {
         public static void d(byte[] data, int length, TextValue result) { AppendHex(data, length, result); }
     }
 }

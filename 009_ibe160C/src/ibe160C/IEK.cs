@@ -2044,7 +2044,7 @@ namespace ibe160C {
             }
             TextValue result = new TextValue ();
             byte[] data = Pb.j(value);
-            IAh.d(data, data.Length, result);
+            CryptoUtil.d(data, data.Length, result);
             return result.x();
         }
 
