@@ -141,7 +141,7 @@ internal sealed class IJg : uK
 
     
     public void v(String path){
-        Ifb loader = new Ifb();
+        SpecificationCompiler loader = new SpecificationCompiler();
         EdifactMessageDescriptor schema = loader.b(path);
         schemas.Add((Object) schema);
         AddKey(schema);
@@ -216,7 +216,7 @@ internal sealed class IJg : uK
     }
 
     public void G(EngineStream stream){
-        Ifb loader = new Ifb();
+        SpecificationCompiler loader = new SpecificationCompiler();
         EdifactMessageDescriptor schema = loader.A(stream);
         // Stream loaders add the key before the schema; path loaders do the reverse. Either way,
         // both lists stay aligned.

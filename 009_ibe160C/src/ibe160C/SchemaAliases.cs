@@ -69,7 +69,7 @@ namespace ibe160C {
     }
 
     // Loader of schemas in the specification XML form (SpecificationCompiler.cs).
-    internal sealed partial class Ifb {
+    internal sealed partial class SpecificationCompiler {
         public EdifactMessageDescriptor b(string input) { return Compile(input); }
         public EdifactMessageDescriptor A(EngineStream input) { return Compile(input); }
     }

@@ -6,7 +6,7 @@ namespace ibe160C {
 	// Internal class to process the parsed XML document to generate EDIPart object hierarchy.
 	// The utility uses top-down algorithm, i.e., top-level element is always compiled first,
 	// and then the lower-level parts.
-	internal sealed partial class Ifb : uK
+	internal sealed partial class SpecificationCompiler : uK
 	{
 		// Parse from a string
 		public EdifactMessageDescriptor Compile(string input)
