@@ -164,7 +164,7 @@ internal sealed class IJg : uK
     }
 
     public void d(String path){
-        IAd loader = new IAd();
+        SchemaCompiler loader = new SchemaCompiler();
         EdifactMessageDescriptor schema = loader.P(path);
         schemas.Add((Object) schema);
         AddKey(schema);

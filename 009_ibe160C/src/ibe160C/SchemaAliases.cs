@@ -64,7 +64,7 @@ namespace ibe160C {
     }
 
     // Loader of XML schemas with Include'd segment and code list files (SchemaCompiler.cs).
-    internal sealed partial class IAd {
+    internal sealed partial class SchemaCompiler {
         public EdifactMessageDescriptor P(string fileName) { return Compile(fileName); }
     }
 

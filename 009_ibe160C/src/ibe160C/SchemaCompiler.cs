@@ -5,7 +5,7 @@ namespace ibe160C {
 	#region SchemaCompiler
 
 	// internal class to interpret an XML document to EDIPart object hierarchy
-	internal sealed partial class IAd : uK
+	internal sealed partial class SchemaCompiler : uK
 	{
 		public EdifactMessageDescriptor Compile(string fileName)
 		{
