@@ -1,4 +1,3 @@
-using EdiQualifier = ibe160C.ICY;
 namespace ibe160C
 {
 	/// <summary>

@@ -5,7 +5,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXQualifier.
 	/// </summary>
-	internal sealed partial class ICY : uK
+	internal sealed partial class EdiQualifier : uK
 	{
 		/// <summary>
 		/// Kind code from ParseKind, 0 when the letter or digit is not recognized.
@@ -15,7 +15,7 @@ namespace ibe160C
 		// Lists
 		private EngineArrayList values = new EngineArrayList();
 
-		public ICY()
+		public EdiQualifier()
 		{
 			kind = 0;
 		}

@@ -300,7 +300,7 @@ IJS composite;
 EngineArrayList components;
 string[] token = new string[1];
 int[] ordinal, buffer;
-ICY rule;
+EdiQualifier rule;
 string note;
 number = reader.v();
 reader.S(number, "Composite Number");
@@ -337,8 +337,8 @@ return (composite);
 /// A 'D' rule takes a name and text up to ')'. Other accepted kind characters take text from y(1).
 /// Anything else returns null and ends the rule list.
 /// </summary>
-public static ICY l(ICw reader) {
-ICY rule = new ICY();
+public static EdiQualifier l(ICw reader) {
+EdiQualifier rule = new EdiQualifier();
 char kind = reader.e();
 string name, text;
 if (kind == 'D') {
@@ -359,7 +359,7 @@ ICJ segment;
 EngineArrayList components;
 string[] token = new string[1];
 int[] ordinal, buffer;
-ICY rule;
+EdiQualifier rule;
 string note;
 number = reader.v();
 reader.S(number, "Composite Number");

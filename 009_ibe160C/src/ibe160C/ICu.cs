@@ -125,7 +125,7 @@ segment.d(element);
 }
 EngineArrayList rules = definition.F();
 for (index = 0; index < rules.j(); ++index) {
-ICY rule = (ICY) rules.T(index);
+EdiQualifier rule = (EdiQualifier) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, segment.ps());
 segment.m(condition);
 }
@@ -216,7 +216,7 @@ return ICE.H(text);
 }
 return emptyUsages;
 }
-private IJP CreateRule(ICY rule, ICb schema, string prefix) {
+private IJP CreateRule(EdiQualifier rule, ICb schema, string prefix) {
 IJP condition = new IJP();
 condition.A(MapRuleType(rule.P()));
 for (int index = 0; index < rule.l(); ++index) {
@@ -290,7 +290,7 @@ composite.m((IJO) this.CreateElement(Iul.e(composite.K(), index + 1), schema.n(p
 }
 EngineArrayList rules = definition.S();
 for (index = 0; index < rules.j(); ++index) {
-ICY rule = (ICY) rules.T(index);
+EdiQualifier rule = (EdiQualifier) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, component.C());
 composite.o(condition);
 }

@@ -49,7 +49,7 @@ namespace ibe160C
         }
 
         /// <summary>Appends a member to the list of members in the IBEDataSegment</summary>
-		public void U(ICY dataElem) 
+		public void U(EdiQualifier dataElem) 
 		{
 			members.Add(dataElem);
 		}

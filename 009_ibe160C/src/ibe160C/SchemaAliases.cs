@@ -23,7 +23,7 @@ namespace ibe160C {
     }
 
     // Rule of an SEF segment (EdiQualifier.cs).
-    internal sealed partial class ICY {
+    internal sealed partial class EdiQualifier {
         public void P(string code, string data) { Parse(code, data); }
         public int P() { return GetKind(); }
         public int l() { return GetValueCount(); }
@@ -33,7 +33,7 @@ namespace ibe160C {
     // Segment definition of an SEF schema (EdiContainer.cs).
     internal sealed partial class ICJ {
         public string b() { return GetName(); }
-        public void A(ICY rule) { AddQualifier(rule); }
+        public void A(EdiQualifier rule) { AddQualifier(rule); }
         public EngineArrayList F() { return GetQualifiers(); }
         public EngineArrayList U() { return GetItems(); }
         public EngineArrayList K() { return GetReferences(); }
