@@ -3,7 +3,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIContainer.
 	/// </summary>
-	internal sealed partial class ICJ : uK
+	internal sealed partial class EdiContainer : uK
 	{
 		/// <summary>
 		/// Named group of items, qualifiers and string references; the name stays empty unless the
@@ -14,11 +14,11 @@ namespace ibe160C
 		private EngineArrayList qualifiers = new EngineArrayList();
 		private EngineArrayList references = new EngineArrayList();
 
-		public ICJ()
+		public EdiContainer()
 		{
 		}
 
-		public ICJ(string name)
+		public EdiContainer(string name)
 		{
 			this.name = name;
 		}

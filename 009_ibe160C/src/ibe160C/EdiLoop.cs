@@ -3,7 +3,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXLoop.
 	/// </summary>
-	internal sealed partial class ICn : uK
+	internal sealed partial class EdiLoop : uK
 	{
 		/// <summary>
 		/// Loop of segments keyed by an identifier, which stays empty when the default constructor
@@ -12,11 +12,11 @@ namespace ibe160C
 		public string identifier = "";
 		public EngineArrayList segments = new EngineArrayList();
 
-		public ICn()
+		public EdiLoop()
 		{
 		}
 
-		public ICn(string identifier)
+		public EdiLoop(string identifier)
 		{
 			this.identifier = identifier;
 		}

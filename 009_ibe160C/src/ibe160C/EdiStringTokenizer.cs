@@ -3,26 +3,26 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXStringTokenizer.
 	/// </summary>
-	internal sealed partial class ICw : uK
+	internal sealed partial class EdiStringTokenizer : uK
 	{
 		private int position;
 		private string text = "";
 		private int line;
 
-		public ICw()
+		public EdiStringTokenizer()
         {
 			position = 0;
             line = 0;
         }
 
-        public ICw(string text)
+        public EdiStringTokenizer(string text)
         {
             this.text = text;
 			position = 0;
             line = 0;
         }
 
-        public ICw(string text, int line)
+        public EdiStringTokenizer(string text, int line)
         {
             this.text = text;
 			position = 0;

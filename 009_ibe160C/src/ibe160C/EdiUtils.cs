@@ -5,7 +5,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXUtils.
 	/// </summary>
-	internal sealed partial class ICq : uK
+	internal sealed partial class EdiUtils : uK
 	{
 		/// <summary>
 		/// A colon at index 0 does not count, so the part before it must be non-empty.

@@ -9,7 +9,7 @@ public ICE() {
 /// comma separators are checked with i, which raises a parse error through the reader when they do
 /// not match.
 /// </summary>
-public static IJd y(ICw reader) {
+public static IJd y(EdiStringTokenizer reader) {
 string number;
 string dataType;
 string minText, maxText;
@@ -33,7 +33,7 @@ return (new IJd(number, dataType, minLength, maxLength));
 /// followed by ':' is joined with the next token as "a:b", and the token after that is skipped. One
 /// or more bracketed code sets follow.
 /// </summary>
-public static IJK S(ICw reader) {
+public static IJK S(EdiStringTokenizer reader) {
 string number, next;
 IJK element;
 IJr codeSet;
@@ -82,7 +82,7 @@ return (element);
 /// Parses one "[ ... ]" code set. token is a one-slot array so the caller sees the token left after
 /// the set and after any "+" place entries.
 /// </summary>
-public static IJr T(ICw reader, string[] token) {
+public static IJr T(EdiStringTokenizer reader, string[] token) {
 bool inGroup, isRange;
 string peek, rangeEnd;
 IJr codeSet = new IJr();
@@ -151,7 +151,7 @@ codeSet.v(b(reader, token));
 }
 return (codeSet);
 }
-public static IJt b(ICw reader, string[] token) {
+public static IJt b(EdiStringTokenizer reader, string[] token) {
 IJt place = new IJt();
 reader.i(token[0], "+");
 token[0] = reader.v();
@@ -202,7 +202,7 @@ token[0] = reader.v();
 }
 return (place);
 }
-public static IJz C(ICw reader, int[] ordinal) {
+public static IJz C(EdiStringTokenizer reader, int[] ordinal) {
 IJz component = new IJz();
 bool hasRequirement, hasOrdinal;
 string token = reader.v();
@@ -272,7 +272,7 @@ return null;
 /// Reads components until a token that is neither '[' nor '{'. That token is left in token[0] for
 /// the caller. "{n ...}" appends the enclosed components n times, so n=0 drops them.
 /// </summary>
-public static void x(ICw reader, EngineArrayList list, string[] token, int[] ordinal) {
+public static void x(EdiStringTokenizer reader, EngineArrayList list, string[] token, int[] ordinal) {
 EngineArrayList repeated;
 int count, i, k;
 while (true) {
@@ -294,7 +294,7 @@ break;
 }
 }
 }
-public static IJS b(ICw reader) {
+public static IJS b(EdiStringTokenizer reader) {
 string number;
 IJS composite;
 EngineArrayList components;
@@ -337,7 +337,7 @@ return (composite);
 /// A 'D' rule takes a name and text up to ')'. Other accepted kind characters take text from y(1).
 /// Anything else returns null and ends the rule list.
 /// </summary>
-public static EdiQualifier l(ICw reader) {
+public static EdiQualifier l(EdiStringTokenizer reader) {
 EdiQualifier rule = new EdiQualifier();
 char kind = reader.e();
 string name, text;
@@ -353,9 +353,9 @@ return (rule);
 }
 return null;
 }
-public static ICJ i(ICw reader) {
+public static EdiContainer i(EdiStringTokenizer reader) {
 string number;
-ICJ segment;
+EdiContainer segment;
 EngineArrayList components;
 string[] token = new string[1];
 int[] ordinal, buffer;
@@ -363,7 +363,7 @@ EdiQualifier rule;
 string note;
 number = reader.v();
 reader.S(number, "Composite Number");
-segment = new ICJ(number);
+segment = new EdiContainer(number);
 reader.i(reader.v(), "=");
 components = segment.U();
 buffer = new int[1];
@@ -392,10 +392,10 @@ segment.w(note);
 }
 return (segment);
 }
-public static ICC m(ICw reader, int[] ordinal) {
+public static SegmentContainer m(EdiStringTokenizer reader, int[] ordinal) {
 bool hasRequirement, hasOrdinal;
 string token;
-ICC segment = new ICC();
+SegmentContainer segment = new SegmentContainer();
 token = reader.v();
 if (reader.x(token, "[")) {
 token = reader.v();
@@ -455,9 +455,9 @@ return null;
 /// and "+n"/"-n" change it), so positions run 10, 20, 30 by default. '}' or end of input closes the
 /// current level.
 /// </summary>
-public static void W(ICw reader, EngineArrayList list, string[] token, int[] position, int[] step, int[] ordinal) {
+public static void W(EdiStringTokenizer reader, EngineArrayList list, string[] token, int[] position, int[] step, int[] ordinal) {
 ICf loop;
-ICC segment;
+SegmentContainer segment;
 while (true) {
 token[0] = reader.v();
 if (reader.x(token[0], "^")) {
@@ -502,15 +502,15 @@ list.Add(segment);
 }
 }
 }
-public static ICn m(ICw reader) {
+public static EdiLoop m(EdiStringTokenizer reader) {
 string name;
-ICn set;
+EdiLoop set;
 int[] position, step, ordinal;
 EngineArrayList list;
 string[] token;
 name = reader.v();
 reader.S(name, "Set Name");
-set = new ICn(name);
+set = new EdiLoop(name);
 reader.i(reader.v(), "=");
 position = new int[1];
 step = new int[1];
@@ -523,7 +523,7 @@ return (set);
 }
 public static EngineArrayList H(string text) {
 EngineArrayList list = new EngineArrayList();
-ICw reader = new ICw(text);
+EdiStringTokenizer reader = new EdiStringTokenizer(text);
 while (true) {
 ICv usage = ParseUsage(reader);
 if (usage == null) break;
@@ -531,7 +531,7 @@ list.Add(usage);
 }
 return (list);
 }
-private static ICv ParseUsage(ICw reader) {
+private static ICv ParseUsage(EdiStringTokenizer reader) {
 string token = reader.v();
 char kind = '\0', requirement = '\0';
 int minLength, maxLength, repeat, usageIndex;
@@ -570,7 +570,7 @@ usageIndex = Iul.v(reader.v());
 }
 return (new ICv(kind, requirement, minLength, maxLength, repeat, usageIndex));
 }
-public static ICI P(ICw reader, int kind) {
+public static ICI P(EdiStringTokenizer reader, int kind) {
 string location = reader.H(',');
 reader.S(location, "WHERE the text is");
 string value = reader.H(',').Trim();

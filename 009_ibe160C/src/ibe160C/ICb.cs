@@ -65,7 +65,7 @@ namespace ibe160C
 			return transSetLoops;
 		}
 
-		public void m(ICn tSLI) 
+		public void m(EdiLoop tSLI) 
 		{
 			// wx.M stores the value under its name, so whether a later entry with the same name
 			// replaces an earlier one depends on wx.M.
@@ -73,14 +73,14 @@ namespace ibe160C
 		}
 
 		//TranSetRules table member referenced by runtime
-		public void P(ICJ tSMI) 
+		public void P(EdiContainer tSMI) 
 		{
 			wx.M(transSetRules, tSMI.b(), tSMI);
 		}
 
-		public ICJ S(string tSN) 
+		public EdiContainer S(string tSN) 
 		{
-			return (ICJ) wx.M(transSetRules, tSN);
+			return (EdiContainer) wx.M(transSetRules, tSN);
 		}
 
 		//SegRules table

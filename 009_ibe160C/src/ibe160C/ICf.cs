@@ -37,9 +37,9 @@ namespace ibe160C
 			if (nodeList.j() > 0) 
 			{ //first node in list is the child of this group
 				Object child = nodeList.T(0);
-				if (child is ICC) 
+				if (child is SegmentContainer) 
 				{
-					((ICC) child).P(true);
+					((SegmentContainer) child).P(true);
 					if ((this.b().Length == 0))
 						d(((ICA) child).b()); //so we can locate this parent from within the GetComments method
 				}

@@ -129,7 +129,7 @@ namespace ibe160C
 						
 		private void checkRule(string srule, int lineNum)
 		{
-			ICw rule = new ICw(srule, lineNum);
+			EdiStringTokenizer rule = new EdiStringTokenizer(srule, lineNum);
 
 			if (this.section == 0) 
 			{ // INI

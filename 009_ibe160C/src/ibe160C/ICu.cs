@@ -37,14 +37,14 @@ int index = 0;
 IEnumerator keys = wx.A(sets);
 while (keys.MoveNext() == true) {
 string name = (string) keys.Current;
-ICn set = (ICn) wx.M(sets, name);
+EdiLoop set = (EdiLoop) wx.M(sets, name);
 result[index++] = BuildSchema(set, schema);
 }
 if (result.Length == 0) throw new EdiEngineException(1044, "Error while reading schema file.");
 return result;
 }
 private Hashtable usedNames = new Hashtable();
-private EdifactMessageDescriptor BuildSchema(ICn set, ICb schema) {
+private EdifactMessageDescriptor BuildSchema(EdiLoop set, ICb schema) {
 int index;
 string name;
 EngineArrayList items;
@@ -63,8 +63,8 @@ for (index = 0; index < items.j(); ++index) {
 item = items.T(index);
 if (item is ICf) {
 result.QD(CreateLoop((ICf) item, schema));
-} else if (item is ICC) {
-result.QD(CreateSegment((ICC) item, schema));
+} else if (item is SegmentContainer) {
+result.QD(CreateSegment((SegmentContainer) item, schema));
 }
 }
 return (result);
@@ -80,8 +80,8 @@ for (index = 0; index < items.j(); ++index) {
 item = items.T(index);
 if (item is ICf) {
 loop.QD(CreateLoop((ICf) item, schema));
-} else if (item is ICC) {
-loop.QD(CreateSegment((ICC) item, schema));
+} else if (item is SegmentContainer) {
+loop.QD(CreateSegment((SegmentContainer) item, schema));
 }
 // A loop takes its required flag and bounds from its first child.
 if (index == 0) {
@@ -94,7 +94,7 @@ loop.QB(first.K());
 loop.QI(Iul.e(usedNames, loop.ps() + "Loop", true));
 return (loop);
 }
-private IlP CreateSegment(ICC segmentRef, ICb schema) {
+private IlP CreateSegment(SegmentContainer segmentRef, ICb schema) {
 int index;
 EngineArrayList usages;
 IvA element;
@@ -102,7 +102,7 @@ this.currentSegment = segmentRef;
 EdifactSegment segment = new EdifactSegment();
 segment.F(((ICA) segmentRef).b());
 segment.QI(Iul.e(usedNames, ((ICA) segmentRef).b(), false));
-ICJ definition = schema.S(((ICA) segmentRef).b());
+EdiContainer definition = schema.S(((ICA) segmentRef).b());
 if (definition == null) {
 throw Iul.wj("Could not find segment " + ((ICA) segmentRef).b());
 }
@@ -307,13 +307,13 @@ default:
 return "Unknown";
 }
 }
-private static bool HasDotRequirement(ICC segmentRef) {
+private static bool HasDotRequirement(SegmentContainer segmentRef) {
 char requirement;
 requirement = segmentRef.T();
 if (requirement == '.') return (true);
 return (false);
 }
-public static bool H(ICC segmentRef, ICJ definition) {
+public static bool H(SegmentContainer segmentRef, EdiContainer definition) {
 char requirement;
 char designator;
 requirement = segmentRef.T();
@@ -351,8 +351,8 @@ return (true);
 }
 return (false);
 }
-private ICn currentSet;
-private ICC currentSegment;
+private EdiLoop currentSet;
+private SegmentContainer currentSegment;
 private IJz currentComposite;
 private static EngineArrayList emptyUsages = new EngineArrayList();
 }

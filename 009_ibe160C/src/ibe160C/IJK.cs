@@ -40,11 +40,11 @@ namespace ibe160C
 				{
 					string pho = (string) placeholders.T(ix);
 
-					// A placeholder that ICq.x recognises is expanded into several names, and any
+					// A placeholder that EdiUtils.x recognises is expanded into several names, and any
 					// other placeholder is kept as it is.
-					if (ICq.x(pho)) 
+					if (EdiUtils.x(pho)) 
 					{
-						ICq.x(pho, this.names);
+						EdiUtils.x(pho, this.names);
 					}
 					else 
 					{

@@ -128,8 +128,8 @@ namespace ibe160C
 				string name = (string) values.T(ix);
 				if (expand) 
 				{
-					if (ICq.x(name))
-						ICq.x(name, mergeTo);
+					if (EdiUtils.x(name))
+						EdiUtils.x(name, mergeTo);
 					else
 						mergeTo.Add(name);
 				}

@@ -2,7 +2,7 @@ namespace ibe160C {
     // The short names the schema loaders call these classes' members by.
 
     // Segment reference of an SEF set (SegmentContainer.cs).
-    internal sealed partial class ICC {
+    internal sealed partial class SegmentContainer {
         public void U(char value) { SetDelimiter(value); }
         public char T() { return GetDelimiter(); }
         public void K(char value) { SetQualifier(value); }
@@ -17,7 +17,7 @@ namespace ibe160C {
     }
 
     // Loop (set) of an SEF schema (EdiLoop.cs).
-    internal sealed partial class ICn {
+    internal sealed partial class EdiLoop {
         public string o() { return GetIdentifier(); }
         public EngineArrayList x() { return GetSegments(); }
     }
@@ -31,7 +31,7 @@ namespace ibe160C {
     }
 
     // Segment definition of an SEF schema (EdiContainer.cs).
-    internal sealed partial class ICJ {
+    internal sealed partial class EdiContainer {
         public string b() { return GetName(); }
         public void A(EdiQualifier rule) { AddQualifier(rule); }
         public EngineArrayList F() { return GetQualifiers(); }
@@ -41,7 +41,7 @@ namespace ibe160C {
     }
 
     // Tokenizer of SEF text (EdiStringTokenizer.cs).
-    internal sealed partial class ICw {
+    internal sealed partial class EdiStringTokenizer {
         public string v() { return NextToken(); }
         public string r() { return PeekToken(); }
         public char e() { return PeekChar(); }
@@ -58,7 +58,7 @@ namespace ibe160C {
     }
 
     // Code ranges of SEF code sets (EdiUtils.cs).
-    internal sealed partial class ICq {
+    internal sealed partial class EdiUtils {
         public static bool x(string value) { return IsRange(value); }
         public static void x(string range, EngineArrayList result) { ExpandRange(range, result); }
     }

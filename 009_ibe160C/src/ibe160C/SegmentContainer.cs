@@ -3,7 +3,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXSegContainer.
 	/// </summary>
-	internal sealed partial class ICC : ICA
+	internal sealed partial class SegmentContainer : ICA
 	{
 		private char delimiter;
 		private int offset;
@@ -16,7 +16,7 @@ namespace ibe160C
 		/// Defaults describe a required segment that occurs once at offset zero with no fixed
 		/// length.
 		/// </summary>
-		public ICC()
+		public SegmentContainer()
 		{
 			occurrences = 1;
 			offset = 0;
