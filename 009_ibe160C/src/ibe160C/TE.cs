@@ -253,7 +253,7 @@ namespace ibe160C
             if (decodeBase64Input)
             {
                 if (partHeader.ToLower().Contains("content-transfer-encoding: base64"))
-                    strm = new KK(strm);
+                    strm = new Base64EncodingStream(strm);
             }
 
 			sourceStream = new tA(strm, partHeader, hashValue);
@@ -267,7 +267,7 @@ namespace ibe160C
 				outerHeaders = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
 				outerHeaders += "Content-Disposition: attachment; filename=smime.p7z\r\n";
 				outerHeaders += "Content-Transfer-Encoding: " + (forEver ? "base64" : "binary") + "\r\n\r\n";
-				if (forEver) strm = new KK(strm);
+				if (forEver) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".compress", outerHeaders);
 				sourceStream = new tA(strm, outerHeaders, hashValue);
 			}
@@ -293,7 +293,7 @@ namespace ibe160C
 						outerHeaders += "Content-Transfer-Encoding: base64\r\n";
 					}
 					outerHeaders += "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n";
-					if (forEver) strm = new KK(strm);
+					if (forEver) strm = new Base64EncodingStream(strm);
 				}
 
                 if (d()) strm = new tu(strm, messageLogger, ".sign", outerHeaders);
@@ -305,7 +305,7 @@ namespace ibe160C
 				outerHeaders = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
 				outerHeaders += "Content-Disposition: attachment; filename=smime.p7z\r\n";
 				outerHeaders += "Content-Transfer-Encoding: " + (forEver ? "base64" : "binary") + "\r\n\r\n";
-				if (forEver) strm = new KK(strm);
+				if (forEver) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".compress", outerHeaders);
 			}
 
@@ -322,7 +322,7 @@ namespace ibe160C
 					outerHeaders += "Content-Transfer-Encoding: base64\r\n";
 				}
 				outerHeaders += "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n";
-				if (forWrite) strm = new KK(strm);
+				if (forWrite) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".encrypt", outerHeaders);
 			}
 

@@ -1,9 +1,9 @@
 namespace ibe160C {
     // Base64 encoder stream (76-character lines) over a source stream.
-    internal sealed class KK : ClPull {
+    internal sealed class Base64EncodingStream : ClPull {
         private EngineStream source;
 
-        public KK(EngineStream source) {
+        public Base64EncodingStream(EngineStream source) {
             this.source = source;
         }
 
