@@ -2123,7 +2123,7 @@ namespace ibe160C {
                                     wx.W(sourceFile, targetFile);
                                 }
                             }
-                            fileName = GetFilenameParameter(PI.P(ibe160C.Pb.x(headers, "content-disposition")));
+                            fileName = GetFilenameParameter(MimeHeaderCodec.P(ibe160C.Pb.x(headers, "content-disposition")));
                             payloadFileName = fileName;
                         }
                     }

@@ -753,7 +753,7 @@ namespace ibe160C {
             return (this.headerBytes.Length > 0);
         }
 
-        public static bool A(IEm p, byte[] i, PI ie) {
+        public static bool A(IEm p, byte[] i, MimeHeaderCodec ie) {
             string text = ie.C(i);
             EngineArrayList fields = new EngineArrayList ();
             MimeHeaders.F(fields, text);

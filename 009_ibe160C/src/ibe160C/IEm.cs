@@ -672,7 +672,7 @@ namespace ibe160C
 					reader.G(false);
 					reader.y(uO.x);
 					byte[] headers = reader.C();
-					PI headerList = new PI(false);
+					MimeHeaderCodec headerList = new MimeHeaderCodec(false);
 					if (headers == null || !IEK.A(this, headers, headerList))
 					{
 						throw new EdiEngineException(1224, "Can not parse the decrypted attachment heaaders.");

@@ -1861,7 +1861,7 @@ namespace ibe160C {
 		{
 			if (!(value.Equals("") ? true : name.Equals("")))
 			{
-				return PI.j(name + ": ", value, width, "") + "\r\n";
+				return MimeHeaderCodec.j(name + ": ", value, width, "") + "\r\n";
 			}
 			else
 			{
@@ -1876,7 +1876,7 @@ namespace ibe160C {
 
 		public static string S(EngineArrayList headers, string name)
 		{
-			return PI.P(MimeHeaders.T(MimeHeaders.d(headers, name)));
+			return MimeHeaderCodec.P(MimeHeaders.T(MimeHeaders.d(headers, name)));
 		}
 
 		public void BI(string file)

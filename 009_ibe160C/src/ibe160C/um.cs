@@ -23,7 +23,7 @@ namespace ibe160C {
         protected internal object adf;
 
         /// <summary>Codec of the MIME header texts the engine reads.</summary>
-        protected internal PI U = new PI(false);
+        protected internal MimeHeaderCodec U = new MimeHeaderCodec(false);
 
         private bool internalSecurity = true;
         private string charset = "utf-8";

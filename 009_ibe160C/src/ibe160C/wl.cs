@@ -6,7 +6,7 @@ namespace ibe160C {
         private EngineStream input;
         private byte[] delimiter;
         private bool lineStart;
-        private PI codec;
+        private MimeHeaderCodec codec;
         private byte[] buffer = new byte[0];
         private int position;
         private bool ended;
@@ -25,7 +25,7 @@ namespace ibe160C {
         public void G(bool value) { lineStart = value; }
 
         /// <summary>Sets the header codec of the parts read.</summary>
-        public void A(PI value) { codec = value; }
+        public void A(MimeHeaderCodec value) { codec = value; }
 
         private bool Fill(int needed) {
             while (buffer.Length - position < needed && !ended) {

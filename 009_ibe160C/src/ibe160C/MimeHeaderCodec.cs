@@ -1,9 +1,9 @@
 namespace ibe160C {
     // MIME header text codec: RFC 2047 encoded words and folding of long header lines.
-    internal sealed class PI {
+    internal sealed class MimeHeaderCodec {
         private bool strict;
 
-        public PI(bool strict) {
+        public MimeHeaderCodec(bool strict) {
             this.strict = strict;
         }
 
