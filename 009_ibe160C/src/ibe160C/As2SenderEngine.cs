@@ -981,7 +981,7 @@ namespace ibe160C {
             }
         }
         internal static string dB() {
-            return "" + "---TIMESTAMP " + CA.K("") + " [" + Ov.F() + "]---\r\n";
+            return "" + "---TIMESTAMP " + CA.K("") + " [" + EngineClock.F() + "]---\r\n";
         }
         internal static string dG() {
             return System.DateTime.UtcNow.ToString("r", System.Globalization.DateTimeFormatInfo.InvariantInfo);

@@ -254,7 +254,7 @@ namespace ibe160C {
         }
 
         private string Line() {
-            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
+            long deadline = EngineClock.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');
@@ -266,7 +266,7 @@ namespace ibe160C {
                     return line;
                 }
                 if (!of()) throw new EdiEngineException(1120, "FTP server closed the connection.");
-                if (Ov.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the FTP server.");
+                if (EngineClock.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the FTP server.");
                 fp();
             }
         }

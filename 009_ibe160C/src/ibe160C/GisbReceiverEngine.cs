@@ -375,7 +375,7 @@ namespace ibe160C
 	      { 
 	        // log truncated EDI data
 	        left = new byte[10000];
-	        Ov.t(edidata, 0, left, 0, left.Length);
+	        EngineClock.t(edidata, 0, left, 0, left.Length);
 	        if (this.o(OptionStatus)) 
 	          {
 	            this.cyt.o(".log", left);

@@ -672,7 +672,7 @@ namespace ibe160C
             if ((bytes.Length > 1000000)) 
             {
 				byte[] array = new byte[10000];
-				Ov.t(bytes, 0, array, 0, array.Length);
+				EngineClock.t(bytes, 0, array, 0, array.Length);
 				this.czp.o(".log", array);
 				this.czp.e(".log", "\r\n\r\nEDI data truncated at " + array.Length + " bytes. Full length was " + bytes.Length + " bytes.");
 			}

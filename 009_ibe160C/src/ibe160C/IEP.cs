@@ -243,9 +243,9 @@ namespace ibe160C {
 		public void uk(bool value) { relaxedContentType = value; }
 		// Used to create the Content-ID headers in the MIME
 		private string CreateContentId(string name) {
-			// The suffix is the current value of Ov.F() modulo 100000, so it ranges from 0 to
+			// The suffix is the current value of EngineClock.F() modulo 100000, so it ranges from 0 to
 			// 99999 and two parts made at the same moment get the same suffix
-			string suffix = Pb.Dn((int)(ibe160C.Ov.F() % 100000L));
+			string suffix = Pb.Dn((int)(ibe160C.EngineClock.F() % 100000L));
 			if (angleContentIds) {
 				return ("<" + name + ".IPWorksRNIF." + suffix + ".cid" + ">");
 			}

@@ -361,7 +361,7 @@ namespace ibe160C {
 		/// <summary>
 		/// The lock keeps concurrent callers from racing while they create and rename files. The
 		/// placeholder file is moved into tmpDir and then renamed to name's last path part. That
-		/// file is deleted before returning, so only the path survives. Without a name, the Ov.F()
+		/// file is deleted before returning, so only the path survives. Without a name, the EngineClock.F()
 		/// suffix is appended so different calls get different paths.
 		/// </summary>
 		public static string o(String tmpDir, String name, Object mutex) {
@@ -394,7 +394,7 @@ namespace ibe160C {
 
 				String result = file.wv();
 				file.P();
-				return name.Length > 0 ? result : (result + Ov.F());
+				return name.Length > 0 ? result : (result + EngineClock.F());
 			}
 		}
 

@@ -33,7 +33,7 @@ internal sealed class Ifm {
         X = Pb.F(data, i, tmp);
         
         crn = new byte[data.Length - tmp - 4];
-        Ov.t(data, tmp + 4, crn, 0, crn.Length);
+        EngineClock.t(data, tmp + 4, crn, 0, crn.Length);
     }
 }
 

@@ -19,7 +19,7 @@ namespace ibe160C
 		private IlO server = null;
 		private EngineStream outputFileStream = null;
 		/// <summary>
-		/// Absolute time in milliseconds from Ov.F(); -1 means no receive timeout is running.
+		/// Absolute time in milliseconds from EngineClock.F(); -1 means no receive timeout is running.
 		/// </summary>
 		private long receiveDeadline = -1;
 
@@ -439,7 +439,7 @@ namespace ibe160C
 		{
 			// Example: 30 seconds gives now plus 30000. Zero or a negative value is never passed,
 			// because callers check S() > 0.
-			this.receiveDeadline = (Ov.F() + seconds * 1000);
+			this.receiveDeadline = (EngineClock.F() + seconds * 1000);
 		}
 
 		//// private helpers

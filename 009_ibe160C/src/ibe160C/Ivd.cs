@@ -252,7 +252,7 @@ internal sealed class Ivd : tz {
 			}
 			else {
 				copy = new byte[length];
-				Ov.t(data, offset, copy, 0, length);
+				EngineClock.t(data, offset, copy, 0, length);
 				listener.Eh(this.NormalizeSuffix(suffix), copy);
 			}
 		}

@@ -103,7 +103,7 @@ namespace ibe160C {
                 O("Connection failed", 1108, ex.Message, "");
                 throw new EdiEngineException(ex, 1108, "Could not connect to " + host + ":" + port + ": " + ex.Message);
             }
-            lastCheck = Ov.F();
+            lastCheck = EngineClock.F();
             O("Connected", 0, "Connected to " + host + ":" + port + ".", "");
             k(0, "OK");
         }
@@ -150,7 +150,7 @@ namespace ibe160C {
 
         private void Read(int waitMs) {
             if (!of()) return;
-            long now = Ov.F();
+            long now = EngineClock.F();
             ch((int)(now - lastCheck));
             lastCheck = now;
             Socket socket = client.Client;

@@ -263,10 +263,10 @@ namespace ibe160C
         /// <param name="aa">The value specified in seconds.</param>
         public void A(long aa)
         {
-            // Stores an absolute deadline, not a duration: the current Ov.F() value plus seconds
+            // Stores an absolute deadline, not a duration: the current EngineClock.F() value plus seconds
             // times 1000. For example, 30 gives now + 30000. ch compares this deadline with
-            // Ov.F().
-            timeoutTime = Ov.F() + (aa * 1000);
+            // EngineClock.F().
+            timeoutTime = EngineClock.F() + (aa * 1000);
         }
         #endregion
 
@@ -561,7 +561,7 @@ namespace ibe160C
             // and before that host realize it's been disconnected. So we just
             // ignore anything that comes in after a receiveTimeout even if we are still in the process
             // of handling an incoming transfer.
-            if (F() > 0L && Ov.F() > F())
+            if (F() > 0L && EngineClock.F() > F())
             {
                 FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
                 state = 0;

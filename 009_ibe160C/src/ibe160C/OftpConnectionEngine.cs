@@ -2117,7 +2117,7 @@ namespace ibe160C
 				switch (readState)
 				{
 					case 0:
-						Ov.t(data, 0, headerBuffer, headerPos, data.Length);
+						EngineClock.t(data, 0, headerBuffer, headerPos, data.Length);
 						headerPos += data.Length;
 						if (headerPos < headerBuffer.Length)
 						{
@@ -2128,13 +2128,13 @@ namespace ibe160C
 							readState = 1;
 							int packetLength = (int)Pb.m(headerBuffer, 1, 3);
 							packetBuffer = new byte[packetLength];
-							Ov.t(headerBuffer, 0, packetBuffer, 0, headerBuffer.Length);
+							EngineClock.t(headerBuffer, 0, packetBuffer, 0, headerBuffer.Length);
 							Ba(packetLength - headerPos);
 							packetPos = 4;
 						}
 						break;
 					case 1:
-						Ov.t(data, 0, packetBuffer, packetPos, data.Length);
+						EngineClock.t(data, 0, packetBuffer, packetPos, data.Length);
 						packetPos += data.Length;
 						if (packetPos < packetBuffer.Length)
 						{

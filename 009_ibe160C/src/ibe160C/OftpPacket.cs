@@ -97,7 +97,7 @@ namespace ibe160C
             if (i > 0)
             {
                 byte[] temp = new byte[size + i];
-                Ov.t(buffer, 0, temp, 0, size);
+                EngineClock.t(buffer, 0, temp, 0, size);
                 buffer = temp;
             }
         }
@@ -107,7 +107,7 @@ namespace ibe160C
         public void Write(byte[] bytes, int offset, int n)
         {
             EnsureCapacity(n);
-            Ov.t(bytes, offset, buffer, position, n);
+            EngineClock.t(bytes, offset, buffer, position, n);
             position += n;
             size += n;
         }
@@ -261,7 +261,7 @@ namespace ibe160C
             // Check size
             n = Math.Min(this.size - this.position, n);
             // Copy and move the pointer
-            Ov.t(buffer, position, bytes, pos, n);
+            EngineClock.t(buffer, position, bytes, pos, n);
             position += n;
 
             return n;

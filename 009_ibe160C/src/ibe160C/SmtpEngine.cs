@@ -302,7 +302,7 @@ namespace ibe160C {
 
         /// <summary>The next line from the server, waiting for it up to the timeout.</summary>
         private string Line() {
-            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
+            long deadline = EngineClock.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');
@@ -314,7 +314,7 @@ namespace ibe160C {
                     return line;
                 }
                 if (!of()) throw new EdiEngineException(763, "SMTP server closed the connection.");
-                if (Ov.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the SMTP server.");
+                if (EngineClock.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the SMTP server.");
                 fp();
             }
         }

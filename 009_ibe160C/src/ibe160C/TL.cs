@@ -130,12 +130,12 @@ namespace ibe160C
 			};
 
 			byte[] combined = new byte[pending.Length + count];
-			Ov.t(pending, 0, combined, 0, pending.Length);
-			Ov.t(data, offset, combined, pending.Length, count);
+			EngineClock.t(pending, 0, combined, 0, pending.Length);
+			EngineClock.t(data, offset, combined, pending.Length, count);
 
 			int bytesRead = parser.g(combined, 0);
 			pending = new byte[combined.Length - bytesRead];
-			Ov.t(combined, bytesRead, pending, 0, combined.Length - bytesRead);
+			EngineClock.t(combined, bytesRead, pending, 0, combined.Length - bytesRead);
 
 			return bytesRead;
 		}
@@ -147,13 +147,13 @@ namespace ibe160C
 
 			if (bufferedLength + count >= buffer.Length) {
 				byte[] temp = new byte[bufferedLength + count];
-				Ov.t(buffer, 0, temp, 0, bufferedLength);
-				Ov.t(data, offset, temp, bufferedLength, count);
+				EngineClock.t(buffer, 0, temp, 0, bufferedLength);
+				EngineClock.t(data, offset, temp, bufferedLength, count);
 				DecryptBlocks(temp, 0, temp.Length);
 				bufferedLength = 0;
 			}
 			else {
-				Ov.t(data, offset, buffer, bufferedLength, count);
+				EngineClock.t(data, offset, buffer, bufferedLength, count);
 				bufferedLength += count;
 			}
 		}
@@ -497,7 +497,7 @@ namespace ibe160C
 			remainderLength = blockBuffer.U() % decryptor.InputBlockSize;
 			remainderLength = remainderLength > 0 ? remainderLength : decryptor.InputBlockSize;
 			int eLess = blockBuffer.U() - remainderLength;
-			Ov.t(blockBuffer.S(), eLess, this.remainder, 0, remainderLength);
+			EngineClock.t(blockBuffer.S(), eLess, this.remainder, 0, remainderLength);
 
 			byte[] dec = new byte[eLess];
 			int decs = 0;
