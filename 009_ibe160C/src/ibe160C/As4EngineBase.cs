@@ -3228,12 +3228,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     protected internal string r(XmlElementNode element, string name, bool required)
     {
-        qx attribute = null;
+        XmlAttributeNode attribute = null;
         for (int i = 0;i < element.bbs.j();i++)
         {
-            if (((qx) element.bbs.q(i)).l(name))
+            if (((XmlAttributeNode) element.bbs.q(i)).l(name))
             {
-                attribute = (qx) element.bbs.q(i);
+                attribute = (XmlAttributeNode) element.bbs.q(i);
                 break;
             }
         }

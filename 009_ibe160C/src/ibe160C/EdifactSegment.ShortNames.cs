@@ -33,8 +33,8 @@ namespace ibe160C {
 
     // The short names of the XML node factory.
     internal sealed partial class XmlNodeFactory {
-        public static qx r(string name, string value) { return CreateAttribute(name, value); }
-        public static qx P(string name, int value) { return CreateAttribute(name, value); }
+        public static XmlAttributeNode r(string name, string value) { return CreateAttribute(name, value); }
+        public static XmlAttributeNode P(string name, int value) { return CreateAttribute(name, value); }
         public static XmlElementNode K(string name, EngineArrayList attributes, string text) { return CreateElement(name, attributes, text); }
     }
 

@@ -624,7 +624,7 @@ namespace ibe160C {
                                     string actorValue = null;
                                     int k = 0;
                                     while ((k < node.bbs.j())) {
-                                        qx attribute = ((qx) (node.bbs.T(k)));
+                                        XmlAttributeNode attribute = ((XmlAttributeNode) (node.bbs.T(k)));
                                         if ((attribute.l(roleAttribute) == true)) {
                                             actorValue = attribute.G();
                                             this.actor.H(actorValue);

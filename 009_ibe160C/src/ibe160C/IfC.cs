@@ -419,7 +419,7 @@ namespace ibe160C
 		{
 			EngineArrayList attributes = node.bbs;
 			for(int index = 0;index < attributes.j();index++) {
-				qx item = (qx) attributes.q(index);
+				XmlAttributeNode item = (XmlAttributeNode) attributes.q(index);
 				if(item.v().Equals(name)) {
 					return item.G();
 				}

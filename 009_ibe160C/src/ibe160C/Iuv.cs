@@ -374,8 +374,8 @@ namespace ibe160C {
 
 				if (name.Equals("Interchange")) {
 					hasDelimiters = false;
-					if (root.bbs.j() == 1 && ((qx) root.bbs.T(0)).v().Equals("Delimiters")) {
-						string una = "UNA" + UnescapeXml(((qx) root.bbs.T(0)).G());
+					if (root.bbs.j() == 1 && ((XmlAttributeNode) root.bbs.T(0)).v().Equals("Delimiters")) {
+						string una = "UNA" + UnescapeXml(((XmlAttributeNode) root.bbs.T(0)).G());
 						if (una.Length >= 8) {
 							EdiDelimiters delimiters = j();
 							EdifactStandardHandler.m(una, delimiters);
@@ -793,7 +793,7 @@ namespace ibe160C {
 
 		private string GetAttribute(XmlElementNode node, string name) {
 			for (int index = 0; index < node.bbs.j(); index++) {
-				qx attribute = (qx) node.bbs.q(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) node.bbs.q(index);
 				if (attribute.v().Equals(name)) {
 					return attribute.G();
 				}

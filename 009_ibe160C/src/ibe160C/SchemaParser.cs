@@ -82,7 +82,7 @@ namespace ibe160C
 		private void ReadAttributes()
 		{
 			for (int index = 0; index < bap.j(); index++) {
-				qx attribute = (qx) bap.T(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) bap.T(index);
 				if (attribute.l("name")) {
 					current.SetName(attribute.G());
 				} else if (attribute.l("ref")) {

@@ -167,7 +167,7 @@ namespace ibe160C {
 		{
 			EngineArrayList attributes = node.bbs; // attributes
 			for (int index = 0; index < attributes.j(); index++) {
-				qx attribute = (qx) attributes.q(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) attributes.q(index);
 				if (attribute.v().Equals(name)) {
 					return attribute.G();	// its value
 				}

@@ -10,7 +10,7 @@ namespace ibe160C {
         private bool keepWhitespace;
         private XmlElementNode reported;
 
-        /// <summary>Attributes (qx) of the element being reported to R.</summary>
+        /// <summary>Attributes (XmlAttributeNode) of the element being reported to R.</summary>
         protected internal EngineArrayList bap = new EngineArrayList();
 
         /// <summary>The current element.</summary>
@@ -322,7 +322,7 @@ namespace ibe160C {
                 string value = Unescape(inside.Substring(q + 1, end - q - 1));
                 if (name == "xmlns") element.bbt.Add(new qK("", value));
                 else if (name.StartsWith("xmlns:")) element.bbt.Add(new qK(name.Substring(6), value));
-                else element.bbs.Add(new qx(name, value));
+                else element.bbs.Add(new XmlAttributeNode(name, value));
                 i = end + 1;
             }
             return element;

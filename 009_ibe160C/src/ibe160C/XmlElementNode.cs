@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // One XML element: name, attributes (bbs, of qx), text, child elements, and where it stands in
+    // One XML element: name, attributes (bbs, of XmlAttributeNode), text, child elements, and where it stands in
     // the source text (bbv start tag, bbx content start, bby content end, bbw end).
     internal sealed class XmlElementNode {
         private string name;
@@ -10,7 +10,7 @@ namespace ibe160C {
         /// <summary>The element's text.</summary>
         public string bbu = "";
 
-        /// <summary>Attributes (qx).</summary>
+        /// <summary>Attributes (XmlAttributeNode).</summary>
         public EngineArrayList bbs = new EngineArrayList();
         /// <summary>Namespace declarations on the element (qK).</summary>
         public EngineArrayList bbt = new EngineArrayList();
@@ -126,7 +126,7 @@ namespace ibe160C {
 
         /// <summary>Value of the attribute with the local name; null when absent.</summary>
         public string Attribute(string localName) {
-            for (int i = 0; i < bbs.j(); i++) if (((qx)bbs.q(i)).l(localName)) return ((qx)bbs.q(i)).G();
+            for (int i = 0; i < bbs.j(); i++) if (((XmlAttributeNode)bbs.q(i)).l(localName)) return ((XmlAttributeNode)bbs.q(i)).G();
             return null;
         }
 
@@ -138,7 +138,7 @@ namespace ibe160C {
                 qK ns = (qK)bbt.q(i);
                 xml.Append(ns.S().Length == 0 ? " xmlns" : " xmlns:" + ns.S()).Append("=\"").Append(System.Security.SecurityElement.Escape(ns.x())).Append('"');
             }
-            for (int i = 0; i < bbs.j(); i++) xml.Append(' ').Append(((qx)bbs.q(i)).v()).Append("=\"").Append(System.Security.SecurityElement.Escape(((qx)bbs.q(i)).G())).Append('"');
+            for (int i = 0; i < bbs.j(); i++) xml.Append(' ').Append(((XmlAttributeNode)bbs.q(i)).v()).Append("=\"").Append(System.Security.SecurityElement.Escape(((XmlAttributeNode)bbs.q(i)).G())).Append('"');
             if (children.j() == 0 && bbu.Length == 0) return xml.Append("/>").ToString();
             xml.Append('>').Append(System.Security.SecurityElement.Escape(bbu));
             for (int i = 0; i < children.j(); i++) xml.Append(((XmlElementNode)children.q(i)).Xml());

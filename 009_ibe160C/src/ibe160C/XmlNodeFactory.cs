@@ -4,15 +4,15 @@ namespace ibe160C {
 	// Internal library for shortcuts
 	internal sealed partial class XmlNodeFactory
 	{
-		public static qx CreateAttribute(string name, string value)
+		public static XmlAttributeNode CreateAttribute(string name, string value)
 		{
-			return new qx(name, "", "", value);
+			return new XmlAttributeNode(name, "", "", value);
 		}
 
-		public static qx CreateAttribute(string name, int value)
+		public static XmlAttributeNode CreateAttribute(string name, int value)
 		{
 			// The integer is stored as its decimal text.
-			return new qx(name, "", "", "" + value); 
+			return new XmlAttributeNode(name, "", "", "" + value); 
 		}
 
 		public static XmlElementNode CreateElement(string name, EngineArrayList attributes, string text)

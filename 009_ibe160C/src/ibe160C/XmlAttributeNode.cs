@@ -1,16 +1,16 @@
 namespace ibe160C {
     // One XML attribute: its (qualified) name and value.
-    internal sealed class qx {
+    internal sealed class XmlAttributeNode {
         private string name;
         private string value;
 
-        public qx(string name, string value) {
+        public XmlAttributeNode(string name, string value) {
             this.name = name;
             this.value = value;
         }
 
         /// <summary>An attribute with its name, prefix, namespace and value.</summary>
-        public qx(string name, string prefix, string ns, string value) {
+        public XmlAttributeNode(string name, string prefix, string ns, string value) {
             this.name = string.IsNullOrEmpty(prefix) ? name : prefix + ":" + name;
             this.value = value;
         }
