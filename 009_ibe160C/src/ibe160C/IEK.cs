@@ -568,7 +568,7 @@ namespace ibe160C {
             if ((Pb.Dp(this.soapPrefix) == false)) {
                 int i = 0;
                 while ((i < this.parser.oY().j())) {
-                    qK ns = ((qK) (this.parser.oY().T(i)));
+                    XmlNamespaceDeclaration ns = ((XmlNamespaceDeclaration) (this.parser.oY().T(i)));
                     if ((ns.S().Equals(this.soapPrefix) == true)) {
                         if ((ns.x().Equals("http://schemas.xmlsoap.org/soap/envelope/") == true)) {
                             this.soapVersion = 1;

@@ -167,7 +167,7 @@ namespace ibe160C {
         /// <summary>Number of child elements of the current element.</summary>
         public int oR() { return Current().T(); }
 
-        /// <summary>Namespace declarations of the current element (qK).</summary>
+        /// <summary>Namespace declarations of the current element (XmlNamespaceDeclaration).</summary>
         public EngineArrayList oY() { return Current().bbt; }
 
         /// <summary>Value of the attribute of the current element; "" when absent.</summary>
@@ -320,8 +320,8 @@ namespace ibe160C {
                 int end = inside.IndexOf(quote, q + 1);
                 if (end < 0) throw new EdiEngineException(103, "Unterminated attribute value.");
                 string value = Unescape(inside.Substring(q + 1, end - q - 1));
-                if (name == "xmlns") element.bbt.Add(new qK("", value));
-                else if (name.StartsWith("xmlns:")) element.bbt.Add(new qK(name.Substring(6), value));
+                if (name == "xmlns") element.bbt.Add(new XmlNamespaceDeclaration("", value));
+                else if (name.StartsWith("xmlns:")) element.bbt.Add(new XmlNamespaceDeclaration(name.Substring(6), value));
                 else element.bbs.Add(new XmlAttributeNode(name, value));
                 i = end + 1;
             }

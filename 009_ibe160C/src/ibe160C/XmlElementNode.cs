@@ -12,7 +12,7 @@ namespace ibe160C {
 
         /// <summary>Attributes (XmlAttributeNode).</summary>
         public EngineArrayList bbs = new EngineArrayList();
-        /// <summary>Namespace declarations on the element (qK).</summary>
+        /// <summary>Namespace declarations on the element (XmlNamespaceDeclaration).</summary>
         public EngineArrayList bbt = new EngineArrayList();
         public int bbv, bbw, bbx, bby;
 
@@ -24,7 +24,7 @@ namespace ibe160C {
         public XmlElementNode(XmlElementNode parent, string prefix, string localName, string ns, string name, EngineArrayList attributes, EngineArrayList children, int start, int end) {
             this.name = name ?? localName ?? "";
             if (attributes != null) bbs = attributes;
-            if (!string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(ns)) bbt.Add(new qK(prefix, ns));
+            if (!string.IsNullOrEmpty(prefix) && !string.IsNullOrEmpty(ns)) bbt.Add(new XmlNamespaceDeclaration(prefix, ns));
             bbv = start;
             bbw = end;
             if (children != null) foreach (object child in children) y((XmlElementNode)child);
@@ -119,7 +119,7 @@ namespace ibe160C {
         public string A() {
             string prefix = n();
             for (XmlElementNode node = this; node != null; node = node.parent) {
-                for (int i = 0; i < node.bbt.j(); i++) if (((qK)node.bbt.q(i)).S() == prefix) return ((qK)node.bbt.q(i)).x();
+                for (int i = 0; i < node.bbt.j(); i++) if (((XmlNamespaceDeclaration)node.bbt.q(i)).S() == prefix) return ((XmlNamespaceDeclaration)node.bbt.q(i)).x();
             }
             return "";
         }
@@ -135,7 +135,7 @@ namespace ibe160C {
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.Append('<').Append(name);
             for (int i = 0; i < bbt.j(); i++) {
-                qK ns = (qK)bbt.q(i);
+                XmlNamespaceDeclaration ns = (XmlNamespaceDeclaration)bbt.q(i);
                 xml.Append(ns.S().Length == 0 ? " xmlns" : " xmlns:" + ns.S()).Append("=\"").Append(System.Security.SecurityElement.Escape(ns.x())).Append('"');
             }
             for (int i = 0; i < bbs.j(); i++) xml.Append(' ').Append(((XmlAttributeNode)bbs.q(i)).v()).Append("=\"").Append(System.Security.SecurityElement.Escape(((XmlAttributeNode)bbs.q(i)).G())).Append('"');

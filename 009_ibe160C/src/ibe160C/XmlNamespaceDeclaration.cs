@@ -1,10 +1,10 @@
 namespace ibe160C {
     // One XML namespace declaration: prefix and URI.
-    internal sealed class qK {
+    internal sealed class XmlNamespaceDeclaration {
         private string prefix;
         private string uri;
 
-        public qK(string prefix, string uri) {
+        public XmlNamespaceDeclaration(string prefix, string uri) {
             this.prefix = prefix;
             this.uri = uri;
         }
