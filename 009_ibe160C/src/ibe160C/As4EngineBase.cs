@@ -1583,7 +1583,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     protected internal IEK j(string refToMessageId, string receiptRefToMessageId, string receipt, bool includePullRequest, bool includeUserMessage)
     {
-        qd writer = new qd(this, adf);
+        XmlDocumentWriter writer = new XmlDocumentWriter(this, adf);
         writer.K("");
         writer.x("");
         writer.T(ebPrefix + ":Messaging", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
@@ -1655,7 +1655,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         if (includePullRequest)
         {
-            qd pullWriter = new qd(null, new object());
+            XmlDocumentWriter pullWriter = new XmlDocumentWriter(null, new object());
             pullWriter.x("");
             pullWriter.K("");
             MemoryOutputStream pullBuffer = new MemoryOutputStream();
@@ -2374,7 +2374,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         error.b(category);
         this.O.Add(error);
     }
-    private void WriteError(qd writer, Ivu error)
+    private void WriteError(XmlDocumentWriter writer, Ivu error)
     {
         writer.T(ebPrefix + ":Error", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
         writer.W("errorCode", "", error.S());
@@ -2406,7 +2406,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         error.P(false);
         writer.C();
     }
-    private void WriteSignalMessage(qd writer, string content, string messageId, string timestamp, string refToMessageId, bool writeErrors)
+    private void WriteSignalMessage(XmlDocumentWriter writer, string content, string messageId, string timestamp, string refToMessageId, bool writeErrors)
     {
         if (!ibe160C.Pb.Dp(content) || this.O.j() != 0)
         {
@@ -2432,7 +2432,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             writer.C();
         }
     }
-    private void BuildUserMessage(qd writer, IEK message, string refToMessageId)
+    private void BuildUserMessage(XmlDocumentWriter writer, IEK message, string refToMessageId)
     {
         m(1, "Started building user message.");
         if (csp == null || csp.j() <= 0)
@@ -2769,7 +2769,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         this.J = new Ivn();
         this.J.G(refToMessageId);
-        qd writer = new qd(this, adf);
+        XmlDocumentWriter writer = new XmlDocumentWriter(this, adf);
         writer.K("");
         writer.x("");
         writer.T(this.ebPrefix + ":Receipt", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");

@@ -39,7 +39,7 @@ namespace ibe160C {
         private EngineArrayList tokenValueTypes = new EngineArrayList();
         private EngineArrayList tokenValues = new EngineArrayList();
         private XmlDocumentReader parser = null;
-        private qd writer = null;
+        private XmlDocumentWriter writer = null;
         private TextValue actor = new TextValue();
         private int soapVersion = 2;
         private string soapPrefix = "soapenv";
@@ -87,7 +87,7 @@ namespace ibe160C {
                 this.owner = (Ifr) p;
             }
             this.parser = new XmlDocumentReader(p, i);
-            this.writer = new qd(p, i);
+            this.writer = new XmlDocumentWriter(p, i);
             this.writer.K ("");
             this.writer.x ("");
         }

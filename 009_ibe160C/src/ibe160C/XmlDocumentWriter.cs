@@ -1,7 +1,7 @@
 namespace ibe160C {
     // XML writer of the engines: declaration, elements (declaring their namespace), attributes,
     // raw XML, written to a stream.
-    internal sealed class qd {
+    internal sealed class XmlDocumentWriter {
         private EngineStream output;
         private System.Text.StringBuilder xml = new System.Text.StringBuilder();
         private System.Collections.Generic.Stack<string> open = new System.Collections.Generic.Stack<string>();
@@ -11,7 +11,7 @@ namespace ibe160C {
         private string indent = "";
         private byte[] document = um.X;
 
-        public qd(object owner, object context) {
+        public XmlDocumentWriter(object owner, object context) {
         }
 
         /// <summary>Sets the character set the XML is written in ("" keeps UTF-8).</summary>
