@@ -118,7 +118,7 @@ namespace ibe160C {
         protected internal bool coq = true;
         protected internal bool Z = true;
         private Yl transportSettings = new Yl();
-        private Cb httpClient = null;
+        private HttpClientBase httpClient = null;
         private Ifg mimeParser = null;
         private tC securityProcessor = null;
         private bool normalizeMic = false;
@@ -2654,8 +2654,8 @@ namespace ibe160C {
             base.H();
         }
 
-        private static Cb CreateHttpClient(As2ReceiverEngine receiver, object settings) {
-            Cb client = new Cb(receiver, settings);
+        private static HttpClientBase CreateHttpClient(As2ReceiverEngine receiver, object settings) {
+            HttpClientBase client = new HttpClientBase(receiver, settings);
             client.ky("1.1");
             client.SetUserAgent("EDI Integrator AS2Receiver Component - www.nsoftware.com");
             return client;

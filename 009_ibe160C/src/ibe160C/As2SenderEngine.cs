@@ -1,6 +1,6 @@
 namespace ibe160C {
     using System;
-    internal class As2SenderEngine : Cb, Ifn, rb, Kt {
+    internal class As2SenderEngine : HttpClientBase, Ifn, rb, Kt {
         private Iuq component;
         protected internal byte[] X = null;
         public Ivx cph = new Ivx();

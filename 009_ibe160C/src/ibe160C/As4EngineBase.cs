@@ -11,7 +11,7 @@ namespace ibe160C {
 /// <summary>
 /// The base class for the EDIIntegrator family of components.
 /// </summary>
-internal abstract class As4EngineBase : Cb, Ifn, Ifr
+internal abstract class As4EngineBase : HttpClientBase, Ifn, Ifr
 {
     //Default Configuration Settings
     private string componentName = "";

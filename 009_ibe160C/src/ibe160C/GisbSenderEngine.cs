@@ -4,7 +4,7 @@ using ibe160C;
 
 namespace ibe160C
 {
-    internal sealed class GisbSenderEngine : Cb, Ifn, zY
+    internal sealed class GisbSenderEngine : HttpClientBase, Ifn, zY
     {
         public GisbSenderEngine(object baseSocket, object delegateData) : base(baseSocket, delegateData)
         {
@@ -1026,7 +1026,7 @@ namespace ibe160C
 				}
 				try
 				{
-                    ((Cb) this).y(this.GetURL());
+                    ((HttpClientBase) this).y(this.GetURL());
 				}
 				finally
 				{

@@ -203,7 +203,7 @@ namespace ibe160C {
 		}
 
 		private static string downloadFileAsText(string url, string charset, int revocationCheck) {
-			Cb smartFxr = new Cb(null, new object());
+			HttpClientBase smartFxr = new HttpClientBase(null, new object());
 			smartFxr.kQ(revocationCheck);
 			smartFxr.C(url);
 			Byte[] data = smartFxr.jA();

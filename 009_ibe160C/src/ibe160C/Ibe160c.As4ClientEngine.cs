@@ -183,7 +183,7 @@ namespace ibe160C {
 					this.A(body);
 				}
 				else {
-					Iul.b(Pb.DS(((Cb)(this)).n("POST")), this.includeHeaders, body, this.jj(), this.postToFile);
+					Iul.b(Pb.DS(((HttpClientBase)(this)).n("POST")), this.includeHeaders, body, this.jj(), this.postToFile);
 				}
 				// Done before the send result is read, so it only reflects what was built.
 				if (base.receiptReplyMode == 1) {

@@ -5,7 +5,7 @@ namespace ibe160C {
 	/// Sending side: builds, signs and encrypts an outgoing message, posts it over HTTP or writes
 	/// it to a file, and for RNIF 2.0 parses the reply.
 	/// </summary>
-	internal sealed class RnifSenderEngine : Cb {
+	internal sealed class RnifSenderEngine : HttpClientBase {
 		/// <summary>
 		/// 0 means "sync" and 1 means "async". P only accepts 0 or 1.
 		/// </summary>

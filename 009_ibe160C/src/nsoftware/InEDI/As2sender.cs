@@ -79,7 +79,7 @@ namespace nsoftware.InEDI {
         obj.SetSignatureAlgorithm("sha-256");
         obj.SetSubject("");
         obj.SetTimeout(60);
-        ((ibe160C.Cb)obj).SetURL("");
+        ((ibe160C.HttpClientBase)obj).SetURL("");
         obj.SetUserAgent("EDI Integrator AS2Sender Component - www.nsoftware.com");
       }
       catch (EdiEngineException) {
@@ -1657,9 +1657,9 @@ namespace nsoftware.InEDI {
     public string URL {
       get {
         try {
-          // URL is read and written through the Cb view of obj. The constructor sets its default
+          // URL is read and written through the HttpClientBase view of obj. The constructor sets its default
           // the same way.
-          return ((ibe160C.Cb)obj).GetURL();
+          return ((ibe160C.HttpClientBase)obj).GetURL();
         }
         catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);
@@ -1667,7 +1667,7 @@ namespace nsoftware.InEDI {
       }
       set {
         try {
-          ((ibe160C.Cb)obj).SetURL(value);
+          ((ibe160C.HttpClientBase)obj).SetURL(value);
         }
         catch(EdiEngineException e) {
           throw new InEDIAs2senderException(e);

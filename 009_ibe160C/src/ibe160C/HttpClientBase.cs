@@ -2,7 +2,7 @@ namespace ibe160C {
     // HTTP client base of the AS2 engines: POST (y), HEAD (T) and GET (C) over TCP or TLS, with
     // basic authentication, cookies, redirects, a proxy, and events for the bytes sent and
     // received (transfer events: direction 0 the request sent, 1 the response received).
-    internal class Cb : Jd {
+    internal class HttpClientBase : Jd {
         private string url = "";
         private string httpVersion = "1.1";
         private string userAgent = "";
@@ -35,7 +35,7 @@ namespace ibe160C {
         /// <summary>Whether a stream handed in is closed once read (nothing in the built code sets it).</summary>
         protected internal bool afs;
 
-        public Cb(object owner, object context) : base(owner, context) {
+        public HttpClientBase(object owner, object context) : base(owner, context) {
         }
 
         /// <summary>The settings object the engine shares with the engines it creates.</summary>
