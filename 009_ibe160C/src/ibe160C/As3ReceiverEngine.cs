@@ -359,7 +359,7 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string GetRemoteHost() {
-        return ((Jd) Q).GetRemoteHost();
+        return ((TcpClientEngineBase) Q).GetRemoteHost();
     }
 
 	public void SetRemoteHost(string value) {
@@ -431,7 +431,7 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public Yl GetFirewall() {
-        return ((Jd) Q).oo();
+        return ((TcpClientEngineBase) Q).oo();
     }
 
 	public void SetPassive(bool value) {

@@ -1,9 +1,9 @@
 namespace ibe160C {
-    // FTP client over the TCP base Jd: the Ftp component's engine and the AS3 engine's transport.
+    // FTP client over the TCP base TcpClientEngineBase: the Ftp component's engine and the AS3 engine's transport.
     // Logs on (USER/PASS/ACCT), changes to the remote path, lists, downloads and uploads (passive
     // or active data connections, TYPE, REST), renames, deletes, makes and removes directories,
     // reads a file's size and time, sends raw commands, and logs off.
-    internal sealed class FtpEngine : Jd {
+    internal sealed class FtpEngine : TcpClientEngineBase {
         private Pu events;
         private string account = "", user = "", password = "", localFile = "", remoteFile = "", remotePath = "", startByte = "", lastReply = "";
         private bool overwrite, passive = true, maskSensitive = true, busy;

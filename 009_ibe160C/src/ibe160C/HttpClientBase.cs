@@ -2,7 +2,7 @@ namespace ibe160C {
     // HTTP client base of the AS2 engines: POST (y), HEAD (T) and GET (C) over TCP or TLS, with
     // basic authentication, cookies, redirects, a proxy, and events for the bytes sent and
     // received (transfer events: direction 0 the request sent, 1 the response received).
-    internal class HttpClientBase : Jd {
+    internal class HttpClientBase : TcpClientEngineBase {
         private string url = "";
         private string httpVersion = "1.1";
         private string userAgent = "";

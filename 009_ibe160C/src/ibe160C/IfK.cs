@@ -385,7 +385,7 @@ namespace ibe160C {
 		}
 
 		public string i() {
-			return ((Jd) http).GetRemoteHost();
+			return ((TcpClientEngineBase) http).GetRemoteHost();
 		}
 
 		public void TU(string value) {
@@ -470,7 +470,7 @@ namespace ibe160C {
 		}
 
 		public Yl j() {
-			return http != null ? ((Jd) http).oo() : (Yl) null;
+			return http != null ? ((TcpClientEngineBase) http).oo() : (Yl) null;
 		}
 
 		public void TI(bool value) {

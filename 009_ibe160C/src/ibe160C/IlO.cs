@@ -180,7 +180,7 @@ namespace ibe160C
 			connection.o();
 		}
 
-		protected internal override Jd B(Socket socket, string connectionId)
+		protected internal override TcpClientEngineBase B(Socket socket, string connectionId)
 		{
 			// Every connection gets the component's lock object, so sends and receives on all
 			// connections are serialized against one another.

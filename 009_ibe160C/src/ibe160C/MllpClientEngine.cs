@@ -5,7 +5,7 @@ namespace ibe160C
     /// <summary>
     /// Handles MLLP framing of data sent and received over a connection.
     /// </summary>
-    internal sealed class MllpClientEngine : Jd
+    internal sealed class MllpClientEngine : TcpClientEngineBase
     {
         /// <summary>Output file name.</summary>
         private string outputFile = "";

@@ -80,7 +80,7 @@ namespace ibe160C {
             base.Ec(value);
         }
 
-        protected internal override Jd B(System.Net.Sockets.Socket socket, string connectionId) {
+        protected internal override TcpClientEngineBase B(System.Net.Sockets.Socket socket, string connectionId) {
             OftpConnectionEngine connection = new OftpConnectionEngine(this, socket, adf(), GetLocalHost());
             connection.KD(serverSSIDCode);
             connection.Kc(serverPassword);

@@ -1,9 +1,9 @@
 namespace ibe160C {
-    // SMTP client over the TCP base Jd: the Smtp component's engine, and the mailer of the AS2
+    // SMTP client over the TCP base TcpClientEngineBase: the Smtp component's engine, and the mailer of the AS2
     // receiver (receipts asked to be mailed back, mailto:) and of the AS1 engine. Builds the message
     // headers, sends a message (or queues it to a folder and sends the queue later), verifies and
     // expands addresses, and sends raw commands. The HTML mailer (HtmlMailerEngine) builds on it.
-    internal class SmtpEngine : Jd, Jz {
+    internal class SmtpEngine : TcpClientEngineBase, Jz {
         private PJ events;
         private string server = "";
         private int port = 25;

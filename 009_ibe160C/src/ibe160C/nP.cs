@@ -3,7 +3,7 @@ namespace ibe160C {
     // for next (Ba) and hands them to Q, sends bytes (n), and ends the connection (ov). The server
     // reads what has arrived as it runs (DoEvents); an operation on the connection waits for its
     // own data with fp. An error met in an operation is kept (adc) and thrown at its end (H).
-    internal class nP : Jd {
+    internal class nP : TcpClientEngineBase {
         private readonly nz server;
         private System.Net.Sockets.Socket socket;
         private System.IO.Stream stream;

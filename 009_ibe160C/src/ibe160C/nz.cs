@@ -2,7 +2,7 @@ namespace ibe160C {
     // TCP server engine: listens on LocalHost:LocalPort (backlog ConnectionBacklog), and as DoEvents
     // runs accepts the connections waiting (ConnectionRequest may refuse them) and processes what
     // has arrived on each. The engines over it make the connection objects (B).
-    internal abstract class nz : Jd {
+    internal abstract class nz : TcpClientEngineBase {
         private System.Net.Sockets.TcpListener listener;
         private int backlog = 5;
         private int nextId;
@@ -56,7 +56,7 @@ namespace ibe160C {
         }
 
         /// <summary>The connection object for an accepted socket.</summary>
-        protected internal abstract Jd B(System.Net.Sockets.Socket socket, string connectionId);
+        protected internal abstract TcpClientEngineBase B(System.Net.Sockets.Socket socket, string connectionId);
 
         /// <summary>A client asks to connect; accept[0] false refuses it.</summary>
         protected internal virtual void R(string address, int port, bool[] accept) {

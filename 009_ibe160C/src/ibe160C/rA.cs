@@ -1,7 +1,7 @@
 namespace ibe160C {
     // SSH transport settings of the SSH engines: server host and port, and the encryption and
     // compression algorithms allowed (comma-separated SSH names).
-    internal class rA : Jd {
+    internal class rA : TcpClientEngineBase {
         private string sshHost = "";
         private int sshPort = 22;
         private string encryptionAlgorithms = "";

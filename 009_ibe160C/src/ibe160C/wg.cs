@@ -1,8 +1,8 @@
 namespace ibe160C {
-    // POP3 client of the AS1 engine (As1SenderEngine), over the TCP client base Jd: connects and logs in,
+    // POP3 client of the AS1 engine (As1SenderEngine), over the TCP client base TcpClientEngineBase: connects and logs in,
     // reads the message count, a message's headers (TOP n 0), size (LIST n) and UID (UIDL n),
     // retrieves (RETR n) and deletes (DELE n) messages, and quits.
-    internal sealed class wg : Jd {
+    internal sealed class wg : TcpClientEngineBase {
         private Pg events;
         private int sslStartMode = 3;
         private bool acceptAnyServerCert;

@@ -681,9 +681,9 @@ namespace nsoftware.InEDI {
     [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Description("Gets or sets an object that can be used to synchronize access to this component.")]
     public object SyncRoot {
       // The getter and setter reach the sync root through two different interfaces of obj, um and
-      // Jd.
+      // TcpClientEngineBase.
       get { return ((um)obj).GetSyncRoot(); }
-      set { ((Jd)obj).SetSyncRoot(value); }
+      set { ((TcpClientEngineBase)obj).SetSyncRoot(value); }
     }
     #endregion
     #endregion

@@ -252,7 +252,7 @@ try {
     [Browsable(false)]
     public object SyncRoot {
 	  get { return ((um)obj).GetSyncRoot(); }
-	  set { ((Jd)obj).SetSyncRoot(value); }
+	  set { ((TcpClientEngineBase)obj).SetSyncRoot(value); }
 	}
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireConnected(int statusCode, string description) {

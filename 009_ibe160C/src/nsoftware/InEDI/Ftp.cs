@@ -648,7 +648,7 @@ namespace nsoftware.InEDI {
                     // obj.oo() is called twice, once for the null check and once for the wrapper.
                     // Each read returns a new Firewall object, so changes to an earlier instance
                     // are not reliable unless it is assigned back.
-                    return ((Jd) obj).oo()==null ? null : new Firewall( ((Jd) obj).oo() );
+                    return ((TcpClientEngineBase) obj).oo()==null ? null : new Firewall( ((TcpClientEngineBase) obj).oo() );
                 } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {
@@ -1029,7 +1029,7 @@ namespace nsoftware.InEDI {
         public string RemoteHost {
             get { 
                 try {
-                    return ((Jd) obj).GetRemoteHost();
+                    return ((TcpClientEngineBase) obj).GetRemoteHost();
                 } catch(EdiEngineException ipe) {throw new InEDIFtpException(ipe);}
             }
             set {

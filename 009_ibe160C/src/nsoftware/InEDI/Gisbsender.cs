@@ -240,7 +240,7 @@ namespace nsoftware.InEDI {
 			// SyncRoot is stored in obj and accessed through two different interfaces. Setting it
 			// does not replace syncObj, which keeps guarding event marshalling.
 			get { return ((um)obj).GetSyncRoot(); }
-			set { ((Jd)obj).SetSyncRoot(value); }
+			set { ((TcpClientEngineBase)obj).SetSyncRoot(value); }
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnected(int statusCode, string description) {

@@ -344,7 +344,7 @@ namespace nsoftware.InEDI {
                 return ((ibe160C.um)(obj)).GetSyncRoot();
             }
             set {
-                ((ibe160C.Jd)(obj)).SetSyncRoot(value);
+                ((ibe160C.TcpClientEngineBase)(obj)).SetSyncRoot(value);
             }
         }
 

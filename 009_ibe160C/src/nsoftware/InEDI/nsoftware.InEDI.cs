@@ -360,7 +360,7 @@ namespace nsoftware.InEDI {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.Browsable(false)]
-		public Object SyncRoot { get { return ((um)obj).GetSyncRoot(); } set { ((Jd)obj).SetSyncRoot(value); } }
+		public Object SyncRoot { get { return ((um)obj).GetSyncRoot(); } set { ((TcpClientEngineBase)obj).SetSyncRoot(value); } }
 	
 		#pragma warning restore 1591
 

@@ -299,7 +299,7 @@ namespace nsoftware.InEDI {
 			// Reading and writing go through two different interfaces of the inner object. Whether
 			// a value that is set here is the one that is read back depends on that object.
 			get { return ((ibe160C.um) obj).GetSyncRoot(); }
-			set { ((ibe160C.Jd) obj).SetSyncRoot(value); }
+			set { ((ibe160C.TcpClientEngineBase) obj).SetSyncRoot(value); }
 		}
 		#region FireEvents
 		/// <summary>

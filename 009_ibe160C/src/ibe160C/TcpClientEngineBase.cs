@@ -6,7 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace ibe160C {
     // Base of the TCP client engines: connection settings, connecting, sending, reading what
     // arrives (DoEvents) and the connection events.
-    internal class Jd : Jt {
+    internal class TcpClientEngineBase : Jt {
         protected object owner;
         private bool keepAlive = false;
         private bool useIPv6;
@@ -24,7 +24,7 @@ namespace ibe160C {
         private bool interrupted = false;
         private long lastCheck = 0;
 
-        public Jd(object owner, object context) : base(context) {
+        public TcpClientEngineBase(object owner, object context) : base(context) {
             this.owner = owner;
         }
 
