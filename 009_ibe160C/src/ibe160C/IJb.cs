@@ -1,5 +1,5 @@
 namespace ibe160C {
-  // Connection events a TCP server engine (nz) raises on the component that owns it.
+  // Connection events a TCP server engine (TcpServerEngine) raises on the component that owns it.
   internal interface IJb {
     void FireConnectionRequest(string address, int port, bool[] accept);
     void FireConnected(string connectionId, int statusCode, string description);

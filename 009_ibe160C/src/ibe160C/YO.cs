@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Server engine operations on its connections: the timeout a new connection gets, and
     // disconnecting, interrupting and shutting down.
-    internal abstract class YO : nz {
+    internal abstract class YO : TcpServerEngine {
         private int defaultTimeout = 60;
 
         protected YO(object owner, object context) : base(owner, context) {

@@ -1,10 +1,10 @@
 namespace ibe160C {
-    // A connection a TCP server engine (nz) accepted: reads as many bytes as the connection asks
+    // A connection a TCP server engine (TcpServerEngine) accepted: reads as many bytes as the connection asks
     // for next (Ba) and hands them to Q, sends bytes (n), and ends the connection (ov). The server
     // reads what has arrived as it runs (DoEvents); an operation on the connection waits for its
     // own data with fp. An error met in an operation is kept (adc) and thrown at its end (H).
     internal class nP : TcpClientEngineBase {
-        private readonly nz server;
+        private readonly TcpServerEngine server;
         private System.Net.Sockets.Socket socket;
         private System.IO.Stream stream;
         private readonly object sync;
@@ -18,7 +18,7 @@ namespace ibe160C {
         /// <summary>The error of the current operation.</summary>
         protected internal EdiEngineException adc;
 
-        public nP(nz server, System.Net.Sockets.Socket socket, object sync, string localHost) : base(server, sync) {
+        public nP(TcpServerEngine server, System.Net.Sockets.Socket socket, object sync, string localHost) : base(server, sync) {
             this.server = server;
             this.socket = socket;
             this.sync = sync;

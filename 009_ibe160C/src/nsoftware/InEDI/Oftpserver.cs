@@ -1018,7 +1018,7 @@ namespace nsoftware.InEDI {
         try {
           // Reading goes through a cast of obj to a different interface than the setter uses. The
           // DefaultValue attribute states 5.
-          return ((ibe160C.nz) obj).w();
+          return ((ibe160C.TcpServerEngine) obj).w();
         }
         catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);
@@ -1073,7 +1073,7 @@ namespace nsoftware.InEDI {
     public bool Listening {
       get {
         try {
-          return ((ibe160C.nz) obj).n();
+          return ((ibe160C.TcpServerEngine) obj).n();
         }
         catch(ibe160C.EdiEngineException ex) {
           throw new InEDIOftpserverException(ex);

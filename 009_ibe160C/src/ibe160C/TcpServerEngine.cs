@@ -2,7 +2,7 @@ namespace ibe160C {
     // TCP server engine: listens on LocalHost:LocalPort (backlog ConnectionBacklog), and as DoEvents
     // runs accepts the connections waiting (ConnectionRequest may refuse them) and processes what
     // has arrived on each. The engines over it make the connection objects (B).
-    internal abstract class nz : TcpClientEngineBase {
+    internal abstract class TcpServerEngine : TcpClientEngineBase {
         private System.Net.Sockets.TcpListener listener;
         private int backlog = 5;
         private int nextId;
@@ -10,7 +10,7 @@ namespace ibe160C {
         protected internal readonly IJb ate;
         protected readonly System.Collections.Generic.Dictionary<string, nP> connections = new System.Collections.Generic.Dictionary<string, nP>();
 
-        protected nz(object owner, object context) : base(owner, context) {
+        protected TcpServerEngine(object owner, object context) : base(owner, context) {
             ate = owner as IJb;
         }
 
