@@ -204,7 +204,7 @@ namespace ibe160C
 					// A deadline of -1 means no transfer is active, so that connection is skipped.
 					if (connection.C() > 0 && EngineClock.F() > connection.C())
 					{
-						this.K(((nP)connection).b(), 671, "Receive Timeout. Client failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
+						this.K(((TcpServerConnection)connection).b(), 671, "Receive Timeout. Client failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
 						connection.x();
 					}
 				}

@@ -7,7 +7,7 @@ namespace ibe160C
 	/// <summary>
 	///   Implementation of a Server Connection for MLLPSrv
 	/// </summary>
-	internal sealed class Ilm : nP
+	internal sealed class Ilm : TcpServerConnection
 	{
 		/// <summary>
 		/// Output target used only when OutputStream is null; opened for each incoming message

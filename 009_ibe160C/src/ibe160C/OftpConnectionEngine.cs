@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ibe160C
 {
-	internal sealed class OftpConnectionEngine : nP
+	internal sealed class OftpConnectionEngine : TcpServerConnection
 	{
 		private OftpServerEngine parentClass = null;
 		private byte[] packetBuffer = um.X;

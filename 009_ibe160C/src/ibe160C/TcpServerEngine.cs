@@ -8,7 +8,7 @@ namespace ibe160C {
         private int nextId;
         /// <summary>The owner's connection events.</summary>
         protected internal readonly IJb ate;
-        protected readonly System.Collections.Generic.Dictionary<string, nP> connections = new System.Collections.Generic.Dictionary<string, nP>();
+        protected readonly System.Collections.Generic.Dictionary<string, TcpServerConnection> connections = new System.Collections.Generic.Dictionary<string, TcpServerConnection>();
 
         protected TcpServerEngine(object owner, object context) : base(owner, context) {
             ate = owner as IJb;
@@ -27,13 +27,13 @@ namespace ibe160C {
         public System.Collections.IDictionary q() { return connections; }
 
         /// <summary>The connection with the id; null when there is none.</summary>
-        public nP q(string id) {
-            nP connection;
+        public TcpServerConnection q(string id) {
+            TcpServerConnection connection;
             return id != null && connections.TryGetValue(id, out connection) ? connection : null;
         }
 
-        protected nP Connection(string id) {
-            nP connection;
+        protected TcpServerConnection Connection(string id) {
+            TcpServerConnection connection;
             if (id == null || !connections.TryGetValue(id, out connection)) throw new EdiEngineException(1130, "No such connection: " + id);
             return connection;
         }
@@ -77,7 +77,7 @@ namespace ibe160C {
         public new void fl() {
             lock (adf()) {
                 while (listener != null && listener.Pending()) Accept(listener.AcceptSocket());
-                foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) {
+                foreach (TcpServerConnection connection in new System.Collections.Generic.List<TcpServerConnection>(connections.Values)) {
                     try {
                         connection.ReadWaiting(0);
                     } catch (EdiEngineException ex) {
@@ -96,7 +96,7 @@ namespace ibe160C {
                 return;
             }
             string id = (++nextId).ToString();
-            nP connection = (nP)B(socket, id);
+            TcpServerConnection connection = (TcpServerConnection)B(socket, id);
             connection.amd = id;
             connections[id] = connection;
             t(id, 0, "Connected.");
@@ -121,7 +121,7 @@ namespace ibe160C {
 
         public override void ca() {
             Ec(false);
-            foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) connection.ov();
+            foreach (TcpServerConnection connection in new System.Collections.Generic.List<TcpServerConnection>(connections.Values)) connection.ov();
             backlog = 5;
             base.ca();
         }

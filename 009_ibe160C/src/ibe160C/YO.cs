@@ -19,7 +19,7 @@ namespace ibe160C {
         /// <summary>Stops listening and closes every connection.</summary>
         public new void w() {
             Ec(false);
-            foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) connection.ov();
+            foreach (TcpServerConnection connection in new System.Collections.Generic.List<TcpServerConnection>(connections.Values)) connection.ov();
         }
 
         public override void ca() {

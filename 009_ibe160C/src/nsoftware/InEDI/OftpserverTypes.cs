@@ -1,8 +1,8 @@
 namespace nsoftware.InEDI {
   /// <summary>A client connection of Oftpserver (a view over the engine's connection).</summary>
   public sealed class OFTPConnection {
-    private ibe160C.nP obj;
-    internal OFTPConnection(ibe160C.nP obj) { this.obj = obj; }
+    private ibe160C.TcpServerConnection obj;
+    internal OFTPConnection(ibe160C.TcpServerConnection obj) { this.obj = obj; }
 
     /// <summary>The connection's id.</summary>
     public string ConnectionId { get { return obj.amd; } }
@@ -20,9 +20,9 @@ namespace nsoftware.InEDI {
     internal OFTPConnectionMap(System.Collections.IDictionary connections) { this.connections = connections; }
 
     public int Count { get { return connections.Count; } }
-    public OFTPConnection this[string connectionId] { get { ibe160C.nP c = connections[connectionId] as ibe160C.nP; return c == null ? null : new OFTPConnection(c); } }
+    public OFTPConnection this[string connectionId] { get { ibe160C.TcpServerConnection c = connections[connectionId] as ibe160C.TcpServerConnection; return c == null ? null : new OFTPConnection(c); } }
     public System.Collections.Generic.IEnumerator<OFTPConnection> GetEnumerator() {
-      foreach (ibe160C.nP c in new System.Collections.ArrayList(connections.Values)) yield return new OFTPConnection(c);
+      foreach (ibe160C.TcpServerConnection c in new System.Collections.ArrayList(connections.Values)) yield return new OFTPConnection(c);
     }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }

@@ -3,7 +3,7 @@ namespace ibe160C {
     // for next (Ba) and hands them to Q, sends bytes (n), and ends the connection (ov). The server
     // reads what has arrived as it runs (DoEvents); an operation on the connection waits for its
     // own data with fp. An error met in an operation is kept (adc) and thrown at its end (H).
-    internal class nP : TcpClientEngineBase {
+    internal class TcpServerConnection : TcpClientEngineBase {
         private readonly TcpServerEngine server;
         private System.Net.Sockets.Socket socket;
         private System.IO.Stream stream;
@@ -18,7 +18,7 @@ namespace ibe160C {
         /// <summary>The error of the current operation.</summary>
         protected internal EdiEngineException adc;
 
-        public nP(TcpServerEngine server, System.Net.Sockets.Socket socket, object sync, string localHost) : base(server, sync) {
+        public TcpServerConnection(TcpServerEngine server, System.Net.Sockets.Socket socket, object sync, string localHost) : base(server, sync) {
             this.server = server;
             this.socket = socket;
             this.sync = sync;
