@@ -6,7 +6,7 @@ using System.Text;
 internal sealed class As1SenderEngine:
     As2SenderEngine, Px, Pg, JS
 {
-	private wg popClient = null;
+	private Pop3ClientEngine popClient = null;
 	private SmtpEngine smtpClient = null;
 
 	private String generatedMessageId = "";
@@ -31,7 +31,7 @@ internal sealed class As1SenderEngine:
 
     public As1SenderEngine(object owner, object context): base(new Ift(), context)
     {
-        popClient = new wg(this, context);
+        popClient = new Pop3ClientEngine(this, context);
         smtpClient = new SmtpEngine(this, context);
 
         try
@@ -176,7 +176,7 @@ internal sealed class As1SenderEngine:
         this.u = "";
         this.crk = 110;
         this.crl = 25;
-        popClient = new wg(this, this.adf);
+        popClient = new Pop3ClientEngine(this, this.adf);
 
         smtpClient = new SmtpEngine(this, this.adf);
 

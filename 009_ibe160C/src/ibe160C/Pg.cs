@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Events the POP3 client (wg) raises on its owner.
+    // Events the POP3 client (Pop3ClientEngine) raises on its owner.
     internal interface Pg {
         void FireHeader(string field, string value);
         void FirePITrail(int direction, string text);

@@ -5,7 +5,7 @@ namespace ibe160C
 {
 	internal sealed class Ifw : As2ReceiverEngine, Pg, Px, JS
 	{
-		private wg popClient = null;
+		private Pop3ClientEngine popClient = null;
 		private SmtpEngine smtpClient = null;
 		private Iun owner = null;
 		
@@ -24,7 +24,7 @@ namespace ibe160C
 				owner = (Iun)ownerObject;
 			}
 			
-			popClient = new wg(this, context);
+			popClient = new Pop3ClientEngine(this, context);
 			smtpClient = new SmtpEngine(this, context);
 			
 			try {
@@ -417,7 +417,7 @@ namespace ibe160C
 			cpf = 110;
 			cpg = 25;
 			
-			popClient = new wg(this, adf);
+			popClient = new Pop3ClientEngine(this, adf);
 			smtpClient = new SmtpEngine(this, adf);
 			
 			try {

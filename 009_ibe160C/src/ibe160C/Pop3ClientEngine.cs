@@ -2,7 +2,7 @@ namespace ibe160C {
     // POP3 client of the AS1 engine (As1SenderEngine), over the TCP client base TcpClientEngineBase: connects and logs in,
     // reads the message count, a message's headers (TOP n 0), size (LIST n) and UID (UIDL n),
     // retrieves (RETR n) and deletes (DELE n) messages, and quits.
-    internal sealed class wg : TcpClientEngineBase {
+    internal sealed class Pop3ClientEngine : TcpClientEngineBase {
         private Pg events;
         private int sslStartMode = 3;
         private bool acceptAnyServerCert;
@@ -12,7 +12,7 @@ namespace ibe160C {
         private byte[] body = um.X;
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
-        public wg(object owner, object context) : base(owner, context) {
+        public Pop3ClientEngine(object owner, object context) : base(owner, context) {
             events = owner as Pg;
         }
 
