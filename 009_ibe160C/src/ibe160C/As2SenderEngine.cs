@@ -2310,7 +2310,7 @@ namespace ibe160C {
                         skip = !(X == null);
                         if (!skip) {
                             random = ibe160C.Pb.P();
-                            X = ibe160C.Pl.F(ibe160C.Pb.Dy(random));
+                            X = ibe160C.RunningHash.F(ibe160C.Pb.Dy(random));
                         }
                     }
                     try {

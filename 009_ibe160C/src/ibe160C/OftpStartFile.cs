@@ -31,7 +31,7 @@ namespace ibe160C
         private int cipherSuite;
         private int compression;
         private int envelopingFormat;
-        private Pl hasher;
+        private RunningHash hasher;
 
         public OftpStartFile()
         {
@@ -451,7 +451,7 @@ namespace ibe160C
         {
             try
             {
-                hasher = new Pl(GetHashAlgorithm());
+                hasher = new RunningHash(GetHashAlgorithm());
                 hasher.w();
             }
             catch (Exception e)

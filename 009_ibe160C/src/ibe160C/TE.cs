@@ -332,7 +332,7 @@ namespace ibe160C
 		public byte[] bn(byte[] b) {
 			try {
 				int ejHashValue = GetHashValue(signingHashAlgorithm);
-				byte[] signData = Pl.P(GetHashName(ejHashValue), b);
+				byte[] signData = RunningHash.P(GetHashName(ejHashValue), b);
 				return KS.J(signData, signerCerts, ejHashValue, signOption1, signOption2, signOption3, signOption4, certOption, signOption5);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex) {

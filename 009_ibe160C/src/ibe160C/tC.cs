@@ -67,7 +67,7 @@ namespace ibe160C
 
 		private CertificateObject recipRolloverCert = null;
 		private EngineArrayList addedDigestAlgs = null;
-		private Pl hashFlipper = null;
+		private RunningHash hashFlipper = null;
 		private tl decryptor = null;
 		private tv decompressor = null;
 		private tg verifier = null;
@@ -687,17 +687,17 @@ namespace ibe160C
 				// sha-256, 5 sha-384, 6 sha-512; any other value leaves hashFlipper unset, and
 				// then no digest is computed.
 				if (fEncNonCompression == 2 && !um.adb)
-					hashFlipper = new Pl("md5");
+					hashFlipper = new RunningHash("md5");
 				if (fEncNonCompression == 1)
-					hashFlipper = new Pl("sha1");
+					hashFlipper = new RunningHash("sha1");
 				if (fEncNonCompression == 4)
-					hashFlipper = new Pl("sha-256");
+					hashFlipper = new RunningHash("sha-256");
 				if (fEncNonCompression == 5)
-					hashFlipper = new Pl("sha-384");
+					hashFlipper = new RunningHash("sha-384");
 				if (fEncNonCompression == 6)
-					hashFlipper = new Pl("sha-512");
+					hashFlipper = new RunningHash("sha-512");
 				if (fEncNonCompression == 3)
-					hashFlipper = new Pl("sha-224");
+					hashFlipper = new RunningHash("sha-224");
 				if (hashFlipper != null)
 					hashFlipper.w();
 			}

@@ -1017,7 +1017,7 @@ namespace ibe160C {
 
 			try
 			{
-				bro = Pl.P(algorithm, data);
+				bro = RunningHash.P(algorithm, data);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)
 			{

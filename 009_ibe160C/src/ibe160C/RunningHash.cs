@@ -1,10 +1,10 @@
 namespace ibe160C {
     // Running hash by algorithm name.
-    internal sealed class Pl {
+    internal sealed class RunningHash {
         private string name;
         private System.Security.Cryptography.HashAlgorithm hash;
 
-        public Pl(string name) {
+        public RunningHash(string name) {
             this.name = name;
             w();
         }
