@@ -2226,8 +2226,8 @@ namespace ibe160C {
             if (index > 0) {
                 disposition = ibe160C.Pb.fE(disposition, index + 1);
             }
-            EngineArrayList parameters = Ym.v(disposition);
-            return Ym.u(parameters, "filename");
+            EngineArrayList parameters = MimeHeaderParameter.v(disposition);
+            return MimeHeaderParameter.u(parameters, "filename");
         }
 
         private void ProcessPlainMessage() {

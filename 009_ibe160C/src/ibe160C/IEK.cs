@@ -462,10 +462,10 @@ namespace ibe160C {
                 A(part, this.headerBytes, base.U);
                 TextValue contentType = new TextValue ();
                 part.Xk(contentType);
-                EngineArrayList parameters = Ym.v(contentType.x());
+                EngineArrayList parameters = MimeHeaderParameter.v(contentType.x());
                 int i = 0;
                 while ((i < parameters.j())) {
-                    Ym parameter = ((Ym) (parameters.q(i)));
+                    MimeHeaderParameter parameter = ((MimeHeaderParameter) (parameters.q(i)));
                     if (parameter.b("start")) {
                         this.startId.H (MimeHeaders.T(parameter.S()));
                         if ((this.startId.l ("<") && this.startId.n (">"))) {

@@ -117,10 +117,10 @@ namespace ibe160C
                 // Keeps what follows the first ';'. If there is no ';', IndexOf gives -1, the
                 // start becomes 0 and the whole value is parsed.
                 contentType = Pb.fE(contentType, contentType.IndexOf(";") + 1);
-                EngineArrayList oaParameters = Ym.v(contentType);
+                EngineArrayList oaParameters = MimeHeaderParameter.v(contentType);
                 for (int i = 0; i < oaParameters.j(); i++)
                 {
-                    Ym parameter = (Ym)oaParameters.q(i);
+                    MimeHeaderParameter parameter = (MimeHeaderParameter)oaParameters.q(i);
                     // If several protocol parameters appear, the last one wins.
                     if (parameter.b("protocol")) { this.protocol = parameter.S(); }
                 }

@@ -61,9 +61,9 @@ namespace ibe160C {
 		
 		public void C(string type) {
 			this.contentType = type;
-			EngineArrayList parameters = Ym.v(type);
+			EngineArrayList parameters = MimeHeaderParameter.v(type);
 			for (int index = 0; index < parameters.j(); index++) {
-				Ym parameter = (Ym)parameters.q(index);
+				MimeHeaderParameter parameter = (MimeHeaderParameter)parameters.q(index);
 				if (parameter.b("charset")) {
 					this.charset = parameter.S();
 				}

@@ -36,7 +36,7 @@ namespace ibe160C {
                 data.cz(decoded);
                 data.EX();
             } else if (folder.Length > 0 && System.IO.Directory.Exists(folder)) {
-                string name = i().Length > 0 ? Ym.u(Ym.v(MimeHeaders.d(fields, "Content-Disposition")), "filename") : "";
+                string name = i().Length > 0 ? MimeHeaderParameter.u(MimeHeaderParameter.v(MimeHeaders.d(fields, "Content-Disposition")), "filename") : "";
                 if (name.Length == 0) name = Pb.P() + ".dat";
                 fileName = System.IO.Path.Combine(folder, System.IO.Path.GetFileName(name));
                 System.IO.File.WriteAllBytes(fileName, decoded);

@@ -129,7 +129,7 @@ namespace ibe160C {
             EngineArrayList fields = new EngineArrayList();
             MimeHeaders.F(fields, headers);
             string type = MimeHeaders.d(fields, "Content-Type");
-            string mark = Ym.u(Ym.v(type), "boundary");
+            string mark = MimeHeaderParameter.u(MimeHeaderParameter.v(type), "boundary");
             if (!type.ToLower().StartsWith("multipart/") || mark.Length == 0) {
                 MimePart single = Ez();
                 single.z(headers);
@@ -203,7 +203,7 @@ namespace ibe160C {
         /// <summary>Writes the parts into a message: KO() gives its headers, Ks() its body.</summary>
         public void l() {
             ByteBuffer output = new ByteBuffer();
-            string given = Ym.u(Ym.v(MimeHeaders.d(Fields(), "Content-Type")), "boundary");
+            string given = MimeHeaderParameter.u(MimeHeaderParameter.v(MimeHeaders.d(Fields(), "Content-Type")), "boundary");
             if (KW().ToLower().StartsWith("multipart/") && given.Length > 0) {
                 // Headers set with K that name a multipart type and boundary: the parts are
                 // written under that boundary and the headers are kept as set.

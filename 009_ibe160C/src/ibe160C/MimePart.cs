@@ -70,8 +70,8 @@ namespace ibe160C {
             description = MimeHeaders.d(M, "Content-Description");
             string transfer = MimeHeaders.d(M, "Content-Transfer-Encoding").ToLower();
             encoding = transfer == "base64" ? 2 : transfer == "quoted-printable" ? 1 : transfer == "8bit" ? 3 : transfer == "binary" ? 4 : transfer == "7bit" ? 0 : -1;
-            fileName = Ym.u(Ym.v(disposition), "filename");
-            name = Ym.u(Ym.v(contentType), "name");
+            fileName = MimeHeaderParameter.u(MimeHeaderParameter.v(disposition), "filename");
+            name = MimeHeaderParameter.u(MimeHeaderParameter.v(contentType), "name");
         }
 
         /// <summary>Sets the header fields from a list of HeaderField.</summary>

@@ -1,10 +1,10 @@
 namespace ibe160C {
     // One parameter of a MIME header value (name=value after a ';').
-    internal sealed class Ym {
+    internal sealed class MimeHeaderParameter {
         private string name;
         private string value;
 
-        public Ym(string name, string value) {
+        public MimeHeaderParameter(string name, string value) {
             this.name = name;
             this.value = value;
         }
@@ -33,7 +33,7 @@ namespace ibe160C {
                 if (eq <= 0) continue;
                 string value = parts[i].Substring(eq + 1).Trim();
                 if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"') value = value.Substring(1, value.Length - 2);
-                parameters.Add(new Ym(parts[i].Substring(0, eq).Trim(), value));
+                parameters.Add(new MimeHeaderParameter(parts[i].Substring(0, eq).Trim(), value));
             }
             return parameters;
         }
@@ -41,7 +41,7 @@ namespace ibe160C {
         /// <summary>Value of the named parameter; "" when absent.</summary>
         public static string u(EngineArrayList parameters, string name) {
             for (int i = 0; i < parameters.j(); i++) {
-                Ym parameter = (Ym)parameters.q(i);
+                MimeHeaderParameter parameter = (MimeHeaderParameter)parameters.q(i);
                 if (parameter.b(name)) return parameter.S();
             }
             return "";
