@@ -88,10 +88,10 @@ namespace ibe160C
       return result;
     }
 
-    private static IJv ParseElement(Yd node, Hashtable qualifiers)
+    private static IJv ParseElement(JsonNode node, Hashtable qualifiers)
     {
       IJv element = new IJv();
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         string key = Iul.j(child.j());
         string value = child.o();
@@ -144,9 +144,9 @@ namespace ibe160C
       return element;
     }
 
-    private static void ParseComponents(IJv element, Yd node, Hashtable qualifiers)
+    private static void ParseComponents(IJv element, JsonNode node, Hashtable qualifiers)
     {
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         IJv component = ParseElement(child, qualifiers);
         if (component == null)
@@ -193,8 +193,8 @@ namespace ibe160C
 
       // Qualifiers are loaded before segments because elements resolve qualifier references by
       // name during segment parsing.
-      Yd qualifiersNode = parser.o("/json/Qualifiers");
-      Yd node = null;
+      JsonNode qualifiersNode = parser.o("/json/Qualifiers");
+      JsonNode node = null;
 
       if (qualifiersNode != null) {
         node = qualifiersNode.T();
@@ -206,7 +206,7 @@ namespace ibe160C
         }
       }
 
-      Yd segmentsNode = parser.o("/json/Segments");
+      JsonNode segmentsNode = parser.o("/json/Segments");
       if (segmentsNode == null) {
         throw new EdiEngineException(1044, "Invalid schema.");
       }
@@ -224,10 +224,10 @@ namespace ibe160C
       return segments;
     }
 
-    private static IJu ParseQualifier(Yd node)
+    private static IJu ParseQualifier(JsonNode node)
     {
       IJu qualifier = new IJu();
-      Yd current = node;
+      JsonNode current = node;
       // The node name becomes the qualifier name; each child adds a code paired with a description
       // at the same index.
       qualifier.r(current.j());
@@ -244,15 +244,15 @@ namespace ibe160C
     /// <summary>
     /// Segments without a tag end the load; a segment without an Elements node is not handled here.
     /// </summary>
-    private static IJC ParseSegment(Yd node, Hashtable qualifiers)
+    private static IJC ParseSegment(JsonNode node, Hashtable qualifiers)
     {
       string tag = node.j();
       if (tag == null) {
         return null;
       }
       IJC segment = new IJC(tag);
-      Yd elementsNode = node.K("Elements");
-      Yd child = elementsNode.T();
+      JsonNode elementsNode = node.K("Elements");
+      JsonNode child = elementsNode.T();
       while (child != null) {
         IJv element = ParseElement(child, qualifiers);
         if (element == null)
@@ -264,11 +264,11 @@ namespace ibe160C
       return segment;
     }
 
-    private static EngineArrayList ParseTransactionSet(Yd node)
+    private static EngineArrayList ParseTransactionSet(JsonNode node)
     {
       EngineArrayList loops = new EngineArrayList();
-      Yd first = node;
-      for (Yd current = first; current != null; current =
+      JsonNode first = node;
+      for (JsonNode current = first; current != null; current =
         current.l())
       {
         IJn loop = ParseLoop(current);
@@ -277,9 +277,9 @@ namespace ibe160C
 
       return loops;
     }
-    private static IJn ParseLoop(Yd node) {
+    private static IJn ParseLoop(JsonNode node) {
       IJn loop = new IJn();
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         string key = Iul.j(child.j());
         string value = child.o();
@@ -316,9 +316,9 @@ namespace ibe160C
       return loop;
     }
 
-    private static void ParseChildren(Yd node, IJn parent)
+    private static void ParseChildren(JsonNode node, IJn parent)
     {
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         IJn loop = ParseLoop(child);
         if (loop == null)

@@ -3,8 +3,8 @@ namespace ibe160C {
     // named "json", and finds nodes by path ("/json/Segments").
     internal sealed class Yz {
         private System.Text.StringBuilder text = new System.Text.StringBuilder();
-        private Yd root;
-        private Yd selected;
+        private JsonNode root;
+        private JsonNode selected;
         private bool strict;
 
         public Yz(object owner, object context) {
@@ -25,11 +25,11 @@ namespace ibe160C {
         /// <summary>Takes more of the JSON text.</summary>
         public void K(string part) { text.Append(part); root = null; }
 
-        private Yd Root() {
+        private JsonNode Root() {
             if (root == null) {
                 string source = text.ToString();
                 int pos = 0;
-                root = new Yd("json");
+                root = new JsonNode("json");
                 Read(source, ref pos, root);
                 Skip(source, ref pos);
                 if (strict && pos < source.Length) throw new EdiEngineException(1044, "Invalid JSON: text after the document.");
@@ -38,9 +38,9 @@ namespace ibe160C {
         }
 
         /// <summary>The node at the path; null when none.</summary>
-        public Yd o(string path) {
+        public JsonNode o(string path) {
             string[] steps = (path ?? "").Trim('/').Split('/');
-            Yd node = Root();
+            JsonNode node = Root();
             for (int i = 0; i < steps.Length; i++) {
                 if (i == 0 && steps[i] == "json") continue;
                 node = node == null ? null : node.K(steps[i]);
@@ -62,7 +62,7 @@ namespace ibe160C {
         }
 
         // Reads one value into node (object members and array items become its children).
-        private static void Read(string s, ref int pos, Yd node) {
+        private static void Read(string s, ref int pos, JsonNode node) {
             Skip(s, ref pos);
             if (pos >= s.Length) throw new EdiEngineException(1044, "Invalid JSON: unexpected end.");
             char c = s[pos];
@@ -75,7 +75,7 @@ namespace ibe160C {
                     string name = ReadString(s, ref pos);
                     Skip(s, ref pos);
                     Expect(s, ref pos, ':');
-                    Yd child = new Yd(name);
+                    JsonNode child = new JsonNode(name);
                     Read(s, ref pos, child);
                     node.Add(child);
                     Skip(s, ref pos);
@@ -89,7 +89,7 @@ namespace ibe160C {
                 Skip(s, ref pos);
                 if (pos < s.Length && s[pos] == ']') { pos++; return; }
                 while (true) {
-                    Yd item = new Yd(node.j());
+                    JsonNode item = new JsonNode(node.j());
                     Read(s, ref pos, item);
                     node.Add(item);
                     Skip(s, ref pos);

@@ -1,13 +1,13 @@
 namespace ibe160C {
     // One node of a JSON document read by Yz: its name, its value (for strings, numbers, booleans),
     // its child nodes (object members and array items) and its next sibling.
-    internal sealed class Yd {
+    internal sealed class JsonNode {
         private string name;
         private string value = "";
-        internal System.Collections.Generic.List<Yd> children = new System.Collections.Generic.List<Yd>();
-        internal Yd next;
+        internal System.Collections.Generic.List<JsonNode> children = new System.Collections.Generic.List<JsonNode>();
+        internal JsonNode next;
 
-        public Yd(string name) {
+        public JsonNode(string name) {
             this.name = name ?? "";
         }
 
@@ -21,18 +21,18 @@ namespace ibe160C {
         public string o() { return value; }
 
         /// <summary>The first child node; null when none.</summary>
-        public Yd T() { return children.Count == 0 ? null : children[0]; }
+        public JsonNode T() { return children.Count == 0 ? null : children[0]; }
 
         /// <summary>The next sibling node; null when none.</summary>
-        public Yd l() { return next; }
+        public JsonNode l() { return next; }
 
         /// <summary>The first child with the name; null when none.</summary>
-        public Yd K(string childName) {
-            foreach (Yd child in children) if (child.name == childName) return child;
+        public JsonNode K(string childName) {
+            foreach (JsonNode child in children) if (child.name == childName) return child;
             return null;
         }
 
-        internal void Add(Yd child) {
+        internal void Add(JsonNode child) {
             if (children.Count > 0) children[children.Count - 1].next = child;
             children.Add(child);
         }
