@@ -20,7 +20,7 @@ namespace ibe160C
     public static IJl i(string schemaPath, string segmentsPath)
     {
       FilePath file = new FilePath(schemaPath);
-      Yz parser = new Yz(null, new object());
+      JsonDocumentReader parser = new JsonDocumentReader(null, new object());
       parser.x(true);
       parser.F(true);
       parser.C(true);
@@ -38,7 +38,7 @@ namespace ibe160C
       }
     }
 
-    private static IJl ParseSchema(Yz parser, FilePath file, string segmentsPath) {
+    private static IJl ParseSchema(JsonDocumentReader parser, FilePath file, string segmentsPath) {
       IJl result = new IJl();
 
       ReadFile(parser, file.wv());
@@ -157,7 +157,7 @@ namespace ibe160C
       }
     }
 
-    private static void ReadFile(Yz parser, string path)
+    private static void ReadFile(JsonDocumentReader parser, string path)
     {
       EngineStream stream = null;
       try {
@@ -182,7 +182,7 @@ namespace ibe160C
     {
       Hashtable segments = new Hashtable();
 
-      Yz parser = new Yz(null, new object());
+      JsonDocumentReader parser = new JsonDocumentReader(null, new object());
       parser.x(true);
       parser.F(true);
       parser.C(true);

@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // One node of a JSON document read by Yz: its name, its value (for strings, numbers, booleans),
+    // One node of a JSON document read by JsonDocumentReader: its name, its value (for strings, numbers, booleans),
     // its child nodes (object members and array items) and its next sibling.
     internal sealed class JsonNode {
         private string name;

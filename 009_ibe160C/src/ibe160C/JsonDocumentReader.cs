@@ -1,13 +1,13 @@
 namespace ibe160C {
     // JSON reader of the schema loaders: takes the text (K, in pieces), parses it under a root node
     // named "json", and finds nodes by path ("/json/Segments").
-    internal sealed class Yz {
+    internal sealed class JsonDocumentReader {
         private System.Text.StringBuilder text = new System.Text.StringBuilder();
         private JsonNode root;
         private JsonNode selected;
         private bool strict;
 
-        public Yz(object owner, object context) {
+        public JsonDocumentReader(object owner, object context) {
         }
 
         /// <summary>Sets whether the tree is built (it always is).</summary>
