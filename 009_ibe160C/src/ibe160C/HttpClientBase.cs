@@ -17,7 +17,7 @@ namespace ibe160C {
         private long startByte;
         private bool errorOnStatus = true;
         private bool acceptAnyServerCert;
-        private wO proxy = new wO();
+        private ProxySettings proxy = new ProxySettings();
         private string responseHeaders = "";
         private byte[] responseBody = um.X;
         private int statusCode;
@@ -110,8 +110,8 @@ namespace ibe160C {
         public void Pe(bool value) { errorOnStatus = value; }
         public void Tz(bool value) { acceptAnyServerCert = value; }
         public bool jf() { return errorOnStatus; }
-        public wO GetProxy() { return proxy; }
-        public void SetProxy(wO value) { proxy = value ?? new wO(); }
+        public ProxySettings GetProxy() { return proxy; }
+        public void SetProxy(ProxySettings value) { proxy = value ?? new ProxySettings(); }
         public EngineArrayList GetCookies() { return cookies; }
         /// <summary>Whether the request body may be sent as it is read (HTTP/1.1 chunked); else it is buffered first.</summary>
         public bool jm() { return httpVersion == "1.1"; }

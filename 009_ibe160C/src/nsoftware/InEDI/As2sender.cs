@@ -866,7 +866,7 @@ namespace nsoftware.InEDI {
     public Proxy Proxy {
       get {
         try {
-          wO val = obj.GetProxy();
+          ProxySettings val = obj.GetProxy();
           return val != null ? new Proxy(val) : (Proxy)null;
         }
         catch(EdiEngineException e) {

@@ -839,7 +839,7 @@ try {
     public Proxy Proxy {
       get {
         try {
-          wO retVal = obj.GetProxy();
+          ProxySettings retVal = obj.GetProxy();
           return retVal == null ? null : new Proxy(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }

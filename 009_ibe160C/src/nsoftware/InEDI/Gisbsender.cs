@@ -735,7 +735,7 @@ namespace nsoftware.InEDI {
 		[Browsable(true)]
 		public Proxy Proxy {
 			get {
-				try { wO v = obj.GetProxy();
+				try { ProxySettings v = obj.GetProxy();
 					return v == null ? null : new Proxy(v);
 				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);

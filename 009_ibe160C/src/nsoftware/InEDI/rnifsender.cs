@@ -838,7 +838,7 @@ namespace nsoftware.InEDI {
 		public Proxy Proxy {
 			get {
 				try {
-					ibe160C.wO val = obj.GetProxy();
+					ibe160C.ProxySettings val = obj.GetProxy();
 					return val != null ? new Proxy(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);

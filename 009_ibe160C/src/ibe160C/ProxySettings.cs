@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Proxy settings of an HTTP engine: how to reach the server through a proxy.
-    internal sealed class wO {
+    internal sealed class ProxySettings {
         /// <summary>0 basic, 1 digest, 2 proprietary, 3 none, 4 NTLM.</summary>
         public int AuthScheme;
         public bool AutoDetect;
