@@ -2,7 +2,7 @@ namespace ibe160C {
     // SSH client engine: logs on to SSHHost:SSHPort as SSHUser through SSH.NET (password
     // authentication), asks the owner to accept the server's host key unless it is the key set to
     // be accepted, and logs off. SSHAuthMode 2 (password) is the one carried out.
-    internal class rf : rA {
+    internal class rf : SshSettings {
         private string user = "";
         private string password = "";
         private int authMode = 2;

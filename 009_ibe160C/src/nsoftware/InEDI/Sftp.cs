@@ -113,10 +113,10 @@ namespace nsoftware.InEDI {
                     // This compression list is the same string as the DefaultValue on
                     // SSHCompressionAlgorithms. Change both together.
                     obj.U("none,zlib");
-                    ((ibe160C.rA) (obj)).w("aes256-ctr,aes192-ctr,aes128-ctr,aes256-cbc,aes192-cbc,aes128-cbc,3des-ctr,3des-cbc,blowfish-cbc,arcfour256,arcfour128,arcfour,cast128-cbc,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+                    ((ibe160C.SshSettings) (obj)).w("aes256-ctr,aes192-ctr,aes128-ctr,aes256-cbc,aes192-cbc,aes128-cbc,3des-ctr,3des-cbc,blowfish-cbc,arcfour256,arcfour128,arcfour,cast128-cbc,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
                     obj.e("");
                     obj.d("");
-                    ((ibe160C.rA) (obj)).o(22);
+                    ((ibe160C.SshSettings) (obj)).o(22);
                     ((ibe160C.rf) (obj)).v("");
                     // The start byte takes a long, so 0L picks the Int64 overload and not one of
                     // the other overloads of the same name.
@@ -1651,7 +1651,7 @@ namespace nsoftware.InEDI {
                 try {
                     // The getter and setter reach the compression list through different
                     // interfaces on the same core object.
-                    return ((ibe160C.rA) (obj)).r();
+                    return ((ibe160C.SshSettings) (obj)).r();
                 }
                 catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
@@ -1683,7 +1683,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    ((ibe160C.rA) (obj)).w(value);
+                    ((ibe160C.SshSettings) (obj)).w(value);
                 }
                 catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
@@ -1699,7 +1699,7 @@ namespace nsoftware.InEDI {
         public string SSHHost {
             get {
                 try {
-                    return ((ibe160C.rA) (obj)).q();
+                    return ((ibe160C.SshSettings) (obj)).q();
                 }
                 catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);
@@ -1755,7 +1755,7 @@ namespace nsoftware.InEDI {
             }
             set {
                 try {
-                    ((ibe160C.rA) (obj)).o(value);
+                    ((ibe160C.SshSettings) (obj)).o(value);
                 }
                 catch(ibe160C.EdiEngineException ex) {
                     throw new InEDISftpException(ex);

@@ -1,13 +1,13 @@
 namespace ibe160C {
     // SSH transport settings of the SSH engines: server host and port, and the encryption and
     // compression algorithms allowed (comma-separated SSH names).
-    internal class rA : TcpClientEngineBase {
+    internal class SshSettings : TcpClientEngineBase {
         private string sshHost = "";
         private int sshPort = 22;
         private string encryptionAlgorithms = "";
         private string compressionAlgorithms = "";
 
-        public rA(object owner, object context) : base(owner, context) {
+        public SshSettings(object owner, object context) : base(owner, context) {
         }
 
         public string q() { return sshHost; }
