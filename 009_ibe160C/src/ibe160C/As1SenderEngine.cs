@@ -657,7 +657,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public void SetFirewall(Yl value) {
+	public void SetFirewall(FirewallSettings value) {
 		bool flag = popClient != null;
 		if (flag) {
 			popClient.Bx(value);
@@ -668,7 +668,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public Yl GetFirewall() {
+	public FirewallSettings GetFirewall() {
 		bool flag = popClient != null;
 		if (flag) {
 			return popClient.oo();

@@ -117,7 +117,7 @@ namespace ibe160C {
         private EngineArrayList signerCACerts = new EngineArrayList();
         protected internal bool coq = true;
         protected internal bool Z = true;
-        private Yl transportSettings = new Yl();
+        private FirewallSettings transportSettings = new FirewallSettings();
         private HttpClientBase httpClient = null;
         private Ifg mimeParser = null;
         private tC securityProcessor = null;
@@ -534,11 +534,11 @@ namespace ibe160C {
             return cemHandler.S();
         }
 
-        public void SetFirewall(Yl value) {
+        public void SetFirewall(FirewallSettings value) {
             transportSettings = value;
         }
 
-        public Yl GetFirewall() {
+        public FirewallSettings GetFirewall() {
             return transportSettings;
         }
 
@@ -1446,7 +1446,7 @@ namespace ibe160C {
             pY = "EDIINT-Features";
             coq = true;
             Z = true;
-            transportSettings = new Yl();
+            transportSettings = new FirewallSettings();
             httpClient = null;
             mimeParser = null;
             securityProcessor = null;

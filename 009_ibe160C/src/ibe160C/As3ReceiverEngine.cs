@@ -424,13 +424,13 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public void SetFirewall(Yl value) {
+	public void SetFirewall(FirewallSettings value) {
 		if (Q != null) {
 			Q.Bx(value);
 		}
     }
 
-	public Yl GetFirewall() {
+	public FirewallSettings GetFirewall() {
         return ((TcpClientEngineBase) Q).oo();
     }
 

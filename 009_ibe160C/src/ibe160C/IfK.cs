@@ -463,14 +463,14 @@ namespace ibe160C {
 			}
 		}
 
-		public void Tx(Yl value) {
+		public void Tx(FirewallSettings value) {
 			if(http != null) {
 				http.Bx(value);
 			}
 		}
 
-		public Yl j() {
-			return http != null ? ((TcpClientEngineBase) http).oo() : (Yl) null;
+		public FirewallSettings j() {
+			return http != null ? ((TcpClientEngineBase) http).oo() : (FirewallSettings) null;
 		}
 
 		public void TI(bool value) {

@@ -15,7 +15,7 @@ namespace ibe160C {
         private string remoteHost = "";
         private int remotePort = 0;
         private bool sslEnabled = false;
-        private Yl firewall = null;
+        private FirewallSettings firewall = null;
         private CertificateObject sslAcceptServerCert = null;
         private CertificateObject sslCert = null;
         private CertificateObject sslServerCert = null;
@@ -46,8 +46,8 @@ namespace ibe160C {
         }
         public bool GetSSLEnabled() { return sslEnabled; }
         public void SetSSLEnabled(bool value) { sslEnabled = value; }
-        public Yl oo() { return firewall; }
-        public void Bx(Yl value) { firewall = value; }
+        public FirewallSettings oo() { return firewall; }
+        public void Bx(FirewallSettings value) { firewall = value; }
         public CertificateObject vm() { return sslAcceptServerCert; }
         public void Tm(CertificateObject value) { sslAcceptServerCert = value; }
         public CertificateObject cW() { return sslCert; }

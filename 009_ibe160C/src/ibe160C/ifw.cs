@@ -520,7 +520,7 @@ namespace ibe160C
 			}
 		}
 	
-		public void o(Yl value) {
+		public void o(FirewallSettings value) {
 			if(popClient != null) {
 				popClient.Bx(value);
 			}
@@ -529,7 +529,7 @@ namespace ibe160C
 			}
 		}
 		
-		public Yl @if() {
+		public FirewallSettings @if() {
 			if(popClient != null) {
 				return popClient.oo();
 			}else if(smtpClient != null) {

@@ -737,7 +737,7 @@ namespace nsoftware.InEDI {
         public Firewall Firewall {
             get {
                 try {
-                    ibe160C.Yl val = (ibe160C.Yl) obj.GetFirewall();
+                    ibe160C.FirewallSettings val = (ibe160C.FirewallSettings) obj.GetFirewall();
                     return val == null ? null : new Firewall(val);
                 }
                 catch (ibe160C.EdiEngineException e) {
@@ -747,7 +747,7 @@ namespace nsoftware.InEDI {
             
             set {
                 try {
-                    obj.SetFirewall((ibe160C.Yl)(value == null ? null : value.Unwrap()));
+                    obj.SetFirewall((ibe160C.FirewallSettings)(value == null ? null : value.Unwrap()));
                 }
                 catch (ibe160C.EdiEngineException e) {
                     throw new InEDIAs3receiverException(e);

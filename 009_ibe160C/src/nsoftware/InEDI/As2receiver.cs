@@ -672,7 +672,7 @@ namespace nsoftware.InEDI {
 		public Firewall Firewall {
 			get {
 				try {
-					ibe160C.Yl temp = obj.GetFirewall();
+					ibe160C.FirewallSettings temp = obj.GetFirewall();
 					return (temp != null) ? new Firewall(temp) : null;
 				}
 				catch (EdiEngineException e) {

@@ -800,7 +800,7 @@ namespace nsoftware.InEDI {
     public Firewall Firewall {
       get {
         try {
-          Yl val = obj.oo();
+          FirewallSettings val = obj.oo();
           return val != null ? new Firewall(val) : (Firewall)null;
         }
         catch(EdiEngineException e) {

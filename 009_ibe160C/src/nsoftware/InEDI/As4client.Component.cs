@@ -801,7 +801,7 @@ try {
     public Firewall Firewall {
       get {
         try {
-          Yl retVal = obj.oo();
+          FirewallSettings retVal = obj.oo();
           return retVal == null ? null : new Firewall(retVal);
         }catch (EdiEngineException e) { throw new InEDIAs4clientException(e); }
       }

@@ -1,13 +1,13 @@
 namespace nsoftware.InEDI {
-  /// <summary>Firewall settings; wraps the engine's Yl.</summary>
+  /// <summary>Firewall settings; wraps the engine's FirewallSettings.</summary>
   public class Firewall {
-    private ibe160C.Yl obj;
+    private ibe160C.FirewallSettings obj;
 
-    internal Firewall(ibe160C.Yl obj) {
+    internal Firewall(ibe160C.FirewallSettings obj) {
       this.obj = obj;
     }
 
-    internal ibe160C.Yl Unwrap() {
+    internal ibe160C.FirewallSettings Unwrap() {
       return obj;
     }
   }

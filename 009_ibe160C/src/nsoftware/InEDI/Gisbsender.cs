@@ -686,7 +686,7 @@ namespace nsoftware.InEDI {
 			get {
 				// A null inner object is returned as null rather than as an empty wrapper.
 				// ShouldSerializeFirewall depends on that to skip designer serialization.
-				try { Yl v = obj.oo();
+				try { FirewallSettings v = obj.oo();
 					return v == null ? null : new Firewall(v);
 				} catch(EdiEngineException e) {
 					throw new InEDIGisbsenderException(e);

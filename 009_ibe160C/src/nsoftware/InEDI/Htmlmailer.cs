@@ -614,7 +614,7 @@ namespace nsoftware.InEDI {
         public Firewall Firewall {
             get {
                 try {
-                    ibe160C.Yl val = obj.oo();
+                    ibe160C.FirewallSettings val = obj.oo();
                     // A null inner value maps to a null Firewall, and setting null passes null
                     // through.
                     return val != null ? new Firewall(val) : null;

@@ -678,7 +678,7 @@ namespace nsoftware.InEDI {
     public Firewall Firewall {
       get {
         try {
-          ibe160C.Yl val = obj.oo();
+          ibe160C.FirewallSettings val = obj.oo();
           // A new Firewall wrapper is created on each read, so two reads do not return the same
           // instance.
           return (val == null) ? null : new Firewall(val);

@@ -1310,7 +1310,7 @@ namespace nsoftware.InEDI {
         public Firewall Firewall {
             get {
                 try {
-                    ibe160C.Yl __retVal = obj.oo();
+                    ibe160C.FirewallSettings __retVal = obj.oo();
 					
                     return __retVal == null ? null : new Firewall(__retVal) ;
                 }

@@ -695,7 +695,7 @@ namespace nsoftware.InEDI {
     					// Each read wraps obj's current firewall object in a new Firewall, so two
     					// reads return different wrapper instances. Null means obj holds no
     					// firewall object.
-    					Yl ret = (Yl) obj.oo();
+    					FirewallSettings ret = (FirewallSettings) obj.oo();
     					if (ret != null)
     						return new Firewall(ret);
     					return null;

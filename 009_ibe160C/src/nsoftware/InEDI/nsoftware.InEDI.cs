@@ -710,7 +710,7 @@ namespace nsoftware.InEDI {
 	[Browsable(true)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 	[Category("AS1Sender")]
-	public Firewall Firewall { get { try { Yl retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
+	public Firewall Firewall { get { try { FirewallSettings retVal__ = obj.GetFirewall(); return (retVal__ == null) ? null : (new Firewall(retVal__)); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } set { try { obj.SetFirewall((value == null) ? null : value.Unwrap()); } catch (EdiEngineException e__) { throw new nsoftware.InEDI.InEDIAs1senderException(e__); } } }
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	private bool ShouldSerializeFirewall() {
 		return (this.Firewall == null) ? false : true;

@@ -804,7 +804,7 @@ namespace nsoftware.InEDI {
 			// Each read wraps the inner settings in a new Firewall object.
 			get {
 				try {
-					ibe160C.Yl val = obj.oo();
+					ibe160C.FirewallSettings val = obj.oo();
 					return val != null ? new Firewall(val) : null;
 				} catch (ibe160C.EdiEngineException ex) {
 					throw new InEDIRnifsenderException(ex);

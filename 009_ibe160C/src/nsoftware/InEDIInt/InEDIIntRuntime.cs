@@ -33,7 +33,7 @@ namespace nsoftware.InEDIInt {
     internal static Certificate To(ibe160C.CertificateObject value) { return value == null ? null : value as Certificate ?? new Certificate(value); }
   }
 
-  internal sealed class Firewall : ibe160C.Yl {
+  internal sealed class Firewall : ibe160C.FirewallSettings {
   }
 
   namespace Constants {

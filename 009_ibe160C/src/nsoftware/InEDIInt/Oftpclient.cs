@@ -58,7 +58,7 @@ namespace nsoftware.InEDIInt {
     public int get_EncryptionAlgorithm() { return encryptionAlgorithm; }
     public void set_EncryptionAlgorithm(int value) { encryptionAlgorithm = value; }
     public Firewall get_Firewall() { return firewall; }
-    public void set_Firewall(ibe160C.Yl value) { firewall = value as Firewall; }
+    public void set_Firewall(ibe160C.FirewallSettings value) { firewall = value as Firewall; }
     public string get_LocalHost() { return localHost; }
     public void set_LocalHost(string value) { localHost = value ?? ""; }
     public int get_MaxRecordSize() { return maxRecordSize; }
