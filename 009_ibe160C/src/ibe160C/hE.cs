@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // CMS SignedData: its signer infos (O, of xz), each with the certificate that matches it.
+    // CMS SignedData: its signer infos (O, of CmsSignerInfo), each with the certificate that matches it.
     internal sealed class hE : Asn1Value {
         public Asn1Value O;
 
@@ -13,7 +13,7 @@ namespace ibe160C {
             }
             O = signers ?? new Asn1Value();
             EngineArrayList infos = new EngineArrayList();
-            for (int i = 0; signers != null && i < signers.m(); i++) infos.Add(new xz(signers.r(i), certificates));
+            for (int i = 0; signers != null && i < signers.m(); i++) infos.Add(new CmsSignerInfo(signers.r(i), certificates));
             O.adt = infos;
         }
     }

@@ -1459,7 +1459,7 @@ namespace ibe160C {
 			int index = 0;
 			while (index < signedData.O.m())
 			{
-				xz signer = (xz)signedData.O.r(index);
+				CmsSignerInfo signer = (CmsSignerInfo)signedData.O.r(index);
 				CertificateObject cert = null;
 				bool flag = signer.J == null;
 				if (!flag)

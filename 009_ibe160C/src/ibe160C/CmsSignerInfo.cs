@@ -1,11 +1,11 @@
 namespace ibe160C {
     // CMS SignerInfo with the signer's certificate (J) found among the SignedData certificates by
     // issuer and serial number; M stays null (no other certificate reference is read).
-    internal sealed class xz : Asn1Value {
+    internal sealed class CmsSignerInfo : Asn1Value {
         public Asn1Value J;
         public Other M;
 
-        public xz(Asn1Value node, Asn1Value certificates) : base(node) {
+        public CmsSignerInfo(Asn1Value node, Asn1Value certificates) : base(node) {
             Asn1Value sid = At(1);
             if (sid == null || certificates == null) return;
             for (int i = 0; i < certificates.m(); i++) {
