@@ -1454,7 +1454,7 @@ namespace ibe160C {
 		{
 			xY reader = new xY();
 			reader.x(data);
-			hE signedData = (hE)reader.e.x;
+			CmsSignedData signedData = (CmsSignedData)reader.e.x;
 			TextBuilder builder = new TextBuilder();
 			int index = 0;
 			while (index < signedData.O.m())

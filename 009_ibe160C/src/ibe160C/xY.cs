@@ -47,7 +47,7 @@ namespace ibe160C {
             }
         }
 
-        // ContentInfo: the content type and the content (EnvelopedData xJ, SignedData hE or a plain value).
+        // ContentInfo: the content type and the content (EnvelopedData xJ, SignedData CmsSignedData or a plain value).
         internal sealed class Info : Asn1Value {
             public Asn1Value type;
             public Asn1Value x;
@@ -58,7 +58,7 @@ namespace ibe160C {
                 Asn1Value inner = wrapped == null ? null : wrapped.At(0);
                 if (inner == null) return;
                 if (type.p == "1.2.840.113549.1.7.3") x = new xJ(inner);
-                else if (type.p == "1.2.840.113549.1.7.2") x = new hE(inner);
+                else if (type.p == "1.2.840.113549.1.7.2") x = new CmsSignedData(inner);
                 else x = inner;
             }
         }

@@ -1,9 +1,9 @@
 namespace ibe160C {
     // CMS SignedData: its signer infos (O, of CmsSignerInfo), each with the certificate that matches it.
-    internal sealed class hE : Asn1Value {
+    internal sealed class CmsSignedData : Asn1Value {
         public Asn1Value O;
 
-        public hE(Asn1Value node) : base(node) {
+        public CmsSignedData(Asn1Value node) : base(node) {
             Asn1Value certificates = null;
             Asn1Value signers = null;
             for (int i = 0; i < m(); i++) {
