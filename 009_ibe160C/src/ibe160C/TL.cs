@@ -262,12 +262,12 @@ namespace ibe160C
 					throw new EdiEngineException(192, "No RecipientInfos specified!");
 				}
 
-				xv keyTransRID = null;
+				CmsKeyTransRecipientInfo keyTransRID = null;
 				int macthedRidIndex = -1;
 				int keyIndex = -1;
 				String errDetails = "";
 				for (int i = 0; i < envelopedData.a.m(); i++) {
-					xv ri = (xv)envelopedData.a.r(i);
+					CmsKeyTransRecipientInfo ri = (CmsKeyTransRecipientInfo)envelopedData.a.r(i);
 					byte[] targetSN = ri.x.M.adp;
 					byte[] subjectKeyId = ri.a.adp;
 
@@ -281,7 +281,7 @@ namespace ibe160C
 					bool ridMatched = false;
 					if (sn != null && CJ.bw(normalizedSN, sn)) {
 						snMatched = true;
-						dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+						dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 						macthedRidIndex = i;
 						keyIndex = certificates.j()-1;
 					} else if (rid!=null && rid.Length>0 && b(subjectKeyId, rid)) {
@@ -301,7 +301,7 @@ namespace ibe160C
 									macthedRidIndex = i;
 									keyIndex = j;
 									cn = rcp.pI();
-									dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+									dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 									if (dnMatched) break;
 								}
 							}
@@ -320,7 +320,7 @@ namespace ibe160C
 					}
 
 					if (Pb.Dp(dn[0])) {
-						dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+						dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 					}
 
 					if (this.component != null) {
@@ -328,7 +328,7 @@ namespace ibe160C
 					}
 
 					if (snMatched && dnMatched || ridMatched) {
-						keyTransRID = (xv)envelopedData.a.r(i);
+						keyTransRID = (CmsKeyTransRecipientInfo)envelopedData.a.r(i);
 						break;
 					} else {
 						errDetails += "\r\nRecipient SerialNumber: " + sTargetSN + ";  ";
@@ -337,7 +337,7 @@ namespace ibe160C
 				}
 
 				if (keyTransRID == null && macthedRidIndex != -1) {
-					keyTransRID = (xv)envelopedData.a.r(macthedRidIndex);
+					keyTransRID = (CmsKeyTransRecipientInfo)envelopedData.a.r(macthedRidIndex);
 				}
 				
 				if (keyTransRID == null) {

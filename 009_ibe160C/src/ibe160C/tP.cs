@@ -132,13 +132,13 @@ using System.IO;
 
                 for (int i = 0; i < envelope.a.m(); i++) {
                     // Extract the recipient's issuer name & SN - get hex-string cert ref.
-                    byte[] content = ((xv)envelope.a.r(i)).x.M.adp;
+                    byte[] content = ((CmsKeyTransRecipientInfo)envelope.a.r(i)).x.M.adp;
                     string certref = new EA(1, content).HL(16).ToUpper();
                     // An odd-length hex string is padded with a leading zero so it is always whole
                     // bytes, e.g. "ABC" becomes "0ABC".
                     certref = certref.Length % 2 == 1 ? "0" + certref : certref;  // just to be sure this is the right length
 
-                    EngineArrayList rdn = ((xv)envelope.a.r(i)).x.x.v.adt;
+                    EngineArrayList rdn = ((CmsKeyTransRecipientInfo)envelope.a.r(i)).x.x.v.adt;
                     string DN = "";
 
                     // Build DistinguishedName string according to extracted info from CertID

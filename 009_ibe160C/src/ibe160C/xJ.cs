@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // CMS EnvelopedData: recipient infos (a, of xv) and the encrypted content info (v).
+    // CMS EnvelopedData: recipient infos (a, of CmsKeyTransRecipientInfo) and the encrypted content info (v).
     internal sealed class xJ : Asn1Value {
         public Asn1Value a;
         public Content v;
@@ -11,7 +11,7 @@ namespace ibe160C {
             if (next != null) {
                 a = next;
                 EngineArrayList infos = new EngineArrayList();
-                for (int i = 0; i < next.m(); i++) infos.Add(new xv(next.r(i)));
+                for (int i = 0; i < next.m(); i++) infos.Add(new CmsKeyTransRecipientInfo(next.r(i)));
                 a.adt = infos;
             }
             Asn1Value content = At(index + 1);

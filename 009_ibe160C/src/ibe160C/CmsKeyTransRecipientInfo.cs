@@ -1,13 +1,13 @@
 namespace ibe160C {
     // CMS KeyTransRecipientInfo: recipient by issuer and serial (x) or subject key id (a), the key
     // encryption algorithm (F) and the encrypted key (m).
-    internal sealed class xv : Asn1Value {
+    internal sealed class CmsKeyTransRecipientInfo : Asn1Value {
         public gt x;
         public Asn1Value a;
         public Alg F;
         public Asn1Value m;
 
-        public xv(Asn1Value node) : base(node) {
+        public CmsKeyTransRecipientInfo(Asn1Value node) : base(node) {
             Asn1Value rid = At(1);
             if (rid != null) {
                 if (rid.tagClass == 0x80) a = rid;
