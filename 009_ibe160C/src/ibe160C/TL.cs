@@ -223,11 +223,11 @@ namespace ibe160C
 					}
 				}
 
-				if (!(parser.e.x is xJ)) {
+				if (!(parser.e.x is CmsEnvelopedData)) {
 					throw new EdiEngineException(193, "Data is not encrypted data!");
 				}
 
-				xJ envelopedData = (xJ)parser.e.x;
+				CmsEnvelopedData envelopedData = (CmsEnvelopedData)parser.e.x;
 				if (envelopedData.v.x.p.Equals("1.2.840.113549.1.7.1") == false) {
 					throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 				}

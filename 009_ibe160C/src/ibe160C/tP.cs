@@ -110,7 +110,7 @@ using System.IO;
 
                     // Reading stops once the recipient information is parsed, so any later stream
                     // content is never read.
-                    if ((_p.e.x is xJ) && ((Asn1Value)((xJ)_p.e.x).a).G) {
+                    if ((_p.e.x is CmsEnvelopedData) && ((Asn1Value)((CmsEnvelopedData)_p.e.x).a).G) {
                         x();
                         break;
                     }
@@ -123,7 +123,7 @@ using System.IO;
 
         private void x() {
             try {
-                xJ envelope = (xJ)_p.e.x;
+                CmsEnvelopedData envelope = (CmsEnvelopedData)_p.e.x;
                 if (!envelope.v.x.p.Equals(@"1.2.840.113549.1.7.1"))
                     throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 

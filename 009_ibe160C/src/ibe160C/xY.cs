@@ -39,7 +39,7 @@ namespace ibe160C {
             Asn1Value root = Asn1Value.Read(data, ref pos, data.Length);
             e = new Info(root);
             G = root.G;
-            xJ enveloped = e.x as xJ;
+            CmsEnvelopedData enveloped = e.x as CmsEnvelopedData;
             if (enveloped != null && receiver != null && !delivered && enveloped.v != null && enveloped.v.content != null && enveloped.v.content.G) {
                 delivered = true;
                 byte[] octets = enveloped.v.content.adp;
@@ -47,7 +47,7 @@ namespace ibe160C {
             }
         }
 
-        // ContentInfo: the content type and the content (EnvelopedData xJ, SignedData CmsSignedData or a plain value).
+        // ContentInfo: the content type and the content (EnvelopedData CmsEnvelopedData, SignedData CmsSignedData or a plain value).
         internal sealed class Info : Asn1Value {
             public Asn1Value type;
             public Asn1Value x;
@@ -57,7 +57,7 @@ namespace ibe160C {
                 Asn1Value wrapped = At(1);
                 Asn1Value inner = wrapped == null ? null : wrapped.At(0);
                 if (inner == null) return;
-                if (type.p == "1.2.840.113549.1.7.3") x = new xJ(inner);
+                if (type.p == "1.2.840.113549.1.7.3") x = new CmsEnvelopedData(inner);
                 else if (type.p == "1.2.840.113549.1.7.2") x = new CmsSignedData(inner);
                 else x = inner;
             }

@@ -1,10 +1,10 @@
 namespace ibe160C {
     // CMS EnvelopedData: recipient infos (a, of CmsKeyTransRecipientInfo) and the encrypted content info (v).
-    internal sealed class xJ : Asn1Value {
+    internal sealed class CmsEnvelopedData : Asn1Value {
         public Asn1Value a;
         public Content v;
 
-        public xJ(Asn1Value node) : base(node) {
+        public CmsEnvelopedData(Asn1Value node) : base(node) {
             int index = 1;
             Asn1Value next = At(index);
             if (next != null && next.tagClass == 0x80 && next.ado == 0) next = At(++index);
