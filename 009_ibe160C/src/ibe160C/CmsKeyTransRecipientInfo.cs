@@ -2,7 +2,7 @@ namespace ibe160C {
     // CMS KeyTransRecipientInfo: recipient by issuer and serial (x) or subject key id (a), the key
     // encryption algorithm (F) and the encrypted key (m).
     internal sealed class CmsKeyTransRecipientInfo : Asn1Value {
-        public gt x;
+        public IssuerAndSerialNumber x;
         public Asn1Value a;
         public Alg F;
         public Asn1Value m;
@@ -11,7 +11,7 @@ namespace ibe160C {
             Asn1Value rid = At(1);
             if (rid != null) {
                 if (rid.tagClass == 0x80) a = rid;
-                else x = new gt(rid);
+                else x = new IssuerAndSerialNumber(rid);
             }
             if (At(2) != null) {
                 F = new Alg(At(2));

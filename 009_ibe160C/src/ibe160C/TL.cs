@@ -158,7 +158,7 @@ namespace ibe160C
 			}
 		}
 
-		private static bool MatchIssuer(string recipeint, gt sd, Hashtable names, string[] dn) {
+		private static bool MatchIssuer(string recipeint, IssuerAndSerialNumber sd, Hashtable names, string[] dn) {
 			bool foundDN = false;
 			EngineArrayList rdns = sd.x.v.adt;
 			for (int j = 0; j < rdns.j(); j++) {

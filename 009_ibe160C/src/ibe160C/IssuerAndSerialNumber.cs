@@ -1,10 +1,10 @@
 namespace ibe160C {
     // IssuerAndSerialNumber: the issuer name (x, whose v holds the RDNs as gh) and the serial number (M).
-    internal sealed class gt : Asn1Value {
+    internal sealed class IssuerAndSerialNumber : Asn1Value {
         public Name x;
         public Asn1Value M;
 
-        public gt(Asn1Value node) : base(node) {
+        public IssuerAndSerialNumber(Asn1Value node) : base(node) {
             if (At(0) != null) x = new Name(At(0));
             M = At(1);
         }
