@@ -162,7 +162,7 @@ namespace ibe160C
 			bool foundDN = false;
 			EngineArrayList rdns = sd.x.v.adt;
 			for (int j = 0; j < rdns.j(); j++) {
-				gh rdn = (gh)rdns.T(j);
+				RelativeDistinguishedName rdn = (RelativeDistinguishedName)rdns.T(j);
 				EngineArrayList tavs = rdn.adt;
 				bool allMatch = tavs.j() > 0;
 				for (int k = 0; k < tavs.j(); k++) {

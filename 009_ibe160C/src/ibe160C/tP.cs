@@ -143,7 +143,7 @@ using System.IO;
 
                     // Build DistinguishedName string according to extracted info from CertID
                     for (int j = 0; j < rdn.j(); j++) {
-                        gh seq = (gh)rdn.T(j);
+                        RelativeDistinguishedName seq = (RelativeDistinguishedName)rdn.T(j);
                         EngineArrayList set = seq.adt;
 
                         for (int k = 0; k < set.j(); k++) {
