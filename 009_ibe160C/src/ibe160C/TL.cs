@@ -166,7 +166,7 @@ namespace ibe160C
 				EngineArrayList tavs = rdn.adt;
 				bool allMatch = tavs.j() > 0;
 				for (int k = 0; k < tavs.j(); k++) {
-					gP tav = (gP)tavs.T(k);
+					AttributeTypeAndValue tav = (AttributeTypeAndValue)tavs.T(k);
 					String oid = tav.D.p;
 
 					String val = "";

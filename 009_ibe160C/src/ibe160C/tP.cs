@@ -147,7 +147,7 @@ using System.IO;
                         EngineArrayList set = seq.adt;
 
                         for (int k = 0; k < set.j(); k++) {
-                            gP attribute = (gP)set.T(k);
+                            AttributeTypeAndValue attribute = (AttributeTypeAndValue)set.T(k);
 
                             String id = attribute.D.p;
                             String value = "";
