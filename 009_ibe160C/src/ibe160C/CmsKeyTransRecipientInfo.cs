@@ -15,7 +15,7 @@ namespace ibe160C {
             }
             if (At(2) != null) {
                 F = new Alg(At(2));
-                if (F.bdf != null && F.X != null && F.X.p == "1.2.840.113549.1.1.7") F.bdf = new gS(F.bdf);
+                if (F.bdf != null && F.X != null && F.X.p == "1.2.840.113549.1.1.7") F.bdf = new RsaOaepParameters(F.bdf);
             }
             m = At(3);
         }

@@ -372,7 +372,7 @@ namespace ibe160C
 					byte[] label = null; String hashName = null; String maskHashName = null;
                     if (useOAEP)
                     {
-						gS oaepParams = (gS)keyTransRID.F.bdf;
+						RsaOaepParameters oaepParams = (RsaOaepParameters)keyTransRID.F.bdf;
 						if (oaepParams != null) {
 							if (oaepParams.e != null) {
 								hashName = gw.w(oaepParams.e.X.p);

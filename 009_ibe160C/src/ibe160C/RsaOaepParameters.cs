@@ -1,11 +1,11 @@
 namespace ibe160C {
     // RSAES-OAEP parameters: hash (e), mask generation (r, whose X is the hash of MGF1) and label source (D).
-    internal sealed class gS : Asn1Value {
+    internal sealed class RsaOaepParameters : Asn1Value {
         public Alg e;
         public Mask r;
         public Alg D;
 
-        public gS(Asn1Value node) : base(node) {
+        public RsaOaepParameters(Asn1Value node) : base(node) {
             for (int i = 0; i < m(); i++) {
                 Asn1Value field = r(i);
                 Asn1Value inner = field.At(0);
