@@ -244,7 +244,7 @@ namespace ibe160C
 					iv = algorithmParams.adp;
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
-					gr rc2IV = new gr();
+					Rc2CbcParameters rc2IV = new Rc2CbcParameters();
 					byte[] rc2ParamData = algorithmParams.C();
 					rc2IV.x(rc2ParamData);
 					iv = rc2IV.M.adp;

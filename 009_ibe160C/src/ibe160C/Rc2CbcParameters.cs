@@ -1,6 +1,6 @@
 namespace ibe160C {
     // RC2-CBC parameters: the version (effective key bits) and the IV (M).
-    internal sealed class gr {
+    internal sealed class Rc2CbcParameters {
         public Asn1Value M;
         private int version = -1;
 
