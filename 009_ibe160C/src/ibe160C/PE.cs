@@ -1,5 +1,5 @@
 namespace ibe160C {
-    // Receiver of the encrypted content octets a CMS parser (xY) finds.
+    // Receiver of the encrypted content octets a CMS parser (CmsContentInfoParser) finds.
     internal interface PE {
         void f(byte[] data, int offset, int count);
     }

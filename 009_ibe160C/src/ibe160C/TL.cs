@@ -11,7 +11,7 @@ namespace ibe160C
 		private Kt component = null;
 		private tJ output = null;
 		private EngineArrayList certificates = new EngineArrayList();
-		private xY parser = null;
+		private CmsContentInfoParser parser = null;
 		private ICryptoTransform decryptor = null;
 		protected internal Hashtable bmt = new Hashtable();
 		private int remainderLength = 0;
@@ -39,7 +39,7 @@ namespace ibe160C
 			this.output = output;
 			this.certificates.Clear();
 			this.certificates.Add(cert);
-			this.parser = new xY(this);	
+			this.parser = new CmsContentInfoParser(this);	
 			this.recipientCert = recipientCert;
 			this.recipientCertAlt = recipientCertAlt;
 			this.useKeyDecrypt = useKeyDecrypt;

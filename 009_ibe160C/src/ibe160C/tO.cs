@@ -1452,7 +1452,7 @@ namespace ibe160C {
 
 		public string Bh(byte[] data)
 		{
-			xY reader = new xY();
+			CmsContentInfoParser reader = new CmsContentInfoParser();
 			reader.x(data);
 			CmsSignedData signedData = (CmsSignedData)reader.e.x;
 			TextBuilder builder = new TextBuilder();

@@ -5,7 +5,7 @@ using System.IO;
     internal sealed class tP {
         internal tP(Kt a) {
             _pk = a;
-            _p = new xY();
+            _p = new CmsContentInfoParser();
             wx.M(_OIDToNameMap, "1.2.840.113549.1.9.1", "E");
             wx.M(_OIDToNameMap, "2.5.4.3", "CN");
             wx.M(_OIDToNameMap, "2.5.4.6", "C");
@@ -22,7 +22,7 @@ using System.IO;
         private static byte[] _AscDMEND = Pb.DS("-----END CMS-----\r\n");
 
         private Kt _pk = null;
-        private xY _p = null;
+        private CmsContentInfoParser _p = null;
         private byte[] _buffer = new byte[0];
 
         // this map stores the OID to NAME mapping

@@ -1,7 +1,7 @@
 namespace ibe160C {
     // CMS ContentInfo parser. x() parses a whole message; g() takes a message piece by piece and
     // hands the encrypted content of an EnvelopedData to the receiver once it is complete.
-    internal sealed class xY {
+    internal sealed class CmsContentInfoParser {
         private PE receiver;
         private ByteBuffer buffer = new ByteBuffer();
         private bool delivered;
@@ -12,10 +12,10 @@ namespace ibe160C {
         /// <summary>Whether the whole message was read.</summary>
         public bool G;
 
-        public xY() {
+        public CmsContentInfoParser() {
         }
 
-        public xY(PE receiver) {
+        public CmsContentInfoParser(PE receiver) {
             this.receiver = receiver;
         }
 
