@@ -1696,7 +1696,7 @@ namespace ibe160C {
             }
         }
 
-        protected internal void gw() {
+        protected internal void CmsOidNames() {
             if (cmh == null) {
                 ReadRequest();
             }
@@ -1894,7 +1894,7 @@ namespace ibe160C {
         }
 
         public void ProcessRestartRequest() {
-            gw();
+            CmsOidNames();
             StartLogging();
             string etag = GetETag();
             if (etag.Length > 0) {
@@ -1938,7 +1938,7 @@ namespace ibe160C {
                     throw new EdiEngineException(751, EdiEngineException.G(ex));
                 }
             }
-            gw();
+            CmsOidNames();
             processingStatus = 0;
             StartLogging();
             bool requestLogPending = true;

@@ -73,7 +73,7 @@ internal sealed class As3ReceiverEngine:
 			cmn = Q.GetLocalFile();
 			cmh = new FileInputStream(Q.GetLocalFile());
 
-			this.gw();
+			this.CmsOidNames();
 			col.Clear();
 		}
 		catch (IOException) {

@@ -53,7 +53,7 @@ namespace ibe160C {
             using (System.Security.Cryptography.RSA rsa = System.Security.Cryptography.RSA.Create()) {
                 rsa.ImportParameters(key);
                 if (!oaep) return rsa.Decrypt(data, System.Security.Cryptography.RSAEncryptionPadding.Pkcs1);
-                string hash = string.IsNullOrEmpty(hashName) ? "SHA1" : gw.w(hashName);
+                string hash = string.IsNullOrEmpty(hashName) ? "SHA1" : CmsOidNames.w(hashName);
                 return rsa.Decrypt(data, System.Security.Cryptography.RSAEncryptionPadding.CreateOaep(new System.Security.Cryptography.HashAlgorithmName(hash)));
             }
         }

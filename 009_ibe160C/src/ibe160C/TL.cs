@@ -354,7 +354,7 @@ namespace ibe160C
 				CertificateObject keyInfo = (CertificateObject)certificates.T(keyIndex);
 				byte[] decryptKey = null;
 
-				keyEncryptionAlgorithm = gw.v(keyTransRID.F.X.p);
+				keyEncryptionAlgorithm = CmsOidNames.v(keyTransRID.F.X.p);
 
 				bool useOAEP;
 				if (keyTransRID.F.X.p.Equals("1.2.840.113549.1.1.1")) {
@@ -375,11 +375,11 @@ namespace ibe160C
 						RsaOaepParameters oaepParams = (RsaOaepParameters)keyTransRID.F.bdf;
 						if (oaepParams != null) {
 							if (oaepParams.e != null) {
-								hashName = gw.w(oaepParams.e.X.p);
+								hashName = CmsOidNames.w(oaepParams.e.X.p);
 							}
 
 							if (oaepParams.r != null) {
-								maskHashName = gw.w(oaepParams.r.X.X.p);
+								maskHashName = CmsOidNames.w(oaepParams.r.X.X.p);
 							}
 
 							if (oaepParams.D != null && oaepParams.D.bdf != null && oaepParams.D.bdf.adp != null && oaepParams.D.bdf.adp.Length > 0) {
@@ -397,7 +397,7 @@ namespace ibe160C
                     {
                         if (!useOAEP && this.randomKeyOnFailure)
                         {
-                            int keylen = gw.b(encryptionAlgorithm);
+                            int keylen = CmsOidNames.b(encryptionAlgorithm);
                             if (keylen < 0)
                                 throw ex;
 
@@ -419,7 +419,7 @@ namespace ibe160C
 					{
                         if (!useOAEP && this.randomKeyOnFailure)
                         {
-                            int keylen = gw.b(encryptionAlgorithm);
+                            int keylen = CmsOidNames.b(encryptionAlgorithm);
                             if (keylen < 0)
                                 throw ex;
 

@@ -900,7 +900,7 @@ namespace ibe160C
 		}
 
 		/// <summary>
-		/// Passes if any listed entry matches digestAlgOID after gw.j; an entry that throws is
+		/// Passes if any listed entry matches digestAlgOID after CmsOidNames.j; an entry that throws is
 		/// skipped. If Pb.fi returns null, the check passes.
 		/// </summary>
 		private void CheckForDigestAlgFlip()
@@ -915,7 +915,7 @@ namespace ibe160C
 					string knownDigestOID = strArray[i];
 					try
 					{
-						if (Pb.fq(gw.j(knownDigestOID), gw.j(digestAlgOID)))
+						if (Pb.fq(CmsOidNames.j(knownDigestOID), CmsOidNames.j(digestAlgOID)))
 						{
 							match = true;
 							break;

@@ -110,7 +110,7 @@ namespace ibe160C {
             Check(cms, content);
             tx outcome = new tx();
             outcome.Q = signer;
-            outcome.M = gw.w(digestOid);
+            outcome.M = CmsOidNames.w(digestOid);
             outcome.e = digest;
             outcome.g = signatureOid;
             return outcome;
@@ -159,7 +159,7 @@ namespace ibe160C {
             signer = new CertificateObject(certificate.RawData);
             if (!skipFlip) {
                 try {
-                    digest = Im.h(gw.w(digestOid)).ComputeHash(content);
+                    digest = Im.h(CmsOidNames.w(digestOid)).ComputeHash(content);
                 } catch (EdiEngineException) {
                     digest = um.X;
                 }

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Names of the OIDs met in CMS structures.
-    internal static class gw {
+    internal static class CmsOidNames {
         /// <summary>Key length in bits of the content-encryption algorithm with the OID; -1 when unknown.</summary>
         public static int b(string oid) {
             switch (oid) {
