@@ -751,7 +751,7 @@ namespace ibe160C {
                 if (setting.r()) return "" + decodeQuotedPrintable;
                 decodeQuotedPrintable = setting.x();
             } else if (setting.w("EncryptionAlgorithm") && setting.r()) {
-                return tK.H(GetEncryptionAlgorithm());
+                return ContentEncryptionAlgorithms.H(GetEncryptionAlgorithm());
             } else if (setting.w("EncryptionPaddingScheme") && setting.r()) {
                 return GetEncryptionPaddingScheme();
             } else if (setting.w("EncryptionType") && setting.r()) {

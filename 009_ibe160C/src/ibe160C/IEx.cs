@@ -91,7 +91,7 @@ namespace ibe160C {
 		}
 
 		public string i() {
-			return tK.H(message.l());
+			return ContentEncryptionAlgorithms.H(message.l());
 		}
 
 		public CertificateObject H() {

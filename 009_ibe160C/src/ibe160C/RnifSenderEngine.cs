@@ -113,7 +113,7 @@ namespace ibe160C {
 		}
 
 		public string GetSignatureAlgorithm() {
-			return tK.H(message.l());
+			return ContentEncryptionAlgorithms.H(message.l());
 		}
 
 		public string GetPreambleHeaderXML() {

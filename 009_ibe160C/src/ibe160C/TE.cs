@@ -101,7 +101,7 @@ namespace ibe160C
 		}
 
 		public String y() {
-			String ea = tK.H(encryptionAlgorithm);
+			String ea = ContentEncryptionAlgorithms.H(encryptionAlgorithm);
 			if (!Pb.Dp(ea) && (Pb.fq(ea, "AES") || Pb.fq(ea, "RC2"))) {
 				ea += "CBC" + keyLength;
 			}
@@ -133,7 +133,7 @@ namespace ibe160C
 				keyLength = 0;
 			}
 
-			encryptionAlgorithm = tK.d(encryptionAlgorithm);
+			encryptionAlgorithm = ContentEncryptionAlgorithms.d(encryptionAlgorithm);
 
 			if ((encryptionAlgorithm.Equals("1.2.840.113549.3.2") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2")) && keyLength == 0) {
 				keyLength = 128;

@@ -25,7 +25,7 @@ namespace ibe160C {
             if (oaep) throw new EdiEngineException(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
             ByteBuffer entity = new ByteBuffer(Pb.DS(headers));
             entity.d(ReadAll(source));
-            string oid = tK.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
+            string oid = ContentEncryptionAlgorithms.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
             System.Security.Cryptography.Pkcs.AlgorithmIdentifier cipher = keyLength > 0 && oid == "1.2.840.113549.3.2"
                 ? new System.Security.Cryptography.Pkcs.AlgorithmIdentifier(new System.Security.Cryptography.Oid(oid), keyLength)
                 : new System.Security.Cryptography.Pkcs.AlgorithmIdentifier(new System.Security.Cryptography.Oid(oid));

@@ -749,7 +749,7 @@ namespace ibe160C {
 				}
 			}
 
-			H = tK.d(H);
+			H = ContentEncryptionAlgorithms.d(H);
 			flag = !(H.Equals("1.2.840.113549.3.2") || H.Equals("2.16.840.1.101.3.4.1.2")) || bqp != 0;
 
 			if (!flag)
@@ -848,7 +848,7 @@ namespace ibe160C {
 		public void y(string algorithm)
 		{
 			algorithm = algorithm.ToUpper();
-			brk = tK.d(Pb.e(algorithm));
+			brk = ContentEncryptionAlgorithms.d(Pb.e(algorithm));
 		}
 
 		public byte[] ov()

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Content-encryption algorithm names and their OIDs.
-    internal static class tK {
+    internal static class ContentEncryptionAlgorithms {
         private static readonly string[,] Names = {
             { "3DES", "1.2.840.113549.3.7" }, { "DES", "1.3.14.3.2.7" }, { "RC2", "1.2.840.113549.3.2" }, { "RC4", "1.2.840.113549.3.4" },
             { "AESCBC128", "2.16.840.1.101.3.4.1.2" }, { "AESCBC192", "2.16.840.1.101.3.4.1.22" }, { "AESCBC256", "2.16.840.1.101.3.4.1.42" },
