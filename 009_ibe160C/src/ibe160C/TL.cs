@@ -24,7 +24,7 @@ namespace ibe160C
 		private string encryptionAlgorithm = null;
 		private string recipientCertAlt = "";
 		private string keyEncryptionAlgorithm = null;
-		private tn decoder = null;
+		private IncrementalBase64Decoder decoder = null;
 		private tY headerParser = new tY();
 		private string recipientCert = "";
 		private bool useKeyDecrypt = true;
@@ -102,7 +102,7 @@ namespace ibe160C
 				
 				if ((decoder == null) && headerParser.w()) {
 					checkEncoding = false;
-					decoder = new tn();
+					decoder = new IncrementalBase64Decoder();
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace ibe160C
 					}
 				}
 				if (tC.K(data, offset, count)) {
-					decoder = new tn();
+					decoder = new IncrementalBase64Decoder();
 				}
 				checkEncoding = false;
 			}

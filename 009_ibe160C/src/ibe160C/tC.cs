@@ -72,7 +72,7 @@ namespace ibe160C
 		private tv decompressor = null;
 		private tg verifier = null;
 		private bool checkTransferEncoding = true;
-		private tn base64Decoder = null;
+		private IncrementalBase64Decoder base64Decoder = null;
 		private bool skipFlip = false;
 		private bool flipFromPrependedHash = true;
 		private bool flipFromInnerHash = false;
@@ -627,7 +627,7 @@ namespace ibe160C
 				// origHeaders is at that moment.
 				if (origHeaders.ToLower().Contains("content-transfer-encoding: base64") && !wrapOutput)
 				{
-					base64Decoder = new tn();
+					base64Decoder = new IncrementalBase64Decoder();
 				}
 				checkTransferEncoding = false;
 			}

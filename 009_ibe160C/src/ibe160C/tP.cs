@@ -33,7 +33,7 @@ using System.IO;
         private ByteBuffer _pemBuffer = new ByteBuffer();
 
         public void x(string password, EngineStream secMime) {
-            tn decoder = null;
+            IncrementalBase64Decoder decoder = null;
 
             bool MAYBE_BASE64 = true;
             int offset = 0;
@@ -52,7 +52,7 @@ using System.IO;
                             _blank = false;
                             this._pem = true;
                             MAYBE_BASE64 = false;
-                            decoder = new tn(); // Create a new base64 decoder
+                            decoder = new IncrementalBase64Decoder(); // Create a new base64 decoder
                         }
                         else {
                             // Not PEM, so all held bytes are passed on unchanged for the raw or
@@ -96,7 +96,7 @@ using System.IO;
                         // Base64 is detected only on the first chunk; later chunks inherit that
                         // decision, and PEM input always uses the decoder.
                         if (tC.K(data, 0, offset)) {
-                            decoder = new tn(); // Create a new base64 decoder
+                            decoder = new IncrementalBase64Decoder(); // Create a new base64 decoder
                         }
                         MAYBE_BASE64 = false;
                     }

@@ -8,11 +8,11 @@ namespace ibe160C
 	/// Incremental base64 decoder that keeps up to 4 symbols across calls, so a quad split between
 	/// blocks still decodes.
 	/// </summary>
-	internal sealed class tn
+	internal sealed class IncrementalBase64Decoder
 	{
 		private static sbyte[] s_decodeMap;
 		private static int s_decodeMapLength;
-		static tn()
+		static IncrementalBase64Decoder()
 		{
 			// Only 7-bit input is mapped; -1 marks chars that are skipped, which covers whitespace
 			// and line breaks. 99 marks '=' padding.
@@ -149,7 +149,7 @@ namespace ibe160C
 		private sbyte[] decodeBuffer = new sbyte[4];
 		private int bytesInBuf = 0;
 
-		public tn()
+		public IncrementalBase64Decoder()
 		{
 		}
 
