@@ -70,7 +70,7 @@ namespace ibe160C
 		private RunningHash hashFlipper = null;
 		private tl decryptor = null;
 		private tv decompressor = null;
-		private tg verifier = null;
+		private SmimeSignatureVerifier verifier = null;
 		private bool checkTransferEncoding = true;
 		private IncrementalBase64Decoder base64Decoder = null;
 		private bool skipFlip = false;
@@ -523,7 +523,7 @@ namespace ibe160C
 				{   // Start the verifier because we have detected a signature is expected
 					signedHeaders = origHeaders;
 					signingStarted = true;
-					verifier = new tg(tppClient, this, digestAlgs, origHeaders, flipFromPrependedHash, addSigningTimeAttr, addFileHeaders);
+					verifier = new SmimeSignatureVerifier(tppClient, this, digestAlgs, origHeaders, flipFromPrependedHash, addSigningTimeAttr, addFileHeaders);
 					verifier.j(skipFlip);
 					verifier.v(useInnerHashIfExisting);
 					verifier.d(signatureSink);

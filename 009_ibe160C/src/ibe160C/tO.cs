@@ -1421,7 +1421,7 @@ namespace ibe160C {
 		{
 			try
 			{
-				tg verifier = new tg((Kt)null, (tJ)null, GetSignerCerts(), "", Y, bqz);
+				SmimeSignatureVerifier verifier = new SmimeSignatureVerifier((Kt)null, (tJ)null, GetSignerCerts(), "", Y, bqz);
 				verifier.v(bqx);
 				tx result = verifier.e(signature, content);
 				brh.H(verifier.x());

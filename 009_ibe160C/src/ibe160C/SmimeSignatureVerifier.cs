@@ -3,7 +3,7 @@ namespace ibe160C {
     // of a multipart/signed message (or of an application/pkcs7-mime signed-data message), checks
     // the signature when the body is complete, and hands the signed content (with its MIME headers)
     // to the decoder that created it.
-    internal sealed class tg {
+    internal sealed class SmimeSignatureVerifier {
         private Kt client;
         private tC decoder;
         private EngineArrayList certs;
@@ -20,14 +20,14 @@ namespace ibe160C {
         private EngineArrayList digestAlgs = new EngineArrayList();
         private string result = "";
 
-        public tg(Kt client, tC decoder, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime, bool addFileHeaders) {
+        public SmimeSignatureVerifier(Kt client, tC decoder, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime, bool addFileHeaders) {
             this.client = client;
             this.decoder = decoder;
             this.certs = certs;
             this.headers = headers ?? "";
         }
 
-        public tg(Kt client, tJ owner, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime) {
+        public SmimeSignatureVerifier(Kt client, tJ owner, EngineArrayList certs, string headers, bool flipFromPrependedHash, bool addSigningTime) {
             this.client = client;
             this.certs = certs;
             this.headers = headers ?? "";
