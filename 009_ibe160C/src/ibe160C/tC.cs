@@ -69,7 +69,7 @@ namespace ibe160C
 		private EngineArrayList addedDigestAlgs = null;
 		private RunningHash hashFlipper = null;
 		private tl decryptor = null;
-		private tv decompressor = null;
+		private CmsDecompressor decompressor = null;
 		private SmimeSignatureVerifier verifier = null;
 		private bool checkTransferEncoding = true;
 		private IncrementalBase64Decoder base64Decoder = null;
@@ -483,7 +483,7 @@ namespace ibe160C
 					compressedHeaders = origHeaders;
 					decompressionStarted = true;
 					decompressAfterVerify = false;
-					decompressor = new tv(this, origHeaders, decompressAfterVerify);
+					decompressor = new CmsDecompressor(this, origHeaders, decompressAfterVerify);
 					origHeaders = "";
 					CheckForHashFlip();
 				}
@@ -571,7 +571,7 @@ namespace ibe160C
 					compressedHeaders = origHeaders;
 					decompressionStarted = true;
 					decompressAfterVerify = true;
-					decompressor = new tv(this, origHeaders, decompressAfterVerify);
+					decompressor = new CmsDecompressor(this, origHeaders, decompressAfterVerify);
 					origHeaders = "";
 					CheckForHashFlip();
 				}

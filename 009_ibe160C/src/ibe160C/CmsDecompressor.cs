@@ -1,13 +1,13 @@
 namespace ibe160C {
     // Decompressor of CMS compressed-data (RFC 3274, zlib): takes the entity's body, and when it
     // ends hands the decompressed content to the decoder (before or after the signature check).
-    internal sealed class tv {
+    internal sealed class CmsDecompressor {
         private tC decoder;
         private string headers;
         private bool afterVerify;
         private ByteBuffer body = new ByteBuffer();
 
-        public tv(tC decoder, string headers, bool afterVerify) {
+        public CmsDecompressor(tC decoder, string headers, bool afterVerify) {
             this.decoder = decoder;
             this.headers = headers ?? "";
             this.afterVerify = afterVerify;
