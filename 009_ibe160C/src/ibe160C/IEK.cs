@@ -1740,7 +1740,7 @@ namespace ibe160C {
                     }
                     CertificateObject recipientCert = ((CertificateObject)(this.recipientCerts.T(0)));
                     TextValue digestUri = new TextValue ();
-                    new IAx().j(this.keyEncryptionDigest, digestUri);
+                    new XmlSecurityAlgorithms().j(this.keyEncryptionDigest, digestUri);
                     if( (digestUri.w() == 0) ) {
                         digestUri.H ("");
                     }

@@ -77,10 +77,10 @@ namespace ibe160C {
         }
 
         /// <summary>Puts the URI of the digest algorithm named into uri.</summary>
-        public void j(string name, TextValue uri) { new IAx().j(name, uri); }
+        public void j(string name, TextValue uri) { new XmlSecurityAlgorithms().j(name, uri); }
 
         /// <summary>Puts the URI of the signature algorithm named into uri.</summary>
-        public void w(string name, TextValue uri) { new IAx().w(name, uri); }
+        public void w(string name, TextValue uri) { new XmlSecurityAlgorithms().w(name, uri); }
 
         /// <summary>Sets whether text made only of blanks is kept.</summary>
         public void F(bool value) { keepWhitespace = value; }

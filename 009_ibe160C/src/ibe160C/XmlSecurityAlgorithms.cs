@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Names of XML security algorithms and their URIs.
-    internal sealed class IAx {
+    internal sealed class XmlSecurityAlgorithms {
         /// <summary>Puts the URI of the digest algorithm named (SHA1, SHA256, SHA384, SHA512, MD5) into uri.</summary>
         public void j(string name, TextValue uri) {
             switch (Pb.e(name ?? "").ToUpper()) {
