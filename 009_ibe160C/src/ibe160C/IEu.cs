@@ -406,11 +406,11 @@ namespace ibe160C {
       // set through the parameter method.
       engine.Config("AutoSelectDSASignatureHashAlgorithm=true");
       engine.DD(engineOption);
-      zv signerKey = new zv(this.homeDir);
+      OpenPgpKey signerKey = new OpenPgpKey(this.homeDir);
       signerKey.e(passphrase);
       signerKey.G(userId);
       engine.P().Add(signerKey);
-      zv recipientKey = new zv(this.homeDir);
+      OpenPgpKey recipientKey = new OpenPgpKey(this.homeDir);
       recipientKey.G(this.recipientUserId);
       // The same recipient key object is added to two engine collections.
       engine.j().Add(recipientKey);
@@ -490,12 +490,12 @@ namespace ibe160C {
     public void Es(string keyUser, string detail) {
       // When no signer user id was configured, the first signer key takes the user reported by
       // this event before it is forwarded.
-      if (ibe160C.Pb.Dp(userId) && (pgpEngine.P().j() > 0))((zv)(pgpEngine.P().T(0))).G(keyUser);
+      if (ibe160C.Pb.Dp(userId) && (pgpEngine.P().j() > 0))((OpenPgpKey)(pgpEngine.P().T(0))).G(keyUser);
       if (eventSink != null)eventSink.Es(keyUser,detail);
     }
     public void cY(string keyUser, string detail, string extra) {
       // The same fallback applies to the recipient key when no recipient user id was set.
-      if (ibe160C.Pb.Dp(this.recipientUserId) && (pgpEngine.A().j() > 0))((zv)(pgpEngine.A().T(0))).G(keyUser);
+      if (ibe160C.Pb.Dp(this.recipientUserId) && (pgpEngine.A().j() > 0))((OpenPgpKey)(pgpEngine.A().T(0))).G(keyUser);
       if (eventSink != null)eventSink.cY(keyUser,detail,extra);
     }
     public void Ec(string message, int level) {

@@ -7,7 +7,7 @@ using Org.BouncyCastle.Security;
 namespace ibe160C {
   /// <summary>
   /// OpenPGP engine (over BouncyCastle): signs, encrypts, decrypts and verifies the data set with
-  /// T(); the result is read with i(). Its keys (zv) sit in three lists: P() own secret keys (to
+  /// T(); the result is read with i(). Its keys (OpenPgpKey) sit in three lists: P() own secret keys (to
   /// sign and to decrypt with), j() keys to encrypt to, A() keys to check signatures with.
   /// </summary>
   internal sealed class OpenPgpEngine : um {
@@ -70,9 +70,9 @@ namespace ibe160C {
       if (events != null && logLevel >= 2) events.Ec(message, 2);
     }
 
-    private static zv First(EngineArrayList list, string message) {
+    private static OpenPgpKey First(EngineArrayList list, string message) {
       if (list.j() == 0) throw new EdiEngineException(665, message);
-      return (zv)list.T(0);
+      return (OpenPgpKey)list.T(0);
     }
 
     /// <summary>Sign (NH): a detached signature of the data, or a signed message.</summary>
@@ -107,14 +107,14 @@ namespace ibe160C {
       WriteMessage(inner, signer);
       byte[] body = inner.ToArray();
       PgpEncryptedDataGenerator generator = new PgpEncryptedDataGenerator(CipherTag(), true, new Org.BouncyCastle.Security.SecureRandom());
-      foreach (zv key in recipientKeys) generator.AddMethod(key.EncryptionKey());
+      foreach (OpenPgpKey key in recipientKeys) generator.AddMethod(key.EncryptionKey());
       MemoryStream target = new MemoryStream();
       using (Stream encrypted = generator.Open(target, body.Length)) encrypted.Write(body, 0, body.Length);
       output = Armored(target.ToArray());
     }
 
     private PgpSignatureGenerator Signer() {
-      zv key = First(keys, "No key to sign with has been specified.");
+      OpenPgpKey key = First(keys, "No key to sign with has been specified.");
       PgpSecretKey secret = key.SigningKey();
       PgpSignatureGenerator signer = new PgpSignatureGenerator(secret.PublicKey.Algorithm, HashTag(secret.PublicKey));
       signer.InitSign(PgpSignature.BinaryDocument, key.Open(secret));
@@ -151,14 +151,14 @@ namespace ibe160C {
       PgpEncryptedDataList list = null;
       for (PgpObject item = factory.NextPgpObject(); item != null && list == null; item = (list == null ? factory.NextPgpObject() : null)) list = item as PgpEncryptedDataList;
       if (list == null) throw new EdiEngineException(665, "The data is not PGP encrypted data.");
-      zv key = First(keys, "No key to decrypt with has been specified.");
+      OpenPgpKey key = First(keys, "No key to decrypt with has been specified.");
       PgpSecretKeyRingBundle ring = key.SecretRing();
       foreach (PgpEncryptedData item in list.GetEncryptedDataObjects()) {
         PgpPublicKeyEncryptedData data = item as PgpPublicKeyEncryptedData;
         PgpSecretKey secret = (data == null ? null : ring.GetSecretKey(data.KeyId));
         if (secret == null) continue;
         PgpPrivateKey privateKey = key.Open(secret);
-        if (events != null) events.Es(zv.UserOf(ring.GetSecretKeyRing(data.KeyId).GetPublicKey()), data.KeyId.ToString("X16"));
+        if (events != null) events.Es(OpenPgpKey.UserOf(ring.GetSecretKeyRing(data.KeyId).GetPublicKey()), data.KeyId.ToString("X16"));
         output = ReadMessage(data.GetDataStream(privateKey));
         if (data.IsIntegrityProtected() && !data.Verify()) throw new EdiEngineException(665, "The message failed its integrity check.");
         return;
@@ -217,11 +217,11 @@ namespace ibe160C {
     }
 
     private PgpPublicKey SignerKey(long keyId, out string user) {
-      foreach (zv key in signerKeys) {
+      foreach (OpenPgpKey key in signerKeys) {
         PgpPublicKeyRingBundle ring = key.PublicRing();
         PgpPublicKey found = ring.GetPublicKey(keyId);
         if (found == null) continue;
-        user = zv.UserOf(ring.GetPublicKeyRing(keyId).GetPublicKey());
+        user = OpenPgpKey.UserOf(ring.GetPublicKeyRing(keyId).GetPublicKey());
         return found;
       }
       throw new EdiEngineException(665, "No public key found to verify the signature (key id " + keyId.ToString("X16") + ").");

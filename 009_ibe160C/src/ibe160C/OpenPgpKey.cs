@@ -7,12 +7,12 @@ namespace ibe160C {
   /// An OpenPGP key of the engine OpenPgpEngine, named by its user id and found in the keyrings of a home
   /// directory (pubring.gpg, secring.gpg). An empty user id takes the first key of the ring.
   /// </summary>
-  internal sealed class zv {
+  internal sealed class OpenPgpKey {
     private string homeDir;
     private string passphrase = "";
     private string userId = "";
 
-    public zv(string homeDir) {
+    public OpenPgpKey(string homeDir) {
       this.homeDir = (homeDir == null ? "" : homeDir);
     }
 
