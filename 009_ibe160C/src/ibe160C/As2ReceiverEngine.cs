@@ -1953,7 +1953,7 @@ namespace ibe160C {
                     rangeStart = ibe160C.Pb.Dr(ibe160C.Pb.W(contentRange, startIndex, dash).Trim());
                 }
                 FilePath restartFile = new FilePath(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
-                wd restartWriter = null;
+                RandomAccessFile restartWriter = null;
                 try {
                     try {
                         FilePath directory = new FilePath(restartDirectory);
@@ -1965,7 +1965,7 @@ namespace ibe160C {
                         }
                         requestLogPending = false;
                         try {
-                            restartWriter = new wd(restartFile, "rw");
+                            restartWriter = new RandomAccessFile(restartFile, "rw");
                             if (contentRange.Length > 0 && rangeStart > 0L) {
                                 restartWriter.T(rangeStart);
                             }

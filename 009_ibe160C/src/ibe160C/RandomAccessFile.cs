@@ -1,9 +1,9 @@
 namespace ibe160C {
     // File opened for reading and writing at any position.
-    internal sealed class wd {
+    internal sealed class RandomAccessFile {
         private System.IO.FileStream file;
 
-        public wd(FilePath target, string mode) {
+        public RandomAccessFile(FilePath target, string mode) {
             file = new System.IO.FileStream(target.ww(), mode.IndexOf('w') >= 0 ? System.IO.FileMode.OpenOrCreate : System.IO.FileMode.Open,
                 mode.IndexOf('w') >= 0 ? System.IO.FileAccess.ReadWrite : System.IO.FileAccess.Read);
         }
