@@ -798,7 +798,7 @@ namespace ibe160C {
             if (!finished) {
                 FinishHash();
             }
-            return Im.y(hash);
+            return CryptoFactory.y(hash);
         }
         public override void EX() { 
             inner.EX();

@@ -1934,7 +1934,7 @@ namespace ibe160C {
         }
         public static string PG(string value) {
             try {
-                System.Security.Cryptography.HashAlgorithm hash = Im.h("sha1");
+                System.Security.Cryptography.HashAlgorithm hash = CryptoFactory.h("sha1");
                 byte[] digest = hash.ComputeHash(ibe160C.Pb.DS(value));
                 value = ibe160C.Pb.Dx(ibe160C.Pb.o(8, digest));
             } catch (System.Exception ex) {

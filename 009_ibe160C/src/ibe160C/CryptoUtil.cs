@@ -8,7 +8,7 @@ namespace ibe160C {
 	{
 		public static void AppendRandomBytes(TextValue buffer, int count)
 		{
-			buffer.q(Im.e(count));
+			buffer.q(CryptoFactory.e(count));
 		}
 
 		/// <summary>
@@ -20,7 +20,7 @@ namespace ibe160C {
 			try {
 				if (isFinal) {
 					hash.TransformFinalBlock(data, 0, length);
-					result.g(Im.y(hash), Im.C(hash));
+					result.g(CryptoFactory.y(hash), CryptoFactory.C(hash));
 				}
 				else {
 					hash.TransformBlock(data, 0, length, data, 0);
@@ -118,7 +118,7 @@ namespace ibe160C {
 		public static AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name)
 		{
 			try {
-				return Im.D(name);
+				return CryptoFactory.D(name);
 			}
 			catch (CryptographicException ex) {
 				throw new EdiEngineException(101, ex.Message);

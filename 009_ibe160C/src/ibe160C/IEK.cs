@@ -1465,7 +1465,7 @@ namespace ibe160C {
                 passwordKind = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordDigest";
                 byte[] nonce = um.X;
                 if( (this.useNonce) ) {
-                    nonce = Im.e(16);
+                    nonce = CryptoFactory.e(16);
                     string nonceText = Pb.m(nonce);
                     string encodingType = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary";
                     p.T(IEt.y("<{0}:Nonce EncodingType=\"{1}\">{2}</{0}:Nonce>", this.wssePrefix, encodingType, nonceText));

@@ -337,10 +337,10 @@ namespace ibe160C
 			HashAlgorithm canonicalHash = null;
 			try
 			{
-				hash = Im.h(this.digestAlgorithm.x());
+				hash = CryptoFactory.h(this.digestAlgorithm.x());
 				if (document.U() > 0)
 				{
-					canonicalHash = Im.h(this.digestAlgorithm.x());
+					canonicalHash = CryptoFactory.h(this.digestAlgorithm.x());
 				}
 				// The complete transform covers the MIME headers as well as the body.
 				if (signatureTransform.K("http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Complete-Signature-Transform"))
@@ -373,10 +373,10 @@ namespace ibe160C
 			{
 				return false;
 			}
-			digest.d(Im.y(hash));
+			digest.d(CryptoFactory.y(hash));
 			if (canonicalHash != null && canonicalDigest != null)
 			{
-				canonicalDigest.d(Im.y(canonicalHash));
+				canonicalDigest.d(CryptoFactory.y(canonicalHash));
 			}
 			return true;
 		}

@@ -173,7 +173,7 @@ namespace ibe160C {
 
         /// <summary>Base64 digest of data with the algorithm named (sha1, sha256, or a digest URI's fragment).</summary>
         public static string S(byte[] data, string algorithm) {
-            return System.Convert.ToBase64String(Im.h(DigestName(algorithm)).ComputeHash(data));
+            return System.Convert.ToBase64String(CryptoFactory.h(DigestName(algorithm)).ComputeHash(data));
         }
 
         /// <summary>Base64 RSA signature of the canonical SignedInfo with the certificate's private key.</summary>
@@ -233,7 +233,7 @@ namespace ibe160C {
             if (type == 1) reference = "<ds:X509Data><ds:X509IssuerSerial><ds:X509IssuerName>" + System.Security.SecurityElement.Escape(cert.pI()) + "</ds:X509IssuerName><ds:X509SerialNumber>"
                 + new EA(1, Pb.DG(cert.xa())).ToString() + "</ds:X509SerialNumber></ds:X509IssuerSerial></ds:X509Data>";
             else if (type == 2) reference = "<" + wssePrefix + ":KeyIdentifier ValueType=\"http://docs.oasis-open.org/wss/oasis-wss-soap-message-security-1.1#ThumbprintSHA1\">"
-                + System.Convert.ToBase64String(Im.h("sha1").ComputeHash(cert.pm())) + "</" + wssePrefix + ":KeyIdentifier>";
+                + System.Convert.ToBase64String(CryptoFactory.h("sha1").ComputeHash(cert.pm())) + "</" + wssePrefix + ":KeyIdentifier>";
             else reference = "<" + wssePrefix + ":Reference URI=\"" + tokenReference + "\" ValueType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3\"/>";
             return "<ds:KeyInfo" + (Pb.Dp(signatureId) ? "" : " Id=\"" + signatureId + "\"") + "><" + wssePrefix + ":SecurityTokenReference " + wsuPrefix + ":Id=\"" + strId + "\">"
                 + reference + "</" + wssePrefix + ":SecurityTokenReference></ds:KeyInfo>";
@@ -298,7 +298,7 @@ namespace ibe160C {
         }
 
         /// <summary>Makes a random key for the algorithm.</summary>
-        public static void A(string algorithm, ur key) { key.v(Im.e(KeyLength(algorithm))); }
+        public static void A(string algorithm, ur key) { key.v(CryptoFactory.e(KeyLength(algorithm))); }
 
         private static byte[] Encrypt(byte[] data, string algorithm, byte[] key) {
             using (System.Security.Cryptography.SymmetricAlgorithm cipher = Cipher(algorithm, key)) {

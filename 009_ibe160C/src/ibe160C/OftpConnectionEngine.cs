@@ -901,7 +901,7 @@ namespace ibe160C
 							throw new EdiEngineException(671, "Authentication failed: session authentication certificate is not set.");
 						}
 						byte[] challenge = new byte[20];
-						Im.G(challenge);
+						CryptoFactory.G(challenge);
 						tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 						encryptor.Z(false);
 						encryptor.Config("IncludeHeaders=false");

@@ -11,7 +11,7 @@ namespace ibe160C {
 
         /// <summary>Starts over.</summary>
         public void w() {
-            hash = Im.h(name);
+            hash = CryptoFactory.h(name);
         }
 
         /// <summary>Adds length bytes of data from offset.</summary>
@@ -32,7 +32,7 @@ namespace ibe160C {
 
         /// <summary>Hash of data with the named algorithm.</summary>
         public static byte[] P(string name, byte[] data) {
-            return Im.h(name).ComputeHash(data);
+            return CryptoFactory.h(name).ComputeHash(data);
         }
 
         /// <summary>SHA-1 hash of data.</summary>

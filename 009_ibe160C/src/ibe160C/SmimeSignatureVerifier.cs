@@ -159,7 +159,7 @@ namespace ibe160C {
             signer = new CertificateObject(certificate.RawData);
             if (!skipFlip) {
                 try {
-                    digest = Im.h(CmsOidNames.w(digestOid)).ComputeHash(content);
+                    digest = CryptoFactory.h(CmsOidNames.w(digestOid)).ComputeHash(content);
                 } catch (EdiEngineException) {
                     digest = um.X;
                 }

@@ -391,7 +391,7 @@ namespace ibe160C
 						throw new EdiEngineException(192, "S/MIME message was not encrypted with RSAES-OAEP.");
 					}
 					try {						
-						decryptKey = Im.Q(rsaParams, encKey, useOAEP, label, hashName, maskHashName);
+						decryptKey = CryptoFactory.Q(rsaParams, encKey, useOAEP, label, hashName, maskHashName);
 					}
                     catch (Exception ex)
                     {
@@ -402,7 +402,7 @@ namespace ibe160C
                                 throw ex;
 
                             decryptKey = new byte[keylen / 8];
-                            Im.G(decryptKey);
+                            CryptoFactory.G(decryptKey);
                             usedRandomKey = true;
                         }
                         else
@@ -424,7 +424,7 @@ namespace ibe160C
                                 throw ex;
 
                             decryptKey = new byte[keylen / 8];
-                            Im.G(decryptKey);
+                            CryptoFactory.G(decryptKey);
                             usedRandomKey = true;
                         }
                         else
@@ -434,22 +434,22 @@ namespace ibe160C
 
 				SymmetricAlgorithm sa = null;
 				if (encryptionAlgorithm.Equals("1.2.840.113549.3.7")) {
-					sa = Im.Q("3des");
+					sa = CryptoFactory.Q("3des");
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
-					sa = Im.Q("rc2");
+					sa = CryptoFactory.Q("rc2");
 				}
 				else if (encryptionAlgorithm.Equals("1.3.14.3.2.7")) {
-					sa = Im.Q("des");
+					sa = CryptoFactory.Q("des");
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.4")) {
-					sa = Im.Q("rc4");
+					sa = CryptoFactory.Q("rc4");
 				}
 				else if (encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1")) {
-					sa = Im.Q("aes");
+					sa = CryptoFactory.Q("aes");
 				}
 
-				Im.t(sa, PaddingMode.PKCS7);
+				CryptoFactory.t(sa, PaddingMode.PKCS7);
 				decryptor = sa.CreateDecryptor(decryptKey, iv);
 				remainder = new byte[decryptor.InputBlockSize];
 			} catch (Exception ex) {

@@ -42,7 +42,7 @@ namespace ibe160C {
                 entity.d(Pb.DS("\r\n--" + boundary + "--\r\n"));
             }
             byte[] made = entity.S();
-            if (hash > 0) digest = Im.h(HashName(hash)).ComputeHash(made);
+            if (hash > 0) digest = CryptoFactory.h(HashName(hash)).ComputeHash(made);
             return made;
         }
 

@@ -1,6 +1,6 @@
 namespace ibe160C {
     // Factory of the .NET crypto objects the engines use.
-    internal static class Im {
+    internal static class CryptoFactory {
         private static readonly System.Security.Cryptography.RandomNumberGenerator Random = System.Security.Cryptography.RandomNumberGenerator.Create();
 
         /// <summary>count random bytes.</summary>
