@@ -103,7 +103,7 @@ namespace ibe160C {
         /// <summary>
         /// Normalises a hash name or OID to one canonical name, so "SHA256" and
         /// "2.16.840.1.101.3.4.2.1" both give "sha-256". Null or empty gives "", and anything else
-        /// throws PA 1099.
+        /// throws EdiEngineException 1099.
         /// </summary>
         public static string T(string algorithm) {
             string result=null;
@@ -129,7 +129,7 @@ namespace ibe160C {
                      algorithm.Equals("2.16.840.1.101.3.4.2.4")) {
                 result="sha-224";
             } else {
-                throw new PA(1099,
+                throw new EdiEngineException(1099,
                             "Unsupported hash algorithm.");
             }
             return result;
@@ -267,38 +267,38 @@ namespace ibe160C {
                 return false;
             }
         }
-        public static PA wX(string tag) {
-            return new PA(1004,
+        public static EdiEngineException wX(string tag) {
+            return new EdiEngineException(1004,
             "The segment with tag "+tag+" is not defined in the specified schema.");
         }
-        public static PA ww(string message) {
-            return new PA(1010, message);
+        public static EdiEngineException ww(string message) {
+            return new EdiEngineException(1010, message);
         }
-        public static PA K(string tag, int position) {
-            return new PA(1011, "Segment "+tag
+        public static EdiEngineException K(string tag, int position) {
+            return new EdiEngineException(1011, "Segment "+tag
             +" does not have an element at position "+position);
         }
-       public static PA m(string tag, int position) {
-            return new PA(1020, "Element at position "
+       public static EdiEngineException m(string tag, int position) {
+            return new EdiEngineException(1020, "Element at position "
             +position+" in segment "+tag+" is a composite structure.");
         }
-        public static PA F(string tag, int position) {
-            return new PA(1020, "Element at position "
+        public static EdiEngineException F(string tag, int position) {
+            return new EdiEngineException(1020, "Element at position "
             +position+" in segment "+tag+" is not a composite structure.");
         }   
-        public static PA TD(string element, int position) {
-            return new PA(1011, "Element "+element
+        public static EdiEngineException TD(string element, int position) {
+            return new EdiEngineException(1011, "Element "+element
             +" does not have a component at position "+position);
         }
-        public static PA TT(string tag, string field) {
-            return new PA(1011, "Segment "+tag
+        public static EdiEngineException TT(string tag, string field) {
+            return new EdiEngineException(1011, "Segment "+tag
             +" does not have a value for field "+field);
         }       
-        public static PA wj(string message) {
-            return new PA(1044, message);
+        public static EdiEngineException wj(string message) {
+            return new EdiEngineException(1044, message);
         }
         public static bool wv(string path) {
-            return (new OE(path)).v();
+            return (new FilePath(path)).v();
         }
         public static bool wP(char ch) {
             return (char.IsLetter(ch));
@@ -307,20 +307,20 @@ namespace ibe160C {
             return (char.IsDigit(ch));
         }
         /// <summary>
-        /// Never returns. IO errors become PA 1000, and everything else becomes PA 1099.
+        /// Never returns. IO errors become EdiEngineException 1000, and everything else becomes EdiEngineException 1099.
         /// </summary>
-        public static PA wf(System.Exception error) {
+        public static EdiEngineException wf(System.Exception error) {
             if (error is System.IO.IOException) {
-                throw new PA((System.Exception) error, 1000, error.Message);
+                throw new EdiEngineException((System.Exception) error, 1000, error.Message);
             }
-            throw new PA((System.Exception) error, 1099, error.Message);
+            throw new EdiEngineException((System.Exception) error, 1099, error.Message);
         }
-        public static void b(byte[] header, bool writeHeader, Cl input, byte[] data,
+        public static void b(byte[] header, bool writeHeader, EngineStream input, byte[] data,
         string path) {
-            KE output = null;
+            FileOutputStream output = null;
             try {
-                OE file=new OE(path);
-                output = new KE(file);
+                FilePath file=new FilePath(path);
+                output = new FileOutputStream(file);
                 if (writeHeader == true) {
                     output.cz(header);
                 }
@@ -336,7 +336,7 @@ namespace ibe160C {
                     output.cz(data);
                 }
             } catch (System.Exception error) {
-                throw new PA(1000, PA.G(error));
+                throw new EdiEngineException(1000, EdiEngineException.G(error));
             } finally {
                 // Both streams are closed whatever happened. An IOException on close is ignored so
                 // that it cannot hide the original error.
@@ -353,9 +353,9 @@ namespace ibe160C {
             }
         }
         public static void F(string headers, byte[] body, string path) {
-            Cl output = null;
+            EngineStream output = null;
             try {
-                output = new KE(path);
+                output = new FileOutputStream(path);
                 if (!Pb.Dp(headers)) {
                     output.cz(Pb.Dy(headers));
                     output.cz(uO.a);
@@ -368,9 +368,9 @@ namespace ibe160C {
                     output.cz(body);
                 }
             } catch (System.IO.FileNotFoundException error) {
-                throw new PA((System.Exception) error);
+                throw new EdiEngineException((System.Exception) error);
             } catch (System.IO.IOException error) {
-                throw new PA((System.Exception) error);
+                throw new EdiEngineException((System.Exception) error);
             } finally {
                 if (output != null) {
                     try {
@@ -389,13 +389,13 @@ namespace ibe160C {
         protected internal const int StateFieldStart = 2;
         protected internal const int StateQualifierStart = 3;
         private int state;
-        private IlJ segment;
-        private IlJ lastSegment;
+        private EdiSegment segment;
+        private EdiSegment lastSegment;
         private bool escaped;
-        private ICP schema;
+        private EdifactSegment schema;
         private IvO handler;
-        private KI buffer = new KI();
-        private Iub delimiters = new Iub();
+        private TextBuilder buffer = new TextBuilder();
+        private EdiDelimiters delimiters = new EdiDelimiters();
         private IlC factory = new IlC();
         public IuE() {
             this.F();
@@ -413,13 +413,13 @@ namespace ibe160C {
             lastSegment = null;
             schema = null;
         }
-        public void r(Iub value) {
+        public void r(EdiDelimiters value) {
             delimiters.cc(value);
         }
-        public virtual void pO(ICP value) {
+        public virtual void pO(EdifactSegment value) {
             schema = value;
         }
-        public IlJ K() {
+        public EdiSegment K() {
             return lastSegment;
         }
         public void m() {
@@ -499,7 +499,7 @@ namespace ibe160C {
         /// <summary>
         /// Collects characters until '&gt;' and then asks the reader to parse what has been
         /// collected. If the result is incomplete, the buffer is reset. If the reader reports an
-        /// error, PA 1099 is thrown.
+        /// error, EdiEngineException 1099 is thrown.
         /// </summary>
         public void r(char c,
         Iuv reader) {
@@ -507,7 +507,7 @@ namespace ibe160C {
             if (c == '>') {
                 bool[] incomplete = new bool[1];
                 string[] errors = new string[1];
-                IlJ parsed = reader.b(buffer.H(), incomplete, errors);
+                EdiSegment parsed = reader.b(buffer.H(), incomplete, errors);
                 if (parsed != null) {
                     segment = parsed;
                     Qr(segment);
@@ -515,7 +515,7 @@ namespace ibe160C {
                 } else if (incomplete[0] == true) {
                     buffer.H(0);
                 } else if (errors[0] != null && errors[0].Length > 0) {
-                    throw new PA(1099, errors[0]);
+                    throw new EdiEngineException(1099, errors[0]);
                 }
             }
         }
@@ -590,14 +590,14 @@ namespace ibe160C {
         protected internal int C() {
             return state;
         }
-        protected internal ICP G() {
+        protected internal EdifactSegment G() {
             return schema;
         }
         /// <summary>
         /// Passes the segment's tag to the handler. If the handler supplied a schema, it is applied
         /// again to the current segment.
         /// </summary>
-        protected internal void H(IuI value) { 
+        protected internal void H(EdiStandardHandler value) { 
             if (handler != null) {
                 handler.Ek(value, segment.T());
                  if (schema != null) {
@@ -660,7 +660,7 @@ namespace ibe160C {
         /// Records the segment as the last one and notifies the handler twice, through QV and then
         /// QQ.
         /// </summary>
-        protected internal void Qr(IlJ value) {
+        protected internal void Qr(EdiSegment value) {
             lastSegment = value;
             if (handler != null) {
                 handler.QV(value);
@@ -679,15 +679,15 @@ namespace ibe160C {
     internal sealed class Iuu : IuE {
         private int tagLength;
         private int segmentLength;
-        private IuI owner;
-        public Iuu(IuI value) {
+        private EdiStandardHandler owner;
+        public Iuu(EdiStandardHandler value) {
             owner = value;
             // The tag length comes from the owner. A segment length of -1 means no fixed length is
             // known yet, so the base delimiter test applies.
             tagLength = owner.pL();
             segmentLength = -1;
         }
-        public override void pO(ICP value) {
+        public override void pO(EdifactSegment value) {
             base.pO(value);
             if (value != null) {
                 // Only a non-null schema sets the fixed segment length. Passing null keeps the
@@ -743,16 +743,16 @@ namespace ibe160C {
     /// <summary>
     /// INTERNAL CLASS.
     /// </summary>
-    internal sealed class IuJ : Cl {
+    internal sealed class IuJ : EngineStream {
         internal IuJ(string algorithm,
-        Cl inner)
+        EngineStream inner)
         : this(HashAlgorithm.Create(algorithm), inner) {
         }
         private HashAlgorithm hash = null;
-        private Cl inner = null;
+        private EngineStream inner = null;
         private bool finished = false;
         internal IuJ(HashAlgorithm algorithm,
-        Cl output) {
+        EngineStream output) {
             hash = algorithm;
             inner = output;
         }
@@ -781,7 +781,7 @@ namespace ibe160C {
             try {
 	            hash.TransformFinalBlock(uO.r, 0, 0);
 			} catch (CryptographicException) {
-	           throw new PA(
+	           throw new EdiEngineException(
 	           751,
 	           "Could not compute hash.");
 	       } finally {
@@ -798,7 +798,7 @@ namespace ibe160C {
             if (!finished) {
                 FinishHash();
             }
-            return Im.y(hash);
+            return CryptoFactory.y(hash);
         }
         public override void EX() { 
             inner.EX();
@@ -815,14 +815,14 @@ namespace ibe160C {
     /// <summary>
     /// INTERNAL CLASS.
     /// </summary>
-    internal sealed class IuC : IuI {
+    internal sealed class IuC : EdiStandardHandler {
         private IuE parser = new IuE();
-        private ICP fileHeader = new ICP();
-        private ICP batchHeader = new ICP();
-        private ICP messageHeader = new ICP();
-        private ICP txeTrailer = new ICP();
-        private ICP batchTrailer = new ICP();
-        private ICP fileTrailer = new ICP();
+        private EdifactSegment fileHeader = new EdifactSegment();
+        private EdifactSegment batchHeader = new EdifactSegment();
+        private EdifactSegment messageHeader = new EdifactSegment();
+        private EdifactSegment txeTrailer = new EdifactSegment();
+        private EdifactSegment batchTrailer = new EdifactSegment();
+        private EdifactSegment fileTrailer = new EdifactSegment();
         private string firstTag = "";
         public IuC() {
             InitTags();
@@ -834,7 +834,7 @@ namespace ibe160C {
         public override int pg() {
             return 5;
         }
-        public override void QN(Iub delimiters) {
+        public override void QN(EdiDelimiters delimiters) {
             delimiters.S('\r');
             delimiters.P('|');
             delimiters.C('^');
@@ -848,7 +848,7 @@ namespace ibe160C {
             firstTag = "";
         }
         
-        public override string Qf(IlJ segment) {
+        public override string Qf(EdiSegment segment) {
             // Element index 10 is read only when the segment has more than 10 elements. Otherwise
             // an empty string is returned.
             if (segment.i() > 10) {
@@ -856,23 +856,23 @@ namespace ibe160C {
             }
             return "";
         }
-        public override string QJ(IlJ segment) {
+        public override string QJ(EdiSegment segment) {
             if (segment.i() > 10) {
                 return segment.QM(10);
             }
             return "";
         }
-        public override string Qu(IlJ segment) {
+        public override string Qu(EdiSegment segment) {
             return segment.QM(9);
         }
-        public override string pc(IlJ segment) {
+        public override string pc(EdiSegment segment) {
             return "";
         }
         /// <summary>
         /// Joins the first two components of element index 8 with an underscore, so "ADT" and "A01"
         /// give "ADT_A01". A single component is returned alone, and no components give "".
         /// </summary>
-        public override string QB(IlJ segment) {
+        public override string QB(EdiSegment segment) {
             Ivm element=segment.Qu(8);
             string result="";
             if(element.Qr() > 0) {
@@ -883,11 +883,11 @@ namespace ibe160C {
             }
             return result;
         }
-        public override void QD(IlJ segment) {
+        public override void QD(EdiSegment segment) {
             if ("MSH".Equals(segment.T())) {
                 // Element index 11 is read, so at least 12 elements are required.
                 if (segment.i() < 12) {
-                    throw new PA(1102,
+                    throw new EdiEngineException(1102,
                     "Invalid segment: Missing elements in MSH or MSH too short.");
                 }
                 Ivm element = segment.Qu(11);
@@ -909,14 +909,14 @@ namespace ibe160C {
         public override bool pR() {
             return false;
         }
-        public override bool pE(IlJ segment) {
+        public override bool pE(EdiSegment segment) {
             // Any segment with at least one element passes.
             return (segment.i() > 0);
         }
         public override bool pt() {
             return false;
         }
-        protected internal override void QI(Iub delimiters) {
+        protected internal override void QI(EdiDelimiters delimiters) {
             delimiters.S('\r');
             base.QI(delimiters);
         }
@@ -926,19 +926,19 @@ namespace ibe160C {
         /// "MSH|^~\&amp;|..." gives the same delimiters as the defaults, and a header written with
         /// other characters is still split with its own.
         /// </summary>
-        public override IlJ QM(string text) {
+        public override EdiSegment QM(string text) {
             if (!text.StartsWith("FHS") && !text.StartsWith("BHS")
               && !text.StartsWith("MSH")) {
-                throw new PA(1003, 
+                throw new EdiEngineException(1003, 
                 "Did not find MSH segment.");
             }
             // QM reads text[3] through text[7] and the rest from index 8, so anything shorter than
             // 10 characters is rejected before indexing.
             if (text.Length < 10) {
-                throw new PA(1102,
+                throw new EdiEngineException(1102,
                 "Invalid segment: Missing elements in MSH or MSH too short.");
             }
-            Iub delimiters = new Iub();
+            EdiDelimiters delimiters = new EdiDelimiters();
             delimiters.cc(j());
             // Segments are always terminated by '\r', whatever the header contains.
             delimiters.S('\r');
@@ -968,7 +968,7 @@ namespace ibe160C {
             // segment just parsed.
             parser.pY();
             QI(delimiters);
-            IlJ segment = parser.K();
+            EdiSegment segment = parser.K();
             // Elements 0 and 1 are overwritten with the separator and the encoding characters,
             // because parsing could not produce their literal values.
             Ivm element = segment.Qu(0);
@@ -978,7 +978,7 @@ namespace ibe160C {
             element.T(encoding);
             return segment;
         }
-        public override ICP QW(string tag) {
+        public override EdifactSegment QW(string tag) {
             if ("FHS".Equals(tag)) {
                 return fileHeader;
             } else if ("BHS".Equals(tag)) {
@@ -998,41 +998,41 @@ namespace ibe160C {
         public override string ph() {
             return "";
         }
-        public override void Qa(IlJ segment) {
+        public override void Qa(EdiSegment segment) {
             segment.QL(fileHeader);
         }
-        public override void Qz(IlJ segment) {
+        public override void Qz(EdiSegment segment) {
             segment.QL(batchHeader);
         }
-        public override void cB(ICx transaction,
+        public override void cB(EdifactMessageDescriptor transaction,
         String name,
-        IlJ segment) {
+        EdiSegment segment) {
             segment.QL(messageHeader);
             messageHeader.Qu(transaction);
         }
-        public override void cg(ICx transaction,
-        IlJ header,
-        IlJ segment,
+        public override void cg(EdifactMessageDescriptor transaction,
+        EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QL(txeTrailer);
         }
-        public override void cJ(IlJ header,
-        IlJ segment,
+        public override void cJ(EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QY(batchTrailer);
         }
-        public override void cf(IlJ header,
-        IlJ segment,
+        public override void cf(EdiSegment header,
+        EdiSegment segment,
         int count) {
             segment.QY(fileTrailer);
         }
-        public override void ps(IlJ segment) {
+        public override void ps(EdiSegment segment) {
         }
         /// <summary>
         /// Adds an element to the schema. When m() is true, its description is also attached to the
         /// newly added definition.
         /// </summary>
-        private void AddElement(ICP schema, string reference, int type, int minLength, int maxLength, bool optional,
+        private void AddElement(EdifactSegment schema, string reference, int type, int minLength, int maxLength, bool optional,
         string description) {
             schema.X(reference, type, minLength, maxLength, optional, description);
             if (m()) { Iuf.P(0, (IJO)schema.G(schema.j() - 1), description); }
@@ -1042,7 +1042,7 @@ namespace ibe160C {
             composite.T(type, minLength, maxLength, optional, description);
             if (m()) { Iuf.P(1, (IJO)composite.w(composite.b() - 1), description); }
         }
-        private void AddComposite(ICP schema, string reference, bool optional, string description, string compositeType) {
+        private void AddComposite(EdifactSegment schema, string reference, bool optional, string description, string compositeType) {
             schema.x(compositeType, optional, description);
             Ivf composite = schema.P(schema.j() - 1);
             // Compares case-sensitively. A type name that is not listed produces a composite
@@ -1095,7 +1095,7 @@ namespace ibe160C {
             DefineSegment("BTS", batchTrailer);
             DefineSegment("FTS", fileTrailer);
         }
-        private void DefineSegment(string tag, ICP schema) {
+        private void DefineSegment(string tag, EdifactSegment schema) {
             schema.QI(tag);
             schema.F(tag);
             if (Iul.T(tag, "FHS")) {

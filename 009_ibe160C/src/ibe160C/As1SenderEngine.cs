@@ -6,7 +6,7 @@ using System.Text;
 internal sealed class As1SenderEngine:
     As2SenderEngine, Px, Pg, JS
 {
-	private wg popClient = null;
+	private Pop3ClientEngine popClient = null;
 	private SmtpEngine smtpClient = null;
 
 	private String generatedMessageId = "";
@@ -31,7 +31,7 @@ internal sealed class As1SenderEngine:
 
     public As1SenderEngine(object owner, object context): base(new Ift(), context)
     {
-        popClient = new wg(this, context);
+        popClient = new Pop3ClientEngine(this, context);
         smtpClient = new SmtpEngine(this, context);
 
         try
@@ -116,20 +116,20 @@ internal sealed class As1SenderEngine:
 		this.b();
 		this.ApplySmtpSettings();
 
-		PA failure;
+		EdiEngineException failure;
 		string errorText;
 		bool flag = cqz != null;
 		if (flag) {
-			this.cqx = new Pf();
+			this.cqx = new ByteBuffer();
 			this.cqx.d(System.Text.Encoding.ASCII.GetBytes(XC + "\r\n"));
 			this.cqx.d(this.messageData);
 		}
-		this.cqy = new Pf();
+		this.cqy = new ByteBuffer();
 		failure = null;
 		try {
 			smtpClient.Send();
 		}
-		catch (PA ex) {
+		catch (EdiEngineException ex) {
 			failure = ex;
 		} finally {
 			flag = cqz != null;
@@ -176,7 +176,7 @@ internal sealed class As1SenderEngine:
         this.u = "";
         this.crk = 110;
         this.crl = 25;
-        popClient = new wg(this, this.adf);
+        popClient = new Pop3ClientEngine(this, this.adf);
 
         smtpClient = new SmtpEngine(this, this.adf);
 
@@ -193,8 +193,8 @@ internal sealed class As1SenderEngine:
         try {
 			this.j();
 			this.cqi = true;
-			KA output = new KA();
-			Cl input = this.dy();
+			MemoryOutputStream output = new MemoryOutputStream();
+			EngineStream input = this.dy();
 
 			try {
 				int read = 0;
@@ -204,7 +204,7 @@ internal sealed class As1SenderEngine:
 				}
 			}
 			catch (IOException ex) {
-				throw new PA(-1, "Error creating message: " + PA.G(ex));
+				throw new EdiEngineException(-1, "Error creating message: " + EdiEngineException.G(ex));
 			} finally {
 				if (this.X == null) {
 					this.X = this.cqn.S();
@@ -258,7 +258,7 @@ internal sealed class As1SenderEngine:
 			}
 
 		}
-		catch (PA ex) {
+		catch (EdiEngineException ex) {
 			W = W + "[AS1Sender] ERROR: " + ex.w() + "\r\n";
 #pragma warning disable 618
 			if (base.G(As2SenderEngine.cpt))
@@ -432,7 +432,7 @@ internal sealed class As1SenderEngine:
                                                                         W +="[AS1Sender, InSitu] Starting InSitu test.";
                                                                         if (cra == null)
                                                                         {
-                                                                            throw new PA(0, "InSituInfo is null.");
+                                                                            throw new EdiEngineException(0, "InSituInfo is null.");
                                                                         }
                                                                         return this.wK();
                                                                     } else {
@@ -657,7 +657,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public void SetFirewall(Yl value) {
+	public void SetFirewall(FirewallSettings value) {
 		bool flag = popClient != null;
 		if (flag) {
 			popClient.Bx(value);
@@ -668,7 +668,7 @@ internal sealed class As1SenderEngine:
 		}
     }
 
-	public Yl GetFirewall() {
+	public FirewallSettings GetFirewall() {
 		bool flag = popClient != null;
 		if (flag) {
 			return popClient.oo();
@@ -682,25 +682,25 @@ internal sealed class As1SenderEngine:
         }
     }
 
-	public void SetSSLAcceptServerCert(nq value) {
+	public void SetSSLAcceptServerCert(CertificateObject value) {
         popClient.Tm(value);
 		smtpClient.Tm(value);
     }
 
-	public nq GetSSLAcceptServerCert() {
+	public CertificateObject GetSSLAcceptServerCert() {
         return popClient.vm();
     }
 
-	public void SetSSLCert(nq value) {
+	public void SetSSLCert(CertificateObject value) {
         smtpClient.cR(value); 
 		popClient.cR(value);
     }
 
-	public nq GetSSLCert() {
+	public CertificateObject GetSSLCert() {
         return popClient.cW();
     }
 
-	public nq GetSSLServerCert() {
+	public CertificateObject GetSSLServerCert() {
         return popClient.vQ();
     }
 
@@ -750,7 +750,7 @@ internal sealed class As1SenderEngine:
 
             if (tc1.N)
             {
-                nq oCookie = new nq(2, cra.L, cra.n, cra.B);
+                CertificateObject oCookie = new CertificateObject(2, cra.L, cra.n, cra.B);
                 SetSigningCert(oCookie);
             }
 
@@ -761,7 +761,7 @@ internal sealed class As1SenderEngine:
             else
             {
                 cqn.n().Clear();
-                cqn.n().Add(new nq(Path.Combine(cra.s, tc1.B)));
+                cqn.n().Add(new CertificateObject(Path.Combine(cra.s, tc1.B)));
             }
 
             if (tc1.l)
@@ -773,7 +773,7 @@ internal sealed class As1SenderEngine:
                 }
                 else
                 {
-                    SetReceiptSignerCert(new nq(Path.Combine(cra.s, tc1.v)));
+                    SetReceiptSignerCert(new CertificateObject(Path.Combine(cra.s, tc1.v)));
                 }
             }
             W += "[InSitu.cs] Set all InSitu configuration.";

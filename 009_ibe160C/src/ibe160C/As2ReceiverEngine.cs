@@ -22,8 +22,8 @@ namespace ibe160C {
         private string mdnMessageId = null;
         private string requiredAS2To = "";
         private string restartDirectory = "";
-        protected internal Cl cmh = null;
-        protected internal Cl o = null;
+        protected internal EngineStream cmh = null;
+        protected internal EngineStream o = null;
         protected internal bool c = false;
         private bool asyncMdnClientAuth = false;
         private string user = "";
@@ -57,8 +57,8 @@ namespace ibe160C {
         public string Qw = "";
         protected internal Ivd cng = null;
         protected internal Ilx cnh = null;
-        private CI mdnHeaderNames = new CI();
-        private CI mdnHeaderValues = new CI();
+        private EngineArrayList mdnHeaderNames = new EngineArrayList();
+        private EngineArrayList mdnHeaderValues = new EngineArrayList();
         private string mdnWarning = "";
         private string mdnReportingUA = "";
         private string mdnDisposition = "";
@@ -67,16 +67,16 @@ namespace ibe160C {
         private int processingStatus = 32768;
         private bool processChunkedEncoding = false;
         private bool acceptAnySignerCert = false;
-        private nq rolloverCert = null;
-        private nq primaryCert = null;
-        private nq secondaryCert = null;
-        private nq signerCert = null;
-        private nq signerCertSecondary = null;
-        private nq typeOneCert = null;
-        private nq typeTwoCert = null;
-        private nq sslCert = null;
-        private nq sslAcceptServerCert = null;
-        private nq sslAcceptServerCertAlt = null;
+        private CertificateObject rolloverCert = null;
+        private CertificateObject primaryCert = null;
+        private CertificateObject secondaryCert = null;
+        private CertificateObject signerCert = null;
+        private CertificateObject signerCertSecondary = null;
+        private CertificateObject typeOneCert = null;
+        private CertificateObject typeTwoCert = null;
+        private CertificateObject sslCert = null;
+        private CertificateObject sslAcceptServerCert = null;
+        private CertificateObject sslAcceptServerCertAlt = null;
         private int signerCertType = 0;
         private int certificateType = 0;
         private int sslAcceptServerCertType = 0;
@@ -106,7 +106,7 @@ namespace ibe160C {
         private string inSituStatusDir = "";
         private string inSituArchiveDir = "";
         private string inSituPayloadDir = "";
-        protected internal CI col = new CI();
+        protected internal EngineArrayList col = new EngineArrayList();
         protected internal byte[] com = um.X;
         private bool alreadyAcknowledged = false;
         private bool useCryptoApi = false;
@@ -114,11 +114,11 @@ namespace ibe160C {
         protected internal string pQ = "AS2-To";
         protected internal string pp = "AS2-Version";
         protected internal string pY = "EDIINT-Features";
-        private CI signerCACerts = new CI();
+        private EngineArrayList signerCACerts = new EngineArrayList();
         protected internal bool coq = true;
         protected internal bool Z = true;
-        private Yl transportSettings = new Yl();
-        private Cb httpClient = null;
+        private FirewallSettings transportSettings = new FirewallSettings();
+        private HttpClientBase httpClient = null;
         private Ifg mimeParser = null;
         private tC securityProcessor = null;
         private bool normalizeMic = false;
@@ -231,7 +231,7 @@ namespace ibe160C {
             errorReportingFlags = value;
         }
 
-        public nq GetCertificate() {
+        public CertificateObject GetCertificate() {
             if (certificateType == 0) {
                 return primaryCert;
             } else if (certificateType == 1) {
@@ -243,9 +243,9 @@ namespace ibe160C {
             }
         }
 
-        public void SetCertificate(nq value) {
+        public void SetCertificate(CertificateObject value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "Certificate must have a private key.");
+                throw new EdiEngineException(223, "Certificate must have a private key.");
             }
             if (certificateType == 0) {
                 primaryCert = value;
@@ -258,24 +258,24 @@ namespace ibe160C {
             }
         }
 
-        public nq GetRolloverCertificate() {
+        public CertificateObject GetRolloverCertificate() {
             return rolloverCert;
         }
 
-        public void SetRolloverCertificate(nq value) {
+        public void SetRolloverCertificate(CertificateObject value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "RolloverCertificate must have a private key.");
+                throw new EdiEngineException(223, "RolloverCertificate must have a private key.");
             }
             rolloverCert = value;
         }
 
-        public nq GetSSLCert() {
+        public CertificateObject GetSSLCert() {
             return sslCert;
         }
 
-        public void SetSSLCert(nq value) {
+        public void SetSSLCert(CertificateObject value) {
             if (!(value == null || value.pb())) {
-                throw new PA(223, "SSLCert must have a private key.");
+                throw new EdiEngineException(223, "SSLCert must have a private key.");
             }
             sslCert = value;
         }
@@ -440,7 +440,7 @@ namespace ibe160C {
             return Qw;
         }
 
-        public nq GetSignerCert() {
+        public CertificateObject GetSignerCert() {
             if (signerCertType == 1) {
                 return signerCertSecondary;
             } else {
@@ -448,14 +448,14 @@ namespace ibe160C {
             }
         }
 
-        public void SetSignerCert(nq value) {
+        public void SetSignerCert(CertificateObject value) {
             if (signerCertType == 1) {
                 signerCertSecondary = value;
             } else {
                 signerCert = value;
             }
             if (securityProcessor != null) {
-                CI certs = new CI();
+                EngineArrayList certs = new EngineArrayList();
                 if (signerCert != null) certs.Add(signerCert);
                 if (signerCertSecondary != null) certs.Add(signerCertSecondary);
                 securityProcessor.ha(certs);
@@ -487,25 +487,25 @@ namespace ibe160C {
             cmh = null;
             com = value != null ? value : um.X;
             if (com.Length > 0) {
-                cmh = new Kf(value);
+                cmh = new MemoryInputStream(value);
             }
         }
 
-        public CI GetRequestHeaders() {
+        public EngineArrayList GetRequestHeaders() {
             return col;
         }
 
-        public void Pm(CI value) {
+        public void Pm(EngineArrayList value) {
             col = value;
             aT();
         }
 
         public string GetRequestHeadersString() {
-            return wz.G(col);
+            return MimeHeaders.G(col);
         }
 
         public void SetRequestHeadersString(string value) {
-            wz.F(col, value);
+            MimeHeaders.F(col, value);
             processingStatus = 32768;
             aT();
         }
@@ -526,19 +526,19 @@ namespace ibe160C {
             return signatureType;
         }
 
-        public CI GetAttachments() {
+        public EngineArrayList GetAttachments() {
             return mimeParser.KU();
         }
 
-        public CI GetCEMDetails() {
+        public EngineArrayList GetCEMDetails() {
             return cemHandler.S();
         }
 
-        public void SetFirewall(Yl value) {
+        public void SetFirewall(FirewallSettings value) {
             transportSettings = value;
         }
 
-        public Yl GetFirewall() {
+        public FirewallSettings GetFirewall() {
             return transportSettings;
         }
 
@@ -554,7 +554,7 @@ namespace ibe160C {
             return false;
         }
 
-        public virtual bool Eg(KI writer, string name) {
+        public virtual bool Eg(TextBuilder writer, string name) {
             if (ibe160C.Pb.fq(name, "AS2From")) {
                 writer.hg(cnb);
             } else if (ibe160C.Pb.fq(name, "MessageId")) {
@@ -650,25 +650,25 @@ namespace ibe160C {
             }
         }
 
-        public void SetRequestStream(Cl value) {
+        public void SetRequestStream(EngineStream value) {
             cmh = value;
         }
 
         public virtual void ReadRequest() {
             HttpContext context = httpContext;
             if (context == null) {
-                throw new PA(704, "There is not a current HTTP Context.");
+                throw new EdiEngineException(704, "There is not a current HTTP Context.");
             }
             HttpRequest request = context.Request;
             if (request == null) {
-                throw new PA(704, "There is no valid HTTP session from which to read a request.");
+                throw new EdiEngineException(704, "There is no valid HTTP session from which to read a request.");
             }
             debugInfo += "[AS2Receiver] Reading request.\r\n";
             try {
                 if (Z) {
-                    cmh = (Cl)request.InputStream;
+                    cmh = (EngineStream)request.InputStream;
                 } else {
-                    cmh = (Cl)(Stream)new Ifx(request);
+                    cmh = (EngineStream)(Stream)new Ifx(request);
                 }
                 col.Clear();
                 NameValueCollection headers = request.Headers;
@@ -676,10 +676,10 @@ namespace ibe160C {
                 for (int i = 0; i < names.Length; i++) {
                     string name = names[i];
                     string value = headers.Get(name);
-                    col.Add(new Yh(name, value));
+                    col.Add(new HeaderField(name, value));
                 }
             } catch (Exception ex) {
-                throw new PA(ex, 703, PA.G(ex));
+                throw new EdiEngineException(ex, 703, EdiEngineException.G(ex));
             }
             aT();
             debugInfo += "[AS2Receiver] Finished reading request.\r\n";
@@ -690,7 +690,7 @@ namespace ibe160C {
         }
 
         private bool HasHeader(string name) {
-            return wz.G(col, name);
+            return MimeHeaders.G(col, name);
         }
 
         protected internal void aT() {
@@ -751,7 +751,7 @@ namespace ibe160C {
                 if (setting.r()) return "" + decodeQuotedPrintable;
                 decodeQuotedPrintable = setting.x();
             } else if (setting.w("EncryptionAlgorithm") && setting.r()) {
-                return tK.H(GetEncryptionAlgorithm());
+                return ContentEncryptionAlgorithms.H(GetEncryptionAlgorithm());
             } else if (setting.w("EncryptionPaddingScheme") && setting.r()) {
                 return GetEncryptionPaddingScheme();
             } else if (setting.w("EncryptionType") && setting.r()) {
@@ -978,7 +978,7 @@ namespace ibe160C {
             return "";
         }
 
-        public void SetSSLAcceptServerCert(nq value) {
+        public void SetSSLAcceptServerCert(CertificateObject value) {
             if (sslAcceptServerCertType == 1) {
                 sslAcceptServerCertAlt = value;
             } else {
@@ -986,7 +986,7 @@ namespace ibe160C {
             }
         }
 
-        public nq GetSSLAcceptServerCert() {
+        public CertificateObject GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return sslAcceptServerCertAlt;
             } else {
@@ -1146,13 +1146,13 @@ namespace ibe160C {
 
         public void SendAsyncMDN(string url, byte[] receipt, string headers) {
             if (url == null) {
-                throw new PA(772, "Could not send Async MDN: you must specify the URL.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the URL.");
             }
             if (receipt == null || receipt.Length == 0) {
-                throw new PA(772, "Could not send Async MDN: you must specify the receipt to be sent.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the receipt to be sent.");
             }
             if (headers == null || headers.Length == 0) {
-                throw new PA(772, "Could not send Async MDN: you must specify the receipt headers to be sent.");
+                throw new EdiEngineException(772, "Could not send Async MDN: you must specify the receipt headers to be sent.");
             }
             if (url.ToLower().StartsWith("http")) {
                 try {
@@ -1176,19 +1176,19 @@ namespace ibe160C {
                     httpClient.km(headers);
                     httpClient.Pj(receipt);
                 } catch (Exception ex) {
-                    throw new PA(762, "Could not configure asynchronous post: " + PA.G(ex));
+                    throw new EdiEngineException(762, "Could not configure asynchronous post: " + EdiEngineException.G(ex));
                 }
                 try {
                     httpClient.y(url);
                 } catch (Exception ex) {
-                    throw new PA(762, "Unable to post asynchronous receipt: " + PA.G(ex));
+                    throw new EdiEngineException(762, "Unable to post asynchronous receipt: " + EdiEngineException.G(ex));
                 }
             } else if (url.StartsWith("mailto:")) {
                 if (smtpServer.Equals("")) {
-                    throw new PA(761, "Could not mail asynchronous receipt: you must specify a mail server.");
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: you must specify a mail server.");
                 }
                 if (smtpFrom.Equals("")) {
-                    throw new PA(761, "Could not mail asynchronous receipt: you must specify smtpFrom.");
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: you must specify smtpFrom.");
                 }
                 try {
                     string recipient = ibe160C.Pb.fE(url, 7);
@@ -1199,16 +1199,16 @@ namespace ibe160C {
                     mailer.SetMessageB(receipt);
                     mailer.SetSendTo(recipient);
                     mailer.Send();
-                } catch (PA ex) {
-                    throw new PA(761, "Could not mail asynchronous receipt: " + ex.w());
+                } catch (EdiEngineException ex) {
+                    throw new EdiEngineException(761, "Could not mail asynchronous receipt: " + ex.w());
                 }
             } else {
-                throw new PA(702, "Unrecognized value for ReceiptDeliveryOption: " + z);
+                throw new EdiEngineException(702, "Unrecognized value for ReceiptDeliveryOption: " + z);
             }
         }
 
         public virtual void SendResponse() {
-            PA failure = null;
+            EdiEngineException failure = null;
             bool acknowledge = false;
             if (ibe160C.Pb.Dp(cnf)) {
                 if (e(cmp)) {
@@ -1237,17 +1237,17 @@ namespace ibe160C {
             if (!cnf.Equals("") && z.Equals("")) {
                 HttpContext context = httpContext;
                 if (context == null) {
-                    throw new PA(721, "There is no HTTP environment in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
                 }
                 HttpResponse response = context.Response;
                 if (response == null) {
-                    throw new PA(721, "There is no HTTP session in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
                 }
                 if (cnh == null) {
-                    throw new PA(705, "There is no receipt to send.");
+                    throw new EdiEngineException(705, "There is no receipt to send.");
                 }
                 try {
-                    wz receiptHeaders = new wz();
+                    MimeHeaders receiptHeaders = new MimeHeaders();
                     receiptHeaders.m(cnh.A());
                     receiptHeaders.K();
                     for (int i = 0; i < receiptHeaders.x(); i++) {
@@ -1263,12 +1263,12 @@ namespace ibe160C {
                     }
                 } catch (Exception ex) {
                     if (warnOnMdnFailure) {
-                        if (e(cmq)) cng.e(".wrn", PA.G(ex));
-                    } else LogError(PA.G(ex));
-                    if (ex is PA) {
-                        failure = (PA)ex;
+                        if (e(cmq)) cng.e(".wrn", EdiEngineException.G(ex));
+                    } else LogError(EdiEngineException.G(ex));
+                    if (ex is EdiEngineException) {
+                        failure = (EdiEngineException)ex;
                     } else {
-                        failure = new PA(ex, 771, "Cannot send response: " + PA.G(ex));
+                        failure = new EdiEngineException(ex, 771, "Cannot send response: " + EdiEngineException.G(ex));
                     }
                 }
             } else if (!cnf.Equals("") && !z.Equals("")) {
@@ -1278,7 +1278,7 @@ namespace ibe160C {
                         cng.e(".log", "Asynchronous receipt delivered successfully.\r\n");
                     }
                 } catch (Exception ex) {
-                    string message = "FAILURE delivering asynchronous receipt: " + PA.G(ex);
+                    string message = "FAILURE delivering asynchronous receipt: " + EdiEngineException.G(ex);
                     if (e(cmp)) cng.e(".debug", debugInfo);
                     if (e(cmp)) cng.e(".debug", ex.StackTrace);
                     if (e(cmp)) {
@@ -1287,10 +1287,10 @@ namespace ibe160C {
                     if (e(cmq)) {
                         cng.e(warnOnMdnFailure ? ".wrn" : ".err", message);
                     }
-                    if (ex is PA) {
-                        failure = (PA)ex;
+                    if (ex is EdiEngineException) {
+                        failure = (EdiEngineException)ex;
                     } else {
-                        failure = new PA(ex, 771, "Exception: " + PA.G(ex));
+                        failure = new EdiEngineException(ex, 771, "Exception: " + EdiEngineException.G(ex));
                     }
                 }
             }
@@ -1323,7 +1323,7 @@ namespace ibe160C {
         private void SendContentLengthResponse(long length) {
             HttpContext context = httpContext;
             if (context == null) {
-                throw new PA(721, "There is no HTTP environment in which to send a response.");
+                throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
             }
             try {
                 context.Request.Headers.Remove("Accept-Encoding");
@@ -1331,7 +1331,7 @@ namespace ibe160C {
             }
             HttpResponse response = context.Response;
             if (response == null) {
-                throw new PA(721, "There is no HTTP session in which to send a response.");
+                throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
             }
             try {
                 response.StatusCode = 200;
@@ -1342,7 +1342,7 @@ namespace ibe160C {
                     LogError("Error in closing response: " + ex.Message);
                 }
             } catch (Exception ex) {
-                throw new PA(771, PA.G(ex));
+                throw new EdiEngineException(771, EdiEngineException.G(ex));
             }
         }
 
@@ -1396,8 +1396,8 @@ namespace ibe160C {
             cng.U("");
             cng.o("");
             cnh = null;
-            mdnHeaderNames = new CI();
-            mdnHeaderValues = new CI();
+            mdnHeaderNames = new EngineArrayList();
+            mdnHeaderValues = new EngineArrayList();
             mdnWarning = "";
             mdnReportingUA = "";
             errorProcessingFlags = 0;
@@ -1436,7 +1436,7 @@ namespace ibe160C {
             inSituStatusDir = "";
             inSituArchiveDir = "";
             inSituPayloadDir = "";
-            col = new CI();
+            col = new EngineArrayList();
             com = um.X;
             alreadyAcknowledged = false;
             useCryptoApi = false;
@@ -1446,7 +1446,7 @@ namespace ibe160C {
             pY = "EDIINT-Features";
             coq = true;
             Z = true;
-            transportSettings = new Yl();
+            transportSettings = new FirewallSettings();
             httpClient = null;
             mimeParser = null;
             securityProcessor = null;
@@ -1460,11 +1460,11 @@ namespace ibe160C {
             if (!(cnf != null && cnf.Length > 0) || !z.Equals("")) {
                 HttpContext context = httpContext;
                 if (context == null) {
-                    throw new PA(721, "There is no HTTP environment in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
                 }
                 HttpResponse response = context.Response;
                 if (response == null) {
-                    throw new PA(721, "There is no HTTP session in which to send a response.");
+                    throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
                 }
                 if (e(cmp)) {
                     if (ibe160C.Pb.Dp(cnf)) {
@@ -1489,7 +1489,7 @@ namespace ibe160C {
                             LogError("Error in closing response: " + ex.Message);
                         }
                     } catch (Exception ex) {
-                        throw new PA(771, PA.G(ex));
+                        throw new EdiEngineException(771, EdiEngineException.G(ex));
                     }
                 } finally {
                     alreadyAcknowledged = true;
@@ -1498,13 +1498,13 @@ namespace ibe160C {
         }
 
         private void UpdateSignerCerts() {
-            CI certs = new CI();
+            EngineArrayList certs = new EngineArrayList();
             if (signerCert != null) certs.Add(signerCert);
             if (signerCertSecondary != null) certs.Add(signerCertSecondary);
             securityProcessor.ha(certs);
         }
 
-        private void ProcessSecuredMessage(Cl output) {
+        private void ProcessSecuredMessage(EngineStream output) {
             securityProcessor = new tC((Kt)this, adf, output, true, requireEncrypt, requireSign);
             securityProcessor.a(cp());
             string micAlgorithm = GetMicAlgorithm();
@@ -1524,7 +1524,7 @@ namespace ibe160C {
             securityProcessor.hR(acceptAnyHashAlgorithm);
             securityProcessor.hX(requiredSignatureAlgorithms);
             securityProcessor.kk(processChunkedEncoding);
-            PA failure = null;
+            EdiEngineException failure = null;
             try {
                 securityProcessor.o(GetRequestHeadersString(), cmh);
                 if (coq) {
@@ -1552,7 +1552,7 @@ namespace ibe160C {
                         }
                     }
                 }
-            } catch (PA ex) {
+            } catch (EdiEngineException ex) {
                 if (cmh is IJY) {
                     try {
                         byte[] buffer = new byte[262144];
@@ -1566,7 +1566,7 @@ namespace ibe160C {
                 } catch (Exception) {
                 }
                 if ((decodeTempDirectory.Length > 0 || incomingDirectory.Length > 0) && securityProcessor.S().Length > 0) {
-                    new OE(securityProcessor.S()).P();
+                    new FilePath(securityProcessor.S()).P();
                 }
                 string message = ex.w();
                 int code = ex.U();
@@ -1574,42 +1574,42 @@ namespace ibe160C {
                     if (code == 447) {
                         processingStatus |= 1;
                         if ((errorProcessingFlags & 1) == 0) {
-                            failure = new PA((Exception)ex, 712, "Unable to decrypt data: Missing data (check content-length).");
+                            failure = new EdiEngineException((Exception)ex, 712, "Unable to decrypt data: Missing data (check content-length).");
                         }
                     } else {
                         processingStatus |= 1;
-                        failure = new PA((Exception)ex, 712, message);
+                        failure = new EdiEngineException((Exception)ex, 712, message);
                     }
                 } else if (ex is tr) {
                     processingStatus |= 2;
-                    failure = new PA((Exception)ex, 712, message);
+                    failure = new EdiEngineException((Exception)ex, 712, message);
                 } else if (ex is tS) {
                     if (code == 201) {
                         processingStatus |= 8;
                         if ((errorProcessingFlags & 8) == 0) {
-                            failure = new PA((Exception)ex, 731, "Unable to authenticate signature: " + message);
+                            failure = new EdiEngineException((Exception)ex, 731, "Unable to authenticate signature: " + message);
                         }
                     } else if (code == 447) {
                         processingStatus |= 4;
                         if ((errorProcessingFlags & 4) == 0) {
-                            failure = new PA((Exception)ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
+                            failure = new EdiEngineException((Exception)ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
                         }
                     } else if (code == 304) {
                         processingStatus |= 2048;
                         if ((errorProcessingFlags & 2048) == 0) {
-                            failure = new PA((Exception)ex, 304, "Unable to write incoming file: " + message);
+                            failure = new EdiEngineException((Exception)ex, 304, "Unable to write incoming file: " + message);
                         }
                     } else {
                         processingStatus |= 4;
                         if ((errorProcessingFlags & 4) == 0) {
-                            failure = new PA((Exception)ex, 732, "Unable to verify content integrity: " + message);
+                            failure = new EdiEngineException((Exception)ex, 732, "Unable to verify content integrity: " + message);
                         }
                     }
                 } else if (ex is tb) {
                     failure = ex;
                 } else {
                     processingStatus |= 128;
-                    failure = new PA((Exception)ex);
+                    failure = new EdiEngineException((Exception)ex);
                 }
             }
             string encryptedContentType = securityProcessor.b();
@@ -1637,7 +1637,7 @@ namespace ibe160C {
                         } else {
                             processingStatus |= 128;
                             if (failure == null) {
-                                failure = new PA(731, "Unable to authenticate signature: a signature was found in the request and SignerCert was not specified.");
+                                failure = new EdiEngineException(731, "Unable to authenticate signature: a signature was found in the request and SignerCert was not specified.");
                             }
                         }
                     }
@@ -1647,8 +1647,8 @@ namespace ibe160C {
                 throw failure;
             }
             mic = securityProcessor.P();
-            CI innerHeaders = new CI();
-            wz.F(innerHeaders, securityProcessor.G());
+            EngineArrayList innerHeaders = new EngineArrayList();
+            MimeHeaders.F(innerHeaders, securityProcessor.G());
             string innerContentType = tO.S(innerHeaders, "Content-Type");
             if (innerContentType.ToLower().IndexOf("multipart/related") != -1) {
                 isMultipartRelated = true;
@@ -1661,13 +1661,13 @@ namespace ibe160C {
             }
         }
 
-        private bool IsTrustedSigner(nq cert) {
+        private bool IsTrustedSigner(CertificateObject cert) {
             if (signerCACerts == null || cert == null) {
                 return false;
             }
             for (int i = 0; i < signerCACerts.j(); i++) {
                 string caPath = (string)signerCACerts.T(i);
-                nq caCert = new nq(7, caPath, "", "*");
+                CertificateObject caCert = new CertificateObject(7, caPath, "", "*");
                 try {
                     if (CJ.i(cert.pm(), caCert.pm())) {
                         return true;
@@ -1696,21 +1696,21 @@ namespace ibe160C {
             }
         }
 
-        protected internal void gw() {
+        protected internal void CmsOidNames() {
             if (cmh == null) {
                 ReadRequest();
             }
             if (cmh == null) {
-                throw new PA(704, "No request present.");
+                throw new EdiEngineException(704, "No request present.");
             }
             if (col.j() == 0) {
-                Pf headerBuffer = new Pf();
+                ByteBuffer headerBuffer = new ByteBuffer();
                 try {
                     bool atLineStart = false;
                     while (true) {
                         int ch = cmh.Ep();
                         if (ch == -1 || headerBuffer.U() > 5000) {
-                            throw new PA(702, "Invalid headers: no message headers.");
+                            throw new EdiEngineException(702, "Invalid headers: no message headers.");
                         }
                         headerBuffer.i(ch);
                         if (ch == 13) {
@@ -1727,7 +1727,7 @@ namespace ibe160C {
                         atLineStart = false;
                     }
                 } catch (IOException ex) {
-                    throw new PA(703, "Cannot read request stream: " + PA.G(ex));
+                    throw new EdiEngineException(703, "Cannot read request stream: " + EdiEngineException.G(ex));
                 }
                 SetRequestHeadersString(headerBuffer.j());
             }
@@ -1785,47 +1785,47 @@ namespace ibe160C {
 
         private static string MakeUniqueFileName(string basePath, string extension) {
             string path = basePath + extension;
-            OE file = new OE(path);
+            FilePath file = new FilePath(path);
             for (int i = 1; file.v() && i <= 1000; i++) {
                 path = basePath + "-duplicate-" + i + extension;
-                file = new OE(path);
+                file = new FilePath(path);
             }
             return path;
         }
 
         private void CheckSecurityAndSaveAttachments() {
             if (!requiredAS2To.Equals("") && !cnc.Equals(requiredAS2To)) {
-                throw new PA(773, "Post to unkown trading partner " + cnc + ". Post was from " + cnb + ".");
+                throw new EdiEngineException(773, "Post to unkown trading partner " + cnc + ". Post was from " + cnb + ".");
             }
             if (requireSign && GetSignatureType().Equals("")) {
                 processingStatus |= 64;
-                throw new PA(773, "A signature was expected and not provided.");
+                throw new EdiEngineException(773, "A signature was expected and not provided.");
             }
             if (requireEncrypt && GetEncryptionType().Equals("")) {
                 processingStatus |= 64;
-                throw new PA(773, "Encryption was expected, and an unencrypted message was received.");
+                throw new EdiEngineException(773, "Encryption was expected, and an unencrypted message was received.");
             }
             if (requirePss && !"RSASSA-PSS".Equals(Qw)) {
                 processingStatus |= 64;
-                throw new PA(773, "RSASSA-PSS signature scheme was expected, and an " + (ibe160C.Pb.Dp(Qw) ? "unsigned" : Qw + " scheme") + " message was received.");
+                throw new EdiEngineException(773, "RSASSA-PSS signature scheme was expected, and an " + (ibe160C.Pb.Dp(Qw) ? "unsigned" : Qw + " scheme") + " message was received.");
             }
             if (requireOaep && !"RSAES-OAEP".Equals(encryptionPaddingScheme)) {
                 processingStatus |= 64;
-                throw new PA(773, "RSAES-OAEP encryption padding scheme was expected, and an " + (ibe160C.Pb.Dp(encryptionPaddingScheme) ? "unencrypted" : encryptionPaddingScheme + " scheme") + " message was received.");
+                throw new EdiEngineException(773, "RSAES-OAEP encryption padding scheme was expected, and an " + (ibe160C.Pb.Dp(encryptionPaddingScheme) ? "unencrypted" : encryptionPaddingScheme + " scheme") + " message was received.");
             }
             if (!incomingDirectory.Equals("")) {
                 int saved = 0;
                 try {
-                    CI attachments = mimeParser.KU();
+                    EngineArrayList attachments = mimeParser.KU();
                     for (int i = 0; i < attachments.j(); i++) {
-                        YA attachment = (YA)attachments.q(i);
+                        MimePart attachment = (MimePart)attachments.q(i);
                         string sourcePath = attachment.F();
                         string attachmentName = attachment.EN();
                         try {
                             lock (syncRoot) {
                                 string targetPath = cf(incomingDirectory, attachmentName, "_attachment.dat");
-                                OE sourceFile = new OE(sourcePath);
-                                OE targetFile = new OE(targetPath);
+                                FilePath sourceFile = new FilePath(sourcePath);
+                                FilePath targetFile = new FilePath(targetPath);
                                 attachment.EO(targetFile.j());
                                 wx.W(sourceFile, targetFile);
                             }
@@ -1834,13 +1834,13 @@ namespace ibe160C {
                         }
                     }
                 } catch (Exception ex) {
-                    throw new PA(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + PA.G(ex));
+                    throw new EdiEngineException(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + EdiEngineException.G(ex));
                 }
                 if (saved != mimeParser.KU().j()) {
-                    throw new PA(774, "Unable to write incoming data.");
+                    throw new EdiEngineException(774, "Unable to write incoming data.");
                 }
                 if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
-                    new OE(fileName).P();
+                    new FilePath(fileName).P();
                 }
             }
         }
@@ -1870,7 +1870,7 @@ namespace ibe160C {
                 }
                 if (profile.C() != null) {
                     try {
-                        OE logDirectory = new OE(profile.C(), "Received");
+                        FilePath logDirectory = new FilePath(profile.C(), "Received");
                         if (!logDirectory.v()) {
                             logDirectory.wc();
                         }
@@ -1878,7 +1878,7 @@ namespace ibe160C {
                             SetLogDirectory(logDirectory.ww());
                         }
                     } catch (IOException) {
-                        throw new PA(701, "Uanble to access the log directory " + profile.C() + OE.o() + "Received.");
+                        throw new EdiEngineException(701, "Uanble to access the log directory " + profile.C() + FilePath.o() + "Received.");
                     }
                 }
                 if (profile.Pa()) {
@@ -1894,11 +1894,11 @@ namespace ibe160C {
         }
 
         public void ProcessRestartRequest() {
-            gw();
+            CmsOidNames();
             StartLogging();
             string etag = GetETag();
             if (etag.Length > 0) {
-                OE restartFile = new OE(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
+                FilePath restartFile = new FilePath(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
                 long length = 0L;
                 if (restartFile.v()) {
                     length = restartFile.b();
@@ -1932,13 +1932,13 @@ namespace ibe160C {
             bool ownsStream = false;
             if (!ibe160C.Pb.Dp(cmn)) {
                 try {
-                    cmh = new Kl(cmn);
+                    cmh = new FileInputStream(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
-                    throw new PA(751, PA.G(ex));
+                    throw new EdiEngineException(751, EdiEngineException.G(ex));
                 }
             }
-            gw();
+            CmsOidNames();
             processingStatus = 0;
             StartLogging();
             bool requestLogPending = true;
@@ -1952,11 +1952,11 @@ namespace ibe160C {
                     int dash = contentRange.LastIndexOf("-");
                     rangeStart = ibe160C.Pb.Dr(ibe160C.Pb.W(contentRange, startIndex, dash).Trim());
                 }
-                OE restartFile = new OE(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
-                wd restartWriter = null;
+                FilePath restartFile = new FilePath(Path.Combine(restartDirectory, SanitizeFileName(etag, false)));
+                RandomAccessFile restartWriter = null;
                 try {
                     try {
-                        OE directory = new OE(restartDirectory);
+                        FilePath directory = new FilePath(restartDirectory);
                         if (!directory.v()) {
                             directory.wc();
                         }
@@ -1965,12 +1965,12 @@ namespace ibe160C {
                         }
                         requestLogPending = false;
                         try {
-                            restartWriter = new wd(restartFile, "rw");
+                            restartWriter = new RandomAccessFile(restartFile, "rw");
                             if (contentRange.Length > 0 && rangeStart > 0L) {
                                 restartWriter.T(rangeStart);
                             }
                         } catch (IOException ex) {
-                            throw new PA(775, "Unable to open restart log file " + restartFile.j() + ": " + PA.G(ex));
+                            throw new EdiEngineException(775, "Unable to open restart log file " + restartFile.j() + ": " + EdiEngineException.G(ex));
                         }
                         byte[] buffer = new byte[65536];
                         int read;
@@ -1978,14 +1978,14 @@ namespace ibe160C {
                             restartWriter.D(buffer, 0, read);
                         }
                     } catch (IOException ex) {
-                        throw new PA(701, "Unable to write log file " + restartFile.j() + ": " + PA.G(ex));
+                        throw new EdiEngineException(701, "Unable to write log file " + restartFile.j() + ": " + EdiEngineException.G(ex));
                     }
                 } finally {
                     if (ownsStream || cmh is IJY) {
                         try {
                             cmh.EV();
                         } catch (Exception) {
-                            throw new PA(304, "Logging file failed to close.");
+                            throw new EdiEngineException(304, "Logging file failed to close.");
                         }
                     }
                     if (restartWriter != null) {
@@ -1997,10 +1997,10 @@ namespace ibe160C {
                 }
                 cmn = restartFile.wv();
                 try {
-                    cmh = new Kl(cmn);
+                    cmh = new FileInputStream(cmn);
                     ownsStream = true;
                 } catch (IOException ex) {
-                    throw new PA(751, PA.G(ex));
+                    throw new EdiEngineException(751, EdiEngineException.G(ex));
                 }
             } else if (detectDuplicates) {
                 if (CheckDuplicate(false) == 1) {
@@ -2009,7 +2009,7 @@ namespace ibe160C {
                     return;
                 }
             }
-            PA failure = null;
+            EdiEngineException failure = null;
             try {
                 try {
                     if (cpb != null) {
@@ -2023,20 +2023,20 @@ namespace ibe160C {
                         if (cpa != null) {
                             StartInSituCapture(ownsStream);
                             if (cpa.n != null && cpa.n != "") {
-                                signerCert = new nq(Path.Combine(inSituRequestDir, cpa.n));
+                                signerCert = new CertificateObject(Path.Combine(inSituRequestDir, cpa.n));
                             }
                         }
                     }
                     if (!ibe160C.Pb.Dp(QQ) && QQ.ToLower().IndexOf("pkcs7-signature") == -1) {
                         processingStatus |= 16;
                         if ((errorProcessingFlags & 16) == 0) {
-                            throw new PA(733, "Unsupported signature protocol " + QQ + " requested.");
+                            throw new EdiEngineException(733, "Unsupported signature protocol " + QQ + " requested.");
                         }
                     }
                     if (!ibe160C.Pb.Dp(Qp) && Qp.ToLower().IndexOf("sha1") == -1 && Qp.ToLower().IndexOf("sha-1") == -1 && Qp.ToLower().IndexOf("md5") == -1 && Qp.ToLower().IndexOf("sha-256") == -1 && Qp.ToLower().IndexOf("sha256") == -1 && Qp.ToLower().IndexOf("sha-384") == -1 && Qp.ToLower().IndexOf("sha384") == -1 && Qp.ToLower().IndexOf("sha-512") == -1 && Qp.ToLower().IndexOf("sha512") == -1 && Qp.ToLower().IndexOf("sha-224") == -1 && Qp.ToLower().IndexOf("sha224") == -1) {
                         processingStatus |= 32;
                         if ((errorProcessingFlags & 32) == 0) {
-                            throw new PA(734, "Unsupported MIC algorithm(s) requested.");
+                            throw new EdiEngineException(734, "Unsupported MIC algorithm(s) requested.");
                         }
                     }
                     string lowerContentType = contentType.ToLower();
@@ -2044,7 +2044,7 @@ namespace ibe160C {
                         StartRequestLogging(ownsStream);
                     }
                     if (lowerContentType.StartsWith("multipart/encrypted")) {
-                        throw new PA(711, "The AS2 message was encrypted with an unknown protocol.");
+                        throw new EdiEngineException(711, "The AS2 message was encrypted with an unknown protocol.");
                     }
                     if (lowerContentType.StartsWith("multipart/signed") || lowerContentType.StartsWith("application/pkcs7-mime") || requireEncrypt || requireSign) {
                         ProcessSecuredMessage(ediData.S());
@@ -2070,8 +2070,8 @@ namespace ibe160C {
                         if (processMimeHeaders && isMultipartRelated && ediData.S() == null) {
                             mimeParser.K(headers);
                             if (payloadFileName.Length > 0) {
-                                OE sourceFile = new OE(fileName);
-                                OE mimeFile = new OE(fileName + ".mime");
+                                FilePath sourceFile = new FilePath(fileName);
+                                FilePath mimeFile = new FilePath(fileName + ".mime");
                                 wx.W(sourceFile, mimeFile);
                                 fileName = mimeFile.wv();
                                 mimeParser.A(ibe160C.Pb.DS(fileName));
@@ -2080,7 +2080,7 @@ namespace ibe160C {
                                 mimeParser.A(ediData.K());
                                 mimeParser.j();
                             }
-                            CI parts = mimeParser.KU();
+                            EngineArrayList parts = mimeParser.KU();
                             if (parts.j() > 0) {
                                 IvY firstPart = (IvY)parts.q(0);
                                 parts.y(0);
@@ -2092,13 +2092,13 @@ namespace ibe160C {
                                     firstPart.If(ediData.S());
                                 } else if (incomingDirectory.Length > 0) {
                                     try {
-                                        string partPath = ((YA)firstPart).F();
+                                        string partPath = ((MimePart)firstPart).F();
                                         string partName = firstPart.EN();
                                         try {
                                             lock (syncRoot) {
                                                 string targetPath = cf(incomingDirectory, partName, "edi.data");
-                                                OE sourceFile = new OE(partPath);
-                                                OE targetFile = new OE(targetPath);
+                                                FilePath sourceFile = new FilePath(partPath);
+                                                FilePath targetFile = new FilePath(targetPath);
                                                 ediData.w(targetPath);
                                                 wx.W(sourceFile, targetFile);
                                             }
@@ -2106,7 +2106,7 @@ namespace ibe160C {
                                             throw;
                                         }
                                     } catch (Exception ex) {
-                                        throw new PA(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + PA.G(ex));
+                                        throw new EdiEngineException(ex, 774, "Unable to write the incoming data to the directory specified in partner profile:" + EdiEngineException.G(ex));
                                     }
                                 } else {
                                     ediData.v(firstPart.w());
@@ -2116,19 +2116,19 @@ namespace ibe160C {
                         } else {
                             if (decodeTempDirectory.Length > 0 && !decodeTempDirectory.Equals(incomingDirectory)) {
                                 lock (syncRoot) {
-                                    OE sourceFile = new OE(fileName);
+                                    FilePath sourceFile = new FilePath(fileName);
                                     string originalName = StripDuplicateSuffix(sourceFile.j());
-                                    OE targetFile = new OE(cf(incomingDirectory, originalName, "edi.data"));
+                                    FilePath targetFile = new FilePath(cf(incomingDirectory, originalName, "edi.data"));
                                     ediData.w(targetFile.wv());
                                     wx.W(sourceFile, targetFile);
                                 }
                             }
-                            fileName = GetFilenameParameter(PI.P(ibe160C.Pb.x(headers, "content-disposition")));
+                            fileName = GetFilenameParameter(MimeHeaderCodec.P(ibe160C.Pb.x(headers, "content-disposition")));
                             payloadFileName = fileName;
                         }
                     }
-                } catch (PA ex) {
-                    LogError(PA.G(ex));
+                } catch (EdiEngineException ex) {
+                    LogError(EdiEngineException.G(ex));
                     failure = ex;
                 }
             } finally {
@@ -2142,7 +2142,7 @@ namespace ibe160C {
                         cmh.EV();
                     } catch (Exception) {
                         if (failure != null) {
-                            throw new PA(304, "Logging file failed to close.");
+                            throw new EdiEngineException(304, "Logging file failed to close.");
                         }
                     }
                 }
@@ -2164,16 +2164,16 @@ namespace ibe160C {
                 string folder = GetLogDirectory().Trim();
                 if (!ibe160C.Pb.Dp(detectDuplicatesFolder)) folder = detectDuplicatesFolder;
                 if (folder.EndsWith("\\") || folder.EndsWith("/")) folder = ibe160C.Pb.W(folder, 0, folder.Length - 1);
-                KI path = new KI();
-                path.hg(folder + OE.o());
+                TextBuilder path = new TextBuilder();
+                path.hg(folder + FilePath.o());
                 if (Eg(path, "MessageId")) {
-                    OE markerFile = new OE(path.H());
+                    FilePath markerFile = new FilePath(path.H());
                     if (markerFile.v()) {
-                        Cl input = null;
+                        EngineStream input = null;
                         try {
-                            input = new Kl(markerFile);
+                            input = new FileInputStream(markerFile);
                             byte[] buffer = new byte[256];
-                            Pf content = new Pf();
+                            ByteBuffer content = new ByteBuffer();
                             int read = input.k(buffer, 0, buffer.Length);
                             while (read > 0) {
                                 content.o(buffer, 0, read);
@@ -2190,10 +2190,10 @@ namespace ibe160C {
                         return 1;
                     }
                     if (record && markerFile.wX()) {
-                        Cl output = null;
+                        EngineStream output = null;
                         try {
                             if (mic != null && mic.Length > 0) {
-                                output = new KE(markerFile);
+                                output = new FileOutputStream(markerFile);
                                 output.cz(mic);
                                 output.EX();
                                 output.EV();
@@ -2226,20 +2226,20 @@ namespace ibe160C {
             if (index > 0) {
                 disposition = ibe160C.Pb.fE(disposition, index + 1);
             }
-            CI parameters = Ym.v(disposition);
-            return Ym.u(parameters, "filename");
+            EngineArrayList parameters = MimeHeaderParameter.v(disposition);
+            return MimeHeaderParameter.u(parameters, "filename");
         }
 
         private void ProcessPlainMessage() {
             try {
-                Cl payloadLog = null;
+                EngineStream payloadLog = null;
                 if (e(cms)) payloadLog = new tw(null, cng, ".dat");
                 Kd decoder = new Kd(decodeTempDirectory.Length > 0 ? decodeTempDirectory : incomingDirectory, GetRequestHeadersString(), false, payloadLog, ediData.S(), (Kt)this);
                 IuJ digest = null;
                 string algorithm = GetMicAlgorithm();
                 if (ibe160C.Pb.Dp(algorithm)) algorithm = "sha1";
                 try {
-                    digest = new IuJ(algorithm, (Cl)decoder);
+                    digest = new IuJ(algorithm, (EngineStream)decoder);
                     byte[] buffer = new byte[4096];
                     int read;
                     while ((read = cmh.ca(buffer)) > 0) {
@@ -2247,7 +2247,7 @@ namespace ibe160C {
                     }
                     digest.EV();
                 } catch (Exception ex) {
-                    throw new PA(ex, 751, "Cannot calculate MIC: " + PA.G(ex));
+                    throw new EdiEngineException(ex, 751, "Cannot calculate MIC: " + EdiEngineException.G(ex));
                 }
                 mic = ibe160C.Pb.S(digest.S(), false);
                 fileName = decoder.q();
@@ -2258,22 +2258,22 @@ namespace ibe160C {
                 ediData.x(payloadFileName);
                 ediData.b(fileName);
             } catch (Exception ex) {
-                if (ex is PA && ((PA)ex).U() == 304) {
+                if (ex is EdiEngineException && ((EdiEngineException)ex).U() == 304) {
                     processingStatus |= 2048;
                 } else if (processingStatus == 0) {
                     processingStatus |= 128;
                 }
-                throw new PA(ex, PA.G(ex));
+                throw new EdiEngineException(ex, EdiEngineException.G(ex));
             }
         }
 
-        private byte[] ReadCertExchangePayload(Cl input) {
-            Cl payloadLog = null;
+        private byte[] ReadCertExchangePayload(EngineStream input) {
+            EngineStream payloadLog = null;
             if (e(cms)) payloadLog = new tw(null, cng, ".dat");
-            Kd decoder = new Kd("", GetRequestHeadersString(), false, payloadLog, (Cl)null, (Kt)this);
+            Kd decoder = new Kd("", GetRequestHeadersString(), false, payloadLog, (EngineStream)null, (Kt)this);
             IuJ digest = null;
             try {
-                digest = new IuJ("SHA1", (Cl)decoder);
+                digest = new IuJ("SHA1", (EngineStream)decoder);
                 byte[] buffer = new byte[4096];
                 int read;
                 while ((read = input.ca(buffer)) > 0) {
@@ -2281,7 +2281,7 @@ namespace ibe160C {
                 }
                 digest.EV();
             } catch (Exception ex) {
-                throw new PA(ex, 751, "Cannot calculate MIC: " + PA.G(ex));
+                throw new EdiEngineException(ex, 751, "Cannot calculate MIC: " + EdiEngineException.G(ex));
             }
             mic = ibe160C.Pb.S(digest.S(), false);
             return decoder.S();
@@ -2292,7 +2292,7 @@ namespace ibe160C {
             mimeParser.K(headers);
             mimeParser.A(data);
             mimeParser.j();
-            CI parts = mimeParser.KU();
+            EngineArrayList parts = mimeParser.KU();
             int requestKind = 0;
             for (int i = 0; i < parts.j(); i++) {
                 IvY part = (IvY)parts.T(i);
@@ -2305,13 +2305,13 @@ namespace ibe160C {
             for (int i = 0; i < parts.j(); i++) {
                 IvY part = (IvY)parts.T(i);
                 string partType = part.x();
-                if (partType.IndexOf("application/pkcs7-mime") >= 0 && ((YA)part).P().IndexOf("certs-only") >= 0) {
+                if (partType.IndexOf("application/pkcs7-mime") >= 0 && ((MimePart)part).P().IndexOf("certs-only") >= 0) {
                     string certPath = "";
                     if (cemCertDir.Length > 0) {
                         string certFileName = SanitizeFileName(cemHandler.w() + "_" + part.m(), true) + ".cer";
                         certPath = Path.Combine(cemCertDir, certFileName);
                         try {
-                            OE certFile = new OE(certPath);
+                            FilePath certFile = new FilePath(certPath);
                             try {
                                 certPath = certFile.wv();
                             } catch (Exception) {
@@ -2326,16 +2326,16 @@ namespace ibe160C {
                                 certPath = "";
                             }
                         } catch (IOException ex) {
-                            FireError(306, "Failed to create local certificate file \"" + certPath + "\": " + PA.G(ex));
+                            FireError(306, "Failed to create local certificate file \"" + certPath + "\": " + EdiEngineException.G(ex));
                             certPath = "";
                         }
                     }
                     try {
                         cemHandler.P(part.m(), part.w(), certPath);
-                    } catch (PA) {
+                    } catch (EdiEngineException) {
                         if (certPath.Length > 0) {
                             try {
-                                new OE(certPath).P();
+                                new FilePath(certPath).P();
                             } catch (Exception) {
                             }
                         }
@@ -2352,7 +2352,7 @@ namespace ibe160C {
             }
         }
 
-        private bool AppendCustomMdnHeader(string name, KI report, bool[] written) {
+        private bool AppendCustomMdnHeader(string name, TextBuilder report, bool[] written) {
             int index = mdnHeaderNames.IndexOf(name);
             if (index != -1) {
                 report.hg(name + ": " + (string)mdnHeaderValues.q(index) + "\r\n");
@@ -2525,7 +2525,7 @@ namespace ibe160C {
         }
 
         private string BuildMdnReport() {
-            KI report = new KI();
+            TextBuilder report = new TextBuilder();
             bool[] written = new bool[mdnHeaderNames.j()];
             if (!AppendCustomMdnHeader("Reporting-UA", report, written)) {
                 if (mdnReportingUA != null && !mdnReportingUA.Equals("")) {
@@ -2592,10 +2592,10 @@ namespace ibe160C {
             if (headers == null) {
                 headers = "";
             }
-            wf receiptMime = new wf(null, adf);
+            MimeMessage receiptMime = new MimeMessage(null, adf);
             receiptMime.m(true);
-            receiptMime.KU().K(new YA("Content-Type: text/plain", ibe160C.Pb.Dy(text)));
-            receiptMime.KU().K(new YA("Content-Type: message/disposition-notification", ibe160C.Pb.Dy(report)));
+            receiptMime.KU().K(new MimePart("Content-Type: text/plain", ibe160C.Pb.Dy(text)));
+            receiptMime.KU().K(new MimePart("Content-Type: message/disposition-notification", ibe160C.Pb.Dy(report)));
             receiptMime.r("MDNBoundary");
             receiptMime.l();
             string contentHeader = "Content-Type: multipart/report; report-type=disposition-notification; boundary=\"" + receiptMime.KF() + "\"\r\n";
@@ -2632,30 +2632,30 @@ namespace ibe160C {
             cnh = new Ilx(As2SenderEngine.Pw(headers), body, report, text, micText);
             protocol = GetReceiptSigningProtocol();
             if (ibe160C.Pb.fq(protocol, "pkcs7-signature") && primaryCert == null && typeOneCert == null) {
-                throw new PA(741, "The control has been configured to create a signed receipt, but a cert was not specified, or was not found.");
+                throw new EdiEngineException(741, "The control has been configured to create a signed receipt, but a cert was not specified, or was not found.");
             }
         }
 
         public virtual void ProcessRequest() {
             try {
                 ParseRequest();
-            } catch (PA ex) {
+            } catch (EdiEngineException ex) {
                 z(ex);
             }
             try {
                 CreateMDNReceipt("", "", "");
             } catch (Exception ex) {
-                if (ex is PA) {
+                if (ex is EdiEngineException) {
                     z(ex);
                 } else {
-                    z(new PA(801, PA.G(ex)));
+                    z(new EdiEngineException(801, EdiEngineException.G(ex)));
                 }
             }
             base.H();
         }
 
-        private static Cb CreateHttpClient(As2ReceiverEngine receiver, object settings) {
-            Cb client = new Cb(receiver, settings);
+        private static HttpClientBase CreateHttpClient(As2ReceiverEngine receiver, object settings) {
+            HttpClientBase client = new HttpClientBase(receiver, settings);
             client.ky("1.1");
             client.SetUserAgent("EDI Integrator AS2Receiver Component - www.nsoftware.com");
             return client;
@@ -2735,10 +2735,10 @@ namespace ibe160C {
             byte[] headerBytes = ibe160C.Pb.Dy(GetRequestHeadersString());
             stream.Write(headerBytes, 0, headerBytes.Length);
             stream.Write(um.acy, 0, 2);
-            cmh = new IJw(cmh, (Cl)(Stream)stream, ownsStream);
+            cmh = new IJw(cmh, (EngineStream)(Stream)stream, ownsStream);
         }
 
-        private void WriteInSituParseReport(PA failure) {
+        private void WriteInSituParseReport(EdiEngineException failure) {
             string message = "";
             if (failure != null) {
                 message = failure.w();
@@ -2771,7 +2771,7 @@ namespace ibe160C {
                         ICt item = (ICt)spec.dqt[i];
                         if (ShouldReport(item, succeeded)) {
                             string targetPath = statusDir + item.X + ".uld";
-                            File.Move(((YA)mimeParser.KU().q(i - 1)).F(), targetPath);
+                            File.Move(((MimePart)mimeParser.KU().q(i - 1)).F(), targetPath);
                         }
                     }
                 }
@@ -2856,7 +2856,7 @@ namespace ibe160C {
             return matches;
         }
 
-        protected void kl(PA failure) {
+        protected void kl(EdiEngineException failure) {
             bool sent = failure == null;
             string message = sent ? "" : failure.w();
             bool received = processingStatus == 0;

@@ -1,6 +1,6 @@
 namespace ibe160C {
     using System;
-    internal class As2SenderEngine : Cb, Ifn, rb, Kt {
+    internal class As2SenderEngine : HttpClientBase, Ifn, rb, Kt {
         private Iuq component;
         protected internal byte[] X = null;
         public Ivx cph = new Ivx();
@@ -24,9 +24,9 @@ namespace ibe160C {
         public string cqa = "";
         public string cqb = "";
         public int cqc = 0;
-        private CI attachments = new CI();
-        public nq M = null;
-        private nq rolloverReceiptSignerCert = null;
+        private EngineArrayList attachments = new EngineArrayList();
+        public CertificateObject M = null;
+        private CertificateObject rolloverReceiptSignerCert = null;
         private int receiptSignerCertType = 0;
         private string lastMessageId = "";
         public string o = "";
@@ -35,8 +35,8 @@ namespace ibe160C {
         private bool quoteEncodedMessageId = true;
         protected internal bool c = false;
         private bool binarySignature = false;
-        private CI headerNames = new CI();
-        private CI headerValues = new CI();
+        private EngineArrayList headerNames = new EngineArrayList();
+        private EngineArrayList headerValues = new EngineArrayList();
         public string E = "";
         protected internal string W = "";
         protected internal string z = "AS2-From";
@@ -50,10 +50,10 @@ namespace ibe160C {
         private string etag = "";
         private bool acceptAnySignerCert = false;
         private int sslAcceptServerCertType = 0;
-        private wf mimeWriter = null;
+        private MimeMessage mimeWriter = null;
         protected internal tE cqn = null;
         private string encodeToTempDir = "";
-        private OE tempFile = null;
+        private FilePath tempFile = null;
         private bool sendContentTransferEncoding = true;
         private long encodedLength = 0;
         private bool includeHeaders = true;
@@ -68,8 +68,8 @@ namespace ibe160C {
         private string mgf1HashAlgorithm = "";
         private string oaepParams = "";
         private int micAlgorithm = 0;
-        protected internal Pf cqx = null;
-        protected internal Pf cqy = null;
+        protected internal ByteBuffer cqx = null;
+        protected internal ByteBuffer cqy = null;
         protected internal string XJ = "";
         protected internal string XY = "";
         protected internal string XF = "";
@@ -85,7 +85,7 @@ namespace ibe160C {
                 component = (Iuq)owner;
             }
             cpz = new Ivd(this);
-            mimeWriter = new wf(null, context);
+            mimeWriter = new MimeMessage(null, context);
             cqn = new tE(context);
             NewMessageId();
             Qh();
@@ -136,8 +136,8 @@ namespace ibe160C {
             base.Pa(null);
             selfProfile = "";
             partnerProfile = "";
-            headerNames = new CI();
-            headerValues = new CI();
+            headerNames = new EngineArrayList();
+            headerValues = new EngineArrayList();
             mimeWriter.Kx();
             sendContentTransferEncoding = false;
             includeHeaders = true;
@@ -173,7 +173,7 @@ namespace ibe160C {
         }
         public void SetCompressionFormat(int value) {
             if (!(value == 0 ? true : value == 1)) {
-                throw new PA(511, "Unsupported compression format.");
+                throw new EdiEngineException(511, "Unsupported compression format.");
             }
             cqc = value;
         }
@@ -216,17 +216,17 @@ namespace ibe160C {
             bool skip = !dir.Equals("");
             if (skip) {
                 try {
-                    cqa = new OE(dir).ww();
-                    skip = cqa.EndsWith("" + OE.wu());
+                    cqa = new FilePath(dir).ww();
+                    skip = cqa.EndsWith("" + FilePath.wu());
                     if (!skip) {
-                        cqa = cqa + OE.wu();
+                        cqa = cqa + FilePath.wu();
                     }
-                    skip = new OE(cqa).v();
+                    skip = new FilePath(cqa).v();
                     if (!skip) {
-                        new OE(cqa).wc();
+                        new FilePath(cqa).wc();
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ibe160C {
                                                 X = ibe160C.Pb.DS(ibe160C.Pb.W(line, 0, line.ToLower().IndexOf(", sha-224")));
                                             } else {
                                                 message = "Unrecognized or absent hashing algorithm name in MIC value " + line;
-                                                throw new PA(524, message);
+                                                throw new EdiEngineException(524, message);
                                             }
                                         }
                                     }
@@ -388,24 +388,24 @@ namespace ibe160C {
             }
             return result;
         }
-        public nq GetReceiptSignerCert() {
+        public CertificateObject GetReceiptSignerCert() {
             if (receiptSignerCertType == 1) {
                 return rolloverReceiptSignerCert;
             } else return M;
         }
-        public void SetReceiptSignerCert(nq cert) {
+        public void SetReceiptSignerCert(CertificateObject cert) {
             if (receiptSignerCertType == 1) {
                 rolloverReceiptSignerCert = cert;
             } else M = cert;
         }
-        public void SetSSLAcceptServerCert(nq cert) {
+        public void SetSSLAcceptServerCert(CertificateObject cert) {
             if (sslAcceptServerCertType == 1) {
                 ags = cert;
             } else {
                 Tm(cert);
             }
         }
-        public nq GetSSLAcceptServerCert() {
+        public CertificateObject GetSSLAcceptServerCert() {
             if (sslAcceptServerCertType == 1) {
                 return ags;
             } else {
@@ -418,12 +418,12 @@ namespace ibe160C {
         }
         public void SetMDNReceipt(Ilx mdn) {
             cpq = mdn;
-            CI headers;
+            EngineArrayList headers;
             string message, error;
             bool skip;
             try {
-                headers = new CI();
-                wz.F(headers, cpq.A());
+                headers = new EngineArrayList();
+                MimeHeaders.F(headers, cpq.A());
                 u = PY(tO.S(headers, z));
                 b = PY(tO.S(headers, XT));
                 skip = XJ == null || !(XJ.Length > 0);
@@ -440,7 +440,7 @@ namespace ibe160C {
                 if (!skip) {
                     cpz.v();
                 }
-                message = "Could not parse incoming message as an MDN: " + PA.G(ex);
+                message = "Could not parse incoming message as an MDN: " + EdiEngineException.G(ex);
                 skip = !G(cpt);
                 if (!skip) {
                     cpz.e(".log", message);
@@ -455,7 +455,7 @@ namespace ibe160C {
                     cpz.o(".mdn", cpq.w());
                 }
                 error = "Message was not a valid Message Disposition Notification.";
-                throw new PA(611, error);
+                throw new EdiEngineException(611, error);
             }
             skip = D != null && !D.Equals("");
             if (!skip) {
@@ -478,11 +478,11 @@ namespace ibe160C {
                     cpz.o(".mdn", cpq.w());
                 }
                 error = "Was not able to find a MessageId.";
-                throw new PA(611, error);
+                throw new EdiEngineException(611, error);
             }
         }
         /// <summary>Certificates to use in message encryption.</summary>
-        public CI GetRecipientCerts() {
+        public EngineArrayList GetRecipientCerts() {
             return cqn.n();
         }
         /// <summary>Signature algorithm.</summary>
@@ -492,29 +492,29 @@ namespace ibe160C {
         public void SetSignatureAlgorithm(string value) {
             try {
                 cpy = Iul.T(value);
-            } catch (PA) {
-                throw new PA(601, "Unsupported signature algorithm.");
+            } catch (EdiEngineException) {
+                throw new EdiEngineException(601, "Unsupported signature algorithm.");
             }
             if (cpy.Length > 0) {
                 this.SetMDNOptions(cpy);
             }
         }
-        public nq GetSigningCert() {
+        public CertificateObject GetSigningCert() {
             return cqn.T();
         }
-        public nq GetRolloverSigningCert() {
+        public CertificateObject GetRolloverSigningCert() {
             return cqn.F();
         }
         /// <summary>Cert to use for message signing.</summary>
-        public void SetSigningCert(nq cert) {
+        public void SetSigningCert(CertificateObject cert) {
             if (!(cert == null ? true : cert.pb())) {
-                throw new PA(223, "SigningCert must have a private key.");
+                throw new EdiEngineException(223, "SigningCert must have a private key.");
             }
             cqn.n(cert);
         }
-        public void SetRolloverSigningCert(nq cert) {
+        public void SetRolloverSigningCert(CertificateObject cert) {
             if (!(cert == null ? true : cert.pb())) {
-                throw new PA(223, "RolloverSigningCert must have a private key.");
+                throw new EdiEngineException(223, "RolloverSigningCert must have a private key.");
             }
             cqn.S(cert);
         }
@@ -531,10 +531,10 @@ namespace ibe160C {
         public void SetSubject(string value) {
             E = value;
         }
-        public CI GetAttachments() {
+        public EngineArrayList GetAttachments() {
             return this.attachments;
         }
-        public CI GetCEMDetails() {
+        public EngineArrayList GetCEMDetails() {
             return cemInfo.S();
         }
         public string GetEtag() {
@@ -698,8 +698,8 @@ namespace ibe160C {
             IEC self = new IEC(null, this);
             IEC partner = new IEC(null, this);
             string message;
-            OE sentDir;
-            nq encryptionCert, receiptCert, signingCert, fallbackCert;
+            FilePath sentDir;
+            CertificateObject encryptionCert, receiptCert, signingCert, fallbackCert;
             bool skip = !selfProfile.Equals("") && !partnerProfile.Equals("");
             if (skip) {
                 self.Ka(selfProfile);
@@ -717,14 +717,14 @@ namespace ibe160C {
                     skip = !(self.hi() == null);
                     if (!skip) {
                         message = "SSL cert specified, but SSL cert password omitted.";
-                        throw new PA(618, message);
+                        throw new EdiEngineException(618, message);
                     }
                     cR(self.hS());
                 }
                 skip = partner.C() == null;
                 if (!skip) {
                     try {
-                        sentDir = new OE(partner.C(), "Sent");
+                        sentDir = new FilePath(partner.C(), "Sent");
                         skip = sentDir.v();
                         if (!skip) {
                             sentDir.wc();
@@ -756,7 +756,7 @@ namespace ibe160C {
                         skip = !(self.hT() == null);
                         if (!skip) {
                             message = "Async MDN requested, but url for Async MDN not specified.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                         this.SetMDNDeliveryOption(self.hT());
                     }
@@ -772,7 +772,7 @@ namespace ibe160C {
                     skip = !(encryptionCert == null);
                     if (!skip) {
                         message = "Encryption preferred, but partner's encryption cert not specified.";
-                        throw new PA(618, message);
+                        throw new EdiEngineException(618, message);
                     }
                     SetEncryptionAlgorithm("3DES");
                 } else {
@@ -790,7 +790,7 @@ namespace ibe160C {
                             SetReceiptSignerCert(encryptionCert);
                         } else {
                             message = "Requesting signed MDN, but partner's signing cert unknown.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                     }
                 }
@@ -807,7 +807,7 @@ namespace ibe160C {
                             SetSigningCert(fallbackCert);
                         } else {
                             message = "Preference to sign outgoing data, but neither signing nor encryption cert(is also used for signing if a separate signing cert is not configured) is specified.";
-                            throw new PA(618, message);
+                            throw new EdiEngineException(618, message);
                         }
                     }
                 }
@@ -981,14 +981,14 @@ namespace ibe160C {
             }
         }
         internal static string dB() {
-            return "" + "---TIMESTAMP " + CA.K("") + " [" + Ov.F() + "]---\r\n";
+            return "" + "---TIMESTAMP " + CA.K("") + " [" + EngineClock.F() + "]---\r\n";
         }
         internal static string dG() {
             return System.DateTime.UtcNow.ToString("r", System.Globalization.DateTimeFormatInfo.InvariantInfo);
         }
         private void CheckDisposition(bool checkMic, bool checkMessageId) {
-            CI headers = new CI();
-            wz.F(headers, cpq.m());
+            EngineArrayList headers = new EngineArrayList();
+            MimeHeaders.F(headers, cpq.m());
             string disposition = tO.S(headers, "Disposition");
             cpq.H(disposition);
             string lower = disposition.ToLower();
@@ -1004,13 +1004,13 @@ namespace ibe160C {
                 detail = ibe160C.Pb.fE(disposition, failedIndex + 7);
                 skip = !ibe160C.Pb.fq(detail, "Failure: unsupported format");
                 if (!skip) {
-                    throw new PA(600, "MDN Error: Unsupported signing protocol");
+                    throw new EdiEngineException(600, "MDN Error: Unsupported signing protocol");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Failure: unsupported MIC-algorithms");
                 if (!skip) {
-                    throw new PA(601, "MDN Error: Unsupported MIC algorithms");
+                    throw new EdiEngineException(601, "MDN Error: Unsupported MIC algorithms");
                 }
-                throw new PA(602, "MDN Error: " + detail);
+                throw new EdiEngineException(602, "MDN Error: " + detail);
             }
             errorIndex = lower.IndexOf("processed/error");
             skip = errorIndex == -1;
@@ -1018,32 +1018,32 @@ namespace ibe160C {
                 detail = ibe160C.Pb.fE(disposition, errorIndex + 10);
                 skip = !ibe160C.Pb.fq(detail, "Error: decryption-failed");
                 if (!skip) {
-                    throw new PA(611, "MDN Error: Decryption failed.");
+                    throw new EdiEngineException(611, "MDN Error: Decryption failed.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: authentication-failed");
                 if (!skip) {
-                    throw new PA(612, "MDN Error: Authentication failed.");
+                    throw new EdiEngineException(612, "MDN Error: Authentication failed.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: integrity-check-failed");
                 if (!skip) {
-                    throw new PA(613, "MDN Error: Could not verify content integrity.");
+                    throw new EdiEngineException(613, "MDN Error: Could not verify content integrity.");
                 }
                 skip = !ibe160C.Pb.fq(detail, "Error: unexpected-processing-error");
                 if (!skip) {
-                    throw new PA(614, "MDN Error: Unexpected processing error.");
+                    throw new EdiEngineException(614, "MDN Error: Unexpected processing error.");
                 }
-                throw new PA(615, "MDN Error: " + detail);
+                throw new EdiEngineException(615, "MDN Error: " + detail);
             }
             failureIndex = lower.IndexOf("processed/failure");
             skip = failureIndex == -1;
             if (!skip) {
                 detail = ibe160C.Pb.fE(disposition, failureIndex + 10);
-                throw new PA(602, "MDN Error: " + detail);
+                throw new EdiEngineException(602, "MDN Error: " + detail);
             }
             processedIndex = lower.IndexOf("processed");
             skip = !(processedIndex == -1);
             if (!skip) {
-                throw new PA(611, "Unable to parse MDN. Disposition: " + disposition);
+                throw new EdiEngineException(611, "Unable to parse MDN. Disposition: " + disposition);
             }
             skip = !checkMic;
             if (!skip) {
@@ -1051,12 +1051,12 @@ namespace ibe160C {
                 skip = !micHeader.Equals("");
                 if (!skip) {
                     message = "A Message Integrity Check was requested, but not provided in the MDN.";
-                    throw new PA(521, message);
+                    throw new EdiEngineException(521, message);
                 }
                 commaIndex = micHeader.IndexOf(',');
                 skip = !(commaIndex == -1);
                 if (!skip) {
-                    throw new PA(523, "Unable to parse Message Integrity Check.");
+                    throw new EdiEngineException(523, "Unable to parse Message Integrity Check.");
                 }
                 algorithm = ibe160C.Pb.fE(micHeader, commaIndex + 1).Trim();
                 algorithm = algorithm.ToLower();
@@ -1067,7 +1067,7 @@ namespace ibe160C {
                     skip = X != null && micAlgorithm == 1;
                     if (!skip) {
                         message = "Unexpected SHA1 hashing algorithm used. (Check MDNOptions.)";
-                        throw new PA(524, message);
+                        throw new EdiEngineException(524, message);
                     }
                     expectedMic = ibe160C.Pb.Dj(X);
                 } else {
@@ -1076,7 +1076,7 @@ namespace ibe160C {
                         skip = X != null && micAlgorithm == 2;
                         if (!skip) {
                             message = "Unexpected MD5 hashing algorithm used. (Check MDNOptions.)";
-                            throw new PA(524, message);
+                            throw new EdiEngineException(524, message);
                         }
                         expectedMic = ibe160C.Pb.Dj(X);
                     } else {
@@ -1085,7 +1085,7 @@ namespace ibe160C {
                             skip = X != null && micAlgorithm == 4;
                             if (!skip) {
                                 message = "Unexpected SHA-256 hashing algorithm used. (Check MDNOptions.)";
-                                throw new PA(524, message);
+                                throw new EdiEngineException(524, message);
                             }
                             expectedMic = ibe160C.Pb.Dj(X);
                         } else {
@@ -1094,7 +1094,7 @@ namespace ibe160C {
                                 skip = X != null && micAlgorithm == 5;
                                 if (!skip) {
                                     message = "Unexpected SHA-384 hashing algorithm used. (Check MDNOptions.)";
-                                    throw new PA(524, message);
+                                    throw new EdiEngineException(524, message);
                                 }
                                 expectedMic = ibe160C.Pb.Dj(X);
                             } else {
@@ -1103,7 +1103,7 @@ namespace ibe160C {
                                     skip = X != null && micAlgorithm == 6;
                                     if (!skip) {
                                         message = "Unexpected SHA-512 hashing algorithm used. (Check MDNOptions.)";
-                                        throw new PA(524, message);
+                                        throw new EdiEngineException(524, message);
                                     }
                                     expectedMic = ibe160C.Pb.Dj(X);
                                 } else {
@@ -1112,12 +1112,12 @@ namespace ibe160C {
                                         skip = X != null && micAlgorithm == 3;
                                         if (!skip) {
                                             message = "Unexpected SHA-224 hashing algorithm used. (Check MDNOptions.)";
-                                            throw new PA(524, message);
+                                            throw new EdiEngineException(524, message);
                                         }
                                         expectedMic = ibe160C.Pb.Dj(X);
                                     } else {
                                         message = "Unsupported " + algorithm + " hashing algorithm used.";
-                                        throw new PA(524, message);
+                                        throw new EdiEngineException(524, message);
                                     }
                                 }
                             }
@@ -1127,7 +1127,7 @@ namespace ibe160C {
                 skip = expectedMic.Equals(receivedMic);
                 if (!skip) {
                     message = "The Message Integrity Check returned by the server is incorrect. Expected: " + expectedMic + "; Received : " + receivedMic;
-                    throw new PA(522, message);
+                    throw new EdiEngineException(522, message);
                 }
             }
             skip = !checkMessageId;
@@ -1144,7 +1144,7 @@ namespace ibe160C {
                 skip = originalId.Equals(D);
                 if (!skip) {
                     message = "The Message ID returned by the server does not match. Expected: " + D + "; Received: " + originalId;
-                    throw new PA(522, message);
+                    throw new EdiEngineException(522, message);
                 }
             }
             skip = allowMdnWarnings;
@@ -1158,16 +1158,16 @@ namespace ibe160C {
                         skip = !ibe160C.Pb.fq(detail, "Warning: authentication-failed, processing continued");
                         if (!skip) {
                             message = "MDN Warning: Authentication failed, processing continued by receiver.";
-                            throw new PA(621, message);
+                            throw new EdiEngineException(621, message);
                         }
-                        throw new PA(622, "MDN Warning: " + detail);
+                        throw new EdiEngineException(622, "MDN Warning: " + detail);
                     }
                 }
             }
         }
         private void LoadMdnFile(string fileName) {
-            Cl input = null;
-            Pf data = new Pf();
+            EngineStream input = null;
+            ByteBuffer data = new ByteBuffer();
             byte[] buffer;
             int read, separator;
             string headers;
@@ -1175,17 +1175,17 @@ namespace ibe160C {
             bool skip;
             try {
                 try {
-                    input = new Kl(fileName);
+                    input = new FileInputStream(fileName);
                     buffer = new byte[4096];
                     read = input.ca(buffer);
                     while (read > 0) {
                         data.o(buffer, 0, read);
                         read = input.ca(buffer);
                     }
-                } catch (PA) {
+                } catch (EdiEngineException) {
                     throw;
                 } catch (System.Exception ex) {
-                    throw new PA(305, "Failed to process MDN file (" + PA.G(ex) + ").");
+                    throw new EdiEngineException(305, "Failed to process MDN file (" + EdiEngineException.G(ex) + ").");
                 }
             } finally {
                 skip = input == null;
@@ -1204,19 +1204,19 @@ namespace ibe160C {
                 body = data.Kj(separator + um.Y.Length);
                 this.SetMDNReceipt(new Ilx(headers, body, false));
             } else {
-                throw new PA(305, "Can not find headers separator(CRLFCRLF) of MDN file.");
+                throw new EdiEngineException(305, "Can not find headers separator(CRLFCRLF) of MDN file.");
             }
         }
         private void VerifyMdn(bool verifying) {
             this.ProcessMdn(verifying, false);
         }
         private void ProcessMdn(bool verifying, bool ignoreMic) {
-            PA error = null;
+            EdiEngineException error = null;
             verifyingReceipt = verifying;
             bool expectMdn, expectSigned, checkMic;
             string contentType, message;
             tC verifier;
-            CI certs;
+            EngineArrayList certs;
             string errorText;
             bool skip = !G(Y);
             if (!skip) {
@@ -1233,15 +1233,15 @@ namespace ibe160C {
                 skip = ibe160C.Pb.fq(contentType, "application/pkcs7-signature") || ibe160C.Pb.fq(contentType, "application/x-pkcs7-signature");
                 if (!skip) {
                     message = "The receipt is signed with an unsupported signature format: " + cpq.e();
-                    throw new PA(502, message);
+                    throw new EdiEngineException(502, message);
                 }
                 try {
-                    verifier = new tC((Kt)this, adf, (Cl)new KA(), true);
+                    verifier = new tC((Kt)this, adf, (EngineStream)new MemoryOutputStream(), true);
                     verifier.a(cp());
                     verifier.hz(normalizeMic);
                     verifier.hR(acceptAnyHashAlgorithm);
                     verifier.hX(requiredSignatureAlgorithms);
-                    certs = new CI();
+                    certs = new EngineArrayList();
                     skip = M == null && rolloverReceiptSignerCert == null;
                     if (!skip) {
                         skip = M == null;
@@ -1255,22 +1255,22 @@ namespace ibe160C {
                         }
                     }
                     verifier.ha(certs);
-                    verifier.o(cpq.A(), new Kf(cpq.w()));
+                    verifier.o(cpq.A(), new MemoryInputStream(cpq.w()));
                     skip = !(M == null && rolloverReceiptSignerCert == null && verifier.w() == null) || acceptAnySignerCert;
                     if (!skip) {
                         message = "Signature could be verified using the certificate included in the response, but authenticity could not be established.";
-                        error = new PA(532, message);
+                        error = new EdiEngineException(532, message);
                     }
                     M = verifier.w();
-                } catch (PA ex) {
+                } catch (EdiEngineException ex) {
                     message = "The receipt signature could not be verified: " + ex.w();
-                    error = new PA((System.Exception)ex, 532, message);
+                    error = new EdiEngineException((System.Exception)ex, 532, message);
                 }
             } else {
                 skip = !expectSigned;
                 if (!skip) {
                     message = "The receipt was unsigned, and a signed receipt was expected.";
-                    error = new PA(531, message);
+                    error = new EdiEngineException(531, message);
                 }
             }
             skip = !(error == null);
@@ -1281,7 +1281,7 @@ namespace ibe160C {
                     if (!skip) {
                         try {
                             CheckDisposition(checkMic, true);
-                        } catch (PA ex) {
+                        } catch (EdiEngineException ex) {
                             error = ex;
                         }
                     }
@@ -1289,7 +1289,7 @@ namespace ibe160C {
                     skip = !expectMdn;
                     if (!skip) {
                         message = "An MDN was expected in the HTTP reply, but was not returned.";
-                        error = new PA(533, message);
+                        error = new EdiEngineException(533, message);
                     }
                 }
             }
@@ -1329,12 +1329,12 @@ namespace ibe160C {
         }
         /// <summary>Verifies a previously received MDN.</summary>
         public void VerifyReceipt() {
-            OE infoFile;
-            qg reader;
+            FilePath infoFile;
+            XmlDocumentReader reader;
             string mic, options, message;
             bool skip = !(cpq == null);
             if (!skip) {
-                throw new PA(533, "No MDN was specified.");
+                throw new EdiEngineException(533, "No MDN was specified.");
             }
             skip = cqa.Equals("");
             if (!skip) {
@@ -1344,10 +1344,10 @@ namespace ibe160C {
                     if (!skip) {
                         o = PG(o);
                     }
-                    infoFile = new OE(cqa, o);
+                    infoFile = new FilePath(cqa, o);
                     skip = !IsWithinDir(cqa, infoFile.ww()) || !infoFile.v();
                     if (!skip) {
-                        reader = new qg(null, this);
+                        reader = new XmlDocumentReader(null, this);
                         reader.Qr(true);
                         reader.o(infoFile.ww());
                         skip = !reader.QV("/AsyncMDNVerificationData/CustomData");
@@ -1368,10 +1368,10 @@ namespace ibe160C {
                         }
                     } else {
                         message = "The AysncMDNInfoDir was set, but the file corresponding to the incoming message could not be found. Please set the OriginalContentMIC and OriginalMDNOptions and try again.";
-                        throw new PA(615, message);
+                        throw new EdiEngineException(615, message);
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             }
             W += "[AS2Sender] VerifyReceipt called.\r\n";
@@ -1406,15 +1406,15 @@ namespace ibe160C {
             } catch (System.Exception ex) {
                 skip = !G(L);
                 if (!skip) {
-                    cpz.e(".err", "FAILURE: " + PA.G(ex));
+                    cpz.e(".err", "FAILURE: " + EdiEngineException.G(ex));
                 }
                 skip = !G(cpt);
                 if (!skip) {
-                    cpz.e(".log", "FAILURE: " + PA.G(ex));
+                    cpz.e(".log", "FAILURE: " + EdiEngineException.G(ex));
                 }
-                skip = !(ex is PA);
+                skip = !(ex is EdiEngineException);
                 if (!skip) {
-                    throw (PA)ex;
+                    throw (EdiEngineException)ex;
                 }
             }
         }
@@ -1423,30 +1423,30 @@ namespace ibe160C {
             cemMode = 1;
             try {
                 cemInfo.C(requestId);
-                CI details = cemInfo.S();
+                EngineArrayList details = cemInfo.S();
                 for (int index = 0; index < details.j(); index++) {
                     Ivb detail = (Ivb)details.T(index);
-                    if (!detail.Km()) throw new PA(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
+                    if (!detail.Km()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
                 }
-                Cl request = dy();
+                EngineStream request = dy();
                 SendRequest(request);
             } finally {
                 cemMode = 0;
             }
         }
         public void SendCEMResponse(string requestId) {
-            CI details;
+            EngineArrayList details;
             Ivb detail;
-            Cl request;
+            EngineStream request;
             bool skip = !ibe160C.Pb.Dp(requestId);
-            if (!skip) throw new PA(619, "Invalid request id.");
+            if (!skip) throw new EdiEngineException(619, "Invalid request id.");
             cemMode = 2;
             try {
                 cemInfo.C(requestId);
                 details = cemInfo.S();
                 for (int index = 0; index < details.j(); index++) {
                     detail = (Ivb)details.T(index);
-                    if (!detail.KO()) throw new PA(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
+                    if (!detail.KO()) throw new EdiEngineException(0, "Missing certificate information for the CEMDetail object at index " + index + ".");
                 }
                 request = dy();
                 SendRequest(request);
@@ -1475,7 +1475,7 @@ namespace ibe160C {
                 W += "[AS2Sender, InSitu] Found an InSitu test request.\r\n";
                 skip = cqz.v == null || !(cqz.v != "");
                 if (!skip) {
-                    M = new nq(System.IO.Path.Combine(XF, cqz.v));
+                    M = new CertificateObject(System.IO.Path.Combine(XF, cqz.v));
                 }
             }
         }
@@ -1598,7 +1598,7 @@ namespace ibe160C {
             } else if (option.w("InSitu-Start")) {
                 W += "[AS2Sender, InSitu] Starting InSitu test.";
                 if (cra == null) {
-                    throw new PA(0, "InSituInfo is null.");
+                    throw new EdiEngineException(0, "InSituInfo is null.");
                 }
                 return cra.KB(this);
             } else if (option.w("InSitu-Status-Dir")) {
@@ -1726,27 +1726,27 @@ namespace ibe160C {
             }
             return "";
         }
-        private Cl BufferRequest(Cl source) {
+        private EngineStream BufferRequest(EngineStream source) {
             tempFile = null;
-            Cl output = null;
+            EngineStream output = null;
             int read = 0;
             encodedLength = 0L;
-            Pf memory;
+            ByteBuffer memory;
             byte[] buffer;
             bool skip;
             try {
                 skip = encodeToTempDir != null && encodeToTempDir.Length != 0;
                 if (!skip) {
-                    memory = new Pf();
+                    memory = new ByteBuffer();
                     buffer = new byte[65536];
                     while ((read = source.k(buffer, 0, buffer.Length)) > 0) {
                         memory.o(buffer, 0, read);
                         encodedLength += read;
                     }
-                    return new Kf(memory.S());
+                    return new MemoryInputStream(memory.S());
                 }
-                tempFile = OE.A(encodeToTempDir);
-                output = new KE(tempFile, false);
+                tempFile = FilePath.A(encodeToTempDir);
+                output = new FileOutputStream(tempFile, false);
                 buffer = new byte[4096];
                 while ((read = source.k(buffer, 0, buffer.Length)) > 0) {
                     output.Q(buffer, 0, read);
@@ -1754,9 +1754,9 @@ namespace ibe160C {
                 }
                 output.EX();
                 output.EV();
-                return new Kl(tempFile);
+                return new FileInputStream(tempFile);
             } catch (System.IO.IOException ex) {
-                throw new PA(751, PA.G(ex));
+                throw new EdiEngineException(751, EdiEngineException.G(ex));
             } finally {
                 skip = output == null;
                 if (!skip) {
@@ -1776,22 +1776,22 @@ namespace ibe160C {
                 }
             }
         }
-        private Cl BuildMultipartBody(Cl payload) {
+        private EngineStream BuildMultipartBody(EngineStream payload) {
             byte[] body;
-            YA mainPart;
-            CI parts;
+            MimePart mainPart;
+            EngineArrayList parts;
             int index;
             IvY attachment;
-            YA part;
+            MimePart part;
             string contentType;
             int offset;
             bool skip = !(payload == null);
             if (!skip) {
-                throw new PA(613, "EDI Data not specified.");
+                throw new EdiEngineException(613, "EDI Data not specified.");
             }
             body = null;
             try {
-                mainPart = new YA(payload);
+                mainPart = new MimePart(payload);
                 mainPart.v("attachment; name=\"" + cph.y() + "\"; filename=\"" + cph.y() + "\"");
                 skip = cph.T() == null || cph.T().Equals("");
                 if (!skip) {
@@ -1804,7 +1804,7 @@ namespace ibe160C {
                 parts.K(mainPart);
                 for (index = 0; index < this.attachments.j(); index++) {
                     attachment = (IvY)this.attachments.q(index);
-                    part = new YA();
+                    part = new MimePart();
                     skip = attachment.G() == null;
                     if (!skip) {
                         part.IA(attachment.G());
@@ -1829,7 +1829,7 @@ namespace ibe160C {
                     parts.K(part);
                 }
                 for (index = 0; index < parts.j(); index++) {
-                    part = (YA)parts.q(index);
+                    part = (MimePart)parts.q(index);
                     part.P("");
                     part.w("<mime-part-" + index + ">");
                     skip = !cqi;
@@ -1854,17 +1854,17 @@ namespace ibe160C {
             if (!skip) {
                 offset = 2;
             }
-            return new Kf(body, offset, body.Length - offset);
+            return new MemoryInputStream(body, offset, body.Length - offset);
         }
-        private Cl BuildCemRequest(string[] boundary) {
+        private EngineStream BuildCemRequest(string[] boundary) {
             bool isRequest = cemMode == 1;
-            CI details = cemInfo.S();
+            EngineArrayList details = cemInfo.S();
             cemInfo.F(b);
             string xml = isRequest ? cemInfo.l() : cemInfo.q();
-            wf writer = new wf(null, new object());
-            CI parts = writer.KU();
+            MimeMessage writer = new MimeMessage(null, new object());
+            EngineArrayList parts = writer.KU();
             writer.Bc(false);
-            YA xmlPart = new YA();
+            MimePart xmlPart = new MimePart();
             xmlPart.Ib(ibe160C.Pb.Dw(xml));
             xmlPart.q("application/ediint-cert-exchange+xml");
             xmlPart.w("<" + IvI.b() + ".xml>");
@@ -1872,7 +1872,7 @@ namespace ibe160C {
             parts.Add(xmlPart);
             for (int index = 0; isRequest && index < details.j(); index++) {
                 Ivb detail = (Ivb)details.T(index);
-                YA certPart = new YA();
+                MimePart certPart = new MimePart();
                 certPart.Ib(detail.F());
                 certPart.q("application/pkcs7-mime; smime-type=certs-only");
                 certPart.w("<" + detail.v() + ">");
@@ -1881,9 +1881,9 @@ namespace ibe160C {
             }
             writer.l();
             boundary[0] = writer.KF();
-            return new Kf(writer.Ks());
+            return new MemoryInputStream(writer.Ks());
         }
-        public virtual bool Eg(KI output, string name) {
+        public virtual bool Eg(TextBuilder output, string name) {
             string id;
             int start, end;
             bool skip = !ibe160C.Pb.fq(name, "AS2To");
@@ -1934,33 +1934,33 @@ namespace ibe160C {
         }
         public static string PG(string value) {
             try {
-                System.Security.Cryptography.HashAlgorithm hash = Im.h("sha1");
+                System.Security.Cryptography.HashAlgorithm hash = CryptoFactory.h("sha1");
                 byte[] digest = hash.ComputeHash(ibe160C.Pb.DS(value));
                 value = ibe160C.Pb.Dx(ibe160C.Pb.o(8, digest));
             } catch (System.Exception ex) {
-                throw new PA(ex);
+                throw new EdiEngineException(ex);
             }
             return value;
         }
         /// <summary>Constructs the AS2 HTTP POST request.</summary>
-        public Cl dy() {
+        public EngineStream dy() {
             return this.BuildRequest(true);
         }
-        private Cl BuildRequest(bool logRequest) {
+        private EngineStream BuildRequest(bool logRequest) {
             X = null;
             base.Pa(null);
             W += "[ --- CAS2Sender --- ]\r\n";
             W = W + " AS2From = " + b + "\r\n";
             W = W + " AS2To = " + u + "\r\n";
             W = W + " URL: " + base.GetURL() + "\r\n";
-            Cl request;
+            EngineStream request;
             string[] boundary;
             string message;
             bool encrypt, sign, compress;
             tA encoder;
-            KA output;
-            wf writer;
-            YA part;
+            MemoryOutputStream output;
+            MimeMessage writer;
+            MimePart part;
             string headers;
             bool skip = cpz.m();
             if (!skip) {
@@ -1972,14 +1972,14 @@ namespace ibe160C {
             if (!skip) {
                 skip = !b.Equals("");
                 if (!skip) {
-                    throw new PA(651, "You must set AS2From before posting.");
+                    throw new EdiEngineException(651, "You must set AS2From before posting.");
                 }
             }
             skip = XT.Equals("");
             if (!skip) {
                 skip = !u.Equals("");
                 if (!skip) {
-                    throw new PA(651, "You must set AS2To before posting.");
+                    throw new EdiEngineException(651, "You must set AS2To before posting.");
                 }
             }
             skip = cqz == null;
@@ -2002,15 +2002,15 @@ namespace ibe160C {
                     skip = cph.P() == null || !(cph.P().Length > 0);
                     if (!skip) {
                         try {
-                            request = new Kl(cph.P());
+                            request = new FileInputStream(cph.P());
                         } catch (System.IO.IOException ex) {
-                            message = "Could not open EDI data file: " + PA.G(ex);
-                            throw new PA((System.Exception)ex, 303, message);
+                            message = "Could not open EDI data file: " + EdiEngineException.G(ex);
+                            throw new EdiEngineException((System.Exception)ex, 303, message);
                         }
                     } else {
                         skip = cph.K() == null;
                         if (!skip) {
-                            request = new Kf(cph.K());
+                            request = new MemoryInputStream(cph.K());
                         }
                     }
                 }
@@ -2078,9 +2078,9 @@ namespace ibe160C {
                 skip = !cqi;
                 if (!skip) {
                     encoder = new tA(request, "", 1);
-                    output = new KA();
-                    writer = new wf(null, adf);
-                    part = new YA();
+                    output = new MemoryOutputStream();
+                    writer = new MimeMessage(null, adf);
+                    part = new MimePart();
                     part.x(2);
                     skip = !cpp.Equals("");
                     if (!skip) {
@@ -2090,7 +2090,7 @@ namespace ibe160C {
                     }
                     part.IA(encoder);
                     writer.KU().K(part);
-                    writer.v((Cl)output);
+                    writer.v((EngineStream)output);
                     XC += writer.KO();
                     micAlgorithm = 1;
                     X = ibe160C.Pb.S(encoder.e(), false);
@@ -2156,17 +2156,17 @@ namespace ibe160C {
             return request;
         }
         private void PostToFile(string fileName) {
-            Cl request = dy();
-            KE output = null;
-            OE target;
+            EngineStream request = dy();
+            FileOutputStream output = null;
+            FilePath target;
             byte[] buffer;
             int read;
             long total;
             bool skip;
             try {
                 try {
-                    target = new OE(fileName);
-                    output = new KE(target);
+                    target = new FilePath(fileName);
+                    output = new FileOutputStream(target);
                     skip = !includeHeaders;
                     if (!skip) {
                         request = BufferRequest(request);
@@ -2187,7 +2187,7 @@ namespace ibe160C {
                         messageHeaders = base.i("POST");
                     }
                 } catch (System.Exception ex) {
-                    throw new PA(614, PA.G(ex));
+                    throw new EdiEngineException(614, EdiEngineException.G(ex));
                 }
             } finally {
                 try {
@@ -2217,7 +2217,7 @@ namespace ibe160C {
                 etag = "";
                 this.Restart();
             } else {
-                Cl request = dy();
+                EngineStream request = dy();
                 SendRequest(request);
             }
         }
@@ -2231,39 +2231,39 @@ namespace ibe160C {
         /// <summary>Sends the message so that an interrupted transfer can be resumed later.</summary>
         public string Restart() {
             string headers = "";
-            OE dir, urlFile, headersFile, bodyFile, infoFile;
-            Cl request;
-            KE bodyOut, headersOut, urlOut, infoOut;
+            FilePath dir, urlFile, headersFile, bodyFile, infoFile;
+            EngineStream request;
+            FileOutputStream bodyOut, headersOut, urlOut, infoOut;
             byte[] buffer;
             int read;
-            KI info;
+            TextBuilder info;
             string random;
             string basePath;
-            OE urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
-            qg reader;
+            FilePath urlTarget, headersTarget, bodyTarget, infoTarget, savedInfo;
+            XmlDocumentReader reader;
             string mic, options, mdnTo, messageId;
-            Kl headersIn, urlIn;
-            Pf data;
+            FileInputStream headersIn, urlIn;
+            ByteBuffer data;
             byte[] readBuffer;
             int count;
             bool savedSetting;
-            CI responseHeaders;
+            EngineArrayList responseHeaders;
             long offset;
             string contentLength;
-            Cl body;
-            OE savedBody;
+            EngineStream body;
+            FilePath savedBody;
             long length, lastByte;
             bool skip = !(etag.Length == 0);
             if (!skip) {
-                dir = new OE(cqb);
+                dir = new FilePath(cqb);
                 skip = dir.v();
                 if (!skip) {
                     dir.wc();
                 }
-                urlFile = OE.A(cqb);
-                headersFile = OE.A(cqb);
-                bodyFile = OE.A(cqb);
-                infoFile = OE.A(cqb);
+                urlFile = FilePath.A(cqb);
+                headersFile = FilePath.A(cqb);
+                bodyFile = FilePath.A(cqb);
+                infoFile = FilePath.A(cqb);
                 request = this.BuildRequest(false);
                 bodyOut = null;
                 headersOut = null;
@@ -2271,19 +2271,19 @@ namespace ibe160C {
                 infoOut = null;
                 try {
                     try {
-                        bodyOut = new KE(bodyFile);
+                        bodyOut = new FileOutputStream(bodyFile);
                         buffer = new byte[4096];
                         while ((read = request.k(buffer, 0, buffer.Length)) > 0) {
                             bodyOut.Q(buffer, 0, read);
                         }
-                        headersOut = new KE(headersFile);
+                        headersOut = new FileOutputStream(headersFile);
                         headers = XC;
                         headersOut.cz(ibe160C.Pb.DS(headers));
-                        urlOut = new KE(urlFile);
+                        urlOut = new FileOutputStream(urlFile);
                         urlOut.cz(ibe160C.Pb.DS(base.GetURL()));
                         skip = !(X == null);
                         if (!skip) X = cqn.S();
-                        info = new KI();
+                        info = new TextBuilder();
                         info.hg("<RestartMDNVerificationData>\n");
                         info.hg("<MessageId>" + D + "</MessageId>\n");
                         info.hg("<MDNTo>" + cpm + "</MDNTo>\n");
@@ -2294,14 +2294,14 @@ namespace ibe160C {
                             info.hg("<CustomData>" + customData + "</CustomData>\n");
                         }
                         info.hg("</RestartMDNVerificationData>\n");
-                        infoOut = new KE(infoFile);
+                        infoOut = new FileOutputStream(infoFile);
                         infoOut.cz(ibe160C.Pb.Dy(info.H()));
                     } catch (System.Exception ex) {
                         headersFile.P();
                         bodyFile.P();
                         urlFile.P();
                         infoFile.P();
-                        throw new PA(614, PA.G(ex));
+                        throw new EdiEngineException(614, EdiEngineException.G(ex));
                     }
                 } finally {
                     skip = !(X == null);
@@ -2310,7 +2310,7 @@ namespace ibe160C {
                         skip = !(X == null);
                         if (!skip) {
                             random = ibe160C.Pb.P();
-                            X = ibe160C.Pl.F(ibe160C.Pb.Dy(random));
+                            X = ibe160C.RunningHash.F(ibe160C.Pb.Dy(random));
                         }
                     }
                     try {
@@ -2344,25 +2344,25 @@ namespace ibe160C {
                         cpz.o(".etag", ibe160C.Pb.DS(etag));
                     }
                     basePath = System.IO.Path.Combine(cqb, etag);
-                    urlTarget = new OE(basePath + ".url");
+                    urlTarget = new FilePath(basePath + ".url");
                     skip = !urlTarget.v();
                     if (!skip) {
                         urlTarget.P();
                     }
                     wx.W(urlFile, urlTarget);
-                    headersTarget = new OE(basePath + ".headers");
+                    headersTarget = new FilePath(basePath + ".headers");
                     skip = !headersTarget.v();
                     if (!skip) {
                         headersTarget.P();
                     }
                     wx.W(headersFile, headersTarget);
-                    bodyTarget = new OE(basePath + ".body");
+                    bodyTarget = new FilePath(basePath + ".body");
                     skip = !bodyTarget.v();
                     if (!skip) {
                         bodyTarget.P();
                     }
                     wx.W(bodyFile, bodyTarget);
-                    infoTarget = new OE(basePath + ".info");
+                    infoTarget = new FilePath(basePath + ".info");
                     skip = !infoTarget.v();
                     if (!skip) {
                         infoTarget.P();
@@ -2370,11 +2370,11 @@ namespace ibe160C {
                     wx.W(infoFile, infoTarget);
                 }
             } else {
-                savedInfo = new OE(System.IO.Path.Combine(cqb, etag + ".info"));
+                savedInfo = new FilePath(System.IO.Path.Combine(cqb, etag + ".info"));
                 try {
                     skip = !savedInfo.v();
                     if (!skip) {
-                        reader = new qg(null, this);
+                        reader = new XmlDocumentReader(null, this);
                         reader.Qr(true);
                         reader.o(savedInfo.ww());
                         skip = !reader.QV("/RestartMDNVerificationData/CustomData");
@@ -2418,8 +2418,8 @@ namespace ibe160C {
                 urlIn = null;
                 try {
                     try {
-                        headersIn = new Kl(System.IO.Path.Combine(cqb, etag + ".headers"));
-                        data = new Pf();
+                        headersIn = new FileInputStream(System.IO.Path.Combine(cqb, etag + ".headers"));
+                        data = new ByteBuffer();
                         readBuffer = new byte[4096];
                         while ((count = headersIn.ca(readBuffer)) > 0) {
                             data.o(readBuffer, 0, count);
@@ -2427,7 +2427,7 @@ namespace ibe160C {
                         headers = data.K();
                         skip = !(base.GetURL().Length == 0);
                         if (!skip) {
-                            urlIn = new Kl(System.IO.Path.Combine(cqb, etag + ".url"));
+                            urlIn = new FileInputStream(System.IO.Path.Combine(cqb, etag + ".url"));
                             data.x();
                             while ((count = urlIn.ca(readBuffer)) > 0) {
                                 data.o(readBuffer, 0, count);
@@ -2435,7 +2435,7 @@ namespace ibe160C {
                             base.SetURL(data.K());
                         }
                     } catch (System.Exception ex) {
-                        throw new PA(303, PA.G(ex));
+                        throw new EdiEngineException(303, EdiEngineException.G(ex));
                     }
                 } finally {
                     try {
@@ -2459,8 +2459,8 @@ namespace ibe160C {
             } finally {
                 Pe(savedSetting);
             }
-            responseHeaders = new CI();
-            wz.F(responseHeaders, jn());
+            responseHeaders = new EngineArrayList();
+            MimeHeaders.F(responseHeaders, jn());
             offset = 0L;
             contentLength = tO.S(responseHeaders, "Content-Length");
             skip = contentLength == null || contentLength.Equals("");
@@ -2474,7 +2474,7 @@ namespace ibe160C {
             body = null;
             try {
                 try {
-                    savedBody = new OE(System.IO.Path.Combine(cqb, etag + ".body"));
+                    savedBody = new FilePath(System.IO.Path.Combine(cqb, etag + ".body"));
                     length = savedBody.b();
                     lastByte = length - 1L;
                     skip = offset < length;
@@ -2486,7 +2486,7 @@ namespace ibe160C {
                         offset = 0L;
                         lastByte = 0L;
                     }
-                    body = new Kl(savedBody);
+                    body = new FileInputStream(savedBody);
                     headers = tO.m("Content-Range", "bytes " + offset + "-" + lastByte + "/" + length) + headers;
                     skip = offset <= 0L;
                     if (!skip) {
@@ -2500,10 +2500,10 @@ namespace ibe160C {
                         body = new IJY(body, cpz, ".req", logHeadersToSeparateFile ? null : XC, true);
                     }
                     SendRequest(body);
-                } catch (PA) {
+                } catch (EdiEngineException) {
                     throw;
                 } catch (System.Exception ex) {
-                    throw new PA(303, PA.G(ex));
+                    throw new EdiEngineException(303, EdiEngineException.G(ex));
                 }
             } finally {
                 try {
@@ -2513,15 +2513,15 @@ namespace ibe160C {
             }
             return etag;
         }
-        private void SendRequest(Cl request) {
+        private void SendRequest(EngineStream request) {
             bool statusWritten = false;
-            PA error;
+            EdiEngineException error;
             string message;
             bool skip = cqz == null;
             if (!skip) {
-                cqx = new Pf();
+                cqx = new ByteBuffer();
             }
-            cqy = new Pf();
+            cqy = new ByteBuffer();
             error = null;
             try {
                 try {
@@ -2571,7 +2571,7 @@ namespace ibe160C {
                         }
                     }
                 } catch (System.Exception ex) {
-                    error = new PA(ex);
+                    error = new EdiEngineException(ex);
                 }
             } finally {
                 this.A(null);
@@ -2626,15 +2626,15 @@ namespace ibe160C {
                 if (!skip) throw error;
             }
         }
-        public Cl Pz(KA output) {
+        public EngineStream Pz(MemoryOutputStream output) {
             try {
                 output.EX();
-                return new Kf(output.x());
+                return new MemoryInputStream(output.x());
             } catch (System.IO.IOException ex) {
-                throw new PA((System.Exception)ex, 751, "Error reading stream.");
+                throw new EdiEngineException((System.Exception)ex, 751, "Error reading stream.");
             }
         }
-        public static bool m(byte[] data, string encoding, KA output) {
+        public static bool m(byte[] data, string encoding, MemoryOutputStream output) {
             int position;
             int flags, extraLength;
             dv inflater;
@@ -2651,12 +2651,12 @@ namespace ibe160C {
                         bool valid;
                         if (data[position++] == 31 && data[position++] == 139) valid = data[position++] == 8; else valid = false;
                         if (!valid) {
-                            throw new PA(102, "The GZIP header is invalid.");
+                            throw new EdiEngineException(102, "The GZIP header is invalid.");
                         }
                         flags = data[position++];
                         skip = (flags & 224) == 0;
                         if (!skip) {
-                            throw new PA(102, "The GZIP header is invalid.");
+                            throw new EdiEngineException(102, "The GZIP header is invalid.");
                         }
                         position += 4;
                         position++;
@@ -2707,7 +2707,7 @@ namespace ibe160C {
             int index;
             string fileName;
             System.IO.FileStream stream;
-            Pf buffer;
+            ByteBuffer buffer;
             bool skip = !(step.G == ICO.v);
             if (!skip) {
                 skip = !errorText.Equals("");
@@ -2779,7 +2779,7 @@ namespace ibe160C {
                 } else {
                     skip = !((object)step is ICt && isStatus) || !verifyingReceipt;
                     if (!skip) {
-                        buffer = new Pf();
+                        buffer = new ByteBuffer();
                         skip = !(((ICt)(object)step).U == ICO.x);
                         if (!skip) {
                             buffer.d(ibe160C.Pb.Dy(cpq.A() + "\r\n"));

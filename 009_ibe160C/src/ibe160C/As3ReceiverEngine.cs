@@ -21,7 +21,7 @@ internal sealed class As3ReceiverEngine:
 		    Q.SetPassive(true);
 			Q.SetTransferMode(2);
 		}
-		catch (PA) {
+		catch (EdiEngineException) {
 		}
 		pX = "AS3-From";
 		pQ = "AS3-To";
@@ -55,7 +55,7 @@ internal sealed class As3ReceiverEngine:
 	public void ReadRequest(string fileName) {
 		bool flag = !fileName.Equals("");
 		if (!flag) {
-			throw new PA(1001, "You must set the request filename first.");
+			throw new EdiEngineException(1001, "You must set the request filename first.");
 		}
 		Q.SetRemoteFile(fileName);
 
@@ -71,13 +71,13 @@ internal sealed class As3ReceiverEngine:
 		Q.Download();
 		try {
 			cmn = Q.GetLocalFile();
-			cmh = new Kl(Q.GetLocalFile());
+			cmh = new FileInputStream(Q.GetLocalFile());
 
-			this.gw();
+			this.CmsOidNames();
 			col.Clear();
 		}
 		catch (IOException) {
-			throw new PA(305, "Could not read file.");
+			throw new EdiEngineException(305, "Could not read file.");
 		} finally {
 			flag = cmh != null;
 			if (flag) {
@@ -86,7 +86,7 @@ internal sealed class As3ReceiverEngine:
 					cmh = null;
 				}
 				catch (Exception) {
-					throw new PA(304, "Request file stream failed to close.");
+					throw new EdiEngineException(304, "Request file stream failed to close.");
 				}
 			}
 		}
@@ -100,7 +100,7 @@ internal sealed class As3ReceiverEngine:
 	public void SendResponse(string remoteFile) {
         bool flag = !remoteFile.Equals("");
 		if (!flag) {
-			throw new PA(903, "You must specify a remote file.");
+			throw new EdiEngineException(903, "You must specify a remote file.");
 		}
 		flag = cng.A() || cng.m();
 		if (!flag) {
@@ -108,10 +108,10 @@ internal sealed class As3ReceiverEngine:
 			cng.v();
 		}
 		string localFile = "";
-		KE output = null;
+		FileOutputStream output = null;
 		try { //write the MDN to a local file.
 			localFile = cng.v(".as3-mdn");
-			output = new KE(localFile);
+			output = new FileOutputStream(localFile);
 			byte[] data = ibe160C.Pb.Dy(cnh.A());
 			output.Q(data, 0, data.Length);
 
@@ -121,7 +121,7 @@ internal sealed class As3ReceiverEngine:
 			output.Q(data, 0, data.Length);
 		}
 		catch (IOException) {
-			throw new PA(304, "Could not write file.");
+			throw new EdiEngineException(304, "Could not write file.");
 		} finally { 
 			try {
 				flag = output != null;
@@ -134,18 +134,18 @@ internal sealed class As3ReceiverEngine:
 		}
 		flag = GetMDNTo() != null && !GetMDNTo().Equals("");
 		if (!flag) {
-			throw new PA(1002, "A response was not requested or MDNTo was not specified.");
+			throw new EdiEngineException(1002, "A response was not requested or MDNTo was not specified.");
 		}
 		flag = Q.of();
 		if (!flag) {
-			throw new PA(0, "You must connect before.");
+			throw new EdiEngineException(0, "You must connect before.");
 		}
 		Q.SetLocalFile(localFile);
 		Q.SetRemoteFile(remoteFile);
 		Q.Upload();
 		flag = cng.A();
 		if (!flag) {
-			new OE(localFile).P();
+			new FilePath(localFile).P();
 		}
     }
 
@@ -215,7 +215,7 @@ internal sealed class As3ReceiverEngine:
 			Q.SetPassive(true);
 			Q.SetTransferMode(2);
 		}
-		catch (PA) {
+		catch (EdiEngineException) {
 		}
 		pX = "AS3-From";
 		pQ = "AS3-To";
@@ -359,7 +359,7 @@ internal sealed class As3ReceiverEngine:
     }
 
 	public string GetRemoteHost() {
-        return ((Jd) Q).GetRemoteHost();
+        return ((TcpClientEngineBase) Q).GetRemoteHost();
     }
 
 	public void SetRemoteHost(string value) {
@@ -424,14 +424,14 @@ internal sealed class As3ReceiverEngine:
 		}
     }
 
-	public void SetFirewall(Yl value) {
+	public void SetFirewall(FirewallSettings value) {
 		if (Q != null) {
 			Q.Bx(value);
 		}
     }
 
-	public Yl GetFirewall() {
-        return ((Jd) Q).oo();
+	public FirewallSettings GetFirewall() {
+        return ((TcpClientEngineBase) Q).oo();
     }
 
 	public void SetPassive(bool value) {
@@ -444,19 +444,19 @@ internal sealed class As3ReceiverEngine:
         return Q.IsPassive();
     }
 
-	public void SetSSLAcceptServerCert(nq value) {
+	public void SetSSLAcceptServerCert(CertificateObject value) {
         Q.Tm(value);
     }
 
-	public nq GetSSLAcceptServerCert() {
+	public CertificateObject GetSSLAcceptServerCert() {
         return Q.vm();
     }
 
-	public void SetSSLCert(nq value) {
+	public void SetSSLCert(CertificateObject value) {
         Q.cR(value);
     }
 
-	public nq GetSSLServerCert() {
+	public CertificateObject GetSSLServerCert() {
         return Q.vQ();
     }
 

@@ -11,7 +11,7 @@ namespace ibe160C {
 /// <summary>
 /// The base class for the EDIIntegrator family of components.
 /// </summary>
-internal abstract class As4EngineBase : Cb, Ifn, Ifr
+internal abstract class As4EngineBase : HttpClientBase, Ifn, Ifr
 {
     //Default Configuration Settings
     private string componentName = "";
@@ -62,25 +62,25 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     protected internal string No = "";
     protected internal string Nu = "";
     protected internal string NQ = "";
-    protected internal CI cso = new CI();
-    protected internal CI csp = new CI();
-    protected internal CI O = new CI();
+    protected internal EngineArrayList cso = new EngineArrayList();
+    protected internal EngineArrayList csp = new EngineArrayList();
+    protected internal EngineArrayList O = new EngineArrayList();
     protected internal Ivn J = new Ivn();
     protected internal Ivn csq = new Ivn();
     protected internal bool csr = false;
-    private nq certificate = null;
+    private CertificateObject certificate = null;
     private string signatureAlgorithm = "SHA256";
-    private nq partyCertificate = null;
-    private nq signerCertificate = null;
-    private CI additionalItems = new CI();
+    private CertificateObject partyCertificate = null;
+    private CertificateObject signerCertificate = null;
+    private EngineArrayList additionalItems = new EngineArrayList();
     private bool hasUserMessage = false;
     private bool closeStreamAfterProcessing = true;
     private string logOptions = "all";
     protected internal Ivd X = null;
     private int logLevel = 1;
-    protected internal Cl csx = null;
+    protected internal EngineStream csx = null;
     private byte[] inputData = um.X;
-    protected internal CI csz = new CI();
+    protected internal EngineArrayList csz = new EngineArrayList();
     protected internal bool cta = true;
     protected internal bool ctb = false;
     protected internal bool ctc = false;
@@ -97,7 +97,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private bool allowWarnings = false;
     protected internal int M = 0;
     protected internal IEK ctj = null;
-    protected internal PA ctk = null;
+    protected internal EdiEngineException ctk = null;
     private int signingSecurityTokenFormat = 0;
     private int encryptionSecurityTokenFormat = 0;
     private bool buildInclusiveNamespaces = true;
@@ -105,11 +105,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     private bool normalizeIssuerSubject = true;
     private bool forceSigningCert = false;
     private bool quoteFilename = true;
-    private CI wsseHeaderPayloadNodes = new CI();
+    private EngineArrayList wsseHeaderPayloadNodes = new EngineArrayList();
     private int contentTransferEncoding = 4;
-    private CI signerCACerts = new CI();
+    private EngineArrayList signerCACerts = new EngineArrayList();
     private bool verifySignerCertChain = false;
-    private CI debugSettings = new CI();
+    private EngineArrayList debugSettings = new EngineArrayList();
 
     public As4EngineBase(string name, object owner, object context) : base(owner, context)
     {
@@ -385,15 +385,15 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return this.oaepParams;
     }
-    public CI GetRecipientCerts()
+    public EngineArrayList GetRecipientCerts()
     {
         return this.additionalItems;
     }
-    public nq GetSigningCert()
+    public CertificateObject GetSigningCert()
     {
         return certificate;
     }
-    public void SetSigningCert(nq value)
+    public void SetSigningCert(CertificateObject value)
     {
         certificate = value;
     }
@@ -404,7 +404,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     public void SetOriginalSOAPMessage(string value)
     {
         NH = value;
-        qg parser = new qg(null, GetSyncRoot());
+        XmlDocumentReader parser = new XmlDocumentReader(null, GetSyncRoot());
         parser.Qr(true);
         parser.Qe(NH);
         if (parser.QY("/Envelope/Header/Messaging/UserMessage/MessageInfo/MessageId"))
@@ -448,11 +448,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         this.csn = value;
     }
-    public nq GetCertificate()
+    public CertificateObject GetCertificate()
     {
         return partyCertificate;
     }
-    public void SetCertificate(nq value)
+    public void SetCertificate(CertificateObject value)
     {
         partyCertificate = value;
     }
@@ -479,7 +479,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         case 2:
             break;
         default:
-            throw new PA(1219, "Invalid profile value: " + profile);
+            throw new EdiEngineException(1219, "Invalid profile value: " + profile);
         }
         cse = profile;
         if (profile == 1)
@@ -518,14 +518,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
   /**
    * <summary>Returns the collection of payload items.</summary>
    **/
-    public CI GetEDIData()
+    public EngineArrayList GetEDIData()
     {
         return this.csp;
     }
   /**
    * <summary>Returns the collection of ErrorInfo items.</summary>
    **/
-    public CI GetErrors()
+    public EngineArrayList GetErrors()
     {
         return this.O;
     }
@@ -552,7 +552,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
   /**
    * <summary>Returns the collection of message properties.</summary>
    **/
-    public CI GetMessageProperties()
+    public EngineArrayList GetMessageProperties()
     {
         return this.cso;
     }
@@ -671,7 +671,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                                     signatureAlgorithm = "SHA224";
                                 } else
                                 {
-                                    throw new PA(601, "Unsupported signature algorithm.");
+                                    throw new EdiEngineException(601, "Unsupported signature algorithm.");
                                 }
                             }
                         }
@@ -680,11 +680,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    public void SetSignerCert(nq value)
+    public void SetSignerCert(CertificateObject value)
     {
         signerCertificate = value;
     }
-    public nq GetSignerCert()
+    public CertificateObject GetSignerCert()
     {
         return signerCertificate;
     }
@@ -698,16 +698,16 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         value = value != null ? value : new byte[0];
         if (value.Length > 0)
         {
-            csx = new Kf(value);
+            csx = new MemoryInputStream(value);
         }
     }
     public string sN()
     {
-        return wz.G(csz);
+        return MimeHeaders.G(csz);
     }
     public void Af(string value)
     {
-        wz.F(csz, value);
+        MimeHeaders.F(csz, value);
     }
   /**
    * <summary>Gets the value of the MessageType property.</summary>
@@ -804,7 +804,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             if (ibe160C.Pb.Dp(receipt.m()))
             {
                 AddErrorForCode(1214);
-                throw new PA(1214, "RefToMessageId of the receipt is empty.");
+                throw new EdiEngineException(1214, "RefToMessageId of the receipt is empty.");
             }
             if (ibe160C.Pb.Dp(Nm) || ibe160C.Pb.Dp(NH))
             {
@@ -818,15 +818,15 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             m(0, "Original message was not found in the AsyncReceiptInfoDir: " + GetAsyncReceiptInfoDir());
                             AddErrorForCode(1214);
-                            throw new PA(1214, "Original message was not found in the AsyncReceiptInfoDir.");
+                            throw new EdiEngineException(1214, "Original message was not found in the AsyncReceiptInfoDir.");
                         }
-                        qg originalParser = new qg(null, new object());
+                        XmlDocumentReader originalParser = new XmlDocumentReader(null, new object());
                         originalParser.Qr(true);
                         originalParser.Qe(NH);
                         string userMessagePath = "/Envelope/Header/Messaging/UserMessage";
                         if (originalParser.QY(userMessagePath))
                         {
-                            qO userMessage = originalParser.QJ(userMessagePath);
+                            XmlElementNode userMessage = originalParser.QJ(userMessagePath);
                             Nm = IEt.e(userMessage, "MessageId", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
                         }
                     }
@@ -834,33 +834,33 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 if (ibe160C.Pb.Dp(Nm) || ibe160C.Pb.Dp(NH))
                 {
                     AddErrorForCode(1214);
-                    throw new PA(1214, "OriginalSOAPMessage is empty.");
+                    throw new EdiEngineException(1214, "OriginalSOAPMessage is empty.");
                 }
             }
             bool idsMatch = Nm.Equals(receipt.m());
             if (!idsMatch)
             {
                 AddErrorForCode(1214);
-                throw new PA(1214, "The message Id in the receipt does not match the original message Id.");
+                throw new EdiEngineException(1214, "The message Id in the receipt does not match the original message Id.");
             }
-            qg receiptParser = new qg(this, adf);
+            XmlDocumentReader receiptParser = new XmlDocumentReader(this, adf);
             receiptParser.Qr(true);
             receiptParser.Qe(receipt.K());
-            qg originalMessageParser = new qg(this, adf);
+            XmlDocumentReader originalMessageParser = new XmlDocumentReader(this, adf);
             originalMessageParser.Qr(true);
             originalMessageParser.Qe(NH);
             if (receiptParser.QY("/Receipt/NonRepudiationInformation"))
             {
-                qO nonRepudiationInfo = receiptParser.QJ("/Receipt/NonRepudiationInformation");
-                qO signedInfo = originalMessageParser.QJ("/Envelope/Header/Security/Signature/SignedInfo");
+                XmlElementNode nonRepudiationInfo = receiptParser.QJ("/Receipt/NonRepudiationInformation");
+                XmlElementNode signedInfo = originalMessageParser.QJ("/Envelope/Header/Security/Signature/SignedInfo");
                 if (signedInfo == null)
                 {
                     AddErrorForCode(1214);
-                    throw new PA(1214, "The original message was not signed, but the receipt is signed.");
+                    throw new EdiEngineException(1214, "The original message was not signed, but the receipt is signed.");
                 }
                 for (int referenceIndex = 0;referenceIndex < signedInfo.T();referenceIndex++)
                 {
-                    qO reference = signedInfo.d(referenceIndex);
+                    XmlElementNode reference = signedInfo.d(referenceIndex);
                     if (!reference.q("Reference"))
                     {
                         continue;
@@ -869,12 +869,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     bool found = false;
                     for (int partIndex = 0;partIndex < nonRepudiationInfo.T();partIndex++)
                     {
-                        qO partInfo = nonRepudiationInfo.d(partIndex);
+                        XmlElementNode partInfo = nonRepudiationInfo.d(partIndex);
                         if (!partInfo.q("MessagePartNRInformation"))
                         {
                             continue;
                         }
-                        qO receiptReference = o(partInfo, "Reference", true);
+                        XmlElementNode receiptReference = o(partInfo, "Reference", true);
                         string receiptUri = r(receiptReference, "URI", true);
                         if (uri.Equals(receiptUri))
                         {
@@ -882,19 +882,19 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             if (!v(reference, "DigestValue", true).Equals(v(receiptReference, "DigestValue", true)))
                             {
                                 AddErrorForCode(1214);
-                                throw new PA(1214, "Receipt digest does not match (part " + uri + ").");
+                                throw new EdiEngineException(1214, "Receipt digest does not match (part " + uri + ").");
                             }
                         }
                     }
                     if (!found)
                     {
                         AddErrorForCode(1214);
-                        throw new PA(1214, "Receipt digest does not match (part " + uri + ").");
+                        throw new EdiEngineException(1214, "Receipt digest does not match (part " + uri + ").");
                     }
                 }
             } else
             {
-                qO originalUserMessage = o(originalMessageParser.QJ("/Envelope/Header/Messaging"), "UserMessage", true);
+                XmlElementNode originalUserMessage = o(originalMessageParser.QJ("/Envelope/Header/Messaging"), "UserMessage", true);
                 string receiptUserMessage = IEt.x(receipt.K(), "/Receipt/UserMessage", "http://www.w3.org/2001/10/xml-exc-c14n#", "");
                 string originalText = originalMessageParser.q(originalUserMessage.bbv, originalUserMessage.bbw);
                 if (!receiptUserMessage.Equals(originalText) && !receiptUserMessage.Equals(originalText.Replace("\r\n", "\n")))
@@ -909,7 +909,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             if (!IEt.F(canonicalOriginal, receiptUserMessage))
                             {
                                 AddErrorForCode(1214);
-                                throw new PA(1214, "The UserMessage in the receipt does not match the original message.");
+                                throw new EdiEngineException(1214, "The UserMessage in the receipt does not match the original message.");
                             }
                         }
                     }
@@ -1314,7 +1314,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         string error = "Bad GZIP format.";
         m(0, error);
-        throw new PA(1220, error);
+        throw new EdiEngineException(1220, error);
     }
     protected internal virtual void sq()
     {
@@ -1323,20 +1323,20 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             IvE part = (IvE) csp.T(i);
             bool partFlag = part.KR();
             bool closeOutput = false;
-            Cl output = part.d();
+            EngineStream output = part.d();
             if (output == null && !ibe160C.Pb.Dp(GetIncomingDirectory()))
             {
-                OE directory = new OE(dataDirectory);
+                FilePath directory = new FilePath(dataDirectory);
                 directory.wc();
                 string fileName = As2ReceiverEngine.cf(dataDirectory, part.i(), "edi.data");
                 part.H(fileName);
-                output = new KE(fileName);
+                output = new FileOutputStream(fileName);
                 closeOutput = true;
             }
             bool inMemory = false;
             if (output == null)
             {
-                output = new KA();
+                output = new MemoryOutputStream();
                 closeOutput = true;
                 inMemory = true;
             }
@@ -1352,18 +1352,18 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     IEm attachment = ctj.fR(ibe160C.Pb.fE(href, 4));
                     IEr content = attachment.T();
                     content.K();
-                    Cl input = content.d();
+                    EngineStream input = content.d();
                     if (!ibe160C.Pb.Dp(part.j()))
                     {
                         if (ibe160C.Pb.fq(part.j(), "application/gzip"))
                         {
                             if (ibe160C.Pb.Dp(part.P()))
                             {
-                                throw new PA(1245, "MIME type of the payload is required.");
+                                throw new EdiEngineException(1245, "MIME type of the payload is required.");
                             }
                             try
                             {
-                                dA gzip = new dA(input);
+                                GzipInputStream gzip = new GzipInputStream(input);
                                 gzip.F("");
                                 input = gzip;
                             } catch (Exception )
@@ -1372,7 +1372,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             }
                         } else
                         {
-                            throw new PA(1220, "Unsupported compression type: " + part.j());
+                            throw new EdiEngineException(1220, "Unsupported compression type: " + part.j());
                         }
                     }
                     byte[] buffer = new byte[4096];
@@ -1382,7 +1382,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         try
                         {
                             read = input.ca(buffer);
-                        } catch (PA ex)
+                        } catch (EdiEngineException ex)
                         {
                             if (ex.U() == 102 || ex.U() == 101)
                             {
@@ -1400,17 +1400,17 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     }
                 } else
                 {
-                    throw new PA(1204, "Invalid part href: " + href);
+                    throw new EdiEngineException(1204, "Invalid part href: " + href);
                 }
                 if (inMemory)
                 {
-                    part.e(((KA) output).x());
+                    part.e(((MemoryOutputStream) output).x());
                 }
                 part.Qr(partFlag);
             } catch (System.IO.IOException ex)
             {
-                m(0, "Error writing to stream: " + PA.G(ex));
-                throw new PA(774, "Error writing to stream: " + PA.G(ex));
+                m(0, "Error writing to stream: " + EdiEngineException.G(ex));
+                throw new EdiEngineException(774, "Error writing to stream: " + EdiEngineException.G(ex));
             } finally
             {
                 if (closeOutput && output != null)
@@ -1420,7 +1420,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         output.EV();
                     } catch (System.IO.IOException ex)
                     {
-                        m(0, "Error closing stream: " + PA.G(ex));
+                        m(0, "Error closing stream: " + EdiEngineException.G(ex));
                     }
                 }
             }
@@ -1452,7 +1452,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (hasUserMessage && receiptReplyMode != 2 && (this.J == null || this.J.H()))
         {
             string originalMessage = ctj.pL();
-            ut securityPath = new ut();
+            TextValue securityPath = new TextValue();
             ctj.fg(securityPath);
             this.m(W, originalMessage, securityPath.x());
         }
@@ -1501,7 +1501,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
             if (!ibe160C.Pb.Dp(errors))
             {
-                throw new PA(1213, errors);
+                throw new EdiEngineException(1213, errors);
             }
         }
     }
@@ -1583,7 +1583,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     }
     protected internal IEK j(string refToMessageId, string receiptRefToMessageId, string receipt, bool includePullRequest, bool includeUserMessage)
     {
-        qd writer = new qd(this, adf);
+        XmlDocumentWriter writer = new XmlDocumentWriter(this, adf);
         writer.K("");
         writer.x("");
         writer.T(ebPrefix + ":Messaging", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
@@ -1642,9 +1642,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 BuildUserMessage(writer, message, refToMessageId);
             } catch (Exception ex)
             {
-                string error = "Could not build user message: " + PA.G(ex);
+                string error = "Could not build user message: " + EdiEngineException.G(ex);
                 m(0, error);
-                throw new PA(1206, error);
+                throw new EdiEngineException(1206, error);
             }
         }
         if (!ibe160C.Pb.Dp(receipt))
@@ -1655,10 +1655,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         if (includePullRequest)
         {
-            qd pullWriter = new qd(null, new object());
+            XmlDocumentWriter pullWriter = new XmlDocumentWriter(null, new object());
             pullWriter.x("");
             pullWriter.K("");
-            KA pullBuffer = new KA();
+            MemoryOutputStream pullBuffer = new MemoryOutputStream();
             pullWriter.m(pullBuffer);
             pullWriter.T(ebPrefix + ":PullRequest", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             if (!ibe160C.Pb.Dp(NQ))
@@ -1773,16 +1773,16 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
             if (invalid)
             {
-                m(0, "Invalid eb message (Unexpected data). " + PA.G(ex));
+                m(0, "Invalid eb message (Unexpected data). " + EdiEngineException.G(ex));
                 AddErrorForCode(1201);
-                throw new PA(1201, "Invalid eb message (Unexpected data). " + PA.G(ex));
+                throw new EdiEngineException(1201, "Invalid eb message (Unexpected data). " + EdiEngineException.G(ex));
             }
         }
         try
         {
             ParseMessagingHeader();
             M = 1;
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             if (ex.U() == 1201)
             {
@@ -1790,7 +1790,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 ctk = ex;
             } else if (ex.U() == 1246 || ex.U() == 1247)
             {
-                throw new PA(1201, ex.w());
+                throw new EdiEngineException(1201, ex.w());
             } else
             {
                 throw ex;
@@ -1804,12 +1804,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (header.Length > 0)
         {
             QX();
-            qg parser = new qg(this, adf);
+            XmlDocumentReader parser = new XmlDocumentReader(this, adf);
             parser.Qr(true);
             parser.Qe("<Header>" + header + "</Header>");
             if (!parser.QY("/Header/Messaging"))
             {
-                throw new PA(1201, "There is no ebXML Messaging element.");
+                throw new EdiEngineException(1201, "There is no ebXML Messaging element.");
             }
             parser.QD("/Header/Messaging");
             ebPrefix = parser.oi();
@@ -1817,10 +1817,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 ebPrefix = "eb3";
             }
-            CI children = parser.oo();
+            EngineArrayList children = parser.oo();
             for (int signalCount = 0, i = 0;i < children.j();i++)
             {
-                qO child = (qO) children.T(i);
+                XmlElementNode child = (XmlElementNode) children.T(i);
                 if (child.q("UserMessage"))
                 {
                     ParseUserMessage(parser, child);
@@ -1847,7 +1847,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 error = "LogDirectory must be set if DetectDuplicates is enabled.";
                 m(0, error);
                 AddErrorForCode(1218);
-                throw new PA(1218, error);
+                throw new EdiEngineException(1218, error);
             }
             if (!ibe160C.Pb.Dp(W))
             {
@@ -1856,7 +1856,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + W;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(csh))
@@ -1866,7 +1866,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + csh;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
             if (!ibe160C.Pb.Dp(t))
@@ -1876,7 +1876,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     error = "Duplicate message detected with Id: " + t;
                     m(0, error);
                     AddErrorForCode(1218);
-                    throw new PA(1218, error);
+                    throw new EdiEngineException(1218, error);
                 }
             }
         }
@@ -1900,7 +1900,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 ParseMessagingHeader();
                 this.ctk = null;
             }
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             AddErrorForCode(ex.U());
             throw ex;
@@ -1929,21 +1929,21 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 error = "RequireSignature is set to 'True', but the message is not signed.";
                 m(0, error);
                 AddErrorForCode(1239);
-                throw new PA(1239, error);
+                throw new EdiEngineException(1239, error);
             }
             if (requireEncryption && !ctj.Vp())
             {
                 error = "RequireEncryption is set to 'True', but the message is not encrypted.";
                 m(0, error);
                 AddErrorForCode(1240);
-                throw new PA(1240, error);
+                throw new EdiEngineException(1240, error);
             }
         }
         M = 2;
         try
         {
             sq();
-        } catch (PA ex)
+        } catch (EdiEngineException ex)
         {
             AddErrorForCode(ex.U());
             throw ex;
@@ -1964,7 +1964,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             X.w();
         }
     }
-    private void ParseUserMessage(qg parser, qO userMessage)
+    private void ParseUserMessage(XmlDocumentReader parser, XmlElementNode userMessage)
     {
         if (userMessage == null)
         {
@@ -1984,12 +1984,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 this.SetMPC(mpc);
             }
         }
-        qO partyInfo = null;
-        qO messageInfo = null;
-        qO collaborationInfo = null;
+        XmlElementNode partyInfo = null;
+        XmlElementNode messageInfo = null;
+        XmlElementNode collaborationInfo = null;
         for (int i = 0;i < userMessage.T();i++)
         {
-            qO child = userMessage.d(i);
+            XmlElementNode child = userMessage.d(i);
             if (child.q("MessageInfo"))
             {
                 m(2, "Found MessageInfo element.");
@@ -1998,7 +1998,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (MessageInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 messageInfo = child;
                 string messageId = v(child, "MessageId", true);
@@ -2020,14 +2020,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (PartyInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 partyInfo = child;
-                qO from = null;
-                qO to = null;
+                XmlElementNode from = null;
+                XmlElementNode to = null;
                 for (int partyIndex = 0;partyIndex < partyInfo.T();partyIndex++)
                 {
-                    qO party = partyInfo.d(partyIndex);
+                    XmlElementNode party = partyInfo.d(partyIndex);
                     if (party.q("From"))
                     {
                         if (from != null)
@@ -2035,14 +2035,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             string error = "Invalid eb message (From element can only occur once).";
                             m(0, error);
                             AddErrorForCode(1201);
-                            throw new PA(1246, error);
+                            throw new EdiEngineException(1246, error);
                         }
                         from = party;
                         m(2, "Found From element in PartyInfo.");
                         this.g.x(v(from, "Role", true));
                         for (int idIndex = 0;idIndex < from.T();idIndex++)
                         {
-                            qO partyId = from.d(idIndex);
+                            XmlElementNode partyId = from.d(idIndex);
                             if (partyId.q("PartyId"))
                             {
                                 this.g.K(partyId.QX(), r(partyId, "type", false));
@@ -2056,14 +2056,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             string error = "Invalid eb message (To element can only occur once).";
                             m(0, error);
                             AddErrorForCode(1201);
-                            throw new PA(1247, error);
+                            throw new EdiEngineException(1247, error);
                         }
                         to = party;
                         m(2, "Found To element in PartyInfo.");
                         this.csn.x(v(to, "Role", true));
                         for (int idIndex = 0;idIndex < to.T();idIndex++)
                         {
-                            qO partyId = to.d(idIndex);
+                            XmlElementNode partyId = to.d(idIndex);
                             if (partyId.q("PartyId"))
                             {
                                 this.csn.K(partyId.QX(), r(partyId, "type", false));
@@ -2075,7 +2075,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         string error = "Invalid eb message (unexpected element: " + party.j() + ").";
                         m(0, error);
                         AddErrorForCode(1201);
-                        throw new PA(1201, error);
+                        throw new EdiEngineException(1201, error);
                     }
                 }
                 if (from == null)
@@ -2083,14 +2083,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (Can not find From element).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 if (to == null)
                 {
                     string error = "Invalid eb message (Can not find To element).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 RefreshLogDirectoryForFrom();
             } else if (child.q("CollaborationInfo"))
@@ -2101,10 +2101,10 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     string error = "Invalid eb message (CollaborationInfo element can only occur once).";
                     m(0, error);
                     AddErrorForCode(1201);
-                    throw new PA(1201, error);
+                    throw new EdiEngineException(1201, error);
                 }
                 collaborationInfo = child;
-                qO agreementRef = o(collaborationInfo, "AgreementRef", false);
+                XmlElementNode agreementRef = o(collaborationInfo, "AgreementRef", false);
                 if (agreementRef != null)
                 {
                     m(2, "Found AgreementRef element.");
@@ -2113,7 +2113,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     this.Nb = r(agreementRef, "pmode", false);
                     m(2, "\tAgreementRef: " + NG + ", @type: " + NS + ", @pmode: " + Nb);
                 }
-                qO service = o(child, "Service", true);
+                XmlElementNode service = o(child, "Service", true);
                 m(2, "Found Service element.");
                 this.Nv = service.QX();
                 this.Ne = r(service, "type", false);
@@ -2129,7 +2129,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 m(2, "Found MessageProperties element.");
                 for (int propertyIndex = 0;propertyIndex < child.T();propertyIndex++)
                 {
-                    qO property = child.d(propertyIndex);
+                    XmlElementNode property = child.d(propertyIndex);
                     if (property.q("Property"))
                     {
                         m(2, "Found Property element.");
@@ -2143,7 +2143,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 m(2, "Found PayloadInfo element.");
                 for (int partIndex = 0;partIndex < child.T();partIndex++)
                 {
-                    qO partInfo = child.d(partIndex);
+                    XmlElementNode partInfo = child.d(partIndex);
                     if (partInfo.q("PartInfo"))
                     {
                         m(2, "Found PartInfo element.");
@@ -2154,14 +2154,14 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         csp.Add(part);
                         bool hasMimeType = false;
                         bool hasFileName = false;
-                        qO partProperties;
+                        XmlElementNode partProperties;
                         partProperties = o(partInfo, "PartProperties", false);
                         if (partProperties != null)
                         {
                             m(2, "Found PartProperties element.");
                             for (int propertyIndex = 0;propertyIndex < partProperties.T();propertyIndex++)
                             {
-                                qO property = partProperties.d(propertyIndex);
+                                XmlElementNode property = partProperties.d(propertyIndex);
                                 if (property.q("Property"))
                                 {
                                     m(2, "Found Property element.");
@@ -2201,7 +2201,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         {
                             if (!hasMimeType)
                             {
-                                ut mimeType = new ut();
+                                TextValue mimeType = new TextValue();
                                 source.H(mimeType);
                                 if (mimeType.w() > 0)
                                 {
@@ -2210,9 +2210,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                             }
                             if (!hasFileName)
                             {
-                                ut fileName = new ut();
+                                TextValue fileName = new TextValue();
                                 source.XH(fileName);
-                                ut name = new ut();
+                                TextValue name = new TextValue();
                                 source.Xn(name);
                                 if (fileName.w() <= 0)
                                 {
@@ -2239,29 +2239,29 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             string error = "Invalid eb message (Can not find PartyInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
         if (messageInfo == null)
         {
             string error = "Invalid eb message (Can not find MessageInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
         if (collaborationInfo == null)
         {
             string error = "Invalid eb message (Can not find CollaborationInfo element).";
             m(0, error);
             AddErrorForCode(1201);
-            throw new PA(1201, error);
+            throw new EdiEngineException(1201, error);
         }
     }
-    private void ParsePullRequest(qg parser, qO pullRequest)
+    private void ParsePullRequest(XmlDocumentReader parser, XmlElementNode pullRequest)
     {
         NQ = IEt.r(pullRequest, "mpc");
         for (int i = 0;i < pullRequest.T();i++)
         {
-            qO child = pullRequest.d(i);
+            XmlElementNode child = pullRequest.d(i);
             if (child.q("RefToMessageId"))
             {
                 csj = child.QX();
@@ -2281,7 +2281,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         }
     }
-    protected internal virtual Ivn cO(qg parser, qO receipt, int signalIndex, int receiptIndex)
+    protected internal virtual Ivn cO(XmlDocumentReader parser, XmlElementNode receipt, int signalIndex, int receiptIndex)
     {
         csq = new Ivn();
         if (this.K())
@@ -2293,7 +2293,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         }
         return csq;
     }
-    private Ivu ParseError(qO errorElement)
+    private Ivu ParseError(XmlElementNode errorElement)
     {
         Ivu error = new Ivu();
         error.C(r(errorElement, "origin", false));
@@ -2374,7 +2374,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         error.b(category);
         this.O.Add(error);
     }
-    private void WriteError(qd writer, Ivu error)
+    private void WriteError(XmlDocumentWriter writer, Ivu error)
     {
         writer.T(ebPrefix + ":Error", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
         writer.W("errorCode", "", error.S());
@@ -2406,7 +2406,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         error.P(false);
         writer.C();
     }
-    private void WriteSignalMessage(qd writer, string content, string messageId, string timestamp, string refToMessageId, bool writeErrors)
+    private void WriteSignalMessage(XmlDocumentWriter writer, string content, string messageId, string timestamp, string refToMessageId, bool writeErrors)
     {
         if (!ibe160C.Pb.Dp(content) || this.O.j() != 0)
         {
@@ -2432,7 +2432,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             writer.C();
         }
     }
-    private void BuildUserMessage(qd writer, IEK message, string refToMessageId)
+    private void BuildUserMessage(XmlDocumentWriter writer, IEK message, string refToMessageId)
     {
         m(1, "Started building user message.");
         if (csp == null || csp.j() <= 0)
@@ -2441,19 +2441,19 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             if (this.g == null || this.g.A() == 0 || ibe160C.Pb.Dp(this.g.C()))
             {
-                throw new PA(1210, "Id and Role of AS4From are required.");
+                throw new EdiEngineException(1210, "Id and Role of AS4From are required.");
             }
             if (csn == null || csn.A() == 0 || ibe160C.Pb.Dp(csn.C()))
             {
-                throw new PA(1210, "Id and Role of AS4To are required.");
+                throw new EdiEngineException(1210, "Id and Role of AS4To are required.");
             }
             if (ibe160C.Pb.Dp(Nv))
             {
-                throw new PA(1210, "Service is required.");
+                throw new EdiEngineException(1210, "Service is required.");
             }
             if (ibe160C.Pb.Dp(No))
             {
-                throw new PA(1210, "ServiceAction is required.");
+                throw new EdiEngineException(1210, "ServiceAction is required.");
             }
             writer.T(ebPrefix + ":UserMessage", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             if (!ibe160C.Pb.Dp(NQ))
@@ -2587,7 +2587,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     writer.W("href", "", "cid:" + part.m());
                 }
                 writer.T(ebPrefix + ":PartProperties", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
-                CI properties = new CI();
+                EngineArrayList properties = new EngineArrayList();
                 if (GetCompressionFormat() == 1)
                 {
                     if (!(IEm.Xa(part.T()) && !this.compressXmlPayloads))
@@ -2634,7 +2634,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                     continue;
                 }
                 IEm mimePart = null;
-                Cl input = null;
+                EngineStream input = null;
                 bool closeInput = false;
                 if (!ibe160C.Pb.Dp(part.S()))
                 {
@@ -2646,12 +2646,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         closeInput = true;
                         try
                         {
-                            input = new Kl(part.S());
+                            input = new FileInputStream(part.S());
                         } catch (System.IO.FileNotFoundException )
                         {
                             // this is thrown if the file does not exist
                             m(0, "Error opening file to compress.");
-                            throw new PA(1221, "Input file not found: " + part.S());
+                            throw new EdiEngineException(1221, "Input file not found: " + part.S());
                         }
                     } else
                     {
@@ -2679,9 +2679,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         try
                         {
                             mimePart.XY(part.K());
-                        } catch (PA )
+                        } catch (EdiEngineException )
                         {
-                            throw new PA(1224, "Error setting content for data at index " + (i) + " .");
+                            throw new EdiEngineException(1224, "Error setting content for data at index " + (i) + " .");
                         }
                     }
                 }
@@ -2691,7 +2691,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                 mimePart.XL((this.additionalItems.j() > 0));
                 if (object.ReferenceEquals(part, bodyPart))
                 {
-                    Pf body = new Pf();
+                    ByteBuffer body = new ByteBuffer();
                     mimePart.n(body);
                     message.fm(body.S());
                     if ((closeInput || closeStreamAfterProcessing) && input != null)
@@ -2715,9 +2715,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         IEr compressed = new IEr(Nf, "");
                         if (input == null)
                         {
-                            input = new Kf(part.K());
+                            input = new MemoryInputStream(part.K());
                         }
-                        df gzip = new df(compressed.T());
+                        GzipOutputStream gzip = new GzipOutputStream(compressed.T());
                         try
                         {
                             byte[] buffer = new byte[4096];
@@ -2734,7 +2734,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
                         } catch (System.IO.IOException )
                         {
                             m(0, "Error compressing file.");
-                            throw new PA(1222, "Error compressing file.");
+                            throw new EdiEngineException(1222, "Error compressing file.");
                         } finally
                         {
                             if (closeInput && input != null)
@@ -2769,11 +2769,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         this.J = new Ivn();
         this.J.G(refToMessageId);
-        qd writer = new qd(this, adf);
+        XmlDocumentWriter writer = new XmlDocumentWriter(this, adf);
         writer.K("");
         writer.x("");
         writer.T(this.ebPrefix + ":Receipt", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
-        qg parser = new qg(this, adf);
+        XmlDocumentReader parser = new XmlDocumentReader(this, adf);
         parser.Qr(true);
         parser.Qe(originalMessage);
         if (ibe160C.Pb.Dp(securityPath))
@@ -2786,9 +2786,9 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         string referencePath = securityPath + "/Signature/SignedInfo/Reference";
         if (!ibe160C.Pb.Dp(securityPath) && parser.QY(referencePath))
         {
-            qO reference = parser.QJ(referencePath);
+            XmlElementNode reference = parser.QJ(referencePath);
             writer.T("ebbp:NonRepudiationInformation", "http://docs.oasis-open.org/ebxml-bp/ebbp-signals-2.0");
-            qO signedInfo = reference.l();
+            XmlElementNode signedInfo = reference.l();
             int referenceCount = 0;
             for (int i = 0;i < signedInfo.T();i++)
             {
@@ -2811,11 +2811,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             writer.C();
         } else
         {
-            qO userMessage = parser.QJ("/Envelope/Header/Messaging/UserMessage");
+            XmlElementNode userMessage = parser.QJ("/Envelope/Header/Messaging/UserMessage");
             if (userMessage == null)
             {
                 m(0, "Unknown orginal message.");
-                throw new PA(1205, "Unknown original message.");
+                throw new EdiEngineException(1205, "Unknown original message.");
             }
             if (this.K())
             {
@@ -2837,23 +2837,23 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             {
                 directory = ibe160C.Pb.W(directory, 0, directory.Length - 1);
             }
-            KI path = new KI();
-            path.hg(directory + OE.o());
+            TextBuilder path = new TextBuilder();
+            path.hg(directory + FilePath.o());
             if (this.Eg(path, idName))
             {
-                OE file = new OE(path.H());
+                FilePath file = new FilePath(path.H());
                 if (file.v())
                 {
                     return 1;
                 }
                 if (create && file.wX())
                 {
-                    Cl output = null;
+                    EngineStream output = null;
                     try
                     {
                         if (content != null && content.Length > 0)
                         {
-                            output = new KE(file);
+                            output = new FileOutputStream(file);
                             output.cz(ibe160C.Pb.Dw(file.j()));
                             output.EX();
                             output.EV();
@@ -2871,7 +2871,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             }
         } catch (Exception ex)
         {
-            m(2, PA.G(ex));
+            m(2, EdiEngineException.G(ex));
         }
         return 2;
     }
@@ -2911,15 +2911,15 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         if (!oldLogName.Equals(GetLogFile()))
         {
             // The log directory has changed.
-            OE newLog = new OE(GetLogFile());
+            FilePath newLog = new FilePath(GetLogFile());
             string newLogName = newLog.j();
-            OE oldDir = new OE(oldDirectory);
-            OE[] files = oldDir.wQ();
+            FilePath oldDir = new FilePath(oldDirectory);
+            FilePath[] files = oldDir.wQ();
             for (int i = 0;i < files.Length;i++)
             {
                 string fileName = files[i].j();
                 string extension = ibe160C.Pb.fE(fileName, fileName.IndexOf('.'));
-                OE target = new OE(GetLogDirectory(), newLogName + extension);
+                FilePath target = new FilePath(GetLogDirectory(), newLogName + extension);
                 if (target.j().Equals(fileName))
                 {
                     continue;
@@ -2942,7 +2942,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             return;
         RefreshLogDirectory();
     }
-    private void ParseSignalMessage(qg parser, qO signal, int signalIndex)
+    private void ParseSignalMessage(XmlDocumentReader parser, XmlElementNode signal, int signalIndex)
     {
         if (signal == null)
             return;
@@ -2956,7 +2956,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         Ivn receiptInfo = null;
         for (int i = 0;i < signal.T();i++)
         {
-            qO child = signal.d(i);
+            XmlElementNode child = signal.d(i);
             if (child.q("MessageInfo"))
             {
                 m(2, "Found MessageInfo element.");
@@ -3055,29 +3055,29 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             if (!IsInsideDirectory(asyncReceiptInfoDir, fileName))
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir (Invalid file name).");
             }
-            OE directory = new OE(asyncReceiptInfoDir);
+            FilePath directory = new FilePath(asyncReceiptInfoDir);
             if (!directory.wP())
             {
                 directory.wc();
             }
-            OE file = new OE(directory.ww(), fileName);
-            KE output = null;
+            FilePath file = new FilePath(directory.ww(), fileName);
+            FileOutputStream output = null;
             try
             {
-                output = new KE(file, false);
+                output = new FileOutputStream(file, false);
                 output.cz(ibe160C.Pb.Dw(data));
                 output.EX();
                 output.EV();
             } catch (System.IO.FileNotFoundException )
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir (File not found).");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir (File not found).");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir (File not found).");
             } catch (System.IO.IOException )
             {
                 m(0, "Error saving data to AsyncReceiptInfoDir.");
-                throw new PA(1215, "Error saving data to AsyncReceiptInfoDir.");
+                throw new EdiEngineException(1215, "Error saving data to AsyncReceiptInfoDir.");
             } finally
             {
                 if (output != null)
@@ -3102,22 +3102,22 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             return "";
         }
-        OE directory = new OE(asyncReceiptInfoDir);
+        FilePath directory = new FilePath(asyncReceiptInfoDir);
         if (!directory.wP())
         {
             return "";
         }
-        OE file = new OE(directory.ww(), fileName);
+        FilePath file = new FilePath(directory.ww(), fileName);
         if (!file.v())
         {
             return "";
         }
-        Kl input = null;
+        FileInputStream input = null;
         try
         {
-            input = new Kl(file);
+            input = new FileInputStream(file);
             byte[] chunk = new byte[4096];
-            ut buffer = new ut();
+            TextValue buffer = new TextValue();
             while (input.EQ() > 0)
             {
                 int read = input.ca(chunk);
@@ -3129,11 +3129,11 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         } catch (System.IO.FileNotFoundException )
         {
             m(0, "Error reading data from AsyncReceiptInfoDir (File not found).");
-            throw new PA(1216, "Error reading data from AsyncReceiptInfoDir (File not found).");
+            throw new EdiEngineException(1216, "Error reading data from AsyncReceiptInfoDir (File not found).");
         } catch (System.IO.IOException )
         {
             m(0, "Error reading data from AsyncReceiptInfoDir.");
-            throw new PA(1216, "Error reading data from AsyncReceiptInfoDir.");
+            throw new EdiEngineException(1216, "Error reading data from AsyncReceiptInfoDir.");
         } finally
         {
             if (input != null)
@@ -3162,12 +3162,12 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
         {
             return;
         }
-        OE directory = new OE(asyncReceiptInfoDir);
+        FilePath directory = new FilePath(asyncReceiptInfoDir);
         if (!directory.wP())
         {
             return;
         }
-        OE file = new OE(directory.ww(), fileName);
+        FilePath file = new FilePath(directory.ww(), fileName);
         if (!file.v())
         {
             return;
@@ -3189,13 +3189,13 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         if (!ibe160C.Pb.Dp(GetAsyncReceiptInfoDir()))
         {
-            qg parser = new qg(null, new object());
+            XmlDocumentReader parser = new XmlDocumentReader(null, new object());
             parser.Qr(true);
             parser.Qe(message);
             string userMessagePath = "/Envelope/Header/Messaging/UserMessage";
             if (parser.QY(userMessagePath))
             {
-                qO userMessage = parser.QJ(userMessagePath);
+                XmlElementNode userMessage = parser.QJ(userMessagePath);
                 string messageId = IEt.e(userMessage, "MessageId", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
                 SaveAsyncReceiptInfo(messageId + ".msg", message);
             }
@@ -3212,34 +3212,34 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             this.Eh(Am(level), "[" + this.componentName + "]" + text);
         }
     }
-    protected internal string v(qO parent, string name, bool required)
+    protected internal string v(XmlElementNode parent, string name, bool required)
     {
-        qO element = o(parent, name, required);
+        XmlElementNode element = o(parent, name, required);
         return element != null ? element.QX() : "";
     }
-    protected internal qO o(qO parent, string name, bool required)
+    protected internal XmlElementNode o(XmlElementNode parent, string name, bool required)
     {
-        qO element = parent.v(name);
+        XmlElementNode element = parent.v(name);
         if (element == null && required)
         {
-            throw new PA(1201, "The " + name + " element is REQUIRED.");
+            throw new EdiEngineException(1201, "The " + name + " element is REQUIRED.");
         }
         return element;
     }
-    protected internal string r(qO element, string name, bool required)
+    protected internal string r(XmlElementNode element, string name, bool required)
     {
-        qx attribute = null;
+        XmlAttributeNode attribute = null;
         for (int i = 0;i < element.bbs.j();i++)
         {
-            if (((qx) element.bbs.q(i)).l(name))
+            if (((XmlAttributeNode) element.bbs.q(i)).l(name))
             {
-                attribute = (qx) element.bbs.q(i);
+                attribute = (XmlAttributeNode) element.bbs.q(i);
                 break;
             }
         }
         if (attribute == null && required)
         {
-            throw new PA(1201, "The " + name + " attribute is REQUIRED.");
+            throw new EdiEngineException(1201, "The " + name + " attribute is REQUIRED.");
         }
         if (attribute == null)
             return "";
@@ -3284,7 +3284,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
             return "";
         }
     }
-    protected internal static string At(Cl input)
+    protected internal static string At(EngineStream input)
     {
         System.Text.StringBuilder line = new System.Text.StringBuilder();
         int ch = input.Ep();
@@ -3352,7 +3352,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         return X.l();
     }
-    public virtual bool Eg(KI path, string idName)
+    public virtual bool Eg(TextBuilder path, string idName)
     {
         if (ibe160C.Pb.fq(idName, "AS4From"))
         {
@@ -3444,7 +3444,7 @@ internal abstract class As4EngineBase : Cb, Ifn, Ifr
     {
         if (!(level >= 0 && level <= 2))
         {
-            throw new PA(1223, "Only 0, 1 or 2 is valid for log level.");
+            throw new EdiEngineException(1223, "Only 0, 1 or 2 is valid for log level.");
         }
         logLevel = level;
         if (ctj != null)

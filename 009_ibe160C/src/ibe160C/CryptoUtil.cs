@@ -4,36 +4,36 @@ namespace ibe160C {
 	#region CryptoUtil
 
 	// internal class that implements utility methods
-	internal sealed partial class IAh
+	internal sealed partial class CryptoUtil
 	{
-		public static void AppendRandomBytes(ut buffer, int count)
+		public static void AppendRandomBytes(TextValue buffer, int count)
 		{
-			buffer.q(Im.e(count));
+			buffer.q(CryptoFactory.e(count));
 		}
 
 		/// <summary>
 		/// Intermediate blocks only feed the hash; the digest is added to result only on the final
 		/// block.
 		/// </summary>
-		public static void HashBlock(HashAlgorithm hash, byte[] data, int length, bool isFinal, ut result)
+		public static void HashBlock(HashAlgorithm hash, byte[] data, int length, bool isFinal, TextValue result)
 		{
 			try {
 				if (isFinal) {
 					hash.TransformFinalBlock(data, 0, length);
-					result.g(Im.y(hash), Im.C(hash));
+					result.g(CryptoFactory.y(hash), CryptoFactory.C(hash));
 				}
 				else {
 					hash.TransformBlock(data, 0, length, data, 0);
 				}
 			}
 			catch (CryptographicException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
 		public static bool Exists(string path)
 		{
-			return new OE(path).v();
+			return new FilePath(path).v();
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace ibe160C {
 			}
 		}
 
-		public static void AppendHex(byte[] data, int length, ut result)
+		public static void AppendHex(byte[] data, int length, TextValue result)
 		{
 			result.T(Pb.Dj(Pb.D(8, data, 0, length, true)));
 		}
@@ -91,7 +91,7 @@ namespace ibe160C {
 		/// <summary>
 		/// Input with an odd length is ignored without any error, and result stays unchanged.
 		/// </summary>
-		public static void DecodeHex(string hex, ut result)
+		public static void DecodeHex(string hex, TextValue result)
 		{
 			if ((hex.Length %2) != 0) return;
 
@@ -118,21 +118,21 @@ namespace ibe160C {
 		public static AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name)
 		{
 			try {
-				return Im.D(name);
+				return CryptoFactory.D(name);
 			}
 			catch (CryptographicException ex) {
-				throw new PA(101, ex.Message);
+				throw new EdiEngineException(101, ex.Message);
 			}
 		}
 
-		public static void AppendHexBytes(byte[] data, int offset, int count, ut result)
+		public static void AppendHexBytes(byte[] data, int offset, int count, TextValue result)
 		{
 			result.q(Pb.m(8, data, offset, count));
 		}
 
 		public static long GetLength(string path)
 		{
-			OE file = new OE(path);
+			FilePath file = new FilePath(path);
 			return file.b();
 		}
 	}

@@ -1,25 +1,24 @@
-using EdiQualifier = ibe160C.ICY;
 namespace ibe160C
 {
 	/// <summary>
 	/// Summary description for neXEDIContainer.
 	/// </summary>
-	internal sealed partial class ICJ : uK
+	internal sealed partial class EdiContainer : uK
 	{
 		/// <summary>
 		/// Named group of items, qualifiers and string references; the name stays empty unless the
 		/// constructor that takes one is used.
 		/// </summary>
 		private string name = "";
-		private CI items = new CI();
-		private CI qualifiers = new CI();
-		private CI references = new CI();
+		private EngineArrayList items = new EngineArrayList();
+		private EngineArrayList qualifiers = new EngineArrayList();
+		private EngineArrayList references = new EngineArrayList();
 
-		public ICJ()
+		public EdiContainer()
 		{
 		}
 
-		public ICJ(string name)
+		public EdiContainer(string name)
 		{
 			this.name = name;
 		}
@@ -29,17 +28,17 @@ namespace ibe160C
 			return name;
 		}
 
-		public CI GetItems()
+		public EngineArrayList GetItems()
 		{
 			return items;
 		}
 
-		public CI GetQualifiers()
+		public EngineArrayList GetQualifiers()
 		{
 			return qualifiers;
 		}
 
-		public CI GetReferences()
+		public EngineArrayList GetReferences()
 		{
 			return references;
 		}

@@ -3,20 +3,20 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXLoop.
 	/// </summary>
-	internal sealed partial class ICn : uK
+	internal sealed partial class EdiLoop : uK
 	{
 		/// <summary>
 		/// Loop of segments keyed by an identifier, which stays empty when the default constructor
 		/// is used.
 		/// </summary>
 		public string identifier = "";
-		public CI segments = new CI();
+		public EngineArrayList segments = new EngineArrayList();
 
-		public ICn()
+		public EdiLoop()
 		{
 		}
 
-		public ICn(string identifier)
+		public EdiLoop(string identifier)
 		{
 			this.identifier = identifier;
 		}
@@ -26,7 +26,7 @@ namespace ibe160C
 			return identifier;
 		}
 
-		public CI GetSegments()
+		public EngineArrayList GetSegments()
 		{
 			return segments;
 		}

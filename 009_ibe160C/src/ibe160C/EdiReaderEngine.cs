@@ -16,13 +16,13 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private long charsParsed;
     private int envelopeState;
     private bool resolveXPathOnSet;
-    private static CI emptyAttributes = new CI();
+    private static EngineArrayList emptyAttributes = new EngineArrayList();
     private bool busy;
     private string inputData;
     private string inputFile;
     private string currentXPath;
     private Iud parser;
-    private IlJ currentElement;
+    private EdiSegment currentElement;
     private Ivz domRoot;
     private Ivz currentNode;
     private Ivz buildNode;
@@ -31,7 +31,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     private bool preserveWhitespace;
     private bool allowShortISA;
     private Ium owner;
-    private Cl inputStream = null;
+    private EngineStream inputStream = null;
     /// <summary> internal: use this formHandle when creating this object to enable visual events </summary>
     public EdiReaderEngine(object formHandle, object runtimeKey) : base(runtimeKey)
     {
@@ -84,7 +84,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         base.SetEDIStandard(tm);
         // The dialect from the base is read again after base.SetEDIStandard so the parser receives the one
         // just selected.
-        IuI edi = base.F();
+        EdiStandardHandler edi = base.F();
         // Only a dialect whose pg() returns 2 is cast to Iuv and given the whitespace flag; any
         // other dialect ignores PreserveWhitespace.
         if (edi.pg() == 2) { 
@@ -172,7 +172,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         if (currentNode != null)
         {
             Ivz visit_node = currentNode;
-            IuI pEdi = base.F();
+            EdiStandardHandler pEdi = base.F();
             while (visit_node != null)
             {
                 if (visit_node.QW() == NodeTransaction)
@@ -206,7 +206,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
         if (currentNode != null)
         {
-            IlJ attributes = currentNode.Qa();
+            EdiSegment attributes = currentNode.Qa();
             if (attributes != null)
                 return attributes.C();
         }
@@ -263,16 +263,16 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (!SelectXPath(xpath))
             {
-                throw new PA(1012, "Invalid XPath.");
+                throw new EdiEngineException(1012, "Invalid XPath.");
             }
         }
     }
 
-    public CI GetXElements()
+    public EngineArrayList GetXElements()
     {
         // The current element is found by Py(), which applies the same tree-or-element rule as the
         // readers above.
-        CI result = null;
+        EngineArrayList result = null;
         if (Py() != null)
         {
             result = Py().v();
@@ -281,7 +281,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             result = currentElement.v();
         }
-        // When there is no element, the shared empty CI instance is returned, so a caller always
+        // When there is no element, the shared empty EngineArrayList instance is returned, so a caller always
         // gets a non-null attribute list.
         if (result == null)
         {
@@ -307,23 +307,23 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         String remaining = this.parser.r().Trim();
         if (remaining.Length > 0)
         {
-            throw new PA(1014, "Document contains incomplete segments.");
+            throw new EdiEngineException(1014, "Document contains incomplete segments.");
         }
         if ((envelopeState & 4) != 0)
         {
-            throw new PA(1015, "Document contains an open transaction set.");
+            throw new EdiEngineException(1015, "Document contains an open transaction set.");
         }
         if ((envelopeState & 2) != 0)
         {
-            throw new PA(1015, "Document contains an open functional group.");
+            throw new EdiEngineException(1015, "Document contains an open functional group.");
         }
         if ((envelopeState & 1) != 0)
         {
-            throw new PA(1015, "Document contains an open interchange.");
+            throw new EdiEngineException(1015, "Document contains an open interchange.");
         }
     }
 
-    public void SetInputStream(Cl stream)
+    public void SetInputStream(EngineStream stream)
     {
         inputStream = stream;
     }
@@ -543,7 +543,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     protected internal void Z(string path)
     {
-        Cl file = null;
+        EngineStream file = null;
         TextReader sr = null;
         CheckBusy();
         // Per-parse state is reset before busy is set, because ResetParse itself clears busy.
@@ -551,7 +551,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         busy = true;
         try
         {
-            file = new Kl(path);
+            file = new FileInputStream(path);
             sr = wx.cs(file, encoding);
             char[] buf = new char[10000];
             int count = 0;
@@ -579,7 +579,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
         catch (System.IO.IOException ex)
         {
-            throw new PA(ex, 303, "Could not parse EDI file: " + PA.G(ex));
+            throw new EdiEngineException(ex, 303, "Could not parse EDI file: " + EdiEngineException.G(ex));
         }
         finally
         {
@@ -604,7 +604,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// The caller's stream is wrapped but never closed here, so the caller keeps ownership of it.
     /// An unknown encoding name makes GetEncoding throw before any parsing starts.
     /// </summary>
-    public void De(Cl strm)
+    public void De(EngineStream strm)
     {
         CheckBusy();
         ResetParse();
@@ -637,7 +637,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             }
             catch (System.IO.IOException ex)
             {
-                throw new PA(ex, 303, PA.G(ex));
+                throw new EdiEngineException(ex, 303, EdiEngineException.G(ex));
             }
             finally
             {
@@ -652,7 +652,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetComponentDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().C(delimiter);
     }
@@ -664,7 +664,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetElementDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().P(delimiter);
     }
@@ -676,7 +676,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetSegmentDelimiter(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().S(delimiter);
     }
@@ -688,12 +688,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     private void SetReleaseChar(char delimiter)
     {
-        if ((envelopeState & 1) == 0) throw new PA(1100,
+        if ((envelopeState & 1) == 0) throw new EdiEngineException(1100,
                     "Cannot change delimiter before the 'StartInterchange' event is fired.");
         base.l().T(delimiter);
     }
 
-    protected internal IlJ Py()
+    protected internal EdiSegment Py()
     {
         if (currentNode != null)
         {
@@ -744,14 +744,14 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (domRoot == null)
             {
-                throw new PA(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
+                throw new EdiEngineException(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
             }
             Ivz visit_node = FindNode(path);
             if (visit_node != null)
             {
                 currentNode = visit_node;
                 // Z() is called on the selected node's element whenever the position changes.
-                IlJ elm_Parent = currentNode.Qa();
+                EdiSegment elm_Parent = currentNode.Qa();
                 if (elm_Parent != null)
                 {
                     elm_Parent.Z();
@@ -775,7 +775,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         {
             if (domRoot == null)
             {
-                throw new PA(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
+                throw new EdiEngineException(1013, ("DOM tree unavailable (set BuildDOM and reparse)."));
             }
             return (FindNode(path) != null);
         }
@@ -864,7 +864,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// Returns the integer value of the trailer's first element, or 0 when the trailer has no
     /// elements.
     /// </summary>
-    private int GetEnvelopeCount(IlJ envelope)
+    private int GetEnvelopeCount(EdiSegment envelope)
     {
         if (!(envelope.i() > 0)) return 0;
         Ivm first = envelope.Qu(0);
@@ -905,7 +905,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
         if (busy)
         {
-            throw new PA(1100, "Component is busy.");
+            throw new EdiEngineException(1100, "Component is busy.");
         }
     }
 
@@ -937,10 +937,10 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         return 0;
     }
 
-    private int GetElementType(IlJ element)
+    private int GetElementType(EdiSegment element)
     {
         String tag = element.T();
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         // Without a dialect, every element is reported as a segment (7).
         if (pEDI == null) return 7;
         if (pEDI.S(tag))
@@ -1013,7 +1013,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     /// </summary>
     private string PrintNode(Ivz node, int spaceIndex)
     {
-        KI output = new KI();
+        TextBuilder output = new TextBuilder();
         String spaces = "";
         for (int x = 0; x < spaceIndex; x++)
         {
@@ -1028,7 +1028,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             output.hg(node.QM());
             output.hg("\"");
         }
-        IlJ attributes;
+        EdiSegment attributes;
         attributes = node.Qa();
         if (attributes != null)
         {
@@ -1065,7 +1065,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: start interchange </summary>
     /// <param name="element"> the interchange envelope </param>
-    public void Qs(IlJ element)
+    public void Qs(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 1;
@@ -1082,7 +1082,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
 
         string icn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             icn = pEDI.Qf(element);
@@ -1098,7 +1098,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: end interchange</summary>
     /// <param name="element"> the interchange envelope</param>
-    public void Qc(IlJ element)
+    public void Qc(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~1;
@@ -1110,12 +1110,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string icn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             icn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "IX End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);
@@ -1126,7 +1126,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: start functional group</summary>
     /// <param name="element"> the functional group envelope</param>
-    public void QE(IlJ element)
+    public void QE(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 2;
@@ -1140,18 +1140,18 @@ internal sealed class EdiReaderEngine : Ivq, IvO
         }
 
         string gcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             gcn = pEDI.QJ(element);
         }
-        catch (PA ex)
+        catch (EdiEngineException ex)
         {
             // Only error 1011 is turned into a warning. Any other parse error stops the group
             // start and is passed on to the caller.
             if (ex.U() == 1011)
             {
-                s(10, PA.G(ex), element.C(), element.T(), "024",
+                s(10, EdiEngineException.G(ex), element.C(), element.T(), "024",
                     "8", "1", element.i() + 1);
             }
             else
@@ -1164,7 +1164,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: end functional group</summary>
     /// <param name="element"> the functional group envelope</param>
-    public void QO(IlJ element)
+    public void QO(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~2;
@@ -1174,12 +1174,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string gcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             gcn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "GS End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);
@@ -1190,7 +1190,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: start transaction</summary>
     /// <param name="element"> the transaction envelope</param>
-    public void Qg(IlJ element)
+    public void Qg(EdiSegment element)
     {
         currentElement = element;
         envelopeState |= 4;
@@ -1202,7 +1202,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = node;
         }
 
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         // Unlike the other envelopes, errors reading the transaction control number or identifier
         // are not caught here and propagate to the caller.
         string scn = pEDI.Qu(element);
@@ -1211,7 +1211,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     }
     /// <summary> Parsing event: end transaction</summary>
     /// <param name="element"> the transaction envelope</param>
-    public void Qh(IlJ element)
+    public void Qh(EdiSegment element)
     {
         currentElement = element;
         envelopeState &= ~4;
@@ -1221,12 +1221,12 @@ internal sealed class EdiReaderEngine : Ivq, IvO
             buildNode = buildNode.T();
         }
         string tcn = "";
-        IuI pEDI = base.F();
+        EdiStandardHandler pEDI = base.F();
         try
         {
             tcn = pEDI.pc(element);
         }
-        catch (PA)
+        catch (EdiEngineException)
         {
             s(10, "TX End Control Number is missing.", element.C(), element.T(), "000",
                 "8", "1", element.i() + 1);
@@ -1264,7 +1264,7 @@ internal sealed class EdiReaderEngine : Ivq, IvO
 
     /// <summary> Parsing event: segment parsed</summary>
     /// <param name="element"> the segment details</param>
-    public void QQ(IlJ element)
+    public void QQ(EdiSegment element)
     {
         currentElement = element;
         if (IsBuildingDom())
@@ -1279,18 +1279,18 @@ internal sealed class EdiReaderEngine : Ivq, IvO
     {
     }
 
-    public void QV(IlJ element)
+    public void QV(EdiSegment element)
     {
     }
 
     /// <summary> Resolves the schema for an envelope.</summary>
     /// <param name="pEdi"> the parent object</param>
     /// <param name="envelope_path"> the envelope path</param>
-    public void Ek(IuI pEdi, String envelope_path)
+    public void Ek(EdiStandardHandler pEdi, String envelope_path)
     {
         // When the schema is not loaded yet, the host is asked to resolve it through the event,
         // and the lookup is then tried once more. The parser may still receive null.
-        ICx pSchema = j(envelope_path);
+        EdifactMessageDescriptor pSchema = j(envelope_path);
         if (pSchema == null)
         {
             Ek(envelope_path, GetEDIStandardVersion());

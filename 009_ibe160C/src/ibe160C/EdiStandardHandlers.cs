@@ -5,7 +5,7 @@ using System.Web;
 
 namespace ibe160C
 {
-sealed class IES : Stream
+sealed class MultipartBodyStream : Stream
 {
   private IEm elementObj = null;
   private int elementIndex = -1;
@@ -14,7 +14,7 @@ sealed class IES : Stream
   private string elementBottom = null;
   private int pos = 0;
 
-  public IES(IEK sendReceiveObj)
+  public MultipartBodyStream(IEK sendReceiveObj)
   {
     this.sendReceiveObj = sendReceiveObj;
     this.elementObj = this.sendReceiveObj.VV();
@@ -199,14 +199,14 @@ sealed class IES : Stream
   }
 }
 
-sealed class IEd : Stream
+sealed class LoggingWriteStream : Stream
 {
 
   private tz fileSC;
-  private Cl txStream;
+  private EngineStream txStream;
   private string _Name = "";
 
-  public IEd(Cl s, tz fsc, string n, string c)
+  public LoggingWriteStream(EngineStream s, tz fsc, string n, string c)
   {
     txStream = s;
     fileSC = fsc;
@@ -308,11 +308,11 @@ sealed class IEd : Stream
 }
 
 
-  sealed internal class IEz
+  sealed internal class HttpContextRequest
   {
     private HttpContext http = HttpContext.Current;
     private HttpRequest req = null;
-    private IEY headers = new IEY();
+    private HeaderStore headers = new HeaderStore();
     private byte[] rawpostdata = null;
     private string path = "";
     private bool headersSent = false;
@@ -343,7 +343,7 @@ sealed class IEd : Stream
       HttpContext t = http;
       if (t == null)
       {
-        throw new PA(4002, "Cannot obtain HTTP request context;");
+        throw new EdiEngineException(4002, "Cannot obtain HTTP request context;");
       }
       
       return t.Request;
@@ -363,24 +363,24 @@ sealed class IEd : Stream
     return headersSent;
   }
 
-  public Cl j()
+  public EngineStream j()
   {
     try
     {
       if (useSendReceiveStream)
       {
-        // The cast to Cl must succeed for the send-receive wrapper to be used.
-        return new IEw((Cl)req.InputStream);
+        // The cast to EngineStream must succeed for the send-receive wrapper to be used.
+        return new CrLfNormalizingStream((EngineStream)req.InputStream);
       }
       else
       {
-        return new Cl(req.InputStream);
+        return new EngineStream(req.InputStream);
       }
 
     }
     catch(IOException)
     {
-      throw new PA(4001, "Cannot obtain HTTP request input stream;");
+      throw new EdiEngineException(4001, "Cannot obtain HTTP request input stream;");
     }
   }
 
@@ -408,9 +408,9 @@ sealed class IEd : Stream
   {
     try
     {
-      Pf os = new Pf();
+      ByteBuffer os = new ByteBuffer();
 
-      Cl i = this.j();
+      EngineStream i = this.j();
       byte[] buf = new byte[4096];
 
       int read = 0;
@@ -424,7 +424,7 @@ sealed class IEd : Stream
     }
     catch(IOException)
     {
-      throw new PA(305, "Cannot read data from HTTP request.");
+      throw new EdiEngineException(305, "Cannot read data from HTTP request.");
     }
 
   }
@@ -453,7 +453,7 @@ sealed class IEd : Stream
   }
 
 
-  public IEY m()
+  public HeaderStore m()
   {
     return headers;
   }
@@ -485,7 +485,7 @@ sealed class IEd : Stream
   /// <summary>
   /// Replaces all headers; a null collection leaves the header set empty.
   /// </summary>
-  public void n(CI h)
+  public void n(EngineArrayList h)
   {
     if (req != null) Reset();
 
@@ -495,7 +495,7 @@ sealed class IEd : Stream
     {
       for (int z = 0; ((z < h.j()) && (true)); z++)
       {
-        Yh a = (Yh)h.T(z);
+        HeaderField a = (HeaderField)h.T(z);
         headers.v(a.v(), a.C());
       }
     }
@@ -503,23 +503,23 @@ sealed class IEd : Stream
     headersSent = ((rawpostdata != null) && (rawpostdata.Length > 0) && (headers.U().j() > 0));
   }
 
-  public CI U()
+  public EngineArrayList U()
   {
-    CI h = new CI();
-    CI m = headers.U();
+    EngineArrayList h = new EngineArrayList();
+    EngineArrayList m = headers.U();
 
     for (int z = 0; z < m.j(); z++)
     {
       string a = (string)m.T(z);
 
-      h.Add(new Yh(a, headers.G(a)));
+      h.Add(new HeaderField(a, headers.G(a)));
     }
     return h;
   }
 
 }
 
-  sealed internal class Iub : uK {
+  sealed internal class EdiDelimiters : uK {
     private char segmentTerminator;
     private char elementSeparator;
     private char componentSeparator;
@@ -528,7 +528,7 @@ sealed class IEd : Stream
     private char releaseChar;
     private char secondaryElementSeparator;
     
-    public Iub() {
+    public EdiDelimiters() {
       segmentTerminator = '\0';
       elementSeparator = '\0';
       componentSeparator = '\0';
@@ -640,7 +640,7 @@ sealed class IEd : Stream
     /// Writes s with each delimiter preceded by the release character. A delimiter with no release
     /// character set is an error rather than silent corruption.
     /// </summary>
-    public void x(string s, KI outputFile) {
+    public void x(string s, TextBuilder outputFile) {
       
       if (s == null)
         return;
@@ -654,7 +654,7 @@ sealed class IEd : Stream
         {
           if (y() == '\0')
           {
-            throw new PA(0x44b, "A delimiter is present in the document (" + c + "), but no release character has been set, or this standard does not support it. If the standard allows for a release character, define it, or remove the delimiter (" + c + ") from the values to translate this document.");
+            throw new EdiEngineException(0x44b, "A delimiter is present in the document (" + c + "), but no release character has been set, or this standard does not support it. If the standard allows for a release character, define it, or remove the delimiter (" + c + ") from the values to translate this document.");
           }
           outputFile.hg(y());
         }
@@ -663,7 +663,7 @@ sealed class IEd : Stream
     }
 
 
-    public void cc(Iub other) {
+    public void cc(EdiDelimiters other) {
       base.cc(other);
       segmentTerminator = other.segmentTerminator;
       elementSeparator = other.elementSeparator;
@@ -676,8 +676,8 @@ sealed class IEd : Stream
 
   }
 
-  abstract internal class IuI : uK {
-    private Iub dat = new Iub();
+  abstract internal class EdiStandardHandler : uK {
+    private EdiDelimiters dat = new EdiDelimiters();
     protected internal string[] p;
     private string cn = "";
     private string co = "http://www.nsoftware.com";
@@ -685,33 +685,33 @@ sealed class IEd : Stream
 
     public abstract int pg();
 
-    public abstract void QN(Iub o);
+    public abstract void QN(EdiDelimiters o);
 
-    public abstract string QB(IlJ t);
+    public abstract string QB(EdiSegment t);
 
-    public abstract string Qf(IlJ t);
+    public abstract string Qf(EdiSegment t);
 
-    public abstract string QJ(IlJ t);
+    public abstract string QJ(EdiSegment t);
 
-    public abstract string Qu(IlJ t);
+    public abstract string Qu(EdiSegment t);
 
-    public abstract void QD(IlJ t);
+    public abstract void QD(EdiSegment t);
 
-    public abstract IlJ QM(string t);
+    public abstract EdiSegment QM(string t);
 
-    public abstract ICP QW(string t);
+    public abstract EdifactSegment QW(string t);
 
     public abstract string ph();
 
-    public abstract void Qa(IlJ t);
+    public abstract void Qa(EdiSegment t);
 
-    public abstract void Qz(IlJ t);
+    public abstract void Qz(EdiSegment t);
 
-    public abstract void cB(ICx bf, string t, IlJ o);
+    public abstract void cB(EdifactMessageDescriptor bf, string t, EdiSegment o);
 
-    public abstract void ps(IlJ t);
+    public abstract void ps(EdiSegment t);
 
-    public IuI() {
+    public EdiStandardHandler() {
       QN(dat);
       co = "http://www.nsoftware.com";
       cr = false;
@@ -733,11 +733,11 @@ sealed class IEd : Stream
     }
 
 
-    public Iub j() {
+    public EdiDelimiters j() {
       return dat;
     }
 
-    protected internal virtual void QI(Iub c) {
+    protected internal virtual void QI(EdiDelimiters c) {
       dat.cc(c);
     }
 
@@ -812,7 +812,7 @@ sealed class IEd : Stream
       QY(false);
     }
 
-    public virtual string pc(IlJ s) {
+    public virtual string pc(EdiSegment s) {
       return s.QM(1);
     }
 
@@ -836,7 +836,7 @@ sealed class IEd : Stream
     return true;
     }
 
-    public virtual bool pE(IlJ s) {
+    public virtual bool pE(EdiSegment s) {
     return false;
     }
 
@@ -848,11 +848,11 @@ sealed class IEd : Stream
       return -1;
     }
 
-    public virtual IuI pI() {
+    public virtual EdiStandardHandler pI() {
       return null;
     }
 
-    public virtual void cf(IlJ o, IlJ a, int nc) {
+    public virtual void cf(EdiSegment o, EdiSegment a, int nc) {
       a.QL(QW(p[5]));
       string fc = Qf(o);
       a.H(0, nc);
@@ -861,7 +861,7 @@ sealed class IEd : Stream
       }
     }
 
-    public virtual void cJ(IlJ o, IlJ a, int nc) {
+    public virtual void cJ(EdiSegment o, EdiSegment a, int nc) {
       a.QL(QW(p[4]));
       string fc = QJ(o);
       a.H(0, nc);
@@ -874,12 +874,12 @@ sealed class IEd : Stream
     /// Uses the segment layout from bf when it has one for tag p[3], otherwise starts a bare
     /// segment with that tag.
     /// </summary>
-    public virtual void cg(ICx bf, IlJ a, IlJ moci, int nc) {
+    public virtual void cg(EdifactMessageDescriptor bf, EdiSegment a, EdiSegment moci, int nc) {
       bool g = false;
 
       if (bf != null)
       {
-        ICP ob = bf.F(p[0x3]);
+        EdifactSegment ob = bf.F(p[0x3]);
         if (ob != null)
         {
           moci.QL(ob);
@@ -914,7 +914,7 @@ sealed class IEd : Stream
     /// space-pads, mode 4 zero-pads after any leading minus. For example, "-5" with width 4 gives
     /// "-005".
     /// </summary>
-    public static void v(IJO cw, string fld, Iub iub, KI kio)
+    public static void v(IJO cw, string fld, EdiDelimiters iub, TextBuilder kio)
     {
       string t;
 
@@ -962,27 +962,27 @@ sealed class IEd : Stream
       }
     }
 
-    public static void A(int length, char c, KI outputFile) {
+    public static void A(int length, char c, TextBuilder outputFile) {
       while (length-- > 0) {
         outputFile.hg(c);
       }
     }
   }
 
-  sealed internal class IuA : IuI {
+  sealed internal class EdifactStandardHandler : EdiStandardHandler {
     private int versionNumber;
     private string releaseNumber;
     private IuE headerParser = new IuE();
-    private ICP unbSyntax3 = new ICP();
-    private ICP ungSyntax3 = new ICP();
-    private ICP uneSyntax3 = new ICP();
-    private ICP unzSyntax3 = new ICP();
-    private ICP unbSyntax4 = new ICP();
-    private ICP ungSyntax4 = new ICP();
-    private ICP uneSyntax4 = new ICP();
-    private ICP unzSyntax4 = new ICP();
+    private EdifactSegment unbSyntax3 = new EdifactSegment();
+    private EdifactSegment ungSyntax3 = new EdifactSegment();
+    private EdifactSegment uneSyntax3 = new EdifactSegment();
+    private EdifactSegment unzSyntax3 = new EdifactSegment();
+    private EdifactSegment unbSyntax4 = new EdifactSegment();
+    private EdifactSegment ungSyntax4 = new EdifactSegment();
+    private EdifactSegment uneSyntax4 = new EdifactSegment();
+    private EdifactSegment unzSyntax4 = new EdifactSegment();
     
-    public IuA() {
+    public EdifactStandardHandler() {
       versionNumber = 1;
       releaseNumber = "UN";
       headerParser.e(null);
@@ -1020,7 +1020,7 @@ sealed class IEd : Stream
     /// The repetition separator is normalised first so a space from the UNA header becomes '\0'
     /// before it is copied into the active set.
     /// </summary>
-    protected internal override void QI(Iub c) {
+    protected internal override void QI(EdiDelimiters c) {
       SetRepetitionSeparator(c, c.S());
       base.QI(c);
     }
@@ -1040,7 +1040,7 @@ sealed class IEd : Stream
     /// Default EDIFACT delimiters; the secondary element separator and sub-component separator stay
     /// unset.
     /// </summary>
-    public override void QN(Iub o) {
+    public override void QN(EdiDelimiters o) {
       o.P('+');
       o.S('\'');
       o.C(':');
@@ -1048,19 +1048,19 @@ sealed class IEd : Stream
       o.T('?');
     }
 
-    public override string Qf(IlJ t) {
+    public override string Qf(EdiSegment t) {
       return t.QM(4);
     }
 
-    public override string QJ(IlJ t) {
+    public override string QJ(EdiSegment t) {
       return t.QM(4);
     }
 
-    public override string Qu(IlJ t) {
+    public override string Qu(EdiSegment t) {
       return t.QM(0);
     }
 
-    public override string QB(IlJ t) {
+    public override string QB(EdiSegment t) {
       Ivm seg = t.Qu(1);
 
       if (seg.Qr() > 0) {
@@ -1078,7 +1078,7 @@ sealed class IEd : Stream
       headerParser.F();
     }
 
-    public override void QD(IlJ t) {
+    public override void QD(EdiSegment t) {
       Ivm seg;
       int len;
       Ivg rc;
@@ -1102,7 +1102,7 @@ sealed class IEd : Stream
       }
     }
 
-    public override ICP QW(string t) {
+    public override EdifactSegment QW(string t) {
       if ("UNB".Equals(t)) {
         return (versionNumber < 4) ? unbSyntax3 : unbSyntax4;
       }
@@ -1119,7 +1119,7 @@ sealed class IEd : Stream
       return null;
     }
 
-    public override IlJ QM(string t) {
+    public override EdiSegment QM(string t) {
       if (t.StartsWith("UNA")) {
         return ReadServiceStringAdvice(t);
       }
@@ -1129,7 +1129,7 @@ sealed class IEd : Stream
     }
 
     public override string ph() {
-      Iub o = j();
+      EdiDelimiters o = j();
       // Builds the UNA header in the same order m() reads it; '.' is always written as the decimal
       // mark.
       string cn = "UNA" + o.b() + o.i() + '.' + o.y() + RepetitionOrSpace(o);
@@ -1142,15 +1142,15 @@ sealed class IEd : Stream
       return cn;
     }
 
-    public override void Qa(IlJ t) {
+    public override void Qa(EdiSegment t) {
       t.QL(QW("UNB"));
     }
 
-    public override void Qz(IlJ t) {
+    public override void Qz(EdiSegment t) {
       t.QL(QW("UNG"));
     }
 
-    public override void cB(ICx bf, string t, IlJ o) {
+    public override void cB(EdifactMessageDescriptor bf, string t, EdiSegment o) {
       string rn;
       if (bf != null) {
         o.QL(bf.QW(0));
@@ -1175,7 +1175,7 @@ sealed class IEd : Stream
     /// UNB and UNG hold their control reference in element 4 (0-based), UNH in element 0; a missing
     /// value raises an error naming the segment.
     /// </summary>
-    public override void ps(IlJ t) {
+    public override void ps(EdiSegment t) {
       if (base.S(t.T())) {
         if (!t.QD(4)) {
           throw Iul.TT(t.x(), "Control Number");
@@ -1193,16 +1193,16 @@ sealed class IEd : Stream
       }
     }
 
-    private IlJ ReadServiceStringAdvice(string t) {
-      Iub o = j();
+    private EdiSegment ReadServiceStringAdvice(string t) {
+      EdiDelimiters o = j();
       m(t, o);
       QI(o);
       return null;
     }
 
-    private IlJ ReadInterchangeHeader(string t) {
+    private EdiSegment ReadInterchangeHeader(string t) {
       if (!t.StartsWith("UNB")) {
-        throw new PA(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
+        throw new EdiEngineException(1099, "Could not locate UNB segment. Make sure the Encoding set matches the document encoding.");
       }
       // The syntax version is the single character after the first component separator, e.g.
       // "UNB+UNOA:3+..." gives 3. With no separator IndexOf returns -1 and index 0 is read instead.
@@ -1222,7 +1222,7 @@ sealed class IEd : Stream
     /// Syntax 4 starts from the common layout, then appends UNB composite elements and widens the
     /// date in UNB4/UNG4 to 8 characters (CCYYMMDD instead of YYMMDD).
     /// </summary>
-    private void AddSyntax4Elements(string ep, ICP p) {
+    private void AddSyntax4Elements(string ep, EdifactSegment p) {
       DefineSegment(ep, p);
 
       if ("UNB".Equals(ep)) {
@@ -1249,7 +1249,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void AddSyntax3Elements(string s, ICP dp) {
+    private void AddSyntax3Elements(string s, EdifactSegment dp) {
       DefineSegment(s, dp);
 
       if ("UNB".Equals(s)) {
@@ -1260,7 +1260,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void DefineSegment(string ep, ICP p) {
+    private void DefineSegment(string ep, EdifactSegment p) {
       p.QI(ep);
       p.F(ep);
 
@@ -1325,7 +1325,7 @@ sealed class IEd : Stream
       }
     }
 
-    private void AddElement(ICP p, string n, int a, int b, int c, bool qm, string nv) {
+    private void AddElement(EdifactSegment p, string n, int a, int b, int c, bool qm, string nv) {
       p.X(n, a, b, c, qm, nv);
       if (base.m()) {
         Iuf.P(1, (IJO)p.G(p.j() - 1), nv);
@@ -1340,7 +1340,7 @@ sealed class IEd : Stream
     }
 
     private void InitSegmentTags() {
-      IuA a = this;
+      EdifactStandardHandler a = this;
       // Order matters: indexes 0 to 5 back G, y, q, S, o, e and p[3]/p[4]/p[5] lookups in the base
       // class.
       string[] ap = {"UNB","UNG","UNH","UNT","UNE","UNZ"};
@@ -1374,7 +1374,7 @@ sealed class IEd : Stream
     /// Inverse of SetRepetitionSeparator: an unset repetition separator is written back as a space
     /// so the UNA header keeps its fixed width.
     /// </summary>
-    private static char RepetitionOrSpace(Iub iub) {
+    private static char RepetitionOrSpace(EdiDelimiters iub) {
       return iub.S() == 0 ? ' ' : iub.S();
     }
 
@@ -1383,7 +1383,7 @@ sealed class IEd : Stream
     /// A space in the repetition position means "none", stored as '\0' so Xb and H never match a
     /// space as a delimiter.
     /// </summary>
-    private static void SetRepetitionSeparator(Iub o, char v) {
+    private static void SetRepetitionSeparator(EdiDelimiters o, char v) {
       if (v != ' ') {
         o.b(v);
       }
@@ -1398,7 +1398,7 @@ sealed class IEd : Stream
     /// For "UNA:+.? '" this gives ':' '+' '?', no repetition separator (space) and '\'' as
     /// terminator. The string must hold at least 8 characters or indexing throws.
     /// </summary>
-    public static void m(string s, Iub o) {
+    public static void m(string s, EdiDelimiters o) {
       int i = 3;
       o.C(s[i++]);
       o.P(s[i++]);

@@ -131,8 +131,8 @@ namespace ibe160C
     /// copied into outputData first.
     /// </summary>
     public byte[] GetOutputDataB() {
-        if (!(outputStream == null || !((object)outputStream is KA))) {
-            outputData.d(((KA)(object)outputStream).x());
+        if (!(outputStream == null || !((object)outputStream is MemoryOutputStream))) {
+            outputData.d(((MemoryOutputStream)(object)outputStream).x());
         }
         return outputData.e();
     }
@@ -177,8 +177,8 @@ namespace ibe160C
     /// error is reported through the error event and is also rethrown.
     /// </summary>
     public void StartInterchangeHeader(string version) {
-        IuI syntax = base.F();
-        PA failure = null;
+        EdiStandardHandler syntax = base.F();
+        EdiEngineException failure = null;
         CloseLevelsAbove(0);
         try {
             PrepareOutput();
@@ -189,7 +189,7 @@ namespace ibe160C
                 // segments unseparated. This is allowed only when the syntax reports pL() > 0.
                 skip = !(this.l().m() == 0 && suffixMode == 0) || syntax.pL() > 0 ? true : false;
                 if (!skip) {
-                    throw new PA(1010, "Suffix is required when segment delimiter is empty.");
+                    throw new EdiEngineException(1010, "Suffix is required when segment delimiter is empty.");
                 }
             }
 
@@ -215,7 +215,7 @@ namespace ibe160C
             // Resets the group count, which later decides what the interchange trailer counts:
             // groups, or transactions when there are no groups.
             groupCount = 0;
-        } catch (PA ex) {
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -231,8 +231,8 @@ namespace ibe160C
     }
 
     public void StartFunctionalGroupHeader() {
-        PA failure = null;
-        IuI syntax = base.F();
+        EdiEngineException failure = null;
+        EdiStandardHandler syntax = base.F();
         CloseLevelsAbove(1);
         try {
             PrepareOutput();
@@ -250,7 +250,7 @@ namespace ibe160C
             BeginSegment(groupHeader);
             transactionCount = 0;
             groupCount++;
-        } catch (PA ex) {
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -266,8 +266,8 @@ namespace ibe160C
     }
 
     public void StartTransactionHeader(string transactionId) {
-        PA failure = null;
-        IuI syntax = base.F();
+        EdiEngineException failure = null;
+        EdiStandardHandler syntax = base.F();
         CloseLevelsAbove(2);
         string message;
         try {
@@ -300,7 +300,7 @@ namespace ibe160C
                 transactionHeader = segmentFactory.x();
                 skip = !(syntax.pg() == 1) ? true : false;
                 if (!skip) {
-                    ((IuA)(object)syntax).S(GetUNH2ControllingAgency());
+                    ((EdifactStandardHandler)(object)syntax).S(GetUNH2ControllingAgency());
                 } else {
                     skip = !(syntax.pg() == 2) ? true : false;
                     if (!skip) {
@@ -319,8 +319,8 @@ namespace ibe160C
             }
 
             transactionCount++;
-            loopStack = new CI();
-        } catch (PA ex) {
+            loopStack = new EngineArrayList();
+        } catch (EdiEngineException ex) {
             failure = ex;
         } finally {
             Boolean succeeded = failure == null ? true : false;
@@ -346,8 +346,8 @@ namespace ibe160C
     /// schema exists.
     /// </summary>
     public void x(string segmentId, string displayName, string qualifier, Boolean allowOutsideTransaction) {
-        ICP segmentSchema = null;
-        IlJ segment = null;
+        EdifactSegment segmentSchema = null;
+        EdiSegment segment = null;
 
         Boolean allowed = !segmentId.Equals("TA1") ? true : false;
         if (!allowed) {
@@ -421,7 +421,7 @@ namespace ibe160C
     public void CreateTransactionFooter() {
         FlushSegment();
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         Boolean skip = currentLevel != 3 || !syntax.pR() ? true : false;
         if (!skip) {
             segmentCount++;
@@ -460,7 +460,7 @@ namespace ibe160C
             throw Iul.ww("There is no open functional group");
         }
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         skip = syntax.pg() == 5 ? true : false;
         if (!skip) {
             currentSegment = segmentFactory.x();
@@ -494,7 +494,7 @@ namespace ibe160C
             }
         }
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         skip = currentLevel != 1 || !syntax.pV() ? true : false;
         if (!skip) {
             currentSegment = segmentFactory.x();
@@ -616,7 +616,7 @@ namespace ibe160C
         elementSchema = currentSegment.QW(elementIndex);
         skip = elementSchema != null || currentSegment.w() == null ? true : false;
         if (!skip) {
-            throw new PA(1010, "Transaction schema does not include a data element at position " + elementIndex);
+            throw new EdiEngineException(1010, "Transaction schema does not include a data element at position " + elementIndex);
         }
 
         componentIndex = -1;
@@ -641,15 +641,15 @@ namespace ibe160C
     public void RepeatElement() {
         CheckSegmentStarted();
 
-        IuI syntax = base.F();
+        EdiStandardHandler syntax = base.F();
         Boolean supported = syntax.pQ() ? true : false;
         if (!supported) {
-            throw new PA(1010, "The current EDI standard/version does not support repeatable elements.");
+            throw new EdiEngineException(1010, "The current EDI standard/version does not support repeatable elements.");
         }
 
         supported = !(this.l().S() == 0) ? true : false;
         if (!supported) {
-            throw new PA(1010, "A RepeatDelimiter must be set before starting a new document if repeated elements are used.");
+            throw new EdiEngineException(1010, "A RepeatDelimiter must be set before starting a new document if repeated elements are used.");
         }
 
         if (!elementOpen) {
@@ -667,7 +667,7 @@ namespace ibe160C
         CheckSegmentStarted();
 
         if (!elementOpen) {
-            throw new PA(1010, "StartElement must be called before calling WriteComponentString.");
+            throw new EdiEngineException(1010, "StartElement must be called before calling WriteComponentString.");
         }
 
         // The pre-increment moves from -1 to component 0 on the first call. Each component also
@@ -680,7 +680,7 @@ namespace ibe160C
         CheckSegmentStarted();
 
         if (!elementOpen) {
-            throw new PA(1010, "StartElement must be called before calling WriteComponentString.");
+            throw new EdiEngineException(1010, "StartElement must be called before calling WriteComponentString.");
         }
 
         currentSegment.r(elementIndex, componentIndex, subComponentIndex = subComponentIndex + 1, value);
@@ -707,7 +707,7 @@ namespace ibe160C
       }
     }
 
-    public void SetOutputStream(Cl stream) {
+    public void SetOutputStream(EngineStream stream) {
         outputStream = stream;
         this.serviceStringWritten = false;
     }
@@ -1185,14 +1185,14 @@ namespace ibe160C
 
     private int GetSyntaxVersion() {
         if (base.GetEDIStandard() == 1) {
-            return ((IuA)(object)base.F()).U();
+            return ((EdifactStandardHandler)(object)base.F()).U();
         }
         return 0;
     }
 
     private void SetSyntaxVersion(int value) {
         if (base.GetEDIStandard() == 1) {
-            ((IuA)(object)base.F()).w(value);
+            ((EdifactStandardHandler)(object)base.F()).w(value);
         }
     }
 
@@ -1211,7 +1211,7 @@ namespace ibe160C
         // file stream as append = (mode == 2), so mode 1 overwrites.
         skip = !(outputFile.Length > 0 && GetFileWriteMode() == 0) || !Iul.wv(outputFile) ? true : false;
         if (!skip) {
-            throw new PA(306, "File \"" + outputFile + "\" exists and FileWriteMode is not set to overwrite or append.");
+            throw new EdiEngineException(306, "File \"" + outputFile + "\" exists and FileWriteMode is not set to overwrite or append.");
         }
 
         ResetState();
@@ -1225,16 +1225,16 @@ namespace ibe160C
             skip = outputFile.Length <= 0 ? true : false;
             if (!skip) {
                 try {
-                    outputStream = new KE(outputFile, GetFileWriteMode() == 2);
+                    outputStream = new FileOutputStream(outputFile, GetFileWriteMode() == 2);
                 } catch (FileNotFoundException ex) {
-                    throw new PA(306, "An I/O exception has occurred: " + PA.G(ex));
+                    throw new EdiEngineException(306, "An I/O exception has occurred: " + EdiEngineException.G(ex));
                 }
             } else {
                 // Without a file or caller stream, output goes to an in-memory stream unless
                 // memory output is skipped. In that case the bytes reach only the output event.
                 skip = skipMemoryOutput;
                 if (!skip) {
-                    outputStream = new KA();
+                    outputStream = new MemoryOutputStream();
                 }
             }
             ownsStream = true;
@@ -1257,9 +1257,9 @@ namespace ibe160C
                 outputStream.EX();
                 skip = !ownsStream ? true : false;
                 if (!skip) {
-                    skip = !((object)outputStream is KA) ? true : false;
+                    skip = !((object)outputStream is MemoryOutputStream) ? true : false;
                     if (!skip) {
-                        outputData.d(((KA)(object)outputStream).x());
+                        outputData.d(((MemoryOutputStream)(object)outputStream).x());
                     }
 
                     outputStream.EV();
@@ -1267,7 +1267,7 @@ namespace ibe160C
                 }
             }
         } catch (IOException) {
-            throw new PA(306, "Error writing data.");
+            throw new EdiEngineException(306, "Error writing data.");
         }
     }
 
@@ -1279,7 +1279,7 @@ namespace ibe160C
 
     private void CheckSegmentStarted() {
         if (currentSegment == null) {
-            throw new PA(1010, "A new segment must be started before writing elements or components to it.");
+            throw new EdiEngineException(1010, "A new segment must be started before writing elements or components to it.");
         }
     }
 
@@ -1306,7 +1306,7 @@ namespace ibe160C
     /// trailers and counts are known only now.
     /// </summary>
     private void FlushSegment() {
-        var writer = new KI();
+        var writer = new TextBuilder();
         string lineEnding = "";
         Iuv xmlSyntax = null;
         int headerFlag = 0;
@@ -1402,7 +1402,7 @@ namespace ibe160C
     /// Sequence numbers rise across the whole output and are reset only by ResetState. The cursor
     /// starts at element 0 with no component open.
     /// </summary>
-    private void BeginSegment(IlJ segment) {
+    private void BeginSegment(EdiSegment segment) {
         currentSegment = segment;
         subComponentIndex = -1;
         componentIndex = -1;
@@ -1495,12 +1495,12 @@ namespace ibe160C
       private int componentIndex;
       private int subComponentIndex;
       private Boolean elementOpen;
-      private CI loopStack;
-      private IlJ currentSegment;
-      private IlJ interchangeHeader;
-      private IlJ groupHeader;
-      private IlJ transactionHeader;
-      private ICx transactionSchema;
+      private EngineArrayList loopStack;
+      private EdiSegment currentSegment;
+      private EdiSegment interchangeHeader;
+      private EdiSegment groupHeader;
+      private EdiSegment transactionHeader;
+      private EdifactMessageDescriptor transactionSchema;
       private Boolean includeServiceString;
       private Boolean transactionOnly;
       private Boolean includeEmptyElements;
@@ -1511,9 +1511,9 @@ namespace ibe160C
       private Boolean skipMemoryOutput;
 
       private Boolean serviceStringWritten = false;
-      private ut outputData = new ut();
+      private TextValue outputData = new TextValue();
       private IlC segmentFactory = new IlC();
-      private Cl outputStream = null;
+      private EngineStream outputStream = null;
       private Boolean ownsStream = false;
       private string outputFile = "";
       private Ivt events = null;

@@ -1,5 +1,3 @@
-using EdifactSegment = ibe160C.ICP;
-using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -8,7 +6,7 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTEnvelope.
 	/// </summary>
-	internal sealed class ICg : IuI
+	internal sealed class ICg : EdiStandardHandler
 	{
 		private IuE headerParser = new IuE();
 		private EdifactSegment headerSegment = new EdifactSegment();
@@ -51,7 +49,7 @@ namespace ibe160C
 		/// Element separator '+', segment terminator apostrophe, component ':', release '?' and
 		/// '='.
 		/// </summary>
-		public override void QN(Iub delimiters)
+		public override void QN(EdiDelimiters delimiters)
 		{
 			delimiters.P('+');
 			delimiters.S('\'');
@@ -61,17 +59,17 @@ namespace ibe160C
 			delimiters.F('=');
 		}
 
-		public override string Qf(IlJ segment)
+		public override string Qf(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string QJ(IlJ segment)
+		public override string QJ(EdiSegment segment)
 		{
 			return "";
 		}
 
-		public override string Qu(IlJ segment)
+		public override string Qu(EdiSegment segment)
 		{
 			return segment.QM(0);
 		}
@@ -79,7 +77,7 @@ namespace ibe160C
 		/// <summary>
 		/// Uses the whole element when it has no components, else its first component.
 		/// </summary>
-		public override string QB(IlJ segment)
+		public override string QB(EdiSegment segment)
 		{
 			Ivm element = segment.Qu(1);
 			if (element.Qr() <= 0)
@@ -93,7 +91,7 @@ namespace ibe160C
 		/// <summary>
 		/// Only MHD changes state, and only when its second element has two or more components.
 		/// </summary>
-		public override void QD(IlJ segment)
+		public override void QD(EdiSegment segment)
 		{
 			string tag = segment.T();
 			if ("MHD".Equals(tag))
@@ -111,7 +109,7 @@ namespace ibe160C
             return "";
         }
 
-		public override IlJ QM(string data)
+		public override EdiSegment QM(string data)
 		{
 			return this.ParseHeader(data);
 		}
@@ -141,7 +139,7 @@ namespace ibe160C
 			return null;
 		}
 
-		public override string pc(IlJ segment)
+		public override string pc(EdiSegment segment)
 		{
 			return "";
 		}
@@ -151,19 +149,19 @@ namespace ibe160C
 			return false;
 		}
 
-		public override void Qa(IlJ segment)
+		public override void Qa(EdiSegment segment)
 		{
 			EdifactSegment spec = QW("STX");
 			segment.QL(spec);
 		}
 
-		public override void Qz(IlJ segment)
+		public override void Qz(EdiSegment segment)
 		{
 			EdifactSegment spec = QW("BAT");
 			segment.QL(spec);
 		}
 
-		public override void cB(EdifactMessageDescriptor descriptor, string name, IlJ segment)
+		public override void cB(EdifactMessageDescriptor descriptor, string name, EdiSegment segment)
 		{
 			if (descriptor != null)
 			{
@@ -176,21 +174,21 @@ namespace ibe160C
 			}
 		}
 
-		public override void ps(IlJ segment)
+		public override void ps(EdiSegment segment)
 		{
 		}
 
 		/// <summary>
 		/// The data must begin with the literal "STX"; otherwise error 1099 is thrown.
 		/// </summary>
-		private IlJ ParseHeader(string data)
+		private EdiSegment ParseHeader(string data)
 		{
 			if (!data.StartsWith("STX"))
 			{
-				throw new PA(1099, "Could not locate STX segment. Make sure the Encoding set matches the document encoding.");
+				throw new EdiEngineException(1099, "Could not locate STX segment. Make sure the Encoding set matches the document encoding.");
 			}
 
-			Iub delimiters = this.j();
+			EdiDelimiters delimiters = this.j();
 			// The shared parser is reset and given the current delimiters before each header is
 			// read.
 			headerParser.m();

@@ -1,5 +1,3 @@
-using EdifactSegment = ibe160C.ICP;
-using EdifactMessageDescriptor = ibe160C.ICx;
 namespace ibe160C
 {
 	using System;
@@ -7,13 +5,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTMessageDescriptor.
 	/// </summary>
-	internal sealed partial class ICx : IlP
+	internal sealed partial class EdifactMessageDescriptor : IlP
 	{
 		private string specName = "";
 		private string version = "";
 		private string docType = "";
 
-		public ICx()
+		public EdifactMessageDescriptor()
 		{
 			QL(0);
 		}
@@ -70,22 +68,22 @@ namespace ibe160C
 			return null;
 		}
 
-		public qg ToSchema()
+		public XmlDocumentReader ToSchema()
 		{
-			qg schema = new qg(null, new object());
+			XmlDocumentReader schema = new XmlDocumentReader(null, new object());
 			schema.Qr(true);
 			schema.s = pc();
 			return schema;
 		}
 
-		public override qO pc()
+		public override XmlElementNode pc()
 		{
-			CI attributes = new CI();
-			attributes.Add(IfI.r("name", base.o()));
-			attributes.Add(IfI.r("docType", GetDocType()));
-			attributes.Add(IfI.r("specName", GetSpecName()));
-			attributes.Add(IfI.r("version", GetVersion()));
-			qO node = IfI.K("ts", attributes, "");
+			EngineArrayList attributes = new EngineArrayList();
+			attributes.Add(XmlNodeFactory.r("name", base.o()));
+			attributes.Add(XmlNodeFactory.r("docType", GetDocType()));
+			attributes.Add(XmlNodeFactory.r("specName", GetSpecName()));
+			attributes.Add(XmlNodeFactory.r("version", GetVersion()));
+			XmlElementNode node = XmlNodeFactory.K("ts", attributes, "");
 			this.pE(node);
 			return node;
 		}

@@ -3,13 +3,13 @@ namespace ibe160C
 	/// <summary>
 	/// Summary description for neXEDIFACTTS.
 	/// </summary>
-	internal sealed partial class ICP : IlP
+	internal sealed partial class EdifactSegment : IlP
 	{
 		private string tag = "";
-		private CI elements = new CI();
-		private CI rules = new CI();
+		private EngineArrayList elements = new EngineArrayList();
+		private EngineArrayList rules = new EngineArrayList();
 
-		public ICP()
+		public EdifactSegment()
 		{
 			QL(1);
 		}
@@ -145,14 +145,14 @@ namespace ibe160C
 		/// Builds the "seg" node with the segment's attributes, then the element nodes and finally
 		/// the rule nodes.
 		/// </summary>
-		public override qO pc()
+		public override XmlElementNode pc()
 		{
-			CI attributes = new CI();
-			attributes.Add(IfI.r("tag", ps()));
-			attributes.Add(IfI.r("name", base.o()));
-			attributes.Add(IfI.P("minOccurs", base.v()));
-			attributes.Add(IfI.P("maxOccurs", C()));
-			qO node = IfI.K("seg", attributes, "");
+			EngineArrayList attributes = new EngineArrayList();
+			attributes.Add(XmlNodeFactory.r("tag", ps()));
+			attributes.Add(XmlNodeFactory.r("name", base.o()));
+			attributes.Add(XmlNodeFactory.P("minOccurs", base.v()));
+			attributes.Add(XmlNodeFactory.P("maxOccurs", C()));
+			XmlElementNode node = XmlNodeFactory.K("seg", attributes, "");
 			for (int i = 0; i < GetElementCount(); i++)
 			{
 				IvA element = GetElement(i);

@@ -1,15 +1,15 @@
 namespace ibe160C {
-    // FTP client over the TCP base Jd: the Ftp component's engine and the AS3 engine's transport.
+    // FTP client over the TCP base TcpClientEngineBase: the Ftp component's engine and the AS3 engine's transport.
     // Logs on (USER/PASS/ACCT), changes to the remote path, lists, downloads and uploads (passive
     // or active data connections, TYPE, REST), renames, deletes, makes and removes directories,
     // reads a file's size and time, sends raw commands, and logs off.
-    internal sealed class FtpEngine : Jd {
+    internal sealed class FtpEngine : TcpClientEngineBase {
         private Pu events;
         private string account = "", user = "", password = "", localFile = "", remoteFile = "", remotePath = "", startByte = "", lastReply = "";
         private bool overwrite, passive = true, maskSensitive = true, busy;
         private int transferMode, sslStartMode = 3;
-        private Cl downloadStream, uploadStream;
-        private CI dirList = new CI();
+        private EngineStream downloadStream, uploadStream;
+        private EngineArrayList dirList = new EngineArrayList();
         private System.IO.MemoryStream received = new System.IO.MemoryStream();
 
         public FtpEngine(object owner, object context) : base(owner, context) {
@@ -42,9 +42,9 @@ namespace ibe160C {
         public bool vY() { return maskSensitive; }
         public new string GetLastReply() { return lastReply; }
         public bool IsIdle() { return !busy; }
-        public CI GetDirList() { return dirList; }
-        public void SetDownloadStream(Cl stream) { downloadStream = stream; }
-        public void SetUploadStream(Cl stream) { uploadStream = stream; }
+        public EngineArrayList GetDirList() { return dirList; }
+        public void SetDownloadStream(EngineStream stream) { downloadStream = stream; }
+        public void SetUploadStream(EngineStream stream) { uploadStream = stream; }
 
         /// <summary>Sets the remote path; when logged on, changes to it.</summary>
         public void SetRemotePath(string value) {
@@ -71,7 +71,7 @@ namespace ibe160C {
                 if (code == 332) Command("ACCT " + account, 230, 202);
                 if (remotePath.Length > 0) Command("CWD " + remotePath, 250);
                 Type();
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 ov();
                 throw;
             }
@@ -118,7 +118,7 @@ namespace ibe160C {
         /// <summary>Downloads RemoteFile to LocalFile, the download stream, or (neither set) the Transfer event only.</summary>
         public void Download() {
             if (localFile.Length > 0 && System.IO.File.Exists(localFile) && !overwrite && startByte.Length == 0)
-                throw new PA(118, "Local file already exists and Overwrite is false.");
+                throw new EdiEngineException(118, "Local file already exists and Overwrite is false.");
             System.IO.Stream target = downloadStream != null ? (System.IO.Stream)downloadStream
                 : localFile.Length > 0 ? new System.IO.FileStream(localFile, startByte.Length > 0 ? System.IO.FileMode.Append : System.IO.FileMode.Create) : null;
             try {
@@ -150,7 +150,7 @@ namespace ibe160C {
         private void List(string verb, bool longForm) {
             System.IO.MemoryStream text = new System.IO.MemoryStream();
             Transfer(verb + (remoteFile.Length > 0 ? " " + remoteFile : ""), 1, null, text);
-            dirList = new CI();
+            dirList = new EngineArrayList();
             foreach (string line in Pb.Dj(text.ToArray()).Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 string[] parts = line.Split(new char[] { ' ' }, 9, System.StringSplitOptions.RemoveEmptyEntries);
                 bool unix = longForm && parts.Length == 9;
@@ -197,8 +197,8 @@ namespace ibe160C {
                 data = null;
                 Reply(226, 250);
                 if (events != null) events.FireEndTransfer(direction);
-            } catch (System.Exception ex) when (!(ex is PA)) {
-                throw new PA(ex, 1120, "Data connection failed: " + ex.Message);
+            } catch (System.Exception ex) when (!(ex is EdiEngineException)) {
+                throw new EdiEngineException(ex, 1120, "Data connection failed: " + ex.Message);
             } finally {
                 if (data != null) data.Close();
                 if (listener != null) listener.Stop();
@@ -219,7 +219,7 @@ namespace ibe160C {
             passive = true;
             transferMode = 0;
             downloadStream = uploadStream = null;
-            dirList = new CI();
+            dirList = new EngineArrayList();
             SetRemotePort(21);
         }
 
@@ -248,13 +248,13 @@ namespace ibe160C {
             }
             lastReply = line;
             int code;
-            if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code)) throw new PA(1120, "FTP server: " + line);
-            if (expected != null && System.Array.IndexOf(expected, code) < 0) throw new PA(code, "FTP server: " + line);
+            if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code)) throw new EdiEngineException(1120, "FTP server: " + line);
+            if (expected != null && System.Array.IndexOf(expected, code) < 0) throw new EdiEngineException(code, "FTP server: " + line);
             return line;
         }
 
         private string Line() {
-            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
+            long deadline = EngineClock.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');
@@ -265,8 +265,8 @@ namespace ibe160C {
                     if (events != null) events.FirePITrail(0, line);
                     return line;
                 }
-                if (!of()) throw new PA(1120, "FTP server closed the connection.");
-                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the FTP server.");
+                if (!of()) throw new EdiEngineException(1120, "FTP server closed the connection.");
+                if (EngineClock.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the FTP server.");
                 fp();
             }
         }

@@ -23,7 +23,7 @@ namespace ibe160C
 	private string _trace = "";
 	public string D = "";
 	
-	private CI _parameters = new CI();
+	private EngineArrayList _parameters = new EngineArrayList();
 	// From request
 	private byte[] _inputData = um.X;
 	// From outgoing response
@@ -257,7 +257,7 @@ namespace ibe160C
 	      D = value;
 	    }
 	
-	public CI GetDataElements()
+	public EngineArrayList GetDataElements()
 									    {
 									      return _parameters;
 									    }
@@ -288,7 +288,7 @@ namespace ibe160C
 	#endregion
 	
 
-	public bool Eg( KI thisElem, string attr )
+	public bool Eg( TextBuilder thisElem, string attr )
 	    {
 	      if (Pb.fq(attr, "TransactionId"))
 	        {
@@ -375,7 +375,7 @@ namespace ibe160C
 	      { 
 	        // log truncated EDI data
 	        left = new byte[10000];
-	        Ov.t(edidata, 0, left, 0, left.Length);
+	        EngineClock.t(edidata, 0, left, 0, left.Length);
 	        if (this.o(OptionStatus)) 
 	          {
 	            this.cyt.o(".log", left);
@@ -440,10 +440,10 @@ namespace ibe160C
 	
 	private string GetHeader(string headerName, bool transportOnly)
 	  {
-	    CI headers = new CI();
+	    EngineArrayList headers = new EngineArrayList();
 
-	    // convert raw headers to CI structure of headers
-	    wz.F(headers, this.cyy);
+	    // convert raw headers to EngineArrayList structure of headers
+	    MimeHeaders.F(headers, this.cyy);
 
 	    return tO.S(headers, headerName);
 	  } // GetHeader
@@ -458,7 +458,7 @@ namespace ibe160C
 
 	    if(this._contentType.ToLower().Equals("multipart/form-data"))
 	      {
-	        throw new PA(703, "Post does not appear to be a valid GISB post.");	          
+	        throw new EdiEngineException(703, "Post does not appear to be a valid GISB post.");	          
 	      } // if
 	   } // CheckContentType
 	
@@ -476,7 +476,7 @@ namespace ibe160C
 	        httpCon = _httpContext;
 	        if(httpCon == null)
 	          {
-	            throw new PA(721, "There is no HTTP environment in which to send a response.");
+	            throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 	          } // if 
 
 	        httpRes = httpCon.Response;
@@ -485,10 +485,10 @@ namespace ibe160C
 
 	        if (this.s == null)
 	          {
-	            throw new PA(705, "There is no response to send.");
+	            throw new EdiEngineException(705, "There is no response to send.");
 	          } // if 
 
-	        wz hd = new wz();
+	        MimeHeaders hd = new MimeHeaders();
 	        hd.m(this.cyq);
 	        hd.K();
 
@@ -505,12 +505,12 @@ namespace ibe160C
 	    catch(Exception ox)
 	      {
 	        // handle all unexpected exceptions here
-	        this.LogError(PA.G(ox));
+	        this.LogError(EdiEngineException.G(ox));
 	 	      
-	        if(ox is PA)
-	          throw (PA)ox;
+	        if(ox is EdiEngineException)
+	          throw (EdiEngineException)ox;
 
-	        throw new PA(771, "Exception: " + PA.G(ox));
+	        throw new EdiEngineException(771, "Exception: " + EdiEngineException.G(ox));
 	      } // try
 	  } // kw
 	
@@ -530,7 +530,7 @@ namespace ibe160C
 	     
 	    if (this.cyz == null)
 	      {
-	        throw new PA(704, "No message to process.");
+	        throw new EdiEngineException(704, "No message to process.");
 	      } // if 
 	    
 	    try
@@ -542,7 +542,7 @@ namespace ibe160C
 	      }
 	    catch(Exception)
 	      {
-	        throw new PA(702, "Request does not contain headers, or the headers could not be parsed.");
+	        throw new EdiEngineException(702, "Request does not contain headers, or the headers could not be parsed.");
 	      } // try
 	  } // SplitHeaders
 	  
@@ -575,7 +575,7 @@ namespace ibe160C
 
 	    if(this.cyz == null || this.cyz.Length == 0)
 	      {
-	        throw new PA(704, "No request specified.");
+	        throw new EdiEngineException(704, "No request specified.");
 	      } // if
 			} // EnsureRequest
 	
@@ -650,7 +650,7 @@ namespace ibe160C
 	    V = "";
 	    _trace = "";
 	    D = "";
-			_parameters = new CI();
+			_parameters = new EngineArrayList();
 	    _inputData = um.X;
 	    s = um.X;
 	    cyq = "";
@@ -723,7 +723,7 @@ namespace ibe160C
         {
           V = "EEDM113: Invalid \"receipt-security-selection\"";
           string mesg = "Did not understand receipt-security-selection in request: " + _receiptSecuritySelection;	          
-          throw new PA(663, mesg);
+          throw new EdiEngineException(663, mesg);
         } // if
 
       cyn = "pgp-signature";
@@ -734,25 +734,25 @@ namespace ibe160C
   	  if (cyh.Equals(""))
   	    {
 	        V = "EEDM100: Missing \"from\" Common Code Identifier code";
-	        throw new PA(651, "From field not specified in message.");
+	        throw new EdiEngineException(651, "From field not specified in message.");
 	      } // if
 
   	  if (cyi.Equals(""))
   	    {
 	        V = "EEDM101: Missing \"to\" Common Code Identifier";
-	        throw new PA(651, "To field not specified in message.");
+	        throw new EdiEngineException(651, "To field not specified in message.");
 	      } // if
 
   	  if (_message.T().Equals(""))
   	    {
 	        V = "EEDM102: Missing input format";
-	        throw new PA(651, "Input format field not specified in message.");
+	        throw new EdiEngineException(651, "Input format field not specified in message.");
 	      } // if
 
   	  if (_inputData == null || _inputData.Length == 0)
   	    {
 	        V = "EEDM103: Missing data file";
-	        throw new PA(651, "Input data field not specified in message.");
+	        throw new EdiEngineException(651, "Input data field not specified in message.");
 	      } // if
   	} // ValidateFields
 
@@ -763,13 +763,13 @@ namespace ibe160C
   /// </summary>
   public void ParseFormData()
   	{
-			wf headerSet;
+			MimeMessage headerSet;
 
   		this.kr();
 
     		this.ResetRequestState();
 
-		headerSet = new wf(null, new object());
+		headerSet = new MimeMessage(null, new object());
 		headerSet.K(this.cyy);
 		headerSet.A(this.cyz);
 		headerSet.j();
@@ -855,7 +855,7 @@ namespace ibe160C
 	          string mesg = "An asynchronous receipt was requested." +
 	            " This software only supports the" +
 	            " sending of synchronous receipts";	          
-	          throw new PA(771, mesg);
+	          throw new EdiEngineException(771, mesg);
 	        } // if
 	    } // for
 
@@ -871,7 +871,7 @@ namespace ibe160C
   /// </summary>
   private void ProcessPgp()
   	{
-  	  PA ex = null;
+  	  EdiEngineException ex = null;
 			this._pgp.b();
 			this._pgp.m(this._inputDataType);
 			this._pgp.w(this._inputData);
@@ -887,17 +887,17 @@ namespace ibe160C
 					bool verifySigRes = true;
 					try
 					{
-						// A PA thrown during verification is treated the same as a failed
+						// A EdiEngineException thrown during verification is treated the same as a failed
 						// verification, giving EEDM604 and 732.
 						verifySigRes = this._pgp.QF();
 					}
-					catch(PA)
+					catch(EdiEngineException)
 					{
 						verifySigRes = false;
 					}
 					if(!verifySigRes) {
 					  this.V = "EEDM604: The signature could not be verified.";
-					  ex = new PA(732, "The signature could not be validated.");
+					  ex = new EdiEngineException(732, "The signature could not be validated.");
 					  break;
 					}
 				}
@@ -907,7 +907,7 @@ namespace ibe160C
 					try 
 						{
 						  this._pgp.o();
-						} catch(PA _ex)
+						} catch(EdiEngineException _ex)
 						{
 							this.V = "EEDM699: Decryption Error";
 						  ex = _ex;
@@ -929,7 +929,7 @@ namespace ibe160C
 								this._pgp.o();
 							}
 						} 
-						catch(PA _ex)
+						catch(EdiEngineException _ex)
 						{
 							this.V = "EEDM699: Decryption Error";
 						  ex = _ex;
@@ -946,13 +946,13 @@ namespace ibe160C
 		      if(this.j() && this._wasEncrypted == false)
 		        {
 		          this.V = "EEDM602: File Not Encrypted.";
-		          ex = new PA(666, "The transmission was not encrypted.");
+		          ex = new EdiEngineException(666, "The transmission was not encrypted.");
 		        } // if
 
 		      if(this.r() && _wasSigned == false)
 		        {
 		          this.V = "EEDM604: The transmission was not signed.";
-		          ex = new PA(667, "The transmission was not signed.");
+		          ex = new EdiEngineException(667, "The transmission was not signed.");
 		        } // if
 		    } // if
 
@@ -983,11 +983,11 @@ namespace ibe160C
 	/// <summary>
 	/// The order matters here. First the request is read, then headers and form are parsed, the
 	/// request is logged, the PGP data is processed, the payload is logged, and last the payload is
-	/// written. Any PA is logged and then thrown again after the rest of the body is skipped.
+	/// written. Any EdiEngineException is logged and then thrown again after the rest of the body is skipped.
 	/// </summary>
 	public void ParseRequest()
 		{
-    		PA ex = null;
+    		EdiEngineException ex = null;
             bool newContainer;
 
 		newContainer = cyt.m();
@@ -1038,21 +1038,21 @@ namespace ibe160C
 		        // write out the edi data
 		        if(this._message.S() != null || this._message.P().Length > 0)
 		          {
-		            Cl os = this._message.S();
+		            EngineStream os = this._message.S();
 		            try 
 		              {
 		                try 
 		                  {
 		                    if(os == null) 
 		                      {
-		                        os = new KE(this._message.P());
+		                        os = new FileOutputStream(this._message.P());
 		                      }
 		                      
 		                    os.cz(this._message.K());
 		                  } 
 		                catch(IOException ioe)
 		                  {
-		                    throw new PA(751, PA.G(ioe));
+		                    throw new EdiEngineException(751, EdiEngineException.G(ioe));
 		                  }
 		              }
 		              finally 
@@ -1070,9 +1070,9 @@ namespace ibe160C
 		          } // if
 
 		      } 
-		    catch(PA pe)
+		    catch(EdiEngineException pe)
 		      {
-		        this.LogError(PA.G(pe));
+		        this.LogError(EdiEngineException.G(pe));
 		         
 		        ex = pe;
 		      } // try  
@@ -1151,8 +1151,8 @@ namespace ibe160C
   
   public void TP()
     {
-      wf tempEntity = new wf(null, this);
-      YA part1 = new YA();
+      MimeMessage tempEntity = new MimeMessage(null, this);
+      MimePart part1 = new MimePart();
       string msg;
       
       part1.q("text/html");
@@ -1182,7 +1182,7 @@ namespace ibe160C
       tempEntity.KU().Clear();
       tempEntity.KU().K(part1);
       
-      YA part2 = new YA();      
+      MimePart part2 = new MimePart();      
       part2.q("text/plain");
       part2.Ib(Pb.Dy(this.BuildReceiptContent()));
 
@@ -1234,9 +1234,9 @@ namespace ibe160C
   /// </summary>
   public void CreateResponse()
     {
-      CI ed;
-      Yh headerBody;
-      Pf entity;
+      EngineArrayList ed;
+      HeaderField headerBody;
+      ByteBuffer entity;
 
       if(this.cyj.Equals("1.4"))
         {
@@ -1263,12 +1263,12 @@ namespace ibe160C
       // the body, and the HTTP header is changed to text/plain.
       if(this._contentTypeInPayload)
         {
-          ed = new CI();
-          wz.F(ed, this.cyq);
-          headerBody = wz.P(ed, "content-type");
+          ed = new EngineArrayList();
+          MimeHeaders.F(ed, this.cyq);
+          headerBody = MimeHeaders.P(ed, "content-type");
           if(headerBody != null)
             {
-              entity = new Pf(headerBody.v() + ": " 
+              entity = new ByteBuffer(headerBody.v() + ": " 
                 + headerBody.C());
               entity.d(um.acy).d(um.acy);
 
@@ -1276,19 +1276,19 @@ namespace ibe160C
 
               this.s = entity.S();
               headerBody.w("text/plain");
-              this.cyq = wz.G(ed);
+              this.cyq = MimeHeaders.G(ed);
             } // if
         } // if
     } // TS
   
   /// <summary>
   /// Runs processing and then always builds a receipt, even when processing failed, so the sender
-  /// gets the error status. A processing error takes priority over a receipt error. Non-PA receipt
+  /// gets the error status. A processing error takes priority over a receipt error. Non-EdiEngineException receipt
   /// errors are wrapped as 801.
   /// </summary>
   public void ProcessRequest()
     {
-      PA ex = null;
+      EdiEngineException ex = null;
 	    
 	    try
 	    {
@@ -1296,7 +1296,7 @@ namespace ibe160C
 	      {
 	        this.ParseRequest();
 	      }
-	      catch(PA pe)
+	      catch(EdiEngineException pe)
 	      {
 	        ex = pe;
 	      } // try
@@ -1312,13 +1312,13 @@ namespace ibe160C
 	        {
 	          if(ex == null)
 	            {
-                if(_ex is PA)
+                if(_ex is EdiEngineException)
                   {
-                    ex = (PA)_ex;
+                    ex = (EdiEngineException)_ex;
                   }
                 else
                   {
-                    ex = new PA(801, PA.G(_ex));
+                    ex = new EdiEngineException(801, EdiEngineException.G(_ex));
                   } // if
               }
 	        } // try

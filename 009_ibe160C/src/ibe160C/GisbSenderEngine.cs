@@ -4,7 +4,7 @@ using ibe160C;
 
 namespace ibe160C
 {
-    internal sealed class GisbSenderEngine : Cb, Ifn, zY
+    internal sealed class GisbSenderEngine : HttpClientBase, Ifn, zY
     {
         public GisbSenderEngine(object baseSocket, object delegateData) : base(baseSocket, delegateData)
         {
@@ -365,7 +365,7 @@ namespace ibe160C
 	    	this.L = value;
 	    }	    
 
-	    public CI GetDataElements()
+	    public EngineArrayList GetDataElements()
 	    {
 	    	return this.otherFields;
 	    }
@@ -632,7 +632,7 @@ namespace ibe160C
 			}
         }
 
-        public bool Eg(KI target, string name)
+        public bool Eg(TextBuilder target, string name)
         {
             // Only "TransactionId" is handled; any other name returns false.
             if (ibe160C.Pb.fq(name, "TransactionId")) {
@@ -672,7 +672,7 @@ namespace ibe160C
             if ((bytes.Length > 1000000)) 
             {
 				byte[] array = new byte[10000];
-				Ov.t(bytes, 0, array, 0, array.Length);
+				EngineClock.t(bytes, 0, array, 0, array.Length);
 				this.czp.o(".log", array);
 				this.czp.e(".log", "\r\n\r\nEDI data truncated at " + array.Length + " bytes. Full length was " + bytes.Length + " bytes.");
 			}
@@ -697,13 +697,13 @@ namespace ibe160C
 		{
 			try 
             {
-				Pf bytesArrayList = new Pf();
+				ByteBuffer bytesArrayList = new ByteBuffer();
 				byte[] buffer = new byte[4096];
 				int num = 0;
 
-                Cl bytesReader = this.J.j();
+                EngineStream bytesReader = this.J.j();
                 if ((bytesReader == null)) {
-					bytesReader = new Kl(this.J.P());
+					bytesReader = new FileInputStream(this.J.P());
 				}
 
                 while ((num = bytesReader.ca(buffer)) > 0) {
@@ -722,7 +722,7 @@ namespace ibe160C
             } 
             catch (IOException e) 
             {				
-                throw new PA(751, PA.G(e));
+                throw new EdiEngineException(751, EdiEngineException.G(e));
 			}
         }
 
@@ -764,12 +764,12 @@ namespace ibe160C
 
 		private void BuildMultipartForm()
 		{
-			wf multipartForm = new wf(null, new object());
+			MimeMessage multipartForm = new MimeMessage(null, new object());
             multipartForm.Bc(false);
 			multipartForm.y(this.dontQuoteBoundary);
 			multipartForm.m(this.dontFoldHeaders);
-			this.fieldNames = new CI();
-			this.fieldValues = new CI();
+			this.fieldNames = new EngineArrayList();
+			this.fieldValues = new EngineArrayList();
 			this.AddField("from", this.O);
 			this.AddField("to", this.U);
 			// Version "1.4" sends no version field and no receipt fields, so receipt requests are
@@ -789,7 +789,7 @@ namespace ibe160C
 			for (int i = 0; i < num; i++) {
 				string headers = "Content-Disposition: form-data; name=\"" + ((string)this.fieldNames.T(i)) + "\"\r\n";
 				byte[] databytes = ibe160C.Pb.Dy((string)this.fieldValues.T(i));
-				YA data = new YA(headers, 0, databytes);
+				MimePart data = new MimePart(headers, 0, databytes);
 				multipartForm.KU().K(data);
 			}
 			// The name and value lists are cleared before reuse, so the fields built before the
@@ -800,7 +800,7 @@ namespace ibe160C
 			string dataFile = this.J.y();
 			string headers2 = "Content-Disposition: form-data; name=\"input-data\"; filename=\"" + ((dataFile.Length > 0) ? dataFile : "edi.dat") + "\"\r\n" + this.pgpMime.S();
 			byte[] databytes2 = this.pgpMime.l();
-			YA data2 = new YA(headers2, 0, databytes2);
+			MimePart data2 = new MimePart(headers2, 0, databytes2);
 			multipartForm.KU().K(data2);
 			// The receipt security field and any extra fields are added after the input-data part,
 			// so in the form they always follow the payload.
@@ -817,7 +817,7 @@ namespace ibe160C
 			for (int i = 0; i < num; i++) {
 				string headers = "Content-Disposition: form-data; name=\"" + ((string)this.fieldNames.T(i)) + "\"\r\n";
 				byte[] databytes = ibe160C.Pb.Dy((string)this.fieldValues.T(i));
-				YA data = new YA(headers, 0, databytes);
+				MimePart data = new MimePart(headers, 0, databytes);
 				multipartForm.KU().K(data);
 			}
 			multipartForm.l();
@@ -848,11 +848,11 @@ namespace ibe160C
 			// so a failed check leaves no partial request behind.
 			if (this.O.Equals(""))
 			{
-				throw new PA(651, "You must set DataFrom before posting.");
+				throw new EdiEngineException(651, "You must set DataFrom before posting.");
 			}
 			if (this.U.Equals(""))
 			{
-				throw new PA(651, "You must set DataTo before posting.");
+				throw new EdiEngineException(651, "You must set DataTo before posting.");
 			}
 			// The data is read from a stream or file only when no bytes are set yet, so bytes
 			// already supplied take priority over both sources.
@@ -862,7 +862,7 @@ namespace ibe160C
 			}
 			if (this.J.K().Length == 0)
 			{
-				throw new PA(651, "You must set GISBData before posting.");
+				throw new EdiEngineException(651, "You must set GISBData before posting.");
 			}
 			if (this.d(LogPayload))
 			{
@@ -919,33 +919,33 @@ namespace ibe160C
 			// type.
 			if (this.contentTypeInReceiptPayload)
 			{
-				Pf pf = new Pf(this.czm);
+				ByteBuffer pf = new ByteBuffer(this.czm);
 				int num = pf.KK(um.Y);
                 while (num > 0)
 				{
 					string text = pf.T(0, num);
-					string obj = wz.P(text).ToLower();
+					string obj = MimeHeaders.P(text).ToLower();
 					if (obj.Equals("content-type"))
 					{
-						string gs = wz.T(wz.C(text));
-						CI ci = new CI();
-						wz.F(ci, this.s);
-						Yh af;
-						if ((af = wz.P(ci, "content-type")) != null)
+						string gs = MimeHeaders.T(MimeHeaders.C(text));
+						EngineArrayList ci = new EngineArrayList();
+						MimeHeaders.F(ci, this.s);
+						HeaderField af;
+						if ((af = MimeHeaders.P(ci, "content-type")) != null)
 						{
 							af.w(gs);
 						}
 						else
 						{
-							ci.Add(new Yh(obj, gs));
+							ci.Add(new HeaderField(obj, gs));
 						}
-						this.s = wz.G(ci);
+						this.s = MimeHeaders.G(ci);
 						this.czm = pf.Kj(num + um.Y.Length);
 						// Only the first Content-Type line is used; the scan stops there, and a
 						// body with no such line keeps its original bytes.
 						break;
 					}
-					pf = new Pf(pf.Kj(num + um.Y.Length));
+					pf = new ByteBuffer(pf.Kj(num + um.Y.Length));
 					num = pf.KK(um.Y);
 				}
 			}
@@ -959,7 +959,7 @@ namespace ibe160C
                 if (gs2.IndexOf("pgp-signature") == -1)
 				{
 					string message = "The receipt was signed with a protocol other than PGP.";
-					throw new PA(733, message);
+					throw new EdiEngineException(733, message);
 				}
 				this.a = "application/pgp-signature";
 				this.pgpMime.w(this.czm);
@@ -972,7 +972,7 @@ namespace ibe160C
 					}
 					if ((this.pgpMime.QF() == false))
 					{
-						throw new PA(732, "The signature could not be validated.");
+						throw new EdiEngineException(732, "The signature could not be validated.");
 					}
 				}
 				finally
@@ -991,13 +991,13 @@ namespace ibe160C
 			}
 			else if ((!this.M.Equals("") && !this.H.Equals("")))
             {
-				throw new PA(0, "A signed receipt was requested, but not provided.");
+				throw new EdiEngineException(0, "A signed receipt was requested, but not provided.");
             }
 
             // The parameters are read from the receipt body before the headers are prepended to
             // it, so after this step czm holds the header text followed by the body.
             string gs3 = ibe160C.Pb.Dj(this.czm);
-			byte[] array = new Pf().d(ibe160C.Pb.Dy(text2)).d(this.czm).S();
+			byte[] array = new ByteBuffer().d(ibe160C.Pb.Dy(text2)).d(this.czm).S();
 			this.czm = array;
 
 			this.W = this.GetParameter(gs3, "request-status");
@@ -1007,7 +1007,7 @@ namespace ibe160C
 			// verified.
 			if (!this.W.ToLower().Equals("ok"))
 			{
-				throw new PA(662, "Bad request status reported by server: " + this.W);
+				throw new EdiEngineException(662, "Bad request status reported by server: " + this.W);
 			}
         }
 
@@ -1026,7 +1026,7 @@ namespace ibe160C
 				}
 				try
 				{
-                    ((Cb) this).y(this.GetURL());
+                    ((HttpClientBase) this).y(this.GetURL());
 				}
 				finally
 				{
@@ -1050,7 +1050,7 @@ namespace ibe160C
 				this.wY();
 				this.LogSuccess();
 			}
-			catch (PA ex) { 
+			catch (EdiEngineException ex) { 
                 this.czz += "[GISBSender] ERROR: " + ex.w() + "\r\n";
 				if (this.d(LogStatus))
 				{
@@ -1070,10 +1070,10 @@ namespace ibe160C
         private void PostToFile(string fileName)
 		{
 			this.wa();
-            KE writer = null;
+            FileOutputStream writer = null;
 			try
 			{
-				writer = new KE(new OE(fileName));
+				writer = new FileOutputStream(new FilePath(fileName));
 				if (this.includeHeaders)
 				{
 					writer.cz(base.n("POST"));
@@ -1087,18 +1087,18 @@ namespace ibe160C
 			}
 			catch (Exception ex)
 			{
-				this.czz += "[GISBSender] ERROR: " + PA.G(ex) + "\r\n";
+				this.czz += "[GISBSender] ERROR: " + EdiEngineException.G(ex) + "\r\n";
 				if (this.d(LogStatus))
 				{
-					this.czp.e(".log", "\r\n\r\nFAILURE: " + PA.G(ex) + "\r\n");
+					this.czp.e(".log", "\r\n\r\nFAILURE: " + EdiEngineException.G(ex) + "\r\n");
 				}
 				if (this.d(LogErrors))
 				{
-					this.czp.e(".err", "FAILURE: " + PA.G(ex) + "\r\n");
+					this.czp.e(".err", "FAILURE: " + EdiEngineException.G(ex) + "\r\n");
 				}
 				// Any write failure is reported as code 1224; the writer is still closed in
 				// finally and errors while closing are ignored.
-				throw new PA(1224, PA.G(ex));
+				throw new EdiEngineException(1224, EdiEngineException.G(ex));
 			}
 			finally
 			{
@@ -1117,11 +1117,11 @@ namespace ibe160C
 
         private void LoadReceiptFile(string fileName)
 		{
-            Cl bytesReader = null;
-			Pf bytesArrayList = new Pf();
+            EngineStream bytesReader = null;
+			ByteBuffer bytesArrayList = new ByteBuffer();
 			try
 			{
-				bytesReader = new Kl(fileName);
+				bytesReader = new FileInputStream(fileName);
 				byte[] buffer = new byte[4096];
 				int num = bytesReader.ca(buffer);
 				while (num > 0)
@@ -1130,13 +1130,13 @@ namespace ibe160C
 					num = bytesReader.ca(buffer);
 				}
 			}
-			catch (PA ex)
+			catch (EdiEngineException ex)
 			{
                 throw ex;
 			}
 			catch (Exception ex)
 			{
-				throw new PA(305, "Failed to process Receipt file (" + PA.G(ex) + ").");
+				throw new EdiEngineException(305, "Failed to process Receipt file (" + EdiEngineException.G(ex) + ").");
 			}
 			finally 
             {
@@ -1162,7 +1162,7 @@ namespace ibe160C
 			}
 			else
 			{
-				throw new PA(305, "Can not find headers separator(CRLFCRLF) of Receipt file.");
+				throw new EdiEngineException(305, "Can not find headers separator(CRLFCRLF) of Receipt file.");
 			}
         }
 
@@ -1232,11 +1232,11 @@ namespace ibe160C
 
 		private bool extractResponse = false;
 
-		private CI otherFields = new CI();
+		private EngineArrayList otherFields = new EngineArrayList();
 
-		private CI otherHeaderNames = new CI();
+		private EngineArrayList otherHeaderNames = new EngineArrayList();
 
-		private CI otherHeaderValues = new CI();
+		private EngineArrayList otherHeaderValues = new EngineArrayList();
 
 		public string L = "";
 
@@ -1254,13 +1254,13 @@ namespace ibe160C
 
 		private string messageHeaders = "";
 
-		private Pf requestCapture = null;
+		private ByteBuffer requestCapture = null;
 
-        private Pf responseCapture = null;
+        private ByteBuffer responseCapture = null;
 
-		private CI fieldNames = null;
+		private EngineArrayList fieldNames = null;
 
-		private CI fieldValues = null;
+		private EngineArrayList fieldValues = null;
 
 		protected internal byte[] dai = null;
 

@@ -5,7 +5,7 @@ namespace ibe160C
 	internal sealed class ICf : ICA 
 	{
 		private int recordType = 1; // record type specification
-		private CI nodeList = new CI();
+		private EngineArrayList nodeList = new EngineArrayList();
 		
 		public ICf() 
 		{
@@ -26,7 +26,7 @@ namespace ibe160C
 		}
 
 		//Readonly property.
-		public CI j() 
+		public EngineArrayList j() 
 		{
 			return nodeList;
 		}
@@ -37,9 +37,9 @@ namespace ibe160C
 			if (nodeList.j() > 0) 
 			{ //first node in list is the child of this group
 				Object child = nodeList.T(0);
-				if (child is ICC) 
+				if (child is SegmentContainer) 
 				{
-					((ICC) child).P(true);
+					((SegmentContainer) child).P(true);
 					if ((this.b().Length == 0))
 						d(((ICA) child).b()); //so we can locate this parent from within the GetComments method
 				}

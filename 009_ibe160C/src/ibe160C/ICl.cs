@@ -23,11 +23,11 @@ namespace ibe160C
         {
             // Streams opened here from a file name are closed after parsing; streams passed in by
             // the caller are left open.
-            TextReader tr = new StreamReader((Stream)(Cl) new Kl(fileName));
+            TextReader tr = new StreamReader((Stream)(EngineStream) new FileInputStream(fileName));
 		    return (validate(tr, true));
         }
         
-		public ICb y(Cl sourceFileStream) 
+		public ICb y(EngineStream sourceFileStream) 
 		{
 			TextReader tr = new StreamReader((Stream) sourceFileStream);
 			return (validate(tr, false));
@@ -61,13 +61,13 @@ namespace ibe160C
 					}
 				}
 			}
-			catch (PA) 
+			catch (EdiEngineException) 
 			{
 				throw;
 			}
 			catch (System.Exception e) 
 			{
-				throw new PA(1000, "Error while parsing SEF file at line " + lineNum + ": " + PA.G(e));
+				throw new EdiEngineException(1000, "Error while parsing SEF file at line " + lineNum + ": " + EdiEngineException.G(e));
 			}
 			finally 
 			{
@@ -129,7 +129,7 @@ namespace ibe160C
 						
 		private void checkRule(string srule, int lineNum)
 		{
-			ICw rule = new ICw(srule, lineNum);
+			EdiStringTokenizer rule = new EdiStringTokenizer(srule, lineNum);
 
 			if (this.section == 0) 
 			{ // INI

@@ -7,52 +7,52 @@ currentSet = null;
 currentSegment = null;
 currentComposite = null;
 }
-public ICx[] C(string source) {
+public EdifactMessageDescriptor[] C(string source) {
 ICb schema;
 try {
 var loader = new ICl();
 schema = loader.G(source);
 } catch (System.IO.IOException e) {
-throw new PA(e);
+throw new EdiEngineException(e);
 }
 return T(schema);
 }
-public ICx[] F(Cl source) {
+public EdifactMessageDescriptor[] F(EngineStream source) {
 ICb schema = null;
 try {
 var loader = new ICl();
 schema = loader.y(source);
 } catch (System.IO.IOException e) {
-throw new PA(e);
+throw new EdiEngineException(e);
 }
 return T(schema);
 }
-public ICx[] T(ICb schema) {
+public EdifactMessageDescriptor[] T(ICb schema) {
 Hashtable sets = schema.Vs();
 // The result is sized from the set count and filled in enumeration order. An empty schema is an
 // error.
-ICx[] result = new ICx[wx.l(sets)];
+EdifactMessageDescriptor[] result = new EdifactMessageDescriptor[wx.l(sets)];
 usedNames.Clear();
 int index = 0;
 IEnumerator keys = wx.A(sets);
 while (keys.MoveNext() == true) {
 string name = (string) keys.Current;
-ICn set = (ICn) wx.M(sets, name);
+EdiLoop set = (EdiLoop) wx.M(sets, name);
 result[index++] = BuildSchema(set, schema);
 }
-if (result.Length == 0) throw new PA(1044, "Error while reading schema file.");
+if (result.Length == 0) throw new EdiEngineException(1044, "Error while reading schema file.");
 return result;
 }
 private Hashtable usedNames = new Hashtable();
-private ICx BuildSchema(ICn set, ICb schema) {
+private EdifactMessageDescriptor BuildSchema(EdiLoop set, ICb schema) {
 int index;
 string name;
-CI items;
+EngineArrayList items;
 object item;
 // Generated names stay unique only within one set, so the name table restarts per set.
 usedNames.Clear();
 currentSet = set;
-ICx result = new ICx();
+EdifactMessageDescriptor result = new EdifactMessageDescriptor();
 result.m(this.GetStandardName(schema.pa()));
 result.w(set.o());
 result.o(schema.pz());
@@ -63,8 +63,8 @@ for (index = 0; index < items.j(); ++index) {
 item = items.T(index);
 if (item is ICf) {
 result.QD(CreateLoop((ICf) item, schema));
-} else if (item is ICC) {
-result.QD(CreateSegment((ICC) item, schema));
+} else if (item is SegmentContainer) {
+result.QD(CreateSegment((SegmentContainer) item, schema));
 }
 }
 return (result);
@@ -75,13 +75,13 @@ object item;
 IJq loop = new IJq();
 loop.QN(loopRef.w());
 loop.QY(1);
-CI items = loopRef.j();
+EngineArrayList items = loopRef.j();
 for (index = 0; index < items.j(); ++index) {
 item = items.T(index);
 if (item is ICf) {
 loop.QD(CreateLoop((ICf) item, schema));
-} else if (item is ICC) {
-loop.QD(CreateSegment((ICC) item, schema));
+} else if (item is SegmentContainer) {
+loop.QD(CreateSegment((SegmentContainer) item, schema));
 }
 // A loop takes its required flag and bounds from its first child.
 if (index == 0) {
@@ -94,15 +94,15 @@ loop.QB(first.K());
 loop.QI(Iul.e(usedNames, loop.ps() + "Loop", true));
 return (loop);
 }
-private IlP CreateSegment(ICC segmentRef, ICb schema) {
+private IlP CreateSegment(SegmentContainer segmentRef, ICb schema) {
 int index;
-CI usages;
+EngineArrayList usages;
 IvA element;
 this.currentSegment = segmentRef;
-ICP segment = new ICP();
+EdifactSegment segment = new EdifactSegment();
 segment.F(((ICA) segmentRef).b());
 segment.QI(Iul.e(usedNames, ((ICA) segmentRef).b(), false));
-ICJ definition = schema.S(((ICA) segmentRef).b());
+EdiContainer definition = schema.S(((ICA) segmentRef).b());
 if (definition == null) {
 throw Iul.wj("Could not find segment " + ((ICA) segmentRef).b());
 }
@@ -111,7 +111,7 @@ segment.QN(segmentRef.P());
 segment.QB(HasDotRequirement(segmentRef));
 segment.Qf(segmentRef.A());
 usages = GetUsageList(definition.K(), segmentRef.C());
-CI components = definition.U();
+EngineArrayList components = definition.U();
 for (index = 0; index < components.j(); ++index) {
 IJz component = (IJz) components.T(index);
 IJd elementDefinition = schema.n(component.C());
@@ -123,15 +123,15 @@ element = this.CreateElement(Iul.e(segment.ps(), index + 1), elementDefinition, 
 ApplyUsage(element, component, usages, index, schema);
 segment.d(element);
 }
-CI rules = definition.F();
+EngineArrayList rules = definition.F();
 for (index = 0; index < rules.j(); ++index) {
-ICY rule = (ICY) rules.T(index);
+EdiQualifier rule = (EdiQualifier) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, segment.ps());
 segment.m(condition);
 }
 return (segment);
 }
-private void ApplyUsage(IvA element, IJz component, CI usages, int index, ICb schema) {
+private void ApplyUsage(IvA element, IJz component, EngineArrayList usages, int index, ICb schema) {
 if (index >= usages.j()) {
 return;
 }
@@ -174,7 +174,7 @@ if (component == null) {
 return;
 }
 IJS definition = schema.H(component.C());
-CI usages = GetUsageList(definition.F(), usageIndex);
+EngineArrayList usages = GetUsageList(definition.F(), usageIndex);
 if (usages != null) {
 for (int index = 0; index < composite.b(); ++index) {
 ApplyUsage((IJO) composite.w(index), null, usages, index, schema);
@@ -182,7 +182,7 @@ ApplyUsage((IJO) composite.w(index), null, usages, index, schema);
 }
 }
 private void SelectCodeSet(IJO element, IJz component, IJK codes) {
-CI codeSets = codes.v();
+EngineArrayList codeSets = codes.v();
 if (codeSets.j() == 0) {
 return;
 }
@@ -205,7 +205,7 @@ return;
 }
 }
 }
-private CI GetUsageList(CI lists, int index) {
+private EngineArrayList GetUsageList(EngineArrayList lists, int index) {
 // The usage index is 1-based. An out-of-range or empty entry yields the shared empty list, which
 // must not be modified.
 if (index > 0 && lists.j() >= index) {
@@ -216,7 +216,7 @@ return ICE.H(text);
 }
 return emptyUsages;
 }
-private IJP CreateRule(ICY rule, ICb schema, string prefix) {
+private IJP CreateRule(EdiQualifier rule, ICb schema, string prefix) {
 IJP condition = new IJP();
 condition.A(MapRuleType(rule.P()));
 for (int index = 0; index < rule.l(); ++index) {
@@ -283,14 +283,14 @@ Ivf composite = new Ivf();
 composite.b(component.C());
 composite.y(component.F());
 composite.S(G(component, definition) ? 1 : 0);
-CI parts = definition.x();
+EngineArrayList parts = definition.x();
 for (index = 0; index < parts.j(); ++index) {
 IJz part = (IJz) parts.T(index);
 composite.m((IJO) this.CreateElement(Iul.e(composite.K(), index + 1), schema.n(part.C()), part, schema));
 }
-CI rules = definition.S();
+EngineArrayList rules = definition.S();
 for (index = 0; index < rules.j(); ++index) {
-ICY rule = (ICY) rules.T(index);
+EdiQualifier rule = (EdiQualifier) rules.T(index);
 IJP condition = this.CreateRule(rule, schema, component.C());
 composite.o(condition);
 }
@@ -307,13 +307,13 @@ default:
 return "Unknown";
 }
 }
-private static bool HasDotRequirement(ICC segmentRef) {
+private static bool HasDotRequirement(SegmentContainer segmentRef) {
 char requirement;
 requirement = segmentRef.T();
 if (requirement == '.') return (true);
 return (false);
 }
-public static bool H(ICC segmentRef, ICJ definition) {
+public static bool H(SegmentContainer segmentRef, EdiContainer definition) {
 char requirement;
 char designator;
 requirement = segmentRef.T();
@@ -351,10 +351,10 @@ return (true);
 }
 return (false);
 }
-private ICn currentSet;
-private ICC currentSegment;
+private EdiLoop currentSet;
+private SegmentContainer currentSegment;
 private IJz currentComposite;
-private static CI emptyUsages = new CI();
+private static EngineArrayList emptyUsages = new EngineArrayList();
 }
 #endregion ICu
 }

@@ -16,7 +16,7 @@ namespace ibe160C {
 		private String			partnerName = "";
 		private bool			createFolders = true;
 		private Hashtable		settings = new Hashtable();
-		qg 			 			parser = null;
+		XmlDocumentReader 			 			parser = null;
 		IJI					owner = null;
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace ibe160C {
 				owner = (IJI)host;
 			}
 			
-			parser = new qg(this, config);
+			parser = new XmlDocumentReader(this, config);
             this.PE();
 		}		
 		
@@ -39,12 +39,12 @@ namespace ibe160C {
 		/// </summary>
 		public static string x(string name) {
 			int i;
-			ww encoder = new ww(null, new Object());
+			DataCodec encoder = new DataCodec(null, new Object());
 			encoder.m(Pb.Dy(name));
 			encoder.C(3);
 			encoder.KX(2);
 			String encoded = Pb.Dj(encoder.T());
-			KI result = new KI();
+			TextBuilder result = new TextBuilder();
 			for (i = 0; i < encoded.Length; i++) {
 				char ch = encoded[i];
 				if (ch == '*') {
@@ -68,18 +68,18 @@ namespace ibe160C {
 		/// whether the store names an existing file and whether a password is given: file with
 		/// password 2, other with password 3, file without password 8, other without password 9.
 		/// </summary>
-		private nq MakeCert(String storeType, String store, String password, String subject) {
+		private CertificateObject MakeCert(String storeType, String store, String password, String subject) {
 			if (store == null) {
 				return null;
 			} else {
 				int type = 0;
 				
 				if (storeType == null) {
-					OE file = new OE(store);
+					FilePath file = new FilePath(store);
 					// A store that is neither an existing file nor a directory is tried again
 					// relative to the data directory.
 					if (!file.v() && !file.wf()) {
-						file = new OE(dataDir + OE.wu() + store);
+						file = new FilePath(dataDir + FilePath.wu() + store);
 						if (file.v()) {
 							store = file.ww();
 						}
@@ -111,7 +111,7 @@ namespace ibe160C {
 					subject = "*";
 				}
 				
-				return new nq(type, store, password, subject);
+				return new CertificateObject(type, store, password, subject);
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace ibe160C {
 		/// For example, a folder "A B" is fed to the decoder as "A%20B".
 		/// </summary>
 		private String DecodeName(string folder) {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 
 			for (int i = 0; i < folder.Length; i++) {
 				char ch = folder[i];
@@ -134,7 +134,7 @@ namespace ibe160C {
 				}
 			}
 			
-			ww decoder = new ww(null, this);
+			DataCodec decoder = new DataCodec(null, this);
 			decoder.F(Pb.Dy(builder.H()));
 			decoder.C(3);
 			decoder.KX(1);
@@ -151,7 +151,7 @@ namespace ibe160C {
 			if (text == null) {
 				return null;
 			} else {
-				KI builder = new KI(text.Length);
+				TextBuilder builder = new TextBuilder(text.Length);
 				for (int i = 0; i < text.Length; i++) {
                     char ch = text[i];
                     if (ch > 127) {
@@ -190,14 +190,14 @@ namespace ibe160C {
 		/// stops at the first child that fails and returns false, which leaves the tree partly
 		/// deleted.
 		/// </summary>
-		private bool DeleteTree(OE file) {
+		private bool DeleteTree(FilePath file) {
 			if (file.wP()) {
 				String[] entries = file.wE();
 				for (int i = 0; i < entries.Length; i++) {
 					bool deleted = false;
 					
 					try {
-						deleted = this.DeleteTree(new OE(file.ww(), entries[i]));
+						deleted = this.DeleteTree(new FilePath(file.ww(), entries[i]));
 					}
 					catch (System.Exception) {
 					}
@@ -255,15 +255,15 @@ namespace ibe160C {
 					partnerName = parser.ox();
 				} else {
 					String message = "Invalid aggregate, the root element should either be MyInfo or PartnerInfo.";
-					throw new PA(607, message);
+					throw new EdiEngineException(607, message);
 				}
 			}
 			
 			parser.QD("/" + root);
-			CI children = parser.oo();
+			EngineArrayList children = parser.oo();
 			count = children.j();
 			for (int index = 0; index < count; index++) {
-				qO child = (qO)children.q(index);
+				XmlElementNode child = (XmlElementNode)children.q(index);
 				String key = child.j();
 				String text = child.QX();
 				// DataDir is not kept as a setting. It goes through j, so a directory that cannot
@@ -280,13 +280,13 @@ namespace ibe160C {
 			try {
 				// The self profile is kept in me.cfg directly under the data directory. A missing
 				// file leaves the settings empty without an error.
-				OE file = new OE(dataDir + OE.o() + "me.cfg");
+				FilePath file = new FilePath(dataDir + FilePath.o() + "me.cfg");
 				if (file.v()) {
 					this.LoadProfile(file.ww(), "MyInfo", true);
 				}
 			} catch (System.Exception ex) {
-				String message = "Cannot load self profile: " + PA.G(ex);
-				throw new PA(604, message);
+				String message = "Cannot load self profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(604, message);
 			}
 		}
 		
@@ -294,8 +294,8 @@ namespace ibe160C {
 		/// Settings with null or empty values are left out. Keys are
 		/// written without escaping, so each key must already be a valid element name.
 		/// </summary>
-		private KI BuildProfile (string root, bool withDataDir) {
-			KI builder = new KI();
+		private TextBuilder BuildProfile (string root, bool withDataDir) {
+			TextBuilder builder = new TextBuilder();
 
 			builder.hg("<" + XmlEncode(root) + ">\n");
 			
@@ -311,7 +311,7 @@ namespace ibe160C {
 			if (withDataDir) {
 				String dir = "";
 				try {
-					OE folder = new OE(dataDir);
+					FilePath folder = new FilePath(dataDir);
 					if (folder.wP()) {
 						dir = folder.ww();
 					}
@@ -328,16 +328,16 @@ namespace ibe160C {
 		}
 
 		private void SaveSelf () {
-			KI xml = BuildProfile ("MyInfo", false);
+			TextBuilder xml = BuildProfile ("MyInfo", false);
 			byte[] data = Pb.Dy(xml.H());
-			String path = dataDir + OE.o() + "me.cfg";
-			KE stream = null;
+			String path = dataDir + FilePath.o() + "me.cfg";
+			FileOutputStream stream = null;
 			try {
-				stream = new KE(path, false);
+				stream = new FileOutputStream(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
-				String message = "Cannot save self profile: " + PA.G(ex);
-				throw new PA(603, message);
+				String message = "Cannot save self profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(603, message);
 			}
             finally
             {
@@ -362,10 +362,10 @@ namespace ibe160C {
 		/// </summary>
 		private void OpenProfile (String name, bool notify) {
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (name == null || name.Equals("")) {
-				throw new PA(606, "Partner name not specified.");
+				throw new EdiEngineException(606, "Partner name not specified.");
 			}
 			// Settings are replaced before the load, so keys from the previously open profile
 			// cannot leak into this one.
@@ -390,23 +390,23 @@ namespace ibe160C {
 		private void LoadPartner(string name, bool notify) {
 			try {
 				string[] directory = new string[1];
-				directory[0] = dataDir + OE.o() + x(name);
+				directory[0] = dataDir + FilePath.o() + x(name);
 				
 				if (notify && owner != null) {
 					owner.FirePartnerDirectory(name, directory);
 				}
 				
 				String path = directory[0];
-				OE file = new OE(path + OE.o() + "partner.cfg");
+				FilePath file = new FilePath(path + FilePath.o() + "partner.cfg");
 				if (file.v()) {
 					this.LoadProfile(file.ww(), "PartnerInfo", true);
 				} else {
 					string message = "No such partner. [" + name + "] Directory expected [" + x(name) + "]";
-					throw new PA(606, message);
+					throw new EdiEngineException(606, message);
 				}
 			} catch (System.Exception ex) {
-				string message = "Cannot load partner profile. " + PA.G(ex);
-				throw new PA(606, message);
+				string message = "Cannot load partner profile. " + EdiEngineException.G(ex);
+				throw new EdiEngineException(606, message);
 			}
 		}
 
@@ -417,7 +417,7 @@ namespace ibe160C {
 		/// </summary>
 		private void SavePartner(string name) {
 			String folder = x(name);
-			OE dir = new OE(dataDir + OE.o() + folder);
+			FilePath dir = new FilePath(dataDir + FilePath.o() + folder);
 			wx.M(settings, "Organization", name);
 			if (wx.M(settings, "RequestMDNSigned") == null) {
 				wx.M(settings, "RequestMDNSigned", "true");
@@ -457,7 +457,7 @@ namespace ibe160C {
                 if (!dir.wc())
                 {
                     System.String error = "Cannot save partner profile: cannot create the partner directory.";
-                    throw new PA(605, error);
+                    throw new EdiEngineException(605, error);
                 }
 				
                 // Create the folder structure of the new partner
@@ -466,42 +466,42 @@ namespace ibe160C {
 					// created keeps only the result of the last attempted creation. A failure in
 					// an earlier folder is hidden when a later creation succeeds.
 					bool created = true;
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Incoming");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Incoming");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Logs");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Logs");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Outgoing");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Outgoing");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Pending");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Pending");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "PendingInfo");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "PendingInfo");
                     if (!dir.v())
                         created = dir.wc();
-                    dir = new OE(dataDir + OE.o() + folder + OE.o() + "Sent");
+                    dir = new FilePath(dataDir + FilePath.o() + folder + FilePath.o() + "Sent");
                     if (!dir.v())
                         created = dir.wc();
                     if (!created)
                     {
                         System.String error = "Could not create partner directory structure.";
-                        throw new PA(605, error);
+                        throw new EdiEngineException(605, error);
                     }
 				}
 			}
 			
-			KI xml = BuildProfile("PartnerInfo", false);
+			TextBuilder xml = BuildProfile("PartnerInfo", false);
 			byte[] data = Pb.Dy(xml.H());
-			String path = dataDir+OE.o()+folder+OE.o()+"partner.cfg";
-			KE stream = null;
+			String path = dataDir+FilePath.o()+folder+FilePath.o()+"partner.cfg";
+			FileOutputStream stream = null;
 			try {
-				stream = new KE(path, false);
+				stream = new FileOutputStream(path, false);
 				stream.Q(data, 0, data.Length);
 			} catch (System.Exception ex) {
-				String message = "Cannot save partner profile: " + PA.G(ex);
-				throw new PA(605, message);
+				String message = "Cannot save partner profile: " + EdiEngineException.G(ex);
+				throw new EdiEngineException(605, message);
 			}
             finally
             {
@@ -525,14 +525,14 @@ namespace ibe160C {
 		private void RemovePartner(string name) {
 			settings = new Hashtable();
 			try {
-				String path = dataDir+OE.o()+x(name)+OE.o()+"partner.cfg";
-				OE file = new OE(path);
+				String path = dataDir+FilePath.o()+x(name)+FilePath.o()+"partner.cfg";
+				FilePath file = new FilePath(path);
 				if (file.v())
 				{
-					this.DeleteTree(new OE(dataDir + OE.o() + x(name)));
+					this.DeleteTree(new FilePath(dataDir + FilePath.o() + x(name)));
 				}
 			} catch (System.Exception) {
-				throw new PA(606, "Cannot load partner profile: no such partner.");
+				throw new EdiEngineException(606, "Cannot load partner profile: no such partner.");
 			}
 		}
 		
@@ -556,12 +556,12 @@ namespace ibe160C {
 			} else {
 				string current = partnerName;
 				try {
-					OE dir = new OE(dataDir);
+					FilePath dir = new FilePath(dataDir);
 					if (dir.wP()) {
 						string[] entries = dir.wE();
 						for (int index = 0; index < entries.Length; index++) {
 							try {
-								OE entry = new OE(dir.ww(), entries[index]);
+								FilePath entry = new FilePath(dir.ww(), entries[index]);
 								if (entry.wP()) {
 									this.OpenProfile(this.DecodeName(entries[index]), false);
 									// This check drops folders whose stored Organization differs
@@ -593,14 +593,14 @@ namespace ibe160C {
 				dataDir = value;
 			} else {
 				try {
-					OE dir = new OE(value);
+					FilePath dir = new FilePath(value);
 					if (! dir.wP()) {
-						throw new PA(601, "Cannot access data directory.");
+						throw new EdiEngineException(601, "Cannot access data directory.");
 					} else {
 						dataDir = value;
 					}
 				} catch (System.Exception) {
-					throw new PA(601, "Cannot access data directory.");
+					throw new EdiEngineException(601, "Cannot access data directory.");
 				}
 			}
 		}
@@ -624,7 +624,7 @@ namespace ibe160C {
 		public string F() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Deleted");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Deleted");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -635,7 +635,7 @@ namespace ibe160C {
 		public string G() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Incoming");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Incoming");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -646,7 +646,7 @@ namespace ibe160C {
 		public string C() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Logs");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Logs");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -657,7 +657,7 @@ namespace ibe160C {
 		public string S() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Outgoing");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Outgoing");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -668,7 +668,7 @@ namespace ibe160C {
 		public string hr() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Pending");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Pending");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -679,7 +679,7 @@ namespace ibe160C {
 		public string hP() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"PendingInfo");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"PendingInfo");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -690,7 +690,7 @@ namespace ibe160C {
 		public string hx() {
 			try {
 				if (! (partnerName.Equals("") || partnerName.Equals("self"))) {
-					OE folder = new OE(dataDir+OE.o()+x(partnerName)+OE.o()+"Sent");
+					FilePath folder = new FilePath(dataDir+FilePath.o()+x(partnerName)+FilePath.o()+"Sent");
 					return folder.ww();
 				}
 			} catch (System.Exception) {
@@ -734,7 +734,7 @@ namespace ibe160C {
 			wx.M(settings, "Organization", value);
 		}
 
-		public nq hG() {
+		public CertificateObject hG() {
 			string storeType = (string)wx.M(settings, "EncryptionCertStoreType");
 			string subject = (string)wx.M(settings, "EncryptionCertSubject");
 			string store = (string)wx.M(settings, "EncryptionCert");
@@ -749,14 +749,14 @@ namespace ibe160C {
 		/// <summary>
 		/// The store type is saved as its integer text, so MakeCert can parse it back on load.
 		/// </summary>
-		public void Kv(nq cert) {
+		public void Kv(CertificateObject cert) {
 			wx.M(settings, "EncryptionCertStoreType", "" + cert.r());
 			wx.M(settings, "EncryptionCert", Pb.Dj(cert.T()));
 			wx.M(settings, "EncryptionCertPassword", cert.b());
 			wx.M(settings, "EncryptionCertSubject", cert.pT());
 		}
 
-		public nq hC() {
+		public CertificateObject hC() {
 			string storeType = (string)wx.M(settings, "SigningCertStoreType");
 			string subject = (string)wx.M(settings, "SigningCertSubject");
 			string store = (string)wx.M(settings, "SigningCert");
@@ -768,14 +768,14 @@ namespace ibe160C {
 			}
 		}
 		
-		public void Ks(nq cert) {
+		public void Ks(CertificateObject cert) {
 			wx.M(settings, "SigningCertStoreType", "" + cert.r());
 			wx.M(settings, "SigningCert", Pb.Dj(cert.T()));
 			wx.M(settings, "SigningCertPassword", cert.b());
 			wx.M(settings, "SigningCertSubject", cert.pT());
 		}
 		
-		public nq hS() {
+		public CertificateObject hS() {
 			string storeType = (string)wx.M(settings, "SSLCertStoreType");
 			string subject = (string)wx.M(settings, "SSLCertSubject");
 			string store = (string)wx.M(settings, "SSLCert");
@@ -786,7 +786,7 @@ namespace ibe160C {
 				return MakeCert(storeType, store, password, subject);
 			}
 		}
-		public void Km(nq cert) {
+		public void Km(CertificateObject cert) {
 			wx.M(settings, "SSLCertStoreType", "" + cert.r());
 			wx.M(settings, "SSLCert", Pb.Dj(cert.T()));
 			wx.M(settings, "SSLCertPassword", cert.b());
@@ -880,7 +880,7 @@ namespace ibe160C {
 		public new void Ky(string name) {
 			partnerName = name;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (Pb.fq(name, "self")) {
 				this.SaveSelf();
@@ -892,7 +892,7 @@ namespace ibe160C {
 		public new void Kt(string name) {
 			partnerName = "";
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			if (Pb.fq(name, "self")) {
 				this.ResetSelf();
@@ -908,16 +908,16 @@ namespace ibe160C {
 		public new string KI(string name) {
 			string current = partnerName;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
 			string xml = "";
 			try {
 				this.OpenProfile(name, true);
 				if (name.Equals("self")) {
-					KI builder = BuildProfile("MyInfo", true);
+					TextBuilder builder = BuildProfile("MyInfo", true);
 					xml = builder.H();
 				} else {
-					KI builder = BuildProfile("PartnerInfo", true);
+					TextBuilder builder = BuildProfile("PartnerInfo", true);
 					xml = builder.H();	
 				}
 			}
@@ -936,8 +936,8 @@ namespace ibe160C {
 		public new void Ka(String aggregate) {
 			try {
 				this.LoadProfile(aggregate, null, false);
-			} catch (PA ex) {
-				throw new PA(607, "Invalid aggregate: " + PA.G(ex));
+			} catch (EdiEngineException ex) {
+				throw new EdiEngineException(607, "Invalid aggregate: " + EdiEngineException.G(ex));
 			}
 		}
 		
@@ -948,16 +948,16 @@ namespace ibe160C {
 		public new void PV() {
 			String current = partnerName;
 			if (dataDir == null || dataDir.Length == 0) {
-				throw new PA(602, "This operation requires data directory to be set.");
+				throw new EdiEngineException(602, "This operation requires data directory to be set.");
 			}
-			OE dir = new OE(dataDir);
+			FilePath dir = new FilePath(dataDir);
 			try {
 				if (dir.wP()) {
 					String[] entries = dir.wE();
 					if (entries != null) {
 						for (int index = 0; index < entries.Length; index++) {
 							try {
-								OE entry = new OE(dir.ww(), entries[index]);
+								FilePath entry = new FilePath(dir.ww(), entries[index]);
 								if (entry.wP()) {
 									this.OpenProfile(this.DecodeName(entries[index]), false);
 									String organization = hF();
@@ -970,7 +970,7 @@ namespace ibe160C {
 						}
 					}
 				} else {
-					throw new PA(601, "Cannot access data directory.");
+					throw new EdiEngineException(601, "Cannot access data directory.");
 				}
 			} finally {
 				if (current != null && !current.Equals("")) {

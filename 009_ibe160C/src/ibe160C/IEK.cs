@@ -4,43 +4,43 @@ namespace ibe160C {
     using System.Security.Cryptography;
 
     internal sealed class IEK : um {
-        private nq signerCert;
-        private nq decryptionCert;
-        private nq signingCert;
+        private CertificateObject signerCert;
+        private CertificateObject decryptionCert;
+        private CertificateObject signingCert;
         private int state;
         private int logLevel = 1;
         private byte[] headerBytes = um.X;
-        private Pf rootSoap = new Pf();
+        private ByteBuffer rootSoap = new ByteBuffer();
         private string charset = "UTF-8";
         private IEm rootPart = null;
-        private CI attachments = new CI();
-        private Cl inputStream = null;
+        private EngineArrayList attachments = new EngineArrayList();
+        private EngineStream inputStream = null;
         private wl partReader = null;
-        private Cl outputStream = null;
-        private ut headers = new ut();
-        private ut startId = new ut();
-        private ut boundary = new ut();
-        private Pf headerPayload = new Pf();
-        private ut headerPayloadId = new ut();
+        private EngineStream outputStream = null;
+        private TextValue headers = new TextValue();
+        private TextValue startId = new TextValue();
+        private TextValue boundary = new TextValue();
+        private ByteBuffer headerPayload = new ByteBuffer();
+        private TextValue headerPayloadId = new TextValue();
         private bool encryptHeaderPayload = false;
         private bool signHeaderPayload = true;
         private bool transformHeaderPayload = false;
-        private Pf bodyPayload = new Pf();
+        private ByteBuffer bodyPayload = new ByteBuffer();
         private bool encryptBodyPayload = true;
         private bool transformBodyPayload = false;
-        private ut securityPath = new ut();
-        private ut usernameTokenPath = new ut();
-        private CI encryptedKeyIds = new CI();
-        private CI encryptedKeyPaths = new CI();
-        private CI decryptedKeys = new CI();
-        private CI debugKeyIds = new CI();
-        private CI debugKeys = new CI();
-        private CI tokenIds = new CI();
-        private CI tokenValueTypes = new CI();
-        private CI tokenValues = new CI();
-        private qg parser = null;
-        private qd writer = null;
-        private ut actor = new ut();
+        private TextValue securityPath = new TextValue();
+        private TextValue usernameTokenPath = new TextValue();
+        private EngineArrayList encryptedKeyIds = new EngineArrayList();
+        private EngineArrayList encryptedKeyPaths = new EngineArrayList();
+        private EngineArrayList decryptedKeys = new EngineArrayList();
+        private EngineArrayList debugKeyIds = new EngineArrayList();
+        private EngineArrayList debugKeys = new EngineArrayList();
+        private EngineArrayList tokenIds = new EngineArrayList();
+        private EngineArrayList tokenValueTypes = new EngineArrayList();
+        private EngineArrayList tokenValues = new EngineArrayList();
+        private XmlDocumentReader parser = null;
+        private XmlDocumentWriter writer = null;
+        private TextValue actor = new TextValue();
         private int soapVersion = 2;
         private string soapPrefix = "soapenv";
         private string wssePrefix = "wsse";
@@ -52,7 +52,7 @@ namespace ibe160C {
         private string oaepParams = "";
         private string digestAlgorithm = "http://www.w3.org/2001/04/xmlenc#sha256";
         private string signatureAlgorithm = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
-        private ut tempPath = new ut();
+        private TextValue tempPath = new TextValue();
         private bool wasDecrypted = false;
         private bool signatureVerified = false;
         private string userName = "";
@@ -61,20 +61,20 @@ namespace ibe160C {
         private bool useUsernameToken = false;
         private int passwordType = 0;
         private bool useNonce = true;
-        private ut pendingData = new ut();
+        private TextValue pendingData = new TextValue();
         private string inclusivePrefixes = "";
         private int signingTokenFormat = 0;
         private int encryptionTokenFormat = 0;
         private bool useInclusivePrefixes = true;
         private bool normalizeIssuerSubject = false;
-        private CI headerElements = new CI();
+        private EngineArrayList headerElements = new EngineArrayList();
         private int partEncoding = 4;
-        private CI signerCACerts = new CI();
+        private EngineArrayList signerCACerts = new EngineArrayList();
         private bool verifySignerCertChain = false;
         private int timestampExpiry = 0;
         private string requiredElement = "";
         private bool skipCertFallback = false;
-        private CI recipientCerts = new CI();
+        private EngineArrayList recipientCerts = new EngineArrayList();
         private Ivd messageLog = null;
         private string logFilter = "all";
         private Ifr owner = null;
@@ -86,8 +86,8 @@ namespace ibe160C {
             if (p is Ifr) {
                 this.owner = (Ifr) p;
             }
-            this.parser = new qg(p, i);
-            this.writer = new qd(p, i);
+            this.parser = new XmlDocumentReader(p, i);
+            this.writer = new XmlDocumentWriter(p, i);
             this.writer.K ("");
             this.writer.x ("");
         }
@@ -100,7 +100,7 @@ namespace ibe160C {
             this.verifySignerCertChain = p;
         }
 
-        public void i(CI p) {
+        public void i(EngineArrayList p) {
             this.signerCACerts.Clear();
             this.signerCACerts.H (p);
         }
@@ -162,23 +162,23 @@ namespace ibe160C {
             this.encryptionTokenFormat = p;
         }
 
-        public nq pQ() {
+        public CertificateObject pQ() {
             return this.decryptionCert;
         }
 
-        public void d(nq p) {
+        public void d(CertificateObject p) {
             this.decryptionCert = p;
         }
 
-        public nq pp() {
+        public CertificateObject pp() {
             return this.signerCert;
         }
 
-        public void Z(nq p) {
+        public void Z(CertificateObject p) {
             this.signerCert = p;
         }
 
-        public void fx(CI p) {
+        public void fx(EngineArrayList p) {
             this.recipientCerts = p;
         }
 
@@ -251,11 +251,11 @@ namespace ibe160C {
             this.keyEncryptionAlgorithm = p;
         }
 
-        public void fB(Cl p) {
+        public void fB(EngineStream p) {
             this.inputStream = p;
         }
 
-        public void fc(Cl p) {
+        public void fc(EngineStream p) {
             this.outputStream = p;
         }
 
@@ -364,7 +364,7 @@ namespace ibe160C {
             return "";
         }
 
-        public CI pX() {
+        public EngineArrayList pX() {
             return this.attachments;
         }
 
@@ -439,7 +439,7 @@ namespace ibe160C {
             return this.rootSoap.K ();
         }
 
-        public CI pI() {
+        public EngineArrayList pI() {
             return this.attachments;
         }
 
@@ -460,14 +460,14 @@ namespace ibe160C {
                     this.Fail(1224, ex);
                 }
                 A(part, this.headerBytes, base.U);
-                ut contentType = new ut ();
+                TextValue contentType = new TextValue ();
                 part.Xk(contentType);
-                CI parameters = Ym.v(contentType.x());
+                EngineArrayList parameters = MimeHeaderParameter.v(contentType.x());
                 int i = 0;
                 while ((i < parameters.j())) {
-                    Ym parameter = ((Ym) (parameters.q(i)));
+                    MimeHeaderParameter parameter = ((MimeHeaderParameter) (parameters.q(i)));
                     if (parameter.b("start")) {
-                        this.startId.H (wz.T(parameter.S()));
+                        this.startId.H (MimeHeaders.T(parameter.S()));
                         if ((this.startId.l ("<") && this.startId.n (">"))) {
                             this.startId.v (1);
                             this.startId.qd((this.startId.w() - 1));
@@ -487,14 +487,14 @@ namespace ibe160C {
         }
 
         public void pY() {
-            Cl input = this.inputStream;
+            EngineStream input = this.inputStream;
             if ((this.Si("Incoming") == true)) {
                 input = new tu(input, this.messageLog, ".in", this.headers.x());
             }
             this.partReader = new wl(input, um.Y);
             wl reader = this.partReader;
             if ((this.headerBytes.Length == 0)) {
-                Pf firstLine = new Pf ();
+                ByteBuffer firstLine = new ByteBuffer ();
                 firstLine.P(reader.C ());
                 firstLine.d(um.acy);
                 this.headerBytes = firstLine.S();
@@ -568,7 +568,7 @@ namespace ibe160C {
             if ((Pb.Dp(this.soapPrefix) == false)) {
                 int i = 0;
                 while ((i < this.parser.oY().j())) {
-                    qK ns = ((qK) (this.parser.oY().T(i)));
+                    XmlNamespaceDeclaration ns = ((XmlNamespaceDeclaration) (this.parser.oY().T(i)));
                     if ((ns.S().Equals(this.soapPrefix) == true)) {
                         if ((ns.x().Equals("http://schemas.xmlsoap.org/soap/envelope/") == true)) {
                             this.soapVersion = 1;
@@ -609,12 +609,12 @@ namespace ibe160C {
                 else {
                     string path = "/Envelope/Header";
                     this.parser.QD(path);
-                    CI children = this.parser.oo();
+                    EngineArrayList children = this.parser.oo();
                     int securityCount = 0;
                     bool securityFound = false;
                     int i = 0;
                     while ((i < children.j())) {
-                        qO node = ((qO) (children.T(i)));
+                        XmlElementNode node = ((XmlElementNode) (children.T(i)));
                         if ((node.q("Security") == true)) {
                             foundSecurity = true;
                             securityCount = (securityCount + 1);
@@ -624,7 +624,7 @@ namespace ibe160C {
                                     string actorValue = null;
                                     int k = 0;
                                     while ((k < node.bbs.j())) {
-                                        qx attribute = ((qx) (node.bbs.T(k)));
+                                        XmlAttributeNode attribute = ((XmlAttributeNode) (node.bbs.T(k)));
                                         if ((attribute.l(roleAttribute) == true)) {
                                             actorValue = attribute.G();
                                             this.actor.H(actorValue);
@@ -649,7 +649,7 @@ namespace ibe160C {
                         else {
                             if ((this.transformHeaderPayload == true)) {
                                 string transformed = IEt.x(this.rootSoap.K(), this.parser.oJ(), "http://www.w3.org/2001/10/xml-exc-c14n#", "");
-                                qg payloadParser = new qg(null, new object());
+                                XmlDocumentReader payloadParser = new XmlDocumentReader(null, new object());
                                 payloadParser.Qr(true);
                                 payloadParser.Qe(transformed);
                                 payloadParser.QD("/Header/");
@@ -674,7 +674,7 @@ namespace ibe160C {
                 this.parser.QD("/Envelope/Body");
                 if( (this.transformBodyPayload == true)) {
                     string transformed = IEt.x(this.rootSoap.K(), this.parser.oJ(), "http://www.w3.org/2001/10/xml-exc-c14n#", "");
-                    qg payloadParser = new qg(null, new object());
+                    XmlDocumentReader payloadParser = new XmlDocumentReader(null, new object());
                     payloadParser.Qr(true);
                     payloadParser.Qe(transformed);
                     payloadParser.QD("/Body/");
@@ -686,7 +686,7 @@ namespace ibe160C {
             }
         }
 
-        public static bool b(IEm p,  wl i,  ut ie) {
+        public static bool b(IEm p,  wl i,  TextValue ie) {
             i.G(false);
             i.y(um.Y);
             i.G(true);
@@ -717,8 +717,8 @@ namespace ibe160C {
             return false;
         }
 
-        private nq GetSigningCert() {
-            nq p = this.VE();
+        private CertificateObject GetSigningCert() {
+            CertificateObject p = this.VE();
             if (((p == null) && (this.pV() == false))) {
                 p = this.pQ();
             }
@@ -732,17 +732,17 @@ namespace ibe160C {
             byte[] i = p.C();
             if ((((i.Length == 0) && (this.AllowsLeadingBlankLine() == true)))) {
                 i = p.C();
-                if ((((i.Length > 0) && (Pf.n(i, Pb.Dy("--")) == false)) && (Pf.n(i, um.acy) == false))) {
-                    Pf prefixed = new Pf (um.acy);
+                if ((((i.Length > 0) && (ByteBuffer.n(i, Pb.Dy("--")) == false)) && (ByteBuffer.n(i, um.acy) == false))) {
+                    ByteBuffer prefixed = new ByteBuffer (um.acy);
                     prefixed.d(i);
                     i = prefixed.S();
                 }
             }
-            if ((Pf.n(i, Pb.Dy("--")) == true)) {
+            if ((ByteBuffer.n(i, Pb.Dy("--")) == true)) {
                 return false;
             }
-            if ((Pf.n(i, um.acy) == true)) {
-                Pf headerData = new Pf ();
+            if ((ByteBuffer.n(i, um.acy) == true)) {
+                ByteBuffer headerData = new ByteBuffer ();
                 headerData.w(i, 2, (i.Length - 2));
                 headerData.d(um.acy);
                 this.headerBytes = headerData.S();
@@ -753,29 +753,29 @@ namespace ibe160C {
             return (this.headerBytes.Length > 0);
         }
 
-        public static bool A(IEm p, byte[] i, PI ie) {
+        public static bool A(IEm p, byte[] i, MimeHeaderCodec ie) {
             string text = ie.C(i);
-            CI fields = new CI ();
-            wz.F(fields, text);
+            EngineArrayList fields = new EngineArrayList ();
+            MimeHeaders.F(fields, text);
             int index = 0;
             while ((index < fields.j())) {
-                Yh field = ((Yh) (fields.q(index)));
+                HeaderField field = ((HeaderField) (fields.q(index)));
                 field.w(ie.H(field.C()));
                 index = (index + 1);
             }
-            YA headerList = new YA ();
+            MimePart headerList = new MimePart ();
             headerList.H(fields, true, false);
             p.Xm(headerList);
             return true;
         }
 
-        private void VerifySignature(qO p,  string i) {
-            qO canonicalization = IEt.C(p, "CanonicalizationMethod", "http://www.w3.org/2000/09/xmldsig#");
+        private void VerifySignature(XmlElementNode p,  string i) {
+            XmlElementNode canonicalization = IEt.C(p, "CanonicalizationMethod", "http://www.w3.org/2000/09/xmldsig#");
             string canonicalizationAlgorithm = IEt.r(canonicalization, "Algorithm");
             string signatureMethod = IEt.F(p, "SignatureMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
             string signatureValue = IEt.e(p, "SignatureValue", "http://www.w3.org/2000/09/xmldsig#");
             string prefixList = IEt.F(canonicalization, "InclusiveNamespaces", "http://www.w3.org/2001/10/xml-exc-c14n#", "PrefixList");
-            qO keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             bool noSignerCert = (this.pp() == null);
             this.NotifySignerInfo(keyInfo);
             string signedInfo = this.TransformSignedInfo(canonicalizationAlgorithm, prefixList, i, "", null);
@@ -788,11 +788,11 @@ namespace ibe160C {
             catch (Exception ex) {
                 this.Fail(1227, ex);
             }
-            qO envelope = this.parser.QJ("/Envelope");
-            CI references = IEt.x(p, "Reference", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode envelope = this.parser.QJ("/Envelope");
+            EngineArrayList references = IEt.x(p, "Reference", "http://www.w3.org/2000/09/xmldsig#");
             int index = 0;
             while ((index < references.j())) {
-                qO reference = ((qO) (references.T(index)));
+                XmlElementNode reference = ((XmlElementNode) (references.T(index)));
                 string uri = IEt.r(reference, "URI");
                 this.LogDebug(("Verify ref uri=" + uri));
                 string digestMethod = IEt.F(reference, "DigestMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
@@ -801,7 +801,7 @@ namespace ibe160C {
                 string refPrefixList = IEt.F(reference, "InclusiveNamespaces", "http://www.w3.org/2001/10/xml-exc-c14n#", "PrefixList");
                 IEm part = null;
                 string actualDigest = "";
-                ut rawDigest = new ut ();
+                TextValue rawDigest = new TextValue ();
                 if (uri.StartsWith("#")) {
                     string refId = Pb.fE(uri, 1);
                     actualDigest = this.DigestReference(this.rootSoap.K(), refId, transform,
@@ -817,7 +817,7 @@ namespace ibe160C {
                         string hashName = Pb.fE(digestMethod, (digestMethod.IndexOf('#') + 1));
                         part.XX(hashName);
                         part.Xb(transform);
-                        ut digestOut = new ut ();
+                        TextValue digestOut = new TextValue ();
                         try {
                             part.q(digestOut, false, rawDigest);
                         }
@@ -843,16 +843,16 @@ namespace ibe160C {
                     if ((part != null)) {
                         this.LogError(("Attachment Uri:" + uri));
                         this.LogError(("Attachment transform:" + part.m()));
-                        ut transformedHeaders = new ut ();
+                        TextValue transformedHeaders = new TextValue ();
                         part.o(transformedHeaders);
                         this.LogError(("Attachment transformed headers:" + transformedHeaders.x()));
                         this.LogError("Attachment transformed content:");
                         try {
-                            Pf content = new Pf ();
+                            ByteBuffer content = new ByteBuffer ();
                             this.LogErrorStream(part.U(false, content));
                         }
                         catch (IOException ex) {
-                            this.LogError(("Not able to read transformed content." + PA.G(ex)));
+                            this.LogError(("Not able to read transformed content." + EdiEngineException.G(ex)));
                         }
                     }
                     this.Fail(1229, ((((((("Digest verification failed for: " + uri) + ", Expected: ") + digestValue) + ", but was: ") + actualDigest))));
@@ -862,11 +862,11 @@ namespace ibe160C {
         }
 
         private void VerifySignerChain() {
-            CI p = new CI ();
+            EngineArrayList p = new EngineArrayList ();
             int i = 0;
             while ((i < this.signerCACerts.j())) {
                 string certText = ((string) (this.signerCACerts.T(i)));
-                nq cert = new nq(7, certText, "", "*");
+                CertificateObject cert = new CertificateObject(7, certText, "", "*");
                 p.Add (cert);
                 i = (i + 1);
             }
@@ -875,18 +875,18 @@ namespace ibe160C {
                 validator.K(p);
                 int code = validator.U(this.pp());
                 if ((code != 0)) {
-                    throw (new PA (code, ("The signature value is ok, but the signer cert chain is not trusted. Code: " + code)));
+                    throw (new EdiEngineException (code, ("The signature value is ok, but the signer cert chain is not trusted. Code: " + code)));
                 }
             }
         }
 
-        private string DecryptData(qO p) {
+        private string DecryptData(XmlElementNode p) {
             string dataId = IEt.r(p, "Id");
             string mimeType = IEt.r(p, "MimeType");
             string dataType = IEt.r(p, "Type");
             string algorithm = IEt.F(p, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#", "Algorithm");
             string keyId = "";
-            qO keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode keyInfo = IEt.C(p, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             if (keyInfo != null) {
                 keyId = IEt.F(keyInfo, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd", "URI");
                 if (Pb.Dp(keyId)) {
@@ -910,12 +910,12 @@ namespace ibe160C {
                     key = ((ur) (this.decryptedKeys.T(index)));
                     if ((key == null)) {
                         this.LogDebug(("Decrypting Key: " + keyId));
-                        qO encryptedKey = this.parser.QJ (this.encryptedKeyPaths.T(index).ToString());
-                        qO method = IEt.C(encryptedKey, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#");
+                        XmlElementNode encryptedKey = this.parser.QJ (this.encryptedKeyPaths.T(index).ToString());
+                        XmlElementNode method = IEt.C(encryptedKey, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#");
                         string keyAlgorithm = IEt.r(method, "Algorithm");
                         this.LogDebug(("Algorithm: " + keyAlgorithm));
                         string oaep = IEt.e(method, "OAEPparams", "http://www.w3.org/2001/04/xmlenc#");
-                        ut oaepValue = new ut ();
+                        TextValue oaepValue = new TextValue ();
                         if ((Pb.Dp(oaep) == false)) {
                             this.LogDebug(("OAEPparaams: " + oaep));
                             oaepValue.H(oaep);
@@ -931,7 +931,7 @@ namespace ibe160C {
                         }
                         string keyDigest = IEt.F(method, "DigestMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm");
                         this.LogDebug(("DigestMethod: " + keyDigest));
-                        qO cipherNode = IEt.C(encryptedKey, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
+                        XmlElementNode cipherNode = IEt.C(encryptedKey, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
                         string cipherText = IEt.e(cipherNode, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
                         this.LogDebug(("CipherValue: " + cipherText));
                         this.NotifyRecipientInfo(index, algorithm);
@@ -976,12 +976,12 @@ namespace ibe160C {
                             }
                             this.decryptedKeys.x (key, index);
                         }
-                        catch (PA ex) {
+                        catch (EdiEngineException ex) {
                             string issuer = IEt.e(encryptedKey, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                             string serial = IEt.e(encryptedKey, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");
                             string message = "Cannot decrypt key. This may indicate the incorrect certificate is specified.";
                             if( (Pb.Dp(issuer) == false) ) {
-                                nq cert = this.pQ();
+                                CertificateObject cert = this.pQ();
                                 if( (issuer.Equals(cert.pI()) == false) ) {
                                     message = (message + (" The required certificate\'s issuer is: \'" + (issuer + ("\' but the specified certificate\'s issuer is \'" + (cert.pI() + "\'.")))));
                                 }
@@ -1009,9 +1009,9 @@ namespace ibe160C {
                     this.Fail(1230, "Cannot find key for id: " + keyId);
                 }
             }
-            qO cipherData = IEt.C(p, "CipherData", "http://www.w3.org/2001/04/xmlenc#"
+            XmlElementNode cipherData = IEt.C(p, "CipherData", "http://www.w3.org/2001/04/xmlenc#"
                             );
-            qO cipherReference = IEt.C(cipherData, "CipherReference", "http://www.w3.org/2001/04/xmlenc#");
+            XmlElementNode cipherReference = IEt.C(cipherData, "CipherReference", "http://www.w3.org/2001/04/xmlenc#");
             string cipherValue = IEt.e(cipherData, "CipherValue", "http://www.w3.org/2001/04/xmlenc#");
             if( (cipherReference == null && Pb.Dp(cipherValue)) ) {
                 this.Fail(1231, ("No CipherReference or CipherValue node found in: " + dataId));
@@ -1051,7 +1051,7 @@ namespace ibe160C {
                 return;
             }
             string ns = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
-            qO token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
+            XmlElementNode token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
             if( (token == null) ) {
                 ns = "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd";
                 token = IEt.C(this.parser.QJ(this.usernameTokenPath.x()), "UsernameToken", ns);
@@ -1060,11 +1060,11 @@ namespace ibe160C {
                 this.Fail(1201, "UsernameToken not found.");
             }
             string user = IEt.e(token, "Username", ns);
-            qO passwordNode = IEt.C(token, "Password", ns);
+            XmlElementNode passwordNode = IEt.C(token, "Password", ns);
             if( (passwordNode == null) ) {
                 this.Fail(1201, "Password node not found.");
             }
-            qO nonceNode = IEt.C(token, "Nonce", ns);
+            XmlElementNode nonceNode = IEt.C(token, "Nonce", ns);
             byte[] nonce = um.X;
             if( (nonceNode != null) ) {
                 string nonceText = IEt.e(token, "Nonce", ns);
@@ -1088,7 +1088,7 @@ namespace ibe160C {
             string message = "UsernameToken not accepted.";
             if( (Pb.fq(passwordKind, "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordDigest") == true) ) {
                 string created = IEt.e(token, "Created", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd");
-                ut digest = new ut ();
+                TextValue digest = new TextValue ();
                 try {
                     ComputePasswordDigest(nonce, created, passwords [0], digest);
                 }
@@ -1114,7 +1114,7 @@ namespace ibe160C {
                 this.parser.QD(p);
                 int index = 0;
                 while ((index < this.parser.oR())) {
-                    qO node = ((qO) (this.parser.oo().T(index)));
+                    XmlElementNode node = ((XmlElementNode) (this.parser.oo().T(index)));
                     if( (node.q("EncryptedData")) ) {
                         if( (this.logLevel >= 2) ) {
                             this.LogDebug(("Found:" + node.v()));
@@ -1159,7 +1159,7 @@ namespace ibe160C {
 
         private void DecryptAll(string p) {
             while ((this.parser.QY(p) == true)) {
-                qO node = this.parser.QJ(p);
+                XmlElementNode node = this.parser.QJ(p);
                 this.LogDebug(("Decrypt " + node.v()));
                 string plain = this.DecryptData(node);
                 string soap = this.rootSoap.K().Replace(this.parser.q(node.bbv, node.bbw), plain);
@@ -1179,10 +1179,10 @@ namespace ibe160C {
             this.tokenIds.Clear();
             this.tokenValueTypes.Clear();
             this.tokenValues.Clear();
-            CI tokens = IEt.x(this.parser.QJ(this.securityPath.x()), "BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
+            EngineArrayList tokens = IEt.x(this.parser.QJ(this.securityPath.x()), "BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             int index = 0;
             while( (index < tokens.j())) {
-                qO token = ((qO) (tokens.T(index)));
+                XmlElementNode token = ((XmlElementNode) (tokens.T(index)));
                 this.tokenIds.Add (IEt.r(token, "Id", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd"));
                 this.tokenValueTypes.Add (IEt.r(token, "ValueType"));
                 this.tokenValues.Add(token.QX());
@@ -1191,10 +1191,10 @@ namespace ibe160C {
             this.encryptedKeyIds.Clear();
             this.decryptedKeys.Clear();
             this.encryptedKeyPaths.Clear();
-            CI keys = IEt.x(this.parser.QJ(this.securityPath.x()), "EncryptedKey", "http://www.w3.org/2001/04/xmlenc#");
+            EngineArrayList keys = IEt.x(this.parser.QJ(this.securityPath.x()), "EncryptedKey", "http://www.w3.org/2001/04/xmlenc#");
             index = 0;
             while( (index < keys.j())) {
-                qO keyNode = ((qO) (keys.T(index)));
+                XmlElementNode keyNode = ((XmlElementNode) (keys.T(index)));
                 string keyPath = (this.securityPath.x() + ("/EncryptedKey[" + ((index + 1) + "]")));
                 this.encryptedKeyPaths.Add (keyPath);
                 this.encryptedKeyIds.Add(IEt.r(keyNode, "Id"));
@@ -1218,7 +1218,7 @@ namespace ibe160C {
                         this.DecryptAll((parentPath + "/EncryptedData"));
                         if( (this.parser.QY(this.requiredElement) == false) ) {
                             this.LogDebug(("Can not decrypt for " + (this.requiredElement + " node")));
-                            throw (new PA (1201, ("There is no " + (this.requiredElement + " element."))));
+                            throw (new EdiEngineException (1201, ("There is no " + (this.requiredElement + " element."))));
                         }
                     }
                 }
@@ -1237,7 +1237,7 @@ namespace ibe160C {
             this.headerElements.Clear();
             int signatureCount = 0;
             for (index = 0; (index < this.parser.oR()); index += 1) {
-                qO node = ((qO) (this.parser.oo().T(index)));
+                XmlElementNode node = ((XmlElementNode) (this.parser.oo().T(index)));
                 if( (node.q("Signature")) ) {
                     signatureCount = (signatureCount + 1);
                     string signaturePath = (this.securityPath.x() + ("/Signature[" + (signatureCount + "]")));
@@ -1306,7 +1306,7 @@ namespace ibe160C {
             this.headerPayload.K (this.charset);
             this.headerPayload.j(p);
             if( (Pb.Dp(p) == false) ) {
-                qg i = new qg(null, new object());
+                XmlDocumentReader i = new XmlDocumentReader(null, new object());
                 i.Qr(true);
                 i.Qe(p);
                 string id = IEt.r(i.QJ("/"), "Id");
@@ -1334,7 +1334,7 @@ namespace ibe160C {
             this.bodyPayload.P(p);
         }
 
-        public void fg(ut p) {
+        public void fg(TextValue p) {
             p.qO(this.securityPath);
         }
 
@@ -1371,7 +1371,7 @@ namespace ibe160C {
                 this.digestAlgorithm = p;
             }
             else {
-                ut i = new ut ();
+                TextValue i = new TextValue ();
                 IAu ie = new IAu(null, new object());
                 ie.j(p, i);
                 this.digestAlgorithm = i.x();
@@ -1383,18 +1383,18 @@ namespace ibe160C {
                 this.signatureAlgorithm = p;
             }
             else {
-                ut i = new ut ();
+                TextValue i = new TextValue ();
                 IAu ie = new IAu(null,  new object());
                 ie.w(p, i);
                 this.signatureAlgorithm = i.x();
             }
         }
 
-        public nq VE() {
+        public CertificateObject VE() {
             return this.signingCert;
         }
 
-        public void Sx(nq p) {
+        public void Sx(CertificateObject p) {
             this.signingCert = p;
         }
 
@@ -1426,7 +1426,7 @@ namespace ibe160C {
             return hash;
         }
 
-        private string TransformSignedInfo(string p,  string i,  string ie,  string ib,  nq ic) {
+        private string TransformSignedInfo(string p,  string i,  string ie,  string ib,  CertificateObject ic) {
             this.LogDebug(("TransformSignature, transform=" + p));
             this.LogDebug(("TransformSignature, pref=" + i));
             string transformed = null;
@@ -1446,15 +1446,15 @@ namespace ibe160C {
             }
         }
 
-        private static void ComputePasswordDigest(byte[] p, string i, string ie, ut ib) {
-            ut data = new ut ();
+        private static void ComputePasswordDigest(byte[] p, string i, string ie, TextValue ib) {
+            TextValue data = new TextValue ();
             data.q(p);
             data.q(Pb.Dw(i));
             data.q(Pb.Dw(ie));
             ib.H (IEt.S(data.e(), "SHA1"));
         }
 
-        private void WriteUsernameToken(ut p) {
+        private void WriteUsernameToken(TextValue p) {
             p.T (IEt.y("<{0}:UsernameToken {1}:Id=\"{2}\">", this.wssePrefix, this.wsuPrefix, IEt.b()));
             if( (Pb.Dp(this.VX()) == false) ) {
                 p.T (IEt.m ("<{0}:Username>{1}</{0}:Username>", this.wssePrefix, this.VX()));
@@ -1465,7 +1465,7 @@ namespace ibe160C {
                 passwordKind = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-username-token-profile-1.0#PasswordDigest";
                 byte[] nonce = um.X;
                 if( (this.useNonce) ) {
-                    nonce = Im.e(16);
+                    nonce = CryptoFactory.e(16);
                     string nonceText = Pb.m(nonce);
                     string encodingType = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary";
                     p.T(IEt.y("<{0}:Nonce EncodingType=\"{1}\">{2}</{0}:Nonce>", this.wssePrefix, encodingType, nonceText));
@@ -1473,7 +1473,7 @@ namespace ibe160C {
                 string created = IEt.A();
                 p.T(IEt.m("<{0}:Created>{1}</{0}:Created>", this.wsuPrefix, created));
                 try {
-                    ut digest = new ut ();
+                    TextValue digest = new TextValue ();
                     IEK.ComputePasswordDigest(nonce, created, passwordValue, digest);
                     passwordValue = digest.x();
                 }
@@ -1538,7 +1538,7 @@ namespace ibe160C {
             this.rootSoap.K (this.charset);
             partWriter.x(this.rootSoap);
             partWriter.F();
-            nq certificate = this.GetSigningCert();
+            CertificateObject certificate = this.GetSigningCert();
             if( (firstPass == false) ) {
                 this.parser.OQ();
                 this.parser.Qr(true);
@@ -1552,8 +1552,8 @@ namespace ibe160C {
                         prefixes = "";
                     }
                     string signatureValue = this.TransformSignedInfo("http://www.w3.org/2001/10/xml-exc-c14n#", prefixes, signaturePath, this.signatureAlgorithm, certificate);
-                    qO valueNode = this.parser.QJ((signaturePath + "/SignatureValue"));
-                    Pf signedSoap = new Pf ();
+                    XmlElementNode valueNode = this.parser.QJ((signaturePath + "/SignatureValue"));
+                    ByteBuffer signedSoap = new ByteBuffer ();
                     signedSoap.K(this.charset);
                     signedSoap.j(this.parser.q(0, valueNode.bbx));
                     signedSoap.y(signatureValue);
@@ -1576,7 +1576,7 @@ namespace ibe160C {
             this.tokenValueTypes.Clear();
             this.tokenValues.Clear();
             string signature = null;
-            CI references = new CI ();
+            EngineArrayList references = new EngineArrayList ();
             int signingTokenIndex = -1;
             if( (certificate != null) ) {
                 string c14n = "http://www.w3.org/2001/10/xml-exc-c14n#";
@@ -1599,10 +1599,10 @@ namespace ibe160C {
                 while( (index < this.attachments.j())) {
                     IEm part = ((IEm) (this.attachments.T(index)));
                     if( (part.Z()) ) {
-                        ut contentId = new ut ();
+                        TextValue contentId = new TextValue ();
                         part.S(contentId);
                         part.XX(Pb.fE(this.digestAlgorithm, (this.digestAlgorithm.IndexOf("#") + 1)));
-                        ut digestOut = new ut ();
+                        TextValue digestOut = new TextValue ();
                         try {
                             part.T(this.tempPath.x());
                             part.q(digestOut, true, null);
@@ -1619,7 +1619,7 @@ namespace ibe160C {
                 while( (index < this.headerElements.j())) {
                     string element = ((string) (this.headerElements.T(index)));
                     if( (Pb.Dp(element) == false) ) {
-                        qg elementParser = new qg(null, adf);
+                        XmlDocumentReader elementParser = new XmlDocumentReader(null, adf);
                         elementParser.Qr(true);
                         elementParser.Qe(element);
                         string elementId = IEt.r(elementParser.QJ("/"), "Id");
@@ -1670,9 +1670,9 @@ namespace ibe160C {
                 }
                 signature = IEt.v(signedInfoId, "http://www.w3.org/2001/10/xml-exc-c14n#", signaturePrefixes, this.signatureAlgorithm, references, "", keyInfo);
             }
-            CI encryptedKeys = new CI ();
-            CI attachmentRefs = new CI ();
-            CI encryptionTokenIndexes = new CI ();
+            EngineArrayList encryptedKeys = new EngineArrayList ();
+            EngineArrayList attachmentRefs = new EngineArrayList ();
+            EngineArrayList encryptionTokenIndexes = new EngineArrayList ();
             string encryptedHeader = null;
             string encryptedBody = null;
             if( (this.recipientCerts != null && this.recipientCerts.j() > 0) ) {
@@ -1711,7 +1711,7 @@ namespace ibe160C {
                 }
                 if( (encrypted) ) {
                     string keyId = IEt.b();
-                    CI dataRefs = new CI ();
+                    EngineArrayList dataRefs = new EngineArrayList ();
                     if( (Pb.Dp(encryptedHeader) == false) ) {
                         string headerDataId = IEt.b();
                         encryptedHeader = IEt.l(headerDataId, this.encryptionAlgorithm, ("#" + keyId), encryptedHeader, this.wssePrefix);
@@ -1726,10 +1726,10 @@ namespace ibe160C {
                     while( (index < this.attachments.j())) {
                         IEm part = ((IEm) (this.attachments.T(index)));
                         if( (part.j()) ) {
-                            ut contentId = new ut ();
+                            TextValue contentId = new TextValue ();
                             part.S(contentId);
                             string attachmentDataId = IEt.b();
-                            ut cipherValue = new ut ();
+                            TextValue cipherValue = new TextValue ();
                             part.H(cipherValue);
                             string encryptedData = IEt.D(attachmentDataId, this.encryptionAlgorithm, ("#" + keyId), cipherValue.x(), ("cid:" + contentId.x()), "http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Ciphertext-Transform", this.wssePrefix);
                             part.r("application/octet-stream");
@@ -1738,9 +1738,9 @@ namespace ibe160C {
                         }
                         index = (index + 1);
                     }
-                    nq recipientCert = ((nq)(this.recipientCerts.T(0)));
-                    ut digestUri = new ut ();
-                    new IAx().j(this.keyEncryptionDigest, digestUri);
+                    CertificateObject recipientCert = ((CertificateObject)(this.recipientCerts.T(0)));
+                    TextValue digestUri = new TextValue ();
+                    new XmlSecurityAlgorithms().j(this.keyEncryptionDigest, digestUri);
                     if( (digestUri.w() == 0) ) {
                         digestUri.H ("");
                     }
@@ -1762,12 +1762,12 @@ namespace ibe160C {
                     encryptedKeys.Add (IEt.H(keyId, this.keyEncryptionAlgorithm, digestUri.x(), this.keyEncryptionMgf, encryptedKey, dataRefs, this.oaepParams, keyInfoText));
                 }
             }
-            ut usernameSection = new ut ();
+            TextValue usernameSection = new TextValue ();
             if( (this.Vt()) ) {
                 if( (Pb.Dp(this.VR())) ) {
                     this.Fail(1241, "Password is empty.");
                 }
-                ut usernameToken = new ut ();
+                TextValue usernameToken = new TextValue ();
                 this.WriteUsernameToken(usernameToken);
                 if( (usernameToken.w() > 0) ) {
                     usernameSection.T(securityStart);
@@ -1775,7 +1775,7 @@ namespace ibe160C {
                     usernameSection.T(securityEnd);
                 }
             }
-            ut security = new ut ();
+            TextValue security = new TextValue ();
             bool hasContent = false;
             security.T(securityStartNoRole);
             if( (this.timestampExpiry > 0) ) {
@@ -1821,7 +1821,7 @@ namespace ibe160C {
             this.BuildRootSoap(security.ToString(), encryptedHeader, encryptedBody, ib, ic);
         }
 
-        private void AddBinaryToken(string p,  string i,  nq ie) {
+        private void AddBinaryToken(string p,  string i,  CertificateObject ie) {
             this.tokenIds.Add (p);
             this.tokenValueTypes.Add (i);
             byte[] encoded = ie.pm();
@@ -1831,7 +1831,7 @@ namespace ibe160C {
             this.tokenValues.Add (Pb.Dx(Pb.S(encoded, false)));
         }
 
-        public void SS(ut p) {
+        public void SS(TextValue p) {
             this.startId.H (IEt.b());
             if( (this.boundary.w() == 0) ) {
                 this.boundary.H ("NSMIMEBoundary_" + IEt.b());
@@ -1853,9 +1853,9 @@ namespace ibe160C {
             this.BuildRootSoap(null, null, null, null, null);
             this.rootPart.XY(this.rootSoap.S());
             string p = ("--" + this.boundary.x());
-            Cl i = this.outputStream;
+            EngineStream i = this.outputStream;
             if( (this.Si("Outgoing")) ) {
-                i = new IEd(i, this.messageLog, ".out", this.headers.x());
+                i = new LoggingWriteStream(i, this.messageLog, ".out", this.headers.x());
             }
             i.cz(Pb.Dy(p));
             i.cz(um.acy);
@@ -1877,7 +1877,7 @@ namespace ibe160C {
             i.cz(um.acy);
         }
 
-        public Cl Vk() {
+        public EngineStream Vk() {
             this.rootPart = new IEm();
             this.rootPart.T(this.tempPath.x());
             this.rootPart.F("<" + (this.startId.x() + ">"));
@@ -1886,9 +1886,9 @@ namespace ibe160C {
             this.BuildRootSoap(null, null, null, null, null);
             this.rootPart.XY(this.rootSoap.S());
             if( (this.Si("Outgoing")) ) {
-                return new tu(new IES(this), this.messageLog, ".out", this.headers.x());
+                return new tu(new MultipartBodyStream(this), this.messageLog, ".out", this.headers.x());
             }
-            return new IES(this);
+            return new MultipartBodyStream(this);
         }
 
         public bool Si(string p) {
@@ -1984,7 +1984,7 @@ namespace ibe160C {
             this.FireLog("ERROR", p);
         }
 
-        private void LogErrorStream(Cl p) {
+        private void LogErrorStream(EngineStream p) {
             if( (this.logLevel < 0) ) {
                 return;
             }
@@ -2008,7 +2008,7 @@ namespace ibe160C {
 
         private void Fail(int p,  string i) {
             this.LogError(i);
-            throw (new PA (p, i));
+            throw (new EdiEngineException (p, i));
         }
 
         private void Fail(int p,  Exception i) {
@@ -2016,7 +2016,7 @@ namespace ibe160C {
         }
 
         public void C(int p,  string i) {
-            ut message = new ut ();
+            TextValue message = new TextValue ();
             message.H("Error[");
             message.x(p);
             message.T("]: ");
@@ -2025,12 +2025,12 @@ namespace ibe160C {
             FireError(p, i);
         }
 
-        private string GetKeyIdentifier(qO p) {
+        private string GetKeyIdentifier(XmlElementNode p) {
             string i = "";
             if( (p == null) ) {
                 return i;
             }
-            qO identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd");
+            XmlElementNode identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/oasis-wss-wssecurity-secext-1.1.xsd");
             if( (identifier == null) ) {
                 identifier = IEt.C(p, "KeyIdentifier", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             }
@@ -2042,14 +2042,14 @@ namespace ibe160C {
             if( (encodingType.Equals("http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary") == false) ) {
                 this.Fail(1244, ("KeyIdentifier encoding type not supported:" + encodingType));
             }
-            ut result = new ut ();
+            TextValue result = new TextValue ();
             byte[] data = Pb.j(value);
-            IAh.d(data, data.Length, result);
+            CryptoUtil.d(data, data.Length, result);
             return result.x();
         }
 
-        private nq FindReferencedCert(qO p) {
-            qO reference = IEt.C(p, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
+        private CertificateObject FindReferencedCert(XmlElementNode p) {
+            XmlElementNode reference = IEt.C(p, "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
             if( (reference == null) ) {
                 return null;
             }
@@ -2088,19 +2088,19 @@ namespace ibe160C {
             }
             byte[] data = Pb.j(tokenValue);
             if( ("http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509PKIPathv1".Equals(valueType) == true) ) {
-                nq pathCert = new nq(7, CJ.bg(data), "", "*");
+                CertificateObject pathCert = new CertificateObject(7, CJ.bg(data), "", "*");
                 return pathCert;
             }
-            nq cert = new nq(data);
+            CertificateObject cert = new CertificateObject(data);
             return cert;
         }
 
         private void NotifyRecipientInfo(int p,  string i) {
-            qO encryptedKey = this.parser.QJ(this.encryptedKeyPaths.T(p).ToString());
-            qO keyInfo = IEt.C(encryptedKey, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
+            XmlElementNode encryptedKey = this.parser.QJ(this.encryptedKeyPaths.T(p).ToString());
+            XmlElementNode keyInfo = IEt.C(encryptedKey, "KeyInfo", "http://www.w3.org/2000/09/xmldsig#");
             this.LogDebug("Recipient Key info:");
             this.LogDebug(this.parser.q(keyInfo.bbv, keyInfo.bbw));
-            nq cert = this.FindReferencedCert(keyInfo);
+            CertificateObject cert = this.FindReferencedCert(keyInfo);
             if( (this.owner != null) ) {
                 string issuer = IEt.e(keyInfo, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                 string serial = IEt.e(keyInfo, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");
@@ -2112,10 +2112,10 @@ namespace ibe160C {
             }
         }
 
-        private void NotifySignerInfo(qO p) {
+        private void NotifySignerInfo(XmlElementNode p) {
             this.LogDebug("Signer Key info:");
             this.LogDebug(this.parser.q(p.bbv, p.bbw));
-            nq cert = this.FindReferencedCert(p);
+            CertificateObject cert = this.FindReferencedCert(p);
             if( (this.owner != null) ) {
                 string issuer = IEt.e(p, "X509IssuerName", "http://www.w3.org/2000/09/xmldsig#");
                 string serial = IEt.e(p, "X509SerialNumber", "http://www.w3.org/2000/09/xmldsig#");

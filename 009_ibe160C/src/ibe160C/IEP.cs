@@ -10,7 +10,7 @@ namespace ibe160C {
 		private Ivl deliveryHeader = null;
 		private IEO serviceHeader = null;
 		private tO crypto = null;
-		private wf httpEntity = null;
+		private MimeMessage httpEntity = null;
 		private IEg messageEntity = null;
 		private IEg payloadEntity = null;
 		private byte[] cryptoResult = um.X;
@@ -36,7 +36,7 @@ namespace ibe160C {
 			crypto = new tO(null, owner);
 			crypto.Bm(true);
 			crypto.y("sha-256");
-			httpEntity = new wf(null, owner);
+			httpEntity = new MimeMessage(null, owner);
 			httpEntity.m(true);
 			messageEntity = new IEg(owner);
 			messageEntity.m(true);
@@ -45,7 +45,7 @@ namespace ibe160C {
 			try { xT(); }
 			catch (Exception) { }
 		}
-		public CI T() { return serviceHeader.bA(); }
+		public EngineArrayList T() { return serviceHeader.bA(); }
 		public string q() { return serviceContent; }
 		public int x() { return encryptionType; }
 		public bool P() { return angleContentIds; }
@@ -76,9 +76,9 @@ namespace ibe160C {
 		public bool i() { return requireSignature; }
 		public void m(bool value) { requireSignature = value; }
 		public string v() { return crypto.F(); }
-		public nq K() { if (crypto.oE().j() == 0) return null; else return (nq)crypto.oE().q(0); }
-		public nq A() { return crypto.m(); }
-		public nq n() { return crypto.i(); }
+		public CertificateObject K() { if (crypto.oE().j() == 0) return null; else return (CertificateObject)crypto.oE().q(0); }
+		public CertificateObject A() { return crypto.m(); }
+		public CertificateObject n() { return crypto.i(); }
 		public string l() { return crypto.og(); }
 		public bool r() { return crypto.oX(); }
 		public void x(bool value) { crypto.Z(value); }
@@ -126,7 +126,7 @@ namespace ibe160C {
 		public string OA() { return serviceHeader.by(); }
 		public string On() { return serviceHeader.bo(); }
 		public string Ol() { return serviceHeader.bL(); }
-		public CI Or() { return serviceHeader.bm(); }
+		public EngineArrayList Or() { return serviceHeader.bm(); }
 		public bool OZ() { return serviceHeader.bw(); }
 		public string cT() { return serviceHeader.bd(); }
 		public string cq() { return serviceHeader.br(); }
@@ -134,12 +134,12 @@ namespace ibe160C {
 		public void P(string value) { serviceContent = value; }
 		public void S(int value) {
 			if ((value < 0) || (value >= 3)) {
-				throw new PA(3004, "Invalid encryption type value.");
+				throw new EdiEngineException(3004, "Invalid encryption type value.");
 			}
 			encryptionType = value;
 		}
 		public void o(string value) { crypto.d(value); }
-		public void H(nq value) {
+		public void H(CertificateObject value) {
 			crypto.oE().Clear();
 			if (value != null) {
 				crypto.oE().K(value);
@@ -149,13 +149,13 @@ namespace ibe160C {
 		/// A signing certificate must carry a private key; null is allowed and turns signing off,
 		/// since the build steps sign only when A() is not null
 		/// </summary>
-		public void n(nq value) {
+		public void n(CertificateObject value) {
 			if (value != null && !value.pb()) {
-				throw new PA(223, "Certificate must have a private key.");
+				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			crypto.w(value);
 		}
-		public void i(nq value) { crypto.v(value); }
+		public void i(CertificateObject value) { crypto.v(value); }
 		public void F(string value) { crypto.y(value); }
 		public void w(string value) {
 			if (!Pb.Dp(value))
@@ -243,9 +243,9 @@ namespace ibe160C {
 		public void uk(bool value) { relaxedContentType = value; }
 		// Used to create the Content-ID headers in the MIME
 		private string CreateContentId(string name) {
-			// The suffix is the current value of Ov.F() modulo 100000, so it ranges from 0 to
+			// The suffix is the current value of EngineClock.F() modulo 100000, so it ranges from 0 to
 			// 99999 and two parts made at the same moment get the same suffix
-			string suffix = Pb.Dn((int)(ibe160C.Ov.F() % 100000L));
+			string suffix = Pb.Dn((int)(ibe160C.EngineClock.F() % 100000L));
 			if (angleContentIds) {
 				return ("<" + name + ".IPWorksRNIF." + suffix + ".cid" + ">");
 			}
@@ -255,7 +255,7 @@ namespace ibe160C {
 		}
 		private void CheckVersion() {
 			if ((rnifVersion < 0) || (rnifVersion >= 2)) {
-				throw new PA(3004, "Invalid RNIF version value.");
+				throw new EdiEngineException(3004, "Invalid RNIF version value.");
 			}
 		}
 		/// <summary>
@@ -263,22 +263,22 @@ namespace ibe160C {
 		/// the parser reads parts by these positions
 		/// </summary>
 		private void BuildMultipartMessage() {
-			wf message = new wf(null, adf);
+			MimeMessage message = new MimeMessage(null, adf);
 			string headerId = CreateContentId("service-headers");
 			string contentId = CreateContentId("service-content");
-			YA preamblePart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Preamble\r\n" + "Content-Description: RosettaNet-Preamble-Header\r\n" + "Content-ID: " + CreateContentId("preamble"), 3, preambleHeader.K());
-			YA deliveryPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Delivery-Header\r\n" + "Content-Description: RosettaNet-Delivery-Header\r\n" + "Content-ID: " + CreateContentId("delivery-header"), 3, ((Ivv)deliveryHeader).K());
-			YA headerPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Header\r\n" + "Content-Description: RosettaNet-Service-Header\r\n" + "Content-ID: " + headerId, 3, ((Ivv)serviceHeader).K());
-			YA contentPart = new YA("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Content\r\n" + "Content-Description: RosettaNet-Service-Content\r\n" + "Content-ID: " + contentId, 3, Pb.Dy(serviceContent));
+			MimePart preamblePart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Preamble\r\n" + "Content-Description: RosettaNet-Preamble-Header\r\n" + "Content-ID: " + CreateContentId("preamble"), 3, preambleHeader.K());
+			MimePart deliveryPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Delivery-Header\r\n" + "Content-Description: RosettaNet-Delivery-Header\r\n" + "Content-ID: " + CreateContentId("delivery-header"), 3, ((Ivv)deliveryHeader).K());
+			MimePart headerPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Header\r\n" + "Content-Description: RosettaNet-Service-Header\r\n" + "Content-ID: " + headerId, 3, ((Ivv)serviceHeader).K());
+			MimePart contentPart = new MimePart("Content-Type: application/XML\r\n" + "Content-Location: RN-Service-Content\r\n" + "Content-Description: RosettaNet-Service-Content\r\n" + "Content-ID: " + contentId, 3, Pb.Dy(serviceContent));
 			message.KU().K(preamblePart);
 			message.KU().K(deliveryPart);
 			string startId = "";
 			string description = "";
-			wf payload = message;
+			MimeMessage payload = message;
 			// With encryption on, the service parts go into a separate entity that is encrypted
 			// and then added as one part
 			if (encryptionType != 0) {
-				payload = new wf(null, adf);
+				payload = new MimeMessage(null, adf);
 			}
 			// The start parameter points at the first part of the payload container: the service
 			// header when the type is 2, otherwise the content ID
@@ -293,7 +293,7 @@ namespace ibe160C {
 				message.KU().K(headerPart);
 			}
 			payload.KU().K(contentPart);
-			CI attachments = serviceHeader.bA();
+			EngineArrayList attachments = serviceHeader.bA();
 			int index = 0;
 			while (index < attachments.j()) {
 				IEq attachment = (IEq)attachments.q(index);
@@ -317,15 +317,15 @@ namespace ibe160C {
 				payload.r("boundary-IPWRNIF-Payload");
 				payload.l();
 				string payloadHeaders = "Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/XML\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Payload\";\r\n" + "\tstart=\"" + startId + "\"";
-				Kf input = new Kf(payload.Ks());
-				KA output = new KA();
+				MemoryInputStream input = new MemoryInputStream(payload.Ks());
+				MemoryOutputStream output = new MemoryOutputStream();
 				// These headers describe the plaintext payload, so the decrypted part is read as
 				// multipart/related with the right boundary and start
 				crypto.j(payloadHeaders);
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				crypto.J(false, false, true, 0);
-				YA payloadPart = new YA(crypto.oo() + description, 3, output.x());
+				MimePart payloadPart = new MimePart(crypto.oo() + description, 3, output.x());
 				message.KU().K(payloadPart);
 			}
 			message.r("boundary-IPWRNIF-Msg");
@@ -337,19 +337,19 @@ namespace ibe160C {
 			// multipart/signed; without a signer it stays multipart/related
 			if (A() != null) {
 				crypto.o(true);
-				Kf signInput = new Kf(message.Ks());
-				KA signOutput = new KA();
+				MemoryInputStream signInput = new MemoryInputStream(message.Ks());
+				MemoryOutputStream signOutput = new MemoryOutputStream();
 				crypto.j("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n");
-				crypto.m((Cl)signInput);
-				crypto.F((Cl)signOutput);
+				crypto.m((EngineStream)signInput);
+				crypto.F((EngineStream)signOutput);
 				crypto.J(false, true, false, 1);
 				// Saved so the caller can read the signing result through Z()
 				cryptoResult = crypto.ov();
-				httpEntity.KU().K(new YA(crypto.oo() + "Content-Description: This is a Signed RosettaNet Business Message.\r\n", 3, signOutput.x()));
+				httpEntity.KU().K(new MimePart(crypto.oo() + "Content-Description: This is a Signed RosettaNet Business Message.\r\n", 3, signOutput.x()));
 				httpEntity.K("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related; " + "boundary=\"boundary-IPWRNIF-HTTP-Body\"; " + "type=\"multipart/signed\"");
 			}
 			else {
-				httpEntity.KU().K(new YA("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n" + "Content-Description: This is the RosettaNet Business Message.\r\n", 3, message.Ks()));
+				httpEntity.KU().K(new MimePart("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related;\r\n" + "\ttype=\"application/xml\";\r\n" + "\tboundary=\"boundary-IPWRNIF-Msg\"\r\n" + "Content-Description: This is the RosettaNet Business Message.\r\n", 3, message.Ks()));
 				httpEntity.K("Mime-Version: 1.0\r\n" + "Content-Type: multipart/related; " + "boundary=\"boundary-IPWRNIF-HTTP-Body\"; " + "type=\"multipart/related\"");
 			}
 			// Must be set before the final build so the option takes effect in the output
@@ -361,26 +361,26 @@ namespace ibe160C {
 			string contentType = httpEntity.KW();
 			// With header checks off, a wrong outer type is accepted and parsing goes on
 			if (checkHeaders && !Pb.fq(contentType, "multipart/related")) {
-				throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+				throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 			}
 			string rawHeaders = httpEntity.Kv();
 			// The HTTP body must hold exactly one part: either the signed message or the plain
 			// message
 			if (httpEntity.KU().j() > 1) {
-				throw new PA(3005, "Too many parts in MIME entity.");
+				throw new EdiEngineException(3005, "Too many parts in MIME entity.");
 			}
 			string partType = httpEntity.Bm(0).x();
 			if (Pb.fq(partType, "multipart/signed")) {
 				// In strict mode the raw headers must also name multipart/signed, not just the
 				// parsed part
 				if (!relaxedContentType && rawHeaders.IndexOf("multipart/signed") < 0) {
-					throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+					throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 				}
 				crypto.A(httpEntity.Bm(0).i());
-				Kf input = new Kf(httpEntity.Bm(0).w());
-				KA output = new KA();
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				MemoryInputStream input = new MemoryInputStream(httpEntity.Bm(0).w());
+				MemoryOutputStream output = new MemoryOutputStream();
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				// The signed content replaces the HTTP entity so the message below is read from
 				// inside the signature
 				httpEntity.K(httpEntity.Bm(0).i());
@@ -393,7 +393,7 @@ namespace ibe160C {
 			contentType = messageEntity.KW();
 			if (checkHeaders) {
 				if (!Pb.fq(contentType, "multipart/related")) {
-					throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+					throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 				}
 				// Parts 0 and 1 are always the preamble and the delivery header, following the
 				// build order
@@ -409,7 +409,7 @@ namespace ibe160C {
 				crypto.i(false, true, false, requireSignature);
 			}
 			else if (requireSignature) {
-				throw new PA(1240, "A signature was expected and not provided.");
+				throw new EdiEngineException(1240, "A signature was expected and not provided.");
 			}
 			cryptoResult = crypto.ov();
 			// Payload parts start at 2, after the preamble and the delivery header
@@ -422,7 +422,7 @@ namespace ibe160C {
 			// requiring encryption must not have
 			if (Pb.fq(partType, "application/XML")) {
 				if (requireEncryption) {
-					throw new PA(1240, "Encryption was expected, and an unencrypted message was received.");
+					throw new EdiEngineException(1240, "Encryption was expected, and an unencrypted message was received.");
 				}
 				serviceHeaderXml = Pb.Dj(payloadEntity.Bm(index++).w());
 				partType = payloadEntity.Bm(index).x();
@@ -430,10 +430,10 @@ namespace ibe160C {
 			}
 			if (Pb.fq(partType, "application/pkcs7-mime")) {
 				crypto.A(messageEntity.Bm(index).i());
-				Kf input = new Kf(messageEntity.Bm(index).w());
-				KA output = new KA();
-				crypto.m((Cl)input);
-				crypto.F((Cl)output);
+				MemoryInputStream input = new MemoryInputStream(messageEntity.Bm(index).w());
+				MemoryOutputStream output = new MemoryOutputStream();
+				crypto.m((EngineStream)input);
+				crypto.F((EngineStream)output);
 				crypto.i(true, false, requireEncryption, false);
 				payloadEntity = new IEg(adf);
 				payloadEntity.x(crypto.op());
@@ -445,13 +445,13 @@ namespace ibe160C {
 				partType = payloadEntity.Bm(index).x();
 				if (!headerFound) {
 					if (!Pb.fq(partType, "application/XML")) {
-						throw new PA(3003, "Cannot find service header.");
+						throw new EdiEngineException(3003, "Cannot find service header.");
 					}
 					serviceHeaderXml = Pb.Dj(payloadEntity.Bm(index++).w());
 				}
 			}
 			if (!Pb.fq(partType, "application/XML")) {
-				throw new PA(3005, "Unable to parse response: Invalid MIME content type header.");
+				throw new EdiEngineException(3005, "Unable to parse response: Invalid MIME content type header.");
 			}
 			P(Pb.Dj(payloadEntity.Bm(index++).w()));
 			try {
@@ -468,22 +468,22 @@ namespace ibe160C {
 			// Layout: 4-byte version, 4-byte content length, content, 4-byte signature length,
 			// signature; for example content 100 and signature 50 need at least 162 bytes
 			if (objectBytes == null || objectBytes.Length < 4 || Pb.fm(objectBytes, 0) != 0x00010100) {
-				throw new PA(3009, "Invalid version number.");
+				throw new EdiEngineException(3009, "Invalid version number.");
 			}
 			if (objectBytes.Length < 8) {
-				throw new PA(3010, "Unable get content length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Unable get content length: Bad RosettaNet Object format.");
 			}
 			int contentLength = Pb.fm(objectBytes, 4);
 			if (objectBytes.Length < (contentLength + 8)) {
-				throw new PA(3010, "Invalid content length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Invalid content length: Bad RosettaNet Object format.");
 			}
 			// The content is split at the first blank line into MIME headers and body
 			string content = base.U.K(objectBytes, 8, contentLength);
 			int headerEnd = content.IndexOf("\r\n\r\n");
 			if (headerEnd < 0) {
-				throw new PA(3005, "Cannot find mime header: Invalid MIME.");
+				throw new EdiEngineException(3005, "Cannot find mime header: Invalid MIME.");
 			}
-			wf entity = new wf(null, adf);
+			MimeMessage entity = new MimeMessage(null, adf);
 			entity.K(Pb.W(content, 0, headerEnd));
 			entity.A(Pb.fo(Pb.fE(content, headerEnd + 4), base.U.d()));
 			entity.j();
@@ -492,11 +492,11 @@ namespace ibe160C {
 			serviceHeader.o(base.U.C(entity.Bm(1).w()), false);
 			P(base.U.C(entity.Bm(2).w()));
 			if (objectBytes.Length < (contentLength + 12)) {
-				throw new PA(3010, "Unable get signature length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Unable get signature length: Bad RosettaNet Object format.");
 			}
 			int signatureLength = Pb.fm(objectBytes, contentLength + 8);
 			if (objectBytes.Length < (signatureLength + contentLength + 12)) {
-				throw new PA(3010, "Invalid signature length: Bad RosettaNet Object format.");
+				throw new EdiEngineException(3010, "Invalid signature length: Bad RosettaNet Object format.");
 			}
 			// A signature length of zero means the object is unsigned, and no check is made
 			if (signatureLength > 0) {
@@ -505,11 +505,11 @@ namespace ibe160C {
 			}
 		}
 		private void BuildObject() {
-			Pf writer = new Pf();
-			wf message = new wf(null, adf);
-			YA preamblePart = new YA("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
-			YA headerPart = new YA("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
-			YA contentPart = new YA("Content-Type: Application/XML; RNSubType=\"service-content\"\r\n" + "Content-Description: Service content of business message", 3, Pb.Dy(serviceContent));
+			ByteBuffer writer = new ByteBuffer();
+			MimeMessage message = new MimeMessage(null, adf);
+			MimePart preamblePart = new MimePart("Content-Type: Application/XML; RNSubType=\"preamble-header\"\r\n" + "Content-Description: Preamble of business message", 3, preambleHeader.K());
+			MimePart headerPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-header\"\r\n" + "Content-Description: Service headr of business message", 3, ((Ivv)serviceHeader).K());
+			MimePart contentPart = new MimePart("Content-Type: Application/XML; RNSubType=\"service-content\"\r\n" + "Content-Description: Service content of business message", 3, Pb.Dy(serviceContent));
 			message.KU().K(preamblePart);
 			message.KU().K(headerPart);
 			message.KU().K(contentPart);
@@ -523,7 +523,7 @@ namespace ibe160C {
 			writer.y(message.KO());
 			writer.d(message.Ks());
 			if (A() != null) {
-				Pf signData = new Pf();
+				ByteBuffer signData = new ByteBuffer();
 				signData.y(message.KO());
 				signData.d(message.Ks());
 				// The signature covers the same header-plus-body bytes that were written as the
@@ -602,9 +602,9 @@ namespace ibe160C {
 			httpEntity.U();
 			messageEntity.U();
 			crypto.C();
-			n((nq)null);
-			i((nq)null);
-			H((nq)null);
+			n((CertificateObject)null);
+			i((CertificateObject)null);
+			H((CertificateObject)null);
 			preambleHeader.OQ();
 			deliveryHeader.OQ();
 			serviceHeader.OQ();

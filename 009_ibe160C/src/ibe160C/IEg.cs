@@ -1,6 +1,6 @@
 namespace ibe160C {
 	// MIME entity whose parts are created as attachment parts
-	internal sealed class IEg: wf {
+	internal sealed class IEg: MimeMessage {
 		/// <summary>
 		/// Parts made while parsing become attachment objects, so the service header can read them
 		/// as attachments
@@ -10,8 +10,8 @@ namespace ibe160C {
 		/// Called for each new part while parsing; the part is marked as parsed and owned by this
 		/// entity
 		/// </summary>
-		protected internal override YA Ez() {
-			return new IEq(false, (wf)this);
+		protected internal override MimePart Ez() {
+			return new IEq(false, (MimeMessage)this);
 		}
 	}
 }

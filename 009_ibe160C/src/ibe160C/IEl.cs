@@ -361,32 +361,32 @@ namespace ibe160C {
 		/// <summary>
 		/// The lock keeps concurrent callers from racing while they create and rename files. The
 		/// placeholder file is moved into tmpDir and then renamed to name's last path part. That
-		/// file is deleted before returning, so only the path survives. Without a name, the Ov.F()
+		/// file is deleted before returning, so only the path survives. Without a name, the EngineClock.F()
 		/// suffix is appended so different calls get different paths.
 		/// </summary>
 		public static string o(String tmpDir, String name, Object mutex) {
-			OE file;
-			OE file2;
+			FilePath file;
+			FilePath file2;
 			lock (mutex) {
-				file = OE.o("ipw", "tmp");
+				file = FilePath.o("ipw", "tmp");
 				if (tmpDir.Length > 0) {
-					file2 = new OE(Path.Combine(tmpDir, file.j()));
+					file2 = new FilePath(Path.Combine(tmpDir, file.j()));
 					// On a failed move the original placeholder is deleted so that no stray file
 					// is left behind.
 					if (!wx.W(file, file2)) {
 						file.P();
-						throw new PA(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
+						throw new EdiEngineException(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
 					}
 
 					file = file2;
 				}
 
 				if (name.Length > 0) {
-					name = new OE(name).j();
-					file2 = new OE(Path.Combine(file.w(), name));
+					name = new FilePath(name).j();
+					file2 = new FilePath(Path.Combine(file.w(), name));
 					if (!wx.W(file, file2)) {
 						file.P();
-						throw new PA(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
+						throw new EdiEngineException(304, "Failed to create the temporary file \"" + file2.j() + "\" in the directory \"" + tmpDir + "\".");
 					}
 
 					file = file2;
@@ -394,7 +394,7 @@ namespace ibe160C {
 
 				String result = file.wv();
 				file.P();
-				return name.Length > 0 ? result : (result + Ov.F());
+				return name.Length > 0 ? result : (result + EngineClock.F());
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace ibe160C {
 		/// </summary>
 		public static void QM(String filename) {
 			try {
-				new OE(filename).P();
+				new FilePath(filename).P();
 			} catch (System.Exception e) {
 			}
 		}

@@ -6,33 +6,33 @@ namespace ibe160C
 {
 	internal sealed class IEm : uK
 	{
-		private ut description = new ut();
+		private TextValue description = new TextValue();
 
-		private ut disposition = new ut();
+		private TextValue disposition = new TextValue();
 
-		private ut contentId = new ut();
+		private TextValue contentId = new TextValue();
 
-		private ut location = new ut();
+		private TextValue location = new TextValue();
 
-		private ut contentType = new ut();
+		private TextValue contentType = new TextValue();
 
-		private ut name = new ut();
+		private TextValue name = new TextValue();
 
-		private ut fileName = new ut();
+		private TextValue fileName = new TextValue();
 
-		private ut partInfo = new ut();
+		private TextValue partInfo = new TextValue();
 
 		private int transferEncoding = -1;
 
-		private ut digestAlgorithm = new ut();
+		private TextValue digestAlgorithm = new TextValue();
 
-		private ut signatureTransform = new ut();
+		private TextValue signatureTransform = new TextValue();
 
-		private ut encryptionType = new ut();
+		private TextValue encryptionType = new TextValue();
 
 		private bool selected = false;
 
-		private ut tempDirectory = new ut();
+		private TextValue tempDirectory = new TextValue();
 
 		private IEr content = null;
 
@@ -40,7 +40,7 @@ namespace ibe160C
 
 		private IEr encodedContent = null;
 
-		private Cl sourceStream = null;
+		private EngineStream sourceStream = null;
 
 		private bool closeSource = true;
 
@@ -50,13 +50,13 @@ namespace ibe160C
 
 		private bool option = false;
 
-		private ut fileSource = new ut();
+		private TextValue fileSource = new TextValue();
 
-		private ut headerBytes = new ut();
+		private TextValue headerBytes = new TextValue();
 
 		private long readPosition = 0L;
 
-		private Cl readStream = null;
+		private EngineStream readStream = null;
 
 		private bool initialized = false;
 
@@ -108,22 +108,22 @@ namespace ibe160C
 			quoteParameters = value;
 		}
 
-		public void C(ut value)
+		public void C(TextValue value)
 		{
 			value.qO(description);
 		}
 
-		public void m(ut value)
+		public void m(TextValue value)
 		{
 			value.qO(disposition);
 		}
 
-		public void P(ut value)
+		public void P(TextValue value)
 		{
 			value.qO(this.location);
 		}
 
-		public void S(ut value)
+		public void S(TextValue value)
 		{
 			value.qO(contentId);
 		}
@@ -133,7 +133,7 @@ namespace ibe160C
 			contentId.H(value);
 		}
 
-		public void H(ut value)
+		public void H(TextValue value)
 		{
 			value.qO(contentType);
 		}
@@ -146,7 +146,7 @@ namespace ibe160C
 			headerBytes.C();
 		}
 
-		public void n(Pf document)
+		public void n(ByteBuffer document)
 		{
 			// A source stream takes precedence over the stored content.
 			if (sourceStream != null)
@@ -161,7 +161,7 @@ namespace ibe160C
 				}
 				catch (IOException e)
 				{
-					throw new PA(e);
+					throw new EdiEngineException(e);
 				}
 			}
 		}
@@ -193,19 +193,19 @@ namespace ibe160C
 			return Pb.fq(ownId, id);
 		}
 
-		public void o(ut headers)
+		public void o(TextValue headers)
 		{
-			ut descriptionValue = new ut();
+			TextValue descriptionValue = new TextValue();
 			C(descriptionValue);
-			// The description is run through wz.T before it is written.
-			descriptionValue.H(wz.T(descriptionValue.x()));
+			// The description is run through MimeHeaders.T before it is written.
+			descriptionValue.H(MimeHeaders.T(descriptionValue.x()));
 			if (descriptionValue.w() > 0)
 			{
 				headers.T("Content-Description: ");
 				headers.q(descriptionValue.e());
 				headers.q(uO.a);
 			}
-			ut dispositionValue = new ut();
+			TextValue dispositionValue = new TextValue();
 			this.m(dispositionValue);
 			if (dispositionValue.w() > 0)
 			{
@@ -213,7 +213,7 @@ namespace ibe160C
 				headers.q(dispositionValue.e());
 				headers.q(uO.a);
 			}
-			ut idValue = new ut();
+			TextValue idValue = new TextValue();
 			this.S(idValue);
 			if (idValue.w() > 0)
 			{
@@ -221,7 +221,7 @@ namespace ibe160C
 				// bracket is written as given.
 				if (!idValue.l("<") && !idValue.n(">"))
 				{
-					ut wrapped = new ut();
+					TextValue wrapped = new TextValue();
 					wrapped.T("<");
 					wrapped.T(idValue.x());
 					wrapped.T(">");
@@ -231,16 +231,16 @@ namespace ibe160C
 				headers.q(idValue.e());
 				headers.q(uO.a);
 			}
-			ut locationValue = new ut();
+			TextValue locationValue = new TextValue();
 			this.P(locationValue);
 			if (locationValue.w() > 0)
 			{
-				locationValue.H(wz.T(locationValue.x()));
+				locationValue.H(MimeHeaders.T(locationValue.x()));
 				headers.T("Content-Location: ");
 				headers.q(locationValue.e());
 				headers.q(uO.a);
 			}
-			ut typeValue = new ut();
+			TextValue typeValue = new TextValue();
 			H(typeValue);
 			if (typeValue.w() > 0)
 			{
@@ -300,14 +300,14 @@ namespace ibe160C
 		/// XML content types are parsed and re-serialized with exclusive canonicalization, and the
 		/// buffer is replaced, so the digest is taken over canonical bytes.
 		/// </summary>
-		public Cl U(bool loadSource, Pf document)
+		public EngineStream U(bool loadSource, ByteBuffer document)
 		{
 			IEr buffer = T();
 			if (loadSource && UW() != null && content.H())
 			{
 				LoadSourceIntoContent();
 			}
-			Cl stream = buffer.d();
+			EngineStream stream = buffer.d();
 			buffer.K();
 			if (Xa(contentType.x()))
 			{
@@ -324,28 +324,28 @@ namespace ibe160C
 		/// Returns false rather than throwing when the hash algorithm is unavailable or hashing
 		/// fails. A canonical digest is produced only when the content parsed as an XML document.
 		/// </summary>
-		public bool q(ut digest, bool loadSource, ut canonicalDigest)
+		public bool q(TextValue digest, bool loadSource, TextValue canonicalDigest)
 		{
 			// Header bytes are built only on a loading pass, before the content is read.
 			if (loadSource)
 			{
 				BuildHeaders();
 			}
-			Pf document = new Pf();
-			Cl stream = U(loadSource, document);
+			ByteBuffer document = new ByteBuffer();
+			EngineStream stream = U(loadSource, document);
 			HashAlgorithm hash = null;
 			HashAlgorithm canonicalHash = null;
 			try
 			{
-				hash = Im.h(this.digestAlgorithm.x());
+				hash = CryptoFactory.h(this.digestAlgorithm.x());
 				if (document.U() > 0)
 				{
-					canonicalHash = Im.h(this.digestAlgorithm.x());
+					canonicalHash = CryptoFactory.h(this.digestAlgorithm.x());
 				}
 				// The complete transform covers the MIME headers as well as the body.
 				if (signatureTransform.K("http://docs.oasis-open.org/wss/oasis-wss-SwAProfile-1.1#Attachment-Complete-Signature-Transform"))
 				{
-					ut headers = new ut();
+					TextValue headers = new TextValue();
 					o(headers);
 					byte[] headerData = headers.e();
 					hash.TransformBlock(headerData, 0, headerData.Length, null, 0);
@@ -373,22 +373,22 @@ namespace ibe160C
 			{
 				return false;
 			}
-			digest.d(Im.y(hash));
+			digest.d(CryptoFactory.y(hash));
 			if (canonicalHash != null && canonicalDigest != null)
 			{
-				canonicalDigest.d(Im.y(canonicalHash));
+				canonicalDigest.d(CryptoFactory.y(canonicalHash));
 			}
 			return true;
 		}
 
-		public void Xm(YA part)
+		public void Xm(MimePart part)
 		{
 			contentType.H(part.x());
 			contentId.H(part.m());
 			disposition.H(part.v());
 			for (int i = 0; i < part.M.j(); i++)
 			{
-				Yh header = (Yh)part.M.T(i);
+				HeaderField header = (HeaderField)part.M.T(i);
 				if (header.v().Equals("Content-Location"))
 				{
 					this.location.H(header.C());
@@ -404,7 +404,7 @@ namespace ibe160C
 			fileName.H(part.EN());
 		}
 
-		public void Xk(ut value)
+		public void Xk(TextValue value)
 		{
 			value.qO(this.partInfo);
 		}
@@ -437,7 +437,7 @@ namespace ibe160C
 
 		private void LoadSourceIntoContent()
 		{
-			Pf document = new Pf();
+			ByteBuffer document = new ByteBuffer();
 			IEt.C(UW(), document);
 			content.S(document.S());
 		}
@@ -457,7 +457,7 @@ namespace ibe160C
 		/// </summary>
 		private void EncodeContent()
 		{
-			Cl input = null;
+			EngineStream input = null;
 			IEr encrypted = GetEncryptedContent();
 			if (!encrypted.H())
 			{
@@ -473,9 +473,9 @@ namespace ibe160C
 				content.K();
 				input = content.d();
 			}
-			Cl output = encodedContent.T();
+			EngineStream output = encodedContent.T();
 			encodedContent.m();
-			ww encoder = new ww(null, new object());
+			DataCodec encoder = new DataCodec(null, new object());
 			encoder.H(input);
 			encoder.P(output);
 			// Transfer encoding 2 means base64 through the encoder; every other value copies the
@@ -497,10 +497,10 @@ namespace ibe160C
 		public void r()
 		{
 			encodedContent.K();
-			Cl input = encodedContent.d();
-			Cl output = T().T();
+			EngineStream input = encodedContent.d();
+			EngineStream output = T().T();
 			content.m();
-			ww decoder = new ww(null, new object());
+			DataCodec decoder = new DataCodec(null, new object());
 			decoder.H(input);
 			decoder.P(output);
 			// Mirrors EncodeContent: 2 is base64-decoded, anything else is copied as is.
@@ -592,14 +592,14 @@ namespace ibe160C
 			return encodedContent;
 		}
 
-		public void XS(Cl output)
+		public void XS(EngineStream output)
 		{
 			BuildHeaders();
 			output.cz(headerBytes.e());
 			IEr encoded = GetEncodedContent(true);
 			byte[] chunk = new byte[4096];
 			encoded.K();
-			Cl input = encoded.d();
+			EngineStream input = encoded.d();
 			int read;
 			while ((read = input.ca(chunk)) > 0)
 			{
@@ -639,7 +639,7 @@ namespace ibe160C
 			return -1;
 		}
 
-		public void x(ur decryptor, string algorithm, ut result)
+		public void x(ur decryptor, string algorithm, TextValue result)
 		{
 			if (encryptedContent != null)
 			{
@@ -659,7 +659,7 @@ namespace ibe160C
 				// On failure the partial plaintext buffer is released before the error is
 				// rethrown.
 				decrypted.F();
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 			// With the Attachment-Complete type the plaintext holds MIME headers and then the
 			// body, so the headers are parsed back into this part before the body is read.
@@ -672,10 +672,10 @@ namespace ibe160C
 					reader.G(false);
 					reader.y(uO.x);
 					byte[] headers = reader.C();
-					PI headerList = new PI(false);
+					MimeHeaderCodec headerList = new MimeHeaderCodec(false);
 					if (headers == null || !IEK.A(this, headers, headerList))
 					{
-						throw new PA(1224, "Can not parse the decrypted attachment heaaders.");
+						throw new EdiEngineException(1224, "Can not parse the decrypted attachment heaaders.");
 					}
 					try
 					{
@@ -690,7 +690,7 @@ namespace ibe160C
 					}
 					catch (IOException)
 					{
-						throw new PA(1224, "Can not parse the decrypted attachment content.");
+						throw new EdiEngineException(1224, "Can not parse the decrypted attachment content.");
 					}
 				}
 				finally
@@ -714,8 +714,8 @@ namespace ibe160C
 				LoadSourceIntoContent();
 			}
 			content.K();
-			Cl input = content.d();
-			Cl output = GetEncryptedContent().T();
+			EngineStream input = content.d();
+			EngineStream output = GetEncryptedContent().T();
 			IEt.w(input, output, algorithm, encryptor);
 		}
 
@@ -739,12 +739,12 @@ namespace ibe160C
 			option = value;
 		}
 
-		public Cl UW()
+		public EngineStream UW()
 		{
 			return sourceStream;
 		}
 
-		public void XJ(Cl value)
+		public void XJ(EngineStream value)
 		{
 			sourceStream = value;
 		}
@@ -754,7 +754,7 @@ namespace ibe160C
 			T().S(data);
 		}
 
-		public void XF(Pf document)
+		public void XF(ByteBuffer document)
 		{
 			T().x(document);
 		}
@@ -804,7 +804,7 @@ namespace ibe160C
 			UU();
 		}
 
-		public void XH(ut value)
+		public void XH(TextValue value)
 		{
 			value.qO(name);
 		}
@@ -814,7 +814,7 @@ namespace ibe160C
 			name.H(value);
 		}
 
-		public void Xn(ut value)
+		public void Xn(TextValue value)
 		{
 			value.qO(fileName);
 		}

@@ -1,10 +1,10 @@
 using System.Drawing.Imaging;
 namespace ibe160C {
-	internal sealed class IEq: YA {
+	internal sealed class IEq: MimePart {
 		private string description = "";
 		private string contentId = "";
 		private string targetDirectory = "";
-		public IEq(bool parsed, wf owner): base(parsed, owner) { }
+		public IEq(bool parsed, MimeMessage owner): base(parsed, owner) { }
 		/// <summary>
 		/// Each shorter constructor passes empty strings for the missing fields, so an empty
 		/// description, content ID or type is the default
@@ -41,15 +41,15 @@ namespace ibe160C {
 		/// </summary>
 		public override string EN() {
 			string sourcePath;
-			OE source, target;
+			FilePath source, target;
 			if (!O) {
 				sourcePath = F();
 				if (c.Length == 0) {
 					c = sourcePath;
 				}
 				if (targetDirectory.Length > 0) {
-					source = new OE(sourcePath);
-					target = new OE(System.IO.Path.Combine(targetDirectory, new OE(c).j()));
+					source = new FilePath(sourcePath);
+					target = new FilePath(System.IO.Path.Combine(targetDirectory, new FilePath(c).j()));
 					wx.W(source, target);
 					c = target.wv();
 				}
@@ -58,12 +58,12 @@ namespace ibe160C {
 		}
 		public void C(string value) { contentId = value; }
 		public string v() { return contentId; }
-		public void w(Cl stream) { IA(stream); }
-		public Cl l() { return kT(); }
+		public void w(EngineStream stream) { IA(stream); }
+		public EngineStream l() { return kT(); }
 		public void F(string value) { q(value); }
 		public string C() { return x(); }
 		public void y(string value) { targetDirectory = value; }
-		public void v(Cl stream) { If(stream); }
-		public Cl n() { return ku(); }
+		public void v(EngineStream stream) { If(stream); }
+		public EngineStream n() { return ku(); }
 	}
 }

@@ -4,7 +4,7 @@ namespace ibe160C {
     internal sealed class IEr {
         private string folder = "";
         private string path = "";
-        private KA written;
+        private MemoryOutputStream written;
         private byte[] content;
 
         public IEr(string path) {
@@ -39,10 +39,10 @@ namespace ibe160C {
         public bool H() { return Content().Length == 0; }
 
         /// <summary>A stream to write the content to (appended to what is held).</summary>
-        public Cl T() {
+        public EngineStream T() {
             if (written == null) {
                 byte[] held = Content();
-                written = new KA();
+                written = new MemoryOutputStream();
                 written.Q(held, 0, held.Length);
                 content = null;
                 path = "";
@@ -51,7 +51,7 @@ namespace ibe160C {
         }
 
         /// <summary>A stream that reads the content.</summary>
-        public Cl d() { return new Kf(Content()); }
+        public EngineStream d() { return new MemoryInputStream(Content()); }
 
         /// <summary>Empties the buffer (a stream open for writing stays open, emptied).</summary>
         public void m() { content = um.X; path = ""; if (written != null) written.b.SetLength(0); }
@@ -60,7 +60,7 @@ namespace ibe160C {
         public void S(byte[] data) { written = null; content = data ?? um.X; path = ""; }
 
         /// <summary>Copies the content into the byte buffer.</summary>
-        public void x(Pf target) { target.d(Content()); }
+        public void x(ByteBuffer target) { target.d(Content()); }
 
         /// <summary>Releases the buffer.</summary>
         public void F() { written = null; content = null; }

@@ -24,44 +24,44 @@ namespace ibe160C {
         /// <summary>format with {0} to {4}.</summary>
         public static string Q(string format, string a0, string a1, string a2, string a3, string a4) { return y(format, a0, a1, a2).Replace("{3}", a3).Replace("{4}", a4); }
 
-        private static void Descendants(qO node, string name, CI found) {
+        private static void Descendants(XmlElementNode node, string name, EngineArrayList found) {
             for (int i = 0; i < node.T(); i++) {
-                qO child = node.d(i);
+                XmlElementNode child = node.d(i);
                 if (child.q(name)) found.Add(child);
                 Descendants(child, name, found);
             }
         }
 
         /// <summary>Elements under node with the local name.</summary>
-        public static CI x(qO node, string name, string ns) {
-            CI found = new CI();
+        public static EngineArrayList x(XmlElementNode node, string name, string ns) {
+            EngineArrayList found = new EngineArrayList();
             if (node != null) Descendants(node, name, found);
             return found;
         }
 
         /// <summary>The first element under node with the local name; null when none.</summary>
-        public static qO C(qO node, string name, string ns) {
-            CI found = x(node, name, ns);
-            return found.j() == 0 ? null : (qO)found.q(0);
+        public static XmlElementNode C(XmlElementNode node, string name, string ns) {
+            EngineArrayList found = x(node, name, ns);
+            return found.j() == 0 ? null : (XmlElementNode)found.q(0);
         }
 
         /// <summary>Text of the first element under node with the local name; "" when none.</summary>
-        public static string e(qO node, string name, string ns) {
-            qO found = C(node, name, ns);
+        public static string e(XmlElementNode node, string name, string ns) {
+            XmlElementNode found = C(node, name, ns);
             return found == null ? "" : found.QX().Trim();
         }
 
         /// <summary>Attribute of the first element under node with the local name; "" when none.</summary>
-        public static string F(qO node, string name, string ns, string attribute) {
-            qO found = C(node, name, ns);
+        public static string F(XmlElementNode node, string name, string ns, string attribute) {
+            XmlElementNode found = C(node, name, ns);
             return found == null ? "" : found.Attribute(attribute) ?? "";
         }
 
         /// <summary>Attribute of the element; "" when absent.</summary>
-        public static string r(qO node, string attribute) { return node == null ? "" : node.Attribute(attribute) ?? ""; }
+        public static string r(XmlElementNode node, string attribute) { return node == null ? "" : node.Attribute(attribute) ?? ""; }
 
         /// <summary>Attribute of the element; "" when absent.</summary>
-        public static string r(qO node, string attribute, string ns) { return r(node, attribute); }
+        public static string r(XmlElementNode node, string attribute, string ns) { return r(node, attribute); }
 
         private static System.Xml.XmlDocument Load(string xml) {
             System.Xml.XmlDocument document = new System.Xml.XmlDocument();
@@ -173,24 +173,24 @@ namespace ibe160C {
 
         /// <summary>Base64 digest of data with the algorithm named (sha1, sha256, or a digest URI's fragment).</summary>
         public static string S(byte[] data, string algorithm) {
-            return System.Convert.ToBase64String(Im.h(DigestName(algorithm)).ComputeHash(data));
+            return System.Convert.ToBase64String(CryptoFactory.h(DigestName(algorithm)).ComputeHash(data));
         }
 
         /// <summary>Base64 RSA signature of the canonical SignedInfo with the certificate's private key.</summary>
-        public static string T(string signedInfo, nq cert, string signatureMethod) {
+        public static string T(string signedInfo, CertificateObject cert, string signatureMethod) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1230, "The signing certificate has no RSA private key.");
+            if (rsa == null) throw new EdiEngineException(1230, "The signing certificate has no RSA private key.");
             string hash = DigestName(signatureMethod).ToUpper();
             return System.Convert.ToBase64String(rsa.SignData(Pb.Dw(signedInfo), new System.Security.Cryptography.HashAlgorithmName(hash == "SHA1" ? "SHA1" : hash), System.Security.Cryptography.RSASignaturePadding.Pkcs1));
         }
 
         /// <summary>Checks a Base64 RSA signature of the canonical SignedInfo with the certificate's public key.</summary>
-        public static void e(string signedInfo, nq cert, string signatureMethod, string signatureValue) {
-            if (cert == null || cert.Cert() == null) throw new PA(1231, "No certificate to verify the signature with.");
+        public static void e(string signedInfo, CertificateObject cert, string signatureMethod, string signatureValue) {
+            if (cert == null || cert.Cert() == null) throw new EdiEngineException(1231, "No certificate to verify the signature with.");
             System.Security.Cryptography.RSA rsa = cert.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
             string hash = DigestName(signatureMethod).ToUpper();
             if (rsa == null || !rsa.VerifyData(Pb.Dw(signedInfo), System.Convert.FromBase64String(signatureValue.Trim()), new System.Security.Cryptography.HashAlgorithmName(hash), System.Security.Cryptography.RSASignaturePadding.Pkcs1))
-                throw new PA(1232, "The signature is not valid.");
+                throw new EdiEngineException(1232, "The signature is not valid.");
         }
 
         /// <summary>A ds:Reference element.</summary>
@@ -201,7 +201,7 @@ namespace ibe160C {
         }
 
         /// <summary>The ds:SignedInfo of a signature.</summary>
-        private static string SignedInfo(string id, string c14n, string prefixes, string signatureMethod, CI references) {
+        private static string SignedInfo(string id, string c14n, string prefixes, string signatureMethod, EngineArrayList references) {
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.Append("<ds:SignedInfo").Append(Pb.Dp(id) ? "" : " Id=\"" + id + "\"").Append(" xmlns:ds=\"").Append(DsNs).Append("\"><ds:CanonicalizationMethod Algorithm=\"").Append(c14n).Append("\">");
             if (!Pb.Dp(prefixes)) xml.Append("<ec:InclusiveNamespaces xmlns:ec=\"http://www.w3.org/2001/10/xml-exc-c14n#\" PrefixList=\"").Append(prefixes).Append("\"/>");
@@ -211,7 +211,7 @@ namespace ibe160C {
         }
 
         /// <summary>A ds:Signature element.</summary>
-        public static string v(string signedInfoId, string c14n, string prefixes, string signatureMethod, CI references, string signatureValue, string keyInfo) {
+        public static string v(string signedInfoId, string c14n, string prefixes, string signatureMethod, EngineArrayList references, string signatureValue, string keyInfo) {
             return "<ds:Signature xmlns:ds=\"" + DsNs + "\">" + SignedInfo(signedInfoId, c14n, prefixes, signatureMethod, references)
                 + "<ds:SignatureValue>" + signatureValue + "</ds:SignatureValue>" + keyInfo + "</ds:Signature>";
         }
@@ -228,12 +228,12 @@ namespace ibe160C {
         }
 
         /// <summary>A wsse:KeyInfo with a SecurityTokenReference (1: the issuer and serial, 2: the key identifier, else: a direct reference).</summary>
-        public static string Q(int type, string signatureId, string strId, string wssePrefix, string wsuPrefix, nq cert, string tokenReference, bool normalize) {
+        public static string Q(int type, string signatureId, string strId, string wssePrefix, string wsuPrefix, CertificateObject cert, string tokenReference, bool normalize) {
             string reference;
             if (type == 1) reference = "<ds:X509Data><ds:X509IssuerSerial><ds:X509IssuerName>" + System.Security.SecurityElement.Escape(cert.pI()) + "</ds:X509IssuerName><ds:X509SerialNumber>"
                 + new EA(1, Pb.DG(cert.xa())).ToString() + "</ds:X509SerialNumber></ds:X509IssuerSerial></ds:X509Data>";
             else if (type == 2) reference = "<" + wssePrefix + ":KeyIdentifier ValueType=\"http://docs.oasis-open.org/wss/oasis-wss-soap-message-security-1.1#ThumbprintSHA1\">"
-                + System.Convert.ToBase64String(Im.h("sha1").ComputeHash(cert.pm())) + "</" + wssePrefix + ":KeyIdentifier>";
+                + System.Convert.ToBase64String(CryptoFactory.h("sha1").ComputeHash(cert.pm())) + "</" + wssePrefix + ":KeyIdentifier>";
             else reference = "<" + wssePrefix + ":Reference URI=\"" + tokenReference + "\" ValueType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3\"/>";
             return "<ds:KeyInfo" + (Pb.Dp(signatureId) ? "" : " Id=\"" + signatureId + "\"") + "><" + wssePrefix + ":SecurityTokenReference " + wsuPrefix + ":Id=\"" + strId + "\">"
                 + reference + "</" + wssePrefix + ":SecurityTokenReference></ds:KeyInfo>";
@@ -267,7 +267,7 @@ namespace ibe160C {
         }
 
         /// <summary>An xenc:EncryptedKey element.</summary>
-        public static string H(string id, string algorithm, string digest, string mgf, string cipherValue, CI dataReferences, string oaepParams, string keyInfo) {
+        public static string H(string id, string algorithm, string digest, string mgf, string cipherValue, EngineArrayList dataReferences, string oaepParams, string keyInfo) {
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.Append("<xenc:EncryptedKey xmlns:xenc=\"").Append(EncNs).Append("\" Id=\"").Append(id).Append("\"><xenc:EncryptionMethod Algorithm=\"").Append(algorithm).Append("\">");
             if (!Pb.Dp(digest)) xml.Append("<ds:DigestMethod xmlns:ds=\"").Append(DsNs).Append("\" Algorithm=\"").Append(digest).Append("\"/>");
@@ -283,7 +283,7 @@ namespace ibe160C {
             System.Security.Cryptography.SymmetricAlgorithm cipher;
             if (name.StartsWith("aes") && name.EndsWith("-cbc")) cipher = System.Security.Cryptography.Aes.Create();
             else if (name == "tripledes-cbc") cipher = System.Security.Cryptography.TripleDES.Create();
-            else throw new PA(1233, "Unsupported encryption algorithm: " + algorithm);
+            else throw new EdiEngineException(1233, "Unsupported encryption algorithm: " + algorithm);
             cipher.Mode = System.Security.Cryptography.CipherMode.CBC;
             cipher.Padding = System.Security.Cryptography.PaddingMode.ISO10126;
             if (key != null) cipher.Key = key;
@@ -294,17 +294,17 @@ namespace ibe160C {
             if (algorithm.IndexOf("aes128") >= 0) return 16;
             if (algorithm.IndexOf("aes192") >= 0 || algorithm.IndexOf("tripledes") >= 0) return 24;
             if (algorithm.IndexOf("aes256") >= 0) return 32;
-            throw new PA(1233, "Unsupported encryption algorithm: " + algorithm);
+            throw new EdiEngineException(1233, "Unsupported encryption algorithm: " + algorithm);
         }
 
         /// <summary>Makes a random key for the algorithm.</summary>
-        public static void A(string algorithm, ur key) { key.v(Im.e(KeyLength(algorithm))); }
+        public static void A(string algorithm, ur key) { key.v(CryptoFactory.e(KeyLength(algorithm))); }
 
         private static byte[] Encrypt(byte[] data, string algorithm, byte[] key) {
             using (System.Security.Cryptography.SymmetricAlgorithm cipher = Cipher(algorithm, key)) {
                 cipher.GenerateIV();
                 byte[] encrypted = cipher.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
-                Pf output = new Pf(cipher.IV);
+                ByteBuffer output = new ByteBuffer(cipher.IV);
                 output.d(encrypted);
                 return output.S();
             }
@@ -313,7 +313,7 @@ namespace ibe160C {
         private static byte[] Decrypt(byte[] data, string algorithm, byte[] key) {
             using (System.Security.Cryptography.SymmetricAlgorithm cipher = Cipher(algorithm, key)) {
                 int block = cipher.BlockSize / 8;
-                if (data.Length < block) throw new PA(1234, "The encrypted data is too short.");
+                if (data.Length < block) throw new EdiEngineException(1234, "The encrypted data is too short.");
                 cipher.IV = Pb.o(data, 0, block);
                 return cipher.CreateDecryptor().TransformFinalBlock(data, block, data.Length - block);
             }
@@ -325,8 +325,8 @@ namespace ibe160C {
         /// <summary>The plain bytes of a Base64 cipher value.</summary>
         public static byte[] l(string cipherValue, string algorithm, ur key) { return Decrypt(System.Convert.FromBase64String(cipherValue.Trim()), algorithm, key.m()); }
 
-        private static byte[] All(Cl input) {
-            KA all = new KA();
+        private static byte[] All(EngineStream input) {
+            MemoryOutputStream all = new MemoryOutputStream();
             byte[] chunk = new byte[8192];
             int read;
             while ((read = input.ca(chunk)) > 0) all.Q(chunk, 0, read);
@@ -334,10 +334,10 @@ namespace ibe160C {
         }
 
         /// <summary>Encrypts the input stream into the output stream (IV first).</summary>
-        public static void w(Cl input, Cl output, string algorithm, ur key) { output.cz(Encrypt(All(input), algorithm, key.m())); }
+        public static void w(EngineStream input, EngineStream output, string algorithm, ur key) { output.cz(Encrypt(All(input), algorithm, key.m())); }
 
         /// <summary>Decrypts the input stream (IV first) into the output stream.</summary>
-        public static void C(Cl input, Cl output, string algorithm, ur key) { output.cz(Decrypt(All(input), algorithm, key.m())); }
+        public static void C(EngineStream input, EngineStream output, string algorithm, ur key) { output.cz(Decrypt(All(input), algorithm, key.m())); }
 
         private static System.Security.Cryptography.RSAEncryptionPadding Padding(string algorithm, string digest) {
             if (algorithm.EndsWith("rsa-1_5")) return System.Security.Cryptography.RSAEncryptionPadding.Pkcs1;
@@ -346,21 +346,21 @@ namespace ibe160C {
         }
 
         /// <summary>Base64 of the key encrypted for the recipient certificate.</summary>
-        public static string j(ur key, string algorithm, string digest, string mgf, nq recipient, string oaepParams) {
+        public static string j(ur key, string algorithm, string digest, string mgf, CertificateObject recipient, string oaepParams) {
             System.Security.Cryptography.RSA rsa = recipient.Cert().PublicKey.Key as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1235, "The recipient certificate has no RSA key.");
+            if (rsa == null) throw new EdiEngineException(1235, "The recipient certificate has no RSA key.");
             return System.Convert.ToBase64String(rsa.Encrypt(key.m(), Padding(algorithm, digest)));
         }
 
         /// <summary>Decrypts a Base64 encrypted key with the certificate's private key into key.</summary>
-        public static void w(string cipherValue, string digest, nq cert, string mgf, string oaepParams, ur key) {
+        public static void w(string cipherValue, string digest, CertificateObject cert, string mgf, string oaepParams, ur key) {
             System.Security.Cryptography.RSA rsa = cert.xL() as System.Security.Cryptography.RSA;
-            if (rsa == null) throw new PA(1235, "The decryption certificate has no RSA private key.");
+            if (rsa == null) throw new EdiEngineException(1235, "The decryption certificate has no RSA private key.");
             string algorithm = Pb.Dp(digest) && Pb.Dp(mgf) ? "rsa-1_5" : "rsa-oaep";
             key.v(rsa.Decrypt(System.Convert.FromBase64String(cipherValue.Trim()), Padding(algorithm, digest)));
         }
 
         /// <summary>Reads a document from a stream into the byte buffer.</summary>
-        public static void C(Cl input, Pf document) { document.d(All(input)); }
+        public static void C(EngineStream input, ByteBuffer document) { document.d(All(input)); }
     }
 }

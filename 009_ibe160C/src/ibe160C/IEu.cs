@@ -105,21 +105,21 @@ namespace ibe160C {
       }
       catch (System.Exception error) {
         while (error is TargetInvocationException)error = error.InnerException;
-        throw new ibe160C.PA(error,665,"Unable to load the PGP Provider");
+        throw new ibe160C.EdiEngineException(error,665,"Unable to load the PGP Provider");
       }
     }
     public string m() {
       return providerPath;
     }
     public void w(string name, string value) {
-      if ((name == null) || (name.Trim().Length == 0))throw new ibe160C.PA(665,"The PGP parameter name must not be empty.");
+      if ((name == null) || (name.Trim().Length == 0))throw new ibe160C.EdiEngineException(665,"The PGP parameter name must not be empty.");
       // Names are trimmed and lowercased before the check, so " HomeDir " and "homedir" are the
       // same parameter.
       name = name.ToLower().Trim();
       if (validateParamNames) {
         // Only these names are accepted while validation is on. With validation off, any name
         // passes and is forwarded to the provider in provider mode.
-        if (( (!name.Equals("asciiarmor")) && (!name.Equals("homedir")) && (!name.Equals("userid")) && (!name.Equals("recipient-userid")) && (!name.Equals("passphrase")) && (!name.Equals("compressionmethod")) && (!name.Equals("encryptingalgorithm")) && (!name.Equals("signingalgorithm")) && (!name.Equals("signature")) && (!name.Equals("autoselectdsasignaturehashalgorithm")) && (!name.Equals("ensurevaliddsasignaturehashalgorithm")) && (!name.Equals("timeout")) && (!name.Equals("usetempfile")) ) && !name.Equals("gpg-path"))throw new ibe160C.PA(665,"The PGP parameter name is invalid (" + name + ").");
+        if (( (!name.Equals("asciiarmor")) && (!name.Equals("homedir")) && (!name.Equals("userid")) && (!name.Equals("recipient-userid")) && (!name.Equals("passphrase")) && (!name.Equals("compressionmethod")) && (!name.Equals("encryptingalgorithm")) && (!name.Equals("signingalgorithm")) && (!name.Equals("signature")) && (!name.Equals("autoselectdsasignaturehashalgorithm")) && (!name.Equals("ensurevaliddsasignaturehashalgorithm")) && (!name.Equals("timeout")) && (!name.Equals("usetempfile")) ) && !name.Equals("gpg-path"))throw new ibe160C.EdiEngineException(665,"The PGP parameter name is invalid (" + name + ").");
       }
       if (this.g(name,"homedir") == 0)homeDir = value;
        else if (this.g(name,"passphrase") == 0)passphrase = value;
@@ -143,7 +143,7 @@ namespace ibe160C {
        else if (algorithm.Equals("pgp-md5"))this.signingAlgorithm = "pgp-md5";
        else if (algorithm.Equals("md5"))this.signingAlgorithm = "md5";
        else if (algorithm.Equals("sha256"))this.signingAlgorithm = "sha256";
-       else throw new ibe160C.PA(202,"Signing algorithm " + algorithm + " not recognized.");
+       else throw new ibe160C.EdiEngineException(202,"Signing algorithm " + algorithm + " not recognized.");
     }
     /// <summary>
     /// Strips the "pgp-" prefix for the built-in engine, so "pgp-sha1" becomes "sha1" and "sha256"
@@ -156,7 +156,7 @@ namespace ibe160C {
       return algorithm;
     }
     protected internal void i() {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       buffer.P(messageData);
       // A result of -1 means no header separator was found. The whole buffer is then treated as
       // body with empty headers.
@@ -173,9 +173,9 @@ namespace ibe160C {
       messageHeaders = "";
     }
     public void S(bool asMime, bool sign) {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       byte[] plain, encrypted;
-      wf multipart;
+      MimeMessage multipart;
       // Headers are only protected in MIME mode. Raw output covers the data alone.
       if (includeHeadersInEncryption && asMime) {
         buffer.d(ibe160C.Pb.DS(messageHeaders));
@@ -186,14 +186,14 @@ namespace ibe160C {
       // Mode 0 routes through the reflected provider. Any other value uses the built-in engine.
       encrypted = (providerMode == 0?ProviderEncrypt(plain,sign):EngineEncrypt(plain,sign));
       if (asMime) {
-        multipart = new wf(null,this);
+        multipart = new MimeMessage(null,this);
         multipart.Bc(false);
         multipart.y(omitBoundaryQuotes);
         multipart.Z(headerOption);
         // Part 0 is the version control part and part 1 holds the ciphertext. Decryption reads
         // part 1 by index, so this order must stay.
-        multipart.KU().K(new YA("Content-Type: application/pgp-encrypted",0,ibe160C.Pb.Dy("Version: 1\r\n")));
-        multipart.KU().K(new YA("Content-Type: application/octet-stream",0,encrypted));
+        multipart.KU().K(new MimePart("Content-Type: application/pgp-encrypted",0,ibe160C.Pb.Dy("Version: 1\r\n")));
+        multipart.KU().K(new MimePart("Content-Type: application/octet-stream",0,encrypted));
         multipart.l();
         messageData = multipart.Ks();
         // The boundary is quoted exactly when the multipart writer was told to quote it, so the
@@ -207,9 +207,9 @@ namespace ibe160C {
       }
     }
     public void tk(bool asMime) {
-      Pf buffer = new Pf();
+      ByteBuffer buffer = new ByteBuffer();
       byte[] content, signature;
-      wf multipart;
+      MimeMessage multipart;
       if (includeHeadersInSignature && asMime) {
         buffer.d(ibe160C.Pb.DS(messageHeaders));
         buffer.d(ibe160C.um.acy);
@@ -218,14 +218,14 @@ namespace ibe160C {
       content = buffer.S();
       signature = (providerMode == 0?this.ProviderSign(content):this.EngineSign(content));
       if (asMime) {
-        multipart = new wf(null,this);
+        multipart = new MimeMessage(null,this);
         multipart.Bc(false);
         multipart.y(omitBoundaryQuotes);
         multipart.Z(headerOption);
         // The first part carries the original headers and data, which were captured before
         // messageData is replaced below. Verification re-reads them from part 0.
-        multipart.KU().K(new YA(messageHeaders,0,messageData));
-        multipart.KU().K(new YA("Content-Type: application/pgp-signature",0,signature));
+        multipart.KU().K(new MimePart(messageHeaders,0,messageData));
+        multipart.KU().K(new MimePart("Content-Type: application/pgp-signature",0,signature));
         multipart.l();
         messageData = multipart.Ks();
         // Unlike the encrypted header, this one ends with a line break.
@@ -243,7 +243,7 @@ namespace ibe160C {
         encrypted = messageData;
       }
        else {
-        wf mime = new wf(null,this);
+        MimeMessage mime = new MimeMessage(null,this);
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
         mime.K(messageHeaders);
@@ -261,14 +261,14 @@ namespace ibe160C {
       byte[] signature = null;
       byte[] signedContent = null;
       try {
-        wf mime;
+        MimeMessage mime;
         string partHeaders;
-        Pf buffer;
-        mime = new wf(null,this);
+        ByteBuffer buffer;
+        mime = new MimeMessage(null,this);
         mime.y(omitBoundaryQuotes);
         mime.Z(headerOption);
         // Checked before parsing, so unsigned input fails early with a clear message.
-        if (messageHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.PA(0,"Data is not PGP signed data.");
+        if (messageHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.EdiEngineException(0,"Data is not PGP signed data.");
         mime.K(messageHeaders);
         mime.A(messageData);
         mime.j();
@@ -278,8 +278,8 @@ namespace ibe160C {
         messageHeaders = mime.Bm(0).i();
         signature = mime.Bm(1).w();
         partHeaders = mime.Bm(1).x();
-        if (partHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.PA(0,"Unable to find PGP signature.");
-        buffer = new Pf();
+        if (partHeaders.ToLower().IndexOf("application/pgp-signature") == -1)throw new ibe160C.EdiEngineException(0,"Unable to find PGP signature.");
+        buffer = new ByteBuffer();
         // This must match the setting used when signing, or the reconstructed bytes differ and
         // verification fails.
         if (includeHeadersInVerification) {
@@ -293,8 +293,8 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to verify signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to verify signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
       // This sits outside the try, so provider or engine failures keep their own messages and are
       // not prefixed twice.
@@ -312,15 +312,15 @@ namespace ibe160C {
         result = (byte[])providerType.InvokeMember( (sign)?"SignAndEncrypt":"Encrypt",BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod,null,this.providerInstance,args);
         // An empty result is turned into an error here rather than producing an empty encrypted
         // part.
-        if ((result == null) || (result.Length == 0))throw new ibe160C.PA(665,prefix + "data returned from the provider was empty.");
+        if ((result == null) || (result.Length == 0))throw new ibe160C.EdiEngineException(665,prefix + "data returned from the provider was empty.");
         return result;
       }
       catch (Exception error) {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = prefix + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = prefix + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] ProviderSign(byte[] data) {
@@ -330,15 +330,15 @@ namespace ibe160C {
         System.Object[] args = new System.Object[1];
         args[0] = data;
         result = (byte[])providerType.InvokeMember("Sign",BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod,null,this.providerInstance,args);
-        if ((result == null) || (result.Length == 0))throw new ibe160C.PA(665,"Failure to sign message: data returned from the provider was empty.");
+        if ((result == null) || (result.Length == 0))throw new ibe160C.EdiEngineException(665,"Failure to sign message: data returned from the provider was empty.");
         return result;
       }
       catch (Exception error) {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to compute signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to compute signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] ProviderDecrypt(byte[] data) {
@@ -354,7 +354,7 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        throw new ibe160C.PA(error,665,"Unable to decrypt: " + ibe160C.PA.G(error));
+        throw new ibe160C.EdiEngineException(error,665,"Unable to decrypt: " + ibe160C.EdiEngineException.G(error));
       }
     }
     private bool ProviderVerify(byte[] signature, byte[] data) {
@@ -373,8 +373,8 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Unable to verify signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to verify signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private void ProviderSetParam(string name, string value) {
@@ -389,14 +389,14 @@ namespace ibe160C {
         while (error is TargetInvocationException) {
           error = error.InnerException;
         }
-        string message = "Could not invoke the method SetParam of the PGP provider:" + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Could not invoke the method SetParam of the PGP provider:" + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private void CheckProvider(string message) {
       // The built-in engine needs no provider, so the check only applies in provider mode.
       if (providerMode != 0)return ;
-      if (providerType == null)throw new ibe160C.PA(665,message);
+      if (providerType == null)throw new ibe160C.EdiEngineException(665,message);
     }
     private void ConfigureEngine(OpenPgpEngine engine) {
       // The same engine instance is reused for decrypt and verify, so it is reset before keys are
@@ -406,11 +406,11 @@ namespace ibe160C {
       // set through the parameter method.
       engine.Config("AutoSelectDSASignatureHashAlgorithm=true");
       engine.DD(engineOption);
-      zv signerKey = new zv(this.homeDir);
+      OpenPgpKey signerKey = new OpenPgpKey(this.homeDir);
       signerKey.e(passphrase);
       signerKey.G(userId);
       engine.P().Add(signerKey);
-      zv recipientKey = new zv(this.homeDir);
+      OpenPgpKey recipientKey = new OpenPgpKey(this.homeDir);
       recipientKey.G(this.recipientUserId);
       // The same recipient key object is added to two engine collections.
       engine.j().Add(recipientKey);
@@ -435,8 +435,8 @@ namespace ibe160C {
         return engine.i();
       }
       catch (Exception error) {
-        string message = "Failure to " + ( (sign)?"sign and encrypt":"encrypt") + " message: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Failure to " + ( (sign)?"sign and encrypt":"encrypt") + " message: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] EngineSign(byte[] data) {
@@ -449,8 +449,8 @@ namespace ibe160C {
         return engine.i();
       }
       catch (Exception error) {
-        string message = "Unable to compute signature: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to compute signature: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private byte[] EngineDecrypt(byte[] data) {
@@ -461,8 +461,8 @@ namespace ibe160C {
         return pgpEngine.i();
       }
       catch (Exception error) {
-        string message = "Unable to decrypt: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to decrypt: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     private bool EngineVerify(byte[] signature, byte[] data) {
@@ -480,8 +480,8 @@ namespace ibe160C {
         return true;
       }
       catch (Exception error) {
-        string message = "Unable to decrypt: " + ibe160C.PA.G(error);
-        throw new ibe160C.PA(error,665,message);
+        string message = "Unable to decrypt: " + ibe160C.EdiEngineException.G(error);
+        throw new ibe160C.EdiEngineException(error,665,message);
       }
     }
     public void cI(string name, string value, string[] values) {
@@ -490,12 +490,12 @@ namespace ibe160C {
     public void Es(string keyUser, string detail) {
       // When no signer user id was configured, the first signer key takes the user reported by
       // this event before it is forwarded.
-      if (ibe160C.Pb.Dp(userId) && (pgpEngine.P().j() > 0))((zv)(pgpEngine.P().T(0))).G(keyUser);
+      if (ibe160C.Pb.Dp(userId) && (pgpEngine.P().j() > 0))((OpenPgpKey)(pgpEngine.P().T(0))).G(keyUser);
       if (eventSink != null)eventSink.Es(keyUser,detail);
     }
     public void cY(string keyUser, string detail, string extra) {
       // The same fallback applies to the recipient key when no recipient user id was set.
-      if (ibe160C.Pb.Dp(this.recipientUserId) && (pgpEngine.A().j() > 0))((zv)(pgpEngine.A().T(0))).G(keyUser);
+      if (ibe160C.Pb.Dp(this.recipientUserId) && (pgpEngine.A().j() > 0))((OpenPgpKey)(pgpEngine.A().T(0))).G(keyUser);
       if (eventSink != null)eventSink.cY(keyUser,detail,extra);
     }
     public void Ec(string message, int level) {

@@ -9,7 +9,7 @@ namespace ibe160C {
 	/// </summary>
 	internal sealed class IEv {
 		private String pathOrLocation;
-		private CI trustedTSPs;
+		private EngineArrayList trustedTSPs;
 
 		public IEv() {
 			this.b();
@@ -21,7 +21,7 @@ namespace ibe160C {
 		/// </summary>
 		public void b() {
 			this.pathOrLocation = "";
-			this.trustedTSPs = new CI();
+			this.trustedTSPs = new EngineArrayList();
 		}
 
 		public void T(string pathOrLocation) {
@@ -37,8 +37,8 @@ namespace ibe160C {
 		/// identities. Every certificate goes into both its service and allCAList. Positions are
 		/// 1-based and the counts come from oR, so an empty node makes its loop run zero times.
 		/// </summary>
-		public void C(CI allCAList) {
-			qg xmlElem = new qg(null, new object());
+		public void C(EngineArrayList allCAList) {
+			XmlDocumentReader xmlElem = new XmlDocumentReader(null, new object());
 			xmlElem.Qr(true);
 			xmlElem.Qe(this.pathOrLocation);
 			String tspListPath = "/TrustServiceStatusList/TrustServiceProviderList/";
@@ -71,7 +71,7 @@ namespace ibe160C {
 						// certificate object. For example, "MIIB..." becomes a BEGIN CERTIFICATE
 						// line, "MIIB..." and an END CERTIFICATE line.
 						certData = "-----BEGIN CERTIFICATE-----\r\n" + certData + "\r\n-----END CERTIFICATE-----";
-						nq cert = new nq(9, certData, "", "*");
+						CertificateObject cert = new CertificateObject(9, certData, "", "*");
 						tspService.y(cert);
 						allCAList.Add(cert);
 						certPos++;
@@ -89,7 +89,7 @@ namespace ibe160C {
 		/// failing. Otherwise expiry is checked before the chain, so an expired certificate never
 		/// reaches the chain build.
 		/// </summary>
-		public static void U(nq cert, CI trustedCAs) {
+		public static void U(CertificateObject cert, EngineArrayList trustedCAs) {
 			if (cert == null) {
 				return;
 			} else {
@@ -99,7 +99,7 @@ namespace ibe160C {
 			}
 
 			if (cert.pC() != 0) {
-				throw new PA(690, "The certificate is expired.");
+				throw new EdiEngineException(690, "The certificate is expired.");
 			}
 			isTrustedAuthority(cert, trustedCAs);
 		}
@@ -109,7 +109,7 @@ namespace ibe160C {
 		/// first, so a file whose content is a URL is then downloaded. A blank charset falls back
 		/// to ISO-8859-1, and every failure is rethrown as error 691.
 		/// </summary>
-		public static void i(string filenameOrLocation, CI allCAList, string charset, int revocationCheck) {
+		public static void i(string filenameOrLocation, EngineArrayList allCAList, string charset, int revocationCheck) {
 			if (filenameOrLocation == null || filenameOrLocation.Trim().Length == 0) {
 				return;
 			}
@@ -119,18 +119,18 @@ namespace ibe160C {
 			}
 
 			try {
-				if (new OE(filenameOrLocation).v()) {
+				if (new FilePath(filenameOrLocation).v()) {
 					filenameOrLocation = readFileAsText(filenameOrLocation, charset);
 				} else {
 					// A string that looks like a plain path but names no existing file is reported
 					// as missing. Anything else falls through as a URL or inline data.
 					if (isPathValid(filenameOrLocation)) {
-						throw new PA(303, "Could not find file '" + filenameOrLocation + "'.");
+						throw new EdiEngineException(303, "Could not find file '" + filenameOrLocation + "'.");
 					}
 				}
 
 				if (Pb.Dp(filenameOrLocation)) {
-					throw new PA(0, "The trusted certificates data is empty.");
+					throw new EdiEngineException(0, "The trusted certificates data is empty.");
 				}
 
 				String text = Pb.W(filenameOrLocation, 0, 10).ToLower();
@@ -142,7 +142,7 @@ namespace ibe160C {
 				trustedList.T(filenameOrLocation);
 				trustedList.C(allCAList);
 			} catch (Exception e) {
-				throw new PA(e, 691, "Failed to import trusted certificates : " + PA.G(e));
+				throw new EdiEngineException(e, 691, "Failed to import trusted certificates : " + EdiEngineException.G(e));
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace ibe160C {
 				requestedBy = "*";
 			}
 
-			nq x509 = new nq(certType, cert, "", requestedBy);
+			CertificateObject x509 = new CertificateObject(certType, cert, "", requestedBy);
 			byte[] certBytes = x509.pm();
 			string filename = "";
 			if (certType == 8) {
@@ -165,13 +165,13 @@ namespace ibe160C {
 				filename = IEl.o(tmpPath, "", tmpDirMutex);
 			}
 
-			KE fileStream = null;
+			FileOutputStream fileStream = null;
 			try {
-				fileStream = new KE(filename);
+				fileStream = new FileOutputStream(filename);
 				fileStream.cz(certBytes);
 				fileStream.EX();
 			} catch (IOException e) {
-				throw new PA((Exception)e);
+				throw new EdiEngineException((Exception)e);
 			} finally {
 				if (fileStream != null) {
 					try {
@@ -185,10 +185,10 @@ namespace ibe160C {
 		}
 
 		private static string readFileAsText(string filename, string charset) {
-			Kl fis = null;
+			FileInputStream fis = null;
 			try {
-				OE file = new OE(filename);
-				fis = new Kl(filename);
+				FilePath file = new FilePath(filename);
+				fis = new FileInputStream(filename);
 				Byte[] data = new Byte[file.b()];
 				fis.ca(data);
 				return System.Text.Encoding.GetEncoding(charset).GetString(data, 0, data.Length);
@@ -203,7 +203,7 @@ namespace ibe160C {
 		}
 
 		private static string downloadFileAsText(string url, string charset, int revocationCheck) {
-			Cb smartFxr = new Cb(null, new object());
+			HttpClientBase smartFxr = new HttpClientBase(null, new object());
 			smartFxr.kQ(revocationCheck);
 			smartFxr.C(url);
 			Byte[] data = smartFxr.jA();
@@ -244,13 +244,13 @@ namespace ibe160C {
 		/// thumbprints as a separate step. Every failure, including the ones thrown here, is
 		/// rewrapped as error 690 with only the message kept.
 		/// </summary>
-		private static void isTrustedAuthority(nq cert, CI trustedCAs) {
+		private static void isTrustedAuthority(CertificateObject cert, EngineArrayList trustedCAs) {
 			try {
 				X509Certificate2 cert2 = getX509Cert(cert);
 				X509Chain chain = new X509Chain(false);
-				CI allCAList = new CI();
+				EngineArrayList allCAList = new EngineArrayList();
 				for (int i = 0; i < trustedCAs.Count; i++) {
-					X509Certificate2 tc = getX509Cert((nq)trustedCAs.T(i));
+					X509Certificate2 tc = getX509Cert((CertificateObject)trustedCAs.T(i));
 					chain.ChainPolicy.ExtraStore.Add(tc);
 					allCAList.Add(tc.Thumbprint);
 				}
@@ -259,7 +259,7 @@ namespace ibe160C {
 				chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EndCertificateOnly;
 				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority | X509VerificationFlags.IgnoreEndRevocationUnknown;
 				if (!chain.Build(cert2)) {
-					throw new PA(690, "Failed to build certificate chain.");
+					throw new EdiEngineException(690, "Failed to build certificate chain.");
 				}
 
 				if (chain.ChainElements.Count > 0) {
@@ -276,13 +276,13 @@ namespace ibe160C {
 					}
 
 					if (!isTrusted) {
-						throw new PA(690, "Certificate chain verification failed. The root certificate is not trusted: \"" + root.Issuer + "\"");
+						throw new EdiEngineException(690, "Certificate chain verification failed. The root certificate is not trusted: \"" + root.Issuer + "\"");
 					}
 				}
 
 				return;
 			} catch (Exception e) {
-				throw new PA(690, e.Message);
+				throw new EdiEngineException(690, e.Message);
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace ibe160C {
 		/// listed types are converted with Pb.Dj before loading, and all other types are loaded as
 		/// raw bytes.
 		/// </summary>
-		private static X509Certificate2 getX509Cert(nq cert) {
+		private static X509Certificate2 getX509Cert(CertificateObject cert) {
 			IntPtr handle = IntPtr.Zero;
 			try {
 				handle = cert.xI();

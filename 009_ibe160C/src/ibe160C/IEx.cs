@@ -22,7 +22,7 @@ namespace ibe160C {
 
 		private int statusCode = 200;
 
-		private IEz request = null;
+		private HttpContextRequest request = null;
 
 		/// <summary>
 		/// Holds um.X until FH succeeds. After that it holds the digest taken from the parsed
@@ -55,14 +55,14 @@ namespace ibe160C {
 		private System.Web.HttpContext currentContext = System.Web.HttpContext.Current;
 
 		public IEx(object host, object settings): base(settings) {
-			request = new IEz();
+			request = new HttpContextRequest();
 			message = new IEP(settings);
 			if (host is IJA) {
 				owner = (IJA)host;
 			}
 		}
 
-		public CI b() {
+		public EngineArrayList b() {
 			return message.T();
 		}
 
@@ -86,19 +86,19 @@ namespace ibe160C {
 			return message.v();
 		}
 
-		public nq m() {
+		public CertificateObject m() {
 			return message.n();
 		}
 
 		public string i() {
-			return tK.H(message.l());
+			return ContentEncryptionAlgorithms.H(message.l());
 		}
 
-		public nq H() {
+		public CertificateObject H() {
 			return message.A();
 		}
 
-		public nq P() {
+		public CertificateObject P() {
 			return message.K();
 		}
 
@@ -238,7 +238,7 @@ namespace ibe160C {
 			return message.On();
 		}
 
-		public CI Fb() {
+		public EngineArrayList Fb() {
 			return message.Or();
 		}
 
@@ -270,15 +270,15 @@ namespace ibe160C {
 			message.o(value);
 		}
 
-		public void P(nq value) {
+		public void P(CertificateObject value) {
 			message.i(value);
 		}
 
-		public void b(nq value) {
+		public void b(CertificateObject value) {
 			message.n(value);
 		}
 
-		public void G(nq value) {
+		public void G(CertificateObject value) {
 			message.H(value);
 		}
 
@@ -442,11 +442,11 @@ namespace ibe160C {
 			return request.i();
 		}
 
-		public void jE(CI value) {
+		public void jE(EngineArrayList value) {
 			request.n(value);
 		}
 
-		public CI Fm() {
+		public EngineArrayList Fm() {
 			return request.U();
 		}
 
@@ -455,13 +455,13 @@ namespace ibe160C {
 		/// does the reverse conversion.
 		/// </summary>
 		public void jQ(string value) {
-			CI items = new CI();
-			ibe160C.wz.F(items, value);
+			EngineArrayList items = new EngineArrayList();
+			ibe160C.MimeHeaders.F(items, value);
 			jE(items);
 		}
 
 		public string Fi() {
-			return ibe160C.wz.G(Fm());
+			return ibe160C.MimeHeaders.G(Fm());
 		}
 
 		/// <summary>
@@ -589,10 +589,10 @@ namespace ibe160C {
 		/// Reads the stream in 4096-byte chunks until a read returns 0, then stores the whole body
 		/// as the request data. An I/O failure is rethrown as error 751.
 		/// </summary>
-		public void ju(Cl input) {
+		public void ju(EngineStream input) {
 			try
 			{
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				byte[] bytes = new byte[4096];
 				int count = 0;
 				while ((count = input.k(bytes, 0, bytes.Length)) > 0)
@@ -603,7 +603,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ioe)
 			{
-				throw new PA(751, PA.G(ioe));
+				throw new EdiEngineException(751, EdiEngineException.G(ioe));
 			}
 
 		}
@@ -614,14 +614,14 @@ namespace ibe160C {
 		/// </summary>
 		public void FV() {
 			if (!request.P()) {
-				throw new PA(3001, "Must read HTTP request first.");
+				throw new EdiEngineException(3001, "Must read HTTP request first.");
 			}
 
 			// Reset the message first so that values from an earlier exchange do not carry over
 			// into this one.
 			message.xT();
 			message.uB(request.d());
-			IEY headers = request.m();
+			HeaderStore headers = request.m();
 			// Auto-detect the version. "RosettaNet/V01.01" means 1.1 and "RosettaNet/V02.00" means
 			// 2.0; any other non-empty value raises error 3004. If the header is missing, the
 			// Content-type decides. For example, "application/x-rosettanet-agent; version=1.0" is
@@ -641,7 +641,7 @@ namespace ibe160C {
 						}
 					}
 					if (missing) {
-						throw new PA(3003, "Missing x-RN-Version header in HTTP request.");
+						throw new EdiEngineException(3003, "Missing x-RN-Version header in HTTP request.");
 					}
 				}
 				else if (version.Equals("RosettaNet/V01.01")) {
@@ -651,7 +651,7 @@ namespace ibe160C {
 					rnifVersion = 1;
 				}
 				else {
-					throw new PA(3004, "Unknown x-RN-Version header value.");
+					throw new EdiEngineException(3004, "Unknown x-RN-Version header value.");
 				}
 			}
 			else if (expectedVersion == 1) {
@@ -661,7 +661,7 @@ namespace ibe160C {
 				rnifVersion = 1;
 			}
 			else {
-				throw new PA(3004, "Unknown ExpectedVersion config value.");
+				throw new EdiEngineException(3004, "Unknown ExpectedVersion config value.");
 			}
 
 			// The version must reach the message before the header and body are handed over below,
@@ -672,7 +672,7 @@ namespace ibe160C {
 			if (rnifVersion == 1) {
 				string type = headers.G("x-RN-Response-Type");
 				if (type == null || type.Equals("")) {
-					throw new PA(3003, "Missing x-RN-Response-Type header in HTTP request.");
+					throw new EdiEngineException(3003, "Missing x-RN-Response-Type header in HTTP request.");
 				}
 
 				if (type.Equals("sync")) {
@@ -682,7 +682,7 @@ namespace ibe160C {
 					responseType = 1;
 				}
 				else {
-					throw new PA(3004, "Unknown x-RN-Response-Type header value.");
+					throw new EdiEngineException(3004, "Unknown x-RN-Response-Type header value.");
 				}
 			}
 
@@ -697,7 +697,7 @@ namespace ibe160C {
 		/// </summary>
 		public void FH() {
 			if (!request.P()) {
-				throw new PA(3001, "Must read HTTP request first.");
+				throw new EdiEngineException(3001, "Must read HTTP request first.");
 			}
 			message.cr();
 			messageDigest = message.Z();
@@ -730,7 +730,7 @@ namespace ibe160C {
 		/// </summary>
 		public void Fl() {
 			if (!(rnifVersion != 0)) {
-				throw new PA(702, "This method is unavailable for version 1.1.");
+				throw new EdiEngineException(702, "This method is unavailable for version 1.1.");
 			}
 			// The reply must be built before its headers and body are read below.
 			message.cl();
@@ -740,13 +740,13 @@ namespace ibe160C {
 				// to write, so error 721 is raised.
 				if (httpContext == null) {
 					string error = "There is no HTTP environment in which to send a response.";
-					throw new PA(721, error);
+					throw new EdiEngineException(721, error);
 				}
 				System.Web.HttpResponse httpResponse = httpContext.Response;
 				httpResponse.StatusCode = statusCode;
 				// The built headers are a single block of text. This splits them into name/value
 				// pairs so each one can be added to the HTTP response.
-				wz headerList = new wz();
+				MimeHeaders headerList = new MimeHeaders();
 				headerList.m(message.cH());
 				headerList.K();
 				for (int i = 0; i < headerList.x(); i++) {

@@ -14,13 +14,13 @@ namespace ibe160C
     private static Hashtable cache = new Hashtable();
 
     /// <summary>
-    /// Parses a schema file; IO failures are wrapped as PA. With no segments path, segments come
+    /// Parses a schema file; IO failures are wrapped as EdiEngineException. With no segments path, segments come
     /// from the schema's directory.
     /// </summary>
     public static IJl i(string schemaPath, string segmentsPath)
     {
-      OE file = new OE(schemaPath);
-      Yz parser = new Yz(null, new object());
+      FilePath file = new FilePath(schemaPath);
+      JsonDocumentReader parser = new JsonDocumentReader(null, new object());
       parser.x(true);
       parser.F(true);
       parser.C(true);
@@ -28,7 +28,7 @@ namespace ibe160C
       try {
         return ParseSchema(parser, file, segmentsPath);
       } catch (IOException ex) {
-        throw new PA(ex);
+        throw new EdiEngineException(ex);
       }
     }
 
@@ -38,7 +38,7 @@ namespace ibe160C
       }
     }
 
-    private static IJl ParseSchema(Yz parser, OE file, string segmentsPath) {
+    private static IJl ParseSchema(JsonDocumentReader parser, FilePath file, string segmentsPath) {
       IJl result = new IJl();
 
       ReadFile(parser, file.wv());
@@ -49,12 +49,12 @@ namespace ibe160C
         result.C(release);
       }
       else {
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       }
       if (parser.q("/json/DocumentType"))
         result.v(parser.x());
       else
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       Hashtable segments;
       if ((segmentsPath == null) || (segmentsPath.Length <= 0)) {
         string directory = file.w() +
@@ -88,10 +88,10 @@ namespace ibe160C
       return result;
     }
 
-    private static IJv ParseElement(Yd node, Hashtable qualifiers)
+    private static IJv ParseElement(JsonNode node, Hashtable qualifiers)
     {
       IJv element = new IJv();
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         string key = Iul.j(child.j());
         string value = child.o();
@@ -133,7 +133,7 @@ namespace ibe160C
           IJu qualifier = (IJu)wx.M(qualifiers, reference);
 
           if (qualifier == null) {
-            throw new PA(1044, "Invalid schema: Cannot find Qualifier \"" + reference + "\".");
+            throw new EdiEngineException(1044, "Invalid schema: Cannot find Qualifier \"" + reference + "\".");
           }
 
           element.Z(qualifier);
@@ -144,9 +144,9 @@ namespace ibe160C
       return element;
     }
 
-    private static void ParseComponents(IJv element, Yd node, Hashtable qualifiers)
+    private static void ParseComponents(IJv element, JsonNode node, Hashtable qualifiers)
     {
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         IJv component = ParseElement(child, qualifiers);
         if (component == null)
@@ -157,11 +157,11 @@ namespace ibe160C
       }
     }
 
-    private static void ReadFile(Yz parser, string path)
+    private static void ReadFile(JsonDocumentReader parser, string path)
     {
-      Cl stream = null;
+      EngineStream stream = null;
       try {
-        stream = new Kl(path);
+        stream = new FileInputStream(path);
         // Reads in 10000-byte chunks, feeding each to the parser; close errors are ignored so they
         // cannot hide the read result.
         byte[] buffer = new byte[10000];
@@ -170,7 +170,7 @@ namespace ibe160C
           parser.K(Pb.F(buffer, 0, read));
       }
       catch (IOException ex) {
-        throw new PA(1000, "Could not parse file: " + PA.G(ex));
+        throw new EdiEngineException(1000, "Could not parse file: " + EdiEngineException.G(ex));
       } finally {
         if (stream != null)
           try { stream.EV();
@@ -182,7 +182,7 @@ namespace ibe160C
     {
       Hashtable segments = new Hashtable();
 
-      Yz parser = new Yz(null, new object());
+      JsonDocumentReader parser = new JsonDocumentReader(null, new object());
       parser.x(true);
       parser.F(true);
       parser.C(true);
@@ -193,8 +193,8 @@ namespace ibe160C
 
       // Qualifiers are loaded before segments because elements resolve qualifier references by
       // name during segment parsing.
-      Yd qualifiersNode = parser.o("/json/Qualifiers");
-      Yd node = null;
+      JsonNode qualifiersNode = parser.o("/json/Qualifiers");
+      JsonNode node = null;
 
       if (qualifiersNode != null) {
         node = qualifiersNode.T();
@@ -206,9 +206,9 @@ namespace ibe160C
         }
       }
 
-      Yd segmentsNode = parser.o("/json/Segments");
+      JsonNode segmentsNode = parser.o("/json/Segments");
       if (segmentsNode == null) {
-        throw new PA(1044, "Invalid schema.");
+        throw new EdiEngineException(1044, "Invalid schema.");
       }
 
       node = segmentsNode.T();
@@ -224,10 +224,10 @@ namespace ibe160C
       return segments;
     }
 
-    private static IJu ParseQualifier(Yd node)
+    private static IJu ParseQualifier(JsonNode node)
     {
       IJu qualifier = new IJu();
-      Yd current = node;
+      JsonNode current = node;
       // The node name becomes the qualifier name; each child adds a code paired with a description
       // at the same index.
       qualifier.r(current.j());
@@ -244,15 +244,15 @@ namespace ibe160C
     /// <summary>
     /// Segments without a tag end the load; a segment without an Elements node is not handled here.
     /// </summary>
-    private static IJC ParseSegment(Yd node, Hashtable qualifiers)
+    private static IJC ParseSegment(JsonNode node, Hashtable qualifiers)
     {
       string tag = node.j();
       if (tag == null) {
         return null;
       }
       IJC segment = new IJC(tag);
-      Yd elementsNode = node.K("Elements");
-      Yd child = elementsNode.T();
+      JsonNode elementsNode = node.K("Elements");
+      JsonNode child = elementsNode.T();
       while (child != null) {
         IJv element = ParseElement(child, qualifiers);
         if (element == null)
@@ -264,11 +264,11 @@ namespace ibe160C
       return segment;
     }
 
-    private static CI ParseTransactionSet(Yd node)
+    private static EngineArrayList ParseTransactionSet(JsonNode node)
     {
-      CI loops = new CI();
-      Yd first = node;
-      for (Yd current = first; current != null; current =
+      EngineArrayList loops = new EngineArrayList();
+      JsonNode first = node;
+      for (JsonNode current = first; current != null; current =
         current.l())
       {
         IJn loop = ParseLoop(current);
@@ -277,9 +277,9 @@ namespace ibe160C
 
       return loops;
     }
-    private static IJn ParseLoop(Yd node) {
+    private static IJn ParseLoop(JsonNode node) {
       IJn loop = new IJn();
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         string key = Iul.j(child.j());
         string value = child.o();
@@ -316,9 +316,9 @@ namespace ibe160C
       return loop;
     }
 
-    private static void ParseChildren(Yd node, IJn parent)
+    private static void ParseChildren(JsonNode node, IJn parent)
     {
-      Yd child = node.T();
+      JsonNode child = node.T();
       while (child != null) {
         IJn loop = ParseLoop(child);
         if (loop == null)

@@ -8,11 +8,11 @@ namespace ibe160C {
 /// </summary>
 internal sealed class IJJ : uK
 {
-    public ICx e(string schemaPath, string option) {
+    public EdifactMessageDescriptor e(string schemaPath, string option) {
         IJl source = IJE.i(schemaPath, option);
 
-        // Convert the IJl schema to an ICx schema
-        ICx schema = new ICx();
+        // Convert the IJl schema to an EdifactMessageDescriptor schema
+        EdifactMessageDescriptor schema = new EdifactMessageDescriptor();
         // The format label is set before the name is built, because the name is assembled from the
         // schema's own getters.
         schema.m("JSON");
@@ -36,7 +36,7 @@ internal sealed class IJJ : uK
             if(node == null) {
                 // A null node at an index below the reported count stops the whole conversion
                 // rather than leaving a gap in the tree.
-                throw new PA(1044, "Cannot find schema.");
+                throw new EdiEngineException(1044, "Cannot find schema.");
             }
 
             // Convert IJn to IlP
@@ -65,7 +65,7 @@ internal sealed class IJJ : uK
 
             container.QN(node.F());
             container.QY(node.m());
-            CI children = node.P();
+            EngineArrayList children = node.P();
             for(int index = 0; index < children.j(); index++){
                 IJn child = (IJn) children.T(index);
                 // Recursion follows the source nesting, so deep JSON nesting gives equally deep
@@ -74,7 +74,7 @@ internal sealed class IJJ : uK
             }
         }
         else {
-            ICP segment = new ICP();
+            EdifactSegment segment = new EdifactSegment();
             parent.QD(segment);
 
             segment.F(node.K());
@@ -93,7 +93,7 @@ internal sealed class IJJ : uK
         }
     }
 
-    private void AddElements(ICP segment, IJC definition) {
+    private void AddElements(EdifactSegment segment, IJC definition) {
         int index = 0;
         int position = 0;
 

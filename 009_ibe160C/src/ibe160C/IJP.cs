@@ -23,7 +23,7 @@ public void A(int type) {
     ruleType = type;
 }
 
-CI subjects = new CI();
+EngineArrayList subjects = new EngineArrayList();
 
 public string U() {
     // The first subject is the trigger for conditional rules. It throws when no subjects exist,
@@ -68,9 +68,9 @@ public void U(Ivh container, int index, String tag, int position, Ivw handler) {
     }
 }
 
-public qO F() {
-    CI attributes = new CI();
-    attributes.Add((Object) IfI.P("valType", b()));
+public XmlElementNode F() {
+    EngineArrayList attributes = new EngineArrayList();
+    attributes.Add((Object) XmlNodeFactory.P("valType", b()));
     String list = "";
     int index = 0;
     for(index = 0; index < subjects.j(); index++){
@@ -81,14 +81,14 @@ public qO F() {
             list = list + ",";
         }
     }
-    attributes.Add((Object) IfI.r("subjects", list));
+    attributes.Add((Object) XmlNodeFactory.r("subjects", list));
 
     // Create XML object
-    return IfI.K("relVal", attributes, "");
+    return XmlNodeFactory.K("relVal", attributes, "");
 }
 
 private void CheckOneOrNone(Ivh container, int index, String tag, int position, Ivw handler) {
-    CI present = new CI();
+    EngineArrayList present = new EngineArrayList();
     int i = 0;
     for(i = 0; i < subjects.j(); i++){
         String subject = (String) subjects.T(i);

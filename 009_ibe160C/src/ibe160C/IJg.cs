@@ -7,9 +7,9 @@ namespace ibe160C {
 /// </summary>
 internal sealed class IJg : uK
 {
-    CI keys = new CI();
-    CI fileNames = new CI();
-    CI schemas = new CI();
+    EngineArrayList keys = new EngineArrayList();
+    EngineArrayList fileNames = new EngineArrayList();
+    EngineArrayList schemas = new EngineArrayList();
 
     String loopPrefix = "";
     String xsdOption = "";
@@ -29,7 +29,7 @@ internal sealed class IJg : uK
     public void F(String value) {defaultType = value;}
     public void n(String value) {jsonOption = value;}
 
-    public CI T() {
+    public EngineArrayList T() {
         return schemas;
     }
 
@@ -78,7 +78,7 @@ internal sealed class IJg : uK
                 H(path, jsonOption);
             }
             else {
-                throw new PA((int) 1044, "Invalid schema format.");
+                throw new EdiEngineException((int) 1044, "Invalid schema format.");
             }
             String fileName = path.Replace("\\", "/");
             // The stored file name is the last path part, upper-cased with '_' changed to '-';
@@ -90,11 +90,11 @@ internal sealed class IJg : uK
             while (fileNames.j() < schemas.j()) fileNames.Add((Object) fileName);
         }
         catch (System.IO.IOException ex) {
-            throw new PA((System.Exception) ex);
+            throw new EdiEngineException((System.Exception) ex);
         }
     }
 
-    public ICx K(IuI document, String type) {
+    public EdifactMessageDescriptor K(EdiStandardHandler document, String type) {
         String key = document.pO();
         // Key is up to 5 characters of the version, then '-' and the type, upper-cased; for
         // example "004010" and "850" give "00401-850".
@@ -106,11 +106,11 @@ internal sealed class IJg : uK
         count = this.keys.j();
         for(index = 0; index < count; index++){
             if (key.Equals(this.keys.T(index))) {
-                return (ICx)schemas.T(index);
+                return (EdifactMessageDescriptor)schemas.T(index);
             }
         }
         int standard = document.pg();
-        IuI parentDocument = document.pI();
+        EdiStandardHandler parentDocument = document.pI();
         if (parentDocument != null) {
             standard = parentDocument.pg();
         }
@@ -121,7 +121,7 @@ internal sealed class IJg : uK
             for(index = 0; index < count; index++){
                 key = (String) this.keys.T(index);
                 if (key.EndsWith("CONTRL")){
-                    return (ICx)schemas.T(index);
+                    return (EdifactMessageDescriptor)schemas.T(index);
                 }
             }
         }
@@ -132,7 +132,7 @@ internal sealed class IJg : uK
                 // key here is still the composed version-type key, matched as a substring of
                 // stored file names.
                 if(fileName.IndexOf(key) >= 0) {
-                    return (ICx)schemas.T(index);
+                    return (EdifactMessageDescriptor)schemas.T(index);
                 }
             }
         }
@@ -141,8 +141,8 @@ internal sealed class IJg : uK
 
     
     public void v(String path){
-        Ifb loader = new Ifb();
-        ICx schema = loader.b(path);
+        SpecificationCompiler loader = new SpecificationCompiler();
+        EdifactMessageDescriptor schema = loader.b(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
@@ -151,28 +151,28 @@ internal sealed class IJg : uK
         IfC loader = new IfC();
         loader.T(loopPrefix);
         loader.b(xsdOption);
-        ICx schema = loader.C(path);
+        EdifactMessageDescriptor schema = loader.C(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void x(String path){
         Ifl loader = new Ifl();
-        ICx schema = loader.K(path);
+        EdifactMessageDescriptor schema = loader.K(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void d(String path){
-        IAd loader = new IAd();
-        ICx schema = loader.P(path);
+        SchemaCompiler loader = new SchemaCompiler();
+        EdifactMessageDescriptor schema = loader.P(path);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
     public void e(String path){
         ICu loader = new ICu();
-        ICx[] loaded = loader.C(path);
+        EdifactMessageDescriptor[] loaded = loader.C(path);
         for(int index = 0; index < loaded.Length; index++){
             schemas.Add((Object) loaded[index]);
             AddKey(loaded[index]);
@@ -181,15 +181,15 @@ internal sealed class IJg : uK
 
     public void H(String path, String option){
         IJJ loader = new IJJ();
-        ICx schema = loader.e(path, option);
+        EdifactMessageDescriptor schema = loader.e(path, option);
         schemas.Add((Object) schema);
         AddKey(schema);
     }
 
-    public void q(Cl stream, int format) {
+    public void q(EngineStream stream, int format) {
         if (format == 0) {
             // Auto-detection needs a file path, so stream loading requires an explicit format.
-            throw new PA((int) 1044, "Schema format (automatic) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (automatic) cannot be used with input stream.");
         }
         else if (format == 1) {
             G(stream);
@@ -201,41 +201,41 @@ internal sealed class IJg : uK
             Z(stream);
         }
         else if (format == 4) {
-            throw new PA((int) 1044, "Schema format (BOTS) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (BOTS) cannot be used with input stream.");
         }
         else if (format == 6) {
-            throw new PA((int) 1044, "Schema format (JSON) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (JSON) cannot be used with input stream.");
         }
         else if (format == 5) {
-            throw new PA((int) 1044, "Schema format (Altova) cannot be used with input stream.");
+            throw new EdiEngineException((int) 1044, "Schema format (Altova) cannot be used with input stream.");
         }
         else {
-            throw new PA((int) 1044, "Invalid schema format.");
+            throw new EdiEngineException((int) 1044, "Invalid schema format.");
         }
         while (fileNames.j() < schemas.j()) fileNames.Add((Object) "");
     }
 
-    public void G(Cl stream){
-        Ifb loader = new Ifb();
-        ICx schema = loader.A(stream);
+    public void G(EngineStream stream){
+        SpecificationCompiler loader = new SpecificationCompiler();
+        EdifactMessageDescriptor schema = loader.A(stream);
         // Stream loaders add the key before the schema; path loaders do the reverse. Either way,
         // both lists stay aligned.
         AddKey(schema);
         schemas.Add((Object) schema);
     }
 
-    public void T(Cl stream){
+    public void T(EngineStream stream){
         IfC loader = new IfC();
         loader.T(loopPrefix);
         loader.b(xsdOption);
-        ICx schema = loader.m(stream);
+        EdifactMessageDescriptor schema = loader.m(stream);
         AddKey(schema);
         schemas.Add((Object) schema);
     }
 
-    public void Z(Cl stream){
+    public void Z(EngineStream stream){
         ICu loader = new ICu();
-        ICx[] loaded = loader.F(stream);
+        EdifactMessageDescriptor[] loaded = loader.F(stream);
         for(int index = 0; index < loaded.Length; index++){
             AddKey(loaded[index]);
             schemas.Add((Object) loaded[index]);
@@ -267,7 +267,7 @@ internal sealed class IJg : uK
     }
 
     // Private methods.
-    private void AddKey(ICx schema){
+    private void AddKey(EdifactMessageDescriptor schema){
         String key = schema.T();
         // An empty or "-" key takes the defaults, but only when both default version and type are
         // set; otherwise it stays as is.
@@ -306,9 +306,9 @@ internal sealed class IJg : uK
     private bool IsBinary(String path) {
         // Opens the file at the path, reads the first two bytes
         // and determines whether they are 7 and 1 or 2.
-        Cl stream = null;
+        EngineStream stream = null;
         try {
-            stream = new Kl(path);
+            stream = new FileInputStream(path);
             byte[] header = new byte[2];
             // The read count is not checked, so a file shorter than two bytes is tested against
             // zero-filled header bytes.
@@ -320,7 +320,7 @@ internal sealed class IJg : uK
             else if (header[0] == 7 && (header[1] == 1)) {
                 // Header 7,1 is a recognised binary schema that this edition rejects, rather than
                 // falling through to text loaders.
-                throw new PA((int) 1044, "Invalid binary schema format. This binary schema is not compatible with this edition. Please recompile the schema.");
+                throw new EdiEngineException((int) 1044, "Invalid binary schema format. This binary schema is not compatible with this edition. Please recompile the schema.");
             }
             else {
                 return false;

@@ -15,8 +15,8 @@ namespace ibe160C
     private string name = "";
     private string description = "";
     private string dataType = "";
-    private CI qualifiers = new CI();
-    private CI components = new CI();
+    private EngineArrayList qualifiers = new EngineArrayList();
+    private EngineArrayList components = new EngineArrayList();
 
     public IJv()
     {
@@ -85,7 +85,7 @@ namespace ibe160C
           this.required = false;
         }
         else
-          throw new PA(202, "Error parsing boolean value.");
+          throw new EdiEngineException(202, "Error parsing boolean value.");
       }
     }
 

@@ -25,7 +25,7 @@ namespace ibe160C {
 		/// Keeps the built result in J so the send methods that follow can read its identifiers and
 		/// reset it.
 		/// </summary>
-		protected internal override Ivn cO(qg message, qO options, int index, int flags) {
+		protected internal override Ivn cO(XmlDocumentReader message, XmlElementNode options, int index, int flags) {
 			this.J = base.cO(message, options, index, flags);
 			return this.J;
 		}
@@ -37,7 +37,7 @@ namespace ibe160C {
 			// untouched.
 			if (ibe160C.Pb.Dp(this.GetURL())) {
 				this.m(0, "URL is required.");
-				throw new PA(1211, "URL is required.");
+				throw new EdiEngineException(1211, "URL is required.");
 			}
 			Nm = "";
 			this.J.F();
@@ -54,7 +54,7 @@ namespace ibe160C {
 				}
 				catch (System.Exception) {
 					this.m(0, "Could not build user message.");
-					throw new PA(1206, "Could not build user message.");
+					throw new EdiEngineException(1206, "Could not build user message.");
 				}
 			}
 			finally {
@@ -67,7 +67,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.sp();
 				// The reply is parsed further only when the state after sp() is 1.
@@ -102,7 +102,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.ProcessResponse();
 			}
@@ -123,7 +123,7 @@ namespace ibe160C {
 			// A receipt refers to the earlier message held in J, so nothing can be built without
 			// it.
 			if (this.J == null) {
-				throw new PA(705, "There is no receipt to send.");
+				throw new EdiEngineException(705, "There is no receipt to send.");
 			}
 			builder = this.j("", this.J.m(), this.J.K(), false, false);
 			try {
@@ -138,7 +138,7 @@ namespace ibe160C {
 			if (this.PostsToFile()) {
 			}
 			else {
-				this.csx = new Kf(this.jA());
+				this.csx = new MemoryInputStream(this.jA());
 				this.Af(this.jn());
 				this.sp();
 				if (base.M == 1) {
@@ -157,9 +157,9 @@ namespace ibe160C {
 		/// diagnostics and rethrown as 1212.
 		/// </summary>
 		private void  PostRequest(IEK builder) {
-			ut headers = new ut();
+			TextValue headers = new TextValue();
 			IEr output = null;
-			Cl body;
+			EngineStream body;
 			string error;
 			try {
 				builder.SS(headers);
@@ -183,7 +183,7 @@ namespace ibe160C {
 					this.A(body);
 				}
 				else {
-					Iul.b(Pb.DS(((Cb)(this)).n("POST")), this.includeHeaders, body, this.jj(), this.postToFile);
+					Iul.b(Pb.DS(((HttpClientBase)(this)).n("POST")), this.includeHeaders, body, this.jj(), this.postToFile);
 				}
 				// Done before the send result is read, so it only reflects what was built.
 				if (base.receiptReplyMode == 1) {
@@ -194,11 +194,11 @@ namespace ibe160C {
 				}
 			}
 			catch (System.Exception ex) {
-				error = "Unable to post request: " + PA.G(ex);
+				error = "Unable to post request: " + EdiEngineException.G(ex);
 				this.m(0, error);
 				this.m(0, this.jn());
 				this.m(0, ibe160C.Pb.Dm(this.jA()));
-				throw new PA(1212, error);
+				throw new EdiEngineException(1212, error);
 			}
 			finally {
 				if (output != null) 
@@ -207,7 +207,7 @@ namespace ibe160C {
 		}
 
 		protected internal override string cs(qz setting) {
-			Cl stream;
+			EngineStream stream;
 			string line;
 			if (setting.w("AuthScheme")) {
 				if (setting.r()) {
@@ -263,7 +263,7 @@ namespace ibe160C {
 							// Headers run up to the first empty line unless ResponseHeaders was
 							// set beforehand, in which case those are used and the file is read
 							// only as body.
-							stream = new Kl(this.responseFile);
+							stream = new FileInputStream(this.responseFile);
 							if (ibe160C.Pb.Dp(this.responseHeaders)) {
 								this.responseHeaders = "";
 								do {
@@ -281,7 +281,7 @@ namespace ibe160C {
 							this.ProcessResponse();
 						}
 						catch (System.Exception ex) {
-							throw new PA(ex);
+							throw new EdiEngineException(ex);
 						}
 					}
 					finally {

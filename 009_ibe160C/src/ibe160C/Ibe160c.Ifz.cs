@@ -5,7 +5,7 @@ using System.Web;
 
 namespace ibe160C {
 	/// <summary>
-	/// Server side of the exchange. The request comes from RequestFile, a stream given to x(Cl), or
+	/// Server side of the exchange. The request comes from RequestFile, a stream given to x(EngineStream), or
 	/// the current HTTP request; the answer goes to responseToFile, to string properties, or to the
 	/// HTTP response, tried in that order.
 	/// </summary>
@@ -48,13 +48,13 @@ namespace ibe160C {
 				this.csr = (false);
 				if (!ibe160C.Pb.Dp(this.requestFile)) {
 					try {
-						this.csx = new Kl(this.requestFile);
+						this.csx = new FileInputStream(this.requestFile);
 						// Records that the request came from a file, so the headers must be taken
 						// from the stream rather than from the HTTP request.
 						this.csr = (true);
 					}
 					catch (System.IO.IOException ex) {
-						throw new PA(751, PA.G(ex));
+						throw new EdiEngineException(751, EdiEngineException.G(ex));
 					}
 				}
 				if (this.csx == null) {
@@ -64,26 +64,26 @@ namespace ibe160C {
 						context = HttpContext.Current;
 					}
 					if (context == null) {
-						throw new PA(704, "There is not a current HTTP Context.");
+						throw new EdiEngineException(704, "There is not a current HTTP Context.");
 					}
 					request = context.Request;
 					if (request == null) {
-						throw new PA(704, "There is no valid HTTP session from which to read a request.");
+						throw new EdiEngineException(704, "There is no valid HTTP session from which to read a request.");
 					}
 					this.m(1, "IP: " + request.UserHostAddress);
 					try {
 						// cta picks between the raw input stream and the Ifx wrapper around the
 						// request.
 						if (this.cta) {
-							this.csx = (Cl) request.InputStream;
+							this.csx = (EngineStream) request.InputStream;
 						}
 						else {
-							this.csx = (Cl) (System.IO.Stream) new Ifx(request);
+							this.csx = (EngineStream) (System.IO.Stream) new Ifx(request);
 						}
 					}
 					catch (System.Exception ex) {
 						error = ex;
-						throw new PA(error, 703, PA.G(error));
+						throw new EdiEngineException(error, 703, EdiEngineException.G(error));
 					}
 				}
 				// Headers are collected only when none are held yet, so headers set through d()
@@ -106,7 +106,7 @@ namespace ibe160C {
 						}
 						catch (System.Exception ex) {
 							error = ex;
-							throw new PA(error);
+							throw new EdiEngineException(error);
 						}
 						this.d(headerText.ToString());
 					}
@@ -118,7 +118,7 @@ namespace ibe160C {
 								context = HttpContext.Current;
 							}
 							if (context == null) {
-								throw new PA(704, "There is not a current HTTP Context.");
+								throw new EdiEngineException(704, "There is not a current HTTP Context.");
 							}
 							request = context.Request;
 							headers = request.Headers;
@@ -126,12 +126,12 @@ namespace ibe160C {
 							for (int i = 0; i < keys.Length; i++) {
 								name = keys[i];
 								value = headers.Get(name);
-								this.csz.Add(new ibe160C.Yh(name, value));
+								this.csz.Add(new ibe160C.HeaderField(name, value));
 							}
 						}
 						catch (System.Exception ex) {
 							error = ex;
-							throw new PA(error, 703, PA.G(error));
+							throw new EdiEngineException(error, 703, EdiEngineException.G(error));
 						}
 					}
 				}
@@ -178,11 +178,11 @@ namespace ibe160C {
 			this.AC(this.csq);
 		}
 		
-		public void  x(Cl stream) {
+		public void  x(EngineStream stream) {
 			this.csx = stream;
 		}
 		
-		public CI w() {
+		public EngineArrayList w() {
 			return this.csz;
 		}
 		
@@ -273,7 +273,7 @@ namespace ibe160C {
 			builder = this.j(this.csf, refToMessageId, refContent, false, found);
 			output = null;
 			try {
-				ut headers = new ut();
+				TextValue headers = new TextValue();
 				builder.SS(headers);
 				output = new IEr(this.Nf, "");
 				builder.fc(output.T());
@@ -285,9 +285,9 @@ namespace ibe160C {
 				this.U(headers.ToString(), output);
 			}
 			catch (System.Exception ex) {
-				string message = "Could not send response: " + PA.G(ex);
+				string message = "Could not send response: " + EdiEngineException.G(ex);
 				this.m(0, message);
-				throw new PA(1206, message);
+				throw new EdiEngineException(1206, message);
 			}
 			finally {
 				if (builder != null) {
@@ -356,26 +356,26 @@ namespace ibe160C {
 		}
 		
 		protected internal void  U(string headers, IEr body) {
-			PA failure = null;
+			EdiEngineException failure = null;
 			if (!ibe160C.Pb.Dp(this.responseToFile)) {
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				try {
 					body.x(buffer);
 					Iul.F(headers, buffer.S(), this.responseToFile);
 				}
 				catch (System.Exception ex) {
-					throw new PA(ex);
+					throw new EdiEngineException(ex);
 				}
 			}
 			else if (this.responseToString) {
 				this.responseHeaders = headers;
-				Pf buffer = new Pf();
+				ByteBuffer buffer = new ByteBuffer();
 				try {
 					body.x(buffer);
 					this.responseBody = ibe160C.Pb.Dj(buffer.S());
 				}
 				catch (System.Exception ex) {
-					throw new PA(ex);
+					throw new EdiEngineException(ex);
 				}
 			}
 			else {
@@ -384,14 +384,14 @@ namespace ibe160C {
 					context = HttpContext.Current;
 				}
 				if (context == null) {
-					throw new PA(721, "There is no HTTP environment in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 				}
 				HttpResponse response = context.Response;
 				if (response == null) {
-					throw new PA(721, "There is no HTTP session in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
 				}
 				try {
-					wz parsedHeaders = new wz();
+					MimeHeaders parsedHeaders = new MimeHeaders();
 					parsedHeaders.m(headers);
 					parsedHeaders.K();
 					int i;
@@ -436,16 +436,16 @@ namespace ibe160C {
 					}
 				}
 				catch (System.Exception ex) {
-					this.m(0, PA.G(ex));
-					if (ex is PA) {
-						failure = (PA) ex;
+					this.m(0, EdiEngineException.G(ex));
+					if (ex is EdiEngineException) {
+						failure = (EdiEngineException) ex;
 					}
 					else {
-						string message = "Cannot send response: " + PA.G(ex);
-						failure = new PA(ex, 771, message);
+						string message = "Cannot send response: " + EdiEngineException.G(ex);
+						failure = new EdiEngineException(ex, 771, message);
 					}
 				}
-				// Thrown after the catch so that both library and system errors leave as PA; other
+				// Thrown after the catch so that both library and system errors leave as EdiEngineException; other
 				// errors get code 771.
 				if (failure != null) {
 					throw failure;
@@ -470,11 +470,11 @@ namespace ibe160C {
 					context = HttpContext.Current;
 				}
 				if (context == null) {
-					throw new PA(721, "There is no HTTP environment in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP environment in which to send a response.");
 				}
 				HttpResponse response = context.Response;
 				if (response == null) {
-					throw new PA(721, "There is no HTTP session in which to send a response.");
+					throw new EdiEngineException(721, "There is no HTTP session in which to send a response.");
 				}
 				try {
 					response.StatusCode = (200);
@@ -497,7 +497,7 @@ namespace ibe160C {
 					}
 				}
 				catch (System.Exception ex) {
-					throw new PA(771, PA.G(ex));
+					throw new EdiEngineException(771, EdiEngineException.G(ex));
 				}
 			}
 		}

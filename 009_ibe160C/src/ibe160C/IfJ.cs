@@ -38,7 +38,7 @@ namespace ibe160C
 			peeked = '\0';
 		}
 
-		public IfJ(Cl input) : base()
+		public IfJ(EngineStream input) : base()
 		{
 			reader = new StreamReader((Stream) input);
 			column = -1;
@@ -81,7 +81,7 @@ namespace ibe160C
 				}
 				return readWord(first);
 			} catch(IOException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 

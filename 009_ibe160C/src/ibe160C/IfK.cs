@@ -94,7 +94,7 @@ namespace ibe160C {
 			// An empty name is rejected before any connection is made; a null name throws from
 			// Equals.
 			if(fileName.Equals("")) {
-				throw new PA(901, "You must specify a filename.");
+				throw new EdiEngineException(901, "You must specify a filename.");
 			}
 			http.SetRemoteFile(fileName);
 			// The session is opened only if one is not already open.
@@ -115,10 +115,10 @@ namespace ibe160C {
 			http.SetLocalFile(tempFile);
 			http.Download();
 			byte[] content=null;
-			Kl reader=null;
+			FileInputStream reader=null;
 			try {
-				OE file= new OE(tempFile);
-				reader=new Kl(file);
+				FilePath file= new FilePath(tempFile);
+				reader=new FileInputStream(file);
 				// The buffer is sized from the file length cast to int, so receipts must be under
 				// 2 GB.
 				content=new byte[(int) file.b()];
@@ -126,11 +126,11 @@ namespace ibe160C {
 				if(cpz.A()) {
 				}
 				else {
-					new OE(tempFile).P();
+					new FilePath(tempFile).P();
 				}
 			}
 			catch(System.IO.IOException) {
-				throw new PA(902, "Could not read temporary file.");
+				throw new EdiEngineException(902, "Could not read temporary file.");
 			}
 			finally {
 				try {
@@ -148,9 +148,9 @@ namespace ibe160C {
 
 		public void l(string remoteFile) {
 			if(remoteFile.Equals("")) {
-				throw new PA(903, "You must specify the remote filename.");
+				throw new EdiEngineException(903, "You must specify the remote filename.");
 			}
-			Cl message=null;
+			EngineStream message=null;
 			try {
 				message=dy();
 				// The header block must end with a blank line so the body written after it starts
@@ -165,7 +165,7 @@ namespace ibe160C {
 						// When only a file path is set, the size is taken from that file on disk;
 						// otherwise the message reports its own length.
 						if(cph.j() == null && cph.P() != null && cph.P().Length > 0) {
-							totalLength=new OE(cph.P()).b();
+							totalLength=new FilePath(cph.P()).b();
 						}
 						else {
 							totalLength=message.EQ();
@@ -183,7 +183,7 @@ namespace ibe160C {
 				}
 				string tempFile=cpz.v(".as3");
 				try {
-					KE writer= new KE(tempFile);
+					FileOutputStream writer= new FileOutputStream(tempFile);
 					writer.cz(Dy(XC));
 					// The message is copied in 64 KB blocks, so memory use stays flat for large
 					// messages.
@@ -218,7 +218,7 @@ namespace ibe160C {
 					message=null;
 				}
 				catch(System.IO.IOException) {
-					throw new PA(904, "Could not write temporary file.");
+					throw new EdiEngineException(904, "Could not write temporary file.");
 				}
 				if(http.of() == false && logonAfterProcessing) {
 					this.P();
@@ -231,10 +231,10 @@ namespace ibe160C {
 				if(cpz.A()) {
 				}
 				else {
-					new OE(tempFile).P();
+					new FilePath(tempFile).P();
 				}
 			}
-			catch(PA ex) {
+			catch(EdiEngineException ex) {
 				base.W=base.W + "[AS3Sender] ERROR: " + ex.w() + "\r\n";
 				if(G(As2SenderEngine.cpt)) cpz.e(".log", "\r\n\r\nFAILURE: " + ex.w());
 				if(G(As2SenderEngine.L)) cpz.e(".err", "FAILURE: " + ex.w());
@@ -385,7 +385,7 @@ namespace ibe160C {
 		}
 
 		public string i() {
-			return ((Jd) http).GetRemoteHost();
+			return ((TcpClientEngineBase) http).GetRemoteHost();
 		}
 
 		public void TU(string value) {
@@ -463,14 +463,14 @@ namespace ibe160C {
 			}
 		}
 
-		public void Tx(Yl value) {
+		public void Tx(FirewallSettings value) {
 			if(http != null) {
 				http.Bx(value);
 			}
 		}
 
-		public Yl j() {
-			return http != null ? ((Jd) http).oo() : (Yl) null;
+		public FirewallSettings j() {
+			return http != null ? ((TcpClientEngineBase) http).oo() : (FirewallSettings) null;
 		}
 
 		public void TI(bool value) {
@@ -483,19 +483,19 @@ namespace ibe160C {
 			return http.IsPassive();
 		}
 
-		public void TQ(nq value) {
+		public void TQ(CertificateObject value) {
 			http.Tm(value);
 		}
 
-		public nq kT() {
+		public CertificateObject kT() {
 			return http.vm();
 		}
 
-		public void TV(nq value) {
+		public void TV(CertificateObject value) {
 			http.cR(value);
 		}
 
-		public nq kG() {
+		public CertificateObject kG() {
 			return http.cW();
 		}
 

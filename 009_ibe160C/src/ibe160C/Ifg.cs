@@ -1,13 +1,13 @@
 namespace ibe160C {
 internal sealed class Ifg:
-	wf    
+	MimeMessage    
 {
     public Ifg(object license): base(null, license)
     {
     }
 
     // Returns a new queue item.
-    override protected internal YA Ez() {
+    override protected internal MimePart Ez() {
 		return new IvY(false, this);
     }
 }

@@ -5,7 +5,7 @@ using System.Collections;
 namespace ibe160C
 {
 	/**
-	 * Scans a Record Definition file and builds an ICx definition.
+	 * Scans a Record Definition file and builds an EdifactMessageDescriptor definition.
 	 */
 	sealed class Ifl : uK
 	{
@@ -15,11 +15,11 @@ namespace ibe160C
 		public Ifl() {}
 		// ***************************************************************************
 
-		public ICx K(string fileName)
+		public EdifactMessageDescriptor K(string fileName)
 		{
 			// Standard 1 gives "EFACT", 0 gives "X12"; any other value leaves the standard unset.
 			Iff definition = Ifv.m(fileName);
-			ICx structure = new ICx();
+			EdifactMessageDescriptor structure = new EdifactMessageDescriptor();
 			switch (definition.P())
 			{
 				case 1 :
@@ -43,7 +43,7 @@ namespace ibe160C
 		 */
 		private void addRoot(IlP parent, Iff definition, Ifu root)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			// Names go through the shared names table, so repeated tags may get distinct generated
 			// names.
 			segment.QI(Iul.e(names, root.P(), false));
@@ -60,7 +60,7 @@ namespace ibe160C
 			addElements(segment, record);
 
 			parent.QD(segment);
-			CI children = root.q();
+			EngineArrayList children = root.q();
 			// The last child is handled apart from the rest; with no children, q() is null and
 			// this loop throws.
 			for(int index = 0;index < children.j() - 1;index++)
@@ -74,7 +74,7 @@ namespace ibe160C
 
 		private void addSegment(IlP parent, Iff definition, Ifu node)
 		{
-			ICP segment = new ICP();
+			EdifactSegment segment = new EdifactSegment();
 			segment.QY(node.m());
 			segment.QN(node.C());
 			segment.F(node.P());
@@ -104,7 +104,7 @@ namespace ibe160C
 			parent.QD(segment);
 			if(node.e())
 			{
-				CI children = node.q();
+				EngineArrayList children = node.q();
 				for(int index = 0;index < children.j();index++)
 				{
 					Ifu child = (Ifu)children.T(index);
@@ -116,9 +116,9 @@ namespace ibe160C
 		/*
 		 * Builds the element list of a segment.
 		 */
-		private void addElements(ICP segment, IfE record)
+		private void addElements(EdifactSegment segment, IfE record)
 		{
-			CI elements = record.K();
+			EngineArrayList elements = record.K();
 			for(int index = 0;index < elements.j();index++)
 			{
 				IfA element = (IfA)elements.T(index);
@@ -145,7 +145,7 @@ namespace ibe160C
 			Ivf composite = new Ivf();
 			composite.b(this.toId(element.x()));
 			composite.S(this.requirement(element.d()));
-			CI children = element.e();
+			EngineArrayList children = element.e();
 			for(int index = 0;index < children.j();index++)
 			{
 				IfA child = (IfA)children.T(index);

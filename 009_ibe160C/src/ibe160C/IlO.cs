@@ -53,7 +53,7 @@ namespace ibe160C
 
 		public void K(int value)
 		{
-			if (!(value == 1 || value == 2)) throw new PA(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+			if (!(value == 1 || value == 2)) throw new EdiEngineException(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
 			this.version = value;
 		}
 		
@@ -176,11 +176,11 @@ namespace ibe160C
 		{
 			Ilm connection = (Ilm)this.q(connectionId);
 			if (connection == null)
-				throw new PA(126, "Invalid connection Id.");
+				throw new EdiEngineException(126, "Invalid connection Id.");
 			connection.o();
 		}
 
-		protected internal override Jd B(Socket socket, string connectionId)
+		protected internal override TcpClientEngineBase B(Socket socket, string connectionId)
 		{
 			// Every connection gets the component's lock object, so sends and receives on all
 			// connections are serialized against one another.
@@ -202,9 +202,9 @@ namespace ibe160C
 					string id = (string)ids.Current;
 					Ilm connection = (Ilm)wx.M((IDictionary)this.q(), (object)id);
 					// A deadline of -1 means no transfer is active, so that connection is skipped.
-					if (connection.C() > 0 && Ov.F() > connection.C())
+					if (connection.C() > 0 && EngineClock.F() > connection.C())
 					{
-						this.K(((nP)connection).b(), 671, "Receive Timeout. Client failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
+						this.K(((TcpServerConnection)connection).b(), 671, "Receive Timeout. Client failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
 						connection.x();
 					}
 				}

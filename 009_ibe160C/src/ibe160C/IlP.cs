@@ -15,7 +15,7 @@ namespace ibe160C
         private int itemType;
         private bool used;
         private int balance;
-        private CI children = new CI();
+        private EngineArrayList children = new EngineArrayList();
         private string name = "";
         private string xmlNamespace = "";
 
@@ -242,12 +242,12 @@ namespace ibe160C
         /// Gets a sub-item (loop or segment) at a specified index.
         /// </summary>
         /// <param name="index">The index of the sub-item to retrieve.</param>
-        /// <returns>A <see cref="ICP"/> value.</returns>
-        public ICP QW(int index)
+        /// <returns>A <see cref="EdifactSegment"/> value.</returns>
+        public EdifactSegment QW(int index)
         {
             // The cast goes through object so the compiler accepts a conversion to an unrelated
             // type. If the item is not of that type, it throws InvalidCastException at run time.
-            return (ICP)(object)QM(index);
+            return (EdifactSegment)(object)QM(index);
         }
 
         /// <summary>
@@ -366,14 +366,14 @@ namespace ibe160C
         /// <summary>
         /// Serializes this item into an XML element.
         /// </summary>
-        /// <returns>An <see cref="qO"/> value; possibly null.</returns>
-        public virtual qO pc() { return null; }
+        /// <returns>An <see cref="XmlElementNode"/> value; possibly null.</returns>
+        public virtual XmlElementNode pc() { return null; }
 
         /// <summary>
         /// Serializes all the child items into an XML element.
         /// </summary>
         /// <param name="parentElement">The XML element that will receive the child items.</param>
-        protected internal void pE(qO parentElement)
+        protected internal void pE(XmlElementNode parentElement)
         {
             // Children are written in list order, so the XML keeps the schema order.
             for (int i = 0; i < this.S(); i++)

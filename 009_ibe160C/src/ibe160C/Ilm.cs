@@ -7,19 +7,19 @@ namespace ibe160C
 	/// <summary>
 	///   Implementation of a Server Connection for MLLPSrv
 	/// </summary>
-	internal sealed class Ilm : nP
+	internal sealed class Ilm : TcpServerConnection
 	{
 		/// <summary>
 		/// Output target used only when OutputStream is null; opened for each incoming message
 		/// whose first bytes are not an ACK or NAK.
 		/// </summary>
 		private string outputFile = "";
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		private ur outputData = new ur();
 		private IlO server = null;
-		private Cl outputFileStream = null;
+		private EngineStream outputFileStream = null;
 		/// <summary>
-		/// Absolute time in milliseconds from Ov.F(); -1 means no receive timeout is running.
+		/// Absolute time in milliseconds from EngineClock.F(); -1 means no receive timeout is running.
 		/// </summary>
 		private long receiveDeadline = -1;
 
@@ -30,7 +30,7 @@ namespace ibe160C
 		/// </summary>
 		private int state = 0;
 		private string inputFile = "";
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		private byte[] inputData = um.X;
 
 		private bool ackReceived = false;
@@ -53,7 +53,7 @@ namespace ibe160C
 		public void o()
 		{
 			if (!base.of())
-				throw new PA(1117, "Action impossible while not connected.");
+				throw new EdiEngineException(1117, "Action impossible while not connected.");
 			// Flags are cleared before waiting, so an ACK left over from an earlier exchange
 			// cannot end this wait.
 			this.ackReceived = this.nakReceived = false;
@@ -90,13 +90,13 @@ namespace ibe160C
 					{
 						if (!this.of())
 						{
-							throw new PA(1120, "Connection dropped by remote host.");
+							throw new EdiEngineException(1120, "Connection dropped by remote host.");
 						}
 						this.fp();
 					}
 					this.server.x(base.b(), this.ackReceived ? "Received a positive commit acknowledgement (ACK)." : "Received a negative commit acknowledgement (NAK).");
 					if (this.nakReceived)
-						throw new PA(670, "Negative commit acknowledgement (NAK) received from client.");
+						throw new EdiEngineException(670, "Negative commit acknowledgement (NAK) received from client.");
 				}
 				this.server.x(base.b(), "Sent data successfully.");
 			}
@@ -196,7 +196,7 @@ namespace ibe160C
 								this.server.H(base.b());
 								if (this.S().Length > 0)
 								{
-									this.outputFileStream = new KE(this.S());
+									this.outputFileStream = new FileOutputStream(this.S());
 								}
 								// Steps over only the start block byte, so a data frame whose body
 								// begins like an ACK or NAK is still kept whole as data.
@@ -380,12 +380,12 @@ namespace ibe160C
 			this.outputFile = value;
 		}
 
-		public Cl F()
+		public EngineStream F()
 		{
 			return this.outputStream;
 		}
 
-		public void w(Cl value)
+		public void w(EngineStream value)
 		{
 			this.outputStream = value;
 		}
@@ -405,12 +405,12 @@ namespace ibe160C
 			this.inputFile = value;
 		}
 
-		public Cl y()
+		public EngineStream y()
 		{
 			return this.inputStream;
 		}
 
-		public void x(Cl value)
+		public void x(EngineStream value)
 		{
 			this.inputStream = value;
 		}
@@ -439,7 +439,7 @@ namespace ibe160C
 		{
 			// Example: 30 seconds gives now plus 30000. Zero or a negative value is never passed,
 			// because callers check S() > 0.
-			this.receiveDeadline = (Ov.F() + seconds * 1000);
+			this.receiveDeadline = (EngineClock.F() + seconds * 1000);
 		}
 
 		//// private helpers

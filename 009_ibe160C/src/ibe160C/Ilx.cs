@@ -24,7 +24,7 @@ namespace ibe160C
         private string extraValue = "";
         private bool isSigned = false;
         private string protocol = "";
-        private CI attachments = new CI();
+        private EngineArrayList attachments = new EngineArrayList();
         private int currentAttachment = 0;
 
         #region Ilx()
@@ -61,15 +61,15 @@ namespace ibe160C
             if (bDecodeData && Pb.Dp(strMimeMessage) == false)
             {
                 // Parse the headers of the MIME message.
-                CI oaAttributes = new CI();
+                EngineArrayList oaAttributes = new EngineArrayList();
                 // The headers are parsed only when decoding is requested and the message text is
                 // not empty.
-                wz.F(oaAttributes, strMimeMessage);
+                MimeHeaders.F(oaAttributes, strMimeMessage);
                 // Check whether the data is encoded (compressed).
-                Yh contentEncoding = wz.P(oaAttributes, "Content-Encoding");
+                HeaderField contentEncoding = MimeHeaders.P(oaAttributes, "Content-Encoding");
                 if (contentEncoding != null)
                 {
-                    KA oDecoder = new KA();
+                    MemoryOutputStream oDecoder = new MemoryOutputStream();
                     // The data is replaced only when decoding succeeds. Otherwise both the data
                     // and the headers stay exactly as passed in.
                     if (As2SenderEngine.m(oaMessageData, contentEncoding.C(), oDecoder) == true)
@@ -80,11 +80,11 @@ namespace ibe160C
                         // The Content-Encoding header has been removed above, so the rebuilt
                         // headers no longer ask for decoding. Content-Length gets the decoded
                         // size; for example, 100 compressed bytes that expand to 400 give "400".
-                        Yh contentLength = wz.P(oaAttributes, "Content-Length");
+                        HeaderField contentLength = MimeHeaders.P(oaAttributes, "Content-Length");
                         if (contentLength != null) { contentLength.w("" + oaMessageData.Length); }
                         // The header text is rebuilt from the edited list, so the parser below
                         // sees the decoded length.
-                        strMimeMessage = wz.G(oaAttributes);
+                        strMimeMessage = MimeHeaders.G(oaAttributes);
                     }
                 }
             }
@@ -93,7 +93,7 @@ namespace ibe160C
             this.messageData = oaMessageData;
 
             // Parse the MIME structure.
-            wf mimeParser = new wf(null, new object());
+            MimeMessage mimeParser = new MimeMessage(null, new object());
             // The parser's own rendering replaces the stored message text after parsing.
             mimeParser.K(this.mimeMessage);
             mimeParser.A(this.messageData);
@@ -111,21 +111,21 @@ namespace ibe160C
             {
                 // Find the signature protocol in the Content-Type parameters.
                 this.protocol = "";
-                CI oaHeaders = new CI();
-                wz.F(oaHeaders, this.mimeMessage);
+                EngineArrayList oaHeaders = new EngineArrayList();
+                MimeHeaders.F(oaHeaders, this.mimeMessage);
                 string contentType = tO.S(oaHeaders, "Content-Type");
                 // Keeps what follows the first ';'. If there is no ';', IndexOf gives -1, the
                 // start becomes 0 and the whole value is parsed.
                 contentType = Pb.fE(contentType, contentType.IndexOf(";") + 1);
-                CI oaParameters = Ym.v(contentType);
+                EngineArrayList oaParameters = MimeHeaderParameter.v(contentType);
                 for (int i = 0; i < oaParameters.j(); i++)
                 {
-                    Ym parameter = (Ym)oaParameters.q(i);
+                    MimeHeaderParameter parameter = (MimeHeaderParameter)oaParameters.q(i);
                     // If several protocol parameters appear, the last one wins.
                     if (parameter.b("protocol")) { this.protocol = parameter.S(); }
                 }
                 // Continue with the signed content.
-                YA signedPart = mimeParser.Bm(0);
+                MimePart signedPart = mimeParser.Bm(0);
                 // The parser is reloaded with part 0, so the searches below run over the signed
                 // content rather than the outer multipart.
                 mimeParser.K(signedPart.i());
@@ -156,10 +156,10 @@ namespace ibe160C
             }
 
             // Read the fields of the disposition notification.
-            CI oaFields = new CI();
+            EngineArrayList oaFields = new EngineArrayList();
             // When no notification part was found, an empty string is parsed and both fields below
             // come back from an empty list.
-            wz.F(oaFields, this.dispositionNotification);
+            MimeHeaders.F(oaFields, this.dispositionNotification);
             this.receivedContentMic = tO.S(oaFields, "Received-Content-MIC");
             string messageId = tO.S(oaFields, "Original-Message-ID");
             int start = 0;
@@ -370,7 +370,7 @@ namespace ibe160C
             {
                 return "";
             }
-            return ((Yh)this.attachments.T(this.currentAttachment)).v();
+            return ((HeaderField)this.attachments.T(this.currentAttachment)).v();
         }
         #endregion
 
@@ -386,7 +386,7 @@ namespace ibe160C
             {
                 return "";
             }
-            return ((Yh)this.attachments.T(this.currentAttachment)).C();
+            return ((HeaderField)this.attachments.T(this.currentAttachment)).C();
         }
         #endregion
 
@@ -397,7 +397,7 @@ namespace ibe160C
             attachments.Clear();
             // An empty message leaves the attachment list empty.
             if (Pb.Dp(mimeMessage)) { return; }
-            wz.F(attachments, mimeMessage);
+            MimeHeaders.F(attachments, mimeMessage);
         }
         #endregion
     }

@@ -20,13 +20,13 @@ namespace ibe160C
     private bool validateSegmentDetail;
     private bool allowShortHeader;
     private bool validateElements;
-    private IuI syntax;
-    private ICx schema;
+    private EdiStandardHandler syntax;
+    private EdifactMessageDescriptor schema;
     private IJh schemaNode;
     private Ivw errorSink;
     private int validationLevel;
-    private KI headerBuffer = new KI();
-    private KI segmentBuffer = new KI();
+    private TextBuilder headerBuffer = new TextBuilder();
+    private TextBuilder segmentBuffer = new TextBuilder();
     /// <summary>
     /// Counter slots: 0 counts segments in the current transaction, 1 counts transactions in the
     /// current group, 2 counts groups in the interchange.
@@ -35,7 +35,7 @@ namespace ibe160C
     private IuE tokenizer = new IuE();
     private IvO listener = null;
     private IJm nodeFactory = new IJm();
-    private IlJ probeSegment = new IlJ();
+    private EdiSegment probeSegment = new EdiSegment();
 
     public Iud(IvO listener)
     {
@@ -72,7 +72,7 @@ namespace ibe160C
     /// The tokenizer is rebuilt here because the schema-aware and plain tokenizers differ; it must
     /// be re-bound to this instance after replacement.
     /// </summary>
-    public void r(IuI syntax)
+    public void r(EdiStandardHandler syntax)
     {
       this.syntax = syntax;
       if (UsesSchema())
@@ -82,7 +82,7 @@ namespace ibe160C
       this.tokenizer.e(this);
     }
 
-    public void C(ICx schema)
+    public void C(EdifactMessageDescriptor schema)
     {
       this.schema = schema;
     }
@@ -243,7 +243,7 @@ namespace ibe160C
         if ((this.S()) && ((c == '\r') || (c == '\n')))
         {
           if (this.syntax.pg() == 0)
-            ((ICm)this.syntax).i(true);
+            ((X12StandardHandler)this.syntax).i(true);
 
           // Drops the line break itself so it is not parsed as part of the header.
           this.headerBuffer.H(this.headerBuffer.U() - 1);
@@ -256,10 +256,10 @@ namespace ibe160C
       {
         if (this.delimitersKnown)
         {
-          Iub delimiters = this.syntax.j();
+          EdiDelimiters delimiters = this.syntax.j();
           if (delimiters.v(c))
           {
-            IlJ segment = this.syntax.QM(this.headerBuffer.H());
+            EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
             HandleSegment(segment);
 
             this.tokenizer.r(this.syntax.j());
@@ -287,12 +287,12 @@ namespace ibe160C
       else if (this.syntax.pg() == 3)
       {
         char previous = this.headerBuffer.U() < 2 ? '\0' : this.headerBuffer.K(this.headerBuffer.U() - 2);
-        Iub delimiters = this.syntax.j();
+        EdiDelimiters delimiters = this.syntax.j();
         // A delimiter ends the header only when the preceding character is not the release
         // character, so escaped delimiters stay in the data.
         if ((delimiters.v(c)) && (previous != 0) && (!delimiters.o(previous)))
         {
-          IlJ segment = this.syntax.QM(this.headerBuffer.H());
+          EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
           HandleSegment(segment);
 
           this.tokenizer.r(this.syntax.j());
@@ -307,7 +307,7 @@ namespace ibe160C
         // is open and this segment is not itself a header.
         if (c == '\r')
         {
-          IlJ segment = this.syntax.QM(this.headerBuffer.H());
+          EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
           if (!(this.inInterchange || this.syntax.S(segment.T())))
             InsertInterchangeHeader();
 
@@ -323,7 +323,7 @@ namespace ibe160C
       }
       else if (c == '>')
       {
-        IlJ segment = this.syntax.QM(this.headerBuffer.H());
+        EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
         if (segment != null)
         {
           Iuv xmlSyntax = (Iuv)this.syntax;
@@ -339,12 +339,12 @@ namespace ibe160C
 
     private void ProcessHeader()
     {
-      IlJ segment = this.syntax.QM(this.headerBuffer.H());
+      EdiSegment segment = this.syntax.QM(this.headerBuffer.H());
       HandleSegment(segment);
       this.tokenizer.r(this.syntax.j());
     }
 
-    private void LoadTransactionSchema(IlJ segment)
+    private void LoadTransactionSchema(EdiSegment segment)
     {
       this.schema = null;
       string schemaId = this.syntax.QB(segment);
@@ -356,7 +356,7 @@ namespace ibe160C
     /// reporting skipped required nodes and closing loops on the way; if the tree runs out, the
     /// segment is marked unknown.
     /// </summary>
-    private void LocateInSchema(IlJ segment)
+    private void LocateInSchema(EdiSegment segment)
     {
       if (this.schemaNode == null) return;
       IJh match = null;
@@ -406,7 +406,7 @@ namespace ibe160C
         else
           this.schemaNode = match;
       }
-      ICP definition = this.schemaNode.U();
+      EdifactSegment definition = this.schemaNode.U();
       // The segment position is temporarily set to the next segment number so validation errors
       // report the right position, then restored.
       int position = segment.C();
@@ -424,7 +424,7 @@ namespace ibe160C
     /// Central dispatch for one complete segment. The segment number is assigned before parsing so
     /// any error refers to it.
     /// </summary>
-    private void HandleSegment(IlJ segment)
+    private void HandleSegment(EdiSegment segment)
     {
       if (segment == null)
         return;
@@ -436,21 +436,21 @@ namespace ibe160C
 
         this.syntax.QD(segment);
       }
-      catch (PA ex) {
+      catch (EdiEngineException ex) {
         // Known parse error codes are reported and processing goes on; code 1102 still tries to
         // report and announce the segment, then the exception is rethrown.
         if ((ex.U() == 1101) && (this.errorSink != null))
-          this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
+          this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
         else if ((ex.U() == 1103) && (this.errorSink != null))
-          this.errorSink.s(12, PA.G(ex), segment.C(), segment.T(), "014", "8", "8", segment.i() + 1);
+          this.errorSink.s(12, EdiEngineException.G(ex), segment.C(), segment.T(), "014", "8", "8", segment.i() + 1);
         else if ((ex.U() == 1104) && (this.errorSink != null))
-          this.errorSink.s(12, PA.G(ex), segment.C(), segment.T(), "015", "8", "9", segment.i() + 1);
+          this.errorSink.s(12, EdiEngineException.G(ex), segment.C(), segment.T(), "015", "8", "9", segment.i() + 1);
         else
         {
           if (ex.U() == 1102) {
             try {
               if (this.errorSink != null)
-                this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "022", "8", "1", segment.i() + 1);
+                this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "022", "8", "1", segment.i() + 1);
 
               Qs(segment);
             }
@@ -502,9 +502,9 @@ namespace ibe160C
         try {
           this.groupControlNumber = this.syntax.QJ(segment);
         }
-        catch (PA ex) {
+        catch (EdiEngineException ex) {
           if ((ex.U() == 1011) && (this.errorSink != null))
-            this.errorSink.s(10, PA.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
+            this.errorSink.s(10, EdiEngineException.G(ex), segment.C(), segment.T(), "024", "8", "1", segment.i() + 1);
           else
             throw;
         }
@@ -534,7 +534,7 @@ namespace ibe160C
         Qg(segment);
         ResetCounter(0);
         IncrementCounter(1);
-        IuI settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
+        EdiStandardHandler settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
         if (settings.pX())
           IncrementCounter(0);
 
@@ -570,7 +570,7 @@ namespace ibe160C
         // transaction header to be generated from the buffered text first.
         if ((!this.inTransaction) && (!this.syntax.pX()))
         {
-          IlJ generated = new IlJ();
+          EdiSegment generated = new EdiSegment();
           generated.y(0, this.segmentBuffer.H());
           this.syntax.cB(null, segment.T(), generated);
           generated.QN(this.syntax.q());
@@ -628,7 +628,7 @@ namespace ibe160C
     /// Compares the first element of a trailer with a counter; a trailer with no elements is not
     /// checked.
     /// </summary>
-    private void CheckCount(int errorCode, IlJ segment, int counterIndex)
+    private void CheckCount(int errorCode, EdiSegment segment, int counterIndex)
     {
       if (segment.i() <= 0)
         return;
@@ -647,9 +647,9 @@ namespace ibe160C
     /// Failures to read the control number are swallowed, leaving an empty value so the mismatch is
     /// still reported.
     /// </summary>
-    private void CheckControlNumber(int errorCode, IlJ segment, string expected)
+    private void CheckControlNumber(int errorCode, EdiSegment segment, string expected)
     {
-      IuI settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
+      EdiStandardHandler settings = this.syntax.pI() != null ? this.syntax.pI() : this.syntax;
       if (!settings.pt())
         return;
       string actual = "";
@@ -666,7 +666,7 @@ namespace ibe160C
       }
     }
 
-    private void ReportError(int errorCode, IlJ segment, string message, string code1, string code2, string code3)
+    private void ReportError(int errorCode, EdiSegment segment, string message, string code1, string code2, string code3)
     {
       if (this.errorSink != null)
         this.errorSink.s(errorCode, message, segment.C(), segment.T(), code1, code2, code3, 0);
@@ -679,7 +679,7 @@ namespace ibe160C
 
     private void InsertTransactionTrailer()
     {
-      IlJ trailer = new IlJ();
+      EdiSegment trailer = new EdiSegment();
       this.syntax.cg(null, trailer, trailer, GetCounter(0));
       trailer.QN(this.syntax.S());
       HandleSegment(trailer);
@@ -687,7 +687,7 @@ namespace ibe160C
 
     private void InsertInterchangeHeader()
     {
-      IlJ header = new IlJ();
+      EdiSegment header = new EdiSegment();
       this.syntax.Qa(header);
       header.QN(this.syntax.G());
       HandleSegment(header);
@@ -695,14 +695,14 @@ namespace ibe160C
 
     private void InsertInterchangeTrailer()
     {
-      IlJ trailer = new IlJ();
+      EdiSegment trailer = new EdiSegment();
       // The interchange trailer counts groups, or transactions when no group was counted.
       this.syntax.cf(trailer, trailer, GetCounter(2) == 0 ? GetCounter(1) : GetCounter(2));
       trailer.QN(this.syntax.e());
       HandleSegment(trailer);
     }
 
-    private void ReportUnknownSegment(IlJ segment)
+    private void ReportUnknownSegment(EdiSegment segment)
     {
       // Position is one past the handled count because the unknown segment has not been numbered
       // yet.
@@ -736,37 +736,37 @@ namespace ibe160C
         message += " is not defined in the specified schema.";
       }
 
-      segment.Qf(new PA(1004, message));
+      segment.Qf(new EdiEngineException(1004, message));
     }
 
-    public void Qs(IlJ segment)
+    public void Qs(EdiSegment segment)
     {
       if (this.listener != null)
         this.listener.Qs(segment);
     }
 
-    public void Qc(IlJ segment) {
+    public void Qc(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qc(segment);
     }
 
-    public void QE(IlJ segment) {
+    public void QE(EdiSegment segment) {
       if (this.listener != null)
         this.listener.QE(segment);
     }
 
-    public void QO(IlJ segment)
+    public void QO(EdiSegment segment)
     {
       if (this.listener != null)
         this.listener.QO(segment);
     }
 
-    public void Qg(IlJ segment) {
+    public void Qg(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qg(segment);
     }
 
-    public void Qh(IlJ segment) {
+    public void Qh(EdiSegment segment) {
       if (this.listener != null)
         this.listener.Qh(segment);
     }
@@ -781,12 +781,12 @@ namespace ibe160C
         this.listener.QB();
     }
 
-    public void gr(IlJ segment) {
+    public void gr(EdiSegment segment) {
       if (this.listener != null)
         this.listener.QQ(segment);
     }
 
-    public void QQ(IlJ segment)
+    public void QQ(EdiSegment segment)
     {
       HandleSegment(segment);
     }
@@ -795,7 +795,7 @@ namespace ibe160C
     /// A new schema restarts schema navigation at the root; outside a transaction the schema id is
     /// probed so the tokenizer gets the definition early.
     /// </summary>
-    public void Ek(IuI source, string schemaId)
+    public void Ek(EdiStandardHandler source, string schemaId)
     {
       if (this.listener != null)
         this.listener.Ek(source, schemaId);
@@ -819,14 +819,14 @@ namespace ibe160C
     {
       if ((this.syntax.pg() == 5) && ((Iul.T(tag, "FHS")) || (Iul.T(tag, "BHS")) || (Iul.T(tag, "MSH"))))
       {
-        Iub delimiters = this.syntax.j();
+        EdiDelimiters delimiters = this.syntax.j();
         this.segmentBuffer.H(0);
         this.headerBuffer.H(0);
         this.headerBuffer.hg(tag);
         this.headerBuffer.hg(delimiters.i());
         this.state = 0;
       } else {
-        ICP definition = this.syntax.QW(tag);
+        EdifactSegment definition = this.syntax.QW(tag);
         if (definition != null) {
           this.tokenizer.pO(definition);
         }
@@ -841,7 +841,7 @@ namespace ibe160C
       }
     }
 
-    public void QV(IlJ segment)
+    public void QV(EdiSegment segment)
     {
       if (segment.w() == null)
         LocateInSchema(segment);

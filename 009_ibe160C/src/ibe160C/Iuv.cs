@@ -1,7 +1,7 @@
 using System;
 
 namespace ibe160C {
-	internal sealed class Iuv: IuI {
+	internal sealed class Iuv: EdiStandardHandler {
 		public Iuv() : base() {
 			InitTags();
 			this.P(false);
@@ -88,14 +88,14 @@ namespace ibe160C {
 
 		public void S(int value) {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				edifactHandler.w(value);
 			}
 		}
 
 		public int m() {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				return edifactHandler.U();
 			}
 			else return 1;
@@ -103,7 +103,7 @@ namespace ibe160C {
 
 		public void r(string value) {
 			if (!(handler == null ? true : !(handler.pg() == 1))) {
-				IuA edifactHandler = (IuA) handler;
+				EdifactStandardHandler edifactHandler = (EdifactStandardHandler) handler;
 				edifactHandler.S(value);
 			}
 		}
@@ -112,7 +112,7 @@ namespace ibe160C {
 			return 2;
 		}
 
-		public override void QN(Iub delimiters) {
+		public override void QN(EdiDelimiters delimiters) {
 			delimiters.P('\0');
 			delimiters.S('\0');
 			delimiters.C('\0');
@@ -120,28 +120,28 @@ namespace ibe160C {
 			delimiters.T('\0');
 		}
 
-		public override string Qf(IlJ segment) {
+		public override string Qf(EdiSegment segment) {
 			if (handler != null) {
 				return handler.Qf(segment);
 			}
 			else return "";
 		}
 
-		public override string QJ(IlJ segment) {
+		public override string QJ(EdiSegment segment) {
 			if (handler != null) {
 				return handler.QJ(segment);
 			}
 			else return "";
 		}
 
-		public override string Qu(IlJ segment) {
+		public override string Qu(EdiSegment segment) {
 			if (handler != null) {
 				return handler.Qu(segment);
 			}
 			else return "";
 		}
 
-		public override string QB(IlJ segment) {
+		public override string QB(EdiSegment segment) {
 			if (handler != null) {
 				return handler.QB(segment);
 			}
@@ -163,12 +163,12 @@ namespace ibe160C {
 			base.QL(value);
 		}
 
-		public override ICP QW(string name) {
+		public override EdifactSegment QW(string name) {
 			if (handler != null) return handler.QW(name);
 			else return null;
 		}
 
-		public override string pc(IlJ segment) {
+		public override string pc(EdiSegment segment) {
 			if (handler != null) return handler.pc(segment);
 			else return base.pc(segment);
 		}
@@ -177,17 +177,17 @@ namespace ibe160C {
 			return handler != null ? handler.pt() : base.pt();
 		}
 
-		public override IuI pI() {
+		public override EdiStandardHandler pI() {
 			return handler;
 		}
 
-		public override void QD(IlJ segment) {
+		public override void QD(EdiSegment segment) {
 			if (handler != null) {
 				handler.QD(segment);
 			}
 		}
 
-		public override IlJ QM(string xml) {
+		public override EdiSegment QM(string xml) {
 			return b(xml, new bool[1], null);
 		}
 
@@ -195,7 +195,7 @@ namespace ibe160C {
 			return "";
 		}
 
-		public override void Qa(IlJ segment) {
+		public override void Qa(EdiSegment segment) {
 			if (handler != null) {
 				handler.Qa(segment);
 			}
@@ -203,7 +203,7 @@ namespace ibe160C {
 			segment.QN(G());
 		}
 
-		public override void Qz(IlJ segment) {
+		public override void Qz(EdiSegment segment) {
 			if (handler != null) {
 				handler.Qz(segment);
 			}
@@ -211,7 +211,7 @@ namespace ibe160C {
 			segment.QN(y());
 		}
 
-		public override void cB(ICx schema, string value, IlJ header) {
+		public override void cB(EdifactMessageDescriptor schema, string value, EdiSegment header) {
 			if (handler != null) {
 				handler.cB(schema, value, header);
 			}
@@ -219,10 +219,10 @@ namespace ibe160C {
 			header.QN(q());
 		}
 
-		public override void ps(IlJ segment) {
+		public override void ps(EdiSegment segment) {
 		}
 
-		public override void cf(IlJ header, IlJ trailer, int count) {
+		public override void cf(EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cf(header, trailer, count);
 			}
@@ -230,7 +230,7 @@ namespace ibe160C {
 			trailer.QN(e());
 		}
 
-		public override void cJ(IlJ header, IlJ trailer, int count) {
+		public override void cJ(EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cJ(header, trailer, count);
 			}
@@ -238,7 +238,7 @@ namespace ibe160C {
 			trailer.QN(o());
 		}
 
-		public override void cg(ICx schema, IlJ header, IlJ trailer, int count) {
+		public override void cg(EdifactMessageDescriptor schema, EdiSegment header, EdiSegment trailer, int count) {
 			if (handler != null) {
 				handler.cg(schema, header, trailer, count);
 			}
@@ -264,19 +264,19 @@ namespace ibe160C {
 		}
 
 		public void q(int type) {
-			ICm x12Handler;
+			X12StandardHandler x12Handler;
 			bool notMatched;
 			notMatched = !(type == 0);
 			if (!notMatched) {
-				handler = new ICm(x12Flag);
+				handler = new X12StandardHandler(x12Flag);
 				handler.QY(base.m());
-				x12Handler = (ICm) handler;
+				x12Handler = (X12StandardHandler) handler;
 				x12Handler.S(false);
 			}
 			else {
 				notMatched = !(type == 1);
 				if (!notMatched) {
-					handler = new IuA();
+					handler = new EdifactStandardHandler();
 					handler.QY(base.m());
 				}
 				else {
@@ -303,7 +303,7 @@ namespace ibe160C {
 			}
 		}
 
-		public IlJ b(string xml, bool[] skipped, string[] errors) {
+		public EdiSegment b(string xml, bool[] skipped, string[] errors) {
 			int start = xml.IndexOf("<");
 			int end = xml.IndexOf(">", start + 1);
 			bool accepted = false;
@@ -359,26 +359,26 @@ namespace ibe160C {
 				return null;
 			}
 
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			try {
 				reader.Qr(true);
 				reader.F(parserFlag);
 				reader.m(xml);
-				qO root = reader.oH();
+				XmlElementNode root = reader.oH();
 				if (root == null) return null;
 				string name = StripPrefix(root.j());
 				string type = GetAttribute(root, "type");
-				qO meta;
+				XmlElementNode meta;
 				string metaXml;
 				string headerXml;
 
 				if (name.Equals("Interchange")) {
 					hasDelimiters = false;
-					if (root.bbs.j() == 1 && ((qx) root.bbs.T(0)).v().Equals("Delimiters")) {
-						string una = "UNA" + UnescapeXml(((qx) root.bbs.T(0)).G());
+					if (root.bbs.j() == 1 && ((XmlAttributeNode) root.bbs.T(0)).v().Equals("Delimiters")) {
+						string una = "UNA" + UnescapeXml(((XmlAttributeNode) root.bbs.T(0)).G());
 						if (una.Length >= 8) {
-							Iub delimiters = j();
-							IuA.m(una, delimiters);
+							EdiDelimiters delimiters = j();
+							EdifactStandardHandler.m(una, delimiters);
 							QI(delimiters);
 							hasDelimiters = true;
 						}
@@ -396,7 +396,7 @@ namespace ibe160C {
 					metaXml = "";
 					if (meta != null && meta.bbw > meta.bbv && StripPrefix(meta.j()).Equals("Meta")) {
 						metaXml = reader.q(meta.bbx, meta.bby);
-						qO first = meta.d(0);
+						XmlElementNode first = meta.d(0);
 						if (first == null) {
 							if (handler != null && handler.pg() == 5) {
 								name = "FHS";
@@ -413,7 +413,7 @@ namespace ibe160C {
 							q(0);
 							base.p = handler.p;
 							if (hasDelimiters) {
-								Iub delimiters = new Iub();
+								EdiDelimiters delimiters = new EdiDelimiters();
 								delimiters.cc(j());
 								delimiters.T('\0');
 								QI(delimiters);
@@ -451,11 +451,11 @@ namespace ibe160C {
 					headerXml = "<" + handler.G() + ">" + metaXml + "</" + handler.G() + ">";
 					interchangeHeader = ParseSegment(headerXml);
 					pendingTrailer = null;
-					if (handler is IuA) {
+					if (handler is EdifactStandardHandler) {
 						Ivm versionElement = interchangeHeader.Qu(0);
 						if (versionElement != null && versionElement.Qe()) {
 							string version = versionElement.m(1).l();
-							if (!Pb.Dp(version)) ((IuA) handler).w(Iul.v(version));
+							if (!Pb.Dp(version)) ((EdifactStandardHandler) handler).w(Iul.v(version));
 						}
 					}
 
@@ -475,7 +475,7 @@ namespace ibe160C {
 
 					if (meta != null && meta.bbw > meta.bbv && StripPrefix(meta.j()).Equals("Meta")) {
 						metaXml = reader.q(meta.bbx, meta.bby);
-						qO first = meta.d(0);
+						XmlElementNode first = meta.d(0);
 						if (first == null) return null;
 						if (handler != null && StripPrefix(first.j()).StartsWith(handler.y())) {
 							headerXml = "<" + handler.y() + ">" + metaXml + "</" + handler.y() + ">";
@@ -524,7 +524,7 @@ namespace ibe160C {
 
 					if (root.bbw > root.bbv && (Iul.w(type) || Iul.U(type, "Segment"))) {
 						pendingTrailer = null;
-						IlJ segment = ParseSegment(xml);
+						EdiSegment segment = ParseSegment(xml);
 						segmentCount++;
 						return segment;
 					}
@@ -538,7 +538,7 @@ namespace ibe160C {
 					}
 				}
 			}
-			catch (PA ex) {
+			catch (EdiEngineException ex) {
 				if (ex.U() == 201 && handler != null) {
 					int closeStart = xml.LastIndexOf("</");
 					int closeEnd = xml.LastIndexOf(">");
@@ -546,7 +546,7 @@ namespace ibe160C {
 					string closeName = Pb.W(xml, closeStart + 2, closeEnd).Trim();
 					closeName = StripPrefix(closeName);
 					string endTag = "/" + closeName;
-					IlJ trailer;
+					EdiSegment trailer;
 					if (endTag.Equals("/Interchange")) {
 						trailer = TakePending(e());
 						handler.cf(interchangeHeader, trailer, groupCount == 0 ? transactionCount : groupCount);
@@ -576,7 +576,7 @@ namespace ibe160C {
 			return null;
 		}
 
-		public void P(IlJ segment, string lineEnd, bool all, bool codeValues, KI output) {
+		public void P(EdiSegment segment, string lineEnd, bool all, bool codeValues, TextBuilder output) {
 			bool inMeta = false;
 			string tag = segment.T();
 			string segmentTag = tag;
@@ -657,7 +657,7 @@ namespace ibe160C {
 					inMeta = true;
 				}
 				else {
-					ICP schema = segment.w();
+					EdifactSegment schema = segment.w();
 					if (schema != null && descriptionMode == 1) {
 						WriteComment(schema.b(), lineEnd, output);
 					}
@@ -730,11 +730,11 @@ namespace ibe160C {
 			}
 		}
 
-		private IlJ TakePending(string name) {
-			IlJ trailer = pendingTrailer;
+		private EdiSegment TakePending(string name) {
+			EdiSegment trailer = pendingTrailer;
 			pendingTrailer = null;
 			if (!(trailer == null ? false : Iul.T(trailer.T(), name))) {
-				trailer = new IlJ();
+				trailer = new EdiSegment();
 				trailer.QN(name);
 			}
 
@@ -747,7 +747,7 @@ namespace ibe160C {
 			};
 		}
 
-		private void WriteComment(string text, string lineEnd, KI output) {
+		private void WriteComment(string text, string lineEnd, TextBuilder output) {
 			if (text != null && text.Length > 0) {
 				output.hg("<!--");
 				EscapeXml(text, output);
@@ -756,7 +756,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void WriteCodeValue(string code, string value, bool codeValues, KI output) {
+		private void WriteCodeValue(string code, string value, bool codeValues, TextBuilder output) {
 			if (descriptionMode == 1) {
 				WriteComment(value, "", output);
 			}
@@ -781,7 +781,7 @@ namespace ibe160C {
 			}
 		}
 
-		private void WriteDescription(string text, KI output) {
+		private void WriteDescription(string text, TextBuilder output) {
 			if (text != null && text.Length > 0) {
 				output.hg(" ");
 				output.hg("desc");
@@ -791,9 +791,9 @@ namespace ibe160C {
 			}
 		}
 
-		private string GetAttribute(qO node, string name) {
+		private string GetAttribute(XmlElementNode node, string name) {
 			for (int index = 0; index < node.bbs.j(); index++) {
-				qx attribute = (qx) node.bbs.q(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) node.bbs.q(index);
 				if (attribute.v().Equals(name)) {
 					return attribute.G();
 				}
@@ -802,9 +802,9 @@ namespace ibe160C {
 			return "";
 		}
 
-		private IlJ ParseSegment(string xml) {
-			IlJ segment = new IlJ();
-			qg reader = new qg(null, new object());
+		private EdiSegment ParseSegment(string xml) {
+			EdiSegment segment = new EdiSegment();
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			string rootPath = "/[1]";
 			reader.Qr(true);
 			reader.F(parserFlag);
@@ -821,7 +821,7 @@ namespace ibe160C {
 			string previousName = "";
 			bool previousComposite = false;
 			for (int index = 1; index <= childCount; index++) {
-				qO node = reader.QJ(rootPath + "/[" + index + "]");
+				XmlElementNode node = reader.QJ(rootPath + "/[" + index + "]");
 				Ivm element;
 				string name = StripPrefix(node.j());
 				bool composite = Iul.U(GetAttribute(node, "type"), "Composite") || node.T() > 0 && (!(node.T() == 2 && "Code".Equals(node.d(0).j())) || !"Value".Equals(node.d(1).j()));
@@ -842,13 +842,13 @@ namespace ibe160C {
 
 				if (composite) {
 					for (int componentIndex = 0; componentIndex < node.T(); componentIndex++) {
-						qO child = node.d(componentIndex);
+						XmlElementNode child = node.d(componentIndex);
 						Ivg component = new Ivg();
 						component.U(StripPrefix(child.j()));
 						bool childComposite = Iul.U(GetAttribute(child, "type"), "Composite") || child.T() > 0 && (!(child.T() == 2 && "Code".Equals(child.d(0).j())) || !"Value".Equals(child.d(1).j()));
 						if (childComposite) {
 							for (int subIndex = 0; subIndex < child.T(); subIndex++) {
-								qO subNode = child.d(subIndex);
+								XmlElementNode subNode = child.d(subIndex);
 								Ivg subComponent = new Ivg();
 								subComponent.U(StripPrefix(subNode.j()));
 								subComponent.K(subNode.QX());
@@ -880,7 +880,7 @@ namespace ibe160C {
 			return segment;
 		}
 
-		private void WriteComposite(KI output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool all, bool codeValues) {
+		private void WriteComposite(TextBuilder output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool all, bool codeValues) {
 			IvA schema = element.v();
 			element.n(elementNameFlag);
 			string name = Iul.o(element.e());
@@ -946,7 +946,7 @@ namespace ibe160C {
 				}
 
 				output.hg(">");
-				KI value = new KI();
+				TextBuilder value = new TextBuilder();
 				if (!isComposite) {
 					EscapeXml(component.l(), value);
 					if (componentSchema != null && (descriptionMode == 1 || codeValues)) {
@@ -983,7 +983,7 @@ namespace ibe160C {
 						}
 
 						output.hg(">");
-						KI subValue = new KI();
+						TextBuilder subValue = new TextBuilder();
 						EscapeXml(subComponent.l(), subValue);
 						if (subSchema != null && (descriptionMode == 1 || codeValues)) {
 							string description = subSchema.n(subComponent.l());
@@ -1014,10 +1014,10 @@ namespace ibe160C {
 			output.hg(lineEnd);
 		}
 
-		private void WriteElement(KI output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool codeValues) {
+		private void WriteElement(TextBuilder output, Ivm element, int repeat, string lineEnd, string[] lastElement, bool codeValues) {
 			IJO schema;
 			string name;
-			KI value;
+			TextBuilder value;
 			string description;
 			if (repeat != -1) {
 				element.o(repeat);
@@ -1047,7 +1047,7 @@ namespace ibe160C {
 				WriteDescription(schema.j(), output);
 			}
 
-			value = new KI();
+			value = new TextBuilder();
 			EscapeXml(element.i(), value);
 			if (value.U() <= 0) {
 				output.hg(schema != null && schema.m() && schema.b() > 0 ? " xsi:nil=\"true\"/>" : "/>");
@@ -1071,8 +1071,8 @@ namespace ibe160C {
 			output.hg(lineEnd);
 		}
 
-		private void WriteDelimiters(KI output) {
-			Iub delimiters = j();
+		private void WriteDelimiters(TextBuilder output) {
+			EdiDelimiters delimiters = j();
 			char release, repetition;
 			string text;
 			char terminator;
@@ -1100,7 +1100,7 @@ namespace ibe160C {
 		private string GetTransactionTag(IlP schema) {
 			while (schema != null) {
 				if (schema.T() == 0) {
-					return Mf((ICx) schema);
+					return Mf((EdifactMessageDescriptor) schema);
 				}
 
 				schema = schema.F();
@@ -1117,7 +1117,7 @@ namespace ibe160C {
 			else return name;
 		}
 
-		private static void EscapeXml(string text, KI output) {
+		private static void EscapeXml(string text, TextBuilder output) {
 			int start = 0;
 			int index;
 			for (index = 0; index < text.Length; index++) {
@@ -1156,7 +1156,7 @@ namespace ibe160C {
 		}
 
 		private static string UnescapeXml(string text) {
-			KI output = new KI();
+			TextBuilder output = new TextBuilder();
 			int start = 0;
 			int index;
 			for (index = 0; index < text.Length; index++) {
@@ -1206,19 +1206,19 @@ namespace ibe160C {
 			}
 		}
 
-		public static string Mf(ICx schema) {
+		public static string Mf(EdifactMessageDescriptor schema) {
 			return "TX-" + schema.T();
 		}
 
-		private IuI handler;
+		private EdiStandardHandler handler;
 		private int segmentCount;
 		private int transactionCount;
 		private int groupCount;
 		private bool hasDelimiters;
-		private IlJ interchangeHeader;
-		private IlJ groupHeader;
-		private IlJ transactionHeader;
-		private IlJ pendingTrailer;
+		private EdiSegment interchangeHeader;
+		private EdiSegment groupHeader;
+		private EdiSegment transactionHeader;
+		private EdiSegment pendingTrailer;
 		private string openTransactionTag = "";
 		private string interchangeMeta = "";
 		private string groupMeta = "";
@@ -1227,6 +1227,6 @@ namespace ibe160C {
 		private int descriptionMode = 0;
 		private bool elementNameFlag = false;
 		private bool parserFlag = false;
-		private CI loopStack = new CI();
+		private EngineArrayList loopStack = new EngineArrayList();
 	}
 }

@@ -38,13 +38,13 @@ namespace ibe160C {
 		
 		private string label = "";
 		
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		
 		private bool processed = false;
 		
-		protected internal CI D = new CI();
+		protected internal EngineArrayList D = new EngineArrayList();
 		
 		public IvE() {
 		}
@@ -85,9 +85,9 @@ namespace ibe160C {
 		public void r(string type) {
 			this.Qr(true);
 			this.contentType = type;
-			CI parameters = Ym.v(type);
+			EngineArrayList parameters = MimeHeaderParameter.v(type);
 			for (int index = 0; index < parameters.j(); index++) {
-				Ym parameter = (Ym)parameters.q(index);
+				MimeHeaderParameter parameter = (MimeHeaderParameter)parameters.q(index);
 				if (parameter.b("charset")) {
 					this.charset = parameter.S();
 				}
@@ -116,13 +116,13 @@ namespace ibe160C {
 		}
 		
 		/// <summary>
-		/// Setting the path also derives the file name from it through OE. H(string) sets the path
+		/// Setting the path also derives the file name from it through FilePath. H(string) sets the path
 		/// without touching the name.
 		/// </summary>
 		public void x(string path) {
 			this.Qr(true);
 			this.filePath = path;
-			this.QQ(new OE(path).j());
+			this.QQ(new FilePath(path).j());
 		}
 		
 		public void H(string path) {
@@ -135,20 +135,20 @@ namespace ibe160C {
 			this.partName = value;
 		}
 		
-		public Cl y() {
+		public EngineStream y() {
 			return this.inputStream;
 		}
 		
-		public void v(Cl stream) {
+		public void v(EngineStream stream) {
 			this.Qr(true);
 			this.inputStream = stream;
 		}
 		
-		public Cl d() {
+		public EngineStream d() {
 			return this.outputStream;
 		}
 		
-		public void QM(Cl stream) {
+		public void QM(EngineStream stream) {
 			this.outputStream = stream;
 		}
 		
@@ -270,7 +270,7 @@ namespace ibe160C {
 			this.D.Add(header);
 		}
 		
-		public CI Kj() {
+		public EngineArrayList Kj() {
 			return this.D;
 		}
 		

@@ -5,18 +5,18 @@ namespace ibe160C
 	internal sealed class IvI
 	{
 		public IvI() {
-			this.requestId = new ut();
-			this.partnerName = new ut();
-			this.messageOriginated = new ut();
-			this.trustItems = new CI();
+			this.requestId = new TextValue();
+			this.partnerName = new TextValue();
+			this.messageOriginated = new TextValue();
+			this.trustItems = new EngineArrayList();
 			this.normalizeNames = true;
 		}
 
 		// Fields
-		private ut requestId;
-		private ut partnerName;
-		private ut messageOriginated;
-		private CI trustItems;
+		private TextValue requestId;
+		private TextValue partnerName;
+		private TextValue messageOriginated;
+		private EngineArrayList trustItems;
 		private bool normalizeNames;
 
 		// Methods (public)
@@ -28,7 +28,7 @@ namespace ibe160C
 			return this.requestId.x();
 		}
 
-		public CI S() {
+		public EngineArrayList S() {
 			return this.trustItems;
 		}
 
@@ -49,7 +49,7 @@ namespace ibe160C
 		}
 
 		public string l() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("<?xml version=\"1.0\" standalone=\"yes\"?>\r\n");
 			builder.hg("<EDIINTCertificateExchangeRequest\r\n");
 			builder.hg("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
@@ -73,7 +73,7 @@ namespace ibe160C
 		}
 
 		public string q() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("<?xml version=\"1.0\"?>\r\n");
 			builder.hg("<EDIINTCertificateExchangeResponse\r\n");
 			builder.hg("   xmlns=\"urn:ietf:params:xml:ns:ediintcertificateexchange\"\r\n");
@@ -97,7 +97,7 @@ namespace ibe160C
 		}
 
 		public int y(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			if (reader.QY("/EDIINTCertificateExchangeRequest"))
@@ -131,11 +131,11 @@ namespace ibe160C
 					return;
 				}
 			}
-			throw new PA(508, ("CEM Error: The certificate's ContentId cannot be found in the CEM XML. ContentId=" + contentId));
+			throw new EdiEngineException(508, ("CEM Error: The certificate's ContentId cannot be found in the CEM XML. ContentId=" + contentId));
 		}
 
 		// Methods (private)
-		private void ReadRequest(qg reader) {
+		private void ReadRequest(XmlDocumentReader reader) {
 			reader.b("/EDIINTCertificateExchangeRequest", "requestId", this.requestId);
 			reader.x("/EDIINTCertificateExchangeRequest/TradingPartnerInfo/Name", this.partnerName);
 			reader.x("/EDIINTCertificateExchangeRequest/TradingPartnerInfo/MessageOriginated", this.messageOriginated);
@@ -147,7 +147,7 @@ namespace ibe160C
 				int index = 0;
 				while (index < count)
 				{
-					qO element = (qO)reader.oo().T(index);
+					XmlElementNode element = (XmlElementNode)reader.oo().T(index);
 					string elementName = element.j();
 					if (Pb.fq(elementName, "TrustRequest"))
 					{
@@ -161,7 +161,7 @@ namespace ibe160C
 			}
 		}
 
-		private void ReadResponse(qg reader)
+		private void ReadResponse(XmlDocumentReader reader)
 		{
 			reader.b("/EDIINTCertificateExchangeResponse", "requestId", this.requestId);
 			reader.x("/EDIINTCertificateExchangeResponse/TradingPartnerInfo/Name", this.partnerName);
@@ -174,7 +174,7 @@ namespace ibe160C
 				int index = 0;
 				while (index < count)
 				{
-					qO element = (qO)reader.oo().T(index);
+					XmlElementNode element = (XmlElementNode)reader.oo().T(index);
 					string elementName = element.j();
 					if (Pb.fq(elementName, "TrustResponse"))
 					{

@@ -3,8 +3,8 @@ namespace ibe160C {
 	/// Text payload wrapper. The contentType argument is applied only when it is non-empty, which
 	/// keeps the base default otherwise.
 	/// </summary>
-	internal sealed class IvY : YA {
-		public IvY(bool flag, wf settings) : base(flag, settings) {
+	internal sealed class IvY : MimePart {
+		public IvY(bool flag, MimeMessage settings) : base(flag, settings) {
 		}
 		
 		public IvY() : this("", "", "") {
@@ -31,11 +31,11 @@ namespace ibe160C {
 			return this.w();
 		}
 		
-		public Cl G() {
+		public EngineStream G() {
 			return this.kT();
 		}
 		
-		public Cl P() {
+		public EngineStream P() {
 			return this.ku();
 		}
 		
@@ -47,11 +47,11 @@ namespace ibe160C {
 			this.N(content, offset, length);
 		}
 		
-		public void o(Cl stream) {
+		public void o(EngineStream stream) {
 			this.IA(stream);
 		}
 		
-		public void x(Cl stream) {
+		public void x(EngineStream stream) {
 			this.If(stream);
 		}
 	}

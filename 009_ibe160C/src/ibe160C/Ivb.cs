@@ -7,15 +7,15 @@ namespace ibe160C
 		public Ivb() : this(true) {}
 
 		// Fields
-		private ut issuerName;
-		private ut serialNumber;
+		private TextValue issuerName;
+		private TextValue serialNumber;
 		private byte[] certificateData;
-		private ut contentId;
-		private ut respondByDate;
-		private ut responseUrl;
+		private TextValue contentId;
+		private TextValue respondByDate;
+		private TextValue responseUrl;
 		private int certUsage;
 		private int certStatus;
-		private ut rejectionReason;
+		private TextValue rejectionReason;
 		private int certStoreType;
 		private byte[] certStore;
 		private string certStorePassword;
@@ -24,15 +24,15 @@ namespace ibe160C
 		// Constructors
 		public Ivb(bool setDefaultContentId) : base()
 		{
-			this.issuerName = new ut();
-			this.serialNumber = new ut();
+			this.issuerName = new TextValue();
+			this.serialNumber = new TextValue();
 			this.certificateData = new byte[0];
-			this.contentId = new ut();
-			this.respondByDate = new ut();
-			this.responseUrl = new ut();
+			this.contentId = new TextValue();
+			this.respondByDate = new TextValue();
+			this.responseUrl = new TextValue();
 			this.certUsage = 15;
 			this.certStatus = 0;
-			this.rejectionReason = new ut();
+			this.rejectionReason = new TextValue();
 			this.certStoreType = 0;
 			this.certStore = Pb.Dy("MY");
 			this.certStorePassword = "";
@@ -112,8 +112,8 @@ namespace ibe160C
 			this.certStore = this.certificateData;
 			this.certStoreType = 12;
 			this.certStorePassword = "";
-			nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
-			nq[] certs = cert.o();
+			CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+			CertificateObject[] certs = cert.o();
 			bool found = false;
 			string listed = "";
 			for (int index = 0; index < certs.Length; index++)
@@ -124,7 +124,7 @@ namespace ibe160C
 				if (this.SerialNumbersMatch(serial, this.K()) && this.DistinguishedNamesMatch(issuer, this.x())) {
 					found = true;
 					this.certSubject = certs[index].pT();
-					cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+					cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					if (this.TryStoreCertificate(storeName, cert.pm())) {
 						this.certStoreType = 8;
 						this.certStore = Pb.Dy(storeName);
@@ -135,7 +135,7 @@ namespace ibe160C
 			}
 			if (!found) {
 				string message = ("CEM Error: Cannot find the certificate (Serial=\"" + this.K() + ("\" Issuer=\"" + this.x()) + "\") in P7B file. P7B contains certificates: " + listed);
-				throw new PA(508, message);
+				throw new EdiEngineException(508, message);
 			}
 		}
 
@@ -194,7 +194,7 @@ namespace ibe160C
 
 		public string pp(bool normalizeIssuer) {
 			this.LoadCertificateInfo(normalizeIssuer);
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			builder.hg("  <TrustRequest>\r\n");
 			builder.hg(this.BuildCertUsage());
 			builder.hg(("    <RespondByDate>" + this.respondByDate.x() + "</RespondByDate>\r\n"));
@@ -213,7 +213,7 @@ namespace ibe160C
 		}
 
 		public string px(bool normalizeIssuer) {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			this.LoadMissingCertificateInfo(normalizeIssuer);
 			builder.hg("  <TrustResponse>\r\n");
 			builder.hg(this.BuildCertStatus());
@@ -226,7 +226,7 @@ namespace ibe160C
 		}
 
 		public void pa(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			this.ReadCertUsage(reader);
@@ -238,7 +238,7 @@ namespace ibe160C
 		}
 
 		public void pm(string xml) {
-			qg reader = new qg(null, new object());
+			XmlDocumentReader reader = new XmlDocumentReader(null, new object());
 			reader.Qr(true);
 			reader.m(xml);
 			this.ReadCertStatus(reader);
@@ -249,7 +249,7 @@ namespace ibe160C
 
 		private string BuildCertUsage()
 		{
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			if ((this.certUsage & 1) == 1)
 			{
 				builder.hg("    <CertUsage>tlsClient</CertUsage>\r\n");
@@ -271,7 +271,7 @@ namespace ibe160C
 
 		private string BuildCertStatus()
 		{
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			if (this.certStatus == 0)
 			{
 				builder.hg("    <CertStatus></CertStatus>\r\n");
@@ -292,7 +292,7 @@ namespace ibe160C
 		}
 
 		// Methods (private)
-		private void ReadCertUsage(qg reader) {
+		private void ReadCertUsage(XmlDocumentReader reader) {
 			string path = "/TrustRequest";
 			this.certUsage = 0;
 			if (reader.QY(path))
@@ -302,7 +302,7 @@ namespace ibe160C
 				int index = 0;
 				while (index < count)
 				{
-					qO element = (qO)reader.oo().T(index);
+					XmlElementNode element = (XmlElementNode)reader.oo().T(index);
 					string elementName = element.j();
 					if (Pb.fq(elementName, "CertUsage"))
 					{
@@ -329,9 +329,9 @@ namespace ibe160C
 			}
 		}
 
-		private void ReadCertStatus(qg reader)
+		private void ReadCertStatus(XmlDocumentReader reader)
 		{
-			ut status = new ut();
+			TextValue status = new TextValue();
 			reader.x("/TrustResponse/CertStatus", status);
 			this.certStatus = 0;
 			if (status.A("Accepted"))
@@ -349,14 +349,14 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+				CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 				this.certificateData = cert.px();
 				this.issuerName.H((normalizeIssuer ? this.NormalizeDistinguishedName(cert.pI()) : cert.pI()));
 				this.serialNumber.H(Ivb.pj(cert.xa()));
 			}
 			catch (Exception ex)
 			{
-				throw new PA(508, "Failed to initialize certificate information: " + PA.G(ex));
+				throw new EdiEngineException(508, "Failed to initialize certificate information: " + EdiEngineException.G(ex));
 			}
 			if (this.contentId.w() == 0)
 			{
@@ -368,24 +368,24 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = null;
+				CertificateObject cert = null;
 				if (this.issuerName.w() == 0)
 				{
-					cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+					cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					this.issuerName.H((normalizeIssuer ? this.NormalizeDistinguishedName(cert.pI()) : cert.pI()));
 				}
 				if (this.serialNumber.w() == 0)
 				{
 					if (cert == null)
 					{
-						cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+						cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 					}
 					this.serialNumber.H(Ivb.pj(cert.xa()));
 				}
 			}
 			catch (Exception ex)
 			{
-				throw new PA(508, "Failed to initialize certificate information: " + PA.G(ex));
+				throw new EdiEngineException(508, "Failed to initialize certificate information: " + EdiEngineException.G(ex));
 			}
 			if (this.contentId.w() == 0)
 			{
@@ -396,7 +396,7 @@ namespace ibe160C
 		private string NormalizeDistinguishedName(string name)
 		{
 			string[] parts = Pb.P(name, ",", true, false);
-			var builder = new KI();
+			var builder = new TextBuilder();
 			for (int i = 0; i < parts.Length; i++)
 			{
 				if (i > 0)
@@ -434,7 +434,7 @@ namespace ibe160C
 				{
 					hex = "0" + hex;
 				}
-				Pf bytes = new Pf();
+				ByteBuffer bytes = new ByteBuffer();
 				byte[] value = new byte[1];
 				while (hex.Length > 0)
 				{
@@ -453,7 +453,7 @@ namespace ibe160C
 			}
 			catch (Exception)
 			{
-				throw new PA(508, "Failed to convert hex string to decimal string (hex=" + hex + ").");
+				throw new EdiEngineException(508, "Failed to convert hex string to decimal string (hex=" + hex + ").");
 			}
 		}
 
@@ -530,10 +530,10 @@ namespace ibe160C
 
 		private bool TryStoreCertificate(string storeName, byte[] certificate)
 		{
-			KE store = null;
+			FileOutputStream store = null;
 			try
 			{
-				store = new KE(storeName);
+				store = new FileOutputStream(storeName);
 				store.cz(certificate);
 				store.EX();
 				store.EV();
@@ -561,7 +561,7 @@ namespace ibe160C
 		{
 			try
 			{
-				nq cert = new nq(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
+				CertificateObject cert = new CertificateObject(this.certStoreType, this.certStore, this.certStorePassword, this.certSubject);
 				return cert.px().Length > 0;
 			}
 			catch (Exception)

@@ -65,37 +65,37 @@ internal sealed class Ivd : tz {
 	public void v() {
 		resolvedDirectory = ExpandPattern(listener, logDirectory);
 		string absDir = resolvedDirectory;
-		OE f;
+		FilePath f;
 		string errmsg, tempFile;
-		OE f2;
+		FilePath f2;
 		int i;
 		bool found, copyMatchSuffix;
 		try {
-			absDir = new OE(absDir).ww();
-			copyMatchSuffix = (absDir.EndsWith("" + OE.wu()) == true);
+			absDir = new FilePath(absDir).ww();
+			copyMatchSuffix = (absDir.EndsWith("" + FilePath.wu()) == true);
 			if ((copyMatchSuffix) == false) {
-				absDir = absDir + OE.wu();
+				absDir = absDir + FilePath.wu();
 			}
-			f = new OE(absDir);
+			f = new FilePath(absDir);
 			f.wc();
 		}
 		catch (Exception e) {
-			errmsg = "Cannot create log directory \"" + absDir + "\": " + PA.G(e);
-			throw new PA(701, errmsg);
+			errmsg = "Cannot create log directory \"" + absDir + "\": " + EdiEngineException.G(e);
+			throw new EdiEngineException(701, errmsg);
 		}
 		tempFile = this.fileNamePattern;
 		copyMatchSuffix = ((((tempFile != null && tempFile.Length > 0))) == true);
 		if ((copyMatchSuffix) == false) tempFile = "%Timestamp%";
 		tempFile = absDir + ExpandPattern(listener, tempFile);
 		lock (Ivd.syncRoot) {
-			f2 = new OE(tempFile + ".log");
+			f2 = new FilePath(tempFile + ".log");
 			try {
 				copyMatchSuffix = ((((!f2.v() && f2.wX())))) == true;
 				if ((copyMatchSuffix) == false) {
 					i = 2;
 					found = false;
 					while (!(i > 2000)) {
-						f2 = new OE(tempFile + "-" + i + ".log");
+						f2 = new FilePath(tempFile + "-" + i + ".log");
 						copyMatchSuffix = ((f2.v() || !f2.wX()));
 						if ((copyMatchSuffix) == false) {
 							found = true;
@@ -106,14 +106,14 @@ internal sealed class Ivd : tz {
 					copyMatchSuffix = ((found) == true);
 					if ((copyMatchSuffix) == false) {
 						errmsg = "Cannot create log file in directory \"" + absDir + "\": access denied or too many duplicate logs detected.";
-						throw new PA(701, errmsg);
+						throw new EdiEngineException(701, errmsg);
 					}
 					tempFile = tempFile + "-" + i;
 				}
 			}
 			catch (IOException e2) {
-				errmsg = "Cannot create log file in directory \"" + absDir + "\": " + PA.G(e2);
-				throw new PA(701, errmsg);
+				errmsg = "Cannot create log file in directory \"" + absDir + "\": " + EdiEngineException.G(e2);
+				throw new EdiEngineException(701, errmsg);
 			}
 		}
 		logFilePrefix = tempFile;
@@ -127,7 +127,7 @@ internal sealed class Ivd : tz {
 		}
 	}
 	private	string ExpandPattern(Ifn owner, string pattern) {
-		KI sb = new KI(), lbuf = new KI();
+		TextBuilder sb = new TextBuilder(), lbuf = new TextBuilder();
 		bool inpct;
 		char[] cbuf;
 		int pos;
@@ -202,15 +202,15 @@ internal sealed class Ivd : tz {
 	private void WriteToFile(string suffix, byte[] data, int offset, int length) {
 		bool check = (((logFilePrefix.Length == 0))) == true;
 		if ((check) == true) return;
-		KE fo = null;
+		FileOutputStream fo = null;
 		string errmsg;
 		try {
-			fo = new KE(logFilePrefix + suffix, true);
+			fo = new FileOutputStream(logFilePrefix + suffix, true);
 			fo.Q(data, offset, length);
 		}
 		catch (Exception ex) {
-			errmsg = "Unable to write log file " + logFilePrefix + ": " + PA.G(ex);
-			throw new PA(701, errmsg);
+			errmsg = "Unable to write log file " + logFilePrefix + ": " + EdiEngineException.G(ex);
+			throw new EdiEngineException(701, errmsg);
 		}
 		finally {
 			check = ((fo != null)) == true;
@@ -252,7 +252,7 @@ internal sealed class Ivd : tz {
 			}
 			else {
 				copy = new byte[length];
-				Ov.t(data, offset, copy, 0, length);
+				EngineClock.t(data, offset, copy, 0, length);
 				listener.Eh(this.NormalizeSuffix(suffix), copy);
 			}
 		}

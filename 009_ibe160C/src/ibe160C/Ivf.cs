@@ -4,13 +4,13 @@ namespace ibe160C
 	{
 		public Ivf()
 		{
-			this.components = new CI();
-			this.rules = new CI();
+			this.components = new EngineArrayList();
+			this.rules = new EngineArrayList();
 		}
 
 		// Fields
-		private CI components;
-		private CI rules;
+		private EngineArrayList components;
+		private EngineArrayList rules;
 
 		// Methods (public)
 		public override int QR()
@@ -88,15 +88,15 @@ namespace ibe160C
 			else
 			{
 				Ivf otherComposite = (Ivf)other;
-				CI mine = this.components;
-				CI theirs = otherComposite.components;
+				EngineArrayList mine = this.components;
+				EngineArrayList theirs = otherComposite.components;
 				if (mine == null)
 				{
-					mine = new CI();
+					mine = new EngineArrayList();
 				}
 				if (theirs == null)
 				{
-					theirs = new CI();
+					theirs = new EngineArrayList();
 				}
 				if (mine.j() != theirs.j())
 				{
@@ -120,12 +120,12 @@ namespace ibe160C
 			return result;
 		}
 
-		public override qO QL() {
-			CI attributes = new CI();
-			attributes.Add(IfI.r("name", this.K()));
-			attributes.Add(IfI.P("minOccurs", this.F()));
-			attributes.Add(IfI.P("maxOccurs", this.U()));
-			qO element = IfI.K("cde", attributes, "");
+		public override XmlElementNode QL() {
+			EngineArrayList attributes = new EngineArrayList();
+			attributes.Add(XmlNodeFactory.r("name", this.K()));
+			attributes.Add(XmlNodeFactory.P("minOccurs", this.F()));
+			attributes.Add(XmlNodeFactory.P("maxOccurs", this.U()));
+			XmlElementNode element = XmlNodeFactory.K("cde", attributes, "");
 			int i = 0;
 			while (i < this.b())
 			{

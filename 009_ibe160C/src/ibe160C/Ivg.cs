@@ -154,7 +154,7 @@ namespace ibe160C {
 		
 		/// <summary>
 		/// A component with no schema of its own takes the schema of the next slot. A simple parent
-		/// with composite children throws PA 1099.
+		/// with composite children throws EdiEngineException 1099.
 		/// </summary>
 		public void m(Ivg component) {
 			int count = base.e();
@@ -164,7 +164,7 @@ namespace ibe160C {
 					component.A(composite.w(count));
 				} else {
 					string message = "Schema says component " + this.F() + " is simple, but document contains composites.";
-					throw new PA(1099, message);
+					throw new EdiEngineException(1099, message);
 				}
 			}
 			this.F(component);
@@ -174,10 +174,10 @@ namespace ibe160C {
 		/// includeEmpty writes every component. Otherwise trailing empty optionals are trimmed. An
 		/// empty optional simple value writes nothing.
 		/// </summary>
-		public void A(Iub delimiters, bool includeEmpty, KI output) {
+		public void A(EdiDelimiters delimiters, bool includeEmpty, TextBuilder output) {
 			if (!this.A()) {
 				if (!(this.C() && this.H())) {
-					IuI.v((IJO)this.schemaItem, this.l(), delimiters, output);
+					EdiStandardHandler.v((IJO)this.schemaItem, this.l(), delimiters, output);
 				}
 			} else {
 				int count = includeEmpty ? this.r() : this.e();
@@ -190,11 +190,11 @@ namespace ibe160C {
 			}
 		}
 		
-		public void w(IlJ segment, int position, Ivw handler) {
+		public void w(EdiSegment segment, int position, Ivw handler) {
 			if (this.A()) {
 				this.ValidateComponents(segment, position, handler);
 			} else {
-				IlJ.e(segment, handler, (IJO)this.schemaItem, this.l(), position, 0);
+				EdiSegment.e(segment, handler, (IJO)this.schemaItem, this.l(), position, 0);
 			}
 		}
 		
@@ -258,7 +258,7 @@ namespace ibe160C {
 			}
 		}
 		
-		private void ReportError(Ivw handler, int code, string message, IlJ segment, string level, int position) {
+		private void ReportError(Ivw handler, int code, string message, EdiSegment segment, string level, int position) {
 			handler.s(code, message, segment.C(), segment.T(), "000", "8", level, position);
 		}
 		
@@ -267,7 +267,7 @@ namespace ibe160C {
 		/// each child is checked, with 1-based positions, and only the first missing slot is
 		/// reported if it is required.
 		/// </summary>
-		private void ValidateComponents(IlJ segment, int position, Ivw handler) {
+		private void ValidateComponents(EdiSegment segment, int position, Ivw handler) {
 			if (handler == null) {
 				return;
 			}

@@ -30,7 +30,7 @@ namespace ibe160C {
 		
 		private IJg schemas = new IJg();
 		
-		private IuI parser = new ICm();
+		private EdiStandardHandler parser = new X12StandardHandler();
 		
 		public Ivq(object owner) : base(owner) {
 		}
@@ -52,11 +52,11 @@ namespace ibe160C {
 			this.ediStandard = standard;
 			switch (this.ediStandard) {
 			case 0:
-				this.parser = new ICm(this.repetitionSeparator);
+				this.parser = new X12StandardHandler(this.repetitionSeparator);
 				this.parser.QY(this.checkQualifiers);
 				break;
 			case 1:
-				this.parser = new IuA();
+				this.parser = new EdifactStandardHandler();
 				this.parser.QY(this.checkQualifiers);
 				break;
 			case 2:
@@ -102,7 +102,7 @@ namespace ibe160C {
 		public void SetRepetitionSeparator(bool value) {
 			this.repetitionSeparator = value;
 			if (this.ediStandard == 0) {
-				ICm x12Parser = (ICm)this.parser;
+				X12StandardHandler x12Parser = (X12StandardHandler)this.parser;
 				x12Parser.w(value);
 			}
 			if (this.ediStandard == 2) {
@@ -138,15 +138,15 @@ namespace ibe160C {
 			this.schemas = value;
 		}
 		
-		protected internal Iub l() {
+		protected internal EdiDelimiters l() {
 			return this.parser.j();
 		}
 		
-		protected internal void P(Iub delimiters) {
+		protected internal void P(EdiDelimiters delimiters) {
 			this.parser.QI(delimiters);
 		}
 		
-		protected internal IuI F() {
+		protected internal EdiStandardHandler F() {
 			return this.parser;
 		}
 		
@@ -167,8 +167,8 @@ namespace ibe160C {
 			IfC loader = new IfC();
 			loader.T(this.xsdLoopIdentifier);
 			loader.b(this.xsdRootElement);
-			ICx schema = loader.C(file);
-			qg root = schema.e();
+			EdifactMessageDescriptor schema = loader.C(file);
+			XmlDocumentReader root = schema.e();
 			root.QF(value);
 		}
 		
@@ -176,7 +176,7 @@ namespace ibe160C {
 			return this.PrintSchemas();
 		}
 		
-		public virtual void LoadSchemaStream(Cl stream) {
+		public virtual void LoadSchemaStream(EngineStream stream) {
 			this.schemas.w(this.xsdLoopIdentifier);
 			this.schemas.m(this.xsdRootElement);
 			this.schemas.q(stream, this.schemaFormat);
@@ -262,14 +262,14 @@ namespace ibe160C {
 		}
 		
 		/// <summary>
-		/// The strict level decides: 1 reports through c, 2 throws PA 1099, and 0 ignores the
+		/// The strict level decides: 1 reports through c, 2 throws EdiEngineException 1099, and 0 ignores the
 		/// issue.
 		/// </summary>
 		public void s(int code, string message, int segmentIndex, string segmentName, string elementReference, string dataType, string level, int position) {
 			if (this.GetStrictValidation() == 1) {
 				this.c(code, message, segmentIndex, segmentName, elementReference, dataType, level, position);
 			} else if (this.GetStrictValidation() == 2) {
-				throw new PA(1099, message);
+				throw new EdiEngineException(1099, message);
 			}
 		}
 		
@@ -281,12 +281,12 @@ namespace ibe160C {
 		/// line between schemas.
 		/// </summary>
 		private string PrintSchemas() {
-			KI output = new KI();
-			CI loaded = this.schemas.T();
+			TextBuilder output = new TextBuilder();
+			EngineArrayList loaded = this.schemas.T();
 			for (int index = 0; index < loaded.j(); index++) {
 				object item = loaded.T(index);
-				if (item is ICx) {
-					ICx schema = (ICx)item;
+				if (item is EdifactMessageDescriptor) {
+					EdifactMessageDescriptor schema = (EdifactMessageDescriptor)item;
 					int indent = 0;
 					if (index > 0) {
 						output.hg("\r\n------------------------------------------\r\n");
@@ -305,7 +305,7 @@ namespace ibe160C {
 			return output.H();
 		}
 		
-		private void PrintNode(int indent, IlP node, KI output) {
+		private void PrintNode(int indent, IlP node, TextBuilder output) {
 			for (int i = 0; i < indent; i++) {
 				output.hg(" ");
 			}
@@ -342,7 +342,7 @@ namespace ibe160C {
 			}
 		}
 		
-		internal ICx j(string name) {
+		internal EdifactMessageDescriptor j(string name) {
 			return this.schemas.K(this.F(), name);
 		}
 		
@@ -352,7 +352,7 @@ namespace ibe160C {
 		
 		/// <summary>
 		/// A setting value must be exactly one character. An empty value becomes '\0' only when
-		/// allowEmpty is true, and anything else throws PA 0.
+		/// allowEmpty is true, and anything else throws EdiEngineException 0.
 		/// </summary>
 		internal char o(qz setting, bool allowEmpty) {
 			string text = setting.U();
@@ -362,7 +362,7 @@ namespace ibe160C {
 			if (allowEmpty && text.Length == 0) {
 				return '\0';
 			}
-			throw new PA(0, "Invalid value for property: " + setting.G());
+			throw new EdiEngineException(0, "Invalid value for property: " + setting.G());
 		}
 	}
 }

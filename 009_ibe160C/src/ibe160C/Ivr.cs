@@ -14,9 +14,9 @@ namespace ibe160C
 		private IuO events;
 		private string inputData = "";
 		private string inputFile = "";
-		private ut outputData = new ut();
+		private TextValue outputData = new TextValue();
 		private string outputFile = "";
-		private Iub delimiters = new Iub();
+		private EdiDelimiters delimiters = new EdiDelimiters();
 		private string renamingRulesData = "";
 		private string encoding = "ASCII";
 		private string outputEncoding = "";
@@ -40,16 +40,16 @@ namespace ibe160C
 		private bool busy = false;
 		private Iud validator;
 		private EdiWriterEngine writer;
-		private CI frames = new CI();
-		private CI renameFrom = new CI();
-		private CI renameTo = new CI();
-		private CI cache = new CI();
-		private CI pending = new CI();
-		private ut buffer = new ut();
+		private EngineArrayList frames = new EngineArrayList();
+		private EngineArrayList renameFrom = new EngineArrayList();
+		private EngineArrayList renameTo = new EngineArrayList();
+		private EngineArrayList cache = new EngineArrayList();
+		private EngineArrayList pending = new EngineArrayList();
+		private TextValue buffer = new TextValue();
 
 		// Variables used for output
-		private Cl inputStream = null;
-		private Cl outputStream = null;
+		private EngineStream inputStream = null;
+		private EngineStream outputStream = null;
 		
 		/// <summary>
 		/// Events are kept only if the object implements IuO. Otherwise every Fire method and
@@ -174,7 +174,7 @@ namespace ibe160C
 			}
 			G(j);
             base.SetEDIStandard(i);
-			IuI u = base.F();
+			EdiStandardHandler u = base.F();
 			// Only formatters of kind 2 take the metadata XML, the UseXMLComments value from base.GetUseXMLComments() and the
 			// whitespace flag.
 			if (u.pg() == 2)
@@ -270,7 +270,7 @@ namespace ibe160C
 			this.writer.kM(g);
 		}
 
-		public override void LoadSchemaStream(Cl s)
+		public override void LoadSchemaStream(EngineStream s)
 		{
 			base.LoadSchemaStream(s);
 			// The writer gets the formatter that base.T() returns after the base class has taken
@@ -424,12 +424,12 @@ namespace ibe160C
 			this.delimitersSet = false;
 			if (this.componentType == 0)		// standard
 			{
-                IuA st = new IuA();
+                EdifactStandardHandler st = new EdifactStandardHandler();
 				st.QN(this.delimiters);
 			}
 			else if (this.componentType == 1)	// interchange
 			{
-                ICm x = new ICm();
+                X12StandardHandler x = new X12StandardHandler();
 				x.QN(this.delimiters);
 			}
 			else if (this.componentType == 2)	// schema
@@ -443,7 +443,7 @@ namespace ibe160C
 		/// Returns the count held in the first element of the trailer segment. A segment with no
 		/// elements gives 0.
 		/// </summary>
-		private int GetCount(IlJ v)
+		private int GetCount(EdiSegment v)
 		{
 			if (v.i() <= 0) return 0;
 			
@@ -455,7 +455,7 @@ namespace ibe160C
 		// Checks if the component is busy, throws an exception if it is
 		private void CheckBusy()
 		{
-			if (this.busy) throw new PA(1100, "Component is busy.");
+			if (this.busy) throw new EdiEngineException(1100, "Component is busy.");
 		}
 
 		/// <summary>
@@ -474,7 +474,7 @@ namespace ibe160C
 		/// The stream is read in chunks of 10000 characters with this.encoding, and ch(0) runs
 		/// after each chunk. The stream is not closed here; i() decides that.
 		/// </summary>
-		private void ParseStream(Cl iStream)
+		private void ParseStream(EngineStream iStream)
 		{
 			StreamReader s = null;
 			try
@@ -498,7 +498,7 @@ namespace ibe160C
 			}
 			catch(IOException e)
 			{
-				throw new PA(e, 303, PA.G(e));
+				throw new EdiEngineException(e, 303, EdiEngineException.G(e));
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace ibe160C
 			TextReader s = null;
 			try
 			{
-				s = wx.cs(new Kl(sFileName), this.encoding);
+				s = wx.cs(new FileInputStream(sFileName), this.encoding);
 
 				Char[] bufc = new Char[10000];
 				int num_read = 0;
@@ -526,8 +526,8 @@ namespace ibe160C
 			}
 			catch(IOException e)
 			{
-				throw new PA(e, 303, 
-				                   "Could not parse EDI file: " + PA.G(e));
+				throw new EdiEngineException(e, 303, 
+				                   "Could not parse EDI file: " + EdiEngineException.G(e));
 			}
 			finally
 			{
@@ -550,16 +550,16 @@ namespace ibe160C
 			// ended.
 			string sResidue = this.validator.r().Trim();
 			if (sResidue.Length > 0)
-				throw new PA(1014, "Document contains incomplete segments.");
+				throw new EdiEngineException(1014, "Document contains incomplete segments.");
 
 			// openBlocks bits: 1 is interchange, 2 is group, 4 is transaction set. The innermost
 			// open block is reported first.
 			if ((this.openBlocks & 4) != 0)
-				throw new PA(1015, "Document contains an open transaction set.");
+				throw new EdiEngineException(1015, "Document contains an open transaction set.");
 			if ((this.openBlocks & 2) != 0)
-				throw new PA(1015, "Document contains an open functional group.");
+				throw new EdiEngineException(1015, "Document contains an open functional group.");
 			if ((this.openBlocks & 1) != 0)
-				throw new PA(1015, "Document contains an open interchange.");
+				throw new EdiEngineException(1015, "Document contains an open interchange.");
 		}
 
 		////////// Translation preparation ///////////////////////////////////////
@@ -571,7 +571,7 @@ namespace ibe160C
 			
 			// Input type 2 or translation type 2 is refused with error 1105.
 			if (this.inputType == 2 || this.translationType == 2)
-				throw new PA(1105, 
+				throw new EdiEngineException(1105, 
 								"JSON support is not yet implemented.");
 
 			// Format the user data for whichever output we need
@@ -723,25 +723,25 @@ namespace ibe160C
 			return s;
 		}
 
-		private Cl CreateOutputStream(string sFileName)
+		private EngineStream CreateOutputStream(string sFileName)
 		{
 			if (Iul.w(sFileName))
-				throw new PA(1000, 
+				throw new EdiEngineException(1000, 
 								"The file name can not be empty.");
 
 			// An existing file throws error 304 unless overwrite is true.
 			if (!this.overwrite && Iul.wv(sFileName))
-				throw new PA(304, 
+				throw new EdiEngineException(304, 
 								"File exists and overwrite is set to false.");
 
-			Cl outStream = null;
+			EngineStream outStream = null;
 			try
 			{
-				outStream = new KE(sFileName);	
+				outStream = new FileOutputStream(sFileName);	
 			}
 			catch(Exception /* bind all errors */)
 			{
-				throw new PA(304, 
+				throw new EdiEngineException(304, 
 								"Failed to create output stream for the file '" + 
 								sFileName + "'.");
 			}
@@ -750,9 +750,9 @@ namespace ibe160C
 		}
 
         // called at an outbound interchange header
-		private void WriteInterchangeStart(IlJ mc)
+		private void WriteInterchangeStart(EdiSegment mc)
 		{
-            IuI outFormatter = ((Ivq)this.writer).F();
+            EdiStandardHandler outFormatter = ((Ivq)this.writer).F();
 
 			// This path runs when the validator reports F() and the writer reports GetIncludeUNA(). With no
 			// user delimiters, the output delimiters are copied from the input formatter.
@@ -763,7 +763,7 @@ namespace ibe160C
 
 				if (!this.delimitersSet)
 				{
-					IuI inFormatter = base.F();
+					EdiStandardHandler inFormatter = base.F();
 					outFormatter.QI(inFormatter.j());	// set based on input
 				}
 				this.writer.StartInterchangeHeader("");
@@ -782,7 +782,7 @@ namespace ibe160C
 			}
 		}
 		// called at an interchange trailer
-        private void WriteInterchangeEnd(IlJ mc)
+        private void WriteInterchangeEnd(EdiSegment mc)
 		{
 			// Interchange, group and transaction trailers are written when footers are on and the
 			// translation is type 0, or when the input formatter asks for them. The transaction
@@ -792,8 +792,8 @@ namespace ibe160C
 				this.validator.e(false);
 			}
 
-			IuI cmf = base.F();
-            IuI inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
+			EdiStandardHandler cmf = base.F();
+            EdiStandardHandler inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
 			if ((cmf.pV() && this.includeFooters && this.translationType == 0) ||
 				(inFormatter.pE(mc)))
 			{
@@ -803,16 +803,16 @@ namespace ibe160C
 			this.writer.e(false);
 		}
 		// called at a group header
-        private void WriteGroupStart(IlJ anodei)
+        private void WriteGroupStart(EdiSegment anodei)
 		{
 			this.writer.StartFunctionalGroupHeader();
 			this.WriteElements(anodei);
 		}
 		// called at a group trailer
-        private void WriteGroupEnd(IlJ mc)
+        private void WriteGroupEnd(EdiSegment mc)
 		{
-			IuI cmf = base.F();
-            IuI inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
+			EdiStandardHandler cmf = base.F();
+            EdiStandardHandler inFormatter = cmf.pI() != null ? cmf.pI() : cmf;
 			if ((this.includeFooters && this.translationType == 0) ||
 				(inFormatter.pE(mc)))
 			{
@@ -822,10 +822,10 @@ namespace ibe160C
 			this.writer.CreateFunctionalGroupFooter();
 		}
 		// called at a transaction set header
-        private void WriteTransactionStart(IlJ mc)
+        private void WriteTransactionStart(EdiSegment mc)
 		{
-			IuI cmf = base.F();
-			IuI tlp = ((Ivq)this.writer).F(); // outbound component data
+			EdiStandardHandler cmf = base.F();
+			EdiStandardHandler tlp = ((Ivq)this.writer).F(); // outbound component data
 			string sPrefix = cmf.QB(mc);
 			tlp.QL(cmf.pO());
 			this.writer.StartTransactionHeader(sPrefix);
@@ -835,9 +835,9 @@ namespace ibe160C
 			}
 		}
 		// called at a transaction set trailer
-        private void WriteTransactionEnd(IlJ mc)
+        private void WriteTransactionEnd(EdiSegment mc)
 		{
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			if (((cmf.pR() && this.includeFooters && 
 					this.translationType == 0)))
 			{
@@ -856,17 +856,17 @@ namespace ibe160C
 			this.writer.dx();
 		}
 
-        private void WriteSegment(IlJ mc)
+        private void WriteSegment(EdiSegment mc)
 		{
 			this.WriteElement(mc, false);
 		}
 		
-		private void WriteElement(IlJ mc, bool bForceChildren)
+		private void WriteElement(EdiSegment mc, bool bForceChildren)
 		{
-			// An element with no w() that holds a PA in y() rethrows that PA.
-			if (mc.w() == null && mc.y() != null && mc.y() is PA)
+			// An element with no w() that holds a EdiEngineException in y() rethrows that EdiEngineException.
+			if (mc.w() == null && mc.y() != null && mc.y() is EdiEngineException)
 			{
-				throw (PA)mc.y();
+				throw (EdiEngineException)mc.y();
 			}
 
 			// get this element name as the user wants it
@@ -909,7 +909,7 @@ namespace ibe160C
         /// An exception on any element stops the rest of this segment's elements, and the exception
         /// is discarded.
         /// </summary>
-        private void WriteElements(IlJ mc)
+        private void WriteElements(EdiSegment mc)
 		{
 			try
 			{
@@ -933,25 +933,25 @@ namespace ibe160C
 		////////// Major translation methods /////////////////////////////////////
 		// ISA
         #region Methods
-        public void Qs(IlJ v)
+        public void Qs(EdiSegment v)
 		{
 			// The bits set here are cleared by the matching end handlers. CheckComplete reads
 			// them.
 			this.openBlocks |= 1;	// set the interchange bit
-			IuI cmf = ((Ivq)this.writer).F();
-			IuI hj = base.F();
+			EdiStandardHandler cmf = ((Ivq)this.writer).F();
+			EdiStandardHandler hj = base.F();
 
 			// Settings are carried across when one side is formatter kind 2 and the other is kind
 			// 1, in either direction.
 			if (cmf.pg() == 2 && hj.pg() == 1)
 			{
 				Iuv a = (Iuv)cmf;
-				IuA jgc = (IuA)hj;
+				EdifactStandardHandler jgc = (EdifactStandardHandler)hj;
 				a.S(jgc.U());
 			}
 			else if (cmf.pg() == 1 && hj.pg() == 2)
 			{
-				IuA hgd = (IuA)cmf;
+				EdifactStandardHandler hgd = (EdifactStandardHandler)cmf;
 				Iuv jj = (Iuv)hj;
 				hgd.w(jj.m());
 			}
@@ -960,16 +960,16 @@ namespace ibe160C
 			this.WriteInterchangeStart(v);
 		}
 		// IEA
-		public void Qc(IlJ v)
+		public void Qc(EdiSegment v)
 		{
 			this.openBlocks &= ~1;	// clear the interchange bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtlNum ="";
 			try
 			{
 				sCtlNum = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				// A missing end control number becomes error 10 and the event gets an empty
 				// number. The position reported is one past the last element.
@@ -980,26 +980,26 @@ namespace ibe160C
 			this.WriteInterchangeEnd(v);
 		}
 		// GS
-		public void QE(IlJ v)
+		public void QE(EdiSegment v)
 		{
 			this.openBlocks |= 2;	// set the group bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			// The group start has no catch, so an exception from QJ stops the translation.
 			string sCtlNum = cmf.QJ(v);
 			this.P(v.T(), sCtlNum, this.validator.r());
 			this.WriteGroupStart(v);
 		}
 		// GE
-		public void QO(IlJ v)
+		public void QO(EdiSegment v)
 		{
 			this.openBlocks &= ~2;	// clear the group bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtlNum ="";
 			try
 			{
 				sCtlNum = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				this.s(10, "GS End Control Number is missing.", v.C(), 
 				v.T(), "000", "8", "1", v.i() + 1);
@@ -1008,10 +1008,10 @@ namespace ibe160C
 			this.WriteGroupEnd(v);
 		}
 		// ST
-		public void Qg(IlJ v)
+		public void Qg(EdiSegment v)
 		{
 			this.openBlocks |= 4;	// set the transaction bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			// For EDIFACT UNH, the writer's value is reset to empty. It is then taken from the
 			// fourth component (index 3) of the second element, when present.
 			if ("UNH".Equals(v.T()))
@@ -1033,16 +1033,16 @@ namespace ibe160C
 			this.WriteTransactionStart(v);
 		}
 		// SE
-		public void Qh(IlJ v)
+		public void Qh(EdiSegment v)
 		{
 			this.openBlocks &= ~4;	// clear the transaction bit
-			IuI cmf = base.F();
+			EdiStandardHandler cmf = base.F();
 			string sCtrl = "";
 			try
 			{
 				sCtrl = cmf.pc(v);
 			}
-			catch(PA)
+			catch(EdiEngineException)
 			{
 				this.s(10, "TX End Control Number is missing.", v.C(), 
 				v.T(), "000", "8", "1", v.i() + 1);
@@ -1069,7 +1069,7 @@ namespace ibe160C
 		}
 
 		// body or footer
-        public void QQ(IlJ v)
+        public void QQ(EdiSegment v)
 		{
 			this.w(v.T(), v.x(), v.b(), this.validator.r());
 			this.WriteSegment(v);
@@ -1079,7 +1079,7 @@ namespace ibe160C
 		{
 		}
 
-		public void QV(IlJ V)
+		public void QV(EdiSegment V)
 		{
 		}
 
@@ -1087,9 +1087,9 @@ namespace ibe160C
 		#region Old Methods
 
 		////////// core event methods ////////////////////////////////////////////
-		public void Ek(IuI am, string s)
+		public void Ek(EdiStandardHandler am, string s)
 		{
-			ICx anoden2 = this.j(s);
+			EdifactMessageDescriptor anoden2 = this.j(s);
 			// If no entry is found, Ek(s, GetEDIStandardVersion()) is called and the lookup is retried. The result may
 			// still be null.
 			if(anoden2 == null) // Not found
@@ -1114,7 +1114,7 @@ namespace ibe160C
 				}
 				catch(Exception)
 				{
-					throw new PA(1000, 
+					throw new EdiEngineException(1000, 
 					"Failed to write output data to output stream.");
 				}
 			}

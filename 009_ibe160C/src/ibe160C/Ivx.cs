@@ -17,9 +17,9 @@ namespace ibe160C {
 		
 		private string charset = null;
 		
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 		
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 		
 		public Ivx() {
 		}
@@ -61,9 +61,9 @@ namespace ibe160C {
 		
 		public void C(string type) {
 			this.contentType = type;
-			CI parameters = Ym.v(type);
+			EngineArrayList parameters = MimeHeaderParameter.v(type);
 			for (int index = 0; index < parameters.j(); index++) {
-				Ym parameter = (Ym)parameters.q(index);
+				MimeHeaderParameter parameter = (MimeHeaderParameter)parameters.q(index);
 				if (parameter.b("charset")) {
 					this.charset = parameter.S();
 				}
@@ -76,7 +76,7 @@ namespace ibe160C {
 		
 		public void w(string path) {
 			this.filePath = path;
-			this.y(new OE(path).j());
+			this.y(new FilePath(path).j());
 		}
 		
 		public void b(string path) {
@@ -87,19 +87,19 @@ namespace ibe160C {
 			this.partName = value;
 		}
 		
-		public Cl j() {
+		public EngineStream j() {
 			return this.inputStream;
 		}
 		
-		public void T(Cl stream) {
+		public void T(EngineStream stream) {
 			this.inputStream = stream;
 		}
 		
-		public Cl S() {
+		public EngineStream S() {
 			return this.outputStream;
 		}
 		
-		public void F(Cl stream) {
+		public void F(EngineStream stream) {
 			this.outputStream = stream;
 		}
 		

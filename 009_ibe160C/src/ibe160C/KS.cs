@@ -5,12 +5,12 @@ namespace ibe160C {
         private tA source;
         private string boundary;
         private int hash;
-        private CI signers;
+        private EngineArrayList signers;
         private bool signingTime;
         private bool includeCerts;
         private bool binary;
 
-        public KS(tA source, string boundary, bool multipart, bool signingTime, bool option2, bool option3, int hash, CI signers, bool option4, bool includeCerts, bool option5) {
+        public KS(tA source, string boundary, bool multipart, bool signingTime, bool option2, bool option3, int hash, EngineArrayList signers, bool option4, bool includeCerts, bool option5) {
             this.source = source;
             this.boundary = boundary;
             this.hash = hash;
@@ -25,7 +25,7 @@ namespace ibe160C {
         protected override byte[] Make() {
             byte[] entity = ReadAll(source);
             byte[] signature = Sign(entity, false, signers, hash, signingTime, includeCerts);
-            Pf body = new Pf();
+            ByteBuffer body = new ByteBuffer();
             body.d(Pb.DS("--" + boundary + "\r\n"));
             body.d(entity);
             body.d(Pb.DS("\r\n--" + boundary + "\r\nContent-Type: application/pkcs7-signature; name=\"smime.p7s\"\r\nContent-Transfer-Encoding: " + (binary ? "binary" : "base64")
@@ -36,13 +36,13 @@ namespace ibe160C {
         }
 
         /// <summary>A PKCS#7 signature (detached or with the content inside) over content.</summary>
-        public static byte[] Sign(byte[] content, bool attached, CI signers, int hash, bool signingTime, bool includeCerts) {
-            if (signers == null || signers.j() == 0) throw new PA(202, "No signing certificate specified.");
+        public static byte[] Sign(byte[] content, bool attached, EngineArrayList signers, int hash, bool signingTime, bool includeCerts) {
+            if (signers == null || signers.j() == 0) throw new EdiEngineException(202, "No signing certificate specified.");
             System.Security.Cryptography.Pkcs.SignedCms cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), !attached);
             for (int i = 0; i < signers.j(); i++) {
-                nq cert = signers.q(i) as nq;
+                CertificateObject cert = signers.q(i) as CertificateObject;
                 if (cert == null || cert.Cert() == null) continue;
-                if (!cert.pb()) throw new PA(223, "The signing certificate has no private key.");
+                if (!cert.pb()) throw new EdiEngineException(223, "The signing certificate has no private key.");
                 System.Security.Cryptography.Pkcs.CmsSigner signer = new System.Security.Cryptography.Pkcs.CmsSigner(cert.Cert());
                 signer.DigestAlgorithm = new System.Security.Cryptography.Oid(Oid(hash));
                 signer.IncludeOption = includeCerts ? System.Security.Cryptography.X509Certificates.X509IncludeOption.EndCertOnly : System.Security.Cryptography.X509Certificates.X509IncludeOption.None;
@@ -50,7 +50,7 @@ namespace ibe160C {
                 try {
                     cms.ComputeSignature(signer, true);
                 } catch (System.Security.Cryptography.CryptographicException ex) {
-                    throw new PA(220, "Unable to sign: " + ex.Message);
+                    throw new EdiEngineException(220, "Unable to sign: " + ex.Message);
                 }
             }
             return cms.Encode();
@@ -69,7 +69,7 @@ namespace ibe160C {
         }
 
         /// <summary>A PKCS#7 signature over data, as sent for a precomputed content (the bytes given are signed as the content).</summary>
-        public static byte[] J(byte[] data, CI signers, int hash, bool signingTime, bool option2, bool option3, bool option4, bool includeCerts, bool option5) {
+        public static byte[] J(byte[] data, EngineArrayList signers, int hash, bool signingTime, bool option2, bool option3, bool option4, bool includeCerts, bool option5) {
             return Sign(data, false, signers, hash, signingTime, includeCerts);
         }
     }

@@ -2,16 +2,16 @@ namespace ibe160C {
     // application/pkcs7-mime compressed-data (RFC 3274): the headers and content of the source,
     // zlib-compressed inside a CMS CompressedData.
     internal sealed class Kr : ClPull {
-        private Cl source;
+        private EngineStream source;
         private string headers;
 
-        public Kr(Cl source, string headers) {
+        public Kr(EngineStream source, string headers) {
             this.source = source;
             this.headers = headers ?? "";
         }
 
         protected override byte[] Make() {
-            Pf entity = new Pf(Pb.DS(headers));
+            ByteBuffer entity = new ByteBuffer(Pb.DS(headers));
             entity.d(ReadAll(source));
             byte[] plain = entity.S();
             System.IO.MemoryStream zlib = new System.IO.MemoryStream();
@@ -33,14 +33,14 @@ namespace ibe160C {
         }
 
         private static byte[] Join(byte[] a, byte[] b) {
-            Pf both = new Pf(a);
+            ByteBuffer both = new ByteBuffer(a);
             both.d(b);
             return both.S();
         }
 
         /// <summary>DER encoding of one value: tag, length, content.</summary>
         private static byte[] Der(int tag, byte[] content) {
-            Pf value = new Pf();
+            ByteBuffer value = new ByteBuffer();
             value.i(tag);
             int length = content.Length;
             if (length < 0x80) value.i(length);

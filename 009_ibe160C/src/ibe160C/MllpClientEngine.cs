@@ -5,19 +5,19 @@ namespace ibe160C
     /// <summary>
     /// Handles MLLP framing of data sent and received over a connection.
     /// </summary>
-    internal sealed class MllpClientEngine : Jd
+    internal sealed class MllpClientEngine : TcpClientEngineBase
     {
         /// <summary>Output file name.</summary>
         private string outputFile = "";
 
         /// <summary>Output stream.</summary>
-        private Cl outputStream = null;
+        private EngineStream outputStream = null;
 
         /// <summary>Output data buffer.</summary>
         private ur outputData = new ur();
 
         /// <summary>Output file stream of the current incoming transfer.</summary>
-        private Cl outputFileStream = null;
+        private EngineStream outputFileStream = null;
 
         /// <summary>Work buffer.</summary>
         private ur workBuffer = new ur();
@@ -26,7 +26,7 @@ namespace ibe160C
         private string inputFile = "";
 
         /// <summary>Input data stream.</summary>
-        private Cl inputStream = null;
+        private EngineStream inputStream = null;
 
         /// <summary>Input data.</summary>
         private byte[] inputData = um.X;
@@ -136,7 +136,7 @@ namespace ibe160C
         /// Gets the output stream.
         /// </summary>
         /// <value>The stream that receives incoming data.</value>
-        public Cl K()
+        public EngineStream K()
         {
             return outputStream;
         }
@@ -145,7 +145,7 @@ namespace ibe160C
         /// Sets the output stream.
         /// </summary>
         /// <param name="aa"></param>
-        public void o(Cl aa)
+        public void o(EngineStream aa)
         {
             outputStream = aa;
         }
@@ -187,7 +187,7 @@ namespace ibe160C
         /// Gets the input stream.
         /// </summary>
         /// <value>The stream to be used for the next outgoing transfer.</value>
-        public Cl T()
+        public EngineStream T()
         {
             return inputStream;
         }
@@ -196,7 +196,7 @@ namespace ibe160C
         /// Sets the input stream.
         /// </summary>
         /// <param name="aa"></param>
-        public void C(Cl aa)
+        public void C(EngineStream aa)
         {
             inputStream = aa;
         }
@@ -236,13 +236,13 @@ namespace ibe160C
         /// Sets the MLLP version.
         /// </summary>
         /// <param name="aa">The new value for the <see cref="MllpClientEngine.version"/></param>
-        /// <exception cref="PA">The value specified is neither 1 nor 2.</exception>
+        /// <exception cref="EdiEngineException">The value specified is neither 1 nor 2.</exception>
         public void SetVersion(int aa)
         {
             // Rejects any version other than 1 or 2, and leaves the current value unchanged when
             // it does.
             if (!(aa == 1 || aa == 2))
-                throw new PA(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+                throw new EdiEngineException(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
             version = aa;
         }
         #endregion
@@ -263,10 +263,10 @@ namespace ibe160C
         /// <param name="aa">The value specified in seconds.</param>
         public void A(long aa)
         {
-            // Stores an absolute deadline, not a duration: the current Ov.F() value plus seconds
+            // Stores an absolute deadline, not a duration: the current EngineClock.F() value plus seconds
             // times 1000. For example, 30 gives now + 30000. ch compares this deadline with
-            // Ov.F().
-            timeoutTime = Ov.F() + (aa * 1000);
+            // EngineClock.F().
+            timeoutTime = EngineClock.F() + (aa * 1000);
         }
         #endregion
 
@@ -432,14 +432,14 @@ namespace ibe160C
         #endregion
 
         #region SetInputStream(Stream InputStream)
-        public void SetInputStream(Cl InputStream)
+        public void SetInputStream(EngineStream InputStream)
         {
             C(InputStream);
         }
         #endregion
 
         #region SetOutputStream(Stream OutputStream)
-        public void SetOutputStream(Cl OutputStream)
+        public void SetOutputStream(EngineStream OutputStream)
         {
             o(OutputStream);
         }
@@ -455,7 +455,7 @@ namespace ibe160C
 
             connected = of();
             // Fails fast before anything is written.
-            if (!connected) throw new PA(1117, "Action impossible while not connected.");
+            if (!connected) throw new EdiEngineException(1117, "Action impossible while not connected.");
 
             // Both flags are cleared before sending so the wait below reacts only to the reply to
             // this block.
@@ -519,7 +519,7 @@ namespace ibe160C
                         connected = of();
                         if (!connected)
                         {
-                            throw new PA(1120, "Connection dropped by remote host.");
+                            throw new EdiEngineException(1120, "Connection dropped by remote host.");
                         }
                         fp();
                     }
@@ -530,7 +530,7 @@ namespace ibe160C
 
                     // Check for and report errors.
                     if (nakReceived)
-                        throw new PA(670, "Negative commit acknowledgement (NAK) received from server.");
+                        throw new EdiEngineException(670, "Negative commit acknowledgement (NAK) received from server.");
 
                 }
 
@@ -561,7 +561,7 @@ namespace ibe160C
             // and before that host realize it's been disconnected. So we just
             // ignore anything that comes in after a receiveTimeout even if we are still in the process
             // of handling an incoming transfer.
-            if (F() > 0L && Ov.F() > F())
+            if (F() > 0L && EngineClock.F() > F())
             {
                 FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
                 state = 0;
@@ -700,7 +700,7 @@ namespace ibe160C
                         if (GetOutputFilename().Length > 0)
                         {
                             if (outputFileStream != null) { try { outputFileStream.EV(); } catch (System.Exception) { } }
-                            outputFileStream = new KE(GetOutputFilename());
+                            outputFileStream = new FileOutputStream(GetOutputFilename());
                         }
                         // Skips the start character so it does not become part of the message
                         // text.

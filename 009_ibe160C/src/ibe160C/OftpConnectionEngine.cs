@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ibe160C
 {
-	internal sealed class OftpConnectionEngine : nP
+	internal sealed class OftpConnectionEngine : TcpServerConnection
 	{
 		private OftpServerEngine parentClass = null;
 		private byte[] packetBuffer = um.X;
@@ -36,7 +36,7 @@ namespace ibe160C
 		private string downloadDirectory = ".";
 		private string[] localFiles = new string[1];
 		private string tempReceiveFile = "";
-		private Pf sendDigest = new Pf();
+		private ByteBuffer sendDigest = new ByteBuffer();
 		private string fileDescription = "";
 		private string localFile = "";
 		private string virtualFileName = "";
@@ -47,15 +47,15 @@ namespace ibe160C
 		private int recordFormat = 0;
 		private long bytesSent = 0L;
 		private long bytesReceived = 0L;
-		private KE outputFile = null;
+		private FileOutputStream outputFile = null;
 
 		// Partner certificates.
-		private nq fileEncryptCert = null;
-		private nq fileVerifyCert = null;
-		private nq receiptVerifyCert = null;
-		private nq authRecipientCert = null;
-		private nq extraEncryptCert = null;
-		private nq extraVerifyCert = null;
+		private CertificateObject fileEncryptCert = null;
+		private CertificateObject fileVerifyCert = null;
+		private CertificateObject receiptVerifyCert = null;
+		private CertificateObject authRecipientCert = null;
+		private CertificateObject extraEncryptCert = null;
+		private CertificateObject extraVerifyCert = null;
 
 		// Local certificate stores.
 		private string decryptCertStore = null;
@@ -96,7 +96,7 @@ namespace ibe160C
 		private bool retryIndicator = false;
 		private bool partnerRetry = false;
 		private int state = 0;
-		private Cl uploadStream = null;
+		private EngineStream uploadStream = null;
 		private byte[] uploadData = null;
 		private byte[] recipientCertStore = um.X;
 		private string recipientCertStorePassword = "";
@@ -113,7 +113,7 @@ namespace ibe160C
 			ca();
 		}
 
-		public override void Es(Cl stream)
+		public override void Es(EngineStream stream)
 		{
 			uploadStream = stream;
 		}
@@ -124,28 +124,28 @@ namespace ibe160C
 		public int d() { return certIndex; }
 		public void x(int index) { certIndex = index; }
 
-		public nq K(int index)
+		public CertificateObject K(int index)
 		{
-			nq cert = null;
+			CertificateObject cert = null;
 			switch (index)
 			{
 				case 0:
-					if (authCertStore != null) cert = new nq(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
+					if (authCertStore != null) cert = new CertificateObject(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
 					break;
 				case 1:
-					if (authCertStore != null) cert = new nq(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
+					if (authCertStore != null) cert = new CertificateObject(authCertStoreType, authCertStore, authCertStorePassword, authCertSubject);
 					break;
 				case 2:
-					if (decryptCertStore != null) cert = new nq(decryptCertStoreType, decryptCertStore, decryptCertStorePassword, decryptCertSubject);
+					if (decryptCertStore != null) cert = new CertificateObject(decryptCertStoreType, decryptCertStore, decryptCertStorePassword, decryptCertSubject);
 					break;
 				case 3:
-					if (signCertStore != null) cert = new nq(signCertStoreType, signCertStore, signCertStorePassword, signCertSubject);
+					if (signCertStore != null) cert = new CertificateObject(signCertStoreType, signCertStore, signCertStorePassword, signCertSubject);
 					break;
 				case 4:
-					if (receiptCertStore != null) cert = new nq(receiptCertStoreType, receiptCertStore, receiptCertStorePassword, receiptCertSubject);
+					if (receiptCertStore != null) cert = new CertificateObject(receiptCertStoreType, receiptCertStore, receiptCertStorePassword, receiptCertSubject);
 					break;
 				case 10:
-					if (extraCertStore != null) cert = new nq(extraCertStoreType, extraCertStore, extraCertStorePassword, extraCertSubject);
+					if (extraCertStore != null) cert = new CertificateObject(extraCertStoreType, extraCertStore, extraCertStorePassword, extraCertSubject);
 					break;
 			}
 
@@ -282,7 +282,7 @@ namespace ibe160C
 
 		public void l(int value)
 		{
-			if (value < 0 || value > 2) throw new PA(682, "Invalid receipt hash algorithm value. Valid values are 0 (SHA1), 1 (SHA256) and 2 (SHA512).");
+			if (value < 0 || value > 2) throw new EdiEngineException(682, "Invalid receipt hash algorithm value. Valid values are 0 (SHA1), 1 (SHA256) and 2 (SHA512).");
 			receiptHashAlgorithm = value;
 		}
 
@@ -294,7 +294,7 @@ namespace ibe160C
 
 		public bool i() { return isSpeaker && state == 2; }
 
-		public void KF(nq cert)
+		public void KF(CertificateObject cert)
 		{
 			if (parentClass == null) return;
 			parentClass.U(cert);
@@ -329,7 +329,7 @@ namespace ibe160C
 		public void KW(string subject)
 		{
 			recipientCertSubject = subject;
-			nq cert = new nq(recipientCertStoreType, recipientCertStore, recipientCertStorePassword, recipientCertSubject);
+			CertificateObject cert = new CertificateObject(recipientCertStoreType, recipientCertStore, recipientCertStorePassword, recipientCertSubject);
 			KF(cert);
 			recipientCertSubject = cert.pT();
 		}
@@ -450,15 +450,15 @@ namespace ibe160C
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "SecureAuthentication is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "SecureAuthentication is only supported when using OFTP version 2.0.");
 					}
 					if (K(1) == null && K(10) == null)
 					{
-						throw new PA(689, "Certificate must be set for secure authentication.");
+						throw new EdiEngineException(689, "Certificate must be set for secure authentication.");
 					}
 					if (authRecipientCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set for secure authentication.");
+						throw new EdiEngineException(689, "RecipientCert must be set for secure authentication.");
 					}
 				}
 			}
@@ -468,26 +468,26 @@ namespace ibe160C
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "SignedReceipt is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "SignedReceipt is only supported when using OFTP version 2.0.");
 					}
 					if (receiptVerifyCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set for receipt signature verification.");
+						throw new EdiEngineException(689, "RecipientCert must be set for receipt signature verification.");
 					}
 				}
 				if (securityLevel != 0 && !IsRelayedFile())
 				{
 					if (protocolVersion < 3)
 					{
-						throw new PA(688, "VirtualFileSecurityLevel is only supported when using OFTP version 2.0.");
+						throw new EdiEngineException(688, "VirtualFileSecurityLevel is only supported when using OFTP version 2.0.");
 					}
 					if (UseFileSigning() && K(3) == null)
 					{
-						throw new PA(689, "Certificate must be set in order to sign the file.");
+						throw new EdiEngineException(689, "Certificate must be set in order to sign the file.");
 					}
 					if (UseFileEncryption() && fileEncryptCert == null && extraEncryptCert == null)
 					{
-						throw new PA(689, "RecipientCert must be set in order to encrypt the file.");
+						throw new EdiEngineException(689, "RecipientCert must be set in order to encrypt the file.");
 					}
 				}
 			}
@@ -500,11 +500,11 @@ namespace ibe160C
 				DoEvents();
 			if (!i())
 			{
-				throw new PA(687, "The client is not ready to receive files.");
+				throw new EdiEngineException(687, "The client is not ready to receive files.");
 			}
 			this.originator = originator;
 			this.localFile = (localFile == null) ? "" : localFile;
-			string defaultName = String.IsNullOrEmpty(localFile) ? "" : new OE(localFile).j();
+			string defaultName = String.IsNullOrEmpty(localFile) ? "" : new FilePath(localFile).j();
 			virtualFileName = (virtualFile.Length == 0) ? defaultName : virtualFile;
 
 			if (fileDateTime == null)
@@ -639,15 +639,15 @@ namespace ibe160C
 				if (!field.r())
 				{
 					string fileName = field.j();
-					Cl fileStream = null;
+					EngineStream fileStream = null;
 					try
 					{
-						fileStream = new Kl(fileName);
+						fileStream = new FileInputStream(fileName);
 						ProcessOutgoingFile(fileStream, fileName, true);
 					}
 					catch (Exception exc)
 					{
-						throw new PA(679, "Error encoding file: " + PA.G(exc));
+						throw new EdiEngineException(679, "Error encoding file: " + EdiEngineException.G(exc));
 					}
 					finally
 					{
@@ -792,7 +792,7 @@ namespace ibe160C
 								}
 								if (!sending)
 								{
-									throw new PA(671, "Unspecified OFTP protocol error. (Server interrupt.)");
+									throw new EdiEngineException(671, "Unspecified OFTP protocol error. (Server interrupt.)");
 								}
 							}
 							finally
@@ -813,7 +813,7 @@ namespace ibe160C
 							break;
 					}
 				}
-				catch (PA exc)
+				catch (EdiEngineException exc)
 				{
 					z(exc);
 				}
@@ -827,7 +827,7 @@ namespace ibe160C
 							{
 								base.P(false, true);
 							}
-							catch (PA)
+							catch (EdiEngineException)
 							{
 							}
 						}
@@ -898,10 +898,10 @@ namespace ibe160C
 					{
 						if (authRecipientCert == null)
 						{
-							throw new PA(671, "Authentication failed: session authentication certificate is not set.");
+							throw new EdiEngineException(671, "Authentication failed: session authentication certificate is not set.");
 						}
 						byte[] challenge = new byte[20];
-						Im.G(challenge);
+						CryptoFactory.G(challenge);
 						tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 						encryptor.Z(false);
 						encryptor.Config("IncludeHeaders=false");
@@ -965,9 +965,9 @@ namespace ibe160C
 				case 83:
 					{
 						byte[] response = Pb.o(packetBuffer, 5, 20);
-						if (!Pf.G(response, challengeNonce))
+						if (!ByteBuffer.G(response, challengeNonce))
 						{
-							throw new PA(671, "Authentication failed: Incorrect response data, possible incorrect session authentication certificate.");
+							throw new EdiEngineException(671, "Authentication failed: Incorrect response data, possible incorrect session authentication certificate.");
 						}
 						SendCommand(74);
 						break;
@@ -1030,7 +1030,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(688, "Failed to get the size of upload stream.(" + PA.G(exc) + ")");
+					FireError(688, "Failed to get the size of upload stream.(" + EdiEngineException.G(exc) + ")");
 					return 0;
 				}
 			}
@@ -1038,11 +1038,11 @@ namespace ibe160C
 			{
 				try
 				{
-					return (int)(new OE(localFile).b() / 1024L);
+					return (int)(new FilePath(localFile).b() / 1024L);
 				}
 				catch (Exception exc)
 				{
-					FireError(688, "Failed to get the size of sending file.(" + PA.G(exc) + ")");
+					FireError(688, "Failed to get the size of sending file.(" + EdiEngineException.G(exc) + ")");
 					return 0;
 				}
 			}
@@ -1078,13 +1078,13 @@ namespace ibe160C
 							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(1);
 							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(3);
 							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(5);
-							else throw new PA(682, "Invalid receipt hash algorithm.");
+							else throw new EdiEngineException(682, "Invalid receipt hash algorithm.");
 							break;
 						case 1:
 							if (receiptHashAlgorithm == 0) outgoingStartFile.SetCipherSuite(2);
 							else if (receiptHashAlgorithm == 1) outgoingStartFile.SetCipherSuite(4);
 							else if (receiptHashAlgorithm == 2) outgoingStartFile.SetCipherSuite(6);
-							else throw new PA(682, "Invalid receipt hash algorithm.");
+							else throw new EdiEngineException(682, "Invalid receipt hash algorithm.");
 							break;
 					}
 				}
@@ -1113,13 +1113,13 @@ namespace ibe160C
 			UpdatePacketState(1, packet.GetBytes());
 		}
 
-		private Cl PrepareOutgoingStream(Cl inputStream)
+		private EngineStream PrepareOutgoingStream(EngineStream inputStream)
 		{
 			if (IsRelayedFile()) return inputStream;
 			return ProcessOutgoingFile(inputStream, "", false);
 		}
 
-		private Cl ProcessOutgoingFile(Cl inputStream, string fileName, bool saveResult)
+		private EngineStream ProcessOutgoingFile(EngineStream inputStream, string fileName, bool saveResult)
 		{
 			string basePath = "";
 			string currentFile = "";
@@ -1134,9 +1134,9 @@ namespace ibe160C
 			{
 				if (K(3) == null)
 				{
-					throw new PA(686, "No certificate was specified.");
+					throw new EdiEngineException(686, "No certificate was specified.");
 				}
-				KE signedFile = new KE(basePath + ".signed");
+				FileOutputStream signedFile = new FileOutputStream(basePath + ".signed");
 				tO signer = new tO(new SmimeErrorHandler(this), new object());
 				signer.Z(false);
 				signer.Config("IncludeHeaders=false");
@@ -1150,16 +1150,16 @@ namespace ibe160C
 				signedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".signed";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Compress the file.
 			if (UseCompression())
 			{
-				Cl compressedFile = new KE(basePath + ".compressed");
+				EngineStream compressedFile = new FileOutputStream(basePath + ".compressed");
 				inputStream = new Kr(inputStream, "");
 				int count;
 				byte[] chunk = new byte[65536];
@@ -1171,10 +1171,10 @@ namespace ibe160C
 				compressedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".compressed";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Encrypt the file.
@@ -1182,9 +1182,9 @@ namespace ibe160C
 			{
 				if (fileEncryptCert == null && extraEncryptCert == null)
 				{
-					throw new PA(685, "No certificate was specified.");
+					throw new EdiEngineException(685, "No certificate was specified.");
 				}
-				KE encryptedFile = new KE(basePath + ".encrypted");
+				FileOutputStream encryptedFile = new FileOutputStream(basePath + ".encrypted");
 				tO encryptor = new tO(new SmimeErrorHandler(this), new object());
 				encryptor.Z(false);
 				encryptor.Config("IncludeHeaders=false");
@@ -1207,18 +1207,18 @@ namespace ibe160C
 				encryptedFile.EV();
 				if (currentFile.Length > 0)
 				{
-					new OE(currentFile).P();
+					new FilePath(currentFile).P();
 				}
 				currentFile = basePath + ".encrypted";
-				inputStream = new Kl(currentFile);
+				inputStream = new FileInputStream(currentFile);
 			}
 
 			// Save the file.
 			if (saveResult)
 			{
 				inputStream.EV();
-				OE resultFile = new OE(currentFile);
-				wx.W(resultFile, new OE(Path.Combine(resultFile.w(), fileName + ".processed")));
+				FilePath resultFile = new FilePath(currentFile);
+				wx.W(resultFile, new FilePath(Path.Combine(resultFile.w(), fileName + ".processed")));
 				encodedFile = resultFile.wv();
 				inputStream = null;
 			}
@@ -1235,18 +1235,18 @@ namespace ibe160C
 			bytesSent = 0L;
 			string dateTime = ti();
 			b(1, new string[] { localFile }, virtualFileName, dateTime, outgoingStartFile.GetDestination(), outgoingStartFile.GetOriginator());
-			Cl input = uploadStream;
+			EngineStream input = uploadStream;
 			try
 			{
 				try
 				{
 					if (input == null && uploadData != null)
 					{
-						input = new Kf(uploadData);
+						input = new MemoryInputStream(uploadData);
 					}
 					else if (input == null && uploadData == null)
 					{
-						input = new Kl(localFile);
+						input = new FileInputStream(localFile);
 					}
 
 					if (UseSignedReceipt() && !IsRelayedFile())
@@ -1262,7 +1262,7 @@ namespace ibe160C
 
 					int recordSize = IEl.x(recordFormat, UseCompression() || UseFileSecurity(), maxRecordSize);
 					byte[] record = (recordSize > 0) ? new byte[recordSize] : new byte[4096];
-					CE recordReader = new CE(input);
+					OftpRecordReader recordReader = new OftpRecordReader(input);
 					input = recordReader;
 					OftpPacket dataBuild = new OftpPacket(true);
 					dataBuild.WriteString("D");
@@ -1323,7 +1323,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					throw new PA(679, "Error sending files specified: " + PA.G(exc));
+					throw new EdiEngineException(679, "Error sending files specified: " + EdiEngineException.G(exc));
 				}
 			}
 			finally
@@ -1334,7 +1334,7 @@ namespace ibe160C
 					{
 						input.EV();
 						// Processed files are temporary.
-						if (v(processedFile) > 0) new OE(processedFile).P();
+						if (v(processedFile) > 0) new FilePath(processedFile).P();
 					}
 					catch (IOException)
 					{
@@ -1374,7 +1374,7 @@ namespace ibe160C
 		{
 			if (command == 78 && protocolVersion < 2)
 			{
-				throw new PA(688, "NERPs are unsupported in protocol version 1.2 and 1.3.");
+				throw new EdiEngineException(688, "NERPs are unsupported in protocol version 1.2 and 1.3.");
 			}
 			OftpPacket packet = new OftpPacket(true);
 			try
@@ -1453,13 +1453,13 @@ namespace ibe160C
 						break;
 					case 69:
 						{
-							nq receiptCert = UseSignedReceipt() ? K(4) : null;
+							CertificateObject receiptCert = UseSignedReceipt() ? K(4) : null;
 							outgoingReceipt.WriteEerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}
 					case 78:
 						{
-							nq receiptCert = UseSignedReceipt() ? K(4) : null;
+							CertificateObject receiptCert = UseSignedReceipt() ? K(4) : null;
 							outgoingReceipt.WriteNerp(packet, protocolVersion, receiptCert, adf, IsRelayedFile());
 							break;
 						}
@@ -1471,7 +1471,7 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				throw new PA(678, "Error building packet to send: " + PA.G(exc));
+				throw new EdiEngineException(678, "Error building packet to send: " + EdiEngineException.G(exc));
 			}
 		}
 
@@ -1491,7 +1491,7 @@ namespace ibe160C
 			localSession.SetRestart(remoteSession.GetRestart());
 			if (remoteSession.GetCredit() > 999)
 			{
-				throw new PA(671, "OFTP protocol error.");
+				throw new EdiEngineException(671, "OFTP protocol error.");
 			}
 			Ka(remoteSession.GetCredit());
 			if (protocolVersion == 3)
@@ -1515,8 +1515,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(671, "Authentication failed: " + PA.G(exc));
-				throw new PA(671, "Authentication failed: " + PA.G(exc));
+				FireError(671, "Authentication failed: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(671, "Authentication failed: " + EdiEngineException.G(exc));
 			}
 			OftpPacket response = new OftpPacket(true);
 			response.WriteString("S");
@@ -1571,7 +1571,7 @@ namespace ibe160C
 					answerReasonText = IEl.QY(answerReasonCode);
 				}
 			}
-			else if (!overwriteFile[0] && new OE(localFiles[0]).v())
+			else if (!overwriteFile[0] && new FilePath(localFiles[0]).v())
 			{
 				answerReasonCode = "13";
 				answerReasonText = "File exists and overwrite is set to false.";
@@ -1595,7 +1595,7 @@ namespace ibe160C
 			string baseDir = Path.GetFullPath(downloadDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
 			if (!Path.GetFullPath(path).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
 			{
-				throw new PA(671, "Virtual file name resolves to a location outside the download directory.");
+				throw new EdiEngineException(671, "Virtual file name resolves to a location outside the download directory.");
 			}
 			return path;
 		}
@@ -1614,12 +1614,12 @@ namespace ibe160C
 				if (textLength > 0)
 				{
 					string reasonText = textLength > 0 ? Pb.U(packetBuffer, 11, textLength) : "";
-					throw new PA(671, reasonCode + ": " + reasonText);
+					throw new EdiEngineException(671, reasonCode + ": " + reasonText);
 				}
 			}
 			string message = IEl.QN(reasonCode);
 			if (reasonCode == 13) message = "File exists and overwrite is set to false.";
-			throw new PA(671, message);
+			throw new EdiEngineException(671, message);
 		}
 
 		private void ProcessEndFilePositive()
@@ -1648,7 +1648,7 @@ namespace ibe160C
 			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
+				if (!ByteBuffer.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}
@@ -1663,7 +1663,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(683, PA.G(exc));
+					FireError(683, EdiEngineException.G(exc));
 				}
 			}
 		}
@@ -1680,7 +1680,7 @@ namespace ibe160C
 			byte[] signature = incomingReceipt.GetSignature();
 			if (expectedHash.Length > 0 && !IsRelayedFile())
 			{
-				if (!Pf.G(expectedHash, incomingReceipt.GetFileHash()))
+				if (!ByteBuffer.G(expectedHash, incomingReceipt.GetFileHash()))
 				{
 					FireError(682, "Invalid hash.");
 				}
@@ -1695,7 +1695,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					FireError(683, PA.G(exc));
+					FireError(683, EdiEngineException.G(exc));
 				}
 			}
 			if (!IsRelayedFile())
@@ -1814,9 +1814,9 @@ namespace ibe160C
 
 			if (outputFile == null)
 			{
-				if (!overwrite && localFiles[0].Length > 0 && new OE(localFiles[0]).v())
+				if (!overwrite && localFiles[0].Length > 0 && new FilePath(localFiles[0]).v())
 				{
-					throw new PA(681, "Local file exists and overwrite is set to false.");
+					throw new EdiEngineException(681, "Local file exists and overwrite is set to false.");
 				}
 			}
 			creditCounter++;
@@ -1857,7 +1857,7 @@ namespace ibe160C
 				}
 				catch (Exception exc)
 				{
-					throw new PA(678, "Error sending packet: " + PA.G(exc));
+					throw new EdiEngineException(678, "Error sending packet: " + EdiEngineException.G(exc));
 				}
 			}
 		}
@@ -1882,8 +1882,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error closing file: " + PA.G(exc));
-				throw new PA(679, "Error closing file: " + PA.G(exc));
+				FireError(679, "Error closing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error closing file: " + EdiEngineException.G(exc));
 			}
 			sendReceipt = true;
 			bool[] receipt = new bool[] { sendReceipt };
@@ -1901,8 +1901,8 @@ namespace ibe160C
 
 		private string DecodeReceivedFile(string targetFile, string sourceFile)
 		{
-			Kl input = null;
-			KE output = null;
+			FileInputStream input = null;
+			FileOutputStream output = null;
 			bool failed = false;
 			string decryptedFile = "";
 			string decompressedFile = "";
@@ -1921,14 +1921,14 @@ namespace ibe160C
 						decryptor.BI(sourceFile);
 						decryptor.Bs(decryptedFile);
 						decryptor.v();
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = decryptedFile;
 					}
 					catch (Exception exc)
 					{
 						outgoingReceipt.SetReasonCode(33);
 						outgoingReceipt.SetReasonText(IEl.Qf(33));
-						FireError(671, 33 + ":" + IEl.Qf(33) + " (" + PA.G(exc) + ")");
+						FireError(671, 33 + ":" + IEl.Qf(33) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -1942,8 +1942,8 @@ namespace ibe160C
 					try
 					{
 						decompressedFile = IEl.o(tempPath, targetFile + ".decompressed", adf);
-						input = new Kl(sourceFile);
-						output = new KE(decompressedFile);
+						input = new FileInputStream(sourceFile);
+						output = new FileOutputStream(decompressedFile);
 						tC decompressor = new tC((Kt)null, adf, output);
 						decompressor.a(cp());
 						decompressor.hf(false);
@@ -1954,14 +1954,14 @@ namespace ibe160C
 						input = null;
 						output.EV();
 						output = null;
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = decompressedFile;
 					}
 					catch (Exception exc)
 					{
 						outgoingReceipt.SetReasonCode(32);
 						outgoingReceipt.SetReasonText(IEl.Qf(32));
-						FireError(671, 32 + ":" + IEl.Qf(32) + " (" + PA.G(exc) + ")");
+						FireError(671, 32 + ":" + IEl.Qf(32) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -1997,8 +1997,8 @@ namespace ibe160C
 					try
 					{
 						verifiedFile = IEl.o(tempPath, targetFile + ".verified", adf);
-						input = new Kl(sourceFile);
-						output = new KE(verifiedFile);
+						input = new FileInputStream(sourceFile);
+						output = new FileOutputStream(verifiedFile);
 						tO verifier = new tO(new SmimeErrorHandler(this), new object());
 						if (fileVerifyCert != null) verifier.v(fileVerifyCert);
 						if (extraVerifyCert != null) verifier.v(extraVerifyCert);
@@ -2010,14 +2010,14 @@ namespace ibe160C
 						input = null;
 						output.EV();
 						output = null;
-						new OE(sourceFile).P();
+						new FilePath(sourceFile).P();
 						sourceFile = verifiedFile;
 					}
 					catch (Exception exc)
 					{
 						outgoingReceipt.SetReasonCode(31);
 						outgoingReceipt.SetReasonText(IEl.Qf(31));
-						FireError(671, 31 + ":" + IEl.Qf(31) + " (" + PA.G(exc) + ")");
+						FireError(671, 31 + ":" + IEl.Qf(31) + " (" + EdiEngineException.G(exc) + ")");
 						failed = true;
 					}
 					finally
@@ -2052,23 +2052,23 @@ namespace ibe160C
 				{
 					if (failed)
 					{
-						if (parentClass.DQ()) new OE(sourceFile).P();
+						if (parentClass.DQ()) new FilePath(sourceFile).P();
 					}
 					else
 					{
-						if (overwrite) new OE(targetFile).P();
-						if (!wx.W(new OE(sourceFile), new OE(targetFile)))
+						if (overwrite) new FilePath(targetFile).P();
+						if (!wx.W(new FilePath(sourceFile), new FilePath(targetFile)))
 						{
 							FireError(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
-							throw new PA(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
+							throw new EdiEngineException(679, "Error processing file: Failed to move the result file from '" + sourceFile + "' to '" + targetFile + "'.");
 						}
 					}
 				}
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error processing file: " + PA.G(exc));
-				throw new PA(679, "Error processing file: " + PA.G(exc));
+				FireError(679, "Error processing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error processing file: " + EdiEngineException.G(exc));
 			}
 			return targetFile;
 		}
@@ -2090,7 +2090,7 @@ namespace ibe160C
 					{
 						tempReceiveFile = "";
 					}
-					outputFile = new KE(fileName);
+					outputFile = new FileOutputStream(fileName);
 				}
 				bytesReceived += length;
 				string currentFile = (tempReceiveFile.Length > 0) ? tempReceiveFile : localFiles[0];
@@ -2105,8 +2105,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error writing data to file: " + PA.G(exc));
-				throw new PA(679, "Error writing data to file: " + PA.G(exc));
+				FireError(679, "Error writing data to file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error writing data to file: " + EdiEngineException.G(exc));
 			}
 		}
 
@@ -2117,7 +2117,7 @@ namespace ibe160C
 				switch (readState)
 				{
 					case 0:
-						Ov.t(data, 0, headerBuffer, headerPos, data.Length);
+						EngineClock.t(data, 0, headerBuffer, headerPos, data.Length);
 						headerPos += data.Length;
 						if (headerPos < headerBuffer.Length)
 						{
@@ -2128,13 +2128,13 @@ namespace ibe160C
 							readState = 1;
 							int packetLength = (int)Pb.m(headerBuffer, 1, 3);
 							packetBuffer = new byte[packetLength];
-							Ov.t(headerBuffer, 0, packetBuffer, 0, headerBuffer.Length);
+							EngineClock.t(headerBuffer, 0, packetBuffer, 0, headerBuffer.Length);
 							Ba(packetLength - headerPos);
 							packetPos = 4;
 						}
 						break;
 					case 1:
-						Ov.t(data, 0, packetBuffer, packetPos, data.Length);
+						EngineClock.t(data, 0, packetBuffer, packetPos, data.Length);
 						packetPos += data.Length;
 						if (packetPos < packetBuffer.Length)
 						{
@@ -2153,8 +2153,8 @@ namespace ibe160C
 			}
 			catch (Exception exc)
 			{
-				PA protocolError = exc as PA;
-				z(protocolError ?? new PA(exc));
+				EdiEngineException protocolError = exc as EdiEngineException;
+				z(protocolError ?? new EdiEngineException(exc));
 				string message = exc.Message;
 				try
 				{
@@ -2177,12 +2177,12 @@ namespace ibe160C
 					outputFile.EV();
 				}
 				outputFile = null;
-				if (tempReceiveFile.Length > 0) new OE(tempReceiveFile).P();
+				if (tempReceiveFile.Length > 0) new FilePath(tempReceiveFile).P();
 			}
 			catch (Exception exc)
 			{
-				FireError(679, "Error closing file: " + PA.G(exc));
-				throw new PA(679, "Error closing file: " + PA.G(exc));
+				FireError(679, "Error closing file: " + EdiEngineException.G(exc));
+				throw new EdiEngineException(679, "Error closing file: " + EdiEngineException.G(exc));
 			}
 			base.V(code, description);
 		}

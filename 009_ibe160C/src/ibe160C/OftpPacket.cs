@@ -97,7 +97,7 @@ namespace ibe160C
             if (i > 0)
             {
                 byte[] temp = new byte[size + i];
-                Ov.t(buffer, 0, temp, 0, size);
+                EngineClock.t(buffer, 0, temp, 0, size);
                 buffer = temp;
             }
         }
@@ -107,7 +107,7 @@ namespace ibe160C
         public void Write(byte[] bytes, int offset, int n)
         {
             EnsureCapacity(n);
-            Ov.t(bytes, offset, buffer, position, n);
+            EngineClock.t(bytes, offset, buffer, position, n);
             position += n;
             size += n;
         }
@@ -131,7 +131,7 @@ namespace ibe160C
             //If the string is bigger than max field then error.
             if (Value.Length > Size)
             {
-                throw new PA(202, FieldName + " is too long.  Must be no larger than " + Size + " characters.");
+                throw new EdiEngineException(202, FieldName + " is too long.  Must be no larger than " + Size + " characters.");
             }
 
             //Right pad with spaces.
@@ -154,7 +154,7 @@ namespace ibe160C
             //If the number is bigger than max field then error.
             if (sNumber.Length > Size)
             {
-                throw new PA(202, FieldName + " value is too large.");
+                throw new EdiEngineException(202, FieldName + " value is too large.");
             }
 
             //Left pad with 0s.
@@ -233,7 +233,7 @@ namespace ibe160C
         {
             if (this.position + n > this.size)
             {
-                throw new PA(0, "Packet too short.");
+                throw new EdiEngineException(0, "Packet too short.");
             }
         }
 
@@ -261,7 +261,7 @@ namespace ibe160C
             // Check size
             n = Math.Min(this.size - this.position, n);
             // Copy and move the pointer
-            Ov.t(buffer, position, bytes, pos, n);
+            EngineClock.t(buffer, position, bytes, pos, n);
             position += n;
 
             return n;

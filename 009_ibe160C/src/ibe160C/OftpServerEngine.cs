@@ -17,8 +17,8 @@ namespace ibe160C {
         private int certificateType, recipientCertificateType, followRedirects;
         private int exchangeCertStoreType = 8;
         private string exchangeCertSubject = "*";
-        private readonly System.Collections.Generic.Dictionary<int, nq> certificates = new System.Collections.Generic.Dictionary<int, nq>();
-        private CI trustedCerts = new CI();
+        private readonly System.Collections.Generic.Dictionary<int, CertificateObject> certificates = new System.Collections.Generic.Dictionary<int, CertificateObject>();
+        private EngineArrayList trustedCerts = new EngineArrayList();
         /// <summary>Whether a stream a connection sends from is closed once sent.</summary>
         protected internal bool afs = true;
 
@@ -36,29 +36,29 @@ namespace ibe160C {
         public void SetUseSSL(bool value) { useSSL = value; }
         public bool GetSSLAuthenticateClients() { return sslAuthenticateClients; }
         public void SetSSLAuthenticateClients(bool value) { sslAuthenticateClients = value; }
-        public CI GetTrustedCerts() { return trustedCerts; }
+        public EngineArrayList GetTrustedCerts() { return trustedCerts; }
 
         /// <summary>The certificate of the current CertificateType (0: the one for every use).</summary>
-        public nq GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }
+        public CertificateObject GetCertificate() { return o(certificateType == 0 ? 1 : certificateType); }
 
-        public void SetCertificate(nq value) {
+        public void SetCertificate(CertificateObject value) {
             if (value != null) U(value);
             if (certificateType == 0) foreach (int type in new int[] { 1, 2, 3, 4 }) certificates[type] = value;
             else certificates[certificateType] = value;
         }
 
         /// <summary>The certificate for a use (1 authentication, 2 decryption, 3 signing, 4 receipts, 10 extra).</summary>
-        public nq o(int type) {
-            nq cert;
+        public CertificateObject o(int type) {
+            CertificateObject cert;
             return certificates.TryGetValue(type == 0 ? 1 : type, out cert) ? cert : null;
         }
 
         /// <summary>Checks a certificate against TrustedCerts (none: any passes); an untrusted one fails (690) or is reported.</summary>
-        public void U(nq cert) {
+        public void U(CertificateObject cert) {
             try {
                 IEv.U(cert, trustedCerts);
-            } catch (PA ex) {
-                if (failOnUntrustedCert) throw new PA(690, ex.w());
+            } catch (EdiEngineException ex) {
+                if (failOnUntrustedCert) throw new EdiEngineException(690, ex.w());
                 FireError(690, ex.w());
             }
         }
@@ -75,12 +75,12 @@ namespace ibe160C {
         public bool De() { return friendlyLogFormat; }
 
         public override void Ec(bool value) {
-            if (value && serverSSIDCode.Trim().Length == 0) throw new PA(672, "ServerSSIDCode must be set before Listening is set to true.");
-            if (value && useSSL) throw new PA(1131, "SSL connections (UseSSL) are not supported.");
+            if (value && serverSSIDCode.Trim().Length == 0) throw new EdiEngineException(672, "ServerSSIDCode must be set before Listening is set to true.");
+            if (value && useSSL) throw new EdiEngineException(1131, "SSL connections (UseSSL) are not supported.");
             base.Ec(value);
         }
 
-        protected internal override Jd B(System.Net.Sockets.Socket socket, string connectionId) {
+        protected internal override TcpClientEngineBase B(System.Net.Sockets.Socket socket, string connectionId) {
             OftpConnectionEngine connection = new OftpConnectionEngine(this, socket, adf(), GetLocalHost());
             connection.KD(serverSSIDCode);
             connection.Kc(serverPassword);

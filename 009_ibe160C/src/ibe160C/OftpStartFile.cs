@@ -31,7 +31,7 @@ namespace ibe160C
         private int cipherSuite;
         private int compression;
         private int envelopingFormat;
-        private Pl hasher;
+        private RunningHash hasher;
 
         public OftpStartFile()
         {
@@ -451,12 +451,12 @@ namespace ibe160C
         {
             try
             {
-                hasher = new Pl(GetHashAlgorithm());
+                hasher = new RunningHash(GetHashAlgorithm());
                 hasher.w();
             }
             catch (Exception e)
             {
-                throw new PA(220, "Unknown crypto error: " + PA.G(e));
+                throw new EdiEngineException(220, "Unknown crypto error: " + EdiEngineException.G(e));
             }
         }
 
@@ -493,7 +493,7 @@ namespace ibe160C
             }
             catch (Exception)
             {
-                throw new PA(680, "Invalid date timestamp.");
+                throw new EdiEngineException(680, "Invalid date timestamp.");
             }
         }
 

@@ -7,12 +7,12 @@ using Org.BouncyCastle.Security;
 namespace ibe160C {
   /// <summary>
   /// OpenPGP engine (over BouncyCastle): signs, encrypts, decrypts and verifies the data set with
-  /// T(); the result is read with i(). Its keys (zv) sit in three lists: P() own secret keys (to
+  /// T(); the result is read with i(). Its keys (OpenPgpKey) sit in three lists: P() own secret keys (to
   /// sign and to decrypt with), j() keys to encrypt to, A() keys to check signatures with.
   /// </summary>
   internal sealed class OpenPgpEngine : um {
     private zY events;
-    private CI keys = new CI(), recipientKeys = new CI(), signerKeys = new CI();
+    private EngineArrayList keys = new EngineArrayList(), recipientKeys = new EngineArrayList(), signerKeys = new EngineArrayList();
     private byte[] input = um.X, output = um.X, detachedSignature = null;
     private bool armor, oldPackets, detached, autoSelectDsaHash;
     private int logLevel = 1;
@@ -39,9 +39,9 @@ namespace ibe160C {
     }
 
     public void DD(int level) { logLevel = level; }
-    public CI P() { return keys; }
-    public CI j() { return recipientKeys; }
-    public CI A() { return signerKeys; }
+    public EngineArrayList P() { return keys; }
+    public EngineArrayList j() { return recipientKeys; }
+    public EngineArrayList A() { return signerKeys; }
     public void e(bool value) { armor = value; }
     // Whether old-format packets are allowed; BouncyCastle reads both formats, so it is only kept.
     public void l(bool value) { oldPackets = value; }
@@ -70,9 +70,9 @@ namespace ibe160C {
       if (events != null && logLevel >= 2) events.Ec(message, 2);
     }
 
-    private static zv First(CI list, string message) {
-      if (list.j() == 0) throw new PA(665, message);
-      return (zv)list.T(0);
+    private static OpenPgpKey First(EngineArrayList list, string message) {
+      if (list.j() == 0) throw new EdiEngineException(665, message);
+      return (OpenPgpKey)list.T(0);
     }
 
     /// <summary>Sign (NH): a detached signature of the data, or a signed message.</summary>
@@ -102,19 +102,19 @@ namespace ibe160C {
     }
 
     private void Encrypt(PgpSignatureGenerator signer) {
-      if (recipientKeys.j() == 0) throw new PA(665, "No recipient key has been specified.");
+      if (recipientKeys.j() == 0) throw new EdiEngineException(665, "No recipient key has been specified.");
       MemoryStream inner = new MemoryStream();
       WriteMessage(inner, signer);
       byte[] body = inner.ToArray();
       PgpEncryptedDataGenerator generator = new PgpEncryptedDataGenerator(CipherTag(), true, new Org.BouncyCastle.Security.SecureRandom());
-      foreach (zv key in recipientKeys) generator.AddMethod(key.EncryptionKey());
+      foreach (OpenPgpKey key in recipientKeys) generator.AddMethod(key.EncryptionKey());
       MemoryStream target = new MemoryStream();
       using (Stream encrypted = generator.Open(target, body.Length)) encrypted.Write(body, 0, body.Length);
       output = Armored(target.ToArray());
     }
 
     private PgpSignatureGenerator Signer() {
-      zv key = First(keys, "No key to sign with has been specified.");
+      OpenPgpKey key = First(keys, "No key to sign with has been specified.");
       PgpSecretKey secret = key.SigningKey();
       PgpSignatureGenerator signer = new PgpSignatureGenerator(secret.PublicKey.Algorithm, HashTag(secret.PublicKey));
       signer.InitSign(PgpSignature.BinaryDocument, key.Open(secret));
@@ -150,20 +150,20 @@ namespace ibe160C {
       PgpObjectFactory factory = new PgpObjectFactory(PgpUtilities.GetDecoderStream(new MemoryStream(input)));
       PgpEncryptedDataList list = null;
       for (PgpObject item = factory.NextPgpObject(); item != null && list == null; item = (list == null ? factory.NextPgpObject() : null)) list = item as PgpEncryptedDataList;
-      if (list == null) throw new PA(665, "The data is not PGP encrypted data.");
-      zv key = First(keys, "No key to decrypt with has been specified.");
+      if (list == null) throw new EdiEngineException(665, "The data is not PGP encrypted data.");
+      OpenPgpKey key = First(keys, "No key to decrypt with has been specified.");
       PgpSecretKeyRingBundle ring = key.SecretRing();
       foreach (PgpEncryptedData item in list.GetEncryptedDataObjects()) {
         PgpPublicKeyEncryptedData data = item as PgpPublicKeyEncryptedData;
         PgpSecretKey secret = (data == null ? null : ring.GetSecretKey(data.KeyId));
         if (secret == null) continue;
         PgpPrivateKey privateKey = key.Open(secret);
-        if (events != null) events.Es(zv.UserOf(ring.GetSecretKeyRing(data.KeyId).GetPublicKey()), data.KeyId.ToString("X16"));
+        if (events != null) events.Es(OpenPgpKey.UserOf(ring.GetSecretKeyRing(data.KeyId).GetPublicKey()), data.KeyId.ToString("X16"));
         output = ReadMessage(data.GetDataStream(privateKey));
-        if (data.IsIntegrityProtected() && !data.Verify()) throw new PA(665, "The message failed its integrity check.");
+        if (data.IsIntegrityProtected() && !data.Verify()) throw new EdiEngineException(665, "The message failed its integrity check.");
         return;
       }
-      throw new PA(665, "No secret key found to decrypt the message.");
+      throw new EdiEngineException(665, "No secret key found to decrypt the message.");
     }
 
     private byte[] ReadMessage(Stream packets) {
@@ -181,14 +181,14 @@ namespace ibe160C {
         item = factory.NextPgpObject();
       }
       PgpLiteralData literal = item as PgpLiteralData;
-      if (literal == null) throw new PA(665, "No literal data found in the message.");
+      if (literal == null) throw new EdiEngineException(665, "No literal data found in the message.");
       MemoryStream data = new MemoryStream();
       literal.GetInputStream().CopyTo(data);
       byte[] result = data.ToArray();
       if (onePass != null) {
         onePass.Update(result);
         PgpSignature signature = ((PgpSignatureList)factory.NextPgpObject())[0];
-        if (!onePass.Verify(signature)) throw new PA(665, "The signature is not valid.");
+        if (!onePass.Verify(signature)) throw new EdiEngineException(665, "The signature is not valid.");
         Signed(signerUser, signature);
       }
       return result;
@@ -197,17 +197,17 @@ namespace ibe160C {
     /// <summary>Verify (NG) the detached signature (DetachedSignatureData) of the data.</summary>
     public void NG() {
       Status("Verifying signature.");
-      if (detachedSignature == null) throw new PA(665, "No detached signature has been specified.");
+      if (detachedSignature == null) throw new EdiEngineException(665, "No detached signature has been specified.");
       PgpObjectFactory factory = new PgpObjectFactory(PgpUtilities.GetDecoderStream(new MemoryStream(detachedSignature)));
       PgpObject item = factory.NextPgpObject();
       if (item is PgpCompressedData) item = new PgpObjectFactory(((PgpCompressedData)item).GetDataStream()).NextPgpObject();
       PgpSignatureList list = item as PgpSignatureList;
-      if (list == null) throw new PA(665, "The detached signature holds no signature.");
+      if (list == null) throw new EdiEngineException(665, "The detached signature holds no signature.");
       PgpSignature signature = list[0];
       string signerUser;
       signature.InitVerify(SignerKey(signature.KeyId, out signerUser));
       signature.Update(input);
-      if (!signature.Verify()) throw new PA(665, "The signature is not valid.");
+      if (!signature.Verify()) throw new EdiEngineException(665, "The signature is not valid.");
       Signed(signerUser, signature);
       output = input;
     }
@@ -217,14 +217,14 @@ namespace ibe160C {
     }
 
     private PgpPublicKey SignerKey(long keyId, out string user) {
-      foreach (zv key in signerKeys) {
+      foreach (OpenPgpKey key in signerKeys) {
         PgpPublicKeyRingBundle ring = key.PublicRing();
         PgpPublicKey found = ring.GetPublicKey(keyId);
         if (found == null) continue;
-        user = zv.UserOf(ring.GetPublicKeyRing(keyId).GetPublicKey());
+        user = OpenPgpKey.UserOf(ring.GetPublicKeyRing(keyId).GetPublicKey());
         return found;
       }
-      throw new PA(665, "No public key found to verify the signature (key id " + keyId.ToString("X16") + ").");
+      throw new EdiEngineException(665, "No public key found to verify the signature (key id " + keyId.ToString("X16") + ").");
     }
 
     private HashAlgorithmTag HashTag(PgpPublicKey key) {
@@ -242,7 +242,7 @@ namespace ibe160C {
         case "sha512": return HashAlgorithmTag.Sha512;
         case "ripemd160": return HashAlgorithmTag.RipeMD160;
       }
-      throw new PA(665, "Unknown signing algorithm: " + hash);
+      throw new EdiEngineException(665, "Unknown signing algorithm: " + hash);
     }
 
     private SymmetricKeyAlgorithmTag CipherTag() {
@@ -256,7 +256,7 @@ namespace ibe160C {
         case "twofish": return SymmetricKeyAlgorithmTag.Twofish;
         case "idea": return SymmetricKeyAlgorithmTag.Idea;
       }
-      throw new PA(665, "Unknown encrypting algorithm: " + cipher);
+      throw new EdiEngineException(665, "Unknown encrypting algorithm: " + cipher);
     }
 
     private CompressionAlgorithmTag CompressionTag() {
@@ -266,7 +266,7 @@ namespace ibe160C {
         case "bzip2": return CompressionAlgorithmTag.BZip2;
         case "none": case "uncompressed": return CompressionAlgorithmTag.Uncompressed;
       }
-      throw new PA(665, "Unknown compression method: " + compression);
+      throw new EdiEngineException(665, "Unknown compression method: " + compression);
     }
   }
 }

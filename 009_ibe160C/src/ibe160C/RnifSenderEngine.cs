@@ -5,7 +5,7 @@ namespace ibe160C {
 	/// Sending side: builds, signs and encrypts an outgoing message, posts it over HTTP or writes
 	/// it to a file, and for RNIF 2.0 parses the reply.
 	/// </summary>
-	internal sealed class RnifSenderEngine : Cb {
+	internal sealed class RnifSenderEngine : HttpClientBase {
 		/// <summary>
 		/// 0 means "sync" and 1 means "async". P only accepts 0 or 1.
 		/// </summary>
@@ -22,9 +22,9 @@ namespace ibe160C {
 		/// Extra headers, kept in two parallel lists that share one index. Names are unique, and
 		/// setting an existing name again replaces its value in place.
 		/// </summary>
-		private CI headerNames = new CI();
+		private EngineArrayList headerNames = new EngineArrayList();
 
-		private CI headerValues = new CI();
+		private EngineArrayList headerValues = new EngineArrayList();
 
 		private IEP message = null;
 
@@ -34,11 +34,11 @@ namespace ibe160C {
 		/// </summary>
 		private IEP response = null;
 
-		private nq certificate = null;
+		private CertificateObject certificate = null;
 
-		private nq signerCert = null;
+		private CertificateObject signerCert = null;
 
-		private nq responseCert = null;
+		private CertificateObject responseCert = null;
 
 		/// <summary>
 		/// When true, Post signs with signerCert. When false, it uses certificate, which is also the
@@ -57,13 +57,13 @@ namespace ibe160C {
 		public RnifSenderEngine(object host, object settings): base(host, settings) {
 			message = new IEP(settings);
 			response = new IEP(settings);
-			// Runs the same reset as ca. A PA thrown during construction is ignored, so the object
+			// Runs the same reset as ca. A EdiEngineException thrown during construction is ignored, so the object
 			// is still created.
 			try
 			{
 				ca();
 			}
-			catch (PA)
+			catch (EdiEngineException)
 			{
 			}
 
@@ -72,7 +72,7 @@ namespace ibe160C {
 			}
 		}
 
-		public CI GetAttachments() {
+		public EngineArrayList GetAttachments() {
 			return message.T();
 		}
 
@@ -96,24 +96,24 @@ namespace ibe160C {
 			return message.v();
 		}
 
-		public nq GetCertificate() {
+		public CertificateObject GetCertificate() {
 			return certificate;
 		}
 
-		public nq GetRecipientCert() {
+		public CertificateObject GetRecipientCert() {
 			return message.K();
 		}
 
-		public nq GetReceiptSignerCert() {
+		public CertificateObject GetReceiptSignerCert() {
 			return responseCert;
 		}
 
-		public nq GetSignerCert() {
+		public CertificateObject GetSignerCert() {
 			return signerCert;
 		}
 
 		public string GetSignatureAlgorithm() {
-			return tK.H(message.l());
+			return ContentEncryptionAlgorithms.H(message.l());
 		}
 
 		public string GetPreambleHeaderXML() {
@@ -252,7 +252,7 @@ namespace ibe160C {
 			return message.On();
 		}
 
-		public CI GetQOSSpecifications() {
+		public EngineArrayList GetQOSSpecifications() {
 			return message.Or();
 		}
 
@@ -286,7 +286,7 @@ namespace ibe160C {
 		/// </summary>
 		public void SetResponseType(int value) {
 			if (!(value < 0 ? false : value < 2)) {
-				throw new PA(3004, "Invalid response type value.");
+				throw new EdiEngineException(3004, "Invalid response type value.");
 			}
 			responseType = value;
 		}
@@ -297,7 +297,7 @@ namespace ibe160C {
 		/// </summary>
 		public void SetRNIFVersion(int value) {
 			if (!(value < 0 ? false : value < 2)) {
-				throw new PA(3004, "Invalid RNIF version value.");
+				throw new EdiEngineException(3004, "Invalid RNIF version value.");
 			}
 			rnifVersion = value;
 			message.v(value);
@@ -311,24 +311,24 @@ namespace ibe160C {
 		/// Null is allowed and clears the certificate. A non-null certificate must have a private
 		/// key (error 223), because it is used to decrypt and possibly to sign.
 		/// </summary>
-		public void SetCertificate(nq value) {
+		public void SetCertificate(CertificateObject value) {
 			if (!(value == null ? true : value.pb())) {
-				throw new PA(223, "Certificate must have a private key.");
+				throw new EdiEngineException(223, "Certificate must have a private key.");
 			}
 			certificate = value;
 		}
 
-		public void SetRecipientCert(nq value) {
+		public void SetRecipientCert(CertificateObject value) {
 			message.H(value);
 		}
 
-		public void SetReceiptSignerCert(nq value) {
+		public void SetReceiptSignerCert(CertificateObject value) {
 			responseCert = value;
 		}
 
-		public void SetSignerCert(nq value) {
+		public void SetSignerCert(CertificateObject value) {
 			if (!(value == null ? true : value.pb())) {
-				throw new PA(223, "SignerCert must have a private key.");
+				throw new EdiEngineException(223, "SignerCert must have a private key.");
 			}
 			signerCert = value;
 		}
@@ -636,7 +636,7 @@ namespace ibe160C {
 
 		/// <summary>
 		/// Adds a header or replaces the value of an existing one. Name matching follows
-		/// CI.IndexOf. Order of first insertion is kept.
+		/// EngineArrayList.IndexOf. Order of first insertion is kept.
 		/// </summary>
 		public void SetRequestHeader(string name, string value) {
 			int index = headerNames.IndexOf(name);
@@ -657,7 +657,7 @@ namespace ibe160C {
 		/// gives "a: 1\r\n". No headers gives an empty string.
 		/// </summary>
 		private string FormatHeaders() {
-			KI builder = new KI();
+			TextBuilder builder = new TextBuilder();
 			for (int i = 0; i < headerNames.j(); i++)
 			{
 				builder.hg(headerNames.q(i) + ": " + headerValues.q(i) + "\r\n");
@@ -720,13 +720,13 @@ namespace ibe160C {
 							response.uG(false);
 						}
 					}
-					catch (PA ex) {
-						throw new PA(ex, "Unable to parse response: " + ex.w());
+					catch (EdiEngineException ex) {
+						throw new EdiEngineException(ex, "Unable to parse response: " + ex.w());
 					}
 				}
 			}
 			else {
-				Iul.b(Pb.DS(base.n("POST")), includeHeaders, (Cl)null, jj(), postToFile);
+				Iul.b(Pb.DS(base.n("POST")), includeHeaders, (EngineStream)null, jj(), postToFile);
 			}
 		}
 

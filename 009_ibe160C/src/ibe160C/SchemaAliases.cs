@@ -2,7 +2,7 @@ namespace ibe160C {
     // The short names the schema loaders call these classes' members by.
 
     // Segment reference of an SEF set (SegmentContainer.cs).
-    internal sealed partial class ICC {
+    internal sealed partial class SegmentContainer {
         public void U(char value) { SetDelimiter(value); }
         public char T() { return GetDelimiter(); }
         public void K(char value) { SetQualifier(value); }
@@ -17,13 +17,13 @@ namespace ibe160C {
     }
 
     // Loop (set) of an SEF schema (EdiLoop.cs).
-    internal sealed partial class ICn {
+    internal sealed partial class EdiLoop {
         public string o() { return GetIdentifier(); }
-        public CI x() { return GetSegments(); }
+        public EngineArrayList x() { return GetSegments(); }
     }
 
     // Rule of an SEF segment (EdiQualifier.cs).
-    internal sealed partial class ICY {
+    internal sealed partial class EdiQualifier {
         public void P(string code, string data) { Parse(code, data); }
         public int P() { return GetKind(); }
         public int l() { return GetValueCount(); }
@@ -31,17 +31,17 @@ namespace ibe160C {
     }
 
     // Segment definition of an SEF schema (EdiContainer.cs).
-    internal sealed partial class ICJ {
+    internal sealed partial class EdiContainer {
         public string b() { return GetName(); }
-        public void A(ICY rule) { AddQualifier(rule); }
-        public CI F() { return GetQualifiers(); }
-        public CI U() { return GetItems(); }
-        public CI K() { return GetReferences(); }
+        public void A(EdiQualifier rule) { AddQualifier(rule); }
+        public EngineArrayList F() { return GetQualifiers(); }
+        public EngineArrayList U() { return GetItems(); }
+        public EngineArrayList K() { return GetReferences(); }
         public void w(string note) { AddReference(note); }
     }
 
     // Tokenizer of SEF text (EdiStringTokenizer.cs).
-    internal sealed partial class ICw {
+    internal sealed partial class EdiStringTokenizer {
         public string v() { return NextToken(); }
         public string r() { return PeekToken(); }
         public char e() { return PeekChar(); }
@@ -58,20 +58,20 @@ namespace ibe160C {
     }
 
     // Code ranges of SEF code sets (EdiUtils.cs).
-    internal sealed partial class ICq {
+    internal sealed partial class EdiUtils {
         public static bool x(string value) { return IsRange(value); }
-        public static void x(string range, CI result) { ExpandRange(range, result); }
+        public static void x(string range, EngineArrayList result) { ExpandRange(range, result); }
     }
 
     // Loader of XML schemas with Include'd segment and code list files (SchemaCompiler.cs).
-    internal sealed partial class IAd {
-        public ICx P(string fileName) { return Compile(fileName); }
+    internal sealed partial class SchemaCompiler {
+        public EdifactMessageDescriptor P(string fileName) { return Compile(fileName); }
     }
 
     // Loader of schemas in the specification XML form (SpecificationCompiler.cs).
-    internal sealed partial class Ifb {
-        public ICx b(string input) { return Compile(input); }
-        public ICx A(Cl input) { return Compile(input); }
+    internal sealed partial class SpecificationCompiler {
+        public EdifactMessageDescriptor b(string input) { return Compile(input); }
+        public EdifactMessageDescriptor A(EngineStream input) { return Compile(input); }
     }
 
     // Settings object the schema XML parsers are created with.

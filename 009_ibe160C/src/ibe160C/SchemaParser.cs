@@ -5,7 +5,7 @@ namespace ibe160C
 	#region SchemaParser
 
 	// The parser to extract EDI schema
-	internal sealed class SchemaParser : qg
+	internal sealed class SchemaParser : XmlDocumentReader
 	{
 		#region External
 
@@ -45,7 +45,7 @@ namespace ibe160C
 		private void Include(string href)
 		{
 			// An include path is resolved relative to the directory of the schema file.
-			OE file = new OE(new OE(fileName).w(), href);
+			FilePath file = new FilePath(new FilePath(fileName).w(), href);
 			string name = Iul.j(href);
 			if (name.EndsWith(".segment")) {
 				segmentParser.Parse(file.wv());
@@ -82,7 +82,7 @@ namespace ibe160C
 		private void ReadAttributes()
 		{
 			for (int index = 0; index < bap.j(); index++) {
-				qx attribute = (qx) bap.T(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) bap.T(index);
 				if (attribute.l("name")) {
 					current.SetName(attribute.G());
 				} else if (attribute.l("ref")) {
@@ -210,7 +210,7 @@ namespace ibe160C
 
 		#region Attributes
 
-		private CI groups = new CI();
+		private EngineArrayList groups = new EngineArrayList();
 
 		private EdiSchema schema;
 

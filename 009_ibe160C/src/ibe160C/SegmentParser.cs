@@ -4,7 +4,7 @@ namespace ibe160C {
 	#region SegmentParser
 
 	// internal class to parse EDI schema segment file
-	internal sealed class SegmentParser : qg
+	internal sealed class SegmentParser : XmlDocumentReader
 	{
 		public SegmentParser(EdiSchema target) : base(null, new YY())
 		{
@@ -61,7 +61,7 @@ namespace ibe160C {
 		private void ReadAttributes()
 		{
 			for (int index = 0; index < bap.j(); index++) {
-				qx attribute = (qx) bap.T(index);
+				XmlAttributeNode attribute = (XmlAttributeNode) bap.T(index);
 				if (attribute.l("name")) {
 					current.SetName(attribute.G());
 				} else if (attribute.l("info")) {
@@ -163,9 +163,9 @@ namespace ibe160C {
 
 		#region Attributes
 
-		private CI stack = new CI();
+		private EngineArrayList stack = new EngineArrayList();
 
-		private CI nodes = new CI();
+		private EngineArrayList nodes = new EngineArrayList();
 
 		private EdiSchema schema;
 

@@ -1,17 +1,17 @@
 namespace ibe160C {
-    // SMTP client over the TCP base Jd: the Smtp component's engine, and the mailer of the AS2
+    // SMTP client over the TCP base TcpClientEngineBase: the Smtp component's engine, and the mailer of the AS2
     // receiver (receipts asked to be mailed back, mailto:) and of the AS1 engine. Builds the message
     // headers, sends a message (or queues it to a folder and sends the queue later), verifies and
     // expands addresses, and sends raw commands. The HTML mailer (HtmlMailerEngine) builds on it.
-    internal class SmtpEngine : Jd, Jz {
+    internal class SmtpEngine : TcpClientEngineBase, Jz {
         private PJ events;
         private string server = "";
         private int port = 25;
         private string from = "", sendTo = "", cc = "", bcc = "", subject = "", messageId = "", date = "";
         private string replyTo = "", returnPath = "", deliveryNotificationTo = "", readReceiptTo = "", headers = "";
         private byte[] body = um.X;
-        private Cl bodyStream;
-        private CI recipients = new CI();
+        private EngineStream bodyStream;
+        private EngineArrayList recipients = new EngineArrayList();
         private string user = "", password = "", lastReply = "";
         private int authMechanism, sslStartMode = 3, importance, priority, sensitivity;
         private bool acceptAnyServerCert, allowExtensions = true, busy;
@@ -86,13 +86,13 @@ namespace ibe160C {
         public string GetMessageText() { return Kb.U(body, GetCharset()); }
 
         /// <summary>Takes the message body from a stream when the message is sent.</summary>
-        public void SetMessageStream(Cl stream) { bodyStream = stream; }
+        public void SetMessageStream(EngineStream stream) { bodyStream = stream; }
 
         /// <summary>The recipients (addresses of SendTo, Cc and BCc).</summary>
-        public CI GetMessageRecipients() { return recipients; }
+        public EngineArrayList GetMessageRecipients() { return recipients; }
 
         private void Recipients() {
-            recipients = new CI();
+            recipients = new EngineArrayList();
             foreach (string list in new string[] { sendTo, cc, bcc })
                 foreach (string address in list.Split(','))
                     if (address.Trim().Length > 0) recipients.Add(address.Trim().StartsWith("mailto:") ? address.Trim().Substring(7) : address.Trim());
@@ -120,11 +120,11 @@ namespace ibe160C {
         }
 
         /// <summary>The message headers as fields.</summary>
-        public CI GetMessageHeaders() {
-            CI fields = new CI();
+        public EngineArrayList GetMessageHeaders() {
+            EngineArrayList fields = new EngineArrayList();
             foreach (string line in GetMessageHeadersString().Split(new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries)) {
                 int colon = line.IndexOf(':');
-                if (colon > 0) fields.Add(new Yh(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
+                if (colon > 0) fields.Add(new HeaderField(line.Substring(0, colon), line.Substring(colon + 1).Trim()));
             }
             return fields;
         }
@@ -141,7 +141,7 @@ namespace ibe160C {
             return Pb.DS(GetMessageHeadersString() + "\r\n" + Pb.Dj(text));
         }
 
-        private static byte[] Read(Cl stream) {
+        private static byte[] Read(EngineStream stream) {
             System.IO.MemoryStream data = new System.IO.MemoryStream();
             byte[] buffer = new byte[8192];
             int count;
@@ -201,7 +201,7 @@ namespace ibe160C {
                 if (events != null) events.FireTransfer(0, data.Length, 100);
                 Reply(250);
                 if (!connected) Disconnect();
-            } catch (PA) {
+            } catch (EdiEngineException) {
                 if (!connected) ov();
                 throw;
             } finally {
@@ -296,13 +296,13 @@ namespace ibe160C {
             lastReply = line;
             int code;
             if (line.Length < 3 || !int.TryParse(line.Substring(0, 3), out code) || expected != null && System.Array.IndexOf(expected, code) < 0)
-                throw new PA(763, "SMTP server: " + line);
+                throw new EdiEngineException(763, "SMTP server: " + line);
             return lines.ToArray();
         }
 
         /// <summary>The next line from the server, waiting for it up to the timeout.</summary>
         private string Line() {
-            long deadline = Ov.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
+            long deadline = EngineClock.F() + (GetTimeout() > 0 ? GetTimeout() * 1000L : long.MaxValue / 2);
             while (true) {
                 byte[] data = received.ToArray();
                 int end = System.Array.IndexOf(data, (byte)'\n');
@@ -313,8 +313,8 @@ namespace ibe160C {
                     if (events != null) events.FirePITrail(0, line);
                     return line;
                 }
-                if (!of()) throw new PA(763, "SMTP server closed the connection.");
-                if (Ov.F() > deadline) throw new PA(1107, "Timeout while waiting for the SMTP server.");
+                if (!of()) throw new EdiEngineException(763, "SMTP server closed the connection.");
+                if (EngineClock.F() > deadline) throw new EdiEngineException(1107, "Timeout while waiting for the SMTP server.");
                 fp();
             }
         }

@@ -29,8 +29,8 @@ namespace ibe160C
 		private String encryptionAlgorithm = "";
 		private int keyLength = 0;
         private String signingHashAlgorithm = "";
-        private CI recipientCerts = new CI();
-		private CI signerCerts = new CI();
+        private EngineArrayList recipientCerts = new EngineArrayList();
+		private EngineArrayList signerCerts = new EngineArrayList();
 		private int signingMode = 0;
 		private tA sourceStream = null;
         private tz messageLogger = null;
@@ -59,7 +59,7 @@ namespace ibe160C
 			encryptionAlgorithm = "";
 			keyLength = 0;
 			signingHashAlgorithm = "";
-            recipientCerts = new CI();
+            recipientCerts = new EngineArrayList();
             signerCerts.Clear();
             sourceStream = null;
             messageLogger = null;
@@ -69,23 +69,23 @@ namespace ibe160C
 			return sourceStream.r();
 		}
 
-		public CI n() {
+		public EngineArrayList n() {
 			return recipientCerts;
 		}
 
-		public void b(CI recipCert) {
+		public void b(EngineArrayList recipCert) {
 			recipientCerts = recipCert;
 		}
 
-		public nq T() {
-			return signerCerts.j() > 0 ? (nq)signerCerts.T(0) : null;
+		public CertificateObject T() {
+			return signerCerts.j() > 0 ? (CertificateObject)signerCerts.T(0) : null;
 		}
 
-		public nq F() {
-			return signerCerts.j() > 1 ? (nq)signerCerts.T(1) : null;
+		public CertificateObject F() {
+			return signerCerts.j() > 1 ? (CertificateObject)signerCerts.T(1) : null;
 		}
 
-		public void S(nq senderCert) {
+		public void S(CertificateObject senderCert) {
 			if (senderCert != null) {
 				while (signerCerts.j() < 2) {
 					signerCerts.Add(null);
@@ -94,14 +94,14 @@ namespace ibe160C
 			}
 		}
 
-		public void n(nq senderCert) {
+		public void n(CertificateObject senderCert) {
 			if (senderCert != null) {
 				if (signerCerts.j() == 0) signerCerts.Add(senderCert); else signerCerts.x(senderCert, 0);
 			}
 		}
 
 		public String y() {
-			String ea = tK.H(encryptionAlgorithm);
+			String ea = ContentEncryptionAlgorithms.H(encryptionAlgorithm);
 			if (!Pb.Dp(ea) && (Pb.fq(ea, "AES") || Pb.fq(ea, "RC2"))) {
 				ea += "CBC" + keyLength;
 			}
@@ -133,7 +133,7 @@ namespace ibe160C
 				keyLength = 0;
 			}
 
-			encryptionAlgorithm = tK.d(encryptionAlgorithm);
+			encryptionAlgorithm = ContentEncryptionAlgorithms.d(encryptionAlgorithm);
 
 			if ((encryptionAlgorithm.Equals("1.2.840.113549.3.2") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2")) && keyLength == 0) {
 				keyLength = 128;
@@ -236,8 +236,8 @@ namespace ibe160C
 			return signOption5;
 		}
 
-		public Cl O(Cl s, bool encReg, bool compOrig, bool signReg, String partHeader, bool forWrite, int hashValue) {
-			Cl strm = s;
+		public EngineStream O(EngineStream s, bool encReg, bool compOrig, bool signReg, String partHeader, bool forWrite, int hashValue) {
+			EngineStream strm = s;
 			bool forEver = forWrite;
 
 			encryptRequested = encReg;
@@ -253,7 +253,7 @@ namespace ibe160C
             if (decodeBase64Input)
             {
                 if (partHeader.ToLower().Contains("content-transfer-encoding: base64"))
-                    strm = new KK(strm);
+                    strm = new Base64EncodingStream(strm);
             }
 
 			sourceStream = new tA(strm, partHeader, hashValue);
@@ -267,7 +267,7 @@ namespace ibe160C
 				outerHeaders = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
 				outerHeaders += "Content-Disposition: attachment; filename=smime.p7z\r\n";
 				outerHeaders += "Content-Transfer-Encoding: " + (forEver ? "base64" : "binary") + "\r\n\r\n";
-				if (forEver) strm = new KK(strm);
+				if (forEver) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".compress", outerHeaders);
 				sourceStream = new tA(strm, outerHeaders, hashValue);
 			}
@@ -293,7 +293,7 @@ namespace ibe160C
 						outerHeaders += "Content-Transfer-Encoding: base64\r\n";
 					}
 					outerHeaders += "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n";
-					if (forEver) strm = new KK(strm);
+					if (forEver) strm = new Base64EncodingStream(strm);
 				}
 
                 if (d()) strm = new tu(strm, messageLogger, ".sign", outerHeaders);
@@ -305,14 +305,14 @@ namespace ibe160C
 				outerHeaders = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n";
 				outerHeaders += "Content-Disposition: attachment; filename=smime.p7z\r\n";
 				outerHeaders += "Content-Transfer-Encoding: " + (forEver ? "base64" : "binary") + "\r\n\r\n";
-				if (forEver) strm = new KK(strm);
+				if (forEver) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".compress", outerHeaders);
 			}
 
 			if (encReg) {
 				byte[][] certs = new byte[recipientCerts.j()][];
 				for (int j = 0; j < recipientCerts.j(); j++) {
-					certs[j] = ((nq)recipientCerts.q(j)).pm();
+					certs[j] = ((CertificateObject)recipientCerts.q(j)).pm();
 				}
 				strm = new tI(strm, outerHeaders, certs, recipientCerts.j(), encryptionAlgorithm, keyLength, encryptOption, certOption, encryptionHash, encryptionSetting1, encryptionSetting2);
 
@@ -322,7 +322,7 @@ namespace ibe160C
 					outerHeaders += "Content-Transfer-Encoding: base64\r\n";
 				}
 				outerHeaders += "Content-Disposition: attachment; filename=\"smime.p7m\"\r\n\r\n";
-				if (forWrite) strm = new KK(strm);
+				if (forWrite) strm = new Base64EncodingStream(strm);
                 if (d()) strm = new tu(strm, messageLogger, ".encrypt", outerHeaders);
 			}
 
@@ -332,11 +332,11 @@ namespace ibe160C
 		public byte[] bn(byte[] b) {
 			try {
 				int ejHashValue = GetHashValue(signingHashAlgorithm);
-				byte[] signData = Pl.P(GetHashName(ejHashValue), b);
+				byte[] signData = RunningHash.P(GetHashName(ejHashValue), b);
 				return KS.J(signData, signerCerts, ejHashValue, signOption1, signOption2, signOption3, signOption4, certOption, signOption5);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex) {
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -362,7 +362,7 @@ namespace ibe160C
 				bbk = 3;
 			}			
 			else {
-				throw new PA(194, "Unrecognized hash algorithm.");
+				throw new EdiEngineException(194, "Unrecognized hash algorithm.");
 			}
 			return bbk;
 		}
@@ -400,24 +400,24 @@ namespace ibe160C
 
 		private String CreateBoundary() {
 			byte[] b = Pb.n(this.GetHashCode());
-			ww byteArray = new ww(null, new object());
+			DataCodec byteArray = new DataCodec(null, new object());
 			byteArray.m(b);
 			try {
 				byteArray.C(1);
 				byteArray.KX(2);
 			}
-			catch (PA) {
+			catch (EdiEngineException) {
 			}
 			return "boundary" + Pb.Dx(byteArray.T());
 		}
     }
 
-    internal sealed class tu : Cl {
+    internal sealed class tu : EngineStream {
 		private String prefix = "";
 		private tz logger = null;
-        private Cl inner = null;
+        private EngineStream inner = null;
 
-		public tu(Cl s, tz logger, String prefix, String header) {
+		public tu(EngineStream s, tz logger, String prefix, String header) {
 			inner = s;
 			this.logger = logger;
 			if (prefix == null) prefix = "";

@@ -10,8 +10,8 @@ namespace ibe160C
 	{
 		private Kt component = null;
 		private tJ output = null;
-		private CI certificates = new CI();
-		private xY parser = null;
+		private EngineArrayList certificates = new EngineArrayList();
+		private CmsContentInfoParser parser = null;
 		private ICryptoTransform decryptor = null;
 		protected internal Hashtable bmt = new Hashtable();
 		private int remainderLength = 0;
@@ -20,26 +20,26 @@ namespace ibe160C
 		private int bufferedLength = 0;
 		private byte[] buffer = new byte[65536];
 		private bool checkEncoding = true;
-		private Pf headBuffer = new Pf();
+		private ByteBuffer headBuffer = new ByteBuffer();
 		private string encryptionAlgorithm = null;
 		private string recipientCertAlt = "";
 		private string keyEncryptionAlgorithm = null;
-		private tn decoder = null;
+		private IncrementalBase64Decoder decoder = null;
 		private tY headerParser = new tY();
 		private string recipientCert = "";
 		private bool useKeyDecrypt = true;
 		private bool randomKeyOnFailure = true;
 		private bool usedRandomKey = false;
 		private bool requireOaep = false;
-		private Pf blockBuffer = new Pf();
+		private ByteBuffer blockBuffer = new ByteBuffer();
 
-		internal tl(Kt component, tJ output, nq cert, string recipientCert, string recipientCertAlt, bool useKeyDecrypt) 
+		internal tl(Kt component, tJ output, CertificateObject cert, string recipientCert, string recipientCertAlt, bool useKeyDecrypt) 
 		{
 			this.component = component;
 			this.output = output;
 			this.certificates.Clear();
 			this.certificates.Add(cert);
-			this.parser = new xY(this);	
+			this.parser = new CmsContentInfoParser(this);	
 			this.recipientCert = recipientCert;
 			this.recipientCertAlt = recipientCertAlt;
 			this.useKeyDecrypt = useKeyDecrypt;
@@ -58,16 +58,16 @@ namespace ibe160C
 			wx.M(bmt, "2.5.4.17", "PostalCode");
 
 			if (!(cert != null && cert.pb())) {
-				throw new PA(222, "No digital id was specified.");
+				throw new EdiEngineException(222, "No digital id was specified.");
 			}
 
 			string rid = cert.xa();
 
 			if ((recipientCert == null || recipientCert.Length == 0) && (recipientCertAlt == null || recipientCertAlt.Length == 0) && (rid == null || rid.Length == 0)) {
-				throw new PA(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
+				throw new EdiEngineException(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
 			}
 		}
-		public void b(nq cert) {
+		public void b(CertificateObject cert) {
 			certificates.Add(cert);
 		}
 
@@ -102,7 +102,7 @@ namespace ibe160C
 				
 				if ((decoder == null) && headerParser.w()) {
 					checkEncoding = false;
-					decoder = new tn();
+					decoder = new IncrementalBase64Decoder();
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace ibe160C
 					}
 				}
 				if (tC.K(data, offset, count)) {
-					decoder = new tn();
+					decoder = new IncrementalBase64Decoder();
 				}
 				checkEncoding = false;
 			}
@@ -130,12 +130,12 @@ namespace ibe160C
 			};
 
 			byte[] combined = new byte[pending.Length + count];
-			Ov.t(pending, 0, combined, 0, pending.Length);
-			Ov.t(data, offset, combined, pending.Length, count);
+			EngineClock.t(pending, 0, combined, 0, pending.Length);
+			EngineClock.t(data, offset, combined, pending.Length, count);
 
 			int bytesRead = parser.g(combined, 0);
 			pending = new byte[combined.Length - bytesRead];
-			Ov.t(combined, bytesRead, pending, 0, combined.Length - bytesRead);
+			EngineClock.t(combined, bytesRead, pending, 0, combined.Length - bytesRead);
 
 			return bytesRead;
 		}
@@ -147,26 +147,26 @@ namespace ibe160C
 
 			if (bufferedLength + count >= buffer.Length) {
 				byte[] temp = new byte[bufferedLength + count];
-				Ov.t(buffer, 0, temp, 0, bufferedLength);
-				Ov.t(data, offset, temp, bufferedLength, count);
+				EngineClock.t(buffer, 0, temp, 0, bufferedLength);
+				EngineClock.t(data, offset, temp, bufferedLength, count);
 				DecryptBlocks(temp, 0, temp.Length);
 				bufferedLength = 0;
 			}
 			else {
-				Ov.t(data, offset, buffer, bufferedLength, count);
+				EngineClock.t(data, offset, buffer, bufferedLength, count);
 				bufferedLength += count;
 			}
 		}
 
-		private static bool MatchIssuer(string recipeint, gt sd, Hashtable names, string[] dn) {
+		private static bool MatchIssuer(string recipeint, IssuerAndSerialNumber sd, Hashtable names, string[] dn) {
 			bool foundDN = false;
-			CI rdns = sd.x.v.adt;
+			EngineArrayList rdns = sd.x.v.adt;
 			for (int j = 0; j < rdns.j(); j++) {
-				gh rdn = (gh)rdns.T(j);
-				CI tavs = rdn.adt;
+				RelativeDistinguishedName rdn = (RelativeDistinguishedName)rdns.T(j);
+				EngineArrayList tavs = rdn.adt;
 				bool allMatch = tavs.j() > 0;
 				for (int k = 0; k < tavs.j(); k++) {
-					gP tav = (gP)tavs.T(k);
+					AttributeTypeAndValue tav = (AttributeTypeAndValue)tavs.T(k);
 					String oid = tav.D.p;
 
 					String val = "";
@@ -196,17 +196,17 @@ namespace ibe160C
 			String cn = "";
 			byte[] sn = null;
 			byte[] rid = null;
-			nq recip;
+			CertificateObject recip;
 
 			try {
 				if (this.recipientCert != null && this.recipientCert.Length > 0) {
-					recip = new nq(7, this.recipientCert, "", "*");
+					recip = new CertificateObject(7, this.recipientCert, "", "*");
 					cn = recip.pI();
 					sn = Pb.DG(recip.xa());
 					rid = recip.pY();
 				}
 				else if (this.recipientCertAlt != null && this.recipientCertAlt.Length > 0) {
-					recip = new nq(6, this.recipientCertAlt, "", "*");
+					recip = new CertificateObject(6, this.recipientCertAlt, "", "*");
 					cn = recip.pI();
 					sn = Pb.DG(recip.xa());
 					rid = recip.pY();
@@ -214,29 +214,29 @@ namespace ibe160C
 					bool snNoMatch = true;
 					bool ridNoMatch = true;
 					for (int i = 0; i < this.certificates.j(); i++) {
-						recip = (nq)this.certificates.T(i);
+						recip = (CertificateObject)this.certificates.T(i);
 						if (snNoMatch) snNoMatch = Pb.Dp(recip.xa());
 						if (ridNoMatch) ridNoMatch = recip.pY() == null || recip.pY().Length == 0;
 					}
 					if (snNoMatch && ridNoMatch) {
-						throw new PA(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
+						throw new EdiEngineException(201, "No recipient info could be matched with this certificate.  Please select another certificate or set the RecipientCert configuration.");
 					}
 				}
 
-				if (!(parser.e.x is xJ)) {
-					throw new PA(193, "Data is not encrypted data!");
+				if (!(parser.e.x is CmsEnvelopedData)) {
+					throw new EdiEngineException(193, "Data is not encrypted data!");
 				}
 
-				xJ envelopedData = (xJ)parser.e.x;
+				CmsEnvelopedData envelopedData = (CmsEnvelopedData)parser.e.x;
 				if (envelopedData.v.x.p.Equals("1.2.840.113549.1.7.1") == false) {
-					throw new PA(193, "Unrecognized encrypted content type.");
+					throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 				}
 
 				encryptionAlgorithm = envelopedData.v.bdg.X.p;
 				if (!(encryptionAlgorithm.Equals("1.2.840.113549.3.2") || encryptionAlgorithm.Equals("1.2.840.113549.3.4") || encryptionAlgorithm.Equals("1.3.14.3.2.7") || encryptionAlgorithm.Equals("1.2.840.113549.3.7") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.2") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.22") || encryptionAlgorithm.Equals("2.16.840.1.101.3.4.1.42"))) {
-					throw new PA(194, "Unrecognized encryption algorithm.");
+					throw new EdiEngineException(194, "Unrecognized encryption algorithm.");
 				}
-				JE algorithmParams = envelopedData.v.bdg.bdf;
+				Asn1Value algorithmParams = envelopedData.v.bdg.bdf;
 				byte[] iv = null;
 				
 				int keyLenInBits = 0;
@@ -244,7 +244,7 @@ namespace ibe160C
 					iv = algorithmParams.adp;
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
-					gr rc2IV = new gr();
+					Rc2CbcParameters rc2IV = new Rc2CbcParameters();
 					byte[] rc2ParamData = algorithmParams.C();
 					rc2IV.x(rc2ParamData);
 					iv = rc2IV.M.adp;
@@ -252,22 +252,22 @@ namespace ibe160C
 				}
 
 				if (encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1") && iv.Length != 16) {
-					throw new PA(192, "Length of initialization vector must be 16.");
+					throw new EdiEngineException(192, "Length of initialization vector must be 16.");
 				}
 				else if (!encryptionAlgorithm.Equals("1.2.840.113549.3.4") && !encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1") && iv.Length != 8) {
-					throw new PA(192, "Length of initialization vector must be 8.");
+					throw new EdiEngineException(192, "Length of initialization vector must be 8.");
 				}
 
 				if (envelopedData.a.m() == 0) {
-					throw new PA(192, "No RecipientInfos specified!");
+					throw new EdiEngineException(192, "No RecipientInfos specified!");
 				}
 
-				xv keyTransRID = null;
+				CmsKeyTransRecipientInfo keyTransRID = null;
 				int macthedRidIndex = -1;
 				int keyIndex = -1;
 				String errDetails = "";
 				for (int i = 0; i < envelopedData.a.m(); i++) {
-					xv ri = (xv)envelopedData.a.r(i);
+					CmsKeyTransRecipientInfo ri = (CmsKeyTransRecipientInfo)envelopedData.a.r(i);
 					byte[] targetSN = ri.x.M.adp;
 					byte[] subjectKeyId = ri.a.adp;
 
@@ -281,7 +281,7 @@ namespace ibe160C
 					bool ridMatched = false;
 					if (sn != null && CJ.bw(normalizedSN, sn)) {
 						snMatched = true;
-						dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+						dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 						macthedRidIndex = i;
 						keyIndex = certificates.j()-1;
 					} else if (rid!=null && rid.Length>0 && b(subjectKeyId, rid)) {
@@ -290,7 +290,7 @@ namespace ibe160C
 						keyIndex = certificates.j()-1;
 					} else {
 						for (int j = 0; j < this.certificates.j(); j++) {
-							nq rcp = (nq)this.certificates.T(j);
+							CertificateObject rcp = (CertificateObject)this.certificates.T(j);
 
 							String recipientSN = rcp.xa();
 							recipientSN = recipientSN.Length % 2 == 1 ? "0" + recipientSN : recipientSN;
@@ -301,7 +301,7 @@ namespace ibe160C
 									macthedRidIndex = i;
 									keyIndex = j;
 									cn = rcp.pI();
-									dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+									dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 									if (dnMatched) break;
 								}
 							}
@@ -320,7 +320,7 @@ namespace ibe160C
 					}
 
 					if (Pb.Dp(dn[0])) {
-						dnMatched = MatchIssuer(cn, ((xv)envelopedData.a.r(i)).x, this.bmt, dn);
+						dnMatched = MatchIssuer(cn, ((CmsKeyTransRecipientInfo)envelopedData.a.r(i)).x, this.bmt, dn);
 					}
 
 					if (this.component != null) {
@@ -328,7 +328,7 @@ namespace ibe160C
 					}
 
 					if (snMatched && dnMatched || ridMatched) {
-						keyTransRID = (xv)envelopedData.a.r(i);
+						keyTransRID = (CmsKeyTransRecipientInfo)envelopedData.a.r(i);
 						break;
 					} else {
 						errDetails += "\r\nRecipient SerialNumber: " + sTargetSN + ";  ";
@@ -337,7 +337,7 @@ namespace ibe160C
 				}
 
 				if (keyTransRID == null && macthedRidIndex != -1) {
-					keyTransRID = (xv)envelopedData.a.r(macthedRidIndex);
+					keyTransRID = (CmsKeyTransRecipientInfo)envelopedData.a.r(macthedRidIndex);
 				}
 				
 				if (keyTransRID == null) {
@@ -346,15 +346,15 @@ namespace ibe160C
 					if (component != null) {
 						component.FireError(201, errMessage);
 					}
-					throw new PA(201, "This certificate cannot be used to decrypt this message. Check the error event for more detailed information.");
+					throw new EdiEngineException(201, "This certificate cannot be used to decrypt this message. Check the error event for more detailed information.");
 				}
 
 				byte[] encKey = keyTransRID.m.adp;
 
-				nq keyInfo = (nq)certificates.T(keyIndex);
+				CertificateObject keyInfo = (CertificateObject)certificates.T(keyIndex);
 				byte[] decryptKey = null;
 
-				keyEncryptionAlgorithm = gw.v(keyTransRID.F.X.p);
+				keyEncryptionAlgorithm = CmsOidNames.v(keyTransRID.F.X.p);
 
 				bool useOAEP;
 				if (keyTransRID.F.X.p.Equals("1.2.840.113549.1.1.1")) {
@@ -364,7 +364,7 @@ namespace ibe160C
 					useOAEP = true;
 				}
 				else {
-					throw new PA(194, "Unrecognized secret key encryption algorithm (OID: " + keyTransRID.F.X.p + "). Please use RSA.");
+					throw new EdiEngineException(194, "Unrecognized secret key encryption algorithm (OID: " + keyTransRID.F.X.p + "). Please use RSA.");
 				}
 
 				if (!(useKeyDecrypt && !useOAEP)) {
@@ -372,14 +372,14 @@ namespace ibe160C
 					byte[] label = null; String hashName = null; String maskHashName = null;
                     if (useOAEP)
                     {
-						gS oaepParams = (gS)keyTransRID.F.bdf;
+						RsaOaepParameters oaepParams = (RsaOaepParameters)keyTransRID.F.bdf;
 						if (oaepParams != null) {
 							if (oaepParams.e != null) {
-								hashName = gw.w(oaepParams.e.X.p);
+								hashName = CmsOidNames.w(oaepParams.e.X.p);
 							}
 
 							if (oaepParams.r != null) {
-								maskHashName = gw.w(oaepParams.r.X.X.p);
+								maskHashName = CmsOidNames.w(oaepParams.r.X.X.p);
 							}
 
 							if (oaepParams.D != null && oaepParams.D.bdf != null && oaepParams.D.bdf.adp != null && oaepParams.D.bdf.adp.Length > 0) {
@@ -388,21 +388,21 @@ namespace ibe160C
 						}
 					}
 					else if (this.requireOaep) {
-						throw new PA(192, "S/MIME message was not encrypted with RSAES-OAEP.");
+						throw new EdiEngineException(192, "S/MIME message was not encrypted with RSAES-OAEP.");
 					}
 					try {						
-						decryptKey = Im.Q(rsaParams, encKey, useOAEP, label, hashName, maskHashName);
+						decryptKey = CryptoFactory.Q(rsaParams, encKey, useOAEP, label, hashName, maskHashName);
 					}
                     catch (Exception ex)
                     {
                         if (!useOAEP && this.randomKeyOnFailure)
                         {
-                            int keylen = gw.b(encryptionAlgorithm);
+                            int keylen = CmsOidNames.b(encryptionAlgorithm);
                             if (keylen < 0)
                                 throw ex;
 
                             decryptKey = new byte[keylen / 8];
-                            Im.G(decryptKey);
+                            CryptoFactory.G(decryptKey);
                             usedRandomKey = true;
                         }
                         else
@@ -410,7 +410,7 @@ namespace ibe160C
                     }
 				}
 				else {
-					if (this.requireOaep) throw new PA(192, "S/MIME message was not encrypted with RSAES-OAEP.");
+					if (this.requireOaep) throw new EdiEngineException(192, "S/MIME message was not encrypted with RSAES-OAEP.");
                     
 					try {
 						decryptKey = th.j(encKey, keyInfo.xL(), keyInfo.xT());
@@ -419,12 +419,12 @@ namespace ibe160C
 					{
                         if (!useOAEP && this.randomKeyOnFailure)
                         {
-                            int keylen = gw.b(encryptionAlgorithm);
+                            int keylen = CmsOidNames.b(encryptionAlgorithm);
                             if (keylen < 0)
                                 throw ex;
 
                             decryptKey = new byte[keylen / 8];
-                            Im.G(decryptKey);
+                            CryptoFactory.G(decryptKey);
                             usedRandomKey = true;
                         }
                         else
@@ -434,28 +434,28 @@ namespace ibe160C
 
 				SymmetricAlgorithm sa = null;
 				if (encryptionAlgorithm.Equals("1.2.840.113549.3.7")) {
-					sa = Im.Q("3des");
+					sa = CryptoFactory.Q("3des");
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.2")) {
-					sa = Im.Q("rc2");
+					sa = CryptoFactory.Q("rc2");
 				}
 				else if (encryptionAlgorithm.Equals("1.3.14.3.2.7")) {
-					sa = Im.Q("des");
+					sa = CryptoFactory.Q("des");
 				}
 				else if (encryptionAlgorithm.Equals("1.2.840.113549.3.4")) {
-					sa = Im.Q("rc4");
+					sa = CryptoFactory.Q("rc4");
 				}
 				else if (encryptionAlgorithm.StartsWith("2.16.840.1.101.3.4.1")) {
-					sa = Im.Q("aes");
+					sa = CryptoFactory.Q("aes");
 				}
 
-				Im.t(sa, PaddingMode.PKCS7);
+				CryptoFactory.t(sa, PaddingMode.PKCS7);
 				decryptor = sa.CreateDecryptor(decryptKey, iv);
 				remainder = new byte[decryptor.InputBlockSize];
 			} catch (Exception ex) {
-				String msg = "Unable to decrypt message: " + PA.G(ex);
-				if (ex is PA) {
-					msg = msg + " (Code " + ((PA)ex).U() + ")";
+				String msg = "Unable to decrypt message: " + EdiEngineException.G(ex);
+				if (ex is EdiEngineException) {
+					msg = msg + " (Code " + ((EdiEngineException)ex).U() + ")";
 				}
 
 				throw new tt(192, msg);
@@ -497,14 +497,14 @@ namespace ibe160C
 			remainderLength = blockBuffer.U() % decryptor.InputBlockSize;
 			remainderLength = remainderLength > 0 ? remainderLength : decryptor.InputBlockSize;
 			int eLess = blockBuffer.U() - remainderLength;
-			Ov.t(blockBuffer.S(), eLess, this.remainder, 0, remainderLength);
+			EngineClock.t(blockBuffer.S(), eLess, this.remainder, 0, remainderLength);
 
 			byte[] dec = new byte[eLess];
 			int decs = 0;
 			try {
 				decs = decryptor.TransformBlock(blockBuffer.S(), 0, eLess, dec, 0);
 			} catch (Exception ex) {
-				throw new tt(220, "Unknown crypto error: " + PA.G(ex));
+				throw new tt(220, "Unknown crypto error: " + EdiEngineException.G(ex));
 			}
 			output.Y(dec, 0, decs, false);
 		}

@@ -2,23 +2,23 @@ namespace ibe160C {
 	#region XmlNodeFactory
 
 	// Internal library for shortcuts
-	internal sealed partial class IfI
+	internal sealed partial class XmlNodeFactory
 	{
-		public static qx CreateAttribute(string name, string value)
+		public static XmlAttributeNode CreateAttribute(string name, string value)
 		{
-			return new qx(name, "", "", value);
+			return new XmlAttributeNode(name, "", "", value);
 		}
 
-		public static qx CreateAttribute(string name, int value)
+		public static XmlAttributeNode CreateAttribute(string name, int value)
 		{
 			// The integer is stored as its decimal text.
-			return new qx(name, "", "", "" + value); 
+			return new XmlAttributeNode(name, "", "", "" + value); 
 		}
 
-		public static qO CreateElement(string name, CI attributes, string text)
+		public static XmlElementNode CreateElement(string name, EngineArrayList attributes, string text)
 		{
 			// Builds a detached element with no namespace or prefix and an empty child list.
-			qO node = new qO(null, "", name, "", name, attributes, new CI(), 0, 0);
+			XmlElementNode node = new XmlElementNode(null, "", name, "", name, attributes, new EngineArrayList(), 0, 0);
 			node.bbu = text;
 			return node;
 		}

@@ -1,7 +1,7 @@
 namespace ibe160C {
     // Server engine operations on its connections: the timeout a new connection gets, and
     // disconnecting, interrupting and shutting down.
-    internal abstract class YO : nz {
+    internal abstract class YO : TcpServerEngine {
         private int defaultTimeout = 60;
 
         protected YO(object owner, object context) : base(owner, context) {
@@ -19,7 +19,7 @@ namespace ibe160C {
         /// <summary>Stops listening and closes every connection.</summary>
         public new void w() {
             Ec(false);
-            foreach (nP connection in new System.Collections.Generic.List<nP>(connections.Values)) connection.ov();
+            foreach (TcpServerConnection connection in new System.Collections.Generic.List<TcpServerConnection>(connections.Values)) connection.ov();
         }
 
         public override void ca() {

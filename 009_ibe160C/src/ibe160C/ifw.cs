@@ -5,7 +5,7 @@ namespace ibe160C
 {
 	internal sealed class Ifw : As2ReceiverEngine, Pg, Px, JS
 	{
-		private wg popClient = null;
+		private Pop3ClientEngine popClient = null;
 		private SmtpEngine smtpClient = null;
 		private Iun owner = null;
 		
@@ -24,13 +24,13 @@ namespace ibe160C
 				owner = (Iun)ownerObject;
 			}
 			
-			popClient = new wg(this, context);
+			popClient = new Pop3ClientEngine(this, context);
 			smtpClient = new SmtpEngine(this, context);
 			
 			try {
 				popClient.TJ(3);
 				smtpClient.SetSSLStartMode(3);
-			} catch (PA) { }
+			} catch (EdiEngineException) { }
 			
 			pX = "";
 			pQ = "";
@@ -47,7 +47,7 @@ namespace ibe160C
 
 		public override void ReadRequest() {
 			popClient.b();
-			cmh = new Kf(popClient.UV());
+			cmh = new MemoryInputStream(popClient.UV());
 			Pm(popClient.UN());
 			G = popClient.UO();
 			this.P = popClient.fW();
@@ -79,7 +79,7 @@ namespace ibe160C
 		} // PrepareSmtp
 
 		public override void SendResponse() {
-			PA error = null;
+			EdiEngineException error = null;
 			bool flag;
 			try {
 				flag = K();
@@ -87,7 +87,7 @@ namespace ibe160C
 					PrepareSmtp();
 					smtpClient.Send();
 				}
-			} catch(PA caught) {
+			} catch(EdiEngineException caught) {
 				error = caught;
 			}
 			flag = (cpa != null);
@@ -146,7 +146,7 @@ namespace ibe160C
 				}
 				return true;
 			}
-			catch (PA error) {
+			catch (EdiEngineException error) {
 				flag = (!base.e(As2ReceiverEngine.cmp));
 				if(!flag)  cng.e(".log", ("\r\n\r\nFAILURE: " + error.w()));
 				flag = (!base.e(As2ReceiverEngine.cmq));
@@ -417,13 +417,13 @@ namespace ibe160C
 			cpf = 110;
 			cpg = 25;
 			
-			popClient = new wg(this, adf);
+			popClient = new Pop3ClientEngine(this, adf);
 			smtpClient = new SmtpEngine(this, adf);
 			
 			try {
 				popClient.TJ(3);
 				smtpClient.SetSSLStartMode(3);
-			} catch (PA) { }
+			} catch (EdiEngineException) { }
 			
 			pX = "";
 			pQ = "";
@@ -520,7 +520,7 @@ namespace ibe160C
 			}
 		}
 	
-		public void o(Yl value) {
+		public void o(FirewallSettings value) {
 			if(popClient != null) {
 				popClient.Bx(value);
 			}
@@ -529,7 +529,7 @@ namespace ibe160C
 			}
 		}
 		
-		public Yl @if() {
+		public FirewallSettings @if() {
 			if(popClient != null) {
 				return popClient.oo();
 			}else if(smtpClient != null) {
@@ -538,16 +538,16 @@ namespace ibe160C
 			return null;
 		}
 		
-		public void K(nq value) {
+		public void K(CertificateObject value) {
 			popClient.Tm(value);
 			smtpClient.Tm(value);
 		}
 		
-		public nq il() {
+		public CertificateObject il() {
 			return popClient.vm();
 		}
 
-		public nq iR() {
+		public CertificateObject iR() {
 			return popClient.vQ();
 		}
 

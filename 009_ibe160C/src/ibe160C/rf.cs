@@ -2,12 +2,12 @@ namespace ibe160C {
     // SSH client engine: logs on to SSHHost:SSHPort as SSHUser through SSH.NET (password
     // authentication), asks the owner to accept the server's host key unless it is the key set to
     // be accepted, and logs off. SSHAuthMode 2 (password) is the one carried out.
-    internal class rf : rA {
+    internal class rf : SshSettings {
         private string user = "";
         private string password = "";
         private int authMode = 2;
-        private nq sshCert;
-        private nq acceptHostKey;
+        private CertificateObject sshCert;
+        private CertificateObject acceptHostKey;
         private rg events;
         protected internal Renci.SshNet.BaseClient ssh;
 
@@ -21,10 +21,10 @@ namespace ibe160C {
         public void d(string value) { password = value ?? ""; }
         public int hz() { return authMode; }
         public void C(int value) { authMode = value; }
-        public nq T() { return sshCert; }
-        public void DD(nq value) { sshCert = value; }
-        public nq hD() { return acceptHostKey; }
-        public void o(nq value) { acceptHostKey = value; }
+        public CertificateObject T() { return sshCert; }
+        public void DD(CertificateObject value) { sshCert = value; }
+        public CertificateObject hD() { return acceptHostKey; }
+        public void o(CertificateObject value) { acceptHostKey = value; }
 
         /// <summary>Whether logged on.</summary>
         public new bool of() { return ssh != null && ssh.IsConnected; }
@@ -46,9 +46,9 @@ namespace ibe160C {
 
         /// <summary>Logs on to the SSH server.</summary>
         public void A(string host, int port) {
-            if (of()) throw new PA(1101, "Already logged on.");
-            if (Pb.Dp(host)) throw new PA(1102, "SSHHost is required.");
-            if (authMode != 2) throw new PA(1103, "SSHAuthMode " + authMode + " is not supported: only password authentication (2) is.");
+            if (of()) throw new EdiEngineException(1101, "Already logged on.");
+            if (Pb.Dp(host)) throw new EdiEngineException(1102, "SSHHost is required.");
+            if (authMode != 2) throw new EdiEngineException(1103, "SSHAuthMode " + authMode + " is not supported: only password authentication (2) is.");
             e(host);
             o(port);
             Renci.SshNet.ConnectionInfo connection = new Renci.SshNet.ConnectionInfo(host, port, user, new Renci.SshNet.PasswordAuthenticationMethod(user, password));
@@ -62,10 +62,10 @@ namespace ibe160C {
                 client.Connect();
             } catch (Renci.SshNet.Common.SshAuthenticationException ex) {
                 client.Dispose();
-                throw new PA(ex, 1104, "SSH authentication failed: " + ex.Message);
+                throw new EdiEngineException(ex, 1104, "SSH authentication failed: " + ex.Message);
             } catch (System.Exception ex) {
                 client.Dispose();
-                throw new PA(ex, 1105, "SSH logon failed: " + ex.Message);
+                throw new EdiEngineException(ex, 1105, "SSH logon failed: " + ex.Message);
             }
             ssh = client;
             Status("Logged on as " + user + ".");

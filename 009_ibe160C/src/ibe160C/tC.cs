@@ -16,11 +16,11 @@ namespace ibe160C
 	/// </summary>
 	internal sealed class tC : Jt, tJ
 	{
-		internal tC(Kt tp, object baseObject, Cl d) : this(tp, baseObject, d, false, false, false)
+		internal tC(Kt tp, object baseObject, EngineStream d) : this(tp, baseObject, d, false, false, false)
 		{
 		}
 
-		internal tC(Kt tp, object baseObject, Cl d, bool _communicator) : this(tp, baseObject, d, _communicator, false, false)
+		internal tC(Kt tp, object baseObject, EngineStream d, bool _communicator) : this(tp, baseObject, d, _communicator, false, false)
 		{
 		}
 
@@ -59,20 +59,20 @@ namespace ibe160C
 		private string signAlgOID = "";
 		private string verifierResult = "";
 
-		private Pf decryptParser = null;
-		private Cl out_sink = null; // final sink for entire decoded message
+		private ByteBuffer decryptParser = null;
+		private EngineStream out_sink = null; // final sink for entire decoded message
 
-		private nq recipCert = null; // recipient certificate for decryption
-		private CI digestAlgs = null;
+		private CertificateObject recipCert = null; // recipient certificate for decryption
+		private EngineArrayList digestAlgs = null;
 
-		private nq recipRolloverCert = null;
-		private CI addedDigestAlgs = null;
-		private Pl hashFlipper = null;
+		private CertificateObject recipRolloverCert = null;
+		private EngineArrayList addedDigestAlgs = null;
+		private RunningHash hashFlipper = null;
 		private tl decryptor = null;
-		private tv decompressor = null;
-		private tg verifier = null;
+		private CmsDecompressor decompressor = null;
+		private SmimeSignatureVerifier verifier = null;
 		private bool checkTransferEncoding = true;
-		private tn base64Decoder = null;
+		private IncrementalBase64Decoder base64Decoder = null;
 		private bool skipFlip = false;
 		private bool flipFromPrependedHash = true;
 		private bool flipFromInnerHash = false;
@@ -84,14 +84,14 @@ namespace ibe160C
 		private bool includeBase64Attributes = true;
 		private int maxLineLength = 0;
 		private Kt tppClient = null;
-		private Cl signatureSink = null;
+		private EngineStream signatureSink = null;
 		private string requiredDigestAlgs = "";
 
 		/// <summary>
 		/// Every other constructor chains here; out_sink may be null, in which case the final write
 		/// in f would throw.
 		/// </summary>
-		internal tC(Kt tp, object baseObject, Cl d, bool _communicator, bool _expectingEncrypted, bool _expectingSigned) : base(baseObject)
+		internal tC(Kt tp, object baseObject, EngineStream d, bool _communicator, bool _expectingEncrypted, bool _expectingSigned) : base(baseObject)
 		{
 			tppClient = tp;
 			out_sink = d;
@@ -129,12 +129,12 @@ namespace ibe160C
 			fEncNonCompression = v;
 		}
 
-		public void hL(nq v)
+		public void hL(CertificateObject v)
 		{   // Set recipCert
 			recipCert = v;
 		}
 
-		public void hI(nq v)
+		public void hI(CertificateObject v)
 		{   // Set recipRolloverCert
 			recipRolloverCert = v;
 		}
@@ -247,7 +247,7 @@ namespace ibe160C
 			signingStarted = b;
 		}
 
-		public nq w()
+		public CertificateObject w()
 		{
 			return (verifier != null) ? verifier.o() : null;
 		}
@@ -256,7 +256,7 @@ namespace ibe160C
 		/// Forwarded to an existing verifier too, because the verifier may already have been
 		/// created by the time this is set.
 		/// </summary>
-		public void ha(CI ciDigestAlgs)
+		public void ha(EngineArrayList ciDigestAlgs)
 		{
 			digestAlgs = ciDigestAlgs;
 			if (verifier != null)
@@ -273,7 +273,7 @@ namespace ibe160C
 			return compressAlgOID;
 		}
 
-		public CI n()
+		public EngineArrayList n()
 		{
 			return addedDigestAlgs;
 		}
@@ -327,7 +327,7 @@ namespace ibe160C
 		/// Entry point: reads the whole body from finalSink and pushes it through the chain. The
 		/// headers are matched in lower case, so the checks below ignore case.
 		/// </summary>
-		public void o(string headerParam, Cl finalSink)
+		public void o(string headerParam, EngineStream finalSink)
 		{
 			headers = headerParam;
 
@@ -336,7 +336,7 @@ namespace ibe160C
 			bool skipSink = (chunkedInput && headers.ToLower().Contains("\r\ntransfer-encoding: chunked\r\n")) ? true : false;
 
 			if (skipSink)
-				finalSink = new tq(finalSink);
+				finalSink = new ChunkedInputStream(finalSink);
 
 			origHeaders = headerParam;
 
@@ -367,7 +367,7 @@ namespace ibe160C
 			else
 			{   // an unencrypted message was received
 				if (expectingEncrypted)
-					throw new PA(773, "Encryption was expected, and an unencrypted message was received.");
+					throw new EdiEngineException(773, "Encryption was expected, and an unencrypted message was received.");
 			}
 
 			Write(".input", "\r\n\r\n==Input Content==\r\n");
@@ -442,7 +442,7 @@ namespace ibe160C
 					}
 					catch (IOException e)
 					{
-						throw new PA(304, "Error writing data (" + PA.U(e, true) + ").");
+						throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(e, true) + ").");
 					}
 				}
 			}
@@ -451,9 +451,9 @@ namespace ibe160C
 				// An empty exception message is replaced by the full exception text.
 				if (Pb.Dp(ex.Message))
 				{
-					throw new PA(ex, ex.ToString());
+					throw new EdiEngineException(ex, ex.ToString());
 				}
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -483,7 +483,7 @@ namespace ibe160C
 					compressedHeaders = origHeaders;
 					decompressionStarted = true;
 					decompressAfterVerify = false;
-					decompressor = new tv(this, origHeaders, decompressAfterVerify);
+					decompressor = new CmsDecompressor(this, origHeaders, decompressAfterVerify);
 					origHeaders = "";
 					CheckForHashFlip();
 				}
@@ -523,7 +523,7 @@ namespace ibe160C
 				{   // Start the verifier because we have detected a signature is expected
 					signedHeaders = origHeaders;
 					signingStarted = true;
-					verifier = new tg(tppClient, this, digestAlgs, origHeaders, flipFromPrependedHash, addSigningTimeAttr, addFileHeaders);
+					verifier = new SmimeSignatureVerifier(tppClient, this, digestAlgs, origHeaders, flipFromPrependedHash, addSigningTimeAttr, addFileHeaders);
 					verifier.j(skipFlip);
 					verifier.v(useInnerHashIfExisting);
 					verifier.d(signatureSink);
@@ -535,7 +535,7 @@ namespace ibe160C
 					// Thrown on the first block that reaches this point without a verifier, so a
 					// missing signature fails early.
 					if (expectingSigned)
-						throw new PA(773, "A signature was expected and not provided.");
+						throw new EdiEngineException(773, "A signature was expected and not provided.");
 				}
 			}
 
@@ -571,7 +571,7 @@ namespace ibe160C
 					compressedHeaders = origHeaders;
 					decompressionStarted = true;
 					decompressAfterVerify = true;
-					decompressor = new tv(this, origHeaders, decompressAfterVerify);
+					decompressor = new CmsDecompressor(this, origHeaders, decompressAfterVerify);
 					origHeaders = "";
 					CheckForHashFlip();
 				}
@@ -627,7 +627,7 @@ namespace ibe160C
 				// origHeaders is at that moment.
 				if (origHeaders.ToLower().Contains("content-transfer-encoding: base64") && !wrapOutput)
 				{
-					base64Decoder = new tn();
+					base64Decoder = new IncrementalBase64Decoder();
 				}
 				checkTransferEncoding = false;
 			}
@@ -645,7 +645,7 @@ namespace ibe160C
 				// Cleared first so the out_sink wrapper is built only once, around the previous
 				// sink.
 				wrapOutput = false;
-				Cl dataSink = (metadataSink != null) ? new tw(null, metadataSink, ".dat") : null;
+				EngineStream dataSink = (metadataSink != null) ? new tw(null, metadataSink, ".dat") : null;
 				out_sink = new Kd(TIEncryptAlgOID, origHeaders, output_attachment, dataSink, out_sink, tppClient, headers, maxLineLength);
 			}
 
@@ -655,7 +655,7 @@ namespace ibe160C
 			}
 			catch (IOException ex)
 			{
-				throw new PA(304, "Error writing data (" + PA.U(ex, true) + ").");
+				throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(ex, true) + ").");
 			}
 		}
 
@@ -669,7 +669,7 @@ namespace ibe160C
 				}
 				catch (IOException ex)
 				{
-					throw new PA(304, "Error writing data (" + PA.U(ex, true) + ").");
+					throw new EdiEngineException(304, "Error writing data (" + EdiEngineException.U(ex, true) + ").");
 				}
 			}
 		}
@@ -687,23 +687,23 @@ namespace ibe160C
 				// sha-256, 5 sha-384, 6 sha-512; any other value leaves hashFlipper unset, and
 				// then no digest is computed.
 				if (fEncNonCompression == 2 && !um.adb)
-					hashFlipper = new Pl("md5");
+					hashFlipper = new RunningHash("md5");
 				if (fEncNonCompression == 1)
-					hashFlipper = new Pl("sha1");
+					hashFlipper = new RunningHash("sha1");
 				if (fEncNonCompression == 4)
-					hashFlipper = new Pl("sha-256");
+					hashFlipper = new RunningHash("sha-256");
 				if (fEncNonCompression == 5)
-					hashFlipper = new Pl("sha-384");
+					hashFlipper = new RunningHash("sha-384");
 				if (fEncNonCompression == 6)
-					hashFlipper = new Pl("sha-512");
+					hashFlipper = new RunningHash("sha-512");
 				if (fEncNonCompression == 3)
-					hashFlipper = new Pl("sha-224");
+					hashFlipper = new RunningHash("sha-224");
 				if (hashFlipper != null)
 					hashFlipper.w();
 			}
 			catch (Exception e)
 			{
-				throw new PA(220, "Unknown crypto error: " + PA.G(e));
+				throw new EdiEngineException(220, "Unknown crypto error: " + EdiEngineException.G(e));
 			}
 		}
 
@@ -757,7 +757,7 @@ namespace ibe160C
 		private byte[] PreHandlingChecksForDecryption(byte[] d, int s, int len, bool isFinal)
 		{
 			if (decryptParser == null)
-				decryptParser = new Pf();
+				decryptParser = new ByteBuffer();
 
 			decryptParser.o(d, s, len);
 
@@ -829,7 +829,7 @@ namespace ibe160C
 		{
 			if (!wasChecked)
 			{
-				int index = Pf.d(hornOfPlenty, um.acy);
+				int index = ByteBuffer.d(hornOfPlenty, um.acy);
 				if (index < 0)
 					return false;
 				hornOfPlenty = Pb.o(hornOfPlenty, 0, index);
@@ -857,16 +857,16 @@ namespace ibe160C
 			else
 				guessEnc = Pb.Dx(hornOfPlenty);
 
-			CI lines = new CI();
+			EngineArrayList lines = new EngineArrayList();
 			string[] errors = new string[1];
-			wz.v(lines, guessEnc, errors);
+			MimeHeaders.v(lines, guessEnc, errors);
 			if (errors[0] != null || lines.j() == 0)
 				return false;
 
 			i = 0;
 			for (; i < lines.j(); i++)
 			{
-				string testString = ((Yh)lines.q(i)).v();
+				string testString = ((HeaderField)lines.q(i)).v();
 				int j = 0;
 				for (; j < testString.Length; j++)
 				{
@@ -900,7 +900,7 @@ namespace ibe160C
 		}
 
 		/// <summary>
-		/// Passes if any listed entry matches digestAlgOID after gw.j; an entry that throws is
+		/// Passes if any listed entry matches digestAlgOID after CmsOidNames.j; an entry that throws is
 		/// skipped. If Pb.fi returns null, the check passes.
 		/// </summary>
 		private void CheckForDigestAlgFlip()
@@ -915,7 +915,7 @@ namespace ibe160C
 					string knownDigestOID = strArray[i];
 					try
 					{
-						if (Pb.fq(gw.j(knownDigestOID), gw.j(digestAlgOID)))
+						if (Pb.fq(CmsOidNames.j(knownDigestOID), CmsOidNames.j(digestAlgOID)))
 						{
 							match = true;
 							break;
@@ -928,7 +928,7 @@ namespace ibe160C
 
 				if (!match)
 				{
-					throw new PA(194, "The required signature algorithms are: " + requiredDigestAlgs + " , but the signature algorithms is: " + digestAlgOID);
+					throw new EdiEngineException(194, "The required signature algorithms are: " + requiredDigestAlgs + " , but the signature algorithms is: " + digestAlgOID);
 				}
 			}
 		}

@@ -2,7 +2,7 @@ namespace ibe160C {
     // application/pkcs7-mime enveloped-data: the headers and content of the source encrypted for the
     // recipient certificates (EnvelopedCms, RSA key transport with PKCS#1 v1.5).
     internal sealed class tI : ClPull {
-        private Cl source;
+        private EngineStream source;
         private string headers;
         private byte[][] recipients;
         private int count;
@@ -10,7 +10,7 @@ namespace ibe160C {
         private int keyLength;
         private bool oaep;
 
-        public tI(Cl source, string headers, byte[][] recipients, int count, string algorithm, int keyLength, bool oaep, bool option, string hash, string setting1, string setting2) {
+        public tI(EngineStream source, string headers, byte[][] recipients, int count, string algorithm, int keyLength, bool oaep, bool option, string hash, string setting1, string setting2) {
             this.source = source;
             this.headers = headers ?? "";
             this.recipients = recipients;
@@ -21,11 +21,11 @@ namespace ibe160C {
         }
 
         protected override byte[] Make() {
-            if (count == 0) throw new PA(203, "No recipient certificate specified.");
-            if (oaep) throw new PA(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
-            Pf entity = new Pf(Pb.DS(headers));
+            if (count == 0) throw new EdiEngineException(203, "No recipient certificate specified.");
+            if (oaep) throw new EdiEngineException(194, "RSAES-OAEP key transport is not offered by this platform's CMS code.");
+            ByteBuffer entity = new ByteBuffer(Pb.DS(headers));
             entity.d(ReadAll(source));
-            string oid = tK.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
+            string oid = ContentEncryptionAlgorithms.d(string.IsNullOrEmpty(algorithm) ? "3DES" : algorithm);
             System.Security.Cryptography.Pkcs.AlgorithmIdentifier cipher = keyLength > 0 && oid == "1.2.840.113549.3.2"
                 ? new System.Security.Cryptography.Pkcs.AlgorithmIdentifier(new System.Security.Cryptography.Oid(oid), keyLength)
                 : new System.Security.Cryptography.Pkcs.AlgorithmIdentifier(new System.Security.Cryptography.Oid(oid));
@@ -35,7 +35,7 @@ namespace ibe160C {
             try {
                 cms.Encrypt(new System.Security.Cryptography.Pkcs.CmsRecipientCollection(System.Security.Cryptography.Pkcs.SubjectIdentifierType.IssuerAndSerialNumber, certs));
             } catch (System.Security.Cryptography.CryptographicException ex) {
-                throw new PA(220, "Unable to encrypt: " + ex.Message);
+                throw new EdiEngineException(220, "Unable to encrypt: " + ex.Message);
             }
             return cms.Encode();
         }

@@ -57,15 +57,15 @@ namespace ibe160C {
 
 		private string oaepParams = "";
 
-		protected internal CI brc = new CI();
+		protected internal EngineArrayList brc = new EngineArrayList();
 
-		protected internal CI brd = new CI();
+		protected internal EngineArrayList brd = new EngineArrayList();
 
-		protected internal CI brg = new CI();
+		protected internal EngineArrayList brg = new EngineArrayList();
 
-		protected internal CI brh = new CI();
+		protected internal EngineArrayList brh = new EngineArrayList();
 
-		protected internal CI brv = new CI();
+		protected internal EngineArrayList brv = new EngineArrayList();
 
 		protected internal string bre = "";
 
@@ -97,19 +97,19 @@ namespace ibe160C {
 
 		protected internal byte[] bro = um.X;
 
-		protected internal Cl brp = null;
+		protected internal EngineStream brp = null;
 
-		protected internal Cl brq = null;
+		protected internal EngineStream brq = null;
 
-		protected internal nq M = null;
+		protected internal CertificateObject M = null;
 
-		protected internal nq brs = null;
+		protected internal CertificateObject brs = null;
 
-		protected internal nq brt = null;
+		protected internal CertificateObject brt = null;
 
-		protected internal nq bru = null;
+		protected internal CertificateObject bru = null;
 
-		protected internal wf brr = null;
+		protected internal MimeMessage brr = null;
 
 		protected internal System.Collections.Hashtable brw = new System.Collections.Hashtable();
 
@@ -123,9 +123,9 @@ namespace ibe160C {
 
 		private byte[] outputData = null;
 
-		private Cl inputStream = null;
+		private EngineStream inputStream = null;
 
-		private Cl outputStream = null;
+		private EngineStream outputStream = null;
 
 		private bool closeInputStream = false;
 
@@ -144,7 +144,7 @@ namespace ibe160C {
 				owner = (Kt)parent;
 			}
 
-			brr = new wf(null, settings);
+			brr = new MimeMessage(null, settings);
 			om();
 			wx.M(brw, "1.2.840.113549.1.9.1", "E");
 			wx.M(brw, "2.5.4.3", "CN");
@@ -175,7 +175,7 @@ namespace ibe160C {
 				flag = base.l();
 				if (!flag)
 				{
-					throw new PA(204, "Generating timestamps is not configurable when using the Crypto API.");
+					throw new EdiEngineException(204, "Generating timestamps is not configurable when using the Crypto API.");
 				}
 				flag = setting.r();
 				if (!flag)
@@ -516,7 +516,7 @@ namespace ibe160C {
 																		{
 																			parts = Pb.T(setting.U(), ",", true);
 																			flag = parts.Length == 2;
-																			if (!flag) throw new PA(0, "Invalid input parameters.");
+																			if (!flag) throw new EdiEngineException(0, "Invalid input parameters.");
 																			signatureData = Pb.j(parts[0]);
 																			contentData = Pb.j(parts[1]);
 																			x(signatureData, contentData);
@@ -548,7 +548,7 @@ namespace ibe160C {
 																			flag = !base.l();
 																			if (!flag)
 																			{
-																				throw new PA(204, "Getting the CSP is not available when not using the Crypto API.");
+																				throw new EdiEngineException(204, "Getting the CSP is not available when not using the Crypto API.");
 																			}
 																			flag = setting.r();
 																			if (!flag)
@@ -603,12 +603,12 @@ namespace ibe160C {
 			}
 		}
 
-		public void m(Cl stream)
+		public void m(EngineStream stream)
 		{
 			brp = stream;
 		}
 
-		public void F(Cl stream)
+		public void F(EngineStream stream)
 		{
 			brq = stream;
 		}
@@ -638,27 +638,27 @@ namespace ibe160C {
 			BE(1);
 		}
 
-		public void w(nq cert)
+		public void w(CertificateObject cert)
 		{
 			M = cert;
 		}
 
-		public nq m()
+		public CertificateObject m()
 		{
 			return M;
 		}
 
-		public void P(nq cert)
+		public void P(CertificateObject cert)
 		{
 			bru = cert;
 		}
 
-		public void q(nq cert)
+		public void q(CertificateObject cert)
 		{
 			brt = cert;
 		}
 
-		public void v(nq cert)
+		public void v(CertificateObject cert)
 		{
 			brs = cert;
 			if (activeVerifier != null)
@@ -667,13 +667,13 @@ namespace ibe160C {
 			}
 		}
 
-		public nq i()
+		public CertificateObject i()
 		{
 			return brs;
 		}
 
 
-		public CI T()
+		public EngineArrayList T()
 		{
 			return brv;
 		}
@@ -749,7 +749,7 @@ namespace ibe160C {
 				}
 			}
 
-			H = tK.d(H);
+			H = ContentEncryptionAlgorithms.d(H);
 			flag = !(H.Equals("1.2.840.113549.3.2") || H.Equals("2.16.840.1.101.3.4.1.2")) || bqp != 0;
 
 			if (!flag)
@@ -775,27 +775,27 @@ namespace ibe160C {
 
 		public void A(string headers)
 		{
-			wz.F(brc, headers);
+			MimeHeaders.F(brc, headers);
 		}
 
-		public CI op()
+		public EngineArrayList op()
 		{
 			return brd;
 		}
 
-		public string x(CI headers)
+		public string x(EngineArrayList headers)
 		{
 			string result = "";
 
 			int index = 0;
 			while (index < headers.j())
 			{
-				bool flag = ((Yh)headers.q(index)).v().Length <= 0;
+				bool flag = ((HeaderField)headers.q(index)).v().Length <= 0;
 				if (!flag)
 				{
-					result = result + ((Yh)headers.q(index)).v() + ":";
+					result = result + ((HeaderField)headers.q(index)).v() + ":";
 				}
-				result = result + " " + ((Yh)headers.q(index)).C() + "\r\n";
+				result = result + " " + ((HeaderField)headers.q(index)).C() + "\r\n";
 				index++;
 			}
 			return result;
@@ -803,7 +803,7 @@ namespace ibe160C {
 
 		public void K(string headers)
 		{
-			wz.F(brd, headers);
+			MimeHeaders.F(brd, headers);
 		}
 
 		public string oo()
@@ -835,7 +835,7 @@ namespace ibe160C {
 			return false;
 		}
 
-		public CI oE()
+		public EngineArrayList oE()
 		{
 			return brg;
 		}
@@ -848,7 +848,7 @@ namespace ibe160C {
 		public void y(string algorithm)
 		{
 			algorithm = algorithm.ToUpper();
-			brk = tK.d(Pb.e(algorithm));
+			brk = ContentEncryptionAlgorithms.d(Pb.e(algorithm));
 		}
 
 		public byte[] ov()
@@ -888,14 +888,14 @@ namespace ibe160C {
 			t = csp;
 		}
 
-		public string BF(CI headers)
+		public string BF(EngineArrayList headers)
 		{
 			string result = "";
 
 			int index = 0;
 			while (index < headers.j())
 			{
-				Yh header = (Yh)headers.q(index);
+				HeaderField header = (HeaderField)headers.q(index);
 				bool flag = header.v().Length <= 0;
 				if (!flag)
 				{
@@ -1017,11 +1017,11 @@ namespace ibe160C {
 
 			try
 			{
-				bro = Pl.P(algorithm, data);
+				bro = RunningHash.P(algorithm, data);
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)
 			{
-				throw new PA(ex);
+				throw new EdiEngineException(ex);
 			}
 		}
 
@@ -1099,7 +1099,7 @@ namespace ibe160C {
 						break;
 				}
 			}
-			catch (PA ex)
+			catch (EdiEngineException ex)
 			{
 				flag = !UseExternalProvider();
 				if (!flag)
@@ -1143,7 +1143,7 @@ namespace ibe160C {
 		public void oT()
 		{
 			tE encoder;
-			Cl encrypted;
+			EngineStream encrypted;
 			int count;
 			byte[] buffer;
 
@@ -1189,7 +1189,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1198,7 +1198,7 @@ namespace ibe160C {
 		public void ol()
 		{
 			tE encoder;
-			Cl signed;
+			EngineStream signed;
 			int count;
 			byte[] buffer;
 
@@ -1249,7 +1249,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1258,7 +1258,7 @@ namespace ibe160C {
 		public void oa()
 		{
 			tE encoder;
-			Cl encoded;
+			EngineStream encoded;
 			int count;
 			byte[] buffer;
 
@@ -1315,7 +1315,7 @@ namespace ibe160C {
 					}
 					catch (System.IO.IOException ex)
 					{
-						throw new PA(220, "Unable to encrypt stream (" + PA.U((System.Exception)ex, true) + ").");
+						throw new EdiEngineException(220, "Unable to encrypt stream (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 					}
 				}
 			}
@@ -1359,7 +1359,7 @@ namespace ibe160C {
 					R = decoder.e();
 					flag = !decoder.F();
 
-					if (!flag) throw new PA(192, "Unable to decrypt message.");
+					if (!flag) throw new EdiEngineException(192, "Unable to decrypt message.");
 				}
 			}
 		}
@@ -1397,18 +1397,18 @@ namespace ibe160C {
 				}
 				catch (System.Exception ex)
 				{
-					flag = !(ex is PA);
+					flag = !(ex is EdiEngineException);
 					if (!flag)
 					{
-						code = ((PA)ex).U();
+						code = ((EdiEngineException)ex).U();
 						flag = code == 201;
 						if (!flag)
 						{
 							code = 196;
 						}
-						throw new tS(ex, code, "Unable to verify signature: " + PA.G(ex));
+						throw new tS(ex, code, "Unable to verify signature: " + EdiEngineException.G(ex));
 					}
-					throw new tS(ex, 196, "Unable to verify signature: " + PA.G(ex));
+					throw new tS(ex, 196, "Unable to verify signature: " + EdiEngineException.G(ex));
 				}
 				finally
 				{
@@ -1421,7 +1421,7 @@ namespace ibe160C {
 		{
 			try
 			{
-				tg verifier = new tg((Kt)null, (tJ)null, GetSignerCerts(), "", Y, bqz);
+				SmimeSignatureVerifier verifier = new SmimeSignatureVerifier((Kt)null, (tJ)null, GetSignerCerts(), "", Y, bqz);
 				verifier.v(bqx);
 				tx result = verifier.e(signature, content);
 				brh.H(verifier.x());
@@ -1434,44 +1434,44 @@ namespace ibe160C {
 			catch (System.Exception ex)
 			{
 				int code;
-				bool flag = !(ex is PA);
+				bool flag = !(ex is EdiEngineException);
 
 				if (!flag)
 				{
-					code = ((PA)ex).U();
+					code = ((EdiEngineException)ex).U();
 					flag = code == 201;
 					if (!flag)
 					{
 						code = 196;
 					}
-					throw new tS(ex, code, "Unable to verify signature: " + PA.G(ex));
+					throw new tS(ex, code, "Unable to verify signature: " + EdiEngineException.G(ex));
 				}
-				throw new tS(ex, 196, "Unable to verify signature: " + PA.G(ex));
+				throw new tS(ex, 196, "Unable to verify signature: " + EdiEngineException.G(ex));
 			}
 		}
 
 		public string Bh(byte[] data)
 		{
-			xY reader = new xY();
+			CmsContentInfoParser reader = new CmsContentInfoParser();
 			reader.x(data);
-			hE signedData = (hE)reader.e.x;
-			KI builder = new KI();
+			CmsSignedData signedData = (CmsSignedData)reader.e.x;
+			TextBuilder builder = new TextBuilder();
 			int index = 0;
 			while (index < signedData.O.m())
 			{
-				xz signer = (xz)signedData.O.r(index);
-				nq cert = null;
+				CmsSignerInfo signer = (CmsSignerInfo)signedData.O.r(index);
+				CertificateObject cert = null;
 				bool flag = signer.J == null;
 				if (!flag)
 				{
-					cert = new nq(signer.J.C());
+					cert = new CertificateObject(signer.J.C());
 				}
 				else
 				{
 					flag = signer.M == null;
 					if (!flag)
 					{
-						cert = new nq(signer.M.W.y.C());
+						cert = new CertificateObject(signer.M.W.y.C());
 					}
 				}
 				flag = cert == null;
@@ -1485,9 +1485,9 @@ namespace ibe160C {
 			}
 			return builder.H();
 		}
-		private CI GetSignerCerts()
+		private EngineArrayList GetSignerCerts()
 		{
-			CI certs = new CI();
+			EngineArrayList certs = new EngineArrayList();
 			bool flag = brv == null || !(brv.j() > 0);
 
 			if (!flag)
@@ -1541,7 +1541,7 @@ namespace ibe160C {
 					brh = decoder.n();
 					flag = !decoder.F();
 
-					if (!flag) throw new PA(192, "Unable to decrypt message.");
+					if (!flag) throw new EdiEngineException(192, "Unable to decrypt message.");
 				}
 			}
 		}
@@ -1551,16 +1551,16 @@ namespace ibe160C {
 			try
 			{
 				bool found = false;
-				tf reader = new tf(inputStream);
+				PushbackInputStream reader = new PushbackInputStream(inputStream);
 				byte[] buffer = new byte[4096];
 				int count = reader.ca(buffer);
-				Pf bytes;
+				ByteBuffer bytes;
 				int position;
 				bool flag = count <= 0;
 
 				if (!flag)
 				{
-					bytes = new Pf(buffer, 0, count);
+					bytes = new ByteBuffer(buffer, 0, count);
 					position = bytes.KK(um.Y);
 
 					flag = position < 0 || !tC.x(bytes.e(0, position), true);
@@ -1574,7 +1574,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error reading data:" + PA.G(ex));
+				throw new EdiEngineException(0, "Error reading data:" + EdiEngineException.G(ex));
 			}
 		}
 
@@ -1582,7 +1582,7 @@ namespace ibe160C {
 		{
 			try
 			{
-				Pf headers = new Pf();
+				ByteBuffer headers = new ByteBuffer();
 				int value = 0;
 				while ((value = inputStream.Ep()) > -1)
 				{
@@ -1618,7 +1618,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error reading data:" + PA.G(ex));
+				throw new EdiEngineException(0, "Error reading data:" + EdiEngineException.G(ex));
 			}
 		}
 
@@ -1644,12 +1644,12 @@ namespace ibe160C {
 				flag = Pb.Dp(inputFile);
 				if (!flag) {
 					try {
-						inputStream = new Ow(new Kl(inputFile));
+						inputStream = new BufferedInputStream(new FileInputStream(inputFile));
 					} catch (System.IO.FileNotFoundException ex) {
-						throw new PA(ex);
+						throw new EdiEngineException(ex);
 					}
 				} else {
-					inputStream = new Kf(inputData);
+					inputStream = new MemoryInputStream(inputData);
 				}
 				bqs = true;
 			}
@@ -1661,12 +1661,12 @@ namespace ibe160C {
 				flag = Pb.Dp(outputFile);
 				if (!flag) {
 					try {
-						outputStream = new Oq(new KE(outputFile));
+						outputStream = new BufferedOutputStream(new FileOutputStream(outputFile));
 					} catch (System.IO.FileNotFoundException ex) {
-						throw new PA((System.Exception)ex);
+						throw new EdiEngineException((System.Exception)ex);
 					}
 				} else {
-					outputStream = new KA();
+					outputStream = new MemoryOutputStream();
 				}
 				B = true;
 			}
@@ -1707,10 +1707,10 @@ namespace ibe160C {
 								outputData = ((System.IO.MemoryStream)stream).ToArray();
 							}
 						}
-						flag = !(outputStream is KA);
+						flag = !(outputStream is MemoryOutputStream);
 						if (!flag)
 						{
-							outputData = ((KA)outputStream).x();
+							outputData = ((MemoryOutputStream)outputStream).x();
 						}
 					}
 				}
@@ -1723,7 +1723,7 @@ namespace ibe160C {
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new PA(0, "Error writing data (" + PA.U((System.Exception)ex, true) + ").");
+				throw new EdiEngineException(0, "Error writing data (" + EdiEngineException.U((System.Exception)ex, true) + ").");
 			}
 		}
 
@@ -1731,7 +1731,7 @@ namespace ibe160C {
 		{
 			if (!(M == null ? false : M.pb()))
 			{
-				throw new PA(222, "No digital id was specified.");
+				throw new EdiEngineException(222, "No digital id was specified.");
 			}
 		}
 
@@ -1755,7 +1755,7 @@ namespace ibe160C {
 				encoder.bb(a);
 				encoder.bQ(this.Y);
 				encoder.bS(N);
-				Cl encoded = encoder.O(inputStream, encrypt, extra, sign, brl, p, flags);
+				EngineStream encoded = encoder.O(inputStream, encrypt, extra, sign, brl, p, flags);
 				try
 				{
 					int count = 0;
@@ -1770,7 +1770,7 @@ namespace ibe160C {
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new PA(220, "Unable to encrypt stream(" + PA.U((System.Exception)ex, true) + ").");
+					throw new EdiEngineException(220, "Unable to encrypt stream(" + EdiEngineException.U((System.Exception)ex, true) + ").");
 				}
 			}
 			finally
@@ -1828,14 +1828,14 @@ namespace ibe160C {
 			bool flag;
 			while (index < brg.j())
 			{
-				flag = ((nq)brg.q(index)).pW().Length <= 0;
+				flag = ((CertificateObject)brg.q(index)).pW().Length <= 0;
 				if (!flag) count++;
 				index++;
 			}
 			flag = !(count == 0);
 			if (!flag)
 			{
-				throw new PA(199, "An encryption certificate was not specified.");
+				throw new EdiEngineException(199, "An encryption certificate was not specified.");
 			}
 		}
 
@@ -1861,7 +1861,7 @@ namespace ibe160C {
 		{
 			if (!(value.Equals("") ? true : name.Equals("")))
 			{
-				return PI.j(name + ": ", value, width, "") + "\r\n";
+				return MimeHeaderCodec.j(name + ": ", value, width, "") + "\r\n";
 			}
 			else
 			{
@@ -1874,9 +1874,9 @@ namespace ibe160C {
 			return w(name, value, int.MaxValue);
 		}
 
-		public static string S(CI headers, string name)
+		public static string S(EngineArrayList headers, string name)
 		{
-			return PI.P(wz.T(wz.d(headers, name)));
+			return MimeHeaderCodec.P(MimeHeaders.T(MimeHeaders.d(headers, name)));
 		}
 
 		public void BI(string file)
@@ -1901,7 +1901,7 @@ namespace ibe160C {
 
 		private void PrepareHeaders(int operation)
 		{
-			CI headers = (CI)brc.Clone();
+			EngineArrayList headers = (EngineArrayList)brc.Clone();
 			int typeIndex;
 			int encodingIndex;
 
@@ -1912,8 +1912,8 @@ namespace ibe160C {
 					flag = !(headers.j() == 0);
 					if (!flag)
 					{
-						headers.Add(new Yh("Content-Type", "text/plain; charset=\"iso-8859-1\""));
-						headers.Add(new Yh("Content-Transfer-Encoding", "8bit"));
+						headers.Add(new HeaderField("Content-Type", "text/plain; charset=\"iso-8859-1\""));
+						headers.Add(new HeaderField("Content-Transfer-Encoding", "8bit"));
 					}
 					break;
 				case 3:
@@ -1921,15 +1921,15 @@ namespace ibe160C {
 					flag = !(headers.j() == 0);
 					if (!flag)
 					{
-						headers.Add(new Yh("Content-Type", "text/plain; charset=\"iso-8859-1\""));
-						headers.Add(new Yh("Content-Transfer-Encoding", "7bit"));
+						headers.Add(new HeaderField("Content-Type", "text/plain; charset=\"iso-8859-1\""));
+						headers.Add(new HeaderField("Content-Transfer-Encoding", "7bit"));
 					}
 					else
 					{
 						flag = FindHeader(headers, "Content-Transfer-Encoding") >= 0;
 						if (!flag)
 						{
-							headers.Add(new Yh("Content-Transfer-Encoding", "8bit"));
+							headers.Add(new HeaderField("Content-Transfer-Encoding", "8bit"));
 						}
 					}
 					break;
@@ -1942,11 +1942,11 @@ namespace ibe160C {
 				flag = typeIndex >= 0;
 				if (!flag)
 				{
-					headers.Add(new Yh("Content-Type", bre));
+					headers.Add(new HeaderField("Content-Type", bre));
 				}
 				else
 				{
-					((Yh)headers.T(typeIndex)).w(bre);
+					((HeaderField)headers.T(typeIndex)).w(bre);
 				}
 			}
 			flag = Pb.Dp(brf);
@@ -1955,22 +1955,22 @@ namespace ibe160C {
 				flag = encodingIndex >= 0;
 				if (!flag)
 				{
-					headers.Add(new Yh("Content-Transfer-Encoding", brf));
+					headers.Add(new HeaderField("Content-Transfer-Encoding", brf));
 				}
 				else
 				{
-					((Yh)headers.T(encodingIndex)).w(brf);
+					((HeaderField)headers.T(encodingIndex)).w(brf);
 				}
 			}
 			brl = BF(headers);
 		}
 
-		private int FindHeader(CI headers, string name)
+		private int FindHeader(EngineArrayList headers, string name)
 		{
 			int index = 0;
 			while (index < headers.j())
 			{
-				Yh header = (Yh)headers.q(index);
+				HeaderField header = (HeaderField)headers.q(index);
 				bool flag = header == null || Pb.ft(header.v().ToLower(), name.ToLower()) != 0;
 				if (!flag) return index;
 				index++;

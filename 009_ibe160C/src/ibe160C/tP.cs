@@ -5,7 +5,7 @@ using System.IO;
     internal sealed class tP {
         internal tP(Kt a) {
             _pk = a;
-            _p = new xY();
+            _p = new CmsContentInfoParser();
             wx.M(_OIDToNameMap, "1.2.840.113549.1.9.1", "E");
             wx.M(_OIDToNameMap, "2.5.4.3", "CN");
             wx.M(_OIDToNameMap, "2.5.4.6", "C");
@@ -22,7 +22,7 @@ using System.IO;
         private static byte[] _AscDMEND = Pb.DS("-----END CMS-----\r\n");
 
         private Kt _pk = null;
-        private xY _p = null;
+        private CmsContentInfoParser _p = null;
         private byte[] _buffer = new byte[0];
 
         // this map stores the OID to NAME mapping
@@ -30,10 +30,10 @@ using System.IO;
 
         private bool _blank = true;
         private bool _pem = false;
-        private Pf _pemBuffer = new Pf();
+        private ByteBuffer _pemBuffer = new ByteBuffer();
 
-        public void x(string password, Cl secMime) {
-            tn decoder = null;
+        public void x(string password, EngineStream secMime) {
+            IncrementalBase64Decoder decoder = null;
 
             bool MAYBE_BASE64 = true;
             int offset = 0;
@@ -52,7 +52,7 @@ using System.IO;
                             _blank = false;
                             this._pem = true;
                             MAYBE_BASE64 = false;
-                            decoder = new tn(); // Create a new base64 decoder
+                            decoder = new IncrementalBase64Decoder(); // Create a new base64 decoder
                         }
                         else {
                             // Not PEM, so all held bytes are passed on unchanged for the raw or
@@ -76,7 +76,7 @@ using System.IO;
                             // Once the footer is being collected, anything longer than the END
                             // marker means data follows it, so the PEM framing is rejected.
                             if (_pemBuffer.U() > _AscDMEND.Length)
-                                throw new PA(10000, "Invalid PEM data.");
+                                throw new EdiEngineException(10000, "Invalid PEM data.");
                         }
                         else {
                             // Find the index where _AscDMEND may begin
@@ -96,7 +96,7 @@ using System.IO;
                         // Base64 is detected only on the first chunk; later chunks inherit that
                         // decision, and PEM input always uses the decoder.
                         if (tC.K(data, 0, offset)) {
-                            decoder = new tn(); // Create a new base64 decoder
+                            decoder = new IncrementalBase64Decoder(); // Create a new base64 decoder
                         }
                         MAYBE_BASE64 = false;
                     }
@@ -110,44 +110,44 @@ using System.IO;
 
                     // Reading stops once the recipient information is parsed, so any later stream
                     // content is never read.
-                    if ((_p.e.x is xJ) && ((JE)((xJ)_p.e.x).a).G) {
+                    if ((_p.e.x is CmsEnvelopedData) && ((Asn1Value)((CmsEnvelopedData)_p.e.x).a).G) {
                         x();
                         break;
                     }
                 }
             }
             catch (IOException e) {
-                throw new PA(e);
+                throw new EdiEngineException(e);
             }
         }
 
         private void x() {
             try {
-                xJ envelope = (xJ)_p.e.x;
+                CmsEnvelopedData envelope = (CmsEnvelopedData)_p.e.x;
                 if (!envelope.v.x.p.Equals(@"1.2.840.113549.1.7.1"))
-                    throw new PA(193, "Unrecognized encrypted content type.");
+                    throw new EdiEngineException(193, "Unrecognized encrypted content type.");
 
                 if (envelope.a.m() == 0)
-                    throw new PA(192, "No RecipientInfos specified!");
+                    throw new EdiEngineException(192, "No RecipientInfos specified!");
 
                 for (int i = 0; i < envelope.a.m(); i++) {
                     // Extract the recipient's issuer name & SN - get hex-string cert ref.
-                    byte[] content = ((xv)envelope.a.r(i)).x.M.adp;
+                    byte[] content = ((CmsKeyTransRecipientInfo)envelope.a.r(i)).x.M.adp;
                     string certref = new EA(1, content).HL(16).ToUpper();
                     // An odd-length hex string is padded with a leading zero so it is always whole
                     // bytes, e.g. "ABC" becomes "0ABC".
                     certref = certref.Length % 2 == 1 ? "0" + certref : certref;  // just to be sure this is the right length
 
-                    CI rdn = ((xv)envelope.a.r(i)).x.x.v.adt;
+                    EngineArrayList rdn = ((CmsKeyTransRecipientInfo)envelope.a.r(i)).x.x.v.adt;
                     string DN = "";
 
                     // Build DistinguishedName string according to extracted info from CertID
                     for (int j = 0; j < rdn.j(); j++) {
-                        gh seq = (gh)rdn.T(j);
-                        CI set = seq.adt;
+                        RelativeDistinguishedName seq = (RelativeDistinguishedName)rdn.T(j);
+                        EngineArrayList set = seq.adt;
 
                         for (int k = 0; k < set.j(); k++) {
-                            gP attribute = (gP)set.T(k);
+                            AttributeTypeAndValue attribute = (AttributeTypeAndValue)set.T(k);
 
                             String id = attribute.D.p;
                             String value = "";
@@ -180,8 +180,8 @@ using System.IO;
             catch (Exception e) {
                 // Every failure, including the coded ones thrown above, is rethrown as code 192,
                 // with the inner code appended to the message.
-                String eMsg = "Unable to decrypt message: get recipient info - " + PA.G(e);
-                if (e is PA) eMsg += " (Code " + ((PA)e).U() + ")";
+                String eMsg = "Unable to decrypt message: get recipient info - " + EdiEngineException.G(e);
+                if (e is EdiEngineException) eMsg += " (Code " + ((EdiEngineException)e).U() + ")";
                 throw new tt(192, eMsg);
             }
         }

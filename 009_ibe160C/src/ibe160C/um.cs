@@ -23,7 +23,7 @@ namespace ibe160C {
         protected internal object adf;
 
         /// <summary>Codec of the MIME header texts the engine reads.</summary>
-        protected internal PI U = new PI(false);
+        protected internal MimeHeaderCodec U = new MimeHeaderCodec(false);
 
         private bool internalSecurity = true;
         private string charset = "utf-8";
@@ -88,7 +88,7 @@ namespace ibe160C {
 
         /// <summary>Handles one configuration setting; the engines override it and pass on the rest.</summary>
         protected internal virtual string cs(qz setting) {
-            throw new PA(101, "Unknown configuration setting: " + setting.N());
+            throw new EdiEngineException(101, "Unknown configuration setting: " + setting.N());
         }
     }
 }

@@ -3,17 +3,17 @@ namespace ibe160C {
     // the delimiter taken), C() all bytes up to it. With G(true) a delimiter counts only at the
     // start of a line (MIME boundaries). An empty delimiter reads to the end.
     internal sealed class wl {
-        private Cl input;
+        private EngineStream input;
         private byte[] delimiter;
         private bool lineStart;
-        private PI codec;
+        private MimeHeaderCodec codec;
         private byte[] buffer = new byte[0];
         private int position;
         private bool ended;
         private bool atDelimiter;
         private bool previousWasLineEnd = true;
 
-        public wl(Cl input, byte[] delimiter) {
+        public wl(EngineStream input, byte[] delimiter) {
             this.input = input;
             this.delimiter = delimiter ?? um.X;
         }
@@ -25,7 +25,7 @@ namespace ibe160C {
         public void G(bool value) { lineStart = value; }
 
         /// <summary>Sets the header codec of the parts read.</summary>
-        public void A(PI value) { codec = value; }
+        public void A(MimeHeaderCodec value) { codec = value; }
 
         private bool Fill(int needed) {
             while (buffer.Length - position < needed && !ended) {
@@ -87,7 +87,7 @@ namespace ibe160C {
 
         /// <summary>All bytes up to the delimiter (the delimiter taken).</summary>
         public byte[] C() {
-            Pf all = new Pf();
+            ByteBuffer all = new ByteBuffer();
             byte[] chunk = new byte[4096];
             atDelimiter = false;
             int read;

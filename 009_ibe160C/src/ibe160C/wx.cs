@@ -34,7 +34,7 @@ namespace ibe160C {
         }
 
         /// <summary>Moves a file (replacing the target); whether it was moved.</summary>
-        public static bool W(OE source, OE target) {
+        public static bool W(FilePath source, FilePath target) {
             try {
                 if (System.IO.File.Exists(target.ww())) System.IO.File.Delete(target.ww());
                 System.IO.File.Move(source.ww(), target.ww());
@@ -50,7 +50,7 @@ namespace ibe160C {
         }
     
         /// <summary>A text reader over the stream in the named character set.</summary>
-        public static System.IO.StreamReader cs(Cl stream, string encoding) {
+        public static System.IO.StreamReader cs(EngineStream stream, string encoding) {
             return new System.IO.StreamReader((System.IO.Stream)stream, string.IsNullOrEmpty(encoding) ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(encoding));
         }
     }

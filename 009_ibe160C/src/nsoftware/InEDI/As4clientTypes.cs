@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace nsoftware.InEDI {
   /// <summary>Error raised by As4client; carries the engine error's code and text.</summary>
   public class InEDIAs4clientException : InEDIException {
-    internal InEDIAs4clientException(ibe160C.PA e) : base(e) {
+    internal InEDIAs4clientException(ibe160C.EdiEngineException e) : base(e) {
     }
   }
 
@@ -65,7 +65,7 @@ namespace nsoftware.InEDI {
 
   /// <summary>The payloads of a message (a view over the engine's list).</summary>
   public sealed class EBDataList : System.Collections.ObjectModel.Collection<EBData> {
-    internal EBDataList(ibe160C.CI list, bool readOnly)
+    internal EBDataList(ibe160C.EngineArrayList list, bool readOnly)
       : base(new EngineList<EBData>(list, readOnly, item => new EBData((ibe160C.IvE)item), data => data.Unwrap())) {
     }
   }
@@ -91,7 +91,7 @@ namespace nsoftware.InEDI {
 
 namespace nsoftware.InEDI.EdiCore {
   /// <summary>The engine's error as the item wrappers of InEDI.cs catch it.</summary>
-  internal class CoreException : ibe160C.PA {
+  internal class CoreException : ibe160C.EdiEngineException {
     public CoreException(int code, string message) : base(code, message) {
     }
   }
@@ -120,8 +120,8 @@ namespace nsoftware.InEDI.EdiCore {
     public void Reset() { inner.Reset(); }
   }
 
-  /// <summary>An engine list (the engines' CI).</summary>
-  internal sealed class ObjectList : ibe160C.CI {
+  /// <summary>An engine list (the engines' EngineArrayList).</summary>
+  internal sealed class ObjectList : ibe160C.EngineArrayList {
   }
 }
 

@@ -1,8 +1,8 @@
 // The small runtime Oftpclient is written against (namespace nsoftware.InEDIInt), joined to this
-// part's runtime: errors are ibe160C.PA, licences go through ibe160C.n (which refuses every key),
+// part's runtime: errors are ibe160C.EdiEngineException, licences go through ibe160C.n (which refuses every key),
 // certificates and firewall settings are the engine objects behind the public wrappers.
 namespace nsoftware.InEDIInt {
-  internal class InEDIException : ibe160C.PA {
+  internal class InEDIException : ibe160C.EdiEngineException {
     public InEDIException(int code, string message) : base(code, message) { }
     public InEDIException(System.Exception cause, int code, string message) : base(cause, code, message) { }
     public int get_ErrorCode() { return U(); }
@@ -26,14 +26,14 @@ namespace nsoftware.InEDIInt {
   }
 
   /// <summary>A certificate handed out by the engine; keeps the engine object it came from.</summary>
-  internal sealed class Certificate : ibe160C.nq {
-    internal readonly ibe160C.nq Source;
-    public Certificate(ibe160C.nq source) : base(source.pm()) { Source = source; }
-    internal static ibe160C.nq Of(ibe160C.nq value) { return value is Certificate ? ((Certificate)value).Source : value; }
-    internal static Certificate To(ibe160C.nq value) { return value == null ? null : value as Certificate ?? new Certificate(value); }
+  internal sealed class Certificate : ibe160C.CertificateObject {
+    internal readonly ibe160C.CertificateObject Source;
+    public Certificate(ibe160C.CertificateObject source) : base(source.pm()) { Source = source; }
+    internal static ibe160C.CertificateObject Of(ibe160C.CertificateObject value) { return value is Certificate ? ((Certificate)value).Source : value; }
+    internal static Certificate To(ibe160C.CertificateObject value) { return value == null ? null : value as Certificate ?? new Certificate(value); }
   }
 
-  internal sealed class Firewall : ibe160C.Yl {
+  internal sealed class Firewall : ibe160C.FirewallSettings {
   }
 
   namespace Constants {

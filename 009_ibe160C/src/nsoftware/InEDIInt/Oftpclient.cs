@@ -21,15 +21,15 @@ namespace nsoftware.InEDIInt {
     private int remotePort = 3305, maxRecordSize, timeout = 60, version = 3, encryptionAlgorithm;
     private int virtualFileFormat = 2, virtualFileSecurityLevel;
     private bool compress, overwrite, secureAuthentication, signedReceipt, useSSL;
-    private ibe160C.nq certificate, recipientCert, sslAcceptServerCert, sslCert;
+    private ibe160C.CertificateObject certificate, recipientCert, sslAcceptServerCert, sslCert;
     private Firewall firewall;
-    private ibe160C.CI trustedCerts = new ibe160C.CI();
+    private ibe160C.EngineArrayList trustedCerts = new ibe160C.EngineArrayList();
     private Stream uploadStream;
     private System.Net.Sockets.TcpClient client;
     private Stream stream;
     private bool speaker;
     private int bufferSize = 2048, credit = 99, creditLeft = 99;
-    private readonly ibe160C.CI pendingResponses = new ibe160C.CI();
+    private readonly ibe160C.EngineArrayList pendingResponses = new ibe160C.EngineArrayList();
 
     public Oftpclient(object owner, object syncRoot) {
       sink = owner as IEventSink;
@@ -58,7 +58,7 @@ namespace nsoftware.InEDIInt {
     public int get_EncryptionAlgorithm() { return encryptionAlgorithm; }
     public void set_EncryptionAlgorithm(int value) { encryptionAlgorithm = value; }
     public Firewall get_Firewall() { return firewall; }
-    public void set_Firewall(ibe160C.Yl value) { firewall = value as Firewall; }
+    public void set_Firewall(ibe160C.FirewallSettings value) { firewall = value as Firewall; }
     public string get_LocalHost() { return localHost; }
     public void set_LocalHost(string value) { localHost = value ?? ""; }
     public int get_MaxRecordSize() { return maxRecordSize; }
@@ -88,14 +88,14 @@ namespace nsoftware.InEDIInt {
     public int get_VirtualFileSecurityLevel() { return virtualFileSecurityLevel; }
     public void set_VirtualFileSecurityLevel(int value) { virtualFileSecurityLevel = value; }
     public Certificate get_Certificate() { return Certificate.To(certificate); }
-    public void set_Certificate(ibe160C.nq value) { certificate = Certificate.Of(value); }
+    public void set_Certificate(ibe160C.CertificateObject value) { certificate = Certificate.Of(value); }
     public Certificate get_RecipientCert() { return Certificate.To(recipientCert); }
-    public void set_RecipientCert(ibe160C.nq value) { recipientCert = Certificate.Of(value); }
+    public void set_RecipientCert(ibe160C.CertificateObject value) { recipientCert = Certificate.Of(value); }
     public Certificate get_SSLAcceptServerCert() { return Certificate.To(sslAcceptServerCert); }
-    public void set_SSLAcceptServerCert(ibe160C.nq value) { sslAcceptServerCert = Certificate.Of(value); }
+    public void set_SSLAcceptServerCert(ibe160C.CertificateObject value) { sslAcceptServerCert = Certificate.Of(value); }
     public Certificate get_SSLCert() { return Certificate.To(sslCert); }
-    public void set_SSLCert(ibe160C.nq value) { sslCert = Certificate.Of(value); }
-    public ibe160C.CI get_TrustedCerts() { return trustedCerts; }
+    public void set_SSLCert(ibe160C.CertificateObject value) { sslCert = Certificate.Of(value); }
+    public ibe160C.EngineArrayList get_TrustedCerts() { return trustedCerts; }
 
     /// <summary>No settings are known besides the component's NodeID.</summary>
     public string Config(string setting) {
