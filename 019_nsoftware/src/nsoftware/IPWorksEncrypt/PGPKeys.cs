@@ -860,7 +860,7 @@ namespace nsoftware.IPWorksEncrypt {
 			_publicKeyringFile.Clear();
 			_secretKeyringFile.Clear();
 
-			_publicKeyLength = 1024;
+			_publicKeyLength = 2048;
 			_dsaPublicSubKeyLength = 0;
 			_keyUsage = 15;
 			_subkeyUsage = 12;
