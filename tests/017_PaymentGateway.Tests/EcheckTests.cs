@@ -69,6 +69,13 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void AchGatewayDefaultUrlIsHttps() {
+      var echeck = new Echeck();
+      echeck.Gateway = (EcheckGateways)62;
+      Assert.Equal("https://www.transmodus.net/jcx/soa1/services/ACHWebService", echeck.GatewayURL);
+    }
+
+    [Fact]
     public void DeclineAndRefusedRequests() {
       using (var gw = new StandInCheckGateway()) {
         var echeck = new Echeck();

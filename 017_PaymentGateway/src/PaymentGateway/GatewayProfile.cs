@@ -1971,7 +1971,7 @@ internal class GatewayProfile : GatewayTransaction2
 				ConfirmationValues.o("true/false");
 				break;
 			case 62:
-				SetGatewayURL("http://www.transmodus.net/jcx/soa1/services/ACHWebService");
+				SetGatewayURL("https://www.transmodus.net/jcx/soa1/services/ACHWebService");
 				RequestFields.o("login");
 				RequestFields.o("password");
 				RequestFields.o("route");
