@@ -67,6 +67,26 @@ namespace PaymentGateway.Tests {
       }
     }
 
+    [Theory]
+    [InlineData(79)]
+    [InlineData(63)]
+    public void XmlGatewayDescriptionIsSentAsText(int gateway) {
+      // XML gateways (not retail gateways) run on the engine Retail's engine derives from; no server answers.
+      var core = new GatewayTransaction(null, null);
+      core.SetGatewayId(gateway);
+      core.SetGatewayURL("http://127.0.0.1:1/");
+      core.SetMerchantLogin("merchant-1");
+      core.sN("merchant-1");
+      core.SetProcessorSettings(new EpCardRecord("4111111111111111", 12, 2031));
+      core.SetTransactionAmount("1250");
+      core.SetInvoiceNumber("1001");
+      core.SetTransactionDesc("Fish & <b>Chips</b>");
+      Assert.Throws<GatewayException>(() => core.Sale());
+      var xml = new System.Xml.XmlDocument();
+      xml.LoadXml(Encoding.GetEncoding(28591).GetString(core.Dg()));
+      Assert.NotNull(xml.SelectSingleNode("//*[text()='Fish & <b>Chips</b>'] | //@*[.='Fish & <b>Chips</b>']"));
+    }
+
     [Fact]
     public void DeclineAndRefusedRequests() {
       using (var gw = new StandInCardPresentGateway()) {

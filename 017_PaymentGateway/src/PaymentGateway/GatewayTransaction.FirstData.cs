@@ -824,7 +824,7 @@ protected internal int BuildSoapRequest3()	{
 		rxML.h("1");
 		rxML.h("\"");
 		rxML.h(">");
-		rxML.h(GetFieldValue(39));
+		rxML.AppendEscaped(GetFieldValue(39));
 		rxML.h("</comment>");
 		rxML.h("</comments>");
 

@@ -48,7 +48,7 @@ namespace PaymentGateway {
       }
       if (((StringHelper)this).N(GetFieldValue(39)) > 0) {
         request.h(" reportGroup=\"");
-        request.h(GetFieldValue(39));
+        request.AppendEscaped(GetFieldValue(39));
         request.h("\"");
       }
       if (TransactionType() != 5 && ((StringHelper)this).N(GetFieldValue(13)) > 0) {
