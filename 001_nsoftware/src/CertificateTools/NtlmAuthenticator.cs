@@ -37,7 +37,7 @@ namespace CertificateTools {
 		private string user = "", domain = "", password = "", workstation = "", remoteHost = "";
 		private int negotiatedFlags;
 		private Encoding charset = Encoding.ASCII;
-		private byte[] serverSealKey;
+		private byte[] serverSealKey, serverSignKey;
 		private RC4Engine serverSealCipher;
 
 		private SecHandle context = new SecHandle(), credentials = new SecHandle(), bindings = new SecHandle();
@@ -132,8 +132,8 @@ namespace CertificateTools {
 
 		/// <summary>
 		/// Unwraps a sealed message from the server (done[0] tells whether it was encrypted). The
-		/// managed path skips the 16-byte signature and decrypts the rest with the server's RC4 seal
-		/// key; with no seal key negotiated the result is empty.
+		/// managed path decrypts the data after the 16-byte signature with the server's RC4 seal key and
+		/// verifies the signature's checksum over it; with no seal key negotiated the result is empty.
 		/// </summary>
 		public byte[] ProcessChallenge(byte[] message, int flags, bool[] done) {
 			if (IsSystemAvailable() && useSystem) {
@@ -149,6 +149,7 @@ namespace CertificateTools {
 			if (serverSealCipher == null || message.Length < 16) return new byte[0];
 			byte[] output = new byte[message.Length - 16];
 			serverSealCipher.ProcessBytes(message, 16, output.Length, output, 0);
+			if (!SignatureMatches(message, output)) throw new NativeException(0, "NTLM message signature is invalid.");
 			return output;
 		}
 
@@ -248,6 +249,7 @@ namespace CertificateTools {
 				}
 			}
 			if ((negotiatedFlags & FlagSeal) != 0 && key != null) serverSealKey = SealKey(key, false);
+			if ((negotiatedFlags & FlagExtendedSecurity) != 0 && key != null) serverSignKey = Md5(Concat(key, Encoding.ASCII.GetBytes("session key to server-to-client signing key magic constant\0")));
 
 			MessageWriter msg = new MessageWriter(3, 64);
 			msg.SetInt32(60, negotiatedFlags);
@@ -282,6 +284,32 @@ namespace CertificateTools {
 			foreach (byte[] pair in avPairs) blob.Write(pair, 0, pair.Length);
 			blob.Write(new byte[8], 0, 8);
 			return blob.ToArray();
+		}
+
+		/// <summary>
+		/// The signature (version, checksum, sequence number) of a sealed message against its decrypted data: with
+		/// extended security the checksum is the HMAC-MD5 of the sequence number and data under the server's sign
+		/// key (RC4-encrypted after the data when the key was exchanged); without it the RC4-encrypted CRC-32.
+		/// </summary>
+		private bool SignatureMatches(byte[] message, byte[] plain) {
+			byte[] signature = Sub(message, 4, 12);
+			bool extended = (negotiatedFlags & FlagExtendedSecurity) != 0;
+			if (!extended || (negotiatedFlags & FlagKeyExchange) != 0) serverSealCipher.ProcessBytes(message, 4, extended ? 8 : 12, signature, 0);
+			byte[] expected;
+			if (extended) {
+				expected = Sub(HmacMd5(serverSignKey, Concat(Sub(message, 12, 4), plain)), 0, 8);
+			} else {
+				uint crc = 0xffffffff;
+				foreach (byte b in plain) {
+					crc ^= b;
+					for (int i = 0; i < 8; i++) crc = (crc >> 1) ^ (0xedb88320 & (0u - (crc & 1)));
+				}
+				expected = BitConverter.GetBytes(~crc);
+				signature = Sub(signature, 4, 4);
+			}
+			if (BitConverter.ToInt32(message, 0) != 1) return false;
+			for (int i = 0; i < expected.Length; i++) if (signature[i] != expected[i]) return false;
+			return true;
 		}
 
 		private byte[] SealKey(byte[] key, bool client) {
