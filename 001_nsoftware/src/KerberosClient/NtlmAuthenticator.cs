@@ -530,7 +530,7 @@ namespace KerberosClient
 				return obt;
 			}
 			// FlagSign has the value 16, so the first 16 bytes are split off as the signature.
-			// Only the bytes after it are decrypted.
+			// The bytes after it are decrypted and the signature is verified over them.
 			byte[] sig = TextUtil.SubArray(inputBytes, 0, FlagSign);
 			CertificateSigner cipher;
 			// Each side decrypts with the peer's sealing key. A server reads client-to-server
@@ -550,13 +550,58 @@ namespace KerberosClient
 				// The cipher stays null when no sealing key was derived, for example when FlagSeal
 				// was not negotiated. An empty array is then returned instead of throwing.
 				if (cipher != null)
-					return cipher.Transform(inputBytes, sig.Length, inputBytes.Length - sig.Length, false);
+				{
+					byte[] plain = cipher.Transform(inputBytes, sig.Length, inputBytes.Length - sig.Length, false);
+					if (!SignatureMatches(sig, plain, cipher, _serverSide ? _clientSignKey : _serverSignKey))
+						throw new MailException(0, "NTLM message signature is invalid.");
+					return plain;
+				}
+			}
+			catch (MailException)
+			{
+				throw;
 			}
 			catch (Exception e)
 			{
 				throw new MailException(e);
 			}
 			return new byte[0];
+		}
+
+		/// <summary>
+		/// The signature (version, checksum, sequence number) of a sealed message against its decrypted data:
+		/// with extended security the checksum is the HMAC-MD5 of the sequence number and data under the peer's
+		/// sign key (RC4-encrypted after the data when the key was exchanged); without it the RC4-encrypted CRC-32.
+		/// </summary>
+		private bool SignatureMatches(byte[] sig, byte[] plain, CertificateSigner cipher, byte[] signKey)
+		{
+			bool extended = (_negotiatedFlags & FlagExtendedSecurity) == FlagExtendedSecurity;
+			byte[] checksum = TextUtil.SubArray(sig, 4, extended ? 8 : 12);
+			if (!extended || (_negotiatedFlags & FlagKeyExchange) == FlagKeyExchange)
+				checksum = cipher.Transform(checksum, 0, checksum.Length, false);
+			byte[] expected;
+			if (extended)
+			{
+				expected = TextUtil.SubArray(CertificateSigner.Hmac("hmacmd5", signKey, TextUtil.Concat(TextUtil.SubArray(sig, 12, 4), plain)), 0, 8);
+			}
+			else
+			{
+				uint crc = 0xffffffff;
+				foreach (byte b in plain)
+				{
+					crc ^= b;
+					for (int i = 0; i < 8; i++)
+						crc = (crc >> 1) ^ (0xedb88320 & (0u - (crc & 1)));
+				}
+				expected = BitConverter.GetBytes(~crc);
+				checksum = TextUtil.SubArray(checksum, 4, 4);
+			}
+			if (BitConverter.ToInt32(sig, 0) != 1)
+				return false;
+			for (int i = 0; i < expected.Length; i++)
+				if (checksum[i] != expected[i])
+					return false;
+			return true;
 		}
 
 		public int GetContextFlags()

@@ -204,13 +204,37 @@ namespace ipw240P {
                 }
                 try {
                     if (cipher != null) {
-                        return cipher.V(data, signature.Length, data.Length - signature.Length, false);
+                        byte[] plain = cipher.V(data, signature.Length, data.Length - signature.Length, false);
+                        if (!this.SignatureMatches(signature, plain, cipher, isServer ? clientSigningKey : serverSigningKey)) throw new euS(0, "NTLM message signature is invalid.");
+                        return plain;
                     }
+                } catch (euS) {
+                    throw;
                 } catch (System.Exception ex) {
                     throw new euS(ex);
                 }
                 return new byte[0];
             }
+        }
+        private bool SignatureMatches(byte[] signature, byte[] plain, MJo cipher, byte[] signingKey) {
+            bool extended = (negotiateFlags & 524288) == 524288;
+            byte[] checksum = euT.V(signature, 4, extended ? 8 : 12);
+            if (!extended || (negotiateFlags & 1073741824) == 1073741824) checksum = cipher.V(checksum, 0, checksum.Length, false);
+            byte[] expected;
+            if (extended) {
+                expected = euT.V(MJo.m("hmacmd5", signingKey, euT.JL(euT.V(signature, 12, 4), plain)), 0, 8);
+            } else {
+                uint crc = 0xffffffff;
+                foreach (byte b in plain) {
+                    crc ^= b;
+                    for (int i = 0; i < 8; i++) crc = (crc >> 1) ^ (0xedb88320 & (0u - (crc & 1)));
+                }
+                expected = System.BitConverter.GetBytes(~crc);
+                checksum = euT.V(checksum, 4, 4);
+            }
+            if (System.BitConverter.ToInt32(signature, 0) != 1) return false;
+            for (int i = 0; i < expected.Length; i++) if (checksum[i] != expected[i]) return false;
+            return true;
         }
         public void k(bool value) {
             useNtlmV2 = value;
