@@ -1300,7 +1300,7 @@ namespace TlsHandshake {
 
         byte[] array2 = hash.ReadBytes();
         if (counter == num) {
-          Array.Copy(array2, 0, array, offset, numBytes % n);
+          Array.Copy(array2, 0, array, offset, numBytes - offset);
         } else {
           Array.Copy(array2, 0, array, offset, n);
         }
