@@ -19,10 +19,17 @@ namespace Tests003
         // request signature by the first-commit TElDCClientPSKRequestSignatureHandler; the state saved as JSON (the reply is XML).
         private static byte[] Request(byte[] hash, string secret)
         {
+            return Request(hash, new SBDCSec.TElDCClientPSKRequestSignatureHandler { KeyID = "client1", KeySecret = secret }, null);
+        }
+
+        // A null handler leaves the default PKCS #1 request signature, made with the certificate in the storage.
+        private static byte[] Request(byte[] hash, SBDCSec.TElDCClientRequestSignatureHandler handler, SBCustomCertStorage.TElMemoryCertStorage certs)
+        {
             var pars = new SBDCSec.TElDCParameters();
             pars.SecurityParameters.UseAuthenticatedRequests = true;
             pars.SecurityParameters.HashAlgorithm = SBConstants.__Global.SB_ALGORITHM_DGST_SHA256;
-            pars.SecurityParameters.SignatureHandler = new SBDCSec.TElDCClientPSKRequestSignatureHandler { KeyID = "client1", KeySecret = secret };
+            pars.SecurityParameters.SignatureHandler = handler;
+            pars.SecurityParameters.CertStorage = certs;
             string none = "";
             var state = SBDCDef.__Global.DefaultDCRequestFactory().CreatePKCS1SignRequest("MainOperation", hash, SBConstants.__Global.SB_ALGORITHM_DGST_SHA256,
                 new SBDCDef.TElDCX509SignParameters(), true, Encoding.ASCII.GetBytes("doc-42"), pars, ref none);
@@ -91,6 +98,16 @@ namespace Tests003
             byte[] hash = new byte[32];
             var e = Assert.Throws<EElDCServerError>(() => Begin(engine.FServer, Request(hash, "guessed")));
             Assert.Equal("Invalid originator's signature", e.Message);
+        }
+
+        [Fact]
+        public void EngineRejectsRequestSignedWithUntrustedCertificate()
+        {
+            var engine = new Core.SigningService(null, null);
+            var certs = new SBCustomCertStorage.TElMemoryCertStorage(null);
+            certs.Add(CAdESTests.Signer(true).NativeCertificate, true);
+            var e = Assert.Throws<EElDCServerError>(() => Begin(engine.FServer, Request(new byte[32], null, certs)));
+            Assert.Equal("Originator's certificate is not valid", e.Message);
         }
     }
 }

@@ -858,7 +858,18 @@ public class SigningService : ProviderSettings {
     SBX509.TElX509Certificate Certificate, SBCustomCertStorage.TElMemoryCertStorage 
     OtherCertificates, 
     ref bool Valid) {
-        Valid = true;
+        SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+        SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvInvalid;
+        int reason = 0;
+        try {
+            ValidatorTracker.Attach(validator);
+            validator.Validate(Certificate, OtherCertificates, true, System.DateTime.UtcNow, ref validity, ref reason);
+        } finally {
+            ValidatorTracker.Detach(validator);
+            object obj = validator;
+            ValueUtilities.DisposeAndNull(ref obj);
+        }
+        Valid = validity == SBX509.TSBCertificateValidity.cvOk;
     }
 
     protected internal void OnKeySecretNeeded(object sender, string keyId, ref string keySecret) {

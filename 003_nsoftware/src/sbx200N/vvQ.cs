@@ -583,7 +583,19 @@ namespace sbx200N
         }
         protected void g(object sender, SBX509.TElX509Certificate certificate, SBCustomCertStorage.TElMemoryCertStorage additionalCertificates, ref bool valid)
         {
-            valid = true;
+            SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+            SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvInvalid;
+            int reason = 0;
+            try
+            {
+                validator.Validate(certificate, additionalCertificates, true, System.DateTime.UtcNow, ref validity, ref reason);
+            }
+            finally
+            {
+                object toFree = validator;
+                Di.L(ref toFree);
+            }
+            valid = validity == SBX509.TSBCertificateValidity.cvOk;
         }
         protected void r(object sender, string keyId, ref string keySecret)
         {

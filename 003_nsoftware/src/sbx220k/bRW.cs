@@ -632,7 +632,19 @@ namespace sbx220k
 
 		protected void f(object sender, SBX509.TElX509Certificate cert, SBCustomCertStorage.TElMemoryCertStorage storage, ref bool valid)
 		{
-			valid = true;
+			SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+			SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvInvalid;
+			int reason = 0;
+			try
+			{
+				validator.Validate(cert, storage, true, System.DateTime.UtcNow, ref validity, ref reason);
+			}
+			finally
+			{
+				object obj = validator;
+				sbx220k.jV.p(ref obj);
+			}
+			valid = validity == SBX509.TSBCertificateValidity.cvOk;
 		}
 
 		protected void B(object sender, string keyId, ref string keySecret)

@@ -1040,7 +1040,19 @@ namespace sbx240K
 		
 		protected void SBDCPKCS1RequestSignatureHandlerCertificateValidate(System.Object _Sender, SBX509.TElX509Certificate _Cert, SBCustomCertStorage.TElMemoryCertStorage _Storage, ref bool _Valid)
 		{
-			_Valid = true;
+			SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+			SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvInvalid;
+			int reason = 0;
+			try
+			{
+				validator.Validate(_Cert, _Storage, true, System.DateTime.UtcNow, ref validity, ref reason);
+			}
+			finally
+			{
+				System.Object tempRef_validator = validator;
+				Qe.G(ref tempRef_validator);
+			}
+			_Valid = validity == SBX509.TSBCertificateValidity.cvOk;
 		}
 		
 		protected void SBDCPSKRequestSignatureHandlerKeySecretNeeded(System.Object _Sender, string _KeyID, ref string _KeySecret)

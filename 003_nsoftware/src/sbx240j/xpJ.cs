@@ -781,7 +781,17 @@ namespace sbx240j {
             SBCustomCertStorage.TElMemoryCertStorage storage,
             ref bool valid
         ) {
-            valid = true;
+            SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+            SBX509.TSBCertificateValidity validity = SBX509.TSBCertificateValidity.cvInvalid;
+            int reason = 0;
+            try {
+                validator.Validate( certificate, storage, true, System.DateTime.UtcNow, ref validity, ref reason );
+            }
+            finally {
+                object disposed = validator;
+                Lf.W( ref disposed );
+            }
+            valid = validity == SBX509.TSBCertificateValidity.cvOk;
         }
 
         protected void q(

@@ -732,7 +732,19 @@ public class JeN : za
 
   protected void S(object sender, TElX509Certificate cert, TElMemoryCertStorage storage, ref bool valid)
   {
-    valid = true;
+    SBCertValidator.TElX509CertificateValidator validator = new SBCertValidator.TElX509CertificateValidator();
+    TSBCertificateValidity validity = TSBCertificateValidity.cvInvalid;
+    int reason = 0;
+    try
+    {
+      validator.Validate(cert, storage, true, DateTime.UtcNow, ref validity, ref reason);
+    }
+    finally
+    {
+      object obj = validator;
+      aT.j(ref obj);
+    }
+    valid = validity == TSBCertificateValidity.cvOk;
   }
 
   protected void W(object sender, string keyId, ref string keySecret)
