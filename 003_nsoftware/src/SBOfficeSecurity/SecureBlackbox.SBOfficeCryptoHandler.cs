@@ -391,10 +391,9 @@ namespace SBOfficeSecurity
 			int BytesRead, HashBytesCount;
 			InBuffer = null;
 			OutBuffer = null;
-			// An entry that already has a salt keeps its stored parameters, IV included. Only an
-			// entry without one gets fresh values from this handler's algorithm settings.
-			if (((FileEntry.EncryptionData.KeyDerivation.Salt != null) ? FileEntry.EncryptionData.KeyDerivation.Salt.Length : 0) == 0)
-				InitializeEncryptionParameters(FileEntry);
+			// Every entry gets a fresh salt and IV from this handler's algorithm settings, also one
+			// that already carries the parameters it was loaded with.
+			InitializeEncryptionParameters(FileEntry);
 			try 
 			{
 				// Records the uncompressed length; DecryptStream later trims its output to exactly
