@@ -383,8 +383,6 @@ namespace SBPIVKey
                     }
                 }
                 SBUtils.__Global.SetLength(ref Resp, 0);
-                if (!VerificationStatus)
-                    return 0x8010006A; // SCARD_W_SECURITY_VIOLATION
          
                 return Result;
             }
