@@ -76,6 +76,21 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void LitleDescriptionIsSentAsText() {
+      // Litle's request is built, then sent to a closed local port.
+      var echeck = new Echeck();
+      var core = Engine(echeck, "http://127.0.0.1:1/", "1250");
+      echeck.Gateway = (EcheckGateways)63;
+      echeck.GatewayURL = "http://127.0.0.1:1/";
+      ((StringHelper)core).m("MerchantCode=M-1");
+      echeck.TransactionDesc = "Fish & <b>Chips</b>";
+      Assert.Throws<GatewayException>(() => core.IC());
+      var xml = new System.Xml.XmlDocument();
+      xml.LoadXml(Encoding.GetEncoding(28591).GetString(core.Dg()));
+      Assert.NotNull(xml.SelectSingleNode("//@reportGroup[.='Fish & <b>Chips</b>']"));
+    }
+
+    [Fact]
     public void DeclineAndRefusedRequests() {
       using (var gw = new StandInCheckGateway()) {
         var echeck = new Echeck();

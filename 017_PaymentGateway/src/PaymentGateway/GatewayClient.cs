@@ -3260,7 +3260,7 @@ namespace PaymentGateway {
             }
             if ( N( FieldValue( 28 ) ) > 0 ) {
                 request.h( " reportGroup=\"" );
-                request.h( FieldValue( 28 ) );
+                request.AppendEscaped( FieldValue( 28 ) );
                 request.h( "\"" );
             }
             if ( N( FieldValue( 13 ) ) > 0 ) {

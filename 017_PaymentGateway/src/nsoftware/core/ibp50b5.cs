@@ -4407,7 +4407,7 @@ namespace nsoftware.core
             if (transactionDesc.Length > 0)
             {
                 request.a(" reportGroup=\"");
-                request.a(transactionDesc);
+                request.a(System.Security.SecurityElement.Escape(transactionDesc));
                 request.a("\"");
             }
             if (at() != 4)
