@@ -73,6 +73,23 @@ namespace PaymentGateway.Tests {
     }
 
     [Fact]
+    public void LitleSubscriptionDescIsSentAsText() {
+      // Litle's subscription request is built, then sent to a closed local port.
+      var rb = new Recurringbilling();
+      var core = Engine(rb, "http://127.0.0.1:1/", "1000");
+      rb.Gateway = RecurringbillingGateways.rbgwLitle;
+      rb.GatewayURL = "http://127.0.0.1:1/";
+      ((StringHelper)core).m("MerchantCode=M-1");
+      ((StringHelper)core).m("LitleTransactionType=1");
+      rb.SubscriptionDesc = "Fish & <b>Chips</b>";
+      rb.InvoiceNumber = "1001";
+      Assert.Throws<GatewayException>(() => core.CreateSubscription());
+      var xml = new XmlDocument();
+      xml.LoadXml(Encoding.GetEncoding(28591).GetString(core.Dg()));
+      Assert.NotNull(xml.SelectSingleNode("//@reportGroup[.='Fish & <b>Chips</b>']"));
+    }
+
+    [Fact]
     public void ErrorReplyAndRefusedRequests() {
       using (var gw = new StandInSubscriptionGateway()) {
         var rb = new Recurringbilling();

@@ -78,7 +78,7 @@ namespace PaymentGateway {
                     }
                     if (this.N(this.GetFieldValue(58)) > 0) {
                         request.h(" reportGroup=\"");
-                        request.h(this.GetFieldValue(58));
+                        request.AppendEscaped(this.GetFieldValue(58));
                         request.h("\"");
                     }
                     if (this.N(this.GetFieldValue(24)) > 0) {
