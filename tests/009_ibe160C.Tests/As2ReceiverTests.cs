@@ -45,17 +45,31 @@ public class As2ReceiverTests {
         return engine;
     }
 
-    [Fact]
-    public void SignedMessageGetsASignedReceiptTheSenderVerifies() {
+    private static As2SenderEngine ReceiptSender(X509Certificate2 receiver, X509Certificate2 receiptSigner) {
         X509Certificate2 partner = SelfSigned("PartnerA");
-        As2ReceiverEngine engine = Receive(partner, partner, SelfSigned("PartnerB"));
+        As2ReceiverEngine engine = Receive(partner, partner, receiver);
         Assert.Equal("ISA*00*...~", Encoding.ASCII.GetString(engine.GetEDIData().K()));
         engine.CreateMDNReceipt("", "", "");
         var sender = new As2SenderEngine(null, new object());
+        if (receiptSigner != null) sender.SetReceiptSignerCert(new CertificateObject(receiptSigner.RawData));
         sender.SetMDNReceipt(new Ilx(engine.GetMDNReceipt().A(), engine.GetMDNReceipt().w()));
         sender.SetOriginalContentMIC(Convert.ToBase64String(SHA1.Create().ComputeHash(Part)) + ", sha1");
+        return sender;
+    }
+
+    [Fact]
+    public void SignedMessageGetsASignedReceiptTheSenderVerifies() {
+        X509Certificate2 receiver = SelfSigned("PartnerB");
+        As2SenderEngine sender = ReceiptSender(receiver, receiver);
         sender.VerifyReceipt();
         Assert.Equal("CN=PartnerB", sender.GetReceiptSignerCert().pT());
+    }
+
+    [Fact]
+    public void ReceiptSignedByAnUnconfiguredCertificateIsNotTrusted() {
+        As2SenderEngine sender = ReceiptSender(SelfSigned("PartnerB"), null);
+        var error = Assert.ThrowsAny<EdiEngineException>(() => sender.VerifyReceipt());
+        Assert.Equal(532, error.U());
     }
 
     [Fact]

@@ -1256,7 +1256,7 @@ namespace ibe160C {
                     }
                     verifier.ha(certs);
                     verifier.o(cpq.A(), new MemoryInputStream(cpq.w()));
-                    skip = !(M == null && rolloverReceiptSignerCert == null && verifier.w() == null) || acceptAnySignerCert;
+                    skip = !(M == null && rolloverReceiptSignerCert == null && (certs.j() <= 0 || verifier.w() == null)) || acceptAnySignerCert;
                     if (!skip) {
                         message = "Signature could be verified using the certificate included in the response, but authenticity could not be established.";
                         error = new EdiEngineException(532, message);
