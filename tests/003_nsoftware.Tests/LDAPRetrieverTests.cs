@@ -203,6 +203,14 @@ public class LDAPRetrieverTests
         filter.AddCondition(TSBLDAPSLogicalOperator.loAnd, "c", TSBLDAPSEquality.leEqual, "3");
         Assert.Equal("(&(|(&(a=1))(b=2))(c=3))", filter.ToString());
     }
+
+    [Fact]
+    public void SearchFilterEscapesSpecialCharactersInValue()
+    {
+        var filter = new TElLDAPSSearchFilter(TSBLDAPSLogicalOperator.loAnd, "cn", TSBLDAPSEquality.leEqual, "a*b(c)\\d");
+        filter.AddCondition(TSBLDAPSLogicalOperator.loAnd, "sn", TSBLDAPSEquality.leAny);
+        Assert.Equal("(&(cn=a\\2ab\\28c\\29\\5cd)(sn=*))", filter.ToString());
+    }
 }
 
 static class LdapTestBytes

@@ -187,6 +187,9 @@ namespace SBLDAPSClient
 				FLastOperator = LogicalOperator;
 			}
 			
+			// The value is escaped as RFC 4515 asks, so its special characters stay part of the value.
+			Value = Value?.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
+			
 			switch (Equality)
 			{
 				case TSBLDAPSEquality.leEqual:
