@@ -48,6 +48,19 @@ public class TLSClientTests
         Assert.IsType<SBSocketClient.EElSocketClientError>(err.InnerException);
     }
 
+    // Certificates set as blocked reach the engine's blocked storage, not the known certificates used for chain building.
+    [Fact]
+    public void BlockedCertificatesReachTheBlockedStorage()
+    {
+        var engine = new Core.TlsClient(new TLSClient(), new object());
+        var blocked = new Core.CertificateList2();
+        blocked.Add(TLSServerTests.ServerCertificate());
+        engine.BlockedCertificates = blocked;
+        engine.CopyStoresToNative();
+        Assert.Equal(1, engine.FNativeBlockedCertificates.Count);
+        Assert.Equal(0, engine.FNativeKnownCertificates.Count);
+    }
+
     // A clone of the component's TLS settings keeps the extensions and the insecure-mode flag (the DTLS default sets it),
     // so the clone still accepts the mode the original does.
     [Fact]

@@ -747,29 +747,11 @@ namespace Core {
 		}
 
 		public CertificateList2 GetBlockedCertificates() {
-			CertificateList2 a = ActiveKnownStore;
-			return a;
-		}
-
-		public void SetBlockedCertificates(CertificateList2 a) {
-			if (a != ActiveKnownStore) {
-				if (StreamUtils.IsNotNull(a)) {
-					KnownStore.CopyFrom((ObjectCollection) a);
-					ActiveKnownStore = KnownStore;
-				}
-				else {
-					KnownStore.Clear();
-					ActiveKnownStore = null;
-				}
-			}
-		}
-
-		public CertificateList2 GetKnownCertificates() {
 			CertificateList2 a = ActiveBlockedStore;
 			return a;
 		}
 
-		public void SetKnownCertificates(CertificateList2 a) {
+		public void SetBlockedCertificates(CertificateList2 a) {
 			if (a != ActiveBlockedStore) {
 				if (StreamUtils.IsNotNull(a)) {
 					BlockedStore.CopyFrom((ObjectCollection) a);
@@ -778,6 +760,24 @@ namespace Core {
 				else {
 					BlockedStore.Clear();
 					ActiveBlockedStore = null;
+				}
+			}
+		}
+
+		public CertificateList2 GetKnownCertificates() {
+			CertificateList2 a = ActiveKnownStore;
+			return a;
+		}
+
+		public void SetKnownCertificates(CertificateList2 a) {
+			if (a != ActiveKnownStore) {
+				if (StreamUtils.IsNotNull(a)) {
+					KnownStore.CopyFrom((ObjectCollection) a);
+					ActiveKnownStore = KnownStore;
+				}
+				else {
+					KnownStore.Clear();
+					ActiveKnownStore = null;
 				}
 			}
 		}

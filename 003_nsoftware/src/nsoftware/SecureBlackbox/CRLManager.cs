@@ -492,7 +492,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
   public CertificateList BlockedCertificates {
     get {
       try {
-        Core.CertificateList2 retVal = obj.GetKnownCertificates();
+        Core.CertificateList2 retVal = obj.GetBlockedCertificates();
         // A new wrapper is built on every get, around the core list. The false and 0 arguments are
         // passed to the wrapper constructor unchanged. A null core list yields null.
         return null != retVal ? new CertificateList(retVal, false, 0) : null;
@@ -504,7 +504,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
       try {
         // Assigning null passes null to the core. Otherwise the wrapper's underlying core list is
         // handed over, not a copy made here.
-        obj.SetKnownCertificates((null != value) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+        obj.SetBlockedCertificates((null != value) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
       } catch (Core.SecureBlackboxErrorBase e) {
         throw new SecureBlackboxException(e);
       }
@@ -683,7 +683,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
   public CertificateList KnownCertificates {
     get {
       try {
-        Core.CertificateList2 retVal = obj.GetBlockedCertificates();
+        Core.CertificateList2 retVal = obj.GetKnownCertificates();
         return null != retVal ? new CertificateList(retVal, false, 0) : null;
       } catch (Core.SecureBlackboxErrorBase e) {
         throw new SecureBlackboxException(e);
@@ -691,7 +691,7 @@ public class CRLManager : IDisposable, Core.ITlsServerEvents, Core.ISupercoreEve
     }
     set {
       try {
-        obj.SetBlockedCertificates((null != value) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+        obj.SetKnownCertificates((null != value) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
       } catch (Core.SecureBlackboxErrorBase e) {
         throw new SecureBlackboxException(e);
       }

@@ -462,7 +462,7 @@ namespace nsoftware.SecureBlackbox {
     public CertificateList BlockedCertificates {
       get {
         try {
-          CertificateList2 certs = obj.GetKnownCertificates();
+          CertificateList2 certs = obj.GetBlockedCertificates();
           return (certs != null) ? new CertificateList(certs, false, 0) : null;
         }
         catch (SecureBlackboxErrorBase ex)
@@ -472,7 +472,7 @@ namespace nsoftware.SecureBlackbox {
       }
       set {
         try {
-          obj.SetKnownCertificates((value != null) ? (CertificateList2)value.GetUnderlyingObject() : null);
+          obj.SetBlockedCertificates((value != null) ? (CertificateList2)value.GetUnderlyingObject() : null);
         }
         catch (SecureBlackboxErrorBase ex)
         {
@@ -531,7 +531,7 @@ namespace nsoftware.SecureBlackbox {
     public CertificateList KnownCertificates {
       get {
         try {
-          CertificateList2 certs = obj.GetBlockedCertificates();
+          CertificateList2 certs = obj.GetKnownCertificates();
           return (certs != null) ? new CertificateList(certs, false, 0) : null;
         }
         catch (SecureBlackboxErrorBase ex)
@@ -541,7 +541,7 @@ namespace nsoftware.SecureBlackbox {
       }
       set {
         try {
-          obj.SetBlockedCertificates((value != null) ? (CertificateList2)value.GetUnderlyingObject() : null);
+          obj.SetKnownCertificates((value != null) ? (CertificateList2)value.GetUnderlyingObject() : null);
         }
         catch (SecureBlackboxErrorBase ex)
         {

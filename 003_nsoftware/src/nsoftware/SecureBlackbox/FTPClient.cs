@@ -809,7 +809,7 @@ private void MyDispose() {
 		public CertificateList BlockedCertificates {
 			get {
 				try {
-					Core.CertificateList2 val = obj.GetKnownCertificates();
+					Core.CertificateList2 val = obj.GetBlockedCertificates();
 					// A new wrapper is created on every get. Keep one reference rather than
 					// re-reading the property in loops.
 					return (val == null) ? null : new CertificateList(val, false, 0);
@@ -821,7 +821,7 @@ private void MyDispose() {
 			}
 			set {
 				try {
-					obj.SetKnownCertificates((value == null) ? (Core.CertificateList2)null : (Core.CertificateList2)value.GetUnderlyingObject());
+					obj.SetBlockedCertificates((value == null) ? (Core.CertificateList2)null : (Core.CertificateList2)value.GetUnderlyingObject());
 				}
 				catch (Core.SecureBlackboxException2 e) {
 					throw new SecureBlackboxException(e);
@@ -928,7 +928,7 @@ private void MyDispose() {
 		public CertificateList KnownCertificates {
 			get {
 				try {
-					Core.CertificateList2 val = obj.GetBlockedCertificates();
+					Core.CertificateList2 val = obj.GetKnownCertificates();
 					return (val == null) ? null : new CertificateList(val, false, 0);
 				} catch(Core.SecureBlackboxException2 e) {
 					throw new SecureBlackboxException(e);
@@ -936,7 +936,7 @@ private void MyDispose() {
 			}
 			set {
 				try {
-					obj.SetBlockedCertificates((value == null) ? (Core.CertificateList2)null : (Core.CertificateList2)value.GetUnderlyingObject());
+					obj.SetKnownCertificates((value == null) ? (Core.CertificateList2)null : (Core.CertificateList2)value.GetUnderlyingObject());
 				}
 				catch (Core.SecureBlackboxException2 e) {
 					throw new SecureBlackboxException(e);

@@ -741,7 +741,7 @@ namespace nsoftware.SecureBlackbox
             {
                 try
                 {
-                    Core.CertificateList2 list = core.GetKnownCertificates();
+                    Core.CertificateList2 list = core.GetBlockedCertificates();
                     // The arguments false and 0 differ from the server chain and response headers,
                     // which pass true. That flag is the only difference between those wrappers.
                     return list != null ? new CertificateList(list, false, 0) : null;
@@ -757,7 +757,7 @@ namespace nsoftware.SecureBlackbox
                 {
                     // Setting null passes null to the core. A non-null list passes its underlying
                     // object, so later changes to that list object are seen by the core.
-                    core.SetKnownCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+                    core.SetBlockedCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
                 }
                 catch (Core.SecureBlackboxException2 e)
                 {
@@ -835,7 +835,7 @@ namespace nsoftware.SecureBlackbox
             {
                 try
                 {
-                    Core.CertificateList2 list = core.GetBlockedCertificates();
+                    Core.CertificateList2 list = core.GetKnownCertificates();
                     return list != null ? new CertificateList(list, false, 0) : null;
                 }
                 catch (Core.SecureBlackboxException2 e)
@@ -847,7 +847,7 @@ namespace nsoftware.SecureBlackbox
             {
                 try
                 {
-                    core.SetBlockedCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+                    core.SetKnownCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
                 }
                 catch (Core.SecureBlackboxException2 e)
                 {

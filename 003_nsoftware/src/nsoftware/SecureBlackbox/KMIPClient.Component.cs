@@ -1586,7 +1586,7 @@ namespace nsoftware.SecureBlackbox {
 		public CertificateList BlockedCertificates {
 			get {
 				try {
-					CertificateList2 rval = obj.GetKnownCertificates();
+					CertificateList2 rval = obj.GetBlockedCertificates();
 					// Wrapped with false as the second argument. Objects and TLSServerChain pass
 					// true instead.
 					return rval != null ? new CertificateList(rval, false, 0) : null;
@@ -1597,7 +1597,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			set {
 				try {
-					obj.SetKnownCertificates(value != null ? (CertificateList2) value.GetUnderlyingObject() : null);
+					obj.SetBlockedCertificates(value != null ? (CertificateList2) value.GetUnderlyingObject() : null);
 				}
 				catch (SecureBlackboxErrorBase _e) {
 					throw new SecureBlackboxException(_e);
@@ -1725,7 +1725,7 @@ namespace nsoftware.SecureBlackbox {
 		public CertificateList KnownCertificates {
 			get {
 				try {
-					CertificateList2 rval = obj.GetBlockedCertificates();
+					CertificateList2 rval = obj.GetKnownCertificates();
 					return rval != null ? new CertificateList(rval, false, 0) : null;
 				}
 				catch (SecureBlackboxErrorBase _e) {
@@ -1734,7 +1734,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			set {
 				try {
-					obj.SetBlockedCertificates(value != null ? (CertificateList2) value.GetUnderlyingObject() : null);
+					obj.SetKnownCertificates(value != null ? (CertificateList2) value.GetUnderlyingObject() : null);
 				}
 				catch (SecureBlackboxErrorBase _e) {
 					throw new SecureBlackboxException(_e);

@@ -562,7 +562,7 @@ namespace nsoftware.SecureBlackbox {
 			get {
 				try {
 					Core.CertificateList2 retVal;
-					retVal = obj.GetKnownCertificates();
+					retVal = obj.GetBlockedCertificates();
 					// Each read wraps the core list in a new CertificateList. Callers should
 					// therefore not compare references between reads, and a null core list gives
 					// null.
@@ -575,7 +575,7 @@ namespace nsoftware.SecureBlackbox {
 				try {
 					// Assigning null passes null to the core. Otherwise the wrapper's underlying
 					// core list is handed over, not a copy made here.
-					obj.SetKnownCertificates((value!=null)? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+					obj.SetBlockedCertificates((value!=null)? (Core.CertificateList2)value.GetUnderlyingObject() : null);
 				} catch(Core.SecureBlackboxErrorBase ex) {
 					throw new SecureBlackboxException(ex);
 				}
@@ -670,7 +670,7 @@ namespace nsoftware.SecureBlackbox {
 			get {
 				try {
 					Core.CertificateList2 retVal;
-					retVal = obj.GetBlockedCertificates();
+					retVal = obj.GetKnownCertificates();
 					return (retVal!=null)? new CertificateList(retVal, false, 0) : null;
 				} catch(Core.SecureBlackboxErrorBase ex) {
 					throw new SecureBlackboxException(ex);
@@ -678,7 +678,7 @@ namespace nsoftware.SecureBlackbox {
 			}
 			set {
 				try {
-					obj.SetBlockedCertificates((value!=null)? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+					obj.SetKnownCertificates((value!=null)? (Core.CertificateList2)value.GetUnderlyingObject() : null);
 				} catch(Core.SecureBlackboxErrorBase ex) {
 					throw new SecureBlackboxException(ex);
 				}

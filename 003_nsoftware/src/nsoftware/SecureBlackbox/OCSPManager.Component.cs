@@ -525,7 +525,7 @@ namespace nsoftware.SecureBlackbox
 				{
 					// Every get builds a new wrapper around the inner list. A null inner list
 					// gives null, not an empty list.
-					CertificateList2 list = obj.GetKnownCertificates();
+					CertificateList2 list = obj.GetBlockedCertificates();
 					return list == null ? null : new CertificateList(list, false, 0);;
 				}
 				catch (SecureBlackboxErrorBase ex)
@@ -542,7 +542,7 @@ namespace nsoftware.SecureBlackbox
 				{
 					// Null clears the inner list. Otherwise the wrapper's underlying object is
 					// passed on, not a copy made here.
-					obj.SetKnownCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
+					obj.SetBlockedCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
 				}
 				catch (SecureBlackboxErrorBase ex)
 				{
@@ -740,7 +740,7 @@ namespace nsoftware.SecureBlackbox
 			{
 				try
 				{
-					CertificateList2 list = obj.GetBlockedCertificates();
+					CertificateList2 list = obj.GetKnownCertificates();
 					return list == null ? null : new CertificateList(list, false, 0);;
 				}
 				catch (SecureBlackboxErrorBase ex)
@@ -752,7 +752,7 @@ namespace nsoftware.SecureBlackbox
 			{
 				try
 				{
-					obj.SetBlockedCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
+					obj.SetKnownCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
 				}
 				catch (SecureBlackboxErrorBase ex)
 				{

@@ -697,7 +697,7 @@ private static object GetHttpContext () {
     public CertificateList BlockedCertificates { 
       get {
         try {
-          Core.CertificateList2 val = this.obj.GetKnownCertificates();
+          Core.CertificateList2 val = this.obj.GetBlockedCertificates();
           // A null core list maps to a null property value rather than an empty list.
           return (val != null) ? new CertificateList(val, false, 0) : null;
         }
@@ -709,7 +709,7 @@ private static object GetHttpContext () {
         try {
           // Assigning null passes null to the session; otherwise the wrapper's underlying core
           // list is handed over.
-          this.obj.SetKnownCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+          this.obj.SetBlockedCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
         }
         catch (Core.SecureBlackboxErrorBase _ex) {
           throw new SecureBlackboxException(_ex);
@@ -775,7 +775,7 @@ private static object GetHttpContext () {
     public CertificateList KnownCertificates { 
       get {
         try {
-          Core.CertificateList2 val = this.obj.GetBlockedCertificates();
+          Core.CertificateList2 val = this.obj.GetKnownCertificates();
           return (val != null) ? new CertificateList(val, false, 0) : null;
         }
         catch (Core.SecureBlackboxErrorBase _ex) {
@@ -784,7 +784,7 @@ private static object GetHttpContext () {
       }
       set {
         try {
-          this.obj.SetBlockedCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+          this.obj.SetKnownCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
         }
         catch (Core.SecureBlackboxErrorBase _ex) {
           throw new SecureBlackboxException(_ex);

@@ -634,8 +634,8 @@ namespace nsoftware.SecureBlackbox {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     public CertificateList BlockedCertificates {
-      get { try { Core.CertificateList2 ret5609 = obj.GetKnownCertificates(); return ret5609 != null ? new CertificateList(ret5609, false, 0) : null; } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
-      set { try { obj.SetKnownCertificates(value != null ? (Core.CertificateList2) value.GetUnderlyingObject() : null); } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
+      get { try { Core.CertificateList2 ret5609 = obj.GetBlockedCertificates(); return ret5609 != null ? new CertificateList(ret5609, false, 0) : null; } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
+      set { try { obj.SetBlockedCertificates(value != null ? (Core.CertificateList2) value.GetUnderlyingObject() : null); } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
     }
 
 
@@ -677,8 +677,8 @@ namespace nsoftware.SecureBlackbox {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     public CertificateList KnownCertificates {
-      get { try { Core.CertificateList2 ret5609 = obj.GetBlockedCertificates(); return ret5609 != null ? new CertificateList(ret5609, false, 0) : null; } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
-      set { try { obj.SetBlockedCertificates(value != null ? (Core.CertificateList2) value.GetUnderlyingObject() : null); } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
+      get { try { Core.CertificateList2 ret5609 = obj.GetKnownCertificates(); return ret5609 != null ? new CertificateList(ret5609, false, 0) : null; } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
+      set { try { obj.SetKnownCertificates(value != null ? (Core.CertificateList2) value.GetUnderlyingObject() : null); } catch (Core.SecureBlackboxErrorBase ex) { throw new SecureBlackboxException(ex); } }
     }
 
 

@@ -875,7 +875,7 @@ public class SOAPClient
 			{
 				try
 				{
-					Core.CertificateList2 val = obj.GetKnownCertificates();
+					Core.CertificateList2 val = obj.GetBlockedCertificates();
 					// A null from the core is returned as null rather than as an empty list. The
 					// false and 0 arguments are passed the same way here as in the other editable
 					// lists.
@@ -893,7 +893,7 @@ public class SOAPClient
 			{
 				try
 				{
-					obj.SetKnownCertificates(((value != null) ? ((Core.CertificateList2)(value.GetUnderlyingObject() )) : null ));
+					obj.SetBlockedCertificates(((value != null) ? ((Core.CertificateList2)(value.GetUnderlyingObject() )) : null ));
 				}
 				catch (Core.SecureBlackboxErrorBase ex)
 				{
@@ -964,7 +964,7 @@ public class SOAPClient
 			{
 				try
 				{
-					Core.CertificateList2 val = obj.GetBlockedCertificates();
+					Core.CertificateList2 val = obj.GetKnownCertificates();
 					return val != null ? new CertificateList(val, false, 0) : null;
 				}
 				catch (Core.SecureBlackboxErrorBase ex)
@@ -976,7 +976,7 @@ public class SOAPClient
 			{
 				try
 				{
-					obj.SetBlockedCertificates(((value != null) ? ((Core.CertificateList2)( value.GetUnderlyingObject() )) : null ));
+					obj.SetKnownCertificates(((value != null) ? ((Core.CertificateList2)( value.GetUnderlyingObject() )) : null ));
 				}
 				catch (Core.SecureBlackboxErrorBase ex)
 				{

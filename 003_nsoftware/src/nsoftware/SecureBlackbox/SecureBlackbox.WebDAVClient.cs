@@ -1725,7 +1725,7 @@ Charset = obj.GetName();
 				try {
 					// A null value set here clears the list in the inner component; a null from it
 					// is returned as null.
-					Core.CertificateList2 list = obj.GetBlockedCertificates();
+					Core.CertificateList2 list = obj.GetKnownCertificates();
 					return list != null ? new CertificateList(list, false, 0) : null;
 				} catch (Core.SecureBlackboxException2 ex) {
 					// Unlike most members, these list properties throw the general
@@ -1735,7 +1735,7 @@ Charset = obj.GetName();
 			}
 			set {
 				try {
-					obj.SetBlockedCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+					obj.SetKnownCertificates(value != null ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
 				} catch (Core.SecureBlackboxException2 ex) {
 					throw new SecureBlackboxException(ex);
 				}

@@ -505,7 +505,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 	public CertificateList BlockedCertificates {
 		get {
 			try {
-				Core.CertificateList2 certificates = obj.GetKnownCertificates();
+				Core.CertificateList2 certificates = obj.GetBlockedCertificates();
 				// Each get wraps the core list in a new object. A null core list gives null, not
 				// an empty list.
 				return (certificates != null) ? new CertificateList(certificates, false, 0) : null;
@@ -518,7 +518,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 		set {
 			try {
 				// Assigning null passes null straight to the core, with no empty list substituted.
-				obj.SetKnownCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+				obj.SetBlockedCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
 			} catch (Core.SecureBlackboxException2 e) {
 				throw new SecureBlackboxException(e);
 			}
@@ -593,7 +593,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 	public CertificateList KnownCertificates {
 		get {
 			try {
-				Core.CertificateList2 certificates = obj.GetBlockedCertificates();
+				Core.CertificateList2 certificates = obj.GetKnownCertificates();
 				return (certificates != null) ? new CertificateList(certificates, false, 0) : null;
 			} catch (Core.SecureBlackboxException2 e) {
 				throw new SecureBlackboxException(e);
@@ -602,7 +602,7 @@ public class TLSClient : Core.ITlsEvents2, Core.ISupercoreEvents, IDisposable {
 		}
 		set {
 			try {
-				obj.SetBlockedCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
+				obj.SetKnownCertificates((value != null) ? (Core.CertificateList2)value.GetUnderlyingObject() : null);
 			} catch (Core.SecureBlackboxException2 e) {
 				throw new SecureBlackboxException(e);
 			}

@@ -632,7 +632,7 @@ namespace nsoftware.SecureBlackbox {
     public CertificateList BlockedCertificates {
       get {
         try {
-          CertificateList2 _ret = obj.GetKnownCertificates();
+          CertificateList2 _ret = obj.GetBlockedCertificates();
           if (_ret == null) return null;
           return new CertificateList(_ret, false/*cloned*/, 0);
         }
@@ -642,7 +642,7 @@ namespace nsoftware.SecureBlackbox {
       }
       set {
         try { 
-          obj.SetKnownCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
+          obj.SetBlockedCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
         }
         catch (SecureBlackboxErrorBase _ex) {
           throw new SecureBlackboxException(_ex);
@@ -710,7 +710,7 @@ namespace nsoftware.SecureBlackbox {
     public CertificateList KnownCertificates {
       get {
         try {
-          CertificateList2 _ret = obj.GetBlockedCertificates();
+          CertificateList2 _ret = obj.GetKnownCertificates();
           if (_ret == null) return null;
           return new CertificateList(_ret, false/*cloned*/, 0);
         }
@@ -720,7 +720,7 @@ namespace nsoftware.SecureBlackbox {
       }
       set {
         try { 
-          obj.SetBlockedCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
+          obj.SetKnownCertificates(value == null ? null : (CertificateList2)value.GetUnderlyingObject());
         }
         catch (SecureBlackboxErrorBase _ex) {
           throw new SecureBlackboxException(_ex);
