@@ -211,6 +211,12 @@ public class LDAPRetrieverTests
         filter.AddCondition(TSBLDAPSLogicalOperator.loAnd, "sn", TSBLDAPSEquality.leAny);
         Assert.Equal("(&(cn=a\\2ab\\28c\\29\\5cd)(sn=*))", filter.ToString());
     }
+
+    [Fact]
+    public void SearchFilterWithOneConditionHasNoOperator()
+    {
+        Assert.Equal("(cn=x)", new TElLDAPSSearchFilter(TSBLDAPSLogicalOperator.loAnd, "cn", TSBLDAPSEquality.leEqual, "x").ToString());
+    }
 }
 
 static class LdapTestBytes

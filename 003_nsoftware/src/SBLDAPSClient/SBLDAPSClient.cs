@@ -158,7 +158,7 @@ namespace SBLDAPSClient
 				{
 					// With one condition, the two-character operator prefix is dropped, so
 					// "(&(cn=x)" becomes "(cn=x)".
-					Result = SBStrUtils.__Global.StringSubstring(FFilter, 3, ((FFilter != null) ? FFilter.Length : 0) - 2);
+					Result = SBStrUtils.__Global.StringSubstring(FFilter, 2, ((FFilter != null) ? FFilter.Length : 0) - 2);
 				}
 				else
 				{
