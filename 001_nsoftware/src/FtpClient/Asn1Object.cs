@@ -114,6 +114,7 @@ namespace FtpClient
 				if (!this.IsIndefinite && this.ContentLength == 0)
 				{
 					this.IsComplete = true;
+					this.endOffset = offset;
 					return offset;
 				}
 				if (this.CheckTag)

@@ -414,15 +414,14 @@ namespace FtpClient
 			{
 				if (data.Length > offset + 1 && (this.ReadByte(data, offset) == 0 && this.ReadByte(data, offset + 1) == 0))
 				{
-					this.IsComplete = true;
-					offset += 2;
+					offset = this.FinishDecoding(data, offset);
 				}
 			}
 			else
 			{
 				if (this.consumedLength >= this.ContentLength)
 				{
-					this.IsComplete = true;
+					offset = this.FinishDecoding(data, offset);
 				}
 			}
 			return offset;
