@@ -19,12 +19,12 @@ namespace Records
         }
 
         /// <summary>
-        /// trustedIntermediateCerts
+        /// trustedCACerts
         /// </summary>
         public void SetRootFilePath(string value)
         {
-            trustedIntermediateCerts = value;
-            intermediateCertificates = null;
+            trustedCaCerts = value;
+            caCertificates = null;
         }
 
         /// <summary>
@@ -41,12 +41,12 @@ namespace Records
         }
 
         /// <summary>
-        /// trustedCACerts
+        /// trustedIntermediateCerts
         /// </summary>
         public void SetIntermediateFilePath(string value)
         {
-            trustedCaCerts = value;
-            caCertificates = null;
+            trustedIntermediateCerts = value;
+            intermediateCertificates = null;
         }
 
         /// <summary>
