@@ -80,4 +80,19 @@ public class As4clientTests {
         Assert.Equal(1214, error.U());
         peer.Wait();
     }
+
+    // The message parser is reset and reused for each incoming message: a role on one message's Security header
+    // must not decide where the next message's Security header and header payload are looked for.
+    [Fact]
+    public void AReusedMessageParserForgetsTheLastSecurityRole() {
+        var parser = new IEK(null, new object());
+        foreach (string role in new[] { " soapenv:role=\"other\"", "" }) {
+            parser.pt();
+            parser.fq("Content-Type: application/soap+xml\r\n\r\n");
+            parser.fB(new MemoryInputStream(Encoding.UTF8.GetBytes("<soapenv:Envelope xmlns:soapenv=\"http://www.w3.org/2003/05/soap-envelope\"><soapenv:Header>"
+                + "<wsse:Security xmlns:wsse=\"urn:wsse\"" + role + "/><eb3:Messaging xmlns:eb3=\"urn:eb\"/></soapenv:Header><soapenv:Body/></soapenv:Envelope>")));
+            parser.pY();
+            Assert.Contains("Messaging", parser.pW());
+        }
+    }
 }

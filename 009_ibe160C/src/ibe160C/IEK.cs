@@ -587,6 +587,7 @@ namespace ibe160C {
                             ? "actor" : "role");
                 this.securityPath.C();
                 this.usernameTokenPath.C();
+                this.actor.C();
                 if ((this.role.Length > 0)) {
                     string rolePath = ("/Envelope/Header/Security[@" + (roleAttribute + ("=\"" + (this.role + "\"]"))));
                     if ((this.parser.QY((rolePath + "/UsernameToken")) == true)) {
