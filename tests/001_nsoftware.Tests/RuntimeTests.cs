@@ -31,4 +31,10 @@ public class RuntimeTests {
 		Assert.Same(cause, ex.InnerException);
 		Assert.Equal("HTTP", ex.Source);
 	}
+
+	[Fact]
+	public void RemainingLengthOfStreamThatCannotSeekIsZero() {
+		var stream = new System.IO.Compression.DeflateStream(new MemoryStream(), System.IO.Compression.CompressionMode.Decompress);
+		Assert.Equal(0L, TlsHandshake.NetworkHelpers.GetRemainingLength(Common.StreamAdapter.Wrap(stream)));
+	}
 }

@@ -592,7 +592,7 @@ namespace KerberosClient {
 			// written to the first slot as an out value.
 			if (o != null && o.Length != 0) {
 				template = "Certificate Request:\n    Data:\n        Version: {0} (0x{1})\n        Subject: {2}\n        Subject Public Key Info:\n            Public Key Algorithm: {3}\n                Public-Key: ({4} bit)\n" + FormatPublicKeyDump(request.RequestInfo.SubjectPublicKeyInfo, "                ", AesBlockSize, "\n") + "        Attributes:\n" + FormatRequestedExtensions("        ", extensions) + FormatUnknownExtensions("        ", request.RequestInfo.Attributes) + "    Signature Algorithm: {5}\n" + FormatHexDump(request.Signature.Value, "         ", ":", false, AesBlockSize, "\n");
-				o[0] = template.Replace("{0}", "" + request.RequestInfo.Version.Number).Replace("{1}", TextUtil.ToHexString(request.RequestInfo.Version.Number)).Replace("{2}", certificate.GetSubject()).Replace("{3}", certificate.GetKeyAlgorithm() + " (" + request.RequestInfo.SubjectPublicKeyInfo.Algorithm.AlgorithmOid.Oid + ")").Replace("{4}", "" + GetPublicKeyBitLength(request.RequestInfo.SubjectPublicKeyInfo)).Replace("{5}", certificate.GetPublicKeyText() + " (" + request.SignatureAlgorithm.AlgorithmOid.Oid + ")");
+				o[0] = template.Replace("{0}", "" + request.RequestInfo.Version.Number).Replace("{1}", TextUtil.ToHexString(request.RequestInfo.Version.Number)).Replace("{2}", certificate.GetSubject()).Replace("{3}", certificate.GetKeyAlgorithm() + " (" + request.RequestInfo.SubjectPublicKeyInfo.Algorithm.AlgorithmOid.Oid + ")").Replace("{4}", "" + GetPublicKeyBitLength(request.RequestInfo.SubjectPublicKeyInfo)).Replace("{5}", certificate.GetSignatureAlgorithm() + " (" + request.SignatureAlgorithm.AlgorithmOid.Oid + ")");
 			}
 			return certificate;
 		}

@@ -17,7 +17,7 @@ internal partial class CertificateHelper {
 		// The algorithm names tested below are the ones produced by OidToAlgorithmName and
 		// OidToName. A name added there also needs a branch here, or certificates using it are
 		// rejected as unrecognized.
-		string algorithm = cert.GetPublicKeyText().Trim();
+		string algorithm = cert.GetSignatureAlgorithm().Trim();
 		bool ok = true;
 		if (TextUtil.EqualsIgnoreCase(algorithm, "sha1RSA")) {
 			ok = MatchesSignatureAlgorithm(supported, "sha1", "rsa");

@@ -129,7 +129,7 @@ namespace KerberosClient
 
     internal string EncodeHeaderCharset(string text, string headerName, int maxLen)
     {
-      return FoldHeader(text, headerName, maxLen, (language==null) ? "" : language);
+      return FoldHeader(headerName, text, maxLen, (language==null) ? "" : language);
     }
 
     private static int AppendFolded(ByteBuffer b, byte[] data, int len, int maxLen)

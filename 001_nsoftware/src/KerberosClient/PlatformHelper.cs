@@ -332,8 +332,8 @@ namespace KerberosClient
     }
 
     /// <summary>
-    /// This tries the stream's position first, then the source's own count. Only IOException is
-    /// caught, and 0 is returned when both fail.
+    /// This tries the stream's position first, then the source's own count. IOException and
+    /// NotSupportedException (a stream that cannot seek) are caught, and 0 is returned when both fail.
     /// </summary>
     public static long GetRemainingLength(DataSource s)
     {
@@ -342,10 +342,12 @@ namespace KerberosClient
         return st.Length - st.Position;
       }
       catch(IOException) { }
+      catch(NotSupportedException) { }
       try {
         return s._3cf();
       }
       catch(IOException) { }
+      catch(NotSupportedException) { }
       return 0;
     }
 

@@ -476,8 +476,9 @@ namespace TlsHandshake
 
         static public long GetRemainingLength(Common.StreamAdapter adapter)
         {
-            // Length minus Position is tried first. If that throws IOException, Available() is
-            // used, and 0 is returned when both fail.
+            // Length minus Position is tried first. If that throws IOException or
+            // NotSupportedException (a stream that cannot seek), Available() is used, and 0 is
+            // returned when both fail.
             try
             {
                 var stream = adapter.baseStream;
@@ -486,12 +487,18 @@ namespace TlsHandshake
             catch (System.IO.IOException)
             {
             }
+            catch (System.NotSupportedException)
+            {
+            }
 
             try
             {
                 return adapter.Available();
             }
             catch (System.IO.IOException)
+            {
+            }
+            catch (System.NotSupportedException)
             {
             }
 
