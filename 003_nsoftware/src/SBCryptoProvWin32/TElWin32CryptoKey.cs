@@ -2099,7 +2099,16 @@ namespace SBCryptoProvWin32
 
 		public override TElCustomCryptoKey ClonePublic(TElCPParameters Params = null)
 		{
-			TElCustomCryptoKey Temp = Clone(Params);
+			// The public copy keeps no private part: ClearSecret drops its key handle and private
+			// blob, and the private scalar, secret flags and PINs go with them.
+			TElWin32CryptoKey Temp = (TElWin32CryptoKey)Clone(Params);
+			Temp.ClearSecret();
+			SetLength(ref Temp.FECD, 0);
+			Temp.FECSecretKey = false;
+			Temp.FImportedPrivateKey = false;
+			Temp.FGeneratedPrivateKey = false;
+			SetLength(ref Temp.FKeyExchangePIN, 0);
+			SetLength(ref Temp.FSignaturePIN, 0);
 			return Temp;
 		}
 

@@ -1148,6 +1148,8 @@ namespace SBECIESCrypto
 			TElSymmetricCryptoFactory Factory;
 			
 			TElSymmetricKeyMaterial Material;
+
+			SBECCommon.TElECDomainParameters DomainParams;
 			
 			byte[] K = null, ActualKey = null, ActualKey1 = null, ActualKey2 = null, ActualIV = null, Mes = null, Cnt = null, Tmp = null;
 
@@ -1292,6 +1294,32 @@ namespace SBECIESCrypto
 						SBUtils.__Global.SetLength(ref ActualKey2, CntLen);
 						SBBufferUtils.__Global.SBMove(FPubKey, 1 + CntLen, ActualKey2, 0, CntLen);
 						
+						// The sender's point must lie on the recipient's curve and in its subgroup:
+						// a point off it, multiplied by the private key, gives bits of that key away.
+						DomainParams = new SBECCommon.TElECDomainParameters();
+						try
+						{
+							DomainParams.FieldType = FKeyMaterial.FieldType;
+							DomainParams.P = FKeyMaterial.P;
+							DomainParams.M = FKeyMaterial.M;
+							DomainParams.K1 = FKeyMaterial.K1;
+							DomainParams.K2 = FKeyMaterial.K2;
+							DomainParams.K3 = FKeyMaterial.K3;
+							DomainParams.A = FKeyMaterial.A;
+							DomainParams.B = FKeyMaterial.B;
+							DomainParams.N = FKeyMaterial.N;
+							DomainParams.H = FKeyMaterial.H;
+							DomainParams.X = FKeyMaterial.X;
+							DomainParams.Y = FKeyMaterial.Y;
+							if (!SBECCommon.__Global.ValidateKey(DomainParams, null, ActualKey1, ActualKey2)) throw new SBECIESCrypto.EElECIESCryptoError(ErrorInvalidKey, "Invalid public key");
+						}
+						finally
+						{
+							object __tmpDomainParams = DomainParams;
+							SBUtils.__Global.FreeAndNil(ref __tmpDomainParams);
+							DomainParams = (SBECCommon.TElECDomainParameters)__tmpDomainParams;
+						}
+
 						// Uses the recipient's private key with the sender's ephemeral point. The
 						// IV rule, KDF split order and cipher mode mirror InitializeEncryption, or
 						// the keys differ.

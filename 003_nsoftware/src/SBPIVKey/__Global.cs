@@ -547,11 +547,12 @@ namespace SBPIVKey
             {
                 byte[] Resp = null;
 
-                string PinCode = "11111111111111111111111111111111";
-                string FixedData = "22222222222222222222222222222222";
+                // The caller's inbuf follows the 04 marker, and the three lengths before it grow with
+                // its size (64 bytes give 50, 4E and 4C).
+                byte l = (byte)(inbuf != null ? inbuf.Length : 0);
 
                 // General Authenticate (87)
-                uint Result = SBSCWin.__Global.SCTransmit(hCard, "\x00" + "\x87" + "\x27" + "\x04" + "\x50" + "|" + "N" + "\x81" + "L" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x04" + PinCode + FixedData + "\x82" + "\x00" + "\x00", ref Resp);
+                uint Result = SBSCWin.__Global.SCTransmit(hCard, "\x00" + "\x87" + "\x27" + "\x04" + (char)(l + 16) + "|" + (char)(l + 14) + "\x81" + (char)(l + 12) + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x00" + "\x04" + SBUtils.__Global.StringOfBytes(inbuf) + "\x82" + "\x00" + "\x00", ref Resp);
 
                 outbuf = Resp;
 

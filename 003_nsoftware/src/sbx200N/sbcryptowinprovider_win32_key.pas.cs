@@ -1859,7 +1859,19 @@ namespace sbx200N {
             return result;
         }
         [System.Security.SecuritySafeCritical]
-        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null) => Clone(parameters);
+        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null) {
+            // The public copy keeps no private part: ClearSecret drops its key handle and secret
+            // blob, and the private scalar, secret flags and PINs go with them.
+            Win32CryptoKey copy = (Win32CryptoKey)Clone(parameters);
+            copy.ClearSecret();
+            SBUtils.__Global.SetLength(ref copy.ecD, 0);
+            copy.ecSecretSet = false;
+            copy.secretImported = false;
+            copy.secretGenerated = false;
+            SBUtils.__Global.SetLength(ref copy.keyExchangePin, 0);
+            SBUtils.__Global.SetLength(ref copy.signaturePin, 0);
+            return copy;
+        }
         [System.Security.SecuritySafeCritical]
         public override void ClearPublic() => Reset();
         /// <summary>

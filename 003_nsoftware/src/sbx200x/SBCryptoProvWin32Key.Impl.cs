@@ -2039,7 +2039,17 @@ namespace sbx200x
 
 		public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null)
 		{
-			return Clone(parameters);
+			// The public copy keeps no private part: ClearSecret drops its key handle and private
+			// blob, and the private scalar, secret flags and PINs go with them.
+			Win32CryptoKey clone = (Win32CryptoKey)Clone(parameters);
+			clone.ClearSecret();
+			SBUtils.__Global.SetLength(ref clone.FEcD, 0);
+			clone.FEcPrivateSet = false;
+			clone.FSecretImported = false;
+			clone.FSecretGenerated = false;
+			SBUtils.__Global.SetLength(ref clone.FKeyExchangePin, 0);
+			SBUtils.__Global.SetLength(ref clone.FSignaturePin, 0);
+			return clone;
 		}
 
 		public override void ClearPublic()

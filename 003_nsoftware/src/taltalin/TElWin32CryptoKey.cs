@@ -1628,7 +1628,20 @@ namespace taltalin
         }
 
         [System.Security.SecuritySafeCritical]
-        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null) => Clone(parameters);
+        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null)
+        {
+            // The public copy keeps no private part: ClearSecret drops its key handle and secret
+            // bytes, and the private scalar, secret flags and PINs go with them.
+            TElWin32CryptoKey copy = (TElWin32CryptoKey)Clone(parameters);
+            copy.ClearSecret();
+            Utils.SetLength(ref copy.FECD, 0);
+            copy.FECSecretSet = false;
+            copy.FSecretImported = false;
+            copy.FSecretGenerated = false;
+            Utils.SetLength(ref copy.FKeyExchangePIN, 0);
+            Utils.SetLength(ref copy.FSignaturePIN, 0);
+            return copy;
+        }
 
         [System.Security.SecuritySafeCritical]
         public override void ClearPublic() => Reset();

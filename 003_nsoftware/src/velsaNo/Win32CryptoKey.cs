@@ -1878,7 +1878,20 @@ namespace velsaNo
         }
 
         [SecuritySafeCritical]
-        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null) => Clone(parameters);
+        public override SBCryptoProv.TElCustomCryptoKey ClonePublic(SBCryptoProv.TElCPParameters parameters = null)
+        {
+            // The public copy keeps no private part: ClearSecret drops its key handle and private
+            // bytes, and the private scalar, secret flags and PINs go with them.
+            Win32CryptoKey clone = (Win32CryptoKey)Clone(parameters);
+            clone.ClearSecret();
+            SBUtils.__Global.SetLength(ref clone.ecD, 0);
+            clone.ecPrivateKeySet = false;
+            clone.secretImported = false;
+            clone.secretKeyPresent = false;
+            SBUtils.__Global.SetLength(ref clone.keyExchangePin, 0);
+            SBUtils.__Global.SetLength(ref clone.signaturePin, 0);
+            return clone;
+        }
 
         /// <summary>
         /// Clearing the public part resets the whole key.
