@@ -80,4 +80,19 @@ public class AsyncSysLogTests {
 			Assert.Equal(new[] { "1/5 app: disk ok True" }, sink.Got);
 		} finally { await r.SetActiveAsync(false); }
 	}
+
+	// A received RFC-3164 message leaves the configured outgoing Version as it was.
+	[Fact]
+	public async Task ReceiveKeepsConfiguredVersion() {
+		Sink sink = new Sink();
+		SyslogClient r = new SyslogClient(sink, null);
+		await r.ConfigAsync("Version=1");
+		r.SetLocalHost("127.0.0.1"); r.SetLocalPort(0);
+		await r.SetActiveAsync(true);
+		try {
+			using (UdpClient raw = new UdpClient("127.0.0.1", r.GetLocalPort())) { byte[] m = Encoding.ASCII.GetBytes("<13>Oct 11 22:14:15 host app: ok"); raw.Send(m, m.Length); }
+			Assert.True(await sink.Arrived.WaitAsync(5000));
+			Assert.Equal("1", await r.ConfigAsync("Version"));
+		} finally { await r.SetActiveAsync(false); }
+	}
 }

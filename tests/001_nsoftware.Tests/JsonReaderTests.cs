@@ -29,4 +29,11 @@ public class JsonReaderTests {
 		json.SetRelaxed(false);
 		Assert.Throws<NativeException>(() => json.Parse("[1,2,]"));
 	}
+
+	[Fact]
+	public void JwkImportTakesX448Curve() {
+		KeyStore key = new KeyStore();
+		KeyCodec.ImportJwk(key, "{\"kty\":\"OKP\",\"crv\":\"X448\",\"x\":\"AQID\"}");
+		Assert.True(key.EdDsaKey.IsX448());
+	}
 }

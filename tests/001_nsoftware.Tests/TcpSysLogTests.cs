@@ -70,4 +70,20 @@ public class TcpSysLogTests {
       Assert.Equal(new[] { "1/5 disk ok True", "0/0  False" }, got);
     } finally { w.SetActive(false); r.SetActive(false); }
   }
+
+  // A received RFC-3164 message leaves the configured outgoing Version as it was.
+  [Fact]
+  public void SysLogReceiveKeepsConfiguredVersion() {
+    SysLog receiver = Component<SysLog>((c, s) => new SyslogClient(c, s));
+    SyslogClient r = Engine<SyslogClient>(receiver);
+    AutoResetEvent arrived = new AutoResetEvent(false);
+    receiver.OnPacketIn += (o, a) => arrived.Set();
+    r.Config("Version=1");
+    r.SetLocalHost("127.0.0.1"); r.SetLocalPort(0); r.SetActive(true);
+    try {
+      using (UdpClient raw = new UdpClient("127.0.0.1", r.GetLocalPort())) { byte[] m = Encoding.ASCII.GetBytes("<13>Oct 11 22:14:15 host app: ok"); raw.Send(m, m.Length); }
+      Assert.True(arrived.WaitOne(5000));
+      Assert.Equal("1", r.Config("Version"));
+    } finally { r.SetActive(false); }
+  }
 }

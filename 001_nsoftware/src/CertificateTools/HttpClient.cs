@@ -39,7 +39,7 @@ namespace CertificateTools {
     public void _gxC(bool value) { SetBuildDom(value); }
     public void _nfE(bool value) { SetRelaxed(value); }
     public void _Tib(string json) { Parse(json); }
-    public bool _eXf(string path) { return HasXPath(path); }
+    public bool _eXf(string path) { return TryXPath(path); } // the JWK import reads the selected kty next
     public void _uLG(string path) { SetXPath(path); }
     public string _Mxi() { return GetText(); }
     // The OData engine's names: a validating parse is a strict one; the node the selection rests on.

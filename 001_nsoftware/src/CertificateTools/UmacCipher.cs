@@ -47,11 +47,11 @@ namespace CertificateTools {
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv) {
-			return new UmacBlockDecryptor(key, iv, ModeValue, PaddingValue, _innerKeyBits, _roundCount, FeedbackSizeValue);
+			return new UmacBlockEncryptor(key, iv, ModeValue, PaddingValue, _innerKeyBits, _roundCount, FeedbackSizeValue);
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) {
-			return new UmacBlockEncryptor(key, iv, ModeValue, PaddingValue, _innerKeyBits, _roundCount, FeedbackSizeValue);
+			return new UmacBlockDecryptor(key, iv, ModeValue, PaddingValue, _innerKeyBits, _roundCount, FeedbackSizeValue);
 		}
 	}
 

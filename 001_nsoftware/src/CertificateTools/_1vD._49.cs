@@ -407,7 +407,7 @@ namespace CertificateTools
             if ("Ed25519".Equals(value)) store.EdDsaKey._FdD = 3;
             else if ("Ed448".Equals(value)) store.EdDsaKey._FdD = 4;
             else if ("X25519".Equals(value)) store.EdDsaKey._FdD = 5;
-            else if ("X448".Equals(value)) store.EdDsaKey._FdD = 5;
+            else if ("X448".Equals(value)) store.EdDsaKey._FdD = 6;
             else throw new NativeException(271, "Unsupported 'crv' value.");
           }
           else if ("x".Equals(name)) store.EdDsaKey._iVf = StringUtil._sMd(value);

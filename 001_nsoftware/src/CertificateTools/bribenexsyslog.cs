@@ -427,14 +427,16 @@ namespace CertificateTools {
 		}
 		public override void OnDataIn(byte[] data, string sourceAddress, int sourcePort) {
 			string text = GetEncoding().GetString(data);
+			// The received message's format; the configured outgoing version stays as set.
+			int recvVersion;
 			if (data.Length > 5 && ((data[2] == '>' && data[3] == '1') || (data[3] == '>' && data[4] == '1') || (data[4] == '>' && data[5] == '1'))) {
-				version = 1;
+				recvVersion = 1;
 			}
 			else {
-				version = 0;
+				recvVersion = 0;
 			}
 			// See if the message is RFC-3164 or RFC-5424 type.
-			if (version == 1) {
+			if (recvVersion == 1) {
 				string[] fields = text.Split(new char[] { ' ' },7);
 				if (fields.Length < 7) {
 					RaisePacketIn(0, 0, "", "", "", false, data, sourceAddress, sourcePort);

@@ -421,7 +421,7 @@ namespace TlsHandshake
 					if ("Ed25519".Equals(value)) key._VyD._buI = 3;
 					else if ("Ed448".Equals(value)) key._VyD._buI = 4;
 					else if ("X25519".Equals(value)) key._VyD._buI = 5;
-					else if ("X448".Equals(value)) key._VyD._buI = 5;
+					else if ("X448".Equals(value)) key._VyD._buI = 6;
 					else throw new MailException(271, "Unsupported 'crv' value.");
 				}
 				else if ("x".Equals(name)) key._VyD._diF = StringUtil._Ere(value);

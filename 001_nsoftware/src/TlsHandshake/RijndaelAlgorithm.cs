@@ -30,12 +30,12 @@ namespace TlsHandshake
 
 		public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv)
 		{
-			return new RijndaelDecryptor(key, iv, ModeValue, PaddingValue, BlockSizeValue/8, FeedbackSizeValue);
+			return new RijndaelEncryptor(key, iv, ModeValue, PaddingValue, BlockSizeValue/8, FeedbackSizeValue);
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv)
 		{
-			return new RijndaelEncryptor(key, iv, ModeValue, PaddingValue, BlockSizeValue/8, FeedbackSizeValue);
+			return new RijndaelDecryptor(key, iv, ModeValue, PaddingValue, BlockSizeValue/8, FeedbackSizeValue);
 		}
 	}
 }

@@ -495,18 +495,18 @@ namespace TlsHandshake {
 
       // must be >=6 because of encoding scheme
       // if message type is not specified it means it's RFC 3164
+      // The received message's format; the configured Version for sending stays as set.
+      int recvVersion;
       if (buf.Length > 5 && ((buf[2] == '>' && buf[3] == '1') || (buf[3] == '>' && buf[4] == '1') || (buf[4] == '>' && buf[5] == '1'))) {
         // A PRI of one to three digits puts its closing '>' at index 2, 3 or 4, and a '1' right
-        // after it marks the newer format; the length check keeps index 5 in range. This
-        // overwrites the configured Version, so a later send uses the format of the last received
-        // packet.
-        m_version = StateConnecting;
+        // after it marks the newer format; the length check keeps index 5 in range.
+        recvVersion = StateConnecting;
       } else {
-        m_version = StateIdle;
+        recvVersion = StateIdle;
       }
 
       // RFC 5424
-      if (m_version == StateConnecting) {
+      if (recvVersion == StateConnecting) {
         // At most seven fields, so the last one keeps structured data and message text with their
         // spaces. A header with fewer than seven fields is published as non-conforming.
         String[] strDataRec = message.Split(new char[] { ' ' }, 7);

@@ -441,12 +441,13 @@ namespace ipw240P {
 
         public override void Bv(byte[] data, string sourceAddress, int sourcePort) {
             string text = euT.JX(data, xts.g());
+            int recvVersion; // the received message's format; the configured version stays as set
             if ((data.Length > 5 && (data[2] == '>' && data[3] == '1' || data[3] == '>' && data[4] == '1' || data[4] == '>' && data[5] == '1'))) {
-                version = 1;
+                recvVersion = 1;
             } else {
-                version = 0;
+                recvVersion = 0;
             }
-            if (version == 1) {
+            if (recvVersion == 1) {
                 string[] parts = text.Split(new char[] { ' ' }, 7);
                 if (parts.Length < 7) {
                     O(0, 0, "", "", "", false, data, sourceAddress, sourcePort);

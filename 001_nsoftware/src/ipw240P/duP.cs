@@ -488,13 +488,14 @@ namespace ipw240P {
 			isVersion1 = false;
 		}
 
+		int recvVersion; // the received message's format; the configured version stays as set
 		if (isVersion1) {
-			this.version = 1;
+			recvVersion = 1;
 		} else {
-			this.version = 0;
+			recvVersion = 0;
 		}
 
-		if (this.version == 1) {
+		if (recvVersion == 1) {
 			string[] parts = text.Split(new char[] { ' ' }, 7);
 			if (parts.Length < 7) {
 				this.n(0, 0, "", "", "", false, packet, remoteHost, remotePort);

@@ -459,13 +459,14 @@ namespace ipw240T
             } else {
                 hasVersionMarker = false;
             }
+            int recvVersion; // the received message's format; the configured version stays as set
             if (hasVersionMarker) {
-                version = 1;
+                recvVersion = 1;
             } else {
-                version = 0;
+                recvVersion = 0;
             }
 
-            if (version == 1) {
+            if (recvVersion == 1) {
                 string[] pieces = s.Split(new[] { ' ' }, 7);
                 if (pieces.Length < 7) {
                     d(0, 0, "", "", "", false, data, remoteHost, remotePort);
