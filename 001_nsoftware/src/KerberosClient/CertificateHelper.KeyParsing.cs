@@ -688,7 +688,7 @@ namespace KerberosClient
 						}
 						else if ("X448".Equals(s))
 						{
-							e.EdData.Curve = 5;
+							e.EdData.Curve = 6;
 						}
 						else
 						{
