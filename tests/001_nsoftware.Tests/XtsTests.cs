@@ -16,4 +16,11 @@ public class XtsTests {
 		dec.SetWinImplementation(false);
 		Assert.Equal(plain, dec.TransformFinalBlock(cipher, 0, cipher.Length));
 	}
+
+	[Fact]
+	public void IdeaEncryptorMatchesPublishedVector() {
+		byte[] key = { 0, 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 6, 0, 7, 0, 8 }, plain = { 0, 0, 0, 1, 0, 2, 0, 3 };
+		var enc = new IdeaCipher().CreateEncryptor(key, new byte[8]);
+		Assert.Equal("11FBED2B01986DE5", BitConverter.ToString(enc.TransformFinalBlock(plain, 0, 8)).Replace("-", ""));
+	}
 }

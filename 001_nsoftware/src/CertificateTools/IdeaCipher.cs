@@ -27,15 +27,16 @@ namespace CertificateTools
 		///</summary>
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
 			// Mode, padding and feedback size are passed by value, so later changes do not affect
-			// transforms already created.
-			return new IdeaEncryptor(rgbKey, rgbIV, ModeValue, PaddingValue, FeedbackSizeValue);
+			// transforms already created. IdeaDecryptor is the encrypting transform (encryptor base,
+			// forward key schedule); IdeaEncryptor is the decrypting one.
+			return new IdeaDecryptor(rgbKey, rgbIV, ModeValue, PaddingValue, FeedbackSizeValue);
 		}
 		
 		///<summary>
 		///Derived from SymmetricAlgorithm base class. 
 		///</summary>
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
-			return new IdeaDecryptor(rgbKey, rgbIV, ModeValue, PaddingValue, FeedbackSizeValue);
+			return new IdeaEncryptor(rgbKey, rgbIV, ModeValue, PaddingValue, FeedbackSizeValue);
 		}
 
 		///<summary>

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 namespace CertificateTools
 {
 	/// <summary>
-	/// Implementation of IDEA algorithm (decryption).
+	/// Implementation of IDEA algorithm (encryption), despite its name; IdeaCipher.CreateEncryptor returns it.
 	/// </summary>
 	internal class IdeaDecryptor : CngEncryptorBase
 	{

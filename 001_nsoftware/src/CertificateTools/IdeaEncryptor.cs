@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 namespace CertificateTools
 {
 	/// <summary>
-	/// Implementation of IDEA algorithm (encryption).
+	/// Implementation of IDEA algorithm (decryption), despite its name; IdeaCipher.CreateDecryptor returns it.
 	/// </summary>
 	internal class IdeaEncryptor : CngDecryptorBase
 	{
