@@ -46,7 +46,8 @@ namespace CertificateTools
 
       /// <summary>
       /// Returns a boxed DateTime on success and null on any failure. Unlike
-      /// ParseDateWithCandidates there is no retry with zone abbreviations.
+      /// ParseDateWithCandidates there is no retry with zone abbreviations and no daylight
+      /// adjustment.
       /// </summary>
       internal static object TryParseObject(string s_DateTime)
       {
@@ -324,8 +325,33 @@ namespace CertificateTools
                }
             }
 
-            // ParseExact has already turned a zoned time into local time by the rules of its own
-            // date, so no daylight shift follows; b_AdjustFromGmTtoLocalTime changes nothing.
+            // adjust time
+            if ((b_AdjustFromGmTtoLocalTime == true) && (ByteConstants.IsWindows() == true))
+            {
+               // Runs only on Windows. Shifts by one hour when the parsed value and the current
+               // moment lie on different sides of local daylight time. Errors while checking leave
+               // the value unchanged.
+               try
+               {
+                  if (RegistryHelper.IsDaylightTimeDisabled() == false)
+                  {
+                     // adjust to local time
+                     TimeZoneInfo tz = TimeZoneInfo.Local;
+                     if ((tz.IsDaylightSavingTime(dt) == true) && (tz.IsDaylightSavingTime(DateTime.Now) == false))
+                     {
+                        dt = dt.AddHours(-1);
+                     }
+                     else if ((tz.IsDaylightSavingTime(dt) == false) && (tz.IsDaylightSavingTime(DateTime.Now) == true))
+                     {
+                        dt = dt.AddHours(1);
+                     }
+                  }
+               }
+               catch
+               {
+               }
+            }
+
             return dt;
          }
          catch (Exception)
@@ -587,7 +613,7 @@ namespace CertificateTools
       }
 
       /// <summary>
-      /// Goes through ParseDate, so zone abbreviations are mapped as there.
+      /// Goes through ParseDate, so the Windows daylight adjustment applies.
       /// </summary>
       public Asn1DateTime(string s_DateTime) : this(Asn1DateTime.ParseDate(s_DateTime))
       {

@@ -74,7 +74,7 @@ namespace TlsHandshake
 
 		/// <summary>
 		/// Returns a boxed DateTime, or null when the text is null or matches none of ParseFormats.
-		/// Unlike ParseWithFormats it does not map zone names.
+		/// Unlike ParseWithFormats it neither maps zone names nor adjusts for daylight saving.
 		/// </summary>
 		internal static object TryParseDate(string text)
 		{
@@ -306,8 +306,33 @@ namespace TlsHandshake
 					}
 					
 				}
-				// ParseExact has already turned a zoned time into local time by the rules of its
-				// own date, so no daylight shift follows; adjustDaylight changes nothing.
+				// Runs only on Windows, when
+				// RegistryHelper.IsDaylightTimeDisabled() is false. Exceptions here are swallowed
+				// and the unadjusted result is kept.
+				if (adjustDaylight && LicenseChecker.IsWindows())
+				{
+					try
+					{
+						if (!CertificateTools.RegistryHelper.IsDaylightTimeDisabled())
+						{
+							TimeZoneInfo local = TimeZoneInfo.Local;
+							// Shifts one hour when the parsed date and the current moment differ
+							// in daylight state: a summer date read in winter moves back, a winter
+							// date read in summer moves forward.
+							if (local.IsDaylightSavingTime(result) && !local.IsDaylightSavingTime(DateTime.Now))
+							{
+								result = result.AddHours(-1);
+							}
+							else if (!local.IsDaylightSavingTime(result) && local.IsDaylightSavingTime(DateTime.Now))
+							{
+								result = result.AddHours(1);
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
 				return result;
 			}
 			catch (Exception)

@@ -214,14 +214,14 @@ namespace ipw240P
         /// Given a string date that may be any one of the formats held in MailDate.DateFormats, return a DateTime object.
         /// </summary>
         /// <param name="text">The date string</param>
-        /// <param name="adjustDaylight">Kept for callers; ParseExact already gives local time, so nothing is shifted</param>
+        /// <param name="adjustDaylight">Whether to adjust the result for daylight saving time</param>
         internal static System.DateTime ParseDate(string text, bool adjustDaylight)
         {
             return ParseDate(text, DateFormats, adjustDaylight);
         }
 
         /// <summary>
-        /// Given some date string, a list of possible date formats, and a flag kept for callers (nothing is shifted for daylight saving time), attempt to parse the given date against the given formats until one works or all fail. Return the parsed DateTime object.
+        /// Given some date string, a list of possible date formats, and a flag for whether or not to adjust the given date for daylight saving time, attempt to parse the given date against the given formats until one works or all fail. Return the parsed DateTime object.
         /// </summary>
         internal static System.DateTime ParseDate(string text, string[] formats, bool adjustDaylight)
         {
@@ -353,8 +353,40 @@ namespace ipw240P
 
                 }
 
-                // ParseExact has already turned a zoned time into local time by the rules of its own
-                // date, so no daylight shift follows; adjustDaylight changes nothing.
+                // Now, we are going to check the timezone that we have, and see if we need to change 
+				// one of the zoned times to remain constant in respect to the timezone of the local machine
+                // We are doing this because we want the user to be doing all his time calculations in the local
+                // machine time.
+                if (adjustDaylight)
+                {
+                    if (euP.X())
+                    {
+                        try
+                        {
+                            if (!eer.g())
+                            {
+                                // Determine if we are in daylight savings time right now and shift
+                                // the parsed time by an hour if it differs.
+                                zone = System.TimeZone.CurrentTimeZone;
+                                if (zone.IsDaylightSavingTime(result) && !zone.IsDaylightSavingTime(System.DateTime.Now))
+                                {
+                                    result = result.AddHours(-1);
+                                }
+                                else
+                                    if (!zone.IsDaylightSavingTime(result) && zone.IsDaylightSavingTime(System.DateTime.Now))
+                                {
+                                    result = result.AddHours(1);
+                                }
+
+                            }
+                        }
+                        catch {}
+
+                        
+                    }
+
+                }
+
                 parsed = result;
             }
             catch (System.Exception)
