@@ -59,6 +59,7 @@ namespace KerberosClient {
 			Stop();
 			ResetSettings();
 			if (!TextUtil.IsNullOrEmpty(localHost)) SetLocalHost(localHost);
+			SetLocalPort(port);
 			SetAuthenticationRequired(true);
 			SetActive(true);
 			SetListening(true);

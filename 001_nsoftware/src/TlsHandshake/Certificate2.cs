@@ -984,7 +984,7 @@ namespace TlsHandshake
 			{
 				string method = (string) info[i];
 				AccessDescription description = (AccessDescription) info[i + 1];
-				if (method.Equals("1.3.6.1.5.5.7.48.1") && description.Location != null)
+				if (method.Equals("1.3.6.1.5.5.7.48.2") && description.Location != null)
 				{
 					if (description.Location.StartsWith("http://", StringComparison.Ordinal) || description.Location.StartsWith("https://", StringComparison.Ordinal))
 					{
@@ -1003,7 +1003,7 @@ namespace TlsHandshake
 			{
 				string method = (string) info[i];
 				AccessDescription description = (AccessDescription) info[i + 1];
-				if (method.Equals("1.3.6.1.5.5.7.48.2") && description.Location != null)
+				if (method.Equals("1.3.6.1.5.5.7.48.1") && description.Location != null)
 				{
 					if (description.Location.StartsWith("http://", StringComparison.Ordinal) || description.Location.StartsWith("https://", StringComparison.Ordinal))
 					{

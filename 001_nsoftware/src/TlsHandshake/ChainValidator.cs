@@ -483,7 +483,7 @@ namespace TlsHandshake {
                 return false;
             }
 
-            if (certificate.GetCaIssuerUrl().Length == 0) {
+            if (certificate.GetOcspUrl().Length == 0) {
                 if (required) {
                     throw new MailException(280, "OCSP check failed: OCSP is not supported by the certificate.");
                 }
@@ -507,14 +507,14 @@ namespace TlsHandshake {
                 return;
             }
 
-            string ocspUrl = certificate.GetCaIssuerUrl();
+            string ocspUrl = certificate.GetOcspUrl();
 
             if (ocspUrl.Length == 0) {
                 throw new MailException(280, "OCSP check failed: OCSP is not supported by the certificate.");
             }
 
             string issuerName = CertificateHelper.NormalizeDistinguishedName(certificate.GetIssuer());
-            string issuerUrl = certificate.GetOcspUrl();
+            string issuerUrl = certificate.GetCaIssuerUrl();
 
             if (issuer == null && issuerUrl.Length > 0) {
                 byte[] issuerData = await FetchAsync(certificate, issuer, OcspIssuerUrlType, issuerUrl, null, null).ConfigureAwait(false);
@@ -701,7 +701,7 @@ namespace TlsHandshake {
                 try {
                     Certificate2 certificate = chain[i];
                     Certificate2 issuer = i + 1 < chain.Count ? chain[i + 1] : null;
-                    bool hasOcsp = !StringUtil._Hch(certificate.GetCaIssuerUrl());
+                    bool hasOcsp = !StringUtil._Hch(certificate.GetOcspUrl());
                     bool hasCrl = (certificate.GetCrlHttpUrls().Count > 0);
 
                     if (_revocationMode == ChainStatusOne) {
