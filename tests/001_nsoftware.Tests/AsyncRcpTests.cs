@@ -76,4 +76,13 @@ public class AsyncRcpTests {
 		Assert.True(peer.Wait(10000));
 		Assert.StartsWith("0\0ann\0bob\0rcp -f nofile\0", peer.Result);
 	}
+
+	[Fact]
+	public async Task StdOutAndStdErrReturnTheirOwnStreams() {
+		ConsoleSession c = new ConsoleSession(null);
+		await c.SendPayloadAsync(Encoding.ASCII.GetBytes("\0out"), false); // main connection: status byte, then output
+		c.AppendToBuffer(Encoding.ASCII.GetBytes("err"), false);            // stderr connection
+		Assert.Equal("out", Encoding.ASCII.GetString(c.GetStdOutData()));
+		Assert.Equal("err", Encoding.ASCII.GetString(c.GetStdErrData()));
+	}
 }

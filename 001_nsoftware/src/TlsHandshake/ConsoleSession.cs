@@ -152,12 +152,12 @@ internal class ConsoleSession : TransferSession {
 
 
     public byte[] GetStdErrData() {
-      return mainBuffer.ToArray();
+      return sideBuffer.ToArray();
     }	// ConsoleSession.GetStdErrData
 
 
     public byte[] GetStdOutData() {
-      return sideBuffer.ToArray();
+      return mainBuffer.ToArray();
     }	// ConsoleSession.GetStdOutData
 
 

@@ -419,7 +419,7 @@ internal class NetworkConfigManager : ExpectSession
           if (!selectedAdapter.DhcpEnabled == true) {
               throw new MailException(202, "The selected adapter does not support DHCP.");
           }
-          selectedAdapter.RenewDhcp();
+          selectedAdapter.ReleaseDhcp();
           // Reloads the adapter list so addresses and lease data reflect the change.
           RefreshSelection();
       } catch (Exception error) { throw error; }
@@ -434,7 +434,7 @@ internal class NetworkConfigManager : ExpectSession
           if (!selectedAdapter.DhcpEnabled == true ) {
               throw new MailException(202, "This adapter does not support DHCP.");
           }
-          selectedAdapter.ReleaseDhcp();
+          selectedAdapter.RenewDhcp();
           RefreshSelection();
       } catch (Exception error) { throw error; }
     
