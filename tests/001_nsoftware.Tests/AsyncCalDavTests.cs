@@ -30,4 +30,14 @@ public class AsyncCalDavTests {
 			Assert.Equal(151, (await Assert.ThrowsAsync<MailException>(() => engine.GetEventA(peer.Url + "/missing.ics"))).GetErrorCode());
 		}
 	}
+
+	[Fact]
+	public async Task CreateCalendarEscapesNameAndDescription() {
+		using (var peer = new WebTestPeer((path, req) => WebTestPeer.Response("201 Created", "text/plain", ""))) {
+			CalDAVEngine engine = AsyncWebWiring.Wire(out CalDAV cal, (c, sync) => new CalDAVEngine(c, sync));
+			await engine.CreateCalendarA(peer.Url + "/cal/rd/", "R&D", "<team>");
+			Assert.Contains(">R&amp;D</", peer.LastRequest);
+			Assert.Contains(">&lt;team&gt;</", peer.LastRequest);
+		}
+	}
 }

@@ -867,13 +867,13 @@ internal class CalendarClient : DavClient {
 
 
       if(!CertificateTools.StringUtil._jEb(displayName)) {
-        WriteElement(body, davPrefix, "displayname", displayName);
+        WriteElement(body, davPrefix, "displayname", EscapeXml(displayName));
       }
 
       if(!CertificateTools.StringUtil._jEb(calendarDescription)) {
         // When no language is set, the description is tagged xml:lang="en".
         string langAttribute = "xml:lang=\"" + (language.Length == 0?"en":language) + "\"";
-        WriteElementFull(body, calDavPrefix, "calendar-description", calendarDescription, langAttribute);
+        WriteElementFull(body, calDavPrefix, "calendar-description", EscapeXml(calendarDescription), langAttribute);
       }
       
       // The time zone is sent as a complete VCALENDAR inside CDATA.

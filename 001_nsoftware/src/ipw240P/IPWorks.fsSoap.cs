@@ -501,7 +501,7 @@ namespace ipw240P {
       packet.i(methodName);
 
       if (methodUri.Length > 0) {
-        packet.i("");
+        packet.i(" xmlns");
 
         if (methodNamespacePrefix.Length > 0) {
           packet.i(":" + methodNamespacePrefix);

@@ -305,7 +305,7 @@ internal sealed class IS : TH
 				}
 				if (lineLength != 0)
 				{
-					break;
+					return;
 				}
 				receiveBuffer.e(0, 2);
 				await CompleteRequestAsync();

@@ -489,7 +489,7 @@ namespace ipw240P {
 
 		  	writer.R(methodName);
 			if (this.methodUri.Length > 0) {
-				writer.R("");
+				writer.R(" xmlns");
 				if (methodNamespacePrefix.Length > 0) {
 					writer.R(":" + methodNamespacePrefix);
 				}

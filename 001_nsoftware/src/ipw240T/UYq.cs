@@ -874,12 +874,12 @@ namespace ipw240T {
             request.F("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             request.F("\r\n<" + calDavPrefix + "mkcalendar" + base.w() + ">\r\n");
             request.F("<" + davPrefix + "set>\r\n<" + davPrefix + "prop>\r\n");
-            if (!XUq.WW(displayName)) J(request, davPrefix, "displayname", displayName);
+            if (!XUq.WW(displayName)) J(request, davPrefix, "displayname", EscapeXml(displayName));
             if (!XUq.WW(calendarDescription)) {
                String langAttribute = "xml:lang=\"" +
                      (language.Length == 0 ? "en" : language)
                      + "\"";
-               b(request, calDavPrefix, "calendar-description", calendarDescription, langAttribute);
+               b(request, calDavPrefix, "calendar-description", EscapeXml(calendarDescription), langAttribute);
             }
 
             if (timezone.p()) {

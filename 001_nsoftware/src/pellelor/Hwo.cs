@@ -434,7 +434,7 @@ namespace pellelor {
             }
             tc.C(methodName);
             if (methodUri.Length > 0) {
-                tc.C("");
+                tc.C(" xmlns");
                 if (methodNamespacePrefix.Length > 0) {
                     tc.C(":" + this.methodNamespacePrefix);
                 }

@@ -908,12 +908,12 @@ namespace zalveZo
       oVStr.M("<" +s +"set>\r\n<" +s +"prop>\r\n");
       
       if (!KQJ.Sl(vCalName))
-	l(oVStr, s, "displayname", vCalName);
+	l(oVStr, s, "displayname", EscapeXml(vCalName));
       
       if (!KQJ.Sl(vCalDesc))
 	{
 	  string attribs = "xml:lang=\"" +(this.descriptionLanguage.Length == 0 ? "en" : this.descriptionLanguage) + "\"";
-	  R(oVStr, c, "calendar-description", vCalDesc, attribs);
+	  R(oVStr, c, "calendar-description", EscapeXml(vCalDesc), attribs);
 	}
       
       if (timezone.J())
