@@ -283,6 +283,10 @@ internal sealed class IS : TH
 					receiveBuffer.e(0, 2);
 					parseState = 3;
 				}
+				else if (chunkRemaining == 0)
+				{
+					return;
+				}
 				else if (chunkRemaining <= receiveBuffer.DM())
 				{
 					X(receiveBuffer.Dj(), 0, chunkRemaining);
