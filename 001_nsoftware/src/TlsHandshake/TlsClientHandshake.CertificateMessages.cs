@@ -157,7 +157,7 @@ namespace TlsHandshake {
         await SendAlert(50, string.Concat("Cannot find a matching group id in HELLO_RETRY_REQUEST, the selected groupid is: ", groupId.ToString()));
       }
       Context.GroupId = groupId;
-      await SendFinishedMessage();
+      await SendClientHello();
     }
 
     private async System.Threading.Tasks.Task SendClientCertificate()

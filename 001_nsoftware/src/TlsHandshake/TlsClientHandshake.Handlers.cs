@@ -123,7 +123,7 @@ namespace TlsHandshake {
                 // connection stays up.
                 await SendAlertRecord(1, 100);
             } else {
-                await SendFinishedMessage();
+                await SendClientHello();
             }
         }
 

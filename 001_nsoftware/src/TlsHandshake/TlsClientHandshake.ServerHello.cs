@@ -229,7 +229,7 @@ namespace TlsHandshake {
                     _1F._tWc(messageHash);
                     _1F._eQC(transcript,prefixLength,transcript.Length-prefixLength);
 
-                    await SendFinishedMessage();
+                    await SendClientHello();
                 } else {
                     HandshakeState = _56b;
                 }
