@@ -22,4 +22,12 @@ public class AsyncRssTests {
 			Assert.Equal(151, (await Assert.ThrowsAsync<MailException>(() => engine.LoadFeedAsync(peer.Url + "/missing"))).GetErrorCode());
 		}
 	}
+
+	[Fact]
+	public async Task SetPropertyOnItemShowsInContent() {
+		AsyncRssEngine engine = AsyncWebWiring.Wire(out RSS rss, (c, sync) => new AsyncRssEngine(c, sync));
+		engine.SetContent(Feed);
+		await engine.SetPropertyAsync("item[1]/title", "Second");
+		Assert.Contains("<title>Second</title>", engine.GetContentText());
+	}
 }

@@ -465,8 +465,10 @@ namespace CertificateTools
             else
                 item.SetText(pValue);
 
-            // Any successful write forces a full rebuild on the next ToXmlString.
+            // Any successful write forces a rebuild on the next ToXmlString, and the owning item is
+            // marked dirty so it is written again rather than from its stored XML.
             modified = true;
+            FindElement(tn[0]).isDirty = true;
         }
         #region Serialization
 

@@ -17,12 +17,14 @@ namespace TlsHandshake {
             PaddingValue = PaddingMode.None;
         }
 
+        // Rc2Decryptor is the encrypting transform (encryptor base, forward key schedule);
+        // Rc2Encryptor is the decrypting one.
         public override ICryptoTransform CreateEncryptorCore(byte[] key, byte[] iv) {
-            return new Rc2Encryptor(key, iv, ModeValue, PaddingValue, FeedbackSizeValue);
+            return new Rc2Decryptor(key, iv, ModeValue, PaddingValue, FeedbackSizeValue);
         }
 
         public override ICryptoTransform CreateDecryptorCore(byte[] key, byte[] iv) {
-            return new Rc2Decryptor(key, iv, ModeValue, PaddingValue, FeedbackSizeValue);
+            return new Rc2Encryptor(key, iv, ModeValue, PaddingValue, FeedbackSizeValue);
         }
 
         public override void GenerateKey() {

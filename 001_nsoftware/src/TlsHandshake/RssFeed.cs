@@ -579,8 +579,10 @@ namespace TlsHandshake
 				element.SetElementValue(Value);
 			}
 
-			// Set for item paths too, since items reached here are not flagged dirty by this call.
+			// The owning item is marked dirty too, so it is written again rather than from its
+			// stored XML.
 			modified = true;
+			FindElement(parts[0]).IsDirty = true;
 		}
 
 

@@ -283,6 +283,7 @@ euI.V(itemElementRules, "enclosure", (Object)new MWL(2, 0));
 			element.k(value);
 		}
 		dirty = true;
+		parent.wiq = true;
 	}
 	public void i(String url) {
 		Sv(url);

@@ -311,6 +311,7 @@ namespace ipw240p {
 			}
 
 			modified = true;
+			parent.u = true;
 		}
 
 		public void Get(string url) {

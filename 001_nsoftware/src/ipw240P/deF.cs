@@ -362,6 +362,7 @@ namespace ipw240P
 				property.w(value);
 			}
 			feedChanged = true;
+			node.jhv = true;
 		}
 
 		public async Task u(string url)

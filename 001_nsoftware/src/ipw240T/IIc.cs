@@ -329,6 +329,7 @@ internal sealed class IIc : DR, IbL, IFY {
       element.C(value);
     }
     this.changed = true;
+    container.I = true;
   }
   public async Task F(string url){
     await this.kB(url);

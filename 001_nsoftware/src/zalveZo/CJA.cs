@@ -354,6 +354,7 @@ namespace zalveZo {
 			}
 			
 			modified = true;
+			element.x = true;
 		}
 		
 		public async Task D(string url) {
