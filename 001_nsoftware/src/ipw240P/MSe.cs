@@ -123,6 +123,9 @@ namespace ipw240P {
                     match = entry;
                 }
             }
+            if (match == null) {
+                return "";
+            }
             return MSd.o(match.Q);
         }
 

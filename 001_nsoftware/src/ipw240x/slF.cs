@@ -161,7 +161,7 @@ namespace ipw240x
 
         /// <summary>
         /// The last match in list order wins. "*" matches every certificate, and a byte-equal b
-        /// overrides a subject match. If nothing matches, f stays null and f.d throws.
+        /// overrides a subject match. If nothing matches, "" is returned.
         /// </summary>
         public override string bE(string sIssuer, byte[] b)
         {
@@ -176,6 +176,8 @@ namespace ipw240x
                 if (saE.r(b, this.f(ci.d)))
                     f = ci;
             }
+            if (f == null)
+                return "";
             return (string)slN.u(f.d);
         }
 
