@@ -52,11 +52,15 @@ public void SetTag(string value) {
 tag = value;
 }
 /// <summary>
-/// MemberwiseClone copies the valueBuffer reference, so a clone shares its buffer with the original
-/// and SetValue on either changes both.
+/// MemberwiseClone copies only the valueBuffer reference, so the clone is given its own buffer
+/// holding a copy of the value; SetValue on either changes only that field.
 /// </summary>
 public override object Clone() {
-return MemberwiseClone();
+EncodedField copy = (EncodedField)MemberwiseClone();
+copy.valueBuffer = new IEX();
+copy.valueBuffer.w("UTF-8");
+copy.valueBuffer.d(GetValueBytes(0, GetValueLength()), GetValueLength());
+return copy;
 }
 }
 }

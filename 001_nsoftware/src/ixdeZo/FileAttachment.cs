@@ -64,11 +64,15 @@ namespace ixdeZo {
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies only the field references, so a clone shares the same content
-		/// object, and SetValue on either copy changes the value both return.
+		/// MemberwiseClone copies only the field references, so the clone is given its own content
+		/// object holding a copy of the value; SetValue on either copy changes only that copy.
 		/// </summary>
 		public override object Clone() {
-			return this.MemberwiseClone();
+			FileAttachment copy = (FileAttachment)this.MemberwiseClone();
+			copy.content = new dxo();
+			copy.content.g("UTF-8");
+			copy.content.k(GetValue(0, GetLength()), GetLength());
+			return copy;
 		}
 	}
 }
