@@ -70,7 +70,7 @@ sealed class MSS : MIy
     {
         try
         {
-            buff.aj("").aj((string)nsNames[k]).aj("=\"").aj((string)nsValues[k]).aj("\"");
+            buff.aj(" xmlns:").aj((string)nsNames[k]).aj("=\"").aj((string)nsValues[k]).aj("\"");
         }
         catch (Exception)
         {
@@ -82,7 +82,7 @@ sealed class MSS : MIy
       MIu att = (MIu)xbw[k];
       try
       {
-        buff.aj(" ").aj(att.V()).aj("=\"").aj(att.q()).aj("\"");
+        buff.aj(" ").aj(string.IsNullOrEmpty(att.k()) ? "" : att.k() + ":").aj(att.V()).aj("=\"").aj(att.q()).aj("\"");
       }
       catch (euS est)
       {

@@ -80,7 +80,7 @@ namespace ipw240p
       {
         try
         {
-          result.So("").So(((string) (prefixes[i]))).So("=\"").So(((string)(namespaceUris[i]))).So("\"");
+          result.So(" xmlns:").So(((string) (prefixes[i]))).So("=\"").So(((string)(namespaceUris[i]))).So("\"");
         }
         catch (Exception)
         {
@@ -91,7 +91,7 @@ namespace ipw240p
         hCn attribute = ((hCn)(ogt[i]));
         try
         {
-          result.So(" ").So(attribute.l()).So("=\"").So(attribute.k()).So("\"");
+          result.So(" ").So(string.IsNullOrEmpty(attribute.y()) ? "" : attribute.y() + ":").So(attribute.l()).So("=\"").So(attribute.k()).So("\"");
         }
         catch (hua ex)
         {
