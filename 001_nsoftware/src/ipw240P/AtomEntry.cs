@@ -354,7 +354,7 @@ internal class AtomEntry : euQ {
 		output.i("\r\n" + indent + "<entry");
 		for (int i = 0; i < namespaces.Count; i++) {
 			MIr ns = (MIr)namespaces[i];
-			output.i("");
+			output.i(" xmlns");
 			if (!ns.X().Equals("xmlns")) {
 				output.i(":");
 				output.i(ns.X());

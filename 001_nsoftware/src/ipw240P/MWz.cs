@@ -422,7 +422,7 @@ euI.V(itemElementRules, "enclosure", (Object)new MWL(2, 0));
 		output.aj("<rss " + versionAttribute);
 		for(int i = 0; i < namespaces.Count; i++) {
 			MIr ns = J(i);
-			output.aj("");
+			output.aj(" xmlns");
 			if(ns.X().Length > 0) {
 				output.aj(":");
 				output.aj(ns.X());

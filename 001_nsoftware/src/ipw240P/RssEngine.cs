@@ -474,7 +474,7 @@ namespace ipw240p {
 			builder.GN("<rss " + versionAttribute);
 			for(int i = 0; i < namespaces.Count; i++) {
 				Jaa ns = this.GetNamespace(i);
-				builder.GN("");
+				builder.GN(" xmlns");
 				if(ns.A().Length > 0) {
 					builder.GN(":");
 					builder.GN(ns.A());

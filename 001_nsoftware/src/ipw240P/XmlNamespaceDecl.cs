@@ -58,7 +58,7 @@ namespace ipw240P {
 
 		public override string ToString() {
 			dSr builder = new dSr();
-			builder.CL("");
+			builder.CL("xmlns");
 			if (!prefix.Equals("xmlns")) {
 				builder.CL(":" + prefix);
 			}

@@ -52,7 +52,7 @@ namespace ipw240P
         }
         public override String ToString() {
             eaT builder = new eaT();
-            builder.aj("");
+            builder.aj("xmlns");
             if (!prefix.Equals("xmlns")) {
                 builder.aj(":" + prefix);
             }

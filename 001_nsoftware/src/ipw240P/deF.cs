@@ -614,7 +614,7 @@ namespace ipw240P
 			for (int index = 0; index < namespaces.Count; index++)
 			{
 				dFe ns = i(index);
-				builder.CL("");
+				builder.CL(" xmlns");
 				if (ns.X().Length > 0)
 				{
 					builder.CL(":");

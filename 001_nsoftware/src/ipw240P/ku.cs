@@ -355,7 +355,7 @@ namespace ipw240P {
       EnsureAtomNamespace();
       for (int i = 0; i < dpl.Count; i++) {
         dFe ns = (dFe)dpl[i];
-        writer.R("");
+        writer.R(" xmlns");
         if (!ns.X().Equals(U)) {
           writer.R(":");
           writer.R(ns.X());

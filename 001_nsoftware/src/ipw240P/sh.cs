@@ -510,7 +510,7 @@ internal sealed partial class sh : aV
 		for (int i = 0; i < this.efl.Count; i++)
 		{
 			hCw ns = (hCw) this.efl[i];
-			builder.c("");
+			builder.c(" xmlns");
 			if (!ns.g().Equals(sh.efk))
 			{
 				builder.c(":");

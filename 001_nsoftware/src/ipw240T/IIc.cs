@@ -513,7 +513,7 @@ internal sealed class IIc : DR, IbL, IFY {
     output.cf("<rss " + version);
     for (int i = 0; i < rssAttributes.Count; i++) {
       IRt attribute = C(i);
-      output.cf("");
+      output.cf(" xmlns");
       if (attribute.V().Length > 0) {
         output.cf(":");
         output.cf(attribute.V());

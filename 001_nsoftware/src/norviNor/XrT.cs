@@ -514,7 +514,7 @@ namespace norviNor
       for (int index = 0; index < namespaces.Count; index++)
       {
         Vwd ns = (Vwd)namespaces[index];
-        builder.v("");
+        builder.v(" xmlns");
         if (!ns.U().Equals(XmlnsPrefix))
         {
           builder.v(":");

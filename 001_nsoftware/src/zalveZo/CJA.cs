@@ -549,7 +549,7 @@ namespace zalveZo {
 			
 			for (int i = 0; i < namespaces.Count; i++) {
 				CbJ ns = T(i);
-				builder.Uj("");
+				builder.Uj(" xmlns");
 				if (ns.p().Length > 0) {
 					builder.Uj(":");
 					builder.Uj(ns.p());

@@ -383,7 +383,7 @@ namespace zalveZo {
             EnsureAtomNamespace();
             for (int i = 0; i < dnp.Count; i++) {
                 CbJ ns = (CbJ)dnp[i];
-                buffer.X("");
+                buffer.X(" xmlns");
                 if (!ns.p().Equals(dno)) {
                     buffer.X(":");
                     buffer.X(ns.p());
