@@ -56,7 +56,7 @@ namespace norviNor
     {
       int offset = this.FirstEntryIndex();
       r.yB(offset + index);
-      base.TM(index);
+      base.TB(index);
     }
 
     internal override void Wo(object value, int index)
