@@ -161,7 +161,7 @@ namespace ipw240P {
                     return procId;
                 }
                 procId = setting.g();
-            } else if (setting.P("")) {
+            } else if (setting.P("MsgId")) {
                 if (setting.h()) {
                     return msgId;
                 }

@@ -101,7 +101,7 @@ namespace zalveZo {
 			procId = config.H();
 			return "";
 		}
-		if (config.Uj("")) {
+		if (config.Uj("MsgId")) {
 			if (config.y()) return msgId;
 			msgId = config.H();
 			return "";
