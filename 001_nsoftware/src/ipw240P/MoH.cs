@@ -2341,7 +2341,7 @@ namespace ipw240P {
 										Sy();
 										greetingRead = true;
 										QT(1, f);
-										ExecuteCommand("");
+										ExecuteCommand("STARTTLS");
 										xW();
 									}
 									else if (securityMode == 0 || securityMode == 1) {
