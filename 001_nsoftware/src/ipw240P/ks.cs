@@ -290,7 +290,8 @@ namespace ipw240p
             var buffer = new byte[4096];
             try
             {
-                await inw.l(buffer, 0, buffer.Length);
+                int count = await inw.l(buffer, 0, buffer.Length);
+                if (count > 0 && count < buffer.Length) Array.Resize(ref buffer, count);
                 inv.Append(huu.AK(buffer));
 
                 if (this.r > 0) inv.Remove(0, this.r);

@@ -396,7 +396,8 @@ namespace ixdeZo
 			byte[] buffer = new byte[4096];
 			try
 			{
-				await this.hfp.BB(buffer, 0, buffer.Length);
+				int count = await this.hfp.BB(buffer, 0, buffer.Length);
+				if (count > 0 && count < buffer.Length) Array.Resize(ref buffer, count);
 				this.U.Append(dxa.sp(buffer));
 				// Text before the token start Q is dropped so U does not keep growing.
 				if (this.Q > 0)
