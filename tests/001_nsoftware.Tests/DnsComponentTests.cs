@@ -40,4 +40,17 @@ public class DnsComponentTests {
       Assert.Equal(0, dns.Records.Count);
     }
   }
+
+  [Fact]
+  public void RecordDataIsTheRecordsOwnBytes() {
+    using (UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) {
+      DNS dns = NetworkComponentTests.Component<DNS>((c, s) => new DnsResolver(c, s));
+      DnsResolver e = NetworkComponentTests.Engine<DnsResolver>(dns);
+      e.SetServer("127.0.0.1"); e.SetPort(((IPEndPoint)server.Client.LocalEndPoint).Port);
+      Answer(server, 0, true);
+      e.Query("host.test");
+      Assert.Equal(new byte[] { 127, 0, 0, 5 }, dns.Records[0].RecordDataB);
+      Assert.Equal(60, dns.Records[0].TTL);
+    }
+  }
 }

@@ -131,7 +131,7 @@ namespace CertificateTools {
 		public string GetCharset() { return ""; }
 		public byte[] GetBytes() {
 			if( data != null ) {
-				return data;
+				return StringUtil._cQj( data, dataOffset, dataLength );
 			}
 			return StringUtil._txA( textData );
 		}

@@ -107,7 +107,7 @@ _dataLength = length;
 }
 public byte[] GetBytes() {
 if (_data != null) {
-return _data;
+return TextUtil.SubArray(_data, _dataOffset, _dataLength);
 }
 return TextUtil.GetBytes(_textValue);
 }

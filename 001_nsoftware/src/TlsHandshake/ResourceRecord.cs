@@ -120,7 +120,7 @@ public byte[] GetRawData()
 {
 if (this.rawData != null)
 {
-return this.rawData;
+return StringUtil._z0j(this.rawData, this.dataOffset, this.dataLength);
 }
 return StringUtil._1wG(this.textData);
 }

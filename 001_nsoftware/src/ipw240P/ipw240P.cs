@@ -79,7 +79,7 @@ namespace ipw240P {
     }
 
     public byte[] WM() {
-      return (recordData == null) ? euT.JL(textValue) : recordData;
+      return (recordData == null) ? euT.JL(textValue) : euT.V(recordData, dataOffset, dataLength);
     }
     public string WN() {
       return (recordData == null) ? textDomain : domain;

@@ -104,7 +104,7 @@ namespace ipw240T {
 
 		// Data holds the record's data.
 		public byte[] d() {
-			return (this.messageBuf == null ? XUq.bA(this.textData) : this.messageBuf);
+			return (this.messageBuf == null ? XUq.bA(this.textData) : XUq.C(this.messageBuf, this.dataOffset, this.dataLength));
 		}
 
 		// ResourceRecordName holds the resource record's name in textual format.
